@@ -1,0 +1,12 @@
+namespace RenraDex.Keyboard.BraveRel
+{
+    /// <summary>
+    /// Open and close only.
+    /// </summary>
+    public enum MC_StarPageCmd
+    {
+        OPEN = 0x10,
+
+        CLOSE = 0x1F,
+    }
+}

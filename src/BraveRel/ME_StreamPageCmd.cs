@@ -1,0 +1,11 @@
+namespace RenraDex.Keyboard.BraveRel
+{
+    /// <summary>
+    /// Open and close only.
+    /// </summary>
+    public enum ME_StreamPageCmd
+    {
+        OPEN = 0x10,
+        CLOSE = 0x1F,
+    }
+}

@@ -1,0 +1,14 @@
+namespace RenraDex.Keyboard.BraveRel_Max
+{
+    /// <summary>
+    /// Codes naming the lighting block to initialise.
+    /// </summary>
+    public enum LIGHT_INIT_CMD
+    {
+        MB_INIT_CMD = 0,
+        MT_INIT_CMD = 1,
+        ME_INIT_CMD = 2,
+        MEC_SEQ_INIT_CMD = 3,
+        EQ_INIT_CMD = 4,
+    }
+}

@@ -1,0 +1,16 @@
+using System.Windows.Forms;
+using System.Windows;
+using System.Windows.Controls;
+using RenraDex.Keyboard;
+using RenraDex;
+using RenraDex.Keyboard.IFDNL68;
+namespace DeviceProtocol
+{
+    /// <summary>
+    /// Command codes, held as int constants.
+    /// </summary>
+    class CommandCode
+    {
+        public const int RST = 0x01;
+    }
+}

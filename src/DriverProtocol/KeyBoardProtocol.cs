@@ -1,0 +1,14 @@
+using RenraDex.Keyboard.SK61;
+using System.Management;
+using System.Runtime.Serialization.Formatters.Binary;
+
+namespace DriverProtocol
+{
+    /// <summary>
+    /// Protocol constants. RST is the reset command code.
+    /// </summary>
+    class KeyBoardProtocol
+    {
+        public const int RST = 0x01; // 复位
+    }
+}

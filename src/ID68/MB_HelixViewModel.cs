@@ -1,0 +1,185 @@
+using RenraDex.Messages;
+using System;
+using System.Windows;
+using System.Windows.Media;
+
+namespace RenraDex.Keyboard.ID68
+{
+    /// <summary>
+    /// View model for the Helix effect page; speed, colour and custom-colour flag are kept in
+    /// NavigationViewModel.Instance.mixButtom.helix.
+    /// </summary>
+    public class MB_HelixViewModel : Helpers.ViewModelBase
+    {
+        #region 单例模式
+        private static MB_HelixViewModel _instance = null;
+
+        /// <summary>
+        /// Lazily created on first read without locking; the setter can replace the shared
+        /// instance.
+        /// </summary>
+        public static MB_HelixViewModel Instance
+        {
+            get
+            {
+                if (_instance == null)
+                {
+                    _instance = new MB_HelixViewModel();
+                }
+                return _instance;
+            }
+            set
+            {
+                _instance = value;
+            }
+        }
+        #endregion
+
+        #region 绑定属性
+
+        #region 速度
+        /// <summary>
+        /// Stored as ushort, so values outside 0..65535 wrap on the cast; the compare happens
+        /// before the cast.
+        /// </summary>
+        public int HelixSpeed
+        {
+            get { return NavigationViewModel.Instance.mixButtom.helix.speed1; }
+            set
+            {
+                if (NavigationViewModel.Instance.mixButtom.helix.speed1 != value)
+                {
+                    NavigationViewModel.Instance.mixButtom.helix.speed1 = (ushort)value;
+                    newTaskID++;
+                }
+            }
+        }
+        #endregion
+        #region HELIX颜色
+        public SolidColorBrush HelixColor
+        {
+            get
+            {
+                // A fresh brush is built on every read, including three reads per packet in the
+                // page thread.
+                return new SolidColorBrush(System.Windows.Media.Color.FromRgb(NavigationViewModel.Instance.mixButtom.helix.r, NavigationViewModel.Instance.mixButtom.helix.g, NavigationViewModel.Instance.mixButtom.helix.b));
+            }
+            set
+            {
+                // Colour writes are dropped while the page is closed, so bindings firing on load
+                // or after CLOSE leave the stored colour alone.
+                if (IsEnabled)
+                {
+                    // Only an actual R, G or B difference marks a change; alpha is not kept.
+                    if (NavigationViewModel.Instance.mixButtom.helix.r != value.Color.R || NavigationViewModel.Instance.mixButtom.helix.g != value.Color.G || NavigationViewModel.Instance.mixButtom.helix.b != value.Color.B)
+                    {
+                        NavigationViewModel.Instance.mixButtom.helix.r = value.Color.R;
+                        NavigationViewModel.Instance.mixButtom.helix.g = value.Color.G;
+                        NavigationViewModel.Instance.mixButtom.helix.b = value.Color.B;
+                        newTaskID++;
+                    }
+                }
+            }
+        }
+        #endregion
+        #region RGB单色与自定义
+        public byte IsCustomRGB
+        {
+            get { return NavigationViewModel.Instance.mixButtom.helix.isCustomRGB; }
+            // This setter marks a change even if the value is unchanged.
+            set
+            {
+                NavigationViewModel.Instance.mixButtom.helix.isCustomRGB = value;
+                newTaskID++;
+            }
+        }
+        #endregion
+
+        #endregion
+        #region 页面初始化
+        /// <summary>
+        /// 页面初始化
+        /// </summary>
+        /// <param name="parameter"></param>
+        public override void LoadedCmd_Execute(object parameter)
+        {
+            // Each page starts closed on load; OPEN is required before packets are queued.
+            PageCmd.Execute("CLOSE");
+        }
+        #endregion
+
+        #region 页面按钮操作
+        /// <summary>
+        /// 页面按钮是否可执行
+        /// </summary>
+        /// <param name="parameter"></param>
+        /// <returns></returns>
+        public override bool PageCmd_CanExecute(object parameter)
+        {
+            return true;
+        }
+        /// <summary>
+        /// 页面按钮可执行内容
+        /// </summary>
+        /// <param name="parameter"></param>
+        public override void PageCmd_Execute(object parameter)
+        {
+            // Parameter must be a string naming a MB_HelixPageCmd member, case ignored; otherwise
+            // this throws.
+            MB_HelixPageCmd p = (MB_HelixPageCmd)Enum.Parse(typeof(MB_HelixPageCmd), (string)parameter, true);
+
+            switch (p)
+            {
+                case MB_HelixPageCmd.OPEN:
+                    // The thread is created once on the first OPEN and later only resumed through
+                    // mre.
+                    if (tPage == null)
+                    {
+                        PageThreadInit(30);
+                    }
+                    // Resume the thread before enabling so colour edits accepted from now on are
+                    // sent.
+                    mre.Set();
+                    // Mode 23 matches the mode byte written at offset 2 below.
+                    NavigationViewModel.Instance.MB_Mode = 23;
+                    newTaskID++;
+                    this.IsEnabled = true;
+                    break;
+                case MB_HelixPageCmd.CLOSE:
+                    // Pauses queueing without clearing any setting.
+                    mre.Reset();
+                    this.IsEnabled = false;
+                    break;
+                default:
+                    break;
+            }
+        }
+        #endregion
+
+        #region 页面线程处理
+        public override void PageThread_Proc()
+        {
+            // Nothing is queued while no device is connected (conn_index is -1).
+            if (NavigationViewModel.Instance.conn_index != -1)
+            {
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[(int)NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 8;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[(int)NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 5;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[(int)NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = 23;
+                // Speed low byte first: 300 gives 44 at offset 4 and 1 at offset 5.
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[(int)NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 4] = (byte)HelixSpeed;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[(int)NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 5] = (byte)(HelixSpeed >> 8);
+                // Offset 8 holds the custom-colour flag and offsets 9 to 11 the R, G, B bytes;
+                // offsets 3, 6 and 7 are not written.
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[(int)NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 8] = IsCustomRGB;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[(int)NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 9] = HelixColor.Color.R;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[(int)NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 10] = HelixColor.Color.G;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[(int)NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 11] = HelixColor.Color.B;
+                // Move to the next row only after it is fully written; 512 rows, 511 wraps to 0.
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr++;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr %= 512;
+            }
+
+        }
+        #endregion
+    }
+}

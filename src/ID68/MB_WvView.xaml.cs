@@ -1,0 +1,40 @@
+using RenraDex.UserControl;
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Data;
+using System.Windows.Input;
+using System.Windows.Shapes;
+
+namespace RenraDex.Keyboard.ID68
+{
+    /// <summary>
+    /// MB_WvView.xaml 的交互逻辑
+    /// </summary>
+    public partial class MB_WvView : Page
+    {
+        /// <summary>
+        /// Binds the color picker to the shared Wv settings, live and in both directions.
+        /// </summary>
+        public MB_WvView()
+        {
+            // Must run first: it creates cpWv, which is still null before this call.
+            InitializeComponent();
+            cpWv.SetBinding(ColorControl.ColorControlPanel.SelectBrushProperty, new Binding()
+            {
+                Source = MB_WvViewModel.Instance,
+                Path = new PropertyPath(nameof(MB_WvViewModel.Instance.SelectBrush)),
+                Mode = BindingMode.TwoWay,
+                UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged,
+            });
+        }
+
+        /// <summary>
+        /// Runs when sbWv finishes and passes "WvView" to the bottom bar's page command.
+        /// </summary>
+        private void Storyboard_Completed(object sender, EventArgs e)
+        {
+            MixButtomViewModel.Instance.PageCmd.Execute("WvView");
+        }
+    }
+}

@@ -1,0 +1,29 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using static RenraDex.Helpers.DinosaurBytesDataHelper;
+
+namespace RenraDex.Keyboard.ID68
+{
+    /// <summary>
+    /// MC_ApmGradientView.xaml 的交互逻辑
+    /// </summary>
+    public partial class MC_ApmGradientView : Page
+    {
+        public MC_ApmGradientView()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// Fires when the 0.3 s fade-in started on Page.Loaded ends, then hands over to the
+        /// OutputTheme page.
+        /// </summary>
+        private void Storyboard_Completed(object sender, EventArgs e)
+        {
+            // switch page
+            MixCircleViewModel.Instance.PageCmd.Execute("OutputTheme");
+        }
+    }
+}

@@ -1,0 +1,41 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Data;
+using System.Windows.Input;
+using System.Windows.Shapes;
+using static RenraDex.Helpers.DinosaurBytesDataHelper;
+
+namespace RenraDex.Keyboard.ID68
+{
+    /// <summary>
+    /// MC_ApmReptileView.xaml 的交互逻辑
+    /// </summary>
+    public partial class MC_ApmReptileView : Page
+    {
+        public MC_ApmReptileView()
+        {
+            InitializeComponent();
+
+            // The TwoWay binding means a colour picked in the panel writes MC_ApmReptile_RgbColor
+            // at once, and changes made to it elsewhere repaint the panel.
+            cpApmReptile.SetBinding(ColorControl.ColorControlPanel.SelectBrushProperty, new Binding()
+            {
+                Source = MC_ApmReptileViewModel.Instance,
+                Path = new PropertyPath(nameof(MC_ApmReptileViewModel.MC_ApmReptile_RgbColor)),
+                Mode = BindingMode.TwoWay,
+                UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged,
+            });
+        }
+
+        /// <summary>
+        /// Page.Loaded can fire again when the page is reloaded, which repeats both the fade and
+        /// this switch.
+        /// </summary>
+        private void Storyboard_Completed(object sender, EventArgs e)
+        {
+            // switch page
+            MixCircleViewModel.Instance.PageCmd.Execute("OutputTheme");
+        }
+    }
+}

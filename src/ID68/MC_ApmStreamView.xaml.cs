@@ -1,0 +1,29 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using static RenraDex.Helpers.DinosaurBytesDataHelper;
+
+namespace RenraDex.Keyboard.ID68
+{
+    /// <summary>
+    /// MC_ApmStreamView.xaml 的交互逻辑
+    /// </summary>
+    public partial class MC_ApmStreamView : Page
+    {
+        public MC_ApmStreamView()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// After the 0.3 s fade-in from Page.Loaded, switches to OutputTheme; each new Loaded
+        /// repeats this.
+        /// </summary>
+        private void Storyboard_Completed(object sender, EventArgs e)
+        {
+            // switch page
+            MixCircleViewModel.Instance.PageCmd.Execute("OutputTheme");
+        }
+    }
+}

@@ -1,0 +1,30 @@
+namespace RenraDex.Keyboard.LT64
+{
+    using System.Windows;
+    using System.Windows.Controls;
+    using System.Windows.Media.Animation;
+    using RenraDex.Keyboard.LT64;
+    using Messages;
+    
+    
+    /// <summary>
+    /// MC_ApmGradientView.xaml 的交互逻辑
+    /// </summary>
+    public partial class MC_ApmGradientView : Page
+    {
+        
+        public MC_ApmGradientView()
+        {
+            this.InitializeComponent();
+        }
+        
+        /// <summary>
+        /// Runs when the storyboard started by the Loaded trigger ends, so each load moves on via
+        /// page key 16896.
+        /// </summary>
+        private void Storyboard_Completed(object sender, System.EventArgs e)
+        {
+            MixCircleViewModel.Instance.PageCmd.Execute(Messages.StringTable.GetString(16896));
+        }
+    }
+}

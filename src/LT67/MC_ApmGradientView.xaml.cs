@@ -1,0 +1,29 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+
+namespace RenraDex.Keyboard.LT67
+{
+    /// <summary>
+    /// Interaction logic for MC_ApmGradientView.xaml
+    /// </summary>
+    public partial class MC_ApmGradientView : Page
+    {
+        #region Construction
+        public MC_ApmGradientView()
+        {
+            InitializeComponent();
+        }
+        #endregion
+
+        /// <summary>
+        /// Runs when the 0.3 s fade-in ends and sends the view back to the light page. Loaded can
+        /// fire again, so this can repeat.
+        /// </summary>
+        private void Storyboard_Completed(object sender, EventArgs e)
+        {
+            MixCircleViewModel.Instance.PageCmd.Execute("LightViewPage");
+        }
+    }
+}

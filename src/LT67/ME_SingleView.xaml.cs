@@ -1,0 +1,44 @@
+using System;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Media.Animation;
+
+namespace RenraDex.Keyboard.LT67
+{
+    /// <summary>
+    /// ME_SingleView.xaml 的交互逻辑
+    /// </summary>
+    public partial class ME_SingleView : Page
+    {
+        public ME_SingleView()
+        {
+            InitializeComponent();
+            tb.SetBinding(ToggleButton.IsCheckedProperty, new System.Windows.Data.Binding()
+            {
+                Source = MixEnterViewModel.Instance,
+                Path = new System.Windows.PropertyPath(nameof(MixEnterViewModel.Instance.IsInitialize)),
+                Mode = System.Windows.Data.BindingMode.TwoWay,
+                UpdateSourceTrigger = System.Windows.Data.UpdateSourceTrigger.PropertyChanged
+            });
+            // Bound to the same SelectBrush as the area and custom pages, so changing pages keeps
+            // the current colour.
+            cpSingle.SetBinding(ColorControl.ColorControlPanel.SelectBrushProperty, new System.Windows.Data.Binding()
+            {
+                Source = MixEnterViewModel.Instance,
+                Path = new System.Windows.PropertyPath(nameof(MixEnterViewModel.Instance.SelectBrush)),
+                Mode = System.Windows.Data.BindingMode.TwoWay,
+                UpdateSourceTrigger = System.Windows.Data.UpdateSourceTrigger.PropertyChanged
+            });
+        }
+
+        /// <summary>
+        /// Called when the storyboard begun on Loaded finishes, so the reset runs every time the
+        /// page loads. "AngleSliderReset" must match a command the view model handles.
+        /// </summary>
+        private void Storyboard_Completed(object sender, EventArgs e)
+        {
+            MixEnterViewModel.Instance.PageCmd_Execute("AngleSliderReset");
+        }
+
+    }
+}

@@ -1,0 +1,50 @@
+using ColorControl;
+using System;
+using System.Runtime.CompilerServices;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Data;
+using System.Windows.Threading;
+
+namespace RenraDex.Keyboard.LT67
+{
+    /// <summary>
+    /// MT_NormallyView.xaml 的交互逻辑
+    /// </summary>
+    public partial class MT_NormallyView : Page
+    {
+        public MT_NormallyView()
+        {
+            this.InitializeComponent();
+            // PropertyChanged trigger pushes each slider step to the view model immediately rather
+            // than on focus loss.
+            this.sldCurLedA.SetBinding(RangeBase.ValueProperty, new Binding("RGB_A_Normally") {
+                Source = MixTopViewModel.Instance,
+                Mode = BindingMode.TwoWay,
+                UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
+            });
+            // All three bindings share MixTopViewModel.Instance, so state survives this page being
+            // recreated by navigation.
+            this.cbIsActived.SetBinding(ToggleButton.IsCheckedProperty, new Binding("IsActived") {
+                Source = MixTopViewModel.Instance,
+                Mode = BindingMode.TwoWay,
+                UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
+            });
+            this.cpMT.SetBinding(ColorControlPanel.SelectBrushProperty, new Binding("RGB_Normally") {
+                Source = MixTopViewModel.Instance,
+                Mode = BindingMode.TwoWay,
+                UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
+            });
+        }
+
+        /// <summary>
+        /// Runs when the sbNormally storyboard finishes, so the connect command is sent only after
+        /// the animation ends.
+        /// </summary>
+        private void Storyboard_Completed(object sender, EventArgs e)
+        {
+            MixTopViewModel.Instance.PageCmd_Execute("Connect");
+        }
+    }
+}

@@ -1,0 +1,26 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace RenraDex.Keyboard.M64F
+{
+    /// <summary>
+    /// MC_ApmGradientView.xaml 的交互逻辑
+    /// </summary>
+    public partial class MC_ApmGradientView : Page
+    {
+        public MC_ApmGradientView()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// Runs each time the ApmGradientMC storyboard completes, executing the "MC_App" page
+        /// command.
+        /// </summary>
+        private void ApmGradientMC_Completed(object sender, EventArgs e)
+        {
+            MixCircleViewModel.Instance.PageCmd.Execute("MC_App");
+        }
+    }
+}

@@ -1,0 +1,104 @@
+using RenraDex.Domain;
+using RenraDex.Helpers.Commands;
+using System;
+using System.Windows.Input;
+namespace RenraDex.Keyboard.M64F
+{
+    /// <summary>
+    /// View model for the circle-mode gradient effect. Its speed lives in
+    /// NavigationViewModel.Instance.mixCircle.apmGradient.
+    /// </summary>
+    public class MC_ApmGradientViewModel : RenraDex.Helpers.ViewModelBase
+    {
+        private static MC_ApmGradientViewModel instance = null;
+        public static MC_ApmGradientViewModel Instance
+        {
+            get
+            {
+                if (instance == null)
+                {
+                    instance = new MC_ApmGradientViewModel();
+                }
+                return instance;
+            }
+            set
+            {
+                instance = value;
+            }
+        }
+        /// <summary>
+        /// Stored as a ushort, so values outside 0..65535 wrap on the cast. Only a changed value
+        /// bumps newTaskID.
+        /// </summary>
+        public int StreamSpeed
+        {
+            get
+            {
+                return RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.mixCircle.apmGradient.speed1;
+            }
+            set
+            {
+                if (RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.mixCircle.apmGradient.speed1 != value)
+                {
+                    RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.mixCircle.apmGradient.speed1 = (ushort)value;
+                    this.newTaskID++;
+                }
+            }
+        }
+        public override void LoadedCmd_Execute(object parameter)
+        {
+            this.PageCmd.Execute(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(16800));
+        }
+        public override bool PageCmd_CanExecute(object parameter)
+        {
+            return true;
+        }
+        public override void PageCmd_Execute(object parameter)
+        {
+            MC_ApmGradientPageCmd mC_ApmGradientPageCmd = (MC_ApmGradientPageCmd)System.Enum.Parse(typeof(MC_ApmGradientPageCmd), (string)parameter, true);
+            switch (mC_ApmGradientPageCmd)
+            {
+            case MC_ApmGradientPageCmd.OPEN:
+                // The page thread is created only on the first open, and later opens resume it
+                // through mre.
+                if (this.tPage == null)
+                {
+                    this.PageThreadInit(30);
+                }
+                this.mre.Set();
+                // Setting MC_Mode to 1 selects this effect before newTaskID is bumped, so the next
+                // packet follows it.
+                RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.MC_Mode = 1;
+                this.newTaskID++;
+                this.IsEnabled = true;
+                break;
+            case MC_ApmGradientPageCmd.CLOSE:
+                // Closing pauses the thread and leaves MC_Mode unchanged.
+                this.mre.Reset();
+                this.IsEnabled = false;
+                break;
+            }
+        }
+        /// <summary>
+        /// Queues one packet in the send ring of the connected device. Nothing is written while
+        /// conn_index is -1.
+        /// </summary>
+        public override void PageThread_Proc()
+        {
+            if (RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.conn_index != -1)
+            {
+                RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.fastConnList[RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.fastConnList[RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 8;
+                RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.fastConnList[RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.fastConnList[RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 11;
+                RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.fastConnList[RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.fastConnList[RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 3] = 1;
+                // Little-endian speed: a speed of 513 (0x0201) writes 0x01 to byte 4 and 0x02 to
+                // byte 5.
+                RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.fastConnList[RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.fastConnList[RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 4] = (byte)this.StreamSpeed;
+                RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.fastConnList[RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.fastConnList[RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 5] = (byte)(this.StreamSpeed >> 8);
+                // The write index wraps at 512. The bytes must be written before it advances, so
+                // the slot is complete when it becomes visible.
+                RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.fastConnList[RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr++;
+                RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.fastConnList[RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr %= 512;
+            }
+        }
+    }
+}

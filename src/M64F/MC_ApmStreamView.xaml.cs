@@ -1,0 +1,25 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace RenraDex.Keyboard.M64F
+{
+    /// <summary>
+    /// MC_ApmStreamView.xaml 的交互逻辑
+    /// </summary>
+    public partial class MC_ApmStreamView : Page
+    {
+        public MC_ApmStreamView()
+        {
+            InitializeComponent();
+        }
+        /// <summary>
+        /// Called whenever the ApmStreamMC storyboard completes; each completion executes the
+        /// "MC_App" page command.
+        /// </summary>
+        private void ApmStreamMC_Completed(object sender, EventArgs e)
+        {
+            MixCircleViewModel.Instance.PageCmd.Execute("MC_App");
+        }
+    }
+}

@@ -1,0 +1,86 @@
+using RenraDex.Helpers;
+using System;
+
+namespace RenraDex.Keyboard.M75F
+{
+    public class MC_StarViewModel : ViewModelBase
+    {
+        private static MC_StarViewModel _instance = null;
+        public static MC_StarViewModel Instance
+        {
+            get
+            {
+                if (_instance == null)
+                {
+                    _instance = new MC_StarViewModel();
+                }
+                return _instance;
+            }
+            set
+            {
+                _instance = value;
+            }
+        }
+        public int StarSpeed
+        {
+            get
+            {
+                return NavigationViewModel.Instance.mixCircle.star.speed1;
+            }
+            set
+            {
+                if (NavigationViewModel.Instance.mixCircle.star.speed1 != value)
+                {
+                    NavigationViewModel.Instance.mixCircle.star.speed1 = (ushort)value;
+                    newTaskID++;
+                }
+            }
+        }
+        public override void LoadedCmd_Execute(object parameter)
+        {
+            PageCmd.Execute(StringResources.Decoder.GetString(16800));
+        }
+
+        public override bool PageCmd_CanExecute(object parameter)
+        {
+            return true;
+        }
+
+        public override void PageCmd_Execute(object parameter)
+        {
+            switch ((MC_StarPageCmd)Enum.Parse(typeof(MC_StarPageCmd), (string)parameter, true))
+            {
+                case MC_StarPageCmd.OPEN:
+                    if (tPage == null)
+                    {
+                        PageThreadInit(30);
+                    }
+                    mre.Set();
+                    NavigationViewModel.Instance.MC_Mode = 6;
+                    newTaskID++;
+                    IsEnabled = true;
+                    break;
+
+                case MC_StarPageCmd.CLOSE:
+                    mre.Reset();
+                    IsEnabled = false;
+                    break;
+            }
+        }
+
+        public override void PageThread_Proc()
+        {
+            if (NavigationViewModel.Instance.conn_index != -1)
+            {
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = (byte)8;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = (byte)11;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 3] = (byte)6;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 4] = (byte)StarSpeed;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 5] = (byte)(StarSpeed >> 8);
+     
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr++;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr %= 512;
+            }
+        }
+    }
+}

@@ -1,0 +1,181 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using RenraDex.Helpers;
+using System.Windows.Media;
+
+namespace RenraDex.Keyboard.M96F
+{
+    /// <summary>
+    /// View model for the timer page. Its values live in
+    /// NavigationViewModel.Instance.mixCircle.timer, so every page instance reads and writes the
+    /// same data.
+    /// </summary>
+    public class MC_TimerViewModel : ViewModelBase
+    {
+        private static MC_TimerViewModel _instance = null;
+        /// <summary>
+        /// Created on first read. The setter can swap in another instance; assigning null makes the
+        /// next read create a fresh one.
+        /// </summary>
+        public static MC_TimerViewModel Instance
+        {
+            get
+            {
+                if (_instance == null)
+                {
+                    _instance = new MC_TimerViewModel();
+                }
+                return _instance;
+            }
+            set
+            {
+                _instance = value;
+            }
+        }
+
+        /// <summary>
+        /// 速度 
+        /// </summary>
+        public int TimerSpeed
+        {
+            get
+            {
+                return NavigationViewModel.Instance.mixCircle.timer.speed1;
+            }
+            set
+            {
+                if (NavigationViewModel.Instance.mixCircle.timer.speed1 != value)
+                {
+                    NavigationViewModel.Instance.mixCircle.timer.speed1 = (UInt16)value;
+                    newTaskID++;
+                }
+            }
+        }
+
+
+
+        /// <summary>
+        /// 颜色
+        /// </summary>
+        public System.Windows.Media.SolidColorBrush TimerColor
+        {
+            get
+            {
+                return new System.Windows.Media.SolidColorBrush(Color.FromRgb(NavigationViewModel.Instance.mixCircle.timer.r,
+                    NavigationViewModel.Instance.mixCircle.timer.g,
+                    NavigationViewModel.Instance.mixCircle.timer.b));
+            }
+            set
+            {
+                if (NavigationViewModel.Instance.mixCircle.timer.r != value.Color.R
+                    || NavigationViewModel.Instance.mixCircle.timer.g != value.Color.G
+                    || NavigationViewModel.Instance.mixCircle.timer.b != value.Color.B)
+                {
+                    NavigationViewModel.Instance.mixCircle.timer.r = value.Color.R;
+                    NavigationViewModel.Instance.mixCircle.timer.g = value.Color.G;
+                    NavigationViewModel.Instance.mixCircle.timer.b = value.Color.B;
+                    newTaskID++;
+                }
+            }
+        }
+
+        /// <summary>
+        /// 是否自定义颜色
+        /// </summary>
+        public byte IsCustomRGB
+        {
+            get
+            {
+                return NavigationViewModel.Instance.mixCircle.timer.isCustomRGB;
+            }
+            set
+            {
+                NavigationViewModel.Instance.mixCircle.timer.isCustomRGB = value;
+                newTaskID++;
+            }
+        }
+
+
+        /// <summary>
+        /// Opening the page as soon as it loads starts the periodic send. "Open" is matched
+        /// case-insensitively against OPEN.
+        /// </summary>
+        public override void LoadedCmd_Execute(object parameter)
+        {
+            PageCmd.Execute("Open");
+        }
+
+        public override bool PageCmd_CanExecute(object parameter)
+        {
+            return true;
+        }
+        public override void PageCmd_Execute(object parameter)
+        {
+            // Parsing ignores case. A string that matches no member throws, and so does a null
+            // parameter.
+            MC_TimerPageCmd type = (MC_TimerPageCmd)Enum.Parse(typeof(MC_TimerPageCmd), (string)parameter, true);
+            switch (type)
+            {
+                case MC_TimerPageCmd.OPEN:
+                    {
+                        // The page thread is set up only on the first open. Later opens reuse it
+                        // and only set mre again.
+                        if (tPage == null)
+                        {
+                            PageThreadInit(30);
+                        }
+                        mre.Set();
+
+
+                        // 10 is also the value written at byte 3 of every report in
+                        // PageThread_Proc, so the two must change together.
+                        NavigationViewModel.Instance.MC_Mode = 10;
+                        newTaskID++;
+                        IsEnabled = true;
+                    }
+                    break;
+                case MC_TimerPageCmd.CLOSE:
+                    {
+                        mre.Reset();
+                        IsEnabled = false;
+                    }
+                    break;
+                default:
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// Fills one row of the connected device's send buffer with the current settings. Nothing
+        /// is written while conn_index is -1.
+        /// </summary>
+        public override void PageThread_Proc()
+        {
+            if (NavigationViewModel.Instance.conn_index != -1)
+            {
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 8;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 11;
+
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 3] = 10;
+
+                // Speed goes out little-endian in bytes 4 and 5. For example, 300 (0x012C) is sent
+                // as 44 and then 1.
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 4] = (byte)TimerSpeed;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 5] = (byte)(TimerSpeed >> 8);
+
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 8] = IsCustomRGB;
+                // R, G and B each come from a separate TimerColor read. Each read builds a new
+                // brush from the current stored bytes.
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 9] = TimerColor.Color.R;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 10] = TimerColor.Color.G;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 11] = TimerColor.Color.B;
+                // The row index wraps at 512, so after row 511 writing starts again at row 0 and
+                // overwrites the oldest rows.
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr++;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr %= 512;
+            }
+        }
+    }
+}

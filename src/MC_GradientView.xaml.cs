@@ -1,0 +1,26 @@
+using ColorControl;using RenraDex.UserControl;using static MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8;using System;
+using System.Diagnostics;using System.IO;using System.Windows;using System.Windows.Controls;
+using System.Windows.Data;using System.Windows.Media;using System.Windows.Media.Imaging;
+using System.Windows.Navigation;using System.Windows.Shapes;namespace RenraDex.Keyboard.U87
+{
+    public partial class MC_GradientView : Page
+    {
+        /// <summary>
+        /// This page has no colour picker, so it creates no binding and only hooks the storyboard.
+        /// </summary>
+        public MC_GradientView()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// Runs each time the Storyboard resource finishes. It sends the same page command argument
+        /// as the other effect pages.
+        /// </summary>
+        private void Storyboard_Completed(object a, EventArgs b)
+        {
+            var _ = MixCircleViewModel.Instance;
+            _.PageCmd.Execute(qW4ph6tM0oa(16896));
+        }
+    }
+}

@@ -1,0 +1,27 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using System.Web;
+
+namespace RenraDex.Keyboard.Mix96
+{
+    /// <summary>
+    /// About.xaml 的交互逻辑
+    /// </summary>
+    public partial class About : Page
+    {
+        public About()
+        {
+            // Builds the named identifier, battery and channel controls.
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// Handler left empty, so a left click on the grid is observed without any effect.
+        /// </summary>
+        private void Grid_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            
+        }
+    }
+}

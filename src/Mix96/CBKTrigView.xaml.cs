@@ -1,0 +1,34 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using System.Windows.Navigation;
+
+namespace RenraDex.Keyboard.Mix96
+{
+    /// <summary>
+    /// CBKTrigView.xaml 的交互逻辑
+    /// </summary>
+    public partial class CBKTrigView : Page
+    {
+        public CBKTrigView()
+        {
+            InitializeComponent();
+        }
+
+        private void Storyboard_Completed(object sender, EventArgs e)
+        {
+            // Runs when the sbTrig storyboard finishes, so the move to the next setup step waits
+            // for the animation to end.
+            ComboKeyProgViewModel.Instance.PageCmd_Execute("CBTrig");
+        }
+
+        private void Frame_Navigating(object sender, NavigatingCancelEventArgs e)
+        {
+            // Back, forward and refresh are cancelled, so the inner frame only ever shows pages
+            // reached by new navigation.
+            if (e.NavigationMode != NavigationMode.New)
+                e.Cancel = true;
+        }
+    }
+}

@@ -1,0 +1,30 @@
+using RenraDex.Keyboard.MixSe64;
+using RenraDex.CBK.MixSe64;
+using RenraDex.Utility;
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+
+
+namespace RenraDex.Keyboard.MixSe64
+{
+    /// <summary>
+    /// CBKProgView64.xaml 的交互逻辑
+    /// </summary>
+    public partial class CBKProgView : Page
+    {
+        public CBKProgView()
+        {
+            this.InitializeComponent();
+        }
+        #region 触发-响应 
+        private void Storyboard_Completed(object sender, EventArgs e)
+        {
+            // The empty storyboard starts on Page.Loaded. This page sends CmdCombo.LOADED, not
+            // CmdNavi.LOADED.
+            ComboKeyProgViewModel.Instance.PageCmd_Execute(CmdCombo.LOADED);
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,26 @@
+using RenraDex.UserControl;
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+namespace RenraDex.Keyboard.MixSe64
+{
+    /// <summary>
+    /// ProgModeView.xaml 的互動邏輯
+    /// </summary>
+    public partial class ProgModeView : Page
+    {
+        /// <summary>
+        /// Runs once the empty Loaded storyboard completes, so the page opens in normal-key mode.
+        /// </summary>
+        public ProgModeView()
+        {
+            InitializeComponent();
+        }
+
+        private void PageAnimation_Completed(object sender, EventArgs e)
+        {
+            FullKeyProgViewModel.Instance.PageCmd_Execute((int)SelectKeyMode.NormalKey);
+        }
+    }
+}

@@ -1,0 +1,33 @@
+using System;
+
+using System.Windows.Controls;
+
+namespace RenraDex.Keyboard.Mon65
+{
+    /// <summary>
+    /// MB_BreathView.xaml 的交互逻辑
+    /// </summary>
+    public partial class MB_BreathView : Page
+    {
+        public MB_BreathView()
+        {
+            InitializeComponent();
+            // Set after InitializeComponent, when cpBreath exists. Binds to
+            // MB_BreathViewModel.Instance directly; TwoWay with PropertyChanged keeps the panel
+            // and ColorBrush in step.
+            this.cpBreath.SetBinding(ColorControl.ColorControlPanel.SelectBrushProperty,
+                    new System.Windows.Data.Binding()
+                    {
+                        Source = MB_BreathViewModel.Instance,
+                        Path = new System.Windows.PropertyPath("ColorBrush"),
+                        Mode = System.Windows.Data.BindingMode.TwoWay,
+                        UpdateSourceTrigger = System.Windows.Data.UpdateSourceTrigger.PropertyChanged
+                    });
+        }
+
+        private void jump2Parent(object sender, EventArgs e)
+        {
+            MixButtomViewModel.Instance.PageCmd.Execute(NavigationViewModel.NAV_PARENT);
+        }
+    }
+}

@@ -1,0 +1,25 @@
+using System;
+
+using System.Windows.Controls;
+
+namespace RenraDex.Keyboard.Mon65
+{
+    /// <summary>
+    /// MB_EqView.xaml 的交互逻辑
+    /// </summary>
+    public partial class MB_EqView : Page
+    {
+        public MB_EqView()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// Runs after the sb0 fade of gdMB_Eq completes, then returns to the parent page.
+        /// </summary>
+        private void jump2Parent(object sender, EventArgs e)
+        {
+            MixButtomViewModel.Instance.PageCmd.Execute(NavigationViewModel.NAV_PARENT);
+        }
+    }
+}

@@ -1,0 +1,25 @@
+using System;
+
+using System.Windows.Controls;
+
+namespace RenraDex.Keyboard.Mon65
+{
+    /// <summary>
+    /// MB_RippleView.xaml 的交互逻辑
+    /// </summary>
+    public partial class MB_RippleView : Page
+    {
+        public MB_RippleView()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// Wired to sb0 Completed, so the parent page opens only after the 0.3 s fade ends.
+        /// </summary>
+        private void jump2parent(object sender, EventArgs e)
+        {
+            MixButtomViewModel.Instance.PageCmd.Execute(NavigationViewModel.NAV_PARENT);
+        }
+    }
+}

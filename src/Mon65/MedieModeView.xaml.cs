@@ -1,0 +1,25 @@
+using System;
+
+using System.Windows.Controls;
+
+namespace RenraDex.Keyboard.Mon65
+{
+    /// <summary>
+    /// MedieModeView.xaml 的交互逻辑
+    /// </summary>
+    public partial class MediaModeView : Page
+    {
+        public MediaModeView()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// Fires from sb0 Completed; the parent page returns only after gd has faded out.
+        /// </summary>
+        void jumpOut(object sender, EventArgs e)
+        {
+            FullKeyProgViewModel.Instance.PageCmd_Execute(NavigationViewModel.NAV_PARENT);
+        }
+    }
+}

@@ -1,0 +1,40 @@
+using ColorControl;
+using RenraDex.Color;
+using RenraDex.Helpers;
+using RenraDex.Keyboard.Enum;
+using RenraDex.Keyboard.Meta;
+using RenraDex.UserControl;
+using System;
+using System.Windows.Controls;
+
+namespace RenraDex.Keyboard.Mon65
+{
+    /// <summary>
+    /// 常亮
+    /// </summary>
+    public partial class MC_NormallyView : Page
+    {
+        public MC_NormallyView()
+        {
+            InitializeComponent();
+            // Two-way, updating on every change, so each colour pick goes straight into the shared
+            // singleton and every instance of this page shows the same brushes.
+            cpNormally.SetBinding(ColorControlPanel.SelectBrushProperty, new System.Windows.Data.Binding()
+            {
+                Source = MC_NormallyViewModel.Instance,
+                Path = new System.Windows.PropertyPath("BrushCollection"),
+                Mode = System.Windows.Data.BindingMode.TwoWay,
+                UpdateSourceTrigger = System.Windows.Data.UpdateSourceTrigger.PropertyChanged
+            });
+        }
+  
+
+        /// <summary>
+        /// Runs after the 0.3 s fade-in, on each load of the page.
+        /// </summary>
+        private void Storyboard_Completed(object sender, System.EventArgs e)
+        {
+            MixCircleViewModel.Instance.PageCmd.Execute("MC_NormallyView");
+        }
+    }
+}

@@ -1,0 +1,32 @@
+using ColorControl;
+using RenraDex.Color;
+using RenraDex.Helpers;
+using RenraDex.Keyboard.Enum;
+using RenraDex.Keyboard.Meta;
+using RenraDex.UserControl;
+using System;
+using System.Windows.Controls;
+
+namespace RenraDex.Keyboard.Mon65
+{
+    /// <summary>
+    /// 渐变
+    /// </summary>
+    public partial class MC_GradientView : Page
+    {
+        public MC_GradientView()
+        {
+            InitializeComponent();
+        }
+  
+
+        /// <summary>
+        /// Runs only after the 0.3 s fade-in of gd has finished, and again each time the page is
+        /// loaded.
+        /// </summary>
+        private void Storyboard_Completed(object sender, System.EventArgs e)
+        {
+            MixCircleViewModel.Instance.PageCmd.Execute("MC_GradientView");
+        }
+    }
+}

@@ -1,0 +1,45 @@
+using ColorControl;
+using RenraDex.Color;
+using RenraDex.Helpers;
+using RenraDex.Keyboard.Enum;
+using RenraDex.Keyboard.Meta;
+using RenraDex.UserControl;
+using System;
+using System.Windows.Controls;
+
+namespace RenraDex.Keyboard.Mon65
+{
+    public partial class ME_AreaView : Page
+    {
+        public ME_AreaView()
+        {
+            // Both bindings are two-way on the MixEnterViewModel singleton. Toggling tb sets
+            // IsCustomRGB, and each colour pick goes into AreaMode_BrushCollection at once.
+            InitializeComponent();
+            // tb
+            tb.SetBinding(System.Windows.Controls.Primitives.ToggleButton.IsCheckedProperty, new System.Windows.Data.Binding()
+            {
+                Source = MixEnterViewModel.Instance,
+                Path = new System.Windows.PropertyPath("IsCustomRGB"),
+                Mode = System.Windows.Data.BindingMode.TwoWay,
+                UpdateSourceTrigger = System.Windows.Data.UpdateSourceTrigger.PropertyChanged
+            });
+            // cpArea
+            cpArea.SetBinding(ColorControlPanel.SelectBrushProperty, new System.Windows.Data.Binding()
+            {
+                Source = MixEnterViewModel.Instance,
+                Path = new System.Windows.PropertyPath("AreaMode_BrushCollection"),
+                Mode = System.Windows.Data.BindingMode.TwoWay,
+                UpdateSourceTrigger = System.Windows.Data.UpdateSourceTrigger.PropertyChanged
+            });
+        }
+
+        /// <summary>
+        /// Runs after the 0.3 s fade-in and reports to MixEnterViewModel, not MixCircleViewModel.
+        /// </summary>
+        private void Storyboard_Completed(object sender, System.EventArgs e)
+        {
+            MixEnterViewModel.Instance.PageCmd_Execute("ME_AreaView");
+        }
+    }
+}

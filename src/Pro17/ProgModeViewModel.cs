@@ -1,0 +1,849 @@
+using RenraDex.UserControl;
+using Helpers;
+using System;
+using System.Collections.ObjectModel;
+using System.Threading;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace RenraDex.Keyboard.Pro17
+{
+    public class ProgModeViewModel : ViewModelBase
+    {
+        public static ProgModeViewModel Instance
+        {
+            get
+            {
+                if (instance == null)
+                {
+                    instance = new ProgModeViewModel();
+                }
+                return ProgModeViewModel.instance;
+            }
+            set
+            {
+                ProgModeViewModel.instance = value;
+            }
+        }
+
+        public ProgModeViewModel()
+        {
+            this.ProgList = new ObservableCollection<ProgStep>();
+            this.RightMenuOpen = new RelayCommand(new Action<object>(this.RightMenuOpen_Execute));
+            this.ProgMouseCmd = new RelayCommand(new Action<object>(this.ProgMouseCmd_Execute));
+        }
+
+        public ObservableCollection<ProgStep> ProgList
+        {
+            get
+            {
+                return this.progList;
+            }
+            set
+            {
+                this.progList = value;
+                this.OnPropertyChanged("ProgList");
+            }
+        }
+
+        public bool IsMouseHookStop
+        {
+            get
+            {
+                return this.isMouseHookStop;
+            }
+            set
+            {
+                this.isMouseHookStop = value;
+            }
+        }
+
+        public byte IsRoll
+        {
+            get
+            {
+                return this.isRoll;
+            }
+            set
+            {
+                this.isRoll = value;
+                // Turning repeat on with a delay of 0 restores the default of 30.
+                if (this.isRoll == 1 && this.RollDelay == 0)
+                {
+                    this.RollDelay = 30;
+                }
+                this.OnPropertyChanged("IsRoll");
+            }
+        }
+
+        public ushort RollDelay
+        {
+            get
+            {
+                return this.rollDelay;
+            }
+            set
+            {
+                this.rollDelay = System.Convert.ToUInt16(value);
+                this.OnPropertyChanged("RollDelay");
+            }
+        }
+
+        public bool IsRightOpen
+        {
+            get
+            {
+                return this.isRightOpen;
+            }
+            set
+            {
+                this.isRightOpen = value;
+                this.OnPropertyChanged("IsRightOpen");
+            }
+        }
+
+        public string TotalDelay
+        {
+            get
+            {
+                return this.totalDelay;
+            }
+            set
+            {
+                this.totalDelay = value;
+                this.OnPropertyChanged("TotalDelay");
+            }
+        }
+
+        public bool IsTipShow
+        {
+            get
+            {
+                return this.isTipShow;
+            }
+            set
+            {
+                this.isTipShow = value;
+                this.OnPropertyChanged("IsTipShow");
+            }
+        }
+
+        public bool ProgFullTipShow
+        {
+            get
+            {
+                return this.progFullTipShow;
+            }
+            set
+            {
+                this.progFullTipShow = value;
+                this.OnPropertyChanged("ProgFullTipShow");
+            }
+        }
+
+        public bool IsRecording
+        {
+            get
+            {
+                return this.isRecording;
+            }
+            set
+            {
+                // Setting the same value again does nothing. This stops a second stop from reading
+                // recordProg twice.
+                if (this.isRecording != value)
+                {
+                    this.isRecording = value;
+                    if (this.isRecording)
+                    {
+                        // Starting a recording discards the displayed steps and starts a fresh
+                        // 500-step buffer.
+                        if (this.ProgList.Count > 0)
+                        {
+                            this.ProgList.Clear();
+                        }
+                        FullKeyProgViewModel.Instance.ProgFlagClear();
+                        this.recordProg = new ProgKey(500);
+                        if (NavigationViewModel.Instance.conn_index != -1 && NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev != null)
+                        {
+                            NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.HOOK_OP_CMD();
+                        }
+                        this.hook = new Hook(HookMode.KB);
+                        // The hook thread starts draining only after the new Hook exists.
+                        this.hookEvent.Set();
+                    }
+                    else
+                    {
+                        if (this.hook != null)
+                        {
+                            // The thread is paused before the hook is cleared and dropped.
+                            this.hookEvent.Reset();
+                            this.hook.HookClear();
+                            this.hook = null;
+                        }
+                        if (NavigationViewModel.Instance.conn_index != -1 && NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev != null)
+                        {
+                            NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.HOOK_ED_CMD();
+                        }
+                        // When the page is closing, nothing is redisplayed. The flag is consumed
+                        // here.
+                        if (!this.isClosing)
+                        {
+                            // A recording is kept only if it has steps and no key is left pressed
+                            // (downs not more than ups). Otherwise the saved program is shown
+                            // again.
+                            if (this.recordProg.step > 0 && this.recordProg.downCnt <= this.recordProg.upCnt)
+                            {
+                                this.ConvertIntervals();
+                                this.ShowProg(this.recordProg);
+                                FullKeyProgViewModel.Instance.ProgFlagInit(this.recordProg);
+                            }
+                            else if (this.savedProg.step > 0)
+                            {
+                                this.ShowProg(this.savedProg);
+                                FullKeyProgViewModel.Instance.ProgFlagInit(this.savedProg);
+                            }
+                        }
+                        else
+                        {
+                            this.isClosing = false;
+                        }
+                        FullKeyProgViewModel.Instance.KeyDownClear();
+                        this.ProgFullTipShow = false;
+                    }
+                    this.OnPropertyChanged("IsRecording");
+                }
+            }
+        }
+
+        public RelayCommand RightMenuOpen
+        {
+            get
+            {
+                return this.rightMenuOpen;
+            }
+            set
+            {
+                this.rightMenuOpen = value;
+            }
+        }
+
+        public void RightMenuOpen_Execute(object parameter)
+        {
+            if (!this.IsRecording && this.ProgList.Count > 0)
+            {
+                // The shared delay box is reset every time the menu opens. The menu only opens
+                // when not recording and steps exist.
+                this.TotalDelay = "0";
+                this.IsRightOpen = true;
+            }
+        }
+
+        public RelayCommand ProgMouseCmd
+        {
+            get
+            {
+                return this.progMouseCmd;
+            }
+            set
+            {
+                this.progMouseCmd = value;
+            }
+        }
+
+        /// <summary>
+        /// Called from the on-screen mouse buttons. The parameter is "state,button" as two byte
+        /// values. The entry is written straight into the hook's mouse FIFO, so the hook thread
+        /// records it like a real click. It is ignored when not recording.
+        /// </summary>
+        public void ProgMouseCmd_Execute(object parameter)
+        {
+            if (this.hook != null)
+            {
+                string[] array = parameter.ToString().Split(new char[]
+                {
+                    ','
+                });
+                byte value = System.Convert.ToByte(array[0]);
+                byte value2 = System.Convert.ToByte(array[1]);
+                this.hook.clickMouseFIFO.data[(int)this.hook.clickMouseFIFO.writeAddr].type = 1;
+                this.hook.clickMouseFIFO.data[(int)this.hook.clickMouseFIFO.writeAddr].delay = this.hook.progTim.GetDelay();
+                this.hook.clickMouseFIFO.data[(int)this.hook.clickMouseFIFO.writeAddr].state = value;
+                this.hook.clickMouseFIFO.data[(int)this.hook.clickMouseFIFO.writeAddr].row = value2;
+                this.hook.clickMouseFIFO.writeAddr += 1u;
+                // The write index must wrap at MAX_PROG_STEP, the same size the reader uses.
+                this.hook.clickMouseFIFO.writeAddr %= this.hook.MAX_PROG_STEP;
+            }
+        }
+
+        public override void LoadedCmd_Execute(object parameter)
+        {
+            // The array is filled once per load with the three on-screen mouse buttons, indexed by
+            // AppCol. AppCol must be 0 to 2.
+            if (this.mouseButtons == null)
+            {
+                this.mouseButtons = new ProgKeyboardButton[3];
+            }
+            foreach (ProgKeyboardButton progKeyboardButton in (parameter as Grid).Children)
+            {
+                this.mouseButtons[(int)progKeyboardButton.AppCol] = progKeyboardButton;
+            }
+            this.IsTipShow = false;
+            base.PageCmd.Execute("Pro17KeyList");
+        }
+
+        public override void UnloadedCmd_Execute(object parameter)
+        {
+            // Leaving the page stops any recording first. This unhooks input and tells the device
+            // the recording has ended.
+            this.IsRecording = false;
+            if (FullKeyProgViewModel.Instance.curKey != null)
+            {
+                FullKeyProgViewModel.Instance.curKey.IsSelected = false;
+            }
+            if (this.IsRightOpen)
+            {
+                this.IsRightOpen = false;
+            }
+            if (this.ProgList.Count > 0)
+            {
+                this.ProgList.Clear();
+            }
+            if (this.IsRoll == 1)
+            {
+                this.IsRoll = 0;
+            }
+        }
+
+        public override void PageCmd_Execute(object parameter)
+        {
+            switch ((ProgModePageCmd)(Enum.Parse(typeof(ProgModePageCmd), (string)parameter, true)))
+            {
+                case ProgModePageCmd.OPEN:
+                    this.isClosing = false;
+                    // Works on a clone so that edits do not change the stored program until SAVE.
+                    this.savedProg = NavigationViewModel.Instance.fullKeyProg.key[(int)FullKeyProgViewModel.Instance.curPhyRow, (int)FullKeyProgViewModel.Instance.curPhyCol].prog.Clone();
+                    // A null recordProg makes SAVE fall back to savedProg.
+                    this.recordProg = null;
+                    if (this.savedProg.step > 0)
+                    {
+                        this.ShowProg(this.savedProg);
+                        this.IsRoll = this.savedProg.isRoll;
+                        this.RollDelay = this.savedProg.rollDelay;
+                        FullKeyProgViewModel.Instance.ProgFlagInit(this.savedProg);
+                    }
+                    if (this.hookThread == null)
+                    {
+                        this.StartHookThread();
+                    }
+                    this.IsEnabled = true;
+                    break;
+                case ProgModePageCmd.SAVE:
+                    this.SaveProg();
+                    break;
+                case ProgModePageCmd.CLOSE:
+                    this.IsEnabled = false;
+                    this.isClosing = true;
+                    break;
+                case ProgModePageCmd.APPLY_DELAY:
+                    if (this.ProgList.Count > 0)
+                    {
+                        // The first step always keeps 500. Every later step gets the text typed in
+                        // TotalDelay.
+                        this.ProgList[0].Interval = "500";
+                        for (int i = 1; i < this.ProgList.Count; i++)
+                        {
+                            this.ProgList[i].Interval = this.TotalDelay;
+                        }
+                    }
+                    this.IsRightOpen = false;
+                    break;
+                case ProgModePageCmd.CANCEL_DELAY:
+                    this.IsRightOpen = false;
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// Runs on the hook thread. Keys whose low byte has no entry in VK_TO_INDEX (row or col of
+        /// 255) are dropped without recording. UI state lives on the dispatcher thread, so the rest
+        /// is marshalled there with a blocking Invoke.
+        /// </summary>
+        private void ProcessKeyHook(uint delay, int message, int vkCode, bool isMouse)
+        {
+            byte row = KeyList.VK_TO_INDEX[vkCode & 255, 0];
+            byte col = KeyList.VK_TO_INDEX[vkCode & 255, 1];
+            if (row != 255 && col != 255)
+            {
+                System.Windows.Application.Current.Dispatcher.Invoke((Action)delegate
+                {
+                    // 256 and 260 are the Windows key-down and system-key-down messages.
+                    // Auto-repeat sends these again while a key is held.
+                    if (message == 256 || message == 260)
+                    {
+                        // A step is recorded only on the first down of a key that is not already
+                        // held by keyboard or mouse. This means auto-repeat does not fill the
+                        // macro with repeated presses.
+                        if (!FullKeyProgViewModel.Instance.pkb[(int)row, (int)col].IsKeyDown && !FullKeyProgViewModel.Instance.pkb[(int)row, (int)col].IsMouseDown)
+                        {
+                            // EnterDetected may move row and col, so it is called before the
+                            // indices are stored. The pkb flags below still use the row and col
+                            // from before the call.
+                            KeyList.EnterDetected(vkCode, ref row, ref col);
+                            // downCnt is counted even when the 500-step buffer is full. Stopping a
+                            // recording compares it with upCnt to decide whether the recording is
+                            // kept.
+                            recordProg.downCnt += 1;
+                            if (recordProg.step < 500)
+                            {
+                                recordProg.interval[(int)recordProg.step] = delay;
+                                recordProg.type[(int)recordProg.step] = 0;
+                                recordProg.keyRow[(int)recordProg.step] = row;
+                                recordProg.keyCol[(int)recordProg.step] = col;
+                                recordProg.status[(int)recordProg.step] = 1;
+                                recordProg.step += 1u;
+                            }
+                            else
+                            {
+                                // When the buffer is full, further events only raise the tip.
+                                // Earlier steps are kept.
+                                ProgFullTipShow = true;
+                            }
+
+                        }
+                        if (isMouse)
+                        {
+                            FullKeyProgViewModel.Instance.pkb[(int)row, (int)col].IsMouseDown = true;
+                            return;
+                        }
+                        FullKeyProgViewModel.Instance.pkb[(int)row, (int)col].IsKeyDown = true;
+                        return;
+                    }
+                    else
+                    {
+                        // 257 and 261 are the key-up and system-key-up messages.
+                        if (message == 257 || message == 261)
+                        {
+                            KeyList.EnterDetected(vkCode, ref row, ref col);
+                            // The same key can be held by the keyboard and by the on-screen mouse
+                            // button at once. The release step is written only when neither source
+                            // still holds it.
+                            if (isMouse)
+                            {
+                                FullKeyProgViewModel.Instance.pkb[(int)row, (int)col].IsMouseDown = false;
+                                if (FullKeyProgViewModel.Instance.pkb[(int)row, (int)col].IsKeyDown)
+                                {
+                                    return;
+                                }
+                            }
+                            else
+                            {
+                                FullKeyProgViewModel.Instance.pkb[(int)row, (int)col].IsKeyDown = false;
+                                if (FullKeyProgViewModel.Instance.pkb[(int)row, (int)col].IsMouseDown)
+                                {
+                                    return;
+                                }
+                            }
+                            // The up count is kept for the down/up balance check when recording
+                            // stops.
+                            recordProg.upCnt += 1;
+                            if (recordProg.step < 500)
+                            {
+                                recordProg.interval[(int)recordProg.step] = delay;
+                                recordProg.type[(int)recordProg.step] = 0;
+                                recordProg.keyRow[(int)recordProg.step] = row;
+                                recordProg.keyCol[(int)recordProg.step] = col;
+                                recordProg.status[(int)recordProg.step] = 0;
+                                recordProg.step += 1u;
+                            }
+                            else
+                            {
+                                ProgFullTipShow = true;
+                            }
+                        }
+                        return;
+                    }
+                });
+            }
+        }
+
+        /// <summary>
+        /// Handles keys pressed with the mouse on the on-screen keyboard. It keeps the same
+        /// held-key rules as ProcessKeyHook. type is not written here, so it keeps the value from
+        /// ProgKey's constructor.
+        /// </summary>
+        private void ProcessKeyClick(uint delay, byte state, byte row, byte col)
+        {
+            System.Windows.Application.Current.Dispatcher.Invoke((Action)delegate
+            {
+                if (state == 1)
+                {
+                    if (!FullKeyProgViewModel.Instance.pkb[(int)row, (int)col].IsKeyDown && !FullKeyProgViewModel.Instance.pkb[(int)row, (int)col].IsMouseDown)
+                    {
+                        recordProg.downCnt += 1;
+                        if (recordProg.step < 500)
+                        {
+                            recordProg.interval[(int)recordProg.step] = delay;
+                            recordProg.keyRow[(int)recordProg.step] = row;
+                            recordProg.keyCol[(int)recordProg.step] = col;
+                            recordProg.status[(int)recordProg.step] = 1;
+                            recordProg.step += 1u;
+                        }
+                        else
+                        {
+                            ProgFullTipShow = true;
+                        }
+                    }
+                    FullKeyProgViewModel.Instance.pkb[(int)row, (int)col].IsMouseDown = true;
+                    return;
+                }
+                FullKeyProgViewModel.Instance.pkb[(int)row, (int)col].IsMouseDown = false;
+                if (!FullKeyProgViewModel.Instance.pkb[(int)row, (int)col].IsKeyDown)
+                {
+                    recordProg.upCnt += 1;
+                    if (recordProg.step < 500)
+                    {
+                        recordProg.interval[(int)recordProg.step] = delay;
+                        recordProg.keyRow[(int)recordProg.step] = row;
+                        recordProg.keyCol[(int)recordProg.step] = col;
+                        recordProg.status[(int)recordProg.step] = 0;
+                        recordProg.step += 1u;
+                    }
+                    else
+                    {
+                        ProgFullTipShow = true;
+                    }
+                }
+            });
+        }
+
+        /// <summary>
+        /// The step is written on the hook thread before the dispatch. Only the button's visual
+        /// state is set on the UI thread.
+        /// </summary>
+        private void ProcessMouseClick(uint delay, int state, int button)
+        {
+            if (this.recordProg.step < 500)
+            {
+                this.recordProg.interval[(int)this.recordProg.step] = delay;
+                this.recordProg.type[(int)this.recordProg.step] = 1;
+                this.recordProg.mouseButton[(int)this.recordProg.step] = (byte)button;
+                this.recordProg.status[(int)this.recordProg.step] = (byte)state;
+                this.recordProg.step += 1u;
+            }
+            else
+            {
+                this.ProgFullTipShow = true;
+            }
+            System.Windows.Application.Current.Dispatcher.Invoke((Action)delegate
+            {
+                if ((byte)state == 1)
+                {
+                    // The button code is shifted right by one to pick one of the three entries in
+                    // mouseButtons. Codes 0 to 5 map to indices 0 to 2, and anything higher would
+                    // fall outside the array.
+                    this.mouseButtons[(int)((byte)button) >> 1].IsMouseDown = true;
+                    return;
+                }
+                this.mouseButtons[(int)((byte)button) >> 1].IsMouseDown = false;
+            });
+        }
+
+        /// <summary>
+        /// Replaces the list with one row per step. A program with no steps is an error and throws.
+        /// </summary>
+        private void ShowProg(ProgKey prog)
+        {
+            if (prog.step > 0)
+            {
+                if (this.ProgList.Count > 0)
+                {
+                    this.ProgList.Clear();
+                }
+                for (uint steki = 0; steki < prog.step; steki += 1u)
+                {
+                    this.ProgList.Add(new ProgStep(prog, (int)steki));
+                }
+                return;
+            }
+            throw new Exception("このプログラムには最低一つの動作が含まれている必要があります。");
+        }
+
+        /// <summary>
+        /// Recorded intervals are absolute times. This turns them into gaps by walking backwards,
+        /// so each subtraction still reads the unconverted value before it. Example: absolute
+        /// 0,100,250,400 becomes 0,100,150,150. Index 0 and index 1 are not changed by the loop.
+        /// </summary>
+        private void ConvertIntervals()
+        {
+            for (int steki = (int)(this.recordProg.step - 1u); steki > 1; steki--)
+            {
+                this.recordProg.interval[steki] -= this.recordProg.interval[steki - 1];
+            }
+        }
+
+        /// <summary>
+        /// Builds HID reports in the device's 512-slot send ring. The first report is a header with
+        /// command 8/3. It is followed by one 8/4 data report per chunk of steps.
+        /// </summary>
+        private void SaveProg()
+        {
+            if (NavigationViewModel.Instance.conn_index != -1)
+            {
+                MainWindowViewModel mainWindow = MainWindowViewModel.Instance;
+                // The UI enabled level is lowered for the send. Here it is raised again only on
+                // the failure paths (flag set). On success it stays lowered here.
+                int level = mainWindow.EnabledLevel - 1;
+                mainWindow.EnabledLevel = level;
+                ProgKey progKey = null;
+                if (this.recordProg != null && this.recordProg.step > 0)
+                {
+                    this.recordProg.isRoll = this.IsRoll;
+                    // A repeat delay of 0 is raised to 1 before it is stored. For a new recording
+                    // this happens whether or not repeat is on.
+                    if (this.RollDelay < 1)
+                    {
+                        this.RollDelay = 1;
+                    }
+                    this.recordProg.rollDelay = this.RollDelay;
+                    progKey = this.recordProg;
+                }
+                else if (this.savedProg != null && this.savedProg.step > 0)
+                {
+                    this.savedProg.isRoll = this.IsRoll;
+                    // For an unchanged saved program, the stored rollDelay is only replaced when
+                    // repeat is turned on.
+                    if (this.IsRoll == 1)
+                    {
+                        if (this.RollDelay < 1)
+                        {
+                            this.RollDelay = 1;
+                        }
+                        this.savedProg.rollDelay = this.RollDelay;
+                    }
+                    progKey = this.savedProg;
+                }
+                bool flag = false;
+                if (progKey != null && progKey.step > 0)
+                {
+                    NavigationViewModel.Instance.fullKeyProg.key[(int)FullKeyProgViewModel.Instance.curPhyRow, (int)FullKeyProgViewModel.Instance.curPhyCol].mode = 1;
+                    NavigationViewModel.Instance.fullKeyProg.key[(int)FullKeyProgViewModel.Instance.curPhyRow, (int)FullKeyProgViewModel.Instance.curPhyCol].prog = progKey;
+                    // The total is over all keys, not just this one. Going over 500 undoes this
+                    // key's assignment and sends nothing.
+                    ushort num = FullKeyProgViewModel.Instance.UpdateAllStep();
+                    if (num > 500)
+                    {
+                        flag = true;
+                        FullKeyProgViewModel.Instance.ResetKey(FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol);
+                        MessageBox.Show("プログラムのステップは500ステップを超えてはいはいけません。", "プログラムモード");
+                    }
+                    else
+                    {
+                        FullKeyProgViewModel.Instance.Key_ModReset(FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol);
+                        FullKeyProgViewModel.Instance.Key_MediaReset(FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol);
+                        NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[(int)NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 8;
+                        NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[(int)NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 3;
+                        // Bytes 18 and 19 carry the device-wide step total, low byte first.
+                        NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[(int)NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 18] = (byte)num;
+                        NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[(int)NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 19] = (byte)(num >> 8);
+                        NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[(int)NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = 0;
+                        NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[(int)NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 4] = FullKeyProgViewModel.Instance.curPhyCol;
+                        NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[(int)NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 3] = FullKeyProgViewModel.Instance.curPhyRow;
+                        // The high nibble holds the key's locked value, and the low bit marks the
+                        // key as a program key.
+                        NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[(int)NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 5] = (byte)((NavigationViewModel.Instance.fullKeyProg.key[(int)FullKeyProgViewModel.Instance.curPhyRow, (int)FullKeyProgViewModel.Instance.curPhyCol].locked << 4) | 1);
+                        if (progKey.step > 0)
+                        {
+                            // All 16-bit fields are little-endian. For example, 300 steps gives
+                            // bytes 0x2C and 0x01.
+                            NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[(int)NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 6] = (byte)progKey.step;
+                            NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[(int)NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 7] = (byte)(progKey.step >> 8);
+                            NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[(int)NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 8] = progKey.isRoll;
+                            NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[(int)NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 10] = (byte)progKey.rollDelay;
+                            NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[(int)NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 11] = (byte)(progKey.rollDelay >> 8);
+                        }
+                        NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr += 1u;
+                        // The ring index must wrap at 512, the size of sendBuf.
+                        NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr %= 512u;
+                        uint num2;
+                        uint num3;
+                        // With a divisor of 1, the remainder is always 0. So num2 equals step and
+                        // num3 is 1, which means one step per report. For example, 3 steps give 3
+                        // data reports, numbered 0 to 2.
+                        if (progKey.step % 1u == 0u)
+                        {
+                            num2 = progKey.step / 1u;
+                            num3 = 1u;
+                        }
+                        else
+                        {
+                            num2 = progKey.step / 1u + 1u;
+                            num3 = progKey.step % 1u;
+                        }
+                        for (uint num4 = 0u; num4 < num2; num4 += 1u)
+                        {
+                            NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[(int)NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 8;
+                            NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[(int)NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 4;
+                            NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[(int)NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = 0;
+                            // Each data report repeats the chunk count, the chunk index, the key
+                            // position and the total step count.
+                            NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[(int)NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 3] = (byte)num2;
+                            NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[(int)NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 4] = (byte)(num2 >> 8);
+                            NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[(int)NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 5] = (byte)num4;
+                            NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[(int)NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 6] = (byte)(num4 >> 8);
+                            NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[(int)NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 7] = (byte)num3;
+                            NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[(int)NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 8] = FullKeyProgViewModel.Instance.curPhyCol;
+                            NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[(int)NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 9] = FullKeyProgViewModel.Instance.curPhyRow;
+                            NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[(int)NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 10] = (byte)progKey.step;
+                            NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[(int)NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 11] = (byte)(progKey.step >> 8);
+                            uint num5;
+                            if (num4 != num2 - 1u)
+                            {
+                                num5 = 1u;
+                            }
+                            else
+                            {
+                                num5 = num3;
+                            }
+                            for (uint num6 = 0u; num6 < num5; num6 += 1u)
+                            {
+                                // The step index is chunk plus offset. This is only correct while
+                                // each chunk holds one step.
+                                uint num7 = num4 + num6;
+                                // Each step takes 8 bytes starting at byte 12: interval (2 bytes),
+                                // 2 unused, type, then key col/row or mouse button, then status at
+                                // byte 19.
+                                uint num8 = num6 * 8u;
+                                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[(int)NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 12 + (int)num8] = (byte)progKey.interval[(int)num7];
+                                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[(int)NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 13 + (int)num8] = (byte)(progKey.interval[(int)num7] >> 8);
+                                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[(int)NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 16 + (int)num8] = progKey.type[(int)num7];
+                                if (progKey.type[(int)num7] == 0)
+                                {
+                                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[(int)NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 17 + (int)num8] = progKey.keyCol[(int)num7];
+                                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[(int)NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 18 + (int)num8] = progKey.keyRow[(int)num7];
+                                }
+                                else if (progKey.type[(int)num7] == 1)
+                                {
+                                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[(int)NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 17 + (int)num8] = progKey.mouseButton[(int)num7];
+                                }
+                                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[(int)NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 19 + (int)num8] = progKey.status[(int)num7];
+                            }
+                            NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr += 1u;
+                            NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr %= 512u;
+                        }
+                        // Runs only after a successful send, so the key view shows the new
+                        // program.
+                        FullKeyProgViewModel.Instance.ReloadKey(FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol);
+                    }
+                }
+                else
+                {
+                    flag = true;
+                }
+                // Gives back the level taken above only when nothing was sent.
+                if (flag && MainWindowViewModel.Instance.EnabledLevel < 0)
+                {
+                    MainWindowViewModel mainWindowAgain = MainWindowViewModel.Instance;
+                    level = mainWindowAgain.EnabledLevel + 1;
+                    mainWindowAgain.EnabledLevel = level;
+                }
+            }
+        }
+
+        /// <summary>
+        /// A single background thread is started on the first OPEN and never ends. hookEvent pauses
+        /// it while not recording.
+        /// </summary>
+        private void StartHookThread()
+        {
+            this.hookEvent = new ManualResetEvent(false);
+            this.hookThread = new Thread(new ThreadStart(this.HookThreadProc));
+            this.hookThread.Priority = ThreadPriority.Highest;
+            this.hookThread.Start();
+        }
+
+        /// <summary>
+        /// Drains at most one entry from each of the three FIFOs per pass, so no source can starve
+        /// the others. It sleeps 1 ms only when all three are empty.
+        /// </summary>
+        private void HookThreadProc()
+        {
+            while (true)
+            {
+                this.hookEvent.WaitOne();
+                if (this.hook != null)
+                {
+                    // The FIFOs are rings of MAX_PROG_STEP entries. A read index equal to the
+                    // write index means the ring is empty.
+                    if (this.hook.hookFIFO.readAddr != this.hook.hookFIFO.writeAddr)
+                    {
+                        // Only type 0 entries are recorded. Other entries are skipped, but their
+                        // slot is still consumed.
+                        if (this.hook.hookFIFO.data[(int)this.hook.hookFIFO.readAddr].type == 0)
+                        {
+                            // The virtual key code is read from the hwnd field, and the window
+                            // message from wParam.
+                            this.ProcessKeyHook(this.hook.hookFIFO.data[(int)this.hook.hookFIFO.readAddr].delay, this.hook.hookFIFO.data[(int)this.hook.hookFIFO.readAddr].wParam, this.hook.hookFIFO.data[(int)this.hook.hookFIFO.readAddr].hwnd, false);
+                        }
+                        this.hook.hookFIFO.readAddr += 1u;
+                        this.hook.hookFIFO.readAddr %= this.hook.MAX_PROG_STEP;
+                    }
+                    if (this.hook.clickKeyboardFIFO.readAddr != this.hook.clickKeyboardFIFO.writeAddr)
+                    {
+                        this.ProcessKeyClick(this.hook.clickKeyboardFIFO.data[(int)this.hook.clickKeyboardFIFO.readAddr].delay, this.hook.clickKeyboardFIFO.data[(int)this.hook.clickKeyboardFIFO.readAddr].state, this.hook.clickKeyboardFIFO.data[(int)this.hook.clickKeyboardFIFO.readAddr].row, this.hook.clickKeyboardFIFO.data[(int)this.hook.clickKeyboardFIFO.readAddr].col);
+                        this.hook.clickKeyboardFIFO.readAddr += 1u;
+                        this.hook.clickKeyboardFIFO.readAddr %= this.hook.MAX_PROG_STEP;
+                    }
+                    if (this.hook.clickMouseFIFO.readAddr != this.hook.clickMouseFIFO.writeAddr)
+                    {
+                        this.ProcessMouseClick(this.hook.clickMouseFIFO.data[(int)this.hook.clickMouseFIFO.readAddr].delay, (int)this.hook.clickMouseFIFO.data[(int)this.hook.clickMouseFIFO.readAddr].state, (int)this.hook.clickMouseFIFO.data[(int)this.hook.clickMouseFIFO.readAddr].row);
+                        this.hook.clickMouseFIFO.readAddr += 1u;
+                        this.hook.clickMouseFIFO.readAddr %= this.hook.MAX_PROG_STEP;
+                    }
+                    if (this.hook.hookFIFO.readAddr == this.hook.hookFIFO.writeAddr && this.hook.clickKeyboardFIFO.readAddr == this.hook.clickKeyboardFIFO.writeAddr && this.hook.clickMouseFIFO.readAddr == this.hook.clickMouseFIFO.writeAddr)
+                    {
+                        Thread.Sleep(1);
+                    }
+                }
+            }
+        }
+
+        private static ProgModeViewModel instance;
+
+        private ObservableCollection<ProgStep> progList;
+
+        private bool isMouseHookStop;
+
+        private byte isRoll;
+
+        private ushort rollDelay = 30;
+
+        private bool isRightOpen;
+
+        private string totalDelay = "0";
+
+        private bool isTipShow;
+
+        private bool progFullTipShow;
+
+        private bool isClosing;
+
+        private bool isRecording;
+
+        private RelayCommand rightMenuOpen;
+
+        private RelayCommand progMouseCmd;
+
+        private ProgKeyboardButton[] mouseButtons;
+
+        public Hook hook;
+
+        private ProgKey savedProg;
+
+        private ProgKey recordProg;
+
+        private Thread hookThread;
+
+        private ManualResetEvent hookEvent;
+    }
+}

@@ -1,0 +1,29 @@
+using RenraDex.UserControl;
+using RenraDex.Util;
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+
+namespace RenraDex.Keyboard.Pro84
+{
+    /// <summary>
+    /// 用户控件 MB_EqView.xaml 的交互逻辑
+    /// </summary>
+    public partial class MB_EqView : Page
+    {
+        public MB_EqView()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// Returns to the mixed-effects menu only after the closing animation has finished, using
+        /// the same key as the other pages.
+        /// </summary>
+        private void Storyboard_Completed(object sender, EventArgs e)
+        {
+            MixButtomViewModel.Instance.PageCmd.Execute(SimpleUtil.QString(16896));
+        }
+    }
+}

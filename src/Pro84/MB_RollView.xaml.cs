@@ -1,0 +1,93 @@
+using RenraDex.Windows;
+using System;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace RenraDex.Keyboard.Pro84
+{
+    /// <summary>
+    /// MB_RollView.xaml 的交互逻辑
+    /// </summary>
+    public partial class MB_RollView : Page
+    {
+        /// <summary>
+        /// Each effect page in this file is hosted by the bottom mix view and hands control back to
+        /// it once its entry storyboard finishes.
+        /// </summary>
+        public MB_RollView()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// 入场动画完成事件
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void SB_RollEntered_Completed(object sender, EventArgs e)
+        {
+            // Runs only after the entry storyboard completes, so the parent's page selection
+            // resets only once this page is fully shown.
+            MixButtomViewModel.Instance.PageCmd.Execute(Constants.ZERO);
+        }
+    }
+
+    public partial class MB_StarView : Page
+    {
+        public MB_StarView()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// 入场动画完成事件
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void SB_StarEntered_Completed(object sender, EventArgs e)
+        {
+            // Same reset as the other effect pages; the parent's page command is a shared
+            // singleton, so any page finishing its entry resets the same selection.
+            MixButtomViewModel.Instance.PageCmd.Execute(Constants.ZERO);
+        }
+    }
+
+    public partial class MB_StreamView : Page
+    {
+        public MB_StreamView()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// 入场动画完成事件
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void SB_WindEntered_Completed(object sender, EventArgs e)
+        {
+            // The handler name differs from the class name; the XAML must reference this exact
+            // name or the reset never fires.
+            MixButtomViewModel.Instance.PageCmd.Execute(Constants.ZERO);
+        }
+    }
+
+    public partial class MB_WindView : Page
+    {
+        public MB_WindView()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// 入场动画完成事件
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void SB_WindEntered_Completed(object sender, EventArgs e)
+        {
+            // Resets the parent selection after this page's entry animation completes.
+            MixButtomViewModel.Instance.PageCmd.Execute(Constants.ZERO);
+        }
+    }
+}

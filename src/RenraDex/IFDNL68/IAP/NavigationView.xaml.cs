@@ -1,0 +1,26 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media.Animation;
+
+namespace RenraDex.IFDNL68.IAP
+{
+    /// <summary>
+    /// Interaction logic for NavigationView.xaml
+    /// </summary>
+    public partial class NavigationView : Page
+    {
+        public NavigationView()
+        {
+            InitializeComponent();
+        }
+
+        //鼠标移到侧边菜单动画完成
+        private void NaviMouseFlySb_Completed(object sender, EventArgs e)
+        {
+            // Runs only after the side-menu storyboard finishes, so the main window switches pages
+            // once the animation has ended.
+            MainWindowViewModel.Instance.PageCmd.Execute("NaviMouseFlyToSuHui");
+        }
+    }
+}

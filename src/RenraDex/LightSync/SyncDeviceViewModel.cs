@@ -1,0 +1,2063 @@
+using RenraDex.Data;
+using Helpers;
+using LitJson;
+using System;
+using System.Collections.ObjectModel;
+using System.IO;
+using System.Runtime.CompilerServices;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Timers;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using vlD14evdPZkFNw31o0;
+
+namespace RenraDex.LightSync
+{
+	public class SyncDeviceViewModel : ViewModelBase
+	{
+		public SyncDeviceViewModel()
+		{
+			// Per-user data folder, built from a string table prefix plus Environment.UserName.
+			// SongData.txt for the settings lives directly under it.
+			this.dataFolder = global::Messages.StringTable.qW4ph6tM0oa(240546) + Environment.UserName + "/AppData/Roaming/RenraDex";
+		}
+
+		/// <summary>
+		/// Created lazily on first read, without locking. The setter replaces the shared instance
+		/// for every later caller.
+		/// </summary>
+		public static SyncDeviceViewModel Instance
+		{
+			get
+			{
+				bool flag = SyncDeviceViewModel.instance == null;
+				if (flag)
+				{
+					SyncDeviceViewModel.instance = new SyncDeviceViewModel();
+				}
+				return SyncDeviceViewModel.instance;
+			}
+			set
+			{
+				SyncDeviceViewModel.instance = value;
+			}
+		}
+
+		public ObservableCollection<FastConn> SyncList
+		{
+			get
+			{
+				return this.syncList;
+			}
+			set
+			{
+				this.syncList = value;
+				base.OnPropertyChanged("SyncList");
+			}
+		}
+
+		public byte EqMode
+		{
+			get
+			{
+				return NavigationViewModel.Instance.light_sync.eq.mode;
+			}
+			set
+			{
+				// newTaskID is bumped only on a real change, so assigning the same mode twice does
+				// not count as a new task. The value lives in NavigationViewModel's light_sync.eq,
+				// and no property-changed event is raised.
+				bool flag = NavigationViewModel.Instance.light_sync.eq.mode != value;
+				if (flag)
+				{
+					NavigationViewModel.Instance.light_sync.eq.mode = value;
+					this.newTaskID += 1UL;
+				}
+			}
+		}
+
+		public byte EqButtomMode
+		{
+			get
+			{
+				return NavigationViewModel.Instance.light_sync.eq.buttomMode;
+			}
+			set
+			{
+				// Same rule as EqMode: newTaskID only moves when buttomMode actually differs.
+				bool flag = NavigationViewModel.Instance.light_sync.eq.buttomMode != value;
+				if (flag)
+				{
+					NavigationViewModel.Instance.light_sync.eq.buttomMode = value;
+					this.newTaskID += 1UL;
+				}
+			}
+		}
+
+		public ObservableCollection<Song> SongList
+		{
+			get
+			{
+				return this.songList;
+			}
+			set
+			{
+				this.songList = value;
+				base.OnPropertyChanged("SongList");
+			}
+		}
+
+		private ObservableCollection<Song> PlayingSongListTemp
+		{
+			get
+			{
+				return this.playingSongListTemp;
+			}
+			set
+			{
+				this.playingSongListTemp = value;
+			}
+		}
+
+		private ObservableCollection<Song> SearchSongListTemp
+		{
+			get
+			{
+				return this.searchSongListTemp;
+			}
+			set
+			{
+				this.searchSongListTemp = value;
+			}
+		}
+
+		public string DefaultFolder
+		{
+			get
+			{
+				return this.defaultFolder;
+			}
+			set
+			{
+				bool flag = this.defaultFolder != value;
+				if (flag)
+				{
+					this.defaultFolder = value;
+					base.OnPropertyChanged("DefaultFolder");
+					// "Save" must name an MB_EqPageCmd member, or the parse in PageCmd_Execute
+					// throws from inside this setter.
+					this.PageCmd_Execute("Save");
+				}
+			}
+		}
+
+		public int PlayingSongIndex
+		{
+			get
+			{
+				return this.playingSongIndex;
+			}
+			set
+			{
+				// Ignored when SongList is null or the index is unchanged. No property-changed
+				// event is raised for this property.
+				bool flag = this.SongList != null && this.playingSongIndex != value;
+				if (flag)
+				{
+					// A real index clears the playing flag in PlayingSongListTemp, while -1 clears
+					// it in SongList. The flag is then set again on SongList below.
+					bool flag2 = value != -1;
+					if (flag2)
+					{
+						for (int i = 0; i < this.PlayingSongListTemp.Count; i++)
+						{
+							bool isPlaying = this.PlayingSongListTemp[i].IsPlaying;
+							if (isPlaying)
+							{
+								this.PlayingSongListTemp[i].IsPlaying = false;
+							}
+						}
+					}
+					else
+					{
+						for (int j = 0; j < this.SongList.Count; j++)
+						{
+							bool isPlaying2 = this.SongList[j].IsPlaying;
+							if (isPlaying2)
+							{
+								this.SongList[j].IsPlaying = false;
+							}
+						}
+					}
+					// An index past the end wraps to 0. For example, with 5 songs, a value of 7
+					// stores 0 and marks song 0 as playing.
+					bool flag3 = value > this.SongList.Count - 1;
+					if (flag3)
+					{
+						this.playingSongIndex = 0;
+					}
+					else
+					{
+						this.playingSongIndex = value;
+					}
+					// -1, or any other negative value, is stored but leaves no song marked as
+					// playing.
+					bool flag4 = this.SongList.Count > 0 && this.playingSongIndex > -1;
+					if (flag4)
+					{
+						this.SongList[this.playingSongIndex].IsPlaying = true;
+					}
+				}
+			}
+		}
+
+		public int SelectIndex
+		{
+			get
+			{
+				return this.selectIndex;
+			}
+			set
+			{
+				this.selectIndex = value;
+				base.OnPropertyChanged("SelectIndex");
+			}
+		}
+
+		public string NewSearchText
+		{
+			get
+			{
+				return this.newSearchText;
+			}
+			set
+			{
+				this.newSearchText = value;
+				base.OnPropertyChanged("NewSearchText");
+			}
+		}
+
+		public bool? ListMode
+		{
+			get
+			{
+				return this.listMode;
+			}
+			set
+			{
+				this.listMode = value;
+				base.OnPropertyChanged("ListMode");
+			}
+		}
+
+		public bool IsRightOpen
+		{
+			get
+			{
+				return this.isRightOpen;
+			}
+			set
+			{
+				this.isRightOpen = value;
+				base.OnPropertyChanged("IsRightOpen");
+			}
+		}
+
+		public bool AutoRefresh
+		{
+			get
+			{
+				return this.autoRefresh;
+			}
+			set
+			{
+				this.autoRefresh = value;
+				base.OnPropertyChanged("AutoRefresh");
+				this.PageCmd_Execute("Save");
+			}
+		}
+
+		public bool IsLoading
+		{
+			get
+			{
+				return this.isLoading;
+			}
+			set
+			{
+				this.isLoading = value;
+				base.OnPropertyChanged("IsLoading");
+			}
+		}
+
+		public override void LoadedCmd_Execute(object parameter)
+		{
+			// The two assignments raise two change notifications back to back, so bound views see
+			// true and then false before the refresh command runs.
+			this.IsLoading = true;
+			this.IsLoading = false;
+			this.PageCmd.Execute("Refresh");
+		}
+
+		public override void UnloadedCmd_Execute(object parameter)
+		{
+		}
+
+		public RelayCommand SongDoubleClick
+		{
+			get
+			{
+				return this.songDoubleClick;
+			}
+			set
+			{
+				this.songDoubleClick = value;
+			}
+		}
+
+		public void SongDoubleClick_Execute(object parameter)
+		{
+		}
+
+		public RelayCommand PlayNext
+		{
+			get
+			{
+				return this.playNext;
+			}
+			set
+			{
+				this.playNext = value;
+			}
+		}
+
+		public void PlayNext_Execute(object parameter)
+		{
+		}
+
+		public RelayCommand SourceChanged
+		{
+			get
+			{
+				return this.sourceChanged;
+			}
+			set
+			{
+				this.sourceChanged = value;
+			}
+		}
+
+		public void SourceChanged_Execute(object parameter)
+		{
+			// The parameter must be a ListView, since any other type turns into null through the
+			// as-cast. PlayingSongIndex is used as an index into its Items, so Items must line up
+			// with SongList.
+			bool flag = (parameter as ListView).Items.Count > 0 && this.PlayingSongIndex != -1;
+			if (flag)
+			{
+				(parameter as ListView).ScrollIntoView((parameter as ListView).Items[this.PlayingSongIndex]);
+			}
+		}
+
+		public override bool PageCmd_CanExecute(object parameter)
+		{
+			return true;
+		}
+
+		public override void PageCmd_Execute(object parameter)
+		{
+			// Enum.Parse is case-insensitive and throws for a string that is not an MB_EqPageCmd
+			// name. Callers such as the "Save" and "Refresh" calls in this class depend on those
+			// names existing. Only OPEN and CLOSE change anything here.
+			MB_EqPageCmd mb_EqPageCmd = (MB_EqPageCmd)Enum.Parse(typeof(MB_EqPageCmd), (string)parameter, true);
+			MB_EqPageCmd mb_EqPageCmd2 = mb_EqPageCmd;
+			if (mb_EqPageCmd2 != MB_EqPageCmd.OPEN)
+			{
+				if (mb_EqPageCmd2 == MB_EqPageCmd.CLOSE)
+				{
+					base.IsEnabled = false;
+				}
+			}
+			else
+			{
+				base.IsEnabled = true;
+			}
+		}
+
+		public void SyncList_Add(FastConn fc)
+		{
+			// The lock is held while Dispatcher.Invoke waits for the UI thread. Code on the UI
+			// thread must therefore not lock SyncList, or both sides wait on each other. Inserting
+			// at 0 keeps the newest device first.
+			lock (this.SyncList)
+			{
+				Application.Current.Dispatcher.Invoke(delegate()
+				{
+					this.SyncList.Insert(0, fc);
+				});
+			}
+		}
+
+		public void SyncList_Remove(string dev_path)
+		{
+			lock (this.SyncList)
+			{
+				for (int i = 0; i < this.SyncList.Count; i++)
+				{
+					bool flag = dev_path == this.SyncList[i].dev_path;
+					if (flag)
+					{
+						// Invoke is synchronous, so the captured loop variable i still holds the
+						// matched index when RemoveAt runs on the UI thread.
+						Application.Current.Dispatcher.Invoke(delegate()
+						{
+							this.SyncList.RemoveAt(i);
+						});
+					}
+				}
+			}
+		}
+
+		/// <summary>
+		/// Writes three lines in the form "Key:value;\n" that LoadSettings reads back by key. For
+		/// example: "ListMode:True;\nDefaultFolder:D:/Music;\nAutoRefresh:False;\n". A null
+		/// ListMode is written as "ListMode:;\n".
+		/// </summary>
+		private void SaveSettings()
+		{
+			lock (this)
+			{
+				this.settingsText = "";
+				this.settingsText += "ListMode:";
+				this.settingsText += this.ListMode.ToString();
+				this.settingsText += ";\n";
+				this.settingsText = this.settingsText + "DefaultFolder:" + this.DefaultFolder + ";\n";
+				this.settingsText += "AutoRefresh:";
+				this.settingsText += this.AutoRefresh.ToString();
+				this.settingsText += ";\n";
+				// The directory is created before the text is handed over with the file path, so
+				// the target folder exists.
+				bool flag = !Directory.Exists(this.dataFolder);
+				if (flag)
+				{
+					Directory.CreateDirectory(this.dataFolder);
+				}
+				this.fileHelper.p4tpSym7Yx(this.settingsText, this.dataFolder + "/SongData.txt");
+			}
+		}
+
+		private void LoadSettings()
+		{
+			try
+			{
+				// The folder is created first so that a missing folder does not count as a parse
+				// failure.
+				bool flag1 = !Directory.Exists(this.dataFolder);
+				if (flag1)
+				{
+					Directory.CreateDirectory(this.dataFolder);
+				}
+				bool flag2 = !File.Exists(this.dataFolder + "/SongData.txt");
+				if (flag2)
+				{
+					// A missing file is seeded with a string table entry before parsing. That
+					// entry must contain all three keys in the "Key:value;\n" form, or the catch
+					// keeps deleting and reseeding it.
+					this.fileHelper.p4tpSym7Yx(global::Messages.StringTable.qW4ph6tM0oa(240932), this.dataFolder + "/SongData.txt");
+				}
+				string content = this.fileHelper.WgEpQHWYfv(this.dataFolder + "/SongData.txt");
+				// IndexOf returns -1 for a missing key, which gives a start of length - 1 and a
+				// misparse. That usually ends in an exception, which sends control to the reset
+				// path in the catch. For example, with "ListMode:;\n" at the start, num = 9, num2
+				// = 9, text = "" and ListMode becomes null.
+				int num = content.IndexOf("ListMode:") + "ListMode:".Length;
+				int num2 = content.IndexOf(";\n", num);
+				string text = content.Substring(num, num2 - num);
+				// An empty value means ListMode was null when saved, because a null bool? formats
+				// as an empty string.
+				bool flag6 = text == "";
+				if (flag6)
+				{
+					this.ListMode = null;
+				}
+				else
+				{
+					// Convert.ToBoolean accepts "True" or "False" in any case and throws
+					// FormatException otherwise, which leads to the reset in the catch.
+					this.ListMode = new bool?(Convert.ToBoolean(text));
+				}
+				num = content.IndexOf("DefaultFolder:") + "DefaultFolder:".Length;
+				num2 = content.IndexOf(";\n", num);
+				// The value runs up to the first ";\n", so a folder path that contains ";\n"
+				// cannot round-trip. This assignment also goes through the setter, which calls
+				// PageCmd_Execute("Save") when the value differs.
+				this.DefaultFolder = content.Substring(num, num2 - num);
+				num = content.IndexOf("AutoRefresh:") + "AutoRefresh:".Length;
+				num2 = content.IndexOf(";\n", num);
+				// The AutoRefresh setter calls PageCmd_Execute("Save") on every assignment,
+				// including this one during load.
+				this.AutoRefresh = Convert.ToBoolean(content.Substring(num, num2 - num));
+			}
+			catch
+			{
+				// The unreadable file is deleted and the load restarts, which seeds it again from
+				// the string table entry below. The recursion ends only when that seeded text
+				// parses; if it never parses, the calls keep recursing.
+				File.Delete(this.dataFolder + "/SongData.txt");
+				this.LoadSettings();
+			}
+		}
+
+		public void FrameTickStop()
+		{
+			bool flag = this.tFrameTick != null;
+			if (flag)
+			{
+				this.tFrameTick.Stop();
+			}
+			else
+			{
+				MessageBox.Show("请先添加设备.");
+			}
+		}
+
+		/// <summary>
+		/// Needs FrameTick_Init to have created tFrameTick; otherwise only a message box is shown.
+		/// The mode and speed are read at call time, so a changed setting takes effect only through
+		/// this method or FrameTick_Reset.
+		/// </summary>
+		public void FrameTickStart()
+		{
+			bool flag = this.tFrameTick != null;
+			if (flag)
+			{
+				// Stays 0 for every mode except breath and gradient, so those other modes never
+				// start the frame timer from here.
+				uint num = 0U;
+				light_sync_mode_t light_sync_mode_t = (light_sync_mode_t)NavigationViewModel.Instance.light_sync.mode;
+				if (light_sync_mode_t != light_sync_mode_t.GRADIENT)
+				{
+					if (light_sync_mode_t == light_sync_mode_t.BREATH)
+					{
+						// speed1/1000 is truncated to ushort before scaling, so the quotient wraps
+						// at 65536. This keeps the product within uint, since 65535 × 1530 =
+						// 100,268,550. For example, breath speed1 = 5000 gives 5 × 528 = 2640 ms.
+						num = (uint)((ushort)(NavigationViewModel.Instance.light_sync.breath.speed1 / 1000U));
+						num *= 528U;
+					}
+				}
+				else
+				{
+					// Gradient uses a multiplier of 1530 instead of 528. For example, speed1 =
+					// 2000 gives 2 × 1530 = 3060 ms.
+					num = (uint)((ushort)(NavigationViewModel.Instance.light_sync.gradient.speed1 / 1000U));
+					num *= 1530U;
+				}
+				// System.Timers.Timer rejects an Interval of zero or less. A zero interval (a mode
+				// other than breath or gradient, or speed1 below 1000) therefore leaves the timer
+				// in its current state instead of setting the interval.
+				bool flag2 = num != 0U;
+				if (flag2)
+				{
+					this.tFrameTick.Interval = num;
+					this.tFrameTick.Start();
+				}
+			}
+			else
+			{
+				MessageBox.Show("请先添加设备.");
+			}
+		}
+
+		/// <summary>
+		/// Needs frame_tick to be allocated by SyncDataSend_Init first. The write index wraps at
+		/// FRAME_BUF_LEN, for example 15 to 0 with the default of 16.
+		/// </summary>
+		public void SyncCmdSend(byte frame)
+		{
+			// A frame is accepted only while the ring is empty (read == write), so at most one
+			// offered frame is pending at a time. A frame offered while another is still waiting
+			// is dropped, not queued.
+			bool flag = this.frameBuf.sync_frame_read_addr == this.frameBuf.sync_frame_write_addr;
+			if (flag)
+			{
+				this.frameBuf.frame_tick[(int)this.frameBuf.sync_frame_write_addr] = frame;
+				this.frameBuf.sync_frame_write_addr += 1U;
+				this.frameBuf.sync_frame_write_addr %= this.FRAME_BUF_LEN;
+			}
+		}
+
+		public void FrameTick_Init()
+		{
+			// Guarding on null means a second call neither adds a second Elapsed handler nor
+			// restarts the timer.
+			bool flag = this.tFrameTick == null;
+			if (flag)
+			{
+				this.tFrameTick = new System.Timers.Timer();
+				this.tFrameTick.AutoReset = true;
+				// Runs on a thread-pool thread at each interval. If any device of any model is
+				// still in Mode.INIT, the whole tick is skipped and no frames are sent, though the
+				// timer keeps running.
+				this.tFrameTick.Elapsed += delegate(object a, ElapsedEventArgs b)
+				{
+					// flag2 starts false, so the first block of INIT scans always runs. The later
+					// single-model blocks run only while no INIT device has been found yet.
+					bool flag2 = false;
+					bool flag3 = !flag2;
+					if (flag3)
+					{
+						for (int i = 0; i < RenraDex.Keyboard.Pro17.NavigationViewModel.Instance.fastConnList.Count; i++)
+						{
+							bool flag4 = RenraDex.Keyboard.Pro17.NavigationViewModel.Instance.fastConnList[i].hidDev != null && RenraDex.Keyboard.Pro17.NavigationViewModel.Instance.fastConnList[i].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT;
+							if (flag4)
+							{
+								flag2 = true;
+								break;
+							}
+						}
+						for (int j = 0; j < RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList.Count; j++)
+						{
+							bool flag5 = RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList[j].hidDev != null && RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList[j].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT;
+							if (flag5)
+							{
+								flag2 = true;
+								break;
+							}
+						}
+						for (int k = 0; k < RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList.Count; k++)
+						{
+							bool flag6 = RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList[k].hidDev != null && RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList[k].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT;
+							if (flag6)
+							{
+								flag2 = true;
+								break;
+							}
+						}
+						for (int l = 0; l < RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList.Count; l++)
+						{
+							bool flag7 = RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList[l].hidDev != null && RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList[l].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT;
+							if (flag7)
+							{
+								flag2 = true;
+								break;
+							}
+						}
+						for (int m = 0; m < RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList.Count; m++)
+						{
+							bool flag8 = RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList[m].hidDev != null && RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList[m].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT;
+							if (flag8)
+							{
+								flag2 = true;
+								break;
+							}
+						}
+						for (int n = 0; n < RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList.Count; n++)
+						{
+							bool flag9 = RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList[n].hidDev != null && RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList[n].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT;
+							if (flag9)
+							{
+								flag2 = true;
+								break;
+							}
+						}
+						for (int num = 0; num < RenraDex.Keyboard.M64F.NavigationViewModel.Instance.fastConnList.Count; num++)
+						{
+							bool flag10 = RenraDex.Keyboard.M64F.NavigationViewModel.Instance.fastConnList[num].hidDev != null && RenraDex.Keyboard.M64F.NavigationViewModel.Instance.fastConnList[num].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT;
+							if (flag10)
+							{
+								flag2 = true;
+								break;
+							}
+						}
+						for (int num2 = 0; num2 < RenraDex.Keyboard.SK75.NavigationViewModel.Instance.fastConnList.Count; num2++)
+						{
+							bool flag11 = RenraDex.Keyboard.SK75.NavigationViewModel.Instance.fastConnList[num2].hidDev != null && RenraDex.Keyboard.SK75.NavigationViewModel.Instance.fastConnList[num2].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT;
+							if (flag11)
+							{
+								flag2 = true;
+								break;
+							}
+						}
+						for (int num3 = 0; num3 < RenraDex.Keyboard.M75F.NavigationViewModel.Instance.fastConnList.Count; num3++)
+						{
+							bool flag12 = RenraDex.Keyboard.M75F.NavigationViewModel.Instance.fastConnList[num3].hidDev != null && RenraDex.Keyboard.M75F.NavigationViewModel.Instance.fastConnList[num3].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT;
+							if (flag12)
+							{
+								flag2 = true;
+								break;
+							}
+						}
+						for (int num4 = 0; num4 < RenraDex.Keyboard.LT64.NavigationViewModel.Instance.fastConnList.Count; num4++)
+						{
+							bool flag13 = RenraDex.Keyboard.LT64.NavigationViewModel.Instance.fastConnList[num4].hidDev != null && RenraDex.Keyboard.LT64.NavigationViewModel.Instance.fastConnList[num4].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT;
+							if (flag13)
+							{
+								flag2 = true;
+								break;
+							}
+						}
+						for (int num5 = 0; num5 < RenraDex.Keyboard.LT67.NavigationViewModel.Instance.fastConnList.Count; num5++)
+						{
+							bool flag14 = RenraDex.Keyboard.LT67.NavigationViewModel.Instance.fastConnList[num5].hidDev != null && RenraDex.Keyboard.LT67.NavigationViewModel.Instance.fastConnList[num5].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT;
+							if (flag14)
+							{
+								flag2 = true;
+								break;
+							}
+						}
+						for (int num6 = 0; num6 < RenraDex.Keyboard.M96F.NavigationViewModel.Instance.fastConnList.Count; num6++)
+						{
+							bool flag15 = RenraDex.Keyboard.M96F.NavigationViewModel.Instance.fastConnList[num6].hidDev != null && RenraDex.Keyboard.M96F.NavigationViewModel.Instance.fastConnList[num6].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT;
+							if (flag15)
+							{
+								flag2 = true;
+								break;
+							}
+						}
+						for (int num7 = 0; num7 < RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList.Count; num7++)
+						{
+							bool flag16 = RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList[num7].hidDev != null && RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList[num7].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT;
+							if (flag16)
+							{
+								flag2 = true;
+								break;
+							}
+						}
+						for (int num8 = 0; num8 < RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList.Count; num8++)
+						{
+							bool flag17 = RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList[num8].hidDev != null && RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList[num8].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT;
+							if (flag17)
+							{
+								flag2 = true;
+								break;
+							}
+						}
+						for (int num9 = 0; num9 < RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList.Count; num9++)
+						{
+							bool flag18 = RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList[num9].hidDev != null && RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList[num9].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT;
+							if (flag18)
+							{
+								flag2 = true;
+								break;
+							}
+						}
+						for (int num10 = 0; num10 < RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList.Count; num10++)
+						{
+							bool flag19 = RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList[num10].hidDev != null && RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList[num10].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT;
+							if (flag19)
+							{
+								flag2 = true;
+								break;
+							}
+						}
+						for (int num11 = 0; num11 < RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList.Count; num11++)
+						{
+							bool flag20 = RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList[num11].hidDev != null && RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList[num11].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT;
+							if (flag20)
+							{
+								flag2 = true;
+								break;
+							}
+						}
+						for (int num12 = 0; num12 < RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList.Count; num12++)
+						{
+							bool flag21 = RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList[num12].hidDev != null && RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList[num12].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT;
+							if (flag21)
+							{
+								flag2 = true;
+								break;
+							}
+						}
+					}
+					bool flag22 = !flag2;
+					if (flag22)
+					{
+						for (int num13 = 0; num13 < RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList.Count; num13++)
+						{
+							bool flag23 = RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList[num13].hidDev != null && RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList[num13].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT;
+							if (flag23)
+							{
+								flag2 = true;
+								break;
+							}
+						}
+					}
+					bool flag24 = !flag2;
+					if (flag24)
+					{
+						for (int num14 = 0; num14 < RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList.Count; num14++)
+						{
+							bool flag25 = RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList[num14].hidDev != null && RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList[num14].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT;
+							if (flag25)
+							{
+								flag2 = true;
+								break;
+							}
+						}
+					}
+					bool flag26 = !flag2;
+					if (flag26)
+					{
+						for (int num15 = 0; num15 < RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList.Count; num15++)
+						{
+							bool flag27 = RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList[num15].hidDev != null && RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList[num15].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT;
+							if (flag27)
+							{
+								flag2 = true;
+								break;
+							}
+						}
+					}
+					bool flag28 = !flag2;
+					if (flag28)
+					{
+						for (int num16 = 0; num16 < RenraDex.Keyboard.FENVAVO_PRO.NavigationViewModel.Instance.fastConnList.Count; num16++)
+						{
+							bool flag29 = RenraDex.Keyboard.FENVAVO_PRO.NavigationViewModel.Instance.fastConnList[num16].hidDev != null && RenraDex.Keyboard.FENVAVO_PRO.NavigationViewModel.Instance.fastConnList[num16].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT;
+							if (flag29)
+							{
+								flag2 = true;
+								break;
+							}
+						}
+					}
+					bool flag30 = !flag2;
+					if (flag30)
+					{
+						for (int num17 = 0; num17 < RenraDex.Keyboard.BraveRel_Max.NavigationViewModel.Instance.fastConnList.Count; num17++)
+						{
+							bool flag31 = RenraDex.Keyboard.BraveRel_Max.NavigationViewModel.Instance.fastConnList[num17].hidDev != null && RenraDex.Keyboard.BraveRel_Max.NavigationViewModel.Instance.fastConnList[num17].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT;
+							if (flag31)
+							{
+								flag2 = true;
+								break;
+							}
+						}
+					}
+					bool flag32 = !flag2;
+					if (flag32)
+					{
+						bool flag33 = false;
+						light_sync_mode_t v = (light_sync_mode_t)NavigationViewModel.Instance.light_sync.mode;
+						light_sync_mode_t light_sync_mode_t = v;
+						if (light_sync_mode_t == light_sync_mode_t.BREATH || light_sync_mode_t == light_sync_mode_t.GRADIENT)
+						{
+							// The counter cycles 1, 2, … 7, 0. The first tick after start sends 1,
+							// and the value after 7 is 0.
+							this.frameCounter += 1;
+							this.frameCounter %= 8;
+							// Only entries that have a device and light_sync_state == 1 receive
+							// frames. Other non-zero states do not count as participating here.
+							for (int num18 = 0; num18 < RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList.Count; num18++)
+							{
+								bool flag34 = RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList[num18].hidDev != null && RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList[num18].light_sync_state == 1;
+								if (flag34)
+								{
+									this.sync_frame_send(RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList[num18], true, this.frameCounter);
+									flag33 = true;
+								}
+							}
+							for (int num19 = 0; num19 < RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList.Count; num19++)
+							{
+								bool flag35 = RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList[num19].hidDev != null && RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList[num19].light_sync_state == 1;
+								if (flag35)
+								{
+									this.sync_frame_send(RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList[num19], true, this.frameCounter);
+									flag33 = true;
+								}
+							}
+							for (int num20 = 0; num20 < RenraDex.Keyboard.M64F.NavigationViewModel.Instance.fastConnList.Count; num20++)
+							{
+								bool flag36 = RenraDex.Keyboard.M64F.NavigationViewModel.Instance.fastConnList[num20].hidDev != null && RenraDex.Keyboard.M64F.NavigationViewModel.Instance.fastConnList[num20].light_sync_state == 1;
+								if (flag36)
+								{
+									this.sync_frame_send(RenraDex.Keyboard.M64F.NavigationViewModel.Instance.fastConnList[num20], true, this.frameCounter);
+									flag33 = true;
+								}
+							}
+							for (int num21 = 0; num21 < RenraDex.Keyboard.SK75.NavigationViewModel.Instance.fastConnList.Count; num21++)
+							{
+								bool flag37 = RenraDex.Keyboard.SK75.NavigationViewModel.Instance.fastConnList[num21].hidDev != null && RenraDex.Keyboard.SK75.NavigationViewModel.Instance.fastConnList[num21].light_sync_state == 1;
+								if (flag37)
+								{
+									this.sync_frame_send(RenraDex.Keyboard.SK75.NavigationViewModel.Instance.fastConnList[num21], true, this.frameCounter);
+									flag33 = true;
+								}
+							}
+							for (int num22 = 0; num22 < RenraDex.Keyboard.M75F.NavigationViewModel.Instance.fastConnList.Count; num22++)
+							{
+								bool flag38 = RenraDex.Keyboard.M75F.NavigationViewModel.Instance.fastConnList[num22].hidDev != null && RenraDex.Keyboard.M75F.NavigationViewModel.Instance.fastConnList[num22].light_sync_state == 1;
+								if (flag38)
+								{
+									this.sync_frame_send(RenraDex.Keyboard.M75F.NavigationViewModel.Instance.fastConnList[num22], true, this.frameCounter);
+									flag33 = true;
+								}
+							}
+							for (int num23 = 0; num23 < RenraDex.Keyboard.LT64.NavigationViewModel.Instance.fastConnList.Count; num23++)
+							{
+								bool flag39 = RenraDex.Keyboard.LT64.NavigationViewModel.Instance.fastConnList[num23].hidDev != null && RenraDex.Keyboard.LT64.NavigationViewModel.Instance.fastConnList[num23].light_sync_state == 1;
+								if (flag39)
+								{
+									this.sync_frame_send(RenraDex.Keyboard.LT64.NavigationViewModel.Instance.fastConnList[num23], true, this.frameCounter);
+									flag33 = true;
+								}
+							}
+							for (int num24 = 0; num24 < RenraDex.Keyboard.LT67.NavigationViewModel.Instance.fastConnList.Count; num24++)
+							{
+								bool flag40 = RenraDex.Keyboard.LT67.NavigationViewModel.Instance.fastConnList[num24].hidDev != null && RenraDex.Keyboard.LT67.NavigationViewModel.Instance.fastConnList[num24].light_sync_state == 1;
+								if (flag40)
+								{
+									this.sync_frame_send(RenraDex.Keyboard.LT67.NavigationViewModel.Instance.fastConnList[num24], true, this.frameCounter);
+									flag33 = true;
+								}
+							}
+							for (int num25 = 0; num25 < RenraDex.Keyboard.M96F.NavigationViewModel.Instance.fastConnList.Count; num25++)
+							{
+								bool flag41 = RenraDex.Keyboard.M96F.NavigationViewModel.Instance.fastConnList[num25].hidDev != null && RenraDex.Keyboard.M96F.NavigationViewModel.Instance.fastConnList[num25].light_sync_state == 1;
+								if (flag41)
+								{
+									this.sync_frame_send(RenraDex.Keyboard.M96F.NavigationViewModel.Instance.fastConnList[num25], true, this.frameCounter);
+									flag33 = true;
+								}
+							}
+							for (int num26 = 0; num26 < RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList.Count; num26++)
+							{
+								bool flag42 = RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList[num26].hidDev != null && RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList[num26].light_sync_state == 1;
+								if (flag42)
+								{
+									this.sync_frame_send(RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList[num26], true, this.frameCounter);
+									flag33 = true;
+								}
+							}
+							for (int num27 = 0; num27 < RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList.Count; num27++)
+							{
+								bool flag43 = RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList[num27].hidDev != null && RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList[num27].light_sync_state == 1;
+								if (flag43)
+								{
+									this.sync_frame_send(RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList[num27], true, this.frameCounter);
+									flag33 = true;
+								}
+							}
+							for (int num28 = 0; num28 < RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList.Count; num28++)
+							{
+								bool flag44 = RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList[num28].hidDev != null && RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList[num28].light_sync_state == 1;
+								if (flag44)
+								{
+									this.sync_frame_send(RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList[num28], true, this.frameCounter);
+									flag33 = true;
+								}
+							}
+							for (int num29 = 0; num29 < RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList.Count; num29++)
+							{
+								bool flag45 = RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList[num29].hidDev != null && RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList[num29].light_sync_state == 1;
+								if (flag45)
+								{
+									this.sync_frame_send(RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList[num29], true, this.frameCounter);
+									flag33 = true;
+								}
+							}
+							for (int num30 = 0; num30 < RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList.Count; num30++)
+							{
+								bool flag46 = RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList[num30].hidDev != null && RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList[num30].light_sync_state == 1;
+								if (flag46)
+								{
+									this.sync_frame_send(RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList[num30], true, this.frameCounter);
+									flag33 = true;
+								}
+							}
+							for (int num31 = 0; num31 < RenraDex.Keyboard.Pro17.NavigationViewModel.Instance.fastConnList.Count; num31++)
+							{
+								bool flag47 = RenraDex.Keyboard.Pro17.NavigationViewModel.Instance.fastConnList[num31].hidDev != null && RenraDex.Keyboard.Pro17.NavigationViewModel.Instance.fastConnList[num31].light_sync_state == 1;
+								if (flag47)
+								{
+									this.sync_frame_send(RenraDex.Keyboard.Pro17.NavigationViewModel.Instance.fastConnList[num31], true, this.frameCounter);
+									flag33 = true;
+								}
+							}
+							for (int num32 = 0; num32 < RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList.Count; num32++)
+							{
+								bool flag48 = RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList[num32].hidDev != null && RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList[num32].light_sync_state == 1;
+								if (flag48)
+								{
+									this.sync_frame_send(RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList[num32], true, this.frameCounter);
+									flag33 = true;
+								}
+							}
+							for (int num33 = 0; num33 < RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList.Count; num33++)
+							{
+								bool flag49 = RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList[num33].hidDev != null && RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList[num33].light_sync_state == 1;
+								if (flag49)
+								{
+									this.sync_frame_send(RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList[num33], true, this.frameCounter);
+									flag33 = true;
+								}
+							}
+							for (int num34 = 0; num34 < RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList.Count; num34++)
+							{
+								bool flag50 = RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList[num34].hidDev != null && RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList[num34].light_sync_state == 1;
+								if (flag50)
+								{
+									this.sync_frame_send(RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList[num34], true, this.frameCounter);
+									flag33 = true;
+								}
+							}
+							for (int num35 = 0; num35 < RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList.Count; num35++)
+							{
+								bool flag51 = RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList[num35].hidDev != null && RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList[num35].light_sync_state == 1;
+								if (flag51)
+								{
+									this.sync_frame_send(RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList[num35], true, this.frameCounter);
+									flag33 = true;
+								}
+							}
+							for (int num36 = 0; num36 < RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList.Count; num36++)
+							{
+								bool flag52 = RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList[num36].hidDev != null && RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList[num36].light_sync_state == 1;
+								if (flag52)
+								{
+									this.sync_frame_send(RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList[num36], true, this.frameCounter);
+									flag33 = true;
+								}
+							}
+							for (int num37 = 0; num37 < RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList.Count; num37++)
+							{
+								bool flag53 = RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList[num37].hidDev != null && RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList[num37].light_sync_state == 1;
+								if (flag53)
+								{
+									this.sync_frame_send(RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList[num37], true, this.frameCounter);
+									flag33 = true;
+								}
+							}
+							for (int num38 = 0; num38 < RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList.Count; num38++)
+							{
+								bool flag54 = RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList[num38].hidDev != null && RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList[num38].light_sync_state == 1;
+								if (flag54)
+								{
+									this.sync_frame_send(RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList[num38], true, this.frameCounter);
+									flag33 = true;
+								}
+							}
+							for (int num39 = 0; num39 < RenraDex.Keyboard.FENVAVO_PRO.NavigationViewModel.Instance.fastConnList.Count; num39++)
+							{
+								bool flag55 = RenraDex.Keyboard.FENVAVO_PRO.NavigationViewModel.Instance.fastConnList[num39].hidDev != null && RenraDex.Keyboard.FENVAVO_PRO.NavigationViewModel.Instance.fastConnList[num39].light_sync_state == 1;
+								if (flag55)
+								{
+									this.sync_frame_send(RenraDex.Keyboard.FENVAVO_PRO.NavigationViewModel.Instance.fastConnList[num39], true, this.frameCounter);
+									flag33 = true;
+								}
+							}
+							for (int num40 = 0; num40 < RenraDex.Keyboard.BraveRel_Max.NavigationViewModel.Instance.fastConnList.Count; num40++)
+							{
+								bool flag56 = RenraDex.Keyboard.BraveRel_Max.NavigationViewModel.Instance.fastConnList[num40].hidDev != null && RenraDex.Keyboard.BraveRel_Max.NavigationViewModel.Instance.fastConnList[num40].light_sync_state == 1;
+								if (flag56)
+								{
+									this.sync_frame_send(RenraDex.Keyboard.BraveRel_Max.NavigationViewModel.Instance.fastConnList[num40], true, this.frameCounter);
+									flag33 = true;
+								}
+							}
+							// No device is participating, so the timer stops itself. It starts
+							// again only through FrameTickStart, for example through
+							// FrameTick_Reset when a device joins.
+							bool flag57 = !flag33;
+							if (flag57)
+							{
+								this.tFrameTick.Stop();
+								return;
+							}
+						}
+						else
+						{
+							// Modes other than breath and gradient need no per-frame ticks, so the
+							// timer is stopped on the first tick it sees in such a mode.
+							this.tFrameTick.Stop();
+						}
+					}
+				};
+				// The timer is created and wired once. It is only started when the current mode
+				// and speed give a non-zero interval.
+				this.FrameTickStart();
+			}
+		}
+
+		/// <summary>
+		/// Stop followed by start applies the current mode and speed. If the new interval comes out
+		/// as 0, the timer stays stopped.
+		/// </summary>
+		public void FrameTick_Reset()
+		{
+			this.FrameTickStop();
+			this.FrameTickStart();
+		}
+
+		/// <summary>
+		/// Writes one command row into the device's syncCmdBuf ring, at writeAddr. fc.hidDev is
+		/// dereferenced without a check, so callers must pass an entry whose hidDev is non-null.
+		/// When the device stays disconnected, nothing is written and writeAddr does not move.
+		/// </summary>
+		public void sync_cmd_send(FastConn fc, bool is_sync_frame, byte cur_frame_tick)
+		{
+			// reconnectTries is a field that this method only increments, so the three 50 ms waits
+			// are one budget shared by every call and every device. Once it reaches 3, later calls
+			// check IsConnected once and move on without waiting. The sleep blocks the calling
+			// thread, which is the sync pump when called from SyncDataSend_Init.
+			while (!fc.hidDev.IsConnected && this.reconnectTries < 3U)
+			{
+				this.reconnectTries += 1U;
+				Thread.Sleep(50);
+			}
+			bool isConnected = fc.hidDev.IsConnected;
+			if (isConnected)
+			{
+				// Bytes 0 and 1 are a fixed header written on every row. The row is not cleared
+				// first, so any byte the current mode does not set keeps its value from an earlier
+				// lap of the ring. For example, bytes 14–16 written in mode 2 are still present
+				// when a later row uses mode 4.
+				fc.hidDev.syncCmdBuf.data[fc.hidDev.syncCmdBuf.writeAddr, 0] = 8;
+				fc.hidDev.syncCmdBuf.data[fc.hidDev.syncCmdBuf.writeAddr, 1] = 170;
+				bool flag2 = is_sync_frame;
+				if (flag2)
+				{
+					fc.hidDev.syncCmdBuf.data[fc.hidDev.syncCmdBuf.writeAddr, 3] = 1;
+				}
+				else
+				{
+					fc.hidDev.syncCmdBuf.data[fc.hidDev.syncCmdBuf.writeAddr, 3] = 0;
+				}
+				fc.hidDev.syncCmdBuf.data[fc.hidDev.syncCmdBuf.writeAddr, 4] = cur_frame_tick;
+				fc.hidDev.syncCmdBuf.data[fc.hidDev.syncCmdBuf.writeAddr, 5] = fc.light_sync_state;
+				fc.hidDev.syncCmdBuf.data[fc.hidDev.syncCmdBuf.writeAddr, 7] = NavigationViewModel.Instance.light_sync.mode;
+				byte mode = NavigationViewModel.Instance.light_sync.mode;
+				switch (mode)
+				{
+				case 2:
+					fc.hidDev.syncCmdBuf.data[fc.hidDev.syncCmdBuf.writeAddr, 14] = NavigationViewModel.Instance.light_sync.normally.r;
+					fc.hidDev.syncCmdBuf.data[fc.hidDev.syncCmdBuf.writeAddr, 15] = NavigationViewModel.Instance.light_sync.normally.g;
+					fc.hidDev.syncCmdBuf.data[fc.hidDev.syncCmdBuf.writeAddr, 16] = NavigationViewModel.Instance.light_sync.normally.b;
+					break;
+				case 3:
+					fc.hidDev.syncCmdBuf.data[fc.hidDev.syncCmdBuf.writeAddr, 13] = NavigationViewModel.Instance.light_sync.breath.isCustomRGB;
+					fc.hidDev.syncCmdBuf.data[fc.hidDev.syncCmdBuf.writeAddr, 14] = NavigationViewModel.Instance.light_sync.breath.r;
+					fc.hidDev.syncCmdBuf.data[fc.hidDev.syncCmdBuf.writeAddr, 15] = NavigationViewModel.Instance.light_sync.breath.g;
+					fc.hidDev.syncCmdBuf.data[fc.hidDev.syncCmdBuf.writeAddr, 16] = NavigationViewModel.Instance.light_sync.breath.b;
+					// Speed is stored little-endian in bytes 9 (low) and 10 (high), and bits above
+					// 16 are dropped. For example, speed1 = 5000 = 0x1388 gives byte 9 = 0x88 and
+					// byte 10 = 0x13.
+					fc.hidDev.syncCmdBuf.data[fc.hidDev.syncCmdBuf.writeAddr, 9] = (byte)NavigationViewModel.Instance.light_sync.breath.speed1;
+					fc.hidDev.syncCmdBuf.data[fc.hidDev.syncCmdBuf.writeAddr, 10] = (byte)(NavigationViewModel.Instance.light_sync.breath.speed1 >> 8);
+					break;
+				case 4:
+					fc.hidDev.syncCmdBuf.data[fc.hidDev.syncCmdBuf.writeAddr, 9] = (byte)NavigationViewModel.Instance.light_sync.gradient.speed1;
+					fc.hidDev.syncCmdBuf.data[fc.hidDev.syncCmdBuf.writeAddr, 10] = (byte)(NavigationViewModel.Instance.light_sync.gradient.speed1 >> 8);
+					break;
+				case 5:
+					fc.hidDev.syncCmdBuf.data[fc.hidDev.syncCmdBuf.writeAddr, 9] = (byte)NavigationViewModel.Instance.light_sync.stream.speed1;
+					fc.hidDev.syncCmdBuf.data[fc.hidDev.syncCmdBuf.writeAddr, 10] = (byte)(NavigationViewModel.Instance.light_sync.stream.speed1 >> 8);
+					break;
+				case 6:
+					fc.hidDev.syncCmdBuf.data[fc.hidDev.syncCmdBuf.writeAddr, 9] = (byte)NavigationViewModel.Instance.light_sync.star.speed1;
+					fc.hidDev.syncCmdBuf.data[fc.hidDev.syncCmdBuf.writeAddr, 10] = (byte)(NavigationViewModel.Instance.light_sync.star.speed1 >> 8);
+					break;
+				case 9:
+					fc.hidDev.syncCmdBuf.data[fc.hidDev.syncCmdBuf.writeAddr, 9] = (byte)NavigationViewModel.Instance.light_sync.wind.speed1;
+					fc.hidDev.syncCmdBuf.data[fc.hidDev.syncCmdBuf.writeAddr, 10] = (byte)(NavigationViewModel.Instance.light_sync.wind.speed1 >> 8);
+					break;
+				case 224:
+					fc.hidDev.syncCmdBuf.data[fc.hidDev.syncCmdBuf.writeAddr, 9] = (byte)NavigationViewModel.Instance.light_sync.pad64_combostream.speed1;
+					fc.hidDev.syncCmdBuf.data[fc.hidDev.syncCmdBuf.writeAddr, 10] = (byte)(NavigationViewModel.Instance.light_sync.pad64_combostream.speed1 >> 8);
+					break;
+				}
+				// This ring wraps at a literal 16, not at FRAME_BUF_LEN, so syncCmdBuf.data needs
+				// at least 16 rows. Nothing here compares against a reader position, so a reader
+				// that falls 16 rows behind sees overwritten rows.
+				fc.hidDev.syncCmdBuf.writeAddr += 1;
+				fc.hidDev.syncCmdBuf.writeAddr %= 16;
+			}
+		}
+
+		/// <summary>
+		/// Same row layout as sync_cmd_send, but written into syncFrameBuf and with no reconnect
+		/// wait. A device that is disconnected at this moment simply misses this frame. This method
+		/// is called from the timer's thread-pool thread.
+		/// </summary>
+		public void sync_frame_send(FastConn fc, bool is_sync_frame, byte cur_frame_tick)
+		{
+			bool isConnected = fc.hidDev.IsConnected;
+			if (isConnected)
+			{
+				fc.hidDev.syncFrameBuf.data[fc.hidDev.syncFrameBuf.writeAddr, 0] = 8;
+				fc.hidDev.syncFrameBuf.data[fc.hidDev.syncFrameBuf.writeAddr, 1] = 170;
+				bool flag = is_sync_frame;
+				if (flag)
+				{
+					fc.hidDev.syncFrameBuf.data[fc.hidDev.syncFrameBuf.writeAddr, 3] = 1;
+				}
+				else
+				{
+					fc.hidDev.syncFrameBuf.data[fc.hidDev.syncFrameBuf.writeAddr, 3] = 0;
+				}
+				fc.hidDev.syncFrameBuf.data[fc.hidDev.syncFrameBuf.writeAddr, 4] = cur_frame_tick;
+				fc.hidDev.syncFrameBuf.data[fc.hidDev.syncFrameBuf.writeAddr, 5] = fc.light_sync_state;
+				fc.hidDev.syncFrameBuf.data[fc.hidDev.syncFrameBuf.writeAddr, 7] = NavigationViewModel.Instance.light_sync.mode;
+				byte mode = NavigationViewModel.Instance.light_sync.mode;
+				switch (mode)
+				{
+				case 2:
+					fc.hidDev.syncFrameBuf.data[fc.hidDev.syncFrameBuf.writeAddr, 14] = NavigationViewModel.Instance.light_sync.normally.r;
+					fc.hidDev.syncFrameBuf.data[fc.hidDev.syncFrameBuf.writeAddr, 15] = NavigationViewModel.Instance.light_sync.normally.g;
+					fc.hidDev.syncFrameBuf.data[fc.hidDev.syncFrameBuf.writeAddr, 16] = NavigationViewModel.Instance.light_sync.normally.b;
+					break;
+				case 3:
+					fc.hidDev.syncFrameBuf.data[fc.hidDev.syncFrameBuf.writeAddr, 13] = NavigationViewModel.Instance.light_sync.breath.isCustomRGB;
+					fc.hidDev.syncFrameBuf.data[fc.hidDev.syncFrameBuf.writeAddr, 14] = NavigationViewModel.Instance.light_sync.breath.r;
+					fc.hidDev.syncFrameBuf.data[fc.hidDev.syncFrameBuf.writeAddr, 15] = NavigationViewModel.Instance.light_sync.breath.g;
+					fc.hidDev.syncFrameBuf.data[fc.hidDev.syncFrameBuf.writeAddr, 16] = NavigationViewModel.Instance.light_sync.breath.b;
+					fc.hidDev.syncFrameBuf.data[fc.hidDev.syncFrameBuf.writeAddr, 9] = (byte)NavigationViewModel.Instance.light_sync.breath.speed1;
+					fc.hidDev.syncFrameBuf.data[fc.hidDev.syncFrameBuf.writeAddr, 10] = (byte)(NavigationViewModel.Instance.light_sync.breath.speed1 >> 8);
+					break;
+				case 4:
+					fc.hidDev.syncFrameBuf.data[fc.hidDev.syncFrameBuf.writeAddr, 9] = (byte)NavigationViewModel.Instance.light_sync.gradient.speed1;
+					fc.hidDev.syncFrameBuf.data[fc.hidDev.syncFrameBuf.writeAddr, 10] = (byte)(NavigationViewModel.Instance.light_sync.gradient.speed1 >> 8);
+					break;
+				case 5:
+					fc.hidDev.syncFrameBuf.data[fc.hidDev.syncFrameBuf.writeAddr, 9] = (byte)NavigationViewModel.Instance.light_sync.stream.speed1;
+					fc.hidDev.syncFrameBuf.data[fc.hidDev.syncFrameBuf.writeAddr, 10] = (byte)(NavigationViewModel.Instance.light_sync.stream.speed1 >> 8);
+					break;
+				case 6:
+					fc.hidDev.syncFrameBuf.data[fc.hidDev.syncFrameBuf.writeAddr, 9] = (byte)NavigationViewModel.Instance.light_sync.star.speed1;
+					fc.hidDev.syncFrameBuf.data[fc.hidDev.syncFrameBuf.writeAddr, 10] = (byte)(NavigationViewModel.Instance.light_sync.star.speed1 >> 8);
+					break;
+				case 9:
+					fc.hidDev.syncFrameBuf.data[fc.hidDev.syncFrameBuf.writeAddr, 9] = (byte)NavigationViewModel.Instance.light_sync.wind.speed1;
+					fc.hidDev.syncFrameBuf.data[fc.hidDev.syncFrameBuf.writeAddr, 10] = (byte)(NavigationViewModel.Instance.light_sync.wind.speed1 >> 8);
+					break;
+				case 224:
+					fc.hidDev.syncFrameBuf.data[fc.hidDev.syncFrameBuf.writeAddr, 9] = (byte)NavigationViewModel.Instance.light_sync.pad64_combostream.speed1;
+					fc.hidDev.syncFrameBuf.data[fc.hidDev.syncFrameBuf.writeAddr, 10] = (byte)(NavigationViewModel.Instance.light_sync.pad64_combostream.speed1 >> 8);
+					break;
+				}
+				// Wraps at 16, like the command ring above. The example sequence is 14, 15, 0, 1.
+				fc.hidDev.syncFrameBuf.writeAddr += 1;
+				fc.hidDev.syncFrameBuf.writeAddr %= 16;
+			}
+		}
+
+		public override void PageThread_Proc()
+		{
+		}
+
+		/// <summary>
+		/// Each call starts a new pump thread, and the loop has no exit condition. It never checks
+		/// IsExited and ends only when the process does. frame_tick is allocated once, sized from
+		/// FRAME_BUF_LEN at the time of the first call.
+		/// </summary>
+		public void SyncDataSend_Init()
+		{
+			bool flag = this.frameBuf.frame_tick == null;
+			if (flag)
+			{
+				this.frameBuf.frame_tick = new byte[(int)this.FRAME_BUF_LEN];
+			}
+			new Thread(delegate()
+			{
+				bool flag2 = false;
+				// One pass runs every 30 ms. First it detects devices whose light_sync_state
+				// changed, then it sends at most one pending frame tick to every device, then it
+				// resets the timer if anyone joined.
+				for (;;)
+				{
+					flag2 = false;
+					for (int i = 0; i < RenraDex.Keyboard.Pro17.NavigationViewModel.Instance.fastConnList.Count; i++)
+					{
+						bool flag3 = RenraDex.Keyboard.Pro17.NavigationViewModel.Instance.fastConnList[i].light_sync_old_state != RenraDex.Keyboard.Pro17.NavigationViewModel.Instance.fastConnList[i].light_sync_state;
+						if (flag3)
+						{
+							// Leaving sync (state 0) sends one non-sync command at once, carrying
+							// state 0 in byte 5. Joining does not send a command here; it only
+							// queues tick 0 for the broadcast below.
+							bool flag4 = RenraDex.Keyboard.Pro17.NavigationViewModel.Instance.fastConnList[i].light_sync_state == 0;
+							if (flag4)
+							{
+								this.sync_cmd_send(RenraDex.Keyboard.Pro17.NavigationViewModel.Instance.fastConnList[i], false, 0);
+							}
+							else
+							{
+								flag2 = true;
+								// Queuing tick 0 here writes to the ring directly, without the
+								// empty check that SyncCmdSend applies. Several devices joining in
+								// one pass can therefore advance the write pointer more than once,
+								// but the consumer below still sends only the entry at the old
+								// read address.
+								this.frameBuf.frame_tick[(int)this.frameBuf.sync_frame_write_addr] = 0;
+								this.frameBuf.sync_frame_write_addr += 1U;
+								this.frameBuf.sync_frame_write_addr %= this.FRAME_BUF_LEN;
+							}
+							// Recording the new state here means each change is acted on exactly
+							// once, even if the state flips back before the next pass.
+							RenraDex.Keyboard.Pro17.NavigationViewModel.Instance.fastConnList[i].light_sync_old_state = RenraDex.Keyboard.Pro17.NavigationViewModel.Instance.fastConnList[i].light_sync_state;
+						}
+					}
+					for (int j = 0; j < RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList.Count; j++)
+					{
+						bool flag5 = RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList[j].light_sync_old_state != RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList[j].light_sync_state;
+						if (flag5)
+						{
+							bool flag6 = RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList[j].light_sync_state == 0;
+							if (flag6)
+							{
+								this.sync_cmd_send(RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList[j], false, 0);
+							}
+							else
+							{
+								flag2 = true;
+								this.frameBuf.frame_tick[(int)this.frameBuf.sync_frame_write_addr] = 0;
+								this.frameBuf.sync_frame_write_addr += 1U;
+								this.frameBuf.sync_frame_write_addr %= this.FRAME_BUF_LEN;
+							}
+							RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList[j].light_sync_old_state = RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList[j].light_sync_state;
+						}
+					}
+					for (int k = 0; k < RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList.Count; k++)
+					{
+						bool flag7 = RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList[k].light_sync_old_state != RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList[k].light_sync_state;
+						if (flag7)
+						{
+							bool flag8 = RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList[k].light_sync_state == 0;
+							if (flag8)
+							{
+								this.sync_cmd_send(RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList[k], false, 0);
+							}
+							else
+							{
+								flag2 = true;
+								this.frameBuf.frame_tick[(int)this.frameBuf.sync_frame_write_addr] = 0;
+								this.frameBuf.sync_frame_write_addr += 1U;
+								this.frameBuf.sync_frame_write_addr %= this.FRAME_BUF_LEN;
+							}
+							RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList[k].light_sync_old_state = RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList[k].light_sync_state;
+						}
+					}
+					for (int l = 0; l < RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList.Count; l++)
+					{
+						bool flag9 = RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList[l].light_sync_old_state != RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList[l].light_sync_state;
+						if (flag9)
+						{
+							bool flag10 = RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList[l].light_sync_state == 0;
+							if (flag10)
+							{
+								this.sync_cmd_send(RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList[l], false, 0);
+							}
+							else
+							{
+								flag2 = true;
+								this.frameBuf.frame_tick[(int)this.frameBuf.sync_frame_write_addr] = 0;
+								this.frameBuf.sync_frame_write_addr += 1U;
+								this.frameBuf.sync_frame_write_addr %= this.FRAME_BUF_LEN;
+							}
+							RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList[l].light_sync_old_state = RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList[l].light_sync_state;
+						}
+					}
+					for (int m = 0; m < RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList.Count; m++)
+					{
+						bool flag11 = RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList[m].light_sync_old_state != RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList[m].light_sync_state;
+						if (flag11)
+						{
+							bool flag12 = RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList[m].light_sync_state == 0;
+							if (flag12)
+							{
+								this.sync_cmd_send(RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList[m], false, 0);
+							}
+							else
+							{
+								flag2 = true;
+								this.frameBuf.frame_tick[(int)this.frameBuf.sync_frame_write_addr] = 0;
+								this.frameBuf.sync_frame_write_addr += 1U;
+								this.frameBuf.sync_frame_write_addr %= this.FRAME_BUF_LEN;
+							}
+							RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList[m].light_sync_old_state = RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList[m].light_sync_state;
+						}
+					}
+					for (int n = 0; n < RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList.Count; n++)
+					{
+						bool flag13 = RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList[n].light_sync_old_state != RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList[n].light_sync_state;
+						if (flag13)
+						{
+							bool flag14 = RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList[n].light_sync_state == 0;
+							if (flag14)
+							{
+								this.sync_cmd_send(RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList[n], false, 0);
+							}
+							else
+							{
+								flag2 = true;
+								this.frameBuf.frame_tick[(int)this.frameBuf.sync_frame_write_addr] = 0;
+								this.frameBuf.sync_frame_write_addr += 1U;
+								this.frameBuf.sync_frame_write_addr %= this.FRAME_BUF_LEN;
+							}
+							RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList[n].light_sync_old_state = RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList[n].light_sync_state;
+						}
+					}
+					for (int num = 0; num < RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList.Count; num++)
+					{
+						bool flag15 = RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList[num].light_sync_old_state != RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList[num].light_sync_state;
+						if (flag15)
+						{
+							bool flag16 = RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList[num].light_sync_state == 0;
+							if (flag16)
+							{
+								this.sync_cmd_send(RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList[num], false, 0);
+							}
+							else
+							{
+								flag2 = true;
+								this.frameBuf.frame_tick[(int)this.frameBuf.sync_frame_write_addr] = 0;
+								this.frameBuf.sync_frame_write_addr += 1U;
+								this.frameBuf.sync_frame_write_addr %= this.FRAME_BUF_LEN;
+							}
+							RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList[num].light_sync_old_state = RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList[num].light_sync_state;
+						}
+					}
+					for (int num2 = 0; num2 < RenraDex.Keyboard.M64F.NavigationViewModel.Instance.fastConnList.Count; num2++)
+					{
+						bool flag17 = RenraDex.Keyboard.M64F.NavigationViewModel.Instance.fastConnList[num2].hidDev != null && RenraDex.Keyboard.M64F.NavigationViewModel.Instance.fastConnList[num2].light_sync_old_state != RenraDex.Keyboard.M64F.NavigationViewModel.Instance.fastConnList[num2].light_sync_state;
+						if (flag17)
+						{
+							bool flag18 = RenraDex.Keyboard.M64F.NavigationViewModel.Instance.fastConnList[num2].light_sync_state == 0;
+							if (flag18)
+							{
+								this.sync_cmd_send(RenraDex.Keyboard.M64F.NavigationViewModel.Instance.fastConnList[num2], false, 0);
+							}
+							else
+							{
+								flag2 = true;
+								this.frameBuf.frame_tick[(int)this.frameBuf.sync_frame_write_addr] = 0;
+								this.frameBuf.sync_frame_write_addr += 1U;
+								this.frameBuf.sync_frame_write_addr %= this.FRAME_BUF_LEN;
+							}
+							RenraDex.Keyboard.M64F.NavigationViewModel.Instance.fastConnList[num2].light_sync_old_state = RenraDex.Keyboard.M64F.NavigationViewModel.Instance.fastConnList[num2].light_sync_state;
+						}
+					}
+					for (int num3 = 0; num3 < RenraDex.Keyboard.SK75.NavigationViewModel.Instance.fastConnList.Count; num3++)
+					{
+						bool flag19 = RenraDex.Keyboard.SK75.NavigationViewModel.Instance.fastConnList[num3].hidDev != null && RenraDex.Keyboard.SK75.NavigationViewModel.Instance.fastConnList[num3].light_sync_old_state != RenraDex.Keyboard.SK75.NavigationViewModel.Instance.fastConnList[num3].light_sync_state;
+						if (flag19)
+						{
+							bool flag20 = RenraDex.Keyboard.SK75.NavigationViewModel.Instance.fastConnList[num3].light_sync_state == 0;
+							if (flag20)
+							{
+								this.sync_cmd_send(RenraDex.Keyboard.SK75.NavigationViewModel.Instance.fastConnList[num3], false, 0);
+							}
+							else
+							{
+								flag2 = true;
+								this.frameBuf.frame_tick[(int)this.frameBuf.sync_frame_write_addr] = 0;
+								this.frameBuf.sync_frame_write_addr += 1U;
+								this.frameBuf.sync_frame_write_addr %= this.FRAME_BUF_LEN;
+							}
+							RenraDex.Keyboard.SK75.NavigationViewModel.Instance.fastConnList[num3].light_sync_old_state = RenraDex.Keyboard.SK75.NavigationViewModel.Instance.fastConnList[num3].light_sync_state;
+						}
+					}
+					for (int num4 = 0; num4 < RenraDex.Keyboard.M75F.NavigationViewModel.Instance.fastConnList.Count; num4++)
+					{
+						bool flag21 = RenraDex.Keyboard.M75F.NavigationViewModel.Instance.fastConnList[num4].hidDev != null && RenraDex.Keyboard.M75F.NavigationViewModel.Instance.fastConnList[num4].light_sync_old_state != RenraDex.Keyboard.M75F.NavigationViewModel.Instance.fastConnList[num4].light_sync_state;
+						if (flag21)
+						{
+							bool flag22 = RenraDex.Keyboard.M75F.NavigationViewModel.Instance.fastConnList[num4].light_sync_state == 0;
+							if (flag22)
+							{
+								this.sync_cmd_send(RenraDex.Keyboard.M75F.NavigationViewModel.Instance.fastConnList[num4], false, 0);
+							}
+							else
+							{
+								flag2 = true;
+								this.frameBuf.frame_tick[(int)this.frameBuf.sync_frame_write_addr] = 0;
+								this.frameBuf.sync_frame_write_addr += 1U;
+								this.frameBuf.sync_frame_write_addr %= this.FRAME_BUF_LEN;
+							}
+							RenraDex.Keyboard.M75F.NavigationViewModel.Instance.fastConnList[num4].light_sync_old_state = RenraDex.Keyboard.M75F.NavigationViewModel.Instance.fastConnList[num4].light_sync_state;
+						}
+					}
+					for (int num5 = 0; num5 < RenraDex.Keyboard.LT64.NavigationViewModel.Instance.fastConnList.Count; num5++)
+					{
+						bool flag23 = RenraDex.Keyboard.LT64.NavigationViewModel.Instance.fastConnList[num5].hidDev != null && RenraDex.Keyboard.LT64.NavigationViewModel.Instance.fastConnList[num5].light_sync_old_state != RenraDex.Keyboard.LT64.NavigationViewModel.Instance.fastConnList[num5].light_sync_state;
+						if (flag23)
+						{
+							bool flag24 = RenraDex.Keyboard.LT64.NavigationViewModel.Instance.fastConnList[num5].light_sync_state == 0;
+							if (flag24)
+							{
+								this.sync_cmd_send(RenraDex.Keyboard.LT64.NavigationViewModel.Instance.fastConnList[num5], false, 0);
+							}
+							else
+							{
+								flag2 = true;
+								this.frameBuf.frame_tick[(int)this.frameBuf.sync_frame_write_addr] = 0;
+								this.frameBuf.sync_frame_write_addr += 1U;
+								this.frameBuf.sync_frame_write_addr %= this.FRAME_BUF_LEN;
+							}
+							RenraDex.Keyboard.LT64.NavigationViewModel.Instance.fastConnList[num5].light_sync_old_state = RenraDex.Keyboard.LT64.NavigationViewModel.Instance.fastConnList[num5].light_sync_state;
+						}
+					}
+					for (int num6 = 0; num6 < RenraDex.Keyboard.LT67.NavigationViewModel.Instance.fastConnList.Count; num6++)
+					{
+						bool flag25 = RenraDex.Keyboard.LT67.NavigationViewModel.Instance.fastConnList[num6].hidDev != null && RenraDex.Keyboard.LT67.NavigationViewModel.Instance.fastConnList[num6].light_sync_old_state != RenraDex.Keyboard.LT67.NavigationViewModel.Instance.fastConnList[num6].light_sync_state;
+						if (flag25)
+						{
+							bool flag26 = RenraDex.Keyboard.LT67.NavigationViewModel.Instance.fastConnList[num6].light_sync_state == 0;
+							if (flag26)
+							{
+								this.sync_cmd_send(RenraDex.Keyboard.LT67.NavigationViewModel.Instance.fastConnList[num6], false, 0);
+							}
+							else
+							{
+								flag2 = true;
+								this.frameBuf.frame_tick[(int)this.frameBuf.sync_frame_write_addr] = 0;
+								this.frameBuf.sync_frame_write_addr += 1U;
+								this.frameBuf.sync_frame_write_addr %= this.FRAME_BUF_LEN;
+							}
+							RenraDex.Keyboard.LT67.NavigationViewModel.Instance.fastConnList[num6].light_sync_old_state = RenraDex.Keyboard.LT67.NavigationViewModel.Instance.fastConnList[num6].light_sync_state;
+						}
+					}
+					for (int num7 = 0; num7 < RenraDex.Keyboard.M96F.NavigationViewModel.Instance.fastConnList.Count; num7++)
+					{
+						bool flag27 = RenraDex.Keyboard.M96F.NavigationViewModel.Instance.fastConnList[num7].hidDev != null && RenraDex.Keyboard.M96F.NavigationViewModel.Instance.fastConnList[num7].light_sync_old_state != RenraDex.Keyboard.M96F.NavigationViewModel.Instance.fastConnList[num7].light_sync_state;
+						if (flag27)
+						{
+							bool flag28 = RenraDex.Keyboard.M96F.NavigationViewModel.Instance.fastConnList[num7].light_sync_state == 0;
+							if (flag28)
+							{
+								this.sync_cmd_send(RenraDex.Keyboard.M96F.NavigationViewModel.Instance.fastConnList[num7], false, 0);
+							}
+							else
+							{
+								flag2 = true;
+								this.frameBuf.frame_tick[(int)this.frameBuf.sync_frame_write_addr] = 0;
+								this.frameBuf.sync_frame_write_addr += 1U;
+								this.frameBuf.sync_frame_write_addr %= this.FRAME_BUF_LEN;
+							}
+							RenraDex.Keyboard.M96F.NavigationViewModel.Instance.fastConnList[num7].light_sync_old_state = RenraDex.Keyboard.M96F.NavigationViewModel.Instance.fastConnList[num7].light_sync_state;
+						}
+					}
+					for (int num8 = 0; num8 < RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList.Count; num8++)
+					{
+						bool flag29 = RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList[num8].light_sync_old_state != RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList[num8].light_sync_state;
+						if (flag29)
+						{
+							bool flag30 = RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList[num8].light_sync_state == 0;
+							if (flag30)
+							{
+								this.sync_cmd_send(RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList[num8], false, 0);
+							}
+							else
+							{
+								flag2 = true;
+								this.frameBuf.frame_tick[(int)this.frameBuf.sync_frame_write_addr] = 0;
+								this.frameBuf.sync_frame_write_addr += 1U;
+								this.frameBuf.sync_frame_write_addr %= this.FRAME_BUF_LEN;
+							}
+							RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList[num8].light_sync_old_state = RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList[num8].light_sync_state;
+						}
+					}
+					for (int num9 = 0; num9 < RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList.Count; num9++)
+					{
+						bool flag31 = RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList[num9].light_sync_old_state != RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList[num9].light_sync_state;
+						if (flag31)
+						{
+							bool flag32 = RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList[num9].light_sync_state == 0;
+							if (flag32)
+							{
+								this.sync_cmd_send(RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList[num9], false, 0);
+							}
+							else
+							{
+								flag2 = true;
+								this.frameBuf.frame_tick[(int)this.frameBuf.sync_frame_write_addr] = 0;
+								this.frameBuf.sync_frame_write_addr += 1U;
+								this.frameBuf.sync_frame_write_addr %= this.FRAME_BUF_LEN;
+							}
+							RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList[num9].light_sync_old_state = RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList[num9].light_sync_state;
+						}
+					}
+					for (int num10 = 0; num10 < RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList.Count; num10++)
+					{
+						bool flag33 = RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList[num10].light_sync_old_state != RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList[num10].light_sync_state;
+						if (flag33)
+						{
+							bool flag34 = RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList[num10].light_sync_state == 0;
+							if (flag34)
+							{
+								this.sync_cmd_send(RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList[num10], false, 0);
+							}
+							else
+							{
+								flag2 = true;
+								this.frameBuf.frame_tick[(int)this.frameBuf.sync_frame_write_addr] = 0;
+								this.frameBuf.sync_frame_write_addr += 1U;
+								this.frameBuf.sync_frame_write_addr %= this.FRAME_BUF_LEN;
+							}
+							RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList[num10].light_sync_old_state = RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList[num10].light_sync_state;
+						}
+					}
+					for (int num11 = 0; num11 < RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList.Count; num11++)
+					{
+						bool flag35 = RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList[num11].light_sync_old_state != RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList[num11].light_sync_state;
+						if (flag35)
+						{
+							bool flag36 = RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList[num11].light_sync_state == 0;
+							if (flag36)
+							{
+								this.sync_cmd_send(RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList[num11], false, 0);
+							}
+							else
+							{
+								flag2 = true;
+								this.frameBuf.frame_tick[(int)this.frameBuf.sync_frame_write_addr] = 0;
+								this.frameBuf.sync_frame_write_addr += 1U;
+								this.frameBuf.sync_frame_write_addr %= this.FRAME_BUF_LEN;
+							}
+							RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList[num11].light_sync_old_state = RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList[num11].light_sync_state;
+						}
+					}
+					for (int num12 = 0; num12 < RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList.Count; num12++)
+					{
+						bool flag37 = RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList[num12].light_sync_old_state != RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList[num12].light_sync_state;
+						if (flag37)
+						{
+							bool flag38 = RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList[num12].light_sync_state == 0;
+							if (flag38)
+							{
+								this.sync_cmd_send(RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList[num12], false, 0);
+							}
+							else
+							{
+								flag2 = true;
+								this.frameBuf.frame_tick[(int)this.frameBuf.sync_frame_write_addr] = 0;
+								this.frameBuf.sync_frame_write_addr += 1U;
+								this.frameBuf.sync_frame_write_addr %= this.FRAME_BUF_LEN;
+							}
+							RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList[num12].light_sync_old_state = RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList[num12].light_sync_state;
+						}
+					}
+					for (int num13 = 0; num13 < RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList.Count; num13++)
+					{
+						bool flag39 = RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList[num13].light_sync_old_state != RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList[num13].light_sync_state;
+						if (flag39)
+						{
+							bool flag40 = RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList[num13].light_sync_state == 0;
+							if (flag40)
+							{
+								this.sync_cmd_send(RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList[num13], false, 0);
+							}
+							else
+							{
+								flag2 = true;
+								this.frameBuf.frame_tick[(int)this.frameBuf.sync_frame_write_addr] = 0;
+								this.frameBuf.sync_frame_write_addr += 1U;
+								this.frameBuf.sync_frame_write_addr %= this.FRAME_BUF_LEN;
+							}
+							RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList[num13].light_sync_old_state = RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList[num13].light_sync_state;
+						}
+					}
+					for (int num14 = 0; num14 < RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList.Count; num14++)
+					{
+						bool flag41 = RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList[num14].light_sync_old_state != RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList[num14].light_sync_state;
+						if (flag41)
+						{
+							bool flag42 = RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList[num14].light_sync_state == 0;
+							if (flag42)
+							{
+								this.sync_cmd_send(RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList[num14], false, 0);
+							}
+							else
+							{
+								flag2 = true;
+								this.frameBuf.frame_tick[(int)this.frameBuf.sync_frame_write_addr] = 0;
+								this.frameBuf.sync_frame_write_addr += 1U;
+								this.frameBuf.sync_frame_write_addr %= this.FRAME_BUF_LEN;
+							}
+							RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList[num14].light_sync_old_state = RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList[num14].light_sync_state;
+						}
+					}
+					for (int num15 = 0; num15 < RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList.Count; num15++)
+					{
+						bool flag43 = RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList[num15].light_sync_old_state != RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList[num15].light_sync_state;
+						if (flag43)
+						{
+							bool flag44 = RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList[num15].light_sync_state == 0;
+							if (flag44)
+							{
+								this.sync_cmd_send(RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList[num15], false, 0);
+							}
+							else
+							{
+								flag2 = true;
+								this.frameBuf.frame_tick[(int)this.frameBuf.sync_frame_write_addr] = 0;
+								this.frameBuf.sync_frame_write_addr += 1U;
+								this.frameBuf.sync_frame_write_addr %= this.FRAME_BUF_LEN;
+							}
+							RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList[num15].light_sync_old_state = RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList[num15].light_sync_state;
+						}
+					}
+					for (int num16 = 0; num16 < RenraDex.Keyboard.FENVAVO_PRO.NavigationViewModel.Instance.fastConnList.Count; num16++)
+					{
+						bool flag45 = RenraDex.Keyboard.FENVAVO_PRO.NavigationViewModel.Instance.fastConnList[num16].hidDev != null && RenraDex.Keyboard.FENVAVO_PRO.NavigationViewModel.Instance.fastConnList[num16].light_sync_old_state != RenraDex.Keyboard.FENVAVO_PRO.NavigationViewModel.Instance.fastConnList[num16].light_sync_state;
+						if (flag45)
+						{
+							bool flag46 = RenraDex.Keyboard.FENVAVO_PRO.NavigationViewModel.Instance.fastConnList[num16].light_sync_state == 0;
+							if (flag46)
+							{
+								this.sync_cmd_send(RenraDex.Keyboard.FENVAVO_PRO.NavigationViewModel.Instance.fastConnList[num16], false, 0);
+							}
+							else
+							{
+								flag2 = true;
+								this.frameBuf.frame_tick[(int)this.frameBuf.sync_frame_write_addr] = 0;
+								this.frameBuf.sync_frame_write_addr += 1U;
+								this.frameBuf.sync_frame_write_addr %= this.FRAME_BUF_LEN;
+							}
+							RenraDex.Keyboard.FENVAVO_PRO.NavigationViewModel.Instance.fastConnList[num16].light_sync_old_state = RenraDex.Keyboard.FENVAVO_PRO.NavigationViewModel.Instance.fastConnList[num16].light_sync_state;
+						}
+					}
+					for (int num17 = 0; num17 < RenraDex.Keyboard.BraveRel_Max.NavigationViewModel.Instance.fastConnList.Count; num17++)
+					{
+						bool flag47 = RenraDex.Keyboard.BraveRel_Max.NavigationViewModel.Instance.fastConnList[num17].hidDev != null && RenraDex.Keyboard.BraveRel_Max.NavigationViewModel.Instance.fastConnList[num17].light_sync_old_state != RenraDex.Keyboard.BraveRel_Max.NavigationViewModel.Instance.fastConnList[num17].light_sync_state;
+						if (flag47)
+						{
+							bool flag48 = RenraDex.Keyboard.BraveRel_Max.NavigationViewModel.Instance.fastConnList[num17].light_sync_state == 0;
+							if (flag48)
+							{
+								this.sync_cmd_send(RenraDex.Keyboard.BraveRel_Max.NavigationViewModel.Instance.fastConnList[num17], false, 0);
+							}
+							else
+							{
+								flag2 = true;
+								this.frameBuf.frame_tick[(int)this.frameBuf.sync_frame_write_addr] = 0;
+								this.frameBuf.sync_frame_write_addr += 1U;
+								this.frameBuf.sync_frame_write_addr %= this.FRAME_BUF_LEN;
+							}
+							RenraDex.Keyboard.BraveRel_Max.NavigationViewModel.Instance.fastConnList[num17].light_sync_old_state = RenraDex.Keyboard.BraveRel_Max.NavigationViewModel.Instance.fastConnList[num17].light_sync_state;
+						}
+					}
+					bool flag49 = this.frameBuf.sync_frame_read_addr != this.frameBuf.sync_frame_write_addr;
+					if (flag49)
+					{
+						// The old read address is kept in a local because the field is moved on
+						// before the send loops run. Every loop below indexes frame_tick with this
+						// snapshot, not the live field.
+						uint sync_frame_read_addr = this.frameBuf.sync_frame_read_addr;
+						// The read pointer jumps straight to the write pointer, so only the oldest
+						// pending tick is sent and any newer entries queued in the same 30 ms
+						// window are skipped. For example, with read=3 and write=5, frame_tick[3]
+						// is sent, slot 4 is never sent, and read becomes 5.
+						this.frameBuf.sync_frame_read_addr = this.frameBuf.sync_frame_write_addr;
+						// The broadcast goes to every entry with a device, including those whose
+						// light_sync_state is 0. Byte 5 of each row carries that entry's own
+						// state.
+						for (int num18 = 0; num18 < RenraDex.Keyboard.Pro17.NavigationViewModel.Instance.fastConnList.Count; num18++)
+						{
+							bool flag50 = RenraDex.Keyboard.Pro17.NavigationViewModel.Instance.fastConnList[num18].hidDev != null;
+							if (flag50)
+							{
+								this.sync_cmd_send(RenraDex.Keyboard.Pro17.NavigationViewModel.Instance.fastConnList[num18], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
+							}
+						}
+						for (int num19 = 0; num19 < RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList.Count; num19++)
+						{
+							bool flag51 = RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList[num19].hidDev != null;
+							if (flag51)
+							{
+								this.sync_cmd_send(RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList[num19], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
+							}
+						}
+						for (int num20 = 0; num20 < RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList.Count; num20++)
+						{
+							bool flag52 = RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList[num20].hidDev != null;
+							if (flag52)
+							{
+								this.sync_cmd_send(RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList[num20], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
+							}
+						}
+						for (int num21 = 0; num21 < RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList.Count; num21++)
+						{
+							bool flag53 = RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList[num21].hidDev != null;
+							if (flag53)
+							{
+								this.sync_cmd_send(RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList[num21], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
+							}
+						}
+						for (int num22 = 0; num22 < RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList.Count; num22++)
+						{
+							bool flag54 = RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList[num22].hidDev != null;
+							if (flag54)
+							{
+								this.sync_cmd_send(RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList[num22], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
+							}
+						}
+						for (int num23 = 0; num23 < RenraDex.Keyboard.M64F.NavigationViewModel.Instance.fastConnList.Count; num23++)
+						{
+							bool flag55 = RenraDex.Keyboard.M64F.NavigationViewModel.Instance.fastConnList[num23].hidDev != null;
+							if (flag55)
+							{
+								this.sync_cmd_send(RenraDex.Keyboard.M64F.NavigationViewModel.Instance.fastConnList[num23], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
+							}
+						}
+						for (int num24 = 0; num24 < RenraDex.Keyboard.SK75.NavigationViewModel.Instance.fastConnList.Count; num24++)
+						{
+							bool flag56 = RenraDex.Keyboard.SK75.NavigationViewModel.Instance.fastConnList[num24].hidDev != null;
+							if (flag56)
+							{
+								this.sync_cmd_send(RenraDex.Keyboard.SK75.NavigationViewModel.Instance.fastConnList[num24], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
+							}
+						}
+						for (int num25 = 0; num25 < RenraDex.Keyboard.M75F.NavigationViewModel.Instance.fastConnList.Count; num25++)
+						{
+							bool flag57 = RenraDex.Keyboard.M75F.NavigationViewModel.Instance.fastConnList[num25].hidDev != null;
+							if (flag57)
+							{
+								this.sync_cmd_send(RenraDex.Keyboard.M75F.NavigationViewModel.Instance.fastConnList[num25], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
+							}
+						}
+						for (int num26 = 0; num26 < RenraDex.Keyboard.LT64.NavigationViewModel.Instance.fastConnList.Count; num26++)
+						{
+							bool flag58 = RenraDex.Keyboard.LT64.NavigationViewModel.Instance.fastConnList[num26].hidDev != null;
+							if (flag58)
+							{
+								this.sync_cmd_send(RenraDex.Keyboard.LT64.NavigationViewModel.Instance.fastConnList[num26], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
+							}
+						}
+						for (int num27 = 0; num27 < RenraDex.Keyboard.LT67.NavigationViewModel.Instance.fastConnList.Count; num27++)
+						{
+							bool flag59 = RenraDex.Keyboard.LT67.NavigationViewModel.Instance.fastConnList[num27].hidDev != null;
+							if (flag59)
+							{
+								this.sync_cmd_send(RenraDex.Keyboard.LT67.NavigationViewModel.Instance.fastConnList[num27], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
+							}
+						}
+						for (int num28 = 0; num28 < RenraDex.Keyboard.M96F.NavigationViewModel.Instance.fastConnList.Count; num28++)
+						{
+							bool flag60 = RenraDex.Keyboard.M96F.NavigationViewModel.Instance.fastConnList[num28].hidDev != null;
+							if (flag60)
+							{
+								this.sync_cmd_send(RenraDex.Keyboard.M96F.NavigationViewModel.Instance.fastConnList[num28], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
+							}
+						}
+						for (int num29 = 0; num29 < RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList.Count; num29++)
+						{
+							bool flag61 = RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList[num29].hidDev != null;
+							if (flag61)
+							{
+								this.sync_cmd_send(RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList[num29], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
+							}
+						}
+						for (int num30 = 0; num30 < RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList.Count; num30++)
+						{
+							bool flag62 = RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList[num30].hidDev != null;
+							if (flag62)
+							{
+								this.sync_cmd_send(RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList[num30], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
+							}
+						}
+						for (int num31 = 0; num31 < RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList.Count; num31++)
+						{
+							bool flag63 = RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList[num31].hidDev != null;
+							if (flag63)
+							{
+								this.sync_cmd_send(RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList[num31], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
+							}
+						}
+						for (int num32 = 0; num32 < RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList.Count; num32++)
+						{
+							bool flag64 = RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList[num32].hidDev != null;
+							if (flag64)
+							{
+								this.sync_cmd_send(RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList[num32], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
+							}
+						}
+						for (int num33 = 0; num33 < RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList.Count; num33++)
+						{
+							bool flag65 = RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList[num33].hidDev != null;
+							if (flag65)
+							{
+								this.sync_cmd_send(RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList[num33], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
+							}
+						}
+						for (int num34 = 0; num34 < RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList.Count; num34++)
+						{
+							bool flag66 = RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList[num34].hidDev != null;
+							if (flag66)
+							{
+								this.sync_cmd_send(RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList[num34], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
+							}
+						}
+						for (int num35 = 0; num35 < RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList.Count; num35++)
+						{
+							bool flag67 = RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList[num35].hidDev != null;
+							if (flag67)
+							{
+								this.sync_cmd_send(RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList[num35], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
+							}
+						}
+						for (int num36 = 0; num36 < RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList.Count; num36++)
+						{
+							bool flag68 = RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList[num36].hidDev != null;
+							if (flag68)
+							{
+								this.sync_cmd_send(RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList[num36], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
+							}
+						}
+						for (int num37 = 0; num37 < RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList.Count; num37++)
+						{
+							bool flag69 = RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList[num37].hidDev != null;
+							if (flag69)
+							{
+								this.sync_cmd_send(RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList[num37], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
+							}
+						}
+						for (int num38 = 0; num38 < RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList.Count; num38++)
+						{
+							bool flag70 = RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList[num38].hidDev != null;
+							if (flag70)
+							{
+								this.sync_cmd_send(RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList[num38], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
+							}
+						}
+						for (int num39 = 0; num39 < RenraDex.Keyboard.FENVAVO_PRO.NavigationViewModel.Instance.fastConnList.Count; num39++)
+						{
+							bool flag71 = RenraDex.Keyboard.FENVAVO_PRO.NavigationViewModel.Instance.fastConnList[num39].hidDev != null;
+							if (flag71)
+							{
+								this.sync_cmd_send(RenraDex.Keyboard.FENVAVO_PRO.NavigationViewModel.Instance.fastConnList[num39], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
+							}
+						}
+						for (int num40 = 0; num40 < RenraDex.Keyboard.BraveRel_Max.NavigationViewModel.Instance.fastConnList.Count; num40++)
+						{
+							bool flag72 = RenraDex.Keyboard.BraveRel_Max.NavigationViewModel.Instance.fastConnList[num40].hidDev != null;
+							if (flag72)
+							{
+								this.sync_cmd_send(RenraDex.Keyboard.BraveRel_Max.NavigationViewModel.Instance.fastConnList[num40], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
+							}
+						}
+						// The consumed slot is overwritten with 255, so a stale tick is not left
+						// behind for a later lap of the ring.
+						this.frameBuf.frame_tick[(int)sync_frame_read_addr] = byte.MaxValue;
+					}
+					bool flag73 = flag2;
+					if (flag73)
+					{
+						// A device joined in this pass, so the frame timer is stopped and
+						// restarted. Breath and gradient frames then start a fresh interval after
+						// the tick-0 frame queued above. FrameTickStop shows a message box when
+						// tFrameTick is null, so FrameTick_Init must have run before any device
+						// joins.
+						this.FrameTick_Reset();
+					}
+					// A state change or a queued frame waits at most about 30 ms, plus the time
+					// spent in sync_cmd_send's reconnect waits, before it is handled.
+					Thread.Sleep(30);
+				}
+			})
+			{
+				// As a background thread, it does not keep the process alive on shutdown.
+				Priority = ThreadPriority.Normal,
+				IsBackground = true
+			}.Start();
+		}
+
+		private static SyncDeviceViewModel instance;
+
+		private ObservableCollection<FastConn> syncList = new ObservableCollection<FastConn>();
+
+		private ObservableCollection<Song> songList;
+
+		private string defaultFolder = "";
+
+		/// <summary>
+		/// -1 means no song is playing.
+		/// </summary>
+		private int playingSongIndex = -1;
+
+		private int selectIndex = -1;
+
+		private ObservableCollection<Song> playingSongListTemp;
+
+		private ObservableCollection<Song> searchSongListTemp;
+
+		private ItemCollection songItems;
+
+		private string statusText;
+
+		private string newSearchText;
+
+		private bool isRefreshing;
+
+		private TaskFactory taskFactory;
+
+		private bool? listMode;
+
+		private bool isRightOpen;
+
+		/// <summary>
+		/// Defaults to true until LoadSettings reads a saved value.
+		/// </summary>
+		private bool autoRefresh = true;
+
+		private bool isLoading;
+
+		public bool IsExited = false;
+
+		private bool isBusy;
+
+		private RelayCommand songDoubleClick;
+
+		private RelayCommand playNext;
+
+		private int lastSongIndex;
+
+		private RelayCommand sourceChanged;
+
+		private RWhDZh9h7U4ustVmMo fileHelper;
+
+		private string settingsText;
+
+		private string dataFolder = "";
+
+		/// <summary>
+		/// frame_tick is sized from this value once, but every index wraps with the current value.
+		/// It must not change after SyncDataSend_Init, or indices can run past the array.
+		/// </summary>
+		public uint FRAME_BUF_LEN = 16U;
+
+		/// <summary>
+		/// frameBuf is a struct held in a field. Every access goes through this.frameBuf so that
+		/// writes land in the field; copying it to a local would make the writes apply to the copy.
+		/// </summary>
+		private SyncDeviceViewModel.frame_tick_buf_t frameBuf;
+
+		public System.Timers.Timer tFrameTick;
+
+		/// <summary>
+		/// Holds 0–7 only; it is advanced modulo 8 on each breath or gradient tick.
+		/// </summary>
+		private byte frameCounter = 0;
+
+		/// <summary>
+		/// Only ever incremented (see sync_cmd_send), so it counts waits across the lifetime of
+		/// this instance.
+		/// </summary>
+		private uint reconnectTries = 0U;
+
+		/// <summary>
+		/// Single ring of frame ticks shared by SyncCmdSend, the pump thread and the join handling.
+		/// The ring is empty when read == write. Both indices wrap at FRAME_BUF_LEN.
+		/// </summary>
+		public struct frame_tick_buf_t
+		{
+			public uint sync_frame_write_addr;
+
+			public uint sync_frame_read_addr;
+
+			public byte[] frame_tick;
+		}
+	}
+}

@@ -1,0 +1,27 @@
+using System;
+using System.Windows;
+using System.Windows.Media.Animation;
+using RenraDex.Mix64.IAP.MB;
+
+namespace RenraDex.Mix64.IAP
+{
+	/// <summary>
+	/// NavigationView.xaml 的交互逻辑
+	/// </summary>
+	public partial class NavigationView
+	{
+		public NavigationView()
+		{
+			InitializeComponent();
+		}
+
+		/// <summary>
+		/// Named by the storyboard's Completed attribute in the XAML, so rename both together; runs
+		/// once the Loaded-started animation ends.
+		/// </summary>
+		private void StoryboardCompletedHandler(object sender, EventArgs e)
+		{
+			MainWindowViewModel.Instance.PageCmd.Execute(eMenuIndex.MANUAL_SHIP_COUNT);
+		}
+	}
+}

@@ -1,0 +1,21 @@
+using System;
+using System.Windows.Controls;
+
+namespace RenraDex.MixSe64.IAP
+{
+    public partial class NavigationView : Page
+    {
+        public NavigationView()
+        {
+            this.InitializeComponent();
+        }
+
+        /// <summary>
+        /// Runs when the Loaded storyboard ends and asks the main window to change page.
+        /// </summary>
+        private void OnNavigationStoryboardCompleted(object sender, EventArgs e)
+        {
+            MainWindowViewModel.Instance.PageCmd.Execute(Messages.StringTable.qW4ph6tM0oa(16896));
+        }
+    }
+}

@@ -1,0 +1,25 @@
+using System.Windows;
+using System.Windows.Controls;
+using System;
+
+namespace RenraDex.Pro21.IAP
+{
+    public partial class NavigationView : Page
+    {
+        public NavigationView()
+        {
+            this.InitializeComponent();
+        }
+
+        /// <summary>
+        /// Runs when the sbFloat storyboard finishes, so the intro animation always ends by
+        /// switching to Home.
+        /// </summary>
+        private void OnFloatCompleted(object sender,EventArgs e)
+        {
+            MainWindowViewModel.Instance.PageCmd.Execute("Home");
+        }
+
+    }
+
+}

@@ -1,0 +1,30 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media.Animation;
+
+namespace RenraDex.Pro84.IAP
+{
+    /// <summary>
+    /// NavigationView.xaml 的交互逻辑
+    /// </summary>
+    public partial class NavigationView : Page
+    {
+        /// <summary>
+        /// Plays the intro storyboard, then hands control to the IAP page.
+        /// </summary>
+        public NavigationView()
+        {
+            this.InitializeComponent();
+            
+        }
+
+        /// <summary>
+        /// The Loaded storyboard's completion switches the main window to the page keyed "IAPPage".
+        /// </summary>
+        private void Storyboard_Completed(object sender, EventArgs e)
+        {
+            MainWindowViewModel.Instance.PageCmd.Execute("IAPPage");
+        }
+    }
+}

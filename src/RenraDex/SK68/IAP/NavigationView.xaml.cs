@@ -1,0 +1,24 @@
+using System.Windows.Controls;
+
+namespace RenraDex.SK68.IAP
+{
+    /// <summary>
+    /// NavigationView.xaml 的交互逻辑
+    /// </summary>
+    public partial class NavigationView : Page
+    {
+        public NavigationView()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// Runs when the storyboard started on Page.Loaded completes, then switches to the SK68_IAP
+        /// page.
+        /// </summary>
+        void storyboard_Completed(object sender, System.EventArgs e)
+        {
+            MainWindowViewModel.Instance.PageCmd.Execute(ConstData.SK68_IAP);
+        }
+    }
+}

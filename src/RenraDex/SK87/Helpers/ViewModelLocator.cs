@@ -1,0 +1,58 @@
+using RenraDex.Keyboard.SK87;
+
+namespace RenraDex.SK87.Helpers
+{
+    /// <summary>
+    /// Serves each view model's static Instance to XAML bindings. Nothing is created or cached
+    /// here, so every read goes straight to Instance.
+    /// </summary>
+    public class ViewModelLocator
+    {
+        /// <summary>
+        /// XAML binding paths refer to these property names. Renaming one breaks those bindings
+        /// only at runtime, not at compile time.
+        /// </summary>
+        public NavigationViewModel NavigationViewModel => NavigationViewModel.Instance;
+        /// <summary>
+        /// Entries are grouped by prefix. Add a new view model beside its group and expose it
+        /// through Instance the same way.
+        /// </summary>
+        public MixButtomViewModel MixButtomViewModel => MixButtomViewModel.Instance;
+        public MB_EqViewModel MB_EqViewModel => MB_EqViewModel.Instance;
+        public MB_BreathViewModel MB_BreathViewModel => MB_BreathViewModel.Instance;
+        public MB_GradientViewModel MB_GradientViewModel => MB_GradientViewModel.Instance;
+        public MB_StreamViewModel MB_StreamViewModel => MB_StreamViewModel.Instance;
+        public MB_RollViewModel MB_RollViewModel => MB_RollViewModel.Instance;
+        public MB_RippleViewModel MB_RippleViewModel => MB_RippleViewModel.Instance;
+        public MB_StarViewModel MB_StarViewModel => MB_StarViewModel.Instance;
+        public MB_NormallyViewModel MB_NormallyViewModel => MB_NormallyViewModel.Instance;
+        public MB_WindViewModel MB_WindViewModel => MB_WindViewModel.Instance;
+        public MixTopViewModel MixTopViewModel => MixTopViewModel.Instance;
+        public MT_NormallyViewModel MT_NormallyViewModel => MT_NormallyViewModel.Instance;
+
+        public MixEnterViewModel MixEnterViewModel => MixEnterViewModel.Instance;
+
+        public MixCircleViewModel MixCircleViewModel => MixCircleViewModel.Instance;
+        public MC_ApmStreamViewModel MC_ApmStreamViewModel => MC_ApmStreamViewModel.Instance;
+        public MC_StreamViewModel MC_StreamViewModel => MC_StreamViewModel.Instance;
+        public MC_BreathViewModel MC_BreathViewModel => MC_BreathViewModel.Instance;
+        public MC_ApmReptileViewModel MC_ApmReptileViewModel => MC_ApmReptileViewModel.Instance;
+        public MC_ApmGradientViewModel MC_ApmGradientViewModel => MC_ApmGradientViewModel.Instance;
+        public MC_GradientViewModel MC_GradientViewModel => MC_GradientViewModel.Instance;
+        public MC_StarViewModel MC_StarViewModel => MC_StarViewModel.Instance;
+        public MC_NormallyViewModel MC_NormallyViewModel => MC_NormallyViewModel.Instance;
+        public MC_BlinkViewModel MC_BlinkViewModel => MC_BlinkViewModel.Instance;
+
+        public FullKeyProgViewModel FullKeyProgViewModel => FullKeyProgViewModel.Instance;
+        public KeyLayerViewModel KeyLayerViewModel => KeyLayerViewModel.Instance;
+        public MediaModeViewModel MediaModeViewModel => MediaModeViewModel.Instance;
+        public ModModeViewModel ModModeViewModel => ModModeViewModel.Instance;
+        public ProgModeViewModel ProgModeViewModel => ProgModeViewModel.Instance;
+
+        public ME_SingleViewModel ME_SingleViewModel => ME_SingleViewModel.Instance;
+        public ME_AreaViewModel ME_AreaViewModel => ME_AreaViewModel.Instance;
+        public ME_CustomViewModel ME_CustomViewModel => ME_CustomViewModel.Instance;
+
+        public AboutViewModel AboutViewModel => AboutViewModel.Instance;
+    }
+}

@@ -1,0 +1,23 @@
+using System.Windows.Controls;
+
+namespace RenraDex.SK87MAX_2.IAP
+{
+    /// <summary>
+    /// NavigationView.xaml 的交互逻辑
+    /// </summary>
+    public partial class NavigationView : Page
+    {
+        public NavigationView()
+        {
+            InitializeComponent();
+        }
+        /// <summary>
+        /// Runs when the empty loaded storyboard completes, so the switch to the home page happens
+        /// after the page has loaded.
+        /// </summary>
+        private void Page_Loaded(object sender, System.EventArgs e)
+        {
+            MainWindowViewModel.Instance.PageCmd.Execute("HomeView");
+        }
+    }
+}

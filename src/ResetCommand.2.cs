@@ -1,0 +1,11 @@
+namespace RenraDex.Keyboard
+{
+    internal class ResetCommand
+    {
+        /// <summary>
+        /// Reset command code.
+        /// </summary>
+        public const int RST = 1;
+        public ResetCommand() { }
+    }
+}

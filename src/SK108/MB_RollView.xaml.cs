@@ -1,0 +1,26 @@
+using RenraDex.Keyboard.SK108.ViewModel;
+using System;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace RenraDex.Keyboard.SK108
+{
+    /// <summary>
+    /// MB_RollView.xaml 的交互逻辑
+    /// </summary>
+    public partial class MB_RollView : Page
+    {
+        public MB_RollView()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// When the half-second fade finishes, PageCmd with "-1" closes this preview again.
+        /// </summary>
+        private void gdMB_Completeed(object sender, EventArgs e)
+        {
+            MixButtomViewModel.Instance.PageCmd.Execute("-1");
+        }
+    }
+}

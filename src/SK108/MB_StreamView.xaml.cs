@@ -1,0 +1,27 @@
+using RenraDex.Keyboard.SK108.ViewModel;
+using System;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace RenraDex.Keyboard.SK108
+{
+    /// <summary>
+    /// MB_StreamView.xaml 的交互逻辑
+    /// </summary>
+    public partial class MB_StreamView : Page
+    {
+        public MB_StreamView()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// Called once the 0.5 s opacity animation completes. PageCmd gets "-1" to leave this
+        /// preview.
+        /// </summary>
+        private void gdMB_Stream_Completeed(object sender, EventArgs e)
+        {
+            MixButtomViewModel.Instance.PageCmd.Execute("-1");
+        }
+    }
+}

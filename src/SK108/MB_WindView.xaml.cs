@@ -1,0 +1,26 @@
+using RenraDex.Keyboard.SK108.ViewModel;
+using System;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace RenraDex.Keyboard.SK108
+{
+    /// <summary>
+    /// MB_WindView.xaml 的交互逻辑
+    /// </summary>
+    public partial class MB_WindView : Page
+    {
+        public MB_WindView()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// Runs at the end of the 0.5 s fade-in and hands "-1" to PageCmd to go back.
+        /// </summary>
+        private void gdMB_Stream_Completeed(object sender, EventArgs e)
+        {
+            MixButtomViewModel.Instance.PageCmd.Execute("-1");
+        }
+    }
+}

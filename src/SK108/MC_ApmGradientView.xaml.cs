@@ -1,0 +1,27 @@
+using RenraDex.Keyboard.SK108.ViewModel;
+using System;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace RenraDex.Keyboard.SK108
+{
+    /// <summary>
+    /// MC_ApmGradientView.xaml 的交互逻辑
+    /// </summary>
+    public partial class MC_ApmGradientView : Page
+    { 
+        public MC_ApmGradientView()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// This preview closes through MixCircleViewModel, not MixButtomViewModel, once the 0.5 s
+        /// fade-in completes.
+        /// </summary>
+        private void MC_ApmBreath_Completeed(object sender, EventArgs e)
+        {
+            MixCircleViewModel.Instance.PageCmd.Execute("-1");
+        }
+    }
+}

@@ -1,0 +1,30 @@
+using RenraDex.Keyboard.SK108.ViewModel;
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Data;
+
+namespace RenraDex.Keyboard.SK108
+{
+    /// <summary>
+    /// MC_ApmReptileView.xaml 的交互逻辑
+    /// </summary>
+    public partial class MC_ApmReptileView : Page
+    {
+        public MC_ApmReptileView()
+        {
+            InitializeComponent();
+            // TwoWay to the view model singleton, so the picked brush outlives this page and shows
+            // again on return.
+            this.cpApmReptile.SetBinding(ColorControl.ColorControlPanel.SelectBrushProperty, new Binding() { Source = MC_ApmReptileViewModel.Instance, Path = new PropertyPath(nameof(MC_ApmReptileViewModel.SelectBrush)), Mode = BindingMode.TwoWay, UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged });
+        }
+
+        /// <summary>
+        /// Closes the preview through MixCircleViewModel after the fade-in.
+        /// </summary>
+        private void MC_ApmReptile_Completeed(object sender, EventArgs e)
+        {
+            MixCircleViewModel.Instance.PageCmd.Execute("-1");
+        }
+    }
+}

@@ -1,0 +1,25 @@
+using RenraDex.Keyboard.SK108.ViewModel;
+using System;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace RenraDex.Keyboard.SK108
+{
+    /// <summary>
+    /// MC_ApmStreamView.xaml 的交互逻辑
+    /// </summary>
+    public partial class MC_ApmStreamView : Page
+    {
+        public MC_ApmStreamView()
+        {
+            InitializeComponent();  
+        }
+
+        private void MC_ApmStream_Completeed(object sender, EventArgs e)
+        {
+            // After the half-second fade-in, "-1" goes to the mix circle PageCmd to leave this
+            // preview.
+            MixCircleViewModel.Instance.PageCmd.Execute("-1");
+        }
+    }
+}

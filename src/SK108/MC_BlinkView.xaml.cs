@@ -1,0 +1,31 @@
+using RenraDex.Keyboard.SK108.ViewModel;
+using RenraDex.VM;
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Data;
+
+namespace RenraDex.Keyboard.SK108
+{
+    /// <summary>
+    /// MC_BlinkView.xaml 的交互逻辑
+    /// </summary>
+    public partial class MC_BlinkView : Page
+    {
+        public MC_BlinkView()
+        {
+            InitializeComponent();
+            // TwoWay to the MC_BlinkViewModel singleton, so a chosen colour survives leaving and
+            // reopening this page.
+            this.cpBlink.SetBinding(ColorControl.ColorControlPanel.SelectBrushProperty, new Binding() { Source = MC_BlinkViewModel.Instance, Path = new PropertyPath(nameof(MC_BlinkViewModel.SelectBrush)), Mode = BindingMode.TwoWay, UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged });
+        }
+
+        /// <summary>
+        /// When the fade-in ends, this hands "-1" to the mix circle PageCmd.
+        /// </summary>
+        private void MC_ApmBreath_Completeed(object sender, EventArgs e)
+        {
+            MixCircleViewModel.Instance.PageCmd.Execute("-1");
+        }
+    }
+}

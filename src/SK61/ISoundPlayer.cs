@@ -1,0 +1,13 @@
+using System.ComponentModel;
+
+namespace RenraDex.Keyboard.SK61
+{
+    /// <summary>
+    /// Lets bindings track IsPlaying through PropertyChanged.
+    /// </summary>
+    public interface ISoundPlayer : INotifyPropertyChanged
+    {
+
+        bool IsPlaying { get; }
+    }
+}

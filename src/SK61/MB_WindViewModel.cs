@@ -1,0 +1,90 @@
+using RenraDex.Data;
+using RenraDex.Helpers;
+using System;
+using System.Windows;
+using System.Windows.Threading;
+
+namespace RenraDex.Keyboard.SK61
+{
+    /// <summary>
+    /// View model for the wind side-button page; the speed lives in
+    /// NavigationViewModel.Instance.mixButtom.wind.
+    /// </summary>
+    public class MB_WindViewModel : ViewModelBase
+    {
+        static private MB_WindViewModel _instance;
+        static public MB_WindViewModel Instance
+        {
+            get
+            {
+                if (_instance == null)
+                    _instance = new MB_WindViewModel();
+                return _instance;
+            }
+            set => _instance = value;
+        }
+
+        public int WindSpeed
+        {
+            get => NavigationViewModel.Instance.mixButtom.wind.speed1;
+
+            set
+            {
+                if (NavigationViewModel.Instance.mixButtom.wind.speed1 != value)
+                {
+                    // The cast to ushort keeps only the low 16 bits, so a value of 70000 is stored
+                    // as 4464.
+                    NavigationViewModel.Instance.mixButtom.wind.speed1 = (ushort)value;
+                    newTaskID++;
+                }
+            }
+        }
+
+        public override void LoadedCmd_Execute(object parameter)
+        {
+            PageCmd.Execute("OPEN");
+        }
+
+        public override bool PageCmd_CanExecute(object parameter)
+        {
+            return true;
+        }
+        public override void PageCmd_Execute(object parameter)
+        {
+            switch ((MB_WindPageCmd)Enum.Parse(typeof(MB_WindPageCmd), (string)parameter, true))
+            {
+                case MB_WindPageCmd.OPEN:
+                    if (tPage == null)
+                        PageThreadInit(30);
+                    mre.Set();
+                    // Wind uses mode 9; the packet itself sends mixButtom.mode rather than
+                    // MB_Mode.
+                    NavigationViewModel.Instance.MB_Mode = 9;
+                    newTaskID++;
+                    IsEnabled = true;
+                    break;
+                case MB_WindPageCmd.CLOSE:
+                    // CLOSE only blocks the page thread, which is kept for the next open.
+                    mre.Reset();
+                    IsEnabled = false;
+                    break;
+            }
+        }
+        public override void PageThread_Proc()
+        {
+            // Nothing is queued while conn_index is -1.
+            if (NavigationViewModel.Instance.conn_index != -1)
+            {
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 0x08;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 5;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = (byte)NavigationViewModel.Instance.mixButtom.mode;
+                // Speed goes out little-endian in bytes 3 and 4: 300 gives 0x2C then 0x01.
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 3] = (byte)WindSpeed;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 4] = (byte)(WindSpeed >> 8);
+                // Wraps the ring index at 512 after each entry.
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr++;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr %= 512;
+            }
+        }
+    }
+}

@@ -1,0 +1,27 @@
+#pragma warning disable CS1591
+
+namespace RenraDex.Keyboard.SK68
+{
+    using System;
+    using System.Windows;
+    using System.Windows.Controls;
+    using System.Windows.Media.Animation;
+    
+    
+    /// <summary>
+    /// MB_RippleView
+    /// </summary>
+    public partial class MB_RippleView : Page {
+        
+        public MB_RippleView() {
+            this.InitializeComponent();
+        }
+
+        /// <summary>
+        /// Runs when the storyboard started on Loaded ends, and passes "128" to the parent
+        /// MixButtom view model's PageCmd.
+        /// </summary>
+        private void Storyboard_Completed(object sender, EventArgs e) =>
+            MixButtomViewModel.Instance.PageCmd.Execute("128");
+}
+}

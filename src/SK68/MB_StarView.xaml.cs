@@ -1,0 +1,27 @@
+#pragma warning disable CS1591
+
+namespace RenraDex.Keyboard.SK68
+{
+    using System;
+    using System.Windows;
+    using System.Windows.Controls;
+    using System.Windows.Media.Animation;
+    
+    
+    /// <summary>
+    /// MB_StarView
+    /// </summary>
+    public partial class MB_StarView : Page {
+        
+        public MB_StarView() {
+            this.InitializeComponent();
+        }
+
+        /// <summary>
+        /// Runs when the Loaded storyboard ends, and passes "128" to the MixButtom view model's
+        /// PageCmd.
+        /// </summary>
+        private void Storyboard_Completed(object sender, EventArgs e) =>
+            MixButtomViewModel.Instance.PageCmd.Execute("128");
+}
+}

@@ -1,0 +1,109 @@
+namespace RenraDex.Keyboard.SK68
+{
+    using System;
+
+    using System.Windows;
+    using ModernUI.Controls;
+
+    using Helpers;
+
+    /// <summary>
+    /// View model for the wind light bar page. Its speed is stored in mixButtom.wind.speed1.
+    /// </summary>
+    public class MB_WindViewModel : ViewModelBase
+    {
+        private static MB_WindViewModel _instance = null;
+        public static MB_WindViewModel Instance
+        {
+            get
+            {
+                // Lazily created on first read with no locking. The setter can replace the
+                // instance.
+                if (_instance == null)
+                {
+                    _instance = new MB_WindViewModel();
+                }
+                return _instance;
+            }
+            set
+            {
+                _instance = value;
+            }
+        }
+
+        public int WindSpeed
+        {
+            get
+            {
+                return NavigationViewModel.Instance.mixButtom.wind.speed1;
+            }
+            set
+            {
+                // The stored field is a ushort, so values outside 0 to 65535 wrap when cast.
+                // newTaskID is bumped only when the value changes.
+                if (NavigationViewModel.Instance.mixButtom.wind.speed1 != value)
+                {
+                    NavigationViewModel.Instance.mixButtom.wind.speed1 = (ushort)value;
+                    newTaskID++;
+                }
+            }
+        }
+
+        public override void LoadedCmd_Execute(object parameter)
+        {
+            PageCmd.Execute("Open");
+        }
+
+        public override bool PageCmd_CanExecute(object parameter)
+        {
+            return (true);
+        }
+
+        public override void PageCmd_Execute(object parameter)
+        {
+            // The parameter must be a string naming a MB_WindPageCmd member, matched without
+            // regard to case. Any other value throws.
+            MB_WindPageCmd cmd = (MB_WindPageCmd)Enum.Parse(typeof(MB_WindPageCmd), (string)parameter, true);
+
+            switch (cmd)
+            {
+                case MB_WindPageCmd.OPEN:
+                    // The page thread is created once, and later opens only release it through
+                    // mre.
+                    if (tPage == null)
+                    {
+                        PageThreadInit(30);
+                    }
+                    mre.Set();
+                    // Opening the page makes wind the active light bar mode.
+                    NavigationViewModel.Instance.MB_Mode = (byte)MB_MODE.WIND;
+                    newTaskID++;
+                    IsEnabled = true;
+                    break;
+                case MB_WindPageCmd.CLOSE:
+                    mre.Reset();
+                    IsEnabled = false;
+                    break;
+            }
+        }
+
+        public override void PageThread_Proc()
+        {
+            // Skipped while no keyboard is connected, which is when conn_index is -1.
+            if (NavigationViewModel.Instance.conn_index != -1)
+            {
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 8;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 5;
+                // Byte 2 takes mixButtom.mode rather than MB_Mode.
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = (byte)NavigationViewModel.Instance.mixButtom.mode;
+                // The speed is sent low byte first in bytes 3 and 4. For example, 512 is sent as
+                // 0x00, then 0x02.
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 3] = (byte)WindSpeed;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 4] = (byte)(WindSpeed >> 8);
+                // The index wraps over the 512-row ring.
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr++;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr %= 512;
+            }
+        }
+    }
+}

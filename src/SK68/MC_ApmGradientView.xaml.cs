@@ -1,0 +1,27 @@
+#pragma warning disable CS1591
+
+namespace RenraDex.Keyboard.SK68
+{
+    using System;
+    using System.Windows;
+    using System.Windows.Controls;
+    using System.Windows.Media.Animation;
+    
+    
+    /// <summary>
+    /// MC_ApmGradientView
+    /// </summary>
+    public partial class MC_ApmGradientView : Page {
+        
+        public MC_ApmGradientView() {
+            this.InitializeComponent();
+        }
+
+        /// <summary>
+        /// Runs when the Loaded storyboard ends, and passes "128" to the MixCircle view model's
+        /// PageCmd.
+        /// </summary>
+        private void Storyboard_Completed(object sender, EventArgs e) =>
+            MixCircleViewModel.Instance.PageCmd.Execute("128");
+}
+}

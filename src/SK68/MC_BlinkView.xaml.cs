@@ -1,0 +1,37 @@
+#pragma warning disable CS1591
+
+namespace RenraDex.Keyboard.SK68
+{
+    using System;
+    using System.Windows;
+    using System.Windows.Controls;
+    using System.Windows.Data;
+    using System.Windows.Media.Animation;
+    
+    
+    /// <summary>
+    /// MC_BlinkView
+    /// </summary>
+    public partial class MC_BlinkView : Page {
+        
+        public MC_BlinkView() {
+            this.InitializeComponent();
+            // Bound to the shared Instance rather than DataContext. TwoWay with PropertyChanged
+            // writes each colour picked straight into Brush, and Brush changes redraw the panel.
+            this.cpBlink.SetBinding(ColorControl.ColorControlPanel.SelectBrushProperty, new Binding
+            {
+                Source = MC_BlinkViewModel.Instance,
+                Path = new PropertyPath(nameof(MC_BlinkViewModel.Instance.Brush)),
+                Mode = BindingMode.TwoWay,
+                UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
+            });
+        }
+
+        /// <summary>
+        /// Runs when the Loaded storyboard ends, and passes "128" to the MixCircle view model's
+        /// PageCmd.
+        /// </summary>
+        private void Storyboard_Completed(object sender, EventArgs e) =>
+            MixCircleViewModel.Instance.PageCmd.Execute("128");
+}
+}

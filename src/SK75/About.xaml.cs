@@ -1,0 +1,26 @@
+using System.Windows.Controls;
+using System.Windows.Input;
+
+namespace RenraDex.Keyboard.SK75
+{
+    /// <summary>
+    /// Interaction logic for About.xaml
+    /// </summary>
+    public partial class About : Page
+    {
+        /// <summary>
+        /// About panel showing device ID, battery level and radio channel.
+        /// </summary>
+        public About()
+        {
+            InitializeComponent();
+        }
+        /// <summary>
+        /// Handler is wired from the grid in XAML and currently does nothing.
+        /// </summary>
+        private void Gd_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+        }
+
+    }
+}

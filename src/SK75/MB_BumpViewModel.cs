@@ -1,0 +1,149 @@
+using System;
+using System.Runtime.CompilerServices;
+using System.Windows.Media;
+using System.Net.Sockets;
+using System.Windows.Controls;
+using System.Windows;
+using System.Windows.Input;
+using RenraDex.Keyboard.SK75.Helpers;
+using System.Windows.Forms;
+using System.Security.Cryptography;
+
+namespace RenraDex.Keyboard.SK75
+{
+    /// <summary>
+    /// View model for the bump lighting page; it reads and writes the bump settings held in
+    /// NavigationViewModel.Instance.mixButtom.
+    /// </summary>
+    public class MB_BumpViewModel : ViewModelBase
+    {
+        private static MB_BumpViewModel _Instance;
+        public static MB_BumpViewModel Instance
+        {
+            get
+            {
+                if (_Instance == null)
+                {
+                    _Instance = new MB_BumpViewModel();
+                }
+
+                return _Instance;
+            }
+            set
+            {
+                _Instance = value;
+            }
+        }
+
+        /// <summary>
+        /// Speed is stored as a ushort and sent as two bytes, low byte first; values outside 0 to
+        /// 65535 wrap when cast.
+        /// </summary>
+        public int BumpSpeed
+        {
+            get
+            {
+                return NavigationViewModel.Instance.mixButtom.bump.speed1;
+            }
+            set
+            {
+                if (NavigationViewModel.Instance.mixButtom.bump.speed1 != value)
+                {
+                    NavigationViewModel.Instance.mixButtom.bump.speed1 = (ushort)value;
+                    newTaskID++;
+                }
+            }
+        }
+
+        public SolidColorBrush BumpColor
+        {
+            get
+            {
+                return new SolidColorBrush(System.Windows.Media.Color.FromRgb(
+                          NavigationViewModel.Instance.mixButtom.bump.r,
+                          NavigationViewModel.Instance.mixButtom.bump.g,
+                          NavigationViewModel.Instance.mixButtom.bump.b)
+                          );
+            }
+            set
+            {
+                // Colour changes are ignored while the page is closed, so bindings cannot change
+                // the stored colour after CLOSE.
+                if (IsEnabled)
+                {
+                    if ((NavigationViewModel.Instance.mixButtom.bump.r != value.Color.R) ||
+                        (NavigationViewModel.Instance.mixButtom.bump.g != value.Color.G) ||
+                        (NavigationViewModel.Instance.mixButtom.bump.b != value.Color.B))
+                    {
+                        NavigationViewModel.Instance.mixButtom.bump.r = value.Color.R;
+                        NavigationViewModel.Instance.mixButtom.bump.g = value.Color.G;
+                        NavigationViewModel.Instance.mixButtom.bump.b = value.Color.B;
+                        newTaskID++;
+                    }
+                }
+            }
+        }
+
+        public override void LoadedCmd_Execute(object parameter)
+        {
+            PageCmd.Execute(StrConvertEnum.MB_BUMP_OPEN); 
+        }
+        public byte IsCustomRGB
+        {
+            get
+            {
+                return NavigationViewModel.Instance.mixButtom.bump.isCustomRGB;
+            }
+            set
+            {
+                NavigationViewModel.Instance.mixButtom.bump.isCustomRGB = (byte)value;
+                newTaskID++;
+            }
+        }
+        public override bool PageCmd_CanExecute(object parameter)
+        {
+            return true;
+        }
+        public override void PageCmd_Execute(object parameter)
+        {
+            MB_BumpPageCmd cmd = (MB_BumpPageCmd)Enum.Parse(typeof(MB_BumpPageCmd), (string)parameter, true);
+
+            switch (cmd)
+            {
+                case MB_BumpPageCmd.OPEN:
+                    if (tPage == null) { PageThreadInit(30); }
+                    mre.Set();
+                    // Mode 0x0f must match the mode byte sent in PageThread_Proc.
+                    NavigationViewModel.Instance.MB_Mode = 0x0f;
+                    newTaskID++;
+                    IsEnabled = true;
+                    break;
+                case MB_BumpPageCmd.CLOSE:
+                    mre.Reset();
+                    IsEnabled = false;
+                    break;
+            }
+        }
+
+        public override void PageThread_Proc()
+        {
+            if (NavigationViewModel.Instance.conn_index != -1)
+            {
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 8;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 5;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = 0x0f;
+                // Bytes 3, 6 and 7 are not written and keep whatever the slot held before. Speed
+                // 513 is sent as 0x01 then 0x02.
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 4] = (byte)BumpSpeed;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 5] = (byte)(BumpSpeed >> 8);
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 8] = (byte)IsCustomRGB;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 9] = BumpColor.Color.R;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 10] = BumpColor.Color.G;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 11] = BumpColor.Color.B;
+                // Wraps the write slot at 512, so slot 511 is followed by slot 0.
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr++;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr %= 512;
+            }
+        }
+    }
+}

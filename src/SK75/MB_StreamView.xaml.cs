@@ -1,0 +1,27 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Data;
+
+namespace RenraDex.Keyboard.SK75 {
+    /// <summary>
+    /// The logic behind MB_StreamView page class.
+    /// </summary>
+    public partial class MB_StreamView : Page {
+        public MB_StreamView() {
+            InitializeComponent();
+            // Ties the picker's selected brush two-way to the stream view model's CustomRGB, so
+            // picking a colour writes it back at once rather than on focus loss.
+            cpStream.SetBinding(ColorControl.ColorControlPanel.SelectBrushProperty, new Binding() { Source = MB_StreamViewModel.Instance, Path = new PropertyPath(nameof(MB_StreamViewModel.Instance.CustomRGB)), Mode = BindingMode.TwoWay, UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged });
+            cpStream.SetBinding(ColorControl.ColorControlPanel.SelectBrushProperty, new Binding() { Source = MB_StreamViewModel.Instance, Path = new PropertyPath(nameof(MB_StreamViewModel.Instance.CustomRGB)), Mode = BindingMode.TwoWay, UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged });
+        }
+
+        /// <summary>
+        /// Fires once the 0.3 s fade-in started by Loaded finishes, so the parent page initialises
+        /// only after the page is fully visible.
+        /// </summary>
+        private void AnimationStoryboard_Completed(object sender, EventArgs e) {
+            MixButtomViewModel.Instance.PageCmd.Execute("init");
+        }
+    }
+}

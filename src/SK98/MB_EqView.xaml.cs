@@ -1,0 +1,34 @@
+using RenraDex.Ioc;
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using RenraDex.Type;
+
+namespace RenraDex.Keyboard.SK98
+{
+    /// <summary>
+    /// MB_EqView.xaml 的交互逻辑
+    /// </summary>
+    public partial class MB_EqView : Page
+    {
+        /// <summary>
+        /// 构造函数
+        /// </summary>
+        public MB_EqView()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// 页面退出动画完成响应函数
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void Storyboard_Completed_D(object sender, EventArgs e)
+        {
+            // Raised when this page's sbExit storyboard completes, so switching the host to the
+            // empty page waits until the exit animation ends.
+            MixButtomViewModel.Instance.PageCmd.Execute(EnumPage.PageNone);
+        }
+    }
+}

@@ -1,0 +1,34 @@
+using RenraDex.Ioc;
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using RenraDex.Type;
+
+namespace RenraDex.Keyboard.SK98
+{
+    /// <summary>
+    /// MB_GradientView.xaml 的交互逻辑
+    /// </summary>
+    public partial class MB_GradientView : Page
+    {
+        /// <summary>
+        /// 构造函数
+        /// </summary>
+        public MB_GradientView()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// 页面退出动画完成响应函数
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void Storyboard_Completed_D(object sender, EventArgs e)
+        {
+            // Wired to sbExit in the XAML, so MixButtomViewModel is told to show no page only
+            // after the exit animation finishes.
+            MixButtomViewModel.Instance.PageCmd.Execute(EnumPage.PageNone);
+        }
+    }
+}

@@ -1,0 +1,34 @@
+using RenraDex.Ioc;
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using RenraDex.Type;
+
+namespace RenraDex.Keyboard.SK98
+{
+    /// <summary>
+    /// MB_RippleView.xaml 的交互逻辑
+    /// </summary>
+    public partial class MB_RippleView : Page
+    {
+        /// <summary>
+        /// 构造函数
+        /// </summary>
+        public MB_RippleView()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// 页面退出动画完成响应函数
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void Storyboard_Completed_D(object sender, EventArgs e)
+        {
+            // Runs only on sbExit's Completed event, so the host moves to PageNone after the exit
+            // animation finishes rather than when it starts.
+            MixButtomViewModel.Instance.PageCmd.Execute(EnumPage.PageNone);
+        }
+    }
+}

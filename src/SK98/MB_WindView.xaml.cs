@@ -1,0 +1,34 @@
+using RenraDex.Ioc;
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using RenraDex.Type;
+
+namespace RenraDex.Keyboard.SK98
+{
+    /// <summary>
+    /// MB_WindView.xaml 的交互逻辑
+    /// </summary>
+    public partial class MB_WindView : Page
+    {
+        /// <summary>
+        /// 构造函数
+        /// </summary>
+        public MB_WindView()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// 页面退出动画完成响应函数
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void Storyboard_Completed_D(object sender, EventArgs e)
+        {
+            // Wired to sbExit in the XAML, so returning to the empty page waits until this page's
+            // exit animation has completed.
+            MixButtomViewModel.Instance.PageCmd.Execute(EnumPage.PageNone);
+        }
+    }
+}

@@ -1,0 +1,118 @@
+using RenraDex.Helpers;
+using RenraDex.Keyboard.U98;
+using RenraDex.MvvmHelpers;
+using System;
+using System.Windows;
+
+namespace RenraDex.Keyboard.U98
+{
+    /// <summary>
+    /// View model for the gradient lighting page; speed lives in the shared gradient settings, and
+    /// no colour is sent.
+    /// </summary>
+    public class MC_GradientViewModel : ViewModelBase
+    {
+        private static MC_GradientViewModel _instance;
+
+        /// <summary>
+        /// Created on first read without locking; the setter can replace the instance.
+        /// </summary>
+        public static MC_GradientViewModel Instance
+        {
+            get
+            {
+                if (_instance == null)
+                {
+                    _instance = new MC_GradientViewModel();
+                }
+                return _instance;
+            }
+            set
+            {
+                _instance = value;
+            }
+        }
+
+        /// <summary>
+		/// 渐变的速度滑块
+		/// </summary>
+		public int GradientSpeed
+        {
+            get
+            {
+                return NavigationViewModel.Instance.mixCircle.gradient.speed1;
+            }
+
+            set
+            {
+                if (NavigationViewModel.Instance.mixCircle.gradient.speed1 != value)
+                {
+                    // The ushort cast wraps values outside 0..65535, e.g. 65536 becomes 0.
+                    NavigationViewModel.Instance.mixCircle.gradient.speed1 = (ushort)value;
+
+                    // newTaskID is bumped only when the speed actually changes.
+                    newTaskID++;
+                }
+            }
+        }
+
+        public override void LoadedCmd_Execute(object parameter)
+        {
+            PageCmd.Execute(PageCmdOpenTimeout);
+        }
+
+        public override bool PageCmd_CanExecute(object parameter)
+        {
+            return true;
+        }
+        public override void PageCmd_Execute(object parameter)
+        {
+            // The parameter must be a command name string, any case, or Enum.Parse throws.
+            switch (((MC_GradientPageCmd)(Enum.Parse(typeof(MC_GradientPageCmd), (string)parameter, true))))
+            {
+                case MC_GradientPageCmd.CLOSE:
+                    // Pauses the loop without ending its thread.
+                    mre.Reset();
+                    IsEnabled = false;
+                    break;
+                case MC_GradientPageCmd.OPEN:
+                    // The loop thread is started once; later opens only signal it.
+                    if (tPage == null)
+                    {
+                        PageThreadInit(30);
+                    }
+
+                    mre.Set();
+                    // Opening always selects MODE_GRADIENT1_WBHY, whatever mode was in effect
+                    // before.
+                    NavigationViewModel.Instance.MC_Mode = (byte)gMode.MODE_GRADIENT1_WBHY;
+                    newTaskID++;
+                    IsEnabled = true;
+                    break;
+            }
+        }
+        public override void PageThread_Proc()
+        {
+            if (NavigationViewModel.Instance.conn_index != -1)
+            {
+                HidDataBuf sendData = NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf;
+
+                sendData.data[sendData.writeAddr, 0] = 0x08;
+                sendData.data[sendData.writeAddr, 1] = 0x0B;
+
+                // Unlike the other pages, the mode byte comes from the current MC_Mode, so a mode
+                // set elsewhere after opening is what gets sent.
+                sendData.data[sendData.writeAddr, 3] = (byte)NavigationViewModel.Instance.MC_Mode;
+                //速度
+                sendData.data[sendData.writeAddr, 4] = (byte)GradientSpeed;
+                // Speed goes little-endian into bytes 4 and 5, e.g. 300 gives 0x2C, 0x01.
+                sendData.data[sendData.writeAddr, 5] = (byte)(GradientSpeed >> 8);
+
+                sendData.writeAddr++;
+                // Wraps the write index within the 512-row ring.
+                sendData.writeAddr %= 512;
+            }
+        }
+
+    }
+}

@@ -1,0 +1,38 @@
+using System;
+using System.Windows.Controls;
+using System.Windows.Data;
+
+namespace RenraDex.Keyboard.U98
+{
+    public partial class ME_AreaView : Page
+    {
+        public ME_AreaView()
+        {
+            InitializeComponent();
+            // The check state and colour come from the MixEnterViewModel singleton, which the
+            // Custom and Single pages also use, so a colour picked here carries over to them.
+            tb.SetBinding(System.Windows.Controls.Primitives.ToggleButton.IsCheckedProperty, new Binding
+            {
+                Source = MixEnterViewModel.Instance,
+                Path = new System.Windows.PropertyPath(nameof(MixEnterViewModel.Instance.IsActived)),
+                Mode = BindingMode.TwoWay,
+                UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
+            });
+            cpArea.SetBinding(ColorControl.ColorControlPanel.SelectBrushProperty, new Binding
+            {
+                Source = MixEnterViewModel.Instance,
+                Path = new System.Windows.PropertyPath(nameof(MixEnterViewModel.Instance.CurrentColor)),
+                Mode = BindingMode.TwoWay,
+                UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
+            });
+        }
+        /// <summary>
+        /// Fires when storyboard sb1 ends. "Back" must match a command name that PageCmd_Execute
+        /// recognises.
+        /// </summary>
+        private void sb1_Completed(object sender, EventArgs e)
+        {
+            MixEnterViewModel.Instance.PageCmd_Execute("Back");
+        }
+    }
+}

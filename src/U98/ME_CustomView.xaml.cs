@@ -1,0 +1,38 @@
+using System;
+using System.Windows.Controls;
+using System.Windows.Data;
+
+namespace RenraDex.Keyboard.U98
+{
+    public partial class ME_CustomView : Page
+    {
+        public ME_CustomView()
+        {
+            InitializeComponent();
+            tb.SetBinding(System.Windows.Controls.Primitives.ToggleButton.IsCheckedProperty, new Binding
+            {
+                Source = MixEnterViewModel.Instance,
+                Path = new System.Windows.PropertyPath(nameof(MixEnterViewModel.Instance.IsActived)),
+                Mode = BindingMode.TwoWay,
+                UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
+            });
+            // TwoWay keeps the panel's brush and CurrentColor as one value. The Area and Single
+            // pages bind the same property, so switching pages keeps the chosen colour.
+            cpCustom.SetBinding(ColorControl.ColorControlPanel.SelectBrushProperty, new Binding
+            {
+                Source = MixEnterViewModel.Instance,
+                Path = new System.Windows.PropertyPath(nameof(MixEnterViewModel.Instance.CurrentColor)),
+                Mode = BindingMode.TwoWay,
+                UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
+            });
+        }
+        /// <summary>
+        /// Leaves this page only after storyboard sb1 has finished, so the "Back" command does not
+        /// cut the animation short.
+        /// </summary>
+        private void sb1_Completed(object sender, EventArgs e)
+        {
+            MixEnterViewModel.Instance.PageCmd_Execute("Back");
+        }
+    }
+}

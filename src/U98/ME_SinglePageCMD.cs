@@ -1,0 +1,13 @@
+namespace RenraDex.Keyboard.U98
+{
+	public enum ME_SinglePageCMD
+	{
+		/// <summary>
+		/// OPEN 16 and CLOSE 31 follow the shared page-command pattern.
+		/// </summary>
+		OPEN = 16,             //!< 打开
+		SAVE = 17,             //!< 保存
+		CANCEL = 18,           //!< 取消
+		CLOSE = 31             //!< 关闭
+	};
+}

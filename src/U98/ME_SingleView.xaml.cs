@@ -1,0 +1,38 @@
+using System;
+using System.Windows.Controls;
+using System.Windows.Data;
+
+namespace RenraDex.Keyboard.U98
+{
+    public partial class ME_SingleView : Page
+    {
+        public ME_SingleView()
+        {
+            InitializeComponent();
+            // IsActived is shared with the Area and Custom pages, so toggling here changes their
+            // check boxes too.
+            tb.SetBinding(System.Windows.Controls.Primitives.ToggleButton.IsCheckedProperty, new Binding
+            {
+                Source = MixEnterViewModel.Instance,
+                Path = new System.Windows.PropertyPath(nameof(MixEnterViewModel.Instance.IsActived)),
+                Mode = BindingMode.TwoWay,
+                UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
+            });
+            cpSingle.SetBinding(ColorControl.ColorControlPanel.SelectBrushProperty, new Binding
+            {
+                Source = MixEnterViewModel.Instance,
+                Path = new System.Windows.PropertyPath(nameof(MixEnterViewModel.Instance.CurrentColor)),
+                Mode = BindingMode.TwoWay,
+                UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
+            });
+        }
+        /// <summary>
+        /// Runs "Back" once sb1 completes. The command is a plain string, so the compiler does not
+        /// check that it matches what the view model expects.
+        /// </summary>
+        private void sb1_Completed(object sender, EventArgs e)
+        {
+            MixEnterViewModel.Instance.PageCmd_Execute("Back");
+        }
+    }
+}

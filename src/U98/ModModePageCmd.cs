@@ -1,0 +1,13 @@
+namespace RenraDex.Keyboard.U98
+{
+	public enum ModModePageCmd
+	{
+		/// <summary>
+		/// OPEN 16 and CLOSE 31 follow the shared page-command pattern.
+		/// </summary>
+		OPEN = 16,                    //!< 打开自定义模式 - 键值
+		SAVE = 17,                    //!< 保存
+		CANCEL = 18,                  //!< 取消
+		CLOSE = 31                    //!< 关闭页面
+	}
+}

@@ -1,0 +1,28 @@
+using System;
+using System.Diagnostics.CodeAnalysis;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+
+namespace RenraDex.Keyboard.XKL68
+{
+    /// <summary>
+    /// CBKMediaView.xaml 的交互逻辑
+    /// </summary>
+    public partial class CBKMediaView : Page
+    {
+        public CBKMediaView()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// Runs when the sbMedia storyboard ends. It returns the combo-key view model to its home
+        /// page via APP_HM.
+        /// </summary>
+        private void Storyboard_Completed(object sender, EventArgs e)
+        {
+            ComboKeyProgViewModel.Instance.PageCmd_Execute("APP_HM");
+        }
+    }
+}

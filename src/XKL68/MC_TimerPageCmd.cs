@@ -1,0 +1,11 @@
+namespace RenraDex.Keyboard.XKL68
+{
+    /// <summary>
+    /// OPEN and CLOSE use the values shared by all simple lighting effect pages.
+    /// </summary>
+    public enum MC_TimerPageCmd : int
+    {
+        OPEN = 16,
+        CLOSE = 31,
+    }
+}

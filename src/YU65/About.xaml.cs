@@ -1,0 +1,28 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using RenraDex.SRC;
+using static RenraDex.Keyboard.YU65.NavigationViewModel;
+
+namespace RenraDex.Keyboard.YU65
+{
+    /// <summary>
+    /// About.xaml 的交互逻辑
+    /// </summary>
+    public partial class About : Page
+    {
+        public About()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// The grid routes left presses here during tunnelling, before its child boxes receive
+        /// them.
+        /// </summary>
+        private void Gd_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+
+        }
+    }
+}
