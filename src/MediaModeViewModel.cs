@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Input;
 using System.Windows;
-using RenraDex.Keyboard.UserControls;
 
 namespace RenraDex.Keyboard
 {

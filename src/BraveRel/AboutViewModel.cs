@@ -3,7 +3,6 @@ using System.Threading;
 using System.Windows;
 using System.Xml.Serialization;
 using RenraDex.Helpers;
-using RenraDex.Usb;
 
 namespace RenraDex.Keyboard.BraveRel
 {

@@ -1,5 +1,4 @@
 using RenraDex.Keyboard.FENVAVO_PRO;
-using RenraDex.Keyboard.Properties;
 using System;
 using System.Windows;
 using System.Windows.Controls;

@@ -1,5 +1,4 @@
 using RenraDex.Keyboard.FENVAVO_PRO;
-using RenraDex.Keyboard.MouseSpeed;
 using System;
 using System.Windows.Input;
 

@@ -4,10 +4,7 @@ using System.Management;
 using System.Windows;
 using System.Windows.Input;
 using RenraDex.Helpers;
-using RenraDex.Models;
 using System.Windows.Threading;
-using RenraDex.Views;
-using RenraDex.Views.Controls;
 using System.Security.Cryptography;
 
 namespace RenraDex.Keyboard.BraveRel_Max

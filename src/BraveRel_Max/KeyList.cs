@@ -1,5 +1,4 @@
 using System;
-using Messages;
 
 namespace RenraDex.Keyboard.BraveRel_Max;
 

@@ -1,5 +1,3 @@
-using RenraDex.Keyboard.START;
-using RenraDex.UsbDevice;
 using System;
 
 namespace RenraDex.Keyboard.FENVAVO_PRO

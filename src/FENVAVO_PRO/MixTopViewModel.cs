@@ -1,11 +1,8 @@
 using System;
 using System.Windows;
 using RenraDex.UserControl;
-using RenraDex.Keyboard.START;
 using System.Windows.Media;
 using System.IO;
-using RenraDex.UsbDevice;
-using RenraDex.Keyboard.SPEED.FIVE_PLUS.ENTER_EXIT_MOTION.GIF;
 using System.Windows.Controls;
 using System.Windows.Data;
 

@@ -8,9 +8,6 @@ namespace RenraDex.Keyboard.FENVAVO_PRO {
 	using RenraDex;
 	using RenraDex.LightSync;
 	using USBLib;
-	using USBLib.GD_HID;
-	using USBLib.GD_KEY_CMD;
-	using USBLib.GD_MUSIC;
 	using Helpers;
 
 	public class NavigationViewModel : ViewModelBase {

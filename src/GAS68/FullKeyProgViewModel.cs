@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 
-using RenraDex.Hid;
 using RenraDex.Helpers;
 using RenraDex.UserControl;
 

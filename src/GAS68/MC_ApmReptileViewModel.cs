@@ -1,4 +1,3 @@
-using RenraDex.Models;
 using System;
 using System.Runtime.Serialization.Formatters.Binary;
 using RenraDex.Helpers;

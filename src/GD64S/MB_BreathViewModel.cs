@@ -1,11 +1,9 @@
 using System;
-using RenraDex.Service;
 using RenraDex.Helpers;
 using System.Windows;
 using System.Windows.Media;
 using System.Windows.Controls;
 using Microsoft.Win32;
-using RenraDex.IO;
 
 namespace RenraDex.Keyboard.GD64S
 {

@@ -1,11 +1,9 @@
 using System;
-using RenraDex.Service;
 using System.Windows;
 using System.Windows.Input;
 using System.Threading;
 using System.Diagnostics;
 using RenraDex.Helpers;
-using RenraDex.IO;
 
 namespace RenraDex.Keyboard.GD64S
 {

@@ -1,10 +1,8 @@
 using System;
-using RenraDex.Service;
 using RenraDex.Helpers;
 using System.Windows;
 using System.Windows.Controls;
 using Microsoft.Win32;
-using RenraDex.IO;
 
 namespace RenraDex.Keyboard.GD64S
 {

@@ -1,14 +1,10 @@
 using RenraDex.Helpers;
-using RenraDex.Model;
-using RenraDex.ViewModel;
 using Microsoft.Win32;
 using System;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Controls;
-using RenraDex.View;
 using System.Web;
-using RenraDex.Messaging;
 
 namespace RenraDex.Keyboard.GD64S
 {

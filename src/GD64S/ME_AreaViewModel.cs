@@ -1,5 +1,3 @@
-using RenraDex.Model;
-using RenraDex.Model.Enums;
 using RenraDex.UserControl;
 using System;
 

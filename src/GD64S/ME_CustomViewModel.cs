@@ -1,5 +1,4 @@
 using RenraDex.Keyboard.GD64S;
-using RenraDex.Keyboard.LED.Kh2016;
 using System;
 using System.Collections.ObjectModel;
 using System.Windows;

@@ -1,7 +1,6 @@
 using System.Runtime.Serialization.Formatters;
 using System.Windows;
 using System.Windows.Interop;
-using RenraDex.Properties;
 
 namespace RenraDex.Keyboard.GD64S
 {

@@ -1,6 +1,5 @@
 namespace RenraDex.Keyboard.GD64SE
 {
-    using RenraDex.Keyboard.K46;
     using System;
     using System.Windows;
 

@@ -1,6 +1,5 @@
 using System;
 
-using RenraDex.KeyboardDefinition;
 
 namespace RenraDex.Keyboard.GD64SE
 {

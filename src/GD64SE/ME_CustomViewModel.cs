@@ -1,7 +1,4 @@
 using RenraDex.Helpers;
-using RenraDex.Keyboard.GD64SE.HID;
-using RenraDex.MVVMTest;
-using RenraDex.View;
 using System;
 using System.Collections.ObjectModel;
 using System.Windows;

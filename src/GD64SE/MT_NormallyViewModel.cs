@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 
 using Helpers;
-using RenraDex.UserControl;
 
 namespace RenraDex.Keyboard.GD64SE
 {

@@ -1,6 +1,5 @@
 using RenraDex;
 using RenraDex.Keyboard.M75F;
-using RenraDex.Localize;
 using System;
 using System.Globalization;
 using System.Windows;

@@ -1,4 +1,3 @@
-using RenraDex.Messages;
 using System;
 using System.Windows;
 using System.Windows.Media;

@@ -1,5 +1,3 @@
-using RenraDex.Messages;
-using Microsoft.Win32.TaskScheduler;
 using System;
 using System.Windows;
 using System.Windows.Media;

@@ -1,5 +1,4 @@
 using RenraDex.Helpers;
-using RenraDex.Keyboard.Model;
 using System;
 using System.Windows.Media;
 

@@ -1,4 +1,3 @@
-using RenraDex.UserControl;
 using System;
 using System.Windows;
 using System.Windows.Controls;

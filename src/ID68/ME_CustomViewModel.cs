@@ -54,7 +54,7 @@ namespace RenraDex.Keyboard.ID68
             set
             {
                 _ProgList = value;
-                RaisePropertyChanged(m => m.ProgList);
+                RaisePropertyChanged(nameof(ProgList));
             }
         }
 
@@ -72,7 +72,7 @@ namespace RenraDex.Keyboard.ID68
                 {
                     RollDelay = 30;
                 }
-                RaisePropertyChanged(m => m.IsRoll);
+                RaisePropertyChanged(nameof(IsRoll));
             }
         }
 
@@ -87,7 +87,7 @@ namespace RenraDex.Keyboard.ID68
                 // UInt32. Setting a larger value throws OverflowException, and the old value is
                 // kept.
                 _RollDelay = Convert.ToUInt16(value);
-                RaisePropertyChanged(m => m.RollDelay);
+                RaisePropertyChanged(nameof(RollDelay));
             }
         }
 
@@ -99,7 +99,7 @@ namespace RenraDex.Keyboard.ID68
             set
             {
                 _IsRightOpen = value;
-                RaisePropertyChanged(m => m.IsRightOpen);
+                RaisePropertyChanged(nameof(IsRightOpen));
             }
         }
 		
@@ -111,7 +111,7 @@ namespace RenraDex.Keyboard.ID68
             set
             {
                 _TotalDelay = value;
-                RaisePropertyChanged(m => m.TotalDelay);
+                RaisePropertyChanged(nameof(TotalDelay));
             }
         }
 
@@ -123,7 +123,7 @@ namespace RenraDex.Keyboard.ID68
             set
             {
                 _IsTipShow = value;
-                RaisePropertyChanged(m => m.IsTipShow);
+                RaisePropertyChanged(nameof(IsTipShow));
             }
         }
 
@@ -135,7 +135,7 @@ namespace RenraDex.Keyboard.ID68
             set
             {
                 _ProgFullTipShow = value;
-                RaisePropertyChanged(m => m.ProgFullTipShow);
+                RaisePropertyChanged(nameof(ProgFullTipShow));
             }
         }
 
@@ -229,7 +229,7 @@ namespace RenraDex.Keyboard.ID68
                         ProgFullTipShow = false;
                     }
 
-                    RaisePropertyChanged(m => m.IsRecording);
+                    RaisePropertyChanged(nameof(IsRecording));
                 }
             }
         }

@@ -1,17 +1,4 @@
-using RenraDex.Keyboard.Model;
-using RenraDex.LightingModule.Model;
-using RenraDex.Macros;
-using RenraDex.Macros.Class;
-using RenraDex.MarcosModel;
-using RenraDex.Mouse.Model;
-using RenraDex.Mouse.ViewModel;
-using RenraDex.System_.Helpers;
-using RenraDex.Systems.Models;
-using RenraDex.Systems.Models.KeyModel;
 using System;
-using RenraDex.Model;
-using RenraDex.Keyboard.ViewModel.Model;
-using RenraDex.Keyboard.ViewModel.ShortCutKey;
 
 namespace RenraDex.Keyboard.ID68
 {

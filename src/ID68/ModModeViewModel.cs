@@ -511,8 +511,8 @@ namespace RenraDex.Keyboard.ID68
       if (flag)
       {
         // EnabledLevel is lowered by one for each save.
-        int num = RenraDex.Keyboard.ID68.MainWindowViewModel.Instance.EnabledLevel - 1;
-        RenraDex.Keyboard.ID68.MainWindowViewModel.Instance.EnabledLevel = num;
+        int num = RenraDex.MainWindowViewModel.Instance.EnabledLevel - 1;
+        RenraDex.MainWindowViewModel.Instance.EnabledLevel = num;
         RenraDex.Keyboard.ID68.FullKeyProgViewModel.Instance.Key_ProgReset(RenraDex.Keyboard.ID68.FullKeyProgViewModel.Instance.curPhyRow, RenraDex.Keyboard.ID68.FullKeyProgViewModel.Instance.curPhyCol);
         RenraDex.Keyboard.ID68.FullKeyProgViewModel.Instance.Key_MediaReset(RenraDex.Keyboard.ID68.FullKeyProgViewModel.Instance.curPhyRow, RenraDex.Keyboard.ID68.FullKeyProgViewModel.Instance.curPhyCol);
         bool isHot = this.IsHot;

@@ -1,13 +1,9 @@
-using RenraDex.Command;
-using RenraDex.Configurations;
-using RenraDex.Devices.Dongle.Command;
 using System;
 using System.Security.Cryptography;
 using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
-using RenraDex.Default.Lang;
 using System.Windows.Forms;
 using static RenraDex.Command.Command_CCHID;
 using System.Windows.Media.Animation;

@@ -1,4 +1,3 @@
-using RenraDex.CreateMacroDialog;
 using RenraDex.Helpers;
 using System;
 using System.Windows;

@@ -4,7 +4,6 @@ using RenraDex.Keyboard;
 using RenraDex.Helpers;
 using System.Windows;
 using RenraDex;
-using RenraDex.USBKeyboard;
 
 namespace RenraDex.Keyboard.IFD68
 {

@@ -8,7 +8,6 @@ namespace RenraDex.Keyboard.IFD68
     using System.Windows.Input;
     using System.Windows.Media;
 
-    using Www.fentarel.Shared.Utils;
     /// <summary>
     /// View model for the breathing effect page; its properties read and write the shared breath
     /// settings held by NavigationViewModel, so every instance sees the same values.

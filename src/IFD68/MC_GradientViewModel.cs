@@ -7,7 +7,6 @@ namespace RenraDex.Keyboard.IFD68
     using System.Windows.Controls;
     using System.Windows.Input;
 
-    using Www.fentarel.Shared.Utils;
     /// <summary>
     /// View model for the gradient effect page, backed by the shared gradient settings in
     /// NavigationViewModel.

@@ -8,7 +8,6 @@ namespace RenraDex.Keyboard.IFD68
     using System.Windows.Input;
     using System.Windows.Media;
 
-    using Www.fentarel.Shared.Utils;
     /// <summary>
     /// View model for the steady light page, backed by the shared normally settings in
     /// NavigationViewModel.

@@ -1,5 +1,4 @@
 using RenraDex.Common;
-using RenraDex.HidApi;
 using System;
 using System.Windows;
 using System.Windows.Controls;

@@ -8,7 +8,6 @@ namespace RenraDex.Keyboard.IFD68
     using System.Windows.Controls.Primitives;
     using System.Windows.Input;
 
-    using Www.fentarel.Shared.Utils;
 
     /// <summary>
     /// Parent page that switches between effect pages and closes the active one when leaving.

@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Controls;
-using RenraDex.Keyboard.SN32F280B;
 using RenraDex.UserControl;
 
 namespace RenraDex.Keyboard.IFD68

@@ -7,7 +7,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.IO;
 using System.Windows.Data;
-using RenraDex.HidApi;
 using System.Runtime.Remoting.Messaging;
 
 namespace RenraDex.Keyboard.IFD68

@@ -6,14 +6,8 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Threading;
-using RenraDex.Keyboard.Model;
-using RenraDex.Mouse.Model_owen;
-using RenraDex.Keyboard.UsageData;
 using RenraDex.Helpers;
-using RenraDex.Keyboard.Common;
-using RenraDex.Keyboard.HidHelper;
 using System.IO.MemoryMappedFiles;
-using RenraDex.Connection;
 
 namespace RenraDex.Keyboard.IFDNL68
 {

@@ -5,13 +5,8 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Threading;
-using RenraDex.Keyboard.Model;
-using RenraDex.Mouse.Model_owen;
-using RenraDex.Keyboard.UsageData;
 using RenraDex.Helpers;
-using RenraDex.Keyboard.HidHelper;
 using System.Threading;
-using RenraDex.Keyboard.Common;
 
 namespace RenraDex.Keyboard.IFDNL68
 {

@@ -1,15 +1,7 @@
 using Helpers;
-using RenraDex.IF;
 using System;
 using System.Runtime.Serialization.Formatters.Binary;
-using Command;
-using RenraDex.Drivers;
 using System.Windows;
-using razerudp.Util;
-using razerudp;
-using RenraDex.Protocol.RAZER.RAZER_BASE;
-using RenraDex.Keyboard.IFDNL68.Model;
-using RenraDex.Protocol.TEST.TEST_BASE;
 
 namespace RenraDex.Keyboard.IFDNL68
 {

@@ -1,5 +1,3 @@
-using RenraDex.Models;
-using RenraDex.Serial;
 using RenraDex.UserControl;
 using Helpers;
 using System;
@@ -8,7 +6,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Microsoft.Win32;
 using System.Windows.Ink;
-using UsbPPTime.USBHelpers;
 
 namespace RenraDex.Keyboard.IFDNL68
 {

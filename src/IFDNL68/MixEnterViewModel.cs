@@ -1,4 +1,3 @@
-using RenraDex.Models;
 using RenraDex.UserControl;
 using Helpers;
 using System;

@@ -4,7 +4,6 @@ using System.Windows;
 using Helpers;
 using System.Security.Cryptography;
 using System.Management;
-using Microsoft.Win32.TaskScheduler;
 using System.Windows.Media.Animation;
 
 namespace InternalStub

@@ -7,7 +7,6 @@ namespace RenraDex.Keyboard.LT64
     using System.Windows.Controls;
     using System.Windows.Input;
     using Helpers;
-    using UserControl;
 
     public class CBKProgViewModel : ViewModelBase
     {

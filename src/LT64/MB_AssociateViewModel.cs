@@ -1,7 +1,3 @@
-using RenraDex.Keyboard.Core937;
-using RenraDex.Keyboard.LT64.Core937;
-using RenraDex.Properties;
-using Microsoft.Win32.TaskScheduler;
 using System;
 using System.Collections.ObjectModel;
 using System.IO;

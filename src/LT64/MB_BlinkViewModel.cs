@@ -1,4 +1,3 @@
-using RenraDex.Keyboard.LT64.Core937;
 using System;
 using System.Windows;
 using System.Windows.Controls;

@@ -1,5 +1,4 @@
 using RenraDex.Helpers;
-using Microsoft.Win32.TaskScheduler;
 using System;
 
 namespace RenraDex.Keyboard.LT64

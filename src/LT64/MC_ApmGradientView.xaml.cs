@@ -4,7 +4,6 @@ namespace RenraDex.Keyboard.LT64
     using System.Windows.Controls;
     using System.Windows.Media.Animation;
     using RenraDex.Keyboard.LT64;
-    using Messages;
     
     
     /// <summary>

@@ -3,7 +3,6 @@ namespace RenraDex.Keyboard.LT64
     using System.Windows.Controls;
     using System.Windows.Data;
     using System.Windows.Media.Animation;
-    using Messages;
     
     
     /// <summary>

@@ -1,8 +1,6 @@
 using DriverCommon;
 using DriverCommon.Device;
 using DriverCommon.Info;
-using DriverCommon.Language;
-using DriverCommon.ViewModel;
 using Helpers;
 using System;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Controls;
 using static RenraDex.Helpers.QMKConstants;
-using static RenraDex.Helpers.SubRelayCommand;
 using RenraDex.Helpers;
 
 namespace RenraDex.Keyboard.LT64

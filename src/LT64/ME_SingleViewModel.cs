@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Input;
 using Helpers;
-using RenraDex.Keyboard.LT64.Model;
 
 namespace RenraDex.Keyboard.LT64
 {

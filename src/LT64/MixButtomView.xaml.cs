@@ -1,10 +1,8 @@
 namespace RenraDex.Keyboard.LT64
 {
     using System.Windows.Controls;
-    using RenraDex.Keyboard.LT64.Helpers;
     using System.Windows.Data;
     using System.Windows.Navigation;
-    using Messages;
     
     
     /// <summary>

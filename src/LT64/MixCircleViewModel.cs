@@ -2,7 +2,6 @@ using System;
 using System.Windows.Controls;
 using RenraDex.Keyboard.LT64;
 using RenraDex.Linkage;
-using static RenraDex.Helpers.SubRelayCommand;
 using RenraDex.Helpers;
 using System.Windows;
 using static RenraDex.Helpers.QMKConstants;

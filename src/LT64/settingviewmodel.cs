@@ -1,4 +1,3 @@
-using RenraDex.Keyboards.Main;
 using System;
 
 namespace RenraDex.Keyboard.LT64

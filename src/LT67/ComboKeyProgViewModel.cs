@@ -1,6 +1,4 @@
 using RenraDex.Helpers;
-using RenraDex.Properties;
-using RenraDex.UserControl;
 using Microsoft.Win32;
 using MlaiFgCV25W8mjFowGM;
 using System;

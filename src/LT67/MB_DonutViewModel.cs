@@ -1,7 +1,6 @@
 using RenraDex.Helpers;
 using System;
 using System.Windows;
-using RenraDex.Model;
 
 namespace RenraDex.Keyboard.LT67
 {

@@ -2,7 +2,6 @@ using RenraDex.Helpers;
 using System;
 using System.Threading;
 using System.Windows;
-using RenraDex.Model;
 using System.Diagnostics;
 
 namespace RenraDex.Keyboard.LT67

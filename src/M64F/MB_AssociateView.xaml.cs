@@ -1,4 +1,3 @@
-using RenraDex.Device;
 using RenraDex.Helpers;
 using Microsoft.Win32;
 using System;

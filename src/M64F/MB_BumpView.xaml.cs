@@ -1,4 +1,3 @@
-using RenraDex.Device;
 using RenraDex.Helpers;
 using System;
 using System.Windows;

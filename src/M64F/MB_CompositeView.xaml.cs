@@ -1,6 +1,4 @@
-using RenraDex.Device;
 using RenraDex.Helpers;
-using RenraDex.Keyboard.M64F.CustomKey;
 using Microsoft.Win32;
 using System;
 using System.Timers;

@@ -1,7 +1,3 @@
-using RenraDex.Domain;
-using RenraDex.Helpers.Commands;
-using RenraDex.ViewModels.Mouse;
-using RenraDex.Views;
 using System;
 using System.Windows.Input;
 using System.Windows.Media;

@@ -1,5 +1,3 @@
-using RenraDex.Domain;
-using RenraDex.Helpers.Commands;
 using System;
 using System.Windows.Input;
 namespace RenraDex.Keyboard.M64F

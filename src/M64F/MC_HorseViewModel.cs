@@ -1,9 +1,6 @@
 using RenraDex;
 using RenraDex.Helpers;
 using RenraDex.Keyboard;
-using RenraDex.Keyboard.M61;
-using RenraDex.Notification;
-using RenraDex.TypeProcess;
 using Microsoft.Win32;
 using System;
 using System.Collections.Concurrent;

@@ -1,4 +1,3 @@
-using RenraDex.IO;
 using RenraDex.Keyboard.M64F;
 using RenraDex.Util;
 using System;

@@ -2,7 +2,6 @@ using System;
 using System.Windows.Media;
 using System.Windows;
 using RenraDex.UserControl;
-using MlaiFgCV25W8mjFowGM;
 
 namespace RenraDex.Keyboard.M64F
 {

@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using RenraDex.Helpers;
 using System.Windows.Media;
-using RenraDex.Events;
 
 namespace RenraDex.Keyboard.M75F {
     /// <summary>

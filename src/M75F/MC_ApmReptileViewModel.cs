@@ -6,7 +6,6 @@ using System.Windows.Automation;
 using System.Windows;
 using System.Windows.Media.Animation;
 using System.Windows.Input;
-using RenraDex.Logic;
 
 namespace RenraDex.Keyboard.M75F
 {

@@ -50,7 +50,7 @@ namespace RenraDex.Keyboard.M75F
                 if (NavigationViewModel.Instance.mixWheel.gradient.speed1 != value)
                 {
                     NavigationViewModel.Instance.mixWheel.gradient.speed1 = (byte)value;
-                    ViewModelBase.newTaskID++;
+                    newTaskID++;
                     return;
                 }
             }
@@ -88,7 +88,7 @@ namespace RenraDex.Keyboard.M75F
                         // Marks gradient (2) as the active mode. PageThread_Proc also sends this
                         // value as byte 3.
                         NavigationViewModel.Instance.MW_Light_Mode = 2;
-                        ViewModelBase.newTaskID++;
+                        newTaskID++;
                         this.IsEnabled = true;
                         return;
                     }

@@ -53,7 +53,7 @@ namespace RenraDex.Keyboard.M75F
                     NavigationViewModel.Instance.mixWheel.normally.r = value.Color.R;
                     NavigationViewModel.Instance.mixWheel.normally.g = value.Color.G;
                     NavigationViewModel.Instance.mixWheel.normally.b = value.Color.B;
-                    ViewModelBase.newTaskID++;
+                    newTaskID++;
                     // Runs after the new colour is stored, so the custom command sees the updated
                     // r, g and b.
                     this.IsCustomCmd_Execute("NormallyIsCustomCmd");
@@ -74,7 +74,7 @@ namespace RenraDex.Keyboard.M75F
             set
             {
                 NavigationViewModel.Instance.mixWheel.normally.isCustomRGB = value;
-                ViewModelBase.newTaskID++;
+                newTaskID++;
             }
         }
 
@@ -107,7 +107,7 @@ namespace RenraDex.Keyboard.M75F
                         // Marks static colour (5) as the active mode. The same value is hard-coded
                         // into byte 3 of the packet.
                         NavigationViewModel.Instance.MW_Light_Mode = 5;
-                        ViewModelBase.newTaskID++;
+                        newTaskID++;
                         this.IsEnabled = true;
                         return;
                     }

@@ -53,7 +53,7 @@ namespace RenraDex.Keyboard.M75F
                     NavigationViewModel.Instance.mixWheel.rotate.r = value.Color.R;
                     NavigationViewModel.Instance.mixWheel.rotate.g = value.Color.G;
                     NavigationViewModel.Instance.mixWheel.rotate.b = value.Color.B;
-                    ViewModelBase.newTaskID++;
+                    newTaskID++;
                     // Runs after r, g and b are stored, so the custom command sees the new colour.
                     this.IsCustomCmd_Execute("RotateIsCustomCmd");
                     return;
@@ -73,7 +73,7 @@ namespace RenraDex.Keyboard.M75F
             set
             {
                 NavigationViewModel.Instance.mixWheel.rotate.isCustomRGB = value;
-                ViewModelBase.newTaskID++;
+                newTaskID++;
             }
         }
 
@@ -104,7 +104,7 @@ namespace RenraDex.Keyboard.M75F
                         }
                         this.mre.Set();
                         // Opening this page leaves NavigationViewModel.MW_Light_Mode as it was.
-                        ViewModelBase.newTaskID++;
+                        newTaskID++;
                         this.IsEnabled = true;
                         return;
                     }

@@ -47,7 +47,7 @@ namespace RenraDex.Keyboard.M75F
                 if (NavigationViewModel.Instance.mixWheel.star.speed1 != value)
                 {
                     NavigationViewModel.Instance.mixWheel.star.speed1 = (byte)value;
-                    ViewModelBase.newTaskID++;
+                    newTaskID++;
                     return;
                 }
             }
@@ -83,7 +83,7 @@ namespace RenraDex.Keyboard.M75F
                         // Marks star (4) as the active mode. The same value is hard-coded into
                         // byte 3 of the packet.
                         NavigationViewModel.Instance.MW_Light_Mode = 4;
-                        ViewModelBase.newTaskID++;
+                        newTaskID++;
                         this.IsEnabled = true;
                         return;
                     }

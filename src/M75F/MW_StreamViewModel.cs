@@ -48,7 +48,7 @@ namespace RenraDex.Keyboard.M75F
                 if (NavigationViewModel.Instance.mixWheel.stream.speed1 != value)
                 {
                     NavigationViewModel.Instance.mixWheel.stream.speed1 = (byte)value;
-                    ViewModelBase.newTaskID++;
+                    newTaskID++;
                     return;
                 }
             }
@@ -84,7 +84,7 @@ namespace RenraDex.Keyboard.M75F
                         // Marks stream (3) as the active mode. Byte 3 of the packet carries the
                         // same value.
                         NavigationViewModel.Instance.MW_Light_Mode = 3;
-                        ViewModelBase.newTaskID++;
+                        newTaskID++;
                         this.IsEnabled = true;
                         return;
                     }

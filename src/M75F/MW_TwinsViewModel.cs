@@ -49,7 +49,7 @@ namespace RenraDex.Keyboard.M75F
                 if (NavigationViewModel.Instance.mixWheel.twins.speed1 != value)
                 {
                     NavigationViewModel.Instance.mixWheel.twins.speed1 = (byte)value;
-                    ViewModelBase.newTaskID++;
+                    newTaskID++;
                     return;
                 }
             }
@@ -73,7 +73,7 @@ namespace RenraDex.Keyboard.M75F
                     NavigationViewModel.Instance.mixWheel.twins.r = value.Color.R;
                     NavigationViewModel.Instance.mixWheel.twins.g = value.Color.G;
                     NavigationViewModel.Instance.mixWheel.twins.b = value.Color.B;
-                    ViewModelBase.newTaskID++;
+                    newTaskID++;
                     return;
                 }
             }
@@ -91,7 +91,7 @@ namespace RenraDex.Keyboard.M75F
             set
             {
                 NavigationViewModel.Instance.mixWheel.twins.isCustomRGB = value;
-                ViewModelBase.newTaskID++;
+                newTaskID++;
             }
         }
 
@@ -124,7 +124,7 @@ namespace RenraDex.Keyboard.M75F
                         // Marks twins (8) as the active mode. The same value is fixed into byte 3
                         // of the packet.
                         NavigationViewModel.Instance.MW_Light_Mode = 8;
-                        ViewModelBase.newTaskID++;
+                        newTaskID++;
                         this.IsEnabled = true;
                         return;
                     }

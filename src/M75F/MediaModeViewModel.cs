@@ -1,4 +1,3 @@
-using RenraDex.BassAudio;
 using RenraDex.Helpers;
 using Microsoft.Win32;
 using System;

@@ -5,7 +5,6 @@ using System.Windows.Media;
 using RenraDex.UserControl;
 using RenraDex.Helpers;
 using Microsoft.Win32;
-using RenraDex.Converts;
 
 namespace RenraDex.Keyboard.M75F
 {

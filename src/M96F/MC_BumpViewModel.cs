@@ -1,5 +1,3 @@
-using RenraDex.Keyboard.Property;
-using RenraDex.Models;
 using System.Windows.Media;
 
 namespace RenraDex.Keyboard.M96F

@@ -1,8 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Input;
-using GalaSoft.MvvmLight.Command;
-using RenraDex.Tools;
 
 namespace RenraDex.Keyboard.M96F
 {

@@ -1,5 +1,4 @@
 using RenraDex.Helpers;
-using RenraDex.Keyboard.Shared;
 using System;
 
 namespace RenraDex.Keyboard.M96F

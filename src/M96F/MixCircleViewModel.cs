@@ -1,10 +1,6 @@
 using System;
 using System.Windows;
-using GalaSoft.MvvmLight.Command;
-using RenraDex.Tools;
 using System.Windows.Input;
-using KeyboardControl;
-using WindowsInput;
 using System.Timers;
 
 namespace RenraDex.Keyboard.M96F

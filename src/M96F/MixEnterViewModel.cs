@@ -7,7 +7,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using Helpers;
 using System.Management;
-using RenraDex.BLL;
 using Microsoft.Win32;
 using System.IO.Ports;
 using RenraDex.UserControl;

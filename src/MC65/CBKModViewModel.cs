@@ -5,8 +5,6 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Threading;
 using RenraDex;
-using RenraDex.Commands;
-using RenraDex.Structures;
 using static RenraDex.Keyboard.KeyList;
 
 namespace RenraDex.Keyboard.MC65

@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Collections.ObjectModel;
 using RenraDex.Helpers;
-using RenraDex.Driver.Modules;
 
 namespace RenraDex.Keyboard.MC65
 {

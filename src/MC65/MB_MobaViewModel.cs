@@ -1,4 +1,3 @@
-using RenraDex.Keyboard.MC65.Helpers;
 using System;
 using System.Windows.Media;
 

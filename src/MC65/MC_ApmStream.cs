@@ -1,6 +1,4 @@
-using GalaSoft.MvvmLight.CommandWpf;
 using RenraDex.Helpers;
-using RenraDex.Keyboard.MC65.MixCircleCmd.ApmStreamCmd;
 using RenraDex.USB;
 using System;
 

@@ -1,6 +1,4 @@
-using GalaSoft.MvvmLight.CommandWpf;
 using RenraDex.Helpers;
-using RenraDex.Keyboard.MC65.MixCircleCmd.BlinkCmd;
 using RenraDex.USB;
 using System;
 using System.Windows.Media;

@@ -1,6 +1,4 @@
-using GalaSoft.MvvmLight.CommandWpf;
 using RenraDex.Helpers;
-using RenraDex.Keyboard.MC65.MixCircleCmd.BumpCmd;
 using RenraDex.USB;
 using System;
 using System.Windows.Media;

@@ -1,6 +1,4 @@
-using CalvaTecCommunicationLib;
 using RenraDex.Helpers;
-using RenraDex.Language.Config;
 using System;
 
 namespace RenraDex.Keyboard.MC65

@@ -1,5 +1,4 @@
 using RenraDex.Helpers;
-using RenraDex.ViewModel.Keyboard.MC65;
 using System;
 
 namespace RenraDex.Keyboard.MC65

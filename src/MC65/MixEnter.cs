@@ -1,4 +1,3 @@
-using RenraDex.IO;
 using System;
 using System.ComponentModel;
 

@@ -1,4 +1,3 @@
-using RenraDex.Dialog;
 using RenraDex.UserControl;
 using Helpers;
 using Microsoft.Win32;

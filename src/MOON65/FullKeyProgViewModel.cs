@@ -3,7 +3,6 @@ using Helpers;
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using Keyboard.Common;
 using Microsoft.Win32;
 
 namespace RenraDex.Keyboard.MOON65

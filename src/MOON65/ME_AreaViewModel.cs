@@ -1,5 +1,4 @@
 using RenraDex.Helpers;
-using RenraDex.Log;
 using System;
 
 namespace RenraDex.Keyboard.MOON65

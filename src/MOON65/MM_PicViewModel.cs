@@ -12,7 +12,6 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
-using RenraDex.Keyboard.GD65;
 using RenraDex.Keyboard.MOON65;
 
 namespace RenraDex.Keyboard.MOON65

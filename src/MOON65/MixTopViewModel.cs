@@ -6,7 +6,6 @@ using System.Windows.Media;
 using System.Windows;
 using System.IO;
 using RenraDex.Helpers;
-using Hid;
 using Microsoft.Win32;
 using RenraDex.UserControl;
 

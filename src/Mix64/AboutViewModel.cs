@@ -1,4 +1,3 @@
-using RenraDex.Keyboard.Helpers;
 using System;
 using System.Threading;
 using System.Windows;

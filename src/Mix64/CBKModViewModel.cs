@@ -1,6 +1,5 @@
 using System;
 using System.Threading;
-using RenraDex.Keyboard.Helpers;
 
 namespace RenraDex.Keyboard.Mix64
 {

@@ -4,8 +4,6 @@ using System.Collections.ObjectModel;
 using System.Threading;
 using System.Windows;
 using System.Windows.Input;
-using Custom;
-using RenraDex.Custom;
 
 namespace RenraDex.Keyboard.Mix64
 {

@@ -1,9 +1,7 @@
 using RenraDex.Helpers;
-using RenraDex.UserControls;
 using System;
 using System.Windows.Controls;
 using System.Windows.Media;
-using USB_TOOL;
 
 namespace RenraDex.Keyboard.Mix64
 {

@@ -1,8 +1,6 @@
 using RenraDex.Helpers;
-using RenraDex.UserControls;
 using System;
 using System.Windows.Controls;
-using USB_TOOL;
 
 namespace RenraDex.Keyboard.Mix64
 {

@@ -1,4 +1,3 @@
-using RenraDex.Models;
 using System;
 
 namespace RenraDex.Keyboard.Mix64

@@ -1,5 +1,4 @@
 using System.ComponentModel;
-using MelroRoDriver;
 
 namespace RenraDex.Keyboard.Mix64
 {

@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using Microsoft.Win32;
 using System.IO;
-using RenraDex.Task;
 using RenraDex.UserControl;
 
 namespace RenraDex.Keyboard.Mix64

@@ -6,7 +6,6 @@ using System.Windows.Input;
 using RenraDex.Helpers;
 using RenraDex.UserControl;
 using System.Threading;
-using RenraDex.File;
 
 namespace RenraDex.Keyboard.Mix64
 {

@@ -1,6 +1,4 @@
 using RenraDex.Keyboard.Mix96;
-using RenraDex.Keyboard.Mix96.Private.DBInfos;
-using RenraDex.Keyboard.Private;
 using Helpers;
 using System;
 using System.Threading;

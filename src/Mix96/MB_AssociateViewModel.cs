@@ -1,11 +1,9 @@
 using RenraDex.Keyboard.Mix96;
-using RenraDex.Modules;
 using System;
 using System.Collections.ObjectModel;
 using System.Windows;
 using System.IO;
 using Microsoft.Win32;
-using RenraDex.Keyboard.Private;
 
 namespace RenraDex.Keyboard.Mix96
 {

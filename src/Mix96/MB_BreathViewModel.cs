@@ -2,7 +2,6 @@ namespace RenraDex.Keyboard.Mix96
 {
     using System;
     using System.Windows.Media;
-    using RenraDex.Keyboard.Helpers;
 
     /// <summary>
     /// View model for the breathing page: its properties read and write the shared breath settings

@@ -3,7 +3,6 @@ namespace RenraDex.Keyboard.Mix96
     using System;
     using System.Diagnostics;
     using System.Windows;
-    using RenraDex.Keyboard.Helpers;
 
     /// <summary>
     /// View model for the music equaliser page. Most setters update both the shared mixButtom.eq

@@ -1,7 +1,6 @@
 namespace RenraDex.Keyboard.Mix96
 {
     using System;
-    using RenraDex.Keyboard.Helpers;
 
     /// <summary>
     /// View model for the gradient page: one speed setting queued as a report on each page-thread

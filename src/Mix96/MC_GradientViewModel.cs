@@ -1,4 +1,3 @@
-using GanssKeyboard.Communication;
 using System;
 
 namespace RenraDex.Keyboard.Mix96

@@ -1,4 +1,3 @@
-using GanssKeyboard.Communication;
 using System;
 using System.Windows.Media;
 

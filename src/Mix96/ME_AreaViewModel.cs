@@ -1,5 +1,4 @@
 using Helpers;
-using KeyProgram.Model;
 using System;
 using System.Windows;
 using System.Windows.Input;

@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows;
 using System.Windows.Media;
-using WindInput;
 using System;
 using PreviewKeyDownEventArgs = System.Windows.Input.KeyEventArgs;
 using System.Windows.Controls.Primitives;

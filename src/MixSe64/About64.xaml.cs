@@ -1,6 +1,3 @@
-using RenraDex.CBK.MixSe64;
-using RenraDex.Keyboard.MixSe64.Func;
-using RenraDex.UserControl;
 using RenraDex.Utility;
 using System.Windows;
 using System.Windows.Controls;

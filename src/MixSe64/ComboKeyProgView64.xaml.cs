@@ -1,7 +1,4 @@
 using RenraDex.Keyboard.MixSe64;
-using RenraDex.CBK.MixSe64;
-using RenraDex.Keyboard.MixSe64.Func;
-using RenraDex.UserControl;
 using RenraDex.Utility;
 using System.Windows;
 using System.Windows.Controls;

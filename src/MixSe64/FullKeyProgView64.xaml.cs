@@ -1,6 +1,4 @@
 using RenraDex.Keyboard.MixSe64;
-using RenraDex.Keyboard.MixSe64.Func;
-using RenraDex.UserControl;
 using RenraDex.Utility;
 using System;
 using System.Windows;

@@ -8,7 +8,6 @@ using System.Windows.Media.Animation;
 using RenraDex.Helpers;
 using RenraDex.UserControl;
 using System.Windows.Input;
-using bMlaiFgCV25W;
 
 namespace RenraDex.Keyboard.MixSe64
 {

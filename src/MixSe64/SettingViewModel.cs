@@ -1,4 +1,3 @@
-using RenraDex.DeviceFunc;
 using RenraDex.Keyboard.MixSe64;
 using RenraDex.UserControl;
 using System;

@@ -2,7 +2,6 @@ using RenraDex.Helpers;
 using System;
 using System.Threading;
 using System.Windows.Input;
-using RenraDex.Properties;
 
 namespace RenraDex.Keyboard.Mon65
 {

@@ -1,4 +1,3 @@
-using RenraDex.Models;
 using System.IO.Ports;
 using Microsoft.Win32;
 using static RenraDex.HotkeyEditor.HotkeyEditor;

@@ -1,9 +1,7 @@
-using RenraDex.Models;
 using System.Threading;
 using static RenraDex.HotkeyEditor.HotkeyEditor;
 using System.IO.Ports;
 using System.Windows.Controls;
-using RenraDex.Views;
 using System.Windows;
 using System.Windows.Input;
 using System.Diagnostics.Tracing;

@@ -1,11 +1,9 @@
 using System.Windows;
 using System.Windows.Controls;
-using RenraDex.Models;
 using static RenraDex.HotkeyEditor.HotkeyEditor;
 using System.Threading;
 using System.Windows.Forms;
 using System.IO.Ports;
-using RenraDex.Views;
 using System.Windows.Input;
 using System.Diagnostics.Tracing;
 using System.IO.Pipes;

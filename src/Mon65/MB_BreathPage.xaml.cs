@@ -1,5 +1,3 @@
-using CommonUtil.Helpers;
-using RenraDexCommon;
 using System;
 using System.Windows;
 using System.Windows.Controls;

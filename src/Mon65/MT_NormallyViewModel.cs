@@ -1,6 +1,4 @@
 using RenraDex.Keyboard.Mon65;
-using RenraDex.Utils;
-using RenraDex.Utils.Language;
 using Helpers;
 using System;
 using System.Windows;

@@ -1,8 +1,5 @@
 using ColorControl;
-using RenraDex.Color;
 using RenraDex.Helpers;
-using RenraDex.Keyboard.Enum;
-using RenraDex.Keyboard.Meta;
 using RenraDex.UserControl;
 using System;
 using System.Windows.Controls;

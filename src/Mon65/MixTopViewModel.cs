@@ -1,7 +1,5 @@
 using RenraDex.Keyboard.Mon65;
 using RenraDex.UserControl;
-using RenraDex.Utils;
-using RenraDex.Utils.Language;
 using Helpers;
 using System;
 using System.Windows;

@@ -1,4 +1,3 @@
-using RenraDex.Models;
 using System.IO.Ports;
 using System.Windows;
 using System.Windows.Threading;

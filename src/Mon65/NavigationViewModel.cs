@@ -7,7 +7,6 @@ using System.Runtime.InteropServices;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using RenraDex;
-using RenraDex.Keyboard.Player;
 using Helpers;
 
 

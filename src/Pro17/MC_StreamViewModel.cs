@@ -1,5 +1,4 @@
 using RenraDex.Helpers;
-using RenraDex.Model;
 using System;
 
 namespace RenraDex.Keyboard.Pro17

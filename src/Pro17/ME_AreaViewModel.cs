@@ -1,4 +1,3 @@
-using RenraDex.DBA;
 using RenraDex.Helpers;
 using RenraDex.UserControl;
 using System;

@@ -1,6 +1,4 @@
 using RenraDex.Helpers;
-using RenraDex.Keyboard.SE._108.ViewModels;
-using RenraDex.Keyboard.SE61.Helpers;
 using System;
 using System.Collections.Generic;
 using System.Runtime.Remoting.Channels;

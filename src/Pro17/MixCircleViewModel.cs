@@ -1,9 +1,4 @@
 using RenraDex.Helpers;
-using RenraDex.Model;
-using RenraDex.Other;
-using RenraDex.Profile;
-using RenraDex.UIControl;
-using RenraDex.View;
 using System;
 using System.Windows;
 using System.Windows.Controls;

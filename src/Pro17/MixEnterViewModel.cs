@@ -1,8 +1,5 @@
 using RenraDex.Helpers;
 using RenraDex.Keyboard.Pro17;
-using RenraDex.Keyboard.SE._108.ViewModels;
-using RenraDex.Keyboard.SE.KeyCmdVM;
-using RenraDex.UserControl;
 using System;
 using System.Collections.Generic;
 using System.IO.Ports;

@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using RenraDex.UserControl;
-using RenraDex.Sys;
 using RenraDex.Helpers;
 
 namespace RenraDex.Keyboard.Pro21

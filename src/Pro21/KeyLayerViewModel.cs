@@ -3,21 +3,16 @@ using System.Windows;
 using System;
 using System.Threading;
 using System.Windows.Input;
-using RenraDex.Core.Common.OS.Windows.Statics;
-using Microsoft.Win32.TaskScheduler;
 using System.Management;
 using System.Windows.Threading;
 using System.Runtime.CompilerServices;
-using MouseEvent.Types;
 using System.Linq.Expressions;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
 using Microsoft.Win32;
-using RenraDex.Keyboard.Pro21.Helpers;
 using System.Web;
 using System.Windows.Controls.Primitives;
 using System.Diagnostics.CodeAnalysis;
-using Core.HID;
 using System.Windows.Media.Media3D;
 
 namespace RenraDex.Keyboard.Pro21

@@ -1,6 +1,5 @@
 using RenraDex.UserControl;
 using Helpers;
-using Microsoft.Win32.TaskScheduler;
 using System;
 using System.Windows.Input;
 

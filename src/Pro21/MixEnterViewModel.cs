@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Data;
 using RenraDex.Views;
-using Microsoft.Win32.TaskScheduler;
 using RenraDex.UserControl;
 using RenraDex.Commons;
 using System.Threading;

@@ -1,6 +1,5 @@
 using RenraDex.Helpers;
 using RenraDex.UserControl;
-using RenraDex.View.Keyboard.Pro21;
 using System;
 using System.Windows.Controls;
 using System.Windows.Data;

@@ -1,4 +1,3 @@
-using Bass.Net;
 using System;
 using System.Collections.ObjectModel;
 using System.Threading;

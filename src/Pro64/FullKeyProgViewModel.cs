@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using RenraDex.MeidaKey;
 using Helpers;
 using static RenraDex.Keyboard.Pro64.fnMode;
 using static RenraDex.SaveConfig;

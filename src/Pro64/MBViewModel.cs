@@ -5,7 +5,6 @@ using System.Windows.Input;
 using RenraDex.Helpers;
 using System.Windows.Media;
 using System.Windows.Forms;
-using RenraDex.OpenglEffect;
 using System.Windows.Controls;
 
 namespace RenraDex.Keyboard.Pro64

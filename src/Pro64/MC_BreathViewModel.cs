@@ -30,7 +30,7 @@ namespace RenraDex.Keyboard.Pro64
                 if (NavigationViewModel.Instance.mixCircle.breath.speed1 != value)
                 {
                     NavigationViewModel.Instance.mixCircle.breath.speed1 = (ushort) value;
-                    MC_BreathViewModel.newTaskID++;
+                    newTaskID++;
                 }
             }
         }
@@ -53,7 +53,7 @@ namespace RenraDex.Keyboard.Pro64
                     NavigationViewModel.Instance.mixCircle.breath.g = value.Color.G;
                     NavigationViewModel.Instance.mixCircle.breath.b = value.Color.B;
                     // One bump covers all three channel writes, which are made first.
-                    MC_BreathViewModel.newTaskID++;
+                    newTaskID++;
                 }
             }
         }
@@ -71,7 +71,7 @@ namespace RenraDex.Keyboard.Pro64
             set
             {
                 NavigationViewModel.Instance.mixCircle.breath.isCustomRGB = value;
-                MC_BreathViewModel.newTaskID++;
+                newTaskID++;
             }
         }
 
@@ -128,7 +128,7 @@ namespace RenraDex.Keyboard.Pro64
                     NavigationViewModel.Instance.MC_Mode = 3;
                     // Bumped after the mode is set, so the values that are already stored count as
                     // a change for the newly opened page.
-                    MC_BreathViewModel.newTaskID++;
+                    newTaskID++;
                     this.IsEnabled = true;
                     break;
 

@@ -26,7 +26,7 @@ namespace RenraDex.Keyboard.Pro64
                 if (NavigationViewModel.Instance.mixCircle.gradient.speed1 != value)
                 {
                     NavigationViewModel.Instance.mixCircle.gradient.speed1 = (ushort) value;
-                    MC_GradientViewModel.newTaskID++;
+                    newTaskID++;
                 }
             }
         }
@@ -78,7 +78,7 @@ namespace RenraDex.Keyboard.Pro64
                     // Gradient is mode 4. PageThread_Proc sends MC_Mode itself, so this assignment
                     // is what fills byte 3.
                     NavigationViewModel.Instance.MC_Mode = 4;
-                    MC_GradientViewModel.newTaskID++;
+                    newTaskID++;
                     this.IsEnabled = true;
                     break;
 

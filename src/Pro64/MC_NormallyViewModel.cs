@@ -28,7 +28,7 @@ namespace RenraDex.Keyboard.Pro64
                     NavigationViewModel.Instance.mixCircle.normally.r = value.Color.R;
                     NavigationViewModel.Instance.mixCircle.normally.g = value.Color.G;
                     NavigationViewModel.Instance.mixCircle.normally.b = value.Color.B;
-                    MC_NormallyViewModel.newTaskID++;
+                    newTaskID++;
                     // A colour change also raises a change notification for AmbientRedDisable, so
                     // anything bound to that name re-reads it.
                     this.OnPropertyChanged("AmbientRedDisable");
@@ -48,7 +48,7 @@ namespace RenraDex.Keyboard.Pro64
             set
             {
                 NavigationViewModel.Instance.mixCircle.normally.isCustomRGB = value;
-                MC_NormallyViewModel.newTaskID++;
+                newTaskID++;
             }
         }
 
@@ -98,7 +98,7 @@ namespace RenraDex.Keyboard.Pro64
                     base.mre.Set();
                     // Steady colour is mode 7, matching byte 3 of its command.
                     NavigationViewModel.Instance.MC_Mode = 7;
-                    MC_NormallyViewModel.newTaskID++;
+                    newTaskID++;
                     this.IsEnabled = true;
                     break;
 

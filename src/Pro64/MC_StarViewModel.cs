@@ -25,7 +25,7 @@ namespace RenraDex.Keyboard.Pro64
                 if (NavigationViewModel.Instance.mixCircle.star.speed1 != value)
                 {
                     NavigationViewModel.Instance.mixCircle.star.speed1 = (ushort) value;
-                    MC_StarViewModel.newTaskID++;
+                    newTaskID++;
                 }
             }
         }
@@ -76,7 +76,7 @@ namespace RenraDex.Keyboard.Pro64
                     base.mre.Set();
                     // Starlight is mode 6, matching byte 3 of its command.
                     NavigationViewModel.Instance.MC_Mode = 6;
-                    MC_StarViewModel.newTaskID++;
+                    newTaskID++;
                     this.IsEnabled = true;
                     break;
 

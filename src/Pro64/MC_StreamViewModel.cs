@@ -25,7 +25,7 @@ namespace RenraDex.Keyboard.Pro64
                 if (NavigationViewModel.Instance.mixCircle.stream.speed1 != value)
                 {
                     NavigationViewModel.Instance.mixCircle.stream.speed1 = (ushort) value;
-                    MC_StreamViewModel.newTaskID++;
+                    newTaskID++;
                 }
             }
         }
@@ -76,7 +76,7 @@ namespace RenraDex.Keyboard.Pro64
                     base.mre.Set();
                     // Stream is mode 5, matching byte 3 of its command.
                     NavigationViewModel.Instance.MC_Mode = 5;
-                    MC_StreamViewModel.newTaskID++;
+                    newTaskID++;
                     this.IsEnabled = true;
                     break;
 

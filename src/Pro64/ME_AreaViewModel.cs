@@ -1,11 +1,6 @@
-using RenraDex.Status;
-using RenraDex.Tools;
 using RenraDex.UserControl;
-using RenraDex.UserControl.CabView;
-using RenraDex.UserControl.Item;
 using System;
 using System.Windows;
-using RenraDex.MsgBox;
 
 namespace RenraDex.Keyboard.Pro64
 {

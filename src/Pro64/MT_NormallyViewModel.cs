@@ -1,6 +1,4 @@
 using RenraDex.Helpers;
-using RenraDex.KeyValue;
-using RenraDex.UserControl;
 using Microsoft.Win32;
 using System;
 using System.Windows;

@@ -1,5 +1,4 @@
 using RenraDex.Helpers;
-using RenraDex.KeyValue;
 using RenraDex.UserControl;
 using System;
 using System.Windows;

@@ -3,7 +3,6 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Input;
 using RenraDex.Helpers;
-using RenraDex.Keyboard.Pro104.Model;
 
 namespace RenraDex.Keyboard.Pro84
 {

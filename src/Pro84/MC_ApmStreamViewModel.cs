@@ -1,11 +1,6 @@
 using System;
 using System.Windows;
-using RenraDex.Other;
-using RenraDex.Utils;
-using RenraDex.Devices;
-using RenraDex.Logs;
 using RenraDex.Keyboard;
-using Microsoft.Win32.TaskScheduler;
 
 namespace RenraDex.Keyboard.Pro84
 {

@@ -1,12 +1,7 @@
 using System;
 using System.Windows;
 using System.Windows.Media;
-using RenraDex.Other;
-using RenraDex.Utils;
-using RenraDex.Devices;
-using RenraDex.Logs;
 using RenraDex.Keyboard;
-using Microsoft.Win32.TaskScheduler;
 
 namespace RenraDex.Keyboard.Pro84
 {

@@ -1,9 +1,5 @@
 using System;
-using RenraDex.Devices;
-using RenraDex.Logs;
 using System.Windows;
-using RenraDex.Other;
-using RenraDex.Utils;
 using RenraDex.Keyboard;
 using Microsoft.Win32;
 

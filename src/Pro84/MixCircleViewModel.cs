@@ -1,4 +1,3 @@
-using RenraDex.Keyboard.Pro108;
 using Helpers;
 using System;
 using System.Timers;

@@ -1,5 +1,4 @@
 using System.Management;
-using Microsoft.Win32.TaskScheduler;
 
 namespace RenraDex.Keyboard.Pro84
 {

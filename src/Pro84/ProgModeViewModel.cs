@@ -3,7 +3,6 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
 using RenraDex.Helpers;
-using RenraDex.PDataType;
 using RenraDex.UserControl;
 using System.Collections.ObjectModel;
 

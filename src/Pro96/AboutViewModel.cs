@@ -2,7 +2,6 @@ using System;
 using System.Threading;
 using System.Windows;
 using RenraDex.Helpers;
-using RenraDex.Properties;
 
 namespace RenraDex.Keyboard.Pro96
 {

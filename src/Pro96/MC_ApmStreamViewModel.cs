@@ -1,7 +1,4 @@
-using RenraDex.Math;
-using RenraDex.Frame;
 using System;
-using RenraDex.Keyboard.Helpers;
 
 namespace RenraDex.Keyboard.Pro96
 {

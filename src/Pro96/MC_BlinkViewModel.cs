@@ -1,8 +1,5 @@
-using RenraDex.Math;
-using RenraDex.Frame;
 using System;
 using System.Windows.Media;
-using RenraDex.Keyboard.Helpers;
 
 namespace RenraDex.Keyboard.Pro96
 {

@@ -1,5 +1,3 @@
-using RenraDex.Frame;
-using RenraDex.Keyboard.Helpers;
 using System;
 using System.Windows.Input;
 

@@ -1,4 +1,3 @@
-using GHelper;
 using RenraDex.UserControl;
 using System;
 using System.Windows;

@@ -3,11 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows.Threading;
 using Un4seen.Bass;
-using Un4seen.BassAsio;
-using Un4seen.BassWasapi;
-using Un4seen.Bass.AddOn.Mix;
-using Un4seen.Bass.AddOn.Fx;
-using Un4seen.Bass.Misc;
 using System.Windows;
 using System.Threading;
 

@@ -8,7 +8,6 @@ namespace RenraDex
   using System.Security.Principal;
   using Helpers;
   using Keyboard.SK75;
-  using Microsoft.Win32.TaskScheduler;
   using static Helpers.Extend;
 
   public partial class MainWindowViewModel : ViewModelBase

@@ -1,17 +1,13 @@
 using System;
 using System.Linq;
 using System.Windows;
-using RenraDex.Commands;
 using RenraDex.Helpers;
 using System.Management;
 using Microsoft.Win32;
 using System.Windows.Media.Animation;
 using System.Windows.Controls;
-using Microsoft.Win32.TaskScheduler;
 using System.Security;
 using System.Security.Cryptography;
-using Un4seen.Bass;
-using CapstyleCommandsLib;
 using System.Web;
 
 namespace RenraDex

@@ -14,7 +14,6 @@ using System.Windows.Controls;
 using System.Windows.Markup;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
-using ToastNotifications.Messages;
 
 namespace RenraDex
 {

@@ -1,12 +1,4 @@
-using RenraDex.BassNet;
-using RenraDex.DAL;
 using RenraDex.Helpers;
-using RenraDex.View;
-using RenraDex.ViewModel;
-using RenraDex.ViewModel.ConfigViewModel.WayConfig;
-using RenraDex.ViewModel.WayPkgInfo;
-using RenraDex.YpClassText;
-using Microsoft.Win32.TaskScheduler;
 using System;
 using System.Management;
 using System.Windows;

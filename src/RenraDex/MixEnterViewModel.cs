@@ -1,7 +1,6 @@
 using RenraDex.Helpers;
 using RenraDex.Keyboard.Pro64;
 using RenraDex.UserControl;
-using RenraDex.View;
 using System;
 using System.Windows;
 using System.Windows.Controls;

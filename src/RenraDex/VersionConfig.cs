@@ -1,4 +1,3 @@
-using RenraDex.IO;
 
 namespace RenraDex
 {

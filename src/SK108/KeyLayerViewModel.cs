@@ -3,7 +3,6 @@ namespace RenraDex.Keyboard.SK108
 	using System;
 	using System.Windows;
 
-	using RenraDex.Keyboard.Method;
 
 	using Helpers;
 

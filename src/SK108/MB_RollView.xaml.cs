@@ -1,4 +1,3 @@
-using RenraDex.Keyboard.SK108.ViewModel;
 using System;
 using System.Windows;
 using System.Windows.Controls;

@@ -1,5 +1,3 @@
-using RenraDex.Keyboard.SK108.ViewModel;
-using RenraDex.VM;
 using System;
 using System.Windows;
 using System.Windows.Controls;

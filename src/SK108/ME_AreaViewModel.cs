@@ -1,7 +1,3 @@
-using RenraDex.Brand.AB200;
-using RenraDex.Brand.DK32_21;
-using RenraDex.Keyboard.Common;
-using RenraDex.UserControl;
 using Helpers;
 using System;
 using System.Windows;

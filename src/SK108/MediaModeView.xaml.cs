@@ -4,7 +4,6 @@ namespace RenraDex.Keyboard.SK108
 	using System.Windows;
 	using System.Windows.Input;
 
-	using RenraDex.Keyboard.Method;
 
 	using Helpers;
 

@@ -1,5 +1,4 @@
 using RenraDex.Helpers;
-using RenraDex.Keyboard.YLMF84;
 using System;
 using System.Linq.Expressions;
 //轴体灯板

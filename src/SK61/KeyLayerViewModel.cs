@@ -1,4 +1,3 @@
-using RenraDex.Models;
 using System;
 using System.Windows;
 using System.Threading;

@@ -1,4 +1,3 @@
-using RenraDex.Data;
 using RenraDex.Helpers;
 using System;
 using System.Windows;

@@ -1,6 +1,5 @@
 using System;
 using Helpers;
-using Enums;
 
 namespace RenraDex.Keyboard.SK61
 {

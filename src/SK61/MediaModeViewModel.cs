@@ -1,5 +1,4 @@
 using System;
-using RenraDex.Models;
 using RenraDex.Helpers;
 
 namespace RenraDex.Keyboard.SK61

@@ -7,7 +7,6 @@ using System.Windows.Threading;
 using System.Windows.Media;
 using System.Windows.Data;
 using Helpers;
-using Enums;
 using System.Windows.Media.Animation;
 using System.Windows.Shapes;
 using RenraDex.UserControl;

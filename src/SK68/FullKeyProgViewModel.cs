@@ -3,14 +3,10 @@ using System;
 using Helpers;
 using System.Windows.Controls.Primitives;
 using System.Windows;
-using RenraDex.Navigation;
 using Microsoft.Win32;
 using System.Windows.Controls;
-using UsbSDK;
 using System.Timers;
 using System.Windows.Threading;
-using RenraDex.Users;
-using RenraDex.Push_Frame.Learn_Music;
 using System.Windows.Input;
 namespace RenraDex.Keyboard.SK68
 {

@@ -4,7 +4,6 @@ namespace RenraDex.Keyboard.SK68
 
     using System.Windows;
     using System.Windows.Media;
-    using ModernUI.Controls;
 
     using Helpers;
 

@@ -3,7 +3,6 @@ namespace RenraDex.Keyboard.SK68
     using System;
 
     using System.Windows;
-    using ModernUI.Controls;
 
     using Helpers;
 

@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Threading;
 
 using RenraDex.Helpers;
-using RenraDex.Navigation;
 
 namespace RenraDex.Keyboard.SK68
 {

@@ -4,7 +4,6 @@ using System.Windows.Media;
 using System.Windows.Threading;
 
 using RenraDex.Helpers;
-using RenraDex.Navigation;
 
 namespace RenraDex.Keyboard.SK68
 {

@@ -1,10 +1,5 @@
-using RenraDex.Devices.Logic;
 using RenraDex.UserControl;
-using RenraDex.Views;
 using Helpers;
-using Keyboard.SK68;
-using Keyboard.SK68.Helpers;
-using Keyboard.SK68.Logic;
 using System;
 using static RenraDex.UserControl.MixEnterButton;
 using static Keyboard.SK68.Logic.CommunicationMethods;

@@ -1,5 +1,4 @@
 using RenraDex.Helpers;
-using RenraDex.Utils;
 
 namespace RenraDex.Keyboard.SK68
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Controls;
 using RenraDex.Helpers;
-using RenraDex.Navigation;
 
 namespace RenraDex.Keyboard.SK68
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Threading;
 using System.Windows;
-using RenraDex.Keyboard.PK87;
 
 namespace RenraDex.Keyboard.SK68
 {

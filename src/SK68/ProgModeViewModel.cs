@@ -1,7 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
 using RenraDex.Helpers;
-using RenraDex.Model;
 using System.Windows;
 using System.Windows.Controls;
 using RenraDex.UserControl;

@@ -1,7 +1,6 @@
 #region using
 
 using RenraDex.Helpers;
-using Microsoft.Win32.TaskScheduler;
 using System;
 using System.Windows.Input;
 using System.Windows;

@@ -1,6 +1,5 @@
 using RenraDex.Helpers;
 using RenraDex.Http;
-using RenraDex.Music;
 using System;
 using System.Diagnostics;
 using System.IO.Compression;

@@ -50,7 +50,7 @@ namespace RenraDex.Keyboard.SK75
                 if (NavigationViewModel.Instance.mixButtom.gradient.speed1 != value)
                 {
                     NavigationViewModel.Instance.mixButtom.gradient.speed1 = (ushort)value;
-                    ViewModelBase.newTaskID++;
+                    newTaskID++;
                 }
             }
         }
@@ -89,7 +89,7 @@ namespace RenraDex.Keyboard.SK75
                     // Tells the navigation model which effect is active. The newTaskID bump then
                     // lets the new mode be picked up.
                     NavigationViewModel.Instance.MB_Mode = 4;
-                    ViewModelBase.newTaskID++;
+                    newTaskID++;
                     base.IsEnabled = true;
                     return;
 

@@ -45,7 +45,7 @@ namespace RenraDex.Keyboard.SK75
                 if (NavigationViewModel.Instance.mixButtom.helix.speed1 != value)
                 {
                     NavigationViewModel.Instance.mixButtom.helix.speed1 = (ushort)value;
-                    ViewModelBase.newTaskID++;
+                    newTaskID++;
                 }
             }
         }
@@ -69,7 +69,7 @@ namespace RenraDex.Keyboard.SK75
                     NavigationViewModel.Instance.mixButtom.helix.r = value.Color.R;
                     NavigationViewModel.Instance.mixButtom.helix.g = value.Color.G;
                     NavigationViewModel.Instance.mixButtom.helix.b = value.Color.B;
-                    ViewModelBase.newTaskID++;
+                    newTaskID++;
                 }
             }
         }
@@ -86,7 +86,7 @@ namespace RenraDex.Keyboard.SK75
             set
             {
                 NavigationViewModel.Instance.mixButtom.helix.isCustomRGB = value;
-                ViewModelBase.newTaskID++;
+                newTaskID++;
             }
         }
 
@@ -121,7 +121,7 @@ namespace RenraDex.Keyboard.SK75
                     base.mre.Set();
                     // The mode set here matches byte 2 of the report that PageThread_Proc queues.
                     NavigationViewModel.Instance.MB_Mode = 0x17;
-                    ViewModelBase.newTaskID++;
+                    newTaskID++;
                     base.IsEnabled = true;
                     return;
 

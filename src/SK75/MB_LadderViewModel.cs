@@ -47,7 +47,7 @@ namespace RenraDex.Keyboard.SK75
                 if (NavigationViewModel.Instance.mixButtom.ladder.speed1 != value)
                 {
                     NavigationViewModel.Instance.mixButtom.ladder.speed1 = (ushort)value;
-                    ViewModelBase.newTaskID++;
+                    newTaskID++;
                 }
             }
         }
@@ -70,7 +70,7 @@ namespace RenraDex.Keyboard.SK75
                     NavigationViewModel.Instance.mixButtom.ladder.r = value.Color.R;
                     NavigationViewModel.Instance.mixButtom.ladder.g = value.Color.G;
                     NavigationViewModel.Instance.mixButtom.ladder.b = value.Color.B;
-                    ViewModelBase.newTaskID++;
+                    newTaskID++;
                 }
             }
         }
@@ -87,7 +87,7 @@ namespace RenraDex.Keyboard.SK75
             set
             {
                 NavigationViewModel.Instance.mixButtom.ladder.isCustomRGB = value;
-                ViewModelBase.newTaskID++;
+                newTaskID++;
             }
         }
 
@@ -104,7 +104,7 @@ namespace RenraDex.Keyboard.SK75
             set
             {
                 NavigationViewModel.Instance.mixButtom.ladder.dir = value;
-                ViewModelBase.newTaskID++;
+                newTaskID++;
             }
         }
 
@@ -138,7 +138,7 @@ namespace RenraDex.Keyboard.SK75
                     base.mre.Set();
                     // The mode set here matches byte 2 of the queued ladder report.
                     NavigationViewModel.Instance.MB_Mode = 11;
-                    ViewModelBase.newTaskID++;
+                    newTaskID++;
                     base.IsEnabled = true;
                     return;
 

@@ -47,7 +47,7 @@ namespace RenraDex.Keyboard.SK75
                 if (NavigationViewModel.Instance.mixButtom.love.speed1 != value)
                 {
                     NavigationViewModel.Instance.mixButtom.love.speed1 = (ushort)value;
-                    ViewModelBase.newTaskID++;
+                    newTaskID++;
                 }
             }
         }
@@ -71,7 +71,7 @@ namespace RenraDex.Keyboard.SK75
                     NavigationViewModel.Instance.mixButtom.love.r = value.Color.R;
                     NavigationViewModel.Instance.mixButtom.love.g = value.Color.G;
                     NavigationViewModel.Instance.mixButtom.love.b = value.Color.B;
-                    ViewModelBase.newTaskID++;
+                    newTaskID++;
                 }
             }
         }
@@ -88,7 +88,7 @@ namespace RenraDex.Keyboard.SK75
             set
             {
                 NavigationViewModel.Instance.mixButtom.love.isCustomRGB = value;
-                ViewModelBase.newTaskID++;
+                newTaskID++;
             }
         }
 
@@ -121,7 +121,7 @@ namespace RenraDex.Keyboard.SK75
                     base.mre.Set();
                     // The mode set here matches byte 2 of the queued love report.
                     NavigationViewModel.Instance.MB_Mode = 20;
-                    ViewModelBase.newTaskID++;
+                    newTaskID++;
                     base.IsEnabled = true;
                     return;
 

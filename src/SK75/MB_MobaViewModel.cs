@@ -47,7 +47,7 @@ namespace RenraDex.Keyboard.SK75
                 if (NavigationViewModel.Instance.mixButtom.moba.speed1 != value)
                 {
                     NavigationViewModel.Instance.mixButtom.moba.speed1 = (ushort)value;
-                    ViewModelBase.newTaskID++;
+                    newTaskID++;
                 }
             }
         }
@@ -69,7 +69,7 @@ namespace RenraDex.Keyboard.SK75
                     NavigationViewModel.Instance.mixButtom.moba.r = value.Color.R;
                     NavigationViewModel.Instance.mixButtom.moba.g = value.Color.G;
                     NavigationViewModel.Instance.mixButtom.moba.b = value.Color.B;
-                    ViewModelBase.newTaskID++;
+                    newTaskID++;
                 }
             }
         }
@@ -86,7 +86,7 @@ namespace RenraDex.Keyboard.SK75
             set
             {
                 NavigationViewModel.Instance.mixButtom.moba.isCustomRGB = value;
-                ViewModelBase.newTaskID++;
+                newTaskID++;
             }
         }
 
@@ -119,7 +119,7 @@ namespace RenraDex.Keyboard.SK75
                     base.mre.Set();
                     // The mode set here matches byte 2 of the moba report queued below.
                     NavigationViewModel.Instance.MB_Mode = 0x15;
-                    ViewModelBase.newTaskID++;
+                    newTaskID++;
                     base.IsEnabled = true;
                     return;
 

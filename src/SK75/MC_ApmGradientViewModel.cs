@@ -1,4 +1,3 @@
-using RenraDex.Pages;
 using System;
 
 namespace RenraDex.Keyboard.SK75

@@ -1,4 +1,3 @@
-using RenraDex.Pages;
 using System;
 using System.Windows.Media;
 

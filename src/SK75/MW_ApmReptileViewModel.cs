@@ -1,7 +1,4 @@
 using RenraDex.Helpers;
-using RenraDex.Views;
-using RenraDex.Views.GIS;
-using RenraDex.Views.Keyboard.SK75;
 using System;
 using System.Windows;
 using System.Windows.Controls;

@@ -1,4 +1,3 @@
-using RenraDex.Navigation;
 using Helpers;
 using System;
 using System.Windows.Media;

@@ -1,5 +1,3 @@
-using RenraDex.Keyboard.SK75.Pages_Circle;
-using RenraDex.Pages;
 using System;
 using System.IO.Ports;
 using System.Management;

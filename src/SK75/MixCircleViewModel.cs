@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using System.Xml.Serialization;
 using System.Xml.Schema;
 
-using RenraDex.Keyboard.Helpers;
 
 namespace RenraDex.Keyboard.SK75
 {

@@ -5,7 +5,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media.Effects;
 using System.Windows.Media.Animation;
-using RenraDex.UserControl;
 
 namespace RenraDex.Keyboard.SK75
 {

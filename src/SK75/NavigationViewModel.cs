@@ -1,5 +1,3 @@
-using Bass.Net;
-using ColorPicker;
 using RenraDex.Helpers;
 using RenraDex.ViewModel;
 using Microsoft.Win32;
@@ -13,7 +11,6 @@ using System.Windows;
 using System.Collections.ObjectModel;
 using System.Windows.Controls;
 using USBLib;
-using Microsoft.Win32.TaskScheduler;
 using System.Collections.Specialized;
 using RenraDex.LightSync;
 using System.Runtime.InteropServices;

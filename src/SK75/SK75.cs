@@ -1,5 +1,4 @@
 using System;
-using RenraDex.UI.Keyboard.SK75;
 
 namespace RenraDex.Keyboard.SK75
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Threading;
-using RenraDex.Command;
 using System.Windows;
 
 namespace RenraDex.Keyboard.SK87

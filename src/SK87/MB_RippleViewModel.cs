@@ -1,4 +1,3 @@
-using Helpers.MCTemplate;
 using System;
 
 namespace RenraDex.Keyboard.SK87

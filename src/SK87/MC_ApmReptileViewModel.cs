@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Input;
 using RenraDex.Helpers;
-using RenraDex.Language;
 using System.Windows;
 using Microsoft.Win32;
 using System.Windows.Threading;

@@ -1,12 +1,8 @@
 using System;
-using RenraDex.Keyboard.SK87.Model;
-using RenraDex.Keyboard.SK87.UserControls;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using RenraDex.Props;
 using RenraDex.UserControl;
-using MahApps.Metro.Controls.Dialogs;
 
 namespace RenraDex.Keyboard.SK87
 {

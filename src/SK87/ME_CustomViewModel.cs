@@ -2,7 +2,6 @@ using System;
 using System.Collections.ObjectModel;
 using System.Threading;
 using System.Windows;
-using RenraDex.Keyboard.SK87.Helpers;
 
 namespace RenraDex.Keyboard.SK87
 {

@@ -1,8 +1,5 @@
 using RenraDex.Helpers;
 using RenraDex.UserControl;
-using HidDevLib;
-using SK87Func;
-using HidDev;
 using System;
 using System.Windows;
 using System.Windows.Controls;

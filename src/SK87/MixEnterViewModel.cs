@@ -1,8 +1,5 @@
 using RenraDex.Helpers;
-using RenraDex.Mouse.SK87;
 using RenraDex.UserControl;
-using HidDevLib;
-using SK87Func;
 using System;
 using System.Windows;
 using System.Windows.Controls;

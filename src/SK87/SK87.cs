@@ -1,5 +1,4 @@
 using System;
-using RenraDex.UI.Keyboard.SK87;
 
 namespace RenraDex.Keyboard.SK87
 {

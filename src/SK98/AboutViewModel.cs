@@ -6,9 +6,6 @@ using System.Windows.Input;
 using RenraDex.Helpers;
 using System.Windows.Threading;
 using System.Windows.Interop;
-using RenraDex.Zibo;
-using Microsoft.Win32.TaskScheduler;
-using RenraDex.Zibo.CtrlSettings;
 namespace RenraDex.Keyboard.SK98
 {
     public class AboutViewModel : ViewModelBase

@@ -1,10 +1,8 @@
 using RenraDex.Keyboard.SK98;
-using RenraDex.Lighting;
 using System;
 using System.Collections.ObjectModel;
 using System.Threading;
 using System.Windows;
-using WPFTouchScreenKeyboard;
 
 namespace RenraDex.Keyboard.SK98
 {

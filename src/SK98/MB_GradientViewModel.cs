@@ -1,5 +1,4 @@
 using RenraDex.Keyboard;
-using RenraDex.Keyboard.SK98.Helpers;
 using System;
 
 namespace RenraDex.Keyboard.SK98

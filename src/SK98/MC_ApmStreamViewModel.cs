@@ -1,4 +1,3 @@
-using GalaSoft.MvvmLight;
 using System;
 
 namespace RenraDex.Keyboard.SK98

@@ -1,4 +1,3 @@
-using GalaSoft.MvvmLight;
 using System;
 using System.Windows.Media;
 

@@ -1,10 +1,8 @@
 using RenraDex.Helpers;
-using RenraDex.Ioc;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Navigation;
-using RenraDex.Type;
 
 namespace RenraDex.Keyboard.SK98
 {

@@ -1,7 +1,6 @@
 namespace RenraDex.Keyboard.SK98
 {
     using System;
-    using View.SK98.LightingEffects.MixCircle;
     using Helpers;
     /// <summary>
     /// Parent page for the mixed ring effects; it swaps effect sub-pages in CurPage and hides

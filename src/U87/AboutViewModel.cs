@@ -1,7 +1,6 @@
 using System;
 using System.Threading;
 using System.Runtime.CompilerServices;
-using ColorWPF.Helpers;
 using System.Timers;
 using System.Windows;
 using System.Xml.Linq;

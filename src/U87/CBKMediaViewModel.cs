@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.CompilerServices;
 using Microsoft.Win32;
-using ColorWPF.Helpers;
 using System.Timers;
 using System.Windows;
 using System.Windows.Resources;

@@ -1,6 +1,5 @@
 using System;
 using System.Threading;
-using Microsoft.Win32.TaskScheduler;
 using System.Windows.Threading;
 using System.Windows;
 

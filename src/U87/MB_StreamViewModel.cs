@@ -1,6 +1,4 @@
 using RenraDex.Helpers;
-using RenraDex.Keyboard.U104;
-using RenraDex.WindowVM;
 using System;
 using System.Windows;
 using System.Windows.Controls;

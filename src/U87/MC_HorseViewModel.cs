@@ -1,6 +1,5 @@
 namespace RenraDex.Keyboard.U87 {
 	using Helpers;
-	using MlaiFgCV25W8mjFowGM;
 	using System;
 	using System.Windows;
 	using System.Windows.Media;

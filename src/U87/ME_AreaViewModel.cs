@@ -1,6 +1,5 @@
 using RenraDex.Helpers;
 using RenraDex.Keyboard.U87;
-using NativeUSBHIDComm;
 using System;
 using System.Windows;
 

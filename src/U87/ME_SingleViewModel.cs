@@ -1,10 +1,7 @@
 using System;
 using System.Windows.Controls;
 using RenraDex.Helpers;
-using RenraDex.ViewModels;
-using RenraDex.Models;
 using System.Windows;
-using RenraDex.Models.U87;
 
 namespace RenraDex.Keyboard.U87
 {

@@ -1,4 +1,3 @@
-using RenraDex.Leds.Effects;
 using System;
 using System.Threading;
 using System.Windows;

@@ -2,7 +2,6 @@ using System;
 using System.Windows.Input;
 using System.Windows;
 
-using RenraDex.Leds.Effects;
 using RenraDex.Helpers;
 
 namespace RenraDex.Keyboard.U98

@@ -1,12 +1,8 @@
 using RenraDex.UserControl;
-using RenraDex.Keyboard.U98.SubPages;
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using RenraDex.Hotkey;
 using System.Timers;
-using RenraDex.Properties;
-using RenraDex.Config;
 using System.Media;
 using System.Windows.Input;
 using Microsoft.Win32;

@@ -1,4 +1,3 @@
-using RenraDex.Keyboard.U86;
 using Microsoft.Win32;
 using System;
 using System.CodeDom;

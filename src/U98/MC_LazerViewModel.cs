@@ -1,10 +1,8 @@
 namespace RenraDex.Keyboard.U98
 {
     using RenraDex.Helpers;
-    using RenraDex.Keyboard.U98.Pages;
     using System;
     using System.Windows.Media;
-    using RenraDex.Keyboard.U98.Helpers;
 
     /// <summary>
     ///激光效果

@@ -1,9 +1,7 @@
 namespace RenraDex.Keyboard.U98
 {
     using RenraDex.Helpers;
-    using RenraDex.Keyboard.U98.Pages;
     using System;
-    using RenraDex.Keyboard.U98.Helpers;
 
     /// <summary>
     ///流水效果

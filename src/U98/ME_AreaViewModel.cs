@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Input;
 using RenraDex.Helpers;
-using RenraDex.Properties;
 using System.IO.Ports;
 using System.Windows;
 

@@ -1,13 +1,4 @@
-using CommonTools.Lib.SQLiteHelper;
-using Core2.Driver.Lib;
-using Core2.Lib;
-using RenraDex.Driver.v1.View;
-using RenraDex.ElevatorAlarm.AlarmUser;
-using RenraDex.ElevatorAlarm.Base;
 using RenraDex.Helpers;
-using RenraDex.Motor_Driver;
-using RenraDex.Motor_Driver.xml;
-using RenraDex.Tools;
 using System;
 using System.Windows;
 using System.Windows.Input;

@@ -1,4 +1,3 @@
-using RenraDex.Keyboard.U86;
 using System;
 using System.Windows;
 using System.Windows.Input;

@@ -1,6 +1,4 @@
 using RenraDex.Helpers;
-using RenraDex.Properties;
-using Microsoft.Win32.TaskScheduler;
 using System;
 using System.IO.Ports;
 using System.Windows;

@@ -1,4 +1,3 @@
-using RenraDex.UserControl;
 using Helpers;
 using System;
 using System.Windows;

@@ -1,8 +1,5 @@
-using RenraDex.User.Event;
-using RenraDex.User.Function;
 using System.Windows;
 using System.Windows.Input;
-using RenraDex.User.Class;
 using RenraDex.Keyboard.Class;
 
 namespace RenraDex.Keyboard.XKL68

@@ -1,5 +1,3 @@
-using RenraDex.Keyboard.XKL53;
-using RenraDex.Keyboard.XKL68.Helpers;
 using System;
 
 namespace RenraDex.Keyboard.XKL68

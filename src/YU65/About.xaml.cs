@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using RenraDex.SRC;
 using static RenraDex.Keyboard.YU65.NavigationViewModel;
 
 namespace RenraDex.Keyboard.YU65

@@ -1,5 +1,4 @@
 using RenraDex.Helpers;
-using RenraDex.SRC;
 using System;
 using System.Windows;
 using System.Windows.Controls;

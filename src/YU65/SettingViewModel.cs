@@ -1,12 +1,10 @@
 using System;
 using System.Windows.Controls;
 using RenraDex.Helpers;
-using RenraDex.SRC;
 using RenraDex.Keyboard.YU65;
 using System.Runtime.CompilerServices;
 using System.Windows.Input;
 using System.Windows;
-using RenraDex.Keyboard.HMK;
 
 namespace RenraDex.Keyboard.YU65
 {

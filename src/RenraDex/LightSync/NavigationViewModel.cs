@@ -6,7 +6,6 @@ using System.Windows.Media.Animation;
 using System.IO;
 using System.Runtime.InteropServices;
 using System.Runtime.CompilerServices;
-using Microsoft.Win32.TaskScheduler;
 using System.Windows.Media.Effects;
 using Microsoft.Win32;
 using MenuButton;
@@ -20,8 +19,6 @@ using System.Windows.Forms;
 using System.Web;
 using System.Net.Sockets;
 using System.Windows.Interop;
-using Un4seen.Bass;
-using Un4seen.BassWasapi;
 using RenraDex;
 using RenraDex.LightSync;
 

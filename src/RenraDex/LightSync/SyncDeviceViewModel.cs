@@ -1,6 +1,4 @@
-using RenraDex.Data;
 using Helpers;
-using LitJson;
 using System;
 using System.Collections.ObjectModel;
 using System.IO;

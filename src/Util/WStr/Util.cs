@@ -1,6 +1,6 @@
 using System.Text;
 
-namespace Util.WStr
+namespace RenraDex.Util.WStr
 {
     internal class Util
     {

@@ -5,10 +5,6 @@ using System.Windows.Controls;
 using RenraDex;
 using System.Windows.Media.Animation;
 using System;
-using RenraDex.GD64SE.IAP.Data;
-using RenraDex.GD64SE.IAP.Models;
-using RenraDex.GD64SE.IAP.Properties;
-using Microsoft.Win32.TaskScheduler;
 
     public partial class NavigationView : Page
     {

@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Media.Animation;
-using RenraDex.Mix64.IAP.MB;
 
 namespace RenraDex.Mix64.IAP
 {
