@@ -1,5 +1,3 @@
-using RenraDex.IsoLib;
-using RenraDex.WinLib;
 using System;
 using System.Threading;
 using System.Windows;
@@ -306,7 +304,7 @@ namespace RenraDex.Keyboard.GAS68
             if (IsHookStop)
                 return;
 
-            if ((wParam == WinLib.Hook.WM_KEYDOWN) || (wParam == WinLib.Hook.WM_SYSKEYDOWN))
+            if ((wParam == Hook.WM_KEYDOWN) || (wParam == Hook.WM_SYSKEYDOWN))
             {
                 // Only the low byte of the hook value is used as the virtual-key code. A row or
                 // column of 255 in VK_TO_INDEX means the key has no place on the layout and is
@@ -335,7 +333,7 @@ namespace RenraDex.Keyboard.GAS68
                     });
                 }
             }
-            else if ((wParam == WinLib.Hook.WM_KEYUP) || (wParam == WinLib.Hook.WM_SYSKEYUP))
+            else if ((wParam == Hook.WM_KEYUP) || (wParam == Hook.WM_SYSKEYUP))
             {
                 byte row = KeyList.VK_TO_INDEX[hwnd & 0xFF, 0];
                 byte col = KeyList.VK_TO_INDEX[hwnd & 0xFF, 1];

@@ -114,7 +114,7 @@ namespace RenraDex.Keyboard.GAS68
         public Helpers.RelayCommand KeyUpDown { get; set; }
         public void KeyUpDown_Execute(object parameter)
         {
-            Protocol.Hook hook = null;
+            Hook hook = null;
             if (ME_CustomViewModel.Instance.hook != null)
             {
                 hook = ME_CustomViewModel.Instance.hook;

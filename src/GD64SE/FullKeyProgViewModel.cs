@@ -80,7 +80,7 @@ namespace RenraDex.Keyboard.GD64SE
             if (CurPage != null)
             {
 
-                UserControl.Hook hook = null;
+                Hook hook = null;
                 if (Keyboard.GD64SE.ModModeViewModel.Instance.hook != null)
                 {
                     hook = Keyboard.GD64SE.ModModeViewModel.Instance.hook;

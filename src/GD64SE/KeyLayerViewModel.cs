@@ -166,7 +166,7 @@ namespace RenraDex.Keyboard.GD64SE
             // stopped. Releasing the layer key therefore also stops selection.
             if (IsActiced && !IsHookStop)
             {
-                if (method == WinHook.WM_KEYDOWN || method == WinHook.WM_SYSKEYDOWN)
+                if (method == Hook.WM_KEYDOWN || method == Hook.WM_SYSKEYDOWN)
                 {
                     // Only the low byte of the key code indexes VK_TO_INDEX. EnterDetected may
                     // then rewrite row and col in place before IsPhyKey checks them.
@@ -192,7 +192,7 @@ namespace RenraDex.Keyboard.GD64SE
                         }));
                     }
                 }
-                else if (method == WinHook.WM_KEYUP || method == WinHook.WM_SYSKEYUP)
+                else if (method == Hook.WM_KEYUP || method == Hook.WM_SYSKEYUP)
                 {
                     byte row = KeyList.VK_TO_INDEX[code & 0xFF, 0];
                     byte col = KeyList.VK_TO_INDEX[code & 0xFF, 1];

@@ -423,7 +423,7 @@ namespace RenraDex.Keyboard.ID68
                     // been applied.
                     System.Windows.Application.Current.Dispatcher.Invoke(() =>
                     {
-                        if ((wParam == (int)HookMsg.WM_KEYDOWN) || (wParam == (int)HookMsg.WM_SYSKEYDOWN))
+                        if ((wParam == (int)Hook.WM_KEYDOWN) || (wParam == (int)Hook.WM_SYSKEYDOWN))
                         {
                             // A press is recorded only if the key is not already down by keyboard
                             // or by on-screen click. Auto-repeat downs and a second source for the
@@ -457,7 +457,7 @@ namespace RenraDex.Keyboard.ID68
                                 MixEnterViewModel.Instance.meb[curLEDCol, curLEDRow].IsKeyDown = true;
                             }
                         }
-                        else if ((wParam == (int)HookMsg.WM_KEYUP) || (wParam == (int)HookMsg.WM_SYSKEYUP))
+                        else if ((wParam == (int)Hook.WM_KEYUP) || (wParam == (int)Hook.WM_SYSKEYUP))
                         {
                             // A release is recorded only once both sources have let go. Releasing
                             // the physical key while the on-screen key is still held adds nothing.

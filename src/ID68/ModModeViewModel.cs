@@ -230,7 +230,7 @@ namespace RenraDex.Keyboard.ID68
             {
               this.StartHookThread();
             }
-            this.hook = new RenraDex.Keyboard.ID68.Hook(RenraDex.Keyboard.ID68.HookMode.KB);
+            this.hook = new Hook(HookMode.KB);
             // The event is manual-reset and is never reset in this class. After the first OPEN,
             // the loop polls once every millisecond.
             this.hookEvent.Set();
@@ -609,7 +609,7 @@ namespace RenraDex.Keyboard.ID68
 
     private ushort interval;
 
-    public RenraDex.Keyboard.ID68.Hook hook;
+    public Hook hook;
 
     private Helpers.RelayCommand modMouseCmd;
 

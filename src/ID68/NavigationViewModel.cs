@@ -917,7 +917,7 @@ namespace RenraDex.Keyboard.ID68
             }
             else
             {
-                file_crc = Crc32Util.GetHash(bin_path);
+                file_crc = ChecksumTools.Crc32.BinCrcToOCrc(bin_path);
             }
 
             if (file_crc != crc) needSave = false;

@@ -473,7 +473,7 @@ namespace RenraDex.Keyboard.ID68
                         new Action(
                     delegate ()
                     {
-                        if (wParam == KeyMessage.WM_KEYDOWN || wParam == KeyMessage.WM_SYSKEYDOWN)
+                        if (wParam == Hook.WM_KEYDOWN || wParam == Hook.WM_SYSKEYDOWN)
                         {
                             // A press is recorded only when the key is held neither by the
                             // keyboard nor by an on-screen click. A real press together with a
@@ -515,7 +515,7 @@ namespace RenraDex.Keyboard.ID68
                             }
                         }
                         //keyup
-                        else if (wParam == KeyMessage.WM_KEYUP || wParam == KeyMessage.WM_SYSKEYUP)
+                        else if (wParam == Hook.WM_KEYUP || wParam == Hook.WM_SYSKEYUP)
                         {
                             // On release, the step is written only when the key has been let go
                             // from both sources. If the other source still holds the key, this

@@ -168,7 +168,7 @@ namespace RenraDex.Keyboard.IFD68
         {
             if (IsActiced == true && !IsHookStop)
             {
-                if (aa == NativeDefine.WM_KEYDOWN || aa == NativeDefine.WM_SYSKEYDOWN)
+                if (aa == Hook.WM_KEYDOWN || aa == Hook.WM_SYSKEYDOWN)
                 {
                     // Only the low byte of the key code is used to index VK_TO_INDEX, so any code
                     // maps into the 256 rows of the table.
@@ -192,7 +192,7 @@ namespace RenraDex.Keyboard.IFD68
                         });
                     }
                 }
-                else if (aa == NativeDefine.WM_KEYUP || aa == NativeDefine.WM_SYSKEYUP)
+                else if (aa == Hook.WM_KEYUP || aa == Hook.WM_SYSKEYUP)
                 {
                     byte row = KeyList.VK_TO_INDEX[bb & (byte.MaxValue), 0];
                     byte col = KeyList.VK_TO_INDEX[bb & (byte.MaxValue), 1];

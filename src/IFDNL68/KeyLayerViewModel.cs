@@ -156,7 +156,7 @@ namespace RenraDex.Keyboard.IFDNL68
         {
             if (IsActiced && !IsHookStop)
             {
-                if (wParam == KeyList.WM_KEYDOWN || wParam == KeyList.WM_SYSKEYDOWN)
+                if (wParam == Hook.WM_KEYDOWN || wParam == Hook.WM_SYSKEYDOWN)
                 {
                     byte Row, Col;
                     Row = KeyList.VK_TO_INDEX[hwnd & 0xFF, 0];
@@ -178,7 +178,7 @@ namespace RenraDex.Keyboard.IFDNL68
                         }));
                     }                               
                 }
-                else if (wParam == KeyList.WM_KEYUP || wParam == KeyList.WM_SYSKEYUP)
+                else if (wParam == Hook.WM_KEYUP || wParam == Hook.WM_SYSKEYUP)
                 {
                     byte Row, Col;
                     Row = KeyList.VK_TO_INDEX[hwnd & 0xFF, 0];

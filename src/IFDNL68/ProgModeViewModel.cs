@@ -364,7 +364,7 @@ namespace RenraDex.Keyboard.IFDNL68
                 // view. Invoke blocks the worker until this finishes.
                 Application.Current.Dispatcher.Invoke(() =>
                 {
-                    if (KeyList.WM_KEYDOWN == wParam || KeyList.WM_SYSKEYDOWN == wParam)
+                    if (Hook.WM_KEYDOWN == wParam || Hook.WM_SYSKEYDOWN == wParam)
                     {
                         // A key already held by the keyboard or by an on-screen click is not
                         // recorded again, so auto-repeat adds only one press.
@@ -400,7 +400,7 @@ namespace RenraDex.Keyboard.IFDNL68
                             FullKeyProgViewModel.Instance.pkb[row, col].IsKeyDown = true;
                         }
                     }
-                    else if (KeyList.WM_KEYUP == wParam || KeyList.WM_SYSKEYUP == wParam)
+                    else if (Hook.WM_KEYUP == wParam || Hook.WM_SYSKEYUP == wParam)
                     {
                         KeyList.EnterDetected(vkCode, ref row, ref col);
 

@@ -431,7 +431,7 @@ namespace RenraDex.Keyboard.LT64
                             // A press is recorded only when this key is not already held by the
                             // keyboard or the mouse. Auto-repeat while a key is held therefore
                             // adds no steps.
-                            if ((msg == (int)WinMsg.WM_KEYDOWN) || (msg == (int)WinMsg.WM_SYSKEYDOWN))
+                            if ((msg == (int)Hook.WM_KEYDOWN) || (msg == (int)Hook.WM_SYSKEYDOWN))
                             {
                                 if ((MixEnterViewModel.Instance.meb[(int)_row, (int)_col].IsKeyDown == false) &&
                                     (MixEnterViewModel.Instance.meb[(int)_row, (int)_col].IsMouseDown == false))
@@ -464,7 +464,7 @@ namespace RenraDex.Keyboard.LT64
                                     MixEnterViewModel.Instance.meb[(int)_row, (int)_col].IsMouseDown = true;
                                 }
                             }
-                            else if ((msg == (int)WinMsg.WM_KEYUP) || (msg == (int)WinMsg.WM_SYSKEYUP))
+                            else if ((msg == (int)Hook.WM_KEYUP) || (msg == (int)Hook.WM_SYSKEYUP))
                             {
                                 // A release is recorded only after both the keyboard and the mouse
                                 // have let go of this key, so each press gets exactly one release

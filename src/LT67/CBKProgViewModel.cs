@@ -346,7 +346,7 @@ namespace RenraDex.Keyboard.LT67
                 // A matrix cell counts as down if either IsKeyDown or IsMouseDown is set. A second
                 // down on a cell that is already down, such as auto-repeat, sets the flag again
                 // but adds no step.
-                if (wParam == (int)CBK.KMsg.WM_KEYDOWN || wParam == (int)CBK.KMsg.WM_SYSKEYDOWN)
+                if (wParam == (int)Hook.WM_KEYDOWN || wParam == (int)Hook.WM_SYSKEYDOWN)
                 {
                     if (!ComboKeyProgViewModel.Instance.pkb[row, col].IsKeyDown && !ComboKeyProgViewModel.Instance.pkb[row, col].IsMouseDown)
                     {
@@ -371,7 +371,7 @@ namespace RenraDex.Keyboard.LT67
                     else ComboKeyProgViewModel.Instance.pkb[row, col].IsKeyDown = true;
 
                 }
-                else if (wParam == (int)CBK.KMsg.WM_KEYUP || wParam == (int)CBK.KMsg.WM_SYSKEYUP)
+                else if (wParam == (int)Hook.WM_KEYUP || wParam == (int)Hook.WM_SYSKEYUP)
                 {
                     // The cell is adjusted again on key-up so the release lands on the same cell
                     // as the matching press.

@@ -164,7 +164,7 @@ namespace RenraDex.Keyboard.LT67
             {
                 if (IsHookStop == false)
                 {
-                    if (msg == HookHelper.WM_KEYDOWN || msg == HookHelper.WM_SYSKEYDOWN)// 键盘按下
+                    if (msg == Hook.WM_KEYDOWN || msg == Hook.WM_SYSKEYDOWN)// 键盘按下
                     {
                         byte row, col;
                         // Only the low byte of the key code indexes the lookup table, so the index
@@ -190,7 +190,7 @@ namespace RenraDex.Keyboard.LT67
                             });
                         }
                     }
-                    else if (msg == HookHelper.WM_KEYUP || msg == HookHelper.WM_SYSKEYUP)
+                    else if (msg == Hook.WM_KEYUP || msg == Hook.WM_SYSKEYUP)
                     {
                         byte row, col;
                         row = KeyList.VK_TO_INDEX[vkCode & 0xFF, 0];

@@ -359,7 +359,7 @@ namespace RenraDex.Keyboard.LT67
                     row = (byte)(row - 1);
                     System.Windows.Application.Current.Dispatcher.Invoke(new Action(() =>
                     {
-                        if (((uint)wParam) == (int)Api.WM_KEYDOWN || ((uint)wParam) == (int)Api.WM_SYSKEYDOWN)
+                        if (((uint)wParam) == (int)Hook.WM_KEYDOWN || ((uint)wParam) == (int)Hook.WM_SYSKEYDOWN)
                         {
                             if ((!MixEnterViewModel.Instance.meb[column, row].IsKeyDown) && (!MixEnterViewModel.Instance.meb[column, row].IsMouseDown))
                             {
@@ -387,7 +387,7 @@ namespace RenraDex.Keyboard.LT67
                                 MixEnterViewModel.Instance.meb[column, row].IsKeyDown = true;
                             }
                         }
-                        else if (((uint)wParam) == (int)Api.WM_KEYUP || ((uint)wParam) == (int)Api.WM_SYSKEYUP)
+                        else if (((uint)wParam) == (int)Hook.WM_KEYUP || ((uint)wParam) == (int)Hook.WM_SYSKEYUP)
                         {
                             if (isMouse)
                             {

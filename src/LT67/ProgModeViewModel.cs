@@ -438,7 +438,7 @@ namespace RenraDex.Keyboard.LT67
                     // are recorded in FIFO order.
                     Application.Current.Dispatcher.Invoke(new Action(() =>
                     {
-                        if (wParam == Win32.WM_KEYDOWN || wParam == Win32.WM_SYSKEYDOWN)
+                        if (wParam == Hook.WM_KEYDOWN || wParam == Hook.WM_SYSKEYDOWN)
                         {
                             // A press is recorded only when neither the keyboard nor the on-screen
                             // mouse already holds the key. Auto-repeat and a second source
@@ -472,7 +472,7 @@ namespace RenraDex.Keyboard.LT67
                                 FullKeyProgViewModel.Instance.pkb[row, col].IsKeyDown = true;
                             }
                         }
-                        else if (wParam == Win32.WM_KEYUP || wParam == Win32.WM_SYSKEYUP)
+                        else if (wParam == Hook.WM_KEYUP || wParam == Hook.WM_SYSKEYUP)
                         {
                             // A release is recorded only when the other source no longer holds the
                             // key. This gives one down/up pair per key even if both held it.

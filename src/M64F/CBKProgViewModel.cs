@@ -266,7 +266,7 @@ namespace RenraDex.Keyboard.M64F
                 byte row = Convert.ToByte(arr[1]);
                 // Writes into the ring at writeAddr, then advances and wraps it modulo
                 // MAX_PROG_STEP. The recorder thread drains the ring from readAddr.
-                hook.clickMouseFIFO.data[hook.clickMouseFIFO.writeAddr].type = (ushort)(HookType.CLICK_MOUSE);
+                hook.clickMouseFIFO.data[hook.clickMouseFIFO.writeAddr].type = (byte)(HookType.CLICK_MOUSE);
                 hook.clickMouseFIFO.data[hook.clickMouseFIFO.writeAddr].delay = hook.progTim.GetDelay();
                 hook.clickMouseFIFO.data[hook.clickMouseFIFO.writeAddr].state = state;
                 hook.clickMouseFIFO.data[hook.clickMouseFIFO.writeAddr].row = row;
@@ -386,7 +386,7 @@ namespace RenraDex.Keyboard.M64F
                     // on-screen buttons. It also sets ProgFullTipShow.
                     Application.Current.Dispatcher.Invoke((Action)delegate
                     {
-                        if ((wParam == (int)HookWinKey.WM_KEYDOWN || wParam == (int)HookWinKey.WM_SYSKEYDOWN))
+                        if ((wParam == (int)Hook.WM_KEYDOWN || wParam == (int)Hook.WM_SYSKEYDOWN))
                         {
                             // A press is recorded only if the key is not already down from either
                             // source. This drops key auto-repeat and a second press of a key that
@@ -419,7 +419,7 @@ namespace RenraDex.Keyboard.M64F
                             else
                                 ComboKeyProgViewModel.Instance.pkb[row, col].IsKeyDown = true;
                         }
-                        else if (wParam == (int)HookWinKey.WM_KEYUP || wParam == (int)HookWinKey.WM_SYSKEYUP)
+                        else if (wParam == (int)Hook.WM_KEYUP || wParam == (int)Hook.WM_SYSKEYUP)
                         {
                             KeyList.EnterDetected(vkCode, ref row, ref col);
 

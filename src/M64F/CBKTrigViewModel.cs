@@ -287,7 +287,7 @@ namespace RenraDex.Keyboard.M64F
                     // the key state. This keeps the collection and the key flags on the dispatcher
                     // thread and processes events in order.
                     App.Current.Dispatcher.Invoke(delegate {
-                        if ((wParam == HookVK.WM_KEYDOWN) || (wParam == HookVK.WM_SYSKEYDOWN))
+                        if ((wParam == Hook.WM_KEYDOWN) || (wParam == Hook.WM_SYSKEYDOWN))
                         {
                             // Only the first press of a key counts as a new entry. While either
                             // flag is already set, auto-repeat keydowns don't re-run EnterDetected
@@ -323,7 +323,7 @@ namespace RenraDex.Keyboard.M64F
                                 TrigList.Add(new TrigText(KeyList.keyStr[row, clo]));
                             }
                         }
-                        else if ((wParam == HookVK.WM_KEYUP) || (wParam == HookVK.WM_SYSKEYUP))
+                        else if ((wParam == Hook.WM_KEYUP) || (wParam == Hook.WM_SYSKEYUP))
                         {
                             // On release the position goes through EnterDetected without the
                             // press-time guard. The flag it clears therefore lines up with the one

@@ -1034,7 +1034,7 @@ namespace RenraDex.Keyboard.M64F
             }
             else
             {
-                file_kv_code = MD5BaseLib.MD5BaseLib.DecodeCRC32File(mem_path_name);
+                file_kv_code = ChecksumTools.Crc32.BinCrcToOCrc(mem_path_name);
             }
 
             if(file_kv_code!=str_len)

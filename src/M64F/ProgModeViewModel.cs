@@ -326,7 +326,7 @@ namespace RenraDex.Keyboard.M64F
                     col = KeyList.VK_TO_INDEX[key & 0xff, 1];
                     if ((row != 0xff) && (col != 0xff))
                     {
-                        if ((state == RenraDex.MainWindow.WM_KEYDOWN) || (state == RenraDex.MainWindow.WM_SYSKEYDOWN))
+                        if ((state == Hook.WM_KEYDOWN) || (state == Hook.WM_SYSKEYDOWN))
                         {
                             // Only the first press of a key adds a step, so auto-repeat presses
                             // while the key is held add nothing. A physical key and the on-screen
@@ -359,7 +359,7 @@ namespace RenraDex.Keyboard.M64F
                             else
                                 FullKeyProgViewModel.Instance.pkb[row, col].IsKeyDown = true;
                         }
-                        else if (state == RenraDex.MainWindow.WM_KEYUP || (state == RenraDex.MainWindow.WM_SYSKEYUP))
+                        else if (state == Hook.WM_KEYUP || (state == Hook.WM_SYSKEYUP))
                         {
                             KeyList.EnterDetected(key, ref row, ref col);
                             // A release is recorded only when neither the physical key nor the

@@ -541,7 +541,7 @@ namespace RenraDex.Keyboard.M75F
                     byte col = KeyList.VK_TO_INDEX[hwnd & KeyList.BYTEMAX, 1];/*寻找列值*/
                     if (!(row == KeyList.BYTEMAX || col == KeyList.BYTEMAX))
                     {
-                        if (wParam == (int)WMsg.WM_KEYDOWN || wParam == (int)WMsg.WM_SYSKEYDOWN)
+                        if (wParam == (int)Hook.WM_KEYDOWN || wParam == (int)Hook.WM_SYSKEYDOWN)
                         {
                             // A key already held, by the hook or by an on-screen click, adds no
                             // second down step, so auto-repeat keydowns are dropped. The held flag
@@ -580,7 +580,7 @@ namespace RenraDex.Keyboard.M75F
                                 ComboKeyProgViewModel.Instance.pkb[row, col].IsKeyDown = true;
                             }
                         }
-                        else if (wParam == (int)WMsg.WM_KEYUP || wParam == (int)WMsg.WM_SYSKEYUP)
+                        else if (wParam == (int)Hook.WM_KEYUP || wParam == (int)Hook.WM_SYSKEYUP)
                         {
                             KeyList.EnterDetected(hwnd, ref row, ref col);
                             if (mouse)

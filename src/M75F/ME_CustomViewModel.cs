@@ -402,7 +402,7 @@ namespace RenraDex.Keyboard.M75F
             // bound to the view, and this method is called from the worker thread.
             Application.Current.Dispatcher.Invoke(() =>
             {
-                if (wParam == (int)Msg.WM_KEYDOWN || wParam == (int)Msg.WM_SYSKEYDOWN)
+                if (wParam == (int)Hook.WM_KEYDOWN || wParam == (int)Hook.WM_SYSKEYDOWN)
                 {
                     //按键是有效键
                     if (!MixEnterViewModel.Instance.meb[(byte)col, (byte)row].IsKeyDown && !MixEnterViewModel.Instance.meb[(byte)col, (byte)row].IsMouseDown)
@@ -433,7 +433,7 @@ namespace RenraDex.Keyboard.M75F
                         MixEnterViewModel.Instance.meb[(byte)col, (byte)row].IsKeyDown = true;
                     }
                 }
-                else if (wParam == (int)Msg.WM_KEYUP || wParam == (int)Msg.WM_SYSKEYUP)
+                else if (wParam == (int)Hook.WM_KEYUP || wParam == (int)Hook.WM_SYSKEYUP)
                 {
                     //按键弹起
                     if (isMouse)

@@ -324,7 +324,7 @@ namespace RenraDex.Keyboard.M96F
             {
                 return;
             }
-            if (parm_nMessageValue == KeyList.WM_KEYDOWN || parm_nMessageValue == KeyList.WM_SYSKEYDOWN)
+            if (parm_nMessageValue == Hook.WM_KEYDOWN || parm_nMessageValue == Hook.WM_SYSKEYDOWN)
             {
                 byte keyRow, keyCol;
                 // A row or column of 0xff in VK_TO_INDEX marks a key with no position on this
@@ -350,7 +350,7 @@ namespace RenraDex.Keyboard.M96F
                 }
                     
             }
-            else if (parm_nMessageValue == KeyList.WM_KEYUP || parm_nMessageValue == KeyList.WM_SYSKEYUP)
+            else if (parm_nMessageValue == Hook.WM_KEYUP || parm_nMessageValue == Hook.WM_SYSKEYUP)
             {
                 byte keyRow, keyCol;
                 keyRow = KeyList.VK_TO_INDEX[parm_nInputState & 0xff, 0];

@@ -434,8 +434,8 @@ namespace RenraDex.Keyboard.MOON65
                     return;
                 switch (hwnd)
                 {
-                    case KM_WIN.WM_KEYDOWN:
-                    case KM_WIN.WM_SYSKEYDOWN:
+                    case Hook.WM_KEYDOWN:
+                    case Hook.WM_SYSKEYDOWN:
                         {
                             // A press adds a step only when the key is not already marked down by
                             // either source. Auto-repeat downs from the hook, or the same press
@@ -476,8 +476,8 @@ namespace RenraDex.Keyboard.MOON65
                             }
                         }
                         break;
-                    case KM_WIN.WM_KEYUP:
-                    case KM_WIN.WM_SYSKEYUP:
+                    case Hook.WM_KEYUP:
+                    case Hook.WM_SYSKEYUP:
                         {
                             KeyList.pad_enter_detect(wParam, ref row, ref col);
                             if (isMouse)

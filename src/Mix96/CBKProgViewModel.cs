@@ -397,8 +397,8 @@ namespace RenraDex.Keyboard.Mix96
                         switch (state)
                         {
                             #region WM_KEYDOWN
-                            case Win32API.WM_KEYDOWN:
-                            case Win32API.WM_SYSKEYDOWN:
+                            case Hook.WM_KEYDOWN:
+                            case Hook.WM_SYSKEYDOWN:
                                 {
                                     // A down event counts only when the key is not already held by
                                     // either the physical key or an on-screen click. This keeps
@@ -440,8 +440,8 @@ namespace RenraDex.Keyboard.Mix96
 
                                 }; break;
                             #endregion
-                            case Win32API.WM_KEYUP:
-                            case Win32API.WM_SYSKEYUP:
+                            case Hook.WM_KEYUP:
+                            case Hook.WM_SYSKEYUP:
                                 {
                                     KeyList.EnterDetected(vkcode, ref row, ref col);
                                     // A release from one source clears only that source's flag.

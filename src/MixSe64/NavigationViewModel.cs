@@ -607,7 +607,7 @@ namespace RenraDex.Keyboard.MixSe64 {
             if (!System.IO.File.Exists(fileName)) {
                 isValid = false;
             } else {
-                fileChecksum = ChecksumTools.Crc32.FromFile(fileName);
+                fileChecksum = ChecksumTools.Crc32.BinCrcToOCrc(fileName);
             }
             if (fileChecksum != checksum) {
                 isValid = false;

@@ -404,7 +404,7 @@ namespace RenraDex.Keyboard.MixSe64
                 if (row == 255 || col == 255)
                     return;
 
-                if (wParam == MsgWparam.WM_KEYDOWN || wParam == MsgWparam.WM_SYSKEYDOWN)
+                if (wParam == Hook.WM_KEYDOWN || wParam == Hook.WM_SYSKEYDOWN)
                 {
                     // One physical press gives one down step. Auto-repeat downs, or a second
                     // source pressing a key that is already held, add nothing, because the held
@@ -441,7 +441,7 @@ namespace RenraDex.Keyboard.MixSe64
                         FullKeyProgViewModel.Instance.pkb[row, col].IsKeyDown = true;
                     }
                 }
-                else if (wParam == MsgWparam.WM_KEYUP || wParam == MsgWparam.WM_SYSKEYUP)
+                else if (wParam == Hook.WM_KEYUP || wParam == Hook.WM_SYSKEYUP)
                 {
                     KeyList.EnterDetected(vkCode, ref row, ref col);
                     if (isMouse)

@@ -492,8 +492,8 @@ namespace RenraDex.Keyboard.Mon65
                 {
                      switch (wParam)
                      {
-                         case (int)HookKeyType.WM_KEYDOWN:
-                         case (int)HookKeyType.WM_SYSKEYDOWN:
+                         case (int)Hook.WM_KEYDOWN:
+                         case (int)Hook.WM_SYSKEYDOWN:
                              // A press is stored only when neither the keyboard nor the mouse path
                              // already holds this key, so auto-repeat presses from holding a key
                              // are not recorded twice.
@@ -528,8 +528,8 @@ namespace RenraDex.Keyboard.Mon65
                              }
 
                         break;
-                         case (int)HookKeyType.WM_KEYUP:
-                         case (int)HookKeyType.WM_SYSKEYUP:
+                         case (int)Hook.WM_KEYUP:
+                         case (int)Hook.WM_SYSKEYUP:
 
                              // A release is stored only once both the keyboard and the mouse
                              // sources have let go of the key. If the other source still holds it,

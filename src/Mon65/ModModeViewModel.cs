@@ -256,7 +256,7 @@ namespace RenraDex.Keyboard.Mon65
 			if(IsHookStop){
 				return;
 			}
-			if (msg == Win32.WM_KEYDOWN || msg == Win32.WM_SYSKEYDOWN){
+			if (msg == Hook.WM_KEYDOWN || msg == Hook.WM_SYSKEYDOWN){
                 // The low byte of msgData picks a row in VK_TO_INDEX. A row or column of 255 means
                 // the key has no place in the table and is ignored.
                 keyRow = KeyList.VK_TO_INDEX[msgData & 0xFF, 0];
@@ -276,7 +276,7 @@ namespace RenraDex.Keyboard.Mon65
 					});
 				}
 			}
-			else if(msg == Win32.WM_KEYUP || msg == Win32.WM_SYSKEYUP){
+			else if(msg == Hook.WM_KEYUP || msg == Hook.WM_SYSKEYUP){
                     // On key release the mapping is left as it is, and only the on-screen pressed
                     // state is cleared.
                     keyRow = KeyList.VK_TO_INDEX[msgData & 0xFF, 0];

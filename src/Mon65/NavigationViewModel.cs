@@ -876,7 +876,7 @@ namespace RenraDex.Keyboard.Mon65
             }
             else
             {
-                chkSum = ChecksumTools.Crc32.GetFileChkSum(path);
+                chkSum = ChecksumTools.Crc32.BinCrcToOCrc(path);
             }
 
             if (chkSum != file_len)

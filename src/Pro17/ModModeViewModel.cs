@@ -164,7 +164,7 @@ namespace RenraDex.Keyboard.Pro17
         {
             if (this.inHookStop == false)
             {
-                if(wParam == Win32.WM_KEYDOWN || wParam == Win32.WM_SYSKEYDOWN)
+                if(wParam == Hook.WM_KEYDOWN || wParam == Hook.WM_SYSKEYDOWN)
                 {
                     byte keyRow, keyCol;
                     // The low byte of the hook value is a virtual-key code and indexes the table.
@@ -188,7 +188,7 @@ namespace RenraDex.Keyboard.Pro17
                         Application.Current.Dispatcher.Invoke(() => { FullKeyProgViewModel.Instance.pkb[keyRow, keyCol].IsKeyDown = true; });
                     }
                 }
-                else if(wParam == Win32.WM_KEYUP || wParam == Win32.WM_SYSKEYUP)
+                else if(wParam == Hook.WM_KEYUP || wParam == Hook.WM_SYSKEYUP)
                 {
                     byte keyRow, keyCol;
                     keyRow = KeyList.VK_TO_INDEX[hwnd & 0xff, 0];

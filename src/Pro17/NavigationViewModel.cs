@@ -907,7 +907,7 @@ namespace RenraDex.Keyboard.Pro17
             }
             else
             {
-                read_flash_crc32 = ChecksumTools.Crc32.GetCRC32(fullCachePath);
+                read_flash_crc32 = ChecksumTools.Crc32.BinCrcToOCrc(fullCachePath);
             }
 
             if (read_flash_crc32 != read_num)  //判断缓存口是否等于源数据

@@ -707,7 +707,7 @@ namespace RenraDex.Keyboard.Pro21
 			}
 			else
 			{
-				sf_crc = ChecksumTools.Crc32.crc32_le(sPath);
+				sf_crc = ChecksumTools.Crc32.BinCrcToOCrc(sPath);
 			}
 			if (sf_crc != crc)
 			{

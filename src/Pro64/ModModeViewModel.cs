@@ -208,7 +208,7 @@ namespace RenraDex.Keyboard.Pro64
 
                         // A new keyboard hook is made on every open. Save, Close and Unloaded
                         // clear it and set it to null, which the worker checks before reading.
-                        hook = new RenraDex.Keyboard.Pro64.Hook(RenraDex.Keyboard.Pro64.HookMode.KB);
+                        hook = new Hook(HookMode.KB);
                         // The event is manual-reset, so once set it stays signalled and the worker
                         // polls the queues about every millisecond.
                         threadEvent_hid.Set();

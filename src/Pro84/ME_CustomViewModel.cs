@@ -447,7 +447,7 @@ namespace RenraDex.Keyboard.Pro84
                 // applied in order.
                 Application.Current.Dispatcher.Invoke(() =>
                 {
-                    if (wParam == (int)SendMessageNumber.WM_KEYDOWN || wParam == (int)SendMessageNumber.WM_SYSKEYDOWN)
+                    if (wParam == (int)Hook.WM_KEYDOWN || wParam == (int)Hook.WM_SYSKEYDOWN)
                     {
                         // Only the first press of a key is recorded. Auto-repeat downs while it is
                         // held add no steps. The key flag and the mouse flag of the same key are
@@ -483,7 +483,7 @@ namespace RenraDex.Keyboard.Pro84
                             MixEnterViewModel.Instance.meb[col, row].IsKeyDown = true;
                         }
                     }
-                    else if (wParam == (int)SendMessageNumber.WM_KEYUP || wParam == (int)SendMessageNumber.WM_SYSKEYUP)
+                    else if (wParam == (int)Hook.WM_KEYUP || wParam == (int)Hook.WM_SYSKEYUP)
                     {
                         if (isMouse)
                         {

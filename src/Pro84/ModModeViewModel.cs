@@ -295,8 +295,8 @@ namespace RenraDex.Keyboard.Pro84
         {
             if (IsHookStop == false)
             {
-                if (msg == KeyMsg.WM_KEYDOWN ||
-                msg == KeyMsg.WM_SYSKEYDOWN)
+                if (msg == Hook.WM_KEYDOWN ||
+                msg == Hook.WM_SYSKEYDOWN)
                 {
                     byte curRow = KeyList.VK_TO_INDEX[vkCode & 0X00ff, 0];
                     byte curCol = KeyList.VK_TO_INDEX[vkCode & 0X00ff, 1];
@@ -315,8 +315,8 @@ namespace RenraDex.Keyboard.Pro84
                          });
                     }
                 }
-                else if (msg == KeyMsg.WM_KEYUP ||
-                msg == KeyMsg.WM_SYSKEYUP)
+                else if (msg == Hook.WM_KEYUP ||
+                msg == Hook.WM_SYSKEYUP)
                 {
                    // Key-up only clears the on-screen pressed state. It never changes mod.
                    byte curRow = KeyList.VK_TO_INDEX[vkCode & 0X00ff, 0];

@@ -43,16 +43,17 @@ namespace RenraDex
 		//结构对应
 		public struct tagMSG
 		{
-			public int hwnd;
+			public System.IntPtr hwnd;
 			public uint message;
-			public int wParam;
+			public System.IntPtr wParam;
 			/// <summary>
 			/// Field widths must match the native MSG layout exactly, since GetMessage writes into
-			/// this struct directly; changing a type or the order corrupts the data.
+			/// this struct directly; changing a type or the order corrupts the data. The handle and
+			/// parameters are pointer-sized and pt is a POINT, so the layout holds in a 64-bit process too.
 			/// </summary>
-			public long lParam;
+			public System.IntPtr lParam;
 			public uint time;
-			public int pt;
+			public System.Drawing.Point pt;
 		}
 
 		//声明消息循环相关函数

@@ -383,7 +383,7 @@ namespace RenraDex.Keyboard.SK108
             // that work is marshalled to the dispatcher synchronously.
             Application.Current.Dispatcher.Invoke(() =>
             {
-                if (wParam == WinConstant.WM_KEYDOWN || wParam == WinConstant.WM_SYSKEYDOWN)
+                if (wParam == Hook.WM_KEYDOWN || wParam == Hook.WM_SYSKEYDOWN)
                 {
                     // Held keys auto-repeat WM_KEYDOWN. A down step is only recorded when the key
                     // is not already down from either the keyboard or a mouse click, so a long
@@ -416,7 +416,7 @@ namespace RenraDex.Keyboard.SK108
                         FullKeyProgViewModel.Instance.pkb[row, col].IsKeyDown = true;
                     }
                 }
-                else if (wParam == WinConstant.WM_KEYUP || wParam == WinConstant.WM_SYSKEYUP)
+                else if (wParam == Hook.WM_KEYUP || wParam == Hook.WM_SYSKEYUP)
                 {
                     KeyList.EnterDetected(vkCode, ref row, ref col);
                     if (isMouse)

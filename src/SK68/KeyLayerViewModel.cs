@@ -133,7 +133,7 @@ namespace RenraDex.Keyboard.SK68
             // Presses are ignored while the layer key is inactive or IsHookStop is set.
             if (IsActiced && !IsHookStop)
             {
-                if ((a == Win32Api.WM_KEYDOWN) || (a == Win32Api.WM_SYSKEYDOWN))
+                if ((a == Hook.WM_KEYDOWN) || (a == Hook.WM_SYSKEYDOWN))
                 {
                     // The low byte of the virtual-key code indexes VK_TO_INDEX, giving the
                     // on-screen key matrix position; EnterDetected may then adjust row and col
@@ -158,7 +158,7 @@ namespace RenraDex.Keyboard.SK68
                         }));
                     }
                 }
-                else if ((a == Win32Api.WM_KEYUP) || (a == Win32Api.WM_SYSKEYUP))
+                else if ((a == Hook.WM_KEYUP) || (a == Hook.WM_SYSKEYUP))
                 {
                     byte row = KeyList.VK_TO_INDEX[b & 255, 0];
                     byte col = KeyList.VK_TO_INDEX[b & 255, 1];

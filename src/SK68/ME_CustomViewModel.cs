@@ -400,7 +400,7 @@ namespace RenraDex.Keyboard.SK68
                 // that owns them.
                 Application.Current.Dispatcher.Invoke(() =>
                 {
-                    if ((wParam == WM.WM_KEYDOWN) || (wParam == WM.WM_SYSKEYDOWN))
+                    if ((wParam == Hook.WM_KEYDOWN) || (wParam == Hook.WM_SYSKEYDOWN))
                     {
                         // A press is recorded only when the key is not already held by either the
                         // keyboard or the mouse. This drops auto-repeat key-downs and double
@@ -432,7 +432,7 @@ namespace RenraDex.Keyboard.SK68
                             MixEnterViewModel.Instance.meb[col, row].IsKeyDown = true;
                         }
                     }
-                    else if (wParam == WM.WM_KEYUP || wParam == WM.WM_SYSKEYUP)
+                    else if (wParam == Hook.WM_KEYUP || wParam == Hook.WM_SYSKEYUP)
                     {
                         if (isMouse)
                         {

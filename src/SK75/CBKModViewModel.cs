@@ -344,7 +344,7 @@ namespace RenraDex.Keyboard.SK75
                 return;
             }
 
-            if (msg == HotKey.WM_KEYDOWN || msg == HotKey.WM_SYSKEYDOWN)
+            if (msg == Hook.WM_KEYDOWN || msg == Hook.WM_SYSKEYDOWN)
             {
                 byte t_r;
                 byte t_c;
@@ -375,7 +375,7 @@ namespace RenraDex.Keyboard.SK75
                     );
                 }
             }
-            else if (msg == HotKey.WM_KEYUP || msg == HotKey.WM_SYSKEYUP)
+            else if (msg == Hook.WM_KEYUP || msg == Hook.WM_SYSKEYUP)
             {
                 byte t_r;
                 byte t_c;

@@ -322,7 +322,7 @@ namespace RenraDex.Keyboard.SK75
             }
 
             /* pressDown */
-            if (state == (Int32)SK75_API.HookState.WM_KEYDOWN || state == (Int32)SK75_API.HookState.WM_SYSKEYDOWN)
+            if (state == (Int32)Hook.WM_KEYDOWN || state == (Int32)Hook.WM_SYSKEYDOWN)
             {
                 byte row1 = KeyList.VK_TO_INDEX[vkCode & 0xFF, 0];
                 byte col1 = KeyList.VK_TO_INDEX[vkCode & 0xFF, 1];
@@ -352,7 +352,7 @@ namespace RenraDex.Keyboard.SK75
 
             }
             /* pressUp*/
-            else if (state == (Int32)SK75_API.HookState.WM_KEYUP || state == (Int32)SK75_API.HookState.WM_SYSKEYUP )
+            else if (state == (Int32)Hook.WM_KEYUP || state == (Int32)Hook.WM_SYSKEYUP )
             {
                 byte row = KeyList.VK_TO_INDEX[vkCode & 0xFF, 0];
                 byte col = KeyList.VK_TO_INDEX[vkCode & 0xFF, 1];

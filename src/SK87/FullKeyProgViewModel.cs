@@ -60,7 +60,7 @@ namespace RenraDex.Keyboard.SK87
             {
                 // The first editor hook that is not null wins, in the order Mod, Prog, Layer.
                 // Clicks are recorded only while one of those editors is hooking.
-                RenraDex.Keyboard.Hook hook_test = null;
+                Hook hook_test = null;
                 if (ModModeViewModel.Instance.hook != null)
                 {
                     hook_test = ModModeViewModel.Instance.hook;

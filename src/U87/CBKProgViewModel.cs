@@ -424,7 +424,7 @@ namespace RenraDex.Keyboard.U87
                     // they were queued.
                     App.Current.Dispatcher.Invoke(() =>
                     {
-                        if (msg == (uint)KBMsg.WM_KEYDOWN || msg == (uint)KBMsg.WM_SYSKEYDOWN)
+                        if (msg == (uint)Hook.WM_KEYDOWN || msg == (uint)Hook.WM_SYSKEYDOWN)
                         {
                             // A down is recorded only when the key is not already held by either
                             // source. Auto-repeat downs of a held key, or a press that is already
@@ -465,7 +465,7 @@ namespace RenraDex.Keyboard.U87
                                 ComboKeyProgViewModel.Instance.pkb[row, col].IsKeyDown = true;
                             }
                         }
-                        else if (msg == (uint)KBMsg.WM_KEYUP || msg == (uint)KBMsg.WM_SYSKEYUP)
+                        else if (msg == (uint)Hook.WM_KEYUP || msg == (uint)Hook.WM_SYSKEYUP)
                         {
                             // EnterDetected is applied before the flags are cleared here; the pkb
                             // flags below use the position it returns.

@@ -304,7 +304,7 @@ namespace RenraDex.Keyboard.U98
             {
                 return;
             }
-            if (wParam == (int)HookMSG.WM_KEYDOWN || wParam == (int)HookMSG.WM_SYSKEYDOWN)//press
+            if (wParam == (int)Hook.WM_KEYDOWN || wParam == (int)Hook.WM_SYSKEYDOWN)//press
             {
                 byte row = 0xff;
                 byte col = 0xff;
@@ -328,7 +328,7 @@ namespace RenraDex.Keyboard.U98
                     });
                 }
             }
-            else if (wParam == (int)HookMSG.WM_KEYUP || wParam == (int)HookMSG.WM_SYSKEYUP)//release
+            else if (wParam == (int)Hook.WM_KEYUP || wParam == (int)Hook.WM_SYSKEYUP)//release
             {
                 byte row = 0xff;
                 byte col = 0xff;

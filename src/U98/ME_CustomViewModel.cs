@@ -291,7 +291,7 @@ namespace RenraDex.Keyboard.U98
                     // bound properties. Invoke blocks the hook thread until it is done, so FIFO
                     // entries are handled in order.
                     System.Windows.Application.Current.Dispatcher.Invoke(() => {
-                        if ((nKeyState == ConstSymbol.WM_KEYDOWN) || (nKeyState == ConstSymbol.WM_SYSKEYDOWN)) {
+                        if ((nKeyState == Hook.WM_KEYDOWN) || (nKeyState == Hook.WM_SYSKEYDOWN)) {
                             // A key held by both a keyboard press and a mouse click is recorded as
                             // one press. A second press from the other source only sets its flag.
                             if ((!MixEnterViewModel.Instance.meb[col, row].IsKeyDown) && (!MixEnterViewModel.Instance.meb[col, row].IsMouseDown)) {
@@ -312,7 +312,7 @@ namespace RenraDex.Keyboard.U98
                                 MixEnterViewModel.Instance.meb[col, row].IsMouseDown = true;
                             else
                                 MixEnterViewModel.Instance.meb[col, row].IsKeyDown = true;
-                        } else if ((nKeyState == ConstSymbol.WM_KEYUP) || (nKeyState == ConstSymbol.WM_SYSKEYUP)) {
+                        } else if ((nKeyState == Hook.WM_KEYUP) || (nKeyState == Hook.WM_SYSKEYUP)) {
                             // A release is recorded only when neither source still holds the key.
                             // Otherwise the first release would end a press that is still active.
                             if (isMouseHook == true) {

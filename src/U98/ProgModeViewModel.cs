@@ -473,7 +473,7 @@ namespace RenraDex.Keyboard.U98
                             if ((phy_row != 0xff) && (phy_col != 0xff))
                             {
                                  
-                                if ((state == KeyList.WM_KEYDOWN) || (state == KeyList.WM_SYSKEYDOWN))
+                                if ((state == Hook.WM_KEYDOWN) || (state == Hook.WM_SYSKEYDOWN))
                                 {
                                     // A press is recorded only when the key is not already held by
                                     // keyboard or mouse. Auto-repeat and a second source therefore
@@ -517,7 +517,7 @@ namespace RenraDex.Keyboard.U98
                                     }
                                 }
                                 //Up
-                                else if ((state == KeyList.WM_KEYUP) || (state == KeyList.WM_SYSKEYUP))
+                                else if ((state == Hook.WM_KEYUP) || (state == Hook.WM_SYSKEYUP))
                                 {
                                     KeyList.EnterDetected(vkCode, ref phy_row, ref phy_col);
 

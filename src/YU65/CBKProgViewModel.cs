@@ -298,7 +298,7 @@ namespace RenraDex.Keyboard.YU65
                 byte state = Convert.ToByte(value[0]);
                 byte row = Convert.ToByte(value[1]);
 
-                hook.clickMouseFIFO.data[hook.clickMouseFIFO.writeAddr].type = (int)KEY_TYPE.KEY_TYPE_MOUSE_BUTTION;
+                hook.clickMouseFIFO.data[hook.clickMouseFIFO.writeAddr].type = (byte)KEY_TYPE.KEY_TYPE_MOUSE_BUTTION;
                 // The delay is taken from the hook's timer at the moment of the click, so it lines
                 // up with the keyboard events on the same clock.
                 hook.clickMouseFIFO.data[hook.clickMouseFIFO.writeAddr].delay = hook.progTim.GetDelay();
@@ -432,7 +432,7 @@ namespace RenraDex.Keyboard.YU65
                         new Action(
                             delegate
                             {
-                                if (wParam == (int)WM_KeyMessage.WM_KEYDOWN || wParam == (int)WM_KeyMessage.WM_SYSKEYDOWN)
+                                if (wParam == (int)Hook.WM_KEYDOWN || wParam == (int)Hook.WM_SYSKEYDOWN)
                                 {
                                     // A key that is already held, either by the keyboard or by an
                                     // on-screen click, records no new press. Auto-repeat key-downs
@@ -464,7 +464,7 @@ namespace RenraDex.Keyboard.YU65
                                         ComboKeyProgViewModel.Instance.pkb[row, col].IsKeyDown = true;
                                     }
                                 }
-                                else if(wParam == (int)WM_KeyMessage.WM_KEYUP || wParam == (int)WM_KeyMessage.WM_SYSKEYUP)
+                                else if(wParam == (int)Hook.WM_KEYUP || wParam == (int)Hook.WM_SYSKEYUP)
                                 {
                                     KeyList.EnterDetected(hwnd, ref row, ref col);
                                     if (isMouseButton)

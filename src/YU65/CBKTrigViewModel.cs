@@ -287,7 +287,7 @@ namespace RenraDex.Keyboard.YU65
                     // thread until this finishes, which keeps events in order.
                     Application.Current.Dispatcher.Invoke(() =>
                     {
-                        if ((vkAndMsg == KeyList.WM_KEYDOWN) || (vkAndMsg == KeyList.WM_SYSKEYDOWN))
+                        if ((vkAndMsg == Hook.WM_KEYDOWN) || (vkAndMsg == Hook.WM_SYSKEYDOWN))
                         {
                             // EnterDetected may change row and col. It runs only on the first
                             // press of a key that is not already held, so auto-repeat key-downs do
@@ -320,7 +320,7 @@ namespace RenraDex.Keyboard.YU65
                                 TrigList.Add(new TrigText(KeyList.keyStr[row, col]));
                             }
                         }
-                        else if ((vkAndMsg == KeyList.WM_KEYUP) || (vkAndMsg == KeyList.WM_SYSKEYUP))
+                        else if ((vkAndMsg == Hook.WM_KEYUP) || (vkAndMsg == Hook.WM_SYSKEYUP))
                         {
                             // On release EnterDetected always runs, so the row and column match
                             // the ones used when the key went down.

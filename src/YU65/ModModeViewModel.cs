@@ -297,7 +297,7 @@ namespace RenraDex.Keyboard.YU65
             Byte row, col;
             if (IsHookStop == false)//如果没有关闭
             {
-                if (wparam == KeyList.WM_KEYDOWN || wparam == KeyList.WM_SYSKEYDOWN)
+                if (wparam == Hook.WM_KEYDOWN || wparam == Hook.WM_SYSKEYDOWN)
                 {
                     // The low byte of the hooked value indexes VK_TO_INDEX; 0xFF in either column
                     // marks a key with no place on this keyboard and is ignored.
@@ -319,7 +319,7 @@ namespace RenraDex.Keyboard.YU65
                                       }));
                     }
                 }
-                else if (wparam == KeyList.WM_KEYUP || wparam == KeyList.WM_SYSKEYUP)
+                else if (wparam == Hook.WM_KEYUP || wparam == Hook.WM_SYSKEYUP)
                 {
                     row = KeyList.VK_TO_INDEX[hwnd & 0xFF, 0];
                     col = KeyList.VK_TO_INDEX[hwnd & 0xFF, 1];

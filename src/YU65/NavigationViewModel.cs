@@ -829,7 +829,7 @@ namespace RenraDex.Keyboard.YU65
             if (!File.Exists(fileName))
                 isValid = false;
             else
-                fileCrc = CrcHelper.GetFileCrc(fileName);
+                fileCrc = ChecksumTools.Crc32.BinCrcToOCrc(fileName);
             if (fileCrc != crc)
                 isValid = false;
             if (!isValid)

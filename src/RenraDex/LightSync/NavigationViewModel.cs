@@ -387,7 +387,7 @@ namespace RenraDex.LightSync
             // The data file is written first and the checksum second. If the program stops between
             // the two, the stored checksum no longer matches the data, and the next load falls
             // back to defaults instead of using half-saved settings.
-            UInt32 checksum = CRC32.GetFileCRC32(lightsyncBinPath);
+            UInt32 checksum = ChecksumTools.Crc32.BinCrcToOCrc(lightsyncBinPath);
             //保存校验数据
             stream = new System.IO.FileStream(lightsyncBinChecksumPath, System.IO.FileMode.OpenOrCreate, System.IO.FileAccess.Write, System.IO.FileShare.None);
             fmt = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
@@ -447,7 +447,7 @@ namespace RenraDex.LightSync
 
                 // The CRC is recomputed from the data file as it is now, so any change to
                 // LightSync.bin after the last save makes the two values differ.
-                UInt32 ck_sum = CRC32.GetFileCRC32(lightsyncBinPath);
+                UInt32 ck_sum = ChecksumTools.Crc32.BinCrcToOCrc(lightsyncBinPath);
                 //比较校验值
                 if (ck_sum_last != ck_sum)
                     is_reload = true;

@@ -2014,7 +2014,7 @@ namespace RenraDex.LightSync
 
 		private RelayCommand sourceChanged;
 
-		private RWhDZh9h7U4ustVmMo fileHelper;
+		private RWhDZh9h7U4ustVmMo fileHelper = new RWhDZh9h7U4ustVmMo();
 
 		private string settingsText;
 

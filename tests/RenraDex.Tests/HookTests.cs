@@ -1,0 +1,23 @@
+using System.Threading;
+using RenraDex;
+using Xunit;
+
+namespace RenraDex.Tests
+{
+	public class HookTests
+	{
+		[Fact]
+		public void MacroStepDelayCountsFromThePreviousEvent()
+		{
+			Hook.ProgTimer progTim = new Hook.ProgTimer();
+			Thread.Sleep(60);
+			progTim.GetDelay();
+			uint next = progTim.GetDelay();
+			Thread.Sleep(60);
+			uint later = progTim.GetDelay();
+
+			Assert.True(next < 50);
+			Assert.InRange(later, 55u, 5000u);
+		}
+	}
+}
