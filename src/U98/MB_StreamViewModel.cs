@@ -14,7 +14,6 @@ using Microsoft.Win32;
 using RenraDex.Helpers;
 using RenraDex._Global;
 using RenraDex.commModule;
-using RenraDex.Language;
 using RenraDex.Profile;
 using RenraDex.Keyboard;
 using RenraDex.Keyboard.U98;
