@@ -13,6 +13,7 @@ namespace RenraDex.Keyboard.BraveRel_Max
 {
     public class NavigationViewModel : ViewModelBase
     {
+        public void onPropertyChanged(string name) => OnPropertyChanged(name);
         static NavigationViewModel? _instance;
         public static NavigationViewModel Instance
         {

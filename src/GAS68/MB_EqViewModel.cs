@@ -13,6 +13,7 @@ namespace RenraDex.Keyboard.GAS68
     /// </summary>
     public class MB_EqViewModel : ViewModelBase
     {
+        public void UpdateEqAttr(string name) => OnPropertyChanged(name);
         private static MB_EqViewModel instance = null;
         private string tt;
         //************************ Constructer Functions *************************

@@ -12,6 +12,7 @@ namespace RenraDex.Keyboard.GD64S
     /// </summary>
     public class ME_CustomViewModel : Helpers.ViewModelBase
     {
+        public void Update(string name) => OnPropertyChanged(name);
         private static ME_CustomViewModel instance = null;
 
         #region 【数据初始化】

@@ -5,72 +5,12 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
+using System.Linq.Expressions;
+using System.Runtime.CompilerServices;
 using RenraDex;
-using Keyboard = RenraDex.Keyboard;
 
 namespace Helpers
 {
-    /// <summary>
-    /// Shows a lighting mode of this keyboard model as a label, with the text picked by
-    /// IsSelectedEnglish; the parameter and culture arguments are not used.
-    /// </summary>
-    public class MC65_SubContentConverter : IValueConverter
-    {
-        public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
-        {
-            if (value != null)
-            {
-                switch ((Keyboard.Mon65.MC_MODE_CMD)value)
-                {
-                    case Keyboard.Mon65.MC_MODE_CMD.APM_GRADIENT:
-                        return MainWindowViewModel.IsSelectedEnglish() ? "喷射渐变" : "噴射漸變";
-
-                    case Keyboard.Mon65.MC_MODE_CMD.APM_STREAM:
-                        return MainWindowViewModel.IsSelectedEnglish() ? "喷射流光" : "噴射流光";
-
-                    case Keyboard.Mon65.MC_MODE_CMD.BREATH:
-                        return MainWindowViewModel.IsSelectedEnglish() ? "Breath" : "呼吸";
-
-                    case Keyboard.Mon65.MC_MODE_CMD.STREAM:
-                        return MainWindowViewModel.IsSelectedEnglish() ? "光波" : "光波";
-
-                    case Keyboard.Mon65.MC_MODE_CMD.STAR:
-                        return MainWindowViewModel.IsSelectedEnglish() ? "Star" : "星光";
-
-                    case Keyboard.Mon65.MC_MODE_CMD.GRADIENT:
-                        return MainWindowViewModel.IsSelectedEnglish() ? "Gradient" : "渐变";
-
-                    case Keyboard.Mon65.MC_MODE_CMD.NORMALLY:
-                        return MainWindowViewModel.IsSelectedEnglish() ? "Normally" : "常亮";
-
-                    case Keyboard.Mon65.MC_MODE_CMD.BLINK:
-                        return MainWindowViewModel.IsSelectedEnglish() ? "引擎" : "引擎";
-
-                    case Keyboard.Mon65.MC_MODE_CMD.APM_REPTILE:
-                        return MainWindowViewModel.IsSelectedEnglish() ? "爬行渐变" : "爬行漸變";
-
-                    case Keyboard.Mon65.MC_MODE_CMD.EQ:
-                        return MainWindowViewModel.IsSelectedEnglish() ? "锁图片标" : "锁图片标";
-
-                    // A mode with no case here shows as an empty label.
-                    default:
-                        return ("");
-                }
-            }
-            else
-            {
-                // A null value returns UnsetValue, so the binding uses its FallbackValue or the
-                // target's default instead of showing text.
-                return DependencyProperty.UnsetValue;
-            }
-        }
-
-        public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
-        {
-            return null;
-        }
-    }
-
     public class RelayCommand : ICommand
     {
         #region Fields
@@ -136,13 +76,32 @@ namespace Helpers
 	public class ViewModelBase : INotifyPropertyChanged
 	{
 		public event PropertyChangedEventHandler PropertyChanged;
-		internal void OnPropertyChanged(String info)
+		public virtual void OnPropertyChanged([CallerMemberName] String info = null)
 		{
 			if (PropertyChanged != null)
 			{
 				PropertyChanged(this, new PropertyChangedEventArgs(info));
 			}
 		}
+
+		// The other names view models raise PropertyChanged by; each hands on to OnPropertyChanged.
+		public void NotifyPropertyChanged([CallerMemberName] String info = null) => OnPropertyChanged(info);
+		public void RaisePropertyChanged([CallerMemberName] String info = null) => OnPropertyChanged(info);
+		public void RaisePropertyChanged<T>(Expression<Func<T>> property) => OnPropertyChanged(((MemberExpression)property.Body).Member.Name);
+		public void RaisePropertyChangedEvent(String info) => OnPropertyChanged(info);
+		public void Notify(String info) => OnPropertyChanged(info);
+		public void NotifyChanged(String info) => OnPropertyChanged(info);
+		public void Changed(String info) => OnPropertyChanged(info);
+		public void se1jsVRvFG(String info) => OnPropertyChanged(info);
+		public void SetProperty(String info) => OnPropertyChanged(info);
+		public void SetProperty<T>(Expression<Func<T>> property) => RaisePropertyChanged(property);
+		public void SetProperty<T>(ref T field, T value, Expression<Func<T>> property) { field = value; RaisePropertyChanged(property); }
+		public void PropertyChange<T>(Expression<Func<T>> property) => RaisePropertyChanged(property);
+		public void setParaChangedState(String info) => OnPropertyChanged(info);
+		public void AnnounceAbout(String info) => OnPropertyChanged(info);
+		public void Refresh(String info) => OnPropertyChanged(info);
+		public void UpdateProp(String info) => OnPropertyChanged(info);
+		public void PropertyChangedSupport(String info) => OnPropertyChanged(info);
 
 		/// <summary>
 		/// The worker runs PageThread_Proc only when newTaskID differs from oldTaskID. To queue
@@ -152,6 +111,8 @@ namespace Helpers
 		public UInt32 oldTaskID;
 		public UInt32 newTaskID;
 		public System.Threading.ManualResetEvent PageSignal;
+		// mre is the old name of PageSignal.
+		public System.Threading.ManualResetEvent mre { get => PageSignal; set => PageSignal = value; }
 		public ViewModelBase()
 		{
 			LoadedCmd = new RelayCommand(LoadedCmd_Execute, LoadedCmd_CanExecute);
@@ -258,18 +219,4 @@ namespace Helpers
 			tPage.Start();
 		}
 	}
-
-	#region Class ViewModelLocator
-    public class ViewModelLocator
-    {
-		/// <summary>
-		/// Returns whatever MainWindowViewModel.Instance holds at the time of each read, so XAML
-		/// bound through the locator sees that object.
-		/// </summary>
-		public MainWindowViewModel MainWindowViewModel
-        {
-            get { return MainWindowViewModel.Instance; }
-        }
-    }
-    #endregion
 }

@@ -103,7 +103,7 @@ namespace RenraDex.Keyboard.ID68
             }
         }
 		
-		private string _TotalDelay = Resources.ME_CustomViewModel_TipMessage07;
+		private string _TotalDelay = Properties.Resources.ME_CustomViewModel_TipMessage07;
 
         public string TotalDelay
         {
@@ -259,7 +259,7 @@ namespace RenraDex.Keyboard.ID68
             // edit.
             if (IsRecording == false && ProgList.Count > 0)   //没有在记录中才能编辑延时
             {
-                TotalDelay = Resources.ME_CustomViewModel_TipMessage07;
+                TotalDelay = Properties.Resources.ME_CustomViewModel_TipMessage07;
                 IsRightOpen = true;
             }
         }
@@ -390,7 +390,7 @@ namespace RenraDex.Keyboard.ID68
             else
             {
                 // An empty source is treated as an error. Callers check step > 0 first.
-                throw new Exception(Resources.ME_CustomViewModel_warnning01);
+                throw new Exception(Properties.Resources.ME_CustomViewModel_warnning01);
             }
         }
 

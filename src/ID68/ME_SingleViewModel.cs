@@ -1,3 +1,4 @@
+using RenraDex.Helpers;
 using System;
 
 namespace RenraDex.Keyboard.ID68

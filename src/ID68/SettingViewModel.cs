@@ -5,6 +5,7 @@ namespace RenraDex.Keyboard.ID68
 {
     public class SettingViewModel : ViewModelBase
     {
+        public void SendNaviEvents(string name) => OnPropertyChanged(name);
         #region Singleton
         /// <summary>
         /// The instance is created lazily without a lock, and the constructor stays public, so

@@ -7,6 +7,7 @@ namespace RenraDex.Keyboard.IFD68
 {
 	public class ModModeViewModel : ViewModelBase
 	{
+		public void NOTIFY(string name) => OnPropertyChanged(name);
 		private static ModModeViewModel ModModeViewModelInstance = null;
 		/// <summary>
 		/// The instance is created on first get, and the setter can replace it.

@@ -11,6 +11,7 @@ namespace RenraDex.Keyboard.IFDNL68
     /// </summary>
     public class MB_NormallyViewModel : ViewModelBase
     {
+        public void LoadedFn(string name) => OnPropertyChanged(name);
         private static MB_NormallyViewModel instance;
         public static MB_NormallyViewModel Instance
         {

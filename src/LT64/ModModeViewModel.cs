@@ -12,6 +12,7 @@ namespace RenraDex.Keyboard.LT64
     /// </summary>
     public class ModModeViewModel : Helpers.ViewModelBase
     {
+        public void RaisePropChanged(string name) => OnPropertyChanged(name);
         public static ModModeViewModel Instance
         {
             get

@@ -1,3 +1,4 @@
+using RenraDex.Helpers;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using RenraDex.UserControl;

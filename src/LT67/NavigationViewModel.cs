@@ -19,6 +19,7 @@ namespace RenraDex.Keyboard.LT67
 {
     public class NavigationViewModel : ViewModelBase
     {
+        public void InvokePropertyChanged(string name) => OnPropertyChanged(name);
 
         [DllImport("msvcrt.dll", CallingConvention = CallingConvention.Cdecl)]
         public static unsafe extern void memcpy(void* dst, void* src, int count);

@@ -11,6 +11,7 @@ namespace RenraDex.Keyboard.M64F
     /// </summary>
     public class MB_EqViewModel : Helpers.ViewModelBase
     {
+        public void SM(string name) => OnPropertyChanged(name);
         private static MB_EqViewModel instance;
         public static MB_EqViewModel Instance
         {

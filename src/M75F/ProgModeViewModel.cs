@@ -14,6 +14,7 @@ namespace RenraDex.Keyboard.M75F
     /// </summary>
     public class ProgModeViewModel : ViewModelBase
     {
+        public void PropertyRaised(string name) => OnPropertyChanged(name);
         #region - 静态属性 -
 
         /// <summary>

@@ -11,6 +11,7 @@ namespace RenraDex.Keyboard.M96F
     /// </summary>
     public class MixCircleViewModel : Helpers.ViewModelBase
     {
+        public void OnChangedEvent(string name) => OnPropertyChanged(name);
         #region Singleton
         static MixCircleViewModel _Instance;
         /// <summary>

@@ -9,6 +9,7 @@ namespace RenraDex.Keyboard.MC65
     /// </summary>
     public class MixButtomViewModel : ViewModelBase
     {
+        public void UpdatePropertyValue(string name) => OnPropertyChanged(name);
         /// <summary>
         /// Single shared instance; it is created on first access or replaced through the setter.
         /// </summary>

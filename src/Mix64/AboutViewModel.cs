@@ -1,3 +1,4 @@
+using RenraDex.Helpers;
 using System;
 using System.Threading;
 using System.Windows;

@@ -12,6 +12,7 @@ namespace RenraDex.Keyboard.Mix64
 
     public class CBKProgViewModel : ViewModelBase
     {
+        public void NotifyPropChanged(string name) => OnPropertyChanged(name);
         #region 构造方法
         public CBKProgViewModel()
         {

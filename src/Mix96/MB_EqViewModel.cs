@@ -1,3 +1,5 @@
+using RenraDex.Helpers;
+
 namespace RenraDex.Keyboard.Mix96
 {
     using System;

@@ -19,6 +19,7 @@ namespace RenraDex.Keyboard.Pro17
     /// </summary>
     public class MixEnterViewModel : ViewModelBase
     {
+        public void Set<T>(System.Linq.Expressions.Expression<System.Func<T>> property) => RaisePropertyChanged(property);
         #region 变量
 
         private static MixEnterViewModel instance;

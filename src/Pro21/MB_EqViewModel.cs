@@ -12,6 +12,7 @@ namespace RenraDex.Keyboard.Pro21
     /// </summary>
     public class MB_EqViewModel : ViewModelBase
     {
+        public void NotifyPropertyChahged(string name) => OnPropertyChanged(name);
         private static MB_EqViewModel instance = null;
         public static MB_EqViewModel Instance
         {

@@ -9,6 +9,7 @@ namespace RenraDex.Keyboard.Pro21
     /// </summary>
     public class MixButtomViewModel : ViewModelBase
     {
+        public void PropertyNotify(string name) => OnPropertyChanged(name);
         private static MixButtomViewModel _instance;
         public MixButtomViewModel()
         { }

@@ -16,6 +16,7 @@ namespace RenraDex.Keyboard.Pro21
     /// </summary>
     public class MixTopViewModel : ViewModelBase
     {
+        public void RaisePropertyChange(string name) => OnPropertyChanged(name);
         /// <summary>
         /// Lazily created single instance shared by the view and MT_NormallyViewModel. The setter
         /// lets the view replace it.

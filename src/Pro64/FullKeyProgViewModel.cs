@@ -9,6 +9,7 @@ namespace RenraDex.Keyboard.Pro64
 {
     public class FullKeyProgViewModel : ViewModelBase
     {
+        public void VisibilityChange(string name) => OnPropertyChanged(name);
 
         public enum KBMode : int
         {

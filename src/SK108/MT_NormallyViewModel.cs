@@ -1,3 +1,4 @@
+using RenraDex.Helpers;
 using RenraDex.Keyboard.SK108.Helpers;
 using RenraDex.Keyboard.SK108.Models;
 using System;

@@ -16,6 +16,7 @@ namespace RenraDex.Keyboard.SK75
     /// </summary>
     public class ME_CustomViewModel : ViewModelBase
     {
+        public void NotifyProperty(string name) => OnPropertyChanged(name);
         // VM初始定义，用于在各处调用VM时将VM设置为唯一性
         private static ME_CustomViewModel _Instance = null;
         public static ME_CustomViewModel Instance

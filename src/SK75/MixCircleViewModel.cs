@@ -1,3 +1,4 @@
+using RenraDex.Helpers;
 using System;
 using System.Windows;
 using System.Windows.Input;

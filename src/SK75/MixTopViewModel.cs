@@ -19,6 +19,7 @@ namespace RenraDex.Keyboard.SK75
     /// </summary>
     public class MixTopViewModel : ViewModelBase
     {
+        public void UpdateProperty(string name) => OnPropertyChanged(name);
         #region 属性字段
         private static MixTopViewModel instance;
         public static MixTopViewModel Instance

@@ -1,3 +1,4 @@
+using RenraDex.Helpers;
 using RenraDex.Keyboard;
 using System;
 using System.Windows.Media;

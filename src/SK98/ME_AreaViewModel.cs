@@ -2,7 +2,7 @@ using System;
 
 namespace RenraDex.Keyboard.SK98
 {
-    public class ME_AreaViewModel : Keyboard.Helpers.ViewModelBase
+    public class ME_AreaViewModel : RenraDex.Helpers.ViewModelBase
     {
         private static ME_AreaViewModel _Instance;
         public static ME_AreaViewModel Instance

@@ -11,6 +11,7 @@ namespace RenraDex.Keyboard.U87
     /// </summary>
     public class MixCircleViewModel:ViewModelBase
     {
+        public void raisepropertychanged(string name) => OnPropertyChanged(name);
         private static MixCircleViewModel instance = null;
 
         /// <summary>

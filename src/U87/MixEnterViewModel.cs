@@ -11,6 +11,7 @@ namespace RenraDex.Keyboard.U87
 {
     public class MixEnterViewModel : ViewModelBase
     {
+        public void DispatchedProperty(string name) => OnPropertyChanged(name);
 
         private static MixEnterViewModel instance;
 

@@ -11,6 +11,7 @@ namespace RenraDex.Keyboard.U87
 {
     public class MixTopViewModel : ViewModelBase
     {
+        public void OnPropertyChange(string name) => OnPropertyChanged(name);
         //种类:0等于模式关，1单灯，2行模式，3部分列，4整列，5全模式, 6快捷页, 7灯光页
 
         private static MixTopViewModel _instance;

@@ -12,6 +12,7 @@ namespace RenraDex.Keyboard.U98
     /// </summary>
     public class MB_EqViewModel : ViewModelBase
     {
+        public void Signal(string name) => OnPropertyChanged(name);
         #region 单例
         private static MB_EqViewModel _instance;
         public static MB_EqViewModel Instance

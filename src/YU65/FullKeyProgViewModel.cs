@@ -11,6 +11,7 @@ namespace RenraDex.Keyboard.YU65
 {
     public class FullKeyProgViewModel : Helpers.ViewModelBase
     {
+        public void FirePropertyChanged(string name) => OnPropertyChanged(name);
 
         #region 单类
 

@@ -1,24 +1,16 @@
-using System.ComponentModel;
-
 namespace RenraDex.Helpers
 {
     /// <summary>
     /// Base class for view models that raise INotifyPropertyChanged so WPF bindings refresh when a
-    /// property changes.
+    /// property changes. The full base is the global Helpers.ViewModelBase; this name reaches it.
     /// </summary>
-    public class ViewModelBase : INotifyPropertyChanged
+    public class ViewModelBase : global::Helpers.ViewModelBase
     {
-        public event PropertyChangedEventHandler PropertyChanged;
+    }
 
-        protected virtual void OnPropertyChanged(string propertyName)
-        {
-            // The handler is copied to a local first, so a listener unsubscribing on another
-            // thread between the null check and the call cannot leave a null delegate.
-            PropertyChangedEventHandler handler = PropertyChanged;
-            if (handler != null)
-            {
-                handler(this, new PropertyChangedEventArgs(propertyName));
-            }
-        }
+    public class RelayCommand : global::Helpers.RelayCommand
+    {
+        public RelayCommand(System.Action<object> execute) : base(execute) { }
+        public RelayCommand(System.Action<object> execute, System.Predicate<object> canExecute) : base(execute, canExecute) { }
     }
 }

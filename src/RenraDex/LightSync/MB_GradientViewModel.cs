@@ -6,7 +6,7 @@ namespace RenraDex.LightSync
     /// Gradient effect page. Speed is stored in light_sync.gradient.speed1 and pushed to the device
     /// on every real change.
     /// </summary>
-    public class MB_GradientViewModel : Helpers.ViewModelBase
+    public class MB_GradientViewModel : global::Helpers.ViewModelBase
     {
         private static MB_GradientViewModel _instance;
 

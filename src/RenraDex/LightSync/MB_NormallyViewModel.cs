@@ -6,7 +6,7 @@ namespace RenraDex.LightSync
     /// <summary>
     /// Steady colour page. The colour is kept as separate r, g and b bytes in light_sync.normally.
     /// </summary>
-    public class MB_NormallyViewModel : Helpers.ViewModelBase
+    public class MB_NormallyViewModel : global::Helpers.ViewModelBase
     {
         private static MB_NormallyViewModel _instance;
 

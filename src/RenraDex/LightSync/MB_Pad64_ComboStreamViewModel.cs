@@ -6,7 +6,7 @@ namespace RenraDex.LightSync
     /// Combo stream page for the Pad64 layout. Speed is stored in
     /// light_sync.pad64_combostream.speed1.
     /// </summary>
-    public class MB_Pad64_ComboStreamViewModel : Helpers.ViewModelBase
+    public class MB_Pad64_ComboStreamViewModel : global::Helpers.ViewModelBase
     {
         private static MB_Pad64_ComboStreamViewModel _instance;
 

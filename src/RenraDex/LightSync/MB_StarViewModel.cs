@@ -5,7 +5,7 @@ namespace RenraDex.LightSync
     /// <summary>
     /// Stars page. StarSpeed is stored in star.speed1 and StarCnt in star.speed2.
     /// </summary>
-    public class MB_StarViewModel : Helpers.ViewModelBase
+    public class MB_StarViewModel : global::Helpers.ViewModelBase
     {
         private static MB_StarViewModel _instance;
 

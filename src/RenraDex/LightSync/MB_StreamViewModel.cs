@@ -6,7 +6,7 @@ namespace RenraDex.LightSync
     /// Flowing stream page. Speed is stored in light_sync.stream.speed1, which is a different field
     /// from the equalizer's eq.stream_speed.
     /// </summary>
-    public class MB_StreamViewModel : Helpers.ViewModelBase
+    public class MB_StreamViewModel : global::Helpers.ViewModelBase
     {
         private static MB_StreamViewModel _instance;
 

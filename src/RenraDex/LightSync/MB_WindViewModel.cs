@@ -5,7 +5,7 @@ namespace RenraDex.LightSync
     /// <summary>
     /// Wind page. Speed is stored in light_sync.wind.speed1.
     /// </summary>
-    public class MB_WindViewModel : Helpers.ViewModelBase
+    public class MB_WindViewModel : global::Helpers.ViewModelBase
     {
         private static MB_WindViewModel _instance;
 

@@ -6,7 +6,7 @@ namespace RenraDex.LightSync
     /// Host for the light effect sub-pages. CurPage chooses which page is shown, and IsNaviEnabled
     /// is false while a sub-page is open.
     /// </summary>
-    public class MixButtomViewModel : Helpers.ViewModelBase
+    public class MixButtomViewModel : global::Helpers.ViewModelBase
     {
         private static MixButtomViewModel _instance;
 
