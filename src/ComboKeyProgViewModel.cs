@@ -209,8 +209,8 @@ namespace RenraDex.Keyboard
                 {
                     ProgKeyboardButton tmp = parameter as ProgKeyboardButton;
 
-                    // Only a selected key in the default style becomes the current key.
-                    if (tmp.CurStyle == KeyStyle.Default && tmp.IsSelected)
+                    // Only a selected key in the Normal style becomes the current key.
+                    if (tmp.CurStyle == KeyStyle.Normal && tmp.IsSelected)
                     {
                         curKey = parameter as ProgKeyboardButton;
                     }

@@ -259,7 +259,7 @@ namespace RenraDex.Keyboard.GAS68
             {
                 // The selector only opens for a Normal-styled key that the click has just
                 // selected. A parameter that is not a ProgKeyboardButton throws here.
-                if (((parameter as ProgKeyboardButton).CurStyle == ProgMode.Normal) &&
+                if (((parameter as ProgKeyboardButton).CurStyle == KeyStyle.Normal) &&
                     (parameter as ProgKeyboardButton).IsSelected == true)
                 {
                     curKey = parameter as ProgKeyboardButton;

@@ -305,7 +305,7 @@ namespace RenraDex.Keyboard.GD64S
         public void KeyCmd_Execute(object parameter)
         {
             if (CurPage == null && 
-                (parameter as ProgKeyboardButton).CurStyle == NormalColor && 
+                (parameter as ProgKeyboardButton).CurStyle == KeyStyle.Normal && 
                 (parameter as ProgKeyboardButton).IsSelected)
             {
                 curKey = (parameter as ProgKeyboardButton);

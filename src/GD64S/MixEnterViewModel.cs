@@ -446,7 +446,7 @@ namespace RenraDex.Keyboard.GD64S
         public void KeyCmd_Execute(object parameter)
         {
             // Greyed keys ignore clicks, so the selection and the menu stay as they were.
-            if ((parameter as MixEnterButton).CurStyle == MixEnterButton.BUTTON_STYLE.NORMAL) //如果按键不是灰色的
+            if ((parameter as MixEnterButton).CurStyle == MixEnterButtonStyle.Common) //如果按键不是灰色的
             {
                 if (curKey != null)
                 {

@@ -331,11 +331,11 @@ namespace RenraDex.Keyboard.GD64SE
 
         public void KeyCmd_Execute(object parameter)
         {
-            // Keys can be picked only while no sub-page is open, and only when they show the NOR
+            // Keys can be picked only while no sub-page is open, and only when they show the Normal
             // style and have just been selected.
             if (CurPage == null)
             {
-                if ((parameter as ProgKeyboardButton).CurStyle == ProgKeyboardStyle.NOR
+                if ((parameter as ProgKeyboardButton).CurStyle == KeyStyle.Normal
                     && (parameter as ProgKeyboardButton).IsSelected == true)
                 {
                     curKey = (parameter as ProgKeyboardButton);

@@ -312,7 +312,7 @@ namespace RenraDex.Keyboard.GD64SE
         }
         public void KeyCmd_Execute(object parameter)
         {
-            if ((parameter as MixEnterButton).CurStyle == MixEnterButton.ME_STYLE.CHK)
+            if ((parameter as MixEnterButton).CurStyle == MixEnterButtonStyle.Common)
             { 
                 if(curKey != null)
                 {

@@ -197,7 +197,7 @@ namespace RenraDex.Keyboard.ID68
             if (this.CurPage == null)
             {
                 ProgKeyboardButton clickKey = (ProgKeyboardButton)parameter;
-                if (clickKey.CurStyle == ProgKeyboardButtonStyle.Available && clickKey.IsSelected == true)
+                if (clickKey.CurStyle == KeyStyle.Normal && clickKey.IsSelected == true)
                 {
                     curKey = clickKey;
                 }

@@ -351,7 +351,7 @@ namespace RenraDex.Keyboard.IFD68
         {
             //Cur-Page 为 null、按键为常态且已选中时才执行指令内容
             if (CurPage == null
-                && (parameter as ProgKeyboardButton).CurStyle == ProgMode.Normal
+                && (parameter as ProgKeyboardButton).CurStyle == KeyStyle.Normal
                 && ((parameter as ProgKeyboardButton).IsSelected == true))
             {
                 //存储当前选择的实体按键（行、列）

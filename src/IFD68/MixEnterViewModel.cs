@@ -465,7 +465,7 @@ namespace RenraDex.Keyboard.IFD68
         /// </summary>
         public void KeyCmd_Execute(object parameter)
         {
-            if ((parameter as MixEnterButton).CurStyle == MixEnterButton.MODE_STYLE.NORMAL)
+            if ((parameter as MixEnterButton).CurStyle == MixEnterButtonStyle.Common)
             {
                 if (null != curKey)
                 {

@@ -447,7 +447,7 @@ namespace RenraDex.Keyboard.IFDNL68
         {
             // Reacts only while no sub-page is open and the key has the normal style. The "as"
             // cast assumes the parameter is a ProgKeyboardButton.
-            if (CurPage == null && (parameter as ProgKeyboardButton).CurStyle == ProgKeyStyle.normal)
+            if (CurPage == null && (parameter as ProgKeyboardButton).CurStyle == KeyStyle.Normal)
             {
                 // Only a press that leaves the key selected moves the selector. Deselecting does
                 // not hide it here.

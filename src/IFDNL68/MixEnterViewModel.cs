@@ -428,9 +428,9 @@ namespace RenraDex.Keyboard.IFDNL68
         public RelayCommand KeyCmd { get => keyCmd; set => keyCmd = value; }
         public void KeyCmd_Execute(Object parameter)
         {
-            MixEnterButton.BTN_STYLE curStyle = (parameter as MixEnterButton).CurStyle;
+            MixEnterButtonStyle curStyle = (parameter as MixEnterButton).CurStyle;
 
-            if (curStyle== MixEnterButton.BTN_STYLE.KEY)
+            if (curStyle== MixEnterButtonStyle.Common)
             {
                 //清空之前选择的按键
                 if (curKey != null)

@@ -6,6 +6,7 @@ namespace RenraDex.Keyboard.LT64
     using System.Windows;
     using System.Windows.Controls;
     using System.Windows.Input;
+    using UserControl;
     using Helpers;
 
     public class CBKProgViewModel : ViewModelBase

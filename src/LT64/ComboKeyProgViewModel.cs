@@ -204,7 +204,7 @@ namespace RenraDex.Keyboard.LT64
             {
                 // A key is taken as current only from the main page (no sub-page open), and only
                 // if it has normal style and is selected.
-                if ((parameter as ProgKeyboardButton).CurStyle == ProgKeyStyleType.NORMAL && (parameter as ProgKeyboardButton).IsSelected == true)
+                if ((parameter as ProgKeyboardButton).CurStyle == KeyStyle.Normal && (parameter as ProgKeyboardButton).IsSelected == true)
                 {
                     curKey = (parameter as ProgKeyboardButton);
                 }

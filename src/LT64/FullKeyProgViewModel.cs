@@ -426,9 +426,9 @@ namespace RenraDex.Keyboard.LT64
 
         public void KeyCmd_Execute(object parameter)
         {
-            // A key opens the selector only when no sub page is open, the key uses the full style,
+            // A key opens the selector only when no sub page is open, the key uses the Normal style,
             // and it is selected.
-            if (this.CurPage == null && ((ProgKeyboardButton)parameter).CurStyle == KeyStyle.Full && ((ProgKeyboardButton)parameter).IsSelected)
+            if (this.CurPage == null && ((ProgKeyboardButton)parameter).CurStyle == KeyStyle.Normal && ((ProgKeyboardButton)parameter).IsSelected)
             {
                 this.curKey = (parameter as ProgKeyboardButton);
                 this.curPhyRow = this.curKey.PhyRow;

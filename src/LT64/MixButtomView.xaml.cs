@@ -1,5 +1,6 @@
 namespace RenraDex.Keyboard.LT64
 {
+    using RenraDex.Helpers;
     using System.Windows.Controls;
     using System.Windows.Data;
     using System.Windows.Navigation;

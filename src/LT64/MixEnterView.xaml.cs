@@ -481,11 +481,11 @@ namespace RenraDex.Keyboard.LT64
         }
 
         /// <summary>
-        /// This only reacts to buttons in the Selector style.
+        /// This only reacts to buttons in the Common style.
         /// </summary>
         public void KeyCmd_Execute(Object parameter)
         {
-            if ((parameter as MixEnterButton).CurStyle == Style.Selector)
+            if ((parameter as MixEnterButton).CurStyle == MixEnterButtonStyle.Common)
             {
                 // Before curKey moves, the previous key's bindings are cleared and its current
                 // values are written back as plain values. This keeps its colour and RGB flag from

@@ -221,7 +221,7 @@ namespace RenraDex.Keyboard.LT67
         /// </summary>
         public void KeyCmd_Execute(object parameter)
         {
-            if (this.CurPage == null && (parameter as RenraDex.UserControl.ProgKeyboardButton).CurStyle == RenraDex.UserControl.ProgKeyboardButton.KeyStyle.Normal && (parameter as RenraDex.UserControl.ProgKeyboardButton).IsSelected)
+            if (this.CurPage == null && (parameter as RenraDex.UserControl.ProgKeyboardButton).CurStyle == RenraDex.UserControl.KeyStyle.Normal && (parameter as RenraDex.UserControl.ProgKeyboardButton).IsSelected)
             {
                 this.curKey = (parameter as RenraDex.UserControl.ProgKeyboardButton);
             }

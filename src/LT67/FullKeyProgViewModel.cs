@@ -401,7 +401,7 @@ namespace RenraDex.Keyboard.LT67
         {
             // A key can only be picked when no sub-editor is open and the button is in its Normal
             // style.
-            if (CurPage == null && (parameter as ProgKeyboardButton).CurStyle == ProgKeyStyle.Normal)
+            if (CurPage == null && (parameter as ProgKeyboardButton).CurStyle == KeyStyle.Normal)
             {
                 if ((parameter as ProgKeyboardButton).IsSelected)
                 {

@@ -1,4 +1,5 @@
 using RenraDex.Helpers;
+using RenraDex.UserControl;
 using System;
 using System.Windows;
 using System.Windows.Controls;

@@ -1,7 +1,7 @@
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using RenraDex.UserControl;
-using RenraDex.Keyboard.LT67.Helpers;
+using RenraDex.Helpers;
 using System.Windows;
 using System.Windows.Navigation;
 

@@ -425,9 +425,9 @@ namespace RenraDex.Keyboard.LT67
         }
         public void KeyCmd_Execute(object parameter)
         {
-            // Only a button in NORMAL style reacts. A second click on a button that is already
+            // Only a button in Common style reacts. A second click on a button that is already
             // selected does not reopen the overlay.
-            if ((parameter as MixEnterButton).CurStyle == ME_STYLE.NORMAL)//第二次点击已选中按钮，不再弹出上层
+            if ((parameter as MixEnterButton).CurStyle == MixEnterButtonStyle.Common)//第二次点击已选中按钮，不再弹出上层
             {
                 if (curKey != null)
                 {

@@ -230,7 +230,7 @@ namespace RenraDex.Keyboard.M64F
 
             // The parameter is expected to be a ProgKeyboardButton.
             ProgKeyboardButton tempBtn = parameter as ProgKeyboardButton;
-            if (tempBtn.CurStyle == KeySelectStyle.NORMAL && tempBtn.IsSelected)
+            if (tempBtn.CurStyle == KeyStyle.Normal && tempBtn.IsSelected)
             {
                 curKey = tempBtn;
             }

@@ -727,7 +727,7 @@ namespace RenraDex.Keyboard.M64F
         {
             // The selector opens only when no sub-page is open and the clicked key has the Normal
             // style and is selected.
-            if (CurPage == null && (parameter as ProgKeyboardButton).CurStyle == ProgKeyboardButton.KeyStyle.Normal && (parameter as ProgKeyboardButton).IsSelected == true)
+            if (CurPage == null && (parameter as ProgKeyboardButton).CurStyle == KeyStyle.Normal && (parameter as ProgKeyboardButton).IsSelected == true)
             {
                 curKey = parameter as ProgKeyboardButton;
                 curPhyRow = curKey.PhyRow;

@@ -519,7 +519,7 @@ namespace RenraDex.Keyboard.M64F
         /// <param name="parameter"></param>
         public void KeyCmd_Execute(Object parameter)
         {
-            if ((parameter as MixEnterButton).CurStyle == MixEnterButton.BtnStyle.ALIVE)
+            if ((parameter as MixEnterButton).CurStyle == MixEnterButtonStyle.Common)
             {
                 // Before the selection moves, the bindings on the old key are cleared and its
                 // current values are written back as local values. This lets the old key keep its

@@ -178,7 +178,7 @@ namespace RenraDex.Keyboard.M75F
             if (CurPage == null)
             {
                 var key = parameter as ProgKeyboardButton;
-                if (key.CurStyle == ProgKeyboardButton.KeyStyle.ALL && key.IsSelected)
+                if (key.CurStyle == KeyStyle.Normal && key.IsSelected)
                 {
                     this.curKey = parameter as ProgKeyboardButton;
                 }

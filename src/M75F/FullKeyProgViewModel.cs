@@ -311,7 +311,7 @@ namespace RenraDex.Keyboard.M75F
             // Opens the selector only when no sub-page is showing, the key has the Normal style
             // and it has just become selected. Otherwise a second click would reposition the
             // selector while a page is open.
-            if (this.CurPage != (Uri)null || !((parameter as ProgKeyboardButton).CurStyle == ProgKeyStyle.Normal) || !(parameter as ProgKeyboardButton).IsSelected)
+            if (this.CurPage != (Uri)null || !((parameter as ProgKeyboardButton).CurStyle == KeyStyle.Normal) || !(parameter as ProgKeyboardButton).IsSelected)
                 return;
             this.curKey = parameter as ProgKeyboardButton;
             this.curPhyRow = this.curKey.PhyRow;

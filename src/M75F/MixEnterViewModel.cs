@@ -474,9 +474,9 @@ namespace RenraDex.Keyboard.M75F
         /// <param name="parameter">函数参数</param>
         public void KeyCmd_Execute(object parameter)
         {
-            // Only keys in the NORMAL style can be selected. Clicks on any other style are
+            // Only keys in the Common style can be selected. Clicks on any other style are
             // ignored.
-            if ((parameter as MixEnterButton).CurStyle == MixEnterButton.PATCHY_STYLE.NORMAL)
+            if ((parameter as MixEnterButton).CurStyle == MixEnterButtonStyle.Common)
             {
                 if (curKey != null)
                 {

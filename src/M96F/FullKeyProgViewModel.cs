@@ -380,7 +380,7 @@ namespace RenraDex.Keyboard.M96F
             /// 如果已经处于Mod界面、Prog界面、组合键自定义界面、组合自定义界面之中，按键的功能会被屏蔽
             /// 请注意每个键值的小界面都是相同的数据类型
             if (CurPage == null &&
-                (parameter as ProgKeyboardButton).CurStyle == ProgStyle.Yellow &&
+                (parameter as ProgKeyboardButton).CurStyle == KeyStyle.Normal &&
                 (parameter as ProgKeyboardButton).IsSelected == true)
             {
                 curKey = parameter as ProgKeyboardButton;

@@ -458,7 +458,7 @@ namespace RenraDex.Keyboard.M96F
 
         public void KeyCmd_Execute(object parameter)
         {
-            if (((parameter as MixEnterButton)).CurStyle == MixEnterButton.BUTTON_STYLE.KEY)
+            if (((parameter as MixEnterButton)).CurStyle == MixEnterButtonStyle.Common)
             {
                 // Before switching keys, the previous key's bindings to IsCustomRGB and
                 // CustomColor are cleared, and its current values are written back. This keeps it

@@ -176,10 +176,10 @@ namespace RenraDex.Keyboard.MC65
         public void KeyCmd_Execute(object parameter)
         {
             // A key becomes current only while no sub page is open and the button is both styled
-            // SELECTED and flagged selected; a parameter that is not a ProgKeyboardButton throws
+            // Normal and flagged selected; a parameter that is not a ProgKeyboardButton throws
             // here.
             if ((CurPage == null)
-                && ((parameter as ProgKeyboardButton).CurStyle == ProgKeyboardButton.KEY_STYLE.SELECTED)
+                && ((parameter as ProgKeyboardButton).CurStyle == KeyStyle.Normal)
                 && ((parameter as ProgKeyboardButton).IsSelected == true))
             {
                 curKey = (parameter as ProgKeyboardButton);

@@ -401,7 +401,7 @@ namespace RenraDex.Keyboard.MC65
         {
             // Opens the selector only when no sub-page is open, the button has the NORMAL style,
             // and the button is already selected when the command arrives.
-            if ((CurPage == null) && ((parameter as ProgKeyboardButton).CurStyle == ProgButtonStyle.NORMAL) && (parameter as ProgKeyboardButton).IsSelected)
+            if ((CurPage == null) && ((parameter as ProgKeyboardButton).CurStyle == KeyStyle.Normal) && (parameter as ProgKeyboardButton).IsSelected)
             {
                 curKey = parameter as ProgKeyboardButton;
                 curPhyRow = curKey.PhyRow;

@@ -584,7 +584,7 @@ namespace RenraDex.Keyboard.MC65
         public void KeyCmd_Execute(object parameter)
         {
             // 左键按下
-            if ((parameter as MixEnterButton).CurStyle == MixEnterButton.StyleEnum.DragMacroInput)
+            if ((parameter as MixEnterButton).CurStyle == MixEnterButtonStyle.Common)
             {
                 // 将之前选中按键的边框样式还原为默认
                 if (curKey != null)

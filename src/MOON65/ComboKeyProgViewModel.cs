@@ -210,7 +210,7 @@ namespace RenraDex.Keyboard.MOON65
             
             // The parameter must be a ProgKeyboardButton. Any other object yields null and the
             // property access throws.
-            if ((parameter as ProgKeyboardButton).CurStyle == ProgKeyboardButton.Button_Style.TRIG_NONE
+            if ((parameter as ProgKeyboardButton).CurStyle == KeyStyle.Normal
                 && (parameter as ProgKeyboardButton).IsSelected == true)
             {
                 curKey = (parameter as ProgKeyboardButton);

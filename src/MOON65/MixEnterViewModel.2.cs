@@ -395,7 +395,7 @@ namespace RenraDex.Keyboard.MOON65
         /// </summary>
         public void KeyCmd_Execute(object parameter)
         {
-            if ((parameter as MixEnterButton).CurStyle == MixEnterButton.ME_SELECT_STYLE.SINGLE)
+            if ((parameter as MixEnterButton).CurStyle == MixEnterButtonStyle.Common)
             {
                 if (curKey != null)
                 {

@@ -192,7 +192,7 @@ namespace RenraDex.Keyboard.Mix64
             {
                 // A key is selected only when no sub-page is open and the button is in NORMAL
                 // style.
-                if (((ProgKeyboardButton)parameter).CurStyle == KeyCurStyle.NORMAL)
+                if (((ProgKeyboardButton)parameter).CurStyle == KeyStyle.Normal)
                 {
                     if ((parameter as ProgKeyboardButton).IsSelected)
                     {

@@ -473,8 +473,8 @@ namespace RenraDex.Keyboard.Mix64
         //控制当前选中的按键
         public void KeyCmd_Execute(object parameter)
         {
-            // Only buttons in the On style can be selected; clicks on other styles change nothing.
-            if ((parameter as MixEnterButton).CurStyle == MixEnterButton.StyleType.On)
+            // Only buttons in the Common style can be selected; clicks on other styles change nothing.
+            if ((parameter as MixEnterButton).CurStyle == MixEnterButtonStyle.Common)
             {
                 // 重置选中按键的自定义颜色绑定
                 if (curKey is not null)

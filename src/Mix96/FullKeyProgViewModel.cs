@@ -471,10 +471,10 @@ namespace RenraDex.Keyboard.Mix96
 
         public void KeyCmd_Execute(object parameter)
         {           
-            // A key only becomes current when no sub page is open, it has the General style, and
+            // A key only becomes current when no sub page is open, it has the Normal style, and
             // its IsSelected is already true by the time the command runs.
             if (CurPage == null &&
-                (parameter as ProgKeyboardButton).CurStyle == ProgKeyStyle.General &&
+                (parameter as ProgKeyboardButton).CurStyle == KeyStyle.Normal &&
                 (parameter as ProgKeyboardButton).IsSelected)
             {
                 curKey = parameter as ProgKeyboardButton;

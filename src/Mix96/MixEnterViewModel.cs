@@ -435,7 +435,7 @@ namespace RenraDex.Keyboard.Mix96
         /// </summary>
         public void KeyCmd_Execute(object parameter)
         {
-            if ((parameter as MixEnterButton).CurStyle == ME_CON_STYLE.Button)
+            if ((parameter as MixEnterButton).CurStyle == MixEnterButtonStyle.Common)
             {
                 if (curKey != null)
                 {

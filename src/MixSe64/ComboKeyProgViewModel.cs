@@ -201,7 +201,7 @@ namespace RenraDex.Keyboard.MixSe64
         {
             if (CurPage == null)
             {
-                if (((parameter as ProgKeyboardButton).CurStyle == ProgKeyboardButton.ProgKeyboardStyle.DEFAULT)
+                if (((parameter as ProgKeyboardButton).CurStyle == KeyStyle.Normal)
                     && ((parameter as ProgKeyboardButton).IsSelected == true))
                 {
                     curKey = parameter as ProgKeyboardButton;

@@ -26,7 +26,7 @@ namespace RenraDex.Keyboard.MixSe64
                 ProgKeyboardButton button = parameter as ProgKeyboardButton;
                 // A key is taken only if it has no special style and the click has already marked
                 // it selected.
-                if ((button.CurStyle == RenraDex.UserControl.KeyStyle.None) && button.IsSelected)
+                if ((button.CurStyle == RenraDex.UserControl.KeyStyle.Normal) && button.IsSelected)
                 {
                     this.curKey = parameter as ProgKeyboardButton;
                     this.curPhyRow = this.curKey.PhyRow;

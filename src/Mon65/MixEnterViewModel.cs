@@ -487,8 +487,8 @@ namespace RenraDex.Keyboard.Mon65
         public void KeyCmd_Execute(object parameter)
         {
 
-            // Only a press in the "enter1" style changes the selection; other styles are ignored.
-            if ((parameter as RenraDex.UserControl.MixEnterButton).CurStyle.ToString() == "enter1")
+            // Only a press in the Common style changes the selection; other styles are ignored.
+            if ((parameter as RenraDex.UserControl.MixEnterButton).CurStyle == RenraDex.UserControl.MixEnterButtonStyle.Common)
             {//点击按键
 
 

@@ -491,8 +491,8 @@ namespace RenraDex.Keyboard.Pro17
         private RelayCommand keyCmd;
         public void KeyCmd_Execute(object parameter)
         {
-            // Only buttons in the INIT style take a click; any other style ignores it.
-            if((parameter as UserControl.MixEnterButton).CurStyle == UserControl.MixEnterButton.MECURSTYLE.INIT)//第一次显示是没有格子可以点的
+            // Only buttons in the Common style take a click; any other style ignores it.
+            if((parameter as UserControl.MixEnterButton).CurStyle == UserControl.MixEnterButtonStyle.Common)//第一次显示是没有格子可以点的
             {
                 //清除之前的绑定：因为本质上颜色还是取这个按键的当前颜色，那绑定会有问题
                 if (curKey != null)

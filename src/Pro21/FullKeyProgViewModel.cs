@@ -315,7 +315,7 @@ namespace RenraDex.Keyboard.Pro21
 
             ProgKeyboardButton key = parameter as ProgKeyboardButton;
             //第四层处理
-            if (key.CurStyle != ProgMode.Normal)
+            if (key.CurStyle != KeyStyle.Normal)
             {
                 return;
             }

@@ -412,11 +412,11 @@ namespace RenraDex.Keyboard.Pro21
             set { _keyCmd = value; }
         }
         /// <summary>
-        /// Only buttons in the KEY style select. parameter must be a MixEnterButton.
+        /// Only buttons in the Common style select. parameter must be a MixEnterButton.
         /// </summary>
         public void KeyCmd_Execute(object parameter)
         {
-            if ((parameter as MixEnterButton).CurStyle == Styles.KEY)
+            if ((parameter as MixEnterButton).CurStyle == MixEnterButtonStyle.Common)
             {
                 if (curKey != null)
                 {
@@ -627,7 +627,7 @@ namespace RenraDex.Keyboard.Pro21
         }
 
         /// <summary>
-        /// Sums the program steps of every key in PERSONNAL mode. Such keys need a non-null custom.
+        /// Sums the program steps of every key in CUSTOM mode. Such keys need a non-null custom.
         /// The ushort sum wraps above 65535. The result is also stored in mixEnter.allStep.
         /// </summary>
         public ushort GetAllStep()
@@ -638,7 +638,7 @@ namespace RenraDex.Keyboard.Pro21
             {
                 for (int i = 0; i < 4; i++)
                 {
-                    if (NavigationViewModel.Instance.mixEnter.key[i, j].mode == (byte)MixEnterButton.ME_MODE.PERSONNAL)
+                    if (NavigationViewModel.Instance.mixEnter.key[i, j].mode == (byte)MixEnterButton.ME_MODE.CUSTOM)
                     {
                         step += NavigationViewModel.Instance.mixEnter.key[i, j].custom.step;
                     }

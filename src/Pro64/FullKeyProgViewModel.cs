@@ -198,7 +198,7 @@ namespace RenraDex.Keyboard.Pro64
         {
             // The selector opens only when no subpage is showing and the clicked button is a
             // selected, normal-style key.
-            if (CurPage == null && (parameter as UserControl.ProgKeyboardButton).CurStyle == UserControl.ProgStyle.Normal && (parameter as UserControl.ProgKeyboardButton).IsSelected == true)
+            if (CurPage == null && (parameter as UserControl.ProgKeyboardButton).CurStyle == UserControl.KeyStyle.Normal && (parameter as UserControl.ProgKeyboardButton).IsSelected == true)
             {
                 curKey = (parameter as UserControl.ProgKeyboardButton);
                 curPhyRow = curKey.PhyRow;

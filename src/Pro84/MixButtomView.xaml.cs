@@ -1,3 +1,4 @@
+using RenraDex.UserControl;
 using System;
 using System.Windows;
 using System.Windows.Controls;

@@ -457,7 +457,7 @@ namespace RenraDex.Keyboard.Pro84
         }
         public void KeyCmd_Execute(object parameter)
         {
-            if ((parameter as MixEnterButton).CurStyle == MixEnterButton.ButtonStyle.Normal)
+            if ((parameter as MixEnterButton).CurStyle == MixEnterButtonStyle.Common)
             {
                 if (curKey != null)
                 {

@@ -326,9 +326,9 @@ namespace RenraDex.Keyboard.Pro96
         {
             if (CurPage == null)
             {
-                // The selector opens only when no sub-page is shown, the key uses Style1 and the
+                // The selector opens only when no sub-page is shown, the key uses the Normal style and the
                 // click left it selected.
-                if ((parameter as ProgKeyboardButton).CurStyle == ProgStyle.Style1)
+                if ((parameter as ProgKeyboardButton).CurStyle == KeyStyle.Normal)
                 {
                     if ((parameter as ProgKeyboardButton).IsSelected == true)
                     {

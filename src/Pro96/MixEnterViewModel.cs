@@ -411,9 +411,9 @@ namespace RenraDex.Keyboard.Pro96
         public Helpers.RelayCommand KeyCmd { get; set; }
         public void KeyCmd_Execute(object parameter)
         {
-            // Only buttons in the Contain style can be selected; clicks on other styles are
+            // Only buttons in the Common style can be selected; clicks on other styles are
             // ignored.
-            if ((parameter as MixEnterButton).CurStyle == MixEnterButton.ME_Style.Contain)
+            if ((parameter as MixEnterButton).CurStyle == MixEnterButtonStyle.Common)
             {
                 if (curKey != null)
                 {

@@ -438,7 +438,7 @@ namespace RenraDex
                 public void KeyCmd_Execute(object parameter)
                 {
                     // Only keycap-style buttons react; frame-style buttons are ignored.
-                    if ((parameter as MixEnterButton).CurStyle == MixEnterButton.ME_STYLE.KEYCAP)      //只允许键盘键帽被按下，外框不响应
+                    if ((parameter as MixEnterButton).CurStyle == MixEnterButtonStyle.Common)      //只允许键盘键帽被按下，外框不响应
                     {
                         if (curKey != null)
                         {

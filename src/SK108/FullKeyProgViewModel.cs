@@ -248,7 +248,7 @@ namespace RenraDex.Keyboard.SK108
         {
             // A key is taken as the current key only when no sub page is open, it has the Normal
             // style, and it is already selected.
-            if (CurPage == null && (parameter as ProgKeyboardButton).CurStyle == ProgStyle.Normal && (parameter as ProgKeyboardButton).IsSelected)
+            if (CurPage == null && (parameter as ProgKeyboardButton).CurStyle == KeyStyle.Normal && (parameter as ProgKeyboardButton).IsSelected)
             {
                 curKey = parameter as ProgKeyboardButton;
                 curPhyRow = curKey.PhyRow;

@@ -1,4 +1,4 @@
-using RenraDex.Keyboard.SK108.Helpers;
+using RenraDex.Helpers;
 using RenraDex.Keyboard.SK108.ViewModel;
 using System.Windows;
 using System.Windows.Controls;

@@ -423,12 +423,12 @@ namespace RenraDex.Keyboard.SK108
             set { _keyCmd = value; }
         }
         /// <summary>
-        /// Only NORMAL-style buttons can be picked; any other style ignores the click.
+        /// Only Common-style buttons can be picked; any other style ignores the click.
         /// </summary>
         public void KeyCmd_Execute(object parameter)
         {
             //设置当前按键
-            if ((parameter as MixEnterButton).CurStyle == ButtonStyle.NORMAL)
+            if ((parameter as MixEnterButton).CurStyle == MixEnterButtonStyle.Common)
             {
                 if (curKey != null)
                 {
@@ -579,7 +579,7 @@ namespace RenraDex.Keyboard.SK108
             }
         }
         /// <summary>
-        /// Restores a key, or the whole board at 255,255, to normal mode with colour 255,0,255,
+        /// Restores a key, or the whole board at 255,255, to single mode with colour 255,0,255,
         /// unlocked, and an empty custom program with rollDelay 200.
         /// </summary>
         void Reset(byte curCol, byte curRow)
@@ -587,7 +587,7 @@ namespace RenraDex.Keyboard.SK108
             MainWindowViewModel.Instance.EnabledLevel--;
             if (curCol == 255 && curRow == 255)
             {
-                NavigationViewModel.Instance.mixEnter.entireMode = (byte)MixEnterButton.ME_MODE.NORMAL;
+                NavigationViewModel.Instance.mixEnter.entireMode = (byte)MixEnterButton.ME_MODE.SINGLE;
                 NavigationViewModel.Instance.mixEnter.entireCustomRGB = 0;
                 NavigationViewModel.Instance.mixEnter.entireR = 255;
                 NavigationViewModel.Instance.mixEnter.entireG = 0;
@@ -595,7 +595,7 @@ namespace RenraDex.Keyboard.SK108
             }
             else
             {
-                NavigationViewModel.Instance.mixEnter.key[curCol, curRow].mode = (byte)MixEnterButton.ME_MODE.NORMAL;
+                NavigationViewModel.Instance.mixEnter.key[curCol, curRow].mode = (byte)MixEnterButton.ME_MODE.SINGLE;
                 NavigationViewModel.Instance.mixEnter.key[curCol, curRow].locked = 0;
                 NavigationViewModel.Instance.mixEnter.key[curCol, curRow].isCustomRGB = 0;
                 NavigationViewModel.Instance.mixEnter.key[curCol, curRow].r = 255;

@@ -451,7 +451,7 @@ namespace RenraDex.Keyboard.SK61
         {
             // A key opens the selector only while no sub page is shown, and only for a
             // normal-style button that has just become selected.
-            if (this.CurPage == null && (Byte)(parameter as ProgKeyboardButton).CurStyle == (byte)ProgKeyStyle.NOR_KEY && (parameter as ProgKeyboardButton).IsSelected)
+            if (this.CurPage == null && (Byte)(parameter as ProgKeyboardButton).CurStyle == (byte)KeyStyle.Normal && (parameter as ProgKeyboardButton).IsSelected)
             {
                 curKey = parameter as ProgKeyboardButton;
                 curPhyRow = curKey.PhyRow;

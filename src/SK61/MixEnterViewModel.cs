@@ -370,7 +370,7 @@ namespace RenraDex.Keyboard.SK61
         public void KeyCmd_Execute(object parameter)
         {
             // Only key-style buttons change the selection; clicks on any other style are ignored.
-            if ((parameter as MixEnterButton).CurStyle == MixEnterButton.CustomStyleEnum.KEY_STYLE)
+            if ((parameter as MixEnterButton).CurStyle == MixEnterButtonStyle.Common)
             {
                 // Before switching keys, the old key's bindings are cleared and its current values
                 // written back locally, so it keeps its look instead of following the next

@@ -377,7 +377,7 @@ namespace RenraDex.Keyboard.SK68
         public void KeyCmd_Execute(object parameter)
         {
             // Clicks from other button styles are ignored.
-            if ((parameter as MixEnterButton).CurStyle == MixEnterButton.ButtonStyle.ME_Button)
+            if ((parameter as MixEnterButton).CurStyle == MixEnterButtonStyle.Common)
             {
                 // Before switching keys, the previous key's bindings to this view model are
                 // cleared and its current values written back as plain values, so it keeps its

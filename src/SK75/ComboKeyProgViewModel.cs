@@ -181,7 +181,7 @@ namespace RenraDex.Keyboard.SK75
 
             // A key is picked only on the main page (no sub-page open), and only if it has the
             // normal style and is selected.
-            if(CurPage == null && (pkb.CurStyle == ProgKeyboardButton.STYLE.KEY_STYLE_N) && pkb.IsSelected)
+            if(CurPage == null && (pkb.CurStyle == KeyStyle.Normal) && pkb.IsSelected)
             {
                 curKey = parameter as ProgKeyboardButton;
             }

@@ -444,8 +444,8 @@ namespace RenraDex.Keyboard.SK75
             if (CurPage == null)
             {
                 // The selector opens only when no sub-page is shown and the clicked key is a
-                // selected BlackKey.
-                if ((parameter as ProgKeyboardButton).CurStyle == ProgKeyStyle.BlackKey && (parameter as ProgKeyboardButton).IsSelected == true)
+                // selected Normal-style key.
+                if ((parameter as ProgKeyboardButton).CurStyle == KeyStyle.Normal && (parameter as ProgKeyboardButton).IsSelected == true)
                 {
                     curKey = (parameter as ProgKeyboardButton);
                     curPhyRow = curKey.PhyRow;

@@ -421,7 +421,7 @@ namespace RenraDex.Keyboard.SK75
         /// </summary>
         public void KeyCmd_Execute(object parameter)
         {
-            if ((parameter as MixEnterButton).CurStyle == MixEnterButton.ME_STYLE.COMMON)
+            if ((parameter as MixEnterButton).CurStyle == MixEnterButtonStyle.Common)
             {
                 // Restore Previous One to be default
                 if (curKey != null)

@@ -318,7 +318,7 @@ namespace RenraDex.Keyboard.SK87
             {
                 // Only a normal-style key that is already selected opens the selector, and only
                 // when no editor page is open.
-                if ((parameter as ProgKeyboardButton).CurStyle == RenraDex.UserControl.ProgKeySty.Normal && (parameter as ProgKeyboardButton).IsSelected)
+                if ((parameter as ProgKeyboardButton).CurStyle == RenraDex.UserControl.KeyStyle.Normal && (parameter as ProgKeyboardButton).IsSelected)
                 {
                     curKey = parameter as ProgKeyboardButton;
                     curPhyRow = curKey.PhyRow;

@@ -384,8 +384,8 @@ namespace RenraDex.Keyboard.SK87
         /// <param name="parameter"></param>
         public void KeyCmd_Execute(object parameter)
         {
-            // Only keys in WELL style can be selected; other styles ignore the click.
-            if ((parameter as MixEnterButton).CurStyle == RenraDex.UserControl.BtnStyle.WELL)
+            // Only keys in Common style can be selected; other styles ignore the click.
+            if ((parameter as MixEnterButton).CurStyle == RenraDex.UserControl.MixEnterButtonStyle.Common)
             {
 
                 if (curKey != null)

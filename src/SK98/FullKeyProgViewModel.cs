@@ -325,8 +325,8 @@ namespace RenraDex.Keyboard.SK98
         public void KeyCmd_Execute(Object parameter)
         {
             // The selector opens only when no sub-page is shown and the clicked key is a
-            // Single-style key that is now selected.
-            if (CurPage == null && (parameter as ProgKeyboardButton).CurStyle == ProgStyle.Single && (parameter as ProgKeyboardButton).IsSelected)
+            // Normal-style key that is now selected.
+            if (CurPage == null && (parameter as ProgKeyboardButton).CurStyle == KeyStyle.Normal && (parameter as ProgKeyboardButton).IsSelected)
             {
                 curKey = parameter as ProgKeyboardButton;
                 curPhyRow = curKey.PhyRow;

@@ -368,7 +368,7 @@ namespace RenraDex.Keyboard.SK98
         public void KeyCmd_Execute(object parameter)
         {
             // Only buttons in the COMMON style can be selected.
-            if ((parameter as MixEnterButton).CurStyle == MixEnterButton.MixView.COMMON)
+            if ((parameter as MixEnterButton).CurStyle == MixEnterButtonStyle.Common)
             {
                 // The bindings on the previous key are cleared and its values set directly before
                 // curKey changes, because IsCustomRGB and CustomColor follow whichever key is
@@ -523,9 +523,9 @@ namespace RenraDex.Keyboard.SK98
             MainWindowViewModel.Instance.EnabledLevel -= 1;
             if (row == 255 && col == 255)
             {
-                // Reset sets STR mode, turns off the custom color and stores 255,0,255. A single
+                // Reset sets SINGLE mode, turns off the custom color and stores 255,0,255. A single
                 // key is also unlocked and gets a fresh program with rollDelay 200.
-                NavigationViewModel.Instance.mixEnter.entireMode = (byte)MixEnterButton.ME_MODE.STR;
+                NavigationViewModel.Instance.mixEnter.entireMode = (byte)MixEnterButton.ME_MODE.SINGLE;
                 NavigationViewModel.Instance.mixEnter.entireCustomRGB = 0;
                 NavigationViewModel.Instance.mixEnter.entireR = 255;
                 NavigationViewModel.Instance.mixEnter.entireG = 0;
@@ -533,7 +533,7 @@ namespace RenraDex.Keyboard.SK98
             }
             else
             {
-                NavigationViewModel.Instance.mixEnter.key[row, col].mode = (byte)MixEnterButton.ME_MODE.STR;
+                NavigationViewModel.Instance.mixEnter.key[row, col].mode = (byte)MixEnterButton.ME_MODE.SINGLE;
                 NavigationViewModel.Instance.mixEnter.key[row, col].locked = 0;
                 NavigationViewModel.Instance.mixEnter.key[row, col].isCustomRGB = 0;
                 NavigationViewModel.Instance.mixEnter.key[row, col].r = 255;
@@ -558,7 +558,7 @@ namespace RenraDex.Keyboard.SK98
             ReloadKey(row, col);
         }
         /// <summary>
-        /// Adds up the step counts of every key in PROG mode, stores the total in mixEnter.allStep
+        /// Adds up the step counts of every key in CUSTOM mode, stores the total in mixEnter.allStep
         /// and returns it. The UInt16 sum wraps past 65535.
         /// </summary>
         public UInt16 GetAllStep()
@@ -568,7 +568,7 @@ namespace RenraDex.Keyboard.SK98
             {
                 for (int i = 0; i < 18; i++)
                 {
-                    if (NavigationViewModel.Instance.mixEnter.key[i, j].mode == (byte)MixEnterButton.ME_MODE.PROG)
+                    if (NavigationViewModel.Instance.mixEnter.key[i, j].mode == (byte)MixEnterButton.ME_MODE.CUSTOM)
                     {
                         allStep += NavigationViewModel.Instance.mixEnter.key[i, j].custom.step;
                     }

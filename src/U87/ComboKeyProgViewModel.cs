@@ -158,7 +158,7 @@ namespace RenraDex.Keyboard.U87
 		{
 			if (CurPage == null)
 			{
-				if ((parameter as ProgKeyboardButton).CurStyle == ProgKeyboardButton.Style.Normal)
+				if ((parameter as ProgKeyboardButton).CurStyle == KeyStyle.Normal)
 				{
 					if ((parameter as ProgKeyboardButton).IsSelected)
 					{

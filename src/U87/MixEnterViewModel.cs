@@ -457,8 +457,8 @@ namespace RenraDex.Keyboard.U87
         public void KeyCmd_Execute(object parameter)
         {
             MixEnterButton currKey = parameter as MixEnterButton;
-            // Only a button in the NORMAL style can become the selection.
-            if (currKey.CurStyle == MixEnterButton.BUTTON_STYLE.NORMAL)
+            // Only a button in the Common style can become the selection.
+            if (currKey.CurStyle == MixEnterButtonStyle.Common)
             {
                 if (curKey != null)
                 {

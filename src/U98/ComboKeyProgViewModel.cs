@@ -147,9 +147,9 @@ namespace RenraDex.Keyboard.U98 {
             // 进入编辑界面，设置选中按键
             // 用来标识哪个按键需要绘制标志
             if (CurPage == null) {
-                // Only a selected keyboard-style button becomes curKey, and only when no editor
+                // Only a selected Normal-style button becomes curKey, and only when no editor
                 // page is open. A null parameter throws at the cast result.
-                if ((parameter as ProgKeyboardButton).CurStyle == ProgKeyboardButton.Style.KEYBOARD) {
+                if ((parameter as ProgKeyboardButton).CurStyle == KeyStyle.Normal) {
                     if ((parameter as ProgKeyboardButton).IsSelected == true) {
                         curKey = (parameter as ProgKeyboardButton);
                     }

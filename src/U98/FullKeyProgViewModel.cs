@@ -343,7 +343,7 @@ namespace RenraDex.Keyboard.U98
             {
                 // Reacts only when no sub-page is open and the clicked button is in Normal style
                 // and already selected.
-                if (((parameter as ProgKeyboardButton).CurStyle == ProgKeyboardButton.Style.Normal) && ((parameter as ProgKeyboardButton).IsSelected))
+                if (((parameter as ProgKeyboardButton).CurStyle == KeyStyle.Normal) && ((parameter as ProgKeyboardButton).IsSelected))
                 {
                     curKey = parameter as ProgKeyboardButton;
                     curPhyRow = curKey.PhyRow;

@@ -431,7 +431,7 @@ namespace RenraDex.Keyboard.U98
         public void KeyCmd_Execute(Object parameter)
         {
             // Only a press selects; any other button style leaves the current selection alone.
-            if ((parameter as MixEnterButton).CurStyle == MixEnterButton.ButtonStyle.Pressed)
+            if ((parameter as MixEnterButton).CurStyle == MixEnterButtonStyle.Common)
             {
                 if ((object)curKey != null)
                 {

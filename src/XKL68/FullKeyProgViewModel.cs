@@ -342,9 +342,9 @@ namespace RenraDex.Keyboard.XKL68
 
         public void KeyCmd_Execute(object parameter)
         {
-            // Opens the selector only with no sub-page open, on an unassigned button that has just
+            // Opens the selector only with no sub-page open, on a Normal-style button that has just
             // become selected.
-            if (this.CurPage == null && (parameter as UserControl.ProgKeyboardButton).CurStyle == UserControl.ProgMode.Unassigned && (parameter as UserControl.ProgKeyboardButton).IsSelected)
+            if (this.CurPage == null && (parameter as UserControl.ProgKeyboardButton).CurStyle == UserControl.KeyStyle.Normal && (parameter as UserControl.ProgKeyboardButton).IsSelected)
             {
                 this.curKey = parameter as UserControl.ProgKeyboardButton;
                 this.curPhyRow = this.curKey.PhyRow;

@@ -196,9 +196,9 @@ namespace RenraDex.Keyboard.YU65
 
 		public void KeyCmd_Execute(object parameter)
 		{
-			// curKey is taken only when no subpage is open and the button is both OFF and
+			// curKey is taken only when no subpage is open and the button is both Normal-style and
 			// selected. A parameter that is not a ProgKeyboardButton throws here.
-			if (CurPage == null && (parameter as ProgKeyboardButton).CurStyle == ProgKeyboardButtonStyle.OFF && (parameter as ProgKeyboardButton).IsSelected)
+			if (CurPage == null && (parameter as ProgKeyboardButton).CurStyle == KeyStyle.Normal && (parameter as ProgKeyboardButton).IsSelected)
 			{
 				curKey = parameter as ProgKeyboardButton;
 			}

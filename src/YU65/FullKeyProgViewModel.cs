@@ -415,7 +415,7 @@ namespace RenraDex.Keyboard.YU65
         {
             // The selector opens only when no sub-page is open and the clicked button is in Normal
             // style and selected.
-            if (CurPage == null && (parameter as ProgKeyboardButton).CurStyle == ProgStyle.Normal && (parameter as ProgKeyboardButton).IsSelected)
+            if (CurPage == null && (parameter as ProgKeyboardButton).CurStyle == KeyStyle.Normal && (parameter as ProgKeyboardButton).IsSelected)
             {
                 curKey = parameter as ProgKeyboardButton;
                 curPhyRow = curKey.PhyRow;
