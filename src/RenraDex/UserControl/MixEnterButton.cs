@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
@@ -6,9 +7,10 @@ namespace RenraDex.UserControl
 {
     /// <summary>
     /// A key cell of the per-key lighting pages (RowNum/ColNum in the key table; the "whole
-    /// keyboard" button has IsEntireButton). The page selects a cell and binds IsCustomRGB and
-    /// CustomColor to it while it is picked; the cell shows its custom colour, and its selection
-    /// (or a held key or mouse button) as a highlighted border.
+    /// keyboard" button has IsEntireButton). A click selects the cell (one of the grid at a time)
+    /// and runs the Command with it; the page binds IsCustomRGB and CustomColor to the picked
+    /// cell. The cell shows its custom colour, and its selection (or a held key or mouse button)
+    /// as a highlighted border.
     /// </summary>
     public class MixEnterButton : Button
     {
@@ -52,6 +54,17 @@ namespace RenraDex.UserControl
         public bool IsMouseDown { get => isMouseDown; set { isMouseDown = value; ShowState(); } }
         public bool IsLocked { get => isLocked; set { isLocked = value; ShowState(); } }
         public bool ProgFlagVisible { get => progFlagVisible; set { progFlagVisible = value; ShowState(); } }
+
+        protected override void OnClick()
+        {
+            if (Parent is Panel grid)
+            {
+                foreach (var other in grid.Children.OfType<MixEnterButton>())
+                    if (other != this) other.IsSelected = false;
+            }
+            IsSelected = true;
+            base.OnClick();
+        }
 
         private static void OnStateChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {

@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
@@ -6,9 +7,10 @@ namespace RenraDex.UserControl
 {
     /// <summary>
     /// A key cell of the key-programming pages. The layout places it at AppRow/AppCol of the page
-    /// grid and gives the key's PhyRow/PhyCol on the device; a click toggles IsSelected, then runs
-    /// the Command with the cell as parameter. The cell shows its Mode as its colour, and its
-    /// selection (or a held key or mouse button) as a highlighted border.
+    /// grid and gives the key's PhyRow/PhyCol on the device. A click toggles IsSelected (one key
+    /// of the grid is selected at a time), then runs the Command with the cell as parameter. The
+    /// cell shows its Mode as its colour, and its selection (or a held key or mouse button) as a
+    /// highlighted border.
     /// </summary>
     public class ProgKeyboardButton : Button
     {
@@ -30,6 +32,11 @@ namespace RenraDex.UserControl
 
         protected override void OnClick()
         {
+            if (Parent is Panel grid)
+            {
+                foreach (var other in grid.Children.OfType<ProgKeyboardButton>())
+                    if (other != this) other.IsSelected = false;
+            }
             IsSelected = !IsSelected;
             base.OnClick();
         }
