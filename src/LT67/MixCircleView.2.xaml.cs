@@ -2,7 +2,7 @@ using RenraDex.Helpers;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using RenraDex.UserControl;
-using RenraDex.Keyboard.LT67.Helpers;
+using RenraDex.Helpers;
 using System.Windows;
 using System.Windows.Navigation;
 
