@@ -109,6 +109,8 @@ namespace RenraDex
                 // OnSourceInitialized is the earliest point where the HwndSource exists, so the
                 // hook cannot be attached before this.
                 source.AddHook(WndProc);
+                CommonMusic.Instance.Initialize(wHandle);
+                MixEQ.Instance.Initialize(wHandle);
             }
         }
 

@@ -228,6 +228,30 @@ namespace RenraDex
         }
 
         /// <summary>
+        /// Reads back what saveCurrentXmlConfig writes into the manual fields. Without the file
+        /// they keep their values; an empty or unreadable manual= reads as false.
+        /// </summary>
+        private void loadCurrentXmlConfig()
+        {
+            if (!File.Exists(MainWindowViewModel.Instance.eqFilePath))
+                return;
+            foreach (string line in File.ReadAllLines(MainWindowViewModel.Instance.eqFilePath, System.Text.Encoding.GetEncoding("GB2312")))
+            {
+                int eq = line.IndexOf('=');
+                if (eq < 0)
+                    continue;
+                string value = line.Substring(eq + 1);
+                switch (line.Substring(0, eq))
+                {
+                    case "manual": bool.TryParse(value, out _is_device_manual); break;
+                    case "name": manual_device_name = value; break;
+                    case "driver": manual_device_driver = value; break;
+                    case "id": manual_device_id = value; break;
+                }
+            }
+        }
+
+        /// <summary>
         /// Returning true tells BASS to keep recording. The samples themselves are read through
         /// BASS_ChannelGetData rather than here.
         /// </summary>
@@ -791,6 +815,15 @@ namespace RenraDex
                 MessageBox.Show("There are no devices for audio recording. Exit.", "Error!");
             }
             is_inited = true;
+        }
+
+        /// <summary>
+        /// The start: analysis with the device choice saved in eqFilePath.
+        /// </summary>
+        public void Initialize(IntPtr handle)
+        {
+            loadCurrentXmlConfig();
+            Initialize(handle, _is_device_manual, manual_device_name, manual_device_driver, manual_device_id);
         }
 
         public void Connect(FastConn fc)
