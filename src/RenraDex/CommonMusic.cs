@@ -133,6 +133,7 @@ namespace RenraDex
                                         // Global light-sync settings drive every synced device in
                                         // mode 1. Unsynced devices, state 0, use their own gains
                                         // and speeds below.
+#if LightSync
                                         if (fc.light_sync_state == 1 && RenraDex.LightSync.NavigationViewModel.Instance.light_sync.mode == 1)
                                         {
                                             // Byte 0 is the packet head and byte 1 is the value 6,
@@ -239,7 +240,9 @@ namespace RenraDex
                                                 fc.hidDev.eqSendBuf.writeAddr %= 64;
                                             }
                                         }
-                                        else if (fc.light_sync_state == 0)
+                                        else
+#endif
+                                        if (fc.light_sync_state == 0)
                                         {
                                             // Per-device sending happens only in mb_mode 1, or in
                                             // mode 13 with CurAssoMode 1.

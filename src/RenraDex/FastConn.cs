@@ -101,9 +101,9 @@ namespace RenraDex
                             if (light_sync_state != 1)
                             {
                                 // Programs are matched only while the vest light is active, sync
-                                // is not 1 and the mode is ASS. A null or empty list queues
-                                // nothing, not even the fallback ASS command.
-                                if (mb_mode == (byte)common.EFFECT.ETYPE.ASS && associateIO.list != null)
+                                // is not 1 and the mode is association (13). A null or empty list
+                                // queues nothing, not even the fallback mode 0.
+                                if (mb_mode == MixButtomAssociate.MODE && associateIO.list != null)
                                 {
                                     if (associateIO.list.Count > 0)
                                     {
@@ -113,7 +113,7 @@ namespace RenraDex
                                         Process[] processList = Process.GetProcesses();
                                         bool is_find = false;
                                         // A value of -1 means no listed program is running. Byte 3
-                                        // then falls back to ETYPE.ASS instead of an entry's Mode.
+                                        // then falls back to mode 0 instead of an entry's Mode.
                                         int list_num = -1;
                                         // The list is walked in its own order, and only the first
                                         // entry whose program is running is used. Entry order
@@ -146,21 +146,21 @@ namespace RenraDex
                                                 // 插入指令
                                                 {
                                                     {
-                                                        // Each queued row is 0x08, SetLightMode, the light
-                                                        // mode, then the effect type. Columns 0 to 3 are
+                                                        // Each queued row is the model's ASSOCIATE_CMD_INDEX row:
+                                                        // 0x08, ASSOCIATE_CMD (0xAB), the force flag, then the mode. Columns 0 to 3 are
                                                         // filled before writeAddr advances, so the row is
                                                         // complete when the index moves.
                                                         hidDev.associateBuf.data[hidDev.associateBuf.writeAddr, 0] = 0x08;
-                                                        hidDev.associateBuf.data[hidDev.associateBuf.writeAddr, 1] = (byte)common.BaseSetting.SetLightMode;
-                                                        // Byte 2 is Flash only on a triggered pass. Every
-                                                        // routine one-second pass writes Normal.
+                                                        hidDev.associateBuf.data[hidDev.associateBuf.writeAddr, 1] = 0xAB;
+                                                        // Byte 2 (IS_FORCE_SET) is 1 only on a triggered pass.
+                                                        // Every routine one-second pass writes 0.
                                                         if (is_asso_mode_trig)
                                                         {
-                                                            hidDev.associateBuf.data[hidDev.associateBuf.writeAddr, 2] = (byte)common.LightMode.Flash;
+                                                            hidDev.associateBuf.data[hidDev.associateBuf.writeAddr, 2] = 1;
                                                         }
                                                         else
                                                         {
-                                                            hidDev.associateBuf.data[hidDev.associateBuf.writeAddr, 2] = (byte)common.LightMode.Normal;
+                                                            hidDev.associateBuf.data[hidDev.associateBuf.writeAddr, 2] = 0;
                                                         }
                                                         if (list_num != -1)
                                                         {
@@ -168,7 +168,7 @@ namespace RenraDex
                                                         }
                                                         else
                                                         {
-                                                            hidDev.associateBuf.data[hidDev.associateBuf.writeAddr, 3] = (byte)common.EFFECT.ETYPE.ASS;
+                                                            hidDev.associateBuf.data[hidDev.associateBuf.writeAddr, 3] = 0;
                                                         }
                                                         // CurAssoMode mirrors byte 3 of the row just
                                                         // written, before writeAddr moves on. It therefore
@@ -206,7 +206,7 @@ namespace RenraDex
             myThread.Start();
         }
         /// <summary>
-        /// Set by other code to request an immediate Flash pass. The polling thread clears it after
+        /// Set by other code to request an immediate forced pass. The polling thread clears it after
         /// every pass, whether or not a command was queued.
         /// </summary>
         public bool is_asso_mode_trig = false;
@@ -247,6 +247,7 @@ namespace RenraDex
                 }
             }
         }
+#if false // Name and ConnMode are code of another product (its EType/EColaboType rows of the device table); nothing reads them
         /// <summary>
         /// Derives the product name from substrings of dev_path on every read, and nothing is
         /// cached. dev_path must not be null, because Contains on a null string throws. Paths that
@@ -460,6 +461,7 @@ namespace RenraDex
                 return "";
             }
         }
+#endif
         public event PropertyChangedEventHandler PropertyChanged;
         protected internal virtual void OnPropertyChanged(string propertyName)
         {

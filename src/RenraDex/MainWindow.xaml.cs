@@ -46,10 +46,23 @@ namespace RenraDex
         public static extern int SetWindowLong(IntPtr hMenu, int nIndex, int dwNewLong);
         [DllImport("user32.dll")]
         private static extern int SetWindowPos(IntPtr p0, IntPtr p1, int p2, int p3, int p4, int p5, int p6);
+        [DllImport("user32.dll", CharSet = CharSet.Unicode)]
+        private static extern IntPtr FindWindow(string className, string windowName);
+        [DllImport("user32.dll")]
+        private static extern IntPtr SendMessage(IntPtr hwnd, int msg, IntPtr wParam, ref CopyDataStruct lParam);
 
         public MainWindow()
         {
             InitializeComponent();
+            // A second start shows the running program's window (WndProc below) and ends itself.
+            IntPtr running = FindWindow(null, Title);
+            if (running != IntPtr.Zero)
+            {
+                CopyDataStruct data = new CopyDataStruct { lpData = Messages.StringTable.qW4ph6tM0oa(3448) };
+                data.cbData = data.lpData.Length + 1;
+                SendMessage(running, WM_COPYDATA, IntPtr.Zero, ref data);
+                Process.GetCurrentProcess().Kill();
+            }
             InitNotifyIcon();
 
             // Both branches assign IsWin7, so a value left on the shared view model is always
@@ -344,6 +357,7 @@ namespace RenraDex
             }
 
             EnableAero(true);
+            MainWindowViewModel.Instance.LoadedCmd_Execute(this);
         }
 
         private void GdNavi_Navigating(object sender, NavigatingCancelEventArgs e)
@@ -430,8 +444,8 @@ namespace RenraDex
             set { _devIndex = value; }
         }
 
-        private DeviceType _devType;
-        public DeviceType DevType
+        private MainWindowViewModel.DEV_PID_INDEX _devType;
+        public MainWindowViewModel.DEV_PID_INDEX DevType
         {
             get { return _devType; }
             set { _devType = value; }

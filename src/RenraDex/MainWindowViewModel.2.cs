@@ -1,5 +1,7 @@
 using RenraDex.Helpers;
+#if M64F
 using RenraDex.Keyboard.M64F;
+#endif
 using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
@@ -12,15 +14,7 @@ namespace RenraDex
 {
     public partial class MainWindowViewModel : ViewModelBase
     {
-        #region Variables
-        public static bool IsWin7 = false;
-        #endregion
         #region Properties
-        /// <summary>
-        /// A single shared instance is created when the type is first used. Other code reaches this
-        /// view model through it.
-        /// </summary>
-        public static MainWindowViewModel Instance { get; } = new MainWindowViewModel();
         public double WinHeight { get => TnU2UsSyPm; set { TnU2UsSyPm = value; NotifyPropertyChanged(); } }
         public double WinWidth { get => eM322kxbjP; set { eM322kxbjP = value; NotifyPropertyChanged(); } }
 
@@ -101,183 +95,255 @@ namespace RenraDex
                     // with no save.
                     case "Keyboard/SK61/NaviPage.xaml":
                         EnabledLevel--;
+#if SK61
                         Keyboard.SK61.NavigationViewModel.Instance.NAVI_OFF_SAVE_CMD();
+#endif
                         break;
 
                     //IFDNL68
                     case "Keyboard/IFDNL68/NaviPage.xaml":
                         --EnabledLevel;
+#if IFDNL68
                         Keyboard.IFDNL68.NavigationViewModel.Instance.NAVI_OFF_SAVE_CMD();
+#endif
                         break;
 
                     //GD64S
                     case "Keyboard/GD64S/NaviPage.xaml":
                         --EnabledLevel;
+#if GD64S
                         Keyboard.GD64S.NavigationViewModel.Instance.NAVI_OFF_SAVE_CMD();
+#endif
                         break;
 
                     //mix96
                     case "Keyboard/Mix96/NaviPage.xaml":
                         --EnabledLevel;
+#if Mix96
                         Keyboard.Mix96.NavigationViewModel.Instance.NAVI_OFF_SAVE_CMD();
+#endif
                         break;
                     //M64F
                     case "Keyboard/M64F/NaviPage.xaml":
                         // For models with an equalizer, the gain is saved before the level drops
                         // and before the page's own off-save. Keep this order when adding such a
                         // model.
+#if M64F
                         Keyboard.M64F.NavigationViewModel.Instance.EqGainSave();
                         --EnabledLevel;
                         Keyboard.M64F.NavigationViewModel.Instance.NAVI_OFF_SAVE_CMD();
+#endif
                         break;
                     //MOON65
                     case "Keyboard/MOON65/NaviPage.xaml":
+#if MOON65
                         Keyboard.MOON65.NavigationViewModel.Instance.EqGainSave();
                         --EnabledLevel;
                         Keyboard.MOON65.NavigationViewModel.Instance.NAVI_OFF_SAVE_CMD();
+#endif
                         break;
 
                     //LT64
                     case "Keyboard/LT64/NaviPage.xaml":
+#if LT64
                         Keyboard.LT64.NavigationViewModel.Instance.EqGainSave();
                         --EnabledLevel;
                         Keyboard.LT64.NavigationViewModel.Instance.NAVI_OFF_SAVE_CMD();
+#endif
                         break;
                     //ID68
                     case "Keyboard/ID68/NaviPage.xaml":
+#if ID68
                         Keyboard.ID68.NavigationViewModel.Instance.EqGainSave();
                         --EnabledLevel;
                         Keyboard.ID68.NavigationViewModel.Instance.NAVI_OFF_SAVE_CMD();
+#endif
                         break;
                     case "Keyboard/MC65/NaviPage.xaml":
+#if MC65
                         Keyboard.MC65.NavigationViewModel.Instance.EqGainSave();
                         --EnabledLevel;
                         Keyboard.MC65.NavigationViewModel.Instance.NAVI_OFF_SAVE_CMD();
+#endif
                         break;
                     case "Keyboard/LT67/NaviPage.xaml":
+#if LT67
                         Keyboard.LT67.NavigationViewModel.Instance.EqGainSave();
                         --EnabledLevel;
                         Keyboard.LT67.NavigationViewModel.Instance.NAVI_OFF_SAVE_CMD();
+#endif
                         break;
 
                     case "Keyboard/XKL68/NaviPage.xaml":
+#if XKL68
                         Keyboard.XKL68.NavigationViewModel.Instance.EqGainSave();
                         --EnabledLevel;
                         Keyboard.XKL68.NavigationViewModel.Instance.NAVI_OFF_SAVE_CMD();
+#endif
                         break;
                     case "Keyboard/YU65/NaviPage.xaml":
+#if YU65
                         Keyboard.YU65.NavigationViewModel.Instance.EqGainSave();
                         --EnabledLevel;
                         Keyboard.YU65.NavigationViewModel.Instance.NAVI_OFF_SAVE_CMD();
+#endif
                         break;
                     case "Keyboard/M96F/NaviPage.xaml":
+#if M96F
                         Keyboard.M96F.NavigationViewModel.Instance.EqGainSave();
                         --EnabledLevel;
                         Keyboard.M96F.NavigationViewModel.Instance.NAVI_OFF_SAVE_CMD();
+#endif
                         break;
                     case "Keyboard/U87/NaviPage.xaml":
+#if U87
                         Keyboard.U87.NavigationViewModel.Instance.EqGainSave();
                         --EnabledLevel;
                         Keyboard.U87.NavigationViewModel.Instance.NAVI_OFF_SAVE_CMD();
+#endif
                         break;
                     case "Keyboard/U98/NaviPage.xaml":
+#if U98
                         Keyboard.U98.NavigationViewModel.Instance.EqGainSave();
                         --EnabledLevel;
                         Keyboard.U98.NavigationViewModel.Instance.NAVI_OFF_SAVE_CMD();
+#endif
                         break;
                     case "Keyboard/M75F/NaviPage.xaml":
                         --EnabledLevel;
+#if M75F
                         Keyboard.M75F.NavigationViewModel.Instance.NAVI_OFF_SAVE_CMD();
+#endif
                         break;
                     case "Keyboard/SK75/NaviPage.xaml":
                         --EnabledLevel;
+#if SK75
                         Keyboard.SK75.NavigationViewModel.Instance.NAVI_OFF_SAVE_CMD();
+#endif
                         break;
 
 
                     //MixSe64
                     case "Keyboard/MixSe64/NaviPage.xaml":
                         --EnabledLevel;
+#if MixSe64
                         Keyboard.MixSe64.NavigationViewModel.Instance.NAVI_OFF_SAVE_CMD();
+#endif
                         break;
                     //Pro64
                     case "Keyboard/Pro64/NaviPage.xaml":
                         --EnabledLevel;
+#if Pro64
                         Keyboard.Pro64.NavigationViewModel.Instance.NAVI_OFF_SAVE_CMD();
+#endif
                         break;
                     //IFD68
                     case "Keyboard/IFD68/NaviPage.xaml":
                         --EnabledLevel;
+#if IFD68
                         Keyboard.IFD68.NavigationViewModel.Instance.NAVI_OFF_SAVE_CMD();
+#endif
                         break;                    //SK68
                     case "Keyboard/SK68/NaviPage.xaml":
                         --EnabledLevel;
+#if SK68
                         Keyboard.SK68.NavigationViewModel.Instance.NAVI_OFF_SAVE_CMD();
+#endif
                         break;
                     case "Keyboard/GAS68/NaviPage.xaml":
                         --EnabledLevel;
+#if GAS68
                         Keyboard.GAS68.NavigationViewModel.Instance.NAVI_OFF_SAVE_CMD();
+#endif
                         break;
                     case "Keyboard/GD64SE/NaviPage.xaml":
                         --EnabledLevel;
+#if GD64SE
                         Keyboard.GD64SE.NavigationViewModel.Instance.NAVI_OFF_SAVE_CMD();
+#endif
                         break;
                     case "Keyboard/Mon65/NaviPage.xaml":
                         --EnabledLevel;
+#if Mon65
                         Keyboard.Mon65.NavigationViewModel.Instance.NAVI_OFF_SAVE_CMD();
+#endif
                         break;
                     case "Keyboard/Pro96/NaviPage.xaml":
                         --EnabledLevel;
+#if Pro96
                         Keyboard.Pro96.NavigationViewModel.Instance.NAVI_OFF_SAVE_CMD();
+#endif
                         break;
                     case "Keyboard/SK98/NaviPage.xaml":
                         --EnabledLevel;
+#if SK98
                         Keyboard.SK98.NavigationViewModel.Instance.NAVI_OFF_SAVE_CMD();
+#endif
                         break;
                     case "Keyboard/Pro84/NaviPage.xaml":
                         --EnabledLevel;
+#if Pro84
                         Keyboard.Pro84.NavigationViewModel.Instance.NAVI_OFF_SAVE_CMD();
+#endif
                         break;
                     case "Keyboard/Pro21/NaviPage.xaml":
                         --EnabledLevel;
+#if Pro21
                         Keyboard.Pro21.NavigationViewModel.Instance.NAVI_OFF_SAVE_CMD();
+#endif
                         break;
                     case "Keyboard/Pro17/NaviPage.xaml":
                         --EnabledLevel;
+#if Pro17
                         Keyboard.Pro17.NavigationViewModel.Instance.NAVI_OFF_SAVE_CMD();
+#endif
                         break;
                     case "Keyboard/SK108/NaviPage.xaml":
                         --EnabledLevel;
+#if SK108
                         Keyboard.SK108.NavigationViewModel.Instance.NAVI_OFF_SAVE_CMD();
+#endif
                         break;
                     case "Keyboard/SK87/NaviPage.xaml":
                         --EnabledLevel;
+#if SK87
                         Keyboard.SK87.NavigationViewModel.Instance.NAVI_OFF_SAVE_CMD();
+#endif
                         break;
                     case "Keyboard/FENVAVO_PRO/NaviPage.xaml":
                         --EnabledLevel;
+#if FENVAVO_PRO
                         Keyboard.FENVAVO_PRO.NavigationViewModel.Instance.NAVI_OFF_SAVE_CMD();
+#endif
                         break;
                     case "Keyboard/FENVAVO_MINI/NaviPage.xaml":
                         --EnabledLevel;
+#if FENVAVO_MINI
                         Keyboard.FENVAVO_MINI.NavigationViewModel.Instance.NAVI_OFF_SAVE_CMD();
+#endif
                         break;
                     case "Keyboard/BraveRel/NaviPage.xaml":
                         --EnabledLevel;
+#if BraveRel
                         Keyboard.BraveRel.NavigationViewModel.Instance.NAVI_OFF_SAVE_CMD();
+#endif
                         break;
                     case "Keyboard/BraveRel_Max/NaviPage.xaml":
                         --EnabledLevel;
+#if BraveRel_Max
                         Keyboard.BraveRel_Max.NavigationViewModel.Instance.NAVI_OFF_SAVE_CMD();
+#endif
                         break;
                     // Besides the keyboard pages, the light-sync page also has an off-save, plus a
                     // file write.
                     case "LightSync/NaviPage.xaml":
                         --EnabledLevel;
+#if LightSync
                         LightSync.NavigationViewModel.Instance.NAVI_OFF_SAVE_CMD();
                         // The light-sync state is written to the bin file only after the page's
                         // off-save has run, so the file holds the values that save just settled.
                         LightSync.NavigationViewModel.Instance.LightSyncToBinFile();
+#endif
                         break;
                 }
                 // Every case above lowers EnabledLevel before saving, which turns MainEnabled

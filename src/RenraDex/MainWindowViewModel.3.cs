@@ -7,8 +7,9 @@ namespace RenraDex
   using System.Management;
   using System.Security.Principal;
   using Helpers;
+#if SK75
   using Keyboard.SK75;
-  using static Helpers.Extend;
+#endif
 
   public partial class MainWindowViewModel : ViewModelBase
   {
@@ -300,7 +301,9 @@ namespace RenraDex
             // IsUsbMode is set before CurPage so that the F5U page reads the right mode as soon as
             // it loads. This branch and the next one open the same page and differ only in this
             // flag.
+#if SK75
             NavigationViewModel.Instance.IsUsbMode = true;
+#endif
             CurPage = new Uri(WELNORA_F5U, UriKind.Relative);
           }
           else if (
@@ -310,7 +313,9 @@ namespace RenraDex
                   )
           {
             // These rows open the same F5U page as row 167, with the flag cleared instead.
+#if SK75
             NavigationViewModel.Instance.IsUsbMode = false;
+#endif
             CurPage = new Uri(WELNORA_F5U, UriKind.Relative);
           }
           else if (newDevPath.Contains(CalvaTecSeries[168, 1]))

@@ -261,6 +261,7 @@ namespace RenraDex
 			}
 		}
 
+#if false // the scan adds its tiles through aj; these twelve copies of it served call sites that are lost
 		/// <summary>
 		/// Captures a device name and the shared scope so AddDevice can be queued and run later.
 		/// The tile, image and grid slot all come from the scope's current index, read at call time
@@ -476,6 +477,7 @@ namespace RenraDex
 			}
 		}
 
+#endif
 		/// <summary>
 		/// Holds a cached selector delegate and a stateless instance so projecting DevData to its
 		/// path needs no new closure per call.

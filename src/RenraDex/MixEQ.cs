@@ -437,7 +437,11 @@ namespace RenraDex
                             {
                                 
                                 if ((conn.light_sync_state == 0 && (conn.mb_mode == 1 || conn.mb_mode == 13 && conn.CurAssoMode == 1)) ||
+#if LightSync
                                      (conn.light_sync_state == 1 && LightSync.NavigationViewModel.Instance.light_sync.mode == 1))
+#else
+                                     false)
+#endif
                                 {
                                     if (conn.spec_count == 18)
                                     {
@@ -508,7 +512,9 @@ namespace RenraDex
                                                             // Under light sync, the shared main gain replaces
                                                             // the device's own gain, and the per-band gains are
                                                             // not applied.
+#if LightSync
                                                             peak18_last[cln] = (int)((peak18_cur[cln] * (eq_peak_coef + LightSync.NavigationViewModel.Instance.light_sync.eq.main_gain * eq_peak_coef_main)) * 255);
+#endif
                                                         }
                                                         // Subtracts a small floor from the lower bands so
                                                         // that low noise stays dark. For example, 204
@@ -610,7 +616,9 @@ namespace RenraDex
                                                         }
                                                         else 
                                                         {
+#if LightSync
                                                             peak14_last[cln] = (int)((peak14_cur[cln] * (eq_spec14_he10[cln] + LightSync.NavigationViewModel.Instance.light_sync.eq.main_gain * eq_peak_coef_main)) * 255);
+#endif
                                                         }
                                                         if (peak14_last[cln] > 255) { peak14_last[cln] = 255; }
                                                     }
@@ -675,7 +683,9 @@ namespace RenraDex
                                                         }
                                                         else 
                                                         {
+#if LightSync
                                                             peak6_last[cln] = (int)((peak6_cur[cln] * (eq_peak_coef + LightSync.NavigationViewModel.Instance.light_sync.eq.main_gain * eq_peak_coef_main)) * 255);
+#endif
                                                         }
                                                         // The floor is steepest on the lowest bands: 12, 8,
                                                         // 4, 4, then nothing.

@@ -45,7 +45,7 @@ namespace USBLib {
         
         private string deviceName;
         
-        private VVbFL5AA77e8kyQTQn.hKFoh0CFUeQWHCBRxg hidDevice;
+        private HidDevice hidDevice;
         
         private System.Threading.Thread sendThread;
         
@@ -263,13 +263,13 @@ namespace USBLib {
             SafeFileHandle sfh_2 = null;
             bool flag_3 = false;
             if ((dev_path != null)) {
-                this.hidDevice = new VVbFL5AA77e8kyQTQn.hKFoh0CFUeQWHCBRxg();
+                this.hidDevice = new HidDevice();
                 // The probe handle asks for no read/write access. It only queries attributes and
                 // capabilities and is closed before the real handles are opened.
-                sfh_2 = eLLYaY4pUqbVfjHirC.ODiMBemgXC77UcoSSp.tTZXLMsXZD(dev_path, 0u, 3, System.IntPtr.Zero, 3, 0, 0);
+                sfh_2 = NativeFileMethods.CreateFile(dev_path, 0u, 3, System.IntPtr.Zero, 3, 0, 0);
                 if (!(sfh_2.IsInvalid)) {
-                    this.hidDevice.xQNXsJh2ja.MYojkLMvIKl = System.Runtime.InteropServices.Marshal.SizeOf<VVbFL5AA77e8kyQTQn.hKFoh0CFUeQWHCBRxg.SmsmhdCXt171FMNN8CJ>(this.hidDevice.xQNXsJh2ja);
-                    result_flag = VVbFL5AA77e8kyQTQn.hKFoh0CFUeQWHCBRxg.DHwXdM7w1N(sfh_2, ref this.hidDevice.xQNXsJh2ja);
+                    this.hidDevice.Attributes.Size = System.Runtime.InteropServices.Marshal.SizeOf<HidDevice.HIDD_ATTRIBUTES>(this.hidDevice.Attributes);
+                    result_flag = HidDevice.GetAttributes(sfh_2, ref this.hidDevice.Attributes);
                     if (result_flag) {
                         flag_3 = true;
                     }
@@ -283,28 +283,28 @@ namespace USBLib {
                 }
             }
             if (flag_3) {
-                result_flag = DeviceManagement.Instance.v6o5qjXoX(dev_path, handle, DeviceManagement.Instance.hidGuid, ref this.notifyHandle);
+                result_flag = DeviceManagement.Instance.RegisterForDeviceNotifications(dev_path, handle, DeviceManagement.Instance.hidGuid, ref this.notifyHandle);
                 // Capabilities must be read from the probe handle before it is closed on the next
                 // line.
-                this.hidDevice.hmOXrQ6PL5 = this.hidDevice.PFiXporDJx(sfh_2);
+                this.hidDevice.Capabilities = this.hidDevice.GetDeviceCapabilities(sfh_2);
                 sfh_2.Close();
                 sfh_2.Dispose();
                 if (result_flag) {
-                    this.deviceName = this.hidDevice.RZhXUWg1Om((this.hidDevice.hmOXrQ6PL5)); 
+                    this.deviceName = this.hidDevice.FormatCapabilities((this.hidDevice.Capabilities)); 
                     // Read and write use separate handles, each opened for generic read and write
                     // access (0xC0000000).
                     this.writeHandle = 
-                            eLLYaY4pUqbVfjHirC.ODiMBemgXC77UcoSSp.tTZXLMsXZD(dev_path, 0xC0000000, 3, System.IntPtr.Zero, 3, 0, 0);
+                            NativeFileMethods.CreateFile(dev_path, 0xC0000000, 3, System.IntPtr.Zero, 3, 0, 0);
                     this.readHandle = 
-                            eLLYaY4pUqbVfjHirC.ODiMBemgXC77UcoSSp.tTZXLMsXZD(dev_path, 0xC0000000, 3, System.IntPtr.Zero, 3, 0, 0);
+                            NativeFileMethods.CreateFile(dev_path, 0xC0000000, 3, System.IntPtr.Zero, 3, 0, 0);
                     if (((this.readHandle.IsInvalid || this.writeHandle.IsInvalid))) {
                         // If either handle fails to open, the whole process ends here rather than
                         // returning false.
                         Process.GetCurrentProcess().Kill();
                     }
                     else {
-                        hidDevice.EU6Xjt04wg(writeHandle);
-                        hidDevice.EU6Xjt04wg(readHandle);
+                        hidDevice.InitializeHandle(writeHandle);
+                        hidDevice.InitializeHandle(readHandle);
                         // Indexes are reset before the ring arrays are allocated further down. Any
                         // enqueue call that checks data for null stays a no-op until then.
                         this.sendBuf.readAddr = (this.sendBuf.writeAddr = 0);
@@ -317,13 +317,13 @@ namespace USBLib {
                         this.miniHookBuf.readAddr = (this.miniHookBuf.writeAddr = 0);
                         // The input buffer is the full input report length, including the
                         // report-ID byte at index 0. Decoding therefore starts at index 1.
-                        if ((this.hidDevice.hmOXrQ6PL5.JpsjkSxZOoe > 0)) {
-                            this.rcvBuf = new byte[this.hidDevice.hmOXrQ6PL5.JpsjkSxZOoe];
-                            this.readStream = new System.IO.FileStream(readHandle, FileAccess.Read, hidDevice.hmOXrQ6PL5.JpsjkSxZOoe, false);
+                        if ((this.hidDevice.Capabilities.InputReportByteLength > 0)) {
+                            this.rcvBuf = new byte[this.hidDevice.Capabilities.InputReportByteLength];
+                            this.readStream = new System.IO.FileStream(readHandle, FileAccess.Read, hidDevice.Capabilities.InputReportByteLength, false);
                             if (readStream.CanRead) {
                                 // Input reports of 62 bytes or more use the long-report decoders;
                                 // shorter ones use the fixed 20-byte table.
-                                if ((hidDevice.hmOXrQ6PL5.JpsjkSxZOoe >= 62)) {
+                                if ((hidDevice.Capabilities.InputReportByteLength >= 62)) {
                                     if ((this.isOldDevice == true)) {
                                         this.readStream.BeginRead(this.rcvBuf, 0, this.rcvBuf.Length, new AsyncCallback(GetInputReportData_Old), this.rcvBuf);
                                     }
@@ -336,12 +336,12 @@ namespace USBLib {
                                 }
                             }
                         }
-                        if ((hidDevice.hmOXrQ6PL5.aE1jkh3MSpB > 0)) {
-                            this.outReport = new byte[hidDevice.hmOXrQ6PL5.aE1jkh3MSpB];
+                        if ((hidDevice.Capabilities.OutputReportByteLength > 0)) {
+                            this.outReport = new byte[hidDevice.Capabilities.OutputReportByteLength];
                             // reportLength excludes the report-ID byte. For example, a 64-byte
                             // output report gives reportLength 63, and every ring row holds 63
                             // payload bytes.
-                            this.reportLength = (uint)(hidDevice.hmOXrQ6PL5.aE1jkh3MSpB - 1);
+                            this.reportLength = (uint)(hidDevice.Capabilities.OutputReportByteLength - 1);
                             this.initReport = new byte[this.reportLength];
                             this.sendBuf.data = new byte[UsbDevice.HID_BUF_LENGTH, this.reportLength];
                             this.eqSendBuf.data = new byte[UsbDevice.EQ_SEND_BUF_LENGTH, this.reportLength];
@@ -351,11 +351,11 @@ namespace USBLib {
                             this.syncFrameBuf.data = new byte[UsbDevice.SYNC_SEND_BUF_LENGTH, this.reportLength];
                             this.associateBuf.data = new byte[UsbDevice.ASSOCIATE_BUF_LENGTH, this.reportLength];
                             this.miniHookBuf.data = new byte[UsbDevice.MINI_HOOK_BUF_LENGTH, this.reportLength];
-                            this.writeStream = new System.IO.FileStream(this.writeHandle, FileAccess.Write, this.hidDevice.hmOXrQ6PL5.aE1jkh3MSpB, false);
+                            this.writeStream = new System.IO.FileStream(this.writeHandle, FileAccess.Write, this.hidDevice.Capabilities.OutputReportByteLength, false);
                             if (this.writeStream.CanWrite) {
                                 // A long-report device that is not in the old list gets no send
                                 // thread. Only IAP_SendData writes to it.
-                                if ((this.hidDevice.hmOXrQ6PL5.aE1jkh3MSpB >= 62)) {
+                                if ((this.hidDevice.Capabilities.OutputReportByteLength >= 62)) {
                                     if ((this.isOldDevice == true)) {
                                         this.SendThreadInit();
                                     }
@@ -368,7 +368,7 @@ namespace USBLib {
                                 // must come after the rings and write stream exist, because
                                 // SendLoop reads them as soon as it wakes.
                                 this.detectEvent.Set();
-                                if ((this.hidDevice.hmOXrQ6PL5.aE1jkh3MSpB >= 62)) {
+                                if ((this.hidDevice.Capabilities.OutputReportByteLength >= 62)) {
                                     if ((this.isOldDevice == true)) {
                                         this.IsConnected = true;
                                     }
@@ -508,7 +508,7 @@ namespace USBLib {
                         }
                         // Re-arming with the same callback keeps exactly one read outstanding. If
                         // any step above throws, the chain ends and the device is disconnected.
-                        this.readStream.BeginRead(this.rcvBuf, 0, ((int)(hidDevice.hmOXrQ6PL5.JpsjkSxZOoe)), new AsyncCallback(GetInputReportData_Old), (this.rcvBuf));
+                        this.readStream.BeginRead(this.rcvBuf, 0, ((int)(hidDevice.Capabilities.InputReportByteLength)), new AsyncCallback(GetInputReportData_Old), (this.rcvBuf));
                     }
                     catch (Exception) {
                         // Disconnected is raised before Disconnect, because Disconnect clears both
@@ -542,7 +542,7 @@ namespace USBLib {
                         if ((this.DataReceived != null)) {
                             this.DataReceived(devPath, ref rcvBuf);
                         }
-                        this.readStream.BeginRead(this.rcvBuf, 0, ((int)(hidDevice.hmOXrQ6PL5.JpsjkSxZOoe)), new AsyncCallback(GetInputReportData_IAP), (this.rcvBuf));
+                        this.readStream.BeginRead(this.rcvBuf, 0, ((int)(hidDevice.Capabilities.InputReportByteLength)), new AsyncCallback(GetInputReportData_IAP), (this.rcvBuf));
                     }
                     catch (Exception) {
                         if ((this.Disconnected != null)) {
@@ -603,7 +603,7 @@ namespace USBLib {
                                 this.DataReceived(devPath, ref rcvBuf);
                             }
                         }
-                        this.readStream.BeginRead(this.rcvBuf, 0, ((int)(hidDevice.hmOXrQ6PL5.JpsjkSxZOoe)), new AsyncCallback(GetInputReportData20), (this.rcvBuf));
+                        this.readStream.BeginRead(this.rcvBuf, 0, ((int)(hidDevice.Capabilities.InputReportByteLength)), new AsyncCallback(GetInputReportData20), (this.rcvBuf));
                     }
                     catch (Exception) {
                         if ((this.Disconnected != null)) {
@@ -674,8 +674,8 @@ namespace USBLib {
         public void IAP_SendData(byte[] data) {
             if (((this.writeHandle != null) 
                         && (!(writeHandle.IsInvalid) 
-                        && (this.hidDevice.hmOXrQ6PL5.aE1jkh3MSpB > 0)))) {
-                int len = (this.hidDevice.hmOXrQ6PL5.aE1jkh3MSpB - 1);
+                        && (this.hidDevice.Capabilities.OutputReportByteLength > 0)))) {
+                int len = (this.hidDevice.Capabilities.OutputReportByteLength - 1);
                 for (int i = 0; (i < len); i = (i + 1)) {
                     this.outReport[(i + 1)] = data[i];
                 }
@@ -702,8 +702,8 @@ namespace USBLib {
         private unsafe bool WriteReport(ref DataBuffer a) {
             if (((this.writeHandle != null) 
                         && (!(writeHandle.IsInvalid) 
-                        && (this.hidDevice.hmOXrQ6PL5.aE1jkh3MSpB > 0)))) {
-                int len = (this.hidDevice.hmOXrQ6PL5.aE1jkh3MSpB - 1);
+                        && (this.hidDevice.Capabilities.OutputReportByteLength > 0)))) {
+                int len = (this.hidDevice.Capabilities.OutputReportByteLength - 1);
                 for (int i = 0; (i < len); i = (i + 1)) {
                     this.outReport[(i + 1)] = a.data[a.readAddr, i];
                 }
@@ -782,8 +782,8 @@ namespace USBLib {
         private bool WriteReport20(ref DataBuffer a) {
             if (((this.writeHandle != null) 
                         && (!(writeHandle.IsInvalid) 
-                        && (this.hidDevice.hmOXrQ6PL5.aE1jkh3MSpB > 0)))) {
-                int len = (this.hidDevice.hmOXrQ6PL5.aE1jkh3MSpB - 1);
+                        && (this.hidDevice.Capabilities.OutputReportByteLength > 0)))) {
+                int len = (this.hidDevice.Capabilities.OutputReportByteLength - 1);
 
                 for (int i = 0; (i < len); i = (i + 1)) {
                     this.outReport[(i + 1)] = a.data[a.readAddr, i];
@@ -1058,7 +1058,9 @@ namespace USBLib {
                     return;
                 }
                 // Counts send-loop passes in the navigation view model.
+#if MOON65
                 RenraDex.Keyboard.MOON65.NavigationViewModel.Instance.Test = RenraDex.Keyboard.MOON65.NavigationViewModel.Instance.Test + 1;
+#endif
 
                 System.Threading.Thread.Sleep(1);
             }
