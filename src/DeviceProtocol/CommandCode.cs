@@ -3,7 +3,9 @@ using System.Windows;
 using System.Windows.Controls;
 using RenraDex.Keyboard;
 using RenraDex;
+#if IFDNL68
 using RenraDex.Keyboard.IFDNL68;
+#endif
 namespace DeviceProtocol
 {
     /// <summary>

@@ -1,4 +1,6 @@
+#if SK61
 using RenraDex.Keyboard.SK61;
+#endif
 using System.Management;
 using System.Runtime.Serialization.Formatters.Binary;
 
