@@ -51,8 +51,8 @@ namespace RenraDex.Keyboard.SK87
         }
         public override void LoadedCmd_Execute(object parameter)
         {
-            // Runs MODE_GET on load, so the page starts from the device's current mode settings.
-            PageCmd.Execute(MB_PageCmd.MODE_GET.ToString());//读取当前设备的模式设置，赋值
+            // Runs OPEN on load, which selects this mode and queues its row.
+            PageCmd.Execute(MB_GradientPageCmd.OPEN.ToString());
         }
         public override bool PageCmd_CanExecute(object parameter)
         {

@@ -1,4 +1,3 @@
-using Helpers.MCTemplate;
 using System;
 using System.Windows.Input;
 
@@ -42,7 +41,7 @@ namespace RenraDex.Keyboard.SK87
             }
             set
             {
-                // Only a real colour change bumps the task id and syncs the mix layer; setting the
+                // Only a real colour change bumps the task id and notifies; setting the
                 // same colour again does nothing.
                 if (NavigationViewModel.Instance.mixButtom.normally.r != value.Color.R ||
                     NavigationViewModel.Instance.mixButtom.normally.g != value.Color.G ||
@@ -52,9 +51,9 @@ namespace RenraDex.Keyboard.SK87
                     NavigationViewModel.Instance.mixButtom.normally.g = value.Color.G;
                     NavigationViewModel.Instance.mixButtom.normally.b = value.Color.B;
                     newTaskID++;
-                    // Only the key light mix layer is synced, and only after all three channels
-                    // are stored, so it never sees a half-written colour.
-                    SyncKeyboardMixLayerModels(ConstMixLayerModelNames.KeyLight);
+                    // Notified only after all three channels are stored, so the binding never
+                    // sees a half-written colour.
+                    OnPropertyChanged(nameof(NormallyColor));
                 }
             }
         }

@@ -9,6 +9,9 @@ namespace RenraDex.Keyboard.SK87
         {
             // Must run before SetBinding, since cpNormally exists only after the XAML loads.
             InitializeComponent();
+            DataContext = MC_NormallyViewModel.Instance;
+            Loaded += (s, e) => MC_NormallyViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MC_NormallyViewModel.Instance.UnloadedCmd.Execute(null);
 
             //绑定选择的颜色
             cpNormally.SetBinding(ColorControl.ColorControlPanel.SelectBrushProperty, new System.Windows.Data.Binding()

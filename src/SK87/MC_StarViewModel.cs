@@ -1,5 +1,4 @@
 using System;
-using HID;
 
 namespace RenraDex.Keyboard.SK87
 {

@@ -119,6 +119,21 @@ namespace RenraDex.Keyboard.SK87
         }
     }
     /// <summary>
+    /// One MixEnter cell, the class form of ME_KeyStruct.
+    /// </summary>
+    [Serializable]
+    public class ME_Key
+    {
+        public byte locked;
+        public byte mode;
+        public byte isCustomRGB;
+        public byte r;
+        public byte g;
+        public byte b;
+        public ME_Custom custom;
+    }
+
+    /// <summary>
     /// 顾名思义，一个键盘的所有键最多
     /// 可以用到的结构是17＊6的，这里用
     /// 二维数组保存！

@@ -883,6 +883,28 @@ namespace RenraDex.Keyboard.SK87
         CLOSE                   = 0X1F,
     }
 
+    /// <summary>
+    /// Bytes 6..9 of a Media key row (KEY_PROG_INDEX.MEIDA_*).
+    /// </summary>
+    public struct MediaKeyStruct
+    {
+        public byte index;
+        public byte data;
+        public byte is_up_clear;
+        public byte nullA;
+    }
+
+    /// <summary>
+    /// ME_INDEX.IS_ROLL..STEP of a custom MixEnter key, laid out as ME_Custom's fixed fields.
+    /// </summary>
+    public struct ME_CustomStruct
+    {
+        public byte isMulti;
+        public byte isRoll;
+        public UInt16 step;
+        public UInt32 rollDelay;
+    }
+
     public struct ModeKeyStruct
     {
         public byte type;
@@ -914,6 +936,17 @@ namespace RenraDex.Keyboard.SK87
         LANGUAGE                = 0XFD,
         ABOUT                   = 0XFE,
         TEST                    = 0XFF,
+    }
+
+    /// <summary>
+    /// Bytes 6..11 of a Prog key row (KEY_PROG_INDEX.KEY_STEP..KEY_ROLL_DELAY).
+    /// </summary>
+    public struct ProgKeyStruct
+    {
+        public UInt16 step;
+        public byte isRoll;
+        public byte nullA;
+        public UInt16 rollDelay;
     }
 
     public enum ProgModePageCmd

@@ -10,6 +10,9 @@ public partial class NavigationView : Page
     public NavigationView()
     {
         InitializeComponent();
+        DataContext = NavigationViewModel.Instance;
+        Loaded += (s, e) => NavigationViewModel.Instance.LoadedCmd.Execute(null);
+        Unloaded += (s, e) => NavigationViewModel.Instance.UnloadedCmd.Execute(null);
     }
 
     /// <summary>
