@@ -389,7 +389,7 @@ namespace RenraDex.Keyboard.SK87
 
         /// <summary>
         /// Handles the device's reports: 02 fast-connect state, and on the command channel the
-        /// init replies (fData[1] = 0, fData[2] = INIT_CMD) and the Fn events.
+        /// init replies (fData[1] = 0, fData[2] = INIT_CMD), the battery level and the Fn events.
         /// </summary>
         public void HidRcvProc(string dev_path, ref byte[] data)
         {
@@ -400,6 +400,7 @@ namespace RenraDex.Keyboard.SK87
                 if (index_conn != -1)
                 {
                     FastConnState(fastConnList[index_conn], fData);
+                    fastConnList[index_conn].hidDev.ConnMode = USBLib.UsbDevice.Mode.FAST_CONN;
                 }
                 return;
             }
@@ -411,6 +412,9 @@ namespace RenraDex.Keyboard.SK87
             {
                 case (byte)MASTER_CMD.DRIVER_INIT:
                     InitStep(fData[(int)INIT_INDEX.INIT_MODE], data);
+                    break;
+                case (byte)MASTER_CMD.BAT:
+                    AboutViewModel.Instance.Bat_Level = fData[(int)BAT_CMD_INDEX.BAT_LEVEL].ToString();
                     break;
                 case (byte)MASTER_CMD.FN_OP:
                     IsHitTestVisible = false;
