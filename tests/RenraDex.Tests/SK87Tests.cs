@@ -1,5 +1,7 @@
 using System;
+using System.Reflection;
 using System.Runtime.Serialization;
+using System.Threading;
 using RenraDex.Keyboard.SK87;
 using Xunit;
 
@@ -13,8 +15,9 @@ namespace RenraDex.Tests
 			var dev = (USBLib.UsbDevice)FormatterServices.GetUninitializedObject(typeof(USBLib.UsbDevice));
 			dev.sendBuf.data = new byte[512, 20];
 			dev.naviSendBuf.data = new byte[8, 20];
+			typeof(USBLib.UsbDevice).GetField("initWatchEvent", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(dev, new ManualResetEvent(false));
 			var nav = NavigationViewModel.Instance = new NavigationViewModel();
-			nav.fastConnList.Add(new FastConn { dev_path = "sk87", hidDev = dev });
+			nav.fastConnList.Add(new FastConn("sk87") { hidDev = dev });
 			nav.conn_index = 0;
 			return (nav, dev);
 		}
