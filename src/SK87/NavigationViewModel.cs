@@ -521,6 +521,14 @@ namespace RenraDex.Keyboard.SK87
                     if (InitReply.Collect(initBuf, data))
                     {
                         mixButtom = InitReply.Read<MixButtom>(initBuf, 0);
+                        // The EQ engine and the EQ page read the connection's copy (as MOON65).
+                        FastConn fc = fastConnList[conn_index];
+                        fc.mb_mode = mixButtom.mode;
+                        fc.eq_stream_speed = mixButtom.eq.stream_speed;
+                        fc.eq_spec_style = mixButtom.eq.spec_speed;
+                        fc.spec_count = mixButtom.eq.spec_count;
+                        fc.main_gain = mixButtom.eq.main_gain;
+                        fc.spec_gain = new sbyte[] { mixButtom.eq.spec_gain1, mixButtom.eq.spec_gain2, mixButtom.eq.spec_gain3, mixButtom.eq.spec_gain4, mixButtom.eq.spec_gain5, mixButtom.eq.spec_gain6 };
                         OnPropertyChanged("MB_Mode");
                         SendInitCmd(INIT_CMD.MT_INIT);
                     }

@@ -137,6 +137,8 @@ namespace RenraDex.Tests
 			Assert.Equal((int)MB_MODE_CMD.EQ, nav.MB_Mode);
 			Assert.Equal(-2, nav.mixButtom.eq.main_gain);
 			Assert.Equal(5, nav.mixButtom.eq.spec_gain6);
+			Assert.Equal(5, nav.fastConnList[0].spec_gain[5]);
+			Assert.Equal(-2, nav.fastConnList[0].main_gain);
 		}
 
 		[Fact]
