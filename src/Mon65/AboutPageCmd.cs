@@ -1,5 +1,4 @@
 using System.Threading;
-using static RenraDex.HotkeyEditor.HotkeyEditor;
 using System.IO.Ports;
 using System.Windows.Controls;
 using System.Windows;
@@ -12,7 +11,6 @@ using System.Runtime.CompilerServices;
 using System.Windows.Threading;
 using Microsoft.Win32;
 using RenraDex.Keyboard.Mon65;
-using RenraDex.Keyboard.BraveRel_Max;
 
 namespace RenraDex.Keyboard.Mon65
 

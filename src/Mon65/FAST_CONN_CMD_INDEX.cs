@@ -1,6 +1,5 @@
 using System.IO.Ports;
 using Microsoft.Win32;
-using static RenraDex.HotkeyEditor.HotkeyEditor;
 using RenraDex.Keyboard.Mon65;
 
 namespace RenraDex.Keyboard.Mon65

@@ -1,7 +1,6 @@
 using System.IO.Ports;
 using System.Windows;
 using System.Windows.Controls;
-using static RenraDex.HotkeyEditor.HotkeyEditor;
 using System.Windows.Input;
 using RenraDex.Keyboard.Mon65;
 

@@ -59,17 +59,15 @@ namespace RenraDex.Keyboard.Mon65
 
 
         /// <summary>
-        /// Refers to the entry in layer_key rather than a copy, so edits show in the shared table
-        /// before SAVE.
+        /// A copy of the entry in layer_key; SAVE writes it back to the shared table.
         /// </summary>
-        private layer_key_t _layer_key_buf = null;
+        private layer_key_t _layer_key_buf;
 
         private Thread _HookListenThread;
         private ManualResetEvent _HookListenEvent;
 
         public bool IsActiced
         {
-            // Throws if read before OPEN has set _layer_key_buf.
             get { return Convert.ToBoolean(_layer_key_buf.is_actived); }
             set
             {

@@ -15,7 +15,7 @@ namespace RenraDex.Keyboard.Mon65
 	    public byte mode;
 	    public byte locked;
 	    public ModeKeyStruct mod;
-	    public ProgKeyStruct prog;
-	    public MediaKeyStruct media;
+	    public ProgKey prog;
+	    public MediaKey media;
 	}
 }

@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using static RenraDex.HotkeyEditor.HotkeyEditor;
 using System.Threading;
 using System.Windows.Forms;
 using System.IO.Ports;

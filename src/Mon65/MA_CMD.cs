@@ -1,7 +1,6 @@
 using System.IO.Ports;
 using System.Windows;
 using System.Windows.Input;
-using static RenraDex.HotkeyEditor.HotkeyEditor;
 using RenraDex.Keyboard.Mon65;
 
 namespace RenraDex.Keyboard.Mon65

@@ -5,7 +5,6 @@ using System.Windows.Controls;
 
 using Helpers;
 using Structs;
-using static Structs.DLLExport;
 
 namespace RenraDex.Keyboard.Mon65
 {

@@ -6,7 +6,6 @@ using Microsoft.Win32;
 
 using Helpers;
 using Structs;
-using static Structs.DLLExport;
 
 namespace RenraDex.Keyboard.Mon65
 {

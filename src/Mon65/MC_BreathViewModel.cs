@@ -119,7 +119,7 @@ namespace RenraDex.Keyboard.Mon65
                         PageThreadInit(30);
                     }
                     mre.Set();
-                    NavigationViewModel.Instance.MC_Mode = (byte)MC_Mode.Breath;
+                    NavigationViewModel.Instance.MC_Mode = (byte)MC_MODE_CMD.BREATH;
                     newTaskID++;
                     //至少发送一次
                     IsEnabled = true;

@@ -342,7 +342,7 @@ namespace RenraDex.Keyboard.Mon65
                         PageThreadInit(30);
                     }
                     mre.Set();
-                    NavigationViewModel.Instance.MC_Mode = (byte)MC_Mode.Eq;//切换到Mc的光谱模式
+                    NavigationViewModel.Instance.MC_Mode = (byte)MC_MODE_CMD.EQ;//切换到Mc的光谱模式
                     newTaskID++; //发送一次Mc信息
 
                     //至少发送一次

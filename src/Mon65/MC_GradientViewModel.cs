@@ -74,7 +74,7 @@ namespace RenraDex.Keyboard.Mon65
                         PageThreadInit(30);
                     }
                     mre.Set();
-                    NavigationViewModel.Instance.MC_Mode = (byte)MC_Mode.Gradient;
+                    NavigationViewModel.Instance.MC_Mode = (byte)MC_MODE_CMD.GRADIENT;
                     newTaskID++;
                     //至少发送一次
                     IsEnabled = true;

@@ -1,5 +1,4 @@
 using System.Threading;
-using static RenraDex.HotkeyEditor.HotkeyEditor;
 using System.IO.Ports;
 using System.Windows.Controls;
 using System.Windows;

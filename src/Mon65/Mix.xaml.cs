@@ -1,7 +1,4 @@
-using RenraDex.Color;
 using RenraDex.Helpers;
-using RenraDex.Keyboard.Enum;
-using RenraDex.Keyboard.Meta;
 using System.Windows.Controls;
 
 namespace RenraDex.Keyboard.Mon65

@@ -358,9 +358,9 @@ namespace RenraDex.Keyboard.Mon65
                 ReloadPageEntire();
             }
         
-            // Runs OPEN_EX through the page command after the grid is filled, so handlers can rely
+            // Runs OPEN through the page command after the grid is filled, so handlers can rely
             // on meb and enb being set.
-            this.PageCmd.Execute(MixEnterPageCmd.OPEN_EX.ToString());
+            this.PageCmd.Execute(MixEnterPageCmd.OPEN.ToString());
         }// OnLoadedCmdExecute
 
         /// <summary>

@@ -335,9 +335,9 @@ namespace RenraDex.Keyboard.Mon65
 			NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].mode = (byte)KeyMode.NORMAL;
 			NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].mod = oldKey;
 			NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[
-					NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = (byte)EP2_CMD_TYPE.STEP_PROG;
+					NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = (byte)HEAD_CMD.MASTER_PROC;
 			NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[
-					NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = (byte)STEP_TYPE.SAVE;
+					NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = (byte)MASTER_CMD.KEY;
 			// The step count goes into bytes 18 and 19, low byte first. For example, 300 steps is
 			// written as 44 then 1.
 			UInt16 step_num = FullKeyProgViewModel.Instance.UpdateAllStep();
@@ -388,9 +388,9 @@ namespace RenraDex.Keyboard.Mon65
 					NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 17] = (byte)(oldKey.interval>>8);
 					NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr++;
 					// The write index wraps to zero after the last slot, so the queue is used as a
-					// ring of EP2FIFO.MAX_PROG_STEP records. Advance it only after all twenty
+					// ring of HID_SENDBUF_LEN_512 records. Advance it only after all twenty
 					// bytes of the record are filled in.
-					NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr %= (int)EP2FIFO.MAX_PROG_STEP;
+					NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr %= Structs.DataLength.HID_SENDBUF_LEN_512;
 			FullKeyProgViewModel.Instance.ReloadKey(FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol);   //更新页面
 		}
 

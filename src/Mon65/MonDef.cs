@@ -142,22 +142,6 @@ namespace RenraDex.Keyboard.Mon65
     }
 
     // 底光
-    public enum MixButtomPageCmd
-    {
-        OPEN = 0x10,  // 打开
-        MB_EQ = 0x11,  // 均衡器
-        MB_BREATH = 0x12,  // 呼吸
-        MB_STREAM = 0x13,//流光
-        MB_STAR = 0x14,  // 星火
-        MB_NORMALLY = 0x15,  // 常亮
-        MB_GRADIENT = 0x16,  // 渐变
-        MB_ROLL = 0x17,  // 滚珠
-        MB_RIPPLE = 0x18,  // 水波
-        MB_WIND = 0x19,  // 风行
-        SUB_CLOSE = 0x1D,  // 子界面_关闭
-        SUB_CLOSE_OVER = 0x1E,  // 子界面_关闭完成
-        CLOSE = 0x1F,  // 关闭
-    }
     public enum MB_EqPageCmd
     {
         OPEN = 0x10,    //打开
@@ -282,94 +266,7 @@ namespace RenraDex.Keyboard.Mon65
     }
 
     // 圆环
-    public enum MixCirclePageCmd
-    {
-        OPEN = 0x10,  // 打开
-        MC_APM_STREAM = 0x11,
-        MC_STREAM,
-        MC_APM_GRADIENT,
-        MC_BREATH,
-        MC_GRADIENT,
-        MC_STAR,
-        MC_NORMALLY,
-        MC_BLINK,
-        MC_APM_REPTILE,
-        SUB_CLOSE = 0x1D,  // 子界面_关闭
-        SUB_CLOSE_OVER = 0x1E,  // 子界面_关闭完成
-        CLOSE = 0x1F,  // 关闭
-    }
-    public enum MC_ApmStreamPageCmd
-    {
-        OPEN = 0x10,  // 打开
-        CLOSE = 0x1F,  // 关闭
-    }
-    public enum MC_StreamPageCmd
-    {
-        OPEN = 0x10,  // 打开
-        CLOSE = 0x1F,  // 关闭
-    }
-    public enum MC_ApmGradientPageCmd
-    {
-        OPEN = 0x10,  // 打开
-        CLOSE = 0x1F,  // 关闭
-    }
-    public enum MC_BreathPageCmd
-    {
-        OPEN = 0x10,  // 打开
-        CLOSE = 0x1F,  // 关闭
-    }
-    public enum MC_GradientPageCmd
-    {
-        OPEN = 0x10,  // 打开
-        CLOSE = 0x1F,  // 关闭
-    }
-    public enum MC_StarPageCmd
-    {
-        OPEN = 0x10,  // 打开
-        CLOSE = 0x1F,  // 关闭
-    }
-    public enum MC_NormallyPageCmd
-    {
-        OPEN = 0x10,  // 打开
-        CLOSE = 0x1F,  // 关闭
-    }
-    public enum MC_BlinkPageCmd
-    {
-        OPEN = 0x10,  // 打开
-        CLOSE = 0x1F,  // 关闭
-    }
-    public enum MC_ApmReptilePageCmd
-    {
-        OPEN = 0x10,  // 打开
-        CLOSE = 0x1F,  // 关闭
-    }
     // MC_MODE_CMD
-    public enum MC_MODE_CMD
-    {
-        APM_GRADIENT = 1,  // 气流渐变
-        APM_STREAM,  // 气流流光
-        BREATH,  // 呼吸
-        GRADIENT,  // 渐变
-        STREAM,  // 流光
-        STAR,  // 星火
-        NORMALLY,  // 常亮
-        BLINK,  // 爆闪
-        APM_REPTILE,  // 爬行
-    }
-    /// <summary>
-    /// In the circle packet MODE is at 0x03, not 0x02 as in MB/MA, so every later offset is one
-    /// higher: R,G,B fall on 0x09..0x0B.
-    /// </summary>
-    public enum MC_INDEX : uint
-    {
-        PACK_HEAD = 0x00,
-        MASTER,
-        MODE = 0x03,
-        SPEED1 = 0x04,
-        SPEED2 = 0x06,
-        IS_CUSTOM_RGB = 0x08,
-        R, G, B
-    }
 
     // MC_
     public enum MC_MODE
@@ -400,6 +297,7 @@ namespace RenraDex.Keyboard.Mon65
         SUB_CLOSE = 0x1D,  // 子界面_关闭
         SUB_CLOSE_OVER = 0x1E,  // 子界面_关闭完成
         CLOSE = 0x1F,  // 关闭
+        UPDATE_UI,  // LOCK and RESET run it after the key is sent
     }
     public enum ME_CustomPageCMD
     {
@@ -481,16 +379,6 @@ namespace RenraDex.Keyboard.Mon65
     {
         public byte r, g, b;
     }
-    public struct MixButtom
-    {
-        public byte mode;
-        public byte nullA;
-        public MB_Eq eq;
-        public MB_Normally normally;
-        public MB_Breath breath;
-        public MB_Light gradient, stream, star, roll, ripple, wind;//iron
-
-    }
     public struct MB_Light
     {
         public ushort speed1, speed2;
@@ -514,36 +402,6 @@ namespace RenraDex.Keyboard.Mon65
         public ushort speed1;
     }
 
-    /// <summary>
-    /// Field order matters because it mirrors the device layout. nullA pads mode to 2 bytes so the
-    /// ushort speeds after it stay aligned.
-    /// </summary>
-    public struct MixCircle
-    {
-        public byte mode;
-        public byte nullA;
-        public MC_Breath breath;
-        public MC_Light gradient, stream, star;
-        public MC_Light apmGradient, apmStream;
-        public MC_Normally normally;
-        public MC_Breath blink;
-        public MC_Breath apm_reptile;
-    }
-    public struct MC_Light
-    {
-        public ushort speed1, speed2;
-    }
-    public struct MC_Normally
-    {
-        public byte isCustomRGB;
-        public byte r, g, b;
-    }
-    public struct MC_Breath
-    {
-        public byte isCustomRGB;
-        public byte r, g, b;
-        public ushort speed1;
-    }
     public struct MA_Light
     {
         public byte mode;

@@ -30,7 +30,7 @@ namespace RenraDex.Keyboard.Mon65
 
         public FullKeyProg fullKeyProgM2;
 
-        private MixEnterStruct mixEnterStruct;
+        private MixEnter mixEnterStruct;
 
         public MixEnter mixEnter;
 
@@ -89,6 +89,11 @@ namespace RenraDex.Keyboard.Mon65
         private byte[] tempbuf = new byte[64 * 384];
 
         public layer_key_t[] layer_key = new layer_key_t[4];
+
+        /// <summary>
+        /// The page command that closes a sub-page and returns to its parent.
+        /// </summary>
+        public const string NAV_PARENT = nameof(FullKeyProgPageCmd.SUB_CLOSE_OVER);
 
         public List<FastConn> fastConnList = new List<FastConn>();
         /// <summary>
@@ -593,7 +598,9 @@ namespace RenraDex.Keyboard.Mon65
             // still names it.
             if (index != -1)
             {
+#if LightSync
                 LightSync.SyncDeviceViewModel.Instance.SyncList_Remove(fastConnList[index].dev_path);
+#endif
                 CommonMusic.Instance.DisConnect(fastConnList[index]);
                 fastConnList.RemoveAt(index);
             }
