@@ -13,6 +13,9 @@ namespace RenraDex.Keyboard.MixSe64
         public About()
         {
             this.InitializeComponent();
+            DataContext = AboutViewModel.Instance;
+            Loaded += (s, e) => AboutViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => AboutViewModel.Instance.UnloadedCmd.Execute(null);
         }
 
         #region 触发-响应

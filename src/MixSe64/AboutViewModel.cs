@@ -47,16 +47,16 @@ namespace RenraDex.Keyboard.MixSe64 {
         /// </summary>
         public string G24ID {
             get {
-                return NavigationViewModel.Instance.g24.addr.ToString("X8");
+                return NavigationViewModel.Instance.g24Config.addr.ToString("X8");
             }
         }
         public byte G24_Channel {
             get {
-                return NavigationViewModel.Instance.g24.channel;
+                return NavigationViewModel.Instance.g24Config.channel;
             }
             set {
-                if( NavigationViewModel.Instance.g24.channel != value ) {
-                    NavigationViewModel.Instance.g24.channel = value;
+                if( NavigationViewModel.Instance.g24Config.channel != value ) {
+                    NavigationViewModel.Instance.g24Config.channel = value;
                     // Increments newTaskID only on a real change, so assigning the same channel
                     // again triggers nothing.
                     ++newTaskID;

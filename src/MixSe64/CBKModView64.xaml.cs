@@ -1,6 +1,4 @@
 using RenraDex.Keyboard.MixSe64;
-using RenraDex.Keyboard.MixSe64.Func;
-using RenraDex.UserControl;
 using RenraDex.Utility;
 using System;
 using System.Windows;
@@ -18,6 +16,9 @@ namespace RenraDex.Keyboard.MixSe64
         public CBKModView()
         {
             this.InitializeComponent();
+            DataContext = CBKModViewModel.Instance;
+            Loaded += (s, e) => CBKModViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => CBKModViewModel.Instance.UnloadedCmd.Execute(null);
         }
 
         // 编配组合键-修饰键
@@ -26,7 +27,7 @@ namespace RenraDex.Keyboard.MixSe64
         {
             // The empty storyboard starts on Page.Loaded, so this makes the combo key view model
             // reload each time the page loads.
-            ComboKeyProgViewModel.Instance.PageCmd_Execute(CmdNavi.LOADED);
+            ComboKeyProgViewModel.Instance.PageCmd_Execute("OPEN");
         }
         #endregion
     }

@@ -1,5 +1,4 @@
 using RenraDex.Keyboard.MixSe64;
-using RenraDex.CBK.MixSe64;
 using RenraDex.Utility;
 using System;
 using System.Windows;
@@ -17,13 +16,15 @@ namespace RenraDex.Keyboard.MixSe64
         public CBKProgView()
         {
             this.InitializeComponent();
+            DataContext = CBKProgViewModel.Instance;
+            Loaded += (s, e) => CBKProgViewModel.Instance.LoadedCmd.Execute(gdKeys);
+            Unloaded += (s, e) => CBKProgViewModel.Instance.UnloadedCmd.Execute(null);
         }
         #region 触发-响应 
         private void Storyboard_Completed(object sender, EventArgs e)
         {
-            // The empty storyboard starts on Page.Loaded. This page sends CmdCombo.LOADED, not
-            // CmdNavi.LOADED.
-            ComboKeyProgViewModel.Instance.PageCmd_Execute(CmdCombo.LOADED);
+            // The empty storyboard starts on Page.Loaded. It reopens the combo key page.
+            ComboKeyProgViewModel.Instance.PageCmd_Execute("OPEN");
         }
         #endregion
     }

@@ -283,7 +283,7 @@ namespace RenraDex.Keyboard.MixSe64
                 string[] param = parameter.ToString().Split(new char[] { ',' });
                 byte state = Convert.ToByte(param[0]);
                 byte row = Convert.ToByte(param[1]);
-                hook.clickMouseFIFO.data[(int)hook.clickMouseFIFO.writeAddr].type = (byte)ProgMsgType.CLICK_MOUSE;
+                hook.clickMouseFIFO.data[(int)hook.clickMouseFIFO.writeAddr].type = (byte)KEY_TYPE.MOUSE;
                 hook.clickMouseFIFO.data[(int)hook.clickMouseFIFO.writeAddr].delay = hook.progTim.GetDelay();
                 hook.clickMouseFIFO.data[(int)hook.clickMouseFIFO.writeAddr].state = state;
                 hook.clickMouseFIFO.data[(int)hook.clickMouseFIFO.writeAddr].row = row;
@@ -415,10 +415,10 @@ namespace RenraDex.Keyboard.MixSe64
                             if (prog_key_cur.step < 360)
                             {
                                 prog_key_cur.interval[prog_key_cur.step] = delay;
-                                prog_key_cur.type[prog_key_cur.step] = (byte)ProgMsgType.CLICK_KEYBOARD;
+                                prog_key_cur.type[prog_key_cur.step] = (byte)KEY_TYPE.KEY;
                                 prog_key_cur.keyRow[prog_key_cur.step] = i;
                                 prog_key_cur.keyCol[prog_key_cur.step] = j;
-                                prog_key_cur.status[prog_key_cur.step] = (byte)ProgKeyStatus.KEY_DOWN;
+                                prog_key_cur.status[prog_key_cur.step] = (byte)KEY_DEV_ACT.DOWN;
                                 prog_key_cur.step++;
                             }
                             else
@@ -460,10 +460,10 @@ namespace RenraDex.Keyboard.MixSe64
                         if (prog_key_cur.step < 360)
                         {
                             prog_key_cur.interval[prog_key_cur.step] = delay;
-                            prog_key_cur.type[prog_key_cur.step] = (byte)ProgMsgType.CLICK_KEYBOARD;
+                            prog_key_cur.type[prog_key_cur.step] = (byte)KEY_TYPE.KEY;
                             prog_key_cur.keyRow[prog_key_cur.step] = i;
                             prog_key_cur.keyCol[prog_key_cur.step] = j;
-                            prog_key_cur.status[prog_key_cur.step] = (byte)ProgKeyStatus.KEY_UP;
+                            prog_key_cur.status[prog_key_cur.step] = (byte)KEY_DEV_ACT.UP;
                             prog_key_cur.step++;
                         }
                         else
@@ -494,7 +494,7 @@ namespace RenraDex.Keyboard.MixSe64
                             prog_key_cur.interval[prog_key_cur.step] = delay;
                             prog_key_cur.keyRow[prog_key_cur.step] = row;
                             prog_key_cur.keyCol[prog_key_cur.step] = col;
-                            prog_key_cur.status[prog_key_cur.step] = (byte)ProgKeyStatus.KEY_DOWN;
+                            prog_key_cur.status[prog_key_cur.step] = (byte)KEY_DEV_ACT.DOWN;
                             prog_key_cur.step++;
                         }
                         else
@@ -517,7 +517,7 @@ namespace RenraDex.Keyboard.MixSe64
                         prog_key_cur.interval[prog_key_cur.step] = delay;
                         prog_key_cur.keyRow[prog_key_cur.step] = row;
                         prog_key_cur.keyCol[prog_key_cur.step] = col;
-                        prog_key_cur.status[prog_key_cur.step] = (byte)ProgKeyStatus.KEY_UP;
+                        prog_key_cur.status[prog_key_cur.step] = (byte)KEY_DEV_ACT.UP;
                         prog_key_cur.step++;
                     }
                     else
@@ -535,7 +535,7 @@ namespace RenraDex.Keyboard.MixSe64
             if (prog_key_cur.step < 360)
             {
                 prog_key_cur.interval[prog_key_cur.step] = delay;
-                prog_key_cur.type[prog_key_cur.step] = (byte)ProgMsgType.CLICK_MOUSE;
+                prog_key_cur.type[prog_key_cur.step] = (byte)KEY_TYPE.MOUSE;
                 prog_key_cur.mouseButton[prog_key_cur.step] = (byte)(row);
                 prog_key_cur.status[prog_key_cur.step] = (byte)state;
                 prog_key_cur.step++;
@@ -693,12 +693,12 @@ namespace RenraDex.Keyboard.MixSe64
                     NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 12 + n] = (byte)(prog_key.interval[m] & 0xFF);
                     NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 13 + n] = (byte)(prog_key.interval[m] >> 8);
                     NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 16 + n] = (byte)prog_key.type[m];
-                    if (prog_key.type[m] == (byte)ProgMsgType.CLICK_KEYBOARD)
+                    if (prog_key.type[m] == (byte)KEY_TYPE.KEY)
                     {
                         NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 17 + n] = prog_key.keyCol[m];
                         NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 18 + n] = prog_key.keyRow[m];
                     }
-                    else if (prog_key.type[m] == (byte)ProgMsgType.CLICK_MOUSE)
+                    else if (prog_key.type[m] == (byte)KEY_TYPE.MOUSE)
                     {
                         NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 17 + n] = prog_key.mouseButton[m];
                     }

@@ -1,6 +1,4 @@
 using RenraDex.Keyboard.MixSe64;
-using RenraDex.CBK.MixSe64;
-using RenraDex.UserControl;
 using RenraDex.Utility;
 using System;
 using System.Windows;
@@ -19,11 +17,14 @@ namespace RenraDex.Keyboard.MixSe64
         public CBKTrigView()
         {
             this.InitializeComponent();
+            DataContext = CBKTrigViewModel.Instance;
+            Loaded += (s, e) => CBKTrigViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => CBKTrigViewModel.Instance.UnloadedCmd.Execute(null);
         }
         #region 触发-响应
         private void Storyboard_Completed(object sender, EventArgs e)
         {
-            ComboKeyProgViewModel.Instance.PageCmd_Execute(CmdCombo.LOADED);
+            ComboKeyProgViewModel.Instance.PageCmd_Execute("OPEN");
         }
         #endregion
 

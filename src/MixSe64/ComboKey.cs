@@ -128,12 +128,12 @@ namespace RenraDex.Keyboard.MixSe64
                     case KEY_MODE.MOD:
                         // For mouse bindings only the first nonzero field is labelled, checked in
                         // this order: button, wheel, X, Y.
-                        if (mod.type == (byte)MOD_TYPE.BOARD)
+                        if (mod.type == (byte)KEY_TYPE.KEY)
                         {
                             return KeyList.keyStr[mod.keyRow, mod.keyCol];
                            
                         }
-                        else if (mod.type == (byte)MOD_TYPE.MOUSE)
+                        else if (mod.type == (byte)KEY_TYPE.MOUSE)
                         {
                             //取第一个不为0的
                             if (mod.mouseButton != 0)
@@ -192,7 +192,7 @@ namespace RenraDex.Keyboard.MixSe64
                                 {
                                     if (ret != "") ret += "+";
 
-                                    if (prog.type[i] == (byte)KEY_TYPE.BOARD)
+                                    if (prog.type[i] == (byte)KEY_TYPE.KEY)
                                     {
                                         ret += KeyList.keyStr[prog.keyRow[i], prog.keyCol[i]];
                                     }

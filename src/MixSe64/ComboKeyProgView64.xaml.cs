@@ -14,6 +14,9 @@ namespace RenraDex.Keyboard.MixSe64
         public ComboKeyProgView()
         {
             this.InitializeComponent();
+            DataContext = ComboKeyProgViewModel.Instance;
+            Loaded += (s, e) => ComboKeyProgViewModel.Instance.LoadedCmd.Execute(gdKeys);
+            Unloaded += (s, e) => ComboKeyProgViewModel.Instance.UnloadedCmd.Execute(null);
         }
 
         /// <summary>

@@ -18,6 +18,9 @@ namespace RenraDex.Keyboard.MixSe64
         public FullKeyProgView()
         {
             this.InitializeComponent();
+            DataContext = FullKeyProgViewModel.Instance;
+            Loaded += (s, e) => FullKeyProgViewModel.Instance.LoadedCmd.Execute(gdKeys);
+            Unloaded += (s, e) => FullKeyProgViewModel.Instance.UnloadedCmd.Execute(null);
             // The Windows lock label shows only while NavigationViewModel.Instance.IsSuperPage is
             // true. When it is false, the converter collapses the label. The binding is one-way,
             // from the shared view model.

@@ -1,6 +1,4 @@
 using RenraDex.Keyboard.MixSe64;
-using RenraDex.Keyboard.MixSe64.Func;
-using RenraDex.UserControl;
 using RenraDex.Utility;
 using System;
 using System.Windows;
@@ -17,6 +15,9 @@ namespace RenraDex.Keyboard.MixSe64
         public KeyLayerView()
         {
             this.InitializeComponent();
+            DataContext = KeyLayerViewModel.Instance;
+            Loaded += (s, e) => KeyLayerViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => KeyLayerViewModel.Instance.UnloadedCmd.Execute(null);
         }
 
         // 多层映射 
@@ -25,7 +26,7 @@ namespace RenraDex.Keyboard.MixSe64
         {
             // The empty storyboard starts on Page.Loaded, so this makes the full key view model
             // reload each time the page loads.
-            FullKeyProgViewModel.Instance.PageCmd_Execute(CmdNavi.LOADED);
+            FullKeyProgViewModel.Instance.PageCmd_Execute("OPEN");
         }
         #endregion
     }

@@ -312,6 +312,15 @@ public class KeyList
     /// Fourteen values, each a single set bit except 256 and 4 which are also single bits; keep the
     /// order and count in step with whatever indexes this list, since entries are read by position.
     /// </summary>
+    /// <summary>
+    /// The program value the combo key page's tip compares a key event with; no table in the tree gives FN's
+    /// number, so it is the list's first.
+    /// </summary>
+    public enum ProgValueList : byte
+    {
+        FN
+    }
+
     public static uint[] ScanValueList = new uint[]
     {
         256,4,536870912,1,4096,8192,4194304,

@@ -79,7 +79,7 @@ namespace RenraDex.Keyboard.MixSe64
 
         public override void LoadedCmd_Execute(object parameter)
         {
-            PageCmd.Execute("SHOW");
+            PageCmd.Execute("OPEN");
         }
 
         public override void UnloadedCmd_Execute(object parameter)
@@ -124,38 +124,38 @@ namespace RenraDex.Keyboard.MixSe64
                     Mod_key_save = NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].mod.Clone();
                     if (Mod_key_save.type == 0)
                     {
-                        DesContent = Helpers.KeyList.keyStr[Mod_key_save.keyRow, Mod_key_save.keyCol].ToString();
+                        DesContent = KeyList.keyStr[Mod_key_save.keyRow, Mod_key_save.keyCol].ToString();
                     }
                     else
                     {
                         if (Mod_key_save.mouseButton != 0)
                         {
-                            DesContent = Helpers.KeyList.mouseStr[Mod_key_save.mouseButton];
+                            DesContent = KeyList.mouseStr[Mod_key_save.mouseButton];
                         }
                         else if (Mod_key_save.mouseWheel != 0)
                         {
                             // mouseWheel is stored unsigned. Casting it to sbyte makes 0xFF read
                             // as -1, which selects wheel down.
                             if ((sbyte)Mod_key_save.mouseWheel > 0)
-                                DesContent = Helpers.KeyList.mouseStr[Helpers.KeyList.WHEEL_UP_INDEX];
+                                DesContent = KeyList.mouseStr[KeyList.WHEEL_UP_INDEX];
                             else
-                                DesContent = Helpers.KeyList.mouseStr[Helpers.KeyList.WHEEL_DOWN_INDEX];
+                                DesContent = KeyList.mouseStr[KeyList.WHEEL_DOWN_INDEX];
                         }
                         else if (Mod_key_save.mouseX != 0)
                         {
                             // mouseX is stored unsigned. Casting it to Int16 makes values from
                             // 0x8000 upward negative, which selects left.
                             if ((Int16)Mod_key_save.mouseX > 0)
-                                DesContent = Helpers.KeyList.mouseStr[Helpers.KeyList.MOUSE_RIGHT_INDEX];
+                                DesContent = KeyList.mouseStr[KeyList.MOUSE_RIGHT_INDEX];
                             else
-                                DesContent = Helpers.KeyList.mouseStr[Helpers.KeyList.MOUSE_LEFT_INDEX];
+                                DesContent = KeyList.mouseStr[KeyList.MOUSE_LEFT_INDEX];
                         }
                         else if (Mod_key_save.mouseY != 0)
                         {
                             if ((Int16)Mod_key_save.mouseY > 0)
-                                DesContent = Helpers.KeyList.mouseStr[Helpers.KeyList.MOUSE_DOWN_INDEX];
+                                DesContent = KeyList.mouseStr[KeyList.MOUSE_DOWN_INDEX];
                             else
-                                DesContent = Helpers.KeyList.mouseStr[Helpers.KeyList.MOUSE_UP_INDEX];
+                                DesContent = KeyList.mouseStr[KeyList.MOUSE_UP_INDEX];
                         }
                     }
                     if (Mod_key_save.mode == 2)
@@ -231,18 +231,18 @@ namespace RenraDex.Keyboard.MixSe64
                         // The low byte of the virtual-key code indexes VK_TO_INDEX. A value of 255
                         // in either the row or the column means the key has no place on the
                         // on-screen keyboard and is ignored.
-                        row = (byte)Helpers.KeyList.VK_TO_INDEX[vkCode & 0xff, 0];
-                        col = (byte)Helpers.KeyList.VK_TO_INDEX[vkCode & 0xff, 1];
+                        row = (byte)KeyList.VK_TO_INDEX[vkCode & 0xff, 0];
+                        col = (byte)KeyList.VK_TO_INDEX[vkCode & 0xff, 1];
                         if (row != 255 && col != 255)
                         {
                             Mod_key_save.type = 0;
                             // EnterDetected may change the row and column, so it runs before they
                             // are stored and shown. Key-up calls it too, so the same on-screen key
                             // is released as the one that was pressed.
-                            Helpers.KeyList.EnterDetected(vkCode, ref row, ref col);
+                            KeyList.EnterDetected(vkCode, ref row, ref col);
                             Mod_key_save.keyRow = row;
                             Mod_key_save.keyCol = col;
-                            DesContent = Helpers.KeyList.keyStr[row, col].ToString();
+                            DesContent = KeyList.keyStr[row, col].ToString();
 
 
                             // This runs on the hook thread. The on-screen key state is changed
@@ -257,13 +257,13 @@ namespace RenraDex.Keyboard.MixSe64
                     {
                         byte row;
                         byte col;
-                        row = (byte)Helpers.KeyList.VK_TO_INDEX[vkCode & 0xff, 0];
-                        col = (byte)Helpers.KeyList.VK_TO_INDEX[vkCode & 0xff, 1];
+                        row = (byte)KeyList.VK_TO_INDEX[vkCode & 0xff, 0];
+                        col = (byte)KeyList.VK_TO_INDEX[vkCode & 0xff, 1];
 
 
                         if (row != 255 && col != 255)
                         {
-                            Helpers.KeyList.EnterDetected(vkCode, ref row, ref col);
+                            KeyList.EnterDetected(vkCode, ref row, ref col);
 
                             Application.Current.Dispatcher.Invoke(() =>
                             {
@@ -280,12 +280,12 @@ namespace RenraDex.Keyboard.MixSe64
            
                 if (!IsHookStop)
                 {
-                    if (state == (byte)EventType.PRESSED)
+                    if (state == (byte)KEY_DEV_ACT.DOWN)
                     {
                         Mod_key_save.type = 0;
                         Mod_key_save.keyRow = row;
                         Mod_key_save.keyCol = col;
-                        DesContent = Helpers.KeyList.keyStr[row, col].ToString();
+                        DesContent = KeyList.keyStr[row, col].ToString();
                         Application.Current.Dispatcher.Invoke(() =>
                         {
                             FullKeyProgViewModel.Instance.pkb[row, col].IsKeyDown = true;
@@ -333,10 +333,10 @@ namespace RenraDex.Keyboard.MixSe64
             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 7] = phy_col;
             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 6] = phy_row;
 
-            // Byte 8 puts the key's locked value in the high nibble and KeyMode.NORMAL in the low
+            // Byte 8 puts the key's locked value in the high nibble and KEY_MODE.MOD in the low
             // nibble. A locked value above 15 would lose bits when cast to byte.
             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 8] = (byte)(NavigationViewModel.Instance.fullKeyProg.key[phy_row, phy_col].locked << 4
-                | (byte)KeyMode.NORMAL);
+                | (byte)KEY_MODE.MOD);
             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 9] = _mod_key.type;
 
             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 16] = _mod_key.mode;
@@ -387,43 +387,43 @@ namespace RenraDex.Keyboard.MixSe64
             {
                 case "MOUSE_LEFT":
                     Mod_key_save.mouseButton = 1;
-                    DesContent = Helpers.KeyList.mouseStr[Mod_key_save.mouseButton];
+                    DesContent = KeyList.mouseStr[Mod_key_save.mouseButton];
                     break;
                 case "MOUSE_MID":
                     Mod_key_save.mouseButton = 2;
-                    DesContent = Helpers.KeyList.mouseStr[Mod_key_save.mouseButton];
+                    DesContent = KeyList.mouseStr[Mod_key_save.mouseButton];
                     break;
                 case "MOUSE_RIGHT":
                     Mod_key_save.mouseButton = 4;
-                    DesContent = Helpers.KeyList.mouseStr[Mod_key_save.mouseButton];
+                    DesContent = KeyList.mouseStr[Mod_key_save.mouseButton];
                     break;
                 case "MOUSE_WHEEL_UP":
                     Mod_key_save.mouseWheel = (byte)1;
-                    DesContent = Helpers.KeyList.mouseStr[Helpers.KeyList.WHEEL_UP_INDEX];
+                    DesContent = KeyList.mouseStr[KeyList.WHEEL_UP_INDEX];
                     break;
                 case "MOUSE_WHEEL_DOWN":
                     Mod_key_save.mouseWheel = (byte)(0xff);//-1
-                    DesContent = Helpers.KeyList.mouseStr[Helpers.KeyList.WHEEL_DOWN_INDEX];
+                    DesContent = KeyList.mouseStr[KeyList.WHEEL_DOWN_INDEX];
                     break;
                 case "MOUSE_UP":
                     // This is -8 as a 16-bit two's-complement value, 65528. OPEN casts it back to
                     // Int16, so it displays as up.
                     Mod_key_save.mouseY = (UInt16)((-8) & 0xffff);//(UInt16)(-8)
-                    DesContent = Helpers.KeyList.mouseStr[Helpers.KeyList.MOUSE_UP_INDEX];
+                    DesContent = KeyList.mouseStr[KeyList.MOUSE_UP_INDEX];
                     break;
                 case "MOUSE_DOWN":
                     Mod_key_save.mouseY = 8;
-                    DesContent = Helpers.KeyList.mouseStr[Helpers.KeyList.MOUSE_DOWN_INDEX];
+                    DesContent = KeyList.mouseStr[KeyList.MOUSE_DOWN_INDEX];
                     break;
                 case "MOUSE_LEFT_":
                     // 65528 is -8 as a 16-bit value. OPEN reads it through an Int16 cast, which
                     // makes it negative, so it shows as left.
                     Mod_key_save.mouseX = 65528;//(UInt16)(-8)
-                    DesContent = Helpers.KeyList.mouseStr[Helpers.KeyList.MOUSE_LEFT_INDEX];
+                    DesContent = KeyList.mouseStr[KeyList.MOUSE_LEFT_INDEX];
                     break;
                 case "MOUSE_RIGHT_":
                     Mod_key_save.mouseX = 8;
-                    DesContent = Helpers.KeyList.mouseStr[Helpers.KeyList.MOUSE_RIGHT_INDEX];
+                    DesContent = KeyList.mouseStr[KeyList.MOUSE_RIGHT_INDEX];
                     break;
                 default:
                     break;
@@ -462,7 +462,7 @@ namespace RenraDex.Keyboard.MixSe64
                     Mod_key_save.mode = 0;
                 }
 
-                NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].mode = (byte)(KeyMode.NORMAL);
+                NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].mode = (byte)(KEY_MODE.MOD);
                 NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].mod = Mod_key_save;
                 SendModData(Mod_key_save, FullKeyProgViewModel.Instance.curPhyRow,
                                                 FullKeyProgViewModel.Instance.curPhyCol, PROG_CMD.PROG_SINGE_SET);
@@ -499,7 +499,7 @@ namespace RenraDex.Keyboard.MixSe64
 
                     if (hook.hookFIFO.readAddr != hook.hookFIFO.writeAddr)
                     {
-                        if (hook.hookFIFO.data[hook.hookFIFO.readAddr].type == (byte)PktType.HOOK_KB)
+                        if (hook.hookFIFO.data[hook.hookFIFO.readAddr].type == (byte)Hook.TYPE.KB_TYPE)
                         {
                             Hook_Keyboard_Process_Event(hook.hookFIFO.data[hook.hookFIFO.readAddr].wParam,
                                 hook.hookFIFO.data[hook.hookFIFO.readAddr].hwnd);
@@ -518,7 +518,7 @@ namespace RenraDex.Keyboard.MixSe64
                     }
                     if (hook.clickKeyboardFIFO.readAddr != hook.clickKeyboardFIFO.writeAddr)
                     {
-                        if (hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.readAddr].type == (byte)PktType.HOOK_KB)
+                        if (hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.readAddr].type == (byte)Hook.ClickType.KEYBOARD)
                         {
                             Hook_Mouse_Process_Event(hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.readAddr].state,
                                 hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.readAddr].row,

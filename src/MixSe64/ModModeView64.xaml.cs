@@ -1,6 +1,4 @@
 using RenraDex.Keyboard.MixSe64;
-using RenraDex.Keyboard.MixSe64.Func;
-using RenraDex.UserControl;
 using RenraDex.Utility;
 using System;
 using System.Windows;
@@ -18,6 +16,9 @@ namespace RenraDex.Keyboard.MixSe64
         public ModModeView()
         {
             this.InitializeComponent();
+            DataContext = ModModeViewModel.Instance;
+            Loaded += (s, e) => ModModeViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => ModModeViewModel.Instance.UnloadedCmd.Execute(null);
         }
 
         // 编配组合键-修饰键
@@ -26,7 +27,7 @@ namespace RenraDex.Keyboard.MixSe64
         {
             // The empty storyboard starts on Page.Loaded, so this makes the full key view model
             // reload each time the page loads.
-            FullKeyProgViewModel.Instance.PageCmd_Execute(CmdNavi.LOADED);
+            FullKeyProgViewModel.Instance.PageCmd_Execute("OPEN");
         }
         #endregion
     }

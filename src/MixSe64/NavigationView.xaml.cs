@@ -1,5 +1,3 @@
-using RenraDex.Keyboard.SK68;
-using RenraDex.UserControl;
 using System;
 using System.Windows;
 using System.Windows.Controls;
@@ -15,6 +13,8 @@ namespace RenraDex.Keyboard.MixSe64
         public NavigationView()
         {
             InitializeComponent();
+            DataContext = NavigationViewModel.Instance;
+            Unloaded += (s, e) => NavigationViewModel.Instance.UnloadedCmd.Execute(null);
         }
 
         /// <summary>
@@ -30,11 +30,11 @@ namespace RenraDex.Keyboard.MixSe64
         }
 
         /// <summary>
-        /// Selects the keyboard page after the load storyboard ends.
+        /// Opens the keyboard (the page's LoadedCmd) after the load storyboard ends.
         /// </summary>
         private void PageAnimation_Completed(object sender, EventArgs e)
         {
-            MainWindowViewModel.Instance.PageCmd.Execute((int)SelectPage.KboardPage);
+            NavigationViewModel.Instance.LoadedCmd.Execute(null);
         }
 
         private void btnAppBartest_Click(object sender, RoutedEventArgs e)

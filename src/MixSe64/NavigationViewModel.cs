@@ -436,7 +436,9 @@ namespace RenraDex.Keyboard.MixSe64 {
                 }
             }
             if (index != -1) {
+#if LightSync
                 RenraDex.LightSync.SyncDeviceViewModel.Instance.SyncList_Remove(fastConnList[index].dev_path);
+#endif
                 CommonMusic.Instance.DisConnect(fastConnList[index]);
                 fastConnList.RemoveAt(index);
             }

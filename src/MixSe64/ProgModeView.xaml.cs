@@ -1,4 +1,3 @@
-using RenraDex.UserControl;
 using System;
 using System.Windows;
 using System.Windows.Controls;
@@ -16,11 +15,14 @@ namespace RenraDex.Keyboard.MixSe64
         public ProgModeView()
         {
             InitializeComponent();
+            DataContext = ProgModeViewModel.Instance;
+            Loaded += (s, e) => ProgModeViewModel.Instance.LoadedCmd.Execute(gdKeys);
+            Unloaded += (s, e) => ProgModeViewModel.Instance.UnloadedCmd.Execute(null);
         }
 
         private void PageAnimation_Completed(object sender, EventArgs e)
         {
-            FullKeyProgViewModel.Instance.PageCmd_Execute((int)SelectKeyMode.NormalKey);
+            FullKeyProgViewModel.Instance.PageCmd_Execute("OPEN");
         }
     }
 }

@@ -313,7 +313,7 @@ namespace RenraDex.Keyboard.MixSe64
             }
             IsTipShow = false;
             //  页面初始化
-            PageCmd.Execute("Init");
+            PageCmd.Execute("OPEN");
         }
         //  Unload Event
         public override void UnloadedCmd_Execute(object parameter)

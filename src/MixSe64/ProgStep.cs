@@ -46,7 +46,7 @@ namespace RenraDex.Keyboard.MixSe64
             {
                 // Only board and mouse steps are valid; any other type throws when the name is
                 // read.
-                if (p_temp_key.type[p_temp_index] == (byte)KEY_TYPE.BOARD)
+                if (p_temp_key.type[p_temp_index] == (byte)KEY_TYPE.KEY)
                 {
                     return KeyList.keyStr[p_temp_key.keyRow[p_temp_index], p_temp_key.keyCol[p_temp_index]];
                 }

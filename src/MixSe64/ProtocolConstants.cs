@@ -44,17 +44,6 @@ namespace RenraDex.Keyboard.MixSe64
 
         CLOSE = 0x1F,
     }
-    public enum ModModePageCmd
-    {
-        OPEN = 0x10,
-
-        SAVE = 0x11,
-
-        /// <summary>
-        /// Unlike Mix96, this copy has no CANCEL value.
-        /// </summary>
-        CLOSE = 0x1F,
-    }
     public enum SettingPageCmd
     {
         OPEN = 0x10,
@@ -840,20 +829,6 @@ namespace RenraDex.Keyboard.MixSe64
     {
         OPEN = 0x10,
         CLOSE = 0x1F,
-    }
-
-    //media,mod,prog
-    public struct ModeKeyStruct
-    {
-        public byte type;
-        public byte keyRow;
-        public byte keyCol;
-        public byte mouseButton;//L,R,M
-        public ushort mouseX;
-        public ushort mouseY;
-        public byte mouseWheel;
-        public byte mode;
-        public ushort interval;
     }
 
     //sys esc m1 init

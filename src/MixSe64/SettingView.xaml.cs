@@ -16,26 +16,29 @@ namespace RenraDex.Keyboard.MixSe64
             // The bindings below need the named controls that InitializeComponent creates, so they
             // must follow it.
             InitializeComponent();
+            DataContext = SettingViewModel.Instance;
+            Loaded += (s, e) => SettingViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => SettingViewModel.Instance.UnloadedCmd.Execute(null);
             // Every binding is two-way with PropertyChanged, so each edit writes straight to the
             // shared NavigationViewModel instance, and its changes show here.
             sldDelay.SetBinding(Slider.ValueProperty, new Binding()
             {
                 Source = NavigationViewModel.Instance,
-                Path = new PropertyPath("DelayProg"),
+                Path = new PropertyPath("KeyDelay"),
                 Mode = BindingMode.TwoWay,
                 UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
             });
             cbWirelessSleep.SetBinding(CheckTextButton.IsCheckedProperty, new Binding()
             {
                 Source = NavigationViewModel.Instance,
-                Path = new PropertyPath("WaitWlSleepMode"),
+                Path = new PropertyPath("WirelessSleep"),
                 Mode = BindingMode.TwoWay,
                 UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
             });
             cbUsbSleep.SetBinding(CheckTextButton.IsCheckedProperty, new Binding()
             {
                 Source = NavigationViewModel.Instance,
-                Path = new PropertyPath("WaitUsbSleepMode"),
+                Path = new PropertyPath("UsbSleep"),
                 Mode = BindingMode.TwoWay,
                 UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
             });
@@ -44,7 +47,7 @@ namespace RenraDex.Keyboard.MixSe64
             sldSleepTime.SetBinding(NumUpDown.ValueProperty, new Binding()
             {
                 Source = NavigationViewModel.Instance,
-                Path = new PropertyPath("WaitUsbSleepTime"),
+                Path = new PropertyPath("SleepTime"),
                 Mode = BindingMode.TwoWay,
                 UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
             });
@@ -52,14 +55,14 @@ namespace RenraDex.Keyboard.MixSe64
             cbComboWakeUp.SetBinding(CheckTextButton.IsCheckedProperty, new Binding()
             {
                 Source = NavigationViewModel.Instance,
-                Path = new PropertyPath("WaitUsbWakeComboMode"),
+                Path = new PropertyPath("ComboWakeUp"),
                 Mode = BindingMode.TwoWay,
                 UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
             });
             cbFnAltSwap.SetBinding(CheckTextButton.IsCheckedProperty, new Binding()
             {
                 Source = NavigationViewModel.Instance,
-                Path = new PropertyPath("UsbFnAltSwitch"),
+                Path = new PropertyPath("FnAltSwap"),
                 Mode = BindingMode.TwoWay,
                 UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
             });

@@ -1,5 +1,4 @@
 using RenraDex.Keyboard.MixSe64;
-using RenraDex.UserControl;
 using System;
 using System.Windows;
 
@@ -56,7 +55,7 @@ namespace RenraDex.Keyboard.MixSe64
 
         public override void LoadedCmd_Execute(object parameter)
         {
-            this.PageCmd.Execute(CmdNavi.LOADED);
+            this.PageCmd.Execute("OPEN");
         }
 
         public override void UnloadedCmd_Execute(object parameter)

@@ -8,6 +8,9 @@ namespace RenraDex.MixSe64.IAP
         public NavigationView()
         {
             this.InitializeComponent();
+            DataContext = NavigationViewModel.Instance;
+            Loaded += (s, e) => NavigationViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => NavigationViewModel.Instance.UnloadedCmd.Execute(null);
         }
 
         /// <summary>
