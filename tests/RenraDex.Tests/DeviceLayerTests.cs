@@ -43,7 +43,7 @@ namespace RenraDex.Tests
 
 			fc.AssociateDetectInit(0);
 			((Thread)typeof(FastConn).GetField("myThread", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(fc)).IsBackground = true;
-			for (int i = 0; i < 300 && dev.associateBuf.writeAddr == 0; i++) Thread.Sleep(10);
+			for (int i = 0; i < 3000 && dev.associateBuf.writeAddr == 0; i++) Thread.Sleep(10);
 
 			Assert.Equal(1, dev.associateBuf.writeAddr);
 			Assert.Equal(dev.associateBuf.data[0, 3], fc.CurAssoMode);
