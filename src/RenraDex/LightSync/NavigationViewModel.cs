@@ -8,7 +8,6 @@ using System.Runtime.InteropServices;
 using System.Runtime.CompilerServices;
 using System.Windows.Media.Effects;
 using Microsoft.Win32;
-using MenuButton;
 using System.Windows.Threading;
 using System.Windows.Controls.Primitives;
 using Helpers;
@@ -213,6 +212,7 @@ namespace RenraDex.LightSync
         {
             IsLoading = true;
 
+            PageCmd.Execute("OPEN");
             PageCmd.Execute("SYNC_DEVICE");
         }//LoadedCmd_Execute
 
@@ -306,7 +306,7 @@ namespace RenraDex.LightSync
                         //灯效界面_1级
                         if (MixButtomViewModel.Instance.CurPage != null)
                         {
-                            MixButtomViewModel.Instance.PageCmd.Execute("CLOSE");
+                            MixButtomViewModel.Instance.PageCmd.Execute("SUB_CLOSE");
                         }
                         else
                         {
@@ -329,7 +329,7 @@ namespace RenraDex.LightSync
                         // values that are about to be overwritten.
                         if (CurPage != null && MixButtomViewModel.Instance.CurPage != null)
                         {
-                            MixButtomViewModel.Instance.PageCmd.Execute("CLOSE");
+                            MixButtomViewModel.Instance.PageCmd.Execute("SUB_CLOSE");
                         }
 
                         // ResetLightSync also writes the defaults to the cache, so a reset
@@ -536,6 +536,7 @@ namespace RenraDex.LightSync
         {
             //发送保存灯效指令
 
+#if Pro17
             for (int i = 0; i < RenraDex.Keyboard.Pro17.NavigationViewModel.Instance.fastConnList.Count; i++)
             {
                 if (RenraDex.Keyboard.Pro17.NavigationViewModel.Instance.fastConnList[i].hidDev != null)
@@ -551,7 +552,9 @@ namespace RenraDex.LightSync
                     RenraDex.Keyboard.Pro17.NavigationViewModel.Instance.fastConnList[i].hidDev.naviSendBuf.writeAddr %= 8;
                 }
             }
+#endif
 
+#if Pro21
             for (int i = 0; i < RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList.Count; i++)
             {
                 if (RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList[i].hidDev != null)
@@ -562,7 +565,9 @@ namespace RenraDex.LightSync
                     RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList[i].hidDev.naviSendBuf.writeAddr %= 8;
                 }
             }
+#endif
 
+#if GD64SE
             for (int i = 0; i < RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList.Count; i++)
             {
                 if (RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList[i].hidDev != null)
@@ -573,7 +578,9 @@ namespace RenraDex.LightSync
                     RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList[i].hidDev.naviSendBuf.writeAddr %= 8;
                 }
             }
+#endif
 
+#if GD64S
             for (int i = 0; i < RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList.Count; i++)
             {
                 if (RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList[i].hidDev != null)
@@ -584,7 +591,9 @@ namespace RenraDex.LightSync
                     RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList[i].hidDev.naviSendBuf.writeAddr %= 8;
                 }
             }
+#endif
 
+#if Mix96
             for (int i = 0; i < RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList.Count; i++)
             {
                 if (RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList[i].hidDev != null)
@@ -595,7 +604,9 @@ namespace RenraDex.LightSync
                     RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList[i].hidDev.naviSendBuf.writeAddr %= 8;
                 }
             }
+#endif
 
+#if Mix64
             for (int i = 0; i < RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList.Count; i++)
             {
                 if (RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList[i].hidDev != null)
@@ -606,7 +617,9 @@ namespace RenraDex.LightSync
                     RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList[i].hidDev.naviSendBuf.writeAddr %= 8;
                 }
             }
+#endif
 
+#if M64F
             for (int i = 0; i < RenraDex.Keyboard.M64F.NavigationViewModel.Instance.fastConnList.Count; i++)
             {
                 if (RenraDex.Keyboard.M64F.NavigationViewModel.Instance.fastConnList[i].hidDev != null)
@@ -617,7 +630,9 @@ namespace RenraDex.LightSync
                     RenraDex.Keyboard.M64F.NavigationViewModel.Instance.fastConnList[i].hidDev.naviSendBuf.writeAddr %= 8;
                 }
             }
+#endif
 
+#if M75F
             for (int i = 0; i < RenraDex.Keyboard.M75F.NavigationViewModel.Instance.fastConnList.Count; i++)
             {
                 if (RenraDex.Keyboard.M75F.NavigationViewModel.Instance.fastConnList[i].hidDev != null)
@@ -628,7 +643,9 @@ namespace RenraDex.LightSync
                     RenraDex.Keyboard.M75F.NavigationViewModel.Instance.fastConnList[i].hidDev.naviSendBuf.writeAddr %= 8;
                 }
             }
+#endif
 
+#if LT67
             for (int i = 0; i < RenraDex.Keyboard.LT67.NavigationViewModel.Instance.fastConnList.Count; i++)
             {
                 if (RenraDex.Keyboard.LT67.NavigationViewModel.Instance.fastConnList[i].hidDev != null)
@@ -639,7 +656,9 @@ namespace RenraDex.LightSync
                     RenraDex.Keyboard.LT67.NavigationViewModel.Instance.fastConnList[i].hidDev.naviSendBuf.writeAddr %= 8;
                 }
             }
+#endif
 
+#if LT64
             for (int i = 0; i < RenraDex.Keyboard.LT64.NavigationViewModel.Instance.fastConnList.Count; i++)
             {
                 if (RenraDex.Keyboard.LT64.NavigationViewModel.Instance.fastConnList[i].hidDev != null)
@@ -650,7 +669,9 @@ namespace RenraDex.LightSync
                     RenraDex.Keyboard.LT64.NavigationViewModel.Instance.fastConnList[i].hidDev.naviSendBuf.writeAddr %= 8;
                 }
             }
+#endif
 
+#if M96F
             for (int i = 0; i < RenraDex.Keyboard.M96F.NavigationViewModel.Instance.fastConnList.Count; i++)
             {
                 if (RenraDex.Keyboard.M96F.NavigationViewModel.Instance.fastConnList[i].hidDev != null)
@@ -661,7 +682,9 @@ namespace RenraDex.LightSync
                     RenraDex.Keyboard.M96F.NavigationViewModel.Instance.fastConnList[i].hidDev.naviSendBuf.writeAddr %= 8;
                 }
             }
+#endif
 
+#if Pro64
             for (int i = 0; i < RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList.Count; i++)
             {
                 if (RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList[i].hidDev != null)
@@ -672,7 +695,9 @@ namespace RenraDex.LightSync
                     RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList[i].hidDev.naviSendBuf.writeAddr %= 8;
                 }
             }
+#endif
 
+#if IFD68
             for (int i = 0; i < RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList.Count; i++)
             {
                 if (RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList[i].hidDev != null)
@@ -683,7 +708,9 @@ namespace RenraDex.LightSync
                     RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList[i].hidDev.naviSendBuf.writeAddr %= 8;
                 }
             }
+#endif
 
+#if SK68
             for (int i = 0; i < RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList.Count; i++)
             {
                 if (RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList[i].hidDev != null)
@@ -694,7 +721,9 @@ namespace RenraDex.LightSync
                     RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList[i].hidDev.naviSendBuf.writeAddr %= 8;
                 }
             }
+#endif
 
+#if Pro96
             for (int i = 0; i < RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList.Count; i++)
             {
                 if (RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList[i].hidDev != null)
@@ -705,7 +734,9 @@ namespace RenraDex.LightSync
                     RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList[i].hidDev.naviSendBuf.writeAddr %= 8;
                 }
             }
+#endif
 
+#if Pro84
             for (int i = 0; i < RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList.Count; i++)
             {
                 if (RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList[i].hidDev != null)
@@ -716,7 +747,9 @@ namespace RenraDex.LightSync
                     RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList[i].hidDev.naviSendBuf.writeAddr %= 8;
                 }
             }
+#endif
 
+#if SK108
             for (int i = 0; i < RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList.Count; i++)
             {
                 if (RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList[i].hidDev != null)
@@ -727,7 +760,9 @@ namespace RenraDex.LightSync
                     RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList[i].hidDev.naviSendBuf.writeAddr %= 8;
                 }
             }
+#endif
 
+#if SK87
             for (int i = 0; i < RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList.Count; i++)
             {
                 if (RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList[i].hidDev != null)
@@ -738,7 +773,9 @@ namespace RenraDex.LightSync
                     RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList[i].hidDev.naviSendBuf.writeAddr %= 8;
                 }
             }
+#endif
 
+#if SK61
             for (int i = 0; i < RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList.Count; i++)
             {
                 if (RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList[i].hidDev != null)
@@ -749,7 +786,9 @@ namespace RenraDex.LightSync
                     RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList[i].hidDev.naviSendBuf.writeAddr %= 8;
                 }
             }
+#endif
 
+#if SK98
             for (int i = 0; i < RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList.Count; i++)
             {
                 if (RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList[i].hidDev != null)
@@ -760,7 +799,9 @@ namespace RenraDex.LightSync
                     RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList[i].hidDev.naviSendBuf.writeAddr %= 8;
                 }
             }
+#endif
 
+#if FENVAVO_PRO
             for (int i = 0; i < RenraDex.Keyboard.FENVAVO_PRO.NavigationViewModel.Instance.fastConnList.Count; i++)
             {
                 if (RenraDex.Keyboard.FENVAVO_PRO.NavigationViewModel.Instance.fastConnList[i].hidDev != null)
@@ -771,7 +812,9 @@ namespace RenraDex.LightSync
                     RenraDex.Keyboard.FENVAVO_PRO.NavigationViewModel.Instance.fastConnList[i].hidDev.naviSendBuf.writeAddr %= 8;
                 }
             }
+#endif
 
+#if BraveRel_Max
             for (int i = 0; i < RenraDex.Keyboard.BraveRel_Max.NavigationViewModel.Instance.fastConnList.Count; i++)
             {
                 if (RenraDex.Keyboard.BraveRel_Max.NavigationViewModel.Instance.fastConnList[i].hidDev != null)
@@ -782,6 +825,7 @@ namespace RenraDex.LightSync
                     RenraDex.Keyboard.BraveRel_Max.NavigationViewModel.Instance.fastConnList[i].hidDev.naviSendBuf.writeAddr %= 8;
                 }
             }
+#endif
         }
     }//NavigationViewModel
 

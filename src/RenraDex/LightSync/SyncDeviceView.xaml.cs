@@ -16,6 +16,9 @@ namespace RenraDex.LightSync
         public SyncDeviceView()
         {
             InitializeComponent();
+            DataContext = SyncDeviceViewModel.Instance;
+            Loaded += (s, e) => SyncDeviceViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => SyncDeviceViewModel.Instance.UnloadedCmd.Execute(null);
         }
 
         #region Storyboard Completed Event

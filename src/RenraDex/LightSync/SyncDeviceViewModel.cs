@@ -20,6 +20,9 @@ namespace RenraDex.LightSync
 			// Per-user data folder, built from a string table prefix plus Environment.UserName.
 			// SongData.txt for the settings lives directly under it.
 			this.dataFolder = global::Messages.StringTable.qW4ph6tM0oa(240546) + Environment.UserName + "/AppData/Roaming/RenraDex";
+			// The page's one pump and frame tick start with it, so SyncCmdSend has its ring from the first effect change.
+			this.FrameTick_Init();
+			this.SyncDataSend_Init();
 		}
 
 		/// <summary>
@@ -71,7 +74,7 @@ namespace RenraDex.LightSync
 				if (flag)
 				{
 					NavigationViewModel.Instance.light_sync.eq.mode = value;
-					this.newTaskID += 1UL;
+					this.newTaskID += 1U;
 				}
 			}
 		}
@@ -89,7 +92,7 @@ namespace RenraDex.LightSync
 				if (flag)
 				{
 					NavigationViewModel.Instance.light_sync.eq.buttomMode = value;
-					this.newTaskID += 1UL;
+					this.newTaskID += 1U;
 				}
 			}
 		}
@@ -607,6 +610,7 @@ namespace RenraDex.LightSync
 					bool flag3 = !flag2;
 					if (flag3)
 					{
+#if Pro17
 						for (int i = 0; i < RenraDex.Keyboard.Pro17.NavigationViewModel.Instance.fastConnList.Count; i++)
 						{
 							bool flag4 = RenraDex.Keyboard.Pro17.NavigationViewModel.Instance.fastConnList[i].hidDev != null && RenraDex.Keyboard.Pro17.NavigationViewModel.Instance.fastConnList[i].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT;
@@ -616,6 +620,8 @@ namespace RenraDex.LightSync
 								break;
 							}
 						}
+#endif
+#if SK108
 						for (int j = 0; j < RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList.Count; j++)
 						{
 							bool flag5 = RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList[j].hidDev != null && RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList[j].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT;
@@ -625,6 +631,8 @@ namespace RenraDex.LightSync
 								break;
 							}
 						}
+#endif
+#if SK87
 						for (int k = 0; k < RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList.Count; k++)
 						{
 							bool flag6 = RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList[k].hidDev != null && RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList[k].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT;
@@ -634,6 +642,8 @@ namespace RenraDex.LightSync
 								break;
 							}
 						}
+#endif
+#if GD64S
 						for (int l = 0; l < RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList.Count; l++)
 						{
 							bool flag7 = RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList[l].hidDev != null && RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList[l].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT;
@@ -643,6 +653,8 @@ namespace RenraDex.LightSync
 								break;
 							}
 						}
+#endif
+#if Mix96
 						for (int m = 0; m < RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList.Count; m++)
 						{
 							bool flag8 = RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList[m].hidDev != null && RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList[m].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT;
@@ -652,6 +664,8 @@ namespace RenraDex.LightSync
 								break;
 							}
 						}
+#endif
+#if Mix64
 						for (int n = 0; n < RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList.Count; n++)
 						{
 							bool flag9 = RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList[n].hidDev != null && RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList[n].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT;
@@ -661,6 +675,8 @@ namespace RenraDex.LightSync
 								break;
 							}
 						}
+#endif
+#if M64F
 						for (int num = 0; num < RenraDex.Keyboard.M64F.NavigationViewModel.Instance.fastConnList.Count; num++)
 						{
 							bool flag10 = RenraDex.Keyboard.M64F.NavigationViewModel.Instance.fastConnList[num].hidDev != null && RenraDex.Keyboard.M64F.NavigationViewModel.Instance.fastConnList[num].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT;
@@ -670,6 +686,8 @@ namespace RenraDex.LightSync
 								break;
 							}
 						}
+#endif
+#if SK75
 						for (int num2 = 0; num2 < RenraDex.Keyboard.SK75.NavigationViewModel.Instance.fastConnList.Count; num2++)
 						{
 							bool flag11 = RenraDex.Keyboard.SK75.NavigationViewModel.Instance.fastConnList[num2].hidDev != null && RenraDex.Keyboard.SK75.NavigationViewModel.Instance.fastConnList[num2].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT;
@@ -679,6 +697,8 @@ namespace RenraDex.LightSync
 								break;
 							}
 						}
+#endif
+#if M75F
 						for (int num3 = 0; num3 < RenraDex.Keyboard.M75F.NavigationViewModel.Instance.fastConnList.Count; num3++)
 						{
 							bool flag12 = RenraDex.Keyboard.M75F.NavigationViewModel.Instance.fastConnList[num3].hidDev != null && RenraDex.Keyboard.M75F.NavigationViewModel.Instance.fastConnList[num3].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT;
@@ -688,6 +708,8 @@ namespace RenraDex.LightSync
 								break;
 							}
 						}
+#endif
+#if LT64
 						for (int num4 = 0; num4 < RenraDex.Keyboard.LT64.NavigationViewModel.Instance.fastConnList.Count; num4++)
 						{
 							bool flag13 = RenraDex.Keyboard.LT64.NavigationViewModel.Instance.fastConnList[num4].hidDev != null && RenraDex.Keyboard.LT64.NavigationViewModel.Instance.fastConnList[num4].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT;
@@ -697,6 +719,8 @@ namespace RenraDex.LightSync
 								break;
 							}
 						}
+#endif
+#if LT67
 						for (int num5 = 0; num5 < RenraDex.Keyboard.LT67.NavigationViewModel.Instance.fastConnList.Count; num5++)
 						{
 							bool flag14 = RenraDex.Keyboard.LT67.NavigationViewModel.Instance.fastConnList[num5].hidDev != null && RenraDex.Keyboard.LT67.NavigationViewModel.Instance.fastConnList[num5].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT;
@@ -706,6 +730,8 @@ namespace RenraDex.LightSync
 								break;
 							}
 						}
+#endif
+#if M96F
 						for (int num6 = 0; num6 < RenraDex.Keyboard.M96F.NavigationViewModel.Instance.fastConnList.Count; num6++)
 						{
 							bool flag15 = RenraDex.Keyboard.M96F.NavigationViewModel.Instance.fastConnList[num6].hidDev != null && RenraDex.Keyboard.M96F.NavigationViewModel.Instance.fastConnList[num6].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT;
@@ -715,6 +741,8 @@ namespace RenraDex.LightSync
 								break;
 							}
 						}
+#endif
+#if Pro64
 						for (int num7 = 0; num7 < RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList.Count; num7++)
 						{
 							bool flag16 = RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList[num7].hidDev != null && RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList[num7].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT;
@@ -724,6 +752,8 @@ namespace RenraDex.LightSync
 								break;
 							}
 						}
+#endif
+#if IFD68
 						for (int num8 = 0; num8 < RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList.Count; num8++)
 						{
 							bool flag17 = RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList[num8].hidDev != null && RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList[num8].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT;
@@ -733,6 +763,8 @@ namespace RenraDex.LightSync
 								break;
 							}
 						}
+#endif
+#if SK68
 						for (int num9 = 0; num9 < RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList.Count; num9++)
 						{
 							bool flag18 = RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList[num9].hidDev != null && RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList[num9].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT;
@@ -742,6 +774,8 @@ namespace RenraDex.LightSync
 								break;
 							}
 						}
+#endif
+#if Pro96
 						for (int num10 = 0; num10 < RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList.Count; num10++)
 						{
 							bool flag19 = RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList[num10].hidDev != null && RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList[num10].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT;
@@ -751,6 +785,8 @@ namespace RenraDex.LightSync
 								break;
 							}
 						}
+#endif
+#if GD64SE
 						for (int num11 = 0; num11 < RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList.Count; num11++)
 						{
 							bool flag20 = RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList[num11].hidDev != null && RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList[num11].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT;
@@ -760,6 +796,8 @@ namespace RenraDex.LightSync
 								break;
 							}
 						}
+#endif
+#if Pro84
 						for (int num12 = 0; num12 < RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList.Count; num12++)
 						{
 							bool flag21 = RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList[num12].hidDev != null && RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList[num12].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT;
@@ -769,10 +807,12 @@ namespace RenraDex.LightSync
 								break;
 							}
 						}
+#endif
 					}
 					bool flag22 = !flag2;
 					if (flag22)
 					{
+#if Pro21
 						for (int num13 = 0; num13 < RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList.Count; num13++)
 						{
 							bool flag23 = RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList[num13].hidDev != null && RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList[num13].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT;
@@ -782,10 +822,12 @@ namespace RenraDex.LightSync
 								break;
 							}
 						}
+#endif
 					}
 					bool flag24 = !flag2;
 					if (flag24)
 					{
+#if SK61
 						for (int num14 = 0; num14 < RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList.Count; num14++)
 						{
 							bool flag25 = RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList[num14].hidDev != null && RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList[num14].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT;
@@ -795,10 +837,12 @@ namespace RenraDex.LightSync
 								break;
 							}
 						}
+#endif
 					}
 					bool flag26 = !flag2;
 					if (flag26)
 					{
+#if SK98
 						for (int num15 = 0; num15 < RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList.Count; num15++)
 						{
 							bool flag27 = RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList[num15].hidDev != null && RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList[num15].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT;
@@ -808,10 +852,12 @@ namespace RenraDex.LightSync
 								break;
 							}
 						}
+#endif
 					}
 					bool flag28 = !flag2;
 					if (flag28)
 					{
+#if FENVAVO_PRO
 						for (int num16 = 0; num16 < RenraDex.Keyboard.FENVAVO_PRO.NavigationViewModel.Instance.fastConnList.Count; num16++)
 						{
 							bool flag29 = RenraDex.Keyboard.FENVAVO_PRO.NavigationViewModel.Instance.fastConnList[num16].hidDev != null && RenraDex.Keyboard.FENVAVO_PRO.NavigationViewModel.Instance.fastConnList[num16].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT;
@@ -821,10 +867,12 @@ namespace RenraDex.LightSync
 								break;
 							}
 						}
+#endif
 					}
 					bool flag30 = !flag2;
 					if (flag30)
 					{
+#if BraveRel_Max
 						for (int num17 = 0; num17 < RenraDex.Keyboard.BraveRel_Max.NavigationViewModel.Instance.fastConnList.Count; num17++)
 						{
 							bool flag31 = RenraDex.Keyboard.BraveRel_Max.NavigationViewModel.Instance.fastConnList[num17].hidDev != null && RenraDex.Keyboard.BraveRel_Max.NavigationViewModel.Instance.fastConnList[num17].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT;
@@ -834,6 +882,7 @@ namespace RenraDex.LightSync
 								break;
 							}
 						}
+#endif
 					}
 					bool flag32 = !flag2;
 					if (flag32)
@@ -849,6 +898,7 @@ namespace RenraDex.LightSync
 							this.frameCounter %= 8;
 							// Only entries that have a device and light_sync_state == 1 receive
 							// frames. Other non-zero states do not count as participating here.
+#if Mix96
 							for (int num18 = 0; num18 < RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList.Count; num18++)
 							{
 								bool flag34 = RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList[num18].hidDev != null && RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList[num18].light_sync_state == 1;
@@ -858,6 +908,8 @@ namespace RenraDex.LightSync
 									flag33 = true;
 								}
 							}
+#endif
+#if Mix64
 							for (int num19 = 0; num19 < RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList.Count; num19++)
 							{
 								bool flag35 = RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList[num19].hidDev != null && RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList[num19].light_sync_state == 1;
@@ -867,6 +919,8 @@ namespace RenraDex.LightSync
 									flag33 = true;
 								}
 							}
+#endif
+#if M64F
 							for (int num20 = 0; num20 < RenraDex.Keyboard.M64F.NavigationViewModel.Instance.fastConnList.Count; num20++)
 							{
 								bool flag36 = RenraDex.Keyboard.M64F.NavigationViewModel.Instance.fastConnList[num20].hidDev != null && RenraDex.Keyboard.M64F.NavigationViewModel.Instance.fastConnList[num20].light_sync_state == 1;
@@ -876,6 +930,8 @@ namespace RenraDex.LightSync
 									flag33 = true;
 								}
 							}
+#endif
+#if SK75
 							for (int num21 = 0; num21 < RenraDex.Keyboard.SK75.NavigationViewModel.Instance.fastConnList.Count; num21++)
 							{
 								bool flag37 = RenraDex.Keyboard.SK75.NavigationViewModel.Instance.fastConnList[num21].hidDev != null && RenraDex.Keyboard.SK75.NavigationViewModel.Instance.fastConnList[num21].light_sync_state == 1;
@@ -885,6 +941,8 @@ namespace RenraDex.LightSync
 									flag33 = true;
 								}
 							}
+#endif
+#if M75F
 							for (int num22 = 0; num22 < RenraDex.Keyboard.M75F.NavigationViewModel.Instance.fastConnList.Count; num22++)
 							{
 								bool flag38 = RenraDex.Keyboard.M75F.NavigationViewModel.Instance.fastConnList[num22].hidDev != null && RenraDex.Keyboard.M75F.NavigationViewModel.Instance.fastConnList[num22].light_sync_state == 1;
@@ -894,6 +952,8 @@ namespace RenraDex.LightSync
 									flag33 = true;
 								}
 							}
+#endif
+#if LT64
 							for (int num23 = 0; num23 < RenraDex.Keyboard.LT64.NavigationViewModel.Instance.fastConnList.Count; num23++)
 							{
 								bool flag39 = RenraDex.Keyboard.LT64.NavigationViewModel.Instance.fastConnList[num23].hidDev != null && RenraDex.Keyboard.LT64.NavigationViewModel.Instance.fastConnList[num23].light_sync_state == 1;
@@ -903,6 +963,8 @@ namespace RenraDex.LightSync
 									flag33 = true;
 								}
 							}
+#endif
+#if LT67
 							for (int num24 = 0; num24 < RenraDex.Keyboard.LT67.NavigationViewModel.Instance.fastConnList.Count; num24++)
 							{
 								bool flag40 = RenraDex.Keyboard.LT67.NavigationViewModel.Instance.fastConnList[num24].hidDev != null && RenraDex.Keyboard.LT67.NavigationViewModel.Instance.fastConnList[num24].light_sync_state == 1;
@@ -912,6 +974,8 @@ namespace RenraDex.LightSync
 									flag33 = true;
 								}
 							}
+#endif
+#if M96F
 							for (int num25 = 0; num25 < RenraDex.Keyboard.M96F.NavigationViewModel.Instance.fastConnList.Count; num25++)
 							{
 								bool flag41 = RenraDex.Keyboard.M96F.NavigationViewModel.Instance.fastConnList[num25].hidDev != null && RenraDex.Keyboard.M96F.NavigationViewModel.Instance.fastConnList[num25].light_sync_state == 1;
@@ -921,6 +985,8 @@ namespace RenraDex.LightSync
 									flag33 = true;
 								}
 							}
+#endif
+#if Pro64
 							for (int num26 = 0; num26 < RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList.Count; num26++)
 							{
 								bool flag42 = RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList[num26].hidDev != null && RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList[num26].light_sync_state == 1;
@@ -930,6 +996,8 @@ namespace RenraDex.LightSync
 									flag33 = true;
 								}
 							}
+#endif
+#if IFD68
 							for (int num27 = 0; num27 < RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList.Count; num27++)
 							{
 								bool flag43 = RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList[num27].hidDev != null && RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList[num27].light_sync_state == 1;
@@ -939,6 +1007,8 @@ namespace RenraDex.LightSync
 									flag33 = true;
 								}
 							}
+#endif
+#if SK68
 							for (int num28 = 0; num28 < RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList.Count; num28++)
 							{
 								bool flag44 = RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList[num28].hidDev != null && RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList[num28].light_sync_state == 1;
@@ -948,6 +1018,8 @@ namespace RenraDex.LightSync
 									flag33 = true;
 								}
 							}
+#endif
+#if GD64S
 							for (int num29 = 0; num29 < RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList.Count; num29++)
 							{
 								bool flag45 = RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList[num29].hidDev != null && RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList[num29].light_sync_state == 1;
@@ -957,6 +1029,8 @@ namespace RenraDex.LightSync
 									flag33 = true;
 								}
 							}
+#endif
+#if Pro96
 							for (int num30 = 0; num30 < RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList.Count; num30++)
 							{
 								bool flag46 = RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList[num30].hidDev != null && RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList[num30].light_sync_state == 1;
@@ -966,6 +1040,8 @@ namespace RenraDex.LightSync
 									flag33 = true;
 								}
 							}
+#endif
+#if Pro17
 							for (int num31 = 0; num31 < RenraDex.Keyboard.Pro17.NavigationViewModel.Instance.fastConnList.Count; num31++)
 							{
 								bool flag47 = RenraDex.Keyboard.Pro17.NavigationViewModel.Instance.fastConnList[num31].hidDev != null && RenraDex.Keyboard.Pro17.NavigationViewModel.Instance.fastConnList[num31].light_sync_state == 1;
@@ -975,6 +1051,8 @@ namespace RenraDex.LightSync
 									flag33 = true;
 								}
 							}
+#endif
+#if SK108
 							for (int num32 = 0; num32 < RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList.Count; num32++)
 							{
 								bool flag48 = RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList[num32].hidDev != null && RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList[num32].light_sync_state == 1;
@@ -984,6 +1062,8 @@ namespace RenraDex.LightSync
 									flag33 = true;
 								}
 							}
+#endif
+#if SK87
 							for (int num33 = 0; num33 < RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList.Count; num33++)
 							{
 								bool flag49 = RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList[num33].hidDev != null && RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList[num33].light_sync_state == 1;
@@ -993,6 +1073,8 @@ namespace RenraDex.LightSync
 									flag33 = true;
 								}
 							}
+#endif
+#if GD64SE
 							for (int num34 = 0; num34 < RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList.Count; num34++)
 							{
 								bool flag50 = RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList[num34].hidDev != null && RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList[num34].light_sync_state == 1;
@@ -1002,6 +1084,8 @@ namespace RenraDex.LightSync
 									flag33 = true;
 								}
 							}
+#endif
+#if Pro84
 							for (int num35 = 0; num35 < RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList.Count; num35++)
 							{
 								bool flag51 = RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList[num35].hidDev != null && RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList[num35].light_sync_state == 1;
@@ -1011,6 +1095,8 @@ namespace RenraDex.LightSync
 									flag33 = true;
 								}
 							}
+#endif
+#if Pro21
 							for (int num36 = 0; num36 < RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList.Count; num36++)
 							{
 								bool flag52 = RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList[num36].hidDev != null && RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList[num36].light_sync_state == 1;
@@ -1020,6 +1106,8 @@ namespace RenraDex.LightSync
 									flag33 = true;
 								}
 							}
+#endif
+#if SK61
 							for (int num37 = 0; num37 < RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList.Count; num37++)
 							{
 								bool flag53 = RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList[num37].hidDev != null && RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList[num37].light_sync_state == 1;
@@ -1029,6 +1117,8 @@ namespace RenraDex.LightSync
 									flag33 = true;
 								}
 							}
+#endif
+#if SK98
 							for (int num38 = 0; num38 < RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList.Count; num38++)
 							{
 								bool flag54 = RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList[num38].hidDev != null && RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList[num38].light_sync_state == 1;
@@ -1038,6 +1128,8 @@ namespace RenraDex.LightSync
 									flag33 = true;
 								}
 							}
+#endif
+#if FENVAVO_PRO
 							for (int num39 = 0; num39 < RenraDex.Keyboard.FENVAVO_PRO.NavigationViewModel.Instance.fastConnList.Count; num39++)
 							{
 								bool flag55 = RenraDex.Keyboard.FENVAVO_PRO.NavigationViewModel.Instance.fastConnList[num39].hidDev != null && RenraDex.Keyboard.FENVAVO_PRO.NavigationViewModel.Instance.fastConnList[num39].light_sync_state == 1;
@@ -1047,6 +1139,8 @@ namespace RenraDex.LightSync
 									flag33 = true;
 								}
 							}
+#endif
+#if BraveRel_Max
 							for (int num40 = 0; num40 < RenraDex.Keyboard.BraveRel_Max.NavigationViewModel.Instance.fastConnList.Count; num40++)
 							{
 								bool flag56 = RenraDex.Keyboard.BraveRel_Max.NavigationViewModel.Instance.fastConnList[num40].hidDev != null && RenraDex.Keyboard.BraveRel_Max.NavigationViewModel.Instance.fastConnList[num40].light_sync_state == 1;
@@ -1056,6 +1150,7 @@ namespace RenraDex.LightSync
 									flag33 = true;
 								}
 							}
+#endif
 							// No device is participating, so the timer stops itself. It starts
 							// again only through FrameTickStart, for example through
 							// FrameTick_Reset when a device joins.
@@ -1267,6 +1362,7 @@ namespace RenraDex.LightSync
 				for (;;)
 				{
 					flag2 = false;
+#if Pro17
 					for (int i = 0; i < RenraDex.Keyboard.Pro17.NavigationViewModel.Instance.fastConnList.Count; i++)
 					{
 						bool flag3 = RenraDex.Keyboard.Pro17.NavigationViewModel.Instance.fastConnList[i].light_sync_old_state != RenraDex.Keyboard.Pro17.NavigationViewModel.Instance.fastConnList[i].light_sync_state;
@@ -1297,6 +1393,8 @@ namespace RenraDex.LightSync
 							RenraDex.Keyboard.Pro17.NavigationViewModel.Instance.fastConnList[i].light_sync_old_state = RenraDex.Keyboard.Pro17.NavigationViewModel.Instance.fastConnList[i].light_sync_state;
 						}
 					}
+#endif
+#if SK108
 					for (int j = 0; j < RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList.Count; j++)
 					{
 						bool flag5 = RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList[j].light_sync_old_state != RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList[j].light_sync_state;
@@ -1317,6 +1415,8 @@ namespace RenraDex.LightSync
 							RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList[j].light_sync_old_state = RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList[j].light_sync_state;
 						}
 					}
+#endif
+#if SK87
 					for (int k = 0; k < RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList.Count; k++)
 					{
 						bool flag7 = RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList[k].light_sync_old_state != RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList[k].light_sync_state;
@@ -1337,6 +1437,8 @@ namespace RenraDex.LightSync
 							RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList[k].light_sync_old_state = RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList[k].light_sync_state;
 						}
 					}
+#endif
+#if GD64SE
 					for (int l = 0; l < RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList.Count; l++)
 					{
 						bool flag9 = RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList[l].light_sync_old_state != RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList[l].light_sync_state;
@@ -1357,6 +1459,8 @@ namespace RenraDex.LightSync
 							RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList[l].light_sync_old_state = RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList[l].light_sync_state;
 						}
 					}
+#endif
+#if GD64S
 					for (int m = 0; m < RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList.Count; m++)
 					{
 						bool flag11 = RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList[m].light_sync_old_state != RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList[m].light_sync_state;
@@ -1377,6 +1481,8 @@ namespace RenraDex.LightSync
 							RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList[m].light_sync_old_state = RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList[m].light_sync_state;
 						}
 					}
+#endif
+#if Mix96
 					for (int n = 0; n < RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList.Count; n++)
 					{
 						bool flag13 = RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList[n].light_sync_old_state != RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList[n].light_sync_state;
@@ -1397,6 +1503,8 @@ namespace RenraDex.LightSync
 							RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList[n].light_sync_old_state = RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList[n].light_sync_state;
 						}
 					}
+#endif
+#if Mix64
 					for (int num = 0; num < RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList.Count; num++)
 					{
 						bool flag15 = RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList[num].light_sync_old_state != RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList[num].light_sync_state;
@@ -1417,6 +1525,8 @@ namespace RenraDex.LightSync
 							RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList[num].light_sync_old_state = RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList[num].light_sync_state;
 						}
 					}
+#endif
+#if M64F
 					for (int num2 = 0; num2 < RenraDex.Keyboard.M64F.NavigationViewModel.Instance.fastConnList.Count; num2++)
 					{
 						bool flag17 = RenraDex.Keyboard.M64F.NavigationViewModel.Instance.fastConnList[num2].hidDev != null && RenraDex.Keyboard.M64F.NavigationViewModel.Instance.fastConnList[num2].light_sync_old_state != RenraDex.Keyboard.M64F.NavigationViewModel.Instance.fastConnList[num2].light_sync_state;
@@ -1437,6 +1547,8 @@ namespace RenraDex.LightSync
 							RenraDex.Keyboard.M64F.NavigationViewModel.Instance.fastConnList[num2].light_sync_old_state = RenraDex.Keyboard.M64F.NavigationViewModel.Instance.fastConnList[num2].light_sync_state;
 						}
 					}
+#endif
+#if SK75
 					for (int num3 = 0; num3 < RenraDex.Keyboard.SK75.NavigationViewModel.Instance.fastConnList.Count; num3++)
 					{
 						bool flag19 = RenraDex.Keyboard.SK75.NavigationViewModel.Instance.fastConnList[num3].hidDev != null && RenraDex.Keyboard.SK75.NavigationViewModel.Instance.fastConnList[num3].light_sync_old_state != RenraDex.Keyboard.SK75.NavigationViewModel.Instance.fastConnList[num3].light_sync_state;
@@ -1457,6 +1569,8 @@ namespace RenraDex.LightSync
 							RenraDex.Keyboard.SK75.NavigationViewModel.Instance.fastConnList[num3].light_sync_old_state = RenraDex.Keyboard.SK75.NavigationViewModel.Instance.fastConnList[num3].light_sync_state;
 						}
 					}
+#endif
+#if M75F
 					for (int num4 = 0; num4 < RenraDex.Keyboard.M75F.NavigationViewModel.Instance.fastConnList.Count; num4++)
 					{
 						bool flag21 = RenraDex.Keyboard.M75F.NavigationViewModel.Instance.fastConnList[num4].hidDev != null && RenraDex.Keyboard.M75F.NavigationViewModel.Instance.fastConnList[num4].light_sync_old_state != RenraDex.Keyboard.M75F.NavigationViewModel.Instance.fastConnList[num4].light_sync_state;
@@ -1477,6 +1591,8 @@ namespace RenraDex.LightSync
 							RenraDex.Keyboard.M75F.NavigationViewModel.Instance.fastConnList[num4].light_sync_old_state = RenraDex.Keyboard.M75F.NavigationViewModel.Instance.fastConnList[num4].light_sync_state;
 						}
 					}
+#endif
+#if LT64
 					for (int num5 = 0; num5 < RenraDex.Keyboard.LT64.NavigationViewModel.Instance.fastConnList.Count; num5++)
 					{
 						bool flag23 = RenraDex.Keyboard.LT64.NavigationViewModel.Instance.fastConnList[num5].hidDev != null && RenraDex.Keyboard.LT64.NavigationViewModel.Instance.fastConnList[num5].light_sync_old_state != RenraDex.Keyboard.LT64.NavigationViewModel.Instance.fastConnList[num5].light_sync_state;
@@ -1497,6 +1613,8 @@ namespace RenraDex.LightSync
 							RenraDex.Keyboard.LT64.NavigationViewModel.Instance.fastConnList[num5].light_sync_old_state = RenraDex.Keyboard.LT64.NavigationViewModel.Instance.fastConnList[num5].light_sync_state;
 						}
 					}
+#endif
+#if LT67
 					for (int num6 = 0; num6 < RenraDex.Keyboard.LT67.NavigationViewModel.Instance.fastConnList.Count; num6++)
 					{
 						bool flag25 = RenraDex.Keyboard.LT67.NavigationViewModel.Instance.fastConnList[num6].hidDev != null && RenraDex.Keyboard.LT67.NavigationViewModel.Instance.fastConnList[num6].light_sync_old_state != RenraDex.Keyboard.LT67.NavigationViewModel.Instance.fastConnList[num6].light_sync_state;
@@ -1517,6 +1635,8 @@ namespace RenraDex.LightSync
 							RenraDex.Keyboard.LT67.NavigationViewModel.Instance.fastConnList[num6].light_sync_old_state = RenraDex.Keyboard.LT67.NavigationViewModel.Instance.fastConnList[num6].light_sync_state;
 						}
 					}
+#endif
+#if M96F
 					for (int num7 = 0; num7 < RenraDex.Keyboard.M96F.NavigationViewModel.Instance.fastConnList.Count; num7++)
 					{
 						bool flag27 = RenraDex.Keyboard.M96F.NavigationViewModel.Instance.fastConnList[num7].hidDev != null && RenraDex.Keyboard.M96F.NavigationViewModel.Instance.fastConnList[num7].light_sync_old_state != RenraDex.Keyboard.M96F.NavigationViewModel.Instance.fastConnList[num7].light_sync_state;
@@ -1537,6 +1657,8 @@ namespace RenraDex.LightSync
 							RenraDex.Keyboard.M96F.NavigationViewModel.Instance.fastConnList[num7].light_sync_old_state = RenraDex.Keyboard.M96F.NavigationViewModel.Instance.fastConnList[num7].light_sync_state;
 						}
 					}
+#endif
+#if Pro64
 					for (int num8 = 0; num8 < RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList.Count; num8++)
 					{
 						bool flag29 = RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList[num8].light_sync_old_state != RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList[num8].light_sync_state;
@@ -1557,6 +1679,8 @@ namespace RenraDex.LightSync
 							RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList[num8].light_sync_old_state = RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList[num8].light_sync_state;
 						}
 					}
+#endif
+#if IFD68
 					for (int num9 = 0; num9 < RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList.Count; num9++)
 					{
 						bool flag31 = RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList[num9].light_sync_old_state != RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList[num9].light_sync_state;
@@ -1577,6 +1701,8 @@ namespace RenraDex.LightSync
 							RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList[num9].light_sync_old_state = RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList[num9].light_sync_state;
 						}
 					}
+#endif
+#if SK68
 					for (int num10 = 0; num10 < RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList.Count; num10++)
 					{
 						bool flag33 = RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList[num10].light_sync_old_state != RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList[num10].light_sync_state;
@@ -1597,6 +1723,8 @@ namespace RenraDex.LightSync
 							RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList[num10].light_sync_old_state = RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList[num10].light_sync_state;
 						}
 					}
+#endif
+#if Pro96
 					for (int num11 = 0; num11 < RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList.Count; num11++)
 					{
 						bool flag35 = RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList[num11].light_sync_old_state != RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList[num11].light_sync_state;
@@ -1617,6 +1745,8 @@ namespace RenraDex.LightSync
 							RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList[num11].light_sync_old_state = RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList[num11].light_sync_state;
 						}
 					}
+#endif
+#if Pro84
 					for (int num12 = 0; num12 < RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList.Count; num12++)
 					{
 						bool flag37 = RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList[num12].light_sync_old_state != RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList[num12].light_sync_state;
@@ -1637,6 +1767,8 @@ namespace RenraDex.LightSync
 							RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList[num12].light_sync_old_state = RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList[num12].light_sync_state;
 						}
 					}
+#endif
+#if SK61
 					for (int num13 = 0; num13 < RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList.Count; num13++)
 					{
 						bool flag39 = RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList[num13].light_sync_old_state != RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList[num13].light_sync_state;
@@ -1657,6 +1789,8 @@ namespace RenraDex.LightSync
 							RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList[num13].light_sync_old_state = RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList[num13].light_sync_state;
 						}
 					}
+#endif
+#if Pro21
 					for (int num14 = 0; num14 < RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList.Count; num14++)
 					{
 						bool flag41 = RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList[num14].light_sync_old_state != RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList[num14].light_sync_state;
@@ -1677,6 +1811,8 @@ namespace RenraDex.LightSync
 							RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList[num14].light_sync_old_state = RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList[num14].light_sync_state;
 						}
 					}
+#endif
+#if SK98
 					for (int num15 = 0; num15 < RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList.Count; num15++)
 					{
 						bool flag43 = RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList[num15].light_sync_old_state != RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList[num15].light_sync_state;
@@ -1697,6 +1833,8 @@ namespace RenraDex.LightSync
 							RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList[num15].light_sync_old_state = RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList[num15].light_sync_state;
 						}
 					}
+#endif
+#if FENVAVO_PRO
 					for (int num16 = 0; num16 < RenraDex.Keyboard.FENVAVO_PRO.NavigationViewModel.Instance.fastConnList.Count; num16++)
 					{
 						bool flag45 = RenraDex.Keyboard.FENVAVO_PRO.NavigationViewModel.Instance.fastConnList[num16].hidDev != null && RenraDex.Keyboard.FENVAVO_PRO.NavigationViewModel.Instance.fastConnList[num16].light_sync_old_state != RenraDex.Keyboard.FENVAVO_PRO.NavigationViewModel.Instance.fastConnList[num16].light_sync_state;
@@ -1717,6 +1855,8 @@ namespace RenraDex.LightSync
 							RenraDex.Keyboard.FENVAVO_PRO.NavigationViewModel.Instance.fastConnList[num16].light_sync_old_state = RenraDex.Keyboard.FENVAVO_PRO.NavigationViewModel.Instance.fastConnList[num16].light_sync_state;
 						}
 					}
+#endif
+#if BraveRel_Max
 					for (int num17 = 0; num17 < RenraDex.Keyboard.BraveRel_Max.NavigationViewModel.Instance.fastConnList.Count; num17++)
 					{
 						bool flag47 = RenraDex.Keyboard.BraveRel_Max.NavigationViewModel.Instance.fastConnList[num17].hidDev != null && RenraDex.Keyboard.BraveRel_Max.NavigationViewModel.Instance.fastConnList[num17].light_sync_old_state != RenraDex.Keyboard.BraveRel_Max.NavigationViewModel.Instance.fastConnList[num17].light_sync_state;
@@ -1737,6 +1877,7 @@ namespace RenraDex.LightSync
 							RenraDex.Keyboard.BraveRel_Max.NavigationViewModel.Instance.fastConnList[num17].light_sync_old_state = RenraDex.Keyboard.BraveRel_Max.NavigationViewModel.Instance.fastConnList[num17].light_sync_state;
 						}
 					}
+#endif
 					bool flag49 = this.frameBuf.sync_frame_read_addr != this.frameBuf.sync_frame_write_addr;
 					if (flag49)
 					{
@@ -1752,6 +1893,7 @@ namespace RenraDex.LightSync
 						// The broadcast goes to every entry with a device, including those whose
 						// light_sync_state is 0. Byte 5 of each row carries that entry's own
 						// state.
+#if Pro17
 						for (int num18 = 0; num18 < RenraDex.Keyboard.Pro17.NavigationViewModel.Instance.fastConnList.Count; num18++)
 						{
 							bool flag50 = RenraDex.Keyboard.Pro17.NavigationViewModel.Instance.fastConnList[num18].hidDev != null;
@@ -1760,6 +1902,8 @@ namespace RenraDex.LightSync
 								this.sync_cmd_send(RenraDex.Keyboard.Pro17.NavigationViewModel.Instance.fastConnList[num18], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
 							}
 						}
+#endif
+#if SK108
 						for (int num19 = 0; num19 < RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList.Count; num19++)
 						{
 							bool flag51 = RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList[num19].hidDev != null;
@@ -1768,6 +1912,8 @@ namespace RenraDex.LightSync
 								this.sync_cmd_send(RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList[num19], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
 							}
 						}
+#endif
+#if SK87
 						for (int num20 = 0; num20 < RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList.Count; num20++)
 						{
 							bool flag52 = RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList[num20].hidDev != null;
@@ -1776,6 +1922,8 @@ namespace RenraDex.LightSync
 								this.sync_cmd_send(RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList[num20], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
 							}
 						}
+#endif
+#if Mix96
 						for (int num21 = 0; num21 < RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList.Count; num21++)
 						{
 							bool flag53 = RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList[num21].hidDev != null;
@@ -1784,6 +1932,8 @@ namespace RenraDex.LightSync
 								this.sync_cmd_send(RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList[num21], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
 							}
 						}
+#endif
+#if Mix64
 						for (int num22 = 0; num22 < RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList.Count; num22++)
 						{
 							bool flag54 = RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList[num22].hidDev != null;
@@ -1792,6 +1942,8 @@ namespace RenraDex.LightSync
 								this.sync_cmd_send(RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList[num22], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
 							}
 						}
+#endif
+#if M64F
 						for (int num23 = 0; num23 < RenraDex.Keyboard.M64F.NavigationViewModel.Instance.fastConnList.Count; num23++)
 						{
 							bool flag55 = RenraDex.Keyboard.M64F.NavigationViewModel.Instance.fastConnList[num23].hidDev != null;
@@ -1800,6 +1952,8 @@ namespace RenraDex.LightSync
 								this.sync_cmd_send(RenraDex.Keyboard.M64F.NavigationViewModel.Instance.fastConnList[num23], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
 							}
 						}
+#endif
+#if SK75
 						for (int num24 = 0; num24 < RenraDex.Keyboard.SK75.NavigationViewModel.Instance.fastConnList.Count; num24++)
 						{
 							bool flag56 = RenraDex.Keyboard.SK75.NavigationViewModel.Instance.fastConnList[num24].hidDev != null;
@@ -1808,6 +1962,8 @@ namespace RenraDex.LightSync
 								this.sync_cmd_send(RenraDex.Keyboard.SK75.NavigationViewModel.Instance.fastConnList[num24], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
 							}
 						}
+#endif
+#if M75F
 						for (int num25 = 0; num25 < RenraDex.Keyboard.M75F.NavigationViewModel.Instance.fastConnList.Count; num25++)
 						{
 							bool flag57 = RenraDex.Keyboard.M75F.NavigationViewModel.Instance.fastConnList[num25].hidDev != null;
@@ -1816,6 +1972,8 @@ namespace RenraDex.LightSync
 								this.sync_cmd_send(RenraDex.Keyboard.M75F.NavigationViewModel.Instance.fastConnList[num25], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
 							}
 						}
+#endif
+#if LT64
 						for (int num26 = 0; num26 < RenraDex.Keyboard.LT64.NavigationViewModel.Instance.fastConnList.Count; num26++)
 						{
 							bool flag58 = RenraDex.Keyboard.LT64.NavigationViewModel.Instance.fastConnList[num26].hidDev != null;
@@ -1824,6 +1982,8 @@ namespace RenraDex.LightSync
 								this.sync_cmd_send(RenraDex.Keyboard.LT64.NavigationViewModel.Instance.fastConnList[num26], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
 							}
 						}
+#endif
+#if LT67
 						for (int num27 = 0; num27 < RenraDex.Keyboard.LT67.NavigationViewModel.Instance.fastConnList.Count; num27++)
 						{
 							bool flag59 = RenraDex.Keyboard.LT67.NavigationViewModel.Instance.fastConnList[num27].hidDev != null;
@@ -1832,6 +1992,8 @@ namespace RenraDex.LightSync
 								this.sync_cmd_send(RenraDex.Keyboard.LT67.NavigationViewModel.Instance.fastConnList[num27], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
 							}
 						}
+#endif
+#if M96F
 						for (int num28 = 0; num28 < RenraDex.Keyboard.M96F.NavigationViewModel.Instance.fastConnList.Count; num28++)
 						{
 							bool flag60 = RenraDex.Keyboard.M96F.NavigationViewModel.Instance.fastConnList[num28].hidDev != null;
@@ -1840,6 +2002,8 @@ namespace RenraDex.LightSync
 								this.sync_cmd_send(RenraDex.Keyboard.M96F.NavigationViewModel.Instance.fastConnList[num28], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
 							}
 						}
+#endif
+#if Pro64
 						for (int num29 = 0; num29 < RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList.Count; num29++)
 						{
 							bool flag61 = RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList[num29].hidDev != null;
@@ -1848,6 +2012,8 @@ namespace RenraDex.LightSync
 								this.sync_cmd_send(RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList[num29], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
 							}
 						}
+#endif
+#if IFD68
 						for (int num30 = 0; num30 < RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList.Count; num30++)
 						{
 							bool flag62 = RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList[num30].hidDev != null;
@@ -1856,6 +2022,8 @@ namespace RenraDex.LightSync
 								this.sync_cmd_send(RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList[num30], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
 							}
 						}
+#endif
+#if SK68
 						for (int num31 = 0; num31 < RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList.Count; num31++)
 						{
 							bool flag63 = RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList[num31].hidDev != null;
@@ -1864,6 +2032,8 @@ namespace RenraDex.LightSync
 								this.sync_cmd_send(RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList[num31], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
 							}
 						}
+#endif
+#if GD64S
 						for (int num32 = 0; num32 < RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList.Count; num32++)
 						{
 							bool flag64 = RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList[num32].hidDev != null;
@@ -1872,6 +2042,8 @@ namespace RenraDex.LightSync
 								this.sync_cmd_send(RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList[num32], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
 							}
 						}
+#endif
+#if Pro96
 						for (int num33 = 0; num33 < RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList.Count; num33++)
 						{
 							bool flag65 = RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList[num33].hidDev != null;
@@ -1880,6 +2052,8 @@ namespace RenraDex.LightSync
 								this.sync_cmd_send(RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList[num33], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
 							}
 						}
+#endif
+#if GD64SE
 						for (int num34 = 0; num34 < RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList.Count; num34++)
 						{
 							bool flag66 = RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList[num34].hidDev != null;
@@ -1888,6 +2062,8 @@ namespace RenraDex.LightSync
 								this.sync_cmd_send(RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList[num34], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
 							}
 						}
+#endif
+#if Pro84
 						for (int num35 = 0; num35 < RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList.Count; num35++)
 						{
 							bool flag67 = RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList[num35].hidDev != null;
@@ -1896,6 +2072,8 @@ namespace RenraDex.LightSync
 								this.sync_cmd_send(RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList[num35], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
 							}
 						}
+#endif
+#if Pro21
 						for (int num36 = 0; num36 < RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList.Count; num36++)
 						{
 							bool flag68 = RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList[num36].hidDev != null;
@@ -1904,6 +2082,8 @@ namespace RenraDex.LightSync
 								this.sync_cmd_send(RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList[num36], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
 							}
 						}
+#endif
+#if SK61
 						for (int num37 = 0; num37 < RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList.Count; num37++)
 						{
 							bool flag69 = RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList[num37].hidDev != null;
@@ -1912,6 +2092,8 @@ namespace RenraDex.LightSync
 								this.sync_cmd_send(RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList[num37], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
 							}
 						}
+#endif
+#if SK98
 						for (int num38 = 0; num38 < RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList.Count; num38++)
 						{
 							bool flag70 = RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList[num38].hidDev != null;
@@ -1920,6 +2102,8 @@ namespace RenraDex.LightSync
 								this.sync_cmd_send(RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList[num38], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
 							}
 						}
+#endif
+#if FENVAVO_PRO
 						for (int num39 = 0; num39 < RenraDex.Keyboard.FENVAVO_PRO.NavigationViewModel.Instance.fastConnList.Count; num39++)
 						{
 							bool flag71 = RenraDex.Keyboard.FENVAVO_PRO.NavigationViewModel.Instance.fastConnList[num39].hidDev != null;
@@ -1928,6 +2112,8 @@ namespace RenraDex.LightSync
 								this.sync_cmd_send(RenraDex.Keyboard.FENVAVO_PRO.NavigationViewModel.Instance.fastConnList[num39], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
 							}
 						}
+#endif
+#if BraveRel_Max
 						for (int num40 = 0; num40 < RenraDex.Keyboard.BraveRel_Max.NavigationViewModel.Instance.fastConnList.Count; num40++)
 						{
 							bool flag72 = RenraDex.Keyboard.BraveRel_Max.NavigationViewModel.Instance.fastConnList[num40].hidDev != null;
@@ -1936,6 +2122,7 @@ namespace RenraDex.LightSync
 								this.sync_cmd_send(RenraDex.Keyboard.BraveRel_Max.NavigationViewModel.Instance.fastConnList[num40], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
 							}
 						}
+#endif
 						// The consumed slot is overwritten with 255, so a stale tick is not left
 						// behind for a later lap of the ring.
 						this.frameBuf.frame_tick[(int)sync_frame_read_addr] = byte.MaxValue;
