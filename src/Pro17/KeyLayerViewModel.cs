@@ -72,7 +72,7 @@ namespace RenraDex.Keyboard.Pro17
             set
             {
                 _appKeyString = value;
-                OnPropertyChanged(NameHelper.PropertyName(()=>DesContent));
+                RaisePropertyChanged(()=>DesContent);
             }
         }
         /// <summary>
@@ -89,7 +89,7 @@ namespace RenraDex.Keyboard.Pro17
             {
                 _layerKey.is_actived = Convert.ToByte(value);
                 //没有保存到设备
-                OnPropertyChanged(NameHelper.PropertyName(() => IsActiced));
+                RaisePropertyChanged(() => IsActiced);
             }
         }
         public override void LoadedCmd_Execute(Object parameter)
@@ -126,7 +126,7 @@ namespace RenraDex.Keyboard.Pro17
                     // Copies the slot picked on the full-key page, so pressing or clicking only
                     // edits _layerKey until Save.
                     _layerKey = NavigationViewModel.Instance.layer_key[FullKeyProgViewModel.Instance.cur_layer_key_index];
-                    OnPropertyChanged(NameHelper.PropertyName(() => IsActiced));
+                    RaisePropertyChanged(() => IsActiced);
                     byte index_col = _layerKey.col;
                     byte index_row = _layerKey.row;
                     // The stored row and column are physical indices; they are mapped to app
@@ -304,7 +304,7 @@ namespace RenraDex.Keyboard.Pro17
                     }
                 }
                 NavigationViewModel.Instance.layer_key[FullKeyProgViewModel.Instance.cur_layer_key_index] = _layerKey;
-                FullKeyProgViewModel.Instance.OnPropertyChanged(NameHelper.PropertyName(() => FullKeyProgViewModel.Instance.cur_layer_key_index));
+                FullKeyProgViewModel.Instance.RaisePropertyChanged(() => FullKeyProgViewModel.Instance.cur_layer_key_index);
                 // Packet layout: byte 0 is 0x08 and byte 1 is 12, followed by three bytes per slot
                 // (active flag, row, col) at offsets 2+i*4 to 4+i*4. For example, slot 3 uses
                 // bytes 14, 15 and 16.

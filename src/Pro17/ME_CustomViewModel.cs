@@ -6,7 +6,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using RenraDex.Helpers;
 using Microsoft.Win32;
-using static massAuraDrive.MacroOBJ.MacroFlag;
 
 namespace RenraDex.Keyboard.Pro17
 {
@@ -404,7 +403,7 @@ namespace RenraDex.Keyboard.Pro17
                                 tempMkiArr.delay[tempMkiArr.step] = delay;
                                 tempMkiArr.row[tempMkiArr.step] = vKey;
                                 tempMkiArr.col[tempMkiArr.step] = mapKey;
-                                tempMkiArr.status[tempMkiArr.step] = (byte)KeyPressOp.DOWN;
+                                tempMkiArr.status[tempMkiArr.step] = 1;
                                 tempMkiArr.step++;
                             }
                             else
@@ -449,7 +448,7 @@ namespace RenraDex.Keyboard.Pro17
                             tempMkiArr.delay[tempMkiArr.step] = delay;
                             tempMkiArr.row[tempMkiArr.step] = vKey;
                             tempMkiArr.col[tempMkiArr.step] = mapKey;
-                            tempMkiArr.status[tempMkiArr.step] = (byte)KeyPressOp.UP;
+                            tempMkiArr.status[tempMkiArr.step] = 0;
                             tempMkiArr.step++;
                         }
                         else
@@ -478,7 +477,7 @@ namespace RenraDex.Keyboard.Pro17
                             tempMkiArr.delay[tempMkiArr.step] = delay;
                             tempMkiArr.row[tempMkiArr.step] = (byte)row;
                             tempMkiArr.col[tempMkiArr.step] = (byte)col;
-                            tempMkiArr.status[tempMkiArr.step] = (byte)KeyPressOp.DOWN;
+                            tempMkiArr.status[tempMkiArr.step] = 1;
                             tempMkiArr.step++;
                         }
                         else
@@ -505,7 +504,7 @@ namespace RenraDex.Keyboard.Pro17
                         tempMkiArr.delay[tempMkiArr.step] = (uint)delay;
                         tempMkiArr.row[tempMkiArr.step] = (byte)row;
                         tempMkiArr.col[tempMkiArr.step] = (byte)col;
-                        tempMkiArr.status[tempMkiArr.step] = (byte)KeyPressOp.UP;
+                        tempMkiArr.status[tempMkiArr.step] = 0;
                         tempMkiArr.step++;
                     }
                     else
@@ -569,7 +568,7 @@ namespace RenraDex.Keyboard.Pro17
                     NavigationViewModel.Instance.mixEnter.key[MixEnterViewModel.Instance.curKeyColNum,
                         MixEnterViewModel.Instance.curKeyRowNum].locked = 0;
                     NavigationViewModel.Instance.mixEnter.key[MixEnterViewModel.Instance.curKeyColNum,
-                        MixEnterViewModel.Instance.curKeyRowNum].mode = (byte)(HardKeyBoard.KeyMode.CUSTOM);
+                        MixEnterViewModel.Instance.curKeyRowNum].mode = (byte)(ME_MODE_CMD.CUSTOM);
                     NavigationViewModel.Instance.mixEnter.key[MixEnterViewModel.Instance.curKeyColNum,
                         MixEnterViewModel.Instance.curKeyRowNum].custom = sss;
                     NavigationViewModel.Instance.mixEnter.key[MixEnterViewModel.Instance.curKeyColNum,
@@ -592,7 +591,7 @@ namespace RenraDex.Keyboard.Pro17
                     NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].
                         hidDev.sendBuf.data[NavigationViewModel.Instance.
                         fastConnList[NavigationViewModel.Instance.conn_index].
-                        hidDev.sendBuf.writeAddr, 1] = (byte)WriteKeyBoardParaOpCmd.MAP_KEY_STATUS;
+                        hidDev.sendBuf.writeAddr, 1] = (byte)MASTER_CMD.ME;
                     NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].
                         hidDev.sendBuf.data[NavigationViewModel.Instance.
                         fastConnList[NavigationViewModel.Instance.conn_index].
@@ -722,7 +721,7 @@ namespace RenraDex.Keyboard.Pro17
                         NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].
                             hidDev.sendBuf.data[NavigationViewModel.Instance.
                             fastConnList[NavigationViewModel.Instance.conn_index].
-                            hidDev.sendBuf.writeAddr, 1] = (byte)WriteKeyBoardParaOpCmd.STEP;
+                            hidDev.sendBuf.writeAddr, 1] = (byte)MASTER_CMD.ME_SEQ;
                         NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].
                             hidDev.sendBuf.data[NavigationViewModel.Instance.
                             fastConnList[NavigationViewModel.Instance.conn_index].

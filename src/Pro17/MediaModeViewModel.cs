@@ -46,7 +46,7 @@ namespace RenraDex.Keyboard.Pro17
             set
             {
                 _mediaKeyChecked = value;
-                OnPropertyChanged(NameHelper.PropertyName(() => MediaKey_Checked));
+                RaisePropertyChanged(() => MediaKey_Checked);
             }
         }
 
@@ -128,7 +128,7 @@ namespace RenraDex.Keyboard.Pro17
                                 break;
                         }
                     }
-                    OnPropertyChanged(NameHelper.PropertyName(() => MediaKey_Checked));
+                    RaisePropertyChanged(() => MediaKey_Checked);
                     IsEnabled = true;
                     break;
                 case (MediaModePageCmd.SAVE):
@@ -222,7 +222,7 @@ namespace RenraDex.Keyboard.Pro17
                 MainWindowViewModel.Instance.EnabledLevel--;
                 FullKeyProgViewModel.Instance.Key_ProgReset(FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol);
                 FullKeyProgViewModel.Instance.Key_ModReset(FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol);
-                NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].mode = (byte)KeyMode.MEDIA;
+                NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].mode = 2;
                 NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].media = _mediaKey;
 
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 0x08;

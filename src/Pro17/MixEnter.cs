@@ -2,6 +2,21 @@ using System;
 
 namespace RenraDex.Keyboard.Pro17
 {
+    /// <summary>
+    /// One MixEnter cell, the class form of ME_KeyStruct.
+    /// </summary>
+    [Serializable]
+    public class ME_Key
+    {
+        public byte locked;
+        public byte mode;
+        public byte isCustomRGB;
+        public byte r;
+        public byte g;
+        public byte b;
+        public ME_Custom custom;
+    }
+
     [Serializable]
     public class MixEnter
     {

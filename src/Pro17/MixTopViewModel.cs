@@ -1,4 +1,3 @@
-using RenraDex.Setup;
 using RenraDex.UserControl;
 using Helpers;
 using System;
@@ -626,11 +625,11 @@ namespace RenraDex.Keyboard.Pro17
                 NavigationViewModel.Instance.mixTop.led[ledCol, ledRow].mode = CurLedMode;
 
                 // Each queued report fills one row of sendBuf.data at writeAddr. Bytes 0 and 1
-                // both carry the report id, bytes 2 and 3 give column and row, and byte 4 gives
+                // are the command channel and MASTER_CMD.MT, bytes 2 and 3 give column and row, and byte 4 gives
                 // the region. Byte 5 is 0xff on reset and otherwise 0 or 1 for on or off. Byte 6
                 // is the mode, and bytes 7 to 9 are R, G and B.
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = (byte)Report_ID.KB_MIX_TOP;
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = (byte)Report_ID.KB_MIX_TOP;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = (byte)HEAD_CMD.MASTER_PROC;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = (byte)MASTER_CMD.MT;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = ledCol;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 3] = ledRow;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 4] = MixTopRegion;

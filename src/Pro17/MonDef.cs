@@ -763,4 +763,83 @@ namespace RenraDex.Keyboard.Pro17
         public ushort speed1;
     }
 
+    /// <summary>
+    /// Bytes 6..11 of a Prog key row (KEY_PROG_INDEX.KEY_STEP..KEY_ROLL_DELAY).
+    /// </summary>
+    public struct ProgKeyStruct
+    {
+        public ushort step;
+        public byte isRoll;
+        public byte nullA;
+        public ushort rollDelay;
+    }
+
+    /// <summary>
+    /// Bytes 6..9 of a Media key row (KEY_PROG_INDEX.MEIDA_*).
+    /// </summary>
+    public struct MediaKeyStruct
+    {
+        public byte index;
+        public byte data;
+        public byte is_up_clear;
+        public byte nullA;
+    }
+
+    /// <summary>
+    /// ME_INDEX.IS_ROLL..STEP of a custom MixEnter key, laid out as ME_Custom's fixed fields.
+    /// </summary>
+    public struct ME_CustomStruct
+    {
+        public byte isMulti;
+        public byte isRoll;
+        public ushort step;
+        public uint rollDelay;
+    }
+
+    /// <summary>
+    /// The ME_INIT reply: crc, allStep, the entire-board settings, then the keys at ME_OFFSET.
+    /// </summary>
+    public struct MixEnterStruct
+    {
+        public uint crcValue;
+        public ushort allStep;
+        public byte entireMode, entireCustomRGB, entireR, entireG, entireB;
+        public ME_KeyStruct[,] key;
+    }
+
+    /// <summary>
+    /// The region a MixTop edit applies to (MT_INDEX.REGION): the picked light, its row, or all.
+    /// </summary>
+    public enum KB_MIXTOP_REGION
+    {
+        SINGLE = 1,
+        ROW = 2,
+        ALL = 3,
+    }
+
+    /// <summary>
+    /// Media key codes (MediaKey.data) for index 1, in the order of MediaKey_Checked 0..8.
+    /// </summary>
+    public enum MediaKeyState
+    {
+        PLAY_STOP = 0x00,
+        PAUSE = 0x02,
+        NEXT = 0x04,
+        PREV = 0x01,
+        VOL_ADD = 0x08,
+        VOL_SUB = 0x10,
+        MEDIA = 0x20,
+        EMAIL = 0x40,
+        CALC = 0x80,
+    }
+
+    /// <summary>
+    /// Media key codes (MediaKey.data) for index 2, in the order of MediaKey_Checked 9..11.
+    /// </summary>
+    public enum MediaKeyVKState
+    {
+        LAUNCH_APP1 = 0x02,
+        LAUNCH_APP2 = 0x08,
+        LAUNCH_MAIL = 0x04,
+    }
 }

@@ -612,7 +612,9 @@ namespace RenraDex.Keyboard.Pro17
             //SyncDeviceViewModel同步设备页面移除或退出总连接列表
             if (i != -1)
             {
+#if LightSync
                 LightSync.SyncDeviceViewModel.Instance.SyncList_Remove(fastConnList[i].dev_path);
+#endif
                 CommonMusic.Instance.DisConnect(fastConnList[i]);
                 fastConnList.RemoveAt(i);
             }

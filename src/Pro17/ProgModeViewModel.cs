@@ -270,7 +270,7 @@ namespace RenraDex.Keyboard.Pro17
                 this.hook.clickMouseFIFO.data[(int)this.hook.clickMouseFIFO.writeAddr].delay = this.hook.progTim.GetDelay();
                 this.hook.clickMouseFIFO.data[(int)this.hook.clickMouseFIFO.writeAddr].state = value;
                 this.hook.clickMouseFIFO.data[(int)this.hook.clickMouseFIFO.writeAddr].row = value2;
-                this.hook.clickMouseFIFO.writeAddr += 1u;
+                this.hook.clickMouseFIFO.writeAddr += 1;
                 // The write index must wrap at MAX_PROG_STEP, the same size the reader uses.
                 this.hook.clickMouseFIFO.writeAddr %= this.hook.MAX_PROG_STEP;
             }
@@ -401,7 +401,7 @@ namespace RenraDex.Keyboard.Pro17
                                 recordProg.keyRow[(int)recordProg.step] = row;
                                 recordProg.keyCol[(int)recordProg.step] = col;
                                 recordProg.status[(int)recordProg.step] = 1;
-                                recordProg.step += 1u;
+                                recordProg.step += 1;
                             }
                             else
                             {
@@ -454,7 +454,7 @@ namespace RenraDex.Keyboard.Pro17
                                 recordProg.keyRow[(int)recordProg.step] = row;
                                 recordProg.keyCol[(int)recordProg.step] = col;
                                 recordProg.status[(int)recordProg.step] = 0;
-                                recordProg.step += 1u;
+                                recordProg.step += 1;
                             }
                             else
                             {
@@ -487,7 +487,7 @@ namespace RenraDex.Keyboard.Pro17
                             recordProg.keyRow[(int)recordProg.step] = row;
                             recordProg.keyCol[(int)recordProg.step] = col;
                             recordProg.status[(int)recordProg.step] = 1;
-                            recordProg.step += 1u;
+                            recordProg.step += 1;
                         }
                         else
                         {
@@ -507,7 +507,7 @@ namespace RenraDex.Keyboard.Pro17
                         recordProg.keyRow[(int)recordProg.step] = row;
                         recordProg.keyCol[(int)recordProg.step] = col;
                         recordProg.status[(int)recordProg.step] = 0;
-                        recordProg.step += 1u;
+                        recordProg.step += 1;
                     }
                     else
                     {
@@ -529,7 +529,7 @@ namespace RenraDex.Keyboard.Pro17
                 this.recordProg.type[(int)this.recordProg.step] = 1;
                 this.recordProg.mouseButton[(int)this.recordProg.step] = (byte)button;
                 this.recordProg.status[(int)this.recordProg.step] = (byte)state;
-                this.recordProg.step += 1u;
+                this.recordProg.step += 1;
             }
             else
             {
@@ -662,9 +662,9 @@ namespace RenraDex.Keyboard.Pro17
                             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[(int)NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 10] = (byte)progKey.rollDelay;
                             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[(int)NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 11] = (byte)(progKey.rollDelay >> 8);
                         }
-                        NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr += 1u;
+                        NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr += 1;
                         // The ring index must wrap at 512, the size of sendBuf.
-                        NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr %= 512u;
+                        NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr %= 512;
                         uint num2;
                         uint num3;
                         // With a divisor of 1, the remainder is always 0. So num2 equals step and
@@ -728,8 +728,8 @@ namespace RenraDex.Keyboard.Pro17
                                 }
                                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[(int)NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 19 + (int)num8] = progKey.status[(int)num7];
                             }
-                            NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr += 1u;
-                            NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr %= 512u;
+                            NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr += 1;
+                            NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr %= 512;
                         }
                         // Runs only after a successful send, so the key view shows the new
                         // program.
