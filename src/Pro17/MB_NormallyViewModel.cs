@@ -61,11 +61,11 @@ namespace RenraDex.Keyboard.Pro17
         }
 
         /// <summary>
-        /// On load the page starts closed, so no reports are queued until OPEN is sent.
+        /// Runs OPEN on load, which selects this mode and queues its row.
         /// </summary>
         public override void LoadedCmd_Execute(object parameter)
         {
-            PageCmd.Execute("CLOSE");
+            PageCmd.Execute("OPEN");
         }
 
         public override bool PageCmd_CanExecute(object parameter)

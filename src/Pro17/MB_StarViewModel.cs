@@ -53,11 +53,11 @@ namespace RenraDex.Keyboard.Pro17
         }
 
         /// <summary>
-        /// The page starts closed on load; reports begin only after OPEN.
+        /// Runs OPEN on load, which selects this mode and queues its row.
         /// </summary>
         public override void LoadedCmd_Execute(object parameter)
         {
-            PageCmd.Execute("CLOSE");
+            PageCmd.Execute("OPEN");
         }
 
         public override bool PageCmd_CanExecute(object parameter)
