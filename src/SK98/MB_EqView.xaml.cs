@@ -1,8 +1,6 @@
-using RenraDex.Ioc;
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using RenraDex.Type;
 
 namespace RenraDex.Keyboard.SK98
 {
@@ -28,7 +26,7 @@ namespace RenraDex.Keyboard.SK98
         {
             // Raised when this page's sbExit storyboard completes, so switching the host to the
             // empty page waits until the exit animation ends.
-            MixButtomViewModel.Instance.PageCmd.Execute(EnumPage.PageNone);
+            MixButtomViewModel.Instance.PageCmd.Execute(MixButtomPageCmd.SUB_CLOSE_OVER.ToString());
         }
     }
 }

@@ -1,8 +1,6 @@
-using RenraDex.Ioc;
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using RenraDex.Type;
 using System.Windows.Data;
 
 namespace RenraDex.Keyboard.SK98
@@ -41,7 +39,7 @@ namespace RenraDex.Keyboard.SK98
             // Raised when sbExit finishes. The colour panel's TwoWay binding has already written
             // each pick to MB_NormallyViewModel.SelectBrush as it changed, so moving to the empty
             // page keeps the chosen brush.
-            MixButtomViewModel.Instance.PageCmd.Execute(EnumPage.PageNone);
+            MixButtomViewModel.Instance.PageCmd.Execute(MixButtomPageCmd.SUB_CLOSE_OVER.ToString());
         }
     }
 }

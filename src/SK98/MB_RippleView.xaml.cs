@@ -1,8 +1,6 @@
-using RenraDex.Ioc;
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using RenraDex.Type;
 
 namespace RenraDex.Keyboard.SK98
 {
@@ -28,7 +26,7 @@ namespace RenraDex.Keyboard.SK98
         {
             // Runs only on sbExit's Completed event, so the host moves to PageNone after the exit
             // animation finishes rather than when it starts.
-            MixButtomViewModel.Instance.PageCmd.Execute(EnumPage.PageNone);
+            MixButtomViewModel.Instance.PageCmd.Execute(MixButtomPageCmd.SUB_CLOSE_OVER.ToString());
         }
     }
 }

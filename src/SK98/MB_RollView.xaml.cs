@@ -1,8 +1,6 @@
-using RenraDex.Ioc;
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using RenraDex.Type;
 
 namespace RenraDex.Keyboard.SK98
 {
@@ -28,7 +26,7 @@ namespace RenraDex.Keyboard.SK98
         {
             // Wired to sbExit in the XAML, so the request for the empty page goes out only once
             // the exit animation has completed.
-            MixButtomViewModel.Instance.PageCmd.Execute(EnumPage.PageNone);
+            MixButtomViewModel.Instance.PageCmd.Execute(MixButtomPageCmd.SUB_CLOSE_OVER.ToString());
         }
     }
 }

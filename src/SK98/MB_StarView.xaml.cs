@@ -1,8 +1,6 @@
-using RenraDex.Ioc;
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using RenraDex.Type;
 
 namespace RenraDex.Keyboard.SK98
 {
@@ -25,7 +23,7 @@ namespace RenraDex.Keyboard.SK98
         {
             // Raised when sbExit completes, so the host switches to the empty page only after the
             // exit animation ends.
-            MixButtomViewModel.Instance.PageCmd.Execute(EnumPage.PageNone);
+            MixButtomViewModel.Instance.PageCmd.Execute(MixButtomPageCmd.SUB_CLOSE_OVER.ToString());
         }
     }
 }

@@ -1,8 +1,6 @@
-using RenraDex.Ioc;
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using RenraDex.Type;
 
 namespace RenraDex.Keyboard.SK98
 {
@@ -28,7 +26,7 @@ namespace RenraDex.Keyboard.SK98
         {
             // Unlike the MB_ pages, this page reports to MixCircleViewModel, so its exit clears
             // that view model's page, not MixButtomViewModel's.
-            MixCircleViewModel.Instance.PageCmd.Execute(EnumPage.PageNone);
+            MixCircleViewModel.Instance.PageCmd.Execute(MixCirclePageCmd.SUB_CLOSE_OVER.ToString());
         }
     }
 }

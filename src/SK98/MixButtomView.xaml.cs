@@ -32,7 +32,7 @@ namespace RenraDex.Keyboard.SK98
             btnMB_Eq.SetBinding(UserControl.ImageButton.IsActivedProperty, new Binding()
             {
                 Source = NavigationViewModel.Instance,
-                Path = new PropertyPath($"Mode"),
+                Path = new PropertyPath($"MB_Mode"),
                 Mode = BindingMode.OneWay,
                 UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged,
                 Converter = new MB_EqSpecModeConverter(),
@@ -44,7 +44,7 @@ namespace RenraDex.Keyboard.SK98
             btnMB_Breath.SetBinding(UserControl.ImageButton.IsActivedProperty, new Binding()
             {
                 Source = NavigationViewModel.Instance,
-                Path = new PropertyPath($"Mode"),
+                Path = new PropertyPath($"MB_Mode"),
                 Mode = BindingMode.OneWay,
                 UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged,
                 Converter = new MB_BreathModeConverter(),
@@ -55,7 +55,7 @@ namespace RenraDex.Keyboard.SK98
             btnMB_Stream.SetBinding(UserControl.ImageButton.IsActivedProperty, new Binding()
             {
                 Source = NavigationViewModel.Instance,
-                Path = new PropertyPath($"Mode"),
+                Path = new PropertyPath($"MB_Mode"),
                 Mode = BindingMode.OneWay,
                 UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged,
                 Converter = new MB_StreamModeConverter()
@@ -64,7 +64,7 @@ namespace RenraDex.Keyboard.SK98
             btnMB_Star.SetBinding(UserControl.ImageButton.IsActivedProperty, new Binding()
             {
                 Source = NavigationViewModel.Instance,
-                Path = new PropertyPath($"Mode"),
+                Path = new PropertyPath($"MB_Mode"),
                 Mode = BindingMode.OneWay,
                 UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged,
                 Converter = new MB_StarModeConverter()
@@ -73,7 +73,7 @@ namespace RenraDex.Keyboard.SK98
             btnMB_Gradient.SetBinding(UserControl.ImageButton.IsActivedProperty, new Binding()
             {
                 Source = NavigationViewModel.Instance,
-                Path = new PropertyPath($"Mode"),
+                Path = new PropertyPath($"MB_Mode"),
                 Mode = BindingMode.OneWay,
                 UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged,
                 Converter = new MB_GradientModeConverter()
@@ -82,7 +82,7 @@ namespace RenraDex.Keyboard.SK98
             btnMB_Normally.SetBinding(UserControl.ImageButton.IsActivedProperty, new Binding()
             {
                 Source = NavigationViewModel.Instance,
-                Path = new PropertyPath($"Mode"),
+                Path = new PropertyPath($"MB_Mode"),
                 Mode = BindingMode.OneWay,
                 UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged,
                 Converter = new MB_NormallyModeConverter()
@@ -91,7 +91,7 @@ namespace RenraDex.Keyboard.SK98
             btnMB_Roll.SetBinding(UserControl.ImageButton.IsActivedProperty, new Binding()
             {
                 Source = NavigationViewModel.Instance,
-                Path = new PropertyPath($"Mode"),
+                Path = new PropertyPath($"MB_Mode"),
                 Mode = BindingMode.OneWay,
                 UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged,
                 Converter = new MB_RollModeConverter()
@@ -100,7 +100,7 @@ namespace RenraDex.Keyboard.SK98
             btnMB_Ripple.SetBinding(UserControl.ImageButton.IsActivedProperty, new Binding()
             {
                 Source = NavigationViewModel.Instance,
-                Path = new PropertyPath($"Mode"),
+                Path = new PropertyPath($"MB_Mode"),
                 Mode = BindingMode.OneWay,
                 UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged,
                 Converter = new MB_RippleModeConverter()
@@ -111,7 +111,7 @@ namespace RenraDex.Keyboard.SK98
             btnMB_Wind.SetBinding(UserControl.ImageButton.IsActivedProperty, new Binding()
             {
                 Source = NavigationViewModel.Instance,
-                Path = new PropertyPath($"Mode"),
+                Path = new PropertyPath($"MB_Mode"),
                 Mode = BindingMode.OneWay,
                 UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged,
                 Converter = new MB_WindModeConverter()

@@ -104,6 +104,21 @@ namespace RenraDex.Keyboard.SK98
 		}
 	}
 
+    /// <summary>
+    /// One MixEnter cell, the class form of ME_KeyStruct.
+    /// </summary>
+    [Serializable]
+    public class ME_Key
+    {
+        public byte locked;
+        public byte mode;
+        public byte isCustomRGB;
+        public byte r;
+        public byte g;
+        public byte b;
+        public ME_Custom custom;
+    }
+
 	[Serializable]
 	public class MixEnter
 	{

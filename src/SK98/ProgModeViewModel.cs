@@ -3,7 +3,6 @@ using System.Collections.ObjectModel;
 using System.Threading;
 using System.Windows;
 using RenraDex.Helpers;
-using RenraDex.Interface;
 using RenraDex.UserControl;
 
 namespace RenraDex.Keyboard.SK98

@@ -86,4 +86,87 @@ namespace RenraDex.Keyboard.SK98
     public enum FKP_OFFSET {
         INIT_STRUCT_OFFSET      = 8,            /* 结构体开始偏移量 */
     }
+
+    /// <summary>
+    /// Bytes 6..11 of a Prog key row (KEY_PROG_INDEX.KEY_STEP..KEY_ROLL_DELAY).
+    /// </summary>
+    public struct ProgKeyStruct
+    {
+        public UInt16 step;
+        public byte isRoll;
+        public byte nullA;
+        public UInt16 rollDelay;
+    }
+
+    /// <summary>
+    /// Bytes 6..9 of a Media key row (KEY_PROG_INDEX.MEIDA_*).
+    /// </summary>
+    public struct MediaKeyStruct
+    {
+        public byte index;
+        public byte data;
+        public byte is_up_clear;
+        public byte nullA;
+    }
+
+    /// <summary>
+    /// The fixed fields of a custom MixEnter key (ME_Custom), closing ME_KeyStruct.
+    /// </summary>
+    public struct ME_CustomStruct
+    {
+        public byte isMulti;
+        public byte isRoll;
+        public UInt16 step;
+        public UInt32 rollDelay;
+    }
+
+    /// <summary>
+    /// ModKey.type: the key is remapped to a key or to a mouse action.
+    /// </summary>
+    public enum ModType
+    {
+        KEY = 0,
+        MOUSE = 1,
+    }
+
+    /// <summary>
+    /// ModKey.mode (KEY_PROG_INDEX.MODE): the key's own, remapped, or repeating every interval.
+    /// </summary>
+    public enum PROG_MODE
+    {
+        ORIGIN = 0,
+        COMBINE = 1,
+        HOT = 2,
+    }
+
+    /// <summary>
+    /// ModKey.mouseButton, bit flags that also index KeyList.mouseStr.
+    /// </summary>
+    public enum MOUSE_KEY_TYPE
+    {
+        NONE = 0,
+        LEFT = 1,
+        RIGHT = 2,
+        MIDDLE = 4,
+    }
+
+    /// <summary>
+    /// ModKey.mouseWheel, read as sbyte: one step up or down.
+    /// </summary>
+    public enum MOUSE_WHEEL
+    {
+        UP = 0x01,
+        DOWN = 0xFF,
+    }
+
+    /// <summary>
+    /// ModKey.mouseX / mouseY, read as Int16: eight units towards the side named.
+    /// </summary>
+    public enum MOUSE_MOVE
+    {
+        UP = 0xFFF8,
+        DOWN = 0x08,
+        LEFT = 0xFFF8,
+        RIGHT = 0x08,
+    }
 }

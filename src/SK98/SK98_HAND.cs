@@ -1058,27 +1058,6 @@ namespace RenraDex.Keyboard.SK98
         MASTER_PROC = 8,//主程序
     }
     #endregion
-    #region FAST_CONN_CMD_INDEX
-    /// <summary>
-    /// FC_EQ_STREAM_SPEED takes bytes 5-6 in name only, because FC_EQ_SPEC_SPEED is set back to 5;
-    /// in U87 they are 5 and 7.
-    /// </summary>
-    public enum FAST_CONN_CMD_INDEX
-    {
-        FC_DEV_MODE = 2,
-        FC_MB_ACTIVE,
-        FC_MB_MODE,
-        FC_EQ_STREAM_SPEED,
-        FC_EQ_SPEC_SPEED = 5,
-        FC_EQ_SPEC_COUNT = 7,
-        FC_EQ_MAIN_GAIN,
-        FC_EQ_SPEC_GAIN,
-        /// <summary>
-        /// FC_ROM_VERSION is at byte 17, so the spec gain bytes run from 9 up to 16.
-        /// </summary>
-        FC_ROM_VERSION = 17,
-    };
-    #endregion
     #endregion
     #endregion
 }
