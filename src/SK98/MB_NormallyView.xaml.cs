@@ -17,13 +17,16 @@ namespace RenraDex.Keyboard.SK98
         {
             // 实体化
             InitializeComponent();
+            DataContext = MB_NormallyViewModel.Instance;
+            Loaded += (s, e) => MB_NormallyViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MB_NormallyViewModel.Instance.UnloadedCmd.Execute(null);
 
             // 绑定
             cpNormally.SetBinding(ColorControl.ColorControlPanel.SelectBrushProperty,
                 new Binding()
                 {
                     Source = MB_NormallyViewModel.Instance,
-                    Path = new PropertyPath($"SelectBrush"),
+                    Path = new PropertyPath($"NormallyColor"),
                     Mode = BindingMode.TwoWay,
                     UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged,
                 });

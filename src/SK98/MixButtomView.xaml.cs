@@ -18,6 +18,9 @@ namespace RenraDex.Keyboard.SK98
         {
             // 实体化
             InitializeComponent();
+            DataContext = MixButtomViewModel.Instance;
+            Loaded += (s, e) => MixButtomViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MixButtomViewModel.Instance.UnloadedCmd.Execute(null);
 
             // 亮度条绑定
             sldBright.SetBinding(Slider.ValueProperty, new Binding()

@@ -82,41 +82,41 @@ namespace RenraDex.Keyboard.SK98
                 // Each page case sets a relative pack URI and locks navigation until the page is
                 // closed. The URI text must stay identical to the matching SUB_CLOSE case below.
                 case MixButtomPageCmd.MB_EQ:
-                    CurPage = new Uri("/Keyboard.SK98;component/UserControls/MB_EQPage.xaml", UriKind.Relative);
+                    CurPage = new Uri("/Keyboard/SK98/MB_EqView.xaml", UriKind.Relative);
                     IsNaviEnabled = false;
                     break;
 
                 case MixButtomPageCmd.MB_BREATH:
-                    CurPage = new Uri("/Keyboard.SK98;component/UserControls/MB_BreathPage.xaml", UriKind.Relative);
+                    CurPage = new Uri("/Keyboard/SK98/MB_BreathView.xaml", UriKind.Relative);
                     IsNaviEnabled = false;
                     break;
                 case MixButtomPageCmd.MB_NORMALLY:
-                    CurPage = new Uri("/Keyboard.SK98;component/UserControls/MB_NormallyPage.xaml", UriKind.Relative);
+                    CurPage = new Uri("/Keyboard/SK98/MB_NormallyView.xaml", UriKind.Relative);
                     IsNaviEnabled = false;
                     break;
 
                 case MixButtomPageCmd.MB_ROLL:
-                    CurPage = new Uri("/Keyboard.SK98;component/UserControls/MB_RollPage.xaml", UriKind.Relative);
+                    CurPage = new Uri("/Keyboard/SK98/MB_RollView.xaml", UriKind.Relative);
                     IsNaviEnabled = false;
                     break;
                 case MixButtomPageCmd.MB_RIPPLE:
-                    CurPage = new Uri("/Keyboard.SK98;component/UserControls/MB_RipplePage.xaml", UriKind.Relative);
+                    CurPage = new Uri("/Keyboard/SK98/MB_RippleView.xaml", UriKind.Relative);
                     IsNaviEnabled = false;
                     break;
                 case MixButtomPageCmd.MB_GRADIENT:
-                    CurPage = new Uri("/Keyboard.SK98;component/UserControls/MB_GradientPage.xaml", UriKind.Relative);
+                    CurPage = new Uri("/Keyboard/SK98/MB_GradientView.xaml", UriKind.Relative);
                     IsNaviEnabled = false;
                     break;
                 case MixButtomPageCmd.MB_STREAM:
-                    CurPage = new Uri("/Keyboard.SK98;component/UserControls/MB_StreamPage.xaml", UriKind.Relative);
+                    CurPage = new Uri("/Keyboard/SK98/MB_StreamView.xaml", UriKind.Relative);
                     IsNaviEnabled = false;
                     break;
                 case MixButtomPageCmd.MB_WIND:
-                    CurPage = new Uri("/Keyboard.SK98;component/UserControls/MB_WindPage.xaml", UriKind.Relative);
+                    CurPage = new Uri("/Keyboard/SK98/MB_WindView.xaml", UriKind.Relative);
                     IsNaviEnabled = false;
                     break;
                 case MixButtomPageCmd.MB_STAR:
-                    CurPage = new Uri("/Keyboard.SK98;component/UserControls/MB_StarPage.xaml", UriKind.Relative);
+                    CurPage = new Uri("/Keyboard/SK98/MB_StarView.xaml", UriKind.Relative);
                     IsNaviEnabled = false;
                     break;
 
@@ -130,31 +130,31 @@ namespace RenraDex.Keyboard.SK98
                         // opening, no CLOSE is sent, but navigation is still unlocked.
                         switch (CurPage.ToString())
                         {
-                            case "/Keyboard.SK98;component/UserControls/MB_EQPage.xaml":
+                            case "/Keyboard/SK98/MB_EqView.xaml":
                                 MB_EqViewModel.Instance.PageCmd.Execute("CLOSE");
                                 break;
-                            case "/Keyboard.SK98;component/UserControls/MB_BreathPage.xaml":
+                            case "/Keyboard/SK98/MB_BreathView.xaml":
                                 MB_BreathViewModel.Instance.PageCmd.Execute("CLOSE");
                                 break;
-                            case "/Keyboard.SK98;component/UserControls/MB_GradientPage.xaml":
+                            case "/Keyboard/SK98/MB_GradientView.xaml":
                                 MB_GradientViewModel.Instance.PageCmd.Execute("CLOSE");
                                 break;
-                            case "/Keyboard.SK98;component/UserControls/MB_NormallyPage.xaml":
+                            case "/Keyboard/SK98/MB_NormallyView.xaml":
                                 MB_NormallyViewModel.Instance.PageCmd.Execute("CLOSE");
                                 break;
-                            case "/Keyboard.SK98;component/UserControls/MB_StreamPage.xaml":
+                            case "/Keyboard/SK98/MB_StreamView.xaml":
                                 MB_StreamViewModel.Instance.PageCmd.Execute("CLOSE");
                                 break;
-                            case "/Keyboard.SK98;component/UserControls/MB_WindPage.xaml":
+                            case "/Keyboard/SK98/MB_WindView.xaml":
                                 MB_WindViewModel.Instance.PageCmd.Execute("CLOSE");
                                 break;
-                            case "/Keyboard.SK98;component/UserControls/MB_StarPage.xaml":
+                            case "/Keyboard/SK98/MB_StarView.xaml":
                                 MB_StarViewModel.Instance.PageCmd.Execute("CLOSE");
                                 break;
-                            case "/Keyboard.SK98;component/UserControls/MB_RollPage.xaml":
+                            case "/Keyboard/SK98/MB_RollView.xaml":
                                 MB_RollViewModel.Instance.PageCmd.Execute("CLOSE");
                                 break;
-                            case "/Keyboard.SK98;component/UserControls/MB_RipplePage.xaml":
+                            case "/Keyboard/SK98/MB_RippleView.xaml":
                                 MB_RippleViewModel.Instance.PageCmd.Execute("CLOSE");
                                 break;                            
                         }

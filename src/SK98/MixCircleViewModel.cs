@@ -86,7 +86,7 @@ namespace RenraDex.Keyboard.SK98
 
             case MixCirclePageCmd.MC_APM_GRADIENT:
                 NavigationViewModel.Instance.MC_Sync = false;
-                CurPage = new Uri("View/SK98/LightingEffects/MixCircle/ApmGradient/Control.xaml", UriKind.Relative);
+                CurPage = new Uri("MC_ApmGradientView.xaml", UriKind.Relative);
                 IsNaviEnabled = false;
                 break;
 
@@ -127,7 +127,7 @@ namespace RenraDex.Keyboard.SK98
                     case "View/SK98/LightingEffects/MixCircle/Breath/Control.xaml":
                         MC_BreathViewModel.Instance.PageCmd.Execute("SubClose");
                         break;
-                    case "View/SK98/LightingEffects/MixCircle/ApmGradient/Control.xaml":
+                    case "MC_ApmGradientView.xaml":
                         MC_ApmGradientViewModel.Instance.PageCmd.Execute("SubClose");
                         break;
                     case "View/SK98/LightingEffects/MixCircle/Normally/Control.xaml":

@@ -334,7 +334,7 @@ namespace RenraDex.Keyboard.SK98
                     break;
                 case NaviPageCMD.MIX_ENTER:
                     MixEnterViewModel.Instance.CurPage = null;
-                    base.CurPage = new Uri("/SK98_MixEnter.xaml", UriKind.Relative);
+                    base.CurPage = new Uri("MixEnter.xaml", UriKind.Relative);
                     break;
                 case NaviPageCMD.MIX_CIRCLE:
                     MixCircleViewModel.Instance.CurPage = null;
