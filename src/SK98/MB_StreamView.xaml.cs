@@ -1,8 +1,6 @@
-using RenraDex.Ioc;
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using RenraDex.Type;
 
 namespace RenraDex.Keyboard.SK98
 {
@@ -17,6 +15,9 @@ namespace RenraDex.Keyboard.SK98
         public MB_StreamView()
         {
             InitializeComponent();
+            DataContext = MB_StreamViewModel.Instance;
+            Loaded += (s, e) => MB_StreamViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MB_StreamViewModel.Instance.UnloadedCmd.Execute(null);
         }
 
         /// <summary>
@@ -28,7 +29,7 @@ namespace RenraDex.Keyboard.SK98
         {
             // Runs on sbExit's Completed event, so MixButtomViewModel is asked for PageNone only
             // once the exit animation has finished playing.
-            MixButtomViewModel.Instance.PageCmd.Execute(EnumPage.PageNone);
+            MixButtomViewModel.Instance.PageCmd.Execute(MixButtomPageCmd.SUB_CLOSE_OVER.ToString());
         }
     }
 }
