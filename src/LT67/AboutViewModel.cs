@@ -177,15 +177,15 @@ namespace RenraDex.Keyboard.LT67
         }
 
         /// <summary>
-        /// Queues one PAGE_ABOUT_CRL row carrying the current channel into the send ring. Nothing
+        /// Queues one G24_SET row carrying the current channel into the send ring. Nothing
         /// is queued while conn_index is -1, meaning no device is connected.
         /// </summary>
         public override void PageThread_Proc()
         {
             if (NavigationViewModel.Instance.conn_index != -1) 
             {
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = (byte)HidReportID.USAGE_SPECIAL;
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = (byte)PageCMD.PAGE_ABOUT_CRL; 
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = (byte)HEAD_CMD.MASTER_PROC;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = (byte)MASTER_CMD.G24_SET; 
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = G24_Channel;
                 // sendBuf.data is a ring of 512 rows. Fill the row at writeAddr first, then
                 // advance and wrap, e.g. 511 -> 512 -> 0. Advancing before filling would publish
@@ -196,7 +196,7 @@ namespace RenraDex.Keyboard.LT67
         }
 
         /// <summary>
-        /// Queues a PAGE_ABOUT_RADIO request about every 1.5 s while the page is open. The loop
+        /// Queues a BAT request about every 1.5 s while the page is open. The loop
         /// never exits; it parks at WaitOne after the page unloads.
         /// </summary>
         private void _BatThread()
@@ -206,8 +206,8 @@ namespace RenraDex.Keyboard.LT67
                 _BatLevelProcess.WaitOne();
                 if (NavigationViewModel.Instance.conn_index != -1) 
                 {
-                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = (byte)HidReportID.USAGE_SPECIAL;
-                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = (byte)PageCMD.PAGE_ABOUT_RADIO; 
+                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = (byte)HEAD_CMD.MASTER_PROC;
+                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = (byte)MASTER_CMD.BAT; 
                     NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr++;
                     NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr %= 512;
                 }

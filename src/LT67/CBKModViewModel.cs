@@ -1,3 +1,4 @@
+using RenraDex.Keyboard.Class;
 using System;
 using RenraDex.Helpers;
 using System.Threading;

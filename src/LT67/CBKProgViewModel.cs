@@ -1,3 +1,4 @@
+using RenraDex.Keyboard.Class;
 using RenraDex.Helpers;
 using RenraDex.UserControl;
 

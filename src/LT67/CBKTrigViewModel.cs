@@ -1,3 +1,5 @@
+using RenraDex.Keyboard.Class;
+using RenraDex.Keyboard.Views;
 using System;
 using System.Collections.ObjectModel;
 using System.Threading;
@@ -477,7 +479,7 @@ namespace RenraDex.Keyboard.LT67
                     // index is advanced here.
                     if (hook.hookFIFO.readAddr != hook.hookFIFO.writeAddr)
                     {
-                        if (hook.hookFIFO.data[hook.hookFIFO.readAddr].type == UDP_TYPE.WIN_KEYBOARD)
+                        if (hook.hookFIFO.data[hook.hookFIFO.readAddr].type == (byte)Hook.TYPE.KB_TYPE)
                         {
                             // The entry's hwnd field is passed through as the virtual-key code
                             // argument.

@@ -1,3 +1,4 @@
+using RenraDex.Keyboard.Class;
 using System;
 using System.ComponentModel;
 using System.Windows;

@@ -103,7 +103,7 @@ namespace RenraDex.Keyboard.LT67
         {
             get
             {
-                if (RenraDex.NavigationViewModel.Instance.FnAltSwap)
+                if (NavigationViewModel.Instance.FnAltSwap)
                 {
                     return this.leftKeyMargin;
                 }
@@ -115,7 +115,7 @@ namespace RenraDex.Keyboard.LT67
         {
             get
             {
-                if (RenraDex.NavigationViewModel.Instance.FnAltSwap)
+                if (NavigationViewModel.Instance.FnAltSwap)
                 {
                     return this.rightKeyMargin;
                 }
@@ -281,9 +281,9 @@ namespace RenraDex.Keyboard.LT67
 
         public override void PageCmd_Execute(object parameter)
         {
-            switch ((RenraDex.ComboKeyProgPageCmd)System.Enum.Parse(typeof(RenraDex.ComboKeyProgPageCmd), (string)parameter, true))
+            switch ((ComboKeyProgPageCmd)System.Enum.Parse(typeof(ComboKeyProgPageCmd), (string)parameter, true))
             {
-                case RenraDex.ComboKeyProgPageCmd.OPEN:
+                case ComboKeyProgPageCmd.OPEN:
                     {
                         // -1 tells the editors that no existing entry is being edited, so the next
                         // save adds a new one.
@@ -302,7 +302,7 @@ namespace RenraDex.Keyboard.LT67
                         this.IsEnabled = true;
                         return;
                     }
-                case RenraDex.ComboKeyProgPageCmd.IMPORT:
+                case ComboKeyProgPageCmd.IMPORT:
                     {
                         // Interaction is held off while the file dialog is up. It is restored here
                         // only on cancel or a failed load; on success, SendImportCmd sends the
@@ -312,7 +312,7 @@ namespace RenraDex.Keyboard.LT67
                         openFileDialog.Filter = (CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(138044));
                         if (openFileDialog.ShowDialog() == true)
                         {
-                            if (!RenraDex.NavigationViewModel.Instance.BinFileToMem(RenraDex.NavigationViewModel.MEM_NUM.CBK_M1, openFileDialog.FileName))
+                            if (!NavigationViewModel.Instance.BinFileToMem(NavigationViewModel.MEM_NUM.CBK_M1, openFileDialog.FileName))
                             {
                                 if (RenraDex.MainWindowViewModel.Instance.EnabledLevel < 0)
                                 {
@@ -322,7 +322,7 @@ namespace RenraDex.Keyboard.LT67
                             }
                             // The imported data is written back to the default store, so it is
                             // kept as the current configuration.
-                            RenraDex.NavigationViewModel.Instance.MemToBinFile(RenraDex.NavigationViewModel.MEM_NUM.CBK_M1, false, null);
+                            NavigationViewModel.Instance.MemToBinFile(NavigationViewModel.MEM_NUM.CBK_M1, false, null);
                             this.UpdateCBKList();
                             this.SendImportCmd();
                         }
@@ -333,7 +333,7 @@ namespace RenraDex.Keyboard.LT67
                         }
                         break;
                     }
-                case RenraDex.ComboKeyProgPageCmd.EXPORT:
+                case ComboKeyProgPageCmd.EXPORT:
                     {
                         Microsoft.Win32.SaveFileDialog saveFileDialog = new Microsoft.Win32.SaveFileDialog();
                         saveFileDialog.Filter = (CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(138044));
@@ -341,19 +341,19 @@ namespace RenraDex.Keyboard.LT67
                         {
                             return;
                         }
-                        RenraDex.NavigationViewModel.Instance.MemToBinFile(RenraDex.NavigationViewModel.MEM_NUM.CBK_M1, true, saveFileDialog.FileName);
+                        NavigationViewModel.Instance.MemToBinFile(NavigationViewModel.MEM_NUM.CBK_M1, true, saveFileDialog.FileName);
                         return;
                     }
                 // ADD and CHANGE clear the trigger page first, so the editor always starts on its
                 // first step.
-                case RenraDex.ComboKeyProgPageCmd.ADD:
+                case ComboKeyProgPageCmd.ADD:
                     {
                         RenraDex.Keyboard.LT67.CBKTrigViewModel.Instance.CurPage = null;
                         this.CurPage = new System.Uri(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(25266), System.UriKind.Relative);
                         this.HideEditor();
                         return;
                     }
-                case RenraDex.ComboKeyProgPageCmd.DEL:
+                case ComboKeyProgPageCmd.DEL:
                     {
                         // Removing an entry keeps the used slots contiguous. The entries after it
                         // move down one place and the last slot is reset, so no gap is left in
@@ -376,7 +376,7 @@ namespace RenraDex.Keyboard.LT67
                                 {
                                     if (i >= this.CBKListSelectIndex && i < this.CBKList.Count - 1)
                                     {
-                                        RenraDex.NavigationViewModel.Instance.cbkProg.key[i] = RenraDex.NavigationViewModel.Instance.cbkProg.key[i + 1].Clone();
+                                        NavigationViewModel.Instance.cbkProg.key[i] = NavigationViewModel.Instance.cbkProg.key[i + 1].Clone();
                                     }
                                 }
                                 this.CBK_Remove((byte)(this.CBKList.Count - 1));
@@ -386,7 +386,7 @@ namespace RenraDex.Keyboard.LT67
                         }
                         break;
                     }
-                case RenraDex.ComboKeyProgPageCmd.CHANGE:
+                case ComboKeyProgPageCmd.CHANGE:
                     {
                         if (this.CBKList.Count > 0 && this.CBKListSelectIndex >= 0)
                         {
@@ -400,7 +400,7 @@ namespace RenraDex.Keyboard.LT67
                         }
                         break;
                     }
-                case RenraDex.ComboKeyProgPageCmd.CLEAR:
+                case ComboKeyProgPageCmd.CLEAR:
                     {
                         // All 32 slots are reset, whether used or not. The count and list are then
                         // rebuilt from the cleared table before the clear report is queued.
@@ -413,7 +413,7 @@ namespace RenraDex.Keyboard.LT67
                         this.SendClearCmd();
                         return;
                     }
-                case RenraDex.ComboKeyProgPageCmd.CLOSE:
+                case ComboKeyProgPageCmd.CLOSE:
                     {
                         // Reset pauses the page thread without ending it, so the next OPEN can
                         // resume it.
@@ -422,7 +422,7 @@ namespace RenraDex.Keyboard.LT67
                         return;
                     }
                 // Sent when a subpage finishes. It returns to the list view.
-                case RenraDex.ComboKeyProgPageCmd.SUB_CLOSE_OVER:
+                case ComboKeyProgPageCmd.SUB_CLOSE_OVER:
                     {
                         this.CurPage = null;
                         this.ShowEditor();
@@ -522,21 +522,21 @@ namespace RenraDex.Keyboard.LT67
         {
             for (int i = 0; i < 5; i++)
             {
-                RenraDex.NavigationViewModel.Instance.cbkProg.key[(int)index].trig_key[i] = 0u;
+                NavigationViewModel.Instance.cbkProg.key[(int)index].trig_key[i] = 0u;
             }
         }
 
         public void CBK_ModReset(byte index)
         {
-            RenraDex.NavigationViewModel.Instance.cbkProg.key[(int)index].mod.interval = ((ushort)0);
-            RenraDex.NavigationViewModel.Instance.cbkProg.key[(int)index].mod.mode = ((byte)0);
-            RenraDex.NavigationViewModel.Instance.cbkProg.key[(int)index].mod.keyCol = ((byte)0);
-            RenraDex.NavigationViewModel.Instance.cbkProg.key[(int)index].mod.keyRow = ((byte)0);
-            RenraDex.NavigationViewModel.Instance.cbkProg.key[(int)index].mod.mouseButton = ((byte)0);
-            RenraDex.NavigationViewModel.Instance.cbkProg.key[(int)index].mod.mouseWheel = ((sbyte)0);
-            RenraDex.NavigationViewModel.Instance.cbkProg.key[(int)index].mod.mouseX = ((sbyte)0);
-            RenraDex.NavigationViewModel.Instance.cbkProg.key[(int)index].mod.mouseY = ((sbyte)0);
-            RenraDex.NavigationViewModel.Instance.cbkProg.key[(int)index].mod.type = ((byte)0);
+            NavigationViewModel.Instance.cbkProg.key[(int)index].mod.interval = ((ushort)0);
+            NavigationViewModel.Instance.cbkProg.key[(int)index].mod.mode = ((byte)0);
+            NavigationViewModel.Instance.cbkProg.key[(int)index].mod.keyCol = ((byte)0);
+            NavigationViewModel.Instance.cbkProg.key[(int)index].mod.keyRow = ((byte)0);
+            NavigationViewModel.Instance.cbkProg.key[(int)index].mod.mouseButton = ((byte)0);
+            NavigationViewModel.Instance.cbkProg.key[(int)index].mod.mouseWheel = ((byte)0);
+            NavigationViewModel.Instance.cbkProg.key[(int)index].mod.mouseX = ((ushort)0);
+            NavigationViewModel.Instance.cbkProg.key[(int)index].mod.mouseY = ((ushort)0);
+            NavigationViewModel.Instance.cbkProg.key[(int)index].mod.type = ((byte)0);
         }
 
         /// <summary>
@@ -545,18 +545,18 @@ namespace RenraDex.Keyboard.LT67
         /// </summary>
         public void CBK_ProgReset(byte index)
         {
-            if (RenraDex.NavigationViewModel.Instance.cbkProg.key[(int)index] != null && RenraDex.NavigationViewModel.Instance.cbkProg.key[(int)index].prog != null)
+            if (NavigationViewModel.Instance.cbkProg.key[(int)index] != null && NavigationViewModel.Instance.cbkProg.key[(int)index].prog != null)
             {
-                RenraDex.NavigationViewModel.Instance.cbkProg.key[(int)index].prog.isRoll = 0;
-                RenraDex.NavigationViewModel.Instance.cbkProg.key[(int)index].prog.isComboMode = 0;
-                RenraDex.NavigationViewModel.Instance.cbkProg.key[(int)index].prog.rollDelay = 30;
-                RenraDex.NavigationViewModel.Instance.cbkProg.key[(int)index].prog.step = 0;
-                RenraDex.NavigationViewModel.Instance.cbkProg.key[(int)index].prog.interval = null;
-                RenraDex.NavigationViewModel.Instance.cbkProg.key[(int)index].prog.keyCol = null;
-                RenraDex.NavigationViewModel.Instance.cbkProg.key[(int)index].prog.keyRow = null;
-                RenraDex.NavigationViewModel.Instance.cbkProg.key[(int)index].prog.mouseButton = null;
-                RenraDex.NavigationViewModel.Instance.cbkProg.key[(int)index].prog.status = null;
-                RenraDex.NavigationViewModel.Instance.cbkProg.key[(int)index].prog.type = null;
+                NavigationViewModel.Instance.cbkProg.key[(int)index].prog.isRoll = 0;
+                NavigationViewModel.Instance.cbkProg.key[(int)index].prog.isComboMode = 0;
+                NavigationViewModel.Instance.cbkProg.key[(int)index].prog.rollDelay = 30;
+                NavigationViewModel.Instance.cbkProg.key[(int)index].prog.step = 0;
+                NavigationViewModel.Instance.cbkProg.key[(int)index].prog.interval = null;
+                NavigationViewModel.Instance.cbkProg.key[(int)index].prog.keyCol = null;
+                NavigationViewModel.Instance.cbkProg.key[(int)index].prog.keyRow = null;
+                NavigationViewModel.Instance.cbkProg.key[(int)index].prog.mouseButton = null;
+                NavigationViewModel.Instance.cbkProg.key[(int)index].prog.status = null;
+                NavigationViewModel.Instance.cbkProg.key[(int)index].prog.type = null;
             }
         }
 
@@ -565,8 +565,8 @@ namespace RenraDex.Keyboard.LT67
         /// </summary>
         public void CBK_MediaReset(byte index)
         {
-            RenraDex.NavigationViewModel.Instance.cbkProg.key[(int)index].media.index = ((byte)1);
-            RenraDex.NavigationViewModel.Instance.cbkProg.key[(int)index].media.data = 0;
+            NavigationViewModel.Instance.cbkProg.key[(int)index].media.index = ((byte)1);
+            NavigationViewModel.Instance.cbkProg.key[(int)index].media.data = 0;
         }
 
         /// <summary>
@@ -575,7 +575,7 @@ namespace RenraDex.Keyboard.LT67
         /// </summary>
         public void CBK_Reset(byte index)
         {
-            RenraDex.NavigationViewModel.Instance.cbkProg.key[(int)index].mode = RenraDex.KEY_MODE.MOD;
+            NavigationViewModel.Instance.cbkProg.key[(int)index].mode = KEY_MODE.MOD;
             this.CBK_TrigReset(index);
             this.CBK_ModReset(index);
             this.CBK_ProgReset(index);
@@ -588,7 +588,7 @@ namespace RenraDex.Keyboard.LT67
         /// </summary>
         public void CBK_Remove(byte index)
         {
-            if ((int)index < (int)RenraDex.NavigationViewModel.Instance.cbkProg.key_cnt)
+            if ((int)index < (int)NavigationViewModel.Instance.cbkProg.key_cnt)
             {
                 this.CBK_Reset(index);
                 this.UpdateCntStep();
@@ -609,17 +609,17 @@ namespace RenraDex.Keyboard.LT67
             byte b = 0;
             for (int i = 0; i < 32; i++)
             {
-                if (RenraDex.NavigationViewModel.Instance.cbkProg.key[i].IsUsed)
+                if (NavigationViewModel.Instance.cbkProg.key[i].IsUsed)
                 {
                     b += 1;
-                    if (RenraDex.NavigationViewModel.Instance.cbkProg.key[i].mode == RenraDex.KEY_MODE.PROG)
+                    if (NavigationViewModel.Instance.cbkProg.key[i].mode == KEY_MODE.PROG)
                     {
-                        num += (ushort)(RenraDex.NavigationViewModel.Instance.cbkProg.key[i].prog.step);
+                        num += (ushort)(NavigationViewModel.Instance.cbkProg.key[i].prog.step);
                     }
                 }
             }
-            RenraDex.NavigationViewModel.Instance.cbkProg.key_cnt = b;
-            RenraDex.NavigationViewModel.Instance.cbkProg.allStep = num;
+            NavigationViewModel.Instance.cbkProg.key_cnt = b;
+            NavigationViewModel.Instance.cbkProg.allStep = num;
             return num;
         }
 
@@ -632,13 +632,13 @@ namespace RenraDex.Keyboard.LT67
             if (this.CBKList != null)
             {
                 this.CBKList.Clear();
-                for (int i = 0; i < (int)RenraDex.NavigationViewModel.Instance.cbkProg.key_cnt; i++)
+                for (int i = 0; i < (int)NavigationViewModel.Instance.cbkProg.key_cnt; i++)
                 {
-                    if (RenraDex.NavigationViewModel.Instance.cbkProg.key[i].IsUsed)
+                    if (NavigationViewModel.Instance.cbkProg.key[i].IsUsed)
                     {
                         // The index given to each entry is its position in the list, counted
                         // before it is added.
-                        this.CBKList.Add(new RenraDex.Keyboard.LT67.ComboKey(RenraDex.NavigationViewModel.Instance.cbkProg.key[i].trig_key, this.CBKList.Count, RenraDex.NavigationViewModel.Instance.cbkProg.key[i].mode, RenraDex.NavigationViewModel.Instance.cbkProg.key[i].mod, RenraDex.NavigationViewModel.Instance.cbkProg.key[i].prog, RenraDex.NavigationViewModel.Instance.cbkProg.key[i].media));
+                        this.CBKList.Add(new RenraDex.Keyboard.LT67.ComboKey(NavigationViewModel.Instance.cbkProg.key[i].trig_key, this.CBKList.Count, NavigationViewModel.Instance.cbkProg.key[i].mode, NavigationViewModel.Instance.cbkProg.key[i].mod, NavigationViewModel.Instance.cbkProg.key[i].prog, NavigationViewModel.Instance.cbkProg.key[i].media));
                         this.CBKList[i].PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(this.ComboKey_PropertyChanged);
                     }
                 }
@@ -652,22 +652,22 @@ namespace RenraDex.Keyboard.LT67
         private void SendActiveCmd(byte a, bool b)
         {
             RenraDex.MainWindowViewModel.Instance.EnabledLevel--;
-            RenraDex.NavigationViewModel.Instance.fastConnList[RenraDex.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[(int)RenraDex.NavigationViewModel.Instance.fastConnList[RenraDex.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 8;
-            RenraDex.NavigationViewModel.Instance.fastConnList[RenraDex.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[(int)RenraDex.NavigationViewModel.Instance.fastConnList[RenraDex.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 13;
-            RenraDex.NavigationViewModel.Instance.fastConnList[RenraDex.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[(int)RenraDex.NavigationViewModel.Instance.fastConnList[RenraDex.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = 3;
-            RenraDex.NavigationViewModel.Instance.fastConnList[RenraDex.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[(int)RenraDex.NavigationViewModel.Instance.fastConnList[RenraDex.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 6] = a;
+            NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[(int)NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 8;
+            NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[(int)NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 13;
+            NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[(int)NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = 3;
+            NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[(int)NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 6] = a;
             if (b)
             {
-                RenraDex.NavigationViewModel.Instance.fastConnList[RenraDex.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[(int)RenraDex.NavigationViewModel.Instance.fastConnList[RenraDex.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 7] = 1;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[(int)NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 7] = 1;
             }
             else
             {
-                RenraDex.NavigationViewModel.Instance.fastConnList[RenraDex.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[(int)RenraDex.NavigationViewModel.Instance.fastConnList[RenraDex.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 7] = 0;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[(int)NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 7] = 0;
             }
             // The send buffer holds 512 rows. Its write index moves only after the row is filled
             // and wraps to 0 after row 511.
-            RenraDex.NavigationViewModel.Instance.fastConnList[RenraDex.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr++;
-            RenraDex.NavigationViewModel.Instance.fastConnList[RenraDex.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr %= 512;
+            NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr++;
+            NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr %= 512;
         }
 
         /// <summary>
@@ -676,22 +676,22 @@ namespace RenraDex.Keyboard.LT67
         /// </summary>
         public void cbk_remove_cmd(byte index)
         {
-            if (RenraDex.NavigationViewModel.Instance.conn_index != -1)
+            if (NavigationViewModel.Instance.conn_index != -1)
             {
                 RenraDex.MainWindowViewModel.Instance.EnabledLevel--;
                 ushort num = this.UpdateCntStep();
-                RenraDex.NavigationViewModel.Instance.fastConnList[RenraDex.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[(int)RenraDex.NavigationViewModel.Instance.fastConnList[RenraDex.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 8;
-                RenraDex.NavigationViewModel.Instance.fastConnList[RenraDex.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[(int)RenraDex.NavigationViewModel.Instance.fastConnList[RenraDex.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 13;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[(int)NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 8;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[(int)NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 13;
                 // The total step count goes little-endian into bytes 3 and 4. For example, 300 is
                 // sent as 44 then 1. Byte 5 holds the new entry count, and byte 6 the removed
                 // slot.
-                RenraDex.NavigationViewModel.Instance.fastConnList[RenraDex.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[(int)RenraDex.NavigationViewModel.Instance.fastConnList[RenraDex.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 3] = (byte)num;
-                RenraDex.NavigationViewModel.Instance.fastConnList[RenraDex.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[(int)RenraDex.NavigationViewModel.Instance.fastConnList[RenraDex.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 4] = (byte)(num >> 8);
-                RenraDex.NavigationViewModel.Instance.fastConnList[RenraDex.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[(int)RenraDex.NavigationViewModel.Instance.fastConnList[RenraDex.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = 4;
-                RenraDex.NavigationViewModel.Instance.fastConnList[RenraDex.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[(int)RenraDex.NavigationViewModel.Instance.fastConnList[RenraDex.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 5] = (byte)RenraDex.NavigationViewModel.Instance.cbkProg.key_cnt;
-                RenraDex.NavigationViewModel.Instance.fastConnList[RenraDex.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[(int)RenraDex.NavigationViewModel.Instance.fastConnList[RenraDex.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 6] = index;
-                RenraDex.NavigationViewModel.Instance.fastConnList[RenraDex.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr++;
-                RenraDex.NavigationViewModel.Instance.fastConnList[RenraDex.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr %= 512;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[(int)NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 3] = (byte)num;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[(int)NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 4] = (byte)(num >> 8);
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[(int)NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = 4;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[(int)NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 5] = (byte)NavigationViewModel.Instance.cbkProg.key_cnt;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[(int)NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 6] = index;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr++;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr %= 512;
             }
         }
 
@@ -700,11 +700,11 @@ namespace RenraDex.Keyboard.LT67
         /// </summary>
         private void SendImportCmd()
         {
-            RenraDex.NavigationViewModel.Instance.fastConnList[RenraDex.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[(int)RenraDex.NavigationViewModel.Instance.fastConnList[RenraDex.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 8;
-            RenraDex.NavigationViewModel.Instance.fastConnList[RenraDex.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[(int)RenraDex.NavigationViewModel.Instance.fastConnList[RenraDex.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 13;
-            RenraDex.NavigationViewModel.Instance.fastConnList[RenraDex.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[(int)RenraDex.NavigationViewModel.Instance.fastConnList[RenraDex.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = 6;
-            RenraDex.NavigationViewModel.Instance.fastConnList[RenraDex.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr++;
-            RenraDex.NavigationViewModel.Instance.fastConnList[RenraDex.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr %= 512;
+            NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[(int)NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 8;
+            NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[(int)NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 13;
+            NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[(int)NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = 6;
+            NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr++;
+            NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr %= 512;
         }
 
         /// <summary>
@@ -713,16 +713,16 @@ namespace RenraDex.Keyboard.LT67
         private void SendClearCmd()
         {
             RenraDex.MainWindowViewModel.Instance.EnabledLevel--;
-            RenraDex.NavigationViewModel.Instance.fastConnList[RenraDex.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[(int)RenraDex.NavigationViewModel.Instance.fastConnList[RenraDex.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 8;
-            RenraDex.NavigationViewModel.Instance.fastConnList[RenraDex.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[(int)RenraDex.NavigationViewModel.Instance.fastConnList[RenraDex.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 13;
-            RenraDex.NavigationViewModel.Instance.fastConnList[RenraDex.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[(int)RenraDex.NavigationViewModel.Instance.fastConnList[RenraDex.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = 8;
-            RenraDex.NavigationViewModel.Instance.fastConnList[RenraDex.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr++;
-            RenraDex.NavigationViewModel.Instance.fastConnList[RenraDex.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr %= 512;
+            NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[(int)NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 8;
+            NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[(int)NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 13;
+            NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[(int)NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = 8;
+            NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr++;
+            NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr %= 512;
         }
 
         public override void PageThread_Proc()
         {
-            sbyte conn_index = RenraDex.NavigationViewModel.Instance.conn_index;
+            int conn_index = NavigationViewModel.Instance.conn_index;
         }
     }
 }

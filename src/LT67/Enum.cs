@@ -31,15 +31,6 @@ namespace RenraDex.Keyboard.LT67 {
         DRIVER_SLAVE_TEST = 0xEE,
     };
 
-    public enum INIT_INDEX {
-        PACK_HEAD = 0,
-        MASTER = 1,
-        INIT_MODE = 2,
-        INIT_ALL_PACK_CNT = 3,
-        INIT_CUR_PACK_CNT = 5,
-        INIT_LAST_PACK_SIZE = 7,
-        INIT_DATA = 8,
-    }
     #endregion
 
     #region CRC
@@ -123,12 +114,6 @@ namespace RenraDex.Keyboard.LT67 {
 
     #region Layer
 
-    public enum KeyLayerPageCmd {
-        OPEN = 0x10,
-        SAVE = 0x11,
-        CANCEL = 0x12,
-        CLOSE = 0x1F,
-    }
 
     public enum KEY_LAYER_CONFIG_INDEX
     {
@@ -199,13 +184,6 @@ namespace RenraDex.Keyboard.LT67 {
     #endregion
 
     #region Light and Backlight
-    public enum AboutPageCmd
-    {
-        OPEN = 0x10,
-        COPY_ID = 0x11,
-        LAG_TEST = 0x12,
-        CLOSE = 0x1F,
-    };
     #endregion
 
     #region SET PAGE
@@ -225,45 +203,7 @@ namespace RenraDex.Keyboard.LT67 {
         MASTER_PROC = 0X08,
         FAST_INFO = 0X10,
     }
-    /// <summary>
-    /// Same as the LT64 device packet layout. The two-byte speeds fill 10..13.
-    /// </summary>
-    public enum DEV_INDEX
-    {
-        PACK_HEAD = 0,
-        MASTER = 1,
-        DEV_MODE = 2,
-        KEY_MEM_NUM = 3,
-        BRIGHT = 4,
-        LIGHT_MODE = 5,
 
-        MC_BRIGHT = 6, //灯环亮度  int 
-        MC_IS_SYNC = 7, //灯环是否同步 int
-        MULTIPLEX_CONFIG = 8, //复用配置字段
-        KEY_DELAY = 9,
-
-        ME_ARGB_SPEED = 10,     //两字节
-        ME_SPREAD_SPEED = 12,     //两字节
-
-        MT_BREATH_SPEED = 14,
-        MT_GRADIENT_SPEED = 15,
-
-        /// <summary>
-        /// Reused bit field. Bit1 turns on up/down paging and bit2 turns on left/right paging.
-        /// </summary>
-        MULTIPLEX_CONFIG2 = 16,     //复用配置字段 用于设置一些开关组合功能 bit1: 上下翻页功能 bit2: 左右翻页功能
-        MULTIPLEX_CONFIG3 = 17,
-
-        FN_MB_MODE = 18,    //音乐键+fn灯模式 0x00~0xff   参考MB_MODE_CMD 
-
-        FN_MC_MODE = 19,    //灯环+fn灯模式 0x00~0XFF
-    }
-
-    public enum DEV_INFO_CMD_INDEX
-    {
-        DI_SERIAL_NUM=2,
-        DI_ROM_VER=8,
-    }
 
     public enum G24_INDEX
     {

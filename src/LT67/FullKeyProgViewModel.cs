@@ -1,3 +1,4 @@
+using RenraDex.Keyboard.Class;
 using RenraDex.UserControl;
 using Helpers;
 using Microsoft.Win32;

@@ -125,7 +125,7 @@ namespace RenraDex.Keyboard.LT67
                     mre.Set();
                     // Switching the global mode to DONUT here is what tells the rest of the app
                     // that this page owns the lighting mode.
-                    NavigationViewModel.Instance.MB_Mode = (byte)NavigationViewModel.MB_MODE.DONUT;
+                    NavigationViewModel.Instance.MB_Mode = (byte)MB_MODE_CMD.DONUT;
                     newTaskID++;
                     IsEnabled = true;
                     break;
@@ -160,7 +160,7 @@ namespace RenraDex.Keyboard.LT67
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf
                     .data
                     [NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr,
-                    2] =                 (byte)NavigationViewModel.MB_MODE.DONUT;   // 19: DONUT Mode (0x13)
+                    2] =                 (byte)MB_MODE_CMD.DONUT;   // 19: DONUT Mode (0x13)
 
                 // Speed is sent little endian in bytes 4 and 5, e.g. 300 goes as 0x2C then 0x01.
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf

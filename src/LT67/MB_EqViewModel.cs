@@ -405,8 +405,8 @@ namespace RenraDex.Keyboard.LT67
         /// </summary>
         public bool IsSoundDeviceAuto
         {
-            get { return MixEQ_Plus.Instance._is_device_manual; }
-            set { MixEQ_Plus.Instance._is_device_manual = value; }
+            get { return MixEQ.Instance._is_device_manual; }
+            set { MixEQ.Instance._is_device_manual = value; }
         }
 
         public override void LoadedCmd_Execute(object parameter)
@@ -432,7 +432,7 @@ namespace RenraDex.Keyboard.LT67
                     if (tPage == null)
                         this.PageThreadInit(30);   // 30ms
                     mre.Set();
-                    NavigationViewModel.Instance.MB_Mode = (byte)NavigationViewModel.MB_MODE.EQ;
+                    NavigationViewModel.Instance.MB_Mode = (byte)MB_MODE_CMD.EQ;
                     newTaskID++;
                     IsEnabled = true;
                     break;

@@ -26,7 +26,7 @@ namespace RenraDex.Keyboard.LT67
                 new Binding
                 {
                     Source = MC_ApmReptileViewModel.Instance,
-                    Path = new PropertyPath(MC_ApmReptileViewModel.PN_LightBrush),
+                    Path = new PropertyPath(nameof(MC_ApmReptileViewModel.Instance.ApmReptileColor)),
                     Mode = BindingMode.TwoWay,
                     UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
                 });

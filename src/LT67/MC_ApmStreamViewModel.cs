@@ -1,6 +1,4 @@
 using RenraDex.Helpers;
-using RenraDex.Keyboard.LT67.Helpers;
-using RenraDex.Keyboard.LT67.Page.NavigationPage;
 using System;
 using System.Windows;
 using System.Windows.Controls;

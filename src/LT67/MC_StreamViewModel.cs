@@ -1,6 +1,4 @@
-using RenraDex.Keyboard.Base;
 using RenraDex.Properties;
-using RenraDex.SimpleControl;
 using Microsoft.Win32;
 using System;
 using System.Threading;

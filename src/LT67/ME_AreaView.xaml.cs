@@ -16,16 +16,16 @@ namespace RenraDex.Keyboard.LT67
             tb.SetBinding(ToggleButton.IsCheckedProperty, new System.Windows.Data.Binding()
             {
                 Source = MixEnterViewModel.Instance,
-                Path = new System.Windows.PropertyPath(nameof(MixEnterViewModel.Instance.IsInitialize)),
+                Path = new System.Windows.PropertyPath(nameof(MixEnterViewModel.Instance.IsCustomRGB)),
                 Mode = System.Windows.Data.BindingMode.TwoWay,
                 UpdateSourceTrigger = System.Windows.Data.UpdateSourceTrigger.PropertyChanged
             });
-            // This is the same MixEnterViewModel.SelectBrush that the single and custom pages bind
+            // This is the same MixEnterViewModel.CustomColor that the single and custom pages bind
             // to, so a colour picked here carries over when switching between them.
             cpArea.SetBinding(ColorControl.ColorControlPanel.SelectBrushProperty, new System.Windows.Data.Binding()
             {
                 Source = MixEnterViewModel.Instance,
-                Path = new System.Windows.PropertyPath(nameof(MixEnterViewModel.Instance.SelectBrush)),
+                Path = new System.Windows.PropertyPath(nameof(MixEnterViewModel.Instance.CustomColor)),
                 Mode = System.Windows.Data.BindingMode.TwoWay,
                 UpdateSourceTrigger = System.Windows.Data.UpdateSourceTrigger.PropertyChanged
             });

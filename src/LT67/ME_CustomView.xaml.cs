@@ -16,16 +16,16 @@ namespace RenraDex.Keyboard.LT67
             tb.SetBinding(ToggleButton.IsCheckedProperty, new System.Windows.Data.Binding()
             {
                 Source = MixEnterViewModel.Instance,
-                Path = new System.Windows.PropertyPath(nameof(MixEnterViewModel.Instance.IsInitialize)),
+                Path = new System.Windows.PropertyPath(nameof(MixEnterViewModel.Instance.IsCustomRGB)),
                 Mode = System.Windows.Data.BindingMode.TwoWay,
                 UpdateSourceTrigger = System.Windows.Data.UpdateSourceTrigger.PropertyChanged
             });
-            // Shares SelectBrush with the area and single pages through the same view model
+            // Shares CustomColor with the area and single pages through the same view model
             // instance, so the picked colour stays the same across them.
             cpCustom.SetBinding(ColorControl.ColorControlPanel.SelectBrushProperty, new System.Windows.Data.Binding()
             {
                 Source = MixEnterViewModel.Instance,
-                Path = new System.Windows.PropertyPath(nameof(MixEnterViewModel.Instance.SelectBrush)),
+                Path = new System.Windows.PropertyPath(nameof(MixEnterViewModel.Instance.CustomColor)),
                 Mode = System.Windows.Data.BindingMode.TwoWay,
                 UpdateSourceTrigger = System.Windows.Data.UpdateSourceTrigger.PropertyChanged
             });

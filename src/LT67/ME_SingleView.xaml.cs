@@ -16,16 +16,16 @@ namespace RenraDex.Keyboard.LT67
             tb.SetBinding(ToggleButton.IsCheckedProperty, new System.Windows.Data.Binding()
             {
                 Source = MixEnterViewModel.Instance,
-                Path = new System.Windows.PropertyPath(nameof(MixEnterViewModel.Instance.IsInitialize)),
+                Path = new System.Windows.PropertyPath(nameof(MixEnterViewModel.Instance.IsCustomRGB)),
                 Mode = System.Windows.Data.BindingMode.TwoWay,
                 UpdateSourceTrigger = System.Windows.Data.UpdateSourceTrigger.PropertyChanged
             });
-            // Bound to the same SelectBrush as the area and custom pages, so changing pages keeps
+            // Bound to the same CustomColor as the area and custom pages, so changing pages keeps
             // the current colour.
             cpSingle.SetBinding(ColorControl.ColorControlPanel.SelectBrushProperty, new System.Windows.Data.Binding()
             {
                 Source = MixEnterViewModel.Instance,
-                Path = new System.Windows.PropertyPath(nameof(MixEnterViewModel.Instance.SelectBrush)),
+                Path = new System.Windows.PropertyPath(nameof(MixEnterViewModel.Instance.CustomColor)),
                 Mode = System.Windows.Data.BindingMode.TwoWay,
                 UpdateSourceTrigger = System.Windows.Data.UpdateSourceTrigger.PropertyChanged
             });

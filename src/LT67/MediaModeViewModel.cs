@@ -1,3 +1,4 @@
+using RenraDex.Keyboard.Class;
 using RenraDex.Common;
 using RenraDex.Helpers;
 using System;

@@ -27,13 +27,13 @@ namespace RenraDex.Keyboard.LT67
 
             // Two-way with a PropertyChanged trigger, so each step while the slider is dragged is
             // written to the view model at once, not only on release. Anything reacting to
-            // PN_MB_Bright runs for every intermediate value.
+            // Bright runs for every intermediate value.
             this.sldBright.SetBinding(
                 Slider.ValueProperty,
                 new Binding
                 {
                     Source = NavigationViewModel.Instance,
-                    Path = new PropertyPath(NavigationViewModel.PN_MB_Bright),
+                    Path = new PropertyPath(nameof(NavigationViewModel.Instance.Bright)),
                     Mode = BindingMode.TwoWay,
                     UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
                 });
@@ -44,7 +44,7 @@ namespace RenraDex.Keyboard.LT67
                 new Binding
                 {
                     Source = NavigationViewModel.Instance,
-                    Path = new PropertyPath(NavigationViewModel.PN_MB_ColorMode),
+                    Path = new PropertyPath(nameof(NavigationViewModel.Instance.MB_Mode)),
                     Mode = BindingMode.OneWay,
                     UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged,
                     Converter = new MB_EqSpecModeConverter()
@@ -58,7 +58,7 @@ namespace RenraDex.Keyboard.LT67
                 new Binding
                 {
                     Source = NavigationViewModel.Instance,
-                    Path = new PropertyPath(NavigationViewModel.PN_MB_ColorMode),
+                    Path = new PropertyPath(nameof(NavigationViewModel.Instance.MB_Mode)),
                     Mode = BindingMode.OneWay,
                     UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged,
                     Converter = new MB_AssociateModeConverter()
@@ -71,7 +71,7 @@ namespace RenraDex.Keyboard.LT67
                 new Binding
                 {
                     Source = NavigationViewModel.Instance,
-                    Path = new PropertyPath(NavigationViewModel.PN_MB_ColorMode),
+                    Path = new PropertyPath(nameof(NavigationViewModel.Instance.MB_Mode)),
                     Mode = BindingMode.OneWay,
                     UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged,
                     Converter = new MB_BreathModeConverter()
@@ -81,7 +81,7 @@ namespace RenraDex.Keyboard.LT67
                 new Binding
                 {
                     Source = NavigationViewModel.Instance,
-                    Path = new PropertyPath(NavigationViewModel.PN_MB_ColorMode),
+                    Path = new PropertyPath(nameof(NavigationViewModel.Instance.MB_Mode)),
                     Mode = BindingMode.OneWay,
                     UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged,
                     Converter = new MB_StreamModeConverter()
@@ -91,7 +91,7 @@ namespace RenraDex.Keyboard.LT67
                 new Binding
                 {
                     Source = NavigationViewModel.Instance,
-                    Path = new PropertyPath(NavigationViewModel.PN_MB_ColorMode),
+                    Path = new PropertyPath(nameof(NavigationViewModel.Instance.MB_Mode)),
                     Mode = BindingMode.OneWay,
                     UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged,
                     Converter = new MB_StarModeConverter()
@@ -101,7 +101,7 @@ namespace RenraDex.Keyboard.LT67
                 new Binding
                 {
                     Source = NavigationViewModel.Instance,
-                    Path = new PropertyPath(NavigationViewModel.PN_MB_ColorMode),
+                    Path = new PropertyPath(nameof(NavigationViewModel.Instance.MB_Mode)),
                     Mode = BindingMode.OneWay,
                     UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged,
                     Converter = new MB_GradientModeConverter()
@@ -111,7 +111,7 @@ namespace RenraDex.Keyboard.LT67
                 new Binding
                 {
                     Source = NavigationViewModel.Instance,
-                    Path = new PropertyPath(NavigationViewModel.PN_MB_ColorMode),
+                    Path = new PropertyPath(nameof(NavigationViewModel.Instance.MB_Mode)),
                     Mode = BindingMode.OneWay,
                     UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged,
                     Converter = new MB_NormallyModeConverter()
@@ -121,7 +121,7 @@ namespace RenraDex.Keyboard.LT67
                 new Binding
                 {
                     Source = NavigationViewModel.Instance,
-                    Path = new PropertyPath(NavigationViewModel.PN_MB_ColorMode),
+                    Path = new PropertyPath(nameof(NavigationViewModel.Instance.MB_Mode)),
                     Mode = BindingMode.OneWay,
                     UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged,
                     Converter = new MB_RollModeConverter()
@@ -131,7 +131,7 @@ namespace RenraDex.Keyboard.LT67
                 new Binding
                 {
                     Source = NavigationViewModel.Instance,
-                    Path = new PropertyPath(NavigationViewModel.PN_MB_ColorMode),
+                    Path = new PropertyPath(nameof(NavigationViewModel.Instance.MB_Mode)),
                     Mode = BindingMode.OneWay,
                     UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged,
                     Converter = new MB_RippleModeConverter()
@@ -141,7 +141,7 @@ namespace RenraDex.Keyboard.LT67
                 new Binding
                 {
                     Source = NavigationViewModel.Instance,
-                    Path = new PropertyPath(NavigationViewModel.PN_MB_ColorMode),
+                    Path = new PropertyPath(nameof(NavigationViewModel.Instance.MB_Mode)),
                     Mode = BindingMode.OneWay,
                     UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged,
                     Converter = new MB_WindModeConverter()
@@ -151,7 +151,7 @@ namespace RenraDex.Keyboard.LT67
                 new Binding
                 {
                     Source = NavigationViewModel.Instance,
-                    Path = new PropertyPath(NavigationViewModel.PN_MB_ColorMode),
+                    Path = new PropertyPath(nameof(NavigationViewModel.Instance.MB_Mode)),
                     Mode = BindingMode.OneWay,
                     UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged,
                     Converter = new MB_WaveModeConverter()
@@ -161,7 +161,7 @@ namespace RenraDex.Keyboard.LT67
                 new Binding
                 {
                     Source = NavigationViewModel.Instance,
-                    Path = new PropertyPath(NavigationViewModel.PN_MB_ColorMode),
+                    Path = new PropertyPath(nameof(NavigationViewModel.Instance.MB_Mode)),
                     Mode = BindingMode.OneWay,
                     UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged,
                     Converter = new MB_LadderModeConverter()
@@ -171,7 +171,7 @@ namespace RenraDex.Keyboard.LT67
                 new Binding
                 {
                     Source = NavigationViewModel.Instance,
-                    Path = new PropertyPath(NavigationViewModel.PN_MB_ColorMode),
+                    Path = new PropertyPath(nameof(NavigationViewModel.Instance.MB_Mode)),
                     Mode = BindingMode.OneWay,
                     UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged,
                     Converter = new MB_RainModeConverter()
@@ -181,7 +181,7 @@ namespace RenraDex.Keyboard.LT67
                 new Binding
                 {
                     Source = NavigationViewModel.Instance,
-                    Path = new PropertyPath(NavigationViewModel.PN_MB_ColorMode),
+                    Path = new PropertyPath(nameof(NavigationViewModel.Instance.MB_Mode)),
                     Mode = BindingMode.OneWay,
                     UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged,
                     Converter = new MB_CrossModeConverter()
@@ -191,7 +191,7 @@ namespace RenraDex.Keyboard.LT67
                 new Binding
                 {
                     Source = NavigationViewModel.Instance,
-                    Path = new PropertyPath(NavigationViewModel.PN_MB_ColorMode),
+                    Path = new PropertyPath(nameof(NavigationViewModel.Instance.MB_Mode)),
                     Mode = BindingMode.OneWay,
                     UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged,
                     Converter = new MB_BumpModeConverter()
@@ -201,7 +201,7 @@ namespace RenraDex.Keyboard.LT67
                 new Binding
                 {
                     Source = NavigationViewModel.Instance,
-                    Path = new PropertyPath(NavigationViewModel.PN_MB_ColorMode),
+                    Path = new PropertyPath(nameof(NavigationViewModel.Instance.MB_Mode)),
                     Mode = BindingMode.OneWay,
                     UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged,
                     Converter = new MB_WvModeConverter()
@@ -211,7 +211,7 @@ namespace RenraDex.Keyboard.LT67
                 new Binding
                 {
                     Source = NavigationViewModel.Instance,
-                    Path = new PropertyPath(NavigationViewModel.PN_MB_ColorMode),
+                    Path = new PropertyPath(nameof(NavigationViewModel.Instance.MB_Mode)),
                     Mode = BindingMode.OneWay,
                     UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged,
                     Converter = new MB_RotationModeConverter()
@@ -221,7 +221,7 @@ namespace RenraDex.Keyboard.LT67
                 new Binding
                 {
                     Source = NavigationViewModel.Instance,
-                    Path = new PropertyPath(NavigationViewModel.PN_MB_ColorMode),
+                    Path = new PropertyPath(nameof(NavigationViewModel.Instance.MB_Mode)),
                     Mode = BindingMode.OneWay,
                     UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged,
                     Converter = new MB_BlinkModeConverter()
@@ -231,7 +231,7 @@ namespace RenraDex.Keyboard.LT67
                 new Binding
                 {
                     Source = NavigationViewModel.Instance,
-                    Path = new PropertyPath(NavigationViewModel.PN_MB_ColorMode),
+                    Path = new PropertyPath(nameof(NavigationViewModel.Instance.MB_Mode)),
                     Mode = BindingMode.OneWay,
                     UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged,
                     Converter = new MB_DonutModeConverter()
@@ -241,7 +241,7 @@ namespace RenraDex.Keyboard.LT67
                 new Binding
                 {
                     Source = NavigationViewModel.Instance,
-                    Path = new PropertyPath(NavigationViewModel.PN_MB_ColorMode),
+                    Path = new PropertyPath(nameof(NavigationViewModel.Instance.MB_Mode)),
                     Mode = BindingMode.OneWay,
                     UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged,
                     Converter = new MB_LoveModeConverter()
@@ -251,7 +251,7 @@ namespace RenraDex.Keyboard.LT67
                 new Binding
                 {
                     Source = NavigationViewModel.Instance,
-                    Path = new PropertyPath(NavigationViewModel.PN_MB_ColorMode),
+                    Path = new PropertyPath(nameof(NavigationViewModel.Instance.MB_Mode)),
                     Mode = BindingMode.OneWay,
                     UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged,
                     Converter = new MB_HelixModeConverter()
@@ -261,7 +261,7 @@ namespace RenraDex.Keyboard.LT67
                 new Binding
                 {
                     Source = NavigationViewModel.Instance,
-                    Path = new PropertyPath(NavigationViewModel.PN_MB_ColorMode),
+                    Path = new PropertyPath(nameof(NavigationViewModel.Instance.MB_Mode)),
                     Mode = BindingMode.OneWay,
                     UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged,
                     Converter = new MB_MobaModeConverter()
@@ -273,7 +273,7 @@ namespace RenraDex.Keyboard.LT67
                 new Binding
                 {
                     Source = NavigationViewModel.Instance,
-                    Path = new PropertyPath(NavigationViewModel.PN_MB_ColorMode),
+                    Path = new PropertyPath(nameof(NavigationViewModel.Instance.MB_Mode)),
                     Mode = BindingMode.OneWay,
                     UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged,
                     Converter = new MB_FpsModeConverter()

@@ -30,22 +30,22 @@ namespace RenraDex.Keyboard.LT67
                 Mode = System.Windows.Data.BindingMode.TwoWay,
                 UpdateSourceTrigger = System.Windows.Data.UpdateSourceTrigger.PropertyChanged
             });
-            // Same write-through rule for the sync toggle: a click sets IsNormalSync at once.
+            // Same write-through rule for the sync toggle: a click sets MC_Sync at once.
             cbIsNormalSync.SetBinding(ToggleButton.IsCheckedProperty, new System.Windows.Data.Binding()
             {
                 Source = NavigationViewModel.Instance,
-                Path = new System.Windows.PropertyPath(nameof(NavigationViewModel.Instance.IsNormalSync)),
+                Path = new System.Windows.PropertyPath(nameof(NavigationViewModel.Instance.MC_Sync)),
                 Mode = System.Windows.Data.BindingMode.TwoWay,
                 UpdateSourceTrigger = System.Windows.Data.UpdateSourceTrigger.PropertyChanged
             });
-            // Each mode button reads the single Main property through its own converter, which
+            // Each mode button reads the single MC_Mode property through its own converter, which
             // decides whether that button shows as active. The binding is OneWay, so a button's
-            // state never writes Main. Choosing a mode must set Main elsewhere, and then every
+            // state never writes MC_Mode. Choosing a mode must set MC_Mode elsewhere, and then every
             // button's highlight follows at once.
             btnMC_Breath.SetBinding(ImageButton.IsActivedProperty, new System.Windows.Data.Binding()
             {
                 Source = NavigationViewModel.Instance,
-                Path = new System.Windows.PropertyPath(nameof(NavigationViewModel.Instance.Main)),
+                Path = new System.Windows.PropertyPath(nameof(NavigationViewModel.Instance.MC_Mode)),
                 Mode = System.Windows.Data.BindingMode.OneWay,
                 UpdateSourceTrigger = System.Windows.Data.UpdateSourceTrigger.PropertyChanged,
                 Converter = new MC_BreathModeConverter()
@@ -53,7 +53,7 @@ namespace RenraDex.Keyboard.LT67
             btnMC_Stream.SetBinding(ImageButton.IsActivedProperty, new System.Windows.Data.Binding()
             {
                 Source = NavigationViewModel.Instance,
-                Path = new System.Windows.PropertyPath(nameof(NavigationViewModel.Instance.Main)),
+                Path = new System.Windows.PropertyPath(nameof(NavigationViewModel.Instance.MC_Mode)),
                 Mode = System.Windows.Data.BindingMode.OneWay,
                 UpdateSourceTrigger = System.Windows.Data.UpdateSourceTrigger.PropertyChanged,
                 Converter = new MC_StreamModeConverter()
@@ -61,7 +61,7 @@ namespace RenraDex.Keyboard.LT67
             btnMC_ApmGradient.SetBinding(ImageButton.IsActivedProperty, new System.Windows.Data.Binding()
             {
                 Source = NavigationViewModel.Instance,
-                Path = new System.Windows.PropertyPath(nameof(NavigationViewModel.Instance.Main)),
+                Path = new System.Windows.PropertyPath(nameof(NavigationViewModel.Instance.MC_Mode)),
                 Mode = System.Windows.Data.BindingMode.OneWay,
                 UpdateSourceTrigger = System.Windows.Data.UpdateSourceTrigger.PropertyChanged,
                 Converter = new MC_ApmGradientModeConverter()
@@ -69,7 +69,7 @@ namespace RenraDex.Keyboard.LT67
             btnMC_ApmStream.SetBinding(ImageButton.IsActivedProperty, new System.Windows.Data.Binding()
             {
                 Source = NavigationViewModel.Instance,
-                Path = new System.Windows.PropertyPath(nameof(NavigationViewModel.Instance.Main)),
+                Path = new System.Windows.PropertyPath(nameof(NavigationViewModel.Instance.MC_Mode)),
                 Mode = System.Windows.Data.BindingMode.OneWay,
                 UpdateSourceTrigger = System.Windows.Data.UpdateSourceTrigger.PropertyChanged,
                 Converter = new MC_ApmStreamModeConverter()
@@ -77,7 +77,7 @@ namespace RenraDex.Keyboard.LT67
             btnMC_Gradient.SetBinding(ImageButton.IsActivedProperty, new System.Windows.Data.Binding()
             {
                 Source = NavigationViewModel.Instance,
-                Path = new System.Windows.PropertyPath(nameof(NavigationViewModel.Instance.Main)),
+                Path = new System.Windows.PropertyPath(nameof(NavigationViewModel.Instance.MC_Mode)),
                 Mode = System.Windows.Data.BindingMode.OneWay,
                 UpdateSourceTrigger = System.Windows.Data.UpdateSourceTrigger.PropertyChanged,
                 Converter = new MC_GradientModeConverter()
@@ -85,7 +85,7 @@ namespace RenraDex.Keyboard.LT67
             btnMC_Star.SetBinding(ImageButton.IsActivedProperty, new System.Windows.Data.Binding()
             {
                 Source = NavigationViewModel.Instance,
-                Path = new System.Windows.PropertyPath(nameof(NavigationViewModel.Instance.Main)),
+                Path = new System.Windows.PropertyPath(nameof(NavigationViewModel.Instance.MC_Mode)),
                 Mode = System.Windows.Data.BindingMode.OneWay,
                 UpdateSourceTrigger = System.Windows.Data.UpdateSourceTrigger.PropertyChanged,
                 Converter = new MC_StarModeConverter()
@@ -93,7 +93,7 @@ namespace RenraDex.Keyboard.LT67
             btnMC_Normally.SetBinding(ImageButton.IsActivedProperty, new System.Windows.Data.Binding()
             {
                 Source = NavigationViewModel.Instance,
-                Path = new System.Windows.PropertyPath(nameof(NavigationViewModel.Instance.Main)),
+                Path = new System.Windows.PropertyPath(nameof(NavigationViewModel.Instance.MC_Mode)),
                 Mode = System.Windows.Data.BindingMode.OneWay,
                 UpdateSourceTrigger = System.Windows.Data.UpdateSourceTrigger.PropertyChanged,
                 Converter = new MC_NormallyModeConverter()
@@ -101,7 +101,7 @@ namespace RenraDex.Keyboard.LT67
             btnMC_Blink.SetBinding(ImageButton.IsActivedProperty, new System.Windows.Data.Binding()
             {
                 Source = NavigationViewModel.Instance,
-                Path = new System.Windows.PropertyPath(nameof(NavigationViewModel.Instance.Main)),
+                Path = new System.Windows.PropertyPath(nameof(NavigationViewModel.Instance.MC_Mode)),
                 Mode = System.Windows.Data.BindingMode.OneWay,
                 UpdateSourceTrigger = System.Windows.Data.UpdateSourceTrigger.PropertyChanged,
                 Converter = new MC_BlinkModeConverter()
@@ -109,7 +109,7 @@ namespace RenraDex.Keyboard.LT67
             btnMC_ApmReptile.SetBinding(ImageButton.IsActivedProperty, new System.Windows.Data.Binding()
             {
                 Source = NavigationViewModel.Instance,
-                Path = new System.Windows.PropertyPath(nameof(NavigationViewModel.Instance.Main)),
+                Path = new System.Windows.PropertyPath(nameof(NavigationViewModel.Instance.MC_Mode)),
                 Mode = System.Windows.Data.BindingMode.OneWay,
                 UpdateSourceTrigger = System.Windows.Data.UpdateSourceTrigger.PropertyChanged,
                 Converter = new MC_ApmReptileModeConverter()
@@ -117,7 +117,7 @@ namespace RenraDex.Keyboard.LT67
             btnMC_Timer.SetBinding(ImageButton.IsActivedProperty, new System.Windows.Data.Binding()
             {
                 Source = NavigationViewModel.Instance,
-                Path = new System.Windows.PropertyPath(nameof(NavigationViewModel.Instance.Main)),
+                Path = new System.Windows.PropertyPath(nameof(NavigationViewModel.Instance.MC_Mode)),
                 Mode = System.Windows.Data.BindingMode.OneWay,
                 UpdateSourceTrigger = System.Windows.Data.UpdateSourceTrigger.PropertyChanged,
                 Converter = new MC_TimerModeConverter()
@@ -125,7 +125,7 @@ namespace RenraDex.Keyboard.LT67
             btnMC_Bump.SetBinding(ImageButton.IsActivedProperty, new System.Windows.Data.Binding()
             {
                 Source = NavigationViewModel.Instance,
-                Path = new System.Windows.PropertyPath(nameof(NavigationViewModel.Instance.Main)),
+                Path = new System.Windows.PropertyPath(nameof(NavigationViewModel.Instance.MC_Mode)),
                 Mode = System.Windows.Data.BindingMode.OneWay,
                 UpdateSourceTrigger = System.Windows.Data.UpdateSourceTrigger.PropertyChanged,
                 Converter = new MC_BumpModeConverter()
@@ -133,7 +133,7 @@ namespace RenraDex.Keyboard.LT67
             btnMC_Lazer.SetBinding(ImageButton.IsActivedProperty, new System.Windows.Data.Binding()
             {
                 Source = NavigationViewModel.Instance,
-                Path = new System.Windows.PropertyPath(nameof(NavigationViewModel.Instance.Main)),
+                Path = new System.Windows.PropertyPath(nameof(NavigationViewModel.Instance.MC_Mode)),
                 Mode = System.Windows.Data.BindingMode.OneWay,
                 UpdateSourceTrigger = System.Windows.Data.UpdateSourceTrigger.PropertyChanged,
                 Converter = new MC_LazerModeConverter()
@@ -143,7 +143,7 @@ namespace RenraDex.Keyboard.LT67
             btnMC_Horse.SetBinding(ImageButton.IsActivedProperty, new System.Windows.Data.Binding()
             {
                 Source = NavigationViewModel.Instance,
-                Path = new System.Windows.PropertyPath(nameof(NavigationViewModel.Instance.Main)),
+                Path = new System.Windows.PropertyPath(nameof(NavigationViewModel.Instance.MC_Mode)),
                 Mode = System.Windows.Data.BindingMode.OneWay,
                 UpdateSourceTrigger = System.Windows.Data.UpdateSourceTrigger.PropertyChanged,
                 Converter = new MC_HorseModeConverter()

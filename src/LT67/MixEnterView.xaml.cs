@@ -25,7 +25,7 @@ namespace RenraDex.Keyboard.LT67
             cbEntire.SetBinding(ToggleButton.IsCheckedProperty, new System.Windows.Data.Binding()
             {
                 Source = NavigationViewModel.Instance,
-                Path = new System.Windows.PropertyPath(nameof(NavigationViewModel.Instance.IsEntireEnabled)),
+                Path = new System.Windows.PropertyPath(nameof(NavigationViewModel.Instance.MixEnterEntire)),
                 Mode = System.Windows.Data.BindingMode.TwoWay,
                 UpdateSourceTrigger = System.Windows.Data.UpdateSourceTrigger.PropertyChanged
             });

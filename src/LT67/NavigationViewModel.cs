@@ -1,4 +1,7 @@
+using RenraDex.Keyboard.Class;
+#if LightSync
 using RenraDex.LightSync;
+#endif
 using Helpers;
 using hAQSIcjIvjGEt5krhi;
 using RenraDex.Keyboard.LT67;
@@ -17,7 +20,7 @@ using System.Windows.Threading;
 
 namespace RenraDex.Keyboard.LT67
 {
-    public class NavigationViewModel : ViewModelBase
+    public partial class NavigationViewModel : ViewModelBase
     {
         public void InvokePropertyChanged(string name) => OnPropertyChanged(name);
 
@@ -52,9 +55,9 @@ namespace RenraDex.Keyboard.LT67
 
         #region "Config Info"
 
-        public G24_Config g24 = null;
+        public G24_Config g24;
 
-        public DevCfg devCfg = null;
+        public DevCfg devCfg;
 
         private byte[] argsBuf = new byte[24 * 1024];
 
@@ -75,9 +78,9 @@ namespace RenraDex.Keyboard.LT67
         public MixEnter importMixEnter = null;
 
         private MixTopIO mixTopIO = new MixTopIO();
-        public MixButtom mixButtom = null;
-        public MixCircle mixCircle = null;
-        public MixTop mixTop = null;
+        public MixButtom mixButtom;
+        public MixCircle mixCircle;
+        public MixTop mixTop;
 
         CBKProgStruct111 cbkprogStruct111;
 
@@ -643,7 +646,9 @@ namespace RenraDex.Keyboard.LT67
             }
             if (index != -1)
             {
+#if LightSync
                 LightSync.SyncDeviceViewModel.Instance.SyncList_Remove(fastConnList[index].dev_path);
+#endif
                 CommonMusic.Instance.DisConnect(fastConnList[index]);
                 fastConnList.RemoveAt(index);
 
@@ -690,7 +695,7 @@ namespace RenraDex.Keyboard.LT67
                 CommonMusic.Instance.Connect( fastConnList[conn_index]);
             }
             MainWindowViewModel.Instance.curUsbDev = fastConnList[conn_index].hidDev;
-            PageCmd.Execute("SETTING");
+            PageCmd.Execute("OPEN");
         }
 
         public override bool PageCmd_CanExecute(object parameter)
