@@ -1,101 +1,24 @@
 namespace RenraDex.Keyboard.Pro21
 {
-    /// <summary>
-    /// Mode numbers run 1 through 9 in declaration order. EQ is 1, so adding a member in the middle
-    /// shifts every mode after it.
-    /// </summary>
-    public enum MB_MODE_CMD
-    {
-        EQ = 0x1,
-        NORMALLY,
-        BREATH,
-        GRADIENT,
-        STREAM,
-        STAR,
-        ROLL,
-        RIPPLE,
-        WIND
-    }
 
-    public struct MB_Normally
-    {
-        public byte isCustomRGB;
-        public byte r;
-        public byte g;
-        public byte b;
-    }
 
-    public enum MB_NormallyPageCmd
-    {
-        OPEN = 0x10,
-        CLOSE = 0x1f
-    }
 
     
-    /// <summary>
-    /// All the Pro21 light sub-page enums share OPEN 0x10 and CLOSE 0x1f. A page command is only
-    /// meaningful together with the page it targets.
-    /// </summary>
-    public enum MB_RipplePageCmd
-    {
-        OPEN = 0x10,
-        CLOSE = 0x1f
-    }
 
     
-    public enum MB_RollPageCmd
-    {
-        OPEN = 0x10,
-        CLOSE = 0x1f
-    }
-
-    public enum MB_StarPageCmd
-    {
-        OPEN = 0x10,
-        CLOSE = 0x1f
-    }
 
 
-    public enum MB_StreamPageCmd
-    {
-        OPEN = 0x10,
-        CLOSE = 0x1f
-    }
 
 
-    public enum MB_WindPageCmd
-    {
-        OPEN = 0x10,
-        CLOSE = 0x1f
-    }
 
 
-    public enum MC_ApmGradientPageCmd
-    {
-        OPEN = 0x10,
-        CLOSE = 0x1f
-    }
+
 
     
-    public enum MC_ApmReptilePageCmd
-    {
-        OPEN = 0x10,
-        CLOSE = 0x1f
-    }
 
 
-    public enum MC_ApmStreamPageCmd
-    {
-        OPEN = 0x10,
-        CLOSE = 0x1f
-    }
 
 
-    public enum MC_BlinkPageCmd
-    {
-        OPEN = 0x10,
-        CLOSE = 0x1f
-    }
 
     /// <summary>
     /// speed1 is two bytes, matching the two-byte gap from SPEED1 (0x4) to SPEED2 (0x6) in
@@ -111,35 +34,9 @@ namespace RenraDex.Keyboard.Pro21
     }
 
 
-    public enum MC_BreathPageCmd
-    {
-        OPEN = 0x10,
-        CLOSE = 0x1f
-    }
 
 
-    public enum MC_GradientPageCmd
-    {
-        OPEN = 0x10,
-        CLOSE = 0x1f
-    }
 
-    /// <summary>
-    /// Offset 0x2 is skipped, so MODE sits at 0x3. SPEED1 and SPEED2 each take two bytes (0x4-0x5,
-    /// 0x6-0x7), and the colour starts at 0x8.
-    /// </summary>
-    public enum MC_INDEX
-    {
-        PACK_HEAD = 0x0,
-        MASTER = 0x1,
-        MODE = 0x3,
-        SPEED1 = 0x4,
-        SPEED2 = 0x6,
-        IS_CUSTOM_RGB = 0x8,
-        R = 0x9,
-        G = 0xa,
-        B = 0xb
-    }
 
     public struct MC_Light
     {
@@ -148,22 +45,6 @@ namespace RenraDex.Keyboard.Pro21
     }
 
 
-    /// <summary>
-    /// Circle mode numbers do not follow the order of MixCirclePageCmd, so a page command cannot be
-    /// turned into a mode by adding an offset.
-    /// </summary>
-    public enum MC_MODE_CMD
-    {
-        APM_GRADIENT = 0x1,
-        APM_STREAM,
-        BREATH,
-        GRADIENT,
-        STREAM,
-        STAR,
-        NORMALLY,
-        BLINK,
-        APM_REPTILE
-    }
 
 
     public struct MC_Normally
@@ -175,25 +56,10 @@ namespace RenraDex.Keyboard.Pro21
     }
 
 
-    public enum MC_NormallyPageCmd
-    {
-        OPEN = 0x10,
-        CLOSE = 0x1f
-    }
 
     
-    public enum MC_StarPageCmd
-    {
-        OPEN = 0x10,
-        CLOSE = 0x1f
-    }
 
 
-    public enum MC_StreamPageCmd
-    {
-        OPEN = 0x10,
-        CLOSE = 0x1f
-    }
 
     
     /// <summary>
@@ -301,19 +167,6 @@ namespace RenraDex.Keyboard.Pro21
         B = 0x9
     }
 
-    public struct MT_Led
-    {
-        public byte actived;
-        public byte mode;
-        public MT_Light normally;
-        public MT_Light breath;
-    }
-    public struct MT_Light
-    {
-        public byte r;
-        public byte g;
-        public byte b;
-    }
     public enum MT_MODE_CMD
     {
         NORMALLY = 0x1,
@@ -334,33 +187,7 @@ namespace RenraDex.Keyboard.Pro21
         CANCEL = 0x12,
         CLOSE = 0x1f
     }
-    /// <summary>
-    /// SUB_CLOSE is 0x1d and SUB_CLOSE_OVER follows at 0x1e, one below CLOSE.
-    /// </summary>
-    public enum MixAttachPageCmd
-    {
-        OPEN = 0x10,
-        MA_RIPPLE,
-        MA_LASER,
-        SUB_CLOSE = 0x1D,
-        SUB_CLOSE_OVER,
-        CLOSE = 0x1f
-    }
 
-    public struct MixButtom
-    {
-        public byte mode;
-        public byte nullA;
-        public MB_Eq eq;
-        public MB_Normally normally;
-        public MB_Breath breath;
-        public MB_Light gradient;
-        public MB_Light stream;
-        public MB_Light star;
-        public MB_Light roll;
-        public MB_Light ripple;
-        public MB_Light wind;
-    }
     
     /// <summary>
     /// Sub-page order here differs from MB_MODE_CMD: BREATH is 18 here but mode 3. Map between them
@@ -401,60 +228,9 @@ namespace RenraDex.Keyboard.Pro21
         public MC_Breath apm_reptile;//爬行
     }
     
-    public enum MixCirclePageCmd
-    {
-        OPEN = 16,
-        MC_APM_STREAM = 17,
-        MC_STREAM,
-        MC_APM_GRADIENT,
-        MC_BREATH,
-        MC_GRADIENT,
-        MC_STAR,
-        MC_NORMALLY,
-        MC_BLINK,
-        MC_APM_REPTILE,
-        SUB_CLOSE = 0x1d,
-        SUB_CLOSE_OVER,
-        CLOSE = 0x1f
-    }
 
-    public enum MixEnterPageCmd
-    {
-        OPEN = 0x10,
-        SINGLE,
-        AREA,
-        LAZER,
-        RIPPLE,
-        PROG,
-        RESET = 0x1a,
-        LOCK,
-        SELECTOR_RETURN,
-        SUB_CLOSE = 0x1d,
-        SUB_CLOSE_OVER,
-        CLOSE = 0x1f
-    }
 
-    /// <summary>
-    /// The array field is a reference, so a default MixTop holds a null led array until one is
-    /// assigned.
-    /// </summary>
-    public struct MixTop
-    {
-        public MT_Led[,] led;
-    }
     
-    public enum MixTopPageCmd
-    {
-        OPEN = 0x10,
-        NORMALLY,
-        BREATH,
-        GRADIENT,
-        RESET = 0x1b,
-        SELECTOR_RETURN,
-        SUB_CLOSE = 0x1d,
-        SUB_CLOSE_OVER,
-        CLOSE = 0x1f
-    }
     public enum ModModePageCmd
     {
         OPEN = 0x10,
@@ -474,40 +250,7 @@ namespace RenraDex.Keyboard.Pro21
         public byte mode;
         public ushort interval;
     }
-    /// <summary>
-    /// Pro21 spells each value out. The numbers match the implicit ones in Pro64's NaviPageCMD,
-    /// 0x11-0x16 for the pages.
-    /// </summary>
-    public enum NaviPageCMD : int
-    {
-        NULL = 0,
-        OPEN = 0x10,
-        KEY_PROG = 0x11,
-        MIX_BUTTOM = 0x12,
-        MIX_ATTACH = 0x13,
-        MIX_TOP = 0x14,
-        MIX_ENTER = 0x15,
-        MIX_CIRCLE = 0x16,
-        SUB_CLOSE = 0x1d,
-        SUB_CLOSE_OVER = 0x1e,
-        CLOSE = 0x1f,
-        FACTORY_RESET = 0xcc,
-        IAP_MODE = 0xdd,
-        LANGUAGE = 0xFD,
-        ABOUT = 0xfe,
-        TEST = 0xff
-    }
 
-    public enum ProgModePageCmd
-    {
-        OPEN = 0x10,
-        SAVE = 0x11,
-        RECORD = 0x12,
-        COMPLETE = 0x13,
-        APPLY_DELAY = 0x16,
-        CANCEL_DELAY = 0x17,
-        CLOSE = 0x1f
-    }
 
     /// <summary>
     /// ALL_PACK_CNT and CUR_PACK_NUM are two bytes each (0x3-0x4, 0x5-0x6). STEP_INTERVAL takes

@@ -1,7 +1,6 @@
 using RenraDex.Helpers;
 using System.Windows.Media;
 using System;
-using RenraDex.HID;
 
 namespace RenraDex.Keyboard.Pro21
 {
@@ -89,12 +88,12 @@ namespace RenraDex.Keyboard.Pro21
             }
         }
         /// <summary>
-        /// Opening the page is routed through PageCmd with the numeric text of
-        /// MB_ChangePageCmd.BREATH, which PageCmd_Execute parses back into MB_BreathPageCmd.
+        /// Opening the page is routed through PageCmd with OPEN, which selects this mode and
+        /// queues its row.
         /// </summary>
         public override void LoadedCmd_Execute(object parameter)
         {
-            PageCmd.Execute(((uint)MB_ChangePageCmd.BREATH).ToString());
+            PageCmd.Execute(MB_BreathPageCmd.OPEN.ToString());
         }
         public override bool PageCmd_CanExecute(object parameter)
         {

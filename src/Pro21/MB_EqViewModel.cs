@@ -1,7 +1,6 @@
 using RenraDex.Helpers;
 using System.Diagnostics;
 using System;
-using RenraDex.HID;
 using System.Windows;
 
 namespace RenraDex.Keyboard.Pro21
@@ -248,7 +247,7 @@ namespace RenraDex.Keyboard.Pro21
         }
         public override void LoadedCmd_Execute(object parameter)
         {
-            PageCmd.Execute(((uint)MB_ChangePageCmd.EQ).ToString());
+            PageCmd.Execute(MB_EqPageCmd.OPEN.ToString());
         }
         /// <summary>
         /// Leaving the view parks the worker, while CLOSE only clears IsEnabled and leaves the

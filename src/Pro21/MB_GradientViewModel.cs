@@ -1,6 +1,5 @@
 using RenraDex.Helpers;
 using System;
-using RenraDex.HID;
 
 namespace RenraDex.Keyboard.Pro21
 {
@@ -47,7 +46,7 @@ namespace RenraDex.Keyboard.Pro21
        
         public override void LoadedCmd_Execute(object parameter)
         {
-            PageCmd.Execute(((uint)MB_ChangePageCmd.GRADIENT).ToString());
+            PageCmd.Execute(MB_GradientPageCmd.OPEN.ToString());
         }
         public override bool PageCmd_CanExecute(object parameter)
         {

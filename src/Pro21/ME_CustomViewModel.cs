@@ -154,7 +154,7 @@ namespace RenraDex.Keyboard.Pro21
                         {
                             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.HOOK_OP_CMD();
                         }
-                        hook = new Hook(Pro21.HookMode.KB);
+                        hook = new Hook(HookMode.KB);
 
                         // Releases the polling thread, which blocks on this event while nothing is
                         // being recorded.

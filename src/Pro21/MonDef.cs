@@ -29,16 +29,6 @@ namespace RenraDex.Keyboard.Pro21
         CLOSE = 0x1F,  // 关闭
     }
 
-    /// <summary>
-    /// Fields have no access modifier, so they are private and cannot be set outside the struct.
-    /// </summary>
-    public struct layer_key_t
-    {
-        byte is_actived;
-        byte row;
-        byte col;
-        byte nullA;
-    }
 
     // 编程界面
     public enum ProgModePageCmd
@@ -312,22 +302,6 @@ namespace RenraDex.Keyboard.Pro21
     }
 
     // 底光
-    public enum MixButtomPageCmd
-    {
-        OPEN = 0x10,  // 打开
-        MB_EQ = 0x11,  // 均衡器
-        MB_BREATH = 0x12,  // 呼吸
-        MB_STREAM = 0x13,//流光
-        MB_STAR = 0x14,  // 星火
-        MB_NORMALLY = 0x15,  // 常亮
-        MB_GRADIENT = 0x16,  // 渐变
-        MB_ROLL = 0x17,  // 滚珠
-        MB_RIPPLE = 0x18,  // 水波
-        MB_WIND = 0x19,  // 风行
-        SUB_CLOSE = 0x1D,  // 子界面_关闭
-        SUB_CLOSE_OVER = 0x1E,  // 子界面_关闭完成
-        CLOSE = 0x1F,  // 关闭
-    }
     public enum MB_EqPageCmd
     {
         OPEN = 0x10,    //打开

@@ -457,7 +457,9 @@ namespace RenraDex.Keyboard.Pro21
 			}
 			if (del_index != -1)
 			{
+#if LightSync
                 RenraDex.LightSync.SyncDeviceViewModel.Instance.SyncList_Remove(this.fastConnList[del_index].dev_path);
+#endif
                 CommonMusic.Instance.DisConnect(this.fastConnList[del_index]);
                 this.fastConnList.RemoveAt(del_index);
 			}
@@ -504,6 +506,7 @@ namespace RenraDex.Keyboard.Pro21
 				CommonMusic.Instance.Connect(this.fastConnList[this.conn_index]);
 			}
 			MainWindowViewModel.Instance.curUsbDev = this.fastConnList[this.conn_index].hidDev;
+			this.PageCmd.Execute("OPEN");//读取设备配置
 			this.PageCmd.Execute("KEY_PROG");//进入第一个页面
         }
 

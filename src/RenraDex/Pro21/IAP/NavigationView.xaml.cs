@@ -9,6 +9,9 @@ namespace RenraDex.Pro21.IAP
         public NavigationView()
         {
             this.InitializeComponent();
+            DataContext = NavigationViewModel.Instance;
+            Loaded += (s, e) => NavigationViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => NavigationViewModel.Instance.UnloadedCmd.Execute(null);
         }
 
         /// <summary>
