@@ -13,6 +13,9 @@ namespace RenraDex.Keyboard.Mon65
         public FullKeyProgView()
         {
             InitializeComponent();
+            DataContext = FullKeyProgViewModel.Instance;
+            Loaded += (s, e) => FullKeyProgViewModel.Instance.LoadedCmd.Execute(gdKeys);
+            Unloaded += (s, e) => FullKeyProgViewModel.Instance.UnloadedCmd.Execute(null);
 
             // The indexer path selects the FullKeyMode page's view model; TwoWay with
             // PropertyChanged writes GotoPageDelay while the slider moves.

@@ -11,6 +11,9 @@ namespace RenraDex.Keyboard.Mon65
         public KeyLayerView()
         {
             InitializeComponent();
+            DataContext = KeyLayerViewModel.Instance;
+            Loaded += (s, e) => KeyLayerViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => KeyLayerViewModel.Instance.UnloadedCmd.Execute(null);
         }
 
         /// <summary>

@@ -12,6 +12,9 @@ namespace RenraDex.Keyboard.Mon65
         public MB_BreathView()
         {
             InitializeComponent();
+            DataContext = MB_BreathViewModel.Instance;
+            Loaded += (s, e) => MB_BreathViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MB_BreathViewModel.Instance.UnloadedCmd.Execute(null);
             // Set after InitializeComponent, when cpBreath exists. Binds to
             // MB_BreathViewModel.Instance directly; TwoWay with PropertyChanged keeps the panel
             // and ColorBrush in step.

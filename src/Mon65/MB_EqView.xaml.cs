@@ -12,6 +12,9 @@ namespace RenraDex.Keyboard.Mon65
         public MB_EqView()
         {
             InitializeComponent();
+            DataContext = MB_EqViewModel.Instance;
+            Loaded += (s, e) => MB_EqViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MB_EqViewModel.Instance.UnloadedCmd.Execute(null);
         }
 
         /// <summary>

@@ -12,6 +12,9 @@ namespace RenraDex.Keyboard.Mon65
         public MB_GradientView()
         {
             InitializeComponent();
+            DataContext = MB_GradientViewModel.Instance;
+            Loaded += (s, e) => MB_GradientViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MB_GradientViewModel.Instance.UnloadedCmd.Execute(null);
         }
 
         /// <summary>

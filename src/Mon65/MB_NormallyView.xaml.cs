@@ -12,6 +12,9 @@ namespace RenraDex.Keyboard.Mon65
         public MB_NormallyView()
         {
             InitializeComponent();
+            DataContext = MB_NormallyViewModel.Instance;
+            Loaded += (s, e) => MB_NormallyViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MB_NormallyViewModel.Instance.UnloadedCmd.Execute(null);
             // Bound in code after InitializeComponent, because cpNormally exists only then. The
             // source is the singleton view model, not DataContext; TwoWay with PropertyChanged
             // pushes each pick at once.

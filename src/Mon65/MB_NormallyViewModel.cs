@@ -81,7 +81,7 @@ namespace RenraDex.Keyboard.Mon65
 
         public override void LoadedCmd_Execute(object parameter)
         {
-            PageCmd.Execute("");
+            PageCmd.Execute("OPEN");
         }
 
         public override bool PageCmd_CanExecute(object parameter)
@@ -91,8 +91,7 @@ namespace RenraDex.Keyboard.Mon65
 
         public override void PageCmd_Execute(object parameter)
         {
-            // Enum.Parse ignores case but throws on any text that is not a member name. The empty
-            // string sent by LoadedCmd_Execute throws here.
+            // Enum.Parse ignores case but throws on any text that is not a member name.
             MB_NormallyPageCmd request = (MB_NormallyPageCmd)Enum.Parse(typeof(MB_NormallyPageCmd), (string)parameter, true);
             switch (request)
             {

@@ -56,7 +56,7 @@ namespace RenraDex.Keyboard.Mon65
 
         public override void LoadedCmd_Execute(object parameter)
         {
-            PageCmd.Execute("");
+            PageCmd.Execute("OPEN");
         }
 
         public override bool PageCmd_CanExecute(object parameter)
@@ -66,8 +66,7 @@ namespace RenraDex.Keyboard.Mon65
 
         public override void PageCmd_Execute(object parameter)
         {
-            // Enum.Parse ignores case but throws on text that is not a member name, including the
-            // empty string from LoadedCmd_Execute.
+            // Enum.Parse ignores case but throws on text that is not a member name.
             MB_RollPageCmd request = (MB_RollPageCmd)Enum.Parse(typeof(MB_RollPageCmd), (string)parameter, true);
             switch (request)
             {

@@ -76,7 +76,7 @@ namespace RenraDex.Keyboard.Mon65
 
         public override void LoadedCmd_Execute(object parameter)
         {
-            PageCmd.Execute("");
+            PageCmd.Execute("OPEN");
         }
 
         public override bool PageCmd_CanExecute(object parameter)
@@ -86,8 +86,7 @@ namespace RenraDex.Keyboard.Mon65
 
         public override void PageCmd_Execute(object parameter)
         {
-            // Enum.Parse ignores case but throws on text that is not a member name, including the
-            // empty string from LoadedCmd_Execute.
+            // Enum.Parse ignores case but throws on text that is not a member name.
             MB_StarPageCmd request = (MB_StarPageCmd)Enum.Parse(typeof(MB_StarPageCmd), (string)parameter, true);
             switch (request)
             {

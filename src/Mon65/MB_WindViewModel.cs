@@ -55,7 +55,7 @@ namespace RenraDex.Keyboard.Mon65
 
         public override void LoadedCmd_Execute(object parameter)
         {
-            PageCmd.Execute("");
+            PageCmd.Execute("OPEN");
         }
 
         public override bool PageCmd_CanExecute(object parameter)
@@ -65,8 +65,7 @@ namespace RenraDex.Keyboard.Mon65
 
         public override void PageCmd_Execute(object parameter)
         {
-            // Enum.Parse ignores case but throws on text that is not a member name, including the
-            // empty string from LoadedCmd_Execute.
+            // Enum.Parse ignores case but throws on text that is not a member name.
             MB_WindPageCmd request = (MB_WindPageCmd)Enum.Parse(typeof(MB_WindPageCmd), (string)parameter, true);
             switch (request)
             {

@@ -94,7 +94,7 @@ namespace RenraDex.Keyboard.Mon65
         //背景灯光呼吸的LoadedCmd命令
         public override void LoadedCmd_Execute(object parameter)
         {
-            PageCmd.Execute("MethodID.MC.Breath.Open");//执行打开背景灯光呼吸的PageCmd命令
+            PageCmd.Execute("OPEN");//执行打开背景灯光呼吸的PageCmd命令
         }
 
 

@@ -315,7 +315,7 @@ namespace RenraDex.Keyboard.Mon65
         //背景灯光光谱的LoadedCmd命令
         public override void LoadedCmd_Execute(object parameter)
         {
-            PageCmd.Execute("MethodID.MC.EQ.Open");//执行打开背景灯光光谱的PageCmd命令
+            PageCmd.Execute("OPEN");//执行打开背景灯光光谱的PageCmd命令
         }
 
         //背景灯光光谱的UnloadedCmd命令

@@ -50,9 +50,7 @@ namespace RenraDex.Keyboard.Mon65
         //背景灯光渐变的LoadedCmd命令
         public override void LoadedCmd_Execute(object parameter)
         {
-            // This passes the Breath open string; parsing it as MC_GradientPageCmd with ignoreCase
-            // must produce OPEN, or Enum.Parse throws.
-            PageCmd.Execute("MethodID.MC.Breath.Open");//执行打开背景灯光渐变的PageCmd命令
+            PageCmd.Execute("OPEN");//执行打开背景灯光渐变的PageCmd命令
         }
         
 

@@ -39,7 +39,7 @@ namespace RenraDex.Keyboard.Mon65
         public override void LoadedCmd_Execute(object parameter)
         {
             IsEnabled = true;
-            PageCmd_Execute("NORMALLY");
+            PageCmd_Execute("OPEN");
         }
         public override void PageCmd_Execute(object parameter)
         {

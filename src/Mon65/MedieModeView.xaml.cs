@@ -12,6 +12,9 @@ namespace RenraDex.Keyboard.Mon65
         public MediaModeView()
         {
             InitializeComponent();
+            DataContext = MediaModeViewModel.Instance;
+            Loaded += (s, e) => MediaModeViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MediaModeViewModel.Instance.UnloadedCmd.Execute(null);
         }
 
         /// <summary>

@@ -15,6 +15,9 @@ namespace RenraDex.Keyboard.Mon65
             // until the XAML is loaded. Every change of sldBright is written straight into
             // Brightness.
             InitializeComponent();
+            DataContext = MixCircleViewModel.Instance;
+            Loaded += (s, e) => MixCircleViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MixCircleViewModel.Instance.UnloadedCmd.Execute(null);
             //双向绑定
             sldBright.SetBinding(System.Windows.Controls.Primitives.RangeBase.ValueProperty, new System.Windows.Data.Binding()
             {

@@ -14,6 +14,9 @@ namespace RenraDex.Keyboard.Mon65
         public MC_BreathView()
         {
             InitializeComponent();
+            DataContext = MC_BreathViewModel.Instance;
+            Loaded += (s, e) => MC_BreathViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MC_BreathViewModel.Instance.UnloadedCmd.Execute(null);
             // Two-way, updating on every change, so each colour pick goes straight into the shared
             // singleton and every instance of this page shows the same brushes.
             cpBreath.SetBinding(ColorControlPanel.SelectBrushProperty, new System.Windows.Data.Binding()

@@ -13,6 +13,9 @@ namespace RenraDex.Keyboard.Mon65
         public MC_GradientView()
         {
             InitializeComponent();
+            DataContext = MC_GradientViewModel.Instance;
+            Loaded += (s, e) => MC_GradientViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MC_GradientViewModel.Instance.UnloadedCmd.Execute(null);
         }
   
 

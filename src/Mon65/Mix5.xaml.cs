@@ -13,6 +13,9 @@ namespace RenraDex.Keyboard.Mon65
         public MC_StarView()
         {
             InitializeComponent();
+            DataContext = MC_StarViewModel.Instance;
+            Loaded += (s, e) => MC_StarViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MC_StarViewModel.Instance.UnloadedCmd.Execute(null);
         }
   
 

@@ -13,6 +13,9 @@ namespace RenraDex.Keyboard.Mon65
             // Both bindings are two-way on the MixEnterViewModel singleton. Toggling tb sets
             // IsCustomRGB, and each colour pick goes into AreaMode_BrushCollection at once.
             InitializeComponent();
+            DataContext = ME_AreaViewModel.Instance;
+            Loaded += (s, e) => ME_AreaViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => ME_AreaViewModel.Instance.UnloadedCmd.Execute(null);
             // tb
             tb.SetBinding(System.Windows.Controls.Primitives.ToggleButton.IsCheckedProperty, new System.Windows.Data.Binding()
             {

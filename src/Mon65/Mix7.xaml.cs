@@ -14,6 +14,9 @@ namespace RenraDex.Keyboard.Mon65
         public MC_BlinkView()
         {
             InitializeComponent();
+            DataContext = MC_BlinkViewModel.Instance;
+            Loaded += (s, e) => MC_BlinkViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MC_BlinkViewModel.Instance.UnloadedCmd.Execute(null);
             // Two-way, updating on every change, so each pick is written at once to the singleton
             // shared by all instances of this page.
             cpBlink.SetBinding(ColorControlPanel.SelectBrushProperty, new System.Windows.Data.Binding()

@@ -154,35 +154,35 @@ namespace RenraDex.Keyboard.Mon65
                     if (this.CurPage != null && !IsNaviEnabled)
                     {
                         // Matches on the relative Uri text, so these strings must stay identical
-                        // to the ones set above or the sub-page's own SUB_CLOSE is skipped.
+                        // to the ones set above or the sub-page's own CLOSE is skipped.
                         switch(CurPage.ToString())
                         {
                             case "Keyboard/Mon65/MB_EqPage.xaml":
-                                MB_EqViewModel.Instance.PageCmd.Execute("SUB_CLOSE");
+                                MB_EqViewModel.Instance.PageCmd.Execute("CLOSE");
                                 break;
                             case "Keyboard/Mon65/MB_BreathPage.xaml":
-                                MB_BreathViewModel.Instance.PageCmd.Execute("SUB_CLOSE");
+                                MB_BreathViewModel.Instance.PageCmd.Execute("CLOSE");
                                 break;
                             case "Keyboard/Mon65/MB_GradientPage.xaml":
-                                MB_GradientViewModel.Instance.PageCmd.Execute("SUB_CLOSE");
+                                MB_GradientViewModel.Instance.PageCmd.Execute("CLOSE");
                                 break;
                             case "Keyboard/Mon65/MB_NormallyPage.xaml":
-                                MB_NormallyViewModel.Instance.PageCmd.Execute("SUB_CLOSE");
+                                MB_NormallyViewModel.Instance.PageCmd.Execute("CLOSE");
                                 break;
                             case "Keyboard/Mon65/MB_StreamPage.xaml":
-                                MB_StreamViewModel.Instance.PageCmd.Execute("SUB_CLOSE");
+                                MB_StreamViewModel.Instance.PageCmd.Execute("CLOSE");
                                 break;
                             case "Keyboard/Mon65/MB_WindPage.xaml":
-                                MB_WindViewModel.Instance.PageCmd.Execute("SUB_CLOSE");
+                                MB_WindViewModel.Instance.PageCmd.Execute("CLOSE");
                                 break;
                             case "Keyboard/Mon65/MB_StarPage.xaml":
-                                MB_StarViewModel.Instance.PageCmd.Execute("SUB_CLOSE");
+                                MB_StarViewModel.Instance.PageCmd.Execute("CLOSE");
                                 break;
                             case "Keyboard/Mon65/MB_RollPage.xaml":
-                                MB_RollViewModel.Instance.PageCmd.Execute("SUB_CLOSE");
+                                MB_RollViewModel.Instance.PageCmd.Execute("CLOSE");
                                 break;
                             case "Keyboard/Mon65/MB_RipplePage.xaml":
-                                MB_RippleViewModel.Instance.PageCmd.Execute("SUB_CLOSE");
+                                MB_RippleViewModel.Instance.PageCmd.Execute("CLOSE");
                                 break;
                          }
                          // Navigation is unlocked here, but CurPage stays set until SUB_CLOSE_OVER

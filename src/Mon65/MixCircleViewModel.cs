@@ -45,34 +45,34 @@ namespace RenraDex.Keyboard.Mon65
                             switch (CurPage.ToString())
                             {
                                 case "Page/Keyboard/Mon65/MC/MC_Eq.xaml":
-                                    MC_EqViewModel.Instance.PageCmd.Execute("SUB_CLOSE");
+                                    MC_EqViewModel.Instance.PageCmd.Execute("CLOSE");
                                     break;
                                 case "Page/Keyboard/Mon65/MC/MC_ApmStream.xaml":
-                                    MC_ApmStreamViewModel.Instance.PageCmd.Execute("SUB_CLOSE");
+                                    MC_ApmStreamViewModel.Instance.PageCmd.Execute("CLOSE");
                                     break;
                                 case "Page/Keyboard/Mon65/MC/MC_Stream.xaml":
-                                    MC_StreamViewModel.Instance.PageCmd.Execute("SUB_CLOSE");
+                                    MC_StreamViewModel.Instance.PageCmd.Execute("CLOSE");
                                     break;
                                 case "Page/Keyboard/Mon65/MC/MC_Gradient.xaml":
-                                    MC_GradientViewModel.Instance.PageCmd.Execute("SUB_CLOSE");
+                                    MC_GradientViewModel.Instance.PageCmd.Execute("CLOSE");
                                     break;
                                 case "Page/Keyboard/Mon65/MC/MC_Star.xaml":
-                                    MC_StarViewModel.Instance.PageCmd.Execute("SUB_CLOSE");
+                                    MC_StarViewModel.Instance.PageCmd.Execute("CLOSE");
                                     break;
                                 case "Page/Keyboard/Mon65/MC/MC_Breath.xaml":
-                                    MC_BreathViewModel.Instance.PageCmd.Execute("SUB_CLOSE");
+                                    MC_BreathViewModel.Instance.PageCmd.Execute("CLOSE");
                                     break;
                                 case "Page/Keyboard/Mon65/MC/MC_ApmGradient.xaml":
-                                    MC_ApmGradientViewModel.Instance.PageCmd.Execute("SUB_CLOSE");
+                                    MC_ApmGradientViewModel.Instance.PageCmd.Execute("CLOSE");
                                     break;
                                 case "Page/Keyboard/Mon65/MC/MC_Normally.xaml":
-                                    MC_NormallyViewModel.Instance.PageCmd.Execute("SUB_CLOSE");
+                                    MC_NormallyViewModel.Instance.PageCmd.Execute("CLOSE");
                                     break;
                                 case "Page/Keyboard/Mon65/MC/MC_Blink.xaml":
-                                    MC_BlinkViewModel.Instance.PageCmd.Execute("SUB_CLOSE");
+                                    MC_BlinkViewModel.Instance.PageCmd.Execute("CLOSE");
                                     break;
                                 case "Page/Keyboard/Mon65/MC/MC_Reptile.xaml":
-                                    MC_ApmReptileViewModel.Instance.PageCmd.Execute("SUB_CLOSE");
+                                    MC_ApmReptileViewModel.Instance.PageCmd.Execute("CLOSE");
                                     break;
                             }
                             // Navigation is unlocked here, while CurPage is cleared only when

@@ -446,9 +446,7 @@ namespace RenraDex.Keyboard.Mon65
             }
 
             MixTopRegion = 1;
-            // Opening in steady mode needs a selected LED; with curLed still null from unload this
-            // throws.
-            PageCmd.Execute("NORMALLY");
+            PageCmd.Execute("OPEN");
         }
         public override bool PageCmd_CanExecute(object parameter)
         {

@@ -11,6 +11,9 @@ namespace RenraDex.Keyboard.Mon65
         public ModModeView()
         {
             InitializeComponent();
+            DataContext = ModModeViewModel.Instance;
+            Loaded += (s, e) => ModModeViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => ModModeViewModel.Instance.UnloadedCmd.Execute(null);
         }
 
         /// <summary>

@@ -290,7 +290,7 @@ namespace RenraDex.Keyboard.Mon65
                     // Turning sync on makes the circle sub-page step back.
                     if (NavigationViewModel.Instance.devCfg.circleSync == 1)
                     {
-                        MixCircleViewModel.Instance.PageCmd.Execute("BACK");
+                        MixCircleViewModel.Instance.PageCmd.Execute("SUB_CLOSE");
                     }
                 }
             }
@@ -769,7 +769,7 @@ namespace RenraDex.Keyboard.Mon65
                             case "RenraDex/Keyboard/Mon65/MixButtom.xaml":
                                 if (MixButtomViewModel.Instance.CurPage != null)
                                 {
-                                    MixButtomViewModel.Instance.PageCmd.Execute("BACK");
+                                    MixButtomViewModel.Instance.PageCmd.Execute("SUB_CLOSE");
                                 }
                                 else
                                 {
@@ -781,7 +781,7 @@ namespace RenraDex.Keyboard.Mon65
                                 {
                                     if (MixCircleViewModel.Instance.CurPage != null)
                                     {
-                                        MixCircleViewModel.Instance.PageCmd.Execute("BACK");
+                                        MixCircleViewModel.Instance.PageCmd.Execute("SUB_CLOSE");
                                     }
                                     else
                                     {

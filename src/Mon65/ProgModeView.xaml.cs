@@ -12,6 +12,9 @@ namespace RenraDex.Keyboard.Mon65
         public ProgModeView()
         {
             InitializeComponent();
+            DataContext = ProgModeViewModel.Instance;
+            Loaded += (s, e) => ProgModeViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => ProgModeViewModel.Instance.UnloadedCmd.Execute(null);
         }
 
         /// <summary>

@@ -1,0 +1,18 @@
+using System.Windows.Controls;
+
+namespace RenraDex.Keyboard.Mon65
+{
+    /// <summary>
+    /// Backlight star effect (Keyboard/Mon65/MB_StarPage.xaml under the backlight page).
+    /// </summary>
+    public partial class MB_StarView : Page
+    {
+        public MB_StarView()
+        {
+            InitializeComponent();
+            DataContext = MB_StarViewModel.Instance;
+            Loaded += (s, e) => MB_StarViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MB_StarViewModel.Instance.UnloadedCmd.Execute(null);
+        }
+    }
+}

@@ -1,0 +1,18 @@
+using System.Windows.Controls;
+
+namespace RenraDex.Keyboard.Mon65
+{
+    /// <summary>
+    /// Backlight wind effect (Keyboard/Mon65/MB_WindPage.xaml under the backlight page).
+    /// </summary>
+    public partial class MB_WindView : Page
+    {
+        public MB_WindView()
+        {
+            InitializeComponent();
+            DataContext = MB_WindViewModel.Instance;
+            Loaded += (s, e) => MB_WindViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MB_WindViewModel.Instance.UnloadedCmd.Execute(null);
+        }
+    }
+}
