@@ -133,5 +133,35 @@ namespace RenraDex.Tests
 			Assert.Equal(1, fc.light_sync_state);
 		}
 
+		[Fact]
+		public void BacklightRollRowCarriesTheModeAndTheSpeedLowByteFirst()
+		{
+			var (nav, dev) = OpenPage();
+			nav.mixButtom.mode = 7;
+			var roll = MB_RollViewModel.Instance = new MB_RollViewModel();
+			roll.RollSpeed = 0x0102;
+
+			roll.PageThread_Proc();
+
+			Assert.Equal(new byte[] { 8, 5, 7, 2, 1 }, LastRow(dev.sendBuf.data, dev.sendBuf.writeAddr, 5));
+		}
+
+		[Fact]
+		public void ClosingAnEffectPageFromTheBacklightPageClosesTheEffectAndFreesTheNavigation()
+		{
+			OpenPage();
+			var roll = MB_RollViewModel.Instance = new MB_RollViewModel();
+			roll.mre = new ManualResetEvent(true);
+			roll.IsEnabled = true;
+			var mb = MixButtomViewModel.Instance = new MixButtomViewModel();
+			mb.PageCmd.Execute("MB_ROLL");
+
+			mb.PageCmd.Execute("SUB_CLOSE");
+
+			Assert.False(roll.IsEnabled);
+			Assert.False(roll.mre.WaitOne(0));
+			Assert.True(mb.IsNaviEnabled);
+		}
+
 	}
 }
