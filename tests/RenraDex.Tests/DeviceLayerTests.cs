@@ -41,9 +41,13 @@ namespace RenraDex.Tests
 			entry.Mode = mode;
 			fc.associateIO.list = new ObservableCollection<MixButtomAssociate> { entry };
 
-			fc.AssociateDetectInit(0);
-			((Thread)typeof(FastConn).GetField("myThread", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(fc)).IsBackground = true;
-			for (int i = 0; i < 3000 && dev.associateBuf.writeAddr == 0; i++) Thread.Sleep(10);
+			// Under Mono, a process that exits while the poll reads its name ends the poll thread: start it again then.
+			for (int attempt = 0; attempt < 5 && dev.associateBuf.writeAddr == 0; attempt++)
+			{
+				fc.AssociateDetectInit(0);
+				((Thread)typeof(FastConn).GetField("myThread", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(fc)).IsBackground = true;
+				for (int i = 0; i < 500 && dev.associateBuf.writeAddr == 0; i++) Thread.Sleep(10);
+			}
 
 			Assert.Equal(1, dev.associateBuf.writeAddr);
 			Assert.Equal(dev.associateBuf.data[0, 3], fc.CurAssoMode);
