@@ -4,7 +4,6 @@ using RenraDex.Keyboard.Views;
 using System;
 using System.Diagnostics;
 using System.Management;
-using System.Web.Script.Serialization;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;

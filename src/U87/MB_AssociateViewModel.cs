@@ -144,7 +144,7 @@ namespace RenraDex.Keyboard.U87
                     }
                     break;
                 case MB_AssociatePageCmd.APPLAY:
-                    NavigationViewModel.Instance.MemToBinFile(NavigationViewModel.MEM_NUM.MB_ASSOCIATE_M1,false);
+                    NavigationViewModel.Instance.MemToBinFile(NavigationViewModel.MEM_NUM.MB_ASSOCIATE_M1,false, null);
                     break;
                 case MB_AssociatePageCmd.DELETE:
                     if (AssociateList.Count > 0 && ListSelectIndex >= 0)

@@ -3,7 +3,6 @@ using RenraDex.Keyboard.U87;
 using RenraDex.Keyboard.Views;
 using System;
 using System.Management;
-using System.Web.Script.Serialization;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;

@@ -56,8 +56,7 @@ namespace RenraDex.Keyboard.U87
                     NavigationViewModel.Instance.mixButtom.normally.g = value.Color.G;
                     NavigationViewModel.Instance.mixButtom.normally.b = value.Color.B;
                     newTaskID++;
-                    // This page also persists the colour under the key "N3004" whenever it
-                    // changes.
+                    // Announces the change (DataStorage is this page's notifier form).
                     DataStorage("N3004");
                 }
             }
@@ -81,6 +80,8 @@ namespace RenraDex.Keyboard.U87
         }
 
         #endregion
+
+        private void DataStorage(string propertyName) => OnPropertyChanged(propertyName);
 
         public override void LoadedCmd_Execute(object parameter)
         {

@@ -118,9 +118,9 @@ namespace RenraDex.Keyboard.U87
         /// <param name="parameter">参数(未使用)</param>
         public override void LoadedCmd_Execute(object parameter)
         {
-            // Opens the page as if the Animation command was issued, which starts or resumes the
+            // Opens the page with its OPEN command, which starts or resumes the
             // page thread.
-            PageCmd.Execute(Key.Animation);
+            PageCmd.Execute(MB_RotationPageCmd.OPEN.ToString());
         }
 
         #endregion

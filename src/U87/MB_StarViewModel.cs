@@ -112,9 +112,9 @@ namespace RenraDex.Keyboard.U87
         /// <param name="parameter">参数(未使用)</param>
         public override void LoadedCmd_Execute(object parameter)
         {
-            // Opens the page as if the Animation command was issued, starting or resuming the page
+            // Opens the page with its OPEN command, starting or resuming the page
             // thread.
-            PageCmd.Execute(Key.Animation);
+            PageCmd.Execute(MB_StarPageCmd.OPEN.ToString());
         }
 
         #endregion

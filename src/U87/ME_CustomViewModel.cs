@@ -1,8 +1,4 @@
-using RenraDex.HID;
 using RenraDex.Keyboard.U87;
-using RenraDex.Keyboard.U87.KeyCapData;
-using RenraDex.Setup;
-using RenraDex.Setup.Global;
 using System;
 using System.Collections.ObjectModel;
 using System.Threading;

@@ -33,9 +33,8 @@ namespace RenraDex.Keyboard.U87
         public override void LoadedCmd_Execute(object parameter)
         {
             this.IsEnabled = true;
-            // Loading reuses the page command path, so any LOAD handling added to the switch also
-            // runs on every load.
-            this.PageCmd_Execute(MT_NormallyPageCMD.LOAD.GetStringValue());
+            // Loading reuses the page command path with OPEN.
+            this.PageCmd_Execute(MT_NormallyPageCMD.OPEN.ToString());
         }
         /// <summary>
         /// 处理页面按钮事件

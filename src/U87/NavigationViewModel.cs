@@ -682,7 +682,9 @@ namespace RenraDex.Keyboard.U87
             }
             if (index != -1)
             {
+#if LightSync
                 LightSync.SyncDeviceViewModel.Instance.SyncList_Remove(fastConnList[index].dev_path);
+#endif
                 CommonMusic.Instance.DisConnect(fastConnList[index]);
                 fastConnList.RemoveAt(index);
             }
@@ -720,6 +722,7 @@ namespace RenraDex.Keyboard.U87
                 CommonMusic.Instance.Connect(fastConnList[conn_index]);                
             }
             MainWindowViewModel.Instance.curUsbDev = fastConnList[conn_index].hidDev;
+            this.PageCmd.Execute("OPEN");
             this.PageCmd.Execute("KEY_PROG");
         }
         public override bool PageCmd_CanExecute(object parameter) { return true; }
@@ -935,7 +938,7 @@ namespace RenraDex.Keyboard.U87
             }
             else
             {
-                stringToHash = Signature.StringToHash(file_url);
+                stringToHash = ChecksumTools.Crc32.BinCrcToOCrc(file_url);
             }
             if(stringToHash != uid)
             {

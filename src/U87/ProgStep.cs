@@ -25,10 +25,10 @@ namespace RenraDex.Keyboard.U87 {
         public int Step { get { return step; } set { this.step=value; } }
         public string Name {
             get {
-                if(progKey.type[curStep]==Type.KEY) {
+                if(progKey.type[curStep]==(byte)KEY_TYPE.KEY) {
                     return KeyList.keyStr[progKey.keyRow[curStep],progKey.keyCol[curStep]];
                 }
-                else if(progKey.type[curStep]==Type.MOUSE) {
+                else if(progKey.type[curStep]==(byte)KEY_TYPE.MOUSE) {
                     return KeyList.mouseStr[progKey.mouseButton[curStep]];
                 }
                 // Any type other than key or mouse throws, so every step needs a valid type before

@@ -215,16 +215,6 @@ namespace RenraDex.Keyboard.U87
     #endregion
 
     #region LAYER_RGB
-    /// <summary>
-    /// Four bytes per entry. The comment treats row 255 as unusable.
-    /// </summary>
-    public struct layer_key_t
-	{
-		public byte is_actived;//此键是否可用///row = 255不可用
-		public byte row;
-		public byte col;
-        public byte nullA;
-	};
     #endregion
     #region BAT_CMD
     #region BAT_CMD_INDEX
@@ -387,31 +377,6 @@ namespace RenraDex.Keyboard.U87
 
     #region KEY_SEQ
     #region SEQ_INDEX
-    /// <summary>
-    /// Every member auto-numbers except STEP_MOUSE. The counters are one byte each here, unlike
-    /// SK98, and STEP_MOUSE at 17 shares its byte with STEP_ROW.
-    /// </summary>
-    public enum SEQ_INDEX
-    {
-        PACK_HEAD = 0,
-        MASTER,
-        MODE,
-        //bit6取出PACK_CMD
-        ALL_PACK_CNT,//do
-        CUR_PACK_NUM,
-        LAST_PACK_STEP,
-
-        KEY_COL,//0
-        KEY_ROW,//0
-
-        ALL_STEP,//0
-        STEP_INTERVAL,
-        STEP_TYPE,//- //STEP_KEY=0
-        STEP_COL,//d_addr//0
-        STEP_ROW,//0
-        STEP_MOUSE = 17,
-        STEP_STATUS,
-    };
     #endregion
     #endregion
 
@@ -461,74 +426,17 @@ namespace RenraDex.Keyboard.U87
 
     #region MB
     #region MB_INDEX
-    public enum MB_INDEX
-    {
-        PACK_HEAD = 0,
-        MASTER,
-
-        MODE = 2,
-        SPEED1 = 3,
-        SPEED2 = 5,
-        IS_CUSTOM_RGB = 7,
-        R = 8,
-        G = 9,
-        B = 10,
-
-        EQ_MODE = 7,
-        EQ_BUTTOM_MODE,
-        EQ_MAIN_GAIN,
-        EQ_SPEC_GAIN,
-    }
     #endregion
 
     #region MB_MODE_CMD
-    public enum MB_MODE_CMD
-    {
-        EQ = 1,
-        NORMALLY,
-        BREATH,
-        GRADIENT,
-        STREAM,
-        STAR,
-        ROLL,
-        RIPPLE,
-		WIND,
-    }
     #endregion
     #endregion
 
     #region MC
     #region MC_MODE_CMD
-    public enum MC_MODE_CMD
-    {
-        APM_GRADIENT = 1,
-        APM_STREAM,
-        BREATH,
-        GRADIENT,
-        STREAM,
-        STAR,
-        NORMALLY,
-        BLINK,
-        APM_REPTILE,
-    }
     #endregion
 
     #region MC_INDEX
-    /// <summary>
-    /// The same layout as the SK98 MC_INDEX, with MODE at 3.
-    /// </summary>
-    public enum MC_INDEX
-    {
-        PACK_HEAD = 0,
-        MASTER,
-        MODE = 3,
-        SPEED1 = 4,
-        SPEED2 = 6,
-        IS_CUSTOM_RGB = 8,
-        R = 9,
-        G = 10,
-        B = 11,
-    }
     #endregion
     #endregion
 
@@ -750,16 +658,6 @@ namespace RenraDex.Keyboard.U87
 
     #region MA_LIGHT
     #region MA_ATTACH_PAGE_CMD
-    public enum MixAttachPageCmd
-    {
-        OPEN = 0x10,
-        MA_RIPPLE = 0x11,
-        MA_LASER = 0x12,
-
-        SUB_CLOSE = 0x1d,
-        SUB_CLOSE_OVER,
-        CLOSE,
-    };
     #endregion
 
     #region MA_RIPPLE_PAGE_CMD
@@ -779,51 +677,12 @@ namespace RenraDex.Keyboard.U87
     #endregion
 
     #region MB_ASSOCIATE
-    /// <summary>
-    /// The padding bytes are private and keep the struct four bytes long.
-    /// </summary>
-    public struct MB_Associate
-    {
-        public byte mode;		// 0,关，1，开
-        byte nullA;
-        byte nullB;
-        byte nullC;
-    };
     #endregion
 
     #region MB_ASSOCIATE
     #region MB_ASSOCIATE_PAGE_CMD
-    /// <summary>
-    /// ADD is 0x11 and APPLAY is 0x12; 0x13 is unused, and DELETE starts at 0x14.
-    /// </summary>
-    public enum MB_AssociatePageCmd
-    {
-        OPEN = 0x10,
-        ADD = 0x11,
-        APPLAY = 0x12,
-        DELETE = 0x14,
-        CLEAR = 0x15,
-        MOVE_UP = 0x16,
-        MOVE_DOWN = 0x17,
-        SELECTOR_OPEN = 0x1b,
-        SELECTOR_RETURN = 0x1c,
-
-        SUB_CLOSE = 0x1d,
-        SUB_CLOSE_OVER,
-        CLOSE = 0x1f,
-    };
     #endregion
     #region MB_ASSOCIATE_ADD_PAGE_CMD
-    public enum MB_AssociateAddPageCmd
-    {
-        OPEN = 0x10,
-
-        SELECT_FILE = 0x12,
-        
-        CANCEL = 0x13,
-
-        CLOSE = 0x1f,
-    };
     #endregion
 
     #region MB_BLINK_PAGE_CMD
@@ -838,290 +697,90 @@ namespace RenraDex.Keyboard.U87
     #region MIX_BUTTOM
 
     #region MB_CMD
-    public struct MixButtom
-    {
-        public byte mode;
-        public byte nullA;
-        
-        public MB_Eq eq;
-        public MB_Normally normally;
-        public MB_Breath breath;
-        public MB_Light gradient;
-        public MB_Light stream;
-        public MB_Light star;
-        public MB_Light roll;
-        public MB_Light ripple;
-		public MB_Light wind;
-    };
     #endregion
 
     #region MIX_BUTTOM_PAGE_CMD
-    public enum MixButtomPageCmd
-    {
-        OPEN = 0x10,
-        MB_EQ,
-        MB_BREATH,
-        MB_STREAM,
-        MB_STAR,
-        MB_NORMALLY,
-        MB_GRADIENT,
-        MB_ROLL,
-        MB_RIPPLE,
-		MB_WIND,
-
-        SUB_CLOSE = 0x1d,
-        SUB_CLOSE_OVER,
-        CLOSE,
-    };
 
     #endregion
 
     #region MB_EQ_PAGE_CMD
-    public enum MB_EqPageCmd
-    {
-        OPEN = 0x10,
-        SET_RECORD_DEVICE = 0x01,
-        EQ_EXT_RESET = 0x1e,
-        CLOSE = 0x1f,
-        TEST_ADD = 0xe0,
-        
-    };
     #endregion
 
     #region MB_BREATH_PAGE_CMD
-    public enum MB_BreathPageCmd
-    {
-        OPEN = 0x10,
-        CLOSE = 0x1f,
-    };
     #endregion
 
     #region MB_GRADIENT_PAGE_CMD
-    public enum MB_GradientPageCmd
-    {
-        OPEN = 0x10,
-        CLOSE = 0x1f,
-    };
     #endregion
 
     #region MB_STREAM_PAGE_CMD
-    public enum MB_StreamPageCmd
-    {
-        OPEN = 0x10,
-        CLOSE = 0x1f,
-    };
     #endregion
 
     #region MB_STAR_PAGE_CMD
-    public enum MB_StarPageCmd
-    {
-        OPEN = 0x10,
-        CLOSE = 0x1f,
-    };
     #endregion
 
     #region MB_NORMALLY_PAGE_CMD
-    public enum MB_NormallyPageCmd
-    {
-        OPEN = 0x10,
-        CLOSE = 0x1f,
-    };
 
     #endregion
 
     #region MB_ROLL_PAGE_CMD
-    public enum MB_RollPageCmd
-    {
-        OPEN = 0x10,
-        CLOSE = 0x1f,
-    };
     #endregion
 
     #region MB_RIPPLE_PAGE_CMD
-    public enum MB_RipplePageCmd
-    {
-        OPEN = 0x10,
-        CLOSE = 0x1f,
-    };
     #endregion
     #region MB_WIND_PAGE_CMD
-    public enum MB_WindPageCmd
-    {
-        OPEN = 0x10,
-        CLOSE = 0x1f,
-    };
     #endregion
     #endregion
 
     #region MIX_CIRCLE
 
     #region MC_CMD
-    public struct MixCircle
-    {
-        public byte mode;
-        public byte nullA;
-        
-        public MC_Breath breath;
-        public MC_Light gradient;
-        public MC_Light stream;
-        public MC_Light star;
-        public MC_Light apmGradient;
-        public MC_Light apmStream;
-        public MC_Normally normally;
-        public MC_Breath blink;
-        public MC_Breath apm_reptile;
-    };
     #endregion
 
     #region MIX_CIRCLE_PAGE_CMD
-    public enum MixCirclePageCmd
-    {
-        OPEN = 0x10,
-        MC_APM_STREAM,
-        MC_STREAM,
-        MC_APM_GRADIENT,
-        MC_BREATH,
-        MC_GRADIENT,
-        MC_STAR,
-        MC_NORMALLY,
-        MC_BLINK,
-        MC_APM_REPTILE,
-
-        SUB_CLOSE = 0x1d,
-        SUB_CLOSE_OVER,
-        CLOSE,
-    };
 
     #endregion
 
     #region MC_APM_STREAM_PAGE_CMD
-    public enum MC_ApmStreamPageCmd
-    {
-        OPEN = 0x10,
-        CLOSE = 0x1f,
-    };
     #endregion
 
     #region MC_APM_GRADIENT_PAGE_CMD
-    public enum MC_ApmGradientPageCmd
-    {
-        OPEN = 0x10,
-        CLOSE = 0x1f,
-    };
     #endregion
 
     #region MC_BREATH_PAGE_CMD
-    public enum MC_BreathPageCmd
-    {
-        OPEN = 0x10,
-        CLOSE = 0x1f,
-    };
     #endregion
 
     #region MC_GRADIENT_PAGE_CMD
-    public enum MC_GradientPageCmd
-    {
-        OPEN = 0x10,
-        CLOSE = 0x1f,
-    };
     #endregion
 
     #region MC_STREAM_PAGE_CMD
-    public enum MC_StreamPageCmd
-    {
-        OPEN = 0x10,
-        CLOSE = 0x1f,
-    };
     #endregion
 
     #region MC_STAR_PAGE_CMD
-    public enum MC_StarPageCmd
-    {
-        OPEN = 0x10,
-        CLOSE = 0x1f,
-    };
     #endregion
 
     #region MC_NORMALLY_PAGE_CMD
-    public enum MC_NormallyPageCmd
-    {
-        OPEN = 0x10,
-        CLOSE = 0x1f,
-    };
 
     #endregion
 
     #region MC_BLINK_PAGE_CMD
-    public enum MC_BlinkPageCmd
-    {
-        OPEN = 0x10,
-        CLOSE = 0x1f,
-    };
     #endregion
     #region MC_APM_REPTILE_PAGE_CMD
-    public enum MC_ApmReptilePageCmd
-    {
-        OPEN = 0x10,
-        CLOSE = 0x1f,
-    };
     #endregion
     #endregion
 
     #region MIX_ENTER
     #region MIX_ENTER_PAGE_CMD
-    public enum MixEnterPageCmd
-    {
-        OPEN = 0x10,
-        SINGLE,
-        AREA,
-        LAZER,
-        RIPPLE,
-        PROG,
-
-        RESET = 0x1a,
-        LOCK,
-        SELECTOR_RETURN,
-
-        SUB_CLOSE = 0x1d,
-        SUB_CLOSE_OVER,
-        CLOSE,
-    };
     #endregion
     #endregion
 
     #region MIX_TOP
     #region MT_CMD
-    public struct MixTop
-    {
-        public MT_Led[,] led;
-    };
     #endregion
 
     #region MIX_TOP_PAGE_CMD
-    public enum MixTopPageCmd
-    {
-        OPEN = 0x10,
-        NORMALLY,
-        BREATH = 0x12,
-        GRADIENT,
-
-        RESET = 0x1B,
-        SELECTOR_RETURN,
-
-        SUB_CLOSE = 0x1d,
-        SUB_CLOSE_OVER,
-        CLOSE,
-    };
     #endregion
 
     #region MT_NORMALLY_PAGE_CMD
-    public enum MT_NormallyPageCMD
-    {
-        OPEN = 0x10,
-        SAVE,
-        CANCEL,
-        CLOSE = 0x1F,
-    };
     #endregion
     #endregion
     #endregion
