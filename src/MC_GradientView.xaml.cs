@@ -11,6 +11,9 @@ using System.Windows.Navigation;using System.Windows.Shapes;namespace RenraDex.K
         public MC_GradientView()
         {
             InitializeComponent();
+            DataContext = MC_GradientViewModel.Instance;
+            Loaded += (s, e) => MC_GradientViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MC_GradientViewModel.Instance.UnloadedCmd.Execute(null);
         }
 
         /// <summary>

@@ -9,6 +9,9 @@ namespace RenraDex.Keyboard.U87
         public MC_BlinkView()
         {
             InitializeComponent();
+            DataContext = MC_BlinkViewModel.Instance;
+            Loaded += (s, e) => MC_BlinkViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MC_BlinkViewModel.Instance.UnloadedCmd.Execute(null);
             // The binding must come after InitializeComponent, because cpBlink is only created
             // there. The source is the shared Instance, so every Blink page edits the same
             // settings.

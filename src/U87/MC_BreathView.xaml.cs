@@ -9,6 +9,9 @@ namespace RenraDex.Keyboard.U87
         public MC_BreathView()
         {
             InitializeComponent();
+            DataContext = MC_BreathViewModel.Instance;
+            Loaded += (s, e) => MC_BreathViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MC_BreathViewModel.Instance.UnloadedCmd.Execute(null);
             // The binding must come after InitializeComponent, because cpBreath is only created
             // there. With TwoWay and PropertyChanged, each brush change in the picker is written
             // to the shared view model at once.

@@ -9,6 +9,9 @@ namespace RenraDex.Keyboard.U87
         public MC_BumpView()
         {
             InitializeComponent();
+            DataContext = MC_BumpViewModel.Instance;
+            Loaded += (s, e) => MC_BumpViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MC_BumpViewModel.Instance.UnloadedCmd.Execute(null);
             // The binding must come after InitializeComponent, because cpBump is only created
             // there. The source is the shared Instance, so every Bump page edits the same
             // settings.

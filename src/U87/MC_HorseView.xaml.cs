@@ -9,6 +9,9 @@ namespace RenraDex.Keyboard.U87
         public MC_HorseView()
         {
             InitializeComponent();
+            DataContext = MC_HorseViewModel.Instance;
+            Loaded += (s, e) => MC_HorseViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MC_HorseViewModel.Instance.UnloadedCmd.Execute(null);
             // The binding must come after InitializeComponent, because cpHorse is only created
             // there. With TwoWay and PropertyChanged, each brush change in the picker is written
             // to the shared view model at once.

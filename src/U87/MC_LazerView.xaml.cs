@@ -9,6 +9,9 @@ namespace RenraDex.Keyboard.U87
         public MC_LazerView()
         {
             InitializeComponent();
+            DataContext = MC_LazerViewModel.Instance;
+            Loaded += (s, e) => MC_LazerViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MC_LazerViewModel.Instance.UnloadedCmd.Execute(null);
             // The binding must come after InitializeComponent, because cpLazer is only created
             // there. The source is the shared Instance, so every Lazer page edits the same
             // settings.

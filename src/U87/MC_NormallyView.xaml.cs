@@ -9,6 +9,9 @@ namespace RenraDex.Keyboard.U87
         public MC_NormallyView()
         {
             InitializeComponent();
+            DataContext = MC_NormallyViewModel.Instance;
+            Loaded += (s, e) => MC_NormallyViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MC_NormallyViewModel.Instance.UnloadedCmd.Execute(null);
 
             // The binding must come after InitializeComponent, because cpNormally is only created
             // there. This page has no custom RGB toggle. The picker writes straight to the shared

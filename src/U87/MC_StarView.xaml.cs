@@ -12,6 +12,9 @@ namespace RenraDex.Keyboard.U87
         public MC_StarView()
         {
             InitializeComponent();
+            DataContext = MC_StarViewModel.Instance;
+            Loaded += (s, e) => MC_StarViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MC_StarViewModel.Instance.UnloadedCmd.Execute(null);
         }
 
         /// <summary>

@@ -12,6 +12,9 @@ namespace RenraDex.Keyboard.U87
         public MC_StreamView()
         {
             InitializeComponent();
+            DataContext = MC_StreamViewModel.Instance;
+            Loaded += (s, e) => MC_StreamViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MC_StreamViewModel.Instance.UnloadedCmd.Execute(null);
         }
 
         /// <summary>

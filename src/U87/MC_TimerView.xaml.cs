@@ -12,6 +12,9 @@ namespace RenraDex.Keyboard.U87
         public MC_TimerView()
         {
             InitializeComponent();
+            DataContext = MC_TimerViewModel.Instance;
+            Loaded += (s, e) => MC_TimerViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MC_TimerViewModel.Instance.UnloadedCmd.Execute(null);
             // The binding must come after InitializeComponent, because cpTimer is only created
             // there. With TwoWay and PropertyChanged, each brush change in the picker is written
             // to the shared view model at once.

@@ -1,0 +1,18 @@
+using System.Windows.Controls;
+
+namespace RenraDex.Keyboard.U87
+{
+    /// <summary>
+    /// About (NaviPage Frame: U87/About.xaml).
+    /// </summary>
+    public partial class AboutPage : Page
+    {
+        public AboutPage()
+        {
+            InitializeComponent();
+            DataContext = AboutViewModel.Instance;
+            Loaded += (s, e) => AboutViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => AboutViewModel.Instance.UnloadedCmd.Execute(null);
+        }
+    }
+}

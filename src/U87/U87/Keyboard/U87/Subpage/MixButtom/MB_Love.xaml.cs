@@ -1,0 +1,18 @@
+using System.Windows.Controls;
+
+namespace RenraDex.Keyboard.U87
+{
+    /// <summary>
+    /// Backlight effect (MixButtom Frame: Define.MB_LovePage).
+    /// </summary>
+    public partial class MB_LovePage : Page
+    {
+        public MB_LovePage()
+        {
+            InitializeComponent();
+            DataContext = MB_LoveViewModel.Instance;
+            Loaded += (s, e) => MB_LoveViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MB_LoveViewModel.Instance.UnloadedCmd.Execute(null);
+        }
+    }
+}

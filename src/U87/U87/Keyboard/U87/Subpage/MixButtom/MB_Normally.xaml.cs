@@ -1,0 +1,18 @@
+using System.Windows.Controls;
+
+namespace RenraDex.Keyboard.U87
+{
+    /// <summary>
+    /// Backlight effect (MixButtom Frame: Define.MB_NormallyPage).
+    /// </summary>
+    public partial class MB_NormallyPage : Page
+    {
+        public MB_NormallyPage()
+        {
+            InitializeComponent();
+            DataContext = MB_NormallyViewModel.Instance;
+            Loaded += (s, e) => MB_NormallyViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MB_NormallyViewModel.Instance.UnloadedCmd.Execute(null);
+        }
+    }
+}

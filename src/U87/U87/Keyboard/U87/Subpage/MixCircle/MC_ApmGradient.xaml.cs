@@ -1,0 +1,18 @@
+using System.Windows.Controls;
+
+namespace RenraDex.Keyboard.U87
+{
+    /// <summary>
+    /// Light-strip effect (MixCircle Frame).
+    /// </summary>
+    public partial class MC_ApmGradientPage : Page
+    {
+        public MC_ApmGradientPage()
+        {
+            InitializeComponent();
+            DataContext = MC_ApmGradientViewModel.Instance;
+            Loaded += (s, e) => MC_ApmGradientViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MC_ApmGradientViewModel.Instance.UnloadedCmd.Execute(null);
+        }
+    }
+}

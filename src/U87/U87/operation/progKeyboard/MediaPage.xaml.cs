@@ -1,0 +1,18 @@
+using System.Windows.Controls;
+
+namespace RenraDex.Keyboard.U87
+{
+    /// <summary>
+    /// Media keys (FullKeyProg Frame).
+    /// </summary>
+    public partial class MediaPage : Page
+    {
+        public MediaPage()
+        {
+            InitializeComponent();
+            DataContext = MediaModeViewModel.Instance;
+            Loaded += (s, e) => MediaModeViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MediaModeViewModel.Instance.UnloadedCmd.Execute(null);
+        }
+    }
+}

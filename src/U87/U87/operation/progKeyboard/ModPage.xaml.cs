@@ -1,0 +1,18 @@
+using System.Windows.Controls;
+
+namespace RenraDex.Keyboard.U87
+{
+    /// <summary>
+    /// Key remapping, mod mode (FullKeyProg Frame).
+    /// </summary>
+    public partial class ModPage : Page
+    {
+        public ModPage()
+        {
+            InitializeComponent();
+            DataContext = ModModeViewModel.Instance;
+            Loaded += (s, e) => ModModeViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => ModModeViewModel.Instance.UnloadedCmd.Execute(null);
+        }
+    }
+}

@@ -1,0 +1,18 @@
+using System.Windows.Controls;
+
+namespace RenraDex.Keyboard.U87
+{
+    /// <summary>
+    /// Macros (FullKeyProg Frame).
+    /// </summary>
+    public partial class ProgPage : Page
+    {
+        public ProgPage()
+        {
+            InitializeComponent();
+            DataContext = ProgModeViewModel.Instance;
+            Loaded += (s, e) => ProgModeViewModel.Instance.LoadedCmd.Execute(gdKeys);
+            Unloaded += (s, e) => ProgModeViewModel.Instance.UnloadedCmd.Execute(gdKeys);
+        }
+    }
+}
