@@ -1,4 +1,3 @@
-using RenraDex.Mouse.Offical;
 using RenraDex.UserControl;
 using System;
 using System.Threading;

@@ -305,7 +305,7 @@ namespace RenraDex.Keyboard.Mix96
 						// After a successful load the memory is passed through MemToBinFile
 						// without saving a file, before the list is rebuilt and the device is told
 						// to import.
-						NavigationViewModel.Instance.MemToBinFile(NavigationViewModel.MEM_NUM.CBK_M1, isSaveFile: false, null);
+						NavigationViewModel.Instance.MemToBinFile(NavigationViewModel.MEM_NUM.CBK_M1, is_export: false, null);
 						UpdateCBKList();
 						cbk_import();
 					}
@@ -327,7 +327,7 @@ namespace RenraDex.Keyboard.Mix96
 				bool? flag = saveFileDialog.ShowDialog();
 				if (flag == true)
 				{
-					NavigationViewModel.Instance.MemToBinFile(NavigationViewModel.MEM_NUM.CBK_M1, isSaveFile: true, saveFileDialog.FileName);
+					NavigationViewModel.Instance.MemToBinFile(NavigationViewModel.MEM_NUM.CBK_M1, is_export: true, saveFileDialog.FileName);
 				}
 				break;
 			}

@@ -693,7 +693,7 @@ namespace RenraDex.Keyboard.Mix96
             {
                 for (int j = 0; j < 18; j++)
                 {
-                    if (NavigationViewModel.Instance.fullKeyProg.key[i, j].mode == (byte)FullKeyMode.Prog)
+                    if (NavigationViewModel.Instance.fullKeyProg.key[i, j].mode == (byte)KEY_MODE.PROG)
                     {
                         all_step += NavigationViewModel.Instance.fullKeyProg.key[i, j].prog.step;
                     }
@@ -788,7 +788,7 @@ namespace RenraDex.Keyboard.Mix96
             {
                 int col = progKey.keyCol[i];
                 int row = progKey.keyRow[i];
-                if ((progKey.type[i] == (byte)ProgType.KeyBoard) && (pkb[row,col] != null))
+                if ((progKey.type[i] == (byte)KEY_TYPE.KEY) && (pkb[row,col] != null))
                 {
                     pkb[row, col].ProgFlagVisible = true;
                 }
@@ -824,7 +824,7 @@ namespace RenraDex.Keyboard.Mix96
                 // resetting it.
                 switch (NavigationViewModel.Instance.fullKeyProg.key[phyRow, phyCol].mode)
                 {
-                    case (byte)FullKeyMode.Mod:
+                    case (byte)KEY_MODE.MOD:
                         switch (NavigationViewModel.Instance.fullKeyProg.key[phyRow, phyCol].mod.mode)
                         {
                             case (byte)ModMode.Default:
@@ -840,10 +840,10 @@ namespace RenraDex.Keyboard.Mix96
                                 break;
                         }
                         break;
-                    case (byte)FullKeyMode.Prog:
+                    case (byte)KEY_MODE.PROG:
                         pkb[appRow_, appCol_].Mode = ProgMode.Prog;
                         break;
-                    case (byte)FullKeyMode.Media:
+                    case (byte)KEY_MODE.MEDIA:
                         pkb[appRow_, appCol_].Mode = ProgMode.Media;
                         break;
                     default:

@@ -343,24 +343,6 @@ namespace RenraDex.Keyboard.Mix96
         BLE_MODE1 = 0x00,
         BLE_MODE2 = 0x01,
     }
-    /// <summary>
-    /// This copy has no EQ offsets, unlike MixSe64.MB_INDEX.
-    /// </summary>
-    public enum MB_INDEX
-    {
-        PACK_HEAD = 0,
-        MASTER = 1,
-
-        MODE = 2,
-
-        DIR = 3,
-        SPEED1 = 4,
-        SPEED2 = 6,
-        IS_CUSTOM_RGB=8,
-        R = 9,
-        G = 10,
-        B = 11
-    }
     public enum MB_MODE_CMD
     {
         NONE= 0,

@@ -521,6 +521,13 @@ namespace RenraDex.Keyboard.Mix96
     [System.Serializable]
     public class FullKeyProg
     {
+        /// <summary>Key.locked: 0 unlocked, 1 locked.</summary>
+        public enum LockState : byte
+        {
+            UnLocked = 0,
+            Locked = 1
+        }
+
         public UInt32 uid;
         public UInt32 allStep;
         public Key[,] key;

@@ -30,12 +30,12 @@ namespace RenraDex.Keyboard.Mix96
 
         public byte EqMode
         {
-            get { return RenraDex.Keyboard.NavigationViewModel.Instance.mixButtom.eq.mode; }
+            get { return NavigationViewModel.Instance.mixButtom.eq.mode; }
             set
             {
-                if (RenraDex.Keyboard.NavigationViewModel.Instance.mixButtom.eq.mode != value)
+                if (NavigationViewModel.Instance.mixButtom.eq.mode != value)
                 {
-                    RenraDex.Keyboard.NavigationViewModel.Instance.mixButtom.eq.mode = value;
+                    NavigationViewModel.Instance.mixButtom.eq.mode = value;
                     newTaskID++;
 
                     if (NavigationViewModel.Instance.conn_index != -1)
@@ -58,12 +58,12 @@ namespace RenraDex.Keyboard.Mix96
 
         public byte EqButtomMode
         {
-            get { return RenraDex.Keyboard.NavigationViewModel.Instance.mixButtom.eq.buttomMode; }
+            get { return NavigationViewModel.Instance.mixButtom.eq.buttomMode; }
             set
             {
-                if (RenraDex.Keyboard.NavigationViewModel.Instance.mixButtom.eq.buttomMode != value)
+                if (NavigationViewModel.Instance.mixButtom.eq.buttomMode != value)
                 {
-                    RenraDex.Keyboard.NavigationViewModel.Instance.mixButtom.eq.buttomMode = value;
+                    NavigationViewModel.Instance.mixButtom.eq.buttomMode = value;
                     newTaskID++;
                 }
             }

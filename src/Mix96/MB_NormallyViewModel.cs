@@ -21,9 +21,8 @@ namespace RenraDex.Keyboard.Mix96
         public SolidColorBrush NormallyColor
         {
             get { return new SolidColorBrush(Color.FromRgb(NavigationViewModel.Instance.mixButtom.normally.r, NavigationViewModel.Instance.mixButtom.normally.g, NavigationViewModel.Instance.mixButtom.normally.b)); }
-            // Unlike the other colour pages this setter does not check IsEnabled, and after a real
-            // change it also raises the colour-change alert for the connected device model.
-            set { if (NavigationViewModel.Instance.mixButtom.normally.r != value.Color.R || NavigationViewModel.Instance.mixButtom.normally.g != value.Color.G || NavigationViewModel.Instance.mixButtom.normally.b != value.Color.B) { NavigationViewModel.Instance.mixButtom.normally.r = value.Color.R; NavigationViewModel.Instance.mixButtom.normally.g = value.Color.G; NavigationViewModel.Instance.mixButtom.normally.b = value.Color.B; newTaskID++; RGB键盘_colorModifyAlert(RenraDex.NavigationViewModel.Instance.deviceConn.dev_model); } }
+            // Unlike the other colour pages this setter does not check IsEnabled.
+            set { if (NavigationViewModel.Instance.mixButtom.normally.r != value.Color.R || NavigationViewModel.Instance.mixButtom.normally.g != value.Color.G || NavigationViewModel.Instance.mixButtom.normally.b != value.Color.B) { NavigationViewModel.Instance.mixButtom.normally.r = value.Color.R; NavigationViewModel.Instance.mixButtom.normally.g = value.Color.G; NavigationViewModel.Instance.mixButtom.normally.b = value.Color.B; newTaskID++; } }
         }
 
         public byte IsCustomRGB

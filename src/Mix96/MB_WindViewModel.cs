@@ -1,7 +1,3 @@
-using RenraDex.Hid;
-using RenraDex.Log;
-using RenraDex.Module;
-using RenraDex.Utils;
 using System;
 
 namespace RenraDex.Keyboard.Mix96

@@ -34,9 +34,6 @@ namespace RenraDex.Keyboard.Mix96
                     NavigationViewModel.Instance.mixCircle.normally.g = value.Color.G;
                     NavigationViewModel.Instance.mixCircle.normally.b = value.Color.B;
                     newTaskID++;
-                    // A colour change also issues this request immediately, besides the report
-                    // queued by the page thread.
-                    SendHIDData(@"<AppTryGetDevData_MIX96>");
                 }
             }
         }

@@ -1,5 +1,4 @@
 using Helpers;
-using KeyProgram.Model;
 using System;
 using System.Threading;
 
@@ -87,7 +86,7 @@ namespace RenraDex.Keyboard.Mix96
                     #region --- APM_MC Mode Change && Cmd Add ---
                     // The mode is switched before newTaskID is bumped, so the new task sees the
                     // star mode.
-                    NavigationViewModel.Instance.MC_Mode = (byte)MC_ModeEnum.STAR;
+                    NavigationViewModel.Instance.MC_Mode = (byte)MC_MODE_CMD.STAR;
                     newTaskID++;
                     #endregion
                     IsEnabled = true;

@@ -312,7 +312,7 @@ namespace RenraDex.Keyboard.Mix96
                         {
                             for (int i = 0; i < progVm.step; i++)
                             {
-                                ProgList.Add(new ME_CustomStep(progVm, i));
+                                ProgList.Add(new ME_CustomStep(progVm, i, false));
                             }
                             MixEnterViewModel.Instance.ProgFlagInit(progVm);
                             IsRoll = progVm.isRoll;

@@ -1,5 +1,3 @@
-using RenraDex.Log;
-using RenraDex.Utils;
 using System;
 
 namespace RenraDex.Keyboard.Mix96

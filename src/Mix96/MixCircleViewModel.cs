@@ -1,5 +1,4 @@
 using Helpers;
-using KeyProgram.Model;
 using System;
 
 namespace RenraDex.Keyboard.Mix96

@@ -7,7 +7,7 @@ using System.Windows.Data;
 using System.Windows.Media;
 using Microsoft.Win32;
 using static RenraDex.Keyboard.Mix96.ME_CustomViewModel;
-using static RenraDex.NavigationViewModel;
+using static RenraDex.Keyboard.Mix96.NavigationViewModel;
 using static RenraDex.MainWindowViewModel;
 
 namespace RenraDex.Keyboard.Mix96

@@ -310,87 +310,12 @@ namespace RenraDex.Keyboard.Mix96
         INIT_DATA = 8
     }
     
-    public enum KEY_LAYER_CONFIG_INDEX
-    {
-        PACK_HEAD = 0,
-        MASTER = 1,
-        KEY_LAYER = 2,
-        KEY_LAYER1_ACTIVE = 3,
-        LAYER_KEY_ROW =4,
-        LAYER_KEY_COL = 5
-    }
 
-    public enum KEY_MODE
-    {
-        MOD,
-        PROG,
-        MEDIA
-    }
 
-    /// <summary>
-    /// KEY_ALL_STEP is two bytes, at 4 and 5. After KEY_MODE at 8, positions 9 to 17 mean different
-    /// things for mod, prog and media entries.
-    /// </summary>
-    public enum KEY_PROG_INDEX
-    {
-        PACK_HEAD = 0,
-        MASTER = 1,
-        KEY_CMD_TYPE = 2,
-        KEY_MEM = 3,
-        KEY_ALL_STEP = 4,
-        KEY_ROW = 6,
-        KEY_COL = 7,
-        KEY_MODE = 8,
-        KEY_TYPE = 9,
-        DES_ROW = 10,
-        DES_COL = 11,
-        DES_MOUSE_BUTTON = 10,
-        DES_MOUSE_X = 11,
-        DES_MOUSE_Y = 13,
-        DES_MOUSE_WHEEL = 15,
-        MODE = 16,
-        KEY_HOT_INTERVAL = 17,
-        KEY_STEP = 9,
-        KEY_IS_ROLL = 11,
-        PROG_NULL = 12,
-        KEY_ROLL_DELAY = 13,
-        MEIDA_BYTE = 9,
-        MEIDA_DATA = 10,
-        MEIDA_UP_CLEAR = 11,
-        MEIDA_NULL = 12
-    }
 
-    public enum KEY_TYPE
-    {
-        KEY,
-        MOUSE
-    }
 
-    public enum KeyLayerPageCmd
-    {
-        OPEN = 16,
-        SAVE,
-        CANCEL,
-        CLOSE = 31
-    }
 
-    public struct KeyStruct
-    {
-        public byte mode;
-        public byte locked;
-        public MediaKeyStruct media;
-        public ModeKeyStruct mod;
-        public ProgKeyStruct prog;
-    }
 
-    public enum LIGHT_INIT_CMD
-    {
-        MB_INIT_CMD = 0,
-        MT_INIT_CMD = 1,
-        ME_INIT_CMD = 2,
-        MEC_SEQ_INIT_CMD = 3,
-        EQ_INIT_CMD = 4
-    }
 
     /// <summary>
     /// Implicit values follow the value before them: KEY_M2_CRC is 0xc2 and CBK_CRC is 0xc3. The
@@ -593,24 +518,6 @@ namespace RenraDex.Keyboard.Mix96
         public ushort speed2;
     }
 
-    public enum MB_MODE_CMD
-    {
-        NONE = 0,
-        EQ = 1,
-        NORMALLY = 2,
-        BREATH = 3,
-        GRADIENT = 4,
-        STREAM = 5,
-        STAR = 6,
-        ROLL = 7,
-        RIPPLE = 8,
-        WIND = 9,
-        WAVE = 10,
-        LADDER = 11,
-        RAIN = 12,
-        ASSOCIATE = 13,
-        DARK = 254
-    }
 
     public struct MB_Normally
     {
