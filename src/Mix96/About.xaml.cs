@@ -14,6 +14,9 @@ namespace RenraDex.Keyboard.Mix96
         {
             // Builds the named identifier, battery and channel controls.
             InitializeComponent();
+            DataContext = AboutViewModel.Instance;
+            Loaded += (s, e) => AboutViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => AboutViewModel.Instance.UnloadedCmd.Execute(null);
         }
 
         /// <summary>
