@@ -17,4 +17,21 @@ namespace RenraDex.Keyboard.BraveRel
         MT_BREAETH_SPEED = 8,
         MT_GRADIENT_SPEED = 10
     }
+
+    /// <summary>
+    /// DEV_INIT reply and the config row PageThread_Proc sends, in DEV_INDEX order from BRIGHT.
+    /// </summary>
+    public struct DevCfg
+    {
+        public byte bright;
+        public byte dev_mode;
+        public byte buttom_actived;
+        public byte enter_actived;
+        public byte top_actived;
+        public byte sync_actived;
+        public ushort breath_speed;
+        public ushort gradient_speed;
+        private byte nullA;
+        private byte nullB;
+    }
 }

@@ -25,4 +25,15 @@ namespace RenraDex.Keyboard.BraveRel
 
         public ME_CustomStruct custom;
     }
+
+    /// <summary>
+    /// The fixed fields of a custom MixEnter key.
+    /// </summary>
+    public struct ME_CustomStruct
+    {
+        public byte isMulti;
+        public byte isRoll;
+        public ushort step;
+        public uint rollDelay;
+    }
 }

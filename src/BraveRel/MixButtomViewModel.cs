@@ -1,4 +1,3 @@
-using RenraDex.Keyboard.FENVAVO_PRO;
 using System;
 using System.Windows.Input;
 

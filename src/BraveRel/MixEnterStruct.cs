@@ -35,4 +35,15 @@ namespace RenraDex.Keyboard.BraveRel
         public byte b;
         public UInt16 speed1;
     }
+
+    /// <summary>
+    /// ME_INIT reply: mode, a pad byte, then the breath and stream settings.
+    /// </summary>
+    public struct MixEnter
+    {
+        public byte mode;
+        public byte nullA;
+        public ME_Breath breath;
+        public ME_Light stream;
+    }
 }

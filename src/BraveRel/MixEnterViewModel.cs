@@ -1,5 +1,3 @@
-using RenraDex.Keyboard.FENVAVO_PRO;
-using SelfThreads;
 using System;
 using System.Threading;
 using System.Windows.Input;
@@ -104,7 +102,7 @@ namespace RenraDex.Keyboard.BraveRel
         /// <summary>
         /// Created on the hook thread itself, so the hook lives on that thread.
         /// </summary>
-        MiniHook hook;
+        Hook hook;
 
 
 
@@ -148,7 +146,7 @@ namespace RenraDex.Keyboard.BraveRel
 
         private void MiniHook_FIFOProc()
         {
-            hook = new MiniHook(HookMode.KB);
+            hook = new Hook(HookMode.KB);
             byte kb_data = 0, count = 0, mouse_data = 0;
             // The loop never ends and never sleeps while the FIFO is empty, so it spins one CPU
             // core while idle.
