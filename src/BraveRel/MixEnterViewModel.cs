@@ -106,6 +106,12 @@ namespace RenraDex.Keyboard.BraveRel
 
 
 
+        /// <summary>The one instance starts the hook thread, once.</summary>
+        public MixEnterViewModel()
+        {
+            MiniHook_ThreadInit();
+        }
+
         /// <summary>
         /// Starts the hook thread. Each call starts a new thread with its own hook, so this should
         /// run only once. The thread is not a background thread and never exits, so it keeps the
