@@ -341,7 +341,7 @@ namespace RenraDex.Keyboard
                                         // and index 1 deleted, slots 2, 3 and 4 are copied into 1,
                                         // 2 and 3, and slot 4 is then reset. Each entry is cloned
                                         // so that two slots never share one object.
-                                        NavigationViewModel.Instance.cbkProg.key[i] = (CBK)NavigationViewModel.Instance.cbkProg.key[i + 1].Clone();
+                                        NavigationViewModel.Instance.cbkProg.key[i] = (ComboKey)NavigationViewModel.Instance.cbkProg.key[i + 1].Clone();
                                     }
                                 }
 

@@ -1,5 +1,4 @@
 using RenraDex.Helpers;
-using RenraDex.Hooks;
 using System;
 using System.Threading;
 using System.Windows;

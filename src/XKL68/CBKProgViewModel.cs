@@ -6,8 +6,6 @@ using System.Collections.ObjectModel;
 using System.Threading;
 using RenraDex.UserControl;
 using RenraDex.Helpers;
-using RenraDex.Language;
-using RenraDex.Resource;
 
 namespace RenraDex.Keyboard.XKL68
 {

@@ -50,7 +50,7 @@ namespace RenraDex.Keyboard.XKL68
             set
             {
                 trigList = value;
-                OnPropertyChanged(TrigList_Cmd);
+                OnPropertyChanged(nameof(TrigList));
             }
         }
 
@@ -64,7 +64,7 @@ namespace RenraDex.Keyboard.XKL68
             set
             {
                 isTipShow = value;
-                OnPropertyChanged(IsTipShow_Cmd);
+                OnPropertyChanged(nameof(IsTipShow));
             }
         }
 
@@ -78,7 +78,7 @@ namespace RenraDex.Keyboard.XKL68
             set
             {
                 progFullTipShow = value;
-                OnPropertyChanged(ProgFullTipShow_Cmd);
+                OnPropertyChanged(nameof(ProgFullTipShow));
             }
         }
 
@@ -92,7 +92,7 @@ namespace RenraDex.Keyboard.XKL68
             set
             {
                 selectorVisible = value;
-                OnPropertyChanged(SelectorVisible_Cmd);
+                OnPropertyChanged(nameof(SelectorVisible));
             }
         }
 
@@ -135,7 +135,7 @@ namespace RenraDex.Keyboard.XKL68
                         ComboKeyProgViewModel.Instance.KeyDownClear();
                         ProgFullTipShow = false;//关闭提示框
                     }
-                    OnPropertyChanged(IsRecording_Cmd);
+                    OnPropertyChanged(nameof(IsRecording));
                 }
             }
         }

@@ -1476,7 +1476,7 @@ namespace RenraDex.Keyboard.XKL68
             if (conn_index != -1)
             {
                 Instance.fastConnList[conn_index].hidDev.naviSendBuf.data[Instance.fastConnList[conn_index].hidDev.naviSendBuf.writeAddr, 0] = 0x08;
-                Instance.fastConnList[conn_index].hidDev.naviSendBuf.data[Instance.fastConnList[conn_index].hidDev.naviSendBuf.writeAddr, 1] = (byte)NAVI_CMD.NAVI_OFF;
+                Instance.fastConnList[conn_index].hidDev.naviSendBuf.data[Instance.fastConnList[conn_index].hidDev.naviSendBuf.writeAddr, 1] = (byte)MASTER_CMD.DRIVER_ED;
 
                 Instance.fastConnList[conn_index].hidDev.naviSendBuf.writeAddr++;
                 Instance.fastConnList[conn_index].hidDev.naviSendBuf.writeAddr %= 8;
@@ -1489,7 +1489,7 @@ namespace RenraDex.Keyboard.XKL68
             if(conn_index  != -1) 
             {
                 Instance.fastConnList[conn_index].hidDev.naviSendBuf.data[Instance.fastConnList[conn_index].hidDev.naviSendBuf.writeAddr, 0] = 0x08;
-                Instance.fastConnList[conn_index].hidDev.naviSendBuf.data[Instance.fastConnList[conn_index].hidDev.naviSendBuf.writeAddr, 1] = (byte)NAVI_CMD.FACTORY_RESET;
+                Instance.fastConnList[conn_index].hidDev.naviSendBuf.data[Instance.fastConnList[conn_index].hidDev.naviSendBuf.writeAddr, 1] = (byte)MASTER_CMD.FACTORY_RESET;
 
                 Instance.fastConnList[conn_index].hidDev.naviSendBuf.writeAddr++;
                 Instance.fastConnList[conn_index].hidDev.naviSendBuf.writeAddr %= 8;
@@ -1501,7 +1501,7 @@ namespace RenraDex.Keyboard.XKL68
             if (conn_index != -1)
             {
                 Instance.fastConnList[conn_index].hidDev.naviSendBuf.data[Instance.fastConnList[conn_index].hidDev.naviSendBuf.writeAddr, 0] = 0x08;
-                Instance.fastConnList[conn_index].hidDev.naviSendBuf.data[Instance.fastConnList[conn_index].hidDev.naviSendBuf.writeAddr, 1] =(byte) NAVI_CMD.IAP_MODE_CMD;
+                Instance.fastConnList[conn_index].hidDev.naviSendBuf.data[Instance.fastConnList[conn_index].hidDev.naviSendBuf.writeAddr, 1] =(byte)MASTER_CMD.IAP_MODE;
 
                 Instance.fastConnList[conn_index].hidDev.naviSendBuf.writeAddr++;
                 Instance.fastConnList[conn_index].hidDev.naviSendBuf.writeAddr %= 8;
@@ -1513,7 +1513,7 @@ namespace RenraDex.Keyboard.XKL68
 			if (conn_index != -1)
             {
                 Instance.fastConnList[conn_index].hidDev.naviSendBuf.data[Instance.fastConnList[conn_index].hidDev.naviSendBuf.writeAddr, 0] = 0x08;
-                Instance.fastConnList[conn_index].hidDev.naviSendBuf.data[Instance.fastConnList[conn_index].hidDev.naviSendBuf.writeAddr, 1] = (byte)TEST_CMD.RESET_TEST;
+                Instance.fastConnList[conn_index].hidDev.naviSendBuf.data[Instance.fastConnList[conn_index].hidDev.naviSendBuf.writeAddr, 1] = (byte)MASTER_CMD.LAG_TEST;
 
                 Instance.fastConnList[conn_index].hidDev.naviSendBuf.writeAddr++;
                 Instance.fastConnList[conn_index].hidDev.naviSendBuf.writeAddr %= 8;

@@ -487,7 +487,7 @@ namespace RenraDex.Keyboard.XKL68
 				    // steps are appended in the order they were read from the FIFO.
 				    Application.Current.Dispatcher.Invoke((Action)(() =>
 				    {
-					    if ((Int32)keyCode == (int)KeyInterception.KeyState.Down || (Int32)keyCode == (int)KeyInterception.KeyState.SysKeyDown)
+					    if ((Int32)keyCode == (int)Hook.WParam.WM_KEYDOWN || (Int32)keyCode == (int)Hook.WParam.WM_SYSKEYDOWN)
 					    {
 						    // A press is recorded only when the key is held neither by keyboard
 						    // nor by mouse. Repeated key-down events while holding therefore add
@@ -521,7 +521,7 @@ namespace RenraDex.Keyboard.XKL68
 						    else
 							    FullKeyProgViewModel.Instance.pkb[row, col].IsKeyDown = true;
 					    }
-					    else if ((Int32)keyCode == (int)KeyInterception.KeyState.Up || (Int32)keyCode == (int)KeyInterception.KeyState.SysKeyUp)
+					    else if ((Int32)keyCode == (int)Hook.WParam.WM_KEYUP || (Int32)keyCode == (int)Hook.WParam.WM_SYSKEYUP)
 					    {
 						    KeyList.EnterDetected(hwnd, ref row, ref col);
 
