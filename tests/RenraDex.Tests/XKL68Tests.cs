@@ -1,0 +1,141 @@
+using System;
+using System.Reflection;
+using System.Runtime.Serialization;
+using System.Threading;
+using RenraDex.Keyboard.XKL68;
+using Xunit;
+
+namespace RenraDex.Tests
+{
+	public class XKL68Tests
+	{
+		// An XKL68 on the page, its rings empty, as the scan and LoadedCmd leave it.
+		static (NavigationViewModel nav, USBLib.UsbDevice dev) OpenPage()
+		{
+			var dev = (USBLib.UsbDevice)FormatterServices.GetUninitializedObject(typeof(USBLib.UsbDevice));
+			dev.sendBuf.data = new byte[512, 20];
+			dev.naviSendBuf.data = new byte[8, 20];
+			typeof(USBLib.UsbDevice).GetField("initWatchEvent", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(dev, new ManualResetEvent(false));
+			var nav = NavigationViewModel.Instance = new NavigationViewModel();
+			nav.fastConnList.Add(new FastConn("xkl68") { hidDev = dev });
+			nav.conn_index = 0;
+			return (nav, dev);
+		}
+
+		// The device's init reply in 20-byte reports: report id, 08 00 <stage>, count, number, last length, data.
+		static void Send(NavigationViewModel nav, INIT_CMD stage, byte[] payload)
+		{
+			int all = (payload.Length + 11) / 12;
+			for (int n = 1; n <= all; n++)
+			{
+				var d = new byte[21];
+				d[1] = 8;
+				d[3] = (byte)stage;
+				d[4] = (byte)all;
+				d[6] = (byte)n;
+				int len = Math.Min(12, payload.Length - (n - 1) * 12);
+				d[8] = (byte)len;
+				Array.Copy(payload, (n - 1) * 12, d, 9, len);
+				nav.HidRcvProc("xkl68", ref d);
+			}
+		}
+
+		[Fact]
+		public void KeyTable_PlacesKeysOnTheAppGrid()
+		{
+			Assert.Equal(3, KeyList.VK_TO_INDEX[65, 0]);   // A
+			Assert.Equal(1, KeyList.VK_TO_INDEX[65, 1]);
+			Assert.False(KeyList.IsPhyKey(0, 1));          // the F-row exists only on the app grid
+			Assert.True(KeyList.IsPhyKey(3, 1));
+			byte row = 3, col = 12;
+			KeyList.EnterDetected(0x10D, ref row, ref col);
+			Assert.Equal((4, 20), (row, col));
+		}
+
+		[Fact]
+		public void InitDevReply_OverTwoPackets_FillsDevCfgAndAsksForG24()
+		{
+			var (nav, dev) = OpenPage();
+			var cfg = new byte[16];
+			cfg[1] = 1;     // keyMemNum
+			cfg[2] = 200;   // bright
+			cfg[7] = 9;     // keyDelay
+			cfg[15] = 0x08; // multiPlexConfig3: dynamic bright
+			Send(nav, INIT_CMD.DEV_INIT, cfg);
+			Assert.Equal(200, nav.devCfg.bright);
+			Assert.Equal(9, nav.KeyDelay);
+			Assert.True(nav.DynBright);
+			Assert.Equal((byte)INIT_CMD.G24_INIT, dev.sendBuf.data[dev.sendBuf.writeAddr - 1, 2]);
+		}
+
+		[Fact]
+		public void InitReply_RejectsPackNumberZeroAndOversizeLastPack()
+		{
+			var buf = new byte[32];
+			var p = new byte[20];
+			p[3] = 1; p[5] = 0;
+			Assert.False(InitReply.Collect(buf, p));
+			p[5] = 1; p[7] = 13;
+			Assert.False(InitReply.Collect(buf, p));
+		}
+
+		[Fact]
+		public void InitEnd_PicksKeyMemoryAndLeavesInit()
+		{
+			var (nav, dev) = OpenPage();
+			nav.fullKeyProgM1 = new FullKeyProg();
+			nav.fullKeyProgM2 = new FullKeyProg();
+			nav.devCfg.keyMemNum = 1;
+			var d = new byte[21];
+			d[1] = 8; d[3] = (byte)INIT_CMD.INIT_END;
+			nav.HidRcvProc("xkl68", ref d);
+			Assert.Same(nav.fullKeyProgM2, nav.fullKeyProg);
+			Assert.Equal(USBLib.UsbDevice.Mode.NORMAL, dev.ConnMode);
+		}
+
+		[Fact]
+		public void DeviceConfigRow_CarriesDevCfg()
+		{
+			var (nav, dev) = OpenPage();
+			nav.devCfg.bright = 77;
+			nav.devCfg.meArgbSpeed = 0x1234;
+			nav.IsWinLock = true;
+			nav.PageThread_Proc();
+			Assert.Equal(new byte[] { 8, 2 }, new[] { dev.naviSendBuf.data[0, 0], dev.naviSendBuf.data[0, 1] });
+			Assert.Equal(77, dev.naviSendBuf.data[0, 4]);
+			Assert.Equal(0x34, dev.naviSendBuf.data[0, 10]);
+			Assert.Equal(0x12, dev.naviSendBuf.data[0, 11]);
+			Assert.Equal(0x40, dev.naviSendBuf.data[0, 16]);
+		}
+
+		[Fact]
+		public void SaveOnLeave_FactoryReset_AndIap_SendTheirCommands()
+		{
+			var (nav, dev) = OpenPage();
+			nav.NAVI_OFF_SAVE_CMD();
+			nav.IAP_MODE_CMD();
+			typeof(NavigationViewModel).GetMethod("FACTORY_RESET_CMD", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(nav, null);
+			Assert.Equal(0xF2, dev.naviSendBuf.data[0, 1]);
+			Assert.Equal(221, dev.naviSendBuf.data[1, 1]);
+			Assert.Equal(204, dev.naviSendBuf.data[2, 1]);
+		}
+
+		[Fact]
+		public void FastConnReport_SetsEqStateOfThatDevice()
+		{
+			var (nav, dev) = OpenPage();
+			var d = new byte[21];
+			d[1] = (byte)HEAD_CMD.FAST_CONN;
+			d[1 + 2] = 0x10;  // low power
+			d[1 + 4] = 3;     // MB mode
+			d[1 + 10] = 0xFE; // main gain -2
+			d[1 + 17] = 1;
+			nav.HidRcvProc("xkl68", ref d);
+			var fc = nav.fastConnList[0];
+			Assert.Equal(1, fc.is_low_power);
+			Assert.Equal(3, fc.mb_mode);
+			Assert.Equal(-2, fc.main_gain);
+			Assert.Equal(USBLib.UsbDevice.Mode.FAST_CONN, dev.ConnMode);
+		}
+	}
+}
