@@ -298,7 +298,7 @@ namespace RenraDex.Keyboard.YU65
                 byte state = Convert.ToByte(value[0]);
                 byte row = Convert.ToByte(value[1]);
 
-                hook.clickMouseFIFO.data[hook.clickMouseFIFO.writeAddr].type = (byte)KEY_TYPE.KEY_TYPE_MOUSE_BUTTION;
+                hook.clickMouseFIFO.data[hook.clickMouseFIFO.writeAddr].type = (byte)KEY_TYPE.MOUSE;
                 // The delay is taken from the hook's timer at the moment of the click, so it lines
                 // up with the keyboard events on the same clock.
                 hook.clickMouseFIFO.data[hook.clickMouseFIFO.writeAddr].delay = hook.progTim.GetDelay();
@@ -444,7 +444,7 @@ namespace RenraDex.Keyboard.YU65
                                         if (keys.step < 600)
                                         {
                                             keys.interval[keys.step] = delay;
-                                            keys.type[keys.step] = (int)KEY_TYPE.KEY_TYPE_KEYBOARD;
+                                            keys.type[keys.step] = (int)KEY_TYPE.KEY;
                                             keys.keyRow[keys.step] = row;
                                             keys.keyCol[keys.step] = col;
                                             keys.status[keys.step] = (byte)KEY_STATUS.KEY_STATUS_DOWN;
@@ -486,7 +486,7 @@ namespace RenraDex.Keyboard.YU65
                                     if (keys.step < 600)
                                     {
                                         keys.interval[keys.step] = delay;
-                                        keys.type[keys.step] = (int)KEY_TYPE.KEY_TYPE_KEYBOARD;
+                                        keys.type[keys.step] = (int)KEY_TYPE.KEY;
                                         keys.keyRow[keys.step] = row;
                                         keys.keyCol[keys.step] = col;
                                         keys.status[keys.step] = (byte)KEY_STATUS.KEY_STATUS_UP;
@@ -563,7 +563,7 @@ namespace RenraDex.Keyboard.YU65
             if (keys.step < 600)
             {
                 keys.interval[keys.step] = delay;
-                keys.type[keys.step] = (int)KEY_TYPE.KEY_TYPE_MOUSE_BUTTION;
+                keys.type[keys.step] = (int)KEY_TYPE.MOUSE;
                 keys.mouseButton[keys.step] = (byte)button;
                 keys.status[keys.step] = (byte)state;
                 keys.step++;
@@ -729,13 +729,13 @@ namespace RenraDex.Keyboard.YU65
                     NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, (16 + k * 8)] = (byte)prog.type[(int)predata_start];
                     switch ((KEY_TYPE)prog.type[(int)predata_start])
                     {
-                        case KEY_TYPE.KEY_TYPE_KEYBOARD:
+                        case KEY_TYPE.KEY:
                             {
                                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, (17 + k * 8)] = (byte)prog.keyCol[(int)predata_start];
                                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, (18 + k * 8)] = (byte)prog.keyRow[(int)predata_start];
                             }
                             break;
-                        case KEY_TYPE.KEY_TYPE_MOUSE_BUTTION:
+                        case KEY_TYPE.MOUSE:
                             {
                                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, (17 + k * 8)] = (byte)prog.mouseButton[(int)predata_start];
                             }
@@ -847,7 +847,7 @@ namespace RenraDex.Keyboard.YU65
                 {
                     if (hook.hookFIFO.readAddr != hook.hookFIFO.writeAddr)
                     {
-                        if (hook.hookFIFO.data[hook.hookFIFO.readAddr].type == (int)KEY_TYPE.KEY_TYPE_KEYBOARD)
+                        if (hook.hookFIFO.data[hook.hookFIFO.readAddr].type == (int)KEY_TYPE.KEY)
                         {
                             HookKeyDown(hook.hookFIFO.data[hook.hookFIFO.readAddr].delay, hook.hookFIFO.data[hook.hookFIFO.readAddr].wParam, hook.hookFIFO.data[hook.hookFIFO.readAddr].hwnd, false);
                         }

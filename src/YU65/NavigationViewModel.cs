@@ -581,7 +581,7 @@ namespace RenraDex.Keyboard.YU65
             if (conn_index != -1)
             {
                 fastConnList[conn_index].hidDev.sendBuf.data[fastConnList[conn_index].hidDev.sendBuf.writeAddr, 0] = 0x08;
-                fastConnList[conn_index].hidDev.sendBuf.data[fastConnList[conn_index].hidDev.sendBuf.writeAddr, 1] = (byte)MASTER_CMD.SET_INIT;
+                fastConnList[conn_index].hidDev.sendBuf.data[fastConnList[conn_index].hidDev.sendBuf.writeAddr, 1] = (byte)MASTER_CMD.DRIVER_INIT;
                 fastConnList[conn_index].hidDev.sendBuf.data[fastConnList[conn_index].hidDev.sendBuf.writeAddr, 2] = (byte)cmd;
                 fastConnList[conn_index].hidDev.sendBuf.writeAddr++;
                 fastConnList[conn_index].hidDev.sendBuf.writeAddr %= 512;
@@ -1145,7 +1145,7 @@ namespace RenraDex.Keyboard.YU65
             if (conn_index != -1)
             {
                 Instance.fastConnList[conn_index].hidDev.naviSendBuf.data[Instance.fastConnList[conn_index].hidDev.naviSendBuf.writeAddr, 0] = 0x08;
-                Instance.fastConnList[conn_index].hidDev.naviSendBuf.data[Instance.fastConnList[conn_index].hidDev.naviSendBuf.writeAddr, 1] = (byte)MASTER_CMD.SET_DEV_CFG;
+                Instance.fastConnList[conn_index].hidDev.naviSendBuf.data[Instance.fastConnList[conn_index].hidDev.naviSendBuf.writeAddr, 1] = (byte)MASTER_CMD.DEV;
                 Instance.fastConnList[conn_index].hidDev.naviSendBuf.data[Instance.fastConnList[conn_index].hidDev.naviSendBuf.writeAddr, 2] = devCfg.devPlexConfig;
                 Instance.fastConnList[conn_index].hidDev.naviSendBuf.data[Instance.fastConnList[conn_index].hidDev.naviSendBuf.writeAddr, 9] = devCfg.keyDelay;
                 Instance.fastConnList[conn_index].hidDev.naviSendBuf.data[Instance.fastConnList[conn_index].hidDev.naviSendBuf.writeAddr, 3] = devCfg.keyMemNum;
@@ -1172,7 +1172,7 @@ namespace RenraDex.Keyboard.YU65
             if (conn_index != -1)
             {
                 Instance.fastConnList[conn_index].hidDev.naviSendBuf.data[Instance.fastConnList[conn_index].hidDev.naviSendBuf.writeAddr, 0] = 0x08;
-                Instance.fastConnList[conn_index].hidDev.naviSendBuf.data[Instance.fastConnList[conn_index].hidDev.naviSendBuf.writeAddr, 1] = (byte)MASTER_CMD.NAVI_OFF_SAVE_CMD;
+                Instance.fastConnList[conn_index].hidDev.naviSendBuf.data[Instance.fastConnList[conn_index].hidDev.naviSendBuf.writeAddr, 1] = (byte)MASTER_CMD.DRIVER_ED;
                 Instance.fastConnList[conn_index].hidDev.naviSendBuf.writeAddr++;
                 Instance.fastConnList[conn_index].hidDev.naviSendBuf.writeAddr %= 8;
             }
@@ -1183,7 +1183,7 @@ namespace RenraDex.Keyboard.YU65
             if (conn_index != -1)
             {
                 Instance.fastConnList[conn_index].hidDev.naviSendBuf.data[Instance.fastConnList[conn_index].hidDev.naviSendBuf.writeAddr, 0] = 0x08;
-                Instance.fastConnList[conn_index].hidDev.naviSendBuf.data[Instance.fastConnList[conn_index].hidDev.naviSendBuf.writeAddr, 1] = (byte)MASTER_CMD.DEV_FACTORY_RST;
+                Instance.fastConnList[conn_index].hidDev.naviSendBuf.data[Instance.fastConnList[conn_index].hidDev.naviSendBuf.writeAddr, 1] = (byte)MASTER_CMD.FACTORY_RESET;
                 Instance.fastConnList[conn_index].hidDev.naviSendBuf.writeAddr++;
                 Instance.fastConnList[conn_index].hidDev.naviSendBuf.writeAddr %= 8;
             }
@@ -1194,7 +1194,7 @@ namespace RenraDex.Keyboard.YU65
             if (conn_index != -1)
             {
                 Instance.fastConnList[conn_index].hidDev.naviSendBuf.data[Instance.fastConnList[conn_index].hidDev.naviSendBuf.writeAddr, 0] = 0x08;
-                Instance.fastConnList[conn_index].hidDev.naviSendBuf.data[Instance.fastConnList[conn_index].hidDev.naviSendBuf.writeAddr, 1] = (byte)MASTER_CMD.IAP_MODE_CMD;
+                Instance.fastConnList[conn_index].hidDev.naviSendBuf.data[Instance.fastConnList[conn_index].hidDev.naviSendBuf.writeAddr, 1] = (byte)MASTER_CMD.IAP_MODE;
                 Instance.fastConnList[conn_index].hidDev.naviSendBuf.writeAddr++;
                 Instance.fastConnList[conn_index].hidDev.naviSendBuf.writeAddr %= 8;
             }
@@ -1204,7 +1204,7 @@ namespace RenraDex.Keyboard.YU65
             if (conn_index != -1)
             {
                 Instance.fastConnList[conn_index].hidDev.naviSendBuf.data[Instance.fastConnList[conn_index].hidDev.naviSendBuf.writeAddr, 0] = 0x08;
-                Instance.fastConnList[conn_index].hidDev.naviSendBuf.data[Instance.fastConnList[conn_index].hidDev.naviSendBuf.writeAddr, 1] = (byte)MASTER_CMD.LAG_TEST_CMD;
+                Instance.fastConnList[conn_index].hidDev.naviSendBuf.data[Instance.fastConnList[conn_index].hidDev.naviSendBuf.writeAddr, 1] = (byte)MASTER_CMD.LAG_TEST;
                 Instance.fastConnList[conn_index].hidDev.naviSendBuf.writeAddr++;
                 Instance.fastConnList[conn_index].hidDev.naviSendBuf.writeAddr %= 8;
             }
