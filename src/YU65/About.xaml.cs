@@ -13,6 +13,9 @@ namespace RenraDex.Keyboard.YU65
         public About()
         {
             InitializeComponent();
+            DataContext = AboutViewModel.Instance;
+            Loaded += (s, e) => AboutViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => AboutViewModel.Instance.UnloadedCmd.Execute(null);
         }
 
         /// <summary>

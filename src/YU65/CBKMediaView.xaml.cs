@@ -15,6 +15,9 @@ namespace RenraDex.Keyboard.YU65
         public CBKMediaView()
         {
             InitializeComponent();
+            DataContext = CBKMediaViewModel.Instance;
+            Loaded += (s, e) => CBKMediaViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => CBKMediaViewModel.Instance.UnloadedCmd.Execute(null);
             
         }
 

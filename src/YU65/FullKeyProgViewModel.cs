@@ -239,7 +239,7 @@ namespace RenraDex.Keyboard.YU65
                 ReloadAllKeys();
             }
             //启动自动跳转
-            PageCmd.Execute("ModPage");
+            PageCmd.Execute("MOD");
         }
 
         /// <summary>
@@ -285,7 +285,7 @@ namespace RenraDex.Keyboard.YU65
                 case FullKeyProgPageCmd.LOCK:
                     {
                         Key_LockOper(Instance.curPhyRow, Instance.curPhyCol);
-                        PageCmd.Execute("ModPage");
+                        PageCmd.Execute("MOD");
                         break;
                     }
                 case FullKeyProgPageCmd.SELECTOR_RETURN:
@@ -300,7 +300,7 @@ namespace RenraDex.Keyboard.YU65
                 case FullKeyProgPageCmd.RESET:
                     {
                         ResetKey(Instance.curPhyRow, Instance.curPhyCol);
-                        PageCmd.Execute("ModPage");
+                        PageCmd.Execute("MOD");
                         break;
                     }
                 case FullKeyProgPageCmd.MOD:

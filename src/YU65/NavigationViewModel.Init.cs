@@ -23,10 +23,7 @@ namespace RenraDex.Keyboard.YU65
                 if (index_conn != -1)
                 {
                     FastConnState(fastConnList[index_conn], fData);
-                    if (!SyncDeviceViewModel.Instance.SyncList.Any(fc => fc.dev_path == dev_path))
-                    {
-                        SyncDeviceViewModel.Instance.SyncList_Add(fastConnList[index_conn]);
-                    }
+                    SyncListAdd(fastConnList[index_conn]);
                     fastConnList[index_conn].hidDev.ConnMode = USBLib.UsbDevice.Mode.FAST_CONN;
                 }
                 return;
@@ -49,6 +46,15 @@ namespace RenraDex.Keyboard.YU65
                 case (byte)MASTER_CMD.FN_ED:
                     IsFnPressed = false;
                     break;
+            }
+        }
+
+        /// <summary>The light-sync page lists the connected device (Hid_Disconnected takes it off).</summary>
+        void SyncListAdd(FastConn fc)
+        {
+            if (!SyncDeviceViewModel.Instance.SyncList.Any(s => s.dev_path == fc.dev_path))
+            {
+                SyncDeviceViewModel.Instance.SyncList_Add(fc);
             }
         }
 

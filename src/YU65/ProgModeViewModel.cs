@@ -329,7 +329,7 @@ namespace RenraDex.Keyboard.YU65
             }
             IsTipShow = false;
             // Every load opens the page for the key that is currently selected.
-            PageCmd.Execute("ProgAuto");
+            PageCmd.Execute("OPEN");
         }
         //卸载方法
         public override void UnloadedCmd_Execute(object parameter)
