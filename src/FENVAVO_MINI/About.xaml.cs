@@ -5,6 +5,7 @@ namespace RenraDex.Keyboard.FENVAVO_MINI {
         /// </summary>
         public About() {
             InitializeComponent();
+            DataContext = NavigationViewModel.Instance;
         }
 
         /// <summary>

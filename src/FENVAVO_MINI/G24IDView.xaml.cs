@@ -17,11 +17,14 @@ namespace RenraDex.Keyboard.FENVAVO_MINI
             // InitializeComponent must run first, because the named controls are null until it
             // does and the bindings below would throw.
             InitializeComponent();
+            DataContext = G24IDViewModel.Instance;
+            Loaded += (s, e) => G24IDViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => G24IDViewModel.Instance.UnloadedCmd.Execute(null);
             //设置绑定
             txtOldID.SetBinding(TextBlock.TextProperty, new Binding()
             {
                 Source = NavigationViewModel.Instance,
-                Path = new PropertyPath("OldModifyID"),
+                Path = new PropertyPath("G24_ADDR"),
                 Mode = BindingMode.OneWay,
                 UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
             });
@@ -30,7 +33,7 @@ namespace RenraDex.Keyboard.FENVAVO_MINI
             txtOldChannel.SetBinding(TextBlock.TextProperty, new Binding()
             {
                 Source = NavigationViewModel.Instance,
-                Path = new PropertyPath("OldCurrentChannel"),
+                Path = new PropertyPath("G24_CHANNEL_TEXT"),
                 Mode = BindingMode.OneWay,
                 UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
             });

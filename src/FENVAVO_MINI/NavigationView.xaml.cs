@@ -14,6 +14,9 @@ namespace RenraDex.Keyboard.FENVAVO_MINI
         public NavigationView()
         {
             InitializeComponent();
+            DataContext = NavigationViewModel.Instance;
+            Loaded += (s, e) => NavigationViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => NavigationViewModel.Instance.UnloadedCmd.Execute(null);
         }
 
         private void Storyboard_Completed(object sender, EventArgs e)
