@@ -1,24 +1,6 @@
 namespace RenraDex.Keyboard.FENVAVO_PRO
 {
     /* ================================================================== */
-    public enum NaviPageCMD
-    {
-        NULL = 0x00,
-
-        OPEN = 0x10,
-        G24_ID = 0x30,
-        SUB_CLOSE = 0x1D,
-        SUB_CLOSE_OVER = 0x1E,
-        CLOSE = 0x1F,
-
-        //for MASTER
-        FACTORY_RESET = 0xCC,
-        IAP_MODE = 0xDD,
-        LANGUAGE = 0xFD,
-
-        ABOUT = 0xFE,
-        TEST = 0xFF
-    }
 
     /* ================================================================== */
     public enum G24IDPageCmd

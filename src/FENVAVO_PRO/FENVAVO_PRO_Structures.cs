@@ -21,7 +21,7 @@ namespace RenraDex.Keyboard.FENVAVO_PRO
     public struct MB_Eq
     {
         public byte mode;
-        public byte fre_mode;
+        public byte fre_num;
         public ushort stream_speed;
         public ushort spec_speed;
         public byte cur_spec_index;
@@ -260,10 +260,6 @@ namespace RenraDex.Keyboard.FENVAVO_PRO
     {
         public MB_Light apm_gradient;
         public MB_Breath apm_hit;
-    }
-    public struct indicator_t
-    {
-        public indicator_led_t[] led;
     }
     public struct indicator_led_t
     {

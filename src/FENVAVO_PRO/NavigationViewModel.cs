@@ -231,7 +231,7 @@ namespace RenraDex.Keyboard.FENVAVO_PRO {
 			}
 			MainWindowViewModel.Instance.curUsbDev = fastConnList[conn_index].hidDev;
 
-			PageCmd.Execute("START");
+			PageCmd.Execute("OPEN");
 		}
 
 		public override bool PageCmd_CanExecute(object parameter) {
@@ -296,7 +296,7 @@ namespace RenraDex.Keyboard.FENVAVO_PRO {
 							switch (CurPage.ToString()) {
 								case @"/Keyboard/FENVAVO_PRO/MixButtomView.xaml":
 									if (MixButtomViewModel.Instance.CurPage != null) {
-										MixButtomViewModel.Instance.PageCmd.Execute("BACK");
+										MixButtomViewModel.Instance.PageCmd.Execute("SUB_CLOSE");
 									} else {
 										IsEnabled = false;
 										MainWindowViewModel.Instance.IsPageShow = true;
@@ -304,7 +304,7 @@ namespace RenraDex.Keyboard.FENVAVO_PRO {
 									break;
 								case @"/Keyboard/FENVAVO_PRO/keyMixEnter.xaml":
 									if (MixEnterViewModel.Instance.CurPage != null) {
-										MixEnterViewModel.Instance.PageCmd.Execute("BACK");
+										MixEnterViewModel.Instance.PageCmd.Execute("SUB_CLOSE");
 									} else {
 										IsEnabled = false;
 										MainWindowViewModel.Instance.IsPageShow = true;

@@ -200,27 +200,7 @@ namespace RenraDex.Keyboard.FENVAVO_PRO
 		KEY_ROLL_DELAY		= 10,
 	}
 
-	public enum ModModePageCmd
-	{
-		OPEN                    = 0x10,
-
-		SAVE			        = 0x11,
-		CANCEL			        = 0x12,
-
-		CLOSE                   = 0x1F,
-	}
 	
-	public enum ProgModePageCmd
-	{
-		OPEN                            = 0x10,
-		SAVE			                = 0x11,
-		RECORD			                = 0x12,
-		COMPLETE		                = 0x13,
-		APPLY_DELAY		                = 0x16,
-		CANCEL_DELAY	                = 0x17,
-
-		CLOSE                           = 0x1F,
-	}
 
 	public enum FullKeyProgPageCmd
 	{
@@ -259,68 +239,14 @@ namespace RenraDex.Keyboard.FENVAVO_PRO
 		public KeyStruct[,] key;
 	}
 
-	public enum KeyLayerPageCmd
-	{
-		OPEN                        = 0x10,
-		SAVE                        = 0x11,
-		CANCEL                      = 0x12,
-
-		CLOSE                       = 0x1F,
-	}
 	#endregion 按键编程
 
 	#region 指示灯
 
-	//----------------------------------------Indicator
-	public struct MB_Normally
-	{
-		public byte isCustomRGB;
-		public byte r;
-		public byte g;
-		public byte b;
-	}
 
-	public struct MB_Breath
-	{
-		public byte isCustomRGB;
-		public byte r;
-		public byte g;
-		public byte b;
-		public UInt16 speed1;
-	}
 	
-	public struct MB_Light
-	{
-		public UInt16 speed1;
-		public UInt16 speed2;
-	}
 	
-	/// <summary>
-	/// Equaliser light settings. fre_num picks one of nine frequency bands. The gains are signed
-	/// bytes and main_gain is kept within 0–9.
-	/// </summary>
-	public struct MB_Eq
-	{
-		public byte mode;
-		public byte fre_num; //9种频率线
-		public UInt16 stream_speed;
-		public UInt16 spec_speed;
-		public byte nullA;
-		public sbyte main_gain; //0-9
-		public sbyte spec_gain1; //0-9
-		public sbyte spec_gain2;
-		public sbyte spec_gain3;
-		public sbyte spec_gain4;
-		public sbyte spec_gain5;
-		public sbyte spec_gain6;
-	}
 
-	public struct MB_INDICATOR
-	{
-		public MB_Normally num;
-		public MB_Normally caps;
-		public MB_Normally slk;
-	}
 
 	/// <summary>
 	/// Settings for every bottom-light mode. Only the section matching the mode byte applies at any
@@ -342,13 +268,6 @@ namespace RenraDex.Keyboard.FENVAVO_PRO
 		public MB_Breath apm_hit;
 	}
 
-	public struct indicator_led_t
-	{
-		public byte nullA;
-		public byte r;
-		public byte g;
-		public byte b;
-	}
 
 	public struct indicator_t
 	{
@@ -356,47 +275,7 @@ namespace RenraDex.Keyboard.FENVAVO_PRO
 		public indicator_led_t[] led;
 	}
 
-	/// <summary>
-	/// Bottom-light mode codes. 0x07 and 0x09 are not used, and INDICATOR sits apart at 0xF0.
-	/// </summary>
-	public enum MB_MODE_CMD
-	{
-		EQ				= 0x01,
-		NORMALLY		= 0x02,
-		BREATH			= 0x03,
-		GRADIENT		= 0x04,
-		STREAM			= 0x05,
-		STAR			= 0x06,
-		RIPPLE		    = 0x08,
-		APM_GRADIENT    = 0x0a,
-		APM_HIT         = 0x0B,
-		INDICATOR		= 0xF0,
-	}
 
-	/// <summary>
-	/// Bottom-light packet offsets. Bytes 7–10 are read as custom-RGB flag plus colour, as
-	/// indicator number plus colour, or as EQ fields, depending on MODE. SPEED1 and SPEED2 each
-	/// take two bytes.
-	/// </summary>
-	public enum MB_INDEX
-	{
-		PACK_HEAD				= 0,
-        MASTER                  = 1,
-        MODE					= 2,
-		SPEED1					= 3,
-		SPEED2					= 5,
-		IS_CUSTOM_RGB           = 7,
-
-		INDICATOR_NUM			= 7,
-		R						= 8,
-		G						= 9,
-		B						= 10,
-
-		EQ_MODE					= 7,
-		EQ_FRE_NUM				= 8,
-		EQ_MAIN_GAIN			= 9,
-		EQ_SPEC_GAIN			= 10,
-	}
 
 	/// <summary>
 	/// Offsets for an indicator packet. INDEX picks one of the three LEDs held in indicator_t.
@@ -413,59 +292,13 @@ namespace RenraDex.Keyboard.FENVAVO_PRO
 		B						= 7,
 	}
 
-	public enum MB_NormallyPageCmd
-	{
-		OPEN                    = 0x10,
-		CLOSE                   = 0x1F,
-	}
 
-	public enum MB_BreathPageCmd
-	{
-        OPEN                    = 0x10,
-		CLOSE                   = 0x1F,
-	}
 
-	public enum MB_GradientPageCmd
-	{
-        OPEN                    = 0x10,
-		CLOSE                   = 0x1F,
-	}
 
-	public enum MB_StreamPageCmd
-	{
-        OPEN                    = 0x10,
-		CLOSE                   = 0x1F,
-	}
 
-	public enum MB_StarPageCmd
-	{
-        OPEN                    = 0x10,
-		CLOSE                   = 0x1F,
-	}
 
-	public enum MB_RipplePageCmd
-	{
-		OPEN                    = 0x10,
-		CLOSE                   = 0x1F,
-	}
 
-	public enum MB_RollPageCmd
-	{
-		OPEN                    = 0x10,
-		CLOSE                   = 0x1F,
 
-	}
-
-	public enum MB_EqPageCmd
-	{
-        OPEN                    = 0x10,
-		SET_RECORD_DEVICE		= 0x01,
-
-		EQ_EXT_RESET            = 0x1E,
-		CLOSE                   = 0x1F,
-
-		TEST_ADD				= 0xE0,
-	}
 
 	public enum MixButtomPageCmd
 	{
@@ -484,74 +317,15 @@ namespace RenraDex.Keyboard.FENVAVO_PRO
 		CLOSE                           = 0x1F,
 	}
 
-	/// <summary>
-	/// Sub-codes for the light init sequence. They are numbered 0–4 in the order the init steps
-	/// run.
-	/// </summary>
-	public enum LIGHT_INIT_CMD
-	{
-		MB_INIT_CMD				= 0,
-		MT_INIT_CMD				= 1,
-		ME_INIT_CMD				= 2,
-		MEC_SEQ_INIT_CMD		= 3,
-		EQ_INIT_CMD				= 4,
-	}
 	#endregion 指示灯
 
 	#region 周边灯
 
-	public enum MC_MODE_CMD
-	{
-        APM_GRADIENT	= 0x01,
-		APM_STREAM		= 0x02,
-		BREATH			= 0x03,
-		GRADIENT		= 0x04,
-		STREAM			= 0x05,
-		STAR		    = 0x06,
-		NORMALLY		= 0x07,
-        BLINK           = 0x08,
-	}
-
-	/// <summary>
-	/// Surround-light offsets start MODE at 3, one later than the other light packets, so every
-	/// field after it is shifted by one.
-	/// </summary>
-	public enum MC_INDEX
-	{
-		PACK_HEAD				= 0,
-        MASTER                  = 1,
-        MODE					= 3,
-		SPEED1					= 4,
-		SPEED2					= 6,
-		IS_CUSTOM_RGB           = 8,
-		R						= 9,
-		G						= 10,
-		B						= 11,
-	}
-
-	public struct MC_Normally
-	{
-		public byte isCustomRGB;
-		public byte r;
-		public byte g;
-		public byte b;
-	}
 
 
-	public struct MC_Breath
-	{
-		public byte isCustomRGB;
-		public byte r;
-		public byte g;
-		public byte b;
-		public UInt16 speed1;
-	}
 
-	public struct MC_Light
-	{
-		public UInt16 speed1;
-		public UInt16 speed2;
-	}
+
+
 
 	/// <summary>
 	/// Surround-light settings. Blink uses the same struct as breath, so it carries a colour as
@@ -574,53 +348,13 @@ namespace RenraDex.Keyboard.FENVAVO_PRO
 		public MC_Breath blink;
 	}
 
-	public enum MC_NormallyPageCmd
-	{
-		OPEN                    = 0x10,
-		CLOSE                   = 0x1F,
-	}
 
-	public enum MC_BreathPageCmd
-	{
-        OPEN                    = 0x10,
-		CLOSE                   = 0x1F,
-	}
 
-	public enum MC_GradientPageCmd
-	{
-        OPEN                    = 0x10,
-		CLOSE                   = 0x1F,
-	}
 
-	public enum MC_StreamPageCmd
-	{
-		OPEN                    = 0x10,
-		CLOSE                   = 0x1F,
-	}
 
-	public enum MC_StarPageCmd
-	{
-        OPEN                    = 0x10,
-		CLOSE                   = 0x1F,
-	}
 
-	public enum MC_ApmGradientPageCmd
-	{
-        OPEN                    = 0x10,
-		CLOSE                   = 0x1F,
-	}
 
-	public enum MC_ApmStreamPageCmd
-	{
-        OPEN                    = 0x10,
-		CLOSE                   = 0x1F,
-	}
 
-    public enum MC_BlinkPageCmd
-    {
-        OPEN                    = 0x10,
-        CLOSE                   = 0x1F,
-    }
 
 	public enum MixCirclePageCmd
 	{
@@ -644,27 +378,8 @@ namespace RenraDex.Keyboard.FENVAVO_PRO
 
 	#region 空格灯
 
-	//----------------------------------------ENTER
-	public enum ME_MODE_CMD
-	{
-		BREATH          = 0x01,
-		STREAM          = 0x02,
-	}
 
-	public struct ME_Breath
-	{
-		public byte isCustomRGB;
-		public byte r;
-		public byte g;
-		public byte b;
-		public UInt16 speed1;
-	}
 
-	public struct ME_Light
-	{
-		public UInt16 speed1;
-		public UInt16 speed2;
-	}
 
 	/// <summary>
 	/// Space-bar light settings. nullA pads the mode byte so the structs that follow begin on an
@@ -693,40 +408,9 @@ namespace RenraDex.Keyboard.FENVAVO_PRO
 		CLOSE					= 0x1F,
 	}
 
-	public enum ME_BreathPageCmd
-	{
-        OPEN                    = 0x10,
-		CLOSE                   = 0x1F,
-	}
 
-	public enum ME_StreamPageCmd
-	{
-        OPEN                    = 0x10,
-		CLOSE                   = 0x1F,
-	}
 
-	public enum ME_INDEX
-	{
-        PACK_HEAD               = 0,
-        MASTER                  = 1,
-        MODE						= 2,
-		
-		SPEED1						= 3,
-		SPEED2						= 5,
-		IS_CUSTOM_RGB           = 7,
-		R							= 8,
-		G							= 9,
-		B							= 10,
-	}
 
-	/// <summary>
-	/// Payload offset of the key table in MixEnterStruct. The header is 4 + 2 + 1 + 1 + 3 + 1 = 12
-	/// bytes.
-	/// </summary>
-	public enum ME_OFFSET
-	{
-		INIT_STRUCT_OFFSET			                            = 12,
-	}
 
 	public struct ME_CustomStruct
 	{
@@ -746,22 +430,6 @@ namespace RenraDex.Keyboard.FENVAVO_PRO
 		UInt32 keyEvent3;
 	}
 
-	public struct ME_KeyStruct
-	{
-		public byte locked;
-		public byte mode;
-
-		public byte nullA;
-		public byte nullB;
-
-		public byte isCustomRGB;
-		public byte r;
-		public byte g;
-		public byte b;
-
-
-		public ME_CustomStruct custom;
-	}
 
 	/// <summary>
 	/// Sequential layout with a 12-byte header before a 256-entry key table. The padding byte nullA
@@ -785,18 +453,6 @@ namespace RenraDex.Keyboard.FENVAVO_PRO
 		public ME_KeyStruct[,] key;
 	}
 
-	public enum ME_HOOK_INDEX
-	{
-        PACK_HEAD       = 0,	
-        MASTER_CMD      = 1,
-
-		/// <summary>
-		/// The keyboard hook data starts at 2 and the mouse hook data at 17, leaving 15 bytes for
-		/// keyboard state.
-		/// </summary>
-		HOOK_KB			= 2, 
-		HOOK_MOUSE		= 17,
-	}
 	#endregion
 
 	#region 顶灯
@@ -850,14 +506,6 @@ namespace RenraDex.Keyboard.FENVAVO_PRO
 		public MT_Led[] led;
 	}
 
-	public enum MT_NormallyPageCMD
-	{
-		OPEN                    = 0x10,
-		SAVE			        = 0x11,
-		CANCEL			        = 0x12,
-
-		CLOSE                   = 0x1F,
-	}
 
 	public enum MixTopPageCmd
 	{
@@ -907,21 +555,6 @@ namespace RenraDex.Keyboard.FENVAVO_PRO
 		public byte nullA;
 	}
 
-	/// <summary>
-	/// Offsets for a key-layer packet. KEY_LAYER selects the layer, then one active flag and one
-	/// key position follow.
-	/// </summary>
-	public enum KEY_LAYER_CONFIG_INDEX
-	{
-        PACK_HEAD   = 0,
-        MASTER      = 1,
-		KEY_LAYER = 2,
-
-		//KEY_LAYER2 是在 KEY_LAYER1的基础上修改
-		KEY_LAYER1_ACTIVE = 3,
-		LAYER_KEY_ROW = 4,
-		LAYER_KEY_COL = 5,
-	}
 	#endregion 按键编程
 
 	#region 电池模块
@@ -992,25 +625,7 @@ namespace RenraDex.Keyboard.FENVAVO_PRO
 	#endregion
 
 	#region G24对码
-	public enum G24IDPageCmd
-	{
-		OPEN						= 0x10,
-		SAVE						= 0x11,
-		PASTE_ID					= 0x12,
 
-		CLOSE						= 0x1F,
-	}
-
-	/// <summary>
-	/// G24_ID starts at byte 2 and takes four bytes, so the channel lands at 6.
-	/// </summary>
-	public enum G24ID_INDEX
-	{
-		PACK_HEAD                   = 0,
-        MASTER                      = 1,
-		G24_ID						= 2,
-		G24_CHANNEL					= 6,
-	}
 
 
 
@@ -1071,25 +686,21 @@ namespace RenraDex.Keyboard.FENVAVO_PRO
 
 		INIT_END					= 0xfe,
 
+		// The dongle answers each init step under a name of its own (the step's code echoed): G24_ID to INIT_START,
+		// UUID_ID to DEV_INFO, DEV_MODE to DEV_INIT, REMOTE_LISTEN to INIT_END. The mode and key-setting replies
+		// the page passes over carry the codes of their pages (NaviPageCMD).
+		G24_ID						= INIT_START,
+		UUID_ID						= DEV_INFO,
+		DEV_MODE					= DEV_INIT,
+		REMOTE_LISTEN				= INIT_END,
+		DEV_KEY_SETTING				= 0x11,
+		MB_MODE						= 0x12,
+		MT_MODE						= 0x14,
+		ME_MODE						= 0x15,
+
 		DRIVER_SLAVE_TEST			= 0xEE,
 	}
 	
 
-	/// <summary>
-	/// Init packet layout. The total and current packet counts take two bytes each, then one byte
-	/// gives the size of the last packet, and data starts at 8. For example, a 600-byte payload
-	/// split at n bytes per packet gives ceil(600 / n) packets, and the last one carries the
-	/// remainder.
-	/// </summary>
-	public enum INIT_INDEX
-	{
-		PACK_HEAD							= 0,
-        MASTER                              = 1,
-        INIT_MODE							= 2,
-		INIT_ALL_PACK_CNT                   = 3,
-		INIT_CUR_PACK_CNT					= 5,
-        INIT_LAST_PACK_SIZE                 = 7,
-        INIT_DATA                           = 8,
-	}
 	#endregion
 }

@@ -19,6 +19,9 @@ namespace RenraDex.FENVAVO_PRO.IAP
         public NavigationView()
         {
             InitializeComponent();
+            DataContext = NavigationViewModel.Instance;
+            Loaded += (s, e) => NavigationViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => NavigationViewModel.Instance.UnloadedCmd.Execute(null);
         }
 
         private void StoryBoard_Completed(object sender, EventArgs e)

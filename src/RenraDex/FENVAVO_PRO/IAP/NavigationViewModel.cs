@@ -1,0 +1,29 @@
+using Helpers;
+
+namespace RenraDex.FENVAVO_PRO.IAP
+{
+    /// <summary>
+    /// The page of a FENVAVO_PRO dongle in its bootloader (IAP). The bootloader protocol and the firmware images
+    /// are not in the tree, so the page offers only the way back to the device list.
+    /// </summary>
+    public class NavigationViewModel : ViewModelBase
+    {
+        private static NavigationViewModel _Instance;
+
+        public static NavigationViewModel Instance
+        {
+            get
+            {
+                if (_Instance == null)
+                { _Instance = new NavigationViewModel(); }
+                return _Instance;
+            }
+        }
+    }
+
+    /// <summary>The command the IAP page hands the main window when its storyboard ends.</summary>
+    public enum HomePageCmd
+    {
+        SHOW_COMMAND
+    }
+}
