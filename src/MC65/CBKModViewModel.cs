@@ -5,7 +5,7 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Threading;
 using RenraDex;
-using static RenraDex.Keyboard.KeyList;
+using static RenraDex.Keyboard.MC65.KeyList;
 
 namespace RenraDex.Keyboard.MC65
 {

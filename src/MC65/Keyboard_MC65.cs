@@ -497,33 +497,6 @@ namespace RenraDex.Keyboard.MC65
         PROG_ALL_DATA_GET,
     }
 
-    /// <summary>
-    /// Step fields overlap. STEP_MOUSE = STEP_COL = 17, so a step holds either a key position or
-    /// mouse data, as chosen by STEP_TYPE.
-    /// </summary>
-    public enum SEQ_INDEX
-    {
-        PACK_HEAD = 0x00,
-        MASTER = 1,
-        SEQ_CMD = 2,
-        ALL_PACK_CNT = 3,
-        /// <summary>
-        /// Pack counts are two bytes wide, which is why each one sits two offsets after the one
-        /// before it.
-        /// </summary>
-        CUR_PACK_NUM = 5,
-        LAST_PACK_STEP = 7,
-        KEY_COL = 8,
-        KEY_ROW = 9,
-        ALL_STEP = 10,
-        STEP_INTERVAL = 12,
-        STEP_TYPE = 16,
-        STEP_COL = 17,
-        STEP_ROW = 18,
-        STEP_MOUSE = 17,
-        STEP_STATUS = 19,
-    }
-
     public struct ProgKeyStruct
     {
         public ushort step;
@@ -538,23 +511,6 @@ namespace RenraDex.Keyboard.MC65
         private uint reserved4;
         private uint reserved5;
         private uint reserved6;
-    }
-
-    /// <summary>
-    /// Under default packing the ushort fields get padding before them, so the in-memory size
-    /// differs from the packet offsets.
-    /// </summary>
-    public struct ModeKeyStruct
-    {
-        public byte type;
-        public byte keyRow;
-        public byte keyCol;
-        public byte mouseButton;
-        public ushort mouseX;
-        public ushort mouseY;
-        public byte mouseWheel;
-        public byte mode;
-        public ushort interval;
     }
 
     public struct MediaKeyStruct
@@ -1030,33 +986,6 @@ namespace RenraDex.Keyboard.MC65
         SUB_CLOSE = 0xFD,
         SUB_CLOSE_OVER,
         CLOSE,
-    }
-
-    public enum MediaModePageCmd
-    {
-        OPEN = 0x10,
-        SAVE,
-        CANCEL,
-        CLOSE = 0x1F,
-    }
-
-    public enum ModModePageCmd
-    {
-        OPEN = 0x10,
-        SAVE,
-        CANCEL,
-        CLOSE = 0x1F,
-    }
-
-    public enum ProgModePageCmd
-    {
-        OPEN = 0x10,
-        SAVE,
-        RECORD,
-        COMPLETE,
-        APPLY_DELAY = 0x16,
-        CANCEL_DELAY,
-        CLOSE = 0x1F,
     }
     #endregion
 }

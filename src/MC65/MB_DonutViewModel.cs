@@ -102,8 +102,8 @@ namespace RenraDex.Keyboard.MC65
         public override void LoadedCmd_Execute(object parameter)
         {
             // Loading the view drives the same path as an explicit page command, using
-            // Constant.InitMode as the command string.
-            PageCmd.Execute(Constant.InitMode);
+            // MB_DonutPageCmd.OPEN.ToString() as the command string.
+            PageCmd.Execute(MB_DonutPageCmd.OPEN.ToString());
         }
 
         public override bool PageCmd_CanExecute(object parameter)

@@ -422,17 +422,17 @@ namespace RenraDex.Keyboard.MC65
         }
 
         /// <summary>
-        /// Returns and stores MixEQ_Plus._is_device_manual as it stands, without inversion.
+        /// Returns and stores MixEQ._is_device_manual as it stands, without inversion.
         /// </summary>
         public bool IsSoundDeviceAuto
         {
             get
             {
-                return MixEQ_Plus.Instance._is_device_manual;
+                return MixEQ.Instance._is_device_manual;
             }
             set
             {
-                MixEQ_Plus.Instance._is_device_manual = value;
+                MixEQ.Instance._is_device_manual = value;
             }
         }
 
@@ -440,7 +440,7 @@ namespace RenraDex.Keyboard.MC65
 
         public override void LoadedCmd_Execute(object parameter)
         {
-            PageCmd.Execute(Constant.InitMode);
+            PageCmd.Execute(MB_EqPageCmd.OPEN.ToString());
         }
 
         public override void UnloadedCmd_Execute(object parameter)

@@ -91,7 +91,7 @@ namespace RenraDex.Keyboard.MC65
             // Passes the current mode ID as the page command, so the page opens only when that ID
             // parses as OPEN (case-insensitive); any other name falls to the default branch and
             // does nothing.
-            base.PageCmd.Execute(NavigationViewModel.Instance.Mode_Current.Mode_ID);
+            base.PageCmd.Execute(MB_FpsPageCmd.OPEN.ToString());
         }
 
         public override bool PageCmd_CanExecute(object parameter)

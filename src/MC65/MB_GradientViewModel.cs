@@ -44,7 +44,7 @@ namespace RenraDex.Keyboard.MC65
         {
             // Opens the page only when the current mode ID names a MB_GradientPageCmd value,
             // compared case-insensitively.
-            base.PageCmd.Execute(NavigationViewModel.Instance.Mode_Current.Mode_ID);
+            base.PageCmd.Execute(MB_GradientPageCmd.OPEN.ToString());
         }
 
         public override bool PageCmd_CanExecute(object parameter)

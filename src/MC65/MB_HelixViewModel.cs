@@ -77,7 +77,7 @@ namespace RenraDex.Keyboard.MC65
 
         public override void LoadedCmd_Execute(object parameter)
         {
-            base.PageCmd.Execute(NavigationViewModel.Instance.Mode_Current.Mode_ID);
+            base.PageCmd.Execute(MB_HelixPageCmd.OPEN.ToString());
         }
 
         public override bool PageCmd_CanExecute(object parameter)

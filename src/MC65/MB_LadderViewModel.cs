@@ -94,7 +94,7 @@ namespace RenraDex.Keyboard.MC65
         {
             // The page opens only when the current mode ID names a MB_LadderPageCmd value (any
             // case).
-            base.PageCmd.Execute(NavigationViewModel.Instance.Mode_Current.Mode_ID);
+            base.PageCmd.Execute(MB_LadderPageCmd.OPEN.ToString());
         }
 
         public override bool PageCmd_CanExecute(object parameter)

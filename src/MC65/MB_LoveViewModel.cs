@@ -74,7 +74,7 @@ namespace RenraDex.Keyboard.MC65
 
         public override void LoadedCmd_Execute(object parameter)
         {
-            base.PageCmd.Execute(NavigationViewModel.Instance.Mode_Current.Mode_ID);
+            base.PageCmd.Execute(MB_LovePageCmd.OPEN.ToString());
         }
 
         public override bool PageCmd_CanExecute(object parameter)

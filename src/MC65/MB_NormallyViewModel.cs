@@ -1,5 +1,4 @@
 using RenraDex.Helpers;
-using RenraDex.Keyboard.MC65.Helpers;
 using System;
 using System.Windows.Media;
 
@@ -49,9 +48,9 @@ namespace RenraDex.Keyboard.MC65
                     NavigationViewModel.Instance.mixButtom.normally.b = value.Color.B;
                     newTaskID++;
 
-                    // After a colour change, UpdataToDefault is called with the OPEN command's
+                    // After a colour change, the page command runs with the OPEN command's
                     // description string.
-                    UpdataToDefault(NormallyPageCmd.OPEN.GetDescriptionString());
+                    PageCmd.Execute(NormallyPageCmd.OPEN.GetDescriptionString());
                 }
             }
         }

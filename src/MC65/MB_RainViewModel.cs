@@ -1,5 +1,4 @@
 using RenraDex.Helpers;
-using RenraDex.Keyboard.MC65.Helpers;
 using System;
 using System.Windows.Media;
 

@@ -111,7 +111,7 @@ namespace RenraDex.Keyboard.MC65
         {            
             // Loading the page sends the CMD_LoadedDelay string back through PageCmd, so opening
             // runs through the same path as a bound command.
-            PageCmd.Execute(Globals.CMD_LoadedDelay);
+            PageCmd.Execute(MB_RotationPageCmd.OPEN.ToString());
         }
 
         public override bool PageCmd_CanExecute(object parameter)

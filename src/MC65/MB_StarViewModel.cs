@@ -109,7 +109,7 @@ namespace RenraDex.Keyboard.MC65
         {           
             // Page load sends CMD_LoadedDelay through PageCmd, so it goes through the same parse
             // and switch as other commands.
-            PageCmd.Execute(Globals.CMD_LoadedDelay);
+            PageCmd.Execute(MB_StarPageCmd.OPEN.ToString());
         }
 
         public override bool PageCmd_CanExecute(object parameter)

@@ -118,7 +118,7 @@ namespace RenraDex.Keyboard.MC65
         public override void LoadedCmd_Execute(object parameter)
         {           
             // Page load is sent through PageCmd as the CMD_LoadedDelay string.
-            PageCmd.Execute(Globals.CMD_LoadedDelay);
+            PageCmd.Execute(MB_StreamPageCmd.OPEN.ToString());
         }
 
         public override bool PageCmd_CanExecute(object parameter)

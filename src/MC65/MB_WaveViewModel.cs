@@ -102,7 +102,7 @@ namespace RenraDex.Keyboard.MC65
         public override void LoadedCmd_Execute(object parameter)
         {            
             // Page load goes through PageCmd with CMD_LoadedDelay.
-            PageCmd.Execute(Globals.CMD_LoadedDelay);
+            PageCmd.Execute(MB_WavePageCmd.OPEN.ToString());
         }
 
         public override bool PageCmd_CanExecute(object parameter)

@@ -101,7 +101,7 @@ namespace RenraDex.Keyboard.MC65
         public override void LoadedCmd_Execute(object parameter)
         {            
             // Page load goes through PageCmd as CMD_LoadedDelay.
-            PageCmd.Execute(Globals.CMD_LoadedDelay);
+            PageCmd.Execute(MB_WindPageCmd.OPEN.ToString());
         }
 
         public override bool PageCmd_CanExecute(object parameter)

@@ -114,7 +114,7 @@ namespace RenraDex.Keyboard.MC65
                     this.mre.Set();                                     //设置标志位，加快页面响应时间
                     // The button mode is set before newTaskID is bumped, so the update that the
                     // bump requests already sees this effect as the mode.
-                    NavigationViewModel.Instance.MB_Mode = (ushort)VKB_LightMode.MB_WV;
+                    NavigationViewModel.Instance.MB_Mode = (ushort)MB_MODE_CMD.WV;
                     this.newTaskID++;
                     this.IsEnabled = true;
                     break;
@@ -141,9 +141,9 @@ namespace RenraDex.Keyboard.MC65
             // move.
             if (NavigationViewModel.Instance.conn_index != -1)       //如果有链接
             {
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = (byte)FunctionType.SETTING_CONFIG;
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = (byte)SettingCmd.SETTING_MB_LIGHT;
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = (byte)VKB_LightMode.MB_WV;                  //第二字节为设置的类型
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = (byte)HEAD_CMD.MASTER_PROC;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = (byte)MASTER_CMD.MB;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = (byte)MB_MODE_CMD.WV;                  //第二字节为设置的类型
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 4] = (byte)(this.WvSpeed);
                 // Speed 300 (0x012C) is written as 0x2C and then 0x01.
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 5] = (byte)((this.WvSpeed) >> 8);

@@ -1,16 +1,9 @@
 using RenraDex.Helpers;
-using RenraDex.USB;
 using System;
 using System.Windows.Media;
 
 namespace RenraDex.Keyboard.MC65
 {
-    /// <summary>
-    /// Page commands arrive as strings and are parsed case-insensitively, so "open" and "OPEN" both
-    /// map here.
-    /// </summary>
-    public enum MC_ApmReptilePageCmd
-    { OPEN, CLOSE }
     /// <summary>
     /// Reptile lighting page. Settings live in NavigationViewModel.Instance.mixCircle.apm_reptile,
     /// not in this object, so every page instance reads and writes the same shared state.
@@ -99,7 +92,7 @@ namespace RenraDex.Keyboard.MC65
         /// </summary>
         public override void LoadedCmd_Execute(object parameter)
         {
-            PageCmd.Execute(MLaiP4S_MC65_Messenger.Default.GetGalMsg(MLaiP4S_MC65_ID.MC_APMREPTILE_PAGE_MSGID));
+            PageCmd.Execute(MC_ApmReptilePageCmd.OPEN.ToString());
         }
         public override bool PageCmd_CanExecute(object parameter)
         {
@@ -121,7 +114,7 @@ namespace RenraDex.Keyboard.MC65
                     // The thread is released before the mode and task id change, so the first
                     // packet after OPEN may still carry the old state.
                     mre.Set();
-                    NavigationViewModel.Instance.MC_Mode = (int)MC_MIXMode.APM_REPTILE;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.APM_REPTILE;
                     newTaskID++;
                     IsEnabled = true;
                     break;
@@ -143,9 +136,9 @@ namespace RenraDex.Keyboard.MC65
             // stays put.
             if (NavigationViewModel.Instance.conn_index != -1)
             {
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = (byte)CD.SetMode;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = (byte)HEAD_CMD.MASTER_PROC;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 0x0B;
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 3] = (byte)MC_MIXMode.APM_REPTILE;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 3] = (byte)MC_MODE_CMD.APM_REPTILE;
                 // Speed goes out little-endian in bytes 4 and 5. For example, 300 (0x012C) becomes
                 // 0x2C then 0x01.
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 4] = (byte)ApmReptileSpeed;

@@ -1,14 +1,8 @@
 using RenraDex.Helpers;
-using RenraDex.USB;
 using System;
 
 namespace RenraDex.Keyboard.MC65
 {
-    /// <summary>
-    /// Page commands are parsed case-insensitively from strings.
-    /// </summary>
-    public enum MC_ApmStreamPageCmd
-    { OPEN, CLOSE }
     /// <summary>
     /// Stream lighting page. It has only a speed, which is stored in the shared mixCircle.apmStream
     /// state.
@@ -54,7 +48,7 @@ namespace RenraDex.Keyboard.MC65
         }
         public override void LoadedCmd_Execute(object parameter)
         {
-            PageCmd.Execute(MLaiP4S_MC65_Messenger.Default.GetGalMsg(MLaiP4S_MC65_ID.MC_APMSTREAM_PAGE_MSGID));
+            PageCmd.Execute(MC_ApmStreamPageCmd.OPEN.ToString());
         }
         public override bool PageCmd_CanExecute(object parameter)
         {
@@ -75,7 +69,7 @@ namespace RenraDex.Keyboard.MC65
                         PageThreadInit(30);
                     }
                     mre.Set();
-                    NavigationViewModel.Instance.MC_Mode = (int)MC_MIXMode.APM_STREAM;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.APM_STREAM;
                     newTaskID++;
                     IsEnabled = true;
                     break;
@@ -95,9 +89,9 @@ namespace RenraDex.Keyboard.MC65
             // A conn_index of -1 means no device is connected, so nothing is queued.
             if (NavigationViewModel.Instance.conn_index != -1)
             {
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = (byte)CD.SetMode;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = (byte)HEAD_CMD.MASTER_PROC;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 0x0B;
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 3] = (byte)MC_MIXMode.APM_STREAM;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 3] = (byte)MC_MODE_CMD.APM_STREAM;
                 // Little-endian speed, so 300 is sent as 0x2C, 0x01.
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 4] = (byte)StreamSpeed;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 5] = (byte)(StreamSpeed >> 8);

@@ -1,15 +1,9 @@
 using RenraDex.Helpers;
-using RenraDex.USB;
 using System;
 using System.Windows.Media;
 
 namespace RenraDex.Keyboard.MC65
 {
-    /// <summary>
-    /// Page commands are parsed case-insensitively.
-    /// </summary>
-    public enum MC_BlinkPageCmd
-    { OPEN, CLOSE }
     /// <summary>
     /// Blink lighting page. Speed, colour and the custom-colour flag all live in the shared
     /// mixCircle.blink state.
@@ -94,7 +88,7 @@ namespace RenraDex.Keyboard.MC65
         /// </summary>
         public override void LoadedCmd_Execute(object parameter)
         {
-            PageCmd.Execute(MLaiP4S_MC65_Messenger.Default.GetGalMsg(MLaiP4S_MC65_ID.MC_BLINK_PAGE_MSGID));
+            PageCmd.Execute(MC_BlinkPageCmd.OPEN.ToString());
         }
         public override bool PageCmd_CanExecute(object parameter)
         {
@@ -112,7 +106,7 @@ namespace RenraDex.Keyboard.MC65
                         PageThreadInit(30);
                     }
                     mre.Set();
-                    NavigationViewModel.Instance.MC_Mode = (int)MC_MIXMode.BLINK;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.BLINK;
                     newTaskID++;
                     IsEnabled = true;
                     break;
@@ -131,9 +125,9 @@ namespace RenraDex.Keyboard.MC65
             // Nothing is queued while no device is connected (-1).
             if (NavigationViewModel.Instance.conn_index != -1)
             {
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = (byte)CD.SetMode;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = (byte)HEAD_CMD.MASTER_PROC;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 0x0B;
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 3] = (byte)MC_MIXMode.BLINK;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 3] = (byte)MC_MODE_CMD.BLINK;
                 // Speed low byte then high byte, so 300 becomes 0x2C, 0x01.
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 4] = (byte)BlinkSpeed;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 5] = (byte)(BlinkSpeed >> 8);

@@ -1,15 +1,9 @@
 using RenraDex.Helpers;
-using RenraDex.USB;
 using System;
 using System.Windows.Media;
 
 namespace RenraDex.Keyboard.MC65
 {
-    /// <summary>
-    /// Page commands are parsed case-insensitively.
-    /// </summary>
-    public enum MC_BreathPageCmd
-    { OPEN, CLOSE }
     /// <summary>
     /// Breath lighting page. Its state lives in the shared mixCircle.breath fields, not in this
     /// object.
@@ -92,7 +86,7 @@ namespace RenraDex.Keyboard.MC65
         /// </summary>
         public override void LoadedCmd_Execute(object parameter)
         {
-            PageCmd.Execute(MLaiP4S_MC65_Messenger.Default.GetGalMsg(MLaiP4S_MC65_ID.MC_BREATH_PAGE_MSGID));
+            PageCmd.Execute(MC_BreathPageCmd.OPEN.ToString());
         }
         public override bool PageCmd_CanExecute(object parameter)
         {
@@ -110,7 +104,7 @@ namespace RenraDex.Keyboard.MC65
                         PageThreadInit(30);
                     }
                     mre.Set();
-                    NavigationViewModel.Instance.MC_Mode = (int)MC_MIXMode.BREATH;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.BREATH;
                     newTaskID++;
                     IsEnabled = true;
                     break;
@@ -129,9 +123,9 @@ namespace RenraDex.Keyboard.MC65
             // A conn_index of -1 means no device is connected, so nothing is written.
             if (NavigationViewModel.Instance.conn_index != -1)
             {
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = (byte)CD.SetMode;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = (byte)HEAD_CMD.MASTER_PROC;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 0x0B;
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 3] = (byte)MC_MIXMode.BREATH;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 3] = (byte)MC_MODE_CMD.BREATH;
                 // Little-endian speed, so 300 is sent as 0x2C, 0x01.
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 4] = (byte)BreathSpeed;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 5] = (byte)(BreathSpeed >> 8);

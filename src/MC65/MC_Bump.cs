@@ -1,15 +1,9 @@
 using RenraDex.Helpers;
-using RenraDex.USB;
 using System;
 using System.Windows.Media;
 
 namespace RenraDex.Keyboard.MC65
 {
-    /// <summary>
-    /// Page commands are parsed case-insensitively.
-    /// </summary>
-    public enum MC_BumpPageCmd
-    { OPEN, CLOSE }
     /// <summary>
     /// Bump lighting page. Settings live in the shared mixCircle.bump state.
     /// </summary>
@@ -91,7 +85,7 @@ namespace RenraDex.Keyboard.MC65
         /// </summary>
         public override void LoadedCmd_Execute(object parameter)
         {
-            PageCmd.Execute(MLaiP4S_MC65_Messenger.Default.GetGalMsg(MLaiP4S_MC65_ID.MC_BUMP_PAGE_MSGID));
+            PageCmd.Execute(MC_BumpPageCmd.OPEN.ToString());
         }
         public override bool PageCmd_CanExecute(object parameter)
         {
@@ -110,7 +104,7 @@ namespace RenraDex.Keyboard.MC65
                         PageThreadInit(30);
                     }
                     mre.Set();
-                    NavigationViewModel.Instance.MC_Mode = (int)MC_MIXMode.BUMP;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.BUMP;
                     newTaskID++;
                     IsEnabled = true;
                     break;
@@ -129,9 +123,9 @@ namespace RenraDex.Keyboard.MC65
             // Skipped while no device is connected (-1).
             if (NavigationViewModel.Instance.conn_index != -1)
             {
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = (byte)CD.SetMode;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = (byte)HEAD_CMD.MASTER_PROC;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 0x0B;
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 3] = (byte)MC_MIXMode.BUMP;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 3] = (byte)MC_MODE_CMD.BUMP;
                 // Speed low byte then high byte, so 300 becomes 0x2C, 0x01.
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 4] = (byte)BumpSpeed;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 5] = (byte)(BumpSpeed >> 8);

@@ -1,14 +1,8 @@
 using RenraDex.Helpers;
-using RenraDex.USB;
 using System;
 
 namespace RenraDex.Keyboard.MC65
 {
-    /// <summary>
-    /// Page commands are parsed case-insensitively.
-    /// </summary>
-    public enum MC_GradientPageCmd
-    { OPEN, CLOSE }
     /// <summary>
     /// Gradient lighting page. It has only a speed, stored in the shared mixCircle.gradient state.
     /// </summary>
@@ -54,7 +48,7 @@ namespace RenraDex.Keyboard.MC65
         }
         public override void LoadedCmd_Execute(object parameter)
         {
-            PageCmd.Execute(MLaiP4S_MC65_Messenger.Default.GetGalMsg(MLaiP4S_MC65_ID.MC_GRADIENT_PAGE_MSGID));
+            PageCmd.Execute(MC_GradientPageCmd.OPEN.ToString());
         }
         public override bool PageCmd_CanExecute(object parameter)
         {
@@ -72,7 +66,7 @@ namespace RenraDex.Keyboard.MC65
                         PageThreadInit(30);
                     }
                     mre.Set();
-                    NavigationViewModel.Instance.MC_Mode = (int)MC_MIXMode.GRADIENT;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.GRADIENT;
                     newTaskID++;
                     IsEnabled = true;
                     break;
@@ -90,7 +84,7 @@ namespace RenraDex.Keyboard.MC65
         {
             if (NavigationViewModel.Instance.conn_index != -1)
             {
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = (byte)CD.SetMode;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = (byte)HEAD_CMD.MASTER_PROC;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 0x0B;
                 // The mode byte comes from the shared MC_Mode rather than a fixed constant. OPEN
                 // sets MC_Mode to GRADIENT, but any later change elsewhere is sent as-is.

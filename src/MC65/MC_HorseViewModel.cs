@@ -85,7 +85,7 @@ namespace RenraDex.Keyboard.MC65
         public override void LoadedCmd_Execute(object parameter)
         {
             // Loading the page routes through the same command handler as OPEN and CLOSE.
-            PageCmd.Execute(K_Page.LOADED);
+            PageCmd.Execute(MC_HorsePageCmd.OPEN.ToString());
         }
         public override bool PageCmd_CanExecute(object parameter) { return true; }
         public override void PageCmd_Execute(object parameter)
@@ -102,7 +102,7 @@ namespace RenraDex.Keyboard.MC65
                     mre.Set();
                     // Opening the page switches the keyboard to this effect before the thread's
                     // reports carry it.
-                    NavigationViewModel.Instance.MC_Mode = (int)MC_Modes.KEYMODE_HORSE;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.HORSE;
                     newTaskID++;
                     IsEnabled = true;
                     break;
@@ -126,7 +126,7 @@ namespace RenraDex.Keyboard.MC65
             {
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 0x8;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 0xb;
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 3] = (byte)MC_Modes.KEYMODE_HORSE;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 3] = (byte)MC_MODE_CMD.HORSE;
                 // Speed goes out little-endian in bytes 4 and 5, e.g. 300 gives 0x2C then 0x01.
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 4] = (byte)HorseSpeed;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 5] = (byte)((HorseSpeed) >> 8);

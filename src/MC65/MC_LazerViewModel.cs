@@ -83,7 +83,7 @@ namespace RenraDex.Keyboard.MC65
         }
         public override void LoadedCmd_Execute(object parameter)
         {
-            PageCmd.Execute(K_Page.LOADED);
+            PageCmd.Execute(MC_LazerPageCmd.OPEN.ToString());
         }
         public override bool PageCmd_CanExecute(object parameter) { return true; }
         public override void PageCmd_Execute(object parameter)
@@ -97,7 +97,7 @@ namespace RenraDex.Keyboard.MC65
                         PageThreadInit(30);
                     mre.Set();
                     // Selects this effect on the keyboard as the page opens.
-                    NavigationViewModel.Instance.MC_Mode = (int)MC_Modes.KEYMODE_LAZER;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.LAZER;
                     newTaskID++;
                     IsEnabled = true;
                     break;
@@ -118,7 +118,7 @@ namespace RenraDex.Keyboard.MC65
             {
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 0x8;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 0xb;
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 3] = (byte)MC_Modes.KEYMODE_LAZER;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 3] = (byte)MC_MODE_CMD.LAZER;
                 // The 16-bit speed is split low byte first into bytes 4 and 5.
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 4] = (byte)LazerSpeed;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 5] = (byte)((LazerSpeed) >> 8);

@@ -63,7 +63,7 @@ namespace RenraDex.Keyboard.MC65
         }
         public override void LoadedCmd_Execute(object parameter)
         {
-            PageCmd.Execute(K_Page.LOADED);
+            PageCmd.Execute(MC_NormallyPageCmd.OPEN.ToString());
         }
         public override bool PageCmd_CanExecute(object parameter) { return true; }
         public override void PageCmd_Execute(object parameter)
@@ -77,7 +77,7 @@ namespace RenraDex.Keyboard.MC65
                         PageThreadInit(30);
                     mre.Set();
                     // Opening this page switches the keyboard to this effect.
-                    NavigationViewModel.Instance.MC_Mode = (int)MC_Modes.KEYMODE_NORMALLY;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.NORMALLY;
                     newTaskID++;
                     IsEnabled = true;
                     break;
@@ -99,7 +99,7 @@ namespace RenraDex.Keyboard.MC65
             {
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 0x8;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 0xb;
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 3] = (byte)MC_Modes.KEYMODE_NORMALLY;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 3] = (byte)MC_MODE_CMD.NORMALLY;
                 // Byte 8 holds the flag, and bytes 9 to 11 hold R, G and B.
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 8] = IsCustomRGB;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 9] = NormallyColor.Color.R;

@@ -45,7 +45,7 @@ namespace RenraDex.Keyboard.MC65
         }
         public override void LoadedCmd_Execute(object parameter)
         {
-            PageCmd.Execute(K_Page.LOADED);
+            PageCmd.Execute(MC_StarPageCmd.OPEN.ToString());
         }
         public override bool PageCmd_CanExecute(object parameter) { return true; }
         public override void PageCmd_Execute(object parameter)
@@ -59,7 +59,7 @@ namespace RenraDex.Keyboard.MC65
                         PageThreadInit(30);
                     mre.Set();
                     // Switches the keyboard to this effect on open.
-                    NavigationViewModel.Instance.MC_Mode = (int)MC_Modes.KEYMODE_STAR;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.STAR;
                     newTaskID++;
                     IsEnabled = true;
                     break;
@@ -79,7 +79,7 @@ namespace RenraDex.Keyboard.MC65
             {
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 0x8;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 0xb;
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 3] = (byte)MC_Modes.KEYMODE_STAR;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 3] = (byte)MC_MODE_CMD.STAR;
                 // The speed goes low byte first, e.g. 258 gives 0x02 then 0x01.
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 4] = (byte)StarSpeed;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 5] = (byte)((StarSpeed) >> 8);

@@ -1,4 +1,3 @@
-using RenraDex.Cmd;
 using RenraDex.UserControl;
 using System;
 using System.Windows;
@@ -6,10 +5,8 @@ using System.Windows.Media;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Data;
-using RenraDex.Domain;
 using RenraDex.Helpers;
 using System.Management;
-using RenraDex.Domain_MChose.PID_85;
 using System.Windows.Threading;
 using System.Windows.Input;
 using RenraDex.Properties;

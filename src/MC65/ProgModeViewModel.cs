@@ -801,7 +801,7 @@ namespace RenraDex.Keyboard.MC65
                 {
                     // The key is switched to macro mode and given the new steps before the total
                     // is counted, because UpdateAllStep counts the key's current macro.
-                    NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].mode = (byte)ProgKeyDefineMode.KB_PROG_KEY; //to pkey.type
+                    NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].mode = (byte)KEY_MODE.PROG; //to pkey.type
                     NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].prog = writeProg;
 
                     UInt16 changeSteps = FullKeyProgViewModel.Instance.UpdateAllStep();
@@ -862,7 +862,7 @@ namespace RenraDex.Keyboard.MC65
                     // mean a FIFO is empty.
                     if (hook.hookFIFO.readAddr != hook.hookFIFO.writeAddr)
                     {
-                        if (hook.hookFIFO.data[hook.hookFIFO.readAddr].type == MyMsg.KEYBOARD)
+                        if (hook.hookFIFO.data[hook.hookFIFO.readAddr].type == 0)
                         {
                             KeyboardBoardEventProg(hook.hookFIFO.data[hook.hookFIFO.readAddr].delay, hook.hookFIFO.data[hook.hookFIFO.readAddr].wParam, hook.hookFIFO.data[hook.hookFIFO.readAddr].hwnd, false);
                         }
