@@ -141,7 +141,7 @@ namespace RenraDex.Keyboard.LT64
         private ManualResetEvent about_event = new ManualResetEvent(false);
         public override void LoadedCmd_Execute(object parameter)
         {
-            PageCmd.Execute(pagecmd_open);
+            PageCmd.Execute(AboutPageCmd.OPEN.ToString());
         }
         public override void UnloadedCmd_Execute(object parameter)
         {

@@ -47,7 +47,7 @@ namespace RenraDex.Keyboard.LT64
 
         public override void LoadedCmd_Execute(object parameter)
         {
-            PageCmd.Execute(pagecmd_open);
+            PageCmd.Execute(MediaModePageCmd.OPEN.ToString());
         }
 
         public override void UnloadedCmd_Execute(object parameter)

@@ -163,7 +163,7 @@ namespace RenraDex.Keyboard.LT64
                     byte physical_col = Convert.ToByte(st1[2]);
 
                     {
-                        hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.writeAddr].type = (byte)ClickType.KEYBOARD;
+                        hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.writeAddr].type = (byte)Hook.ClickType.KEYBOARD;
                         // The delay stored with each step comes from the hook's program timer at
                         // the moment the step is recorded.
                         hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.writeAddr].delay = hook.progTim.GetDelay();
@@ -348,7 +348,7 @@ namespace RenraDex.Keyboard.LT64
                             // After a good import, memory is written back with the flag set to
                             // false before the list is refreshed and the device is asked to read
                             // the buffer (operation 6).
-                            NavigationViewModel.Instance.MemToBinFile(NavigationViewModel.MEM_NUM.CBK_M1, false);
+                            NavigationViewModel.Instance.MemToBinFile(NavigationViewModel.MEM_NUM.CBK_M1, false, null);
                             UpdateCBKList();
                             read_buf_cmd();
                         }

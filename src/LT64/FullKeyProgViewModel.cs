@@ -1,6 +1,5 @@
 using RenraDex.Helpers;
 using RenraDex.UserControl;
-using RenraDex.View;
 using System;
 using System.Windows;
 using System.Windows.Controls;

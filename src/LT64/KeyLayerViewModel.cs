@@ -2,7 +2,6 @@ using System;
 using System.Windows.Input;
 using System.Threading;
 using System.Windows;
-using RenraDex.Keyboard.UserControls.LT64;
 
 namespace RenraDex.Keyboard.LT64
 {
@@ -323,7 +322,7 @@ namespace RenraDex.Keyboard.LT64
 
                     if (hook.clickKeyboardFIFO.readAddr != hook.clickKeyboardFIFO.writeAddr)
                     {
-                        if (hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.readAddr].type == ClickKeyboardType.KEYBOARD)
+                        if (hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.readAddr].type == (byte)Hook.ClickType.KEYBOARD)
                         {                           
                             Deal_Click_Key(hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.readAddr].state,
                                 hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.readAddr].row,

@@ -98,7 +98,7 @@ namespace RenraDex.Keyboard.LT64
                     {
                         // Writes the association memory block through NavigationViewModel. The
                         // list itself is not passed here.
-                        NavigationViewModel.Instance.MemToBinFile(NavigationViewModel.MEM_NUM.MB_ASSOCIATE_M1, false);
+                        NavigationViewModel.Instance.MemToBinFile(NavigationViewModel.MEM_NUM.MB_ASSOCIATE_M1, false, null);
                     }
                     break;
                 case MB_AssociatePageCmd.DELETE:

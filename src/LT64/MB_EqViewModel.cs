@@ -477,11 +477,11 @@ namespace RenraDex.Keyboard.LT64
         {
             get
             {
-                return MixEQ_Plus.Instance._is_device_manual;
+                return MixEQ.Instance._is_device_manual;
             }
             set
             {
-                MixEQ_Plus.Instance._is_device_manual = value;
+                MixEQ.Instance._is_device_manual = value;
             }
         }
 

@@ -71,7 +71,7 @@ namespace RenraDex.Keyboard.LT64
                         // The worker is created once at 30, then only woken on each later open.
                         if (tPage == null) PageThreadInit(30);
                         mre.Set();
-                        NavigationViewModel.Instance.MB_Mode = (byte)Mixbutton.gradient;
+                        NavigationViewModel.Instance.MB_Mode = (byte)MB_MODE_CMD.GRADIENT;
                         newTaskID++;
                         IsEnabled = true;
                     }

@@ -63,6 +63,11 @@ namespace RenraDex.Keyboard.LT64
             }
         }
 
+        private void PreviewLight(string name)
+        {
+            OnPropertyChanged(name);
+        }
+
         public override void LoadedCmd_Execute(object parameter)
         {
             PageCmd.Execute(Globalization.GetString(16800));

@@ -1,6 +1,3 @@
-using DriverCommon;
-using DriverCommon.Device;
-using DriverCommon.Info;
 using Helpers;
 using System.Windows.Media;
 using System.Windows.Threading;
@@ -102,7 +99,7 @@ namespace RenraDex.Keyboard.LT64
 
         public override void LoadedCmd_Execute(object parameter)
         {
-            PageCmd.Execute(GeneralCmd.OPEN);
+            PageCmd.Execute(MC_BlinkPageCmd.OPEN.ToString());
         }
 
         public override bool PageCmd_CanExecute(object parameter)

@@ -122,7 +122,7 @@ namespace RenraDex.Keyboard.LT64
                     mre.Set();
                     // Switching the keyboard mode comes after mre.Set so the resumed thread sees
                     // the change request.
-                    NavigationViewModel.Instance.MC_Mode = (ushort)LightMode_LT64.HORSERACELAMP;
+                    NavigationViewModel.Instance.MC_Mode = (ushort)MC_MODE_CMD.HORSE;
                     // Forces one packet on open even if no setting changed.
                     newTaskID++;
                     IsEnabled = true;
@@ -146,7 +146,7 @@ namespace RenraDex.Keyboard.LT64
                 // command header and mode, bytes 2, 6 and 7 are left as they were in that row.
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 0x08;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 0x0B;
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 3] = (byte)LightMode_LT64.HORSERACELAMP;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 3] = (byte)MC_MODE_CMD.HORSE;
                 // Speed goes little endian in bytes 4 and 5; 300 is sent as 0x2C then 0x01.
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 4] = (byte)((ushort)HorseSpeed & 0xFF);
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 5] = (byte)((ushort)HorseSpeed >> 8);

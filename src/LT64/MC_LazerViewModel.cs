@@ -120,7 +120,7 @@ namespace RenraDex.Keyboard.LT64
                         PageThreadInit(30);
                     }
                     mre.Set();
-                    NavigationViewModel.Instance.MC_Mode = (ushort)LightMode_LT64.LASERLAMP;
+                    NavigationViewModel.Instance.MC_Mode = (ushort)MC_MODE_CMD.LAZER;
                     // Forces one packet on open even if no setting changed.
                     newTaskID++;
                     IsEnabled = true;
@@ -144,7 +144,7 @@ namespace RenraDex.Keyboard.LT64
                 // that ring row held before.
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 0x08;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 0x0B;
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 3] = (byte)LightMode_LT64.LASERLAMP;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 3] = (byte)MC_MODE_CMD.LAZER;
                 // Speed goes little endian in bytes 4 and 5; 300 is sent as 0x2C then 0x01.
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 4] = (byte)((ushort)LazerSpeed & 0xFF);
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 5] = (byte)((ushort)LazerSpeed >> 8);

@@ -75,6 +75,11 @@ namespace RenraDex.Keyboard.LT64
             }
         }
 
+        private void QueryLightMode()
+        {
+            NavigationViewModel.Instance.MC_Mode = (ushort)MC_MODE_CMD.NORMALLY;
+        }
+
         public override void LoadedCmd_Execute(object parameter)
         {
             PageCmd.Execute(MC_NormallyPageCmd.OPEN.ToString());
@@ -99,7 +104,7 @@ namespace RenraDex.Keyboard.LT64
                         PageThreadInit(30);
                     }
                     mre.Set();
-                    NavigationViewModel.Instance.MC_Mode = (ushort)LightMode_LT64.ALLONESICKLAMP;
+                    NavigationViewModel.Instance.MC_Mode = (ushort)MC_MODE_CMD.NORMALLY;
                     // Forces one packet on open even if no setting changed.
                     newTaskID++;
                     IsEnabled = true;
@@ -123,7 +128,7 @@ namespace RenraDex.Keyboard.LT64
                 // as do 2, 6 and 7.
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 0x08;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 0x0B;
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 3] = (byte)LightMode_LT64.ALLONESICKLAMP;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 3] = (byte)MC_MODE_CMD.NORMALLY;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 8] = IsCustomRGB;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 9] = NormallyColor.Color.R;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 10] = NormallyColor.Color.G;

@@ -77,7 +77,7 @@ namespace RenraDex.Keyboard.LT64
                         PageThreadInit(30);
                     }
                     mre.Set();
-                    NavigationViewModel.Instance.MC_Mode = (ushort)LightMode_LT64.STARLAMP;
+                    NavigationViewModel.Instance.MC_Mode = (ushort)MC_MODE_CMD.STAR;
                     // Forces one packet on open even if the speed did not change.
                     newTaskID++;
                     IsEnabled = true;
@@ -99,7 +99,7 @@ namespace RenraDex.Keyboard.LT64
             {
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 0x08;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 0x0B;
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 3] = (byte)LightMode_LT64.STARLAMP;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 3] = (byte)MC_MODE_CMD.STAR;
                 // Speed goes little endian in bytes 4 and 5; 300 is sent as 0x2C then 0x01. Colour
                 // bytes 8 to 11 are not written and keep that row's old contents.
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 4] = (byte)((ushort)StarSpeed & 0xFF);

@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Controls;
-using static RenraDex.Helpers.QMKConstants;
 using RenraDex.Helpers;
 
 namespace RenraDex.Keyboard.LT64

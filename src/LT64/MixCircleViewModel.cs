@@ -1,10 +1,8 @@
 using System;
 using System.Windows.Controls;
 using RenraDex.Keyboard.LT64;
-using RenraDex.Linkage;
 using RenraDex.Helpers;
 using System.Windows;
-using static RenraDex.Helpers.QMKConstants;
 using System.Security.Cryptography;
 using System.Web;
 
@@ -206,78 +204,78 @@ namespace RenraDex.Keyboard.LT64
                                         // Sends OPEN to the effect's own view model when its page
                                         // closes, so the page starts from its reset state the next
                                         // time it is shown.
-                                        MC_ApmStreamViewModel.Instance.PageCmd.Execute(MC_NORMAL_CMD.OPEN.ToString());
+                                        MC_ApmStreamViewModel.Instance.PageCmd.Execute(MC_NormallyPageCmd.OPEN.ToString());
                                     }
                                     break;
 
                                 case "Keyboard/LT64/MC_StreamView.xaml":
                                     {
-                                        MC_StreamViewModel.Instance.PageCmd.Execute(MC_NORMAL_CMD.OPEN.ToString());
+                                        MC_StreamViewModel.Instance.PageCmd.Execute(MC_NormallyPageCmd.OPEN.ToString());
                                     }
                                     break;
 
                                 case "Keyboard/LT64/MC_GradientView.xaml":
                                     {
-                                        MC_GradientViewModel.Instance.PageCmd.Execute(MC_NORMAL_CMD.OPEN.ToString());
+                                        MC_GradientViewModel.Instance.PageCmd.Execute(MC_NormallyPageCmd.OPEN.ToString());
                                     }
                                     break;
 
                                 case "Keyboard/LT64/MC_StarView.xaml":
                                     {
-                                        MC_StarViewModel.Instance.PageCmd.Execute(MC_NORMAL_CMD.OPEN.ToString());
+                                        MC_StarViewModel.Instance.PageCmd.Execute(MC_NormallyPageCmd.OPEN.ToString());
                                     }
                                     break;
 
                                 case "Keyboard/LT64/MC_BreathView.xaml":
                                     {
-                                        MC_BreathViewModel.Instance.PageCmd.Execute(MC_NORMAL_CMD.OPEN.ToString());
+                                        MC_BreathViewModel.Instance.PageCmd.Execute(MC_NormallyPageCmd.OPEN.ToString());
                                     }
                                     break;
 
                                 case "Keyboard/LT64/MC_APMGradientView.xaml":
                                     {
-                                        MC_ApmGradientViewModel.Instance.PageCmd.Execute(MC_NORMAL_CMD.OPEN.ToString());
+                                        MC_ApmGradientViewModel.Instance.PageCmd.Execute(MC_NormallyPageCmd.OPEN.ToString());
                                     }
                                     break;
 
                                 case "Keyboard/LT64/MC_NormallyView.xaml":
                                     {
-                                        MC_NormallyViewModel.Instance.PageCmd.Execute(MC_NORMAL_CMD.OPEN.ToString());
+                                        MC_NormallyViewModel.Instance.PageCmd.Execute(MC_NormallyPageCmd.OPEN.ToString());
                                     }
                                     break;
 
                                 case "Keyboard/LT64/MC_BlinkView.xaml":
                                     {
-                                        MC_BlinkViewModel.Instance.PageCmd.Execute(MC_NORMAL_CMD.OPEN.ToString());
+                                        MC_BlinkViewModel.Instance.PageCmd.Execute(MC_NormallyPageCmd.OPEN.ToString());
                                     }
                                     break;
 
                                 case "Keyboard/LT64/MC_APMReptileView.xaml":
                                     {
-                                        MC_ApmReptileViewModel.Instance.PageCmd.Execute(MC_NORMAL_CMD.OPEN.ToString());
+                                        MC_ApmReptileViewModel.Instance.PageCmd.Execute(MC_NormallyPageCmd.OPEN.ToString());
                                     }
                                     break;
 
                                 case "Keyboard/LT64/MC_TimerView.xaml":
                                     {
-                                        MC_TimerViewModel.Instance.PageCmd.Execute(MC_NORMAL_CMD.OPEN.ToString());
+                                        MC_TimerViewModel.Instance.PageCmd.Execute(MC_NormallyPageCmd.OPEN.ToString());
                                     }
                                     break;
 
                                 case "Keyboard/LT64/MC_BumpView.xaml":
                                     {
-                                        MC_BumpViewModel.Instance.PageCmd.Execute(MC_NORMAL_CMD.OPEN.ToString());
+                                        MC_BumpViewModel.Instance.PageCmd.Execute(MC_NormallyPageCmd.OPEN.ToString());
                                     }
                                     break;
 
                                 case "Keyboard/LT64/MC_LazerView.xaml":
                                     {
-                                        MC_LazerViewModel.Instance.PageCmd.Execute(MC_NORMAL_CMD.OPEN.ToString());
+                                        MC_LazerViewModel.Instance.PageCmd.Execute(MC_NormallyPageCmd.OPEN.ToString());
                                     }
                                     break;
                                 case "Keyboard/LT64/MC_HorseView.xaml":
                                     {
-                                        MC_HorseViewModel.Instance.PageCmd.Execute(MC_NORMAL_CMD.OPEN.ToString());
+                                        MC_HorseViewModel.Instance.PageCmd.Execute(MC_NormallyPageCmd.OPEN.ToString());
                                     }
                                     break;
                             }

@@ -1,6 +1,5 @@
 using RenraDex.Helpers;
 using RenraDex.UserControl;
-using RenraDex.View;
 using System;
 using System.Windows.Controls;
 using System.Windows.Data;
@@ -743,7 +742,7 @@ namespace RenraDex.Keyboard.LT64
             {
                 for (int col=0;col< 14;col++)
                 {
-                    if(NavigationViewModel.Instance.mixEnter.key[col,row].mode== (Byte)ME_MODE.PROG)
+                    if(NavigationViewModel.Instance.mixEnter.key[col,row].mode== (Byte)ME_MODE.CUSTOM)
                     {
                         allStep += NavigationViewModel.Instance.mixEnter.key[col, row].custom.step;
                     }

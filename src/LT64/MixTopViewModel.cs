@@ -4,7 +4,6 @@ using System;
 using RenraDex.Helpers;
 using System.Windows;
 using System.Windows.Media;
-using static RenraDex.NavigationViewModel;
 using System.Windows.Controls;
 using System.Windows.Data;
 namespace RenraDex.Keyboard.LT64
@@ -646,7 +645,7 @@ namespace RenraDex.Keyboard.LT64
                         var result = sfd.ShowDialog();
                         if (result == true)
                         {
-                            NavigationViewModel.Instance.MemToBinFile(MEM_NUM.MT_M1, true, sfd.FileName);
+                            NavigationViewModel.Instance.MemToBinFile(NavigationViewModel.MEM_NUM.MT_M1, true, sfd.FileName);
                         }
                     }
                     break;
@@ -663,7 +662,7 @@ namespace RenraDex.Keyboard.LT64
                         Boolean success = false;
                         if (dialogResult == true)
                         {
-                            success = NavigationViewModel.Instance.BinFileToMem(MEM_NUM.MT_M1, openFileDialog.FileName);
+                            success = NavigationViewModel.Instance.BinFileToMem(NavigationViewModel.MEM_NUM.MT_M1, openFileDialog.FileName);
                             if (success)
                             {
                                 this.Sync_mtkb_And_Led_Data();

@@ -2,7 +2,6 @@ using System;
 using System.Windows.Input;
 using System.Windows.Threading;
 using System.Windows;
-using RenraDex.Keyboard.LT16;
 using System.Timers;
 
 namespace RenraDex.Keyboard.LT64
@@ -487,7 +486,7 @@ namespace RenraDex.Keyboard.LT64
                     _mod_key.mode = 0;   // 与自身相同的API作特殊处理
 
                 // The key's own program mode is set to none, so only the mod entry applies.
-                NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].mode = (byte)PROG_MODE.PROG_MODE_NONE;
+                NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].mode = (byte)KEY_MODE.MOD;
                 NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].mod = _mod_key;
 
                 SendModData(_mod_key, FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol, PROG_CMD.PROG_SINGE_SET);
@@ -514,7 +513,7 @@ namespace RenraDex.Keyboard.LT64
                     // each queue is handled per pass, about every 1 ms.
                     if (hook.hookFIFO.readAddr != hook.hookFIFO.writeAddr)
                     {
-                        if (hook.hookFIFO.data[hook.hookFIFO.readAddr].type == (byte)HOOK_TYPE.HOOK_KB)
+                        if (hook.hookFIFO.data[hook.hookFIFO.readAddr].type == (byte)Hook.TYPE.KB_TYPE)
                         {
                             // The hook queue stores the message in wParam and the key code in
                             // hwnd. These are the two arguments HookKeyboardProgHandle expects, in
@@ -533,7 +532,7 @@ namespace RenraDex.Keyboard.LT64
                     }
                     if (hook.clickKeyboardFIFO.readAddr != hook.clickKeyboardFIFO.writeAddr)
                     {
-                        if (hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.readAddr].type == (byte)HOOK_TYPE.HOOK_KB)
+                        if (hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.readAddr].type == (byte)Hook.ClickType.KEYBOARD)
                             HookMouseProgHandle(hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.readAddr].state, hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.readAddr].row, hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.readAddr].col);
                         else
                         {

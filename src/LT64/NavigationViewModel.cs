@@ -991,7 +991,7 @@ namespace RenraDex.Keyboard.LT64
 			}
 			else
 			{
-				num = FileCheckSum.GetFileCrc(path);
+				num = ChecksumTools.Crc32.BinCrcToOCrc(path);
 			}
 			if (num != ADR)
 			{

@@ -1,5 +1,3 @@
-using RenraDex.ExtentionClass;
-using RenraDex.Game.MC;
 using System;
 using System.Windows.Controls;
 
