@@ -6,8 +6,6 @@ using System.Threading;
 using System.Windows.Forms;
 using RenraDex.Helpers;
 using Application = System.Windows.Application;
-using static ID68.global;
-using sing = ID68.st_single;
 
 namespace RenraDex.Keyboard.ID68
 {

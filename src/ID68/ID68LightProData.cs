@@ -261,73 +261,14 @@ namespace RenraDex.Keyboard.ID68
     #endregion
 
     #region 模式设置
-    public struct ModeKeyStruct
-    {
-        public byte type;
-        public byte keyRow;
-        public byte keyCol;
 
-        public byte mouseButton;
-        public UInt16 mouseX;
-        public UInt16 mouseY;
-        public byte mouseWheel;
-
-        public byte mode;
-        public UInt16 interval;
-    }
-
-    public enum ModModePageCmd
-    {
-        OPEN = 0x10,
-
-        SAVE = 0x11,
-        CANCEL = 0x12,
-
-        CLOSE = 0x1F,
-    }
     #endregion
 
     #region 宏编程设置
-    /// <summary>
-    /// ID68 macro settings. The key events are held in a 32-byte array instead of separate words.
-    /// isMep4096 takes the padding slot that the other model calls nullA.
-    /// </summary>
-    public struct ProgKeyStruct
-    {
-        public UInt16 step;
-        public byte isRoll;
-        public byte isMep4096;
-        public UInt16 rollDelay;
-        public byte nullB;
-        public byte nullC;
-        [MarshalAsAttribute(UnmanagedType.ByValArray, SizeConst = 32)]
-        public byte[] mep;
-    }
 
-    public enum ProgModePageCmd
-    {
-        OPEN = 0x10,
-        SAVE = 0x11,
-        RECORD = 0x12,
-        COMPLETE = 0x13,
-        APPLY_DELAY = 0x16,
-        CANCEL_DELAY = 0x17,
-
-        CLOSE = 0x1F,
-    }
     #endregion
 
     #region 媒体键设置
-    /// <summary>
-    /// Media-key entry: two padding bytes, an up-end flag and one media code, four bytes in all.
-    /// </summary>
-    public struct MediaKeyStruct
-    {
-        public byte nullA;
-        public byte nullB;
-        public byte isMepUpEnd;
-        public byte mep;
-    }
     #endregion
 
     #region 按键编程主界面
@@ -583,13 +524,6 @@ namespace RenraDex.Keyboard.ID68
     #endregion 按键编程-组合宏
     #region 按键编程-导线模式切换
     //-----------------------------------------切换有线/无线模式
-    public struct layer_key_t
-	{
-		public byte is_actived;
-		public byte row;
-		public byte col;
-		public byte nullA;
-	}
 
 	public enum KEY_LAYER_CONFIG_INDEX
 	{
@@ -618,61 +552,8 @@ namespace RenraDex.Keyboard.ID68
 
     #region 指示灯配置相关功能
 	//-----------------------------------------Indicator
-	public enum MB_MODE_CMD
-	{
-		EQ						            = 0x01,
-		NORMALLY					        = 0x02,
-		BREATH						        = 0x03,
-		GRADIENT					        = 0x04,
-		STREAM						        = 0x05,
-		STAR						        = 0x06,
-		RIPPLE						        = 0x08,
 
-		APM_GRADIENT					    = 0x0A,
-        APM_HIT                             = 0x0B,
 
-		INDICATOR					        = 0xF0,
-		
-	}
-
-	/// <summary>
-	/// ID68 bottom-light offsets. BUTTOM_MODE at 4 falls inside the two-byte SPEED1 field at 3, so
-	/// it only applies to packets that carry no speed. Bytes 7–10 change meaning with the mode.
-	/// </summary>
-	public enum MB_INDEX
-	{
-		PACK_HEAD							       =0,
-        MASTER                                     =1,
-        MODE						               =2,
-		SPEED1						               =3,
-		SPEED2						               =5,
-		IS_CUSTOM_RGB           	               =7,
-
-        BUTTOM_MODE                                =4,
-
-		EQ_MODE					       	           =7,
-		EQ_FRE_NUM					               =8,
-		EQ_MAIN_GAIN				               =9,
-		EQ_SPEC_GAIN				               =10,
-
-		INDICATOR_NUM						       =7,
-		R							               =8,
-        G                                          =9,
-        B                                          =10,
-	}
-	public struct MB_Normally
-	{
-		public byte isCustomRGB;
-        public byte r;
-        public byte g;
-        public byte b;
-	}
-
-	public enum MB_NormallyPageCmd
-	{
-        OPEN        =   0x10,
-        CLOSE       =   0x1F,
-	}
 	/// <summary>
 	/// ID68 breath adds a direction byte and padding in front of the colour, so it is two bytes
 	/// longer than the other model's version.
@@ -694,35 +575,10 @@ namespace RenraDex.Keyboard.ID68
 	}
 
 	
-	public struct MB_Light
-	{
-		public UInt16 speed1;
-		public UInt16 speed2;
-	}
 
-	public enum MB_GradientPageCmd
-	{
-        OPEN            = 0x10,
-		CLOSE           = 0x1F,
-	}
 
-	public enum MB_StreamPageCmd
-	{
-        OPEN            = 0x10,
-		CLOSE           = 0x1F,
-	}
 
-	public enum MB_StarPageCmd
-	{
-        OPEN            = 0x10,
-		CLOSE           = 0x1F,
-	}
 
-	public enum MB_RipplePageCmd
-	{
-		OPEN            = 0x10,
-		CLOSE           = 0x1F,
-	}
 
     public enum MB_CrossPageCmd
     {
@@ -781,41 +637,12 @@ namespace RenraDex.Keyboard.ID68
 		TEST_ADD				= 	0xE0,	
 	}
 
-	public struct MixButtom
-	{
-		public byte mode;
-        public byte nullA;
-		public MB_Eq eq;
-		public MB_Normally normally;
-		public MB_Breath breath;
-		public MB_Light gradient;
-		public MB_Light stream;
-		public MB_Light star;
-
-		public MB_INDICATOR	 indicator;
-	}
 
 	public struct MB_INDICATOR
 	{
 		public MB_Normally num;
 		public MB_Normally caps;
 		public MB_Normally slk;
-	}
-	public enum MixButtomPageCmd
-	{
-		OPEN                    = 0x10,
-		MB_EQ				    = 0x11,
-		MB_BREATH			    = 0x12,
-		MB_STREAM			    = 0x13,
-		MB_STAR				    = 0x14,
-		MB_NORMALLY			    = 0x15,
-		MB_GRADIENT			    = 0x16,
-		MB_ROLL				    = 0x17,
-		MB_RIPPLE			    = 0x18,
-		
-		SUB_CLOSE               = 0x1D,
-		SUB_CLOSE_OVER          = 0x1E,
-		CLOSE                   = 0x1F,
 	}
 
 	public enum LIGHT_INIT_CMD
@@ -833,24 +660,7 @@ namespace RenraDex.Keyboard.ID68
 
     #region 空格灯
     //----------------------------------------控空格灯
-	public enum ME_MODE_CMD
-	{
-		BREATH						= 0x01,
-		STREAM						= 0x02,
-	}
 
-	public enum ME_INDEX
-	{
-		PACK_HEAD							       = 0,
-        MASTER                                     = 1,
-        MODE						               = 2,
-		SPEED1						               = 3,
-		SPEED2						               = 5,
-		IS_CUSTOM_RGB           	               = 7,
-		R							               = 8,
-        G                                          = 9,
-        B                                          = 10,
-	}
 	public struct ME_Breath
 	{
 		public byte isCustomRGB;
@@ -879,89 +689,11 @@ namespace RenraDex.Keyboard.ID68
 		CLOSE                   = 0x1F,
 	}
 
-	/// <summary>
-	/// The padding field is a char, which is two bytes in C#, unlike the byte padding used on the
-	/// other model. Changing it changes every later offset.
-	/// </summary>
-	public struct MixEnter
-	{
-		public byte mode;
-		char nullA;
-		public ME_Breath breath;
-		public ME_Light stream;
-	}
 
-	public enum MixEnterPageCmd
-	{
-        OPEN        			= 0x10,
-		ME_BREATH				= 0x12,
-		ME_STREAM				= 0x13,
-			
-		SUB_CLOSE				= 0x1D,
-		SUB_CLOSE_OVER			= 0x1E,
-		CLOSE					= 0x1F,
-	}
     #region 空格按键编程
-    public enum ME_OFFSET
-    {
-        INIT_STRUCT_OFFSET                          = 12,
-    }
 
-    public struct ME_CustomStruct
-    {
-        public byte isMulti;
-        public byte isRoll;
-        public UInt16 step;
 
-        //勿改变uint32的位置	
-        public UInt32 rollDelay;
-        [MarshalAsAttribute(UnmanagedType.ByValArray, SizeConst = 64)]
-        public UInt32 keyEvent0;
-        [MarshalAsAttribute(UnmanagedType.ByValArray, SizeConst = 64)]
-        public UInt32 keyEvent1;
-        [MarshalAsAttribute(UnmanagedType.ByValArray, SizeConst = 64)]
-        public UInt32 keyEvent2;
-        [MarshalAsAttribute(UnmanagedType.ByValArray, SizeConst = 64)]
-        public UInt32 keyEvent3;
-    }
 
-    public struct ME_KeyStruct
-    {
-        public byte locked;
-        public byte mode;
-        public byte nullA;
-        public byte nullB;
-
-        public byte isCustomRGB;
-        public byte r;
-        public byte g;
-        public byte b;
-
-        public ME_CustomStruct custom;
-    }
-
-    /// <summary>
-    /// The header is 12 bytes to match ME_OFFSET. keyEventLayer takes the final slot that the other
-    /// model leaves as padding.
-    /// </summary>
-    [StructLayout(LayoutKind.Sequential)]
-    public struct MixEnterStruct
-    {
-        public UInt32 crc_value;
-        public UInt16 allStep;
-
-        public byte entireMode;
-
-        public byte entireCustomRGB;
-        public byte entireR;
-        public byte entireG;
-        public byte entireB;
-
-        public byte keyEventLayer;
-
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = DevCMD.FULL_KEY_CNT)]
-        public ME_KeyStruct[,] key;
-    }
 
     #endregion
 

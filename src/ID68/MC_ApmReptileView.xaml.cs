@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Shapes;
-using static RenraDex.Helpers.DinosaurBytesDataHelper;
 
 namespace RenraDex.Keyboard.ID68
 {

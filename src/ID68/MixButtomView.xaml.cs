@@ -6,7 +6,6 @@ using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Navigation;
 using System.Windows.Shapes;
-using static RenraDex.Helpers.DinosaurBytesDataHelper;
 
 namespace RenraDex.Keyboard.ID68
 {

@@ -11,7 +11,6 @@ using System.Runtime.Serialization.Formatters.Binary;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using RenraDex.Language;
 using RenraDex.LightSync;
 
 namespace RenraDex.Keyboard.ID68
