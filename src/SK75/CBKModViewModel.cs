@@ -1,6 +1,5 @@
 using System;
 using RenraDex.Helpers;
-using RenraDex.Model;
 using System.Windows;
 using System.Threading;
 using System.Windows.Controls;

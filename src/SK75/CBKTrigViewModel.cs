@@ -330,7 +330,7 @@ namespace RenraDex.Keyboard.SK75
                     // updated TrigList and pkb before it reads the next entry.
                     Application.Current.Dispatcher.Invoke(delegate
                     {
-                        if ((wParam == (int)KeyList.WM_Code.KEYDOWN || wParam == (int)KeyList.WM_Code.SYSKEYDOWN))
+                        if ((wParam == Hook.WM_KEYDOWN || wParam == Hook.WM_SYSKEYDOWN))
                         {
                             // EnterDetected and the tip run only on the first down edge.
                             // Auto-repeat KEYDOWNs find IsKeyDown already set and skip it.
@@ -365,7 +365,7 @@ namespace RenraDex.Keyboard.SK75
                                 TrigList.Add(new TrigText(KeyList.keyStr[row, col]));
                             }
                         }
-                        else if (wParam == (int)KeyList.WM_Code.KEYUP || wParam == (int)KeyList.WM_Code.SYSKEYUP)
+                        else if (wParam == Hook.WM_KEYUP || wParam == Hook.WM_SYSKEYUP)
                         {
 
                             // On key up, EnterDetected remaps row and col the same way as on the
@@ -395,7 +395,7 @@ namespace RenraDex.Keyboard.SK75
         {
             Application.Current.Dispatcher.Invoke(delegate
             {
-                if (state == (int)read_key_state.KEY_DOWN)
+                if (state == 1)
                 {
                     if (!ComboKeyProgViewModel.Instance.pkb[row, col].IsKeyDown &&
                                                 !ComboKeyProgViewModel.Instance.pkb[row, col].IsMouseDown &&

@@ -14,14 +14,13 @@ namespace RenraDex.Keyboard.SK75
         /// </summary>
         public FullKeyProgView()
         {
-            // The Win+Lock label is shown only while NavigationViewModel reports a connection; the
-            // path name comes from Util.dpIsConnected.
+            // The Win+Lock label is shown only while NavigationViewModel reports the Win key locked.
             InitializeComponent();
             // Win+Lock灯功能对应部分
             txtWinLock.SetBinding(VisibilityProperty, new Binding
             {
                 Source = NavigationViewModel.Instance,
-                Path = new System.Windows.PropertyPath(Helpers.Util.dpIsConnected()),
+                Path = new System.Windows.PropertyPath(nameof(NavigationViewModel.IsWinLock)),
                 Mode = BindingMode.OneWay,
                 UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged,
                 Converter = new BooleanToVisibilityConverter()

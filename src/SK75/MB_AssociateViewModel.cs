@@ -7,7 +7,6 @@ using System.Windows.Input;
 using System.Net.Sockets;
 using RenraDex.Keyboard.SK75;
 using System.Windows.Controls;
-using RenraDex.Keyboard.SK75.Helpers;
 using System.IO;
 using Microsoft.Win32;
 
@@ -144,7 +143,7 @@ namespace RenraDex.Keyboard.SK75
                     }
                     break;
                 case MB_AssociatePageCmd.APPLAY:
-                    NavigationViewModel.Instance.MemToBinFile(NavigationViewModel.MEM_NUM.MB_ASSOCIATE_M1, false);
+                    NavigationViewModel.Instance.MemToBinFile(NavigationViewModel.MEM_NUM.MB_ASSOCIATE_M1, false, null);
                     break;
                 case MB_AssociatePageCmd.DELETE:
                     if (AssociateList.Count > 0 && ListSelectIndex >= 0)

@@ -6,7 +6,6 @@ using System.Net.Sockets;
 using System.Windows.Controls;
 using System.Windows;
 using System.Windows.Input;
-using RenraDex.Keyboard.SK75.Helpers;
 using System.Windows.Forms;
 using System.Security.Cryptography;
 

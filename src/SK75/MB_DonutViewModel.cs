@@ -1,5 +1,4 @@
 using RenraDex.Helpers;
-using RenraDex.Http;
 using System;
 using System.IO.Compression;
 using System.Windows;
@@ -95,7 +94,7 @@ namespace RenraDex.Keyboard.SK75
                     mre.Set();
                     // Switching MB_Mode before newTaskID++ makes sure the queued report carries
                     // the donut mode.
-                    NavigationViewModel.Instance.MB_Mode = (byte)Operation_MB_Func.DONUT;
+                    NavigationViewModel.Instance.MB_Mode = (byte)MB_MODE_CMD.DONUT;
                     newTaskID++;
                     IsEnabled = true;
                     break;
@@ -120,7 +119,7 @@ namespace RenraDex.Keyboard.SK75
             {
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 0x08;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 5;
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = ((byte)Keyboard.Operation_MB_Func.DONUT);
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = ((byte)MB_MODE_CMD.DONUT);
                 // Speed 300 (0x012C) goes out as 0x2C then 0x01.
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 4] = (byte)DonutSpeed;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 5] = (byte)(DonutSpeed >> 8);

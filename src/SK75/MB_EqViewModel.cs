@@ -1,5 +1,4 @@
 using RenraDex.Helpers;
-using RenraDex.Http;
 using System;
 using System.Diagnostics;
 using System.IO.Compression;
@@ -275,7 +274,7 @@ namespace RenraDex.Keyboard.SK75
                         PageThreadInit(30);
                     }
                     mre.Set();
-                    NavigationViewModel.Instance.MB_Mode = (byte)Operation_MB_Func.EQ;
+                    NavigationViewModel.Instance.MB_Mode = (byte)MB_MODE_CMD.EQ;
                     newTaskID++;
                     IsEnabled = true;
                     break;

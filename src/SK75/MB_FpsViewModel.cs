@@ -1,5 +1,4 @@
 using RenraDex.Helpers;
-using RenraDex.Http;
 using System;
 using System.IO.Compression;
 using System.Windows;
@@ -80,9 +79,9 @@ namespace RenraDex.Keyboard.SK75
                         PageThreadInit(30);
                     }
                     mre.Set();
-                    // Selecting WATER_LAMP here makes the shared mode agree with byte 2 of this
+                    // Selecting FPS here makes the shared mode agree with byte 2 of this
                     // page's report.
-                    NavigationViewModel.Instance.MB_Mode = (byte)Operation_MB_Func.WATER_LAMP;
+                    NavigationViewModel.Instance.MB_Mode = (byte)MB_MODE_CMD.FPS;
                     newTaskID++;
                     IsEnabled = true;
                     break;
@@ -95,7 +94,7 @@ namespace RenraDex.Keyboard.SK75
         }
 
         /// <summary>
-        /// Slot layout: byte 0 is 0x08, byte 1 is 5, byte 2 WATER_LAMP, bytes 4-5 speed
+        /// Slot layout: byte 0 is 0x08, byte 1 is 5, byte 2 FPS, bytes 4-5 speed
         /// little-endian, byte 8 custom flag, bytes 9-11 RGB.
         /// </summary>
         public override void PageThread_Proc()
@@ -104,7 +103,7 @@ namespace RenraDex.Keyboard.SK75
             {
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 0x08;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 5;
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = ((byte)Keyboard.Operation_MB_Func.WATER_LAMP);
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = ((byte)MB_MODE_CMD.FPS);
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 4] = (byte)FpsSpeed;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 5] = (byte)(FpsSpeed >> 8);
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 8] = ((byte)IsCustomRGB);

@@ -10,10 +10,10 @@ namespace RenraDex.Keyboard.SK75 {
     public partial class MB_StreamView : Page {
         public MB_StreamView() {
             InitializeComponent();
-            // Ties the picker's selected brush two-way to the stream view model's CustomRGB, so
+            // Ties the picker's selected brush two-way to the stream view model's StreamColor, so
             // picking a colour writes it back at once rather than on focus loss.
-            cpStream.SetBinding(ColorControl.ColorControlPanel.SelectBrushProperty, new Binding() { Source = MB_StreamViewModel.Instance, Path = new PropertyPath(nameof(MB_StreamViewModel.Instance.CustomRGB)), Mode = BindingMode.TwoWay, UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged });
-            cpStream.SetBinding(ColorControl.ColorControlPanel.SelectBrushProperty, new Binding() { Source = MB_StreamViewModel.Instance, Path = new PropertyPath(nameof(MB_StreamViewModel.Instance.CustomRGB)), Mode = BindingMode.TwoWay, UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged });
+            cpStream.SetBinding(ColorControl.ColorControlPanel.SelectBrushProperty, new Binding() { Source = MB_StreamViewModel.Instance, Path = new PropertyPath(nameof(MB_StreamViewModel.Instance.StreamColor)), Mode = BindingMode.TwoWay, UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged });
+            cpStream.SetBinding(ColorControl.ColorControlPanel.SelectBrushProperty, new Binding() { Source = MB_StreamViewModel.Instance, Path = new PropertyPath(nameof(MB_StreamViewModel.Instance.StreamColor)), Mode = BindingMode.TwoWay, UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged });
         }
 
         /// <summary>

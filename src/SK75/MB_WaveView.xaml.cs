@@ -10,9 +10,9 @@ namespace RenraDex.Keyboard.SK75 {
     public partial class MB_WaveView : Page {
         public MB_WaveView() {
             InitializeComponent();
-            // Two-way binding to the wave view model's CustomRGB; each picker change updates the
+            // Two-way binding to the wave view model's WaveColor; each picker change updates the
             // source immediately.
-            cpWave.SetBinding(ColorControl.ColorControlPanel.SelectBrushProperty, new Binding() { Source = MB_WaveViewModel.Instance, Path = new PropertyPath(nameof(MB_WaveViewModel.Instance.CustomRGB)), Mode = BindingMode.TwoWay, UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged });
+            cpWave.SetBinding(ColorControl.ColorControlPanel.SelectBrushProperty, new Binding() { Source = MB_WaveViewModel.Instance, Path = new PropertyPath(nameof(MB_WaveViewModel.Instance.WaveColor)), Mode = BindingMode.TwoWay, UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged });
         }
 
         /// <summary>

@@ -10,9 +10,9 @@ namespace RenraDex.Keyboard.SK75 {
     public partial class MB_WindView : Page {
         public MB_WindView() {
             InitializeComponent();
-            // Two-way binding to the wind view model's CustomRGB; each picker change updates the
+            // Two-way binding to the wind view model's WindColor; each picker change updates the
             // source immediately.
-            cpWind.SetBinding(ColorControl.ColorControlPanel.SelectBrushProperty, new Binding() { Source = MB_WindViewModel.Instance, Path = new PropertyPath(nameof(MB_WindViewModel.Instance.CustomRGB)), Mode = BindingMode.TwoWay, UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged });
+            cpWind.SetBinding(ColorControl.ColorControlPanel.SelectBrushProperty, new Binding() { Source = MB_WindViewModel.Instance, Path = new PropertyPath(nameof(MB_WindViewModel.Instance.WindColor)), Mode = BindingMode.TwoWay, UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged });
         }
 
         /// <summary>

@@ -289,7 +289,7 @@ namespace RenraDex.Keyboard.SK75
                     {
                         for (int GLB = 0; GLB < _cur_key_backup.step; GLB++)
                         {
-                            ProgList.Add(new ME_CustomStep(_cur_key_backup, GLB, displayMode: true));
+                            ProgList.Add(new ME_CustomStep(_cur_key_backup, GLB, isSumDelay: true));
                         }
                         MixEnterViewModel.Instance.ProgFlagInit(_cur_key_backup);
                         // IsRoll is set before RollDelay because the IsRoll setter may force
@@ -356,7 +356,7 @@ namespace RenraDex.Keyboard.SK75
                 }
                 for (int GLB = 0; GLB < p.step; GLB++)
                 {
-                    ProgList.Add(new ME_CustomStep(p, GLB, displayMode: false));
+                    ProgList.Add(new ME_CustomStep(p, GLB, isSumDelay: false));
                 }
             }
             else

@@ -22,6 +22,19 @@ namespace RenraDex.Keyboard.SK75
         /// </summary>
         public static MixCircleViewModel Instance { get { if (_Instance == null) { _Instance = new MixCircleViewModel(); } return _Instance; } set { _Instance = value; } }
 	
+        // Page commands and effect-page addresses by index: 2 closes an effect page, 8 opens this page.
+        private static readonly string[] strIndex =
+        {
+            null, null, "CLOSE", null,
+            "Keyboard/SK75/MixCircle_ApmStreamView.xaml", "Keyboard/SK75/MixCircle_StreamView.xaml",
+            "Keyboard/SK75/MixCircle_GradientView.xaml", "Keyboard/SK75/MixCircle_StarView.xaml", "OPEN",
+            "Keyboard/SK75/MixCircle_NormallyView.xaml", "Keyboard/SK75/MixCircle_BreathView.xaml",
+            "Keyboard/SK75/MixCircle_ApmGradientView.xaml", "Keyboard/SK75/MixCircle_BlinkView.xaml",
+            "Keyboard/SK75/MixCircle_ApmReptileView.xaml", "Keyboard/SK75/MixCircle_TimerView.xaml",
+            "Keyboard/SK75/MixCircle_BumpView.xaml", "Keyboard/SK75/MixCircle_LazerView.xaml",
+            "Keyboard/SK75/MixCircle_HorseView.xaml",
+        };
+
         public override void LoadedCmd_Execute(object parameter)
         {
             // Runs the page command with strIndex[8] on load, so that entry must parse as a

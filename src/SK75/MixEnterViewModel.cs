@@ -5,8 +5,6 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using Helpers;
 using RenraDex.UserControl;
-using RenraDex.Dev;
-using RenraDex.Security;
 
 namespace RenraDex.Keyboard.SK75
 {
@@ -261,7 +259,7 @@ namespace RenraDex.Keyboard.SK75
             {
                 EachKeyRGB();
             }
-            this.PageCmd.Execute(Page.BTN);
+            this.PageCmd.Execute(MixEnterPageCmd.OPEN.ToString());
         }
         public override void UnloadedCmd_Execute(object parameter)
         {
@@ -297,7 +295,7 @@ namespace RenraDex.Keyboard.SK75
                     // Lock and Reset both act on the current key. The pair 255,255 stands for the
                     // whole board.
                     Lock(curKeyColNum, curKeyRowNum);
-                    this.PageCmd.Execute(Page.SELECTOR_RETURN);     // Return to main page
+                    this.PageCmd.Execute(MixEnterPageCmd.SELECTOR_RETURN.ToString());     // Return to main page
                     break;
                 case MixEnterPageCmd.SELECTOR_RETURN:
                     SelectorHide();
@@ -308,7 +306,7 @@ namespace RenraDex.Keyboard.SK75
                     break;
                 case MixEnterPageCmd.RESET:
                     Reset(curKeyColNum, curKeyRowNum);
-                    this.PageCmd.Execute(Page.SELECTOR_RETURN);     // Return to main page
+                    this.PageCmd.Execute(MixEnterPageCmd.SELECTOR_RETURN.ToString());     // Return to main page
                     break;
                 case MixEnterPageCmd.SINGLE:
                     CurPage = new Uri("View/Page/MixEnterSingle.xaml", UriKind.Relative);
@@ -388,8 +386,6 @@ namespace RenraDex.Keyboard.SK75
                         }
                     }
                     break;
-                case MixEnterPageCmd.SELECTOR_SHOW:
-                case MixEnterPageCmd.SELECTOR_HIDE:
                 case MixEnterPageCmd.SUB_CLOSE:
                 default:
                     break;
@@ -573,8 +569,8 @@ namespace RenraDex.Keyboard.SK75
                     NavigationViewModel.Instance.mixEnter.key[col, row].locked = 1;
                     meb[col, row].IsLocked = true;
                 }
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = (byte)HiddenComIO.CMD_FN.CMD_KB;
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = (byte)HiddenComIO.CMD.CMD_KB_MIXENTER;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = (byte)HEAD_CMD.MASTER_PROC;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = (byte)MASTER_CMD.ME;
                 // Command layout: byte 0 is the function, byte 1 is the command, byte 2 is the
                 // subcommand, bytes 5 and 6 are the column and row, and byte 7 is the new lock
                 // state.
@@ -622,8 +618,8 @@ namespace RenraDex.Keyboard.SK75
             // byte 3 and 1 in byte 4.
             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 3] = (byte)allStep;
             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 4] = (byte)(allStep >> 8);
-            NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = (byte)HiddenComIO.CMD_FN.CMD_KB;
-            NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = (byte)HiddenComIO.CMD.CMD_KB_MIXENTER;
+            NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = (byte)HEAD_CMD.MASTER_PROC;
+            NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = (byte)MASTER_CMD.ME;
             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = (byte)2; //RESET
             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 5] = col;
             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 6] = row;
@@ -692,8 +688,8 @@ namespace RenraDex.Keyboard.SK75
         public void SendMEData(ME_MODE mode, Byte phy_row, Byte phy_col, PROG_CMD prog_cmd, byte is_custom_rgb, byte r, byte g, byte b)
         {
             UInt16 allStep = Instance.GetAllStep();
-            NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = (byte)HiddenComIO.CMD_FN.CMD_KB;
-            NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = (byte)HiddenComIO.CMD.CMD_KB_MIXENTER;
+            NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = (byte)HEAD_CMD.MASTER_PROC;
+            NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = (byte)MASTER_CMD.ME;
             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = (byte)prog_cmd;
             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 3] = (byte)allStep;
             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 4] = (byte)(allStep >> 8);
@@ -753,8 +749,8 @@ namespace RenraDex.Keyboard.SK75
         /// </summary>
         private void ExFuncKb()
         {
-            NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = (byte)HiddenComIO.CMD_FN.CMD_KB;
-            NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = (byte)HiddenComIO.CMD.CMD_KB_MIXENTER;
+            NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = (byte)HEAD_CMD.MASTER_PROC;
+            NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = (byte)MASTER_CMD.ME;
             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = (byte)5; //cmd:0x5
             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr++;
             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr %= 512;

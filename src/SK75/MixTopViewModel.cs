@@ -832,11 +832,11 @@ namespace RenraDex.Keyboard.SK75
             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].
                 hidDev.sendBuf.data[
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr,
-                0] = (byte)HID_RPT_ID.DATA_OUT;
+                0] = (byte)HEAD_CMD.MASTER_PROC;
             // cmd命令填充
             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].
                 hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr,
-                1] = (byte)USER_REPORT_CMD.MIX_TOP;
+                1] = (byte)MASTER_CMD.MT;
             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].
                 hidDev.sendBuf.data[
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr,
@@ -927,10 +927,10 @@ namespace RenraDex.Keyboard.SK75
             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].
                 hidDev.sendBuf.data[
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr,
-                0] = (byte)HID_RPT_ID.DATA_OUT;
+                0] = (byte)HEAD_CMD.MASTER_PROC;
             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].
                 hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr,
-                1] = (byte)USER_REPORT_CMD.MIX_TOP;
+                1] = (byte)MASTER_CMD.MT;
             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].
                 hidDev.sendBuf.data[
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr,
@@ -1014,7 +1014,7 @@ namespace RenraDex.Keyboard.SK75
                     NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].
                         hidDev.sendBuf.data[
                         NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr,
-                        0] = (byte)HID_RPT_ID.DATA_OUT;
+                        0] = (byte)HEAD_CMD.MASTER_PROC;
                     NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].
                         hidDev.sendBuf.data[
                         NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr,

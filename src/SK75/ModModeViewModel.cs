@@ -3,7 +3,6 @@ using System.Threading;
 
 using System.Windows;
 using RenraDex.Helpers;
-using RenraDex.Models;
 using RenraDex.Keyboard.SK75;
 
 namespace RenraDex.Keyboard.SK75
@@ -131,7 +130,7 @@ namespace RenraDex.Keyboard.SK75
                     // Edit a clone, so that changes made on this page reach the stored key setup
                     // only when Save assigns it back.
                     mod_key = NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].mod.Clone();
-                    if(mod_key.type == (byte)KeyModType.KEYBOARD)
+                    if(mod_key.type == (byte)KEY_TYPE.KEY)
                     {
                         DesContent = KeyList.keyStr[mod_key.keyRow, mod_key.keyCol].ToString();
                     }
@@ -334,7 +333,7 @@ namespace RenraDex.Keyboard.SK75
                     return;
                 }
 
-                mod_key.type = (byte)KeyModType.KEYBOARD;
+                mod_key.type = (byte)KEY_TYPE.KEY;
                 // EnterDetected may change row and col for the given vkCode. The release path
                 // calls it too, so the same cell is cleared that was set on press.
                 KeyList.EnterDetected(vkCode, ref row1, ref col1);
@@ -421,7 +420,7 @@ namespace RenraDex.Keyboard.SK75
                     if (hook.hookFIFO.readAddr != hook.hookFIFO.writeAddr)
                     {
                         /* 此实例的回调函数 */
-                        if (hook.hookFIFO.data[hook.hookFIFO.readAddr].type == (byte)HookTye.KEYBOARD)
+                        if (hook.hookFIFO.data[hook.hookFIFO.readAddr].type == (byte)Hook.TYPE.KB_TYPE)
                         {
                             hook_kb_callback(hook.hookFIFO.data[hook.hookFIFO.readAddr].wParam, hook.hookFIFO.data[hook.hookFIFO.readAddr].hwnd);
                         }
@@ -439,7 +438,7 @@ namespace RenraDex.Keyboard.SK75
 
                     if (hook.clickKeyboardFIFO.readAddr != hook.clickKeyboardFIFO.writeAddr)
                     {
-                        if (hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.readAddr].type == (byte)HookTye.KEYBOARD)
+                        if (hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.readAddr].type == (byte)Hook.ClickType.KEYBOARD)
                         {
                             hook_mouse_calback(hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.readAddr].state,
                                 hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.readAddr].row, hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.readAddr].col);
@@ -483,7 +482,7 @@ namespace RenraDex.Keyboard.SK75
         public void SendModData(ModKey _mod_key, byte phy_row, byte phy_col, PROG_CMD prog_cmd)
         {
             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev
-                            .sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = (byte)SK75_API.ID.SET;
+                            .sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = (byte)HEAD_CMD.MASTER_PROC;
             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev
                             .sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = (byte)3;
 
@@ -514,14 +513,14 @@ namespace RenraDex.Keyboard.SK75
                             .sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 16] = (byte)_mod_key.mode;
 
             /* 一般键 */
-            if (_mod_key.type == (byte)KeyModType.KEYBOARD)
+            if (_mod_key.type == (byte)KEY_TYPE.KEY)
             {
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev
                             .sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 10] = _mod_key.keyRow;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev
                             .sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 11] = _mod_key.keyCol;
             }
-            else if (_mod_key.type == (byte)KeyModType.MOUSE)
+            else if (_mod_key.type == (byte)KEY_TYPE.MOUSE)
             {
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev
                             .sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 10] = _mod_key.mouseButton;
@@ -575,7 +574,7 @@ namespace RenraDex.Keyboard.SK75
                 mod_key.mode = (byte)KeyMode.MODE_HOT;
                 mod_key.interval = Interval;
             }
-            else if (mod_key.keyCol != FullKeyProgViewModel.Instance.curPhyCol || mod_key.keyRow != (FullKeyProgViewModel.Instance.curPhyRow + 1) || mod_key.type == (byte)KeyModType.MOUSE)
+            else if (mod_key.keyCol != FullKeyProgViewModel.Instance.curPhyCol || mod_key.keyRow != (FullKeyProgViewModel.Instance.curPhyRow + 1) || mod_key.type == (byte)KEY_TYPE.MOUSE)
             {
                 mod_key.mode = (byte)KeyMode.MODE_COMB;
             }

@@ -1,5 +1,4 @@
 using RenraDex.Helpers;
-using RenraDex.ViewModel;
 using Microsoft.Win32;
 using System;
 using System.Collections.Generic;

@@ -93,7 +93,6 @@ namespace RenraDex.Keyboard.SK75
                     NavigationViewModel.Instance.LightMode = 3;
                     break;
                 case SettingPageCmd.CLOSE:
-                case SettingPageCmd.OTHER:
                 default:
                     break;
             }

@@ -747,7 +747,10 @@ namespace RenraDex.Keyboard.SK75
         ALL_SET,
         ALL_RESET,
         ALL_DATA_START,
-        ALL_DATA_GET
+        ALL_DATA_GET,
+        CLEAR = 0,
+        Row = ROW,
+        ALL = ALL_SET
     }
 
     /// <summary>
