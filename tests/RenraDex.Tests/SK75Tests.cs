@@ -69,7 +69,7 @@ namespace RenraDex.Tests
 			Assert.Equal(0x02, dev.naviSendBuf.data[0, 1]);
 			Assert.Equal(9, dev.naviSendBuf.data[0, 4]);
 			Assert.Equal(3, dev.naviSendBuf.data[0, 10]);
-			Assert.Equal(1u, dev.naviSendBuf.writeAddr);
+			Assert.Equal(1, (int)dev.naviSendBuf.writeAddr);
 		}
 
 		[Fact]
@@ -88,7 +88,7 @@ namespace RenraDex.Tests
 			data[2] = (byte)MASTER_CMD.BAT;
 			nav.HidRcvProc("sk75", ref data);
 			Assert.Equal(0, nav.devCfg.bright);
-			Assert.Equal(0u, dev.sendBuf.writeAddr);
+			Assert.Equal(0, (int)dev.sendBuf.writeAddr);
 		}
 	}
 }
