@@ -250,7 +250,7 @@ namespace RenraDex.Keyboard.U98
                     writeAddr, 0] = 8;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.
                     data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.
-                    writeAddr, 1] = (byte)HID_CMD.WRITE_G24_CHANNEL;
+                    writeAddr, 1] = (byte)MASTER_CMD.G24_SET;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.
                     data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.
                     writeAddr, 2] = G24_Channel;
@@ -283,7 +283,7 @@ namespace RenraDex.Keyboard.U98
                         writeAddr, 0] = 8;
                     NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.
                         data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.
-                        writeAddr, 1] = (byte)HID_CMD.READ_BATTERY;
+                        writeAddr, 1] = (byte)MASTER_CMD.BAT;
 
                     NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr++;
                     NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr %= 512;

@@ -469,10 +469,10 @@ namespace RenraDex.Keyboard.U98
             if (rowActual == byte.MaxValue || colActual == byte.MaxValue)
             { return; }
 
-            switch ((Config.Keyboard_VK_List)wParam)
+            switch ((Hook.WParam)wParam)
             {
-                case Config.Keyboard_VK_List.KEY_DOWN:
-                case Config.Keyboard_VK_List.KEY_SYSDOWN:
+                case Hook.WParam.WM_KEYDOWN:
+                case Hook.WParam.WM_SYSKEYDOWN:
                 {
                     // ProgKey writes and key-grid flags are changed on the UI thread, so they do
                     // not race with the page and the other callbacks.
@@ -513,8 +513,8 @@ namespace RenraDex.Keyboard.U98
                     });
                 }
                 break;
-                case Config.Keyboard_VK_List.KEY_UP:
-                case Config.Keyboard_VK_List.KEY_SYSUP:
+                case Hook.WParam.WM_KEYUP:
+                case Hook.WParam.WM_SYSKEYUP:
                 {
                     Application.Current.Dispatcher.Invoke(delegate
                     {
@@ -933,7 +933,7 @@ namespace RenraDex.Keyboard.U98
                     {
                         // Entries that are not keyboard type are skipped, but the read position
                         // still moves on.
-                        if (hook.hookFIFO.data[hook.hookFIFO.readAddr].type == KeyList.KeyType.KeyBoard)
+                        if (hook.hookFIFO.data[hook.hookFIFO.readAddr].type == (byte)Hook.TYPE.KB_TYPE)
                         {
                             CallBK_KeyBoard(hook.hookFIFO.data[hook.hookFIFO.readAddr].delay, hook.hookFIFO.data[hook.hookFIFO.readAddr].wParam, hook.hookFIFO.data[hook.hookFIFO.readAddr].hwnd, false);
                         }

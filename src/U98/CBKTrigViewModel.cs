@@ -477,7 +477,7 @@ namespace RenraDex.Keyboard.U98
                         // Only keyboard entries are handled here, but readAddr still advances for
                         // every entry. That way mouse entries are dropped rather than blocking the
                         // queue.
-                        if (hook.hookFIFO.data[hook.hookFIFO.readAddr].type == MOUSE_KEYBOARD_TYPE.KEYBOARD)
+                        if (hook.hookFIFO.data[hook.hookFIFO.readAddr].type == (byte)Hook.TYPE.KB_TYPE)
                         {
                             keyboardHook(hook.hookFIFO.data[hook.hookFIFO.readAddr].delay, hook.hookFIFO.data[hook.hookFIFO.readAddr].wParam, hook.hookFIFO.data[hook.hookFIFO.readAddr].hwnd, false);
                         }

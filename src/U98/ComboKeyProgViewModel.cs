@@ -275,7 +275,7 @@ namespace RenraDex.Keyboard.U98 {
                             }
                             else {
                                 // 加载CBKM1生成的bin文件
-                                NavigationViewModel.Instance.MemToBinFile(NavigationViewModel.MEM_NUM.CBK_M1);
+                                NavigationViewModel.Instance.MemToBinFile(NavigationViewModel.MEM_NUM.CBK_M1, false, null);
                                 // 更新宏列表至UI界面
                                 UpdateCBKList();
                                 cbk_file_import();

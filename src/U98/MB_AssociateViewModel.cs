@@ -1,4 +1,3 @@
-using RenraDex.MainWindow.ViewModel;
 using Microsoft.Win32;
 using System;
 using System.IO;
@@ -122,7 +121,7 @@ namespace RenraDex.Keyboard.U98
         }
         public override void LoadedCmd_Execute(object parameter)
         {
-            PageCmd.Execute(PageCmdEnum.OPEN);
+            PageCmd.Execute(MB_AssociatePageCmd.OPEN.ToString());
         }
         public override bool PageCmd_CanExecute(object parameter)
         {

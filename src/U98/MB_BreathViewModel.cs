@@ -1,4 +1,3 @@
-using RenraDex.MainWindow.ViewModel;
 using System;
 using System.Windows;
 using System.Windows.Media;
@@ -95,7 +94,7 @@ namespace RenraDex.Keyboard.U98
         
         public override void LoadedCmd_Execute(object parameter)
         {
-            PageCmd.Execute(PageCmdEnum.OPEN);
+            PageCmd.Execute(MB_BreathPageCmd.OPEN.ToString());
         }
         public override bool PageCmd_CanExecute(object parameter)
         {

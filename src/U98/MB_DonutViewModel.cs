@@ -104,7 +104,7 @@ namespace RenraDex.Keyboard.U98
         {
             // Loading the page goes through the same OPEN path as an explicit command, so the page
             // thread and mode get set up in one place.
-            PageCmd.Execute(pageCmdList.OPEN);
+            PageCmd.Execute(MB_DonutPageCmd.OPEN.ToString());
         }
         public override bool PageCmd_CanExecute(object parameter)
         {

@@ -457,7 +457,7 @@ namespace RenraDex.Keyboard.U98
         #region 命令
         public override void LoadedCmd_Execute(object parameter)
         {
-            PageCmd.Execute(pageCmdList.OPEN);
+            PageCmd.Execute(MB_EqPageCmd.OPEN.ToString());
         }
         /// <summary>
         /// Leaving the page only pauses the page thread. IsEnabled stays as it is until a CLOSE

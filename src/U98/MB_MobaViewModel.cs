@@ -125,7 +125,7 @@ namespace RenraDex.Keyboard.U98
                     mre.Set();
                     // Record this page's mode as current before bumping the task ID, so the queued
                     // command matches the visible page.
-                    NavigationViewModel.Instance.MB_Mode = (int)RenraDex.Keyboard.U98.Type_LED_Mode.IIC_MODE_MOBA_GAME;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.MOBA;
                     newTaskID++;
                     IsEnabled = true;
                     break;
@@ -150,9 +150,9 @@ namespace RenraDex.Keyboard.U98
             {
                 // Each call fills one 12-byte slot at writeAddr in the ring. Bytes 3, 6 and 7 are
                 // not written here and keep whatever the slot last held.
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = (byte)Type_Head.IIC;
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = (byte)Type_IIC_Cmd.MODE;
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = (byte)Type_LED_Mode.IIC_MODE_MOBA_GAME;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = (byte)HEAD_CMD.MASTER_PROC;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = (byte)MASTER_CMD.MB;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = (byte)MB_MODE_CMD.MOBA;
                 //速度
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 4] = (byte)MobaSpeed;
                 // Speed is sent low byte first: 300 becomes byte 4 = 44 and byte 5 = 1.

@@ -12,12 +12,8 @@ using System.Windows.Threading;
 using Microsoft.Win32;
 
 using RenraDex.Helpers;
-using RenraDex._Global;
-using RenraDex.commModule;
-using RenraDex.Profile;
 using RenraDex.Keyboard;
 using RenraDex.Keyboard.U98;
-using RenraDex.UIElements;
 
 
 #endregion

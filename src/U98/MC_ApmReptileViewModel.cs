@@ -1,6 +1,5 @@
 using RenraDex.Helpers;
 using RenraDex.Keyboard.U98;
-using RenraDex.MvvmHelpers;
 using System;
 using System.Windows;
 using System.Windows.Media;
@@ -112,7 +111,7 @@ namespace RenraDex.Keyboard.U98
         {
             // Opening the page reuses the OPEN path, so loading and an explicit open behave the
             // same.
-            PageCmd.Execute(PageCmdOpenTimeout);
+            PageCmd.Execute(MC_ApmReptilePageCmd.OPEN.ToString());
         }
 
         public override bool PageCmd_CanExecute(object parameter)
@@ -142,7 +141,7 @@ namespace RenraDex.Keyboard.U98
                     mre.Set();
                     // The mode is set before newTaskID is bumped so the change it marks already
                     // carries the crawl mode.
-                    NavigationViewModel.Instance.MC_Mode = (byte)gMode.MODE_APM_REPTILE;
+                    NavigationViewModel.Instance.MC_Mode = (byte)MC_MODE_CMD.APM_REPTILE;
                     newTaskID++;
                     IsEnabled = true;
                     break;
@@ -153,13 +152,13 @@ namespace RenraDex.Keyboard.U98
             // conn_index -1 means no connected device, and nothing is queued.
             if (NavigationViewModel.Instance.conn_index != -1)
             {
-                HidDataBuf sendData = NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf;
+                ref USBLib.UsbDevice.DataBuffer sendData = ref NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf;
 
                 // One 0x08, 0x0B command row; bytes 2, 6 and 7 are left as they were in the slot.
                 sendData.data[sendData.writeAddr, 0] = 0x08;
                 sendData.data[sendData.writeAddr, 1] = 0x0B;
 
-                sendData.data[sendData.writeAddr, 3] = (byte)gMode.MODE_APM_REPTILE;
+                sendData.data[sendData.writeAddr, 3] = (byte)MC_MODE_CMD.APM_REPTILE;
                 //速度
                 sendData.data[sendData.writeAddr, 4] = (byte)ApmReptileSpeed;
                 // Speed is sent little-endian across bytes 4 and 5, e.g. 300 becomes 0x2C, 0x01.

@@ -1,6 +1,5 @@
 using RenraDex.Helpers;
 using RenraDex.Keyboard.U98;
-using RenraDex.MvvmHelpers;
 using System;
 using System.Windows;
 using System.Windows.Media;
@@ -105,7 +104,7 @@ namespace RenraDex.Keyboard.U98
 
         public override void LoadedCmd_Execute(object parameter)
         {
-            PageCmd.Execute(PageCmdOpenTimeout);
+            PageCmd.Execute(MC_BreathPageCmd.OPEN.ToString());
         }
 
         public override bool PageCmd_CanExecute(object parameter)
@@ -131,7 +130,7 @@ namespace RenraDex.Keyboard.U98
 
                     mre.Set();
                     // The mode is set before newTaskID is bumped.
-                    NavigationViewModel.Instance.MC_Mode = (byte)gMode.MODE_BREATH;
+                    NavigationViewModel.Instance.MC_Mode = (byte)MC_MODE_CMD.BREATH;
                     newTaskID++;
                     IsEnabled = true;
                     break;
@@ -142,12 +141,12 @@ namespace RenraDex.Keyboard.U98
             // Nothing is queued while no device is connected (conn_index -1).
             if (NavigationViewModel.Instance.conn_index != -1)
             {
-                HidDataBuf sendData = NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf;
+                ref USBLib.UsbDevice.DataBuffer sendData = ref NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf;
 
                 sendData.data[sendData.writeAddr, 0] = 0x08;
                 sendData.data[sendData.writeAddr, 1] = 0x0B;
 
-                sendData.data[sendData.writeAddr, 3] = (byte)gMode.MODE_BREATH;
+                sendData.data[sendData.writeAddr, 3] = (byte)MC_MODE_CMD.BREATH;
                 //速度
                 sendData.data[sendData.writeAddr, 4] = (byte)BreathSpeed;
                 // Speed goes little-endian into bytes 4 and 5, e.g. 300 gives 0x2C, 0x01.

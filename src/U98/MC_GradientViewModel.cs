@@ -1,6 +1,5 @@
 using RenraDex.Helpers;
 using RenraDex.Keyboard.U98;
-using RenraDex.MvvmHelpers;
 using System;
 using System.Windows;
 
@@ -58,7 +57,7 @@ namespace RenraDex.Keyboard.U98
 
         public override void LoadedCmd_Execute(object parameter)
         {
-            PageCmd.Execute(PageCmdOpenTimeout);
+            PageCmd.Execute(MC_GradientPageCmd.OPEN.ToString());
         }
 
         public override bool PageCmd_CanExecute(object parameter)
@@ -83,9 +82,9 @@ namespace RenraDex.Keyboard.U98
                     }
 
                     mre.Set();
-                    // Opening always selects MODE_GRADIENT1_WBHY, whatever mode was in effect
+                    // Opening always selects GRADIENT, whatever mode was in effect
                     // before.
-                    NavigationViewModel.Instance.MC_Mode = (byte)gMode.MODE_GRADIENT1_WBHY;
+                    NavigationViewModel.Instance.MC_Mode = (byte)MC_MODE_CMD.GRADIENT;
                     newTaskID++;
                     IsEnabled = true;
                     break;
@@ -95,7 +94,7 @@ namespace RenraDex.Keyboard.U98
         {
             if (NavigationViewModel.Instance.conn_index != -1)
             {
-                HidDataBuf sendData = NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf;
+                ref USBLib.UsbDevice.DataBuffer sendData = ref NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf;
 
                 sendData.data[sendData.writeAddr, 0] = 0x08;
                 sendData.data[sendData.writeAddr, 1] = 0x0B;

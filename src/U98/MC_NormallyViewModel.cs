@@ -35,6 +35,9 @@ namespace RenraDex.Keyboard.U98
         /// Each read builds a new brush from the stored r, g, b bytes; this effect has no speed
         /// setting.
         /// </summary>
+        /// <summary>Tells the page the stored colour changed, so its swatch is redrawn.</summary>
+        void win_kb_rgb_ForRefresh_Lighting(string source) => OnPropertyChanged(nameof(NormallyColor));
+
         public SolidColorBrush NormallyColor
         {
             get

@@ -166,10 +166,10 @@ namespace RenraDex.Keyboard.U98
                 {
                     switch (MT_SingleState)
                     {
-                        case (byte)(MT_CMD.LED_SINGLE):
+                        case (byte)(MT_CMD.SINGLE):
                             mtkb[curLedRowNum, curLedColNum].IsActived = value;
                             break;
-                        case (byte)(MT_CMD.LED_COL):
+                        case (byte)(MT_CMD.ROW):
                             for (uint i = 0; i < 18; i++)
                             {
                                 if (mtkb[curLedRowNum, i] != null)
@@ -178,7 +178,7 @@ namespace RenraDex.Keyboard.U98
                                 }
                             }
                             break;
-                        case (byte)(MT_CMD.LED_ALL):
+                        case (byte)(MT_CMD.ALL_SET):
                             for (uint j = 0; j < 18; j++)
                             {
                                 for (uint k = 0; k < 6; k++)
@@ -215,10 +215,10 @@ namespace RenraDex.Keyboard.U98
                 curLedMode = value;
                 switch (MT_SingleState)
                 {
-                    case (byte)(MT_CMD.LED_SINGLE):
+                    case (byte)(MT_CMD.SINGLE):
                         mtkb[curLedRowNum, curLedColNum].Mode = value;
                         break;
-                    case (byte)(MT_CMD.LED_COL):
+                    case (byte)(MT_CMD.ROW):
                         for (uint i = 0; i < 18; i++)
                         {
                             if (mtkb[curLedRowNum, i] != null)
@@ -227,7 +227,7 @@ namespace RenraDex.Keyboard.U98
                             }
                         }
                         break;
-                    case (byte)(MT_CMD.LED_ALL):
+                    case (byte)(MT_CMD.ALL_SET):
                         for (uint j = 0; j < 18; j++)
                         {
                             for (uint k = 0; k < 6; k++)
@@ -265,10 +265,10 @@ namespace RenraDex.Keyboard.U98
                     {
                         switch (MT_SingleState)
                         {
-                            case (byte)(MT_CMD.LED_SINGLE):
+                            case (byte)(MT_CMD.SINGLE):
                                 mtkb[curLedRowNum, curLedColNum].LedColor = value;
                                 break;
-                            case (byte)(MT_CMD.LED_COL):
+                            case (byte)(MT_CMD.ROW):
                                 for (uint i = 0; i < 18; i++)
                                 {
                                     if (mtkb[curLedRowNum, i] != null)
@@ -277,7 +277,7 @@ namespace RenraDex.Keyboard.U98
                                     }
                                 }
                                 break;
-                            case (byte)(MT_CMD.LED_ALL):
+                            case (byte)(MT_CMD.ALL_SET):
                                 for (uint j = 0; j < 18; j++)
                                 {
                                     for (uint k = 0; k < 6; k++)
@@ -328,10 +328,10 @@ namespace RenraDex.Keyboard.U98
                     {
                         switch (MT_SingleState)
                         {
-                            case (byte)(MT_CMD.LED_SINGLE):
+                            case (byte)(MT_CMD.SINGLE):
                                 NavigationViewModel.Instance.mixTop.led[curLedColNum, curLedRowNum].normally.a = value;
                                 break;
-                            case (byte)(MT_CMD.LED_COL):
+                            case (byte)(MT_CMD.ROW):
                                 for (uint i = 0; i < 18; i++)
                                 {
                                     NavigationViewModel.Instance.mixTop.led[i, curLedRowNum].normally.a = value;
@@ -347,7 +347,7 @@ namespace RenraDex.Keyboard.U98
                                     NavigationViewModel.Instance.mixTop.led[12, 3].normally.a = value;
                                 }
                                 break;
-                            case (byte)(MT_CMD.LED_ALL):
+                            case (byte)(MT_CMD.ALL_SET):
                                 for (uint j = 0; j < 18; j++)
                                 {
                                     for (uint k = 0; k < 6; k++)
@@ -414,10 +414,10 @@ namespace RenraDex.Keyboard.U98
                 {
                     switch (MT_SingleState)
                     {
-                        case (byte)(MT_CMD.LED_SINGLE):
+                        case (byte)(MT_CMD.SINGLE):
                             mtkb[curLedRowNum, curLedColNum].IsActived = false;
                             break;
-                        case (byte)(MT_CMD.LED_COL):
+                        case (byte)(MT_CMD.ROW):
                             for (uint i = 0; i < 18; i++)
                             {
                                 if (mtkb[curLedRowNum, i] != null)
@@ -426,7 +426,7 @@ namespace RenraDex.Keyboard.U98
                                 }
                             }
                             break;
-                        case (byte)(MT_CMD.LED_ALL):
+                        case (byte)(MT_CMD.ALL_SET):
                             for (uint j = 0; j < 18; j++)
                             {
                                 for (uint k = 0; k < 6; k++)
@@ -687,7 +687,7 @@ namespace RenraDex.Keyboard.U98
                     // curBind copies that colour into the view model.
                     if (IsIndicator == false)
                     {
-                        curLed.Mode = (byte)Keyboard.MT_MODE_CMD.NORMALLY;
+                        curLed.Mode = (byte)MT_MODE_CMD.NORMALLY;
                         curLed.LedColor = new SolidColorBrush(System.Windows.Media.Color.FromRgb(NavigationViewModel.Instance.mixTop.led[curLedColNum, curLedRowNum].normally.r,
                                                                                                  NavigationViewModel.Instance.mixTop.led[curLedColNum, curLedRowNum].normally.g,
                                                                                                  NavigationViewModel.Instance.mixTop.led[curLedColNum, curLedRowNum].normally.b));
@@ -707,7 +707,7 @@ namespace RenraDex.Keyboard.U98
                     // Indicators have no breathing slot; they keep their current colour here.
                     if (IsIndicator == false)
                     {
-                        curLed.Mode = (byte)Keyboard.MT_MODE_CMD.BREATH;
+                        curLed.Mode = (byte)MT_MODE_CMD.BREATH;
                         curLed.LedColor = new SolidColorBrush(System.Windows.Media.Color.FromRgb(NavigationViewModel.Instance.mixTop.led[curLedColNum, curLedRowNum].breath.r,
                                                                                                  NavigationViewModel.Instance.mixTop.led[curLedColNum, curLedRowNum].breath.g,
                                                                                                  NavigationViewModel.Instance.mixTop.led[curLedColNum, curLedRowNum].breath.b));
@@ -720,7 +720,7 @@ namespace RenraDex.Keyboard.U98
                 case MixTopPageCmd.GRADIENT:
                     if (IsIndicator == false)
                     {
-                        curLed.Mode = (byte)Keyboard.MT_MODE_CMD.GRADIENT;
+                        curLed.Mode = (byte)MT_MODE_CMD.GRADIENT;
                         curLed.IsActived = true;
                         CurLedMode = curLed.Mode;
                         CurLedActiced = curLed.IsActived;

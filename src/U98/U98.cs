@@ -457,33 +457,6 @@ namespace RenraDex.Keyboard.U98
         FAST_INFO = 0x10,
     }
 
-    /*
-     单灯和多灯合成的结构体
-    */
-    [StructLayout(LayoutKind.Sequential, Pack = 1)]
-    public struct indicator_led_t
-    {
-
-        public byte a;
-
-        public byte r;
-
-        public byte g;
-
-        public byte b;
-    }
-
-    [StructLayout(LayoutKind.Sequential, Pack = 1)]
-    public struct indicator_t
-    {
-
-        /// <summary>
-        /// With no MarshalAs size, this version cannot be marshalled directly, unlike the fixed
-        /// 102-element U87 indicator_t.
-        /// </summary>
-        public indicator_led_t[] led;
-    }
-
     public enum INDICATOR_INDEX : int
     {
         PACK_HEAD = 0x00,
