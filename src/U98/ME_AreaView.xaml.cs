@@ -9,19 +9,22 @@ namespace RenraDex.Keyboard.U98
         public ME_AreaView()
         {
             InitializeComponent();
+            DataContext = ME_AreaViewModel.Instance;
+            Loaded += (s, e) => ME_AreaViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => ME_AreaViewModel.Instance.UnloadedCmd.Execute(null);
             // The check state and colour come from the MixEnterViewModel singleton, which the
             // Custom and Single pages also use, so a colour picked here carries over to them.
             tb.SetBinding(System.Windows.Controls.Primitives.ToggleButton.IsCheckedProperty, new Binding
             {
                 Source = MixEnterViewModel.Instance,
-                Path = new System.Windows.PropertyPath(nameof(MixEnterViewModel.Instance.IsActived)),
+                Path = new System.Windows.PropertyPath(nameof(MixEnterViewModel.Instance.IsCustomRGB)),
                 Mode = BindingMode.TwoWay,
                 UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
             });
             cpArea.SetBinding(ColorControl.ColorControlPanel.SelectBrushProperty, new Binding
             {
                 Source = MixEnterViewModel.Instance,
-                Path = new System.Windows.PropertyPath(nameof(MixEnterViewModel.Instance.CurrentColor)),
+                Path = new System.Windows.PropertyPath(nameof(MixEnterViewModel.Instance.CustomColor)),
                 Mode = BindingMode.TwoWay,
                 UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
             });

@@ -9,10 +9,13 @@ namespace RenraDex.Keyboard.U98
         public ME_CustomView()
         {
             InitializeComponent();
+            DataContext = ME_CustomViewModel.Instance;
+            Loaded += (s, e) => ME_CustomViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => ME_CustomViewModel.Instance.UnloadedCmd.Execute(null);
             tb.SetBinding(System.Windows.Controls.Primitives.ToggleButton.IsCheckedProperty, new Binding
             {
                 Source = MixEnterViewModel.Instance,
-                Path = new System.Windows.PropertyPath(nameof(MixEnterViewModel.Instance.IsActived)),
+                Path = new System.Windows.PropertyPath(nameof(MixEnterViewModel.Instance.IsCustomRGB)),
                 Mode = BindingMode.TwoWay,
                 UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
             });
@@ -21,7 +24,7 @@ namespace RenraDex.Keyboard.U98
             cpCustom.SetBinding(ColorControl.ColorControlPanel.SelectBrushProperty, new Binding
             {
                 Source = MixEnterViewModel.Instance,
-                Path = new System.Windows.PropertyPath(nameof(MixEnterViewModel.Instance.CurrentColor)),
+                Path = new System.Windows.PropertyPath(nameof(MixEnterViewModel.Instance.CustomColor)),
                 Mode = BindingMode.TwoWay,
                 UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
             });

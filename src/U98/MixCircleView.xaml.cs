@@ -16,6 +16,9 @@ namespace RenraDex.Keyboard.U98
             // Must run before any SetBinding call, because the named controls are created by
             // InitializeComponent and are null until it returns.
             InitializeComponent();
+            DataContext = MixCircleViewModel.Instance;
+            Loaded += (s, e) => MixCircleViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MixCircleViewModel.Instance.UnloadedCmd.Execute(null);
 
             // TwoWay with PropertyChanged writes each slider movement to Bright straight away
             // rather than on focus loss. MixEnterView binds its slider to the same property, so
@@ -30,7 +33,7 @@ namespace RenraDex.Keyboard.U98
             cbIsNormalSync.SetBinding(System.Windows.Controls.Primitives.ToggleButton.IsCheckedProperty, new Binding
             {
                 Source = NavigationViewModel.Instance,
-                Path = new System.Windows.PropertyPath(nameof(NavigationViewModel.Instance.IsNormalSync)),
+                Path = new System.Windows.PropertyPath(nameof(NavigationViewModel.Instance.MC_Sync)),
                 Mode = BindingMode.TwoWay,
                 UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
             });
@@ -40,7 +43,7 @@ namespace RenraDex.Keyboard.U98
             btnMC_Breath.SetBinding(RenraDex.UserControl.ImageButton.IsActivedProperty, new Binding
             {
                 Source = NavigationViewModel.Instance,
-                Path = new System.Windows.PropertyPath(nameof(NavigationViewModel.Instance.CurrentMixChildPage)),
+                Path = new System.Windows.PropertyPath(nameof(NavigationViewModel.Instance.MC_Mode)),
                 Mode = BindingMode.OneWay,
                 UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged,
                 Converter = new MC_BreathModeConverter()
@@ -51,7 +54,7 @@ namespace RenraDex.Keyboard.U98
             btnMC_Stream.SetBinding(RenraDex.UserControl.ImageButton.IsActivedProperty, new Binding
             {
                 Source = NavigationViewModel.Instance,
-                Path = new System.Windows.PropertyPath(nameof(NavigationViewModel.Instance.CurrentMixChildPage)),
+                Path = new System.Windows.PropertyPath(nameof(NavigationViewModel.Instance.MC_Mode)),
                 Mode = BindingMode.OneWay,
                 UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged,
                 Converter = new MC_StreamModeConverter()
@@ -59,7 +62,7 @@ namespace RenraDex.Keyboard.U98
             btnMC_ApmGradient.SetBinding(RenraDex.UserControl.ImageButton.IsActivedProperty, new Binding
             {
                 Source = NavigationViewModel.Instance,
-                Path = new System.Windows.PropertyPath(nameof(NavigationViewModel.Instance.CurrentMixChildPage)),
+                Path = new System.Windows.PropertyPath(nameof(NavigationViewModel.Instance.MC_Mode)),
                 Mode = BindingMode.OneWay,
                 UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged,
                 Converter = new MC_ApmGradientModeConverter()
@@ -67,7 +70,7 @@ namespace RenraDex.Keyboard.U98
             btnMC_ApmStream.SetBinding(RenraDex.UserControl.ImageButton.IsActivedProperty, new Binding
             {
                 Source = NavigationViewModel.Instance,
-                Path = new System.Windows.PropertyPath(nameof(NavigationViewModel.Instance.CurrentMixChildPage)),
+                Path = new System.Windows.PropertyPath(nameof(NavigationViewModel.Instance.MC_Mode)),
                 Mode = BindingMode.OneWay,
                 UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged,
                 Converter = new MC_ApmStreamModeConverter()
@@ -75,7 +78,7 @@ namespace RenraDex.Keyboard.U98
             btnMC_Gradient.SetBinding(RenraDex.UserControl.ImageButton.IsActivedProperty, new Binding
             {
                 Source = NavigationViewModel.Instance,
-                Path = new System.Windows.PropertyPath(nameof(NavigationViewModel.Instance.CurrentMixChildPage)),
+                Path = new System.Windows.PropertyPath(nameof(NavigationViewModel.Instance.MC_Mode)),
                 Mode = BindingMode.OneWay,
                 UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged,
                 Converter = new MC_GradientModeConverter()
@@ -83,7 +86,7 @@ namespace RenraDex.Keyboard.U98
             btnMC_Star.SetBinding(RenraDex.UserControl.ImageButton.IsActivedProperty, new Binding
             {
                 Source = NavigationViewModel.Instance,
-                Path = new System.Windows.PropertyPath(nameof(NavigationViewModel.Instance.CurrentMixChildPage)),
+                Path = new System.Windows.PropertyPath(nameof(NavigationViewModel.Instance.MC_Mode)),
                 Mode = BindingMode.OneWay,
                 UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged,
                 Converter = new MC_StarModeConverter()
@@ -91,7 +94,7 @@ namespace RenraDex.Keyboard.U98
             btnMC_Normally.SetBinding(RenraDex.UserControl.ImageButton.IsActivedProperty, new Binding
             {
                 Source = NavigationViewModel.Instance,
-                Path = new System.Windows.PropertyPath(nameof(NavigationViewModel.Instance.CurrentMixChildPage)),
+                Path = new System.Windows.PropertyPath(nameof(NavigationViewModel.Instance.MC_Mode)),
                 Mode = BindingMode.OneWay,
                 UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged,
                 Converter = new MC_NormallyModeConverter()
@@ -99,7 +102,7 @@ namespace RenraDex.Keyboard.U98
             btnMC_Blink.SetBinding(RenraDex.UserControl.ImageButton.IsActivedProperty, new Binding
             {
                 Source = NavigationViewModel.Instance,
-                Path = new System.Windows.PropertyPath(nameof(NavigationViewModel.Instance.CurrentMixChildPage)),
+                Path = new System.Windows.PropertyPath(nameof(NavigationViewModel.Instance.MC_Mode)),
                 Mode = BindingMode.OneWay,
                 UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged,
                 Converter = new MC_BlinkModeConverter()
@@ -107,7 +110,7 @@ namespace RenraDex.Keyboard.U98
             btnMC_ApmReptile.SetBinding(RenraDex.UserControl.ImageButton.IsActivedProperty, new Binding
             {
                 Source = NavigationViewModel.Instance,
-                Path = new System.Windows.PropertyPath(nameof(NavigationViewModel.Instance.CurrentMixChildPage)),
+                Path = new System.Windows.PropertyPath(nameof(NavigationViewModel.Instance.MC_Mode)),
                 Mode = BindingMode.OneWay,
                 UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged,
                 Converter = new MC_ApmReptileModeConverter()
@@ -115,7 +118,7 @@ namespace RenraDex.Keyboard.U98
             btnMC_Timer.SetBinding(RenraDex.UserControl.ImageButton.IsActivedProperty, new Binding
             {
                 Source = NavigationViewModel.Instance,
-                Path = new System.Windows.PropertyPath(nameof(NavigationViewModel.Instance.CurrentMixChildPage)),
+                Path = new System.Windows.PropertyPath(nameof(NavigationViewModel.Instance.MC_Mode)),
                 Mode = BindingMode.OneWay,
                 UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged,
                 Converter = new MC_TimerModeConverter()
@@ -123,7 +126,7 @@ namespace RenraDex.Keyboard.U98
             btnMC_Bump.SetBinding(RenraDex.UserControl.ImageButton.IsActivedProperty, new Binding
             {
                 Source = NavigationViewModel.Instance,
-                Path = new System.Windows.PropertyPath(nameof(NavigationViewModel.Instance.CurrentMixChildPage)),
+                Path = new System.Windows.PropertyPath(nameof(NavigationViewModel.Instance.MC_Mode)),
                 Mode = BindingMode.OneWay,
                 UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged,
                 Converter = new MC_BumpModeConverter()
@@ -131,7 +134,7 @@ namespace RenraDex.Keyboard.U98
             btnMC_Lazer.SetBinding(RenraDex.UserControl.ImageButton.IsActivedProperty, new Binding
             {
                 Source = NavigationViewModel.Instance,
-                Path = new System.Windows.PropertyPath(nameof(NavigationViewModel.Instance.CurrentMixChildPage)),
+                Path = new System.Windows.PropertyPath(nameof(NavigationViewModel.Instance.MC_Mode)),
                 Mode = BindingMode.OneWay,
                 UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged,
                 Converter = new MC_LazerModeConverter()
@@ -139,7 +142,7 @@ namespace RenraDex.Keyboard.U98
             btnMC_Horse.SetBinding(RenraDex.UserControl.ImageButton.IsActivedProperty, new Binding
             {
                 Source = NavigationViewModel.Instance,
-                Path = new System.Windows.PropertyPath(nameof(NavigationViewModel.Instance.CurrentMixChildPage)),
+                Path = new System.Windows.PropertyPath(nameof(NavigationViewModel.Instance.MC_Mode)),
                 Mode = BindingMode.OneWay,
                 UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged,
                 Converter = new MC_HorseModeConverter()

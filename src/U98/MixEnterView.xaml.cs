@@ -12,12 +12,15 @@ namespace RenraDex.Keyboard.U98
         public MixEnterView()
         {
             InitializeComponent();
+            DataContext = MixEnterViewModel.Instance;
+            Loaded += (s, e) => MixEnterViewModel.Instance.LoadedCmd.Execute(gdKeys);
+            Unloaded += (s, e) => MixEnterViewModel.Instance.UnloadedCmd.Execute(gdKeys);
 
             // cbEntire's checked state is IsAreaMode itself and is written back on every click.
             cbEntire.SetBinding(System.Windows.Controls.Primitives.ToggleButton.IsCheckedProperty, new Binding
             {
                 Source = NavigationViewModel.Instance,
-                Path = new System.Windows.PropertyPath(nameof(NavigationViewModel.Instance.IsAreaMode)),
+                Path = new System.Windows.PropertyPath(nameof(NavigationViewModel.Instance.MixEnterEntire)),
                 Mode = BindingMode.TwoWay,
                 UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
             });

@@ -1,0 +1,18 @@
+using System.Windows.Controls;
+
+namespace RenraDex.Keyboard.U98
+{
+    /// <summary>
+    /// ComboKeyProg Frame: /Keyboard/U98/ComboKeyProgPage.xaml.
+    /// </summary>
+    public partial class ComboKeyProgPage : Page
+    {
+        public ComboKeyProgPage()
+        {
+            InitializeComponent();
+            DataContext = CBKTrigViewModel.Instance;
+            Loaded += (s, e) => CBKTrigViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => CBKTrigViewModel.Instance.UnloadedCmd.Execute(null);
+        }
+    }
+}

@@ -1,0 +1,18 @@
+using System.Windows.Controls;
+
+namespace RenraDex.Keyboard.U98
+{
+    /// <summary>
+    /// MixButtom Frame: KeyboardCtrl_U98/MB_Associate.xaml.
+    /// </summary>
+    public partial class MB_AssociatePage : Page
+    {
+        public MB_AssociatePage()
+        {
+            InitializeComponent();
+            DataContext = MB_AssociateViewModel.Instance;
+            Loaded += (s, e) => MB_AssociateViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MB_AssociateViewModel.Instance.UnloadedCmd.Execute(null);
+        }
+    }
+}

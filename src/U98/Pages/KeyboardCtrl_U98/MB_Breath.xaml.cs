@@ -1,0 +1,18 @@
+using System.Windows.Controls;
+
+namespace RenraDex.Keyboard.U98
+{
+    /// <summary>
+    /// MixButtom Frame: KeyboardCtrl_U98/MB_Breath.xaml.
+    /// </summary>
+    public partial class MB_BreathPage : Page
+    {
+        public MB_BreathPage()
+        {
+            InitializeComponent();
+            DataContext = MB_BreathViewModel.Instance;
+            Loaded += (s, e) => MB_BreathViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MB_BreathViewModel.Instance.UnloadedCmd.Execute(null);
+        }
+    }
+}

@@ -1,0 +1,18 @@
+using System.Windows.Controls;
+
+namespace RenraDex.Keyboard.U98
+{
+    /// <summary>
+    /// MixButtom Frame: KeyboardCtrl_U98/MB_Gradient.xaml.
+    /// </summary>
+    public partial class MB_GradientPage : Page
+    {
+        public MB_GradientPage()
+        {
+            InitializeComponent();
+            DataContext = MB_GradientViewModel.Instance;
+            Loaded += (s, e) => MB_GradientViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MB_GradientViewModel.Instance.UnloadedCmd.Execute(null);
+        }
+    }
+}

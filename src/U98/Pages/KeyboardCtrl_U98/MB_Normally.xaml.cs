@@ -1,0 +1,18 @@
+using System.Windows.Controls;
+
+namespace RenraDex.Keyboard.U98
+{
+    /// <summary>
+    /// MixButtom Frame: KeyboardCtrl_U98/MB_Normally.xaml.
+    /// </summary>
+    public partial class MB_NormallyPage : Page
+    {
+        public MB_NormallyPage()
+        {
+            InitializeComponent();
+            DataContext = MB_NormallyViewModel.Instance;
+            Loaded += (s, e) => MB_NormallyViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MB_NormallyViewModel.Instance.UnloadedCmd.Execute(null);
+        }
+    }
+}

@@ -1,0 +1,18 @@
+using System.Windows.Controls;
+
+namespace RenraDex.Keyboard.U98
+{
+    /// <summary>
+    /// MixButtom Frame: KeyboardCtrl_U98/MB_Star.xaml.
+    /// </summary>
+    public partial class MB_StarPage : Page
+    {
+        public MB_StarPage()
+        {
+            InitializeComponent();
+            DataContext = MB_StarViewModel.Instance;
+            Loaded += (s, e) => MB_StarViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MB_StarViewModel.Instance.UnloadedCmd.Execute(null);
+        }
+    }
+}

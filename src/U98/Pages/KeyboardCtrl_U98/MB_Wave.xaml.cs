@@ -1,0 +1,18 @@
+using System.Windows.Controls;
+
+namespace RenraDex.Keyboard.U98
+{
+    /// <summary>
+    /// MixButtom Frame: KeyboardCtrl_U98/MB_Wave.xaml.
+    /// </summary>
+    public partial class MB_WavePage : Page
+    {
+        public MB_WavePage()
+        {
+            InitializeComponent();
+            DataContext = MB_WaveViewModel.Instance;
+            Loaded += (s, e) => MB_WaveViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MB_WaveViewModel.Instance.UnloadedCmd.Execute(null);
+        }
+    }
+}

@@ -1,0 +1,18 @@
+using System.Windows.Controls;
+
+namespace RenraDex.Keyboard.U98
+{
+    /// <summary>
+    /// MixButtom Frame: MixButtomCtrl/MB_Blink.xaml.
+    /// </summary>
+    public partial class MB_BlinkPage : Page
+    {
+        public MB_BlinkPage()
+        {
+            InitializeComponent();
+            DataContext = MB_BlinkViewModel.Instance;
+            Loaded += (s, e) => MB_BlinkViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MB_BlinkViewModel.Instance.UnloadedCmd.Execute(null);
+        }
+    }
+}

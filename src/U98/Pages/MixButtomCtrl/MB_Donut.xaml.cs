@@ -1,0 +1,18 @@
+using System.Windows.Controls;
+
+namespace RenraDex.Keyboard.U98
+{
+    /// <summary>
+    /// MixButtom Frame: MixButtomCtrl/MB_Donut.xaml.
+    /// </summary>
+    public partial class MB_DonutPage : Page
+    {
+        public MB_DonutPage()
+        {
+            InitializeComponent();
+            DataContext = MB_DonutViewModel.Instance;
+            Loaded += (s, e) => MB_DonutViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MB_DonutViewModel.Instance.UnloadedCmd.Execute(null);
+        }
+    }
+}

@@ -1,0 +1,18 @@
+using System.Windows.Controls;
+
+namespace RenraDex.Keyboard.U98
+{
+    /// <summary>
+    /// MixCircle Frame: /U98/Mouse_Mode/Circle/MC_ApmGradientView.xaml.
+    /// </summary>
+    public partial class MC_ApmGradientView : Page
+    {
+        public MC_ApmGradientView()
+        {
+            InitializeComponent();
+            DataContext = MC_ApmGradientViewModel.Instance;
+            Loaded += (s, e) => MC_ApmGradientViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MC_ApmGradientViewModel.Instance.UnloadedCmd.Execute(null);
+        }
+    }
+}

@@ -1,0 +1,18 @@
+using System.Windows.Controls;
+
+namespace RenraDex.Keyboard.U98
+{
+    /// <summary>
+    /// MixCircle Frame: /U98/Mouse_Mode/Circle/MC_ApmReptileView.xaml.
+    /// </summary>
+    public partial class MC_ApmReptileView : Page
+    {
+        public MC_ApmReptileView()
+        {
+            InitializeComponent();
+            DataContext = MC_ApmReptileViewModel.Instance;
+            Loaded += (s, e) => MC_ApmReptileViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MC_ApmReptileViewModel.Instance.UnloadedCmd.Execute(null);
+        }
+    }
+}

@@ -1,0 +1,18 @@
+using System.Windows.Controls;
+
+namespace RenraDex.Keyboard.U98
+{
+    /// <summary>
+    /// MixCircle Frame: /U98/Mouse_Mode/Circle/MC_BlinkView.xaml.
+    /// </summary>
+    public partial class MC_BlinkView : Page
+    {
+        public MC_BlinkView()
+        {
+            InitializeComponent();
+            DataContext = MC_BlinkViewModel.Instance;
+            Loaded += (s, e) => MC_BlinkViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MC_BlinkViewModel.Instance.UnloadedCmd.Execute(null);
+        }
+    }
+}

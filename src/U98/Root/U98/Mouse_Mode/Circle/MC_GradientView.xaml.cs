@@ -1,0 +1,18 @@
+using System.Windows.Controls;
+
+namespace RenraDex.Keyboard.U98
+{
+    /// <summary>
+    /// MixCircle Frame: /U98/Mouse_Mode/Circle/MC_GradientView.xaml.
+    /// </summary>
+    public partial class MC_GradientView : Page
+    {
+        public MC_GradientView()
+        {
+            InitializeComponent();
+            DataContext = MC_GradientViewModel.Instance;
+            Loaded += (s, e) => MC_GradientViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MC_GradientViewModel.Instance.UnloadedCmd.Execute(null);
+        }
+    }
+}

@@ -1,0 +1,18 @@
+using System.Windows.Controls;
+
+namespace RenraDex.Keyboard.U98
+{
+    /// <summary>
+    /// MixCircle Frame: /U98/Mouse_Mode/Circle/MC_HorseView.xaml.
+    /// </summary>
+    public partial class MC_HorseView : Page
+    {
+        public MC_HorseView()
+        {
+            InitializeComponent();
+            DataContext = MC_HorseViewModel.Instance;
+            Loaded += (s, e) => MC_HorseViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MC_HorseViewModel.Instance.UnloadedCmd.Execute(null);
+        }
+    }
+}

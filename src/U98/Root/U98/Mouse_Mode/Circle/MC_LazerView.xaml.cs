@@ -1,0 +1,18 @@
+using System.Windows.Controls;
+
+namespace RenraDex.Keyboard.U98
+{
+    /// <summary>
+    /// MixCircle Frame: /U98/Mouse_Mode/Circle/MC_LazerView.xaml.
+    /// </summary>
+    public partial class MC_LazerView : Page
+    {
+        public MC_LazerView()
+        {
+            InitializeComponent();
+            DataContext = MC_LazerViewModel.Instance;
+            Loaded += (s, e) => MC_LazerViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MC_LazerViewModel.Instance.UnloadedCmd.Execute(null);
+        }
+    }
+}

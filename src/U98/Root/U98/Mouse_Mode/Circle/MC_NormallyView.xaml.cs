@@ -1,0 +1,18 @@
+using System.Windows.Controls;
+
+namespace RenraDex.Keyboard.U98
+{
+    /// <summary>
+    /// MixCircle Frame: /U98/Mouse_Mode/Circle/MC_NormallyView.xaml.
+    /// </summary>
+    public partial class MC_NormallyView : Page
+    {
+        public MC_NormallyView()
+        {
+            InitializeComponent();
+            DataContext = MC_NormallyViewModel.Instance;
+            Loaded += (s, e) => MC_NormallyViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MC_NormallyViewModel.Instance.UnloadedCmd.Execute(null);
+        }
+    }
+}

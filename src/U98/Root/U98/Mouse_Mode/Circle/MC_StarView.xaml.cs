@@ -1,0 +1,18 @@
+using System.Windows.Controls;
+
+namespace RenraDex.Keyboard.U98
+{
+    /// <summary>
+    /// MixCircle Frame: /U98/Mouse_Mode/Circle/MC_StarView.xaml.
+    /// </summary>
+    public partial class MC_StarView : Page
+    {
+        public MC_StarView()
+        {
+            InitializeComponent();
+            DataContext = MC_StarViewModel.Instance;
+            Loaded += (s, e) => MC_StarViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MC_StarViewModel.Instance.UnloadedCmd.Execute(null);
+        }
+    }
+}

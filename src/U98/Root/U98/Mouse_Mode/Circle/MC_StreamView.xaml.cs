@@ -1,0 +1,18 @@
+using System.Windows.Controls;
+
+namespace RenraDex.Keyboard.U98
+{
+    /// <summary>
+    /// MixCircle Frame: /U98/Mouse_Mode/Circle/MC_StreamView.xaml.
+    /// </summary>
+    public partial class MC_StreamView : Page
+    {
+        public MC_StreamView()
+        {
+            InitializeComponent();
+            DataContext = MC_StreamViewModel.Instance;
+            Loaded += (s, e) => MC_StreamViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MC_StreamViewModel.Instance.UnloadedCmd.Execute(null);
+        }
+    }
+}
