@@ -34,19 +34,19 @@ namespace RenraDex.Keyboard.MOON65
         {
             // Receiver address shown as uppercase hex with no padding, e.g. 0x1A2B becomes "1A2B";
             // COPY_ID copies this same text.
-            get { return NavigationViewModel.Instance.g24.addr.ToString("X"); }
+            get { return NavigationViewModel.Instance.g24Config.addr.ToString("X"); }
         }
 
         public byte G24_Channel
         {
-            get { return NavigationViewModel.Instance.g24.channel; }
+            get { return NavigationViewModel.Instance.g24Config.channel; }
             set
             {
                 // Only a real change bumps newTaskID, so rebinding the same channel does not queue
                 // extra work.
-                if (NavigationViewModel.Instance.g24.channel != value)
+                if (NavigationViewModel.Instance.g24Config.channel != value)
                 {
-                    NavigationViewModel.Instance.g24.channel = value;
+                    NavigationViewModel.Instance.g24Config.channel = value;
                     newTaskID++;
                 }
             }

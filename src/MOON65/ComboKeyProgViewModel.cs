@@ -370,7 +370,7 @@ namespace RenraDex.Keyboard.MOON65
                         {
                             // The imported data is saved to the default memory file before the
                             // list is rebuilt and the write report is queued.
-                            NavigationViewModel.Instance.MemToBinFile(NavigationViewModel.MEM_NUM.CBK_M1, false);
+                            NavigationViewModel.Instance.MemToBinFile(NavigationViewModel.MEM_NUM.CBK_M1, false, null);
                             UpdateCBKList();
                             CBKN_WRITE_send();
                             return;

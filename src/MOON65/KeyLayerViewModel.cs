@@ -223,11 +223,11 @@ namespace RenraDex.Keyboard.MOON65
                 // Stores the working copy back before the packet is built, because the packet is
                 // filled from NavigationViewModel.layer_key, not from layer_key.
                 NavigationViewModel.Instance.layer_key[FullKeyProgViewModel.Instance.cur_layer_key_index] = layer_key;
-                FullKeyProgViewModel.Instance.RaisePropertyChanged(nameof(FullKeyProgViewModel.Instance.layer_key_index_up));
+                FullKeyProgViewModel.Instance.RaisePropertyChanged(nameof(FullKeyProgViewModel.Instance.LayerKeyText));
                 // Packet: byte 0 report id, byte 1 value 12, then four 4-byte groups (active, row,
                 // col, key-up trigger). Slot i starts at 2 + i*4; for example, slot 3 fills bytes
                 // 14 to 17.
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = (byte)Report_ID.id8;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = (byte)HEAD_CMD.MASTER_PROC;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 12;
                 for (int i = 0; i < 4; i++)
                 {

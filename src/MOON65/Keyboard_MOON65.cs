@@ -253,17 +253,6 @@ namespace RenraDex.Keyboard.MOON65
 
     #region ME
     /// <summary>
-    /// ME 模式
-    /// </summary>
-    public enum ME_MODE_CMD
-    {
-        SINGLE = 0x01,
-        AREA,
-        LAZER,
-        RIPPLE,
-        CUSTOM
-    }
-    /// <summary>
     /// ME MODE
     /// </summary>
     public enum ME_MODE

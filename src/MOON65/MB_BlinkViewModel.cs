@@ -75,7 +75,7 @@ namespace RenraDex.Keyboard.MOON65
             }
         }
 
-        public override void LoadedCmd_Execute(object parameter) => this.PageCmd.Execute(Cmd.Open.ToString());
+        public override void LoadedCmd_Execute(object parameter) => this.PageCmd.Execute(GlobalValue.PAGE_CMD_OPEN);
 
         public override bool PageCmd_CanExecute(object parameter) => true;
 

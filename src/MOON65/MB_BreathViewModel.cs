@@ -65,7 +65,7 @@ NavigationViewModel.Instance.mixButtom.breath.g == value.Color.G && NavigationVi
             }
         }
 
-        public override void LoadedCmd_Execute(object parameter) => this.PageCmd.Execute(Cmd.Open.ToString());
+        public override void LoadedCmd_Execute(object parameter) => this.PageCmd.Execute(GlobalValue.PAGE_CMD_OPEN);
 
         public override bool PageCmd_CanExecute(object parameter) => true;
 

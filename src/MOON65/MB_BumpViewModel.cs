@@ -64,7 +64,7 @@ NavigationViewModel.Instance.mixButtom.bump.g == value.Color.G && NavigationView
             }
         }
 
-        public override void LoadedCmd_Execute(object parameter) => this.PageCmd.Execute(Cmd.Open.ToString());
+        public override void LoadedCmd_Execute(object parameter) => this.PageCmd.Execute(GlobalValue.PAGE_CMD_OPEN);
 
         public override bool PageCmd_CanExecute(object parameter) => true;
 

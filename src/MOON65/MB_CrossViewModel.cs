@@ -66,7 +66,7 @@ NavigationViewModel.Instance.mixButtom.cross.b == value.Color.B)
             }
         }
 
-        public override void LoadedCmd_Execute(object parameter) => this.PageCmd.Execute(Cmd.Open.ToString());
+        public override void LoadedCmd_Execute(object parameter) => this.PageCmd.Execute(GlobalValue.PAGE_CMD_OPEN);
 
         public override bool PageCmd_CanExecute(object parameter) => true;
 

@@ -88,7 +88,7 @@ namespace RenraDex.Keyboard.MOON65
 
         public override void LoadedCmd_Execute(object parameter)
         {
-            this.PageCmd.Execute(CCODE.DB);
+            this.PageCmd.Execute(GlobalValue.PAGE_CMD_OPEN);
         }
         public override bool PageCmd_CanExecute(object parameter)
         {
@@ -107,7 +107,7 @@ namespace RenraDex.Keyboard.MOON65
                     if (this.tPage == null)
                         this.PageThreadInit(30);
                     this.mre.Set();
-                    NavigationViewModel.Instance.MB_Mode = (byte)MB_MODE_0X8LIST.DONUT;
+                    NavigationViewModel.Instance.MB_Mode = (byte)MB_MODE_CMD.DONUT;
                     this.newTaskID++;
                     this.IsEnabled = true;
                     break;
@@ -127,7 +127,7 @@ namespace RenraDex.Keyboard.MOON65
                 // byte 2 is the donut mode. Bytes 3, 6 and 7 are not written here.
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 0x8;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = (byte)5;
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = (byte)MB_MODE_0X8LIST.DONUT;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = (byte)MB_MODE_CMD.DONUT;
 
                 // Speed is stored low byte first; 300 becomes 0x2C in byte 4 and 0x01 in byte 5.
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 4] = (byte)(DonutSpeed);

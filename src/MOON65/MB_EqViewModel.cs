@@ -311,7 +311,7 @@ namespace RenraDex.Keyboard.MOON65
 
         public override void LoadedCmd_Execute(object parameter)
         {
-            this.PageCmd.Execute(CCODE.DB);
+            this.PageCmd.Execute(GlobalValue.PAGE_CMD_OPEN);
         }
         /// <summary>
         /// Leaving the view pauses the page thread; CLOSE only disables the page.
@@ -333,7 +333,7 @@ namespace RenraDex.Keyboard.MOON65
                     if (this.tPage == null)
                         this.PageThreadInit(30);
                     this.mre.Set();
-                    NavigationViewModel.Instance.MB_Mode = (byte)MB_MODE_0X8LIST.LIGHT_EQ;
+                    NavigationViewModel.Instance.MB_Mode = (byte)MB_MODE_CMD.EQ;
                     this.newTaskID++;
                     this.IsEnabled = true;
                     break;

@@ -137,7 +137,7 @@ namespace RenraDex.Keyboard.MOON65
 
                     // The shared mode is switched to MOBA before the page is marked enabled, so
                     // the first commands after opening already carry this mode.
-                    NavigationViewModel.Instance.MB_Mode = (byte)MB_MODE.MOBA;
+                    NavigationViewModel.Instance.MB_Mode = (byte)MB_MODE_CMD.MOBA;
                     this.newTaskID++;
 
                     // Enabled is set last; until then the colour setter rejects input.
@@ -171,7 +171,7 @@ namespace RenraDex.Keyboard.MOON65
                     data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 0x05;
 
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.
-                    data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = (byte)MB_MODE.MOBA;
+                    data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = (byte)MB_MODE_CMD.MOBA;
 
                 // Speed goes out little-endian over bytes 4 and 5: speed 300 (0x012C) writes 0x2C
                 // here and 0x01 in byte 5.
@@ -272,6 +272,8 @@ namespace RenraDex.Keyboard.MOON65
             }
         }
 
+        public void CmdFromUi(string info) => OnPropertyChanged(info);
+
         public override void LoadedCmd_Execute(object parameter)
         {
             PageCmd.Execute(Common.LocalizationProvider.instance.lib(16800));
@@ -299,7 +301,7 @@ namespace RenraDex.Keyboard.MOON65
                     this.mre.Set();
 
                     // The shared mode is switched to the normal mode before the page is enabled.
-                    NavigationViewModel.Instance.MB_Mode = (byte)MB_MODE.NORMALLY;
+                    NavigationViewModel.Instance.MB_Mode = (byte)MB_MODE_CMD.NORMALLY;
                     this.newTaskID++;
 
                     this.IsEnabled = true;
@@ -455,7 +457,7 @@ namespace RenraDex.Keyboard.MOON65
                     this.mre.Set();
 
                     // Shared mode becomes RAIN before the page is enabled.
-                    NavigationViewModel.Instance.MB_Mode = (byte)MB_MODE.RAIN;
+                    NavigationViewModel.Instance.MB_Mode = (byte)MB_MODE_CMD.RAIN;
                     this.newTaskID++;
 
                     this.IsEnabled = true;
@@ -480,7 +482,7 @@ namespace RenraDex.Keyboard.MOON65
 
                 // Byte 2 is always the rain mode here, whatever the shared mode holds.
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.
-                    data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = (byte)MB_MODE.RAIN;
+                    data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = (byte)MB_MODE_CMD.RAIN;
 
                 // Low byte of the 16-bit rain speed; byte 5 takes the high byte, so 300 goes out
                 // as 0x2C then 0x01.
@@ -616,7 +618,7 @@ namespace RenraDex.Keyboard.MOON65
                     this.mre.Set();
 
                     // Shared mode becomes RIPPLE before the page is enabled.
-                    NavigationViewModel.Instance.MB_Mode = (byte)MB_MODE.RIPPLE;
+                    NavigationViewModel.Instance.MB_Mode = (byte)MB_MODE_CMD.RIPPLE;
                     this.newTaskID++;
 
                     this.IsEnabled = true;
@@ -797,7 +799,7 @@ namespace RenraDex.Keyboard.MOON65
                     this.mre.Set();
 
                     // Shared mode becomes ROLL before the page is enabled.
-                    NavigationViewModel.Instance.MB_Mode = (byte)MB_MODE.ROLL;
+                    NavigationViewModel.Instance.MB_Mode = (byte)MB_MODE_CMD.ROLL;
                     this.newTaskID++;
 
                     this.IsEnabled = true;

@@ -3,14 +3,6 @@ using System;
 
 namespace RenraDex.Keyboard.MOON65
 {
-    /// <summary>
-    /// Page commands are passed as strings, either by name or as the numeric value ("0" for OPEN,
-    /// "1" for CLOSE), and parsed without regard to case.
-    /// </summary>
-    public enum mc_apm_reptile_page_cmd
-    {
-        OPEN, CLOSE
-    }
 
     /// <summary>
     /// View model for the reptile effect page. Every property reads and writes the apm_reptile
@@ -107,7 +99,7 @@ namespace RenraDex.Keyboard.MOON65
 
                     // Mode is set before newTaskID is bumped, so anything that reacts to the new
                     // ID already sees this effect as current.
-                    NavigationViewModel.Instance.MC_Mode = Keyboard.KBModeEnum.album_apm_reptile;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.APM_REPTILE;
                     newTaskID++;
 
                     IsEnabled = true;
@@ -131,7 +123,7 @@ namespace RenraDex.Keyboard.MOON65
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = (byte)0x08;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = (byte)0x0B;
                 // Byte 3 is always this page's own mode, whatever MC_Mode holds.
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 3] = (byte)Keyboard.KBModeEnum.album_apm_reptile;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 3] = (byte)MC_MODE_CMD.APM_REPTILE;
                 // Speed is written little-endian in bytes 4 and 5. For example, 300 (0x012C) gives
                 // 0x2C, then 0x01.
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 4] = (byte)ApmReptileSpeed;

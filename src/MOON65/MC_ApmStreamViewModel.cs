@@ -4,14 +4,6 @@ using System;
 namespace RenraDex.Keyboard.MOON65
 {
     /// <summary>
-    /// Parsed from strings by name or by number ("0" is OPEN, "1" is CLOSE), without regard to
-    /// case.
-    /// </summary>
-    public enum mc_apm_stream_page_cmd
-    {
-        OPEN, CLOSE
-    }
-    /// <summary>
     /// View model for the streaming effect page. It carries only a speed, so its report has no
     /// colour bytes.
     /// </summary>
@@ -64,7 +56,7 @@ namespace RenraDex.Keyboard.MOON65
 
                     // MC_Mode is set before newTaskID is bumped, so a reaction to the new ID sees
                     // the streaming mode.
-                    NavigationViewModel.Instance.MC_Mode = Keyboard.KBModeEnum.album_streaming;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.APM_STREAM;
                     newTaskID++;
 
                     IsEnabled = true;
@@ -84,7 +76,7 @@ namespace RenraDex.Keyboard.MOON65
             {
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = (byte)0x08;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = (byte)0x0B;
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 3] = (byte)Keyboard.KBModeEnum.album_streaming;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 3] = (byte)MC_MODE_CMD.APM_STREAM;
                 // Little-endian speed in bytes 4 and 5. For example, 1000 (0x03E8) gives 0xE8,
                 // then 0x03.
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 4] = (byte)StreamSpeed;

@@ -3,10 +3,6 @@ using System;
 
 namespace RenraDex.Keyboard.MOON65
 {
-    public enum mc_blink_page_cmd
-    {
-        OPEN, CLOSE
-    }
     /// <summary>
     /// View model for the blink effect page, backed by the shared mixCircle.blink entry. It has
     /// speed, colour and a custom-colour flag, and the page thread keeps queuing them while the
@@ -92,7 +88,7 @@ namespace RenraDex.Keyboard.MOON65
 
                     // MC_Mode is set before newTaskID is bumped, so anything keyed on the new ID
                     // sees blink as current.
-                    NavigationViewModel.Instance.MC_Mode = Keyboard.KBModeEnum.album_blink;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.BLINK;
                     newTaskID++;
 
                     IsEnabled = true;
@@ -113,7 +109,7 @@ namespace RenraDex.Keyboard.MOON65
             {
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = (byte)0x08;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = (byte)0x0B;
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 3] = (byte)Keyboard.KBModeEnum.album_blink;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 3] = (byte)MC_MODE_CMD.BLINK;
                 // Bytes 4 and 5 hold the speed low byte first. For example, 513 (0x0201) gives
                 // 0x01, then 0x02.
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 4] = (byte)BlinkSpeed;

@@ -3,10 +3,6 @@ using System;
 
 namespace RenraDex.Keyboard.MOON65
 {
-    public enum mc_breath_page_cmd
-    {
-        OPEN, CLOSE
-    }
     /// <summary>
     /// View model for the breathing effect page, backed by mixCircle.breath. While the page is
     /// open, a report with its speed, flag and colour keeps being queued.
@@ -91,7 +87,7 @@ namespace RenraDex.Keyboard.MOON65
 
                     // The mode is set before newTaskID is bumped, so reactions to the new ID see
                     // breathing as current.
-                    NavigationViewModel.Instance.MC_Mode = Keyboard.KBModeEnum.album_breath;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.BREATH;
                     newTaskID++;
 
                     IsEnabled = true;
@@ -112,7 +108,7 @@ namespace RenraDex.Keyboard.MOON65
             {
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = (byte)0x08;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = (byte)0x0B;
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 3] = (byte)Keyboard.KBModeEnum.album_breath;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 3] = (byte)MC_MODE_CMD.BREATH;
                 // Speed is written little-endian in bytes 4 and 5. For example, 258 (0x0102) gives
                 // 0x02, then 0x01.
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 4] = (byte)BreathSpeed;

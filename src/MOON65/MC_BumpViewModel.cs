@@ -3,10 +3,6 @@ using System;
 
 namespace RenraDex.Keyboard.MOON65
 {
-    public enum mc_bump_page_cmd
-    {
-        OPEN, CLOSE
-    }
     /// <summary>
     /// View model for the bump effect page, backed by mixCircle.bump. Its report carries speed, the
     /// custom-colour flag and the colour.
@@ -90,7 +86,7 @@ namespace RenraDex.Keyboard.MOON65
 
                     // MC_Mode is set before newTaskID is bumped, so anything reacting to the new
                     // ID sees bump as current.
-                    NavigationViewModel.Instance.MC_Mode = Keyboard.KBModeEnum.album_bump;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.BUMP;
                     newTaskID++;
 
                     IsEnabled = true;
@@ -111,7 +107,7 @@ namespace RenraDex.Keyboard.MOON65
             {
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = (byte)0x08;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = (byte)0x0B;
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 3] = (byte)Keyboard.KBModeEnum.album_bump;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 3] = (byte)MC_MODE_CMD.BUMP;
                 // Bytes 4 and 5 hold the speed low byte first. For example, 600 (0x0258) gives
                 // 0x58, then 0x02.
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 4] = (byte)BumpSpeed;

@@ -3,10 +3,6 @@ using System;
 
 namespace RenraDex.Keyboard.MOON65
 {
-    public enum mc_gradient_page_cmd
-    {
-        OPEN, CLOSE
-    }
     /// <summary>
     /// View model for the gradient effect page. It carries only a speed, so its report has no
     /// colour bytes.
@@ -60,7 +56,7 @@ namespace RenraDex.Keyboard.MOON65
 
                     // This assignment also sets what byte 3 of every report from this page will
                     // carry, as long as MC_Mode keeps this value.
-                    NavigationViewModel.Instance.MC_Mode = Keyboard.KBModeEnum.album_gradient;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.GRADIENT;
                     newTaskID++;
 
                     IsEnabled = true;

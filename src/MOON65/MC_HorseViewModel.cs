@@ -117,7 +117,7 @@ namespace RenraDex.Keyboard.MOON65
                     mre.Set();                                  //子线程假死恢复
                     // Opening the page switches the keyboard to the Horse effect. newTaskID is
                     // bumped so the new mode is treated as pending work.
-                    NavigationViewModel.Instance.MC_Mode = mc_remap_mode.MIX_HORSE; newTaskID++;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.HORSE; newTaskID++;
                     IsEnabled = true;
                     break;
                 case mc_horse_page_cmd.CLOSE:
@@ -141,7 +141,7 @@ namespace RenraDex.Keyboard.MOON65
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 8;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 11;
 
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 3] = (byte)mc_remap_mode.MIX_HORSE;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 3] = (byte)MC_MODE_CMD.HORSE;
 
                 // Speed is split low byte first. For example, 300 is 0x012C, so byte 4 = 44 and
                 // byte 5 = 1.

@@ -111,7 +111,7 @@ namespace RenraDex.Keyboard.MOON65
                     mre.Set();                                  //子线程假死恢复
                     // Opening the page puts the keyboard in Lazer mode and marks the change as
                     // pending work.
-                    NavigationViewModel.Instance.MC_Mode = mc_remap_mode.MIX_LAZER; newTaskID++;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.LAZER; newTaskID++;
                     IsEnabled = true;
                     break;
                 case mc_lazer_page_cmd.CLOSE:
@@ -133,7 +133,7 @@ namespace RenraDex.Keyboard.MOON65
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 8;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 11;
 
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 3] = (byte)mc_remap_mode.MIX_LAZER;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 3] = (byte)MC_MODE_CMD.LAZER;
 
                 // Low byte first: a speed of 258 gives byte 4 = 2 and byte 5 = 1.
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 4] = (byte)LazerSpeed;

@@ -111,7 +111,7 @@ namespace RenraDex.Keyboard.MOON65
                     if (tPage == null) PageThreadInit(30);      //如果子线程尚未初始化，首先初始化子线程
                     mre.Set();                                  //子线程假死恢复
                     // Opening the page puts the keyboard in Timer mode and queues that change.
-                    NavigationViewModel.Instance.MC_Mode = mc_remap_mode.MIX_TIMER; newTaskID++;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.TIMER; newTaskID++;
                     IsEnabled = true;
                     break;
                 case mc_timer_page_cmd.CLOSE:
@@ -133,7 +133,7 @@ namespace RenraDex.Keyboard.MOON65
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 8;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 11;
 
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 3] = (byte)mc_remap_mode.MIX_TIMER;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 3] = (byte)MC_MODE_CMD.TIMER;
 
                 // Low byte first: a speed of 300 gives byte 4 = 44 and byte 5 = 1.
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 4] = (byte)TimerSpeed;

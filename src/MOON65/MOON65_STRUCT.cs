@@ -161,6 +161,10 @@ namespace RenraDex.Keyboard.MOON65
         PROG_ALL_RESET = 4,
         PROG_ALL_DATA_START = 5,
         PROG_ALL_DATA_GET = 6,
+        // The ME page's lock, reset and idle rows (MixEnterViewModel); their numbers go on from the list.
+        PROG_LOCK_UNLOCK = 7,
+        PROG_RESET_KEY = 8,
+        PROG_SET_IDLE = 9,
     }
 
     /// <summary>

@@ -1,5 +1,4 @@
 using RenraDex.Helpers;
-using RenraDex.Service;
 using System;
 using System.Windows;
 using System.Windows.Input;
@@ -44,7 +43,7 @@ namespace RenraDex.Keyboard.MOON65
         public override void LoadedCmd_Execute(object parameter)
         {
             IsEnabled = true;
-            this.PageCmd_Execute(MT_NormallyPageCmdStatus.OPEN.ToString());
+            this.PageCmd_Execute(mt_normally_page_cmd.OPEN.ToString());
         }
         #endregion
 
