@@ -1,5 +1,7 @@
 using ChecksumTools;
+#if LightSync
 using RenraDex.LightSync;
+#endif
 using Helpers;
 using System;
 using System.Runtime.InteropServices;
@@ -502,7 +504,9 @@ namespace RenraDex.Keyboard.MOON65
             if (i != -1)
             {
                 //同步列表中把在线的去掉
+#if LightSync
                 SyncDeviceViewModel.Instance.SyncList_Remove(fastConnList[i].dev_path);
+#endif
                 //声音通道断开连接 释放声音设备如果没有设备就调用反初始化声卡等等
                 CommonMusic.Instance.DisConnect(fastConnList[i]);
                 fastConnList.Remove(fastConnList[i]);
@@ -843,6 +847,7 @@ namespace RenraDex.Keyboard.MOON65
                                 { fastConnList[index_conn].monitor_spec_gain[m] = eq_gain.mm_spec_gain[0, m]; }
                                 fastConnList[index_conn].monitor_eq_main_gain = eq_gain.mm_main_gain[0];
 
+#if LightSync
                                 bool isHadInList = false;
                                 for (int j = 0; j < SyncDeviceViewModel.Instance.SyncList.Count; j++)
                                 {
@@ -856,6 +861,7 @@ namespace RenraDex.Keyboard.MOON65
                                 { SyncDeviceViewModel.Instance.SyncList_Add(fastConnList[index_conn]); }
                                 else
                                 { MainWindowViewModel.Restart("HidRcvProc_Error 1"); }
+#endif
                             }
                             else
                             { MainWindowViewModel.Restart("HidRcvProc_Error 2"); }

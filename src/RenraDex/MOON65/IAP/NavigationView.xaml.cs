@@ -19,6 +19,17 @@ namespace RenraDex.MOON65.IAP
             // Builds the page from its XAML, including the sbHomeOut storyboard whose Completed
             // handler is wired up there, so the handler only fires after this runs.
             InitializeComponent();
+            DataContext = NavigationViewModel.Instance;
+            Loaded += (s, e) => NavigationViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => NavigationViewModel.Instance.UnloadedCmd.Execute(null);
+        }
+
+        /// <summary>
+        /// Leaves the page through its exit storyboard.
+        /// </summary>
+        private void btnHome_Click(object sender, RoutedEventArgs e)
+        {
+            ((Storyboard)Resources["sbHomeOut"]).Begin();
         }
 
         /// <summary>
