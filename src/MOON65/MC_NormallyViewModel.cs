@@ -52,7 +52,7 @@ namespace RenraDex.Keyboard.MOON65
                     NavigationViewModel.Instance.mixCircle.normally.g = value.Color.G;
                     NavigationViewModel.Instance.mixCircle.normally.b = value.Color.B;
                     newTaskID++;
-                    MainWindow.notify.sendMessage("普通模式燈光配置成功");
+                    MainWindowViewModel.Instance.notifyIcon.ShowBalloonTip(2000, MainWindowViewModel.Instance.notifyIcon.BalloonTipTitle, "普通模式燈光配置成功", System.Windows.Forms.ToolTipIcon.None);
                 }
             }
         }
