@@ -225,7 +225,7 @@ namespace RenraDex.Keyboard.MOON65
                 pkb[c.AppRow, c.AppCol] = c;
             if (NavigationViewModel.Instance.fullKeyProg != null)
                 ReloadDisp();
-            PageCmd.Execute("FULL_KEY_PROG_SELECT");
+            PageCmd.Execute("OPEN");
         }
 
         /// <summary>
@@ -258,7 +258,7 @@ namespace RenraDex.Keyboard.MOON65
                     break;
                 case full_key_prog_page_cmd.LOCK:
                     DoLock(FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol);
-                    this.PageCmd.Execute("FULL_KEY_PROG_CLOSE");
+                    this.PageCmd.Execute("SELECTOR_RETURN");
                     break;
                 case full_key_prog_page_cmd.SELECTOR_RETURN:
                     SelectorInvisible();
@@ -267,7 +267,7 @@ namespace RenraDex.Keyboard.MOON65
                     break;
                 case full_key_prog_page_cmd.RESET:
                     ResetKey(FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol);
-                    this.PageCmd.Execute("FULL_KEY_PROG_CLOSE");
+                    this.PageCmd.Execute("SELECTOR_RETURN");
                     break;
                 case full_key_prog_page_cmd.MOD:
                     CurPage = new Uri("UserControl/FullKeyModPage.xaml", UriKind.Relative);

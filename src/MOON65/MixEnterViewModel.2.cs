@@ -251,7 +251,7 @@ namespace RenraDex.Keyboard.MOON65
             {
                 LoadMixEnter();
             }
-            PageCmd.Execute("SHOW_MAIN");
+            PageCmd.Execute("OPEN");
         }
 
         /// <summary>
@@ -291,7 +291,7 @@ namespace RenraDex.Keyboard.MOON65
                     break;
                 case me_page_cmd.LOCK:
                     KeyLockCmd(curKeyColNum, curKeyRowNum);
-                    PageCmd.Execute("DataOperate");
+                    PageCmd.Execute("SELECTOR_RETURN");
                     break;
                 case me_page_cmd.SELECTOR_RETURN:
                     SelectorHide();
@@ -300,7 +300,7 @@ namespace RenraDex.Keyboard.MOON65
                     break;
                 case me_page_cmd.RESET:
                     KeyResetCmd(curKeyColNum, curKeyRowNum);
-                    PageCmd.Execute("DataOperate");
+                    PageCmd.Execute("SELECTOR_RETURN");
                     break;
                 case me_page_cmd.SINGLE:
                     CurPage = new Uri("/Source_Code/Wedgets/MixEnter/MixEnterSingle.xaml", UriKind.Relative);
