@@ -23,23 +23,24 @@ namespace RenraDex.Keyboard.MOON65
     }
 
     /// <summary>
-    /// The media_key.data code of each option, in the form MediaModeViewModel writes for the same
-    /// device: group 1 is 0x00 then one bit per option, group 2 uses 0x02, 0x08 and 0x04.
+    /// The media_key.data code of each option: one bit per option, in the order
+    /// KeyList.MEDIA_CHAR_LIST shows them (combo_key.CMDText reads them back through it); group 1
+    /// has one option more than bits, which takes 0x00 as MediaModeViewModel's group 1 does.
     /// </summary>
     public enum media_key_value : byte
     {
-        MEDIA_KEY_01_MUTE = 0x00,
-        MEDIA_KEY_01_VOLUME_DOWN = 0x01,
+        MEDIA_KEY_01_MUTE = 0x01,
         MEDIA_KEY_01_VOLUME_UP = 0x02,
-        MEDIA_KEY_01_PLAY_PAUSE = 0x04,
-        MEDIA_KEY_01_NEXT = 0x08,
-        MEDIA_KEY_01_PREVIOUS = 0x10,
-        MEDIA_KEY_01_STOP = 0x20,
-        MEDIA_KEY_01_MENU = 0x40,
-        MEDIA_KEY_01_EMAIL = 0x80,
+        MEDIA_KEY_01_VOLUME_DOWN = 0x04,
+        MEDIA_KEY_01_PLAY_PAUSE = 0x08,
+        MEDIA_KEY_01_STOP = 0x10,
+        MEDIA_KEY_01_PREVIOUS = 0x20,
+        MEDIA_KEY_01_NEXT = 0x40,
+        MEDIA_KEY_01_MENU = 0x80,
+        MEDIA_KEY_01_EMAIL = 0x00,
         MEDIA_KEY_02_BROWSER_HOME = 0x02,
-        MEDIA_KEY_02_BROWSER_BACK = 0x08,
-        MEDIA_KEY_02_BROWSER_FORWARD = 0x04,
+        MEDIA_KEY_02_BROWSER_BACK = 0x04,
+        MEDIA_KEY_02_BROWSER_FORWARD = 0x08,
     }
 
     /// <summary>combo_key.is_actived</summary>
