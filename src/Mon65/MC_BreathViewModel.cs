@@ -94,7 +94,7 @@ namespace RenraDex.Keyboard.Mon65
         //背景灯光呼吸的LoadedCmd命令
         public override void LoadedCmd_Execute(object parameter)
         {
-            PageCmd.Execute("MethodID.MC.Breath.Open");//执行打开背景灯光呼吸的PageCmd命令
+            PageCmd.Execute("OPEN");//执行打开背景灯光呼吸的PageCmd命令
         }
 
 
@@ -119,7 +119,7 @@ namespace RenraDex.Keyboard.Mon65
                         PageThreadInit(30);
                     }
                     mre.Set();
-                    NavigationViewModel.Instance.MC_Mode = (byte)MC_Mode.Breath;
+                    NavigationViewModel.Instance.MC_Mode = (byte)MC_MODE_CMD.BREATH;
                     newTaskID++;
                     //至少发送一次
                     IsEnabled = true;

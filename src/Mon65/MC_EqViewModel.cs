@@ -315,7 +315,7 @@ namespace RenraDex.Keyboard.Mon65
         //背景灯光光谱的LoadedCmd命令
         public override void LoadedCmd_Execute(object parameter)
         {
-            PageCmd.Execute("MethodID.MC.EQ.Open");//执行打开背景灯光光谱的PageCmd命令
+            PageCmd.Execute("OPEN");//执行打开背景灯光光谱的PageCmd命令
         }
 
         //背景灯光光谱的UnloadedCmd命令
@@ -342,7 +342,7 @@ namespace RenraDex.Keyboard.Mon65
                         PageThreadInit(30);
                     }
                     mre.Set();
-                    NavigationViewModel.Instance.MC_Mode = (byte)MC_Mode.Eq;//切换到Mc的光谱模式
+                    NavigationViewModel.Instance.MC_Mode = (byte)MC_MODE_CMD.EQ;//切换到Mc的光谱模式
                     newTaskID++; //发送一次Mc信息
 
                     //至少发送一次

@@ -1,8 +1,6 @@
-using RenraDex.Ioc;
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using RenraDex.Type;
 using System.Windows.Data;
 
 namespace RenraDex.Keyboard.SK98
@@ -19,13 +17,16 @@ namespace RenraDex.Keyboard.SK98
         {
             // 实体化
             InitializeComponent();
+            DataContext = MB_NormallyViewModel.Instance;
+            Loaded += (s, e) => MB_NormallyViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MB_NormallyViewModel.Instance.UnloadedCmd.Execute(null);
 
             // 绑定
             cpNormally.SetBinding(ColorControl.ColorControlPanel.SelectBrushProperty,
                 new Binding()
                 {
                     Source = MB_NormallyViewModel.Instance,
-                    Path = new PropertyPath($"SelectBrush"),
+                    Path = new PropertyPath($"NormallyColor"),
                     Mode = BindingMode.TwoWay,
                     UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged,
                 });
@@ -41,7 +42,7 @@ namespace RenraDex.Keyboard.SK98
             // Raised when sbExit finishes. The colour panel's TwoWay binding has already written
             // each pick to MB_NormallyViewModel.SelectBrush as it changed, so moving to the empty
             // page keeps the chosen brush.
-            MixButtomViewModel.Instance.PageCmd.Execute(EnumPage.PageNone);
+            MixButtomViewModel.Instance.PageCmd.Execute(MixButtomPageCmd.SUB_CLOSE_OVER.ToString());
         }
     }
 }

@@ -1,8 +1,6 @@
-using RenraDex.Ioc;
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using RenraDex.Type;
 
 namespace RenraDex.Keyboard.SK98
 {
@@ -17,6 +15,9 @@ namespace RenraDex.Keyboard.SK98
         public MC_ApmGradientView()
         {
             InitializeComponent();
+            DataContext = MC_ApmGradientViewModel.Instance;
+            Loaded += (s, e) => MC_ApmGradientViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MC_ApmGradientViewModel.Instance.UnloadedCmd.Execute(null);
         }
 
         /// <summary>
@@ -28,7 +29,7 @@ namespace RenraDex.Keyboard.SK98
         {
             // Unlike the MB_ pages, this page reports to MixCircleViewModel, so its exit clears
             // that view model's page, not MixButtomViewModel's.
-            MixCircleViewModel.Instance.PageCmd.Execute(EnumPage.PageNone);
+            MixCircleViewModel.Instance.PageCmd.Execute(MixCirclePageCmd.SUB_CLOSE_OVER.ToString());
         }
     }
 }

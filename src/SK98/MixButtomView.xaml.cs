@@ -18,6 +18,9 @@ namespace RenraDex.Keyboard.SK98
         {
             // 实体化
             InitializeComponent();
+            DataContext = MixButtomViewModel.Instance;
+            Loaded += (s, e) => MixButtomViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MixButtomViewModel.Instance.UnloadedCmd.Execute(null);
 
             // 亮度条绑定
             sldBright.SetBinding(Slider.ValueProperty, new Binding()
@@ -32,7 +35,7 @@ namespace RenraDex.Keyboard.SK98
             btnMB_Eq.SetBinding(UserControl.ImageButton.IsActivedProperty, new Binding()
             {
                 Source = NavigationViewModel.Instance,
-                Path = new PropertyPath($"Mode"),
+                Path = new PropertyPath($"MB_Mode"),
                 Mode = BindingMode.OneWay,
                 UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged,
                 Converter = new MB_EqSpecModeConverter(),
@@ -44,7 +47,7 @@ namespace RenraDex.Keyboard.SK98
             btnMB_Breath.SetBinding(UserControl.ImageButton.IsActivedProperty, new Binding()
             {
                 Source = NavigationViewModel.Instance,
-                Path = new PropertyPath($"Mode"),
+                Path = new PropertyPath($"MB_Mode"),
                 Mode = BindingMode.OneWay,
                 UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged,
                 Converter = new MB_BreathModeConverter(),
@@ -55,7 +58,7 @@ namespace RenraDex.Keyboard.SK98
             btnMB_Stream.SetBinding(UserControl.ImageButton.IsActivedProperty, new Binding()
             {
                 Source = NavigationViewModel.Instance,
-                Path = new PropertyPath($"Mode"),
+                Path = new PropertyPath($"MB_Mode"),
                 Mode = BindingMode.OneWay,
                 UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged,
                 Converter = new MB_StreamModeConverter()
@@ -64,7 +67,7 @@ namespace RenraDex.Keyboard.SK98
             btnMB_Star.SetBinding(UserControl.ImageButton.IsActivedProperty, new Binding()
             {
                 Source = NavigationViewModel.Instance,
-                Path = new PropertyPath($"Mode"),
+                Path = new PropertyPath($"MB_Mode"),
                 Mode = BindingMode.OneWay,
                 UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged,
                 Converter = new MB_StarModeConverter()
@@ -73,7 +76,7 @@ namespace RenraDex.Keyboard.SK98
             btnMB_Gradient.SetBinding(UserControl.ImageButton.IsActivedProperty, new Binding()
             {
                 Source = NavigationViewModel.Instance,
-                Path = new PropertyPath($"Mode"),
+                Path = new PropertyPath($"MB_Mode"),
                 Mode = BindingMode.OneWay,
                 UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged,
                 Converter = new MB_GradientModeConverter()
@@ -82,7 +85,7 @@ namespace RenraDex.Keyboard.SK98
             btnMB_Normally.SetBinding(UserControl.ImageButton.IsActivedProperty, new Binding()
             {
                 Source = NavigationViewModel.Instance,
-                Path = new PropertyPath($"Mode"),
+                Path = new PropertyPath($"MB_Mode"),
                 Mode = BindingMode.OneWay,
                 UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged,
                 Converter = new MB_NormallyModeConverter()
@@ -91,7 +94,7 @@ namespace RenraDex.Keyboard.SK98
             btnMB_Roll.SetBinding(UserControl.ImageButton.IsActivedProperty, new Binding()
             {
                 Source = NavigationViewModel.Instance,
-                Path = new PropertyPath($"Mode"),
+                Path = new PropertyPath($"MB_Mode"),
                 Mode = BindingMode.OneWay,
                 UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged,
                 Converter = new MB_RollModeConverter()
@@ -100,7 +103,7 @@ namespace RenraDex.Keyboard.SK98
             btnMB_Ripple.SetBinding(UserControl.ImageButton.IsActivedProperty, new Binding()
             {
                 Source = NavigationViewModel.Instance,
-                Path = new PropertyPath($"Mode"),
+                Path = new PropertyPath($"MB_Mode"),
                 Mode = BindingMode.OneWay,
                 UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged,
                 Converter = new MB_RippleModeConverter()
@@ -111,7 +114,7 @@ namespace RenraDex.Keyboard.SK98
             btnMB_Wind.SetBinding(UserControl.ImageButton.IsActivedProperty, new Binding()
             {
                 Source = NavigationViewModel.Instance,
-                Path = new PropertyPath($"Mode"),
+                Path = new PropertyPath($"MB_Mode"),
                 Mode = BindingMode.OneWay,
                 UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged,
                 Converter = new MB_WindModeConverter()
