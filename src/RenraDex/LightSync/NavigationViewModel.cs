@@ -644,6 +644,18 @@ namespace RenraDex.LightSync
                 }
             }
 #endif
+#if MOON65
+            for (int i = 0; i < RenraDex.Keyboard.MOON65.NavigationViewModel.Instance.fastConnList.Count; i++)
+            {
+                if (RenraDex.Keyboard.MOON65.NavigationViewModel.Instance.fastConnList[i].hidDev != null)
+                {
+                    RenraDex.Keyboard.MOON65.NavigationViewModel.Instance.fastConnList[i].hidDev.naviSendBuf.data[RenraDex.Keyboard.MOON65.NavigationViewModel.Instance.fastConnList[i].hidDev.naviSendBuf.writeAddr, 0] = 8;
+                    RenraDex.Keyboard.MOON65.NavigationViewModel.Instance.fastConnList[i].hidDev.naviSendBuf.data[RenraDex.Keyboard.MOON65.NavigationViewModel.Instance.fastConnList[i].hidDev.naviSendBuf.writeAddr, 1] = 242;
+                    RenraDex.Keyboard.MOON65.NavigationViewModel.Instance.fastConnList[i].hidDev.naviSendBuf.writeAddr++;
+                    RenraDex.Keyboard.MOON65.NavigationViewModel.Instance.fastConnList[i].hidDev.naviSendBuf.writeAddr %= 8;
+                }
+            }
+#endif
 
 #if LT67
             for (int i = 0; i < RenraDex.Keyboard.LT67.NavigationViewModel.Instance.fastConnList.Count; i++)

@@ -709,6 +709,17 @@ namespace RenraDex.LightSync
 							}
 						}
 #endif
+#if MOON65
+						for (int num3 = 0; num3 < RenraDex.Keyboard.MOON65.NavigationViewModel.Instance.fastConnList.Count; num3++)
+						{
+							bool flag12 = RenraDex.Keyboard.MOON65.NavigationViewModel.Instance.fastConnList[num3].hidDev != null && RenraDex.Keyboard.MOON65.NavigationViewModel.Instance.fastConnList[num3].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT;
+							if (flag12)
+							{
+								flag2 = true;
+								break;
+							}
+						}
+#endif
 #if LT64
 						for (int num4 = 0; num4 < RenraDex.Keyboard.LT64.NavigationViewModel.Instance.fastConnList.Count; num4++)
 						{
@@ -949,6 +960,17 @@ namespace RenraDex.LightSync
 								if (flag38)
 								{
 									this.sync_frame_send(RenraDex.Keyboard.M75F.NavigationViewModel.Instance.fastConnList[num22], true, this.frameCounter);
+									flag33 = true;
+								}
+							}
+#endif
+#if MOON65
+							for (int num22 = 0; num22 < RenraDex.Keyboard.MOON65.NavigationViewModel.Instance.fastConnList.Count; num22++)
+							{
+								bool flag38 = RenraDex.Keyboard.MOON65.NavigationViewModel.Instance.fastConnList[num22].hidDev != null && RenraDex.Keyboard.MOON65.NavigationViewModel.Instance.fastConnList[num22].light_sync_state == 1;
+								if (flag38)
+								{
+									this.sync_frame_send(RenraDex.Keyboard.MOON65.NavigationViewModel.Instance.fastConnList[num22], true, this.frameCounter);
 									flag33 = true;
 								}
 							}
@@ -1592,6 +1614,28 @@ namespace RenraDex.LightSync
 						}
 					}
 #endif
+#if MOON65
+					for (int num4 = 0; num4 < RenraDex.Keyboard.MOON65.NavigationViewModel.Instance.fastConnList.Count; num4++)
+					{
+						bool flag21 = RenraDex.Keyboard.MOON65.NavigationViewModel.Instance.fastConnList[num4].hidDev != null && RenraDex.Keyboard.MOON65.NavigationViewModel.Instance.fastConnList[num4].light_sync_old_state != RenraDex.Keyboard.MOON65.NavigationViewModel.Instance.fastConnList[num4].light_sync_state;
+						if (flag21)
+						{
+							bool flag22 = RenraDex.Keyboard.MOON65.NavigationViewModel.Instance.fastConnList[num4].light_sync_state == 0;
+							if (flag22)
+							{
+								this.sync_cmd_send(RenraDex.Keyboard.MOON65.NavigationViewModel.Instance.fastConnList[num4], false, 0);
+							}
+							else
+							{
+								flag2 = true;
+								this.frameBuf.frame_tick[(int)this.frameBuf.sync_frame_write_addr] = 0;
+								this.frameBuf.sync_frame_write_addr += 1U;
+								this.frameBuf.sync_frame_write_addr %= this.FRAME_BUF_LEN;
+							}
+							RenraDex.Keyboard.MOON65.NavigationViewModel.Instance.fastConnList[num4].light_sync_old_state = RenraDex.Keyboard.MOON65.NavigationViewModel.Instance.fastConnList[num4].light_sync_state;
+						}
+					}
+#endif
 #if LT64
 					for (int num5 = 0; num5 < RenraDex.Keyboard.LT64.NavigationViewModel.Instance.fastConnList.Count; num5++)
 					{
@@ -1970,6 +2014,16 @@ namespace RenraDex.LightSync
 							if (flag57)
 							{
 								this.sync_cmd_send(RenraDex.Keyboard.M75F.NavigationViewModel.Instance.fastConnList[num25], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
+							}
+						}
+#endif
+#if MOON65
+						for (int num25 = 0; num25 < RenraDex.Keyboard.MOON65.NavigationViewModel.Instance.fastConnList.Count; num25++)
+						{
+							bool flag57 = RenraDex.Keyboard.MOON65.NavigationViewModel.Instance.fastConnList[num25].hidDev != null;
+							if (flag57)
+							{
+								this.sync_cmd_send(RenraDex.Keyboard.MOON65.NavigationViewModel.Instance.fastConnList[num25], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
 							}
 						}
 #endif
