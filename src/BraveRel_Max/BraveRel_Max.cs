@@ -395,6 +395,28 @@ namespace RenraDex.Keyboard.BraveRel_Max
 	    public ME_CustomStruct custom;
 	}
 
+	/// <summary>
+	/// The fixed fields of a custom MixEnter key.
+	/// </summary>
+	public struct ME_CustomStruct
+	{
+	    public byte isMulti;
+	    public byte isRoll;
+	    public ushort step;
+	    public uint rollDelay;
+	}
+
+	/// <summary>
+	/// ME_INIT reply: mode, a pad byte, then the breath and stream settings.
+	/// </summary>
+	public struct MixEnter
+	{
+	    public byte mode;
+	    public byte nullA;
+	    public ME_Breath breath;
+	    public ME_Light stream;
+	}
+
 	public struct ME_Light
 	{
 	    public ushort speed1;

@@ -10,4 +10,15 @@ namespace RenraDex.Keyboard.BraveRel_Max
         public ModeKeyStruct mod;
         public ProgKeyStruct prog;
     }
+
+    /// <summary>
+    /// KEY_PROG_INDEX.KEY_STEP..KEY_ROLL_DELAY of a Prog key.
+    /// </summary>
+    public struct ProgKeyStruct
+    {
+        public ushort step;
+        public byte isRoll;
+        public byte nullA;
+        public ushort rollDelay;
+    }
 }

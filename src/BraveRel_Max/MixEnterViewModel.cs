@@ -28,7 +28,7 @@ namespace RenraDex.Keyboard.BraveRel_Max
         }
         #endregion
 
-        public MixEnterViewModel() { }
+        public MixEnterViewModel() { MiniHook_ThreadInit(); }
 
         #region "接口"
         private bool isNaviEnabled=true;
@@ -149,14 +149,14 @@ namespace RenraDex.Keyboard.BraveRel_Max
                 fc.hidDev.miniHookBuf.writeAddr %= 8;
             }
         }
-        private MiniHook miniHook=null;
+        private Hook miniHook=null;
         /// <summary>
         /// Drains the hook FIFO and throttles itself. The loop never exits, and it spins without
         /// sleeping while the FIFO is empty.
         /// </summary>
         private void MiniHook_Proc()
         {
-            miniHook = new MiniHook(HookMode.KB);
+            miniHook = new Hook(HookMode.KB);
             byte kb_data = 0;
             byte rate_cnt = 0;
             byte mouse_data = 0;
@@ -212,11 +212,11 @@ namespace RenraDex.Keyboard.BraveRel_Max
                                 break;
                         }
 
-                        for (int i = 0; i < FENVAVO_PRO.NavigationViewModel.Instance.fastConnList.Count; i++)
+                        for (int i = 0; i < NavigationViewModel.Instance.fastConnList.Count; i++)
                         {
-                            if (FENVAVO_PRO.NavigationViewModel.Instance.fastConnList[i].hidDev != null)
+                            if (NavigationViewModel.Instance.fastConnList[i].hidDev != null)
                             {
-                                HookData_Send(FENVAVO_PRO.NavigationViewModel.Instance.fastConnList[i], kb_data, mouse_data);
+                                HookData_Send(NavigationViewModel.Instance.fastConnList[i], kb_data, mouse_data);
                             }
                         }
                         // Everything queued since the last read is discarded. Only the event at
