@@ -15,7 +15,7 @@ namespace RenraDex.Tests
 		static BraveRelTests()
 		{
 			var d = new byte[21];
-			try { new NavigationViewModel().HidRcvProc("", ref d); } catch (TypeLoadException) { }
+			try { new NavigationViewModel().HidRcvProc("", ref d); } catch (TypeLoadException) { } catch (System.IO.FileNotFoundException) { }
 		}
 
 		// A BraveRel on the page, opened ahead by the scan, its rings empty.

@@ -11,11 +11,12 @@ namespace RenraDex.Tests
 	public class BraveRel_MaxTests
 	{
 		// HidRcvProc also names the light-sync list, a class with WPF-typed fields: under Mono the method's first
-		// compile fails to load that class, the next compiles it with only that (fast-connect) branch unreachable.
+		// compile fails to load that class (or, once another test has tried, its WPF assembly), the next compiles it with
+		// only that (fast-connect) branch unreachable.
 		static BraveRel_MaxTests()
 		{
 			var d = new byte[21];
-			try { new NavigationViewModel().HidRcvProc("", ref d); } catch (TypeLoadException) { }
+			try { new NavigationViewModel().HidRcvProc("", ref d); } catch (TypeLoadException) { } catch (System.IO.FileNotFoundException) { }
 		}
 
 		// A BraveRel_Max on the page, opened ahead by the scan, its rings empty.
