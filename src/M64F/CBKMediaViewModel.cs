@@ -274,4 +274,16 @@ namespace RenraDex.Keyboard.M64F
             }
         }
     }
+
+    /// <summary>Index into MediaKey_Checked of each media-key button (index 0x01 functions).</summary>
+    public enum MediaCmd1
+    {
+        None, Stop, Next, Play_Pause, Prev, Volume_Up, Volume_Down, Mute, Rewind
+    }
+
+    /// <summary>Index into MediaKey_Checked of each index 0x02 button, after MediaCmd1's.</summary>
+    public enum MediaCmd2
+    {
+        Exit = 9, End, Back
+    }
 }

@@ -791,10 +791,10 @@ namespace RenraDex.Keyboard.M64F
                         // without being recorded.
                         switch (hook.hookFIFO.data[hook.hookFIFO.readAddr].type)
                         {
-                            case (ushort)HookType.KEY_MOUSE:
+                            case (byte)HookType.KEY_MOUSE:
                                 AddMouseStep(hook.hookFIFO.data[hook.hookFIFO.readAddr].delay, hook.hookFIFO.data[hook.hookFIFO.readAddr].wParam, hook.hookFIFO.data[hook.hookFIFO.readAddr].hwnd, false);
                                 break;
-                            case (ushort)HookType.MOUSE_BUTTON:
+                            case (byte)HookType.MOUSE_BUTTON:
                                 //该类事件不需要进行编码，只为模拟测试目的
                                 break;
                         }
@@ -855,5 +855,24 @@ namespace RenraDex.Keyboard.M64F
         }
 
         #endregion ProgMode Helper Functions
+    }
+
+    /// <summary>
+    /// ProgKey.type of a step (0 key, 1 mouse: ModeKeyStruct.type) and the hook FIFO's entry types
+    /// (0 a key message, Hook.TYPE.KB_TYPE).
+    /// </summary>
+    public enum HookType
+    {
+        CLICK_KEYBOARD = KEY_TYPE.KEY,
+        CLICK_MOUSE = KEY_TYPE.MOUSE,
+        KEY_MOUSE = Hook.TYPE.KB_TYPE,
+        MOUSE_BUTTON = 1,
+    }
+
+    /// <summary>ProgKey.status of a step, and the state of a click on the page.</summary>
+    public enum Status
+    {
+        RELEASE = 0,
+        PRESS = 1,
     }
 }

@@ -1,6 +1,4 @@
 using RenraDex.Helpers;
-using RenraDex.IView;
-using RenraDex.ViewModel;
 using System;
 using System.Collections.ObjectModel;
 using System.Threading;
@@ -485,7 +483,7 @@ namespace RenraDex.Keyboard.M64F
                     // one draining the other first.
                     if (hook.hookFIFO.readAddr != hook.hookFIFO.writeAddr)
                     {
-                        if (hook.hookFIFO.data[hook.hookFIFO.readAddr].type == HookReadType.Keyboard)
+                        if (hook.hookFIFO.data[hook.hookFIFO.readAddr].type == (byte)Hook.TYPE.KB_TYPE)
                         {
                             // The recorded delay is passed as the event type and the hwnd field as
                             // the key code. Hook_HookEvent reads only the key code, message and

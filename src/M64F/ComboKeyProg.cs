@@ -3,6 +3,7 @@ namespace RenraDex.Keyboard.M64F
     [System.Serializable]
     public class ComboKeyProg
     {
+        public const string M1_Path = @"\KeyCbkM1.bin";
         public uint uid;
         public ushort allStep;
         public byte nullA;

@@ -7,6 +7,7 @@ namespace RenraDex.Keyboard.M64F
     [System.Serializable]
     public class EqGainData
     {
+        public const string M1_Path = @"\EqGain.bin";
         public uint uid;
         public sbyte[] main_gain;
         public sbyte[,] gain;

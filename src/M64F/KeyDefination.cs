@@ -30,23 +30,7 @@ namespace RenraDex.Keyboard.M64F
     {
          BAT_LEVEL = 0x02,
     }
-    public enum conn_mode_t
-    {
-        USB_MODE = 0x0f,
 
-        BLE_MODE1 = 0x00,
-        BLE_MODE2 = 0x01,
-    };
-
-    public enum power_mode_t
-    {
-        POWER_INVALID = 0xf0,
-
-        HIGH_POWER_MODE = 0x00,
-        LOW_POWER_MODE = 0x10,
-
-        POWER_MODE_BIT = 0x10,
-    };
     /// <summary>
     /// Each value is a single distinct bit: 0x02, 0x04, 0x08, 0x10.
     /// </summary>
@@ -95,59 +79,6 @@ namespace RenraDex.Keyboard.M64F
 
         INIT_END = 0xfe,
         DRIVER_SLAVE_TEST = 0xee,
-    }
-    public enum MASTER_CMD
-    {
-        KEY_M1_CRC = 0xc1,
-        KEY_M2_CRC = 0xc2,
-        CBK_CRC = 0xc3,
-        ME_CRC = 0xc5,
-
-        DRIVER_INIT = 0x00,
-        SLAVE_INIT = 0x01,
-        DEV = 0x02,
-        KEY_LAYER = 0x0c,
-        KEY = 0x03,
-        KEY_SEQ = 0x04,
-        CBK = 0x0d,
-        CBK_SEQ = 0x0e,
-
-        MB = 0x05,
-        MB_EQ = 0x06,
-        MA = 0x07,
-        MT = 0x08,
-        ME = 0x09,
-        ME_SEQ = 0x0a,
-        MC = 0x0b,
-
-        G24_SET = 0x0f,
-        ASSOCIATE_CMD= 0xab,
-        BAT = 0xb1,
-
-        HOOK_OP = 0xe1,
-        HOOK_ED = 0xe2,
-        DRIVER_OP = 0xf1,
-        DRIVER_ED = 0xf2,
-        FN_OP = 0xf3,
-        FN_ED = 0xf4,
-
-        PLAY_NEXT = 0xf5,
-        PLAY_PREVIOUS = 0xf6,
-        PLAY_PAUSE = 0xf7,
-
-        SAVE_END = 0xfe,
-        FACTORY_RESET = 0xcc,
-        IAP_MODE = 0xdd,
-        LAG_TEST = 0xde,
-    }
-    public enum PROG_CMD
-    {
-        PROG_SINGE_SET = 0x01,
-        PROG_SINGE_RESET = 0x02,
-        PROG_ALL_SET = 0x03,
-        PROG_ALL_RESET = 0x04,
-        PROG_ALL_DATA_START = 0x05,
-        PROG_ALL_DATA_GET = 0x06,
     }
     public enum LIGHT_INIT_CMD
     {
@@ -211,11 +142,6 @@ namespace RenraDex.Keyboard.M64F
         CANCEL,
         CLOSE = 0x1F,
     }
-    public struct MediaKeyStruct
-    {
-        public byte index;
-        public byte data;
-    }
     public enum KEY_MODE
     {
         MOD = 0x00,
@@ -262,18 +188,6 @@ namespace RenraDex.Keyboard.M64F
         MEIDA_DATA = 0x0A,
         MEIDA_UP_CLEAR = 0x0B,
         MEIDA_NULL = 0x0C,
-    };
-    public struct ModeKeyStruct
-    {
-        public byte type;
-        public byte keyRow;
-        public byte keyCol;
-        public byte mouseButton;
-        public ushort mouseX;
-        public ushort mouseY;
-        public byte mouseWheel;
-        public byte mode;
-        public ushort interval;
     };
     public struct KeyStruct
     {
@@ -368,14 +282,6 @@ namespace RenraDex.Keyboard.M64F
         FC_LIGHT_SYNC_ACTIVE = 0x11,
         FC_ROM_VERSION = 0x12,
     }
-    /// <summary>
-    /// This model uses 0x12 where LT67 uses 0x0C, so the offset cannot be shared between the two
-    /// namespaces.
-    /// </summary>
-    public enum ME_OFFSET
-    {
-        INIT_STRUCT_OFFSET = 0x12,
-    }
     public enum DEV_INFO_CMD_INDEX
     {
         DI_SERIAL_NUM = 0x02,
@@ -426,30 +332,6 @@ namespace RenraDex.Keyboard.M64F
 
         public byte multiPlexConfig2;
         public byte multiPlexConfig3;
-    }
-    public enum SEQ_INDEX
-    {
-        PACK_HEAD = 0x00,
-        MASTER = 0x01,
-
-        SEQ_CMD = 0x02,
-        ALL_PACK_CNT = 0x03,
-        CUR_PACK_NUM = 0x05,
-        LAST_PACK_STEP = 0x07,
-
-
-        KEY_COL = 0x08,
-        KEY_ROW = 0x09,
-        ALL_STEP = 0x0A,
-        STEP_INTERVAL = 0x0C,
-        STEP_TYPE = 0x10,
-        STEP_COL = 0x11,
-        STEP_ROW = 0x12,
-        STEP_MOUSE = 0x11,
-        STEP_STATUS = 0x13,
-
-
-
     }
     public enum CBK_CMD
     {
@@ -565,6 +447,8 @@ namespace RenraDex.Keyboard.M64F
         SAVE,
         RECORD,
         COMPLETE,
+        ATK_ADD,
+        ATK_ADD_COMPLETE,
 
         APPLY_DELAY = 0x16,
         CANCEL_DELAY = 0x17,
@@ -575,6 +459,7 @@ namespace RenraDex.Keyboard.M64F
         PROG,
         MEDIA,
         SELECTOR_RETURN,
+        ERROR,
         CLOSE = 0x1F,
     }
 }

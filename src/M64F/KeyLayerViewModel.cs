@@ -1,4 +1,3 @@
-using RenraDex.Hardware;
 using RenraDex.Helpers;
 using System;
 using System.Windows;
@@ -299,7 +298,7 @@ namespace RenraDex.Keyboard.M64F
                 {
                     if (hook.hookFIFO.readAddr != hook.hookFIFO.writeAddr)
                     {
-                        if (hook.hookFIFO.data[hook.hookFIFO.readAddr].type == (Int32)ProgFIFO_type_t.KB)
+                        if (hook.hookFIFO.data[hook.hookFIFO.readAddr].type == (Int32)Hook.TYPE.KB_TYPE)
                         {
                             // The hook FIFO stores lParam in the hwnd field, which is passed on as
                             // the key code.
@@ -320,7 +319,7 @@ namespace RenraDex.Keyboard.M64F
                     
                     if (hook.clickKeyboardFIFO.readAddr != hook.clickKeyboardFIFO.writeAddr)
                     {
-                        if (hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.readAddr].type == (Int32)ClickKeyboardFIFO_type_t.HID)
+                        if (hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.readAddr].type == (Int32)Hook.ClickType.KEYBOARD)
                         {
                             ClickKeyboardHookProcKeyboard(hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.readAddr].state, hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.readAddr].row, hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.readAddr].col);
                         }

@@ -163,6 +163,9 @@ namespace RenraDex.Keyboard.M64F
     [Serializable()]
     public class FullKeyProg
     {
+        // The key memories' cache files under the device's folder (NavigationViewModel.mem_path).
+        public const string M1_Path = @"\KeyM1.bin";
+        public const string M2_Path = @"\KeyM2.bin";
         public UInt32 uid;
         public UInt32 allStep;
         public Key[,] key;
@@ -237,5 +240,35 @@ namespace RenraDex.Keyboard.M64F
 
     }
 
+    /// <summary>
+    /// MediaKey.index: which HID report a media key goes out on. SYSTEM_CONTROL is 1, the index a
+    /// new MediaKey starts with; data 0 is no function.
+    /// </summary>
+    public enum MV_t
+    {
+        SYSTEM_CONTROL = 0x01,
+        CONSUMER_CONTROL = 0x02,
+    }
 
+    /// <summary>MediaKey.data under SYSTEM_CONTROL, in the media page's button order.</summary>
+    public enum SYSTEM_CTR_t
+    {
+        VOLUME_UP = 0x01,
+        VOLUME_DOWN,
+        VOLUME_MUTE,
+        BRIGHT_UP,
+        BRIGHT_DOWN,
+        CONNECT,
+        SLEEP,
+        POWER,
+        WAKE,
+    }
+
+    /// <summary>MediaKey.data under CONSUMER_CONTROL, in the media page's button order.</summary>
+    public enum CSM_CTR_t
+    {
+        SHUT = 0x01,
+        PLAY_PAUSE,
+        STOP,
+    }
 }

@@ -94,6 +94,7 @@ namespace RenraDex.Keyboard.M64F
     /// </summary>
     public struct MB_Associate
     {
+        public const string M1_Path = @"\AssociateM1.bin";
         public byte mode;
         private byte nullA;
         private byte nullB;

@@ -94,7 +94,7 @@ namespace RenraDex.Keyboard.M64F
         /// <param name="parameter"></param>
         public override void LoadedCmd_Execute(object parameter)
         {
-            PageCmd.Execute(MB_PageIndex.Index);
+            PageCmd.Execute(MB_HelixPageCmd.OPEN.ToString());
         }
 
         #region 页面命令

@@ -90,7 +90,7 @@ namespace RenraDex.Keyboard.M64F {
         /// <param name="parameter"></param>
         public override void LoadedCmd_Execute(object parameter) {
             //第一次进来打开
-            PageCmd.Execute(NavigationCommand.MainPageCmdName.OPEN);
+            PageCmd.Execute(MB_RainPageCmd.OPEN.ToString());
         }
 
         /// <summary>

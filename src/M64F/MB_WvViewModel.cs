@@ -38,15 +38,15 @@ namespace RenraDex.Keyboard.M64F
         {
             get
             {
-                return RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.mixButtom.wv.speed1;
+                return NavigationViewModel.Instance.mixButtom.wv.speed1;
             }
             set
             {
                 // Only a real change bumps newTaskID, so setting the same speed again does not
                 // count as a new task.
-                if (RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.mixButtom.wv.speed1 != value)
+                if (NavigationViewModel.Instance.mixButtom.wv.speed1 != value)
                 {
-                    RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.mixButtom.wv.speed1 = (ushort)value;
+                    NavigationViewModel.Instance.mixButtom.wv.speed1 = (ushort)value;
                     this.newTaskID++;
                 }
             }
@@ -59,18 +59,18 @@ namespace RenraDex.Keyboard.M64F
         {
             get
             {
-                return new SolidColorBrush(System.Windows.Media.Color.FromRgb(RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.mixButtom.wv.r, RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.mixButtom.wv.g, RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.mixButtom.wv.b));
+                return new SolidColorBrush(System.Windows.Media.Color.FromRgb(NavigationViewModel.Instance.mixButtom.wv.r, NavigationViewModel.Instance.mixButtom.wv.g, NavigationViewModel.Instance.mixButtom.wv.b));
             }
             set
             {
                 // The colour is ignored while the page is disabled, and it is also ignored when r,
                 // g and b all equal the stored values. The alpha channel of the brush is never
                 // compared or stored.
-                if (this.IsEnabled && (RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.mixButtom.wv.r != value.Color.R || RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.mixButtom.wv.g != value.Color.G || RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.mixButtom.wv.b != value.Color.B))
+                if (this.IsEnabled && (NavigationViewModel.Instance.mixButtom.wv.r != value.Color.R || NavigationViewModel.Instance.mixButtom.wv.g != value.Color.G || NavigationViewModel.Instance.mixButtom.wv.b != value.Color.B))
                 {
-                    RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.mixButtom.wv.r = value.Color.R;
-                    RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.mixButtom.wv.g = value.Color.G;
-                    RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.mixButtom.wv.b = value.Color.B;
+                    NavigationViewModel.Instance.mixButtom.wv.r = value.Color.R;
+                    NavigationViewModel.Instance.mixButtom.wv.g = value.Color.G;
+                    NavigationViewModel.Instance.mixButtom.wv.b = value.Color.B;
                     this.newTaskID++;
                 }
             }
@@ -79,13 +79,13 @@ namespace RenraDex.Keyboard.M64F
         {
             get
             {
-                return RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.mixButtom.wv.isCustomRGB;
+                return NavigationViewModel.Instance.mixButtom.wv.isCustomRGB;
             }
             // Unlike speed and colour, this setter bumps newTaskID even when the value is
             // unchanged.
             set
             {
-                RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.mixButtom.wv.isCustomRGB = value;
+                NavigationViewModel.Instance.mixButtom.wv.isCustomRGB = value;
                 this.newTaskID++;
             }
         }
@@ -117,7 +117,7 @@ namespace RenraDex.Keyboard.M64F
                 this.mre.Set();
                 // The mode number is set before newTaskID is bumped, so the next packet follows
                 // the new mode.
-                RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.MB_Mode = 16;
+                NavigationViewModel.Instance.MB_Mode = 16;
                 this.newTaskID++;
                 this.IsEnabled = true;
                 break;
@@ -134,25 +134,25 @@ namespace RenraDex.Keyboard.M64F
         /// </summary>
         public override void PageThread_Proc()
         {
-            if (RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.conn_index != -1)
+            if (NavigationViewModel.Instance.conn_index != -1)
             {
-                RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.fastConnList[RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.fastConnList[RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 8;
-                RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.fastConnList[RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.fastConnList[RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 5;
-                RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.fastConnList[RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.fastConnList[RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = 16;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 8;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 5;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = 16;
                 // Speed goes out little-endian in bytes 4 and 5, so 300 (0x012C) becomes 0x2C then
                 // 0x01. Bytes 3, 6 and 7 are not written here.
-                RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.fastConnList[RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.fastConnList[RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 4] = (byte)this.WvSpeed;
-                RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.fastConnList[RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.fastConnList[RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 5] = (byte)(this.WvSpeed >> 8);
-                RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.fastConnList[RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.fastConnList[RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 8] = this.IsCustomRGB;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 4] = (byte)this.WvSpeed;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 5] = (byte)(this.WvSpeed >> 8);
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 8] = this.IsCustomRGB;
                 // Each read of WvColor builds a new brush from the shared fields, so a change made
                 // between these three reads could mix two colours.
-                RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.fastConnList[RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.fastConnList[RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 9] = this.WvColor.Color.R;
-                RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.fastConnList[RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.fastConnList[RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 10] = this.WvColor.Color.G;
-                RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.fastConnList[RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.fastConnList[RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 11] = this.WvColor.Color.B;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 9] = this.WvColor.Color.R;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 10] = this.WvColor.Color.G;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 11] = this.WvColor.Color.B;
                 // Advancing the write index makes the slot visible. It wraps at 512, so slot 511
                 // is followed by slot 0, and the slot must be fully filled before this point.
-                RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.fastConnList[RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr++;
-                RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.fastConnList[RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr %= 512;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr++;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr %= 512;
             }
         }
     }

@@ -32,13 +32,13 @@ namespace RenraDex.Keyboard.M64F
         {
             get
             {
-                return RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.mixCircle.apmGradient.speed1;
+                return NavigationViewModel.Instance.mixCircle.apmGradient.speed1;
             }
             set
             {
-                if (RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.mixCircle.apmGradient.speed1 != value)
+                if (NavigationViewModel.Instance.mixCircle.apmGradient.speed1 != value)
                 {
-                    RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.mixCircle.apmGradient.speed1 = (ushort)value;
+                    NavigationViewModel.Instance.mixCircle.apmGradient.speed1 = (ushort)value;
                     this.newTaskID++;
                 }
             }
@@ -66,7 +66,7 @@ namespace RenraDex.Keyboard.M64F
                 this.mre.Set();
                 // Setting MC_Mode to 1 selects this effect before newTaskID is bumped, so the next
                 // packet follows it.
-                RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.MC_Mode = 1;
+                NavigationViewModel.Instance.MC_Mode = 1;
                 this.newTaskID++;
                 this.IsEnabled = true;
                 break;
@@ -83,19 +83,19 @@ namespace RenraDex.Keyboard.M64F
         /// </summary>
         public override void PageThread_Proc()
         {
-            if (RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.conn_index != -1)
+            if (NavigationViewModel.Instance.conn_index != -1)
             {
-                RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.fastConnList[RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.fastConnList[RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 8;
-                RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.fastConnList[RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.fastConnList[RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 11;
-                RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.fastConnList[RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.fastConnList[RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 3] = 1;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 8;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 11;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 3] = 1;
                 // Little-endian speed: a speed of 513 (0x0201) writes 0x01 to byte 4 and 0x02 to
                 // byte 5.
-                RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.fastConnList[RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.fastConnList[RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 4] = (byte)this.StreamSpeed;
-                RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.fastConnList[RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.fastConnList[RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 5] = (byte)(this.StreamSpeed >> 8);
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 4] = (byte)this.StreamSpeed;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 5] = (byte)(this.StreamSpeed >> 8);
                 // The write index wraps at 512. The bytes must be written before it advances, so
                 // the slot is complete when it becomes visible.
-                RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.fastConnList[RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr++;
-                RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.fastConnList[RenraDex.ViewModels.Mouse.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr %= 512;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr++;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr %= 512;
             }
         }
     }

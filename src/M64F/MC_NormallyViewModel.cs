@@ -22,6 +22,18 @@ namespace RenraDex.Keyboard.M64F
     {
         private static MC_NormallyViewModel instance;
 
+        private static System.Speech.Synthesis.SpeechSynthesizer speaker;
+
+        /// <summary>The spoken cue on a colour change, read out without waiting for it.</summary>
+        private void Speak(string text)
+        {
+            if (speaker == null)
+            {
+                speaker = new System.Speech.Synthesis.SpeechSynthesizer();
+            }
+            speaker.SpeakAsync(text);
+        }
+
         public static MC_NormallyViewModel Instance
         {
             get

@@ -30,7 +30,7 @@ namespace RenraDex.Keyboard.M64F
                 case ME_NormalPageCMD.SAVE:
                     // The area settings are saved before the selection is cleared, so the save
                     // still sees the selected key.
-                    MixEnterViewModel.Instance.ME_Save(ME_MODE.AREA);
+                    MixEnterViewModel.Instance.ME_Save(RenraDex.UserControl.MixEnterButton.ME_MODE.AREA);
 
                     if (MixEnterViewModel.Instance.curKey != null)
                     {//删除选择框

@@ -38,7 +38,7 @@ namespace RenraDex.Keyboard.M64F
                 case ME_SinglePageCMD.SAVE:
                     // Saves first, then deselects and reloads, so the key's display is rebuilt
                     // from the saved entry.
-                    MixEnterViewModel.Instance.ME_Save(ME_MODE.SINGLE);
+                    MixEnterViewModel.Instance.ME_Save(RenraDex.UserControl.MixEnterButton.ME_MODE.SINGLE);
                     if (MixEnterViewModel.Instance.curKey != null)
                     {
                         MixEnterViewModel.Instance.curKey.IsSelected = false;

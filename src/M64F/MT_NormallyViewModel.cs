@@ -4,10 +4,6 @@ using RenraDex.Helpers;
 
 namespace RenraDex.Keyboard.M64F
 {
-    public enum MT_NormallyPageCMD
-    {
-        OPEN, CLOSE, SAVE, CANCEL
-    }
     public class MT_NormallyViewModel : ViewModelBase
     {
         #region Window 相关

@@ -1,6 +1,5 @@
 using System;
 using System.Runtime;
-using RenraDex.Hardware;
 using RenraDex.Helpers;
 
 namespace RenraDex.Keyboard.M64F

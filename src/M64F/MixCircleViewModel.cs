@@ -1,8 +1,5 @@
 using RenraDex.Common;
-using RenraDex.CalvaTecRightView;
-using RenraDex.CalvaTecRightView.left;
 using RenraDex.Helpers;
-using RenraDex.readini;
 using System;
 using System.Windows;
 using System.Windows.Input;
@@ -222,5 +219,11 @@ namespace RenraDex.Keyboard.M64F
         }
         #endregion
 
+    }
+
+    /// <summary>The page command the circle page sends to the effect page it leaves.</summary>
+    public static class PageCmd_Str
+    {
+        public const string CLOSE = "CLOSE";
     }
 }

@@ -72,6 +72,7 @@ namespace RenraDex.Keyboard.M64F
     [System.Serializable]
     public class MixEnter
     {
+        public const string M1_Path = @"\MeM1.bin";
         public uint uid;
 		public uint allStep;
 		public byte entireMode;

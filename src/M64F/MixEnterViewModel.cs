@@ -732,7 +732,7 @@ namespace RenraDex.Keyboard.M64F
                 // The key's custom sequence is replaced with a new ME_Custom, so any recorded
                 // steps are dropped. The roll delay is then set to 200, and the step total sent
                 // below is computed without them.
-                NavigationViewModel.Instance.mixEnter.key[curX, curY].custom = new RenraDex.EquipmentInformation.ME_Custom();
+                NavigationViewModel.Instance.mixEnter.key[curX, curY].custom = new ME_Custom();
                 NavigationViewModel.Instance.mixEnter.key[curX, curY].custom.rollDelay = 200;
             }
             allStep = GetAllStep();
@@ -860,7 +860,7 @@ namespace RenraDex.Keyboard.M64F
         /// <summary>
         /// 初始化编程标志
         /// </summary>
-        public void ProgFlagInit(RenraDex.EquipmentInformation.ME_Custom mecKey)
+        public void ProgFlagInit(ME_Custom mecKey)
         {
             // Only the first step entries of col and row are used. Each pair marks one cap, and
             // empty grid slots are skipped.

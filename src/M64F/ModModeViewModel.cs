@@ -369,7 +369,7 @@ namespace RenraDex.Keyboard.M64F
                 {
                     if (hook.hookFIFO.readAddr != hook.hookFIFO.writeAddr)
                     {
-                        if (hook.hookFIFO.data[hook.hookFIFO.readAddr].type == (byte)HookData.HOOK_KEYBOARD)
+                        if (hook.hookFIFO.data[hook.hookFIFO.readAddr].type == (byte)Hook.TYPE.KB_TYPE)
                         {
                             ModResolve(hook.hookFIFO.data[hook.hookFIFO.readAddr].wParam, (int)hook.hookFIFO.data[hook.hookFIFO.readAddr].hwnd);
                         }
@@ -384,7 +384,7 @@ namespace RenraDex.Keyboard.M64F
                     }
                     if (hook.clickKeyboardFIFO.readAddr != hook.clickKeyboardFIFO.writeAddr)
                     {
-                        if (hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.readAddr].type == (byte)HookData.HOOK_KEYBOARD)
+                        if (hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.readAddr].type == (byte)Hook.ClickType.KEYBOARD)
                         {
                             ClickKeyResolve(hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.readAddr].state, hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.readAddr].row, hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.readAddr].col);
                         }
@@ -428,12 +428,12 @@ namespace RenraDex.Keyboard.M64F
             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0x10] = _mod_key.mode;           //mode
             // Bytes 0x0A and 0x0B mean key row and column for an ordinary key, but mouse button
             // and low X byte for a mouse mapping.
-            if (_mod_key.type == (byte)KeyType.ORDINARY_KEY)
+            if (_mod_key.type == (byte)KEY_TYPE.KEY)
             {
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0x0A] = _mod_key.keyRow;  //keyRow
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0x0B] = _mod_key.keyCol;  //keyCol
             }
-            else if (_mod_key.type == (byte)KeyType.MOUSE)
+            else if (_mod_key.type == (byte)KEY_TYPE.MOUSE)
             {
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0x0A] = _mod_key.mouseButton; //mouseButton
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0x0B] = (byte)_mod_key.mouseX;  //mouseX_L
@@ -476,7 +476,7 @@ namespace RenraDex.Keyboard.M64F
                     // Press mode is chosen only when the target is a keyboard key one row below
                     // the physical key in the same column. Every other non-repeating mapping,
                     // including any mouse action, uses simulate mode.
-                    if (modKey.keyCol == FullKeyProgViewModel.Instance.curPhyCol && modKey.keyRow == FullKeyProgViewModel.Instance.curPhyRow + 1 && modKey.type != (byte)KeyType.MOUSE)
+                    if (modKey.keyCol == FullKeyProgViewModel.Instance.curPhyCol && modKey.keyRow == FullKeyProgViewModel.Instance.curPhyRow + 1 && modKey.type != (byte)KEY_TYPE.MOUSE)
                         modKey.mode = (byte)KeyMode.KEY_PRESS_MODE;
                     else
                         modKey.mode = (byte)KeyMode.KEY_SIMULATE_MODE;
@@ -484,7 +484,7 @@ namespace RenraDex.Keyboard.M64F
 
                 // The key's own mode is set to normal, and the repeat, press or simulate choice is
                 // carried inside mod.
-                NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].mode = (byte)KeyMode.KEY_NORMOL_MODE;
+                NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].mode = (byte)KEY_MODE.MOD;
                 NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].mod = modKey;
                 SendModData(modKey, FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol, PROG_CMD.PROG_SINGE_SET);
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr++;
@@ -495,5 +495,16 @@ namespace RenraDex.Keyboard.M64F
                 FullKeyProgViewModel.Instance.ReloadKey(FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol);
             }
         }
+    }
+
+    /// <summary>
+    /// ModKey.mode: 0 the key keeps its own position, 1 it plays the mapped key or mouse action,
+    /// 2 it repeats every interval ms while held.
+    /// </summary>
+    public enum KeyMode
+    {
+        KEY_PRESS_MODE = 0,
+        KEY_SIMULATE_MODE = 1,
+        KEY_REPEAT_MODE = 2,
     }
 }

@@ -829,21 +829,21 @@ namespace RenraDex.Keyboard.M64F
 
             switch(cmd)
             {
-                case "RenraDex.Keyboard.M64F.Page.NaviKeyProg;component/NavigationPage.xaml":
+                case "Page/NaviKeyProg/NavigationPage.xaml":
                     return NaviPageCMD.KEY_PROG;
-                case "RenraDex.Keyboard.M64F.Page.NaviCBKProg;component/CBKPage.xaml":
+                case "Page/NaviCBKProg/CBKPage.xaml":
                     return NaviPageCMD.COMBO_KEY_PROG;
-                case "RenraDex.Keyboard.M64F.Page.NaviMB;component/MBPage.xaml":
+                case "Page/NaviMB/MBPage.xaml":
                     return NaviPageCMD.MIX_BUTTOM;
-                case "RenraDex.Keyboard.M64F.Page.NaviMC;component/MCPage.xaml":
+                case "Page/NaviMC/MCPage.xaml":
                     return NaviPageCMD.MIX_CIRCLE;
-                case "RenraDex.Keyboard.M64F.Page.NaviME;component/MEPage.xaml":
+                case "Page/NaviME/MEPage.xaml":
                     return NaviPageCMD.MIX_ENTER;
-                case "RenraDex.Keyboard.M64F.Page.NaviMT;component/MTPage.xaml":
+                case "Page/NaviMT/MTPage.xaml":
                     return NaviPageCMD.MIX_TOP;
-                case "RenraDex.Keyboard.M64F.Page.NaviSetting;component/SettingPage.xaml":
+                case "Page/NaviSetting/SettingPage.xaml":
                     return NaviPageCMD.SETTING;
-                case "RenraDex.Keyboard.M64F.Page.NaviAbout;component/AboutPage.xaml":
+                case "Page/NaviAbout/AboutPage.xaml":
                     return NaviPageCMD.ABOUT;
             }
 
@@ -891,27 +891,27 @@ namespace RenraDex.Keyboard.M64F
                     break;
                 case NaviPageCMD.KEY_PROG:
                     FullKeyProgViewModel.Instance.CurPage = null;
-                    CurPage = new Uri("RenraDex.Keyboard.M64F.Page.NaviKeyProg;component/NavigationPage.xaml", UriKind.Relative);
+                    CurPage = new Uri("Page/NaviKeyProg/NavigationPage.xaml", UriKind.Relative);
                     break;
                 case NaviPageCMD.COMBO_KEY_PROG:
                     FullKeyProgViewModel.Instance.CurPage = null;
-                    CurPage = new Uri("RenraDex.Keyboard.M64F.Page.NaviCBKProg;component/CBKPage.xaml", UriKind.Relative);
+                    CurPage = new Uri("Page/NaviCBKProg/CBKPage.xaml", UriKind.Relative);
                     break;               
                 case NaviPageCMD.MIX_BUTTOM:
                     fastConnList[conn_index].light_sync_state = 0;
                     MixButtomViewModel.Instance.CurPage = null;
-                    CurPage = new Uri("RenraDex.Keyboard.M64F.Page.NaviMB;component/MBPage.xaml", UriKind.Relative);
+                    CurPage = new Uri("Page/NaviMB/MBPage.xaml", UriKind.Relative);
                     break;
                 case NaviPageCMD.MIX_TOP:
-                    CurPage = new Uri("RenraDex.Keyboard.M64F.Page.NaviMT;component/MTPage.xaml", UriKind.Relative);
+                    CurPage = new Uri("Page/NaviMT/MTPage.xaml", UriKind.Relative);
                     break;
                 case NaviPageCMD.MIX_ENTER:
                     MixEnterViewModel.Instance.CurPage = null;
-                    CurPage = new Uri("RenraDex.Keyboard.M64F.Page.NaviME;component/MEPage.xaml", UriKind.Relative);
+                    CurPage = new Uri("Page/NaviME/MEPage.xaml", UriKind.Relative);
                     break;
                 case NaviPageCMD.MIX_CIRCLE:
                     MixCircleViewModel.Instance.CurPage = null;
-                    CurPage = new Uri("RenraDex.Keyboard.M64F.Page.NaviMC;component/MCPage.xaml", UriKind.Relative);
+                    CurPage = new Uri("Page/NaviMC/MCPage.xaml", UriKind.Relative);
                     break;
                 case NaviPageCMD.CLOSE:
                     {
@@ -924,7 +924,7 @@ namespace RenraDex.Keyboard.M64F
                         {
                             switch (CurPage.ToString())
                             {
-                                case "RenraDex.Keyboard.M64F.Page.NaviMB;component/MBPage.xaml":
+                                case "Page/NaviMB/MBPage.xaml":
                                     if (MixButtomViewModel.Instance.CurPage != null)
                                     {
                                         MixButtomViewModel.Instance.PageCmd.Execute("LS");
@@ -935,7 +935,7 @@ namespace RenraDex.Keyboard.M64F
                                         MainWindowViewModel.Instance.IsPageShow = true;
                                     }
                                     break;
-                                case "RenraDex.Keyboard.M64F.Page.NaviMC;component/MCPage.xaml":
+                                case "Page/NaviMC/MCPage.xaml":
                                     if (MixCircleViewModel.Instance.CurPage != null)
                                     {
                                         MixCircleViewModel.Instance.PageCmd.Execute("LS");
@@ -955,10 +955,10 @@ namespace RenraDex.Keyboard.M64F
                     }
                     break;
                 case NaviPageCMD.SETTING:
-                    CurPage = new Uri("RenraDex.Keyboard.M64F.Page.NaviSetting;component/SettingPage.xaml", UriKind.Relative);
+                    CurPage = new Uri("Page/NaviSetting/SettingPage.xaml", UriKind.Relative);
                     break;
                 case NaviPageCMD.ABOUT:
-                    CurPage = new Uri("RenraDex.Keyboard.M64F.Page.NaviAbout;component/AboutPage.xaml", UriKind.Relative);
+                    CurPage = new Uri("Page/NaviAbout/AboutPage.xaml", UriKind.Relative);
                     break;
                 case NaviPageCMD.FACTORY_RESET:
                     FactoryReset();
