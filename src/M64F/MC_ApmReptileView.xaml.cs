@@ -13,6 +13,9 @@ namespace RenraDex.Keyboard.M64F
         public MC_ApmReptileView()
         {
             InitializeComponent();
+            DataContext = MC_ApmReptileViewModel.Instance;
+            Loaded += (s, e) => MC_ApmReptileViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MC_ApmReptileViewModel.Instance.UnloadedCmd.Execute(null);
 
             // Two-way, so a colour picked in the panel reaches CurrentBrush at once, and a brush
             // set in the view model shows in the panel.

@@ -12,6 +12,9 @@ namespace RenraDex.Keyboard.M64F
         public MC_ApmStreamView()
         {
             InitializeComponent();
+            DataContext = MC_ApmStreamViewModel.Instance;
+            Loaded += (s, e) => MC_ApmStreamViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MC_ApmStreamViewModel.Instance.UnloadedCmd.Execute(null);
         }
         /// <summary>
         /// Called whenever the ApmStreamMC storyboard completes; each completion executes the

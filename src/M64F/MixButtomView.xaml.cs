@@ -21,6 +21,9 @@ namespace RenraDex.Keyboard.M64F
             // Must come first: the named controls below are set while the XAML loads, so binding
             // before this call would dereference null fields.
             InitializeComponent();
+            DataContext = MixButtomViewModel.Instance;
+            Loaded += (s, e) => MixButtomViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MixButtomViewModel.Instance.UnloadedCmd.Execute(null);
 
             // Two-way, so a brightness changed in the view model moves the slider, and each slider
             // step is written to CurBright as it happens. Source holds the Instance object present
