@@ -250,7 +250,7 @@ namespace RenraDex.Keyboard.MC65 {
                 }
 
                 NavigationViewModel.Instance.layer_key[FullKeyProgViewModel.Instance.cur_layer_key_index] = temp;
-                FullKeyProgViewModel.Instance.OnPropertyChanged(nameof(FullKeyProgViewModel.Instance.LayerSelectedIndex));
+                FullKeyProgViewModel.Instance.OnPropertyChanged(nameof(FullKeyProgViewModel.Instance.LayerKeyText));
 
                 //发送数据
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 0x08;
