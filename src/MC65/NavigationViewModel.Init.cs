@@ -19,16 +19,7 @@ namespace RenraDex.Keyboard.MC65
             byte[] fData = data.Skip(1).ToArray();
             if (fData[(int)INIT_INDEX.PACK_HEAD] == (byte)HEAD_CMD.FAST_CONN)
             {
-                int index_conn = fastConnList.FindIndex(fc => fc.dev_path == dev_path);
-                if (index_conn != -1)
-                {
-                    FastConnState(fastConnList[index_conn], fData);
-                    if (!SyncDeviceViewModel.Instance.SyncList.Any(s => s.dev_path == dev_path))
-                    {
-                        SyncDeviceViewModel.Instance.SyncList_Add(fastConnList[index_conn]);
-                    }
-                    fastConnList[index_conn].hidDev.ConnMode = UsbDevice.Mode.FAST_CONN;
-                }
+                FastConnReply(dev_path, fData);
                 return;
             }
             if (conn_index < 0 || conn_index >= fastConnList.Count || fData[(int)INIT_INDEX.MASTER] != (byte)MASTER_CMD.DRIVER_INIT)
@@ -41,6 +32,20 @@ namespace RenraDex.Keyboard.MC65
                 return;
             }
             DEVICE_INIT_CMD(next);
+        }
+
+        private void FastConnReply(string dev_path, byte[] fData)
+        {
+            int index_conn = fastConnList.FindIndex(fc => fc.dev_path == dev_path);
+            if (index_conn != -1)
+            {
+                FastConnState(fastConnList[index_conn], fData);
+                if (!SyncDeviceViewModel.Instance.SyncList.Any(s => s.dev_path == dev_path))
+                {
+                    SyncDeviceViewModel.Instance.SyncList_Add(fastConnList[index_conn]);
+                }
+                fastConnList[index_conn].hidDev.ConnMode = UsbDevice.Mode.FAST_CONN;
+            }
         }
 
         /// <summary>The fast-connect reply (FAST_CONN_CMD_INDEX) hands the device's EQ settings to the EQ engine.</summary>
