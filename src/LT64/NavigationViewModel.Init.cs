@@ -30,14 +30,13 @@ namespace RenraDex.Keyboard.LT64
                 }
                 return;
             }
-            if (conn_index < 0 || conn_index >= fastConnList.Count)
-            {
-                return;
-            }
             switch (fData[(int)INIT_INDEX.MASTER])
             {
                 case (byte)MASTER_CMD.DRIVER_INIT:
-                    InitStep(fData);
+                    if (conn_index >= 0 && conn_index < fastConnList.Count)
+                    {
+                        InitStep(fData);
+                    }
                     break;
                 case (byte)MASTER_CMD.BAT:
                     AboutViewModel.Instance.Bat_Level = fData[(int)BAT_CMD_INDEX.BAT_LEVEL].ToString();
