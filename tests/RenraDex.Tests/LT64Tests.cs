@@ -105,6 +105,25 @@ namespace RenraDex.Tests
 		}
 
 		[Fact]
+		public void ComboKeyTableFillsTheBindingsAndSkipsStepsWhenThereAreNone()
+		{
+			var (nav, dev) = OpenPage();
+			int size = Marshal.SizeOf(typeof(CBKStruct));
+			var table = new byte[8 + 2 * size];
+			table[7] = 2;                                   // key_cnt
+			int at = 8 + size;                              // the second binding
+			table[at] = 1;                                  // is_actived
+			table[at + 1] = (byte)KEY_MODE.MEDIA;
+			table[at + 2] = 7;                              // media index
+			Send(nav, INIT_CMD.CBK_M1_INIT, table);
+			Assert.Equal(2, nav.cbkProg.key_cnt);
+			Assert.Equal(1, nav.cbkProg.key[1].is_actived);
+			Assert.Equal(KEY_MODE.MEDIA, nav.cbkProg.key[1].mode);
+			Assert.Equal(7, nav.cbkProg.key[1].media.index);
+			Assert.Equal(new byte[] { 8, 0, (byte)INIT_CMD.MB_INIT }, LastRow(dev.sendBuf.data, dev.sendBuf.writeAddr, 3));
+		}
+
+		[Fact]
 		public void InitReplyBeforeThePageOpensIsIgnored()
 		{
 			var nav = NavigationViewModel.Instance = new NavigationViewModel();
