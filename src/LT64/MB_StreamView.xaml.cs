@@ -12,6 +12,9 @@ namespace RenraDex.Keyboard.LT64
         public MB_StreamView()
         {
             InitializeComponent();
+            DataContext = MB_StreamViewModel.Instance;
+            Loaded += (s, e) => MB_StreamViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MB_StreamViewModel.Instance.UnloadedCmd.Execute(null);
             // Bound in code after InitializeComponent so cpStream exists. PropertyChanged pushes
             // each pick to the view-model at once instead of on focus loss.
             cpStream.SetBinding(ColorControl.ColorControlPanel.SelectBrushProperty,

@@ -8,6 +8,9 @@ namespace RenraDex.Keyboard.LT64
         public MB_WaveView()
         {
             InitializeComponent();
+            DataContext = MB_WaveViewModel.Instance;
+            Loaded += (s, e) => MB_WaveViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MB_WaveViewModel.Instance.UnloadedCmd.Execute(null);
             // TwoWay with PropertyChanged keeps cpWave and the wave view-model's colour in step
             // while the user drags.
             cpWave.SetBinding(ColorControl.ColorControlPanel.SelectBrushProperty, new System.Windows.Data.Binding

@@ -8,6 +8,9 @@ namespace RenraDex.Keyboard.LT64
         public MB_WindView()
         {
             InitializeComponent();
+            DataContext = MB_WindViewModel.Instance;
+            Loaded += (s, e) => MB_WindViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MB_WindViewModel.Instance.UnloadedCmd.Execute(null);
             // Two-way binding to the wind view-model's colour, bound here because cpWind exists
             // only after InitializeComponent.
             cpWind.SetBinding(ColorControl.ColorControlPanel.SelectBrushProperty, new System.Windows.Data.Binding

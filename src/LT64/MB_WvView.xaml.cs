@@ -8,6 +8,9 @@ namespace RenraDex.Keyboard.LT64
         public MB_WvView()
         {
             InitializeComponent();
+            DataContext = MB_WvViewModel.Instance;
+            Loaded += (s, e) => MB_WvViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MB_WvViewModel.Instance.UnloadedCmd.Execute(null);
             // Binds cpWv two-way to MB_WvViewModel's colour. PropertyChanged writes every change
             // back to the view-model immediately.
             cpWv.SetBinding(ColorControl.ColorControlPanel.SelectBrushProperty,

@@ -14,6 +14,9 @@ namespace RenraDex.Keyboard.LT64
         public MC_ApmReptileView()
         {
             this.InitializeComponent();
+            DataContext = MC_ApmReptileViewModel.Instance;
+            Loaded += (s, e) => MC_ApmReptileViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MC_ApmReptileViewModel.Instance.UnloadedCmd.Execute(null);
             // Colour picks reach the MC_ApmReptileViewModel singleton as they change, and a new
             // page instance starts from that shared value.
             this.cpApmReptile.SetBinding(ColorControl.ColorControlPanel.SelectBrushProperty, new Binding()

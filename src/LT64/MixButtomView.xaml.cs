@@ -25,6 +25,9 @@ namespace RenraDex.Keyboard.LT64
             // InitializeComponent, and calling SetBinding on them before it would throw a
             // NullReferenceException.
             this.InitializeComponent();
+            DataContext = MixButtomViewModel.Instance;
+            Loaded += (s, e) => MixButtomViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MixButtomViewModel.Instance.UnloadedCmd.Execute(null);
             // Two-way with the PropertyChanged trigger, so each slider step reaches the view model
             // while dragging, not when the slider loses focus. A change made on the view model
             // side also moves the slider.

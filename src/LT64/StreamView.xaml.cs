@@ -8,6 +8,9 @@ namespace RenraDex.Keyboard.LT64
         public MC_ApmStreamView()
         {
             this.InitializeComponent();
+            DataContext = MC_ApmStreamViewModel.Instance;
+            Loaded += (s, e) => MC_ApmStreamViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MC_ApmStreamViewModel.Instance.UnloadedCmd.Execute(null);
         }
 
         /// <summary>
