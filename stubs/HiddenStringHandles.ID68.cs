@@ -1,4 +1,4 @@
-// Stand-in for the string handles ID68's view models read their text from (ApplicationString, Strings, JMString):
+// Stand-in for the string handles ID68's view models read their text from (ApplicationString, Strings, LAN, JMString):
 // the text is not in the tree and stays hidden, so each property is, like the other string-keyed lookups, the token
 // "#" + its own name. It decodes nothing. Declared in ID68's namespace, where only its callers see it.
 namespace RenraDex.Keyboard.ID68
@@ -24,6 +24,12 @@ namespace RenraDex.Keyboard.ID68
 		public static string MessageBox_I9 => "#" + nameof(MessageBox_I9);
 		public static string Message_EqGain_I1 => "#" + nameof(Message_EqGain_I1);
 		public static string Nav_RomVer => "#" + nameof(Nav_RomVer);
+	}
+	internal static class LAN
+	{
+		public static string Key_prog_total_delay_placeholder => "#" + nameof(Key_prog_total_delay_placeholder);
+		public static string Key_prog_full_tip => "#" + nameof(Key_prog_full_tip);
+		public static string Tip => "#" + nameof(Tip);
 	}
 	internal static class JMString
 	{

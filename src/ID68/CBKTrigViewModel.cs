@@ -475,7 +475,7 @@ namespace RenraDex.Keyboard.ID68
                 {
                     if (hook.hookFIFO.readAddr != hook.hookFIFO.writeAddr)    //键盘标准按键
                     {
-                        if (hook.hookFIFO.data[hook.hookFIFO.readAddr].type == (byte)HOOK_MODE.KB)
+                        if (hook.hookFIFO.data[hook.hookFIFO.readAddr].type == (byte)Hook.TYPE.KB_TYPE)
                         {
                             HookCallBack(hook.hookFIFO.data[hook.hookFIFO.readAddr].delay, hook.hookFIFO.data[hook.hookFIFO.readAddr].wParam, hook.hookFIFO.data[hook.hookFIFO.readAddr].hwnd, false);
                         }

@@ -554,7 +554,7 @@ namespace RenraDex.Keyboard.ID68
                             // After a successful load, the memory image is written back without a
                             // save target, then the list is rebuilt and the import packet is
                             // queued.
-                            NavigationViewModel.Instance.MemToBinFile(NavigationViewModel.MEM_NUM.CBK_M1, false);
+                            NavigationViewModel.Instance.MemToBinFile(NavigationViewModel.MEM_NUM.CBK_M1, false, null);
                             UpdateCBKList();
                             import_key_cmd();
                         }

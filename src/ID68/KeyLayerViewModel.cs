@@ -64,7 +64,7 @@ namespace RenraDex.Keyboard.ID68
             set
             {
                 desContent = value;
-                OnPropertyChanged(CmdParameter.desContent.ToString());
+                OnPropertyChanged(nameof(DesContent));
             }
         }
         public Hook hook = null;
@@ -86,7 +86,7 @@ namespace RenraDex.Keyboard.ID68
             set
             {
                 _layer_key.is_actived = Convert.ToByte( value);
-                OnPropertyChanged(CmdParameter.is_actived.ToString());
+                OnPropertyChanged(nameof(IsActiced));
             }
         }
         public bool IsKeyUpTrig
@@ -99,13 +99,13 @@ namespace RenraDex.Keyboard.ID68
             {
 
                 _layer_key.is_up_trig = Convert.ToByte(value);
-                OnPropertyChanged(CmdParameter.is_up_trig.ToString());
+                OnPropertyChanged(nameof(IsKeyUpTrig));
             }
         }
         //Loaded
         public override void LoadedCmd_Execute(object parameter)
         {
-            PageCmd.Execute(PageCmdParam.OPEN.ToString());
+            PageCmd.Execute(KeyLayerPageCmd.OPEN.ToString());
         }
         //Unloaded
         public override void UnloadedCmd_Execute(object parameter)
@@ -135,8 +135,8 @@ namespace RenraDex.Keyboard.ID68
                     // The row stored in _layer_key is one less than the row index used by keyStr
                     // and pkb, hence the +1 below.
                     _layer_key = NavigationViewModel.Instance.layer_key[FullKeyProgViewModel.Instance.cur_layer_key_index];
-                    OnPropertyChanged(CmdParameter.is_actived.ToString());
-                    OnPropertyChanged(CmdParameter.is_up_trig.ToString());
+                    OnPropertyChanged(nameof(IsActiced));
+                    OnPropertyChanged(nameof(IsKeyUpTrig));
                     DesContent = KeyList.keyStr[_layer_key.row + 1, _layer_key.col].ToString();
                     if (NavigationViewModel.Instance.conn_index != -1)
                     {
@@ -255,7 +255,7 @@ namespace RenraDex.Keyboard.ID68
             byte nr, nc;
             nr = row;
             nc = col;
-            if (state == (byte)(BaseNavigationPage.KBS.PRESSED))
+            if (state == (byte)(CLICK_STATE.PRESSED))
             {
 
                 if(KeyList.IsPhyKey(nr,nc))
@@ -327,7 +327,7 @@ namespace RenraDex.Keyboard.ID68
                     }
                 }
                 NavigationViewModel.Instance.layer_key[FullKeyProgViewModel.Instance.cur_layer_key_index] = _layer_key;
-                FullKeyProgViewModel.Instance.OnPropertyChanged(CmdParameter.layer_key.ToString());
+                FullKeyProgViewModel.Instance.OnPropertyChanged(nameof(FullKeyProgViewModel.LayerKeyText));
 
                 //发送数据到下位机
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 0x08;

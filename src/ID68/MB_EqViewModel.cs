@@ -473,11 +473,11 @@ namespace RenraDex.Keyboard.ID68
         {
             get
             {
-                return MixEQ_Plus.Instance._is_device_manual;
+                return MixEQ.Instance._is_device_manual;
             }
             set
             {
-                MixEQ_Plus.Instance._is_device_manual = value;
+                MixEQ.Instance._is_device_manual = value;
             }
         }
 

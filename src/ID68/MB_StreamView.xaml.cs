@@ -25,14 +25,14 @@ namespace RenraDex.Keyboard.ID68
             cpStream.SetBinding(ColorControl.ColorControlPanel.SelectBrushProperty, new Binding()
             {
                 Source = MB_StreamViewModel.Instance,
-                Path = new PropertyPath(nameof(MB_StreamViewModel.Instance.SelectBrush)),
+                Path = new PropertyPath(nameof(MB_StreamViewModel.Instance.StreamColor)),
                 Mode = BindingMode.TwoWay,
                 UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged,
             });
             cpStream.SetBinding(ColorControl.ColorControlPanel.SelectBrushProperty, new Binding()
             {
                 Source = MB_StreamViewModel.Instance,
-                Path = new PropertyPath(nameof(MB_StreamViewModel.Instance.SelectBrush)),
+                Path = new PropertyPath(nameof(MB_StreamViewModel.Instance.StreamColor)),
                 Mode = BindingMode.TwoWay,
                 UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged,
             });

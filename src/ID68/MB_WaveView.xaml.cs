@@ -22,7 +22,7 @@ namespace RenraDex.Keyboard.ID68
             cpWave.SetBinding(ColorControl.ColorControlPanel.SelectBrushProperty, new Binding()
             {
                 Source = MB_WaveViewModel.Instance,
-                Path = new PropertyPath(nameof(MB_WaveViewModel.Instance.SelectBrush)),
+                Path = new PropertyPath(nameof(MB_WaveViewModel.Instance.WaveColor)),
                 Mode = BindingMode.TwoWay,
                 UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged,
             });

@@ -22,7 +22,7 @@ namespace RenraDex.Keyboard.ID68
             cpWind.SetBinding(ColorControl.ColorControlPanel.SelectBrushProperty, new Binding()
             {
                 Source = MB_WindViewModel.Instance,
-                Path = new PropertyPath(nameof(MB_WindViewModel.Instance.SelectBrush)),
+                Path = new PropertyPath(nameof(MB_WindViewModel.Instance.WindColor)),
                 Mode = BindingMode.TwoWay,
                 UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged,
             });

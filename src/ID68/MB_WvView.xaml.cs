@@ -22,7 +22,7 @@ namespace RenraDex.Keyboard.ID68
             cpWv.SetBinding(ColorControl.ColorControlPanel.SelectBrushProperty, new Binding()
             {
                 Source = MB_WvViewModel.Instance,
-                Path = new PropertyPath(nameof(MB_WvViewModel.Instance.SelectBrush)),
+                Path = new PropertyPath(nameof(MB_WvViewModel.Instance.WvColor)),
                 Mode = BindingMode.TwoWay,
                 UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged,
             });

@@ -16,12 +16,12 @@ namespace RenraDex.Keyboard.ID68
         {
             InitializeComponent();
 
-            // The TwoWay binding means a colour picked in the panel writes MC_ApmReptile_RgbColor
+            // The TwoWay binding means a colour picked in the panel writes ApmReptileColor
             // at once, and changes made to it elsewhere repaint the panel.
             cpApmReptile.SetBinding(ColorControl.ColorControlPanel.SelectBrushProperty, new Binding()
             {
                 Source = MC_ApmReptileViewModel.Instance,
-                Path = new PropertyPath(nameof(MC_ApmReptileViewModel.MC_ApmReptile_RgbColor)),
+                Path = new PropertyPath(nameof(MC_ApmReptileViewModel.ApmReptileColor)),
                 Mode = BindingMode.TwoWay,
                 UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged,
             });

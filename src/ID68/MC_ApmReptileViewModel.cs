@@ -122,7 +122,7 @@ namespace RenraDex.Keyboard.ID68
 
                     // Switches the shared mode to this effect before the task id is bumped, so the
                     // change is seen with the new mode.
-                    NavigationViewModel.Instance.MC_Mode = (byte)(MC_Mode.APM_REPTILE);
+                    NavigationViewModel.Instance.MC_Mode = (byte)(MC_MODE_CMD.APM_REPTILE);
                     newTaskID = ++newTaskID;
 
                     IsEnabled = true;
@@ -152,9 +152,9 @@ namespace RenraDex.Keyboard.ID68
                 // Each command is one row of data, indexed by writeAddr. Only columns 0, 1, 3, 4,
                 // 5 and 8 to 11 are written here; the other columns keep whatever that row held
                 // before.
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = (byte)(HID_CMD.HID_CMD_SETTING);
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = (byte)(HEAD_CMD.MASTER_PROC);
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 0x0b;
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 3] = (byte)(MC_Mode.APM_REPTILE);
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 3] = (byte)(MC_MODE_CMD.APM_REPTILE);
                 // Speed is split into two bytes, low byte first. For 300 (0x012C), column 4 gets
                 // 0x2C and column 5 gets 0x01.
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 4] = (byte)(ApmReptileSpeed);

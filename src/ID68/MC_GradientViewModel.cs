@@ -72,7 +72,7 @@ namespace RenraDex.Keyboard.ID68
 
                     mre.Set();
 
-                    NavigationViewModel.Instance.MC_Mode = (byte)(MC_Mode.GRADIENT);
+                    NavigationViewModel.Instance.MC_Mode = (byte)(MC_MODE_CMD.GRADIENT);
                     newTaskID = ++newTaskID;
 
                     IsEnabled = true;
@@ -99,7 +99,7 @@ namespace RenraDex.Keyboard.ID68
         {
             if (NavigationViewModel.Instance.conn_index != -1)
             {
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = (byte)(HID_CMD.HID_CMD_SETTING);
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = (byte)(HEAD_CMD.MASTER_PROC);
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 0x0b;
                 // Unlike the other pages, the mode byte is read from the shared MC_Mode, so it
                 // follows whatever mode is current at send time.

@@ -52,9 +52,6 @@ namespace RenraDex.Keyboard.ID68
                     NavigationViewModel.Instance.mixCircle.normally.b = value.Color.B;
                     newTaskID++;
 
-                    // Only this steady colour screen also calls SetFoBoard when the colour
-                    // changes, and it does so after the task id has been bumped.
-                    SetFoBoard("0x0f");
                 }
             }
         }

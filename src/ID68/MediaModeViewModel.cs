@@ -42,7 +42,7 @@ namespace RenraDex.Keyboard.ID68
             set
             {
                 ct = value;
-                OnPropertyChanged(CmdParameter.ct.ToString());
+                OnPropertyChanged(nameof(MediaKey_Checked));
             }
         }
 
@@ -50,7 +50,7 @@ namespace RenraDex.Keyboard.ID68
         //Loaded
         public override void LoadedCmd_Execute(object parameter)
         {
-            PageCmd.Execute(PageCmdParam.OPEN.ToString());
+            PageCmd.Execute(MediaModePageCmd.OPEN.ToString());
         }
         //Unloaded
         public override void UnloadedCmd_Execute(object parameter)
@@ -119,7 +119,7 @@ namespace RenraDex.Keyboard.ID68
                     }
                     // The array is changed in place, so change is raised by hand for the bindings
                     // to refresh.
-                    OnPropertyChanged(CmdParameter.ct.ToString());
+                    OnPropertyChanged(nameof(MediaKey_Checked));
                     IsEnabled = true;
                     break;
                 case MediaModePageCmd.SAVE:

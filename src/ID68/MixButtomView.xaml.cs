@@ -18,7 +18,7 @@ namespace RenraDex.Keyboard.ID68
         /// Wires the brightness slider and every effect button to the shared
         /// NavigationViewModel.Instance, so a newly built page shows the current state rather than
         /// defaults. The slider binding is TwoWay with PropertyChanged, so each drag step writes
-        /// MB_Brightness straight away instead of waiting for the slider to lose focus. Every
+        /// Bright straight away instead of waiting for the slider to lose focus. Every
         /// effect button binds IsActived OneWay to the same MB_Mode property. Each button has its
         /// own converter that turns the mode into true or false for that one button, so a single
         /// change to MB_Mode refreshes every button's highlight at once. Because the bindings are
@@ -38,7 +38,7 @@ namespace RenraDex.Keyboard.ID68
             sldBright.SetBinding(Slider.ValueProperty, new Binding()
             {
                 Source = NavigationViewModel.Instance,
-                Path = new PropertyPath(nameof(NavigationViewModel.MB_Brightness)),
+                Path = new PropertyPath(nameof(NavigationViewModel.Bright)),
                 Mode = BindingMode.TwoWay,
                 UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged,
             });

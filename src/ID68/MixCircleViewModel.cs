@@ -60,8 +60,6 @@ namespace RenraDex.Keyboard.ID68
                     break;
                 case MixCirclePageCmd.CLOSE:
                     break;
-                case MixCirclePageCmd.CANCEL:
-                    break;
                 // Every editor case does the same three steps: clear MC_Sync, point CurPage at the
                 // editor page, then disable navigation so another editor cannot open until
                 // SUB_CLOSE runs.

@@ -861,7 +861,7 @@ namespace RenraDex.Keyboard.ID68
             if (conn_index != -1)
             {
                 fastConnList[conn_index].hidDev.sendBuf.data[fastConnList[conn_index].hidDev.sendBuf.writeAddr, 0] = 8;
-                fastConnList[conn_index].hidDev.sendBuf.data[fastConnList[conn_index].hidDev.sendBuf.writeAddr, 1] = (byte)MASTER_CMD.INIT;
+                fastConnList[conn_index].hidDev.sendBuf.data[fastConnList[conn_index].hidDev.sendBuf.writeAddr, 1] = (byte)MASTER_CMD.DRIVER_INIT;
                 fastConnList[conn_index].hidDev.sendBuf.data[fastConnList[conn_index].hidDev.sendBuf.writeAddr, 2] = (byte)cmd;
                 fastConnList[conn_index].hidDev.sendBuf.writeAddr++;
                 fastConnList[conn_index].hidDev.sendBuf.writeAddr %= 512;
@@ -1412,7 +1412,7 @@ namespace RenraDex.Keyboard.ID68
             if (conn_index != -1)
             {
                 Instance.fastConnList[conn_index].hidDev.naviSendBuf.data[Instance.fastConnList[conn_index].hidDev.naviSendBuf.writeAddr, 0] = 8;
-                Instance.fastConnList[conn_index].hidDev.naviSendBuf.data[Instance.fastConnList[conn_index].hidDev.naviSendBuf.writeAddr, 1] = (byte)MASTER_CMD.CONFIGURATION;
+                Instance.fastConnList[conn_index].hidDev.naviSendBuf.data[Instance.fastConnList[conn_index].hidDev.naviSendBuf.writeAddr, 1] = (byte)MASTER_CMD.DEV;
 
                 Instance.fastConnList[conn_index].hidDev.naviSendBuf.data[Instance.fastConnList[conn_index].hidDev.naviSendBuf.writeAddr, 2] = (byte)devCfg.devPlexConfig;
                 Instance.fastConnList[conn_index].hidDev.naviSendBuf.data[Instance.fastConnList[conn_index].hidDev.naviSendBuf.writeAddr, 9] = (byte)devCfg.keyDelay;
@@ -1446,7 +1446,7 @@ namespace RenraDex.Keyboard.ID68
             if (conn_index != -1)
             {
                 Instance.fastConnList[conn_index].hidDev.naviSendBuf.data[Instance.fastConnList[conn_index].hidDev.naviSendBuf.writeAddr, 0] = 8;
-                Instance.fastConnList[conn_index].hidDev.naviSendBuf.data[Instance.fastConnList[conn_index].hidDev.naviSendBuf.writeAddr, 1] = (byte)MASTER_CMD.NAVI_OFF_SAVE;
+                Instance.fastConnList[conn_index].hidDev.naviSendBuf.data[Instance.fastConnList[conn_index].hidDev.naviSendBuf.writeAddr, 1] = (byte)MASTER_CMD.SAVE_END;
                 Instance.fastConnList[conn_index].hidDev.naviSendBuf.writeAddr++;
                 Instance.fastConnList[conn_index].hidDev.naviSendBuf.writeAddr %= 8;
             }
