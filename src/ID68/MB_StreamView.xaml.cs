@@ -20,6 +20,9 @@ namespace RenraDex.Keyboard.ID68
         {
             // Must run first: it creates cpStream, which is still null before this call.
             InitializeComponent();
+            DataContext = MB_StreamViewModel.Instance;
+            Loaded += (s, e) => MB_StreamViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MB_StreamViewModel.Instance.UnloadedCmd.Execute(null);
             // Two-way with PropertyChanged writes every pick straight to the singleton, so any
             // view reading MB_StreamViewModel.Instance sees it.
             cpStream.SetBinding(ColorControl.ColorControlPanel.SelectBrushProperty, new Binding()

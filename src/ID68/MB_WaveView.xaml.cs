@@ -19,6 +19,9 @@ namespace RenraDex.Keyboard.ID68
         {
             // Must run first: it creates cpWave, which is still null before this call.
             InitializeComponent();
+            DataContext = MB_WaveViewModel.Instance;
+            Loaded += (s, e) => MB_WaveViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MB_WaveViewModel.Instance.UnloadedCmd.Execute(null);
             cpWave.SetBinding(ColorControl.ColorControlPanel.SelectBrushProperty, new Binding()
             {
                 Source = MB_WaveViewModel.Instance,

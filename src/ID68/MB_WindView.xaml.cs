@@ -19,6 +19,9 @@ namespace RenraDex.Keyboard.ID68
         {
             // Must run first: it creates cpWind, which is still null before this call.
             InitializeComponent();
+            DataContext = MB_WindViewModel.Instance;
+            Loaded += (s, e) => MB_WindViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MB_WindViewModel.Instance.UnloadedCmd.Execute(null);
             cpWind.SetBinding(ColorControl.ColorControlPanel.SelectBrushProperty, new Binding()
             {
                 Source = MB_WindViewModel.Instance,

@@ -19,6 +19,9 @@ namespace RenraDex.Keyboard.ID68
         {
             // Must run first: it creates cpWv, which is still null before this call.
             InitializeComponent();
+            DataContext = MB_WvViewModel.Instance;
+            Loaded += (s, e) => MB_WvViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MB_WvViewModel.Instance.UnloadedCmd.Execute(null);
             cpWv.SetBinding(ColorControl.ColorControlPanel.SelectBrushProperty, new Binding()
             {
                 Source = MB_WvViewModel.Instance,

@@ -15,6 +15,9 @@ namespace RenraDex.Keyboard.ID68
         public MC_ApmReptileView()
         {
             InitializeComponent();
+            DataContext = MC_ApmReptileViewModel.Instance;
+            Loaded += (s, e) => MC_ApmReptileViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MC_ApmReptileViewModel.Instance.UnloadedCmd.Execute(null);
 
             // The TwoWay binding means a colour picked in the panel writes ApmReptileColor
             // at once, and changes made to it elsewhere repaint the panel.

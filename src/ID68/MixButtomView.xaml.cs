@@ -33,6 +33,9 @@ namespace RenraDex.Keyboard.ID68
             // only after InitializeComponent, and calling SetBinding on them before that would
             // throw a NullReferenceException.
             InitializeComponent();
+            DataContext = MixButtomViewModel.Instance;
+            Loaded += (s, e) => MixButtomViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MixButtomViewModel.Instance.UnloadedCmd.Execute(null);
             #region 滑块绑定
             //亮度
             sldBright.SetBinding(Slider.ValueProperty, new Binding()

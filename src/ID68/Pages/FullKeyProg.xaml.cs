@@ -1,0 +1,15 @@
+using System.Windows.Controls;
+
+namespace RenraDex.Keyboard.ID68
+{
+    public partial class FullKeyProgPage : Page
+    {
+        public FullKeyProgPage()
+        {
+            InitializeComponent();
+            DataContext = FullKeyProgViewModel.Instance;
+            Loaded += (s, e) => FullKeyProgViewModel.Instance.LoadedCmd.Execute(gdKeys);
+            Unloaded += (s, e) => FullKeyProgViewModel.Instance.UnloadedCmd.Execute(null);
+        }
+    }
+}

@@ -1,0 +1,15 @@
+using System.Windows.Controls;
+
+namespace RenraDex.Keyboard.ID68
+{
+    public partial class MixEnterPage : Page
+    {
+        public MixEnterPage()
+        {
+            InitializeComponent();
+            DataContext = MixEnterViewModel.Instance;
+            Loaded += (s, e) => MixEnterViewModel.Instance.LoadedCmd.Execute(gdKeys);
+            Unloaded += (s, e) => MixEnterViewModel.Instance.UnloadedCmd.Execute(null);
+        }
+    }
+}

@@ -1,0 +1,15 @@
+using System.Windows.Controls;
+
+namespace RenraDex.Keyboard.ID68
+{
+    public partial class MixTopPage : Page
+    {
+        public MixTopPage()
+        {
+            InitializeComponent();
+            DataContext = MixTopViewModel.Instance;
+            Loaded += (s, e) => MixTopViewModel.Instance.LoadedCmd.Execute(gdKeys);
+            Unloaded += (s, e) => MixTopViewModel.Instance.UnloadedCmd.Execute(null);
+        }
+    }
+}
