@@ -24,10 +24,7 @@ namespace RenraDex.Keyboard.ID68
                 if (index_conn != -1)
                 {
                     FastConnState(fastConnList[index_conn], fData);
-                    if (!SyncDeviceViewModel.Instance.SyncList.Any(s => s.dev_path == dev_path))
-                    {
-                        SyncDeviceViewModel.Instance.SyncList_Add(fastConnList[index_conn]);
-                    }
+                    SyncListAdd(fastConnList[index_conn]);
                     fastConnList[index_conn].hidDev.ConnMode = USBLib.UsbDevice.Mode.FAST_CONN;
                 }
                 return;
@@ -50,6 +47,15 @@ namespace RenraDex.Keyboard.ID68
                 case (byte)MASTER_CMD.FN_ED:
                     IsFnPressed = false;
                     break;
+            }
+        }
+
+        /// <summary>The light-sync page lists the connected device (Hid_Disconnected takes it off).</summary>
+        void SyncListAdd(FastConn fc)
+        {
+            if (!SyncDeviceViewModel.Instance.SyncList.Any(s => s.dev_path == fc.dev_path))
+            {
+                SyncDeviceViewModel.Instance.SyncList_Add(fc);
             }
         }
 
