@@ -451,9 +451,7 @@ namespace RenraDex.Keyboard.ID68
                 pkb[button.AppRow, button.AppCol] = button;
             }
             ProgIdle();
-            // The OPEN command is not one of the listed cases, so this parse fails unless
-            // ComboKeyProgPageCmd defines PAGE_CMD.
-            PageCmd.Execute("PAGE_CMD");
+            PageCmd.Execute("OPEN");
         }
 
         public override bool PageCmd_CanExecute(object parameter) { return true; }

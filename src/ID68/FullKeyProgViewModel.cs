@@ -296,7 +296,7 @@ namespace RenraDex.Keyboard.ID68
             }
 
             // 加载编程页
-            PageCmd.Execute("FullKeyProg");
+            PageCmd.Execute("OPEN");
         }
 
         // UnloadedCmd命令
@@ -344,7 +344,7 @@ namespace RenraDex.Keyboard.ID68
                     // The current physical coordinates come from the last KeyCmd selection; if no
                     // key was selected they are still 0,0.
                     LockButton(Instance.curPhyRow, Instance.curPhyCol);
-                    PageCmd.Execute("SelectorHide");
+                    PageCmd.Execute("SELECTOR_RETURN");
                     break;
 
                 // 隐藏选择器并取消选中
@@ -359,7 +359,7 @@ namespace RenraDex.Keyboard.ID68
                 // 重置按键
                 case FullKeyProgPageCmd.RESET:
                     ResetKey(Instance.curPhyRow, Instance.curPhyCol);
-                    PageCmd.Execute("SelectorHide");
+                    PageCmd.Execute("SELECTOR_RETURN");
                     break;
 
                 // 打开Mod编程子页

@@ -266,7 +266,7 @@ namespace RenraDex.Keyboard.ID68
                 ReloadAllKey();
             }
             // Opening always lands on the custom sub-page once the buttons are mapped.
-            PageCmd.Execute("ME_Custom");
+            PageCmd.Execute("PROG");
         }
 
         public override void UnloadedCmd_Execute(object parameter)
@@ -306,7 +306,7 @@ namespace RenraDex.Keyboard.ID68
                     // Uses the last selected key's position. With the whole board selected, both
                     // values are 0xff.
                     Lock_Save(this.curKeyColNum, this.curKeyRowNum);
-                    PageCmd.Execute("RefreshCustomPage");
+                    PageCmd.Execute("SELECTOR_RETURN");
                     break;
                 case MixEnterPageCmd.SELECTOR_RETURN:
                     HideSelector();
@@ -317,7 +317,7 @@ namespace RenraDex.Keyboard.ID68
                     break;
                 case MixEnterPageCmd.RESET:
                     keyReset(this.curKeyColNum, this.curKeyRowNum);
-                    PageCmd.Execute("RefreshCustomPage");
+                    PageCmd.Execute("SELECTOR_RETURN");
                     break;
                 case MixEnterPageCmd.SINGLE:
                     CurPage = new Uri("Subwindow/ME_Custom/ME_Single.xaml", UriKind.Relative);

@@ -673,7 +673,7 @@ namespace RenraDex.Keyboard.ID68
 
             MainWindowViewModel.Instance.curUsbDev = fastConnList[conn_index].hidDev;
             
-
+            PageCmd.Execute("OPEN");
             PageCmd.Execute("KEY_PROG");
         }
 
