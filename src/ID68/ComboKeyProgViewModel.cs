@@ -451,9 +451,7 @@ namespace RenraDex.Keyboard.ID68
                 pkb[button.AppRow, button.AppCol] = button;
             }
             ProgIdle();
-            // The OPEN command is not one of the listed cases, so this parse fails unless
-            // ComboKeyProgPageCmd defines PAGE_CMD.
-            PageCmd.Execute("PAGE_CMD");
+            PageCmd.Execute("OPEN");
         }
 
         public override bool PageCmd_CanExecute(object parameter) { return true; }
@@ -554,7 +552,7 @@ namespace RenraDex.Keyboard.ID68
                             // After a successful load, the memory image is written back without a
                             // save target, then the list is rebuilt and the import packet is
                             // queued.
-                            NavigationViewModel.Instance.MemToBinFile(NavigationViewModel.MEM_NUM.CBK_M1, false);
+                            NavigationViewModel.Instance.MemToBinFile(NavigationViewModel.MEM_NUM.CBK_M1, false, null);
                             UpdateCBKList();
                             import_key_cmd();
                         }

@@ -15,13 +15,16 @@ namespace RenraDex.Keyboard.ID68
         public MC_ApmReptileView()
         {
             InitializeComponent();
+            DataContext = MC_ApmReptileViewModel.Instance;
+            Loaded += (s, e) => MC_ApmReptileViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MC_ApmReptileViewModel.Instance.UnloadedCmd.Execute(null);
 
-            // The TwoWay binding means a colour picked in the panel writes MC_ApmReptile_RgbColor
+            // The TwoWay binding means a colour picked in the panel writes ApmReptileColor
             // at once, and changes made to it elsewhere repaint the panel.
             cpApmReptile.SetBinding(ColorControl.ColorControlPanel.SelectBrushProperty, new Binding()
             {
                 Source = MC_ApmReptileViewModel.Instance,
-                Path = new PropertyPath(nameof(MC_ApmReptileViewModel.MC_ApmReptile_RgbColor)),
+                Path = new PropertyPath(nameof(MC_ApmReptileViewModel.ApmReptileColor)),
                 Mode = BindingMode.TwoWay,
                 UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged,
             });
