@@ -1,7 +1,4 @@
-using RenraDex.Communication.Basic;
 using RenraDex.Helpers;
-using RenraDex.Language;
-using RenraDex.Navigation;
 using System;
 using System.Collections.ObjectModel;
 using System.Threading;

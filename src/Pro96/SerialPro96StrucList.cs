@@ -1,5 +1,3 @@
-using RenraDex.Keyboard.SK108;
-
 namespace RenraDex.Keyboard.Pro96
 {
     #region Enum Type
@@ -56,9 +54,7 @@ namespace RenraDex.Keyboard.Pro96
     public enum ME_OFFSET
     {
         /// <summary>
-        /// This matches ME_OFFSET in the SK108 namespace. Inside this namespace the local
-        /// declarations win over the ones imported with the using directive, so both copies must
-        /// change together.
+        /// This matches ME_OFFSET in the SK108 namespace; the two copies must change together.
         /// </summary>
         INIT_STRUCT_OFFSET = 12
     }
@@ -75,8 +71,7 @@ namespace RenraDex.Keyboard.Pro96
         public byte g;    // 绿色值
         public byte b;    // 蓝色值
         /// <summary>
-        /// ME_CustomStruct is only declared outside this namespace, so it resolves through the
-        /// SK108 import.
+        /// ME_CustomStruct is declared with Pro96's key types (Pro96Keys.cs).
         /// </summary>
         public ME_CustomStruct custom;
     }

@@ -56,7 +56,7 @@ namespace RenraDex.Keyboard.Pro96
                 newTaskID++;
                 // Reopening the page sets MB_Mode back to 2 and makes sure the send loop is
                 // running, so a colour picked from elsewhere is sent right away.
-                ExecutePageCmd("OPEN");
+                PageCmd.Execute("OPEN");
             }
         }
 
