@@ -157,6 +157,19 @@ namespace RenraDex.Keyboard.Pro96
             }
         }
 
+        public int Bright
+        {
+            get { return NavigationViewModel.Instance.devCfg.bright; }
+            set
+            {
+                if (NavigationViewModel.Instance.devCfg.bright != value)
+                {
+                    NavigationViewModel.Instance.devCfg.bright = (byte)value;
+                    NavigationViewModel.Instance.newTaskID++;
+                }
+            }
+        }
+
         /// <summary>
         /// multiPlexConfig bits: 0 bottom, 1 top, 2 enter, 3 circle, 4 enter entire.
         /// </summary>
@@ -176,6 +189,37 @@ namespace RenraDex.Keyboard.Pro96
                 this.devCfg.multiPlexConfig &= (byte)~(1 << bit);
             }
             this.newTaskID++;
+        }
+
+        public bool MixButtomActived
+        {
+            get { return MultiPlexBit(0); }
+            set
+            {
+                SetMultiPlexBit(0, value);
+                if (conn_index != -1)
+                {
+                    fastConnList[conn_index].is_mb_actived = Convert.ToByte(value);
+                }
+            }
+        }
+
+        public bool MixTopActived
+        {
+            get { return MultiPlexBit(1); }
+            set { SetMultiPlexBit(1, value); }
+        }
+
+        public bool MixEnterActived
+        {
+            get { return MultiPlexBit(2); }
+            set { SetMultiPlexBit(2, value); }
+        }
+
+        public bool MixCircleActived
+        {
+            get { return MultiPlexBit(3); }
+            set { SetMultiPlexBit(3, value); }
         }
 
         public bool MixEnterEntire
