@@ -1,11 +1,8 @@
-using RenraDex.Coupling;
 using RenraDex.Helpers;
 using RenraDex.UserControl;
-using GouMapping;
 using System;
 using System.Windows;
 using System.Windows.Input;
-using RenraDex.HID;
 using System.Windows.Controls;
 
 namespace RenraDex.Keyboard.Pro84

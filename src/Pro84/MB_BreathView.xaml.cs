@@ -18,6 +18,9 @@ namespace RenraDex.Keyboard.Pro84
         public MB_BreathView()
         {
             InitializeComponent();
+            DataContext = MB_BreathViewModel.Instance;
+            Loaded += (s, e) => MB_BreathViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MB_BreathViewModel.Instance.UnloadedCmd.Execute(null);
             // The binding is set after InitializeComponent so cpBreath exists. TwoWay with
             // PropertyChanged pushes every colour change to the shared view model at once, and
             // view model changes show in the picker.

@@ -15,6 +15,9 @@ namespace RenraDex.Keyboard.Pro84
         public MB_EqView()
         {
             InitializeComponent();
+            DataContext = MB_EqViewModel.Instance;
+            Loaded += (s, e) => MB_EqViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MB_EqViewModel.Instance.UnloadedCmd.Execute(null);
         }
 
         /// <summary>

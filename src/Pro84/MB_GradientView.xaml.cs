@@ -15,6 +15,9 @@ namespace RenraDex.Keyboard.Pro84
         public MB_GradientView()
         {
             InitializeComponent();
+            DataContext = MB_GradientViewModel.Instance;
+            Loaded += (s, e) => MB_GradientViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MB_GradientViewModel.Instance.UnloadedCmd.Execute(null);
         }
 
         /// <summary>

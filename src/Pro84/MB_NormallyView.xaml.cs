@@ -18,6 +18,9 @@ namespace RenraDex.Keyboard.Pro84
         public MB_NormallyView()
         {
             InitializeComponent();
+            DataContext = MB_NormallyViewModel.Instance;
+            Loaded += (s, e) => MB_NormallyViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MB_NormallyViewModel.Instance.UnloadedCmd.Execute(null);
 
             // The binding must follow InitializeComponent, which creates cpNormally. TwoWay with
             // PropertyChanged keeps the picker and the shared view model in step on every change.

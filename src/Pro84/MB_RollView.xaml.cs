@@ -16,6 +16,9 @@ namespace RenraDex.Keyboard.Pro84
         public MB_RollView()
         {
             InitializeComponent();
+            DataContext = MB_RollViewModel.Instance;
+            Loaded += (s, e) => MB_RollViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MB_RollViewModel.Instance.UnloadedCmd.Execute(null);
         }
 
         /// <summary>
@@ -36,6 +39,9 @@ namespace RenraDex.Keyboard.Pro84
         public MB_StarView()
         {
             InitializeComponent();
+            DataContext = MB_StarViewModel.Instance;
+            Loaded += (s, e) => MB_StarViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MB_StarViewModel.Instance.UnloadedCmd.Execute(null);
         }
 
         /// <summary>
@@ -56,6 +62,9 @@ namespace RenraDex.Keyboard.Pro84
         public MB_StreamView()
         {
             InitializeComponent();
+            DataContext = MB_StreamViewModel.Instance;
+            Loaded += (s, e) => MB_StreamViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MB_StreamViewModel.Instance.UnloadedCmd.Execute(null);
         }
 
         /// <summary>
@@ -76,6 +85,9 @@ namespace RenraDex.Keyboard.Pro84
         public MB_WindView()
         {
             InitializeComponent();
+            DataContext = MB_WindViewModel.Instance;
+            Loaded += (s, e) => MB_WindViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MB_WindViewModel.Instance.UnloadedCmd.Execute(null);
         }
 
         /// <summary>

@@ -16,6 +16,9 @@ namespace RenraDex.Keyboard.Pro84
         public MC_ApmGradientView()
         {
             InitializeComponent();
+            DataContext = MC_ApmGradientViewModel.Instance;
+            Loaded += (s, e) => MC_ApmGradientViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MC_ApmGradientViewModel.Instance.UnloadedCmd.Execute(null);
         }
 
         private void SB_GradientEntered_Completed(object sender, EventArgs e)

@@ -15,9 +15,12 @@ namespace RenraDex.Keyboard.Pro84
         public MC_ApmReptileView()
         {
             InitializeComponent();
+            DataContext = MC_ApmReptileViewModel.Instance;
+            Loaded += (s, e) => MC_ApmReptileViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MC_ApmReptileViewModel.Instance.UnloadedCmd.Execute(null);
             // Two-way binding keeps the colour panel and the shared view model brush in step, so a
             // colour picked here persists across page instances.
-            cpApmReptile.SetBinding(ColorControlPanel.SelectBrushProperty, new Binding() { Source = MC_ApmReptileViewModel.Instance, Path = new PropertyPath(nameof(MC_ApmReptileViewModel.HueBrush)), Mode = BindingMode.TwoWay, UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged });
+            cpApmReptile.SetBinding(ColorControlPanel.SelectBrushProperty, new Binding() { Source = MC_ApmReptileViewModel.Instance, Path = new PropertyPath(nameof(MC_ApmReptileViewModel.ApmReptileColor)), Mode = BindingMode.TwoWay, UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged });
         }
 
         private void SB_ReptileEntered_Completed(object sender, EventArgs e)

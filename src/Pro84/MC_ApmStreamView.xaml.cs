@@ -16,6 +16,9 @@ namespace RenraDex.Keyboard.Pro84
         public MC_ApmStreamView()
         {
             InitializeComponent();
+            DataContext = MC_ApmStreamViewModel.Instance;
+            Loaded += (s, e) => MC_ApmStreamViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MC_ApmStreamViewModel.Instance.UnloadedCmd.Execute(null);
         }
 
         private void SB_StreamEntered_Completed(object sender, EventArgs e)

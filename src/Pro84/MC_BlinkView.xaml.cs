@@ -16,9 +16,12 @@ namespace RenraDex.Keyboard.Pro84
         public MC_BlinkView()
         {
             InitializeComponent();
+            DataContext = MC_BlinkViewModel.Instance;
+            Loaded += (s, e) => MC_BlinkViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MC_BlinkViewModel.Instance.UnloadedCmd.Execute(null);
             // Two-way binding keeps the blink colour panel and the shared view model brush in
             // step, so the picked colour outlives this page instance.
-            cpBlink.SetBinding(ColorControlPanel.SelectBrushProperty, new Binding() { Source = MC_BlinkViewModel.Instance, Path = new PropertyPath(nameof(MC_BlinkViewModel.HueBrush)), Mode = BindingMode.TwoWay, UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged });
+            cpBlink.SetBinding(ColorControlPanel.SelectBrushProperty, new Binding() { Source = MC_BlinkViewModel.Instance, Path = new PropertyPath(nameof(MC_BlinkViewModel.BlinkColor)), Mode = BindingMode.TwoWay, UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged });
         }
 
         private void SB_BlinkEntered_Completed(object sender, EventArgs e)

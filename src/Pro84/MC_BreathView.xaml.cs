@@ -15,9 +15,12 @@ namespace RenraDex.Keyboard.Pro84
         public MC_BreathView()
         {
             InitializeComponent();
+            DataContext = MC_BreathViewModel.Instance;
+            Loaded += (s, e) => MC_BreathViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MC_BreathViewModel.Instance.UnloadedCmd.Execute(null);
             // Two-way binding keeps the breath colour panel and the shared view model brush in
             // step, so the picked colour outlives this page.
-            cpBreath.SetBinding(ColorControlPanel.SelectBrushProperty, new Binding() { Source = MC_BreathViewModel.Instance, Path = new PropertyPath(nameof(MC_BreathViewModel.HueBrush)), Mode = BindingMode.TwoWay, UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged });
+            cpBreath.SetBinding(ColorControlPanel.SelectBrushProperty, new Binding() { Source = MC_BreathViewModel.Instance, Path = new PropertyPath(nameof(MC_BreathViewModel.BreathColor)), Mode = BindingMode.TwoWay, UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged });
         }
 
         private void SB_BreathEntered_Completed(object sender, EventArgs e)

@@ -16,6 +16,9 @@ namespace RenraDex.Keyboard.Pro84
         public MixButtomView()
         {
             InitializeComponent();
+            DataContext = MixButtomViewModel.Instance;
+            Loaded += (s, e) => MixButtomViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MixButtomViewModel.Instance.UnloadedCmd.Execute(null);
 
             // Two-way binding with PropertyChanged pushes every slider move straight into the
             // shared brightness value, not just on release or focus loss.
@@ -25,17 +28,17 @@ namespace RenraDex.Keyboard.Pro84
             // All mode buttons bind one-way to the same current mode, each through its own
             // converter, so the buttons only reflect the active effect and clicking cannot change
             // the mode through this binding.
-            btnMB_Eq.SetBinding(ImageButton.IsActivedProperty, new Binding() { Source = NavigationViewModel.Instance, Path = new PropertyPath(nameof(NavigationViewModel.Instance.CurrentMixMode)), Mode = BindingMode.OneWay, UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged, Converter = new Helpers.MB_EqSpecModeConverter() });
-            btnMB_Breath.SetBinding(ImageButton.IsActivedProperty, new Binding() { Source = NavigationViewModel.Instance, Path = new PropertyPath(nameof(NavigationViewModel.Instance.CurrentMixMode)), Mode = BindingMode.OneWay, UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged, Converter = new Helpers.MB_BreathModeConverter() });
-            btnMB_Stream.SetBinding(ImageButton.IsActivedProperty, new Binding() { Source = NavigationViewModel.Instance, Path = new PropertyPath(nameof(NavigationViewModel.Instance.CurrentMixMode)), Mode = BindingMode.OneWay, UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged, Converter = new Helpers.MB_StreamModeConverter() });
-            btnMB_Star.SetBinding(ImageButton.IsActivedProperty, new Binding() { Source = NavigationViewModel.Instance, Path = new PropertyPath(nameof(NavigationViewModel.Instance.CurrentMixMode)), Mode = BindingMode.OneWay, UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged, Converter = new Helpers.MB_StarModeConverter() });
-            btnMB_Gradient.SetBinding(ImageButton.IsActivedProperty, new Binding() { Source = NavigationViewModel.Instance, Path = new PropertyPath(nameof(NavigationViewModel.Instance.CurrentMixMode)), Mode = BindingMode.OneWay, UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged, Converter = new Helpers.MB_GradientModeConverter() });
+            btnMB_Eq.SetBinding(ImageButton.IsActivedProperty, new Binding() { Source = NavigationViewModel.Instance, Path = new PropertyPath(nameof(NavigationViewModel.Instance.MB_Mode)), Mode = BindingMode.OneWay, UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged, Converter = new Helpers.MB_EqSpecModeConverter() });
+            btnMB_Breath.SetBinding(ImageButton.IsActivedProperty, new Binding() { Source = NavigationViewModel.Instance, Path = new PropertyPath(nameof(NavigationViewModel.Instance.MB_Mode)), Mode = BindingMode.OneWay, UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged, Converter = new Helpers.MB_BreathModeConverter() });
+            btnMB_Stream.SetBinding(ImageButton.IsActivedProperty, new Binding() { Source = NavigationViewModel.Instance, Path = new PropertyPath(nameof(NavigationViewModel.Instance.MB_Mode)), Mode = BindingMode.OneWay, UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged, Converter = new Helpers.MB_StreamModeConverter() });
+            btnMB_Star.SetBinding(ImageButton.IsActivedProperty, new Binding() { Source = NavigationViewModel.Instance, Path = new PropertyPath(nameof(NavigationViewModel.Instance.MB_Mode)), Mode = BindingMode.OneWay, UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged, Converter = new Helpers.MB_StarModeConverter() });
+            btnMB_Gradient.SetBinding(ImageButton.IsActivedProperty, new Binding() { Source = NavigationViewModel.Instance, Path = new PropertyPath(nameof(NavigationViewModel.Instance.MB_Mode)), Mode = BindingMode.OneWay, UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged, Converter = new Helpers.MB_GradientModeConverter() });
             // Each converter decides whether its button is active, so at most one button lights up
             // only if the converters match distinct modes.
-            btnMB_Normally.SetBinding(ImageButton.IsActivedProperty, new Binding() { Source = NavigationViewModel.Instance, Path = new PropertyPath(nameof(NavigationViewModel.Instance.CurrentMixMode)), Mode = BindingMode.OneWay, UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged, Converter = new Helpers.MB_NormallyModeConverter() });
-            btnMB_Roll.SetBinding(ImageButton.IsActivedProperty, new Binding() { Source = NavigationViewModel.Instance, Path = new PropertyPath(nameof(NavigationViewModel.Instance.CurrentMixMode)), Mode = BindingMode.OneWay, UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged, Converter = new Helpers.MB_RollModeConverter() });
-            btnMB_Ripple.SetBinding(ImageButton.IsActivedProperty, new Binding() { Source = NavigationViewModel.Instance, Path = new PropertyPath(nameof(NavigationViewModel.Instance.CurrentMixMode)), Mode = BindingMode.OneWay, UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged, Converter = new Helpers.MB_RippleModeConverter() });
-            btnMB_Wind.SetBinding(ImageButton.IsActivedProperty, new Binding() { Source = NavigationViewModel.Instance, Path = new PropertyPath(nameof(NavigationViewModel.Instance.CurrentMixMode)), Mode = BindingMode.OneWay, UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged, Converter = new Helpers.MB_WindModeConverter() });
+            btnMB_Normally.SetBinding(ImageButton.IsActivedProperty, new Binding() { Source = NavigationViewModel.Instance, Path = new PropertyPath(nameof(NavigationViewModel.Instance.MB_Mode)), Mode = BindingMode.OneWay, UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged, Converter = new Helpers.MB_NormallyModeConverter() });
+            btnMB_Roll.SetBinding(ImageButton.IsActivedProperty, new Binding() { Source = NavigationViewModel.Instance, Path = new PropertyPath(nameof(NavigationViewModel.Instance.MB_Mode)), Mode = BindingMode.OneWay, UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged, Converter = new Helpers.MB_RollModeConverter() });
+            btnMB_Ripple.SetBinding(ImageButton.IsActivedProperty, new Binding() { Source = NavigationViewModel.Instance, Path = new PropertyPath(nameof(NavigationViewModel.Instance.MB_Mode)), Mode = BindingMode.OneWay, UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged, Converter = new Helpers.MB_RippleModeConverter() });
+            btnMB_Wind.SetBinding(ImageButton.IsActivedProperty, new Binding() { Source = NavigationViewModel.Instance, Path = new PropertyPath(nameof(NavigationViewModel.Instance.MB_Mode)), Mode = BindingMode.OneWay, UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged, Converter = new Helpers.MB_WindModeConverter() });
             #endregion
         }
 

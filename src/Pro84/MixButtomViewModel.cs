@@ -110,56 +110,56 @@ namespace RenraDex.Keyboard.Pro84
                 // can later find which page to close.
                 case MixButtomPageCmd.MB_EQ:
                     {
-                        CurPage = new Uri("//Page/Pro84/MB_Eq.xaml", UriKind.Relative);
+                        CurPage = new Uri("/Page/Pro84/MB_Eq.xaml", UriKind.Relative);
                         IsNaviEnabled = false;
                         break;
                     }
                 case MixButtomPageCmd.MB_BREATH:
                     {
-                        CurPage = new Uri("//Page/Pro84/MB_Breath.xaml", UriKind.Relative);
+                        CurPage = new Uri("/Page/Pro84/MB_Breath.xaml", UriKind.Relative);
                         IsNaviEnabled = false;
                         break;
                     }
 
                 case MixButtomPageCmd.MB_NORMALLY:
                     {
-                        CurPage = new Uri("//Page/Pro84/MB_Normally.xaml", UriKind.Relative);
+                        CurPage = new Uri("/Page/Pro84/MB_Normally.xaml", UriKind.Relative);
                         IsNaviEnabled = false;
                         break;
                     }
                 case MixButtomPageCmd.MB_ROLL:
                     {
-                        CurPage = new Uri("//Page/Pro84/MB_Roll.xaml", UriKind.Relative);
+                        CurPage = new Uri("/Page/Pro84/MB_Roll.xaml", UriKind.Relative);
                         IsNaviEnabled = false;
                         break;
                     }
                 case MixButtomPageCmd.MB_RIPPLE:
                     {
-                        CurPage = new Uri("//Page/Pro84/MB_Ripple.xaml", UriKind.Relative);
+                        CurPage = new Uri("/Page/Pro84/MB_Ripple.xaml", UriKind.Relative);
                         IsNaviEnabled = false;
                         break;
                     }
                 case MixButtomPageCmd.MB_GRADIENT:
                     {
-                        CurPage = new Uri("//Page/Pro84/MB_Gradient.xaml", UriKind.Relative);
+                        CurPage = new Uri("/Page/Pro84/MB_Gradient.xaml", UriKind.Relative);
                         IsNaviEnabled = false;
                         break;
                     }
                 case MixButtomPageCmd.MB_STREAM:
                     {
-                        CurPage = new Uri("//Page/Pro84/MB_Stream.xaml", UriKind.Relative);
+                        CurPage = new Uri("/Page/Pro84/MB_Stream.xaml", UriKind.Relative);
                         IsNaviEnabled = false;
                         break;
                     }
                 case MixButtomPageCmd.MB_WIND:
                     {
-                        CurPage = new Uri("//Page/Pro84/MB_Wind.xaml", UriKind.Relative);
+                        CurPage = new Uri("/Page/Pro84/MB_Wind.xaml", UriKind.Relative);
                         IsNaviEnabled = false;
                         break;
                     }
                 case MixButtomPageCmd.MB_STAR:
                     {
-                        CurPage = new Uri("//Page/Pro84/MB_Star.xaml", UriKind.Relative);
+                        CurPage = new Uri("/Page/Pro84/MB_Star.xaml", UriKind.Relative);
                         IsNaviEnabled = false;
                         break;
                     }
@@ -174,47 +174,47 @@ namespace RenraDex.Keyboard.Pro84
                             // without closing that page's view model.
                             switch (CurPage.ToString())
                             {
-                                case "//Page/Pro84/MB_Eq.xaml":
+                                case "/Page/Pro84/MB_Eq.xaml":
                                     {
                                         MB_EqViewModel.Instance.PageCmd.Execute("CLOSE");
                                         break;
                                     }
-                                case "//Page/Pro84/MB_Breath.xaml":
+                                case "/Page/Pro84/MB_Breath.xaml":
                                     {
                                         MB_BreathViewModel.Instance.PageCmd.Execute("CLOSE");
                                         break;
                                     }
-                                case "//Page/Pro84/MB_Gradient.xaml":
+                                case "/Page/Pro84/MB_Gradient.xaml":
                                     {
                                         MB_GradientViewModel.Instance.PageCmd.Execute("CLOSE");
                                         break;
                                     }
-                                case "//Page/Pro84/MB_Normally.xaml":
+                                case "/Page/Pro84/MB_Normally.xaml":
                                     {
                                         MB_NormallyViewModel.Instance.PageCmd.Execute("CLOSE");
                                         break;
                                     }
-                                case "//Page/Pro84/MB_Stream.xaml":
+                                case "/Page/Pro84/MB_Stream.xaml":
                                     {
                                         MB_StreamViewModel.Instance.PageCmd.Execute("CLOSE");
                                         break;
                                     }
-                                case "//Page/Pro84/MB_Wind.xaml":
+                                case "/Page/Pro84/MB_Wind.xaml":
                                     {
                                         MB_WindViewModel.Instance.PageCmd.Execute("CLOSE");
                                         break;
                                     }
-                                case "//Page/Pro84/MB_Star.xaml":
+                                case "/Page/Pro84/MB_Star.xaml":
                                     {
                                         MB_StarViewModel.Instance.PageCmd.Execute("CLOSE");
                                         break;
                                     }
-                                case "//Page/Pro84/MB_Roll.xaml":
+                                case "/Page/Pro84/MB_Roll.xaml":
                                     {
                                         MB_RollViewModel.Instance.PageCmd.Execute("CLOSE");
                                         break;
                                     }
-                                case "//Page/Pro84/MB_Ripple.xaml":
+                                case "/Page/Pro84/MB_Ripple.xaml":
                                     {
                                         MB_RippleViewModel.Instance.PageCmd.Execute("CLOSE");
                                         break;

@@ -11,6 +11,9 @@ namespace RenraDex.Keyboard.Pro84
         public MC_GradientView()
         {
             this.InitializeComponent();
+            DataContext = MC_GradientViewModel.Instance;
+            Loaded += (s, e) => MC_GradientViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MC_GradientViewModel.Instance.UnloadedCmd.Execute(null);
 
         }
 
@@ -30,6 +33,9 @@ namespace RenraDex.Keyboard.Pro84
         public MC_NormallyView()
         {
             this.InitializeComponent();
+            DataContext = MC_NormallyViewModel.Instance;
+            Loaded += (s, e) => MC_NormallyViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MC_NormallyViewModel.Instance.UnloadedCmd.Execute(null);
 
             // Two-way with PropertyChanged: every colour change in the picker writes SetBrush on
             // the shared MC_NormallyViewModel at once, and changes made there repaint the picker,
@@ -56,6 +62,9 @@ namespace RenraDex.Keyboard.Pro84
         public MC_StarView()
         {
             this.InitializeComponent();
+            DataContext = MC_StarViewModel.Instance;
+            Loaded += (s, e) => MC_StarViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MC_StarViewModel.Instance.UnloadedCmd.Execute(null);
 
         }
 

@@ -16,7 +16,9 @@ namespace RenraDex.Pro84.IAP
         public NavigationView()
         {
             this.InitializeComponent();
-            
+            DataContext = NavigationViewModel.Instance;
+            Loaded += (s, e) => NavigationViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => NavigationViewModel.Instance.UnloadedCmd.Execute(null);
         }
 
         /// <summary>
