@@ -6,8 +6,6 @@ namespace RenraDex.Keyboard.Pro84
     /// </summary>
     public class KeyList
     {
-        public static readonly byte[,] VK_TO_INDEX = BuildVkToIndex();
-
         // {vk, row, col} for each key of the grid that sends a code of its own
         private static readonly byte[,] KEYS = new byte[,]
         {
@@ -21,6 +19,9 @@ namespace RenraDex.Keyboard.Pro84
             { 0x4d, 3, 8 }, { 188, 3, 9 }, { 190, 3, 10 }, { 191, 3, 11 }, { 38, 3, 13 }, { 35, 3, 14 },
             { 17, 4, 0 }, { 91, 4, 1 }, { 18, 4, 3 }, { 32, 4, 5 }, { 92, 4, 9 }, { 37, 4, 12 }, { 40, 4, 13 }, { 39, 4, 14 },
         };
+
+        // declared after KEYS: static fields are set in the order they are written
+        public static readonly byte[,] VK_TO_INDEX = BuildVkToIndex();
 
         private static byte[,] BuildVkToIndex()
         {

@@ -65,9 +65,10 @@ namespace RenraDex.Keyboard.Pro84
         private string PMPath;
 
         /// <summary>
-        /// Reassembly buffers: one table reply, and the step sequences (24 KB, as MOON65).
+        /// Reassembly buffers: one table reply (the largest, a key table, is 8 + 90 KeyStruct of 50
+        /// bytes: 4508), and the step sequences (24 KB, as MOON65).
         /// </summary>
-        private byte[] initBuf = new byte[4096];
+        private byte[] initBuf = new byte[8192];
 
         private byte[] seqBuf = new byte[64 * 384];
 
