@@ -208,5 +208,14 @@ namespace RenraDex.Tests
 			Assert.Equal(new byte[] { 8, 5, 4, 0xF4, 0x01 }, LastRow(dev.sendBuf.data, dev.sendBuf.writeAddr, 5));
 			Assert.Equal(4, nav.fastConnList[0].mb_mode);
 		}
+
+		[Fact]
+		public void KeyMemoryWithNoCacheIsReadFromTheDevice()
+		{
+			var (nav, dev) = OpenPage();
+			var d = Reply(INIT_CMD.KEY_M1_CRC_INIT, 1, 1, new byte[] { 1, 2, 3, 4 }, 0);
+			nav.HidRcvProc("pro84", ref d);
+			Assert.Equal((byte)INIT_CMD.KEY_M1_INIT, LastRow(dev.sendBuf.data, dev.sendBuf.writeAddr, 3)[2]);
+		}
 	}
 }
