@@ -660,6 +660,10 @@ namespace RenraDex.Keyboard.SK61
         /// PROG is 0x15, one below RESET, so an added mode would collide with RESET.
         /// </summary>
         PROG,
+        SAVE,
+        CANCEL,
+        SUB_CLOSE_SAVE,
+        SUB_CLOSE_NOSAVE,
         RESET = 0x1A, // 复位
         LOCK = 0x1B, // 锁定
         SELECTOR_RETURN = 0x1C, // 选择器返回

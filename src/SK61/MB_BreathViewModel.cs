@@ -101,9 +101,9 @@ namespace RenraDex.Keyboard.SK61
 
         public override void LoadedCmd_Execute(object parameter)
         {
-            // The numeric value of CLKV is passed as a string. Enum.Parse accepts numeric strings,
+            // The numeric value of OPEN is passed as a string. Enum.Parse accepts numeric strings,
             // and a number that is not a named MB_BreathPageCmd falls through to default.
-            this.PageCmd.Execute(((Int32)CH_AV47.SK61.PageCMD.CLKV).ToString());
+            this.PageCmd.Execute(((Int32)MB_BreathPageCmd.OPEN).ToString());
         }
 
         public override bool PageCmd_CanExecute(object parameter)

@@ -271,7 +271,7 @@ namespace RenraDex.Keyboard.SK61
 
         public override void LoadedCmd_Execute(object parameter)
         {
-            this.PageCmd.Execute(((Int32)CH_AV47.SK61.PageCMD.CLKV).ToString());
+            this.PageCmd.Execute(((Int32)MB_EqPageCmd.OPEN).ToString());
         }
 
         /// <summary>

@@ -47,9 +47,9 @@ namespace RenraDex.Keyboard.SK61
 
         public override void LoadedCmd_Execute(object parameter)
         {
-            // The numeric value of CLKV is passed as a string. A number that is not a named
+            // The numeric value of OPEN is passed as a string. A number that is not a named
             // MB_GradientPageCmd falls through to default.
-            this.PageCmd.Execute(((Int32)CH_AV47.SK61.PageCMD.CLKV).ToString());
+            this.PageCmd.Execute(((Int32)MB_GradientPageCmd.OPEN).ToString());
         }
 
         public override bool PageCmd_CanExecute(object parameter)

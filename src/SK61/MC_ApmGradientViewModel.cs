@@ -10,6 +10,7 @@ namespace RenraDex.Keyboard.SK61
     /// </summary>
     public class MC_ApmGradientViewModel : ViewModelBase
     {
+        private const string COMMAND_OPEN = "OPEN";
         #region 字段、属性、构造函数
         static MC_ApmGradientViewModel _instance = null;
         public static MC_ApmGradientViewModel Instance

@@ -11,6 +11,7 @@ namespace RenraDex.Keyboard.SK61
     /// </summary>
     public class MC_ApmReptileViewModel : ViewModelBase
     {
+        private const string COMMAND_OPEN = "OPEN";
         #region 字段、属性、构造函数
         static MC_ApmReptileViewModel _instance = null;
         public static MC_ApmReptileViewModel Instance

@@ -8,6 +8,7 @@ namespace RenraDex.Keyboard.SK61
     /// </summary>
     public class MC_ApmStreamViewModel : ViewModelBase
     {
+        private const string COMMAND_OPEN = "OPEN";
         #region 字段、属性、构造函数
         static MC_ApmStreamViewModel _instance = null;
         public static MC_ApmStreamViewModel Instance

@@ -9,6 +9,7 @@ namespace RenraDex.Keyboard.SK61
     /// </summary>
     public class MC_BlinkViewModel : ViewModelBase
     {
+        private const string COMMAND_OPEN = "OPEN";
         #region 字段、属性、构造函数
         static MC_BlinkViewModel _instance = null;
         public static MC_BlinkViewModel Instance

@@ -7,6 +7,7 @@ namespace RenraDex.Keyboard.SK61
 {
     public class ME_CustomViewModel : Helpers.ViewModelBase
     {
+        private static readonly string IN_ERR2 = "#" + nameof(IN_ERR2);
         #region Fields
 
         /// <summary>

@@ -5,6 +5,7 @@ namespace RenraDex.Keyboard.SK61
 {
     public class MixButtomViewModel : ViewModelBase
     {
+        private const string COMMAND_OPEN = "OPEN";
         /// <summary>
         /// Lazily created single shared instance; other pages reach this page through Instance, and
         /// the setter lets it be replaced.

@@ -122,6 +122,18 @@ namespace RenraDex.Keyboard.SK61
         public int downCnt = 0;             // 监视软件运行时用
         public int upCnt = 0;               // 监视软件运行时用
     }
+    // 单个键的灯光配置 (与 ME_KeyStruct 对应)
+    [Serializable]
+    public class ME_Key
+    {
+        public byte locked;
+        public byte mode;
+        public byte isCustomRGB;
+        public byte r;
+        public byte g;
+        public byte b;
+        public ME_Custom custom;
+    }
     /// <summary>
     /// 按键配置结构体
     /// </summary>

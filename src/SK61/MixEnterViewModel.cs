@@ -99,7 +99,7 @@ namespace RenraDex.Keyboard.SK61
                 byte state = Convert.ToByte(param[0]);
                 byte row = Convert.ToByte(param[1]);
                 byte col = Convert.ToByte(param[2]);
-                hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.writeAddr].type = (byte)MixEnterFIFO.TYPE.NORMAL;
+                hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.writeAddr].type = (byte)Hook.ClickType.KEYBOARD;
                 hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.writeAddr].delay = (ushort)hook.progTim.GetDelay();
                 hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.writeAddr].state = state;
                 hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.writeAddr].row = row;

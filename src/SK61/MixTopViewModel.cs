@@ -17,6 +17,11 @@ namespace RenraDex.Keyboard.SK61
 
     public class MixTopViewModel : ViewModelBase
     {
+        private const string SelectorVisible_PropName = nameof(SelectorVisible);
+        private const string CurLedActiced_PropName = nameof(CurLedActiced);
+        private const string CurLedColor_PropName = nameof(CurLedColor);
+        private const string MixTopRegion_PropName = nameof(MixTopRegion);
+        private const string CurLedMode_PropName = nameof(CurLedMode);
         /// <summary>
         /// Lazily created shared instance; the setter lets a caller replace it, after which the
         /// getter returns that object instead of building a new one.

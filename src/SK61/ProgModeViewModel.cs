@@ -10,15 +10,6 @@ using RenraDex.ViewModel;
 
 namespace RenraDex.Keyboard.SK61
 {
-    public enum ProgModePageCmd
-    {
-        OPEN,
-        SAVE,
-        CLOSE,
-        APPLY_DELAY,
-        CANCEL_DELAY,
-    }
-
     public class ProgModeViewModel : ViewModelBase
     {
         static ProgModeViewModel instance;

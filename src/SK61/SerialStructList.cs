@@ -4,31 +4,6 @@ namespace RenraDex.Keyboard.SK61
 {
     #region Enum Type
 
-    // 全键编程界面
-    public enum FullKeyProgPageCmd
-    {
-        OPEN = 0x10,        // "跳转到全键编程界面" 分发：0x10,0x00,0x00,...
-        MOD = 0x11,         // "个性化模式数据"
-        PROG = 0x12,        // "个人宏模式数据"
-        MEDIA = 0x13,       // "多媒体模式数据"
-        /// <summary>
-        /// These values differ from the SK108 codes for RESET, LOCK and SELECTOR_RETURN, so the
-        /// enum must match the connected model.
-        /// </summary>
-        RESET = 0x15,       // "重置"
-        LOCK = 0x16,        // "单键灯光状态"
-        SELECTOR_RETURN = 0x17, // "键帽选择返回"
-        SUB_CLOSE = 0x1D,   // 关闭子界面
-        SUB_CLOSE_OVER = 0x1E,  // 子界面关闭完毕
-        CLOSE = 0x1F,// 0x00
-    }
-
-    // 关于本机
-    public enum AboutPageCmd
-    {
-        OPEN = 0x10,
-        CLOSE = 0x1F,
-    }
     #endregion
 
     #region 数据包传输
@@ -93,12 +68,6 @@ namespace RenraDex.Keyboard.SK61
     {
         CRC_LAYER = 2,
         CRC_VALUE = 3,
-    }
-
-    // 从下位机传过来的一些设备信息，指令和数据都是byte类型
-    public enum BAT_CMD_INDEX
-    {
-        BAT_LEVEL = 2,
     }
 
     // UI页面按键映射关系的重置结构体，每个界面一个界面组的重置

@@ -33,6 +33,30 @@ namespace RenraDex.Keyboard.SK61
         public ProgKeyStruct prog;
         public MediaKeyStruct media;
     }
+    // 宏键的固定字段 (ProgKey 去掉步骤数组)
+    public struct ProgKeyStruct
+    {
+        public UInt16 step;
+        public byte isRoll;
+        public byte nullA;
+        public UInt16 rollDelay;
+    }
+    // 多媒体键 (MediaKey)
+    public struct MediaKeyStruct
+    {
+        public byte index;
+        public byte data;
+        public byte is_up_clear;
+        public byte nullA;
+    }
+    // 单键自定义光效的固定字段 (ME_Custom 去掉步骤数组)
+    public struct ME_CustomStruct
+    {
+        public byte isMulti;
+        public byte isRoll;
+        public UInt16 step;
+        public UInt32 rollDelay;
+    }
     public struct ModeKeyStruct
     {
         public byte type;
