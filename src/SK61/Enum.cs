@@ -657,7 +657,7 @@ namespace RenraDex.Keyboard.SK61
         RIPPLE,
 
         /// <summary>
-        /// PROG is 0x15, one below RESET, so an added mode would collide with RESET.
+        /// PROG is 0x15; SAVE, CANCEL, SUB_CLOSE_SAVE and SUB_CLOSE_NOSAVE fill 0x16-0x19 up to RESET.
         /// </summary>
         PROG,
         SAVE,

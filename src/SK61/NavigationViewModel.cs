@@ -78,9 +78,10 @@ namespace RenraDex.Keyboard.SK61
         private bool kmp1Ready, kmp2Ready, meReady;
 
         /// <summary>
-        /// The last character of RomVer that marks the Chinese layout (MixTopViewModel's Fn/Alt margins).
+        /// The last character of RomVer that marks the Chinese layout (MixTopViewModel's Fn/Alt margins),
+        /// the same ending GD64S's MixTop tests for.
         /// </summary>
-        public const string CHINA = "1";
+        public const string CHINA = "l";
 
         private bool __IsLoading;
 
