@@ -657,9 +657,13 @@ namespace RenraDex.Keyboard.SK61
         RIPPLE,
 
         /// <summary>
-        /// PROG is 0x15, one below RESET, so an added mode would collide with RESET.
+        /// PROG is 0x15; SAVE, CANCEL, SUB_CLOSE_SAVE and SUB_CLOSE_NOSAVE fill 0x16-0x19 up to RESET.
         /// </summary>
         PROG,
+        SAVE,
+        CANCEL,
+        SUB_CLOSE_SAVE,
+        SUB_CLOSE_NOSAVE,
         RESET = 0x1A, // 复位
         LOCK = 0x1B, // 锁定
         SELECTOR_RETURN = 0x1C, // 选择器返回
