@@ -332,7 +332,7 @@ namespace RenraDex.Keyboard.SK68
                         // keyStr; the column is used as it is.
                         int row = NavigationViewModel.Instance.layer_key[i].row + 1;
                         int col = NavigationViewModel.Instance.layer_key[i].col;
-                        tOn[i] = Helpers.KeyList.keyStr[row, col].ToString();
+                        tOn[i] = KeyList.keyStr[row, col].ToString();
                     }
                     else
                     {

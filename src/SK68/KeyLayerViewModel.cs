@@ -243,7 +243,7 @@ namespace RenraDex.Keyboard.SK68
                     }
                 }
                 NavigationViewModel.Instance.layer_key[FullKeyProgViewModel.Instance.cur_layer_key_index] = curKeyLayer;
-                FullKeyProgViewModel.Instance.OnPropertyChanged(nameof(FullKeyProgViewModel.CUR_ACT_ENABLE));
+                FullKeyProgViewModel.Instance.OnPropertyChanged(nameof(FullKeyProgViewModel.LayerKeyText));
                 // Report layout: byte 0 is 0x08, byte 1 is 0x0c, then three bytes per slot i at
                 // offsets 2+4i, 3+4i and 4+4i (active flag, row, col). Slot 3 ends at byte 14.
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 0x08;

@@ -2,16 +2,6 @@ using System;
 
 namespace RenraDex.Keyboard.SK68
 {
-    /// <summary>
-    /// Page commands are passed as strings and parsed back case-insensitively, so the names of
-    /// these members are the accepted command texts.
-    /// </summary>
-    public enum MB_BreathPageCmd
-    {
-        OPEN,
-        CLOSE
-    }
-
     public class MB_BreathViewModel : Helpers.ViewModelBase
     {
         private static MB_BreathViewModel _instance;

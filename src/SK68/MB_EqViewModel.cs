@@ -4,17 +4,6 @@ using RenraDex.Helpers;
 
 namespace RenraDex.Keyboard.SK68
 {
-    /// <summary>
-    /// The member names are the accepted command texts, matched case-insensitively by Enum.Parse.
-    /// </summary>
-    public enum MB_EqPageCmd
-    {
-        OPEN,
-        SET_RECORD_DEVICE,
-        CLOSE,
-        EQ_EXT_RESET
-    }
-
     public class MB_EqViewModel : Helpers.ViewModelBase
     {
         private static MB_EqViewModel _instance;

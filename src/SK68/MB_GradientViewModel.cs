@@ -3,12 +3,6 @@ using RenraDex.Keyboard.SK68;
 
 namespace RenraDex.Keyboard.SK68
 {
-    public enum MB_GradientPageCmd
-    {
-        OPEN,
-        CLOSE
-    }
-
     public class MB_GradientViewModel : Helpers.ViewModelBase
     {
         private static MB_GradientViewModel _instance;

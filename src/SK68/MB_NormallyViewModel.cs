@@ -45,7 +45,7 @@ namespace RenraDex.Keyboard.SK68
             }
             set
             {
-                // The colour is stored, newTaskID is bumped and the data is saved only when at
+                // The colour is stored, newTaskID is bumped and the change notified only when at
                 // least one channel differs, so setting the same colour again causes no work.
                 if ((NavigationViewModel.Instance.mixButtom.normally.r != value.Color.R) || (NavigationViewModel.Instance.mixButtom.normally.g != value.Color.G) || (NavigationViewModel.Instance.mixButtom.normally.b != value.Color.B))
                 {
@@ -53,7 +53,7 @@ namespace RenraDex.Keyboard.SK68
                     NavigationViewModel.Instance.mixButtom.normally.g = value.Color.G;
                     NavigationViewModel.Instance.mixButtom.normally.b = value.Color.B;
                     newTaskID++;
-                    SaveData();
+                    OnPropertyChanged(nameof(NormallyColor));
                 }
             }
         }
@@ -67,7 +67,7 @@ namespace RenraDex.Keyboard.SK68
             set
             {
                 // Unlike the colour, this setter stores and bumps newTaskID even when the value is
-                // unchanged, and it does not call SaveData.
+                // unchanged, and it does not notify.
                 NavigationViewModel.Instance.mixButtom.normally.isCustomRGB = value;
                 newTaskID++;
             }
@@ -102,7 +102,7 @@ namespace RenraDex.Keyboard.SK68
                     mre.Set();
                     // Opening the page makes steady colour the active light bar mode, and bumping
                     // newTaskID marks the settings as changed.
-                    NavigationViewModel.Instance.MB_Mode = (byte)MB_MODE.NORMALLY;
+                    NavigationViewModel.Instance.MB_Mode = (byte)MB_MODE_CMD.NORMALLY;
                     newTaskID++;
                     IsEnabled = true;
                     break;

@@ -75,7 +75,7 @@ namespace RenraDex.Keyboard.SK68
                     }
                     mre.Set();
                     // Opening the page makes ripple the active light bar mode.
-                    NavigationViewModel.Instance.MB_Mode = (byte)MB_MODE.RIPPLE;
+                    NavigationViewModel.Instance.MB_Mode = (byte)MB_MODE_CMD.RIPPLE;
                     newTaskID++;
                     IsEnabled = true;
                     break;

@@ -75,7 +75,7 @@ namespace RenraDex.Keyboard.SK68
                     }
                     mre.Set();
                     // Opening the page makes roll the active light bar mode.
-                    NavigationViewModel.Instance.MB_Mode = (byte)MB_MODE.ROLL;
+                    NavigationViewModel.Instance.MB_Mode = (byte)MB_MODE_CMD.ROLL;
                     newTaskID++;
                     IsEnabled = true;
                     break;

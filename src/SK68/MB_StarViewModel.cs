@@ -94,7 +94,7 @@ namespace RenraDex.Keyboard.SK68
                     }
                     mre.Set();
                     // Opening the page makes star the active light bar mode.
-                    NavigationViewModel.Instance.MB_Mode = (byte)MB_MODE.STAR;
+                    NavigationViewModel.Instance.MB_Mode = (byte)MB_MODE_CMD.STAR;
                     newTaskID++;
                     IsEnabled = true;
                     break;

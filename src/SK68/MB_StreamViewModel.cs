@@ -75,7 +75,7 @@ namespace RenraDex.Keyboard.SK68
                     }
                     mre.Set();
                     // Opening the page makes stream the active light bar mode.
-                    NavigationViewModel.Instance.MB_Mode = (byte)MB_MODE.STREAM;
+                    NavigationViewModel.Instance.MB_Mode = (byte)MB_MODE_CMD.STREAM;
                     newTaskID++;
                     IsEnabled = true;
                     break;

@@ -75,7 +75,7 @@ namespace RenraDex.Keyboard.SK68
                     }
                     mre.Set();
                     // Opening the page makes wind the active light bar mode.
-                    NavigationViewModel.Instance.MB_Mode = (byte)MB_MODE.WIND;
+                    NavigationViewModel.Instance.MB_Mode = (byte)MB_MODE_CMD.WIND;
                     newTaskID++;
                     IsEnabled = true;
                     break;

@@ -25,11 +25,11 @@ namespace RenraDex.Keyboard.SK68
         {
             this.InitializeComponent();
             // Bound to the shared Instance rather than DataContext. TwoWay with PropertyChanged
-            // writes each colour picked straight into Brush, and Brush changes redraw the panel.
+            // writes each colour picked straight into the colour property, and its changes redraw the panel.
             this.cpApmReptile.SetBinding(ColorControl.ColorControlPanel.SelectBrushProperty, new Binding
             {
                 Source = MC_ApmReptileViewModel.Instance,
-                Path = new PropertyPath(nameof(MC_ApmReptileViewModel.Instance.Brush)),
+                Path = new PropertyPath(nameof(MC_ApmReptileViewModel.Instance.ApmReptileColor)),
                 Mode = BindingMode.TwoWay,
                 UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
             });

@@ -17,11 +17,11 @@ namespace RenraDex.Keyboard.SK68
         public MC_BlinkView() {
             this.InitializeComponent();
             // Bound to the shared Instance rather than DataContext. TwoWay with PropertyChanged
-            // writes each colour picked straight into Brush, and Brush changes redraw the panel.
+            // writes each colour picked straight into the colour property, and its changes redraw the panel.
             this.cpBlink.SetBinding(ColorControl.ColorControlPanel.SelectBrushProperty, new Binding
             {
                 Source = MC_BlinkViewModel.Instance,
-                Path = new PropertyPath(nameof(MC_BlinkViewModel.Instance.Brush)),
+                Path = new PropertyPath(nameof(MC_BlinkViewModel.Instance.BlinkColor)),
                 Mode = BindingMode.TwoWay,
                 UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
             });

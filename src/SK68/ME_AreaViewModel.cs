@@ -2,10 +2,6 @@ using RenraDex.UserControl;
 using Helpers;
 using System;
 using static RenraDex.UserControl.MixEnterButton;
-using static Keyboard.SK68.Logic.CommunicationMethods;
-using static Keyboard.SK68.SK68_CommandList;
-using static Keyboard.SK68.SK68_CommunicationWays;
-using static Keyboard.SK68.SK68_Enum;
 
 namespace RenraDex.Keyboard.SK68
 {

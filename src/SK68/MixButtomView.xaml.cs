@@ -21,11 +21,11 @@ namespace RenraDex.Keyboard.SK68
             // The bindings below use the named fields, which are null until InitializeComponent
             // has run, so this call must stay first.
             this.InitializeComponent();
-            // TwoWay with PropertyChanged pushes every slider move into MB_LightValue at once, not
+            // TwoWay with PropertyChanged pushes every slider move into Bright at once, not
             // when focus leaves, and changes made elsewhere move the slider.
             this.sldBright.SetBinding(RangeBase.ValueProperty, new Binding
             {
-                Path = new PropertyPath(nameof(NavigationViewModel.Instance.MB_LightValue)),
+                Path = new PropertyPath(nameof(NavigationViewModel.Instance.Bright)),
                 Mode = BindingMode.TwoWay,
                 Source = NavigationViewModel.Instance,
                 UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
@@ -61,13 +61,13 @@ namespace RenraDex.Keyboard.SK68
                 Converter = new KeyMem4ToBoolConverter()
             });
 
-            // Every mode button's IsActived is bound OneWay to MB_CurMode. Its own converter
+            // Every mode button's IsActived is bound OneWay to MB_Mode. Its own converter
             // decides whether that button is lit, so only the view model's mode changes which
             // button is active. A new mode button needs a matching converter and binding here. The
             // order of these bindings does not matter.
             this.btnMB_Eq.SetBinding(ImageButton.IsActivedProperty, new Binding
             {
-                Path = new PropertyPath(nameof(NavigationViewModel.Instance.MB_CurMode)),
+                Path = new PropertyPath(nameof(NavigationViewModel.Instance.MB_Mode)),
                 Mode = BindingMode.OneWay,
                 Source = NavigationViewModel.Instance,
                 UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged,
@@ -76,7 +76,7 @@ namespace RenraDex.Keyboard.SK68
 
             this.btnMB_Breath.SetBinding(ImageButton.IsActivedProperty, new Binding
             {
-                Path = new PropertyPath(nameof(NavigationViewModel.Instance.MB_CurMode)),
+                Path = new PropertyPath(nameof(NavigationViewModel.Instance.MB_Mode)),
                 Mode = BindingMode.OneWay,
                 Source = NavigationViewModel.Instance,
                 UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged,
@@ -85,7 +85,7 @@ namespace RenraDex.Keyboard.SK68
 
             this.btnMB_Stream.SetBinding(ImageButton.IsActivedProperty, new Binding
             {
-                Path = new PropertyPath(nameof(NavigationViewModel.Instance.MB_CurMode)),
+                Path = new PropertyPath(nameof(NavigationViewModel.Instance.MB_Mode)),
                 Mode = BindingMode.OneWay,
                 Source = NavigationViewModel.Instance,
                 UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged,
@@ -94,7 +94,7 @@ namespace RenraDex.Keyboard.SK68
 
             this.btnMB_Star.SetBinding(ImageButton.IsActivedProperty, new Binding
             {
-                Path = new PropertyPath(nameof(NavigationViewModel.Instance.MB_CurMode)),
+                Path = new PropertyPath(nameof(NavigationViewModel.Instance.MB_Mode)),
                 Mode = BindingMode.OneWay,
                 Source = NavigationViewModel.Instance,
                 UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged,
@@ -103,7 +103,7 @@ namespace RenraDex.Keyboard.SK68
 
             this.btnMB_Gradient.SetBinding(ImageButton.IsActivedProperty, new Binding
             {
-                Path = new PropertyPath(nameof(NavigationViewModel.Instance.MB_CurMode)),
+                Path = new PropertyPath(nameof(NavigationViewModel.Instance.MB_Mode)),
                 Mode = BindingMode.OneWay,
                 Source = NavigationViewModel.Instance,
                 UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged,
@@ -112,7 +112,7 @@ namespace RenraDex.Keyboard.SK68
 
             this.btnMB_Normally.SetBinding(ImageButton.IsActivedProperty, new Binding
             {
-                Path = new PropertyPath(nameof(NavigationViewModel.Instance.MB_CurMode)),
+                Path = new PropertyPath(nameof(NavigationViewModel.Instance.MB_Mode)),
                 Mode = BindingMode.OneWay,
                 Source = NavigationViewModel.Instance,
                 UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged,
@@ -121,7 +121,7 @@ namespace RenraDex.Keyboard.SK68
 
             this.btnMB_Roll.SetBinding(ImageButton.IsActivedProperty, new Binding
             {
-                Path = new PropertyPath(nameof(NavigationViewModel.Instance.MB_CurMode)),
+                Path = new PropertyPath(nameof(NavigationViewModel.Instance.MB_Mode)),
                 Mode = BindingMode.OneWay,
                 Source = NavigationViewModel.Instance,
                 UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged,
@@ -130,7 +130,7 @@ namespace RenraDex.Keyboard.SK68
 
             this.btnMB_Ripple.SetBinding(ImageButton.IsActivedProperty, new Binding
             {
-                Path = new PropertyPath(nameof(NavigationViewModel.Instance.MB_CurMode)),
+                Path = new PropertyPath(nameof(NavigationViewModel.Instance.MB_Mode)),
                 Mode = BindingMode.OneWay,
                 Source = NavigationViewModel.Instance,
                 UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged,
@@ -139,7 +139,7 @@ namespace RenraDex.Keyboard.SK68
 
             this.btnMB_Wind.SetBinding(ImageButton.IsActivedProperty, new Binding
             {
-                Path = new PropertyPath(nameof(NavigationViewModel.Instance.MB_CurMode)),
+                Path = new PropertyPath(nameof(NavigationViewModel.Instance.MB_Mode)),
                 Mode = BindingMode.OneWay,
                 Source = NavigationViewModel.Instance,
                 UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged,

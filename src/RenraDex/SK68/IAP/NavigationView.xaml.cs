@@ -10,6 +10,9 @@ namespace RenraDex.SK68.IAP
         public NavigationView()
         {
             InitializeComponent();
+            DataContext = NavigationViewModel.Instance;
+            Loaded += (s, e) => NavigationViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => NavigationViewModel.Instance.UnloadedCmd.Execute(null);
         }
 
         /// <summary>
@@ -18,7 +21,7 @@ namespace RenraDex.SK68.IAP
         /// </summary>
         void storyboard_Completed(object sender, System.EventArgs e)
         {
-            MainWindowViewModel.Instance.PageCmd.Execute(ConstData.SK68_IAP);
+            MainWindowViewModel.Instance.PageCmd.Execute(MainPageCMD.SK68_IAP_EXIT.ToString());
         }
     }
 }
