@@ -15,6 +15,9 @@ namespace RenraDex.Keyboard.SK68
         
         public MB_RippleView() {
             this.InitializeComponent();
+            DataContext = MB_RippleViewModel.Instance;
+            Loaded += (s, e) => MB_RippleViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MB_RippleViewModel.Instance.UnloadedCmd.Execute(null);
         }
 
         /// <summary>

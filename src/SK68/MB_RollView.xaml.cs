@@ -15,6 +15,9 @@ namespace RenraDex.Keyboard.SK68
         
         public MB_RollView() {
             this.InitializeComponent();
+            DataContext = MB_RollViewModel.Instance;
+            Loaded += (s, e) => MB_RollViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MB_RollViewModel.Instance.UnloadedCmd.Execute(null);
         }
 
         /// <summary>

@@ -15,6 +15,9 @@ namespace RenraDex.Keyboard.SK68
         
         public MB_StarView() {
             this.InitializeComponent();
+            DataContext = MB_StarViewModel.Instance;
+            Loaded += (s, e) => MB_StarViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MB_StarViewModel.Instance.UnloadedCmd.Execute(null);
         }
 
         /// <summary>

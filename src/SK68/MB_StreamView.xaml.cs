@@ -15,6 +15,9 @@ namespace RenraDex.Keyboard.SK68
         
         public MB_StreamView() {
             this.InitializeComponent();
+            DataContext = MB_StreamViewModel.Instance;
+            Loaded += (s, e) => MB_StreamViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MB_StreamViewModel.Instance.UnloadedCmd.Execute(null);
         }
 
         /// <summary>

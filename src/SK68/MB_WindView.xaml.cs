@@ -15,6 +15,9 @@ namespace RenraDex.Keyboard.SK68
         
         public MB_WindView() {
             this.InitializeComponent();
+            DataContext = MB_WindViewModel.Instance;
+            Loaded += (s, e) => MB_WindViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MB_WindViewModel.Instance.UnloadedCmd.Execute(null);
         }
 
         /// <summary>

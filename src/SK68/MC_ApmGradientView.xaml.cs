@@ -15,6 +15,9 @@ namespace RenraDex.Keyboard.SK68
         
         public MC_ApmGradientView() {
             this.InitializeComponent();
+            DataContext = MC_ApmGradientViewModel.Instance;
+            Loaded += (s, e) => MC_ApmGradientViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MC_ApmGradientViewModel.Instance.UnloadedCmd.Execute(null);
         }
 
         /// <summary>

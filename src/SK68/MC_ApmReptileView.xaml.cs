@@ -24,6 +24,9 @@ namespace RenraDex.Keyboard.SK68
         public MC_ApmReptileView()
         {
             this.InitializeComponent();
+            DataContext = MC_ApmReptileViewModel.Instance;
+            Loaded += (s, e) => MC_ApmReptileViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MC_ApmReptileViewModel.Instance.UnloadedCmd.Execute(null);
             // Bound to the shared Instance rather than DataContext. TwoWay with PropertyChanged
             // writes each colour picked straight into the colour property, and its changes redraw the panel.
             this.cpApmReptile.SetBinding(ColorControl.ColorControlPanel.SelectBrushProperty, new Binding

@@ -15,6 +15,9 @@ namespace RenraDex.Keyboard.SK68
         
         public MC_ApmStreamView() {
             this.InitializeComponent();
+            DataContext = MC_ApmStreamViewModel.Instance;
+            Loaded += (s, e) => MC_ApmStreamViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MC_ApmStreamViewModel.Instance.UnloadedCmd.Execute(null);
         }
 
         /// <summary>

@@ -16,6 +16,9 @@ namespace RenraDex.Keyboard.SK68
         
         public MC_BlinkView() {
             this.InitializeComponent();
+            DataContext = MC_BlinkViewModel.Instance;
+            Loaded += (s, e) => MC_BlinkViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MC_BlinkViewModel.Instance.UnloadedCmd.Execute(null);
             // Bound to the shared Instance rather than DataContext. TwoWay with PropertyChanged
             // writes each colour picked straight into the colour property, and its changes redraw the panel.
             this.cpBlink.SetBinding(ColorControl.ColorControlPanel.SelectBrushProperty, new Binding

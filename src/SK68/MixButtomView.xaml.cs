@@ -21,6 +21,9 @@ namespace RenraDex.Keyboard.SK68
             // The bindings below use the named fields, which are null until InitializeComponent
             // has run, so this call must stay first.
             this.InitializeComponent();
+            DataContext = MixButtomViewModel.Instance;
+            Loaded += (s, e) => MixButtomViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MixButtomViewModel.Instance.UnloadedCmd.Execute(null);
             // TwoWay with PropertyChanged pushes every slider move into Bright at once, not
             // when focus leaves, and changes made elsewhere move the slider.
             this.sldBright.SetBinding(RangeBase.ValueProperty, new Binding

@@ -363,7 +363,7 @@ namespace RenraDex.Keyboard.SK68
                     break;
                 case NaviPageCMD.MIX_BUTTOM:
                     MixButtomViewModel.Instance.CurPage = null;
-                    base.CurPage = new Uri("/SK68_MixButtom.xaml", UriKind.Relative);
+                    base.CurPage = new Uri("MixButtomView.xaml", UriKind.Relative);
                     break;
                 case NaviPageCMD.MIX_TOP:
                     base.CurPage = new Uri("/SK68_MixTop.xaml", UriKind.Relative);
