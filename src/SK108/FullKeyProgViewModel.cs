@@ -701,20 +701,4 @@ namespace RenraDex.Keyboard.SK108
         }
     }
 
-    public enum FullKeyProgPageCmd
-    {
-        OPEN,
-        LOCK,
-        MOD,
-        PROG,
-        MEDIA,
-
-        IMPORT,
-        EXPORT,
-
-        RESET,
-        SELECTOR_RETURN,
-        SUB_CLOSE,
-        SUB_CLOSE_OVER
-    }
 }

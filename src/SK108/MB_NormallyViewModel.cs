@@ -1,7 +1,5 @@
-using RenraDex.Commom;
 using System;
 using System.Windows.Forms;
-using RenraDex.Protocal;
 using System.Windows.Threading;
 using System.Windows;
 using System.Windows.Controls;
@@ -112,7 +110,7 @@ namespace RenraDex.Keyboard.SK108
                         mre.Set();
                         // Opening the page makes fixed colour the active lighting mode, and
                         // newTaskID is bumped so the change is queued.
-                        NavigationViewModel.Instance.MB_Mode = (Byte)MB_ModeEnum.MODE_NORMALLY;
+                        NavigationViewModel.Instance.MB_Mode = (Byte)MB_MODE_CMD.NORMALLY;
                         newTaskID++;
                         IsEnabled = true;
                     }

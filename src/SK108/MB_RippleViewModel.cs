@@ -1,7 +1,5 @@
-using RenraDex.Commom;
 using System;
 using System.Windows.Forms;
-using RenraDex.Protocal;
 using System.Windows.Threading;
 using System.Windows;
 using System.Windows.Controls;
@@ -83,7 +81,7 @@ namespace RenraDex.Keyboard.SK108
                         }
                         mre.Set();
                         // Opening selects ripple mode and bumps newTaskID so the switch is queued.
-                        NavigationViewModel.Instance.MB_Mode = (Byte)MB_ModeEnum.MODE_RIPPLE;
+                        NavigationViewModel.Instance.MB_Mode = (Byte)MB_MODE_CMD.RIPPLE;
                         newTaskID++;
                         IsEnabled = true;
                     }

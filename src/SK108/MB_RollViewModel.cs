@@ -1,7 +1,5 @@
-using RenraDex.Commom;
 using System;
 using System.Windows.Forms;
-using RenraDex.Protocal;
 using System.Windows.Threading;
 using System.Windows;
 using System.Windows.Controls;
@@ -81,7 +79,7 @@ namespace RenraDex.Keyboard.SK108
                         }
                         mre.Set();
                         // Opening selects roll mode; newTaskID is bumped so the mode is queued.
-                        NavigationViewModel.Instance.MB_Mode = (Byte)MB_ModeEnum.MODE_ROLL;
+                        NavigationViewModel.Instance.MB_Mode = (Byte)MB_MODE_CMD.ROLL;
                         newTaskID++;
                         IsEnabled = true;
                     }

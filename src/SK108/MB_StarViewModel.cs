@@ -1,7 +1,5 @@
-using RenraDex.Commom;
 using System;
 using System.Windows.Forms;
-using RenraDex.Protocal;
 using System.Windows.Threading;
 using System.Windows;
 using System.Windows.Controls;
@@ -98,7 +96,7 @@ namespace RenraDex.Keyboard.SK108
                         }
                         mre.Set();
                         // Opening selects star mode and bumps newTaskID so it is queued.
-                        NavigationViewModel.Instance.MB_Mode = (Byte)MB_ModeEnum.MODE_STAR;
+                        NavigationViewModel.Instance.MB_Mode = (Byte)MB_MODE_CMD.STAR;
                         newTaskID++;
                         IsEnabled = true;
                     }

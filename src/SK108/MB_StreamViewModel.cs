@@ -1,7 +1,5 @@
-using RenraDex.Commom;
 using System;
 using System.Windows.Forms;
-using RenraDex.Protocal;
 using System.Windows.Threading;
 using System.Windows;
 using System.Windows.Controls;
@@ -82,7 +80,7 @@ namespace RenraDex.Keyboard.SK108
                         }
                         mre.Set();
                         // Opening selects stream mode and bumps newTaskID so the change is queued.
-                        NavigationViewModel.Instance.MB_Mode = (Byte)MB_ModeEnum.MODE_STREAM;
+                        NavigationViewModel.Instance.MB_Mode = (Byte)MB_MODE_CMD.STREAM;
                         newTaskID++;
                         IsEnabled = true;
                     }

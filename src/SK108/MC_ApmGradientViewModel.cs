@@ -4,11 +4,6 @@ using System;
 namespace RenraDex.Keyboard.SK108
 {
     //模式
-    public enum MC_ApmGradientPageCmd
-    {
-        OPEN,
-        CLOSE
-    }
     /// <summary>
     /// Settings page for the light-ring apmGradient mode. It holds speed only, and queues it with
     /// mode byte 1.

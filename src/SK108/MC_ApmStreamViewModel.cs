@@ -4,11 +4,6 @@ using System;
 namespace RenraDex.Keyboard.SK108
 {
     //模式
-    public enum MC_ApmStreamPageCmd
-    {
-        OPEN,
-        CLOSE
-    }
     /// <summary>
     /// Settings page for the light-ring stream mode. It has only a speed setting, and the
     /// background loop queues it as a report with mode byte 2.

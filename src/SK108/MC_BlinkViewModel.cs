@@ -5,12 +5,6 @@ using System.Windows.Media;
 namespace RenraDex.Keyboard.SK108
 {
     //模式
-    public enum MC_BlinkPageCmd
-    {
-        OPEN,
-        CLOSE
-    }
-
     /// <summary>
     /// Settings page for the light-ring blink mode. It holds speed, colour and the custom-colour
     /// flag, and queues them with mode byte 8.

@@ -6,15 +6,6 @@ using System.Windows.Media;
 namespace RenraDex.Keyboard.SK108
 {
     /// <summary>
-    /// Commands accepted by the breath page. PageCmd_Execute parses them by name, ignoring case.
-    /// </summary>
-    public enum MC_BreathPageCmd
-    {
-        OPEN,
-        CLOSE
-    }
-
-    /// <summary>
     /// View model for the breath effect page. Its properties read and write the breath settings
     /// held in NavigationViewModel.Instance.mixCircle.breath, so every page that uses that object
     /// sees the same values.

@@ -6,15 +6,6 @@ using System.Windows.Media.Effects;
 namespace RenraDex.Keyboard.SK108
 {
     /// <summary>
-    /// Commands accepted by the gradient page. They are parsed by name, ignoring case.
-    /// </summary>
-    public enum MC_GradientPageCmd
-    {
-        OPEN,
-        CLOSE
-    }
-
-    /// <summary>
     /// View model for the gradient effect page. Its speed is stored in
     /// NavigationViewModel.Instance.mixCircle.gradient and shared with other users of that object.
     /// </summary>

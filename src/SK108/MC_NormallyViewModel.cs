@@ -6,15 +6,6 @@ using System.Windows.Media;
 namespace RenraDex.Keyboard.SK108
 {
     /// <summary>
-    /// Commands accepted by the steady-colour page. They are parsed by name, ignoring case.
-    /// </summary>
-    public enum MC_NormallyPageCmd
-    {
-        OPEN,
-        CLOSE
-    }
-
-    /// <summary>
     /// View model for the steady-colour page. Its colour and flag live in
     /// NavigationViewModel.Instance.mixCircle.normally.
     /// </summary>

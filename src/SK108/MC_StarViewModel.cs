@@ -6,15 +6,6 @@ using System.Windows.Media.Effects;
 namespace RenraDex.Keyboard.SK108
 {
     /// <summary>
-    /// Commands accepted by the star page. They are parsed by name, ignoring case.
-    /// </summary>
-    public enum MC_StarPageCmd
-    {
-        OPEN,
-        CLOSE
-    }
-
-    /// <summary>
     /// View model for the star effect page. Its speed is kept in
     /// NavigationViewModel.Instance.mixCircle.star.
     /// </summary>

@@ -1,6 +1,4 @@
 using RenraDex.Helpers;
-using RenraDex.Keyboard.SK108.Helpers;
-using RenraDex.Keyboard.SK108.Models;
 using System;
 using System.Timers;
 using System.Windows.Input;
@@ -38,7 +36,7 @@ namespace RenraDex.Keyboard.SK108
             IsEnabled = true;//数据加载完成后，将窗体IsEnable=true；
 
             // Loading always finishes by running a page command.
-            this.PageCmd_Execute(SK108Key.Normal);
+            this.PageCmd_Execute("OPEN");
         }
 
         public override void PageCmd_Execute(object parameter)

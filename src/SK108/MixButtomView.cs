@@ -1,5 +1,4 @@
 using RenraDex.Helpers;
-using RenraDex.Keyboard.SK108.ViewModel;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;

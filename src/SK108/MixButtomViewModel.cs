@@ -5,32 +5,6 @@ using System.Linq.Expressions;
 namespace RenraDex.Keyboard.SK108
 {
     //模式
-    public enum MixButtomPageCmd
-    {
-        /// <summary>
-        /// Command names are parsed case-insensitively, so the enum member names are the strings
-        /// the views pass in. Renaming a member breaks every binding that uses the old name.
-        /// </summary>
-        CLOSE,
-        OPEN,
-
-        DC,
-        DC_PLUS,
-        PWM,
-
-        MB_EQ,
-        MB_BREATH,
-        MB_NORMALLY,
-        MB_ROLL,
-        MB_RIPPLE,
-        MB_GRADIENT,
-        MB_STREAM,
-        MB_WIND,
-        MB_STAR,
-
-        SUB_CLOSE,
-        SUB_CLOSE_OVER
-    }
     /// <summary>
     /// Page host for the key-switch lighting modes. It swaps the embedded sub-page and forwards
     /// close requests to the view model of whichever sub-page is shown.

@@ -4,27 +4,6 @@ using System.Runtime.CompilerServices;
 namespace RenraDex.Keyboard.SK108
 {
     /// <summary>
-    /// Commands for the parent page. The names are parsed case-insensitively from strings. Each
-    /// effect name loads that effect's page, SUB_CLOSE closes the open effect page, and
-    /// SUB_CLOSE_OVER clears it.
-    /// </summary>
-    public enum MixCirclePageCmd
-    {
-        OPEN,
-        MC_APM_STREAM,
-        MC_STREAM,
-        MC_GRADIENT,
-        MC_STAR,
-        MC_NORMALLY,
-        MC_BREATH,
-        MC_APM_GRADIENT,
-        MC_BLINK,
-        MC_APM_REPTILE,
-        SUB_CLOSE,
-        SUB_CLOSE_OVER
-    }
-
-    /// <summary>
     /// Parent view model that switches between the effect pages through CurPage. IsNaviEnabled is
     /// false while an effect page is shown.
     /// </summary>

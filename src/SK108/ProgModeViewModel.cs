@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using RenraDex.Helpers;
-using RenraDex.Models;
 using RenraDex.UserControl;
 
 namespace RenraDex.Keyboard.SK108
@@ -752,7 +751,7 @@ namespace RenraDex.Keyboard.SK108
                 {
                     if (hook.hookFIFO.readAddr != hook.hookFIFO.writeAddr)
                     {
-                        if (hook.hookFIFO.data[hook.hookFIFO.readAddr].type == (byte)HookThreadMsg.WM_KEY_PARSED)
+                        if (hook.hookFIFO.data[hook.hookFIFO.readAddr].type == (byte)Hook.TYPE.KB_TYPE)
                         {
                             View_KbdHookParsed(hook.hookFIFO.data[hook.hookFIFO.readAddr].delay, hook.hookFIFO.data[hook.hookFIFO.readAddr].wParam, hook.hookFIFO.data[hook.hookFIFO.readAddr].hwnd, false);
                         }

@@ -1,0 +1,70 @@
+using System;
+
+namespace RenraDex.Keyboard.SK108
+{
+    // The key types FullKeyProg, ModModeViewModel, MixEnter and the structs in SerialStructList name:
+    // ModKey and ME_Key are the class forms of ModeKeyStruct and ME_KeyStruct; the three structs are the
+    // struct forms of ProgKey, MediaKey and ME_Custom.
+    [Serializable]
+    public class ModKey
+    {
+        public byte type;           // 0: key, 1: mouse, 2: mod
+        public byte keyCol;
+        public byte keyRow;
+        public byte mouseButton;
+        public ushort mouseX;
+        public ushort mouseY;
+        public byte mouseWheel;
+        public byte mode;
+        public ushort interval;     // unit 10 ms
+
+        public ModKey Clone()
+        {
+            return (ModKey)MemberwiseClone();
+        }
+    }
+
+    [Serializable]
+    public class ME_Key
+    {
+        public byte locked;
+        public byte mode;
+        public byte isCustomRGB;
+        public byte r;
+        public byte g;
+        public byte b;
+        public ME_Custom custom = new ME_Custom();
+    }
+
+    public struct ProgKeyStruct
+    {
+        public ushort step;
+        public byte isRoll;
+        public ushort rollDelay;
+        public uint[] interval;
+        public byte[] type;
+        public byte[] keyCol;
+        public byte[] keyRow;
+        public byte[] mouseButton;
+        public byte[] status;
+    }
+
+    public struct MediaKeyStruct
+    {
+        public byte index;
+        public byte data;
+        public byte is_up_clear;
+    }
+
+    public struct ME_CustomStruct
+    {
+        public byte isMulti;
+        public byte isRoll;
+        public ushort step;
+        public uint rollDelay;
+        public uint[] delay;
+        public byte[] col;
+        public byte[] row;
+        public byte[] status;
+    }
+}
