@@ -15,7 +15,7 @@ namespace RenraDex.Keyboard.SK108
             InitializeComponent();
             // TwoWay to the MC_BlinkViewModel singleton, so a chosen colour survives leaving and
             // reopening this page.
-            this.cpBlink.SetBinding(ColorControl.ColorControlPanel.SelectBrushProperty, new Binding() { Source = MC_BlinkViewModel.Instance, Path = new PropertyPath(nameof(MC_BlinkViewModel.SelectBrush)), Mode = BindingMode.TwoWay, UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged });
+            this.cpBlink.SetBinding(ColorControl.ColorControlPanel.SelectBrushProperty, new Binding() { Source = MC_BlinkViewModel.Instance, Path = new PropertyPath(nameof(MC_BlinkViewModel.BlinkColor)), Mode = BindingMode.TwoWay, UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged });
         }
 
         /// <summary>

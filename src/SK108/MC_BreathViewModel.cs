@@ -117,7 +117,7 @@ namespace RenraDex.Keyboard.SK108
                     // OPEN also selects the breath mode and bumps newTaskID so the current
                     // settings are included.
                     mre.Set();
-                    NavigationViewModel.Instance.MC_Mode = (byte)MC_Mode.MC_BREATH;
+                    NavigationViewModel.Instance.MC_Mode = (byte)MC_MODE_CMD.BREATH;
                     newTaskID++;
                     this.IsEnabled = true;
                     break;

@@ -78,7 +78,7 @@ namespace RenraDex.Keyboard.SK108
                     mre.Set();
                     // The gradient mode is stored in MC_Mode before newTaskID is bumped.
                     // PageThread_Proc reads MC_Mode back into byte 3.
-                    NavigationViewModel.Instance.MC_Mode = (byte)MC_Mode.MC_GRADIENT;
+                    NavigationViewModel.Instance.MC_Mode = (byte)MC_MODE_CMD.GRADIENT;
                     newTaskID++;
                     this.IsEnabled = true;
                     break;

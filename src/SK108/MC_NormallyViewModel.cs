@@ -100,7 +100,7 @@ namespace RenraDex.Keyboard.SK108
                     }
                     mre.Set();
                     // OPEN selects the steady mode and bumps newTaskID.
-                    NavigationViewModel.Instance.MC_Mode = (byte)MC_Mode.MC_NORMALLY;
+                    NavigationViewModel.Instance.MC_Mode = (byte)MC_MODE_CMD.NORMALLY;
                     newTaskID++;
                     this.IsEnabled = true;
                     break;

@@ -74,7 +74,7 @@ namespace RenraDex.Keyboard.SK108
                         PageThreadInit(30);
                     }
                     mre.Set();
-                    NavigationViewModel.Instance.MC_Mode = (byte)MC_Mode.MC_STAR;
+                    NavigationViewModel.Instance.MC_Mode = (byte)MC_MODE_CMD.STAR;
                     newTaskID++;
                     this.IsEnabled = true;
                     break;

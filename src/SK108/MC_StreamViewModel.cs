@@ -73,7 +73,7 @@ namespace RenraDex.Keyboard.SK108
                         PageThreadInit(30);
                     }
                     mre.Set();
-                    NavigationViewModel.Instance.MC_Mode = (byte)MC_Mode.MC_STREAM;
+                    NavigationViewModel.Instance.MC_Mode = (byte)MC_MODE_CMD.STREAM;
                     newTaskID++;
                     this.IsEnabled = true;
                     break;
