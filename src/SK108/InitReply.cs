@@ -7,7 +7,7 @@ namespace RenraDex.Keyboard.SK108
     /// Reassembles the multi-packet replies of the init state machine (INIT_INDEX) and turns them
     /// into the model's tables. A reply's payload is laid end to end, 12 bytes a packet, so struct
     /// byte n sits at buffer offset n: FullKeyProgStruct keys at FKP_OFFSET, MixEnter keys at
-    /// ME_OFFSET. The same form as SK87's, over SK108's 6 x 18 keys.
+    /// ME_OFFSET. The same form as SK87's, over SK108's 6 x 21 keys.
     /// </summary>
     public static class InitReply
     {
@@ -52,7 +52,7 @@ namespace RenraDex.Keyboard.SK108
         }
 
         /// <summary>
-        /// KEY_Mx_INIT reply: crc, allStep, then KeyStruct[6, 18] row by row.
+        /// KEY_Mx_INIT reply: crc, allStep, then KeyStruct[6, 21] row by row.
         /// </summary>
         public static FullKeyProg ToFullKeyProg(byte[] buf)
         {
@@ -61,9 +61,9 @@ namespace RenraDex.Keyboard.SK108
             int size = Size<KeyStruct>();
             for (int i = 0; i < 6; i++)
             {
-                for (int j = 0; j < 18; j++)
+                for (int j = 0; j < 21; j++)
                 {
-                    KeyStruct ks = Read<KeyStruct>(buf, (int)FKP_OFFSET.INIT_STRUCT_OFFSET + (i * 18 + j) * size);
+                    KeyStruct ks = Read<KeyStruct>(buf, (int)FKP_OFFSET.INIT_STRUCT_OFFSET + (i * 21 + j) * size);
                     Key key = fkp.key[i, j];
                     key.mode = ks.mode;
                     key.locked = ks.locked;
@@ -88,7 +88,7 @@ namespace RenraDex.Keyboard.SK108
             int at = 0;
             for (int i = 0; i < 6; i++)
             {
-                for (int j = 0; j < 18; j++)
+                for (int j = 0; j < 21; j++)
                 {
                     ProgKey p = fkp.key[i, j].prog;
                     if (fkp.key[i, j].mode != 0x01 || p == null)
@@ -110,7 +110,7 @@ namespace RenraDex.Keyboard.SK108
 
         /// <summary>
         /// ME_INIT reply: crc, allStep (two bytes), entire mode, custom flag and colour, one spare
-        /// byte, then ME_KeyStruct[18, 6] column by column.
+        /// byte, then ME_KeyStruct[21, 6] column by column.
         /// </summary>
         public static MixEnter ToMixEnter(byte[] buf)
         {
@@ -122,7 +122,7 @@ namespace RenraDex.Keyboard.SK108
             me.entireG = buf[9];
             me.entireB = buf[10];
             int size = Size<ME_KeyStruct>();
-            for (int i = 0; i < 18; i++)
+            for (int i = 0; i < 21; i++)
             {
                 for (int j = 0; j < 6; j++)
                 {
@@ -147,7 +147,7 @@ namespace RenraDex.Keyboard.SK108
         public static void ToMeSeq(MixEnter me, byte[] seq)
         {
             int at = 0;
-            for (int i = 0; i < 18; i++)
+            for (int i = 0; i < 21; i++)
             {
                 for (int j = 0; j < 6; j++)
                 {

@@ -3,8 +3,8 @@ using System;
 namespace RenraDex.Keyboard.SK108
 {
     // The key types FullKeyProg, ModModeViewModel, MixEnter and the structs in SerialStructList name:
-    // ModKey and ME_Key are the class forms of ModeKeyStruct and ME_KeyStruct; the three structs are the
-    // struct forms of ProgKey, MediaKey and ME_Custom.
+    // ModKey and ME_Key are the class forms of ModeKeyStruct and ME_KeyStruct; the three structs below are
+    // the fixed fields of ProgKey, MediaKey and ME_Custom.
     [Serializable]
     public class ModKey
     {
@@ -36,17 +36,14 @@ namespace RenraDex.Keyboard.SK108
         public ME_Custom custom = new ME_Custom();
     }
 
+    // The fixed fields of a key's macro, media key and custom lighting as the device rows carry them; the
+    // steps themselves come in the sequence replies (InitReply.ToKeySeq / ToMeSeq).
     public struct ProgKeyStruct
     {
         public ushort step;
         public byte isRoll;
+        public byte nullA;
         public ushort rollDelay;
-        public uint[] interval;
-        public byte[] type;
-        public byte[] keyCol;
-        public byte[] keyRow;
-        public byte[] mouseButton;
-        public byte[] status;
     }
 
     public struct MediaKeyStruct
@@ -54,6 +51,7 @@ namespace RenraDex.Keyboard.SK108
         public byte index;
         public byte data;
         public byte is_up_clear;
+        public byte nullA;
     }
 
     public struct ME_CustomStruct
@@ -62,9 +60,5 @@ namespace RenraDex.Keyboard.SK108
         public byte isRoll;
         public ushort step;
         public uint rollDelay;
-        public uint[] delay;
-        public byte[] col;
-        public byte[] row;
-        public byte[] status;
     }
 }
