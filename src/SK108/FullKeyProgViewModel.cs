@@ -225,7 +225,7 @@ namespace RenraDex.Keyboard.SK108
             if (NavigationViewModel.Instance.fullKeyProg != null)
                 FullInit();
 
-            PageCmd.Execute("Page_Open");
+            PageCmd.Execute("OPEN");
         }
 
         /// <summary>

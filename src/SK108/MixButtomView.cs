@@ -20,6 +20,9 @@ namespace RenraDex.Keyboard.SK108
         {
             // Must run first, because the named controls used below are only created here.
             InitializeComponent();
+            DataContext = MixButtomViewModel.Instance;
+            Loaded += (s, e) => MixButtomViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MixButtomViewModel.Instance.UnloadedCmd.Execute(null);
             //初始化
             this.sldBright.SetBinding(Slider.ValueProperty, new Binding() { Source = NavigationViewModel.Instance, Path = new PropertyPath(nameof(NavigationViewModel.Instance.MixLightBright)), Mode = BindingMode.TwoWay, UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged });
             // OneWay: the converter only decides which drive-type button looks checked.

@@ -359,22 +359,25 @@ namespace RenraDex.Keyboard.SK108
                     this.SendInitCmd(INIT_CMD.INIT_START);
                     break;
                 case NaviPageCMD.KEY_PROG:
-                    base.CurPage = new Uri("/SK108_FullKeyProg.xaml", UriKind.Relative);
+                    base.CurPage = new Uri("KeyProgView.xaml", UriKind.Relative);
                     break;
                 case NaviPageCMD.MIX_BUTTOM:
                     MixButtomViewModel.Instance.CurPage = null;
                     base.CurPage = new Uri("MixButtomView.xaml", UriKind.Relative);
                     break;
+                case NaviPageCMD.MIX_TOP:
+                    base.CurPage = new Uri("MixTopView.xaml", UriKind.Relative);
+                    break;
                 case NaviPageCMD.MIX_ENTER:
                     MixEnterViewModel.Instance.CurPage = null;
-                    base.CurPage = new Uri("MixEnter.xaml", UriKind.Relative);
+                    base.CurPage = new Uri("MixEnterView.xaml", UriKind.Relative);
                     break;
                 case NaviPageCMD.MIX_CIRCLE:
                     MixCircleViewModel.Instance.CurPage = null;
                     base.CurPage = new Uri("MixCircleView.xaml", UriKind.Relative);
                     break;
                 case NaviPageCMD.ABOUT:
-                    base.CurPage = new Uri("About.xaml", UriKind.Relative);
+                    base.CurPage = new Uri("AboutView.xaml", UriKind.Relative);
                     break;
                 case NaviPageCMD.CLOSE:
                     base.CurPage = null;
