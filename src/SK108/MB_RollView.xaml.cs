@@ -12,6 +12,9 @@ namespace RenraDex.Keyboard.SK108
         public MB_RollView()
         {
             InitializeComponent();
+            DataContext = MB_RollViewModel.Instance;
+            Loaded += (s, e) => MB_RollViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MB_RollViewModel.Instance.UnloadedCmd.Execute(null);
         }
 
         /// <summary>

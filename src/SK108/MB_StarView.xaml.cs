@@ -12,6 +12,9 @@ namespace RenraDex.Keyboard.SK108
         public MB_StarView()
         {
             InitializeComponent();
+            DataContext = MB_StarViewModel.Instance;
+            Loaded += (s, e) => MB_StarViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MB_StarViewModel.Instance.UnloadedCmd.Execute(null);
         }
 
         /// <summary>

@@ -12,6 +12,9 @@ namespace RenraDex.Keyboard.SK108
         public MB_StreamView()
         {
             InitializeComponent();
+            DataContext = MB_StreamViewModel.Instance;
+            Loaded += (s, e) => MB_StreamViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MB_StreamViewModel.Instance.UnloadedCmd.Execute(null);
         }
 
         /// <summary>

@@ -12,6 +12,9 @@ namespace RenraDex.Keyboard.SK108
         public MB_WindView()
         {
             InitializeComponent();
+            DataContext = MB_WindViewModel.Instance;
+            Loaded += (s, e) => MB_WindViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MB_WindViewModel.Instance.UnloadedCmd.Execute(null);
         }
 
         /// <summary>

@@ -12,6 +12,9 @@ namespace RenraDex.Keyboard.SK108
         public MC_ApmGradientView()
         {
             InitializeComponent();
+            DataContext = MC_ApmGradientViewModel.Instance;
+            Loaded += (s, e) => MC_ApmGradientViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MC_ApmGradientViewModel.Instance.UnloadedCmd.Execute(null);
         }
 
         /// <summary>

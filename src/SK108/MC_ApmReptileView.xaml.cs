@@ -13,6 +13,9 @@ namespace RenraDex.Keyboard.SK108
         public MC_ApmReptileView()
         {
             InitializeComponent();
+            DataContext = MC_ApmReptileViewModel.Instance;
+            Loaded += (s, e) => MC_ApmReptileViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MC_ApmReptileViewModel.Instance.UnloadedCmd.Execute(null);
             // TwoWay to the view model singleton, so the picked brush outlives this page and shows
             // again on return.
             this.cpApmReptile.SetBinding(ColorControl.ColorControlPanel.SelectBrushProperty, new Binding() { Source = MC_ApmReptileViewModel.Instance, Path = new PropertyPath(nameof(MC_ApmReptileViewModel.ApmReptileColor)), Mode = BindingMode.TwoWay, UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged });

@@ -13,6 +13,9 @@ namespace RenraDex.Keyboard.SK108
         public MC_BlinkView()
         {
             InitializeComponent();
+            DataContext = MC_BlinkViewModel.Instance;
+            Loaded += (s, e) => MC_BlinkViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MC_BlinkViewModel.Instance.UnloadedCmd.Execute(null);
             // TwoWay to the MC_BlinkViewModel singleton, so a chosen colour survives leaving and
             // reopening this page.
             this.cpBlink.SetBinding(ColorControl.ColorControlPanel.SelectBrushProperty, new Binding() { Source = MC_BlinkViewModel.Instance, Path = new PropertyPath(nameof(MC_BlinkViewModel.BlinkColor)), Mode = BindingMode.TwoWay, UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged });
