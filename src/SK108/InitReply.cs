@@ -167,6 +167,23 @@ namespace RenraDex.Keyboard.SK108
         }
 
         /// <summary>
+        /// MT_INIT reply: MT_Led[21, 6] column by column.
+        /// </summary>
+        public static MixTop ToMixTop(byte[] buf)
+        {
+            MixTop mt = new MixTop { led = new MT_Led[21, 6] };
+            int size = Size<MT_Led>();
+            for (int i = 0; i < 21; i++)
+            {
+                for (int j = 0; j < 6; j++)
+                {
+                    mt.led[i, j] = Read<MT_Led>(buf, (i * 6 + j) * size);
+                }
+            }
+            return mt;
+        }
+
+        /// <summary>
         /// LAYER_KEY_INIT reply: four layer_key_t.
         /// </summary>
         public static layer_key_t[] ToLayerKeys(byte[] buf)

@@ -458,7 +458,7 @@ namespace RenraDex.Keyboard.SK108
 
         /// <summary>
         /// One step of the init chain: INIT_START → DEV_INFO → DEV_INIT → LAYER_KEY_INIT → M1 (CRC,
-        /// table, steps) → M2 → MB_INIT → ME (CRC, table, steps) → MC_INIT →
+        /// table, steps) → M2 → MB_INIT → MT_INIT → ME (CRC, table, steps) → MC_INIT →
         /// INDICATOR_INIT → INIT_END. A table whose cache CRC matches the device's is loaded from
         /// the cache instead.
         /// </summary>
@@ -540,6 +540,13 @@ namespace RenraDex.Keyboard.SK108
                         fc.main_gain = mixButtom.eq.main_gain;
                         fc.spec_gain = new sbyte[] { mixButtom.eq.spec_gain1, mixButtom.eq.spec_gain2, mixButtom.eq.spec_gain3, mixButtom.eq.spec_gain4, mixButtom.eq.spec_gain5, mixButtom.eq.spec_gain6 };
                         OnPropertyChanged("MB_Mode");
+                        SendInitCmd(INIT_CMD.MT_INIT);
+                    }
+                    break;
+                case INIT_CMD.MT_INIT:
+                    if (InitReply.Collect(initBuf, data))
+                    {
+                        mixTop = InitReply.ToMixTop(initBuf);
                         SendInitCmd(INIT_CMD.ME_CRC_INIT);
                     }
                     break;

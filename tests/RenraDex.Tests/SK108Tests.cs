@@ -138,7 +138,24 @@ namespace RenraDex.Tests
 			Assert.Equal(5, nav.mixButtom.eq.spec_gain6);
 			Assert.Equal(5, nav.fastConnList[0].spec_gain[5]);
 			Assert.Equal(-2, nav.fastConnList[0].main_gain);
-			Assert.Equal((byte)INIT_CMD.ME_CRC_INIT, LastRow(nav.fastConnList[0].hidDev.sendBuf.data, nav.fastConnList[0].hidDev.sendBuf.writeAddr, 3)[2]);
+			Assert.Equal((byte)INIT_CMD.MT_INIT, LastRow(nav.fastConnList[0].hidDev.sendBuf.data, nav.fastConnList[0].hidDev.sendBuf.writeAddr, 3)[2]);
+		}
+
+		[Fact]
+		public void KeyLightTableFillsTheLastColumnAndAsksForTheMixEnterCrc()
+		{
+			var (nav, dev) = OpenPage();
+			int size = InitReply.Size<MT_Led>();
+			var table = new byte[21 * 6 * size];
+			int c = (20 * 6 + 5) * size;                    // last column, last row
+			table[c] = 1; table[c + 1] = 2; table[c + 2] = 0x40;  // actived, mode, normally.r
+
+			Send(nav, INIT_CMD.MT_INIT, table);
+
+			Assert.Equal(1, nav.mixTop.led[20, 5].actived);
+			Assert.Equal(2, nav.mixTop.led[20, 5].mode);
+			Assert.Equal(0x40, nav.mixTop.led[20, 5].normally.r);
+			Assert.Equal((byte)INIT_CMD.ME_CRC_INIT, LastRow(dev.sendBuf.data, dev.sendBuf.writeAddr, 3)[2]);
 		}
 
 		[Fact]
