@@ -225,7 +225,7 @@ namespace RenraDex.Keyboard.SK108
             if (NavigationViewModel.Instance.fullKeyProg != null)
                 FullInit();
 
-            PageCmd.Execute("Page_Open");
+            PageCmd.Execute("OPEN");
         }
 
         /// <summary>
@@ -701,20 +701,4 @@ namespace RenraDex.Keyboard.SK108
         }
     }
 
-    public enum FullKeyProgPageCmd
-    {
-        OPEN,
-        LOCK,
-        MOD,
-        PROG,
-        MEDIA,
-
-        IMPORT,
-        EXPORT,
-
-        RESET,
-        SELECTOR_RETURN,
-        SUB_CLOSE,
-        SUB_CLOSE_OVER
-    }
 }

@@ -6,15 +6,6 @@ using System.Windows.Media.Effects;
 namespace RenraDex.Keyboard.SK108
 {
     /// <summary>
-    /// Commands accepted by the gradient page. They are parsed by name, ignoring case.
-    /// </summary>
-    public enum MC_GradientPageCmd
-    {
-        OPEN,
-        CLOSE
-    }
-
-    /// <summary>
     /// View model for the gradient effect page. Its speed is stored in
     /// NavigationViewModel.Instance.mixCircle.gradient and shared with other users of that object.
     /// </summary>
@@ -87,7 +78,7 @@ namespace RenraDex.Keyboard.SK108
                     mre.Set();
                     // The gradient mode is stored in MC_Mode before newTaskID is bumped.
                     // PageThread_Proc reads MC_Mode back into byte 3.
-                    NavigationViewModel.Instance.MC_Mode = (byte)MC_Mode.MC_GRADIENT;
+                    NavigationViewModel.Instance.MC_Mode = (byte)MC_MODE_CMD.GRADIENT;
                     newTaskID++;
                     this.IsEnabled = true;
                     break;

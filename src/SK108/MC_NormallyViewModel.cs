@@ -6,15 +6,6 @@ using System.Windows.Media;
 namespace RenraDex.Keyboard.SK108
 {
     /// <summary>
-    /// Commands accepted by the steady-colour page. They are parsed by name, ignoring case.
-    /// </summary>
-    public enum MC_NormallyPageCmd
-    {
-        OPEN,
-        CLOSE
-    }
-
-    /// <summary>
     /// View model for the steady-colour page. Its colour and flag live in
     /// NavigationViewModel.Instance.mixCircle.normally.
     /// </summary>
@@ -109,7 +100,7 @@ namespace RenraDex.Keyboard.SK108
                     }
                     mre.Set();
                     // OPEN selects the steady mode and bumps newTaskID.
-                    NavigationViewModel.Instance.MC_Mode = (byte)MC_Mode.MC_NORMALLY;
+                    NavigationViewModel.Instance.MC_Mode = (byte)MC_MODE_CMD.NORMALLY;
                     newTaskID++;
                     this.IsEnabled = true;
                     break;

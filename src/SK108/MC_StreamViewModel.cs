@@ -6,15 +6,6 @@ using System.Windows.Media.Effects;
 namespace RenraDex.Keyboard.SK108
 {
     /// <summary>
-    /// Commands accepted by the stream page. They are parsed by name, ignoring case.
-    /// </summary>
-    public enum MC_StreamPageCmd
-    {
-        OPEN,
-        CLOSE
-    }
-
-    /// <summary>
     /// View model for the stream effect page. Its speed is kept in
     /// NavigationViewModel.Instance.mixCircle.stream.
     /// </summary>
@@ -82,7 +73,7 @@ namespace RenraDex.Keyboard.SK108
                         PageThreadInit(30);
                     }
                     mre.Set();
-                    NavigationViewModel.Instance.MC_Mode = (byte)MC_Mode.MC_STREAM;
+                    NavigationViewModel.Instance.MC_Mode = (byte)MC_MODE_CMD.STREAM;
                     newTaskID++;
                     this.IsEnabled = true;
                     break;
