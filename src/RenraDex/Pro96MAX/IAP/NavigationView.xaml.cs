@@ -13,6 +13,9 @@ namespace RenraDex.Pro96MAX.IAP
         public NavigationView()
         {
             InitializeComponent();
+            DataContext = NavigationViewModel.Instance;
+            Loaded += (s, e) => NavigationViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => NavigationViewModel.Instance.UnloadedCmd.Execute(null);
         }
         /// <summary>
         /// Handler for the Completed event of the sb storyboard declared in this page's resources.

@@ -10,6 +10,9 @@ namespace RenraDex.SK87MAX_2.IAP
         public NavigationView()
         {
             InitializeComponent();
+            DataContext = NavigationViewModel.Instance;
+            Loaded += (s, e) => NavigationViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => NavigationViewModel.Instance.UnloadedCmd.Execute(null);
         }
         /// <summary>
         /// Runs when the empty loaded storyboard completes, so the switch to the home page happens
