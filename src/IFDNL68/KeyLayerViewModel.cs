@@ -2,7 +2,6 @@ using System;
 using System.Threading;
 using System.Windows;
 using RenraDex.Helpers;
-using static RenraDex.KeyboardWindow;
 
 namespace RenraDex.Keyboard.IFDNL68
 {
@@ -265,7 +264,7 @@ namespace RenraDex.Keyboard.IFDNL68
                 // Write the edited copy back before the report is built, so the loop below sends
                 // the new values.
                 NavigationViewModel.Instance.layer_key[FullKeyProgViewModel.Instance.cur_layer_key_index] = layerKey;
-                FullKeyProgViewModel.Instance.Refresh(nameof(FullKeyProgViewModel.Instance.sendStringText));
+                FullKeyProgViewModel.Instance.Refresh(nameof(FullKeyProgViewModel.Instance.LayerKeyText));
 
                 // Report layout: byte 0 is 8, byte 1 is 12, and then layer i fills bytes 2+i*4 to
                 // 4+i*4. For example, layer 2 fills bytes 10, 11 and 12, while bytes 5, 9, 13 and
