@@ -569,7 +569,7 @@ namespace RenraDex.Keyboard.IFDNL68
                                                                                              NavigationViewModel.Instance.mixTop.led[colNum, rowNum].normally.b));
                     curLed.IsActived = true;
                     Binding_CurLed();
-                    CurPage = new Uri("/DuckBoardManager;component/Keyboard/IFDNL68/MixTop_NormallyPage.xaml", UriKind.Relative);
+                    CurPage = new Uri("/RenraDex;component/Keyboard/IFDNL68/MixTop_NormallyPage.xaml", UriKind.Relative);
                     SelectorPageClose();
                     break;
                 // 呼吸界面
@@ -581,7 +581,7 @@ namespace RenraDex.Keyboard.IFDNL68
                     curLed.IsActived = true;
                     Binding_CurLed();
                     // Breath opens the same sub-page as normal; only mode and stored color differ.
-                    CurPage = new Uri("/DuckBoardManager;component/Keyboard/IFDNL68/MixTop_NormallyPage.xaml", UriKind.Relative);
+                    CurPage = new Uri("/RenraDex;component/Keyboard/IFDNL68/MixTop_NormallyPage.xaml", UriKind.Relative);
                     SelectorPageClose();
                     break;
                 // 渐变

@@ -12,7 +12,7 @@ namespace RenraDex.Keyboard.IFDNL68
     /// <summary>
     /// The IFDNL68 page: opens the device picked on the main page, reads its tables through the init
     /// state machine (INIT_CMD), sends the device config (DEV_INDEX) on its rows and opens the
-    /// sub-pages. Same form as Mon65/Pro17; the init chain follows MOON65.
+    /// sub-pages. Same form as Pro96.
     /// </summary>
     public partial class NavigationViewModel : ViewModelBase
     {
@@ -48,7 +48,7 @@ namespace RenraDex.Keyboard.IFDNL68
 
         public MixCircle mixCircle;
 
-        public MixTop mixTop = new MixTop { led = new MT_Led[18, 6] };
+        public MixTop mixTop = new MixTop { led = new MT_Led[15, 5] };
 
         public layer_key_t[] layer_key = new layer_key_t[4];
 

@@ -13,6 +13,9 @@ namespace RenraDex.IFDNL68.IAP
         public NavigationView()
         {
             InitializeComponent();
+            DataContext = NavigationViewModel.Instance;
+            Loaded += (s, e) => NavigationViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => NavigationViewModel.Instance.UnloadedCmd.Execute(null);
         }
 
         //鼠标移到侧边菜单动画完成
