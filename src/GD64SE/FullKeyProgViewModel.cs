@@ -3,7 +3,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
-using static KeyboardApi.KeyboardFun;
 namespace RenraDex.Keyboard.GD64SE
 {
     public class FullKeyProgViewModel : Helpers.ViewModelBase
@@ -196,7 +195,7 @@ namespace RenraDex.Keyboard.GD64SE
                     {
                         int row = NavigationViewModel.Instance.layer_key[i].row + 1;
                         int col = NavigationViewModel.Instance.layer_key[i].col;
-                        text[i] = Keyboard.KeyList.keyStr[row, col].ToString();
+                        text[i] = KeyList.keyStr[row, col].ToString();
                     }
                     else
                     {

@@ -192,13 +192,6 @@ namespace RenraDex.Keyboard.GD64SE
         MEIDA_UP_CLEAR = 0x08,
         MEIDA_NULL = 0x09,
     }
-    public enum KeyLayerPageCmd
-    {
-        OPEN = 0x10,
-        SAVE = 0x11,
-        CANCEL = 0x12,
-        CLOSE = 0x1F
-    }
     /// <summary>
     /// mode decides which sub-struct applies.
     /// </summary>

@@ -335,4 +335,36 @@ namespace RenraDex.Keyboard.GD64SE
         CANCEL = 0x12,
         CLOSE = 0x1F,
     }
+
+    /* The names ModModeViewModel and the effect pages use, with the values the files beside them write:
+       mod.type 0 key / 1 mouse (Key_ModReset sets 0 with the key's own row and column), mod.mode 0 normal /
+       1 change / 2 hot (FullKeyProgViewModel's display switch), key mode 0 = remap (prog writes 1), byte 2
+       of the first packet 0 (as prog and media send it), click state 1 = pressed (KeyLayerViewModel). */
+    public enum KEY_TYPE
+    {
+        KEY_TYPE_KEY = 0x00,
+        KEY_TYPE_MOUSE = 0x01,
     }
+    public enum MOD_MODE
+    {
+        MOD_MODE_KEY = 0x00,
+        MOD_MODE_KEYBOARD = 0x01,
+        MOD_MODE_FREQUENCY = 0x02,
+    }
+    public enum KEY_MODE
+    {
+        KEY_MODE_INVALID = 0x00,
+    }
+    public enum PROG_REQ_STATUS
+    {
+        PROG_REQ_CONTINUE = 0x00,
+    }
+    public enum KeyClickPage
+    {
+        KEYDOWN = 0x01,
+    }
+    public enum PageThreadCmd
+    {
+        OPEN = 0x10,
+    }
+}

@@ -5,13 +5,6 @@ using Helpers;
 
 namespace RenraDex.Keyboard.GD64SE
 {
-    enum MT_NormallyPageCMD
-    {
-        OPEN = 0,
-        SAVE,
-        CANCEL,
-        CLOSE,
-    }
 
     public class MT_NormallyViewModel : ViewModelBase
     {

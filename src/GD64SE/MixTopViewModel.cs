@@ -10,17 +10,6 @@ using Helpers;
 
 namespace RenraDex.Keyboard.GD64SE
 {
-    enum MixTopPageCmd
-    {
-        OPEN = 0,
-        NORMALLY,
-        BREATH,
-        GRADIENT,
-        RESET,
-        SELECTOR_RETURN,
-        SUB_CLOSE_OVER,
-        SUB_CLOSE,
-    }
 
     public class MixTopViewModel : ViewModelBase
     {

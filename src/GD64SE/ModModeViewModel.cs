@@ -412,8 +412,8 @@ namespace RenraDex.Keyboard.GD64SE
             // nibble with the key mode in the low nibble, [6] action type, [7..8] target key row
             // and column, [9] mouse button, [10..11] mouse X low then high byte, [12..13] mouse Y,
             // [14] wheel, [15] mod mode, [16..17] interval, [18..19] the step sum.
-            NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = (byte)REPORT_ID.REPORT_PROG;
-            NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = (byte)CMD_CODE.MOD_PROG;
+            NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = (byte)HEAD_CMD.MASTER_PROC;
+            NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = (byte)MASTER_CMD.KEY;
             // The sum comes from UpdateAllStep after the key entry above has been replaced, so it
             // already counts the new mapping; it is split little-endian into bytes 18 and 19, e.g.
             // 0x0123 gives 0x23 then 0x01.
