@@ -374,7 +374,7 @@ namespace RenraDex.Keyboard.Mix64
                                 if (ProgStepTotal.step < 360)
                                 {
                                     ProgStepTotal.interval[ProgStepTotal.step] = delay;
-                                    ProgStepTotal.type[ProgStepTotal.step] = (byte)EventType.KEY;
+                                    ProgStepTotal.type[ProgStepTotal.step] = (byte)KEY_TYPE.KEY;
                                     ProgStepTotal.keyRow[ProgStepTotal.step] = row;
                                     ProgStepTotal.keyCol[ProgStepTotal.step] = col;
                                     ProgStepTotal.status[ProgStepTotal.step] = (byte)KeyState.DOWN;
@@ -399,7 +399,7 @@ namespace RenraDex.Keyboard.Mix64
                             if (ProgStepTotal.step < 360)
                             {
                                 ProgStepTotal.interval[ProgStepTotal.step] = delay;
-                                ProgStepTotal.type[ProgStepTotal.step] = (byte)EventType.KEY;
+                                ProgStepTotal.type[ProgStepTotal.step] = (byte)KEY_TYPE.KEY;
                                 ProgStepTotal.keyRow[ProgStepTotal.step] = row;
                                 ProgStepTotal.keyCol[ProgStepTotal.step] = col;
                                 ProgStepTotal.status[ProgStepTotal.step] = (byte)KeyState.UP;
@@ -479,7 +479,7 @@ namespace RenraDex.Keyboard.Mix64
             if (ProgStepTotal.step < 360)
             {
                 ProgStepTotal.interval[ProgStepTotal.step] = delay;
-                ProgStepTotal.type[ProgStepTotal.step] = (byte)EventType.MOUSE;
+                ProgStepTotal.type[ProgStepTotal.step] = (byte)KEY_TYPE.MOUSE;
                 ProgStepTotal.mouseButton[ProgStepTotal.step] = (byte)keyButton;
                 ProgStepTotal.status[ProgStepTotal.step] = (byte)state;
                 ProgStepTotal.step++;
@@ -537,8 +537,8 @@ namespace RenraDex.Keyboard.Mix64
             ushort cnt_step = ComboKeyProgViewModel.Instance.UpdateCntStep();
             for (int k = 0; k < 2; k++)
             {
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = (byte)HidReportID.CMD_OUT;
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = (byte)IoContrl.UPDATE_MODE;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = (byte)HEAD_CMD.MASTER_PROC;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = (byte)MASTER_CMD.CBK;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 3] = ((byte)cnt_step);
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 4] = ((byte)(cnt_step >> 8));
 
@@ -556,8 +556,8 @@ namespace RenraDex.Keyboard.Mix64
                 }
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr += 1; NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr %= 512;
             }
-            NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = (byte)HidReportID.CMD_OUT;
-            NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = (byte)IoContrl.UPDATE_MODE;
+            NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = (byte)HEAD_CMD.MASTER_PROC;
+            NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = (byte)MASTER_CMD.CBK;
             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 3] = ((byte)cnt_step);
             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 4] = ((byte)(cnt_step >> 8));
 
@@ -588,8 +588,8 @@ namespace RenraDex.Keyboard.Mix64
             }
             for (int i = 0; i < total; i++)
             {
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = (byte)HidReportID.CMD_OUT;
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = (byte)IoContrl.UPDATE_MODE_DATA1;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = (byte)HEAD_CMD.MASTER_PROC;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = (byte)MASTER_CMD.CBK_SEQ;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = (byte)cbk_cmd;
 
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 3] = ((byte)total);
@@ -610,12 +610,12 @@ namespace RenraDex.Keyboard.Mix64
                     NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 12 + num2] = ((byte)prog_key.interval[num1]);
                     NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 13 + num2] = ((byte)(prog_key.interval[num1] >> 8));
                     NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 16 + num2] = (byte)prog_key.type[num1]; 
-                    if (prog_key.type[num1] == (byte)EventType.KEY)
+                    if (prog_key.type[num1] == (byte)KEY_TYPE.KEY)
                     {
                         NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 17 + num2] = (byte)prog_key.keyCol[num1];
                         NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 18 + num2] = (byte)prog_key.keyRow[num1];
                     }
-                    else if (prog_key.type[num1] == (byte)EventType.MOUSE)
+                    else if (prog_key.type[num1] == (byte)KEY_TYPE.MOUSE)
                     {
                         NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 17 + num2] = (byte)prog_key.mouseButton[num1];
                     }

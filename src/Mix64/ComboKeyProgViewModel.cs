@@ -6,10 +6,8 @@ using System.Windows;
 using Helpers;
 using System.Windows.Controls;
 using Microsoft.Win32;
-using Monitor;
 using System.Windows.Media.Animation;
 using RenraDex.UserControl;
-using static Helpers.TransConstant;
 
 namespace RenraDex.Keyboard.Mix64
 {

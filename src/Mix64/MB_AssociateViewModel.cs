@@ -120,7 +120,7 @@ namespace RenraDex.Keyboard.Mix64
                         // Setting mre lets the page thread run; CLOSE resets it so the thread
                         // waits again.
                         mre.Set();
-                        NavigationViewModel.Instance.MB_Mode = (byte)MixButtomMode.ASSOCIATE;
+                        NavigationViewModel.Instance.MB_Mode = (byte)MB_MODE_CMD.ASSOCIATE;
                         // Raising newTaskID marks the settings as changed so the page thread sends
                         // a fresh report.
                         newTaskID++;                        
@@ -217,7 +217,7 @@ namespace RenraDex.Keyboard.Mix64
             {
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 8;   //长度
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 5;   //类型
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = (byte)MixButtomMode.ASSOCIATE;     //状态模式
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = (byte)MB_MODE_CMD.ASSOCIATE;     //状态模式
 
                 // The write address wraps at 512, so the ring holds 512 report slots; slot 511 is
                 // followed by slot 0.

@@ -113,7 +113,7 @@ namespace RenraDex.Keyboard.Mix64
                             PageThreadInit((int)FPSType.MB);
                         }
                         mre.Set();
-                        NavigationViewModel.Instance.MB_Mode = (byte)MixButtomMode.BREATH;
+                        NavigationViewModel.Instance.MB_Mode = (byte)MB_MODE_CMD.BREATH;
                         newTaskID++;
                         
                         IsEnabled = true;                        
@@ -140,7 +140,7 @@ namespace RenraDex.Keyboard.Mix64
             {
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 8;   //长度
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 5;   //类型
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = (byte)MixButtomMode.BREATH;     //状态模式
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = (byte)MB_MODE_CMD.BREATH;     //状态模式
 
                 // Speed goes out little-endian; 1500 (0x05DC) sends byte 4 as 0xDC and byte 5 as
                 // 0x05.

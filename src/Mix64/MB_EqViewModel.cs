@@ -316,7 +316,7 @@ namespace RenraDex.Keyboard.Mix64
                             PageThreadInit((int)FPSType.MB);
                         }
                         mre.Set();
-                        NavigationViewModel.Instance.MB_Mode = (byte)MixButtomMode.EQ;
+                        NavigationViewModel.Instance.MB_Mode = (byte)MB_MODE_CMD.EQ;
                         newTaskID++;
 
                         IsEnabled = true;

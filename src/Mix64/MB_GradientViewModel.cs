@@ -72,7 +72,7 @@ namespace RenraDex.Keyboard.Mix64
                     if (tPage == null)
                         this.PageThreadInit(30);
                     mre.Set();
-                    NavigationViewModel.Instance.MB_Mode = (byte)MB_MODE.GRADIENT;
+                    NavigationViewModel.Instance.MB_Mode = (byte)MB_MODE_CMD.GRADIENT;
                     // Bumping newTaskID after the mode switch marks the new settings as pending.
                     newTaskID = newTaskID + 1;
                     this.IsEnabled = true;

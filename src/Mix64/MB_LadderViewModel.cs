@@ -134,7 +134,7 @@ namespace RenraDex.Keyboard.Mix64
                     mre.Set();
                     // Selects the ladder mode before marking settings pending, so the next packet
                     // reflects it.
-                    NavigationViewModel.Instance.MB_Mode = (byte)MB_MODE.LADDER;
+                    NavigationViewModel.Instance.MB_Mode = (byte)MB_MODE_CMD.LADDER;
                     newTaskID = newTaskID + 1;
                     this.IsEnabled = true;
                     break;
@@ -159,7 +159,7 @@ namespace RenraDex.Keyboard.Mix64
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1/*设备号*/] = 0x05;
 
                 // Mode is fixed to LADDER here rather than read from shared state.
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2/*灯光模式*/] = (byte)MB_MODE.LADDER;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2/*灯光模式*/] = (byte)MB_MODE_CMD.LADDER;
 
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 3/*方向*/] = Dir;
                 // Speed goes little-endian in bytes 4 and 5; e.g. 1000 (0x03E8) gives 0xE8 then

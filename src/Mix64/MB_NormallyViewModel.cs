@@ -42,9 +42,6 @@ namespace RenraDex.Keyboard.Mix64
                     NavigationViewModel.Instance.mixButtom.normally.b = value.Color.B;
                     newTaskID ++;
 
-                    // Refreshes the key preview after a colour change, only when a channel
-                    // differs.
-                    updateGIFofOneKey("");
                 }
             }
 
@@ -95,7 +92,7 @@ namespace RenraDex.Keyboard.Mix64
                     if (tPage == null)
                         this.PageThreadInit(30);
                     mre.Set();
-                    NavigationViewModel.Instance.MB_Mode = (byte)MB_MODE.NORMALLY;
+                    NavigationViewModel.Instance.MB_Mode = (byte)MB_MODE_CMD.NORMALLY;
                     newTaskID = newTaskID + 1;
                     this.IsEnabled = true;
                     break;

@@ -114,7 +114,7 @@ namespace RenraDex.Keyboard.Mix64
                         this.PageThreadInit(30);
                     mre.Set();
                     // Selects rain mode before marking settings pending.
-                    NavigationViewModel.Instance.MB_Mode = (byte)MB_MODE.RAIN;
+                    NavigationViewModel.Instance.MB_Mode = (byte)MB_MODE_CMD.RAIN;
                     newTaskID = newTaskID + 1;
                     this.IsEnabled = true;
                     break;
@@ -139,7 +139,7 @@ namespace RenraDex.Keyboard.Mix64
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1/*设备号*/] = 0x05;
 
                 // Mode is fixed to RAIN here, not read from shared state. Byte 3 is not written.
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2/*灯光模式*/] = (byte)MB_MODE.RAIN;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2/*灯光模式*/] = (byte)MB_MODE_CMD.RAIN;
                 // Little-endian speed in bytes 4 and 5; e.g. 258 (0x0102) gives 0x02 then 0x01.
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 4/*速度*/] = (byte)(RainSpeed);
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 5] = (byte)(RainSpeed >> 8);

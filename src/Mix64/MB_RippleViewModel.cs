@@ -68,7 +68,7 @@ namespace RenraDex.Keyboard.Mix64
                     if (tPage == null)
                         this.PageThreadInit(30);
                     mre.Set();
-                    NavigationViewModel.Instance.MB_Mode = (byte)MB_MODE.RIPPLE;
+                    NavigationViewModel.Instance.MB_Mode = (byte)MB_MODE_CMD.RIPPLE;
                     newTaskID = newTaskID + 1;
                     this.IsEnabled = true;
                     break;

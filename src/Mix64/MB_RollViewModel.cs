@@ -85,7 +85,7 @@ namespace RenraDex.Keyboard.Mix64
                     if (tPage == null)
                         this.PageThreadInit(30);
                     mre.Set();
-                    NavigationViewModel.Instance.MB_Mode = (byte)MB_MODE.ROLL;
+                    NavigationViewModel.Instance.MB_Mode = (byte)MB_MODE_CMD.ROLL;
                     newTaskID = newTaskID + 1;
                     this.IsEnabled = true;
                     break;

@@ -1,4 +1,3 @@
-using static RenraDex.NavigationViewModel;
 
 namespace RenraDex.Keyboard.Mix64
 {
@@ -98,7 +97,7 @@ namespace RenraDex.Keyboard.Mix64
                     mre.Set();
                     // The mode is set before newTaskID is bumped, so the report that follows
                     // carries the star mode.
-                    NavigationViewModel.Instance.MB_Mode = (byte)MixButtomMode.STAR;
+                    NavigationViewModel.Instance.MB_Mode = (byte)MB_MODE_CMD.STAR;
                     newTaskID++;
                     IsEnabled = true;
                     break;

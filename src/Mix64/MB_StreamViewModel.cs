@@ -1,4 +1,3 @@
-using static RenraDex.NavigationViewModel;
 
 namespace RenraDex.Keyboard.Mix64
 {
@@ -83,7 +82,7 @@ namespace RenraDex.Keyboard.Mix64
                     mre.Set();
                     // The stream mode is set before the bump, so the queued report already carries
                     // it.
-                    NavigationViewModel.Instance.MB_Mode = (byte)MixButtomMode.STREAM;
+                    NavigationViewModel.Instance.MB_Mode = (byte)MB_MODE_CMD.STREAM;
                     newTaskID++;
                     IsEnabled = true;
                     break;

@@ -1,4 +1,3 @@
-using static RenraDex.NavigationViewModel;
 
 namespace RenraDex.Keyboard.Mix64
 {
@@ -81,7 +80,7 @@ namespace RenraDex.Keyboard.Mix64
                     }
                     mre.Set();
                     // The mode is set before the bump so the queued report already has it.
-                    NavigationViewModel.Instance.MB_Mode = (byte)MixButtomMode.WIND;
+                    NavigationViewModel.Instance.MB_Mode = (byte)MB_MODE_CMD.WIND;
                     newTaskID++;
                     IsEnabled = true;
                     break;

@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Controls;
-using static RenraDex.NavigationViewModel;
 
 namespace RenraDex.Keyboard.Mix64
 {

@@ -1348,7 +1348,7 @@ namespace RenraDex.Keyboard.Mix64
             }
             else
             {
-                mem_crc_old = Helpers.Common.GetFileCrc(o_path);
+                mem_crc_old = ChecksumTools.Crc32.BinCrcToOCrc(o_path);
             }
             
             if (mem_crc_old != mem_crc_new)

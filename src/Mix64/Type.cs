@@ -685,7 +685,8 @@ namespace RenraDex.Keyboard.Mix64
         PROG_ALL_SET,
         PROG_ALL_RESET,
         PROG_ALL_DATA_START,
-        PROG_ALL_DATA_GET
+        PROG_ALL_DATA_GET,
+        CHANGE_OVER
     }
 
     public enum ProgModePageCmd
