@@ -14,6 +14,9 @@ namespace RenraDex.Keyboard.Mix64
         public About()
         {
             InitializeComponent();
+            DataContext = AboutViewModel.Instance;
+            Loaded += (s, e) => AboutViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => AboutViewModel.Instance.UnloadedCmd.Execute(null);
         }
 
         /// <summary>

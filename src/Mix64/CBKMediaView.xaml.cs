@@ -16,6 +16,9 @@ namespace RenraDex.Keyboard.Mix64
         public CBKMediaView()
         {
             InitializeComponent();
+            DataContext = CBKMediaViewModel.Instance;
+            Loaded += (s, e) => CBKMediaViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => CBKMediaViewModel.Instance.UnloadedCmd.Execute(null);
 
         }
         /// <summary>

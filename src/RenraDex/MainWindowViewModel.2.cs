@@ -116,6 +116,14 @@ namespace RenraDex
 #endif
                         break;
 
+                    //mix64
+                    case "Keyboard/Mix64/NaviPage.xaml":
+                        --EnabledLevel;
+#if Mix64
+                        Keyboard.Mix64.NavigationViewModel.Instance.NAVI_OFF_SAVE_CMD();
+#endif
+                        break;
+
                     //mix96
                     case "Keyboard/Mix96/NaviPage.xaml":
                         --EnabledLevel;

@@ -13,6 +13,9 @@ namespace RenraDex.MIX64_562.IAP
         public NavigationView()
         {
             this.InitializeComponent();
+            DataContext = NavigationViewModel.Instance;
+            Loaded += (s, e) => NavigationViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => NavigationViewModel.Instance.UnloadedCmd.Execute(null);
 
         }
 

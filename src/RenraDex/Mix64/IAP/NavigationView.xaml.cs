@@ -12,6 +12,9 @@ namespace RenraDex.Mix64.IAP
 		public NavigationView()
 		{
 			InitializeComponent();
+			DataContext = NavigationViewModel.Instance;
+			Loaded += (s, e) => NavigationViewModel.Instance.LoadedCmd.Execute(null);
+			Unloaded += (s, e) => NavigationViewModel.Instance.UnloadedCmd.Execute(null);
 		}
 
 		/// <summary>
@@ -20,7 +23,7 @@ namespace RenraDex.Mix64.IAP
 		/// </summary>
 		private void StoryboardCompletedHandler(object sender, EventArgs e)
 		{
-			MainWindowViewModel.Instance.PageCmd.Execute(eMenuIndex.MANUAL_SHIP_COUNT);
+			MainWindowViewModel.Instance.PageCmd.Execute(MainPageCMD.Mix64_IAP_EXIT);
 		}
 	}
 }
