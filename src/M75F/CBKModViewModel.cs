@@ -170,7 +170,7 @@ namespace RenraDex.Keyboard.M75F
                     // This OPEN branch reads the stored interval only for repeating mappings.
                     // Setting IsHot first resets Interval to 24, and the stored value then
                     // overwrites it.
-                    if (_mod_key.mode == (byte)KEY_TYPE.HOT)
+                    if (_mod_key.mode == (byte)MOD_WORK_MODE.HOT)
                     {
                         IsHot = true;
                         Interval = _mod_key.interval;
@@ -238,7 +238,7 @@ namespace RenraDex.Keyboard.M75F
         public RelayCommand ModMouseCmd { get; set; }
         public void ModMouseCmd_Execute(object parameter)
         {
-            _mod_key.type = (byte)MOD_KEY_TYPE.MOUSE;
+            _mod_key.type = (byte)KEY_TYPE.MOUSE;
             _mod_key.mouseButton = (byte)MOUSE_BUTTON.NONE;
             _mod_key.mouseWheel = 0;
             _mod_key.mouseY = 0;
@@ -312,7 +312,7 @@ namespace RenraDex.Keyboard.M75F
                 // press and release.
                 if (row != 255 && col != 255)
                 {
-                    _mod_key.type = (byte)MOD_KEY_TYPE.KEYBOARD;
+                    _mod_key.type = (byte)KEY_TYPE.KEY;
                     // KeyList.EnterDetected can change the row and column from the table, and the
                     // updated values are what get stored and highlighted.
                     KeyList.EnterDetected(voidkey, ref row, ref col);
@@ -352,7 +352,7 @@ namespace RenraDex.Keyboard.M75F
             // Any other type is treated as a release.
             if (type == 1)
             {
-                _mod_key.type = (byte)MOD_KEY_TYPE.KEYBOARD;
+                _mod_key.type = (byte)KEY_TYPE.KEY;
                 _mod_key.keyRow = row;
                 _mod_key.keyCol = col;
 
@@ -443,12 +443,12 @@ namespace RenraDex.Keyboard.M75F
             // Keyboard and mouse mappings share bytes 10 and 11. A keyboard mapping puts its row
             // and column there, and a mouse mapping puts its button and the low byte of X there.
             // Any other type leaves bytes 10 to 15 as they already were in the slot.
-            if (NavigationViewModel.Instance.cbkProg.key[index].mod.type == (byte)MOD_KEY_TYPE.KEYBOARD)
+            if (NavigationViewModel.Instance.cbkProg.key[index].mod.type == (byte)KEY_TYPE.KEY)
             {
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 10] = NavigationViewModel.Instance.cbkProg.key[index].mod.keyRow;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 11] = NavigationViewModel.Instance.cbkProg.key[index].mod.keyCol;
             }
-            else if (NavigationViewModel.Instance.cbkProg.key[index].mod.type == (byte)MOD_KEY_TYPE.MOUSE)
+            else if (NavigationViewModel.Instance.cbkProg.key[index].mod.type == (byte)KEY_TYPE.MOUSE)
             {
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 10] = NavigationViewModel.Instance.cbkProg.key[index].mod.mouseButton;
                 // The mouse offsets are 16-bit two's complement values sent low byte first. For
@@ -480,12 +480,12 @@ namespace RenraDex.Keyboard.M75F
             NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].mode = KEY_MODE.MOD;
             if (IsHot)
             {
-                _mod_key.mode = (byte)KEY_TYPE.HOT;
+                _mod_key.mode = (byte)MOD_WORK_MODE.HOT;
                 _mod_key.interval = Interval;
             }
             else
             {
-                _mod_key.mode = (byte)KEY_TYPE.SIGN;
+                _mod_key.mode = (byte)MOD_WORK_MODE.ONLY;
             }
             // The stored mapping is cloned again so that later edits to _mod_key do not reach the
             // program.

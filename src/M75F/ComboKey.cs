@@ -145,11 +145,11 @@ namespace RenraDex.Keyboard.M75F
                                 // bit set count as negative and mean left.
                                 if ((Int16)mod.mouseX > 0)
                                 {
-                                    return KeyList.mouseStr[(int)KeyList.MOUSE.MOUSE_MOVE_RIGHT];
+                                    return KeyList.mouseStr[KeyList.MOUSE_RIGHT_INDEX];
                                 }
                                 else
                                 {
-                                    return KeyList.mouseStr[(int)KeyList.MOUSE.MOUSE_MOVE_LEFT];
+                                    return KeyList.mouseStr[KeyList.MOUSE_LEFT_INDEX];
                                 }
                             }
                             else if (mod.mouseY != 0)
@@ -158,11 +158,11 @@ namespace RenraDex.Keyboard.M75F
                                 // down, negative means up.
                                 if ((Int16)mod.mouseY > 0)
                                 {
-                                    return KeyList.mouseStr[(int)KeyList.MOUSE.MOUSE_MOVE_DOWN];
+                                    return KeyList.mouseStr[KeyList.MOUSE_DOWN_INDEX];
                                 }
                                 else
                                 {
-                                    return KeyList.mouseStr[(int)KeyList.MOUSE.MOUSE_MOVE_UP];
+                                    return KeyList.mouseStr[KeyList.MOUSE_UP_INDEX];
                                 }
                             }
                             return "";

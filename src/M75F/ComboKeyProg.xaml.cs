@@ -317,7 +317,7 @@ namespace RenraDex.Keyboard.M75F
                             // The loaded image is written back through MemToBinFile with false,
                             // then the list is rebuilt from memory before the device is told to
                             // import.
-                            NavigationViewModel.Instance.MemToBinFile(NavigationViewModel.MEM_NUM.CBK_M1, false);
+                            NavigationViewModel.Instance.MemToBinFile(NavigationViewModel.MEM_NUM.CBK_M1, false, null);
                             UpdateCBKList();
 
                             import_cmd();

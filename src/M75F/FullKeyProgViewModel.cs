@@ -449,9 +449,9 @@ namespace RenraDex.Keyboard.M75F
             NavigationViewModel.Instance.fullKeyProg.key[(int)phyRow, (int)phyCol].mod.keyCol = this.pkb[(int)phyRow1, (int)phyCol1].AppCol;
             NavigationViewModel.Instance.fullKeyProg.key[(int)phyRow, (int)phyCol].mod.keyRow = this.pkb[(int)phyRow1, (int)phyCol1].AppRow;
             NavigationViewModel.Instance.fullKeyProg.key[(int)phyRow, (int)phyCol].mod.mouseButton = (byte)0;
-            NavigationViewModel.Instance.fullKeyProg.key[(int)phyRow, (int)phyCol].mod.mouseWheel = (sbyte)0;
-            NavigationViewModel.Instance.fullKeyProg.key[(int)phyRow, (int)phyCol].mod.mouseX = (sbyte)0;
-            NavigationViewModel.Instance.fullKeyProg.key[(int)phyRow, (int)phyCol].mod.mouseY = (sbyte)0;
+            NavigationViewModel.Instance.fullKeyProg.key[(int)phyRow, (int)phyCol].mod.mouseWheel = (byte)0;
+            NavigationViewModel.Instance.fullKeyProg.key[(int)phyRow, (int)phyCol].mod.mouseX = (ushort)0;
+            NavigationViewModel.Instance.fullKeyProg.key[(int)phyRow, (int)phyCol].mod.mouseY = (ushort)0;
             NavigationViewModel.Instance.fullKeyProg.key[(int)phyRow, (int)phyCol].mod.type = (byte)0;
         }
 
@@ -464,7 +464,7 @@ namespace RenraDex.Keyboard.M75F
             NavigationViewModel.Instance.fullKeyProg.key[(int)phyRow, (int)phyCol].prog.rollDelay = (ushort)30;
             NavigationViewModel.Instance.fullKeyProg.key[(int)phyRow, (int)phyCol].prog.step = (byte)0;
             NavigationViewModel.Instance.fullKeyProg.key[(int)phyRow, (int)phyCol].prog.isComboMode = (byte)0;
-            NavigationViewModel.Instance.fullKeyProg.key[(int)phyRow, (int)phyCol].prog.interval = (ushort[])null;
+            NavigationViewModel.Instance.fullKeyProg.key[(int)phyRow, (int)phyCol].prog.interval = (uint[])null;
             NavigationViewModel.Instance.fullKeyProg.key[(int)phyRow, (int)phyCol].prog.keyCol = (byte[])null;
             NavigationViewModel.Instance.fullKeyProg.key[(int)phyRow, (int)phyCol].prog.keyRow = (byte[])null;
             NavigationViewModel.Instance.fullKeyProg.key[(int)phyRow, (int)phyCol].prog.mouseButton = (byte[])null;
@@ -476,7 +476,7 @@ namespace RenraDex.Keyboard.M75F
         {
             // The media reset uses index 1, not 0, alongside zero data.
             NavigationViewModel.Instance.fullKeyProg.key[(int)phyRow, (int)phyCol].media.index = (byte)1;
-            NavigationViewModel.Instance.fullKeyProg.key[(int)phyRow, (int)phyCol].media.data = (ushort)0;
+            NavigationViewModel.Instance.fullKeyProg.key[(int)phyRow, (int)phyCol].media.data = (byte)0;
         }
 
         public void ResetKey(byte phyRow, byte phyCol)

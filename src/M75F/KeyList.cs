@@ -425,6 +425,8 @@ namespace RenraDex.Keyboard.M75F
         /// These indexes are public and writable, not const. They must stay in step with mouseStr,
         /// where 7 to 10 are the movement labels.
         /// </summary>
+        /// <summary>A VK_TO_INDEX entry with no key, and the mask of a virtual key code.</summary>
+        public const Byte BYTEMAX = 0xFF;
         public static Byte WHEEL_UP_INDEX = 5;
         public static Byte WHEEL_DOWN_INDEX = 6;
         public static Byte MOUSE_UP_INDEX = 7;

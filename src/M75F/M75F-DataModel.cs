@@ -1136,6 +1136,7 @@ namespace RenraDex.Keyboard.M75F
         DC = 0x21,
         DC_PLUS = 0x22,
         PWM = 0x23,
+        Unfocus = 0x24,
     }
 
     /// <summary>

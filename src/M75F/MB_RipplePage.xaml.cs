@@ -59,7 +59,7 @@ namespace RenraDex.Keyboard.M75F
                     NavigationViewModel.Instance.mixButtom.normally.b = value.Color.B;
                     // Bumping newTaskID marks the settings as changed.
                     newTaskID++;
-                    SetMixColor(MB_NormallyPageCmd.COLOR.ToString());
+                    OnPropertyChanged("NormallyColor");
                 }
             }
         }

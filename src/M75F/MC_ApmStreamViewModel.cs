@@ -8,11 +8,6 @@ namespace RenraDex.Keyboard.M75F
     /// Command names are matched to the PageCmd string parameter by Enum.Parse, ignoring case, so
     /// renaming a member changes which strings are accepted.
     /// </summary>
-    public enum MC_ApmStreamPageCmd
-    {
-        OPEN,
-        CLOSE
-    }
     /// <summary>
     /// View model for the stream effect page. It keeps no settings of its own: every property reads
     /// and writes the shared mixCircle.apmStream data on NavigationViewModel.
@@ -82,7 +77,7 @@ namespace RenraDex.Keyboard.M75F
 
                     // The shared mode is set before the counter is bumped, so the next report
                     // matches this page.
-                    NavigationViewModel.Instance.MC_Mode = (byte)MC_Mode.ApmStream;
+                    NavigationViewModel.Instance.MC_Mode = (byte)MC_MODE_CMD.APM_STREAM;
                     newTaskID++;
                     IsEnabled = true;
                     break;
@@ -103,9 +98,9 @@ namespace RenraDex.Keyboard.M75F
         {
             if (NavigationViewModel.Instance.conn_index != -1)
             {
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = (byte)WR_CFG.WRITE_HW;
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = (byte)HW_Type.M75F_MixCircle;
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 3] = (byte)MC_Mode.ApmStream;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = (byte)HEAD_CMD.MASTER_PROC;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = (byte)MASTER_CMD.MC;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 3] = (byte)MC_MODE_CMD.APM_STREAM;
                 // Speed goes out little-endian across bytes 4 and 5. For example, 300 (0x012C)
                 // becomes 0x2C, then 0x01.
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 4] = (byte)StreamSpeed;

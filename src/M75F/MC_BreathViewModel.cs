@@ -9,11 +9,6 @@ namespace RenraDex.Keyboard.M75F
     /// Command names are parsed case-insensitively from the PageCmd string, so renaming a member
     /// changes which strings are accepted.
     /// </summary>
-    public enum MC_BreathPageCmd
-    {
-        OPEN,
-        CLOSE
-    }
     /// <summary>
     /// View model for the breathing effect page. All state lives in the shared mixCircle.breath
     /// data on NavigationViewModel, so this class holds none of its own.
@@ -116,7 +111,7 @@ namespace RenraDex.Keyboard.M75F
 
                     // Setting the mode before bumping the counter keeps the next report consistent
                     // with this page.
-                    NavigationViewModel.Instance.MC_Mode = (byte)MC_Mode.Breath;
+                    NavigationViewModel.Instance.MC_Mode = (byte)MC_MODE_CMD.BREATH;
                     newTaskID++;
                     IsEnabled = true;
                     break;
@@ -136,9 +131,9 @@ namespace RenraDex.Keyboard.M75F
         {
             if (NavigationViewModel.Instance.conn_index != -1)
             {
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = (byte)WR_CFG.WRITE_HW;
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = (byte)HW_Type.M75F_MixCircle;
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 3] = (byte)MC_Mode.Breath;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = (byte)HEAD_CMD.MASTER_PROC;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = (byte)MASTER_CMD.MC;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 3] = (byte)MC_MODE_CMD.BREATH;
                 // The low byte of the speed goes in byte 4 and the high byte in byte 5. For
                 // example, 1000 (0x03E8) becomes 0xE8, then 0x03.
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 4] = (byte)BreathSpeed;

@@ -9,11 +9,6 @@ namespace RenraDex.Keyboard.M75F
     /// Command names are parsed case-insensitively from the PageCmd string, so renaming a member
     /// changes which strings are accepted.
     /// </summary>
-    public enum MC_BumpPageCmd
-    {
-        OPEN,
-        CLOSE
-    }
     /// <summary>
     /// View model for the bump effect page. Its properties map directly onto the shared
     /// mixCircle.bump data on NavigationViewModel.
@@ -115,7 +110,7 @@ namespace RenraDex.Keyboard.M75F
 
                     // The mode is written before the counter is bumped, so the next report carries
                     // the bump settings.
-                    NavigationViewModel.Instance.MC_Mode = (byte)MC_Mode.Bump;
+                    NavigationViewModel.Instance.MC_Mode = (byte)MC_MODE_CMD.BUMP;
                     newTaskID++;
                     IsEnabled = true;
                     break;
@@ -135,9 +130,9 @@ namespace RenraDex.Keyboard.M75F
         {
             if (NavigationViewModel.Instance.conn_index != -1)
             {
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = (byte)WR_CFG.WRITE_HW;
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = (byte)HW_Type.M75F_MixCircle;
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 3] = (byte)MC_Mode.Bump;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = (byte)HEAD_CMD.MASTER_PROC;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = (byte)MASTER_CMD.MC;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 3] = (byte)MC_MODE_CMD.BUMP;
                 // Speed is written little-endian. For example, 258 (0x0102) becomes 0x02 in byte 4
                 // and 0x01 in byte 5.
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 4] = (byte)BumpSpeed;

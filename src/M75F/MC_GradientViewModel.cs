@@ -8,11 +8,6 @@ namespace RenraDex.Keyboard.M75F
     /// Command names are parsed case-insensitively from the PageCmd string, so renaming a member
     /// changes which strings are accepted.
     /// </summary>
-    public enum MC_GradientPageCmd
-    {
-        OPEN,
-        CLOSE
-    }
     /// <summary>
     /// View model for the gradient effect page. It has a speed only, with no color, and the speed
     /// is stored in the shared mixCircle.gradient data.
@@ -79,7 +74,7 @@ namespace RenraDex.Keyboard.M75F
 
                     // Byte 3 of this page's reports reads this shared mode, so it is set here on
                     // every OPEN.
-                    NavigationViewModel.Instance.MC_Mode = (byte)MC_Mode.Gradient;
+                    NavigationViewModel.Instance.MC_Mode = (byte)MC_MODE_CMD.GRADIENT;
                     newTaskID++;
                     IsEnabled = true;
                     break;
@@ -99,8 +94,8 @@ namespace RenraDex.Keyboard.M75F
         {
             if (NavigationViewModel.Instance.conn_index != -1)
             {
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = (byte)WR_CFG.WRITE_HW;
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = (byte)HW_Type.M75F_MixCircle;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = (byte)HEAD_CMD.MASTER_PROC;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = (byte)MASTER_CMD.MC;
                 // Unlike the other pages, byte 3 takes the current shared MC_Mode, so it follows
                 // whatever mode was set last.
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 3] = (byte)NavigationViewModel.Instance.MC_Mode;

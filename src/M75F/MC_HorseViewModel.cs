@@ -9,11 +9,6 @@ namespace RenraDex.Keyboard.M75F
     /// Command names are parsed case-insensitively from the PageCmd string, so renaming a member
     /// changes which strings are accepted.
     /// </summary>
-    public enum MC_HorsePageCmd
-    {
-        OPEN,
-        CLOSE
-    }
     /// <summary>
     /// View model for the chase effect page. Its speed, color and custom color flag live in the
     /// shared mixCircle.horse data on NavigationViewModel.
@@ -115,7 +110,7 @@ namespace RenraDex.Keyboard.M75F
 
                     // The mode is set before the counter is bumped, so the next report matches the
                     // chase page.
-                    NavigationViewModel.Instance.MC_Mode = (byte)MC_Mode.Horse;
+                    NavigationViewModel.Instance.MC_Mode = (byte)MC_MODE_CMD.HORSE;
                     newTaskID++;
                     IsEnabled = true;
                     break;
@@ -135,9 +130,9 @@ namespace RenraDex.Keyboard.M75F
         {
             if (NavigationViewModel.Instance.conn_index != -1)
             {
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = (byte)WR_CFG.WRITE_HW;
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = (byte)HW_Type.M75F_MixCircle;
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 3] = (byte)MC_Mode.Horse;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = (byte)HEAD_CMD.MASTER_PROC;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = (byte)MASTER_CMD.MC;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 3] = (byte)MC_MODE_CMD.HORSE;
                 // Speed is split little-endian across bytes 4 and 5. For example, 500 (0x01F4)
                 // becomes 0xF4, then 0x01.
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 4] = (byte)HorseSpeed;

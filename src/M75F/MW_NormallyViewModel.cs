@@ -63,6 +63,15 @@ namespace RenraDex.Keyboard.M75F
         }
 
         /// <summary>
+        /// Picking a colour switches the page's custom colour on (the parameter names the switch).
+        /// </summary>
+        public void IsCustomCmd_Execute(object parameter)
+        {
+            IsCustomRGB = 1;
+            OnPropertyChanged("IsCustomRGB");
+        }
+
+        /// <summary>
         /// Every set bumps newTaskID, even if the value is unchanged.
         /// </summary>
         public byte IsCustomRGB

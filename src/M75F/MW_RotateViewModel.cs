@@ -62,6 +62,15 @@ namespace RenraDex.Keyboard.M75F
         }
 
         /// <summary>
+        /// Picking a colour switches the page's custom colour on (the parameter names the switch).
+        /// </summary>
+        public void IsCustomCmd_Execute(object parameter)
+        {
+            IsCustomRGB = 1;
+            OnPropertyChanged("IsCustomRGB");
+        }
+
+        /// <summary>
         /// Every set bumps newTaskID, even when the value is the same.
         /// </summary>
         public byte IsCustomRGB

@@ -103,7 +103,7 @@ namespace RenraDex.Keyboard.M75F
         #region Business Logic Response
         public override void LoadedCmd_Execute(object parameter)
         {
-            PageCmd.Execute(PageCmdArg.LOAD);
+            PageCmd.Execute("OPEN");
         }
 
         public override void UnloadedCmd_Execute(object parameter)
@@ -147,7 +147,7 @@ namespace RenraDex.Keyboard.M75F
                         LLV = NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow,
                             FullKeyProgViewModel.Instance.curPhyCol].mod.Clone();
 
-                        if (LLV.type == (byte)MOD_KEY.KEYB)
+                        if (LLV.type == (byte)KEY_TYPE.KEY)
                         {
                             DesContent = KeyList.keyStr[LLV.keyRow,
                             LLV.keyCol].ToString();
@@ -272,7 +272,7 @@ namespace RenraDex.Keyboard.M75F
         {
             // All mouse fields are zeroed first, so only one action stays non-zero. OPEN reads
             // them in the order button, wheel, X, Y, and the first non-zero one wins.
-            LLV.type = (byte)MOD_KEY.MOUSE;
+            LLV.type = (byte)KEY_TYPE.MOUSE;
             LLV.mouseButton = 0;
             LLV.mouseWheel = 0;
             LLV.mouseY = 0;
@@ -361,11 +361,11 @@ namespace RenraDex.Keyboard.M75F
             {
                 // Masking keeps the index in 0..255. A 255 in either the row or the column marks a
                 // virtual key with no position, and such keys are ignored.
-                byte miniRow = KeyList.VK_TO_INDEX[kbd_vkCode & 255, (int)VKSYS.ROW];
-                byte miniCol = KeyList.VK_TO_INDEX[kbd_vkCode & 255, (int)VKSYS.COL];
+                byte miniRow = KeyList.VK_TO_INDEX[kbd_vkCode & 255, 0];
+                byte miniCol = KeyList.VK_TO_INDEX[kbd_vkCode & 255, 1];
                 if (miniRow != 255 && miniCol != 255)
                 {
-                    LLV.type = (byte)MOD_KEY.KEYB;
+                    LLV.type = (byte)KEY_TYPE.KEY;
 
                     // Row and column are passed by ref, so this call can replace the looked-up
                     // position before it is stored and highlighted.
@@ -390,8 +390,8 @@ namespace RenraDex.Keyboard.M75F
             }
             else if (hookStruct == WM_KEYUP || hookStruct == WM_SYSKEYUP)
             {
-                byte miniRow = KeyList.VK_TO_INDEX[kbd_vkCode & 255, (int)VKSYS.ROW];
-                byte miniCol = KeyList.VK_TO_INDEX[kbd_vkCode & 255, (int)VKSYS.COL];
+                byte miniRow = KeyList.VK_TO_INDEX[kbd_vkCode & 255, 0];
+                byte miniCol = KeyList.VK_TO_INDEX[kbd_vkCode & 255, 1];
                 if (miniRow != 255 && miniCol != 255)
                 {
                     KeyList.EnterDetected(kbd_vkCode, ref miniRow, ref miniCol);
@@ -415,7 +415,7 @@ namespace RenraDex.Keyboard.M75F
             // the highlight.
             if (miniKey == 1)
             {
-                LLV.type = (byte)MOD_KEY.KEYB;
+                LLV.type = (byte)KEY_TYPE.KEY;
                 LLV.keyRow = miniRow;
                 LLV.keyCol = miniCol;
                 DesContent = KeyList.keyStr[miniRow,
@@ -477,12 +477,12 @@ namespace RenraDex.Keyboard.M75F
             hidDev.sendBuf.data[pos, 9] = _mod_key.type;
             hidDev.sendBuf.data[pos, 16] = _mod_key.mode;
 
-            if (_mod_key.type == (byte)MOD_KEY.KEYB)
+            if (_mod_key.type == (byte)KEY_TYPE.KEY)
             {
                 hidDev.sendBuf.data[pos, 10] = _mod_key.keyRow;
                 hidDev.sendBuf.data[pos, 11] = _mod_key.keyCol;
             }
-            else if (_mod_key.type == (byte)MOD_KEY.MOUSE)
+            else if (_mod_key.type == (byte)KEY_TYPE.MOUSE)
             {
                 hidDev.sendBuf.data[pos, 10] = _mod_key.mouseButton;
                 // Signed 16-bit moves go little-endian. For example, 65528 (0xFFF8) becomes 0xF8
@@ -524,7 +524,7 @@ namespace RenraDex.Keyboard.M75F
                     // one row below the physical key. Every other non-repeat mapping is ONLY.
                     if (LLV.keyCol == FullKeyProgViewModel.Instance.curPhyCol &&
                     LLV.keyRow == (FullKeyProgViewModel.Instance.curPhyRow + 1) &&
-                    LLV.type != (byte)MOD_KEY.MOUSE)
+                    LLV.type != (byte)KEY_TYPE.MOUSE)
                     {
                         LLV.mode = (byte)MOD_WORK_MODE.WORK;
                     }
@@ -538,7 +538,7 @@ namespace RenraDex.Keyboard.M75F
                 NavigationViewModel.Instance.fullKeyProg.key[
                     FullKeyProgViewModel.Instance.curPhyRow,
                             FullKeyProgViewModel.Instance.curPhyCol].mode =
-                    (byte)KEY_WORK_MODE_COPY.MOD;
+                    (byte)KEY_MODE.MOD;
 
                 NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow,
                              FullKeyProgViewModel.Instance.curPhyCol].mod = LLV;
@@ -565,7 +565,7 @@ namespace RenraDex.Keyboard.M75F
                     // taken from each FIFO per pass.
                     if (hook.hookFIFO.readAddr != hook.hookFIFO.writeAddr)
                     {
-                        if (hook.hookFIFO.data[hook.hookFIFO.readAddr].type == EventType.KEYBOARD)
+                        if (hook.hookFIFO.data[hook.hookFIFO.readAddr].type == (byte)Hook.TYPE.KB_TYPE)
                         {
                             HandleKeyboard(hook.hookFIFO.data[hook.hookFIFO.readAddr].wParam,
                                 hook.hookFIFO.data[hook.hookFIFO.readAddr].hwnd);
@@ -584,7 +584,7 @@ namespace RenraDex.Keyboard.M75F
 
                     if (hook.clickKeyboardFIFO.readAddr != hook.clickKeyboardFIFO.writeAddr)
                     {
-                        if (hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.readAddr].type == EventType.KEYBOARD)
+                        if (hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.readAddr].type == (byte)Hook.ClickType.KEYBOARD)
                         {
                             HandleClickKeyboard(hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.readAddr].state,
                                 hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.readAddr].row,

@@ -1,6 +1,4 @@
 using RenraDex.LightSync;
-using RenraDex.LN;
-using RenraDex.M75S.Keyboard.HYBirdNest;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -12,13 +10,12 @@ using System.Runtime.Serialization.Formatters.Binary;
 using System.Windows;
 using USBLib;
 using static RenraDex.Keyboard.M75F.NavigationViewModel;
-using static UsefulTool.GLogick;
 namespace RenraDex.Keyboard.M75F
 {
     /// <summary>
     /// 导航页面视图模型
     /// </summary>
-    public class NavigationViewModel : Helpers.ViewModelBase
+    public partial class NavigationViewModel : Helpers.ViewModelBase
     {
         private static NavigationViewModel instance;
         public static NavigationViewModel Instance {
@@ -254,7 +251,7 @@ namespace RenraDex.Keyboard.M75F
                 fastConnList[conn_index].hidDev = new UsbDevice(
                                                                 MainWindowViewModel.Instance.mainHandle,
                                                                 MainWindowViewModel.Instance.newDevPath,
-                                                                MainWindowViewModel.Instance.CalvaTecSeries[sn_to_index.SN_G75F, 3],
+                                                                MainWindowViewModel.Instance.CalvaTecSeries[(int)MainWindowViewModel.DEV_PID_INDEX.M75F, 3],
                                                                 HidRcvProc,
                                                                 Hid_Disconnected,
                                                                 out result);
@@ -476,7 +473,7 @@ namespace RenraDex.Keyboard.M75F
             if (conn_index != -1)
             {
                 fastConnList[conn_index].hidDev.sendBuf.data[fastConnList[conn_index].hidDev.sendBuf.writeAddr, 0] = 0x08;
-                fastConnList[conn_index].hidDev.sendBuf.data[fastConnList[conn_index].hidDev.sendBuf.writeAddr, 1] = (byte)MASTER_CMD.SET_DEV_WORK;
+                fastConnList[conn_index].hidDev.sendBuf.data[fastConnList[conn_index].hidDev.sendBuf.writeAddr, 1] = (byte)MASTER_CMD.DRIVER_INIT;
                 fastConnList[conn_index].hidDev.sendBuf.data[fastConnList[conn_index].hidDev.sendBuf.writeAddr, 2] = (byte)initCmd;
                 fastConnList[conn_index].hidDev.sendBuf.writeAddr++;
                 fastConnList[conn_index].hidDev.sendBuf.writeAddr %= 512;
@@ -1451,7 +1448,7 @@ namespace RenraDex.Keyboard.M75F
             if (conn_index != -1)
             {
                 NavigationViewModel.Instance.fastConnList[conn_index].hidDev.naviSendBuf.data[NavigationViewModel.Instance.fastConnList[conn_index].hidDev.naviSendBuf.writeAddr, 0] = 0x08;
-                NavigationViewModel.Instance.fastConnList[conn_index].hidDev.naviSendBuf.data[NavigationViewModel.Instance.fastConnList[conn_index].hidDev.naviSendBuf.writeAddr, 1] = (byte)MASTER_CMD.NAVI_ON_AUTO_SAVE;
+                NavigationViewModel.Instance.fastConnList[conn_index].hidDev.naviSendBuf.data[NavigationViewModel.Instance.fastConnList[conn_index].hidDev.naviSendBuf.writeAddr, 1] = (byte)MASTER_CMD.DEV;
                 NavigationViewModel.Instance.fastConnList[conn_index].hidDev.naviSendBuf.data[NavigationViewModel.Instance.fastConnList[conn_index].hidDev.naviSendBuf.writeAddr, 2] = devCfg.devPlexConfig;
                 NavigationViewModel.Instance.fastConnList[conn_index].hidDev.naviSendBuf.data[NavigationViewModel.Instance.fastConnList[conn_index].hidDev.naviSendBuf.writeAddr, 10] = devCfg.keyDelay;
                 NavigationViewModel.Instance.fastConnList[conn_index].hidDev.naviSendBuf.data[NavigationViewModel.Instance.fastConnList[conn_index].hidDev.naviSendBuf.writeAddr, 3] = devCfg.keyMemNum;
@@ -1481,7 +1478,7 @@ namespace RenraDex.Keyboard.M75F
             if (conn_index != -1)
             {
                 NavigationViewModel.Instance.fastConnList[conn_index].hidDev.naviSendBuf.data[NavigationViewModel.Instance.fastConnList[conn_index].hidDev.naviSendBuf.writeAddr, 0] = 0x08;
-                NavigationViewModel.Instance.fastConnList[conn_index].hidDev.naviSendBuf.data[NavigationViewModel.Instance.fastConnList[conn_index].hidDev.naviSendBuf.writeAddr, 1] = (byte)MASTER_CMD.NAVI_OFF_SAVE;
+                NavigationViewModel.Instance.fastConnList[conn_index].hidDev.naviSendBuf.data[NavigationViewModel.Instance.fastConnList[conn_index].hidDev.naviSendBuf.writeAddr, 1] = (byte)MASTER_CMD.DRIVER_ED;
                 NavigationViewModel.Instance.fastConnList[conn_index].hidDev.naviSendBuf.writeAddr++;
                 NavigationViewModel.Instance.fastConnList[conn_index].hidDev.naviSendBuf.writeAddr %= 8;
             }

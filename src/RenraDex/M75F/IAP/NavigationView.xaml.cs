@@ -13,6 +13,9 @@ namespace RenraDex.M75F.IAP
         public NavigationView()
         {
             InitializeComponent();
+            DataContext = NavigationViewModel.Instance;
+            Loaded += (s, e) => NavigationViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => NavigationViewModel.Instance.UnloadedCmd.Execute(null);
         }
 
         /// <summary>
