@@ -259,7 +259,7 @@ namespace RenraDex.Keyboard.M75F
             }
             MainWindowViewModel.Instance.curUsbDev = fastConnList[conn_index].hidDev;
 
-            PageCmd.Execute("DEV_ROOT");
+            PageCmd.Execute("OPEN");
         }
         #endregion
 
