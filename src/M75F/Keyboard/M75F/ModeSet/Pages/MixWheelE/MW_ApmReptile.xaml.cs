@@ -1,0 +1,15 @@
+using System.Windows.Controls;
+
+namespace RenraDex.Keyboard.M75F
+{
+    public partial class MW_ApmReptileView : Page
+    {
+        public MW_ApmReptileView()
+        {
+            InitializeComponent();
+            DataContext = MW_ApmReptileViewModel.Instance;
+            Loaded += (s, e) => MW_ApmReptileViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MW_ApmReptileViewModel.Instance.UnloadedCmd.Execute(null);
+        }
+    }
+}

@@ -1,0 +1,15 @@
+using System.Windows.Controls;
+
+namespace RenraDex.Keyboard.M75F
+{
+    public partial class MW_StarView : Page
+    {
+        public MW_StarView()
+        {
+            InitializeComponent();
+            DataContext = MW_StarViewModel.Instance;
+            Loaded += (s, e) => MW_StarViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MW_StarViewModel.Instance.UnloadedCmd.Execute(null);
+        }
+    }
+}

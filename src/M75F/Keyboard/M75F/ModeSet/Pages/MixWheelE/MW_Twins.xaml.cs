@@ -1,0 +1,15 @@
+using System.Windows.Controls;
+
+namespace RenraDex.Keyboard.M75F
+{
+    public partial class MW_TwinsView : Page
+    {
+        public MW_TwinsView()
+        {
+            InitializeComponent();
+            DataContext = MW_TwinsViewModel.Instance;
+            Loaded += (s, e) => MW_TwinsViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MW_TwinsViewModel.Instance.UnloadedCmd.Execute(null);
+        }
+    }
+}
