@@ -1,4 +1,3 @@
-using Common_lib.Utils;
 using RenraDex.Helpers;
 using RenraDex.View;
 using System;

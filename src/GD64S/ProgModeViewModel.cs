@@ -3,22 +3,12 @@ using System;
 using System.Collections.ObjectModel;
 using System.Windows.Controls;
 using System.Windows;
-using RenraDex.Models.GD64S;
 using System.Threading;
 using RenraDex.UserControl;
 using System.Windows.Input;
 
 namespace RenraDex.Keyboard.GD64S
 {
-    enum ProgModePageCmd
-    {
-        OPEN,
-        SAVE,
-        CLOSE,
-        APPLY_DELAY,
-        CANCEL_DELAY
-    }
-
     public class ProgModeViewModel : ViewModelBase
     {
         private const ushort MAX_PROG_STEP = 800;
