@@ -1,0 +1,15 @@
+using System.Windows.Controls;
+
+namespace RenraDex.Keyboard.GD64S
+{
+    public partial class FullKeyProgView : Page
+    {
+        public FullKeyProgView()
+        {
+            InitializeComponent();
+            DataContext = FullKeyProgViewModel.Instance;
+            Loaded += (s, e) => FullKeyProgViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => FullKeyProgViewModel.Instance.UnloadedCmd.Execute(null);
+        }
+    }
+}

@@ -1,0 +1,15 @@
+using System.Windows.Controls;
+
+namespace RenraDex.Keyboard.GD64S
+{
+    public partial class MixTopView : Page
+    {
+        public MixTopView()
+        {
+            InitializeComponent();
+            DataContext = MixTopViewModel.Instance;
+            Loaded += (s, e) => MixTopViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MixTopViewModel.Instance.UnloadedCmd.Execute(null);
+        }
+    }
+}
