@@ -5,13 +5,11 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
 using System.Windows.Forms;
-using static RenraDex.Command.Command_CCHID;
 using System.Windows.Media.Animation;
 using System.Windows.Resources;
 using RenraDex.Utility;
 using RenraDex.Helpers;
 using System.Windows.Input;
-using static RenraDex.Configurations.EnumConfig;
 
 
 
@@ -137,9 +135,7 @@ namespace RenraDex.Keyboard.IFD68
 
         public override void LoadedCmd_Execute(object parameter)
         {
-            // Page load sends INIT through PageCmd, and this switch has no case for it; the loops
-            // start only when OPEN is sent.
-            base.PageCmd.Execute(AboutPageCmd.INIT.ToString());
+            base.PageCmd.Execute(AboutPageCmd.OPEN.ToString());
         }
 
         public override void UnloadedCmd_Execute(object parameter)

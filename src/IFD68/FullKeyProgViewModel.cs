@@ -498,8 +498,8 @@ namespace RenraDex.Keyboard.IFD68
             RomPhyRowColConvertToAppRowCol(ref appRow, ref appCol);
             // After a mod reset the key maps to its own UI row and column, so it sends its own key
             // again.
-            NavigationViewModel.Instance.fullKeyProg.key[phyRow, phyCol].mod.keyCol = (UInt32)pkb[appRow, appCol].AppCol;
-            NavigationViewModel.Instance.fullKeyProg.key[phyRow, phyCol].mod.keyRow = (UInt32)pkb[appRow, appCol].AppRow;
+            NavigationViewModel.Instance.fullKeyProg.key[phyRow, phyCol].mod.keyCol = (byte)pkb[appRow, appCol].AppCol;
+            NavigationViewModel.Instance.fullKeyProg.key[phyRow, phyCol].mod.keyRow = (byte)pkb[appRow, appCol].AppRow;
             NavigationViewModel.Instance.fullKeyProg.key[phyRow, phyCol].mod.mouseButton = 0;
             NavigationViewModel.Instance.fullKeyProg.key[phyRow, phyCol].mod.mouseWheel = 0;
             NavigationViewModel.Instance.fullKeyProg.key[phyRow, phyCol].mod.mouseX = 0;

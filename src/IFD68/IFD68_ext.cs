@@ -89,6 +89,7 @@ namespace RenraDex.Keyboard.IFD68
         NORMALLY = 0x11,
         BREATH = 0x12,
         GRADIENT = 0x13,
+        SELECTED_RETURN_OVER = 0x1A,
         RESET = 0x1B,
         SELECTOR_RETURN = 0x1C,
         SUB_CLOSE = 0x1D,
