@@ -10,7 +10,7 @@ using Helpers;
 namespace RenraDex.Keyboard.IFD68
 {
     /// <summary>
-    /// The SK61 page: opens the device picked on the main page, reads its tables through the init
+    /// The IFD68 page: opens the device picked on the main page, reads its tables through the init
     /// state machine (INIT_CMD), sends the device config (DEV_INDEX) on its rows and opens the
     /// sub-pages. Same form as SK87.
     /// </summary>
@@ -278,7 +278,7 @@ namespace RenraDex.Keyboard.IFD68
             if (fastConnList[conn_index].hidDev == null)
             {
                 bool ret = false;
-                fastConnList[conn_index].hidDev = new USBLib.UsbDevice(MainWindowViewModel.Instance.mainHandle, MainWindowViewModel.Instance.newDevPath, MainWindowViewModel.Instance.CalvaTecSeries[(int)MainWindowViewModel.DEV_PID_INDEX.SK61, 3], new USBLib.UsbDevice.DataRcvHandler(HidRcvProc), Hid_Disconnected, out ret);
+                fastConnList[conn_index].hidDev = new USBLib.UsbDevice(MainWindowViewModel.Instance.mainHandle, MainWindowViewModel.Instance.newDevPath, MainWindowViewModel.Instance.CalvaTecSeries[(int)MainWindowViewModel.DEV_PID_INDEX.IFD68, 3], new USBLib.UsbDevice.DataRcvHandler(HidRcvProc), Hid_Disconnected, out ret);
                 CommonMusic.Instance.Connect(fastConnList[conn_index]);
             }
             MainWindowViewModel.Instance.curUsbDev = fastConnList[conn_index].hidDev;
