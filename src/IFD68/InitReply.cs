@@ -110,7 +110,7 @@ namespace RenraDex.Keyboard.IFD68
 
         /// <summary>
         /// ME_INIT reply: crc, allStep (two bytes), entire mode, custom flag and colour, one spare
-        /// byte, then ME_KeyStruct[14, 5] column by column.
+        /// byte, then ME_KeyStruct[15, 5] column by column.
         /// </summary>
         public static MixEnter ToMixEnter(byte[] buf)
         {
@@ -122,7 +122,7 @@ namespace RenraDex.Keyboard.IFD68
             me.entireG = buf[9];
             me.entireB = buf[10];
             int size = Size<ME_KeyStruct>();
-            for (int i = 0; i < 14; i++)
+            for (int i = 0; i < 15; i++)
             {
                 for (int j = 0; j < 5; j++)
                 {
@@ -147,7 +147,7 @@ namespace RenraDex.Keyboard.IFD68
         public static void ToMeSeq(MixEnter me, byte[] seq)
         {
             int at = 0;
-            for (int i = 0; i < 14; i++)
+            for (int i = 0; i < 15; i++)
             {
                 for (int j = 0; j < 5; j++)
                 {
