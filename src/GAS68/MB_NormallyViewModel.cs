@@ -46,7 +46,7 @@ namespace RenraDex.Keyboard.GAS68
                     // Bumping newTaskID marks the settings as changed; the page thread reads the
                     // live values on its next pass.
                     ++newTaskID;
-                    VisualChange_Execute("RefreshMB_ModeCmd");
+                    OnPropertyChanged(nameof(NormallyColor));
                 }
             }
             // Builds a new brush on every read from the stored bytes, so the page thread, which

@@ -612,7 +612,7 @@ namespace RenraDex.Keyboard.GAS68
                 NavigationViewModel.Instance.mixEnter.key[col, row].g = 0;
                 NavigationViewModel.Instance.mixEnter.key[col, row].b = 255;
                 // A fresh custom sequence drops any recorded steps. rollDelay is then set to 200.
-                NavigationViewModel.Instance.mixEnter.key[col, row].custom = new Config.ME_Custom();
+                NavigationViewModel.Instance.mixEnter.key[col, row].custom = new ME_Custom();
                 NavigationViewModel.Instance.mixEnter.key[col, row].custom.rollDelay = 200;
             }
             // The total is recomputed after the key's custom sequence is replaced, so a reset
@@ -670,7 +670,7 @@ namespace RenraDex.Keyboard.GAS68
                 }
             }
         }
-        public void ProgFlagInit(Config.ME_Custom mecKey)
+        public void ProgFlagInit(ME_Custom mecKey)
         {
             // Each recorded step names a column and row. Steps that point at an empty grid
             // position are skipped.

@@ -1,5 +1,3 @@
-using RenraDex.Keyboard.GD64S;
-
 namespace RenraDex.Keyboard.GAS68
 {
     /// <summary>
@@ -37,10 +35,6 @@ namespace RenraDex.Keyboard.GAS68
         SUB_CLOSE_OVER = 0x1E,
         CLOSE = 0x1F
     }
-    /// <summary>
-    /// ME_KeyStruct in the key grid comes from GD64S through the using directive. A change there
-    /// changes this layout too.
-    /// </summary>
     public struct MixEnterStruct
     {
         public uint crc_value;
@@ -53,9 +47,6 @@ namespace RenraDex.Keyboard.GAS68
         byte reserved;
         public ME_KeyStruct[,] key;
     }
-    /// <summary>
-    /// MT_Led resolves to the GD64S definition, so both families share one per-LED layout.
-    /// </summary>
     public struct MixTop
     {
         public MT_Led[,] led;
