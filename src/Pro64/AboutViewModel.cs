@@ -109,7 +109,7 @@ namespace RenraDex.Keyboard.Pro64
 
         public override void LoadedCmd_Execute(object parameter)
         {
-            PageCmd.Execute(AboutPageCmd.Init.ToString());
+            PageCmd.Execute(AboutPageCmd.OPEN.ToString());
         }
 
         public override void UnloadedCmd_Execute(object parameter)

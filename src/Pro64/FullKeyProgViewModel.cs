@@ -2,8 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using Helpers;
-using static RenraDex.Keyboard.Pro64.fnMode;
-using static RenraDex.SaveConfig;
 
 namespace RenraDex.Keyboard.Pro64
 {

@@ -81,6 +81,12 @@ namespace RenraDex.Keyboard.Pro64
         {
             return true;
         }
+        /// <summary>Records the user's selection (an event name) in the program's trace log.</summary>
+        private void ReportToDB(string evt)
+        {
+            System.Diagnostics.Trace.WriteLine(evt);
+        }
+
         public override void PageCmd_Execute(object parameter)
         {
             // The parameter must be a string naming an enum member, matched case-insensitively;

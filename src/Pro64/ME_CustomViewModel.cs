@@ -381,7 +381,7 @@ namespace RenraDex.Keyboard.Pro64
                 }
                 for (int i = 0; i < a.step; i++)
                 {
-                    ProgList.Add(new ME_CustomStep(a, i));
+                    ProgList.Add(new ME_CustomStep(a, i, true));
                 }
             }
             else
