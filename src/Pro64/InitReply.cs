@@ -52,18 +52,18 @@ namespace RenraDex.Keyboard.Pro64
         }
 
         /// <summary>
-        /// KEY_Mx_INIT reply: crc, allStep, then KeyStruct[6, 15] row by row.
+        /// KEY_Mx_INIT reply: crc, allStep, then KeyStruct[5, 14] row by row.
         /// </summary>
         public static FullKeyProg ToFullKeyProg(byte[] buf)
         {
             FullKeyProg fkp = new FullKeyProg();
             fkp.allStep = BitConverter.ToUInt32(buf, 4);
             int size = Size<KeyStruct>();
-            for (int i = 0; i < 6; i++)
+            for (int i = 0; i < 5; i++)
             {
-                for (int j = 0; j < 15; j++)
+                for (int j = 0; j < 14; j++)
                 {
-                    KeyStruct ks = Read<KeyStruct>(buf, (int)FKP_OFFSET.INIT_STRUCT_OFFSET + (i * 15 + j) * size);
+                    KeyStruct ks = Read<KeyStruct>(buf, (int)FKP_OFFSET.INIT_STRUCT_OFFSET + (i * 14 + j) * size);
                     Key key = fkp.key[i, j];
                     key.mode = ks.mode;
                     key.locked = ks.locked;
@@ -86,9 +86,9 @@ namespace RenraDex.Keyboard.Pro64
         public static void ToKeySeq(FullKeyProg fkp, byte[] seq)
         {
             int at = 0;
-            for (int i = 0; i < 6; i++)
+            for (int i = 0; i < 5; i++)
             {
-                for (int j = 0; j < 15; j++)
+                for (int j = 0; j < 14; j++)
                 {
                     ProgKey p = fkp.key[i, j].prog;
                     if (fkp.key[i, j].mode != 0x01 || p == null)
@@ -110,7 +110,7 @@ namespace RenraDex.Keyboard.Pro64
 
         /// <summary>
         /// ME_INIT reply: crc, allStep (two bytes), entire mode, custom flag and colour, one spare
-        /// byte, then ME_KeyStruct[15, 6] column by column.
+        /// byte, then ME_KeyStruct[14, 5] column by column.
         /// </summary>
         public static MixEnter ToMixEnter(byte[] buf)
         {
@@ -122,11 +122,11 @@ namespace RenraDex.Keyboard.Pro64
             me.entireG = buf[9];
             me.entireB = buf[10];
             int size = Size<ME_KeyStruct>();
-            for (int i = 0; i < 15; i++)
+            for (int i = 0; i < 14; i++)
             {
-                for (int j = 0; j < 6; j++)
+                for (int j = 0; j < 5; j++)
                 {
-                    ME_KeyStruct ks = Read<ME_KeyStruct>(buf, (int)ME_OFFSET.INIT_STRUCT_OFFSET + (i * 6 + j) * size);
+                    ME_KeyStruct ks = Read<ME_KeyStruct>(buf, (int)ME_OFFSET.INIT_STRUCT_OFFSET + (i * 5 + j) * size);
                     ME_Key key = me.key[i, j];
                     key.locked = ks.locked;
                     key.mode = ks.mode;
@@ -147,9 +147,9 @@ namespace RenraDex.Keyboard.Pro64
         public static void ToMeSeq(MixEnter me, byte[] seq)
         {
             int at = 0;
-            for (int i = 0; i < 15; i++)
+            for (int i = 0; i < 14; i++)
             {
-                for (int j = 0; j < 6; j++)
+                for (int j = 0; j < 5; j++)
                 {
                     ME_Custom c = me.key[i, j].custom;
                     if (me.key[i, j].mode != (byte)ME_MODE_CMD.CUSTOM || c == null)
@@ -167,17 +167,17 @@ namespace RenraDex.Keyboard.Pro64
         }
 
         /// <summary>
-        /// MT_INIT reply: MT_Led[15, 6] column by column.
+        /// MT_INIT reply: MT_Led[14, 5] column by column.
         /// </summary>
         public static MixTop ToMixTop(byte[] buf)
         {
-            MixTop mt = new MixTop { led = new MT_Led[15, 6] };
+            MixTop mt = new MixTop { led = new MT_Led[14, 5] };
             int size = Size<MT_Led>();
-            for (int i = 0; i < 15; i++)
+            for (int i = 0; i < 14; i++)
             {
-                for (int j = 0; j < 6; j++)
+                for (int j = 0; j < 5; j++)
                 {
-                    mt.led[i, j] = Read<MT_Led>(buf, (i * 6 + j) * size);
+                    mt.led[i, j] = Read<MT_Led>(buf, (i * 5 + j) * size);
                 }
             }
             return mt;

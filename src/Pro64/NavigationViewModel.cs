@@ -12,7 +12,7 @@ namespace RenraDex.Keyboard.Pro64
     /// <summary>
     /// The Pro64 page: opens the device picked on the main page, reads its tables through the init
     /// state machine (INIT_CMD), sends the device config (DEV_INDEX) on its rows and opens the
-    /// sub-pages. Same form as SK87 (the same generation), over Pro64's own INIT_CMD and its 6 by 15 grid.
+    /// sub-pages. Same form as SK87 (the same generation), over Pro64's own INIT_CMD and its 5 by 14 grid.
     /// </summary>
     public partial class NavigationViewModel : ViewModelBase
     {
@@ -48,7 +48,7 @@ namespace RenraDex.Keyboard.Pro64
 
         public MixCircle mixCircle;
 
-        public MixTop mixTop = new MixTop { led = new MT_Led[15, 6] };
+        public MixTop mixTop = new MixTop { led = new MT_Led[14, 5] };
 
         public layer_key_t[] layer_key = new layer_key_t[4];
 
