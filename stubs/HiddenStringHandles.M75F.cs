@@ -15,6 +15,7 @@ namespace System
 		public static string showAd_StringRes => "#" + nameof(showAd_StringRes);
 		public static string tFTS_StringRes => "#" + nameof(tFTS_StringRes);
 		public static string trig_StringRes => "#" + nameof(trig_StringRes);
+		public static string ToGetSettingApp => "#" + nameof(ToGetSettingApp); // M96F MB_EqViewModel
 	}
 }
 

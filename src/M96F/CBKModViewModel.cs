@@ -5,7 +5,6 @@ using System.Management;
 using System.Windows.Controls;
 using System.Threading;
 using System.Windows.Input;
-using skin.Convert;
 
 namespace RenraDex.Keyboard.M96F
 {
@@ -261,7 +260,7 @@ namespace RenraDex.Keyboard.M96F
         {
             // Every mouse choice first clears all mouse fields. This way only the newly chosen
             // action is non-zero, which OPEN relies on when it picks the first non-zero field.
-            modKey.type = (byte)(KEY_TYPE.KEY_MOUSE);
+            modKey.type = (byte)(KEY_TYPE.MOUSE);
             modKey.mouseButton = 0; 
             modKey.mouseWheel = 0;
             modKey.mouseY = 0;
@@ -333,7 +332,7 @@ namespace RenraDex.Keyboard.M96F
                 keyCol = KeyList.VK_TO_INDEX[parm_nInputState & 0xff, 1];
                 if (keyRow != 0xff && keyCol != 0xff)
                 {
-                    modKey.type = (byte)(KEY_TYPE.KEY_KEYBOARD);
+                    modKey.type = (byte)(KEY_TYPE.KEY);
                     // EnterDetected may change row and column through ref before they are used. It
                     // is called for both key down and key up so that both resolve to the same
                     // position.
@@ -381,9 +380,9 @@ namespace RenraDex.Keyboard.M96F
             {
                 return;
             }
-            if (state == (byte)ACTION_KEY.AK_DOWN)
+            if (state == 0x01)
             {
-                modKey.type = (byte)(KEY_TYPE.KEY_KEYBOARD);
+                modKey.type = (byte)(KEY_TYPE.KEY);
                 modKey.keyRow = row;
                 modKey.keyCol = col;
                 DesContent = KeyList.keyStr[row, col].ToString();
@@ -469,12 +468,12 @@ namespace RenraDex.Keyboard.M96F
             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 16] = NavigationViewModel.Instance.cbkProg.key[index].mod.mode;
             // Bytes 10 to 15 depend on the type. A keyboard key uses only bytes 10 and 11 for row
             // and column. A mouse action uses button, X and Y (each low byte first) and the wheel.
-            if(NavigationViewModel.Instance.cbkProg.key[index].mod.type == (byte)(KEY_TYPE.KEY_KEYBOARD))
+            if(NavigationViewModel.Instance.cbkProg.key[index].mod.type == (byte)(KEY_TYPE.KEY))
             {
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 10] = NavigationViewModel.Instance.cbkProg.key[index].mod.keyRow;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 11] = NavigationViewModel.Instance.cbkProg.key[index].mod.keyCol;
             }
-            else if (NavigationViewModel.Instance.cbkProg.key[index].mod.type == (byte)(KEY_TYPE.KEY_MOUSE))
+            else if (NavigationViewModel.Instance.cbkProg.key[index].mod.type == (byte)(KEY_TYPE.MOUSE))
             {
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 10] = NavigationViewModel.Instance.cbkProg.key[index].mod.mouseButton;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 11] = (byte)(NavigationViewModel.Instance.cbkProg.key[index].mod.mouseX);
@@ -555,7 +554,7 @@ namespace RenraDex.Keyboard.M96F
 
                     if (hook.hookFIFO.readAddr != hook.hookFIFO.writeAddr)
                     {
-                        if (hook.hookFIFO.data[hook.hookFIFO.readAddr].type == (byte)ZOU_DAN_CMD.HOOK_KEYBOARD)
+                        if (hook.hookFIFO.data[hook.hookFIFO.readAddr].type == (byte)Hook.TYPE.KB_TYPE)
                         {
                             // Here wParam holds the message type and hwnd holds the key code, and
                             // they are passed to MsgProc in that order.
@@ -572,7 +571,7 @@ namespace RenraDex.Keyboard.M96F
 
                     if (hook.clickKeyboardFIFO.readAddr != hook.clickKeyboardFIFO.writeAddr)
                     {
-                        if (hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.readAddr].type == (byte)ZOU_DAN_CMD.HOOK_CLICK_KEYBOARD)
+                        if (hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.readAddr].type == (byte)Hook.ClickType.KEYBOARD)
                         {
                             ClickKeyboardMsgProc(hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.readAddr].state, hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.readAddr].row, hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.readAddr].col);
                         }

@@ -440,14 +440,14 @@ namespace RenraDex.Keyboard.M96F
 						this.OnHookKey(this.hook.hookFIFO.data[(int)this.hook.hookFIFO.readAddr].delay, this.hook.hookFIFO.data[(int)this.hook.hookFIFO.readAddr].wParam, this.hook.hookFIFO.data[(int)this.hook.hookFIFO.readAddr].hwnd, false);
 					}
 					// The read index wraps modulo MAX_PROG_STEP; with 100 steps, 99 advances to 0.
-					this.hook.hookFIFO.readAddr += 1UL;
-					this.hook.hookFIFO.readAddr %= (ulong)((long)this.hook.MAX_PROG_STEP);
+					this.hook.hookFIFO.readAddr += 1U;
+					this.hook.hookFIFO.readAddr %= (uint)this.hook.MAX_PROG_STEP;
 				}
 				if (this.hook.clickKeyboardFIFO.readAddr != this.hook.clickKeyboardFIFO.writeAddr)
 				{
 					this.OnClickKey(this.hook.clickKeyboardFIFO.data[(int)this.hook.clickKeyboardFIFO.readAddr].delay, this.hook.clickKeyboardFIFO.data[(int)this.hook.clickKeyboardFIFO.readAddr].state, this.hook.clickKeyboardFIFO.data[(int)this.hook.clickKeyboardFIFO.readAddr].row, this.hook.clickKeyboardFIFO.data[(int)this.hook.clickKeyboardFIFO.readAddr].col);
-					this.hook.clickKeyboardFIFO.readAddr += 1UL;
-					this.hook.clickKeyboardFIFO.readAddr %= (ulong)((long)this.hook.MAX_PROG_STEP);
+					this.hook.clickKeyboardFIFO.readAddr += 1U;
+					this.hook.clickKeyboardFIFO.readAddr %= (uint)this.hook.MAX_PROG_STEP;
 				}
 				// It sleeps for 1 ms only when every queue is empty, so a burst drains without
 				// delay.

@@ -1,8 +1,8 @@
 using System;
+using static RenraDex.Keyboard.M96F.NavigationViewModel;
 using System.Windows;
 using System.Windows.Controls;
 using RenraDex.UserControl;
-using static RenraDex.NavigationViewModel;
 using Microsoft.Win32;
 
 namespace RenraDex.Keyboard.M96F
@@ -272,13 +272,13 @@ namespace RenraDex.Keyboard.M96F
                 Hook hook = null;
                 // When more than one page has a hook, the first non-null one in the order Mod,
                 // Prog, KeyLayer receives the key event.
-                if (Mod.ModModeViewModel.Instance.hook != null)
+                if (ModModeViewModel.Instance.hook != null)
                 {
-                    hook = Mod.ModModeViewModel.Instance.hook;
+                    hook = ModModeViewModel.Instance.hook;
                 }
-                else if (Prog.ProgModeViewModel.Instance.hook != null)
+                else if (ProgModeViewModel.Instance.hook != null)
                 {
-                    hook = Prog.ProgModeViewModel.Instance.hook;
+                    hook = ProgModeViewModel.Instance.hook;
                 }
                 else if (KeyLayerViewModel.Instance.hook != null)
                 {
@@ -315,11 +315,11 @@ namespace RenraDex.Keyboard.M96F
                         // field equals "一".
                         if (keystate[0] == "一")
                         {
-                            Prog.ProgModeViewModel.Instance.IsTipShow = true;
+                            ProgModeViewModel.Instance.IsTipShow = true;
                         }
                         else
                         {
-                            Prog.ProgModeViewModel.Instance.IsTipShow = false;
+                            ProgModeViewModel.Instance.IsTipShow = false;
                         }
                     }
                 }

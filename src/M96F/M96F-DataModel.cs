@@ -406,6 +406,25 @@ namespace RenraDex.Keyboard.M96F
     }
 
     /// <summary>
+    /// 按键编程数据结构 (the fixed fields of a key's macro, as the sibling M75F holds them)
+    /// </summary>
+    public struct ProgKeyStruct
+    {
+        public ushort step;                 //每个按键流程设置的总步数
+        public byte isRoll;                 //是否循环执行
+        public byte isComboMode;            //是否组合键执行
+        public ushort rollDelay;            //循环执行延时
+        public byte nullB;
+        public byte nullC;
+        private uint _data0;
+        private uint _data1;
+        private uint _data2;
+        private uint _data3;
+        private uint _data4;
+        private uint _data5;
+    }
+
+    /// <summary>
     /// The mode byte selects which of media, mod or prog holds the key's active settings.
     /// </summary>
     public struct KeyStruct

@@ -1,12 +1,7 @@
-using RenraDex.RenraDexModel;
 using RenraDex.Helpers;
-using RenraDex.Models;
 using System;
-using RenraDex.Devices.ViewModel;
-using RenraDex.Controls;
 using System.Windows.Media;
 using System.Windows.Media.Effects;
-using RenraDex.Keyboard.V835Model;
 
 namespace RenraDex.Keyboard.M96F
 {
@@ -112,7 +107,7 @@ namespace RenraDex.Keyboard.M96F
 
                     // Selecting the page also makes FPS the active mode of the mixed-function
                     // button.
-                    NavigationViewModel.Instance.MB_Mode = (int)V935MixButton.FPS;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.FPS;
 
                     newTaskID++;
 
@@ -140,7 +135,7 @@ namespace RenraDex.Keyboard.M96F
                 // byte 2 holds the effect id. Byte 3 is not written here.
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 8;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 5;
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = (int)V935MixButton.FPS;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = (int)MB_MODE_CMD.FPS;
 
                 // Speed is split little-endian: 300 gives 0x2C in byte 4 and 0x01 in byte 5.
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 4] = (byte)FpsSpeed;

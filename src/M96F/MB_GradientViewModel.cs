@@ -1,11 +1,6 @@
-using RenraDex.RenraDexModel;
 using RenraDex.Helpers;
-using RenraDex.Models;
 using System;
-using RenraDex.Devices.ViewModel;
-using RenraDex.Controls;
 using System.Windows.Media.Effects;
-using RenraDex.Keyboard.V835Model;
 
 namespace RenraDex.Keyboard.M96F
 {
@@ -61,7 +56,7 @@ namespace RenraDex.Keyboard.M96F
 
                     // Opening this page makes gradient the active mode of the mixed-function
                     // button.
-                    NavigationViewModel.Instance.MB_Mode = (int)V935MixButton.GRADIENT;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.GRADIENT;
 
                     newTaskID++;
 

@@ -1,12 +1,7 @@
-using RenraDex.RenraDexModel;
 using RenraDex.Helpers;
-using RenraDex.Models;
 using System;
-using RenraDex.Devices.ViewModel;
-using RenraDex.Controls;
 using System.Windows.Media;
 using System.Windows.Media.Effects;
-using RenraDex.Keyboard.V835Model;
 
 namespace RenraDex.Keyboard.M96F
 {
@@ -106,7 +101,7 @@ namespace RenraDex.Keyboard.M96F
                     mre.Set();
 
                     // Opening this page selects helix as the mixed-function button's mode.
-                    NavigationViewModel.Instance.MB_Mode = (int)V935MixButton.HELIX;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.HELIX;
 
                     newTaskID++;
 
@@ -134,7 +129,7 @@ namespace RenraDex.Keyboard.M96F
                 // holds the effect id, and byte 3 is left untouched.
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 8;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 5;
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = (int)V935MixButton.HELIX;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = (int)MB_MODE_CMD.HELIX;
 
                 // Speed is stored little-endian, so 1000 gives 0xE8 in byte 4 and 0x03 in byte 5.
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 4] = (byte)HelixSpeed;

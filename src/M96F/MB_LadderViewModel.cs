@@ -1,12 +1,7 @@
-using RenraDex.RenraDexModel;
 using RenraDex.Helpers;
-using RenraDex.Models;
 using System;
-using RenraDex.Devices.ViewModel;
-using RenraDex.Controls;
 using System.Windows.Media;
 using System.Windows.Media.Effects;
-using RenraDex.Keyboard.V835Model;
 
 namespace RenraDex.Keyboard.M96F
 {
@@ -115,7 +110,7 @@ namespace RenraDex.Keyboard.M96F
                     mre.Set();
 
                     // Opening this page makes ladder the active mode of the mixed-function button.
-                    NavigationViewModel.Instance.MB_Mode = (int)V935MixButton.LADDER;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.LADDER;
 
                     newTaskID++;
 
@@ -140,7 +135,7 @@ namespace RenraDex.Keyboard.M96F
             {
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 8;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 5;
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = (int)V935MixButton.LADDER;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = (int)MB_MODE_CMD.LADDER;
 
                 // Byte 3 carries the direction. The other effect pages leave this byte unwritten.
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 3] = Dir;

@@ -1,12 +1,7 @@
-using RenraDex.RenraDexModel;
 using RenraDex.Helpers;
-using RenraDex.Models;
 using System;
-using RenraDex.Devices.ViewModel;
-using RenraDex.Controls;
 using System.Windows.Media;
 using System.Windows.Media.Effects;
-using RenraDex.Keyboard.V835Model;
 
 namespace RenraDex.Keyboard.M96F
 {
@@ -105,7 +100,7 @@ namespace RenraDex.Keyboard.M96F
                     mre.Set();
 
                     // Opening this page selects love as the mixed-function button's mode.
-                    NavigationViewModel.Instance.MB_Mode = (int)V935MixButton.LOVE;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.LOVE;
 
                     newTaskID++;
 
@@ -131,7 +126,7 @@ namespace RenraDex.Keyboard.M96F
             {
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 8;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 5;
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = (int)V935MixButton.LOVE;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = (int)MB_MODE_CMD.LOVE;
 
                 // Little-endian speed: low byte in byte 4, high byte in byte 5.
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 4] = (byte)LoveSpeed;

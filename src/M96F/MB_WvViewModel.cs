@@ -134,7 +134,7 @@ namespace RenraDex.Keyboard.M96F
                     // is picked up.
                     this.mre.Set();
 
-                    NavigationViewModel.Instance.MB_Mode = (Byte)MixButtomStyle.WV;
+                    NavigationViewModel.Instance.MB_Mode = (Byte)MB_MODE_CMD.WV;
 
                     // Forces one report on open even if no setting changed, so the device switches
                     // to this effect.

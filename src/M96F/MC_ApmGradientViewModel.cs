@@ -85,7 +85,7 @@ namespace RenraDex.Keyboard.M96F
 
                     this.mre.Set();
 
-                    NavigationViewModel.Instance.MC_Mode = (Byte)MixCircleStyle.APMGRADIENT;
+                    NavigationViewModel.Instance.MC_Mode = (Byte)MC_MODE_CMD.APM_GRADIENT;
 
                     // Forces one report on open, so the device switches to this mode even with
                     // unchanged settings.

@@ -105,7 +105,7 @@ namespace RenraDex.Keyboard.M96F
                     // The thread is released before the mode is switched, so the first queued
                     // packet may go out with the mode being set here.
                     mre.Set();
-                    NavigationViewModel.Instance.MC_Mode = (byte)MC_Mode.REPTILES;
+                    NavigationViewModel.Instance.MC_Mode = (byte)MC_MODE_CMD.APM_REPTILE;
                     newTaskID++;
                     
                     this.IsEnabled = true;
@@ -129,7 +129,7 @@ namespace RenraDex.Keyboard.M96F
             {
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 0x8;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 0xB;
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 3] = (byte)MC_Mode.REPTILES;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 3] = (byte)MC_MODE_CMD.APM_REPTILE;
                 // Speed is written little-endian: for 300 (0x012C), byte 4 is 0x2C and byte 5 is
                 // 0x01.
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 4] = (byte)ApmReptileSpeed;

@@ -4,7 +4,7 @@ namespace RenraDex.Keyboard.M96F
 {
     /// <summary>
     /// Settings page for the bump effect, stored in mixCircle.bump. The mode sent for it is
-    /// MC_Mode.POUND.
+    /// MC_MODE_CMD.BUMP.
     /// </summary>
     public class MC_BumpViewModel : Helpers.ViewModelBase
     {
@@ -93,7 +93,7 @@ namespace RenraDex.Keyboard.M96F
                     }
                     mre.Set();
                     // The bump page selects POUND as the active mode.
-                    NavigationViewModel.Instance.MC_Mode = (byte)MC_Mode.POUND;
+                    NavigationViewModel.Instance.MC_Mode = (byte)MC_MODE_CMD.BUMP;
                     newTaskID++;
 
                     this.IsEnabled = true;
@@ -115,7 +115,7 @@ namespace RenraDex.Keyboard.M96F
             {
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 0x8;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 0xB;
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 3] = (byte)MC_Mode.POUND;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 3] = (byte)MC_MODE_CMD.BUMP;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 4] = (byte)BumpSpeed;
                 // Little-endian speed: 300 gives byte 4 = 0x2C and byte 5 = 0x01.
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 5] = (byte)(BumpSpeed >> 8);

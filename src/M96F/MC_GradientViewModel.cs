@@ -60,7 +60,7 @@ namespace RenraDex.Keyboard.M96F
                         this.PageThreadInit(30);
                     }
                     mre.Set();
-                    NavigationViewModel.Instance.MC_Mode = (byte)MC_Mode.GRADIENT;
+                    NavigationViewModel.Instance.MC_Mode = (byte)MC_MODE_CMD.GRADIENT;
                     newTaskID++;
 
                     this.IsEnabled = true;

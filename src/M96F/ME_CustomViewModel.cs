@@ -9,15 +9,6 @@ using System.Threading;
 
 namespace RenraDex.Keyboard.M96F
 {
-    public enum ME_CustomPageCMD
-    {
-        OPEN,
-        CLOSE,
-        SAVE,
-        APPLY_DELAY,
-        CANCEL_DELAY,
-    }
-
     public class ME_CustomViewModel : ViewModelBase
     {
         /// <summary>
