@@ -1,0 +1,85 @@
+using System;
+using System.Reflection;
+using System.Runtime.Serialization;
+using System.Threading;
+using RenraDex.Keyboard.M96F;
+using Xunit;
+
+namespace RenraDex.Tests
+{
+	public class M96FTests
+	{
+		// An M96F on the page, its rings empty, as the scan and LoadedCmd leave it.
+		static (NavigationViewModel nav, USBLib.UsbDevice dev) OpenPage()
+		{
+			var dev = (USBLib.UsbDevice)FormatterServices.GetUninitializedObject(typeof(USBLib.UsbDevice));
+			dev.sendBuf.data = new byte[512, 20];
+			dev.naviSendBuf.data = new byte[8, 20];
+			typeof(USBLib.UsbDevice).GetField("initWatchEvent", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(dev, new ManualResetEvent(false));
+			var nav = NavigationViewModel.Instance = new NavigationViewModel();
+			nav.fastConnList.Add(new FastConn("m96f") { hidDev = dev });
+			nav.conn_index = 0;
+			return (nav, dev);
+		}
+
+		// One init reply packet as the device sends it: report id, 08 00 <stage>, count, number, length, 12 bytes.
+		static byte[] Reply(INIT_CMD stage, int all, int cur, byte[] payload, int from)
+		{
+			var data = new byte[21];
+			data[1] = 8;
+			data[3] = (byte)stage;
+			data[4] = (byte)all;
+			data[5] = (byte)(all >> 8);
+			data[6] = (byte)cur;
+			data[7] = (byte)(cur >> 8);
+			int len = Math.Min(12, payload.Length - from);
+			data[8] = (byte)len;
+			Array.Copy(payload, from, data, 9, len);
+			return data;
+		}
+
+		static void Send(NavigationViewModel nav, INIT_CMD stage, byte[] payload)
+		{
+			int all = (payload.Length + 11) / 12;
+			for (int n = 1; n <= all; n++)
+			{
+				var d = Reply(stage, all, n, payload, (n - 1) * 12);
+				nav.HidRcvProc("m96f", ref d);
+			}
+		}
+
+		static byte[] LastRow(byte[,] ring, int writeAddr, int len)
+		{
+			int row = (writeAddr + ring.GetLength(0) - 1) % ring.GetLength(0);
+			var r = new byte[len];
+			for (int i = 0; i < len; i++) r[i] = ring[row, i];
+			return r;
+		}
+
+		[Fact]
+		public void DeviceConfigSpreadOverTwoPacketsFillsDevCfgAndAsksForTheLightConfig()
+		{
+			var (nav, dev) = OpenPage();
+			var cfg = new byte[16];
+			cfg[1] = 1; cfg[2] = 200; cfg[7] = 9; cfg[15] = 7;
+
+			Send(nav, INIT_CMD.DEV_INIT, cfg);
+
+			Assert.Equal(1, nav.devCfg.keyMemNum);
+			Assert.Equal(200, nav.devCfg.bright);
+			Assert.Equal(9, nav.devCfg.keyDelay);
+			Assert.Equal(7, nav.devCfg.multiPlexConfig3);
+			Assert.Equal(new byte[] { 8, 0, (byte)INIT_CMD.LIGHT_INIT }, LastRow(dev.sendBuf.data, dev.sendBuf.writeAddr, 3));
+		}
+
+		[Fact]
+		public void LeavingThePageSendsSaveAndLeave()
+		{
+			var (nav, dev) = OpenPage();
+
+			nav.NAVI_OFF_SAVE_CMD();
+
+			Assert.Equal(new byte[] { 8, (byte)MASTER_CMD.DRIVER_ED }, LastRow(dev.naviSendBuf.data, dev.naviSendBuf.writeAddr, 2));
+		}
+	}
+}
