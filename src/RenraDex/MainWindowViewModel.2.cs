@@ -33,11 +33,12 @@ namespace RenraDex
             set
             {
                 _isPageShow = value;
-                // While no page is set, the value is stored silently, so bindings on IsPageShow do
-                // not see it change until CurPage has a value.
-                if (CurPage != null)
+                NotifyPropertyChanged();
+                // The list shown closes the page still set (a page's CLOSE, its keyboard gone): its save runs
+                // while the page is up, on its own keyboard, and the page is gone before a tile can open the next.
+                if (value && CurPage != null)
                 {
-                    NotifyPropertyChanged();
+                    PageCmd_Execute(null);
                 }
             }
         }
@@ -411,9 +412,6 @@ namespace RenraDex
                 EnabledLevel = -1;
                 return;
             }
-            // CurPage is set before IsPageShow below. The IsPageShow setter only raises a
-            // notification when CurPage is non-null, so this order makes sure the change is
-            // announced.
             CurPage = new Uri("LightSync/NaviPage.xaml", UriKind.Relative);
 
             IsEnabled = false;

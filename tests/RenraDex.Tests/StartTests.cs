@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Reflection;
+using System.Runtime.Serialization;
 using Xunit;
 using DEV = RenraDex.MainWindowViewModel.DEV_PID_INDEX;
 
@@ -31,6 +33,13 @@ namespace RenraDex.Tests
 			Assert.Equal(DEV.NO_DEVICE, Recognise(vm, @"\\?\hid#vid_046d&pid_c52b&mi_00#7&1&0&0000#{4d1e55b2-f16f-11cf-88cb-001111000030}"));
 		}
 
+		static USBLib.UsbDevice Keyboard()
+		{
+			var dev = (USBLib.UsbDevice)FormatterServices.GetUninitializedObject(typeof(USBLib.UsbDevice));
+			dev.naviSendBuf.data = new byte[8, 20];
+			return dev;
+		}
+
 		[Fact]
 		public void PageCommandLeadsBackToTheDeviceList()
 		{
@@ -39,6 +48,8 @@ namespace RenraDex.Tests
 			vm.EnabledLevel = -1;
 			vm.IsEnabled = false;
 			vm.IsPageShow = false;
+			var notices = new List<string>();
+			vm.PropertyChanged += (s, e) => notices.Add(e.PropertyName);
 
 			vm.PageCmd.Execute("CLOSE");
 
@@ -46,6 +57,36 @@ namespace RenraDex.Tests
 			Assert.True(vm.MainEnabled);
 			Assert.True(vm.IsEnabled);
 			Assert.True(vm.IsPageShow);
+			Assert.Contains("IsPageShow", notices);
+		}
+
+		// A's CLOSE shows the list: A's save goes to A's keyboard while A is up and its page goes, so WPF unloads it
+		// before a tile can open B; B then stays and B's keyboard gets no save.
+		[Fact]
+		public void ClosedPageIsSavedOnItsKeyboardAndTheNextPageStays()
+		{
+			var vm = MainWindowViewModel.Instance;
+			USBLib.UsbDevice a = Keyboard(), b = Keyboard();
+			var moon65 = RenraDex.Keyboard.MOON65.NavigationViewModel.Instance = new RenraDex.Keyboard.MOON65.NavigationViewModel();
+			moon65.fastConnList.Add(new FastConn("a") { hidDev = a });
+			moon65.conn_index = 0;
+			var sk61 = RenraDex.Keyboard.SK61.NavigationViewModel.Instance = new RenraDex.Keyboard.SK61.NavigationViewModel();
+			sk61.fastConnList.Add(new FastConn("b") { hidDev = b });
+			sk61.conn_index = 0;
+			vm.CurPage = new Uri("Keyboard/MOON65/NaviPage.xaml", UriKind.Relative);
+			vm.IsPageShow = false;
+
+			vm.IsPageShow = true;   // MOON65's CLOSE (its PageCmd touches WPF types, so not run here)
+			Assert.Null(vm.CurPage);
+			Assert.Equal(new byte[] { 8, 0xF2 }, new[] { a.naviSendBuf.data[0, 0], a.naviSendBuf.data[0, 1] });
+
+			moon65.UnloadedCmd.Execute(null);
+			vm.CurPage = new Uri("Keyboard/SK61/NaviPage.xaml", UriKind.Relative);
+			vm.IsEnabled = false;
+			vm.IsPageShow = false;
+
+			Assert.Equal("Keyboard/SK61/NaviPage.xaml", vm.CurPage.ToString());
+			Assert.Equal(0, b.naviSendBuf.writeAddr);
 		}
 	}
 }
