@@ -507,4 +507,18 @@ namespace RenraDex
             set { _enable = value; }
         }
     }
+
+    /// <summary>The page frame's visibility: hidden while the device list shows (IsPageShow true).</summary>
+    public class InverseBoolToVisibilityConverter : System.Windows.Data.IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            return value is bool shown && shown ? Visibility.Collapsed : Visibility.Visible;
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            return value is Visibility visibility && visibility != Visibility.Visible;
+        }
+    }
 }
