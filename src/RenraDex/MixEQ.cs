@@ -229,10 +229,12 @@ namespace RenraDex
 
         /// <summary>
         /// Reads back what saveCurrentXmlConfig writes into the manual fields. Without the file
-        /// they keep their values; an empty or unreadable manual= reads as false.
+        /// manual is off (the default device is followed, as CommonMusic does) and the names keep
+        /// their values; an empty or unreadable manual= reads as false.
         /// </summary>
         private void loadCurrentXmlConfig()
         {
+            _is_device_manual = false;
             if (!File.Exists(MainWindowViewModel.Instance.eqFilePath))
                 return;
             foreach (string line in File.ReadAllLines(MainWindowViewModel.Instance.eqFilePath, System.Text.Encoding.GetEncoding("GB2312")))
@@ -505,7 +507,7 @@ namespace RenraDex
                                                             // covers three neighbouring bands. For example, peak
                                                             // 0.1, base 5, main_gain 10 and gain 10 give 0.1 *
                                                             // (5 + 2 + 1) * 255 = 204.
-                                                            peak18_last[cln] = (int)((peak18_cur[cln] * (eq_peak_coef + conn.main_gain * eq_peak_coef_main + conn.spec_gain[(int)(cln / 3)] * eq_peak_coef_spec)) * 255);
+                                                            peak18_last[cln] = (int)((peak18_cur[cln] * (eq_peak_coef + conn.main_gain * eq_peak_coef_main + (conn.spec_gain != null ? conn.spec_gain[(int)(cln / 3)] : 0) * eq_peak_coef_spec)) * 255);
                                                         }
                                                         else 
                                                         {
@@ -612,7 +614,7 @@ namespace RenraDex
                                                             // highest band, instead of a single base. No floor
                                                             // is subtracted afterwards. The gain index cln / 3
                                                             // reaches 4 here.
-                                                            peak14_last[cln] = (int)((peak14_cur[cln] * (eq_spec14_he10[cln] + conn.main_gain * eq_peak_coef_main + conn.spec_gain[(int)(cln / 3)] * eq_peak_coef_spec)) * 255);
+                                                            peak14_last[cln] = (int)((peak14_cur[cln] * (eq_spec14_he10[cln] + conn.main_gain * eq_peak_coef_main + (conn.spec_gain != null ? conn.spec_gain[(int)(cln / 3)] : 0) * eq_peak_coef_spec)) * 255);
                                                         }
                                                         else 
                                                         {
@@ -679,7 +681,7 @@ namespace RenraDex
                                                         {
                                                             // With six bands, each band has its own gain entry
                                                             // rather than one entry shared by three bands.
-                                                            peak6_last[cln] = (int)((peak6_cur[cln] * (eq_peak_coef + conn.main_gain * eq_peak_coef_main + conn.spec_gain[cln] * eq_peak_coef_spec)) * 255);
+                                                            peak6_last[cln] = (int)((peak6_cur[cln] * (eq_peak_coef + conn.main_gain * eq_peak_coef_main + (conn.spec_gain != null ? conn.spec_gain[cln] : 0) * eq_peak_coef_spec)) * 255);
                                                         }
                                                         else 
                                                         {

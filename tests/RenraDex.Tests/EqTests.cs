@@ -94,6 +94,37 @@ namespace RenraDex.Tests
             Assert.Equal(new byte[] { 8, 38, 160, 78, 255, 0, 47, 255 }, row);
         }
 
+        // A keyboard whose band gains are not read yet: MixEQ takes them as 0, as CommonMusic does, and its loop runs on.
+        [Fact]
+        public void MixEqRowWithNoGainsReadYet()
+        {
+            MixEQ eq = new MixEQ();
+            Set(eq, "is_paused", true);
+            Set(eq, "fft_int1", 1);
+            Set(eq, "fft_int2", 930);
+            Set(eq, "curr_dev", new BASS_DEVICEINFO());
+            float[] fft = (float[])Get(eq, "fft_buffer");
+            fft[3] = 0.125f; fft[7] = 0.0625f; fft[10] = 0.25f; fft[50] = 0.03125f; fft[900] = 0.5f;
+            FastConn fc = Keyboard(6, 2, null);
+            eq.Connect(fc);
+
+            byte[] row = FirstRow(eq, "peakHandle", fc, 8);
+
+            Assert.Equal(new byte[] { 8, 38, 160, 78, 255, 0, 43, 255 }, row);
+        }
+
+        // With no eq.ini the capture follows the default device (manual off), as CommonMusic always does.
+        [Fact]
+        public void MissingDeviceFileReadsAsManualOff()
+        {
+            MainWindowViewModel.Instance.eqFilePath = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"), "eq.ini");
+            MixEQ eq = new MixEQ();
+
+            typeof(MixEQ).GetMethod("loadCurrentXmlConfig", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(eq, null);
+
+            Assert.False(eq._is_device_manual);
+        }
+
         [Fact]
         public void DeviceFileReadsBackWhatSettingsWrote()
         {
