@@ -190,10 +190,10 @@ namespace RenraDex.Keyboard.GAS68
                 case FullKeyProgPageCmd.LOCK:
                     {
                         // LOCK and RESET act on the key saved by the last KeyCmd, then close the
-                        // selector page through KCLOSE.
+                        // selector page through SELECTOR_RETURN.
                         LockKey(Instance.curPhyRow, Instance.curPhyCol);
                         
-                        PageCmd.Execute("KCLOSE");
+                        PageCmd.Execute("SELECTOR_RETURN");
                         break;
                     }
                 case FullKeyProgPageCmd.SELECTOR_RETURN:
@@ -208,7 +208,7 @@ namespace RenraDex.Keyboard.GAS68
                 case FullKeyProgPageCmd.RESET:
                     {
                         ResetKey(Instance.curPhyRow, Instance.curPhyCol);
-                        PageCmd.Execute("KCLOSE");
+                        PageCmd.Execute("SELECTOR_RETURN");
                         break;
                     }
                 #endregion

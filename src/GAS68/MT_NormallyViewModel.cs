@@ -38,7 +38,7 @@ namespace RenraDex.Keyboard.GAS68
         public override void LoadedCmd_Execute(object parameter)
         {
             IsEnabled = true;
-            PageCmd_Execute("MixTopViewModel");
+            PageCmd_Execute("OPEN");
         }
 
         /// <summary>

@@ -392,7 +392,7 @@ namespace RenraDex.Keyboard.GAS68
             }
             // Each load starts with single-key editing.
             MixTopRegion = 1;
-            PageCmd.Execute("MixTopViewModel");
+            PageCmd.Execute("OPEN");
         }
         public override bool PageCmd_CanExecute(object parameter)
         {
@@ -447,13 +447,13 @@ namespace RenraDex.Keyboard.GAS68
                     curLed.IsActived = true;
                     CurLedMode = curLed.Mode;
                     CurLedActiced = curLed.IsActived;
-                    PageCmd_Execute("MixTopViewModel");
+                    PageCmd_Execute("SELECTOR_RETURN");
                     break;
                 case MixTopPageCmd.RESET:
                     // Only arms the flag. The reset packet itself is built on the next pass of the
                     // page thread.
                     CurLedReset = true;
-                    PageCmd.Execute("MixTopViewModel");
+                    PageCmd.Execute("SELECTOR_RETURN");
                     break;
                 case MixTopPageCmd.SELECTOR_RETURN:
                     SelectorVisible_H();

@@ -384,7 +384,7 @@ namespace RenraDex.Keyboard.GAS68
             {
                 ReloadWholeKeyboard();
             }
-            this.PageCmd.Execute("$Active$");
+            this.PageCmd.Execute("OPEN");
         }
         /// <summary>
         /// Unloading deselects the key, drops the sub-page, hides the selector and clears the
@@ -419,8 +419,8 @@ namespace RenraDex.Keyboard.GAS68
             {
                 case MixEnterPageCmd.LOCK:
                     LockMixEnterKey(curKeyColNum, curKeyRowNum);
-                    // The page is reloaded after toggling so that the lock shows at once.
-                    this.PageCmd.Execute("Reload");
+                    // The selector closes after toggling; the lock already shows.
+                    this.PageCmd.Execute("SELECTOR_RETURN");
                     break;
                 case MixEnterPageCmd.SELECTOR_RETURN:
                     HideSelector();
@@ -431,7 +431,7 @@ namespace RenraDex.Keyboard.GAS68
                     break;
                 case MixEnterPageCmd.RESET:
                     ResetKey(curKeyColNum, curKeyRowNum);
-                    this.PageCmd.Execute("Reload");
+                    this.PageCmd.Execute("SELECTOR_RETURN");
                     break;
                 case MixEnterPageCmd.OPEN:
                     this.IsEnabled = true;

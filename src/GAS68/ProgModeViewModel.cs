@@ -190,7 +190,7 @@ namespace RenraDex.Keyboard.GAS68
                 progBtn[(byte)btn.AppCol] = btn;
             }
             IsTipShow = false;
-            PageCmd.Execute("GoToRecordMode");
+            PageCmd.Execute("OPEN");
         }
         public override void UnloadedCmd_Execute(object parameter)
         {

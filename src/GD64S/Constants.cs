@@ -22,7 +22,7 @@ namespace RenraDex.Keyboard.GD64S
     /// <summary>The MixButtom sub-pages' closing command, sent by name.</summary>
     public enum MixButtomSubPageCmd
     {
-        SUB_CLOSE = 0x1D
+        CLOSE = 0x1F
     }
 
     /// <summary>A media key's table (MediaKeyStruct.index): 1 the media table, 2 the consumer table.</summary>

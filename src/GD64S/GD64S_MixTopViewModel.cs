@@ -442,11 +442,11 @@ namespace RenraDex.Keyboard.GD64S {
                     // state across the current region.
                     CurLedMode = curLed.Mode;
                     CurLedActiced = curLed.IsActived;
-                    PageCmd_Execute("Sub_Close");
+                    PageCmd_Execute("Sub_Close_Over");
                     break;
                 case MixTopPageCmd.RESET:
                     CurLedReset = true;
-                    PageCmd.Execute("Sub_Close");
+                    PageCmd.Execute("Sub_Close_Over");
                     break;
                 case MixTopPageCmd.SELECTOR_RETURN:
                     SelectorVisible_Disable();

@@ -188,47 +188,47 @@ namespace RenraDex.Keyboard.GD64S
                             {
                                 case "RenraDex/Keyboard/GD64S/MixButtomEqPage.xaml":
                                     {
-                                        MB_EqViewModel.Instance.PageCmd.Execute((object)Enum.GetName(typeof(MixButtomSubPageCmd), MixButtomSubPageCmd.SUB_CLOSE));
+                                        MB_EqViewModel.Instance.PageCmd.Execute((object)Enum.GetName(typeof(MixButtomSubPageCmd), MixButtomSubPageCmd.CLOSE));
                                         break;
                                     }
                                 case "RenraDex/Keyboard/GD64S/MixButtomBreathPage.xaml":
                                     {
-                                        MB_BreathViewModel.Instance.PageCmd.Execute((object)Enum.GetName(typeof(MixButtomSubPageCmd), MixButtomSubPageCmd.SUB_CLOSE));
+                                        MB_BreathViewModel.Instance.PageCmd.Execute((object)Enum.GetName(typeof(MixButtomSubPageCmd), MixButtomSubPageCmd.CLOSE));
                                         break;
                                     }
                                 case "RenraDex/Keyboard/GD64S/MixButtomGradientPage.xaml":
                                     {
-                                        MB_GradientViewModel.Instance.PageCmd.Execute((object)Enum.GetName(typeof(MixButtomSubPageCmd), MixButtomSubPageCmd.SUB_CLOSE));
+                                        MB_GradientViewModel.Instance.PageCmd.Execute((object)Enum.GetName(typeof(MixButtomSubPageCmd), MixButtomSubPageCmd.CLOSE));
                                         break;
                                     }
                                 case "RenraDex/Keyboard/GD64S/MixButtomNormallyPage.xaml":
                                     {
-                                        MB_NormallyViewModel.Instance.PageCmd.Execute((object)Enum.GetName(typeof(MixButtomSubPageCmd), MixButtomSubPageCmd.SUB_CLOSE));
+                                        MB_NormallyViewModel.Instance.PageCmd.Execute((object)Enum.GetName(typeof(MixButtomSubPageCmd), MixButtomSubPageCmd.CLOSE));
                                         break;
                                     }
                                 case "RenraDex/Keyboard/GD64S/MixButtomStreamPage.xaml":
                                     {
-                                        MB_StreamViewModel.Instance.PageCmd.Execute((object)Enum.GetName(typeof(MixButtomSubPageCmd), MixButtomSubPageCmd.SUB_CLOSE));
+                                        MB_StreamViewModel.Instance.PageCmd.Execute((object)Enum.GetName(typeof(MixButtomSubPageCmd), MixButtomSubPageCmd.CLOSE));
                                         break;
                                     }
                                 case "RenraDex/Keyboard/GD64S/MixButtomWindPage.xaml":
                                     {
-                                        MB_WindViewModel.Instance.PageCmd.Execute((object)Enum.GetName(typeof(MixButtomSubPageCmd), MixButtomSubPageCmd.SUB_CLOSE));
+                                        MB_WindViewModel.Instance.PageCmd.Execute((object)Enum.GetName(typeof(MixButtomSubPageCmd), MixButtomSubPageCmd.CLOSE));
                                         break;
                                     }
                                 case "RenraDex/Keyboard/GD64S/MixButtomStarPage.xaml":
                                     {
-                                        MB_StarViewModel.Instance.PageCmd.Execute((object)Enum.GetName(typeof(MixButtomSubPageCmd), MixButtomSubPageCmd.SUB_CLOSE));
+                                        MB_StarViewModel.Instance.PageCmd.Execute((object)Enum.GetName(typeof(MixButtomSubPageCmd), MixButtomSubPageCmd.CLOSE));
                                         break;
                                     }
                                 case "RenraDex/Keyboard/GD64S/MixButtomRollPage.xaml":
                                     {
-                                        MB_RollViewModel.Instance.PageCmd.Execute((object)Enum.GetName(typeof(MixButtomSubPageCmd), MixButtomSubPageCmd.SUB_CLOSE));
+                                        MB_RollViewModel.Instance.PageCmd.Execute((object)Enum.GetName(typeof(MixButtomSubPageCmd), MixButtomSubPageCmd.CLOSE));
                                         break;
                                     }
                                 case "RenraDex/Keyboard/GD64S/MixButtomRipplePage.xaml":
                                     {
-                                        MB_RippleViewModel.Instance.PageCmd.Execute((object)Enum.GetName(typeof(MixButtomSubPageCmd), MixButtomSubPageCmd.SUB_CLOSE));
+                                        MB_RippleViewModel.Instance.PageCmd.Execute((object)Enum.GetName(typeof(MixButtomSubPageCmd), MixButtomSubPageCmd.CLOSE));
                                         break;
                                     }
                             }

@@ -329,7 +329,7 @@ namespace RenraDex.Keyboard.GD64S
             {
                 ReloadKeyAll(); //初始化键表按键
             }
-            PageCmd.Execute("AP_MixEnter_Area.xaml"); //打开分区灯效界面
+            PageCmd.Execute("AREA"); //打开分区灯效界面
         }
         public override void UnloadedCmd_Execute(object parameter)
         {
@@ -362,10 +362,10 @@ namespace RenraDex.Keyboard.GD64S
                     IsEnabled = true;
                     break;
                 case MixEnterPageCmd.LOCK:
-                    // Lock and reset act on the stored current column and row, then go back to the
-                    // area page.
+                    // Lock and reset act on the stored current column and row, then close the
+                    // selector.
                     LockCurKey(curKeyColNum, curKeyRowNum);
-                    PageCmd.Execute("AP_MixEnter_Area.xaml");
+                    PageCmd.Execute("SELECTOR_RETURN");
                     break;
                 case MixEnterPageCmd.SELECTOR_RETURN:
                     SelectorHide();
@@ -378,7 +378,7 @@ namespace RenraDex.Keyboard.GD64S
                     // With the whole board selected (255, 255) the reset rewrites the whole-board
                     // values instead of a key.
                     SetCurKeyInit(curKeyColNum, curKeyRowNum);
-                    PageCmd.Execute("AP_MixEnter_Area.xaml");
+                    PageCmd.Execute("SELECTOR_RETURN");
                     break;
                 case MixEnterPageCmd.SINGLE:
                     CurPage = new Uri("AP_MixEnter_Single.xaml", UriKind.Relative);

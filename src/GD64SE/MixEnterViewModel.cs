@@ -226,9 +226,7 @@ namespace RenraDex.Keyboard.GD64SE
             }
             if (NavigationViewModel.Instance.mixEnter != null)
                 InitMixEnterKeys();
-            // Runs "init" through PageCmd; "init" has no matching case, so the switch does nothing
-            // with it.
-            PageCmd.Execute("init");
+            PageCmd.Execute("OPEN");
         }
         public override void UnloadedCmd_Execute(object parameter)
         {
@@ -278,11 +276,11 @@ namespace RenraDex.Keyboard.GD64SE
                     // Reset and Lock use whatever key was last picked; Lock indexes key[255,255]
                     // when the whole board is selected.
                     ResetBtn(curKeyColNum, curKeyRowNum);
-                    PageCmd.Execute("reload");
+                    PageCmd.Execute("SELECTOR_RETURN");
                     break;
                 case MixEnterPageCmd.LOCK:
                     LockBtn(curKeyColNum, curKeyRowNum);
-                    PageCmd.Execute("reload");
+                    PageCmd.Execute("SELECTOR_RETURN");
                     break;
                 case MixEnterPageCmd.SELECTOR_RETURN:
                     {

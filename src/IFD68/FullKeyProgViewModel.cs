@@ -290,8 +290,8 @@ namespace RenraDex.Keyboard.IFD68
             }
             
             // Runs after the buttons are indexed and loaded from fullKeyProg, so the
-            // default-status command sees the populated grid.
-            PageCmd.Execute("DefaultStatus");
+            // page opens on the populated grid.
+            PageCmd.Execute("OPEN");
         }
 
 
@@ -312,9 +312,9 @@ namespace RenraDex.Keyboard.IFD68
                     break;
                 case FullKeyProgPageCmd.LOCK:
                     // Lock and reset act on the physical position saved by the last key selection,
-                    // then the page command is run again with "FullKeyProgPage".
+                    // then the selector closes through SELECTOR_RETURN.
                     KeyLock(Instance.curPhyRow, Instance.curPhyCol);
-                    PageCmd.Execute("FullKeyProgPage");
+                    PageCmd.Execute("SELECTOR_RETURN");
                     break;
                 case FullKeyProgPageCmd.SELECTOR_RETURN:
                     SelectorInvisible();
@@ -325,7 +325,7 @@ namespace RenraDex.Keyboard.IFD68
                     break;
                 case FullKeyProgPageCmd.RESET:
                     ResetKey(Instance.curPhyRow, Instance.curPhyCol);
-                    PageCmd.Execute("FullKeyProgPage");
+                    PageCmd.Execute("SELECTOR_RETURN");
                     break;
                 case FullKeyProgPageCmd.MOD:
                     CurPage = new Uri(@"Keyboard/IFD68/ModModePage.xaml", UriKind.Relative);

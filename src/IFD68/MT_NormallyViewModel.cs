@@ -34,8 +34,7 @@ namespace RenraDex.Keyboard.IFD68
         public override void LoadedCmd_Execute(object parameter)
         {
             IsEnabled = true;
-            // "0" is parsed into the page command whose value is zero.
-            PageCmd_Execute("0");
+            PageCmd_Execute("OPEN");
         }
         /// <summary>
         /// "普通模式任务命令

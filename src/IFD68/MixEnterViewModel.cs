@@ -378,7 +378,7 @@ namespace RenraDex.Keyboard.IFD68
                         // LOCK and RESET act on the last selected key, which is 255,255 after the
                         // whole-board button is picked.
                         ME_Lock(curKeyColNum, curKeyRowNum);
-                        PageCmd.Execute("SubClose");
+                        PageCmd.Execute("SELECTOR_RETURN");
                     }
                     break;
 
@@ -396,7 +396,7 @@ namespace RenraDex.Keyboard.IFD68
                 case MixEnterPageCmd.RESET:
                     {
                         ME_Reset(curKeyColNum, curKeyRowNum);
-                        PageCmd.Execute("SubClose");
+                        PageCmd.Execute("SELECTOR_RETURN");
                     }
                     break;
                 case MixEnterPageCmd.SINGLE:

@@ -510,8 +510,7 @@ namespace RenraDex.Keyboard.IFD68
                 }
             }
             MixTopRegion = 1;
-            // "0" is parsed by Enum.Parse into the page command whose value is zero.
-            PageCmd.Execute("0");
+            PageCmd.Execute("OPEN");
         }
 
         public override bool PageCmd_CanExecute(object parameter)

@@ -123,7 +123,7 @@ namespace RenraDex.Keyboard.LT64
         public override void LoadedCmd_Execute(object parameter)
         {
             //---Open Mode First---
-            PageCmd.Execute("PageCmdOpen");
+            PageCmd.Execute("Open");
         }
         public override bool PageCmd_CanExecute(
             object parameter

@@ -488,7 +488,7 @@ namespace RenraDex.Keyboard.LT64
         public override void LoadedCmd_Execute(object parameter)
         {
             //---Open Mode First---
-            PageCmd.Execute("PageCmdOpen");
+            PageCmd.Execute("Open");
         }
         public override void UnloadedCmd_Execute(object parameter)
         {

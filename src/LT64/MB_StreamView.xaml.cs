@@ -34,8 +34,7 @@ namespace RenraDex.Keyboard.LT64
         /// </summary>
         private void sb_Normal_Completed(object sender, System.EventArgs e)
         {
-            // The "_" argument is passed to the shared page command as is.
-            MixButtomViewModel.Instance.PageCmd.Execute(@"_");
+            MixButtomViewModel.Instance.PageCmd.Execute(@"SUB_CLOSE_OVER");
         }
     }
 }

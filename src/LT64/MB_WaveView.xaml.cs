@@ -28,7 +28,7 @@ namespace RenraDex.Keyboard.LT64
         /// </summary>
         private void sb_Normal_Completed(object sender, System.EventArgs e)
         {
-            MixButtomViewModel.Instance.PageCmd.Execute(@"_");
+            MixButtomViewModel.Instance.PageCmd.Execute(@"SUB_CLOSE_OVER");
         }
     }
 }

@@ -119,7 +119,7 @@ namespace RenraDex.Keyboard.LT64
         /// <param name="parameter"></param>
         public override void LoadedCmd_Execute(object parameter)
         {
-            PageCmd.Execute("25.392±1.88");
+            PageCmd.Execute("OPEN");
         }
 
         /// <summary>

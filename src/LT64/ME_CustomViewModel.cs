@@ -230,7 +230,7 @@ namespace RenraDex.Keyboard.LT64
         public override void LoadedCmd_Execute(object parameter)
         {
             IsTipShow = false;
-            PageCmd.Execute("init");
+            PageCmd.Execute("OPEN");
         }
 
         public RelayCommand RightMenuOpen { get; set; }

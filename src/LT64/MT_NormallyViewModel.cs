@@ -34,9 +34,7 @@ namespace RenraDex.Keyboard.LT64
         public override void LoadedCmd_Execute(object parameter)
         {
             IsEnabled = true;
-            // Loading runs the same path as a user close: the page is enabled only to be cleared
-            // and disabled again at once.
-            PageCmd_Execute(nameof(MT_NormallyPageCMD.CLOSE));
+            PageCmd_Execute(nameof(MT_NormallyPageCMD.OPEN));
         }
 
         /// <summary>

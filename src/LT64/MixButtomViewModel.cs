@@ -89,7 +89,7 @@ namespace RenraDex.Keyboard.LT64
         /// <param name="parameter"></param>
         public override void LoadedCmd_Execute(object parameter)
         {
-            PageCmd.Execute("25.392±1.88");
+            PageCmd.Execute("OPEN");
         }
 
         /// <summary>
@@ -304,123 +304,123 @@ namespace RenraDex.Keyboard.LT64
                         if (CurPage != null && IsNaviEnabled == false)
                         {
                             // The path text must match the Uri text used in the open cases above;
-                            // a path with no matching case gets no SUB_CLOSE, but navigation is
+                            // a path with no matching case gets no CLOSE, but navigation is
                             // still turned back on.
                             switch (CurPage.ToString())
                             {
                                 case "Pages/Keyboard/Lt64/MB/MB_Eq/MB_EqView.xaml":
                                     {
-                                        MB_EqViewModel.Instance.PageCmd.Execute("SUB_CLOSE");
+                                        MB_EqViewModel.Instance.PageCmd.Execute("CLOSE");
                                         break;
                                     }
                                 case "Pages/Keyboard/Lt64/MB/MB_Breath/MB_BreathView.xaml":
                                     {
-                                        MB_BreathViewModel.Instance.PageCmd.Execute("SUB_CLOSE");
+                                        MB_BreathViewModel.Instance.PageCmd.Execute("CLOSE");
                                         break;
                                     }
                                 case "Pages/Keyboard/Lt64/MB/MB_Gradient/MB_GradientView.xaml":
                                     {
-                                        MB_GradientViewModel.Instance.PageCmd.Execute("SUB_CLOSE");
+                                        MB_GradientViewModel.Instance.PageCmd.Execute("CLOSE");
                                         break;
                                     }
                                 case "Pages/Keyboard/Lt64/MB/MB_Normally/MB_NormallyView.xaml":
                                     {
-                                        MB_NormallyViewModel.Instance.PageCmd.Execute("SUB_CLOSE");
+                                        MB_NormallyViewModel.Instance.PageCmd.Execute("CLOSE");
                                         break;
                                     }
                                 case "Pages/Keyboard/Lt64/MB/MB_Stream/MB_StreamView.xaml":
                                     {
-                                        MB_StreamViewModel.Instance.PageCmd.Execute("SUB_CLOSE");
+                                        MB_StreamViewModel.Instance.PageCmd.Execute("CLOSE");
                                         break;
                                     }
                                 case "Pages/Keyboard/Lt64/MB/MB_Wind/MB_WindView.xaml":
                                     {
-                                        MB_WindViewModel.Instance.PageCmd.Execute("SUB_CLOSE");
+                                        MB_WindViewModel.Instance.PageCmd.Execute("CLOSE");
                                         break;
                                     }
                                 case "Pages/Keyboard/Lt64/MB/MB_Wave/MB_WaveView.xaml":
                                     {
-                                        MB_WaveViewModel.Instance.PageCmd.Execute("SUB_CLOSE");
+                                        MB_WaveViewModel.Instance.PageCmd.Execute("CLOSE");
                                         break;
                                     }
                                 case "Pages/Keyboard/Lt64/MB/MB_Wv/MB_WvView.xaml":
                                     {
-                                        MB_WvViewModel.Instance.PageCmd.Execute("SUB_CLOSE");
+                                        MB_WvViewModel.Instance.PageCmd.Execute("CLOSE");
                                         break;
                                     }
                                 case "Pages/Keyboard/Lt64/MB/MB_Rain/MB_RainView.xaml":
                                     {
-                                        MB_RainViewModel.Instance.PageCmd.Execute("SUB_CLOSE");
+                                        MB_RainViewModel.Instance.PageCmd.Execute("CLOSE");
                                         break;
                                     }
                                 case "Pages/Keyboard/Lt64/MB/MB_Ladder/MB_LadderView.xaml":
                                     {
-                                        MB_LadderViewModel.Instance.PageCmd.Execute("SUB_CLOSE");
+                                        MB_LadderViewModel.Instance.PageCmd.Execute("CLOSE");
                                         break;
                                     }
                                 case "Pages/Keyboard/Lt64/MB/MB_Star/MB_StarView.xaml":
                                     {
-                                        MB_StarViewModel.Instance.PageCmd.Execute("SUB_CLOSE");
+                                        MB_StarViewModel.Instance.PageCmd.Execute("CLOSE");
                                         break;
                                     }
                                 case "Pages/Keyboard/Lt64/MB/MB_Roll/MB_RollView.xaml":
                                     {
-                                        MB_RollViewModel.Instance.PageCmd.Execute("SUB_CLOSE");
+                                        MB_RollViewModel.Instance.PageCmd.Execute("CLOSE");
                                         break;
                                     }
                                 case "Pages/Keyboard/Lt64/MB/MB_Ripple/MB_RippleView.xaml":
                                     {
-                                        MB_RippleViewModel.Instance.PageCmd.Execute("SUB_CLOSE");
+                                        MB_RippleViewModel.Instance.PageCmd.Execute("CLOSE");
                                         break;
                                     }
                                 case "Pages/Keyboard/Lt64/MB/MB_Associate/MB_AssociateView.xaml":
                                     {
-                                        MB_AssociateViewModel.Instance.PageCmd.Execute("SUB_CLOSE");
+                                        MB_AssociateViewModel.Instance.PageCmd.Execute("CLOSE");
                                         break;
                                     }
                                 case "Pages/Keyboard/Lt64/MB/MB_Cross/MB_CrossView.xaml":
                                     {
-                                        MB_CrossViewModel.Instance.PageCmd.Execute("SUB_CLOSE");
+                                        MB_CrossViewModel.Instance.PageCmd.Execute("CLOSE");
                                         break;
                                     }
                                 case "Pages/Keyboard/Lt64/MB/MB_Moba/MB_MobaView.xaml":
                                     {
-                                        MB_MobaViewModel.Instance.PageCmd.Execute("SUB_CLOSE");
+                                        MB_MobaViewModel.Instance.PageCmd.Execute("CLOSE");
                                         break;
                                     }
                                 case "Pages/Keyboard/Lt64/MB/MB_Fps/MB_FpsView.xaml":
                                     {
-                                        MB_FpsViewModel.Instance.PageCmd.Execute("SUB_CLOSE");
+                                        MB_FpsViewModel.Instance.PageCmd.Execute("CLOSE");
                                         break;
                                     }
                                 case "Pages/Keyboard/Lt64/MB/MB_Rotation/MB_RotationView.xaml":
                                     {
-                                        MB_RotationViewModel.Instance.PageCmd.Execute("SUB_CLOSE");
+                                        MB_RotationViewModel.Instance.PageCmd.Execute("CLOSE");
                                         break;
                                     }
                                 case "Pages/Keyboard/Lt64/MB/MB_Bump/MB_BumpView.xaml":
                                     {
-                                        MB_BumpViewModel.Instance.PageCmd.Execute("SUB_CLOSE");
+                                        MB_BumpViewModel.Instance.PageCmd.Execute("CLOSE");
                                         break;
                                     }
                                 case "Pages/Keyboard/Lt64/MB/MB_Blink/MB_BlinkView.xaml":
                                     {
-                                        MB_BlinkViewModel.Instance.PageCmd.Execute("SUB_CLOSE");
+                                        MB_BlinkViewModel.Instance.PageCmd.Execute("CLOSE");
                                         break;
                                     }
                                 case "Pages/Keyboard/Lt64/MB/MB_Donut/MB_DonutView.xaml":
                                     {
-                                        MB_DonutViewModel.Instance.PageCmd.Execute("SUB_CLOSE");
+                                        MB_DonutViewModel.Instance.PageCmd.Execute("CLOSE");
                                         break;
                                     }
                                 case "Pages/Keyboard/Lt64/MB/MB_Love/MB_LoveView.xaml":
                                     {
-                                        MB_LoveViewModel.Instance.PageCmd.Execute("SUB_CLOSE");
+                                        MB_LoveViewModel.Instance.PageCmd.Execute("CLOSE");
                                         break;
                                     }
                                 case "Pages/Keyboard/Lt64/MB/MB_Helix/MB_HelixView.xaml":
                                     {
-                                        MB_HelixViewModel.Instance.PageCmd.Execute("SUB_CLOSE");
+                                        MB_HelixViewModel.Instance.PageCmd.Execute("CLOSE");
                                         break;
                                     }
                             }

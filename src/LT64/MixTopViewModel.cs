@@ -610,14 +610,14 @@ namespace RenraDex.Keyboard.LT64
                         // page closes again at once.
                         this.CurLedMode = this.curLed.Mode;
                         this.CurLedActiced = this.curLed.IsActived;
-                        PageCmd_Execute("SUB_OPEN");
+                        PageCmd_Execute("SUB_CLOSE_OVER");
                     }
                     break;
 
                 case MixTopPageCmd.RESET:
                     {
                         this.CurLedReset = true;
-                        PageCmd.Execute("SUB_OPEN");
+                        PageCmd.Execute("SUB_CLOSE_OVER");
                     }
                     break;
 

@@ -279,7 +279,7 @@ namespace RenraDex.Keyboard.LT64
 					newTaskID++;
 					if (Instance.devCfg.circleSync == 1)
 					{
-						MixCircleViewModel.Instance.PageCmd.Execute("UPDATE");
+						MixCircleViewModel.Instance.PageCmd.Execute("SUB_CLOSE");
 					}
 				}
 			}
@@ -893,7 +893,7 @@ namespace RenraDex.Keyboard.LT64
 				case "Keyboard/LT64/MixButtom.xaml":
 					if (MixButtomViewModel.Instance.CurPage != null)
 					{
-						MixButtomViewModel.Instance.PageCmd.Execute("UPDATE");
+						MixButtomViewModel.Instance.PageCmd.Execute("SUB_CLOSE");
 					}
 					else
 					{
@@ -904,7 +904,7 @@ namespace RenraDex.Keyboard.LT64
 				case "Keyboard/LT64/MixCircle.xaml":
 					if (MixCircleViewModel.Instance.CurPage != null)
 					{
-						MixCircleViewModel.Instance.PageCmd.Execute("UPDATE");
+						MixCircleViewModel.Instance.PageCmd.Execute("SUB_CLOSE");
 					}
 					else
 					{

@@ -255,9 +255,7 @@ namespace RenraDex.Keyboard.LT67
                 progKeyboardButtons[pkb.AppCol] = pkb;
             }
             IsTipShow = false;
-            // RST has no case in PageCmd_Execute, so this parse-and-switch does nothing unless
-            // ProgModePageCmd handles it somewhere else.
-            PageCmd.Execute("RST");
+            PageCmd.Execute("OPEN");
         }
 
         public override void UnloadedCmd_Execute(object parameter)

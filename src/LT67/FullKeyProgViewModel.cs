@@ -277,7 +277,7 @@ namespace RenraDex.Keyboard.LT67
                         // Acts on the key captured by the last selection, curPhyRow and curPhyCol,
                         // not on the parameter.
                         KeyLock(Instance.curPhyRow, Instance.curPhyCol);
-                        PageCmd.Execute("ResetKeyboard_Execute");//lock后遮罩层回复点击无效状态。
+                        PageCmd.Execute("SELECTOR_RETURN");//lock后遮罩层回复点击无效状态。
                         break;
                     }
                 case FullKeyProgPageCmd.SELECTOR_RETURN:
@@ -292,7 +292,7 @@ namespace RenraDex.Keyboard.LT67
                 case FullKeyProgPageCmd.RESET:
                     {
                         ResetKey(Instance.curPhyRow, Instance.curPhyCol);
-                        PageCmd.Execute("ResetKeyboard_Execute");
+                        PageCmd.Execute("SELECTOR_RETURN");
                         break;
                     }
                 case FullKeyProgPageCmd.MOD:

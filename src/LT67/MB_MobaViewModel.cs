@@ -79,7 +79,7 @@ namespace RenraDex.Keyboard.LT67
         /// </summary>
         public override void LoadedCmd_Execute(object parameter)
         {
-            PageCmd.Execute("OA4WCWpcn37XhnGQZv");
+            PageCmd.Execute("OPEN");
         }
 
         public override bool PageCmd_CanExecute(object parameter)

@@ -78,9 +78,8 @@ namespace RenraDex.Keyboard.LT67
         
         public override void LoadedCmd_Execute(object parameter)
         {
-            // When the page loads, it passes a fixed command string through PageCmd, which handles
-            // it like any other page command.
-            PageCmd.Execute("OA4WCWpcn37XhnGQZv");
+            // When the page loads, it passes OPEN through PageCmd.
+            PageCmd.Execute("OPEN");
         }
 
         public override bool PageCmd_CanExecute(object parameter)

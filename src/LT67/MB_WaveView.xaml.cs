@@ -42,7 +42,7 @@ namespace RenraDex.Keyboard.LT67
         /// </summary>
         private void Storyboard_Completed1(object sender, EventArgs e)
         {
-            MixButtomViewModel.Instance.PageCmd.Execute("MB_StreamView");
+            MixButtomViewModel.Instance.PageCmd.Execute("SUB_CLOSE_OVER");
         }
     }
 }

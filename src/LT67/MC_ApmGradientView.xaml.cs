@@ -18,12 +18,12 @@ namespace RenraDex.Keyboard.LT67
         #endregion
 
         /// <summary>
-        /// Runs when the 0.3 s fade-in ends and sends the view back to the light page. Loaded can
+        /// Runs when the 0.3 s fade-in ends and runs OPEN on the circle page. Loaded can
         /// fire again, so this can repeat.
         /// </summary>
         private void Storyboard_Completed(object sender, EventArgs e)
         {
-            MixCircleViewModel.Instance.PageCmd.Execute("LightViewPage");
+            MixCircleViewModel.Instance.PageCmd.Execute("OPEN");
         }
     }
 }

@@ -34,12 +34,12 @@ namespace RenraDex.Keyboard.LT67
         #endregion
 
         /// <summary>
-        /// Runs when the 0.3 s fade-in ends and returns to the light page, whatever the picker
+        /// Runs when the 0.3 s fade-in ends and runs OPEN on the circle page, whatever the picker
         /// shows.
         /// </summary>
         private void Storyboard_Completed(object sender, EventArgs e)
         {
-            MixCircleViewModel.Instance.PageCmd.Execute("LightViewPage");
+            MixCircleViewModel.Instance.PageCmd.Execute("OPEN");
         }
     }
 }

@@ -37,7 +37,7 @@ namespace RenraDex.Keyboard.LT67
         /// </summary>
         private void Storyboard_Completed(object sender, EventArgs e)
         {
-            MixEnterViewModel.Instance.PageCmd_Execute("AngleSliderReset");
+            MixEnterViewModel.Instance.PageCmd_Execute("OPEN");
         }
     }
 }

@@ -32,12 +32,11 @@ namespace RenraDex.Keyboard.LT67
         }
 
         /// <summary>
-        /// Called when the storyboard begun on Loaded finishes, so the reset runs every time the
-        /// page loads. "AngleSliderReset" must match a command the view model handles.
+        /// Called when the storyboard begun on Loaded finishes, and runs OPEN every time the page loads.
         /// </summary>
         private void Storyboard_Completed(object sender, EventArgs e)
         {
-            MixEnterViewModel.Instance.PageCmd_Execute("AngleSliderReset");
+            MixEnterViewModel.Instance.PageCmd_Execute("OPEN");
         }
 
     }

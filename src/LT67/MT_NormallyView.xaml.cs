@@ -39,12 +39,12 @@ namespace RenraDex.Keyboard.LT67
         }
 
         /// <summary>
-        /// Runs when the sbNormally storyboard finishes, so the connect command is sent only after
+        /// Runs when the sbNormally storyboard finishes, so SUB_CLOSE_OVER is sent only after
         /// the animation ends.
         /// </summary>
         private void Storyboard_Completed(object sender, EventArgs e)
         {
-            MixTopViewModel.Instance.PageCmd_Execute("Connect");
+            MixTopViewModel.Instance.PageCmd_Execute("SUB_CLOSE_OVER");
         }
     }
 }

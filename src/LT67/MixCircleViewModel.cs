@@ -115,47 +115,47 @@ namespace RenraDex.Keyboard.LT67
                     {
                         // Matching uses the exact relative strings given to the Uri constructor
                         // above. If one of those paths is renamed, its case here must be renamed
-                        // too, or that page's help stays open.
+                        // too, or that page is not closed.
                         switch (this.CurPage.ToString())
                         {
                             case "OlderPages/MC_APM_Stream.xaml":
-                                MC_ApmStreamViewModel.Instance.PageCmd.Execute("HIDE_HELP");
+                                MC_ApmStreamViewModel.Instance.PageCmd.Execute("CLOSE");
                                 break;
                             case "OlderPages/MC_Stream.xaml":
-                                MC_StreamViewModel.Instance.PageCmd.Execute("HIDE_HELP");
+                                MC_StreamViewModel.Instance.PageCmd.Execute("CLOSE");
                                 break;
                             case "OlderPages/MC_Gradient.xaml":
-                                MC_GradientViewModel.Instance.PageCmd.Execute("HIDE_HELP");
+                                MC_GradientViewModel.Instance.PageCmd.Execute("CLOSE");
                                 break;
                             case "OlderPages/MC_Star.xaml":
-                                MC_StarViewModel.Instance.PageCmd.Execute("HIDE_HELP");
+                                MC_StarViewModel.Instance.PageCmd.Execute("CLOSE");
                                 break;
                             case "OlderPages/MC_Breath.xaml":
-                                MC_BreathViewModel.Instance.PageCmd.Execute("HIDE_HELP");
+                                MC_BreathViewModel.Instance.PageCmd.Execute("CLOSE");
                                 break;
                             case "OlderPages/MC_APM_Gradient.xaml":
-                                MC_ApmGradientViewModel.Instance.PageCmd.Execute("HIDE_HELP");
+                                MC_ApmGradientViewModel.Instance.PageCmd.Execute("CLOSE");
                                 break;
                             case "OlderPages/MC_Normally.xaml":
-                                MC_NormallyViewModel.Instance.PageCmd.Execute("HIDE_HELP");
+                                MC_NormallyViewModel.Instance.PageCmd.Execute("CLOSE");
                                 break;
                             case "OlderPages/MC_Blink.xaml":
-                                MC_BlinkViewModel.Instance.PageCmd.Execute("HIDE_HELP");
+                                MC_BlinkViewModel.Instance.PageCmd.Execute("CLOSE");
                                 break;
                             case "OlderPages/MC_APM_Reptile.xaml":
-                                MC_ApmReptileViewModel.Instance.PageCmd.Execute("HIDE_HELP");
+                                MC_ApmReptileViewModel.Instance.PageCmd.Execute("CLOSE");
                                 break;
                             case "OlderPages/MC_Timer.xaml":
-                                MC_TimerViewModel.Instance.PageCmd.Execute("HIDE_HELP");
+                                MC_TimerViewModel.Instance.PageCmd.Execute("CLOSE");
                                 break;
                             case "OlderPages/MC_Bump.xaml":
-                                MC_BumpViewModel.Instance.PageCmd.Execute("HIDE_HELP");
+                                MC_BumpViewModel.Instance.PageCmd.Execute("CLOSE");
                                 break;
                             case "OlderPages/MC_Lazer.xaml":
-                                MC_LazerViewModel.Instance.PageCmd.Execute("HIDE_HELP");
+                                MC_LazerViewModel.Instance.PageCmd.Execute("CLOSE");
                                 break;
                             case "OlderPages/MC_Horse.xaml":
-                                MC_HorseViewModel.Instance.PageCmd.Execute("HIDE_HELP");
+                                MC_HorseViewModel.Instance.PageCmd.Execute("CLOSE");
                                 break;
                         }
                         // Runs even when no case matched, so the menu is always enabled again

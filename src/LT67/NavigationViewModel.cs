@@ -238,7 +238,7 @@ namespace RenraDex.Keyboard.LT67
                     newTaskID++;
                     if (Instance.devCfg.circleSync == 1)
                     {
-                        MixCircleViewModel.Instance.PageCmd.Execute("CLOSE");
+                        MixCircleViewModel.Instance.PageCmd.Execute("SUB_CLOSE");
                     }
 
                 }
@@ -835,7 +835,7 @@ namespace RenraDex.Keyboard.LT67
                                         {
                                             if (MixButtomViewModel.Instance.CurPage != null)
                                             {
-                                                MixButtomViewModel.Instance.PageCmd.Execute("CLOSE");
+                                                MixButtomViewModel.Instance.PageCmd.Execute("SUB_CLOSE");
                                             }
                                             else
                                             {
@@ -848,7 +848,7 @@ namespace RenraDex.Keyboard.LT67
                                         {
                                             if (MixCircleViewModel.Instance.CurPage != null)
                                             {
-                                                MixCircleViewModel.Instance.PageCmd.Execute("CLOSE");
+                                                MixCircleViewModel.Instance.PageCmd.Execute("SUB_CLOSE");
                                             }
                                             else
                                             {

@@ -246,7 +246,7 @@ namespace RenraDex.Keyboard.M64F
                 ReloadKeys();
             }
 
-            PageCmd.Execute("LANDING");
+            PageCmd.Execute("OPEN");
         }
 
         public override void UnloadedCmd_Execute(object parameter)
@@ -289,7 +289,7 @@ namespace RenraDex.Keyboard.M64F
 
                 case FullKeyProgPageCmd.LOCK:
                     KeyLock(Instance.curPhyRow, Instance.curPhyCol);
-                    PageCmd.Execute("KMODE_SELECT");
+                    PageCmd.Execute("SELECTOR_RETURN");
                     break;
 
                 case FullKeyProgPageCmd.SELECTOR_RETURN:
@@ -303,7 +303,7 @@ namespace RenraDex.Keyboard.M64F
 
                 case FullKeyProgPageCmd.RESET:
                     this.ResetKey(Instance.curPhyRow, Instance.curPhyCol);
-                    PageCmd.Execute("KMODE_SELECT");
+                    PageCmd.Execute("SELECTOR_RETURN");
                     break;
 
                 case FullKeyProgPageCmd.MOD:

@@ -84,7 +84,7 @@ namespace RenraDex.Keyboard.M64F
 
         public override void LoadedCmd_Execute(object parameter)
         {
-            this.PageCmd.Execute("LOADED");
+            this.PageCmd.Execute("OPEN");
         }
 
         public override bool PageCmd_CanExecute(object parameter) { return true; }

@@ -445,7 +445,7 @@ namespace RenraDex.Keyboard.M64F
 
         public override void LoadedCmd_Execute(object parameter)
         {
-            this.PageCmd.Execute("LOADED");
+            this.PageCmd.Execute("OPEN");
         }
 
         /// <summary>

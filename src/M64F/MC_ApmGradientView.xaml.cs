@@ -18,12 +18,12 @@ namespace RenraDex.Keyboard.M64F
         }
 
         /// <summary>
-        /// Runs each time the ApmGradientMC storyboard completes, executing the "MC_App" page
+        /// Runs each time the ApmGradientMC storyboard completes, executing the SUB_CLOSE_OVER page
         /// command.
         /// </summary>
         private void ApmGradientMC_Completed(object sender, EventArgs e)
         {
-            MixCircleViewModel.Instance.PageCmd.Execute("MC_App");
+            MixCircleViewModel.Instance.PageCmd.Execute("SUB_CLOSE_OVER");
         }
     }
 }

@@ -31,11 +31,11 @@ namespace RenraDex.Keyboard.M64F
 
 
         /// <summary>
-        /// Same hand-back as the other effect pages: runs "MC_App" on completion.
+        /// Same hand-back as the other effect pages: runs SUB_CLOSE_OVER on completion.
         /// </summary>
         private void ApmReptileMC_Completed(object sender, EventArgs e)
         {
-            MixCircleViewModel.Instance.PageCmd.Execute("MC_App");
+            MixCircleViewModel.Instance.PageCmd.Execute("SUB_CLOSE_OVER");
         }
     }
 }

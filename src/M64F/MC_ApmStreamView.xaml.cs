@@ -18,11 +18,11 @@ namespace RenraDex.Keyboard.M64F
         }
         /// <summary>
         /// Called whenever the ApmStreamMC storyboard completes; each completion executes the
-        /// "MC_App" page command.
+        /// SUB_CLOSE_OVER page command.
         /// </summary>
         private void ApmStreamMC_Completed(object sender, EventArgs e)
         {
-            MixCircleViewModel.Instance.PageCmd.Execute("MC_App");
+            MixCircleViewModel.Instance.PageCmd.Execute("SUB_CLOSE_OVER");
         }
     }
 }

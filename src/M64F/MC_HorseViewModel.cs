@@ -102,7 +102,7 @@ namespace RenraDex.Keyboard.M64F
         {
             // Enum.Parse accepts a numeric string and yields the member with that underlying
             // value. The switch below acts only if that value matches one of its cases.
-            PageCmd.Execute("777");
+            PageCmd.Execute("OPEN");
         }
         public override bool PageCmd_CanExecute(object parameter)
         {

@@ -103,7 +103,7 @@ namespace RenraDex.Keyboard.M64F
         {
             // This numeric string goes through Enum.Parse below. The switch acts only if the value
             // matches one of its cases.
-            PageCmd.Execute("777");
+            PageCmd.Execute("OPEN");
         }
         public override bool PageCmd_CanExecute(object parameter)
         {

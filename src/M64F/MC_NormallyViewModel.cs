@@ -94,7 +94,7 @@ namespace RenraDex.Keyboard.M64F
         {
             // Enum.Parse maps a numeric string to the member with that value. The switch ignores
             // values that match no case.
-            PageCmd.Execute("777");
+            PageCmd.Execute("OPEN");
         }
         public override bool PageCmd_CanExecute(object parameter)
         {

@@ -62,7 +62,7 @@ namespace RenraDex.Keyboard.M64F
         public override void LoadedCmd_Execute(object parameter)
         {
             // Enum.Parse reads this as a numeric value. The switch acts only if it matches a case.
-            PageCmd.Execute("777");
+            PageCmd.Execute("OPEN");
         }
         public override bool PageCmd_CanExecute(object parameter)
         {

@@ -63,7 +63,7 @@ namespace RenraDex.Keyboard.M64F
         {
             // Enum.Parse turns this numeric string into an enum value. The switch acts only if
             // that value matches one of its cases.
-            PageCmd.Execute("777");
+            PageCmd.Execute("OPEN");
         }
         public override bool PageCmd_CanExecute(object parameter)
         {

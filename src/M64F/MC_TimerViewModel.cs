@@ -95,7 +95,7 @@ namespace RenraDex.Keyboard.M64F
         {
             // Enum.Parse accepts this numeric string. The switch acts only if its value matches a
             // case.
-            PageCmd.Execute("777");
+            PageCmd.Execute("OPEN");
         }
         public override bool PageCmd_CanExecute(object parameter)
         {

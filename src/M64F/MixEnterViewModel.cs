@@ -357,7 +357,7 @@ namespace RenraDex.Keyboard.M64F
             {
                 ReloadMEUI();
             }
-            PageCmd.Execute("UNREADABLE_1");
+            PageCmd.Execute("OPEN");
         }
 
         /// <summary>
@@ -403,7 +403,7 @@ namespace RenraDex.Keyboard.M64F
                     // Lock and reset act on the stored current column and row. After running, both
                     // post a follow-up page command through PageCmd.
                     iFlipMELockState(curKeyColNum, curKeyRowNum);
-                    PageCmd.Execute("UNREADABLE_2");
+                    PageCmd.Execute("SELECTOR_RETURN");
                     break;
                 case MixEnterPageCmd.SELECTOR_RETURN:
                     HideSelector();
@@ -414,7 +414,7 @@ namespace RenraDex.Keyboard.M64F
                     break;
                 case MixEnterPageCmd.RESET:
                     iResetMEKey(curKeyColNum, curKeyRowNum);
-                    PageCmd.Execute("UNREADABLE_2");
+                    PageCmd.Execute("SELECTOR_RETURN");
                     break;
                 case MixEnterPageCmd.SINGLE:
                     CurPage = new Uri("UNREADABLE_3", UriKind.Relative);

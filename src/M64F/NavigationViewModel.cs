@@ -285,7 +285,7 @@ namespace RenraDex.Keyboard.M64F
                     newTaskID++;
                     if (Instance.devCfg.circleSync == 1)
                     {
-                        MixCircleViewModel.Instance.PageCmd.Execute("LS");
+                        MixCircleViewModel.Instance.PageCmd.Execute("SUB_CLOSE");
                     }
                 }
             }
@@ -927,7 +927,7 @@ namespace RenraDex.Keyboard.M64F
                                 case "Page/NaviMB/MBPage.xaml":
                                     if (MixButtomViewModel.Instance.CurPage != null)
                                     {
-                                        MixButtomViewModel.Instance.PageCmd.Execute("LS");
+                                        MixButtomViewModel.Instance.PageCmd.Execute("SUB_CLOSE");
                                     }
                                     else
                                     {
@@ -938,7 +938,7 @@ namespace RenraDex.Keyboard.M64F
                                 case "Page/NaviMC/MCPage.xaml":
                                     if (MixCircleViewModel.Instance.CurPage != null)
                                     {
-                                        MixCircleViewModel.Instance.PageCmd.Execute("LS");
+                                        MixCircleViewModel.Instance.PageCmd.Execute("SUB_CLOSE");
                                     }
                                     else
                                     {

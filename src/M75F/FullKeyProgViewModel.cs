@@ -227,7 +227,7 @@ namespace RenraDex.Keyboard.M75F
                     // row and column. These are set only by KeyCmd_Execute, so they refer to the
                     // last key that opened the selector.
                     this.ToggleKeyLock(Instance.curPhyRow, Instance.curPhyCol);
-                    this.PageCmd.Execute((object)"SUB_CLOSE");
+                    this.PageCmd.Execute((object)"SELECTOR_RETURN");
                     break;
                 case FullKeyProgPageCmd.SELECTOR_RETURN:
                     this.HideSelector();
@@ -237,7 +237,7 @@ namespace RenraDex.Keyboard.M75F
                     break;
                 case FullKeyProgPageCmd.RESET:
                     this.ResetKey(Instance.curPhyRow, Instance.curPhyCol);
-                    this.PageCmd.Execute((object)"SUB_CLOSE");
+                    this.PageCmd.Execute((object)"SELECTOR_RETURN");
                     break;
                 case FullKeyProgPageCmd.MOD:
                     this.CurPage = new Uri("Keyboard/M75F/Pages/ModModePage.xaml", UriKind.Relative);

@@ -66,7 +66,7 @@ namespace RenraDex.Keyboard.M75F
 
         /// <summary>
         /// Only drops the page URI; IsNaviEnabled is left as it was, and no sub-page model gets its
-        /// "Return" command here.
+        /// CLOSE command here.
         /// </summary>
         public override void UnloadedCmd_Execute(object parameter)
         {
@@ -98,7 +98,7 @@ namespace RenraDex.Keyboard.M75F
                     IsEnabled = true;
                     break;
                 // Each effect command swaps in its own XAML page and marks a sub-page as open.
-                // Another effect command replaces CurPage without sending "Return" to the page it
+                // Another effect command replaces CurPage without sending CLOSE to the page it
                 // replaces.
                 case MixButtomPageCmd.MB_EQ:
                     CurPage = new Uri("Pages/MixButtom/MB_Eq/MixButtom_EQ.xaml", UriKind.Relative);
@@ -193,86 +193,86 @@ namespace RenraDex.Keyboard.M75F
                     IsNaviEnabled = false;
                     break;
                 // Does nothing unless a sub-page is open, so a repeated SUB_CLOSE does not send
-                // "Return" twice. CurPage is kept here and cleared later by SUB_CLOSE_OVER.
+                // CLOSE twice. CurPage is kept here and cleared later by SUB_CLOSE_OVER.
                 case MixButtomPageCmd.SUB_CLOSE:
                     if (CurPage != null && !IsNaviEnabled)
                     {
                         // Matches on the exact relative URI text set above, so a path changed in
-                        // one place must be changed in the other or no "Return" is sent. An
+                        // one place must be changed in the other or no CLOSE is sent. An
                         // unmatched page still reopens navigation at the end of this branch.
                         switch ((string)CurPage.ToString())
                         {
                             case "Pages/MixButtom/MB_Eq/MixButtom_EQ.xaml":
-                                MB_EqViewModel.Instance.PageCmd.Execute("Return");
+                                MB_EqViewModel.Instance.PageCmd.Execute("CLOSE");
                                 break;
                             case "Pages/MixButtom/MB_Breath/MixButtom_Breath.xaml":
-                                MB_BreathViewModel.Instance.PageCmd.Execute("Return");
+                                MB_BreathViewModel.Instance.PageCmd.Execute("CLOSE");
                                 break;
                             case "Pages/MixButtom/MB_Gradient/MixButtom_Gradient.xaml":
-                                MB_GradientViewModel.Instance.PageCmd.Execute("Return");
+                                MB_GradientViewModel.Instance.PageCmd.Execute("CLOSE");
                                 break;
                             case "Pages/MixButtom/MB_Normally/MixButtom_Normally.xaml":
-                                MB_NormallyViewModel.Instance.PageCmd.Execute("Return");
+                                MB_NormallyViewModel.Instance.PageCmd.Execute("CLOSE");
                                 break;
                             case "Pages/MixButtom/MB_Stream/MixButtom_Stream.xaml":
-                                MB_StreamViewModel.Instance.PageCmd.Execute("Return");
+                                MB_StreamViewModel.Instance.PageCmd.Execute("CLOSE");
                                 break;
                             case "Pages/MixButtom/MB_Wind/MixButtom_Wind.xaml":
-                                MB_WindViewModel.Instance.PageCmd.Execute("Return");
+                                MB_WindViewModel.Instance.PageCmd.Execute("CLOSE");
                                 break;
                             case "Pages/MixButtom/MB_Wave/MixButtom_Wave.xaml":
-                                MB_WaveViewModel.Instance.PageCmd.Execute("Return");
+                                MB_WaveViewModel.Instance.PageCmd.Execute("CLOSE");
                                 break;
                             case "Pages/MixButtom/MB_Rain/MixButtom_Rain.xaml":
-                                MB_RainViewModel.Instance.PageCmd.Execute("Return");
+                                MB_RainViewModel.Instance.PageCmd.Execute("CLOSE");
                                 break;
                             case "Pages/MixButtom/MB_Ladder/MixButtom_Ladder.xaml":
-                                MB_LadderViewModel.Instance.PageCmd.Execute("Return");
+                                MB_LadderViewModel.Instance.PageCmd.Execute("CLOSE");
                                 break;
                             case "Pages/MixButtom/MB_Star/MixButtom_Star.xaml":
-                                MB_StarViewModel.Instance.PageCmd.Execute("Return");
+                                MB_StarViewModel.Instance.PageCmd.Execute("CLOSE");
                                 break;  
                             case "Pages/MixButtom/MB_Roll/MixButtom_Roll.xaml":
-                                MB_RollViewModel.Instance.PageCmd.Execute("Return");
+                                MB_RollViewModel.Instance.PageCmd.Execute("CLOSE");
                                 break;
                             case "Pages/MixButtom/MB_Ripple/MixButtom_Ripple.xaml":
-                                MB_RippleViewModel.Instance.PageCmd.Execute("Return");
+                                MB_RippleViewModel.Instance.PageCmd.Execute("CLOSE");
                                 break;
                             case "Pages/MixButtom/MB_Wv/MixButtom_Wv.xaml":
-                                MB_WvViewModel.Instance.PageCmd.Execute("Return");
+                                MB_WvViewModel.Instance.PageCmd.Execute("CLOSE");
                                 break;
                             case "Pages/MixButtom/MB_Rotation/MixButtom_Rotation.xaml":
-                                MB_RotationViewModel.Instance.PageCmd.Execute("Return");
+                                MB_RotationViewModel.Instance.PageCmd.Execute("CLOSE");
                                 break;
                             case "Pages/MixButtom/MB_Cross/MixButtom_Cross.xaml":
-                                MB_CrossViewModel.Instance.PageCmd.Execute("Return");
+                                MB_CrossViewModel.Instance.PageCmd.Execute("CLOSE");
                                 break;
                             case "Pages/MixButtom/MB_Moba/MixButtom_Moba.xaml":
-                                MB_MobaViewModel.Instance.PageCmd.Execute("Return");
+                                MB_MobaViewModel.Instance.PageCmd.Execute("CLOSE");
                                 break;
                             case "Pages/MixButtom/MB_FPS/MixButtom_FPS.xaml":
-                                MB_FpsViewModel.Instance.PageCmd.Execute("Return");
+                                MB_FpsViewModel.Instance.PageCmd.Execute("CLOSE");
                                 break;
                             case "Pages/MixButtom/MB_Helix/MixButtom_Helix.xaml":
-                                MB_HelixViewModel.Instance.PageCmd.Execute("Return");
+                                MB_HelixViewModel.Instance.PageCmd.Execute("CLOSE");
                                 break;
                             case "Pages/MixButtom/MB_Love/MixButtom_Love.xaml":
-                                MB_LoveViewModel.Instance.PageCmd.Execute("Return");
+                                MB_LoveViewModel.Instance.PageCmd.Execute("CLOSE");
                                 break;
                             case "Pages/MixButtom/MB_Bump/MixButtom_Bump.xaml":
-                                MB_BumpViewModel.Instance.PageCmd.Execute("Return");
+                                MB_BumpViewModel.Instance.PageCmd.Execute("CLOSE");
                                 break;
                             case "Pages/MixButtom/MB_Blink/MixButtom_Blink.xaml":
-                                MB_BlinkViewModel.Instance.PageCmd.Execute("Return");
+                                MB_BlinkViewModel.Instance.PageCmd.Execute("CLOSE");
                                 break;
                             case "Pages/MixButtom/MB_Donut/MixButtom_Donut.xaml":
-                                MB_DonutViewModel.Instance.PageCmd.Execute("Return");
+                                MB_DonutViewModel.Instance.PageCmd.Execute("CLOSE");
                                 break;
                             case "Pages/MixButtom/MB_Associate/MixButtom_Associate.xaml":
-                                MB_AssociateViewModel.Instance.PageCmd.Execute("Return");
+                                MB_AssociateViewModel.Instance.PageCmd.Execute("CLOSE");
                                 break;
                         }
-                        // Set after the sub-page model has had its "Return" command, so the guard
+                        // Set after the sub-page model has had its CLOSE command, so the guard
                         // above stays closed while that runs.
                         IsNaviEnabled = true;
                     }

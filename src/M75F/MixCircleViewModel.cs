@@ -56,7 +56,7 @@ namespace RenraDex.Keyboard.M75F
                         NavigationViewModel.Instance.MC_Sync = false;
                         CurPage = new Uri("Keyboard/M75F/MixCircle/APM_Stream.xaml", UriKind.Relative);
                         // False marks an editor as open; SUB_CLOSE checks this before sending
-                        // SYNC.
+                        // CLOSE.
                         this.IsNaviEnabled = false;
                         break;
                     }
@@ -149,81 +149,81 @@ namespace RenraDex.Keyboard.M75F
                 case MixCirclePageCmd.SUB_CLOSE:
                     // Closes only while a sub-page is open: the open cases always pair a non-null
                     // CurPage with IsNaviEnabled false, and this branch sets it back to true, so a
-                    // second SUB_CLOSE sends no further SYNC.
+                    // second SUB_CLOSE sends no further CLOSE.
                     if (CurPage != null&& !this.IsNaviEnabled)
                     {
                         // The match is on the exact relative path text set by the open cases, so a
-                        // path changed in one place and not the other sends no SYNC, and the close
+                        // path changed in one place and not the other sends no CLOSE, and the close
                         // still goes through.
                         switch(CurPage.ToString())
                         {
                             case "Keyboard/M75F/MixCircle/APM_Stream.xaml":
                                 {
-                                    MC_ApmStreamViewModel.Instance.PageCmd.Execute("SYNC");
+                                    MC_ApmStreamViewModel.Instance.PageCmd.Execute("CLOSE");
                                     break;
                                 }
                             case "Keyboard/M75F/MixCircle/MC_Stream.xaml":
                                 {
-                                    MC_StreamViewModel.Instance.PageCmd.Execute("SYNC");
+                                    MC_StreamViewModel.Instance.PageCmd.Execute("CLOSE");
                                     break;
                                 }
                             case "Keyboard/M75F/MixCircle/MC_Gradient.xaml":
                                 {
-                                    MC_GradientViewModel.Instance.PageCmd.Execute("SYNC");
+                                    MC_GradientViewModel.Instance.PageCmd.Execute("CLOSE");
                                     break;
                                 }
                             case "Keyboard/M75F/MixCircle/MC_Star.xaml":
                                 {
-                                    MC_StarViewModel.Instance.PageCmd.Execute("SYNC");
+                                    MC_StarViewModel.Instance.PageCmd.Execute("CLOSE");
                                     break;
                                 }
                             case "Keyboard/M75F/MixCircle/MC_Breath.xaml":
                                 {
-                                    MC_BreathViewModel.Instance.PageCmd.Execute("SYNC");
+                                    MC_BreathViewModel.Instance.PageCmd.Execute("CLOSE");
                                     break;
                                 }
                             case "Keyboard/M75F/MixCircle/APM_Gradient.xaml":
                                 {
-                                    MC_ApmGradientViewModel.Instance.PageCmd.Execute("SYNC");
+                                    MC_ApmGradientViewModel.Instance.PageCmd.Execute("CLOSE");
                                     break;
                                 }
                             case "Keyboard/M75F/MixCircle/MC_Normally.xaml":
                                 {
-                                    MC_NormallyViewModel.Instance.PageCmd.Execute("SYNC");
+                                    MC_NormallyViewModel.Instance.PageCmd.Execute("CLOSE");
                                     break;
                                 }
                             case "Keyboard/M75F/MixCircle/MC_Blink.xaml":
                                 {
-                                    MC_BlinkViewModel.Instance.PageCmd.Execute("SYNC");
+                                    MC_BlinkViewModel.Instance.PageCmd.Execute("CLOSE");
                                     break;
                                 }
                             case "Keyboard/M75F/MixCircle/APM_Reptile.xaml":
                                 {
-                                    MC_ApmReptileViewModel.Instance.PageCmd.Execute("SYNC");
+                                    MC_ApmReptileViewModel.Instance.PageCmd.Execute("CLOSE");
                                     break;
                                 }
                             case "ExtraFunc/MacroGames/TimerShow.xaml":
                                 {
-                                    MC_TimerViewModel.Instance.PageCmd.Execute("SYNC");
+                                    MC_TimerViewModel.Instance.PageCmd.Execute("CLOSE");
                                     break;
                                 }
                             case "MixCircle/Bump.xaml":
                                 {
-                                    MC_BumpViewModel.Instance.PageCmd.Execute("SYNC");
+                                    MC_BumpViewModel.Instance.PageCmd.Execute("CLOSE");
                                     break;
                                 }
                             case "MixCircle/Lazer.xaml":
                                 {
-                                    MC_LazerViewModel.Instance.PageCmd.Execute("SYNC");
+                                    MC_LazerViewModel.Instance.PageCmd.Execute("CLOSE");
                                     break;
                                 }
                             case "MixCircle/Horse.xaml":
                                 {
-                                    MC_HorseViewModel.Instance.PageCmd.Execute("SYNC");
+                                    MC_HorseViewModel.Instance.PageCmd.Execute("CLOSE");
                                     break;
                                 }
                         }
-                        // Set after the SYNC call so the editor syncs while navigation is still
+                        // Set after the CLOSE call so the editor closes while navigation is still
                         // locked.
                         this.IsNaviEnabled = true;
                     }

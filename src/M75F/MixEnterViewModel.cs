@@ -309,8 +309,7 @@ namespace RenraDex.Keyboard.M75F
             {
                 ReloadAllKey();
             }
-            // The page always opens on the ripple/laser sub-page.
-            PageCmd.Execute("ME_RippleLazer");
+            PageCmd.Execute("OPEN");
         }
 
         /// <summary>
@@ -361,10 +360,10 @@ namespace RenraDex.Keyboard.M75F
                     break;
                 //点击上锁命令
                 case MixEnterPageCmd.LOCK:
-                    // Acts on the current selection. After the lock is sent, the page navigates
-                    // back to the custom mix view.
+                    // Acts on the current selection. After the lock is sent, the selector
+                    // closes.
                     LockedClick(curKeyColNum, curKeyRowNum);
-                    PageCmd.Execute("ME_CustomMix");
+                    PageCmd.Execute("SELECTOR_RETURN");
                     break;
                 case MixEnterPageCmd.SELECTOR_RETURN:
                     SelectorHide();
@@ -375,7 +374,7 @@ namespace RenraDex.Keyboard.M75F
                     break;
                 case MixEnterPageCmd.RESET:
                     ResetedClick(curKeyColNum, curKeyRowNum);
-                    PageCmd.Execute("ME_CustomMix");
+                    PageCmd.Execute("SELECTOR_RETURN");
                     break;
                 case MixEnterPageCmd.SINGLE:
                     CurPage = new Uri("/Keyboard/M75F/MixEnterPage/ME_SinglePage.xaml", UriKind.Relative);

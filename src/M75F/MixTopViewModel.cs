@@ -646,7 +646,7 @@ namespace RenraDex.Keyboard.M75F
             this.InitMtkbData();
 
 
-            this.PageCmd.Execute("Default");
+            this.PageCmd.Execute("OPEN");
         }
 
 
@@ -775,11 +775,11 @@ namespace RenraDex.Keyboard.M75F
                         this.CurLedActiced = this.curLed.IsActived;
                     }
 
-                    PageCmd_Execute("SubPageClose");
+                    PageCmd_Execute("Sub_Close_Over");
                     break;
                 case MixTopPageCmd.RESET:
                     CurLedReset = true;
-                    this.PageCmd.Execute("SubPageClose");
+                    this.PageCmd.Execute("Sub_Close_Over");
 
                     break;
                 case MixTopPageCmd.SELECTOR_RETURN://关闭按钮选择菜单

@@ -398,7 +398,7 @@ namespace RenraDex.Keyboard.M75F
                                     {
                                         if (MixButtomViewModel.Instance.CurPage != null)
                                         {
-                                            MixButtomViewModel.Instance.PageCmd.Execute(NaviPageCMD.CLOSE.ToString());
+                                            MixButtomViewModel.Instance.PageCmd.Execute(NaviPageCMD.SUB_CLOSE.ToString());
                                         }
                                         else
                                         {
@@ -411,7 +411,7 @@ namespace RenraDex.Keyboard.M75F
                                     {
                                         if (MixCircleViewModel.Instance.CurPage != null)
                                         {
-                                            MixCircleViewModel.Instance.PageCmd.Execute(NaviPageCMD.CLOSE.ToString());
+                                            MixCircleViewModel.Instance.PageCmd.Execute(NaviPageCMD.SUB_CLOSE.ToString());
                                         }
                                         else
                                         {
@@ -424,7 +424,7 @@ namespace RenraDex.Keyboard.M75F
                                     {
                                         if (MixWheelViewModel.Instance.CurPage != null)
                                         {
-                                            MixWheelViewModel.Instance.PageCmd.Execute(NaviPageCMD.CLOSE.ToString());
+                                            MixWheelViewModel.Instance.PageCmd.Execute(NaviPageCMD.SUB_CLOSE.ToString());
                                         }
                                         else
                                         {
@@ -985,7 +985,7 @@ namespace RenraDex.Keyboard.M75F
                     newTaskID++;
                     if (NavigationViewModel.Instance.devCfg.circleSync == 0x01)
                     {
-                        MixCircleViewModel.Instance.PageCmd.Execute(NaviPageCMD.CLOSE.ToString());
+                        MixCircleViewModel.Instance.PageCmd.Execute(NaviPageCMD.SUB_CLOSE.ToString());
                     }
                 }
             }
@@ -1041,7 +1041,7 @@ namespace RenraDex.Keyboard.M75F
                     newTaskID++;
                     if (NavigationViewModel.Instance.devCfg.wheelSync == 0x01)
                     {
-                        MixWheelViewModel.Instance.PageCmd.Execute(NaviPageCMD.CLOSE.ToString());
+                        MixWheelViewModel.Instance.PageCmd.Execute(NaviPageCMD.SUB_CLOSE.ToString());
                     }
                 }
             }

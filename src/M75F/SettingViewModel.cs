@@ -94,7 +94,7 @@ namespace RenraDex.Keyboard.M75F
 
         public override void LoadedCmd_Execute(object parameter)
         {
-            PageCmd.Execute("Select");
+            PageCmd.Execute("OPEN");
         }
 
         public override void UnloadedCmd_Execute(object parameter)

@@ -816,8 +816,8 @@ namespace RenraDex.Keyboard.M96F
             {
                 ReloadAllKey();
             }
-            // After the grid is indexed, loading finishes by issuing the PRELOAD_FULLKEY command.
-            PageCmd.Execute("PRELOAD_FULLKEY");
+            // After the grid is indexed, loading finishes by issuing the OPEN command.
+            PageCmd.Execute("OPEN");
         }
 
         public override void UnloadedCmd_Execute(object parameter)

@@ -780,8 +780,6 @@ namespace RenraDex.Keyboard.M96F
         IMPORT = 0x18,             //导入
         EXPORT = 0x19,             //导出
         RESET = 0x1B,              //重置
-        ALL_DEFAULT = 0x1A,        //the page's load ends here (MixTopViewModel)
-        ONLY_UPDATE_BIN = 0x17,    //send the current LEDs only (MixTopViewModel)
 
         SELECTOR_RETURN = 0x1C,    //选择器返回
         SUB_CLOSE = 0x1D,          //小页面开始关闭动画

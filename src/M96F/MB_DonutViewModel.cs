@@ -101,7 +101,7 @@ namespace RenraDex.Keyboard.M96F
         }
         public override void LoadedCmd_Execute(object parameter)
         {
-            PageCmd.Execute("");
+            PageCmd.Execute("OPEN");
         }
         public override bool PageCmd_CanExecute(object parameter)
         {

@@ -280,7 +280,7 @@ namespace RenraDex.Keyboard.M96F
 
         public override void LoadedCmd_Execute(object parameter)
         {
-            PageCmd.Execute("");
+            PageCmd.Execute("OPEN");
         }
         /// <summary>
         /// Pausing the thread on unload stops reports from being queued while the screen is not

@@ -547,8 +547,8 @@ namespace RenraDex.Keyboard.M96F
                 }
             }
             this.Update();
-            // Every load ends by running the ALL_DEFAULT page command.
-            PageCmd.Execute(nameof(MixTopPageCmd.ALL_DEFAULT));
+            // Every load ends by running the OPEN page command.
+            PageCmd.Execute(nameof(MixTopPageCmd.OPEN));
         }
         /// <summary>
         /// Loads the buttons from the stored LED table and resets the scope to a single key.
@@ -636,12 +636,12 @@ namespace RenraDex.Keyboard.M96F
                     curLed.IsActived = true;
                     CurLedMode = curLed.Mode;
                     CurLedActiced = curLed.IsActived;
-                    PageCmd_Execute(nameof(MixTopPageCmd.ONLY_UPDATE_BIN));
+                    PageCmd_Execute(nameof(MixTopPageCmd.SUB_CLOSE_OVER));
                     break;
                 case MixTopPageCmd.RESET:
                     // The getter consumes the flag, so the reset is seen by exactly one reader.
                     CurLedReset = true;
-                    PageCmd.Execute(nameof(MixTopPageCmd.ONLY_UPDATE_BIN));
+                    PageCmd.Execute(nameof(MixTopPageCmd.SUB_CLOSE_OVER));
                     break;
                 case MixTopPageCmd.SELECTOR_RETURN:
                     HideSelector();

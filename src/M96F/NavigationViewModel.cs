@@ -383,7 +383,7 @@ namespace RenraDex.Keyboard.M96F
                                     {
                                         if (MixButtomViewModel.Instance.CurPage != null)
                                         {
-                                            MixButtomViewModel.Instance.PageCmd.Execute(NaviPageCMD.CLOSE.ToString());
+                                            MixButtomViewModel.Instance.PageCmd.Execute(NaviPageCMD.SUB_CLOSE.ToString());
                                         }
                                         else
                                         {
@@ -396,7 +396,7 @@ namespace RenraDex.Keyboard.M96F
                                     {
                                         if (MixCircleViewModel.Instance.CurPage != null)
                                         {
-                                            MixCircleViewModel.Instance.PageCmd.Execute(NaviPageCMD.CLOSE.ToString());
+                                            MixCircleViewModel.Instance.PageCmd.Execute(NaviPageCMD.SUB_CLOSE.ToString());
                                         }
                                         else
                                         {
@@ -957,7 +957,7 @@ namespace RenraDex.Keyboard.M96F
                     newTaskID++;
                     if (NavigationViewModel.Instance.devCfg.circleSync == 0x01)
                     {
-                        MixCircleViewModel.Instance.PageCmd.Execute(NaviPageCMD.CLOSE.ToString());
+                        MixCircleViewModel.Instance.PageCmd.Execute(NaviPageCMD.SUB_CLOSE.ToString());
                     }
                 }
             }

@@ -294,7 +294,7 @@ namespace RenraDex.Keyboard.MC65
                 pkb[kb.AppCol] = kb;
             }
             IsTipShow = false;
-            this.PageCmd.Execute("BASIC");
+            this.PageCmd.Execute("OPEN");
         }
 
         public override void UnloadedCmd_Execute(object parameter)

@@ -300,7 +300,7 @@ namespace RenraDex.Keyboard.MC65
                         ComboKeyProgViewModel.Instance.TrigFlagInit(cur_cbk);
 
                         // 之前的按键已经存在，直接就可以设置为完成的状态
-                        PageCmd_Execute("RECORD");
+                        PageCmd_Execute("NEXT");
                     }
 
                     IsEnabled = true;

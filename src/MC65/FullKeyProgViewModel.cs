@@ -292,8 +292,8 @@ namespace RenraDex.Keyboard.MC65
                     // Lock and reset act on the key last chosen through KeyCmd_Execute, read
                     // through Instance. This may not be this object if Instance was replaced.
                     KeyLockCmd(Instance.curPhyRow, Instance.curPhyCol);
-                    // Each of these actions then re-dispatches UPDATE through the same command.
-                    PageCmd.Execute("UPDATE");
+                    // Each of these actions then closes the selector through the same command.
+                    PageCmd.Execute("SELECTOR_RETURN");
                     break;
                 case FullKeyProgPageCmd.SELECTOR_RETURN:
                     HideSelector();
@@ -304,7 +304,7 @@ namespace RenraDex.Keyboard.MC65
                     break;
                 case FullKeyProgPageCmd.RESET:
                     ResetKey(Instance.curPhyRow, Instance.curPhyCol);
-                    PageCmd.Execute("UPDATE");
+                    PageCmd.Execute("SELECTOR_RETURN");
                     break;
                 case FullKeyProgPageCmd.MOD:
                     CurPage = new Uri("/keyboard/MC65/ModMode.xaml", UriKind.Relative);

@@ -190,94 +190,94 @@ namespace RenraDex.Keyboard.MC65
                                 //APM Stream
                                 case "Keyboard/MC65/Mix_Circle/Page_Type_ApmStream/MC_ApmStreamPage.xaml":
                                     {
-                                        // Sending "closeover" goes to the editor's singleton,
+                                        // Sending "close" goes to the editor's singleton,
                                         // which may call back into this view model while this
                                         // method is still running.
-                                        MC_ApmStreamViewModel.Instance.PageCmd.Execute("closeover");
+                                        MC_ApmStreamViewModel.Instance.PageCmd.Execute("close");
                                         break;
                                     }
 
                                 //Stream
                                 case "Keyboard/MC65/Mix_Circle/Page_Type_Stream/MC_StreamPage.xaml":
                                     {
-                                        MC_StreamViewModel.Instance.PageCmd.Execute("closeover");
+                                        MC_StreamViewModel.Instance.PageCmd.Execute("close");
                                         break;
                                     }
 
                                 //Gradient
                                 case "Keyboard/MC65/Mix_Circle/Page_Type_Gradient/MC_GradientPage.xaml":
                                     {
-                                        MC_GradientViewModel.Instance.PageCmd.Execute("closeover");
+                                        MC_GradientViewModel.Instance.PageCmd.Execute("close");
                                         break;
                                     }
 
                                 //Star
                                 case "Keyboard/MC65/Mix_Circle/Page_Type_Star/MC_StarPage.xaml":
                                     {
-                                        MC_StarViewModel.Instance.PageCmd.Execute("closeover");
+                                        MC_StarViewModel.Instance.PageCmd.Execute("close");
                                         break;
                                     }
 
                                 //Breath
                                 case "Keyboard/MC65/Mix_Circle/Page_Type_Breath/MC_BreathPage.xaml":
                                     {
-                                        MC_BreathViewModel.Instance.PageCmd.Execute("closeover");
+                                        MC_BreathViewModel.Instance.PageCmd.Execute("close");
                                         break;
                                     }
 
                                 //ApmGradient
                                 case "Keyboard/MC65/Mix_Circle/Page_Type_ApmGradient/MC_ApmGradientPage.xaml":
                                     {
-                                        MC_ApmGradientViewModel.Instance.PageCmd.Execute("closeover");
+                                        MC_ApmGradientViewModel.Instance.PageCmd.Execute("close");
                                         break;
                                     }
 
                                 //Normally
                                 case "Keyboard/MC65/Mix_Circle/Page_Type_Normally/MC_NormallyPage.xaml":
                                     {
-                                        MC_NormallyViewModel.Instance.PageCmd.Execute("closeover");
+                                        MC_NormallyViewModel.Instance.PageCmd.Execute("close");
                                         break;
                                     }
 
                                 //Blink
                                 case "Keyboard/MC65/Mix_Circle/Page_Type_Blink/MC_BlinkPage.xaml":
                                     {
-                                        MC_BlinkViewModel.Instance.PageCmd.Execute("closeover");
+                                        MC_BlinkViewModel.Instance.PageCmd.Execute("close");
                                         break;
                                     }
 
                                 //ApmReptile
                                 case "Keyboard/MC65/Mix_Circle/Page_Type_ApmReptile/MC_ApmReptilePage.xaml":
                                     {
-                                        MC_ApmReptileViewModel.Instance.PageCmd.Execute("closeover");
+                                        MC_ApmReptileViewModel.Instance.PageCmd.Execute("close");
                                         break;
                                     }
 
                                 //Timer
                                 case "Keyboard/MC65/Mix_Circle/Page_Type_Timer/MC_TimerPage.xaml":
                                     {
-                                        MC_TimerViewModel.Instance.PageCmd.Execute("closeover");
+                                        MC_TimerViewModel.Instance.PageCmd.Execute("close");
                                         break;
                                     }
 
                                 //Bump
                                 case "Keyboard/MC65/Mix_Circle/Page_Type_Bump/MC_BumpPage.xaml":
                                     {
-                                        MC_BumpViewModel.Instance.PageCmd.Execute("closeover");
+                                        MC_BumpViewModel.Instance.PageCmd.Execute("close");
                                         break;
                                     }
 
                                 //Lazer
                                 case "Keyboard/MC65/Mix_Circle/Page_Type_Lazer/MC_LazerPage.xaml":
                                     {
-                                        MC_LazerViewModel.Instance.PageCmd.Execute("closeover");
+                                        MC_LazerViewModel.Instance.PageCmd.Execute("close");
                                         break;
                                     }
 
                                 //Horse
                                 case "Keyboard/MC65/Mix_Circle/Page_Type_Horse/MC_HorsePage.xaml":
                                     {
-                                        MC_HorseViewModel.Instance.PageCmd.Execute("closeover");
+                                        MC_HorseViewModel.Instance.PageCmd.Execute("close");
                                         break;
                                     }
                             }

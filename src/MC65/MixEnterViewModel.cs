@@ -379,7 +379,7 @@ namespace RenraDex.Keyboard.MC65
             }
 
             // 勾选单键模式
-            this.PageCmd.Execute("SingleMode");
+            this.PageCmd.Execute("Single");
         }
 
         public override void UnloadedCmd_Execute(object parameter)
@@ -429,7 +429,7 @@ namespace RenraDex.Keyboard.MC65
                     // For the whole-board item both numbers are 255, which lies outside the 16 by
                     // 5 table.
                     ME_KeyLock(curKeyColNum, curKeyRowNum);
-                    this.PageCmd.Execute("ReloadKey");
+                    this.PageCmd.Execute("SELECTOR_RETURN");
                     break;
 
                 case MixEnterPageCmd.SELECTOR_RETURN:
@@ -443,7 +443,7 @@ namespace RenraDex.Keyboard.MC65
                 case MixEnterPageCmd.RESET:
                     // 255,255 selects the whole-board defaults instead of a single key.
                     ME_KeyReset(curKeyColNum, curKeyRowNum);
-                    this.PageCmd.Execute("ReloadKey");
+                    this.PageCmd.Execute("SELECTOR_RETURN");
                     break;
 
                 case MixEnterPageCmd.SINGLE:

@@ -504,7 +504,7 @@ namespace RenraDex.Keyboard.MC65
                 }
             }
             PageCmd_Init();
-            PageCmd.Execute("Init");
+            PageCmd.Execute("OPEN");
         }
 
         void PageCmd_Init()
@@ -579,13 +579,13 @@ namespace RenraDex.Keyboard.MC65
             CurLedActiced = curLed.IsActived;
 
             // This calls PageCmd_Execute directly, whereas PageCmd_Reset goes through
-            // PageCmd.Execute. Both parse the same "SUB_CLOSE" string.
-            PageCmd_Execute("SUB_CLOSE");
+            // PageCmd.Execute. Both parse the same "SUB_CLOSE_OVER" string.
+            PageCmd_Execute("SUB_CLOSE_OVER");
         }
         void PageCmd_Reset()
         {
             CurLedReset = true;
-            PageCmd.Execute("SUB_CLOSE");
+            PageCmd.Execute("SUB_CLOSE_OVER");
         }
 
         void PageCmd_Selector_RETURN()

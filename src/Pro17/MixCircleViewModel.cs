@@ -114,31 +114,31 @@ namespace RenraDex.Keyboard.Pro17
                             // MC_MusicStream.xaml through MC_StreamViewModel, matching the open
                             // cases above.
                             case "Keyboard/Pro17/MC_Stream.xaml":
-                                MC_ApmStreamViewModel.Instance.PageCmd.Execute("close_over");
+                                MC_ApmStreamViewModel.Instance.PageCmd.Execute("close");
                                 break;
                             case "Keyboard/Pro17/MC_MusicStream.xaml":
-                                MC_StreamViewModel.Instance.PageCmd.Execute("close_over");
+                                MC_StreamViewModel.Instance.PageCmd.Execute("close");
                                 break;
                             case "Keyboard/Pro17/MC_Gradient.xaml":
-                                MC_GradientViewModel.Instance.PageCmd.Execute("close_over");
+                                MC_GradientViewModel.Instance.PageCmd.Execute("close");
                                 break;
                             case "Keyboard/Pro17/MC_Star.xaml":
-                                MC_StarViewModel.Instance.PageCmd.Execute("close_over");
+                                MC_StarViewModel.Instance.PageCmd.Execute("close");
                                 break;
                             case "Keyboard/Pro17/MC_Breath.xaml":
-                                MC_BreathViewModel.Instance.PageCmd.Execute("close_over");
+                                MC_BreathViewModel.Instance.PageCmd.Execute("close");
                                 break;
                             case "Keyboard/Pro17/MC_ApmGradient.xaml":
-                                MC_ApmGradientViewModel.Instance.PageCmd.Execute("close_over");
+                                MC_ApmGradientViewModel.Instance.PageCmd.Execute("close");
                                 break;
                             case "Keyboard/Pro17/MC_Normally.xaml":
-                                MC_NormallyViewModel.Instance.PageCmd.Execute("close_over");
+                                MC_NormallyViewModel.Instance.PageCmd.Execute("close");
                                 break;
                             case "Keyboard/Pro17/MC_Blink.xaml":
-                                MC_BlinkViewModel.Instance.PageCmd.Execute("close_over");
+                                MC_BlinkViewModel.Instance.PageCmd.Execute("close");
                                 break;
                             case "Keyboard/Pro17/MC_ApmReptile.xaml":
-                                MC_ApmReptileViewModel.Instance.PageCmd.Execute("close_over");
+                                MC_ApmReptileViewModel.Instance.PageCmd.Execute("close");
                                 break;
 
                             default:

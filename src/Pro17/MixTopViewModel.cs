@@ -570,13 +570,13 @@ namespace RenraDex.Keyboard.Pro17
                     // closed at once.
                     CurLedMode = curLed.Mode;
                     CurLedActiced = curLed.IsActived;
-                    PageCmd_Execute("SelectorReturn");
+                    PageCmd_Execute("Selector_Return");
                     break;
                 case MixTopPageCmd.RESET:
                     // A reset is requested through the flag, and the page thread clears it when it
                     // builds the report.
                     CurLedReset = true;
-                    PageCmd.Execute("SelectorReturn");
+                    PageCmd.Execute("Selector_Return");
                     break;
                 case MixTopPageCmd.SELECTOR_RETURN:
                     HideSelector();

@@ -257,7 +257,7 @@ namespace RenraDex.Keyboard.Pro17
 
                     if (Instance.devCfg.circleSync == 1) //灯光同步开
                     {
-                        MixCircleViewModel.Instance.PageCmd.Execute("CONFIG");  //立即响应灯效配置
+                        MixCircleViewModel.Instance.PageCmd.Execute("SUB_CLOSE");  //立即响应灯效配置
                     }
                 }
             }
@@ -778,7 +778,7 @@ namespace RenraDex.Keyboard.Pro17
                             {
                                 if (MixButtomViewModel.Instance.CurPage != null)
                                 {
-                                    MixButtomViewModel.Instance.PageCmd.Execute("CONFIG");
+                                    MixButtomViewModel.Instance.PageCmd.Execute("SUB_CLOSE");
                                 }
                                 else
                                 {
@@ -791,7 +791,7 @@ namespace RenraDex.Keyboard.Pro17
                             {
                                 if (MixCircleViewModel.Instance.CurPage != null)
                                 {
-                                    MixCircleViewModel.Instance.PageCmd.Execute("CONFIG");
+                                    MixCircleViewModel.Instance.PageCmd.Execute("SUB_CLOSE");
                                 }
                                 else
                                 {

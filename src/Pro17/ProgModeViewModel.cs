@@ -289,7 +289,7 @@ namespace RenraDex.Keyboard.Pro17
                 this.mouseButtons[(int)progKeyboardButton.AppCol] = progKeyboardButton;
             }
             this.IsTipShow = false;
-            base.PageCmd.Execute("Pro17KeyList");
+            base.PageCmd.Execute("OPEN");
         }
 
         public override void UnloadedCmd_Execute(object parameter)

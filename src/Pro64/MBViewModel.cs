@@ -86,7 +86,7 @@ namespace RenraDex.Keyboard.Pro64
 
         public override void LoadedCmd_Execute(object parameter)
         {
-            PageCmd.Execute("0 Open");
+            PageCmd.Execute("Open");
         }
 
         public override bool PageCmd_CanExecute(object parameter)
@@ -368,7 +368,7 @@ namespace RenraDex.Keyboard.Pro64
 
         public override void LoadedCmd_Execute(object parameter)
         {
-            PageCmd.Execute("0 Open");
+            PageCmd.Execute("Open");
         }
 
         /// <summary>
@@ -558,7 +558,7 @@ namespace RenraDex.Keyboard.Pro64
 
         public override void LoadedCmd_Execute(object parameter)
         {
-            PageCmd.Execute("0 Open");
+            PageCmd.Execute("Open");
         }
 
         public override bool PageCmd_CanExecute(object parameter)

@@ -483,13 +483,13 @@ namespace RenraDex.Keyboard.Pro64
                     // sub page closes.
                     CurLedMode = curLed.Mode;
                     CurLedActiced = curLed.IsActived;
-                    PageCmd_Execute("SubClose");
+                    PageCmd_Execute("Sub_Close_Over");
                     break;
                 case MixTopPageCmd.RESET:
                     // The reset itself is done on the next poll, which reads and consumes the
                     // flag.
                     CurLedReset = true;
-                    PageCmd.Execute("SubClose");
+                    PageCmd.Execute("Sub_Close_Over");
                     break;
                 case MixTopPageCmd.SELECTOR_RETURN:
                     SelectorVisibleDisappear();

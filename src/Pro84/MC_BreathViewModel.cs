@@ -76,7 +76,7 @@ namespace RenraDex.Keyboard.Pro84
         }
         public override void LoadedCmd_Execute(Object parameter)
         {
-            PageCmd.Execute("Timeline1");
+            PageCmd.Execute("OPEN");
         }
         public override bool PageCmd_CanExecute(object parameter)
         {

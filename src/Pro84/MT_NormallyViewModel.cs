@@ -31,7 +31,7 @@ namespace RenraDex.Keyboard.Pro84
         public override void LoadedCmd_Execute(object parameter)
         {
             IsEnabled = true;
-            PageCmd_Execute("SET");
+            PageCmd_Execute("OPEN");
         }
 
         public override void PageCmd_Execute(object parameter)

@@ -319,7 +319,7 @@ namespace RenraDex.Keyboard.Pro84
             {
                 ReloadMixEnterKey();
             }
-            PageCmd.Execute("MixEnterPage");
+            PageCmd.Execute("OPEN");
         }
         #endregion
         //---------------------------------------------------------------------------------------------
@@ -354,7 +354,7 @@ namespace RenraDex.Keyboard.Pro84
                     break;
                 case MixEnterPageCmd.LOCK:
                     MixEnterLock(curKeyColNum, curKeyRowNum);
-                    PageCmd.Execute("PROG_STATE");
+                    PageCmd.Execute("SELECTOR_RETURN");
                     break;
                 case MixEnterPageCmd.SUB_CLOSE_OVER:
                 case MixEnterPageCmd.PROG:
@@ -419,7 +419,7 @@ namespace RenraDex.Keyboard.Pro84
                     break;
                 case MixEnterPageCmd.RESET:
                     ResetMixEnter(curKeyColNum, curKeyRowNum);
-                    PageCmd.Execute("PROG_STATE");
+                    PageCmd.Execute("SELECTOR_RETURN");
                     break;
                 default: break;
             }

@@ -580,7 +580,7 @@ namespace RenraDex.Keyboard.Pro84
         
             // Each visit starts on single-key editing whatever region was used last.
             MixTopRegion = 1;
-            PageCmd.Execute("SET");
+            PageCmd.Execute("OPEN");
         }
 
         public override bool PageCmd_CanExecute(object parameter)

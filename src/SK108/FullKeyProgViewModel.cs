@@ -336,7 +336,7 @@ namespace RenraDex.Keyboard.SK108
                         // Lock and reset act on the key stored by the last KeyCmd, read through
                         // the singleton.
                         Lock(Instance.curPhyRow, Instance.curPhyCol);
-                        PageCmd.Execute("Page_Refresh");
+                        PageCmd.Execute("SELECTOR_RETURN");
                     }
                     break;
                 case FullKeyProgPageCmd.SELECTOR_RETURN:
@@ -349,7 +349,7 @@ namespace RenraDex.Keyboard.SK108
                 case FullKeyProgPageCmd.RESET:
                     {
                         ResetKey(Instance.curPhyRow, Instance.curPhyCol);
-                        PageCmd.Execute("Page_Refresh");
+                        PageCmd.Execute("SELECTOR_RETURN");
                     }
                     break;
                 case FullKeyProgPageCmd.MOD:

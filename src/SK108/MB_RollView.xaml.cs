@@ -18,11 +18,11 @@ namespace RenraDex.Keyboard.SK108
         }
 
         /// <summary>
-        /// When the half-second fade finishes, PageCmd with "-1" closes this preview again.
+        /// When the half-second fade finishes, PageCmd gets OPEN.
         /// </summary>
         private void gdMB_Completeed(object sender, EventArgs e)
         {
-            MixButtomViewModel.Instance.PageCmd.Execute("-1");
+            MixButtomViewModel.Instance.PageCmd.Execute("OPEN");
         }
     }
 }

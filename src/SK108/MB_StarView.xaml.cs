@@ -18,11 +18,11 @@ namespace RenraDex.Keyboard.SK108
         }
 
         /// <summary>
-        /// Fires when the half-second fade-in ends. "-1" sent to PageCmd returns to the mode list.
+        /// Fires when the half-second fade-in ends. OPEN is sent to PageCmd.
         /// </summary>
         private void gdMB_Completeed(object sender, EventArgs e)
         {
-            MixButtomViewModel.Instance.PageCmd.Execute("-1");
+            MixButtomViewModel.Instance.PageCmd.Execute("OPEN");
         }
     }
 }

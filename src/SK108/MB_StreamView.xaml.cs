@@ -18,12 +18,11 @@ namespace RenraDex.Keyboard.SK108
         }
 
         /// <summary>
-        /// Called once the 0.5 s opacity animation completes. PageCmd gets "-1" to leave this
-        /// preview.
+        /// Called once the 0.5 s opacity animation completes. PageCmd gets OPEN.
         /// </summary>
         private void gdMB_Stream_Completeed(object sender, EventArgs e)
         {
-            MixButtomViewModel.Instance.PageCmd.Execute("-1");
+            MixButtomViewModel.Instance.PageCmd.Execute("OPEN");
         }
     }
 }

@@ -18,11 +18,11 @@ namespace RenraDex.Keyboard.SK108
         }
 
         /// <summary>
-        /// Runs at the end of the 0.5 s fade-in and hands "-1" to PageCmd to go back.
+        /// Runs at the end of the 0.5 s fade-in and hands OPEN to PageCmd.
         /// </summary>
         private void gdMB_Stream_Completeed(object sender, EventArgs e)
         {
-            MixButtomViewModel.Instance.PageCmd.Execute("-1");
+            MixButtomViewModel.Instance.PageCmd.Execute("OPEN");
         }
     }
 }

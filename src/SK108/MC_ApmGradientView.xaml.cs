@@ -18,12 +18,12 @@ namespace RenraDex.Keyboard.SK108
         }
 
         /// <summary>
-        /// This preview closes through MixCircleViewModel, not MixButtomViewModel, once the 0.5 s
+        /// OPEN goes to MixCircleViewModel, not MixButtomViewModel, once the 0.5 s
         /// fade-in completes.
         /// </summary>
         private void MC_ApmBreath_Completeed(object sender, EventArgs e)
         {
-            MixCircleViewModel.Instance.PageCmd.Execute("-1");
+            MixCircleViewModel.Instance.PageCmd.Execute("OPEN");
         }
     }
 }

@@ -22,11 +22,11 @@ namespace RenraDex.Keyboard.SK108
         }
 
         /// <summary>
-        /// Closes the preview through MixCircleViewModel after the fade-in.
+        /// Sends OPEN to MixCircleViewModel after the fade-in.
         /// </summary>
         private void MC_ApmReptile_Completeed(object sender, EventArgs e)
         {
-            MixCircleViewModel.Instance.PageCmd.Execute("-1");
+            MixCircleViewModel.Instance.PageCmd.Execute("OPEN");
         }
     }
 }

@@ -16,9 +16,8 @@ namespace RenraDex.Keyboard.SK108
 
         private void MC_ApmStream_Completeed(object sender, EventArgs e)
         {
-            // After the half-second fade-in, "-1" goes to the mix circle PageCmd to leave this
-            // preview.
-            MixCircleViewModel.Instance.PageCmd.Execute("-1");
+            // After the half-second fade-in, OPEN goes to the mix circle PageCmd.
+            MixCircleViewModel.Instance.PageCmd.Execute("OPEN");
         }
     }
 }

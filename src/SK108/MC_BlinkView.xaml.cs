@@ -22,11 +22,11 @@ namespace RenraDex.Keyboard.SK108
         }
 
         /// <summary>
-        /// When the fade-in ends, this hands "-1" to the mix circle PageCmd.
+        /// When the fade-in ends, this hands OPEN to the mix circle PageCmd.
         /// </summary>
         private void MC_ApmBreath_Completeed(object sender, EventArgs e)
         {
-            MixCircleViewModel.Instance.PageCmd.Execute("-1");
+            MixCircleViewModel.Instance.PageCmd.Execute("OPEN");
         }
     }
 }

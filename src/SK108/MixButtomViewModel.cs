@@ -60,7 +60,7 @@ namespace RenraDex.Keyboard.SK108
 
         public override void LoadedCmd_Execute(object parameter)
         {
-            PageCmd.Execute("WHITE");
+            PageCmd.Execute("OPEN");
         }
         public override void UnloadedCmd_Execute(object parameter)
         {

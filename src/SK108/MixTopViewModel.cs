@@ -568,10 +568,9 @@ namespace RenraDex.Keyboard.SK108
                                 NavigationViewModel.Instance.indicator.led[item.IndicatorIndex].b));
                 }
             }
-            // Each load starts at single-key scope, and the selector-return command closes any
-            // open selector and clears the selection.
+            // Each load starts at single-key scope and opens the page.
             MixTopRegion = 0x01;
-            PageCmd.Execute("SELECTOR_RETURN");
+            PageCmd.Execute("OPEN");
         }
         public override bool PageCmd_CanExecute(object parameter)
         {
@@ -655,10 +654,10 @@ namespace RenraDex.Keyboard.SK108
                 #endregion
                 #region "复位"
                 case MixTopPageCmd.RESET:
-                    // Setting the flag fans the off state out by region and bumps newTaskID. SEND
-                    // then passes on to PageCmd_Execute, where the default case ignores it.
+                    // Setting the flag fans the off state out by region and bumps newTaskID.
+                    // SELECTOR_RETURN then closes the selector.
                     CurLedReset = true;
-                    PageCmd.Execute("SEND");
+                    PageCmd.Execute("SELECTOR_RETURN");
                     break;
                 #endregion
                 case MixTopPageCmd.SELECTOR_RETURN:       //选择器退出

@@ -290,7 +290,7 @@ namespace RenraDex.Keyboard.SK108
                 progBoardButton[(byte)btn.AppCol] = btn;
             }
             IsTipShow = false;
-            PageCmd.Execute("OPEN_DELAY");
+            PageCmd.Execute("OPEN");
         }
 
         public override void UnloadedCmd_Execute(object parameter)

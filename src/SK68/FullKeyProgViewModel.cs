@@ -106,7 +106,7 @@ namespace RenraDex.Keyboard.SK68
             if (NavigationViewModel.Instance.fullKeyProg != null)
                 ReloadAllKey();//重新加载所有按键
 
-            PageCmd.Execute("openpage");//页面的启动命令
+            PageCmd.Execute("OPEN");//页面的启动命令
         }
         /// <summary>
         /// 关闭页面命令
@@ -149,10 +149,9 @@ namespace RenraDex.Keyboard.SK68
                     IsEnabled = true;
                     break;
                 case FullKeyProgPageCmd.LOCK:
-                    // Lock and reset act on the key saved by KeyCmd_Execute. "close" then runs,
-                    // which maps to whichever member parses from that name.
+                    // Lock and reset act on the key saved by KeyCmd_Execute. SELECTOR_RETURN then runs.
                     Key_Lock(Instance.curPhyRow, Instance.curPhyCol);
-                    PageCmd.Execute("close");
+                    PageCmd.Execute("SELECTOR_RETURN");
                     break;
                 case FullKeyProgPageCmd.SELECTOR_RETURN:
                     SelectorVisible_Hidden();
@@ -161,7 +160,7 @@ namespace RenraDex.Keyboard.SK68
                     break;
                 case FullKeyProgPageCmd.RESET:
                     ResetKey(Instance.curPhyRow, Instance.curPhyCol);
-                    PageCmd.Execute("close");
+                    PageCmd.Execute("SELECTOR_RETURN");
                     break;
                 case FullKeyProgPageCmd.MOD:
                     CurPage = new Uri("Keyboard/SK68/FullKey_ModMode.xaml", UriKind.Relative);

@@ -21,10 +21,10 @@ namespace RenraDex.Keyboard.SK68
         }
 
         /// <summary>
-        /// Runs when the Loaded storyboard ends, and passes "128" to the MixButtom view model's
+        /// Runs when the Loaded storyboard ends, and passes "OPEN" to the MixButtom view model's
         /// PageCmd.
         /// </summary>
         private void Storyboard_Completed(object sender, EventArgs e) =>
-            MixButtomViewModel.Instance.PageCmd.Execute("128");
+            MixButtomViewModel.Instance.PageCmd.Execute("OPEN");
 }
 }

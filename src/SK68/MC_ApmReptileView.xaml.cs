@@ -15,11 +15,11 @@ namespace RenraDex.Keyboard.SK68
     public partial class MC_ApmReptileView : Page {
 
         /// <summary>
-        /// Runs when the Loaded storyboard ends, and passes "128" to the MixCircle view model's
+        /// Runs when the Loaded storyboard ends, and passes "OPEN" to the MixCircle view model's
         /// PageCmd.
         /// </summary>
         private void Storyboard_Completed(object sender, EventArgs e) =>
-            MixCircleViewModel.Instance.PageCmd.Execute("128");
+            MixCircleViewModel.Instance.PageCmd.Execute("OPEN");
 
         public MC_ApmReptileView()
         {

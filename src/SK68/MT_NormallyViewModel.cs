@@ -25,8 +25,7 @@ namespace RenraDex.Keyboard.SK68
         public override void LoadedCmd_Execute(object parameter)
         {
             IsEnabled = true;
-            // Starts with no nested sub-page open.
-            PageCmd_Execute("SUB_CLOSE_OVER");
+            PageCmd_Execute("OPEN");
         }
 
         public override void PageCmd_Execute(object parameter)

@@ -316,10 +316,9 @@ namespace RenraDex.Keyboard.SK68
                     IsEnabled = true;
                     break;
                 case MixEnterPageCmd.LOCK:
-                    // Lock then queues "Sub_Save" through PageCmd, which falls to the default
-                    // branch here and does nothing in this class.
+                    // Lock then closes the selector through SELECTOR_RETURN.
                     LockCmd_Execute(curKeyColNum, curKeyRowNum);
-                    PageCmd.Execute("Sub_Save");
+                    PageCmd.Execute("SELECTOR_RETURN");
                     break;
                 case MixEnterPageCmd.SELECTOR_RETURN:
                     SelectorRetake();
@@ -330,7 +329,7 @@ namespace RenraDex.Keyboard.SK68
                     break;
                 case MixEnterPageCmd.RESET:
                     ResetCmd_Execute(curKeyColNum, curKeyRowNum);
-                    PageCmd.Execute("Sub_Save");
+                    PageCmd.Execute("SELECTOR_RETURN");
                     break;
                 case MixEnterPageCmd.SINGLE:
                     CurPage = new Uri("Keyboard/SK68/ME_Single.xaml", UriKind.Relative);

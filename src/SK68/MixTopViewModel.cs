@@ -523,8 +523,7 @@ namespace RenraDex.Keyboard.SK68
                 }
             }
             MixTopRegion = 1;
-            // Starts with no sub-page open.
-            PageCmd.Execute("SUB_CLOSE_OVER");
+            PageCmd.Execute("OPEN");
         }
 
         public override bool PageCmd_CanExecute(object parameter)
@@ -580,12 +579,12 @@ namespace RenraDex.Keyboard.SK68
                     // editor to the region, then the sub-page closes at once.
                     CurLedMode = curLed.Mode;
                     CurLedActiced = curLed.IsActived;
-                    PageCmd_Execute("SUB_CLOSE");
+                    PageCmd_Execute("SUB_CLOSE_OVER");
                     break;
                 case MixTopPageCmd.RESET:
                     // Deactivates the region and arms the one-shot reset flag for the next report.
                     CurLedReset = true;
-                    PageCmd.Execute("SUB_CLOSE");
+                    PageCmd.Execute("SUB_CLOSE_OVER");
                     break;
                 case MixTopPageCmd.SELECTOR_RETURN:
                     HideSelector();

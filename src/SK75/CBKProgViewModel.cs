@@ -548,7 +548,7 @@ namespace RenraDex.Keyboard.SK75 {
                 this.progButtons[(int) button.AppCol] = button;
             }
             this.IsTipShow = false;
-            this.PageCmd.Execute("TO_MEDIA");
+            this.PageCmd.Execute("OPEN");
         }
 
         public override void PageCmd_Execute(object parameter)

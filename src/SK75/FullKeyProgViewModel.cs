@@ -148,7 +148,7 @@ namespace RenraDex.Keyboard.SK75
                     // LOCK and RESET act on the physical coordinates stored by the last KeyCmd. If
                     // no key has been chosen yet, they stay at 255.
                     KeyLock(Instance.curPhyRow, Instance.curPhyCol);
-                    PageCmd.Execute("SELECTOR_RESET");
+                    PageCmd.Execute("SELECTOR_RETURN");
                     break;
 
                 case FullKeyProgPageCmd.SELECTOR_RETURN: //弹出的按键选择界面，要有一个选项 "<-"
@@ -161,7 +161,7 @@ namespace RenraDex.Keyboard.SK75
 
                 case FullKeyProgPageCmd.RESET:  // 按键恢复默认命令
                     ResetKey(Instance.curPhyRow, Instance.curPhyCol);
-                    PageCmd.Execute("SELECTOR_RESET");
+                    PageCmd.Execute("SELECTOR_RETURN");
                     break;
                 case FullKeyProgPageCmd.MOD: //切换到组合键页
                     CurPage = new Uri("Keyboard/SK75/FnMod.xaml", UriKind.Relative);

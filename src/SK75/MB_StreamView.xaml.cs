@@ -21,7 +21,7 @@ namespace RenraDex.Keyboard.SK75 {
         /// only after the page is fully visible.
         /// </summary>
         private void AnimationStoryboard_Completed(object sender, EventArgs e) {
-            MixButtomViewModel.Instance.PageCmd.Execute("init");
+            MixButtomViewModel.Instance.PageCmd.Execute("OPEN");
         }
     }
 }

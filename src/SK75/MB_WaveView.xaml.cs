@@ -19,7 +19,7 @@ namespace RenraDex.Keyboard.SK75 {
         /// Runs after the fade-in ends, so the parent initialises only once this page is shown.
         /// </summary>
         private void AnimationStoryboard_Completed(object sender, EventArgs e) {
-            MixButtomViewModel.Instance.PageCmd.Execute("init");
+            MixButtomViewModel.Instance.PageCmd.Execute("OPEN");
         }
     }
 }

@@ -14,7 +14,7 @@ namespace RenraDex.Keyboard.SK75 {
         /// Parent initialisation waits for the 0.3 s fade-in started on Loaded to end.
         /// </summary>
         private void AnimationStoryboard_Completed(object sender, EventArgs e) {
-            MixButtomViewModel.Instance.PageCmd.Execute("init");
+            MixButtomViewModel.Instance.PageCmd.Execute("OPEN");
         }
     }
 }

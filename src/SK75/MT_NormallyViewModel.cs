@@ -32,13 +32,12 @@ namespace RenraDex.Keyboard.SK75
         }
 
         /// <summary>
-        /// Loading the page enables it and then routes "load" through the command handler, so any
-        /// parse failure surfaces there.
+        /// Loading the page enables it and then runs OPEN through the command handler.
         /// </summary>
         public override void LoadedCmd_Execute(object parameter)
         {
             IsEnabled = true;
-            PageCmd_Execute("load");
+            PageCmd_Execute("OPEN");
         }
 
         /// <summary>

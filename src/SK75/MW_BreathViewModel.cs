@@ -75,7 +75,7 @@ namespace RenraDex.Keyboard.SK75
 
         public override void LoadedCmd_Execute(object parameter)
         {
-            PageCmd.Execute("load");
+            PageCmd.Execute("OPEN");
         }
 
         public override bool PageCmd_CanExecute(object parameter)

@@ -18,7 +18,7 @@ namespace RenraDex.Keyboard.SK75
         /// </summary>
         private void Storyboard_Completed(object sender, EventArgs e)
         {
-            FullKeyProgViewModel.Instance.PageCmd_Execute("CLOSE");
+            FullKeyProgViewModel.Instance.PageCmd_Execute("SUB_CLOSE_OVER");
         }
     }
 }

@@ -566,7 +566,7 @@ namespace RenraDex.Keyboard.SK75
             InitData();
 
             // 执行的page页面加载命令
-            PageCmd.Execute("Effect");
+            PageCmd.Execute("OPEN");
         }
 
         /// <summary>

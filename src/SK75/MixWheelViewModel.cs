@@ -35,7 +35,7 @@ namespace RenraDex.Keyboard.SK75
 
         public override void LoadedCmd_Execute(object parameter)
         {
-            PageCmd.Execute("load");
+            PageCmd.Execute("OPEN");
         }
 
         /// <summary>

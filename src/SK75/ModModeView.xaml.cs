@@ -25,7 +25,7 @@ namespace RenraDex.Keyboard.SK75
         {
             // This page also reports through FullKeyProgViewModel.Instance, the same as
             // ProgModeView.
-            FullKeyProgViewModel.Instance.PageCmd_Execute("OnStoryboard1Completed");
+            FullKeyProgViewModel.Instance.PageCmd_Execute("OPEN");
         }
     }
 }

@@ -227,7 +227,7 @@ namespace RenraDex.Keyboard.SK75
                     OnPropertyChanged("MC_Sync");
                     newTaskID++;
                     if (Instance.devCfg.circleSync == 1)
-                        MixCircleViewModel.Instance.PageCmd.Execute("CMD_SYNC_RGB");
+                        MixCircleViewModel.Instance.PageCmd.Execute("SUB_CLOSE");
                 }
             }
         }
@@ -280,7 +280,7 @@ namespace RenraDex.Keyboard.SK75
                     OnPropertyChanged("MW_Sync");
                     newTaskID++;
                     if (Instance.devCfg.wheelSync == 1)
-                        MixWheelViewModel.Instance.PageCmd.Execute("CMD_SYNC_RGB");
+                        MixWheelViewModel.Instance.PageCmd.Execute("SUB_CLOSE");
                 }
             }
         }
@@ -895,7 +895,7 @@ namespace RenraDex.Keyboard.SK75
                             {
                                 case "Pages/Mix/SK75/Buttom/MB_Page.xaml":
                                     if (MixButtomViewModel.Instance.CurPage != null)
-                                        MixButtomViewModel.Instance.PageCmd.Execute("CMD_SYNC_RGB");
+                                        MixButtomViewModel.Instance.PageCmd.Execute("SUB_CLOSE");
                                     else
                                     {
                                         IsEnabled = false;
@@ -905,7 +905,7 @@ namespace RenraDex.Keyboard.SK75
                                 case "Pages/Mix/SK75/Circle/Circle_Page.xaml":
                                     if (MixCircleViewModel.Instance.CurPage != null)
                                     {
-                                        MixCircleViewModel.Instance.PageCmd.Execute("CMD_SYNC_RGB");
+                                        MixCircleViewModel.Instance.PageCmd.Execute("SUB_CLOSE");
                                     }
                                     else
                                     {
@@ -916,7 +916,7 @@ namespace RenraDex.Keyboard.SK75
                                 case "Pages/Mix/SK75/Wheel/MC_Page.xaml":
                                     if (MixWheelViewModel.Instance.CurPage != null)
                                     {
-                                        MixWheelViewModel.Instance.PageCmd.Execute("CMD_SYNC_RGB");
+                                        MixWheelViewModel.Instance.PageCmd.Execute("SUB_CLOSE");
                                     }
                                     else
                                     {

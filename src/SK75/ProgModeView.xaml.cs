@@ -26,7 +26,7 @@ namespace RenraDex.Keyboard.SK75
         {
             // The command string must match the one ModModeView sends, since both share one
             // handler.
-            FullKeyProgViewModel.Instance.PageCmd_Execute("OnStoryboard1Completed");
+            FullKeyProgViewModel.Instance.PageCmd_Execute("OPEN");
         }
     }
 }

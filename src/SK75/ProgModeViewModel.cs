@@ -336,7 +336,7 @@ namespace RenraDex.Keyboard.SK75
                 btn[(int)item.AppCol] = item;
             }
             IsTipShow = false;
-            PageCmd.Execute("TIP_SHOW");
+            PageCmd.Execute("OPEN");
         }
 
         public override void UnloadedCmd_Execute(object parameter)

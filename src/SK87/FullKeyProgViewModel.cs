@@ -234,7 +234,7 @@ namespace RenraDex.Keyboard.SK87
             if(NavigationViewModel.Instance.fullKeyProg != null)
                 ReloadAllKeys();
             
-            PageCmd.Execute("KeySelector");
+            PageCmd.Execute("OPEN");
         }
         public override void UnloadedCmd_Execute(object parameter)//清空重置
         {
@@ -270,9 +270,9 @@ namespace RenraDex.Keyboard.SK87
                 case FullKeyProgPageCmd.LOCK:
                     {
                         // Both LOCK and RESET act on the last key picked in KeyCmd_Execute, then
-                        // send "Empty" to the page command.
+                        // send SELECTOR_RETURN to the page command.
                         LockByRowCol(Instance.curPhyRow, Instance.curPhyCol);
-                        PageCmd.Execute("Empty");
+                        PageCmd.Execute("SELECTOR_RETURN");
                     }
                     break;
                 case FullKeyProgPageCmd.SELECTOR_RETURN:
@@ -283,7 +283,7 @@ namespace RenraDex.Keyboard.SK87
                 case FullKeyProgPageCmd.RESET:
                     {
                         ResetKey(Instance.curPhyRow, Instance.curPhyCol);
-                        PageCmd.Execute("Empty");
+                        PageCmd.Execute("SELECTOR_RETURN");
                     }
                     break;
                 case FullKeyProgPageCmd.MOD:

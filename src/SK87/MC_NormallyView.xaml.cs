@@ -27,7 +27,7 @@ namespace RenraDex.Keyboard.SK87
         {
             // Runs when the Sb_Normally storyboard in the page resources completes; the
             // mixed-lighting section then switches pages through its shared command.
-            MixCircleViewModel.Instance.PageCmd.Execute("OpenCloseView");
+            MixCircleViewModel.Instance.PageCmd.Execute("SUB_CLOSE_OVER");
         }
     }
 }

@@ -186,35 +186,35 @@ namespace RenraDex.Keyboard.SK87
                         switch (this.CurPage.ToString())
                         {
                             case "Keyboard/SK87/Mix_Button/MB_EqPage.xaml":
-                                MB_EqViewModel.Instance.PageCmd.Execute("SUB_CLOSE");
+                                MB_EqViewModel.Instance.PageCmd.Execute("CLOSE");
                                 break;
                             case "Keyboard/SK87/Mix_Button/MB_BreathPage.xaml":
-                                MB_BreathViewModel.Instance.PageCmd.Execute("SUB_CLOSE");
+                                MB_BreathViewModel.Instance.PageCmd.Execute("CLOSE");
                                 break;
                             case "Keyboard/SK87/Mix_Button/MB_GradientPage.xaml":
-                                MB_GradientViewModel.Instance.PageCmd.Execute("SUB_CLOSE");
+                                MB_GradientViewModel.Instance.PageCmd.Execute("CLOSE");
                                 break;
                             case "Keyboard/SK87/Mix_Button/MB_NormallyPage.xaml":
-                                MB_NormallyViewModel.Instance.PageCmd.Execute("SUB_CLOSE");
+                                MB_NormallyViewModel.Instance.PageCmd.Execute("CLOSE");
                                 break;
                             case "Keyboard/SK87/Mix_Button/MB_StreamPage.xaml":
-                                MB_StreamViewModel.Instance.PageCmd.Execute("SUB_CLOSE");
+                                MB_StreamViewModel.Instance.PageCmd.Execute("CLOSE");
                                 break;
                             case "Keyboard/SK87/Mix_Button/MB_StarPage.xaml":
-                                MB_StarViewModel.Instance.PageCmd.Execute("SUB_CLOSE");
+                                MB_StarViewModel.Instance.PageCmd.Execute("CLOSE");
                                 break;
                             case "Keyboard/SK87/Mix_Button/MB_RollPage.xaml":
-                                MB_RollViewModel.Instance.PageCmd.Execute("SUB_CLOSE");
+                                MB_RollViewModel.Instance.PageCmd.Execute("CLOSE");
                                 break;
                             case "Keyboard/SK87/Mix_Button/MB_RipplePage.xaml":
-                                MB_RippleViewModel.Instance.PageCmd.Execute("SUB_CLOSE");
+                                MB_RippleViewModel.Instance.PageCmd.Execute("CLOSE");
                                 break;
                             case "Keyboard/SK87/Mix_Button/MB_WindPage.xaml":
-                                MB_WindViewModel.Instance.PageCmd.Execute("SUB_CLOSE");
+                                MB_WindViewModel.Instance.PageCmd.Execute("CLOSE");
                                 break;
                         }
 
-                        // Navigation is unlocked after the sub-page's own SUB_CLOSE has run.
+                        // Navigation is unlocked after the sub-page's own CLOSE has run.
                         // CurPage stays set until SUB_CLOSE_OVER clears it.
                         IsNaviEnabled = true;
                     }

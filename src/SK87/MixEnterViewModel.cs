@@ -326,7 +326,7 @@ namespace RenraDex.Keyboard.SK87
                     // Lock and Reset act on the stored curKey coordinates, so a key must already
                     // be selected.
                     Lock_MEB(curKeyColNum, curKeyRowNum);
-                    PageCmd.Execute("SelectorReturn");
+                    PageCmd.Execute("Selector_Return");
                     break;
                 case MixEnterPageCmd.SELECTOR_RETURN:
                     SelectorReturn();
@@ -336,7 +336,7 @@ namespace RenraDex.Keyboard.SK87
                 case MixEnterPageCmd.RESET:
                     // 复位
                     Reset(curKeyColNum, curKeyRowNum);
-                    PageCmd.Execute("SelectorReturn");
+                    PageCmd.Execute("Selector_Return");
                     break;
                 case MixEnterPageCmd.SINGLE:
                     CurPage = new Uri("Keyboard/SinglePage/MixEnterSinglePage.xaml", UriKind.Relative);

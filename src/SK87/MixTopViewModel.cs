@@ -627,7 +627,7 @@ namespace RenraDex.Keyboard.SK87
             }
             // Setting MixTopRegion again after load raises no event when it already holds 1.
             MixTopRegion = 1;
-            PageCmd.Execute("CUR_ALL");
+            PageCmd.Execute("OPEN");
         }
 
         public override bool PageCmd_CanExecute(object parameter)

@@ -233,7 +233,7 @@ namespace RenraDex.Keyboard.SK98
             {
                 ReloadPhyKB();
             }
-            this.PageCmd.Execute("FullKeyProg.xaml");
+            this.PageCmd.Execute("OPEN");
         }
         public override void UnloadedCmd_Execute(object parameter)
         {
@@ -274,7 +274,7 @@ namespace RenraDex.Keyboard.SK98
                 case FullKeyProgPageCmd.LOCK:
                     ReversePhyKeyLockState(Instance.curPhyRow, Instance.curPhyCol);
                     // Runs the page command again after the change so the view refreshes.
-                    this.PageCmd.Execute("FullKeyProg.xaml");
+                    this.PageCmd.Execute("SELECTOR_RETURN");
                     break;
                 case FullKeyProgPageCmd.SELECTOR_RETURN:
                     SelectorClose();
@@ -285,7 +285,7 @@ namespace RenraDex.Keyboard.SK98
                     break;
                 case FullKeyProgPageCmd.RESET:
                     ResetKey(Instance.curPhyRow, Instance.curPhyCol);
-                    this.PageCmd.Execute("FullKeyProg.xaml");
+                    this.PageCmd.Execute("SELECTOR_RETURN");
                     break;
                 case FullKeyProgPageCmd.MOD:
                     this.CurPage = new Uri("Keyboard/SK98/ModMode.xaml", UriKind.Relative);

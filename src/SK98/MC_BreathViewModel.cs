@@ -85,7 +85,7 @@ namespace RenraDex.Keyboard.SK98
         public override void LoadedCmd_Execute(
             object parameter)
         {
-            PageCmd.Execute("UpperPages/OpenLed");
+            PageCmd.Execute("OPEN");
         }
         public override bool PageCmd_CanExecute(
             object parameter)

@@ -25,7 +25,7 @@ namespace RenraDex.Keyboard.SK98
         public override void LoadedCmd_Execute(
             object parameter)
         {
-            PageCmd.Execute("UpperPages/OpenLed");
+            PageCmd.Execute("OPEN");
         }
 
         public override bool PageCmd_CanExecute(
@@ -113,31 +113,31 @@ namespace RenraDex.Keyboard.SK98
                     {
 
                     case "View/SK98/LightingEffects/MixCircle/ApmStream/Control.xaml":
-                        MC_ApmStreamViewModel.Instance.PageCmd.Execute("SubClose");
+                        MC_ApmStreamViewModel.Instance.PageCmd.Execute("Close");
                         break;
                     case "View/SK98/LightingEffects/MixCircle/Stream/Control.xaml":
-                        MC_StreamViewModel.Instance.PageCmd.Execute("SubClose");
+                        MC_StreamViewModel.Instance.PageCmd.Execute("Close");
                         break;
                     case "View/SK98/LightingEffects/MixCircle/Gradient/Control.xaml":
-                        MC_GradientViewModel.Instance.PageCmd.Execute("SubClose");
+                        MC_GradientViewModel.Instance.PageCmd.Execute("Close");
                         break;
                     case "View/SK98/LightingEffects/MixCircle/Star/Control.xaml":
-                        MC_StarViewModel.Instance.PageCmd.Execute("SubClose");
+                        MC_StarViewModel.Instance.PageCmd.Execute("Close");
                         break;
                     case "View/SK98/LightingEffects/MixCircle/Breath/Control.xaml":
-                        MC_BreathViewModel.Instance.PageCmd.Execute("SubClose");
+                        MC_BreathViewModel.Instance.PageCmd.Execute("Close");
                         break;
                     case "MC_ApmGradientView.xaml":
-                        MC_ApmGradientViewModel.Instance.PageCmd.Execute("SubClose");
+                        MC_ApmGradientViewModel.Instance.PageCmd.Execute("Close");
                         break;
                     case "View/SK98/LightingEffects/MixCircle/Normally/Control.xaml":
-                        MC_NormallyViewModel.Instance.PageCmd.Execute("SubClose");
+                        MC_NormallyViewModel.Instance.PageCmd.Execute("Close");
                         break;
                     case "View/SK98/LightingEffects/MixCircle/Blink/Control.xaml":
-                        MC_BlinkViewModel.Instance.PageCmd.Execute("SubClose");
+                        MC_BlinkViewModel.Instance.PageCmd.Execute("Close");
                         break;
                     case "View/SK98/LightingEffects/MixCircle/ApmReptile/Control.xaml":
-                        MC_ApmReptileViewModel.Instance.PageCmd.Execute("SubClose");
+                        MC_ApmReptileViewModel.Instance.PageCmd.Execute("Close");
                         break;
                     }
                     // Navigation comes back even if the path matched no case; CurPage stays set

@@ -270,7 +270,7 @@ namespace RenraDex.Keyboard.SK98
             {
                 InitUIParament();
             }
-            PageCmd.Execute("M_1_0");
+            PageCmd.Execute("OPEN");
         }
         public override void UnloadedCmd_Execute(object parameter)
         {
@@ -304,9 +304,9 @@ namespace RenraDex.Keyboard.SK98
                     IsEnabled = true;
                     break;
                 case MixEnterPageCmd.LOCK:
-                    // After the lock packet is queued, the follow-up command "C_1e_0" is executed.
+                    // After the lock packet is queued, the selector closes through SELECTOR_RETURN.
                     Lock_SendCmd(curKeyColNum, curKeyRowNum);
-                    PageCmd.Execute("C_1e_0");
+                    PageCmd.Execute("SELECTOR_RETURN");
                     break;
                 case MixEnterPageCmd.SELECTOR_RETURN:
                     SelectorVisible_Hidden();
@@ -317,7 +317,7 @@ namespace RenraDex.Keyboard.SK98
                     break;
                 case MixEnterPageCmd.RESET:
                     Reset_SendCmd(curKeyColNum, curKeyRowNum);
-                    PageCmd.Execute("C_1e_0");
+                    PageCmd.Execute("SELECTOR_RETURN");
                     break;
                 case MixEnterPageCmd.SINGLE:
                     CurPage = new Uri("View/KeyboardView/ME_SingleView.xaml", UriKind.Relative);

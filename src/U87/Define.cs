@@ -8,7 +8,7 @@ namespace RenraDex.Keyboard.U87
     public static class Define
     {
         public const string OPEN = "OPEN";
-        public const string SUB_CLOSE = "SUB_CLOSE";
+        public const string SUB_CLOSE = "CLOSE";
         public const string MB_EqPage = "Keyboard/U87/Subpage/MixButtom/MB_Eq.xaml";
         public const string MB_BreathPage = "Keyboard/U87/Subpage/MixButtom/MB_Breath.xaml";
         public const string MB_NormallyPage = "Keyboard/U87/Subpage/MixButtom/MB_Normally.xaml";

@@ -388,7 +388,7 @@ namespace RenraDex.Keyboard.U87 {
             }
         }
         public override void LoadedCmd_Execute(object parameter) {
-            PageCmd.Execute("RF_OPEN");
+            PageCmd.Execute("OPEN");
         }
         /// <summary>
         /// Only this page pauses its thread on unload; CLOSE below clears IsEnabled but leaves the

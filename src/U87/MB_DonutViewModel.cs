@@ -110,7 +110,7 @@ namespace RenraDex.Keyboard.U87
         }
         public override void LoadedCmd_Execute(object parameter)
         {
-            PageCmd.Execute("RF_OPEN");
+            PageCmd.Execute("OPEN");
         }
         public override bool PageCmd_CanExecute(object parameter)
         {

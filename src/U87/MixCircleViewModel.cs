@@ -126,48 +126,48 @@ namespace RenraDex.Keyboard.U87
                     {
                         // The case labels must match the relative Uri strings assigned in the open
                         // cases character for character; a page whose string differs falls to
-                        // default, and its view model never receives SUB_CLOSE, though the side
+                        // default, and its view model never receives CLOSE, though the side
                         // menu is still re-enabled.
                         switch (CurPage.ToString())
                         {
                             case "Keyboard/U87/Subpage/MixCircle/MC_ApmStream.xaml":
-                                MC_ApmStreamViewModel.Instance.PageCmd.Execute("SUB_CLOSE");
+                                MC_ApmStreamViewModel.Instance.PageCmd.Execute("CLOSE");
                                 break;
                             case "Keyboard/U87/Subpage/MixCircle/MC_Stream.xaml":
-                                MC_StreamViewModel.Instance.PageCmd.Execute("SUB_CLOSE");
+                                MC_StreamViewModel.Instance.PageCmd.Execute("CLOSE");
                                 break;
                             case "Keyboard/U87/Subpage/MixCircle/MC_Gradient.xaml":
-                                MC_GradientViewModel.Instance.PageCmd.Execute("SUB_CLOSE");
+                                MC_GradientViewModel.Instance.PageCmd.Execute("CLOSE");
                                 break;
                             case "Keyboard/U87/Subpage/MixCircle/MC_Star.xaml":
-                                MC_StarViewModel.Instance.PageCmd.Execute("SUB_CLOSE");
+                                MC_StarViewModel.Instance.PageCmd.Execute("CLOSE");
                                 break;
                             case "Keyboard/U87/Subpage/MixCircle/MC_Breath.xaml":
-                                MC_BreathViewModel.Instance.PageCmd.Execute("SUB_CLOSE");
+                                MC_BreathViewModel.Instance.PageCmd.Execute("CLOSE");
                                 break;
                             case "Keyboard/U87/Subpage/MixCircle/MC_ApmGradient.xaml":
-                                MC_ApmGradientViewModel.Instance.PageCmd.Execute("SUB_CLOSE");
+                                MC_ApmGradientViewModel.Instance.PageCmd.Execute("CLOSE");
                                 break;
                             case "Keyboard/U87/Subpage/MixCircle/MC_Normally.xaml":
-                                MC_NormallyViewModel.Instance.PageCmd.Execute("SUB_CLOSE");
+                                MC_NormallyViewModel.Instance.PageCmd.Execute("CLOSE");
                                 break;
                             case "Keyboard/U87/Subpage/MixCircle/MC_Blink.xaml":
-                                MC_BlinkViewModel.Instance.PageCmd.Execute("SUB_CLOSE");
+                                MC_BlinkViewModel.Instance.PageCmd.Execute("CLOSE");
                                 break;
                             case "Keyboard/U87/Subpage/MixCircle/MC_ApmReptile.xaml":
-                                MC_ApmReptileViewModel.Instance.PageCmd.Execute("SUB_CLOSE");
+                                MC_ApmReptileViewModel.Instance.PageCmd.Execute("CLOSE");
                                 break;
                             case "Keyboard/U87/Subpage/MixCircle/MC_Timer.xaml":
-                                MC_TimerViewModel.Instance.PageCmd.Execute("SUB_CLOSE");
+                                MC_TimerViewModel.Instance.PageCmd.Execute("CLOSE");
                                 break;
                             case "Keyboard/U87/Subpage/MixCircle/MC_Bump.xaml":
-                                MC_BumpViewModel.Instance.PageCmd.Execute("SUB_CLOSE");
+                                MC_BumpViewModel.Instance.PageCmd.Execute("CLOSE");
                                 break;
                             case "Keyboard/U87/Subpage/MixCircle/MC_Lazer.xaml":
-                                MC_LazerViewModel.Instance.PageCmd.Execute("SUB_CLOSE");
+                                MC_LazerViewModel.Instance.PageCmd.Execute("CLOSE");
                                 break;
                             case "Keyboard/U87/Subpage/MixCircle/MC_Horse.xaml":
-                                MC_HorseViewModel.Instance.PageCmd.Execute("SUB_CLOSE");
+                                MC_HorseViewModel.Instance.PageCmd.Execute("CLOSE");
                                 break;
                             default:
                                 break;

@@ -350,7 +350,7 @@ namespace RenraDex.Keyboard.U87
                     // Lock reads the model through curKeyColNum and curKeyRowNum. With the whole
                     // board selected, these are both 255.
                     KeyCmdLock(curKeyColNum, curKeyRowNum);
-                    PageCmd.Execute("refresh");
+                    PageCmd.Execute("SELECTOR_RETURN");
                     break;
                 case MixEnterPageCmd.SELECTOR_RETURN:
                     SelectorUnshow();
@@ -361,7 +361,7 @@ namespace RenraDex.Keyboard.U87
                     // Reset accepts the whole-board pair 255,255 and resets the entire* fields
                     // instead of one key.
                     KeyCmdReset(curKeyColNum, curKeyRowNum);
-                    PageCmd.Execute("refresh");
+                    PageCmd.Execute("SELECTOR_RETURN");
                     break;
                 case MixEnterPageCmd.SINGLE:
                     CurPage = new Uri("UserPages/Outer/EC1XU/ME_SinglePage.xaml", UriKind.Relative);

@@ -235,7 +235,7 @@ namespace RenraDex.Keyboard.U87
                     this.newTaskID++;
                     if(Instance.devCfg.circleSync == 1)
                     {
-                        MixCircleViewModel.Instance.PageCmd.Execute("CLOSE");
+                        MixCircleViewModel.Instance.PageCmd.Execute("SUB_CLOSE");
                     }
                 }
             }
@@ -829,7 +829,7 @@ namespace RenraDex.Keyboard.U87
                         {
                             if (MixButtomViewModel.Instance.CurPage != null)
                             {
-                                MixButtomViewModel.Instance.PageCmd.Execute("CLOSE");
+                                MixButtomViewModel.Instance.PageCmd.Execute("SUB_CLOSE");
                             }
                             else
                             {
@@ -841,7 +841,7 @@ namespace RenraDex.Keyboard.U87
                         {
                             if (MixCircleViewModel.Instance.CurPage != null)
                             {
-                                MixCircleViewModel.Instance.PageCmd.Execute("CLOSE");
+                                MixCircleViewModel.Instance.PageCmd.Execute("SUB_CLOSE");
                             }
                             else
                             {
