@@ -131,7 +131,7 @@ namespace RenraDex.Keyboard.BraveRel
                         {
                             case "Keyboard/BraveRel/Page/MixButtom.xaml":
                                 if (MixButtomViewModel.Instance.CurPage != null)
-                                    MixButtomViewModel.Instance.PageCmd.Execute("OPEN_2");
+                                    MixButtomViewModel.Instance.PageCmd.Execute("SUB_CLOSE");
                                 else
                                 {
                                     IsEnabled = false;
@@ -140,7 +140,7 @@ namespace RenraDex.Keyboard.BraveRel
                                 break;
                             case "Keyboard/BraveRel/Page/MixEnter.xaml":
                                 if (MixEnterViewModel.Instance.CurPage != null)
-                                    MixEnterViewModel.Instance.PageCmd.Execute("OPEN_2");
+                                    MixEnterViewModel.Instance.PageCmd.Execute("SUB_CLOSE");
                                 else
                                 {
                                     IsEnabled = false;

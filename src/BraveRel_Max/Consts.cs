@@ -7,7 +7,7 @@ namespace RenraDex.Keyboard.BraveRel_Max
     public static class Consts
     {
         public const string KeyProgWithoutSoftName = "OPEN";
-        public const string Close = "CLOSE";
+        public const string Close = "SUB_CLOSE";
         public const string CloseCommon = "CLOSE";
         public const string BraveRelMax_MixButtom = "MixButtomPage.xaml";
         public const string BraveRelMax_MixTop = "MixTopPage.xaml";

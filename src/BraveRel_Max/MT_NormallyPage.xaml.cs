@@ -47,8 +47,7 @@ namespace RenraDex.Keyboard.BraveRel_Max
         public override void LoadedCmd_Execute(object parameter)
         {
             IsEnabled = true;
-            // "4" is parsed as an MT_NormallyPageCMD value; the page is enabled before it runs.
-            PageCmd_Execute("4");
+            PageCmd_Execute("OPEN");
         }
         /// <summary>
         /// 页面命令

@@ -369,8 +369,7 @@ namespace RenraDex.Keyboard.BraveRel_Max
                         }
                 }
             }
-            // "4" is parsed as a MixTopPageCmd value and starts the page thread.
-            PageCmd.Execute("4");
+            PageCmd.Execute("OPEN");
         }
         /// <summary>
         /// 页面命令执行判断：目前所有页面命令均可执行
@@ -445,10 +444,8 @@ namespace RenraDex.Keyboard.BraveRel_Max
                 }
                 case MixTopPageCmd.RESET:
                 {
-                    // "21" is parsed as a MixTopPageCmd value and issued right after the reset
-                    // flag is set.
                     CurLedReset = true;
-                    PageCmd.Execute("21");
+                    PageCmd.Execute("SELECTOR_RETURN");
                     break;
                 }
 

@@ -271,7 +271,7 @@ namespace RenraDex.Keyboard.FENVAVO_PRO
             StartTestValueThread();
 
             // This runs on every load, so each load starts another polling thread.
-            PageCmd.Execute("CLOSE");
+            PageCmd.Execute("OPEN");
         }
 
         /// <summary>

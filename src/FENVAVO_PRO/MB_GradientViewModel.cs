@@ -46,7 +46,7 @@ namespace RenraDex.Keyboard.FENVAVO_PRO
 
         public override void LoadedCmd_Execute(object parameter)
         {
-            PageCmd.Execute("CLOSE");
+            PageCmd.Execute("OPEN");
         }
 
         public override bool PageCmd_CanExecute(object parameter)

@@ -29,7 +29,7 @@ namespace RenraDex.Keyboard.FENVAVO_PRO
         {
             IsEnabled = true;
             // The colour page always starts with its commands enabled.
-            PageCmd_Execute("INNER_DEFINE");
+            PageCmd_Execute("OPEN");
         }
 
         public override void PageCmd_Execute(object parameter)

@@ -320,7 +320,7 @@ namespace RenraDex.Keyboard.FENVAVO_PRO
 
             // Starts the page thread through the page command once the buttons are filled from the
             // stored settings.
-            PageCmd.Execute("INNER_DEFINE");
+            PageCmd.Execute("OPEN");
         }
         #endregion
 

@@ -79,9 +79,7 @@ namespace RenraDex.Keyboard.GD64S
         }
         public override void LoadedCmd_Execute(object parameter)
         {
-            // On load the page starts closed: the page thread is paused and edits are disabled
-            // until OPEN arrives.
-            PageCmd.Execute(""+MB_BreathPageCmd.CLOSE);
+            PageCmd.Execute(""+MB_BreathPageCmd.OPEN);
         }
         public override bool PageCmd_CanExecute(object parameter)
         {

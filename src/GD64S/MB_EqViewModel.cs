@@ -242,8 +242,7 @@ namespace RenraDex.Keyboard.GD64S
         }
         public override void LoadedCmd_Execute(object parameter)
         {
-            // On load the page is marked closed; the page thread is paused only on unload here.
-            PageCmd.Execute(""+MB_EqPageCmd.CLOSE);
+            PageCmd.Execute(""+MB_EqPageCmd.OPEN);
         }
         /// <summary>
         /// Pausing the page thread on unload stops reports from being queued once the page leaves

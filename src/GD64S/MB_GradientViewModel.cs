@@ -41,8 +41,7 @@ namespace RenraDex.Keyboard.GD64S
         }
         public override void LoadedCmd_Execute(object parameter)
         {
-            // On load the page starts closed, with the page thread paused until OPEN.
-            PageCmd.Execute(""+MB_GradientPageCmd.CLOSE);
+            PageCmd.Execute(""+MB_GradientPageCmd.OPEN);
         }
         public override bool PageCmd_CanExecute(object parameter)
         {

@@ -107,8 +107,7 @@ namespace RenraDex.Keyboard.ID68
         /// <param name="parameter"></param>
         public override void LoadedCmd_Execute(object parameter)
         {
-            // Every page starts closed when loaded; only an explicit OPEN starts sending packets.
-            PageCmd.Execute("CLOSE");
+            PageCmd.Execute("OPEN");
         }
         #endregion
 

@@ -64,8 +64,7 @@ namespace RenraDex.Keyboard.ID68
         /// <param name="parameter"></param>
         public override void LoadedCmd_Execute(object parameter)
         {
-            // Page starts closed on load; packets are only queued after OPEN.
-            PageCmd.Execute("CLOSE");
+            PageCmd.Execute("OPEN");
         }
         #endregion
 

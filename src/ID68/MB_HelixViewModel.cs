@@ -102,8 +102,7 @@ namespace RenraDex.Keyboard.ID68
         /// <param name="parameter"></param>
         public override void LoadedCmd_Execute(object parameter)
         {
-            // Each page starts closed on load; OPEN is required before packets are queued.
-            PageCmd.Execute("CLOSE");
+            PageCmd.Execute("OPEN");
         }
         #endregion
 

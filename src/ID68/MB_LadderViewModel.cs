@@ -118,8 +118,7 @@ namespace RenraDex.Keyboard.ID68
         /// <param name="parameter"></param>
         public override void LoadedCmd_Execute(object parameter)
         {
-            // Page starts closed on load; only OPEN starts queueing packets.
-            PageCmd.Execute("CLOSE");
+            PageCmd.Execute("OPEN");
         }
         #endregion
 

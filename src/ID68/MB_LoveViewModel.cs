@@ -102,8 +102,7 @@ namespace RenraDex.Keyboard.ID68
         /// <param name="parameter"></param>
         public override void LoadedCmd_Execute(object parameter)
         {
-            // Page starts closed on load; OPEN is needed before packets are queued.
-            PageCmd.Execute("CLOSE");
+            PageCmd.Execute("OPEN");
         }
         #endregion
 

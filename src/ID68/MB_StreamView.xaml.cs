@@ -46,7 +46,7 @@ namespace RenraDex.Keyboard.ID68
         /// </summary>
         private void Storyboard_Completed(object sender, EventArgs e)
         {
-            MixButtomViewModel.Instance.PageCmd.Execute("StreamView");
+            MixButtomViewModel.Instance.PageCmd.Execute("SUB_CLOSE_OVER");
         }
     }
 }

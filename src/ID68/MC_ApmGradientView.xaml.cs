@@ -19,13 +19,13 @@ namespace RenraDex.Keyboard.ID68
         }
 
         /// <summary>
-        /// Fires when the 0.3 s fade-in started on Page.Loaded ends, then hands over to the
-        /// OutputTheme page.
+        /// Fires when the 0.3 s fade-in started on Page.Loaded ends, then runs OPEN on the
+        /// circle page.
         /// </summary>
         private void Storyboard_Completed(object sender, EventArgs e)
         {
             // switch page
-            MixCircleViewModel.Instance.PageCmd.Execute("OutputTheme");
+            MixCircleViewModel.Instance.PageCmd.Execute("OPEN");
         }
     }
 }

@@ -32,12 +32,12 @@ namespace RenraDex.Keyboard.ID68
 
         /// <summary>
         /// Page.Loaded can fire again when the page is reloaded, which repeats both the fade and
-        /// this switch.
+        /// this OPEN.
         /// </summary>
         private void Storyboard_Completed(object sender, EventArgs e)
         {
             // switch page
-            MixCircleViewModel.Instance.PageCmd.Execute("OutputTheme");
+            MixCircleViewModel.Instance.PageCmd.Execute("OPEN");
         }
     }
 }

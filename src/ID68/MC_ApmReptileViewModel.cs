@@ -88,14 +88,13 @@ namespace RenraDex.Keyboard.ID68
         #region loadedCmd
 
         /// <summary>
-        /// On load the page runs its own CLOSE command, so the send loop stays paused until OPEN is
-        /// issued.
+        /// On load the page runs its own OPEN command.
         /// </summary>
         public override void LoadedCmd_Execute(object parameter)
         {
             // The command is given as the enum's number in string form. PageCmd_Execute parses it
             // with Enum.Parse, which accepts numeric strings as well as names.
-            PageCmd.Execute(Convert.ToString((int)MC_ApmReptilePageCmd.CLOSE));
+            PageCmd.Execute(Convert.ToString((int)MC_ApmReptilePageCmd.OPEN));
         }
 
         #endregion loadedCmd

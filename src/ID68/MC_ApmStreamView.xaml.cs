@@ -19,13 +19,13 @@ namespace RenraDex.Keyboard.ID68
         }
 
         /// <summary>
-        /// After the 0.3 s fade-in from Page.Loaded, switches to OutputTheme; each new Loaded
+        /// After the 0.3 s fade-in from Page.Loaded, runs OPEN on the circle page; each new Loaded
         /// repeats this.
         /// </summary>
         private void Storyboard_Completed(object sender, EventArgs e)
         {
             // switch page
-            MixCircleViewModel.Instance.PageCmd.Execute("OutputTheme");
+            MixCircleViewModel.Instance.PageCmd.Execute("OPEN");
         }
     }
 }

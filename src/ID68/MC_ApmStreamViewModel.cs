@@ -45,11 +45,11 @@ namespace RenraDex.Keyboard.ID68
         #region loadedCmd
 
         /// <summary>
-        /// On load the page closes itself, pausing the send loop until OPEN.
+        /// On load the page opens itself.
         /// </summary>
         public override void LoadedCmd_Execute(object parameter)
         {
-            PageCmd.Execute(Convert.ToString((int)MC_ApmStreamPageCmd.CLOSE));
+            PageCmd.Execute(Convert.ToString((int)MC_ApmStreamPageCmd.OPEN));
         }
 
         #endregion loadedCmd

@@ -83,11 +83,11 @@ namespace RenraDex.Keyboard.ID68
         #region loadedCmd
 
         /// <summary>
-        /// Closes on load, so nothing is sent until the page is opened.
+        /// Opens on load.
         /// </summary>
         public override void LoadedCmd_Execute(object parameter)
         {
-            PageCmd.Execute(Convert.ToString((int)MC_BlinkPageCmd.CLOSE));
+            PageCmd.Execute(Convert.ToString((int)MC_BlinkPageCmd.OPEN));
         }
 
         #endregion loadedCmd

@@ -84,11 +84,11 @@ namespace RenraDex.Keyboard.ID68
         #region loadedCmd
 
         /// <summary>
-        /// Closes on load, pausing sends until OPEN.
+        /// Opens on load.
         /// </summary>
         public override void LoadedCmd_Execute(object parameter)
         {
-            PageCmd.Execute(Convert.ToString((int)MC_BreathPageCmd.CLOSE));
+            PageCmd.Execute(Convert.ToString((int)MC_BreathPageCmd.OPEN));
         }
 
         #endregion loadedCmd

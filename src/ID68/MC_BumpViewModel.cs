@@ -82,11 +82,11 @@ namespace RenraDex.Keyboard.ID68
         #region loadedCmd
 
         /// <summary>
-        /// Closes on load, so nothing is sent before OPEN.
+        /// Opens on load.
         /// </summary>
         public override void LoadedCmd_Execute(object parameter)
         {
-            PageCmd.Execute(Convert.ToString((int)MC_BumpPageCmd.CLOSE));
+            PageCmd.Execute(Convert.ToString((int)MC_BumpPageCmd.OPEN));
         }
 
         #endregion loadedCmd

@@ -595,13 +595,13 @@ namespace RenraDex.Keyboard.ID68
                     CurLedActiced = curLed.IsActived;
                     // Called directly here, while RESET goes through PageCmd.Execute, which also
                     // passes through PageCmd_CanExecute.
-                    PageCmd_Execute("SUB_CLOSE");
+                    PageCmd_Execute("SUB_CLOSE_OVER");
                     break;
 
                 case MixTopPageCmd.RESET:
                     
                     CurLedReset = true;
-                    PageCmd.Execute("SUB_CLOSE");
+                    PageCmd.Execute("SUB_CLOSE_OVER");
                     break;
 
                 case MixTopPageCmd.SELECTOR_RETURN:

@@ -801,7 +801,7 @@ namespace RenraDex.Keyboard.ID68
                                 case "/Keyboard/ID68/MixButtom.xaml":
                                     if (MixButtomViewModel.Instance.CurPage != null)
                                     {
-                                        MixButtomViewModel.Instance.PageCmd.Execute("CLOSE");
+                                        MixButtomViewModel.Instance.PageCmd.Execute("SUB_CLOSE");
                                     }
                                     else
                                     {

@@ -110,8 +110,7 @@ namespace RenraDex.Keyboard.IFDNL68
 
         public override void LoadedCmd_Execute(object parameter)
         {
-            // This runs the page command with "-load".
-            this.PageCmd.Execute("-load");
+            this.PageCmd.Execute("OPEN");
             return;
         }
         public override void UnloadedCmd_Execute(object parameter)

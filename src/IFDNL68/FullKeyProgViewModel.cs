@@ -305,7 +305,7 @@ namespace RenraDex.Keyboard.IFDNL68
             {
                 this.ReloadAllKey();
             }
-            PageCmd.Execute("FullKeyProg");
+            PageCmd.Execute("OPEN");
         }
         /// <summary>
         /// Closes any sub-page, clears the selection, selector and macro flags, then notifies that
@@ -346,7 +346,7 @@ namespace RenraDex.Keyboard.IFDNL68
                     // Works on the selected key's physical position. Afterwards the sub-page
                     // closes.
                     this.SetKeyLocked(Instance.curPhyRow, Instance.curPhyCol);
-                    PageCmd.Execute("FullKeyProg_Sub_Close");
+                    PageCmd.Execute("SELECTOR_RETURN");
                     break;
                 case FullKeyProgPageCmd.SELECTOR_RETURN:
                     // The selector closes and the key is deselected, but CurPage stays as it is.
@@ -358,7 +358,7 @@ namespace RenraDex.Keyboard.IFDNL68
                     break;
                 case FullKeyProgPageCmd.RESET:
                     ResetKey(Instance.curPhyRow, Instance.curPhyCol);
-                    PageCmd.Execute("FullKeyProg_Sub_Close");
+                    PageCmd.Execute("SELECTOR_RETURN");
                     break;
                 case FullKeyProgPageCmd.MOD:
                     CurPage = new Uri("Keyboard/ModMode/ModModePage.xaml", UriKind.Relative);

@@ -44,7 +44,7 @@ namespace RenraDex.Keyboard.IFDNL68
         #region 页面命令
         public override void LoadedCmd_Execute(object parameter)
         {
-            PageCmd.Execute("RESPONSE");
+            PageCmd.Execute("OPEN");
         }
 
         public override bool PageCmd_CanExecute(object parameter)

@@ -343,7 +343,7 @@ namespace RenraDex.Keyboard.IFDNL68
                         LockAndConnect(curKeyColNum,curKeyRowNum);
                         // After locking or resetting, the selector is hidden and the key
                         // deselected by re-entering this handler.
-                        PageCmd.Execute("selectorReturn");
+                        PageCmd.Execute("selector_Return");
 
                     }
                     break;
@@ -360,7 +360,7 @@ namespace RenraDex.Keyboard.IFDNL68
                 case MixEnterPageCmd.RESET://复位一个按键
                     {
                         ResetKey(curKeyColNum, curKeyRowNum);
-                        PageCmd.Execute("selectorReturn");
+                        PageCmd.Execute("selector_Return");
                     }
                     break;
                 case MixEnterPageCmd.SINGLE:

@@ -260,8 +260,7 @@ namespace RenraDex.Keyboard.MOON65
 
             ResetEditorVisible();
 
-            // The page starts in the closed state, so its thread stays paused until OPEN.
-            PageCmd.Execute(combo_key_prog_page_cmd.CLOSE.ToString());
+            PageCmd.Execute(combo_key_prog_page_cmd.OPEN.ToString());
         }
 
         /// <summary>

@@ -242,7 +242,7 @@ namespace RenraDex.Keyboard.MOON65
                     OnPropertyChanged("MC_Sync");
                     newTaskID++;
                     if (Instance.light_cfg.circle_sync != 0)
-                    { MixCircleViewModel.Instance.PageCmd.Execute("close"); }
+                    { MixCircleViewModel.Instance.PageCmd.Execute("sub_close"); }
                 }
             }
         }
@@ -653,7 +653,7 @@ namespace RenraDex.Keyboard.MOON65
                             {
                                 case "/MixButtom.xaml":
                                     if (MixButtomViewModel.Instance.CurPage != null)
-                                    { MixButtomViewModel.Instance.PageCmd.Execute("close"); }
+                                    { MixButtomViewModel.Instance.PageCmd.Execute("sub_close"); }
                                     else
                                     {
                                         IsEnabled = false;
@@ -662,7 +662,7 @@ namespace RenraDex.Keyboard.MOON65
                                     break;
                                 case "/MixCircle.xaml":
                                     if (MixCircleViewModel.Instance.CurPage != null)
-                                    { MixCircleViewModel.Instance.PageCmd.Execute("close"); }
+                                    { MixCircleViewModel.Instance.PageCmd.Execute("sub_close"); }
                                     else
                                     {
                                         IsEnabled = false;
@@ -671,7 +671,7 @@ namespace RenraDex.Keyboard.MOON65
                                     break;
                                 case "/MM_Pic.xaml":
                                     if (MixMonitorViewModel.Instance.CurPage != null)
-                                    { MixMonitorViewModel.Instance.PageCmd.Execute("close"); }
+                                    { MixMonitorViewModel.Instance.PageCmd.Execute("sub_close"); }
                                     else
                                     {
                                         IsEnabled = false;

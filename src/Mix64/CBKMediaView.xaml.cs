@@ -27,7 +27,7 @@ namespace RenraDex.Keyboard.Mix64
         /// </summary>
         private void gd_Unloaded(object sender, EventArgs e)
         {
-            ComboKeyProgViewModel.Instance.PageCmd_Execute("Unloaded");
+            ComboKeyProgViewModel.Instance.PageCmd_Execute("SUB_CLOSE_OVER");
         }
     }
 }

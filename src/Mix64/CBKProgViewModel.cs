@@ -266,7 +266,7 @@ namespace RenraDex.Keyboard.Mix64
 
             }
             IsTipShow = false;
-            PageCmd.Execute("Close");
+            PageCmd.Execute("Open");
         }
 
         public override void UnloadedCmd_Execute(object parameter)

@@ -173,7 +173,7 @@ namespace RenraDex.Keyboard.Mix64
                             TrigDisplay(old_trig_key);
 
                             ComboKeyProgViewModel.Instance.TrigFlagInit(cur_cbk);
-                            PageCmd_Execute(CBKTrigPageCmd.RECORD.ToString());
+                            PageCmd_Execute(CBKTrigPageCmd.NEXT.ToString());
                         }
                         IsEnabled = true;
                         break;

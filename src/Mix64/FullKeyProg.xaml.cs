@@ -205,7 +205,7 @@ namespace RenraDex.Keyboard.Mix64
             {
                 ReloadAllKey();
             }
-            PageCmd.Execute("TFT_Main");
+            PageCmd.Execute("OPEN");
         }
         /// <summary>
         /// Leaving the page closes any sub-page, deselects the key, hides the selector and clears
@@ -255,15 +255,15 @@ namespace RenraDex.Keyboard.Mix64
                 case FullKeyProgPageCmd.LOCK:
                     {
                         LockKey(Instance.curPhyRow, Instance.curPhyCol);
-                        // After lock or reset, the "FullKeyProg_Down" page command is sent right
+                        // After lock or reset, the SELECTOR_RETURN page command is sent right
                         // away.
-                        PageCmd.Execute("FullKeyProg_Down");
+                        PageCmd.Execute("SELECTOR_RETURN");
                         break;
                     }
                 case FullKeyProgPageCmd.RESET:
                     {
                         ResetKey(Instance.curPhyRow, Instance.curPhyCol);
-                        PageCmd.Execute("FullKeyProg_Down");
+                        PageCmd.Execute("SELECTOR_RETURN");
                         break;
                     }
                 case FullKeyProgPageCmd.MOD:

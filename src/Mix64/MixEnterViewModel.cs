@@ -330,8 +330,8 @@ namespace RenraDex.Keyboard.Mix64
             else if (mixEnterPageCmd == MixEnterPageCmd.LOCK)
             {
                 KeyLock(curKeyColNum, curKeyRowNum);
-                // Calls back into this method to redraw after the lock or reset packet is queued.
-                PageCmd.Execute("RELOAD");
+                // Calls back into this method to close the selector after the lock or reset packet is queued.
+                PageCmd.Execute("SELECTOR_RETURN");
             }
             //按键指示器返回
             else if (mixEnterPageCmd == MixEnterPageCmd.SELECTOR_RETURN)
@@ -348,7 +348,7 @@ namespace RenraDex.Keyboard.Mix64
             else if (mixEnterPageCmd == MixEnterPageCmd.RESET)
             {
                 KeyReset(curKeyColNum, curKeyRowNum);
-                PageCmd.Execute("RELOAD");
+                PageCmd.Execute("SELECTOR_RETURN");
             }
             //转到单键类型设定
             else if (mixEnterPageCmd == MixEnterPageCmd.SINGLE)

@@ -277,7 +277,7 @@ namespace RenraDex.Keyboard.Mix64
                     newTaskID++;
                     if (Instance.devCfg.circleSync == 1)
                     {
-                        MixCircleViewModel.Instance.PageCmd.Execute("NEW_FULLKEYBOARD_THREAD");
+                        MixCircleViewModel.Instance.PageCmd.Execute("SUB_CLOSE");
                     }
                 }
             }
@@ -1071,7 +1071,7 @@ namespace RenraDex.Keyboard.Mix64
 
             MainWindowViewModel.Instance.curUsbDev = fastConnList[conn_index].hidDev;
 
-            PageCmd.Execute("TO_PAGE");
+            PageCmd.Execute("OPEN");
         }
 
         public override bool PageCmd_CanExecute(object parameter)
@@ -1225,7 +1225,7 @@ namespace RenraDex.Keyboard.Mix64
                             {
                                 if (MixButtomViewModel.Instance.CurPage != null)
                                 {
-                                    MixButtomViewModel.Instance.PageCmd.Execute("NEW_FULLKEYBOARD_THREAD");
+                                    MixButtomViewModel.Instance.PageCmd.Execute("SUB_CLOSE");
                                 }
                                 else
                                 {
@@ -1237,7 +1237,7 @@ namespace RenraDex.Keyboard.Mix64
                             {
                                 if (MixCircleViewModel.Instance.CurPage != null)
                                 {
-                                    MixCircleViewModel.Instance.PageCmd.Execute("NEW_FULLKEYBOARD_THREAD");
+                                    MixCircleViewModel.Instance.PageCmd.Execute("SUB_CLOSE");
                                 }
                                 else
                                 {

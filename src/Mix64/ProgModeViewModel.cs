@@ -267,7 +267,7 @@ namespace RenraDex.Keyboard.Mix64
 
             IsTipShow = false;
 
-            PageCmd.Execute("SHOW");
+            PageCmd.Execute("OPEN");
         }
 
         public override void UnloadedCmd_Execute(object parameter)

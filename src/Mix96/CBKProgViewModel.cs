@@ -271,7 +271,7 @@ namespace RenraDex.Keyboard.Mix96
             }
 
             IsTipShow = false;
-            PageCmd.Execute("PageSet");
+            PageCmd.Execute("OPEN");
         }
 
         public override void UnloadedCmd_Execute(object parameter)

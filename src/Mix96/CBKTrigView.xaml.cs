@@ -18,9 +18,9 @@ namespace RenraDex.Keyboard.Mix96
 
         private void Storyboard_Completed(object sender, EventArgs e)
         {
-            // Runs when the sbTrig storyboard finishes, so the move to the next setup step waits
-            // for the animation to end.
-            ComboKeyProgViewModel.Instance.PageCmd_Execute("CBTrig");
+            // Runs when the sbTrig storyboard finishes, so the sub-page is cleared only after
+            // the animation ends.
+            ComboKeyProgViewModel.Instance.PageCmd_Execute("SUB_CLOSE_OVER");
         }
 
         private void Frame_Navigating(object sender, NavigatingCancelEventArgs e)

@@ -332,9 +332,9 @@ namespace RenraDex.Keyboard.Mix96
                     break;
                 case FullKeyProgPageCmd.LOCK:
                     // Lock and reset act on the physical coordinates stored by KeyCmd_Execute.
-                    // They then close the sub panel.
+                    // They then close the selector.
                     LockCurKey(Instance.curPhyRow, Instance.curPhyCol);
-                    PageCmd.Execute("SUB_CLOSE");
+                    PageCmd.Execute("SELECTOR_RETURN");
                     break;
                 case FullKeyProgPageCmd.SELECTOR_RETURN:
                     SetSelectedBoxHidden();
@@ -345,7 +345,7 @@ namespace RenraDex.Keyboard.Mix96
                     break;
                 case FullKeyProgPageCmd.RESET:
                     ResetKey(Instance.curPhyRow, Instance.curPhyCol);
-                    PageCmd.Execute("SUB_CLOSE");
+                    PageCmd.Execute("SELECTOR_RETURN");
                     break;
                 case FullKeyProgPageCmd.MOD:
                     CurPage = new Uri("Keyboard/Mix96/FullKeyProgModPage.xaml", UriKind.Relative);

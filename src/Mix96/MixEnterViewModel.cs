@@ -280,7 +280,7 @@ namespace RenraDex.Keyboard.Mix96
                 ReloadAll();
             }
 
-            PageCmd.Execute("PageMixEnterOpen");
+            PageCmd.Execute("Open");
         }
 
         /// <summary>
@@ -323,7 +323,7 @@ namespace RenraDex.Keyboard.Mix96
                     // Uses the current key's position. With the whole-board button selected this
                     // is 0xFF, 0xFF, which is outside meb.
                     CanKeyLocked(curKeyColNum, curKeyRowNum);
-                    PageCmd.Execute("MixEnterButtonOpen");
+                    PageCmd.Execute("SELECTOR_RETURN");
                     break;
                 case MixEnterPageCmd.SELECTOR_RETURN:
                     SelectorClose();
@@ -334,7 +334,7 @@ namespace RenraDex.Keyboard.Mix96
                     break;
                 case MixEnterPageCmd.RESET:
                     SetFactoryModel(curKeyColNum, curKeyRowNum);
-                    PageCmd.Execute("MixEnterButtonOpen");
+                    PageCmd.Execute("SELECTOR_RETURN");
                     break;
                 case MixEnterPageCmd.SINGLE:
                     CurPage = new Uri("UserControl/Mix96/SingleMode.xaml", UriKind.Relative);

@@ -422,7 +422,7 @@ namespace RenraDex.Keyboard.Mix96
                     mtkb[k.RowNum, k.ColNum] = k;
             }
             LED_ViewToMode();
-            PageCmd.Execute("LOAD");
+            PageCmd.Execute("OPEN");
         }
         /// <summary>
         /// Copies the stored led state into the buttons, then resets the selection state to single
@@ -496,11 +496,11 @@ namespace RenraDex.Keyboard.Mix96
                     // selection and closes right away.
                     CurLedMode = curLed.Mode;
                     CurLedActiced = curLed.IsActived;
-                    PageCmd_Execute("SUB_CLOSE");
+                    PageCmd_Execute("SUB_CLOSE_OVER");
                     break;
                 case MixTopPageCmd.RESET:
                     CurLedReset = true;
-                    PageCmd.Execute("SUB_CLOSE");
+                    PageCmd.Execute("SUB_CLOSE_OVER");
                     break;
                 case MixTopPageCmd.SELECTOR_RETURN:
                     HideSelector();

@@ -222,7 +222,7 @@ namespace RenraDex.Keyboard.Mix96
                     newTaskID++;
                     if (Instance.devCfg.circleSync == 1)
                     {
-                        MixCircleViewModel.Instance.PageCmd.Execute("close");
+                        MixCircleViewModel.Instance.PageCmd.Execute("sub_close");
                     }
                 }
             }
@@ -839,7 +839,7 @@ namespace RenraDex.Keyboard.Mix96
                         {
                             if (MixButtomViewModel.Instance.CurPage != null)
                             {
-                                MixButtomViewModel.Instance.PageCmd.Execute("close");
+                                MixButtomViewModel.Instance.PageCmd.Execute("sub_close");
                                 break;
                             }
                             else
@@ -853,7 +853,7 @@ namespace RenraDex.Keyboard.Mix96
                         {
                             if (MixCircleViewModel.Instance.CurPage != null)
                             {
-                                MixCircleViewModel.Instance.PageCmd.Execute("close");
+                                MixCircleViewModel.Instance.PageCmd.Execute("sub_close");
                                 break;
                             }
                             else

@@ -263,7 +263,7 @@ namespace RenraDex.Keyboard.MixSe64
                     // LOCK and RESET act on the key stored by the last KeyCmd, then go back
                     // through KEY_RETURN.
                     this.KeyLockSetOne(Instance.curPhyRow, Instance.curPhyCol);
-                    base.PageCmd.Execute("KEY_RETURN");
+                    base.PageCmd.Execute("SELECTOR_RETURN");
                     return;
 
                 case FullKeyProgPageCmd.SELECTOR_RETURN:
@@ -276,7 +276,7 @@ namespace RenraDex.Keyboard.MixSe64
 
                 case FullKeyProgPageCmd.RESET:
                     this.ResetKey(Instance.curPhyRow, Instance.curPhyCol);
-                    base.PageCmd.Execute("KEY_RETURN");
+                    base.PageCmd.Execute("SELECTOR_RETURN");
                     return;
 
                 case FullKeyProgPageCmd.MOD:

@@ -337,7 +337,7 @@ namespace RenraDex.Keyboard.Mon65
                         // Lock and reset act on the physical position saved when the key was last
                         // selected.
                         LOCK_Update(Instance.curPhyRow, Instance.curPhyCol);
-                        PageCmd.Execute("SUB_CLOSE");
+                        PageCmd.Execute("SELECTOR_RETURN");
                         break;
                     }
                 case FullKeyProgPageCmd.SELECTOR_RETURN:
@@ -352,7 +352,7 @@ namespace RenraDex.Keyboard.Mon65
                 case FullKeyProgPageCmd.RESET:
                     {
                         ResetKey(Instance.curPhyRow, Instance.curPhyCol);
-                        PageCmd.Execute("SUB_CLOSE");
+                        PageCmd.Execute("SELECTOR_RETURN");
                         break;
                     }
                 case FullKeyProgPageCmd.MOD:

@@ -33,7 +33,7 @@ namespace RenraDex.Keyboard.Mon65
         /// </summary>
         private void Storyboard_Completed(object sender, System.EventArgs e)
         {
-            MixCircleViewModel.Instance.PageCmd.Execute("MC_BreathView");
+            MixCircleViewModel.Instance.PageCmd.Execute("OPEN");
         }
     }
 }

@@ -25,7 +25,7 @@ namespace RenraDex.Keyboard.Mon65
         /// </summary>
         private void Storyboard_Completed(object sender, System.EventArgs e)
         {
-            MixCircleViewModel.Instance.PageCmd.Execute("MC_StarView");
+            MixCircleViewModel.Instance.PageCmd.Execute("OPEN");
         }
     }
 }

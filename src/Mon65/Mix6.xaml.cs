@@ -39,7 +39,7 @@ namespace RenraDex.Keyboard.Mon65
         /// </summary>
         private void Storyboard_Completed(object sender, System.EventArgs e)
         {
-            MixEnterViewModel.Instance.PageCmd_Execute("ME_AreaView");
+            MixEnterViewModel.Instance.PageCmd_Execute("OPEN");
         }
     }
 }

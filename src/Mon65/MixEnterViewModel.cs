@@ -417,9 +417,7 @@ namespace RenraDex.Keyboard.Mon65
                     // A lock on the entire board would index key[255,255] and throw, so LOCK needs
                     // a single key to be selected.
                     LockKey(this.curKeyColNum, this.curKeyRowNum);
-                    // Re-enters PageCmd_Execute; "UPDATE_UI" must parse as a MixEnterPageCmd
-                    // member or Enum.Parse throws.
-                    this.PageCmd.Execute("UPDATE_UI");
+                    this.PageCmd.Execute("SELECTOR_RETURN");
                     break;
                 case MixEnterPageCmd.SELECTOR_RETURN:
                     SelectorClose();
@@ -430,7 +428,7 @@ namespace RenraDex.Keyboard.Mon65
                     break;
                 case MixEnterPageCmd.RESET:
                     ResetKey(this.curKeyColNum, this.curKeyRowNum);
-                    this.PageCmd.Execute("UPDATE_UI");
+                    this.PageCmd.Execute("SELECTOR_RETURN");
                     break;
                 case MixEnterPageCmd.SINGLE:
                     CurPage = new Uri("mon65/mixEnter/ME_Single.xaml", UriKind.Relative);

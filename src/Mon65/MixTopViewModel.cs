@@ -506,11 +506,11 @@ namespace RenraDex.Keyboard.Mon65
                     // through the region setters.
                     CurLedMode = curLed.Mode;
                     CurLedActiced = curLed.IsActived;
-                    PageCmd_Execute("CLOSE");
+                    PageCmd_Execute("SUB_CLOSE_OVER");
                     break;
                 case MixTopPageCmd.RESET:
                     CurLedReset = true;
-                    PageCmd.Execute("CLOSE");
+                    PageCmd.Execute("SUB_CLOSE_OVER");
                     break;
                 case MixTopPageCmd.SELECTOR_RETURN:
                     SelectorVisible_Cls();

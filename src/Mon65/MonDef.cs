@@ -297,7 +297,6 @@ namespace RenraDex.Keyboard.Mon65
         SUB_CLOSE = 0x1D,  // 子界面_关闭
         SUB_CLOSE_OVER = 0x1E,  // 子界面_关闭完成
         CLOSE = 0x1F,  // 关闭
-        UPDATE_UI,  // LOCK and RESET run it after the key is sent
     }
     public enum ME_CustomPageCMD
     {

@@ -94,12 +94,11 @@ namespace RenraDex.Keyboard.Pro21
         #region Methods
 
         /// <summary>
-        /// Runs the page command with "UPDATE". The switch handles only OPEN and CLOSE, so any
-        /// other parsed value does nothing there.
+        /// Runs the page command with OPEN.
         /// </summary>
         public override void LoadedCmd_Execute(object parameter)
         {
-            PageCmd.Execute("UPDATE");
+            PageCmd.Execute("OPEN");
         }
         public override bool PageCmd_CanExecute(object parameter)
         {

@@ -73,11 +73,11 @@ namespace RenraDex.Keyboard.Pro21
         #region Methods
 
         /// <summary>
-        /// Runs the page command with "UPDATE". The switch acts only on OPEN and CLOSE.
+        /// Runs the page command with OPEN.
         /// </summary>
         public override void LoadedCmd_Execute(object parameter)
         {
-            PageCmd.Execute("UPDATE");
+            PageCmd.Execute("OPEN");
         }
         public override bool PageCmd_CanExecute(object parameter)
         {

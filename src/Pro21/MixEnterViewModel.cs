@@ -354,7 +354,7 @@ namespace RenraDex.Keyboard.Pro21
                     // Lock indexes the key table directly, so a single key, not the whole board,
                     // must be current.
                     Lock(curKeyColNum, curKeyRowNum);
-                    PageCmd.Execute("Return");
+                    PageCmd.Execute("Selector_Return");
                     break;
                 case MixEnterPageCmd.SELECTOR_RETURN:
                     SelectorClose();
@@ -365,7 +365,7 @@ namespace RenraDex.Keyboard.Pro21
                     break;
                 case MixEnterPageCmd.RESET:
                     Reset(curKeyColNum, curKeyRowNum);
-                    PageCmd.Execute("Return");
+                    PageCmd.Execute("Selector_Return");
                     break;
                 case MixEnterPageCmd.SINGLE:
                     CurPage = new Uri("/Views/ME_SinglePage.xaml", UriKind.Relative);

@@ -562,14 +562,14 @@ namespace RenraDex.Keyboard.Pro21
                     CurLedMode = curLed.Mode;
                     CurLedActiced = curLed.IsActived;
 
-                    PageCmd_Execute("close");
+                    PageCmd_Execute("SUB_CLOSE_OVER");
                     break;
                 case MixTopPageCmd.RESET:
                     // Setting the flag also switches keys off across the region. The next send
                     // reads and clears it.
                     CurLedReset = true;
 
-                    PageCmd.Execute("close");
+                    PageCmd.Execute("SUB_CLOSE_OVER");
                     break;
                 case MixTopPageCmd.SELECTOR_RETURN:
                     SelectorHide();

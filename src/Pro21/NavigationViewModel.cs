@@ -227,7 +227,7 @@ namespace RenraDex.Keyboard.Pro21
 					this.newTaskID++;
 					if (NavigationViewModel.Instance.devCfg.circleSync == 1)
 					{
-						MixCircleViewModel.Instance.PageCmd.Execute("USER_MAP_SUBMIT");
+						MixCircleViewModel.Instance.PageCmd.Execute("SUB_CLOSE");
 					}
 				}
 			}
@@ -603,7 +603,7 @@ namespace RenraDex.Keyboard.Pro21
 								case "/窗体/区别/_10_2_MixBackLight.xaml":
 									if (MixButtomViewModel.Instance.CurPage != null)
 									{
-										MixButtomViewModel.Instance.PageCmd.Execute("USER_MAP_SUBMIT");
+										MixButtomViewModel.Instance.PageCmd.Execute("SUB_CLOSE");
 									}
 									else
 									{
@@ -614,7 +614,7 @@ namespace RenraDex.Keyboard.Pro21
 								case "/窗体/区别/_10_3_MixCircleableLight.xaml":
 									if (MixCircleViewModel.Instance.CurPage != null)
 									{
-										MixCircleViewModel.Instance.PageCmd.Execute("USER_MAP_SUBMIT");
+										MixCircleViewModel.Instance.PageCmd.Execute("SUB_CLOSE");
 									}
 									else
 									{

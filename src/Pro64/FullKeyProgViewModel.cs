@@ -159,10 +159,10 @@ namespace RenraDex.Keyboard.Pro64
                 case FullKeyProgPageCmd.PROG: { CurPage = new Uri("keyboardProg/ProgPage.xaml", UriKind.Relative); SelectorReturn(); break; }
                 case FullKeyProgPageCmd.MEDIA: { CurPage = new Uri("keyboardProg/MediaPage.xaml", UriKind.Relative); SelectorReturn(); break; }
                 case FullKeyProgPageCmd.SELECTOR_RETURN: { SelectorReturn(); if (curKey != null) { curKey.IsSelected = false; } break; }
-                // LOCK and RESET act on the key saved by KeyCmd_Execute, then ask to close the
-                // submenu.
-                case FullKeyProgPageCmd.LOCK: { LockKey(Instance.curPhyRow, Instance.curPhyCol); PageCmd.Execute("SUB_CLOSE"); break; }
-                case FullKeyProgPageCmd.RESET: { ResetKey(Instance.curPhyRow, Instance.curPhyCol); PageCmd.Execute("SUB_CLOSE"); break; }
+                // LOCK and RESET act on the key saved by KeyCmd_Execute, then close the
+                // selector.
+                case FullKeyProgPageCmd.LOCK: { LockKey(Instance.curPhyRow, Instance.curPhyCol); PageCmd.Execute("SELECTOR_RETURN"); break; }
+                case FullKeyProgPageCmd.RESET: { ResetKey(Instance.curPhyRow, Instance.curPhyCol); PageCmd.Execute("SELECTOR_RETURN"); break; }
                 case FullKeyProgPageCmd.SUB_CLOSE_OVER: { UnloadedCmd_Execute(null); break; }
                 default: break;
             }

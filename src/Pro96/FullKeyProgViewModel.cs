@@ -221,7 +221,7 @@ namespace RenraDex.Keyboard.Pro96
                 // itself.
                 KeyMP29ReloadAll();
             }
-            PageCmd.Execute("SELECT");
+            PageCmd.Execute("OPEN");
         }
         public override void UnloadedCmd_Execute(object parameter)
         {
@@ -256,7 +256,7 @@ namespace RenraDex.Keyboard.Pro96
                     // After locking or resetting, the page goes back to selection, which also
                     // rebuilds its state.
                     KeyLock(Instance.curPhyRow, Instance.curPhyCol);
-                    PageCmd.Execute("SELECT");
+                    PageCmd.Execute("SELECTOR_RETURN");
                     break;
                 case FullKeyProgPageCmd.SELECTOR_RETURN:
 
@@ -268,7 +268,7 @@ namespace RenraDex.Keyboard.Pro96
                     break;
                 case FullKeyProgPageCmd.RESET:
                     ResetKey(Instance.curPhyRow, Instance.curPhyCol);
-                    PageCmd.Execute("SELECT");
+                    PageCmd.Execute("SELECTOR_RETURN");
                     break;
                 case FullKeyProgPageCmd.MOD:
                     CurPage = new Uri("/RenraDex;component/Pro96FullKeyProgram/ModModePage.xaml", UriKind.Relative);

@@ -76,11 +76,11 @@ namespace RenraDex.Keyboard.Pro96
         }
 
         /// <summary>
-        /// Loading the page sends "READ" through the same command path as OPEN and CLOSE.
+        /// Loading the page sends OPEN through the page command.
         /// </summary>
         public override void LoadedCmd_Execute(object parameter)
         {
-            PageCmd.Execute("READ");
+            PageCmd.Execute("OPEN");
         }
 
         public override bool PageCmd_CanExecute(object parameter)
@@ -196,7 +196,7 @@ namespace RenraDex.Keyboard.Pro96
 
         public override void LoadedCmd_Execute(object parameter)
         {
-            PageCmd.Execute("READ");
+            PageCmd.Execute("OPEN");
         }
 
         public override bool PageCmd_CanExecute(object parameter)
@@ -291,7 +291,7 @@ namespace RenraDex.Keyboard.Pro96
 
         public override void LoadedCmd_Execute(object parameter)
         {
-            PageCmd.Execute("READ");
+            PageCmd.Execute("OPEN");
         }
 
         public override bool PageCmd_CanExecute(object parameter)
@@ -405,7 +405,7 @@ namespace RenraDex.Keyboard.Pro96
 
         public override void LoadedCmd_Execute(object parameter)
         {
-            PageCmd.Execute("READ");
+            PageCmd.Execute("OPEN");
         }
 
         public override bool PageCmd_CanExecute(object parameter)
@@ -506,7 +506,7 @@ namespace RenraDex.Keyboard.Pro96
 
         public override void LoadedCmd_Execute(object parameter)
         {
-            PageCmd.Execute("READ");
+            PageCmd.Execute("OPEN");
         }
 
         public override bool PageCmd_CanExecute(object parameter)
@@ -597,7 +597,7 @@ namespace RenraDex.Keyboard.Pro96
 
         public override void LoadedCmd_Execute(object parameter)
         {
-            PageCmd.Execute("READ");
+            PageCmd.Execute("OPEN");
         }
 
         public override bool PageCmd_CanExecute(object parameter)

@@ -371,7 +371,7 @@ namespace RenraDex
                             // Locking uses the selected key's indices; with the whole board
                             // selected both are 255, which is past the 14 by 5 grid.
                             Lock_Action(curKeyColNum, curKeyRowNum);
-                            PageCmd.Execute("BACK");
+                            PageCmd.Execute("SELECTOR_RETURN");
                             break;
                         case MixEnterPageCmd.SELECTOR_RETURN:
                             Close_Selector();
@@ -382,7 +382,7 @@ namespace RenraDex
                             break;
                         case MixEnterPageCmd.RESET:
                             Reset_Action(curKeyColNum, curKeyRowNum);
-                            PageCmd.Execute("BACK");
+                            PageCmd.Execute("SELECTOR_RETURN");
                             break;
                         case MixEnterPageCmd.SINGLE:
                             CurPage = new Uri("KBPro/Page/ME_Single.xaml", UriKind.Relative);

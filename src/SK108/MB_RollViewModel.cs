@@ -50,12 +50,12 @@ namespace RenraDex.Keyboard.SK108
 
 
         /// <summary>
-        /// When the page loads, it is closed, leaving the worker paused until OPEN.
+        /// When the page loads, it is opened.
         /// </summary>
         public override void LoadedCmd_Execute(object parameter)
         {
 
-            PageCmd.Execute("CLOSE");
+            PageCmd.Execute("OPEN");
 
         }
 

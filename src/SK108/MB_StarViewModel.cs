@@ -67,12 +67,12 @@ namespace RenraDex.Keyboard.SK108
 
 
         /// <summary>
-        /// When the page loads, it is closed, so the worker waits for OPEN.
+        /// When the page loads, it is opened.
         /// </summary>
         public override void LoadedCmd_Execute(object parameter)
         {
 
-            PageCmd.Execute("CLOSE");
+            PageCmd.Execute("OPEN");
 
         }
 

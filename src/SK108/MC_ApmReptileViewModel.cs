@@ -80,8 +80,7 @@ namespace RenraDex.Keyboard.SK108
         //命令集//测试
         public override void LoadedCmd_Execute(object parameter)
         {
-            // The loop stays paused until OPEN.
-            PageCmd.Execute("CLOSE");
+            PageCmd.Execute("OPEN");
         }
 
         //命令行为

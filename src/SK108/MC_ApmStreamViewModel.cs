@@ -47,8 +47,7 @@ namespace RenraDex.Keyboard.SK108
         //命令集//测试
         public override void LoadedCmd_Execute(object parameter)
         {
-            // The page starts paused. The loop only runs after an explicit OPEN.
-            PageCmd.Execute("CLOSE");
+            PageCmd.Execute("OPEN");
         }
 
         //命令行为

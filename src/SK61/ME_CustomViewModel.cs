@@ -230,7 +230,7 @@ namespace RenraDex.Keyboard.SK61
         public override void LoadedCmd_Execute(object parameter)
         {
             IsTipShow=false;
-            PageCmd.Execute("LOADED");
+            PageCmd.Execute("OPEN");
         }
 
         public Helpers.RelayCommand RightMenuOpen

@@ -170,47 +170,47 @@ namespace RenraDex.Keyboard.SK61
                             {
                                 case "/RenraDex;component/Keyboard/552_Series/SK61/MB_EqPage.xaml":
                                     {
-                                        MB_EqViewModel.Instance.PageCmd.Execute(MixButtomPageCmd.SUB_CLOSE_OVER.ToString());
+                                        MB_EqViewModel.Instance.PageCmd.Execute(MixButtomPageCmd.CLOSE.ToString());
                                         break;
                                     }
                                 case "/RenraDex;component/Keyboard/552_Series/SK61/MB_BreathPage.xaml":
                                     {
-                                        MB_BreathViewModel.Instance.PageCmd.Execute(MixButtomPageCmd.SUB_CLOSE_OVER.ToString());
+                                        MB_BreathViewModel.Instance.PageCmd.Execute(MixButtomPageCmd.CLOSE.ToString());
                                         break;
                                     }
                                 case "/RenraDex;component/Keyboard/552_Series/SK61/MB_GradientPage.xaml":
                                     {
-                                        MB_GradientViewModel.Instance.PageCmd.Execute(MixButtomPageCmd.SUB_CLOSE_OVER.ToString());
+                                        MB_GradientViewModel.Instance.PageCmd.Execute(MixButtomPageCmd.CLOSE.ToString());
                                         break;
                                     }
                                 case "/RenraDex;component/Keyboard/552_Series/SK61/MB_NormallyPage.xaml":
                                     {
-                                        MB_NormallyViewModel.Instance.PageCmd.Execute(MixButtomPageCmd.SUB_CLOSE_OVER.ToString());
+                                        MB_NormallyViewModel.Instance.PageCmd.Execute(MixButtomPageCmd.CLOSE.ToString());
                                         break;
                                     }
                                 case "/RenraDex;component/Keyboard/552_Series/SK61/MB_StreamPage.xaml":
                                     {
-                                        MB_StreamViewModel.Instance.PageCmd.Execute(MixButtomPageCmd.SUB_CLOSE_OVER.ToString());
+                                        MB_StreamViewModel.Instance.PageCmd.Execute(MixButtomPageCmd.CLOSE.ToString());
                                         break;
                                     }
                                 case "/RenraDex;component/Keyboard/552_Series/SK61/MB_WindPage.xaml":
                                     {
-                                        MB_WindViewModel.Instance.PageCmd.Execute(MixButtomPageCmd.SUB_CLOSE_OVER.ToString());
+                                        MB_WindViewModel.Instance.PageCmd.Execute(MixButtomPageCmd.CLOSE.ToString());
                                         break;
                                     }
                                 case "/RenraDex;component/Keyboard/552_Series/SK61/MB_StarPage.xaml":
                                     {
-                                        MB_StarViewModel.Instance.PageCmd.Execute(MixButtomPageCmd.SUB_CLOSE_OVER.ToString());
+                                        MB_StarViewModel.Instance.PageCmd.Execute(MixButtomPageCmd.CLOSE.ToString());
                                         break;
                                     }
                                 case "/RenraDex;component/Keyboard/552_Series/SK61/MB_RollPage.xaml":
                                     {
-                                        MB_RollViewModel.Instance.PageCmd.Execute(MixButtomPageCmd.SUB_CLOSE_OVER.ToString());
+                                        MB_RollViewModel.Instance.PageCmd.Execute(MixButtomPageCmd.CLOSE.ToString());
                                         break;
                                     }
                                 case "/RenraDex;component/Keyboard/552_Series/SK61/MB_RipplePage.xaml":
                                     {
-                                        MB_RippleViewModel.Instance.PageCmd.Execute(MixButtomPageCmd.SUB_CLOSE_OVER.ToString());
+                                        MB_RippleViewModel.Instance.PageCmd.Execute(MixButtomPageCmd.CLOSE.ToString());
                                         break;
                                     }
                             }

@@ -302,10 +302,9 @@ namespace RenraDex.Keyboard.SK61
                     IsEnabled = true;
                     break;
                 case MixEnterPageCmd.LOCK:
-                    // LOCK and RESET reopen the selector afterwards so the user can keep editing
-                    // the same key.
+                    // LOCK and RESET close the selector afterwards.
                     ToggleKeyLock(curKeyColNum, curKeyRowNum);
-                    PageCmd.Execute("SELECTOR_OPEN");
+                    PageCmd.Execute("SELECTOR_RETURN");
                     break;
                 case MixEnterPageCmd.SELECTOR_RETURN:
                     HideSelector();
@@ -316,7 +315,7 @@ namespace RenraDex.Keyboard.SK61
                     break;
                 case MixEnterPageCmd.RESET:
                     ResetKey(curKeyColNum, curKeyRowNum);
-                    PageCmd.Execute("SELECTOR_OPEN");
+                    PageCmd.Execute("SELECTOR_RETURN");
                     break;
                 case MixEnterPageCmd.SINGLE:
                     CurPage = new Uri("/Me_Single/ME_SinglePage.xaml", UriKind.Relative);

@@ -81,12 +81,11 @@ namespace RenraDex.Keyboard.SK98
         }
 
         /// <summary>
-        /// A page starts closed when loaded: the sending loop stays paused until an "open" command
-        /// arrives.
+        /// A page opens when loaded.
         /// </summary>
         public override void LoadedCmd_Execute(object parameter)
         {
-            this.PageCmd.Execute("close");
+            this.PageCmd.Execute("open");
         }
 
         public override bool PageCmd_CanExecute(object parameter)

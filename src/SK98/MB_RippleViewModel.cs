@@ -56,8 +56,7 @@ namespace RenraDex.Keyboard.SK98
         }
         public override void LoadedCmd_Execute(object parameter)
         {
-            // A page starts closed when loaded, so nothing is queued until it is opened.
-            this.PageCmd.Execute("close");
+            this.PageCmd.Execute("open");
         }
 
         public override bool PageCmd_CanExecute(object parameter)

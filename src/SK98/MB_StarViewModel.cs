@@ -73,8 +73,7 @@ namespace RenraDex.Keyboard.SK98
         }
         public override void LoadedCmd_Execute(object parameter)
         {
-            // A page starts closed when loaded and queues nothing until it is opened.
-            this.PageCmd.Execute("close");
+            this.PageCmd.Execute("open");
         }
 
         public override bool PageCmd_CanExecute(object parameter)

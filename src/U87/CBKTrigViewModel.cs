@@ -150,7 +150,7 @@ namespace RenraDex.Keyboard.U87
         public override void LoadedCmd_Execute(object parameter)
         {
             IsTipShow = false;
-            this.PageCmd.Execute("Close");
+            this.PageCmd.Execute("Open");
         }
 
         public override void UnloadedCmd_Execute(object parameter)

@@ -351,9 +351,7 @@ namespace RenraDex.Keyboard.U98
 
             //初始化提示状态
             IsTipShow = false;
-            // The page starts in the closed state. A later OPEN command enables it and may start
-            // recording.
-            PageCmd.Execute("CLOSE");
+            PageCmd.Execute("OPEN");
         }
 
         public override void UnloadedCmd_Execute(object parameter)

@@ -212,7 +212,7 @@ namespace RenraDex.Keyboard.U98
 
                         ComboKeyProgViewModel.Instance.TrigFlagInit(cur_cbk);
                         // Edit mode skips capture and goes straight to the mode selector.
-                        PageCmd_Execute("SELECTOR_OPEN");
+                        PageCmd_Execute("NEXT");
                     }
 
                     IsEnabled = true;

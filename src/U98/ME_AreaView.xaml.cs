@@ -30,12 +30,11 @@ namespace RenraDex.Keyboard.U98
             });
         }
         /// <summary>
-        /// Fires when storyboard sb1 ends. "Back" must match a command name that PageCmd_Execute
-        /// recognises.
+        /// Fires when storyboard sb1 ends and sends SUB_CLOSE_OVER.
         /// </summary>
         private void sb1_Completed(object sender, EventArgs e)
         {
-            MixEnterViewModel.Instance.PageCmd_Execute("Back");
+            MixEnterViewModel.Instance.PageCmd_Execute("SUB_CLOSE_OVER");
         }
     }
 }

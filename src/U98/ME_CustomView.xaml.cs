@@ -30,12 +30,12 @@ namespace RenraDex.Keyboard.U98
             });
         }
         /// <summary>
-        /// Leaves this page only after storyboard sb1 has finished, so the "Back" command does not
+        /// Leaves this page only after storyboard sb1 has finished, so SUB_CLOSE_OVER does not
         /// cut the animation short.
         /// </summary>
         private void sb1_Completed(object sender, EventArgs e)
         {
-            MixEnterViewModel.Instance.PageCmd_Execute("Back");
+            MixEnterViewModel.Instance.PageCmd_Execute("SUB_CLOSE_OVER");
         }
     }
 }

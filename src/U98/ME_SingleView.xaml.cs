@@ -30,12 +30,11 @@ namespace RenraDex.Keyboard.U98
             });
         }
         /// <summary>
-        /// Runs "Back" once sb1 completes. The command is a plain string, so the compiler does not
-        /// check that it matches what the view model expects.
+        /// Runs SUB_CLOSE_OVER once sb1 completes.
         /// </summary>
         private void sb1_Completed(object sender, EventArgs e)
         {
-            MixEnterViewModel.Instance.PageCmd_Execute("Back");
+            MixEnterViewModel.Instance.PageCmd_Execute("SUB_CLOSE_OVER");
         }
     }
 }

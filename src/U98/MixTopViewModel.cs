@@ -613,7 +613,7 @@ namespace RenraDex.Keyboard.U98
             // any LED can be selected.
             UpdateTime();
 
-            PageCmd.Execute("Normally");
+            PageCmd.Execute("OPEN");
         }
         /// <summary>
         /// Pushes the model onto the buttons. Keys take the colour of the slot that matches their

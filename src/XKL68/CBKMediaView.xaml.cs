@@ -17,12 +17,12 @@ namespace RenraDex.Keyboard.XKL68
         }
 
         /// <summary>
-        /// Runs when the sbMedia storyboard ends. It returns the combo-key view model to its home
-        /// page via APP_HM.
+        /// Runs when the sbMedia storyboard ends. It clears the combo-key sub-page
+        /// via SUB_CLOSE_OVER.
         /// </summary>
         private void Storyboard_Completed(object sender, EventArgs e)
         {
-            ComboKeyProgViewModel.Instance.PageCmd_Execute("APP_HM");
+            ComboKeyProgViewModel.Instance.PageCmd_Execute("SUB_CLOSE_OVER");
         }
     }
 }

@@ -207,7 +207,7 @@ namespace RenraDex.Keyboard.YU65
                         pending_trig_key = (uint[])cur_cbk.trig_key.Clone();
                         LoadTrigList(pending_trig_key);
                         ComboKeyProgViewModel.Instance.TrigFlagInit(cur_cbk);
-                        PageCmd_Execute("COMPLETE");
+                        PageCmd_Execute("NEXT");
                     }
                     IsEnabled = true;
                     break;

@@ -81,5 +81,14 @@ namespace RenraDex.Tests
 
 			Assert.Equal(new byte[] { 8, 5, 4, 0xF4, 0x01 }, LastRow(dev.sendBuf.data, dev.sendBuf.writeAddr, 5));
 		}
+
+		// Loading the gradient page runs OPEN, as its Star, Stream and Roll pages do.
+		[Fact]
+		public void GradientPageOpensOnLoad()
+		{
+			var page = new MB_GradientViewModel();
+			page.LoadedCmd.Execute(null);
+			Assert.True(page.IsEnabled);
+		}
 	}
 }

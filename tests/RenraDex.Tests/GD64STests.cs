@@ -177,5 +177,14 @@ namespace RenraDex.Tests
 			Assert.Equal(new byte[] { 8, 5, 4, 0xF4, 0x01 }, LastRow(dev.sendBuf.data, dev.sendBuf.writeAddr, 5));
 			Assert.Equal(4, nav.fastConnList[0].mb_mode);
 		}
+
+		// Loading the gradient page runs OPEN, as its Normally and Stream pages do.
+		[Fact]
+		public void GradientPageOpensOnLoad()
+		{
+			var page = new MB_GradientViewModel();
+			page.LoadedCmd.Execute(null);
+			Assert.True(page.IsEnabled);
+		}
 	}
 }

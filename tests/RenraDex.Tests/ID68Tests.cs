@@ -162,5 +162,14 @@ namespace RenraDex.Tests
 			nav.HidRcvProc("id68", ref d);
 			Assert.Equal("77", AboutViewModel.Instance.Bat_Level);
 		}
+
+		// Loading the FPS page runs OPEN, as its Eq and Breath pages do.
+		[Fact]
+		public void FpsPageOpensOnLoad()
+		{
+			var page = new MB_FpsViewModel();
+			page.LoadedCmd.Execute(null);
+			Assert.True(page.IsEnabled);
+		}
 	}
 }

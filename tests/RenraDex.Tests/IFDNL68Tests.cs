@@ -174,5 +174,14 @@ namespace RenraDex.Tests
 
 			Assert.Equal(new byte[] { 8, 5, 4, 0xF4, 0x01 }, LastRow(dev.sendBuf.data, dev.sendBuf.writeAddr, 5));
 		}
+
+		// Loading the circle breath page runs OPEN.
+		[Fact]
+		public void CircleBreathPageOpensOnLoad()
+		{
+			var page = new MC_BreathViewModel();
+			page.LoadedCmd.Execute(null);
+			Assert.True(page.IsEnabled);
+		}
 	}
 }

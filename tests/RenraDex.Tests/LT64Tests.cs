@@ -189,5 +189,14 @@ namespace RenraDex.Tests
 			nav.HidRcvProc("lt64", ref d);
 			Assert.False(nav.IsFnPressed);
 		}
+
+		// Loading the donut page runs OPEN.
+		[Fact]
+		public void DonutPageOpensOnLoad()
+		{
+			var page = new MB_DonutViewModel();
+			page.LoadedCmd.Execute(null);
+			Assert.True(page.IsEnabled);
+		}
 	}
 }

@@ -180,5 +180,14 @@ namespace RenraDex.Tests
 			Assert.Equal(3, nav.fastConnList[0].mb_mode);
 			Assert.Equal(14, nav.fastConnList[0].spec_count);
 		}
+
+		// Loading the steady-light page runs OPEN.
+		[Fact]
+		public void NormallyPageOpensOnLoad()
+		{
+			var page = new MB_NormallyViewModel();
+			page.LoadedCmd.Execute(null);
+			Assert.True(page.IsEnabled);
+		}
 	}
 }

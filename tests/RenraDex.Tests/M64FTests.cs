@@ -197,6 +197,15 @@ namespace RenraDex.Tests
 			var row = LastRow(dev.sendBuf.data, dev.sendBuf.writeAddr, 6);
 			Assert.Equal(new byte[] { 8, (byte)MASTER_CMD.MC, 0, 5, 1, 2 }, row);
 		}
+
+		// Loading the donut page runs OPEN.
+		[Fact]
+		public void DonutPageOpensOnLoad()
+		{
+			var page = new MB_DonutViewModel();
+			page.LoadedCmd.Execute(null);
+			Assert.True(page.IsEnabled);
+		}
 	}
 
 	static class M64FReply

@@ -183,5 +183,14 @@ namespace RenraDex.Tests
 			Assert.Equal(0x10, nav.fastConnList[0].eq_stream_speed);
 			Assert.Equal(1, nav.fastConnList[0].light_sync_state);
 		}
+
+		// Loading the setting page runs OPEN.
+		[Fact]
+		public void SettingPageOpensOnLoad()
+		{
+			var page = new SettingViewModel();
+			page.LoadedCmd.Execute(null);
+			Assert.True(page.IsEnabled);
+		}
 	}
 }

@@ -81,5 +81,14 @@ namespace RenraDex.Tests
 
 			Assert.Equal(new byte[] { 8, (byte)MASTER_CMD.DRIVER_ED }, LastRow(dev.naviSendBuf.data, dev.naviSendBuf.writeAddr, 2));
 		}
+
+		// Loading the donut page runs OPEN.
+		[Fact]
+		public void DonutPageOpensOnLoad()
+		{
+			var page = new MB_DonutViewModel();
+			page.LoadedCmd.Execute(null);
+			Assert.True(page.IsEnabled);
+		}
 	}
 }

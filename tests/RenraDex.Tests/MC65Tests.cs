@@ -146,5 +146,16 @@ namespace RenraDex.Tests
 			nav.NAVI_OFF_SAVE_CMD();
 			Assert.Equal(new byte[] { 8, 0xF2 }, LastRow(dev.naviSendBuf.data, dev.naviSendBuf.writeAddr, 2));
 		}
+
+		// The circle page's SUB_CLOSE sends the open effect page its CLOSE, which disables it.
+		[Fact]
+		public void CircleSubCloseClosesTheOpenEffectPage()
+		{
+			var host = MixCircleViewModel.Instance;
+			host.PageCmd.Execute("MC_STREAM");
+			MC_StreamViewModel.Instance.LoadedCmd.Execute(null);
+			host.PageCmd.Execute("SUB_CLOSE");
+			Assert.False(MC_StreamViewModel.Instance.IsEnabled);
+		}
 	}
 }

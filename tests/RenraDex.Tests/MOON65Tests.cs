@@ -137,5 +137,18 @@ namespace RenraDex.Tests
 
             Assert.Equal(new byte[] { 0x08, 0x0B, 0, 0x04, 0x00, 0x02 }, Row(dev.sendBuf, 0, 6));
         }
+
+        // Switching circle sync on closes the open effect page (SUB_CLOSE) and gives navigation back.
+        [Fact]
+        public void CircleSyncClosesTheOpenEffectPage()
+        {
+            var nav = NavigationViewModel.Instance = new NavigationViewModel();
+            var circle = MixCircleViewModel.Instance;
+            circle.PageCmd.Execute("MC_BREATH");
+            MC_BreathViewModel.Instance.LoadedCmd.Execute(null);
+            nav.MC_Sync = 1;
+            Assert.True(circle.IsNaviEnabled);
+            Assert.False(MC_BreathViewModel.Instance.IsEnabled);
+        }
     }
 }

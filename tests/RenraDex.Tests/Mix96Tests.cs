@@ -173,5 +173,17 @@ namespace RenraDex.Tests
 			Assert.Equal(-2, fc.main_gain);
 			Assert.Equal(3, fc.spec_gain[5]);
 		}
+
+		// Switching circle sync on closes the open effect page (SUB_CLOSE) and gives navigation back.
+		[Fact]
+		public void CircleSyncClosesTheOpenEffectPage()
+		{
+			var nav = NavigationViewModel.Instance = new NavigationViewModel();
+			var circle = MixCircleViewModel.Instance;
+			circle.PageCmd.Execute("MC_BREATH");
+			MC_BreathViewModel.Instance.LoadedCmd.Execute(null);
+			nav.MC_Sync = true;
+			Assert.True(circle.IsNaviEnabled);
+		}
 	}
 }

@@ -253,5 +253,18 @@ namespace RenraDex.Tests
 			Assert.Equal(new byte[] { 1, 0 }, new[] { row, col });
 			Assert.False(KeyList.IsPhyKey(KeyList.VK_TO_INDEX[0x41, 0], KeyList.VK_TO_INDEX[0x41, 1])); // A
 		}
+
+		// Switching circle sync on closes the open effect page (SUB_CLOSE) and gives navigation back.
+		[Fact]
+		public void CircleSyncClosesTheOpenEffectPage()
+		{
+			var nav = NavigationViewModel.Instance = new NavigationViewModel();
+			var circle = MixCircleViewModel.Instance;
+			circle.PageCmd.Execute("MC_BREATH");
+			MC_BreathViewModel.Instance.LoadedCmd.Execute(null);
+			nav.MC_Sync = true;
+			Assert.True(circle.IsNaviEnabled);
+			Assert.False(MC_BreathViewModel.Instance.IsEnabled);
+		}
 	}
 }

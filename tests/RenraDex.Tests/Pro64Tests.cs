@@ -148,5 +148,14 @@ namespace RenraDex.Tests
 			nav.HidRcvProc("pro64", ref d);
 			Assert.Equal((byte)INIT_CMD.KEY_M1_INIT, LastRow(dev.sendBuf.data, dev.sendBuf.writeAddr, 3)[2]);
 		}
+
+		// Loading the breath page runs OPEN, which enables it.
+		[Fact]
+		public void BreathPageOpensOnLoad()
+		{
+			var page = new MB_BreathViewModel();
+			page.LoadedCmd.Execute(null);
+			Assert.True(page.IsEnabled);
+		}
 	}
 }

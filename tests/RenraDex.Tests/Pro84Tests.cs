@@ -217,5 +217,14 @@ namespace RenraDex.Tests
 			nav.HidRcvProc("pro84", ref d);
 			Assert.Equal((byte)INIT_CMD.KEY_M1_INIT, LastRow(dev.sendBuf.data, dev.sendBuf.writeAddr, 3)[2]);
 		}
+
+		// Loading the circle breath page runs OPEN.
+		[Fact]
+		public void CircleBreathPageOpensOnLoad()
+		{
+			var page = new MC_BreathViewModel();
+			page.LoadedCmd.Execute(null);
+			Assert.True(page.IsEnabled);
+		}
 	}
 }

@@ -215,5 +215,14 @@ namespace RenraDex.Tests
 			Assert.Equal(new byte[] { 8, 5, 4, 0xF4, 0x01 }, LastRow(dev.sendBuf.data, dev.sendBuf.writeAddr, 5));
 			Assert.Equal(4, nav.fastConnList[0].mb_mode);
 		}
+
+		// Loading the steady-light page runs OPEN.
+		[Fact]
+		public void NormallyPageOpensOnLoad()
+		{
+			var page = new MB_NormallyViewModel();
+			page.LoadedCmd.Execute(null);
+			Assert.True(page.IsEnabled);
+		}
 	}
 }

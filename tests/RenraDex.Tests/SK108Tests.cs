@@ -239,5 +239,14 @@ namespace RenraDex.Tests
 			Assert.False(KeyList.IsPhyKey(KeyList.VK_TO_INDEX[0x00, 0], KeyList.VK_TO_INDEX[0x00, 1]));
 			Assert.False(KeyList.IsPhyKey(1, 21));
 		}
+
+		// Loading the steady-light page runs OPEN, as its Eq and Breath pages do.
+		[Fact]
+		public void NormallyPageOpensOnLoad()
+		{
+			var page = new MB_NormallyViewModel();
+			page.LoadedCmd.Execute(null);
+			Assert.True(page.IsEnabled);
+		}
 	}
 }

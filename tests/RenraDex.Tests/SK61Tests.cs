@@ -221,5 +221,16 @@ namespace RenraDex.Tests
 			p.type[0] = 1; p.mouseButton[0] = 1;
 			Assert.Equal("MOUSE LEFT", new ProgStep(p, 0).Name);
 		}
+
+		// The backlight page's SUB_CLOSE sends the open effect page its CLOSE, which disables it.
+		[Fact]
+		public void BacklightSubCloseClosesTheOpenEffectPage()
+		{
+			var host = MixButtomViewModel.Instance;
+			host.PageCmd.Execute("MB_NORMALLY");
+			MB_NormallyViewModel.Instance.LoadedCmd.Execute(null);
+			host.PageCmd.Execute("SUB_CLOSE");
+			Assert.False(MB_NormallyViewModel.Instance.IsEnabled);
+		}
 	}
 }

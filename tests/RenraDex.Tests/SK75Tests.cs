@@ -90,5 +90,18 @@ namespace RenraDex.Tests
 			Assert.Equal(0, nav.devCfg.bright);
 			Assert.Equal(0, (int)dev.sendBuf.writeAddr);
 		}
+
+		// Switching circle sync on closes the open effect page (SUB_CLOSE) and gives navigation back.
+		[Fact]
+		public void CircleSyncClosesTheOpenEffectPage()
+		{
+			var nav = NavigationViewModel.Instance = new NavigationViewModel();
+			var circle = MixCircleViewModel.Instance;
+			circle.PageCmd.Execute("MC_STREAM");
+			MC_StreamViewModel.Instance.LoadedCmd.Execute(null);
+			nav.MC_Sync = true;
+			Assert.True(circle.IsNaviEnabled);
+			Assert.False(MC_StreamViewModel.Instance.IsEnabled);
+		}
 	}
 }

@@ -213,5 +213,16 @@ namespace RenraDex.Tests
 			Assert.Equal(new byte[] { 8, 5, 4, 0xF4, 0x01 }, LastRow(dev.sendBuf.data, dev.sendBuf.writeAddr, 5));
 			Assert.Equal(4, nav.fastConnList[0].mb_mode);
 		}
+
+		// The backlight page's SUB_CLOSE sends the open effect page its CLOSE, which disables it.
+		[Fact]
+		public void BacklightSubCloseClosesTheOpenEffectPage()
+		{
+			var host = MixButtomViewModel.Instance;
+			host.PageCmd.Execute("MB_BREATH");
+			MB_BreathViewModel.Instance.LoadedCmd.Execute(null);
+			host.PageCmd.Execute("SUB_CLOSE");
+			Assert.False(MB_BreathViewModel.Instance.IsEnabled);
+		}
 	}
 }

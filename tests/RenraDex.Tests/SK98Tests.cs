@@ -225,5 +225,14 @@ namespace RenraDex.Tests
 			Assert.False(KeyList.IsPhyKey(KeyList.VK_TO_INDEX[0x00, 0], KeyList.VK_TO_INDEX[0x00, 1]));
 			Assert.False(KeyList.IsPhyKey(1, 18));
 		}
+
+		// Loading the circle breath page runs OPEN.
+		[Fact]
+		public void CircleBreathPageOpensOnLoad()
+		{
+			var page = new MC_BreathViewModel();
+			page.LoadedCmd.Execute(null);
+			Assert.True(page.IsEnabled);
+		}
 	}
 }

@@ -142,5 +142,14 @@ namespace RenraDex.Tests
 			Assert.Equal(-1, fc.spec_gain[5]);
 			Assert.Equal(1, fc.light_sync_state);
 		}
+
+		// Loading the donut page runs OPEN.
+		[Fact]
+		public void DonutPageOpensOnLoad()
+		{
+			var page = new MB_DonutViewModel();
+			page.LoadedCmd.Execute(null);
+			Assert.True(page.IsEnabled);
+		}
 	}
 }
