@@ -6,7 +6,7 @@ namespace RenraDex.Keyboard.Pro21
 {
     /// <summary>
     /// The device's reports for the Pro21 page: the fast-connect state, and on the command channel
-    /// the init chain (INIT_CMD) that fills the page's tables, and the Fn events.
+    /// the init chain (INIT_CMD) that fills the page's tables, the battery level, and the Fn events.
     /// </summary>
     public partial class NavigationViewModel
     {
@@ -52,6 +52,9 @@ namespace RenraDex.Keyboard.Pro21
             {
                 case (byte)MASTER_CMD.DRIVER_INIT:
                     InitStep((INIT_CMD)fData[(int)INIT_INDEX.INIT_MODE], data, fData);
+                    break;
+                case (byte)MASTER_CMD.BAT:
+                    AboutViewModel.Instance.Bat_Level = fData[(int)BAT_CMD_INDEX.BAT_LEVEL].ToString();
                     break;
                 case (byte)MASTER_CMD.FN_OP:
                     this.IsFnPressed = true;

@@ -223,6 +223,20 @@ namespace RenraDex.Tests
 		}
 
 		[Fact]
+		public void BatteryReplyShowsItsLevelOnAbout()
+		{
+			var (nav, _) = OpenPage();
+			var d = new byte[21];
+			d[1] = (byte)HEAD_CMD.MASTER_PROC;
+			d[2] = (byte)MASTER_CMD.BAT;
+			d[1 + (int)BAT_CMD_INDEX.BAT_LEVEL] = 87;
+
+			nav.HidRcvProc("pro21", ref d);
+
+			Assert.Equal("87", AboutViewModel.Instance.Bat_Level);
+		}
+
+		[Fact]
 		public void GradientPageRowCarriesModeAndSpeed()
 		{
 			var (nav, dev) = OpenPage();
