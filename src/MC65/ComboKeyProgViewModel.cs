@@ -147,7 +147,7 @@ namespace RenraDex.Keyboard.MC65
                     // entries.
                     hook.clickKeyboardFIFO.writeAddr %= hook.MAX_PROG_STEP;
                 }
-                else if ((CurPage == new Uri("/LSComboKeyEdit;component/Page/CBKEditorPage.xaml", UriKind.Relative))
+                else if ((CurPage == new Uri("/RenraDex;component/Page/CBKEditorPage.xaml", UriKind.Relative))
                     && (CBKTrigViewModel.Instance.CurPage == new Uri("/LSComboKeyEdit;component/Page/CBK_KEY_TRIG_KEY.xaml", UriKind.Relative)))
                 {
                     // With no recording hook, a press with state "2" on the trigger-key page shows
@@ -256,7 +256,7 @@ namespace RenraDex.Keyboard.MC65
                     break;
                 case ComboKeyProgPageCmd.ADD:
                     CBKTrigViewModel.Instance.CurPage = null;
-                    CurPage = new Uri("/LSComboKeyEdit;component/Page/CBKEditorPage.xaml", UriKind.Relative);
+                    CurPage = new Uri("/RenraDex;component/Page/CBKEditorPage.xaml", UriKind.Relative);
                     HideEditor();
                     break;
                 case ComboKeyProgPageCmd.DEL:
@@ -302,7 +302,7 @@ namespace RenraDex.Keyboard.MC65
                             // back to -1 to mean a new entry.
                             new_cbk_index = (byte)CBKListSelectIndex;
                             CBKTrigViewModel.Instance.CurPage = null;
-                            CurPage = new Uri("/LSComboKeyEdit;component/Page/CBKEditorPage.xaml", UriKind.Relative);
+                            CurPage = new Uri("/RenraDex;component/Page/CBKEditorPage.xaml", UriKind.Relative);
                             HideEditor();
                         }
                     }
