@@ -250,17 +250,17 @@ namespace RenraDex.Keyboard.U98
 
                 case CBKTrigPageCmd.MOD:
                     cur_cbk.mode = KEY_MODE.MOD;
-                    CurPage = new Uri("MOD_PAGE_URI", UriKind.Relative);
+                    CurPage = new Uri("/Keyboard/U98/ComboKeyModPage.xaml", UriKind.Relative);
                     HideSelector();
                     break;
                 case CBKTrigPageCmd.PROG:
                     cur_cbk.mode = KEY_MODE.PROG;
-                    CurPage = new Uri("PROG_PAGE_URI", UriKind.Relative);
+                    CurPage = new Uri("/Keyboard/U98/ComboKeyMacroPage.xaml", UriKind.Relative);
                     HideSelector();
                     break;
                 case CBKTrigPageCmd.MEDIA:
                     cur_cbk.mode = KEY_MODE.MEDIA;
-                    CurPage = new Uri("MEDIA_PAGE_URI", UriKind.Relative);
+                    CurPage = new Uri("/Keyboard/U98/ComboKeyMediaPage.xaml", UriKind.Relative);
                     HideSelector();
                     break;
 
