@@ -17,15 +17,18 @@ namespace RenraDex.Keyboard.LT67
         {
             // This must run first: it assigns cpStream, which is null until then.
             InitializeComponent();
+            DataContext = MB_StreamViewModel.Instance;
+            Loaded += (s, e) => MB_StreamViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MB_StreamViewModel.Instance.UnloadedCmd.Execute(null);
 
             // The picker writes to the shared MB_StreamViewModel.Instance on every change rather
-            // than on focus loss, and changes made elsewhere to its Color show up here.
+            // than on focus loss, and changes made elsewhere to its StreamColor show up here.
             cpStream.SetBinding(
                 ColorControlPanel.SelectBrushProperty,
                 new Binding()
                 {
                     Source = MB_StreamViewModel.Instance,
-                    Path = new PropertyPath("Color"),
+                    Path = new PropertyPath("StreamColor"),
                     Mode = BindingMode.TwoWay,
                     UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged,
 
@@ -37,7 +40,7 @@ namespace RenraDex.Keyboard.LT67
                new Binding()
                {
                    Source = MB_StreamViewModel.Instance,
-                   Path = new PropertyPath("Color"),
+                   Path = new PropertyPath("StreamColor"),
                    Mode = BindingMode.TwoWay,
                    UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged,
 

@@ -20,6 +20,9 @@ namespace RenraDex.Keyboard.LT67
         {
             // This assigns cpWave, so the binding below has to come after it.
             InitializeComponent();
+            DataContext = MB_WaveViewModel.Instance;
+            Loaded += (s, e) => MB_WaveViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MB_WaveViewModel.Instance.UnloadedCmd.Execute(null);
 
             // TwoWay with PropertyChanged keeps the picker and MB_WaveViewModel.Instance.Color in
             // step on every change.
@@ -28,7 +31,7 @@ namespace RenraDex.Keyboard.LT67
                new Binding()
                {
                    Source = MB_WaveViewModel.Instance,
-                   Path = new PropertyPath("Color"),
+                   Path = new PropertyPath("WaveColor"),
                    Mode = BindingMode.TwoWay,
                    UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged,
 

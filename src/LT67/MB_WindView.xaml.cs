@@ -18,6 +18,9 @@ namespace RenraDex.Keyboard.LT67
         {
             // This creates cpWind, so the binding has to come after it.
             InitializeComponent();
+            DataContext = MB_WindViewModel.Instance;
+            Loaded += (s, e) => MB_WindViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MB_WindViewModel.Instance.UnloadedCmd.Execute(null);
 
           
             // The picker pushes every change to the shared MB_WindViewModel.Instance.Color at once
@@ -27,7 +30,7 @@ namespace RenraDex.Keyboard.LT67
                 new Binding()
                 {
                     Source = MB_WindViewModel.Instance,
-                    Path = new PropertyPath("Color"),
+                    Path = new PropertyPath("WindColor"),
                     Mode = BindingMode.TwoWay,
                     UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged,
 

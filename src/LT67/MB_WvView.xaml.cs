@@ -18,6 +18,9 @@ namespace RenraDex.Keyboard.LT67
         {
             // This assigns cpWv, so the binding below has to follow it.
             InitializeComponent();
+            DataContext = MB_WvViewModel.Instance;
+            Loaded += (s, e) => MB_WvViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MB_WvViewModel.Instance.UnloadedCmd.Execute(null);
 
             // Two-way, per change: the picker and MB_WvViewModel.Instance.Color stay in step in
             // both directions.
@@ -26,7 +29,7 @@ namespace RenraDex.Keyboard.LT67
                new Binding()
                {
                    Source = MB_WvViewModel.Instance,
-                   Path = new PropertyPath("Color"),
+                   Path = new PropertyPath("WvColor"),
                    Mode = BindingMode.TwoWay,
                    UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged,
 

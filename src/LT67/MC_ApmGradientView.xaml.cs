@@ -14,6 +14,9 @@ namespace RenraDex.Keyboard.LT67
         public MC_ApmGradientView()
         {
             InitializeComponent();
+            DataContext = MC_ApmGradientViewModel.Instance;
+            Loaded += (s, e) => MC_ApmGradientViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MC_ApmGradientViewModel.Instance.UnloadedCmd.Execute(null);
         }
         #endregion
 

@@ -18,6 +18,9 @@ namespace RenraDex.Keyboard.LT67
         public MC_ApmReptileView()
         {
             InitializeComponent();
+            DataContext = MC_ApmReptileViewModel.Instance;
+            Loaded += (s, e) => MC_ApmReptileViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MC_ApmReptileViewModel.Instance.UnloadedCmd.Execute(null);
 
             // Two-way, so a colour picked here is written at once to
             // MC_ApmReptileViewModel.Instance and stays there after this page is left.

@@ -14,6 +14,9 @@ namespace RenraDex.Keyboard.LT67
         public MC_ApmStreamView()
         {
             InitializeComponent();
+            DataContext = MC_ApmStreamViewModel.Instance;
+            Loaded += (s, e) => MC_ApmStreamViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MC_ApmStreamViewModel.Instance.UnloadedCmd.Execute(null);
         }
         #endregion
 

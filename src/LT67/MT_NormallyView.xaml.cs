@@ -17,21 +17,24 @@ namespace RenraDex.Keyboard.LT67
         public MT_NormallyView()
         {
             this.InitializeComponent();
+            DataContext = MT_NormallyViewModel.Instance;
+            Loaded += (s, e) => MT_NormallyViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MT_NormallyViewModel.Instance.UnloadedCmd.Execute(null);
             // PropertyChanged trigger pushes each slider step to the view model immediately rather
             // than on focus loss.
-            this.sldCurLedA.SetBinding(RangeBase.ValueProperty, new Binding("RGB_A_Normally") {
+            this.sldCurLedA.SetBinding(RangeBase.ValueProperty, new Binding("CurLedA") {
                 Source = MixTopViewModel.Instance,
                 Mode = BindingMode.TwoWay,
                 UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
             });
             // All three bindings share MixTopViewModel.Instance, so state survives this page being
             // recreated by navigation.
-            this.cbIsActived.SetBinding(ToggleButton.IsCheckedProperty, new Binding("IsActived") {
+            this.cbIsActived.SetBinding(ToggleButton.IsCheckedProperty, new Binding("CurLedActiced") {
                 Source = MixTopViewModel.Instance,
                 Mode = BindingMode.TwoWay,
                 UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
             });
-            this.cpMT.SetBinding(ColorControlPanel.SelectBrushProperty, new Binding("RGB_Normally") {
+            this.cpMT.SetBinding(ColorControlPanel.SelectBrushProperty, new Binding("CurLedColor") {
                 Source = MixTopViewModel.Instance,
                 Mode = BindingMode.TwoWay,
                 UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged

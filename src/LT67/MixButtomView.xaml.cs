@@ -24,6 +24,9 @@ namespace RenraDex.Keyboard.LT67
             // Must run before any binding below, because sldBright and the btnMB_ fields are only
             // assigned by InitializeComponent and would be null before it.
             InitializeComponent();
+            DataContext = MixButtomViewModel.Instance;
+            Loaded += (s, e) => MixButtomViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MixButtomViewModel.Instance.UnloadedCmd.Execute(null);
 
             // Two-way with a PropertyChanged trigger, so each step while the slider is dragged is
             // written to the view model at once, not only on release. Anything reacting to

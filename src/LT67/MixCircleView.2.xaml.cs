@@ -21,6 +21,9 @@ namespace RenraDex.Keyboard.LT67
         public MixCircleView()
         {
             InitializeComponent();
+            DataContext = MixCircleViewModel.Instance;
+            Loaded += (s, e) => MixCircleViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MixCircleViewModel.Instance.UnloadedCmd.Execute(null);
             // TwoWay with PropertyChanged writes Bright on every slider move, not on focus loss.
             // MixEnterView binds the same property, so both sliders stay in step.
             sldBright.SetBinding(Slider.ValueProperty, new System.Windows.Data.Binding()

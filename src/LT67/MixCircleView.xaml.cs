@@ -17,6 +17,9 @@ namespace RenraDex.Keyboard.LT67
         public MC_BlinkView()
         {
             InitializeComponent();
+            DataContext = MC_BlinkViewModel.Instance;
+            Loaded += (s, e) => MC_BlinkViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MC_BlinkViewModel.Instance.UnloadedCmd.Execute(null);
             // This runs after InitializeComponent because cpBlink is only created there. The path
             // string comes from LThelper.GetL at runtime, so renaming the view-model property must
             // be matched in that lookup or the binding fails silently. The source is the shared
@@ -45,6 +48,9 @@ namespace RenraDex.Keyboard.LT67
         public MC_BreathView()
         {
             InitializeComponent();
+            DataContext = MC_BreathViewModel.Instance;
+            Loaded += (s, e) => MC_BreathViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MC_BreathViewModel.Instance.UnloadedCmd.Execute(null);
             // TwoWay with PropertyChanged pushes every picker change to the view model at once,
             // not on lost focus, and lets view-model changes move the picker back.
             cpBreath.SetBinding(ColorControlPanel.SelectBrushProperty, new Binding() { Source = MC_BreathViewModel.Instance, Path = new PropertyPath(LThelper.GetL(22530)), Mode = BindingMode.TwoWay, UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged });
@@ -64,6 +70,9 @@ namespace RenraDex.Keyboard.LT67
         public MC_BumpView()
         {
             InitializeComponent();
+            DataContext = MC_BumpViewModel.Instance;
+            Loaded += (s, e) => MC_BumpViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MC_BumpViewModel.Instance.UnloadedCmd.Execute(null);
             // Same pattern as the blink page. The path is looked up by its own key, so each effect
             // binds to its own property.
             cpBump.SetBinding(ColorControlPanel.SelectBrushProperty, new Binding() { Source = MC_BumpViewModel.Instance, Path = new PropertyPath(LThelper.GetL(112630)), Mode = BindingMode.TwoWay, UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged });
@@ -87,6 +96,9 @@ namespace RenraDex.Keyboard.LT67
         public MC_GradientView()
         {
             InitializeComponent();
+            DataContext = MC_GradientViewModel.Instance;
+            Loaded += (s, e) => MC_GradientViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MC_GradientViewModel.Instance.UnloadedCmd.Execute(null);
         }
 
         private void OnStoryboardCompleted(object sender, EventArgs e)
@@ -103,6 +115,9 @@ namespace RenraDex.Keyboard.LT67
         public MC_HorseView()
         {
             InitializeComponent();
+            DataContext = MC_HorseViewModel.Instance;
+            Loaded += (s, e) => MC_HorseViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MC_HorseViewModel.Instance.UnloadedCmd.Execute(null);
             cpHorse.SetBinding(ColorControlPanel.SelectBrushProperty, new Binding() { Source = MC_HorseViewModel.Instance, Path = new PropertyPath(LThelper.GetL(116960)), Mode = BindingMode.TwoWay, UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged });
         }
 
@@ -120,6 +135,9 @@ namespace RenraDex.Keyboard.LT67
         public MC_LazerView()
         {
             InitializeComponent();
+            DataContext = MC_LazerViewModel.Instance;
+            Loaded += (s, e) => MC_LazerViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MC_LazerViewModel.Instance.UnloadedCmd.Execute(null);
             cpLazer.SetBinding(ColorControlPanel.SelectBrushProperty, new Binding() { Source = MC_LazerViewModel.Instance, Path = new PropertyPath(LThelper.GetL(117126)), Mode = BindingMode.TwoWay, UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged });
         }
 
@@ -137,6 +155,9 @@ namespace RenraDex.Keyboard.LT67
         public MC_NormallyView()
         {
             InitializeComponent();
+            DataContext = MC_NormallyViewModel.Instance;
+            Loaded += (s, e) => MC_NormallyViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MC_NormallyViewModel.Instance.UnloadedCmd.Execute(null);
             // This page's XAML has a picker but no cbIsCustomRGB button, unlike the other picker
             // pages.
             cpNormally.SetBinding(ColorControlPanel.SelectBrushProperty, new Binding() { Source = MC_NormallyViewModel.Instance, Path = new PropertyPath(LThelper.GetL(20778)), Mode = BindingMode.TwoWay, UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged });
@@ -159,6 +180,9 @@ namespace RenraDex.Keyboard.LT67
         public MC_StarView()
         {
             InitializeComponent();
+            DataContext = MC_StarViewModel.Instance;
+            Loaded += (s, e) => MC_StarViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MC_StarViewModel.Instance.UnloadedCmd.Execute(null);
         }
 
         private void OnStoryboardCompleted(object sender, EventArgs e)
@@ -178,6 +202,9 @@ namespace RenraDex.Keyboard.LT67
         public MC_StreamView()
         {
             InitializeComponent();
+            DataContext = MC_StreamViewModel.Instance;
+            Loaded += (s, e) => MC_StreamViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MC_StreamViewModel.Instance.UnloadedCmd.Execute(null);
         }
 
         private void OnStoryboardCompleted(object sender, EventArgs e)
@@ -194,6 +221,9 @@ namespace RenraDex.Keyboard.LT67
         public MC_TimerView()
         {
             InitializeComponent();
+            DataContext = MC_TimerViewModel.Instance;
+            Loaded += (s, e) => MC_TimerViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MC_TimerViewModel.Instance.UnloadedCmd.Execute(null);
             // Must stay after InitializeComponent, since cpTimer is null before it. The binding
             // writes straight into the shared MC_TimerViewModel.Instance.
             cpTimer.SetBinding(ColorControlPanel.SelectBrushProperty, new Binding() { Source = MC_TimerViewModel.Instance, Path = new PropertyPath(LThelper.GetL(117724)), Mode = BindingMode.TwoWay, UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged });

@@ -13,6 +13,9 @@ namespace RenraDex.Keyboard.LT67
         public MixEnterView()
         {
             InitializeComponent();
+            DataContext = MixEnterViewModel.Instance;
+            Loaded += (s, e) => MixEnterViewModel.Instance.LoadedCmd.Execute(gdKB);
+            Unloaded += (s, e) => MixEnterViewModel.Instance.UnloadedCmd.Execute(null);
             // Binds the same Bright on the shared NavigationViewModel as MixCircleView, so
             // brightness set on either page shows on the other.
             sldBright.SetBinding(Slider.ValueProperty, new System.Windows.Data.Binding()

@@ -19,8 +19,11 @@ namespace RenraDex.Keyboard.LT67
         public MixTopView()
         {
             this.InitializeComponent();
+            DataContext = MixTopViewModel.Instance;
+            Loaded += (s, e) => MixTopViewModel.Instance.LoadedCmd.Execute(gdKB);
+            Unloaded += (s, e) => MixTopViewModel.Instance.UnloadedCmd.Execute(null);
             // Bound to the shared singleton, so every page sees the same brightness value.
-            this.sldBright.SetBinding(RangeBase.ValueProperty, new Binding("Brightness") {
+            this.sldBright.SetBinding(RangeBase.ValueProperty, new Binding("Bright") {
                 Source = NavigationViewModel.Instance,
                 Mode = BindingMode.TwoWay,
                 UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged

@@ -19,16 +19,19 @@ namespace RenraDex.Keyboard.LT67
         public SettingView()
         {
             this.InitializeComponent();
-            // Delay slider writes WhorwWakeTimeDelay on each value change, not only when the drag
+            DataContext = SettingViewModel.Instance;
+            Loaded += (s, e) => SettingViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => SettingViewModel.Instance.UnloadedCmd.Execute(null);
+            // Delay slider writes KeyDelay on each value change, not only when the drag
             // ends.
-            this.sldDelay.SetBinding(RangeBase.ValueProperty, new Binding("WhorwWakeTimeDelay") {
+            this.sldDelay.SetBinding(RangeBase.ValueProperty, new Binding("KeyDelay") {
                 Source = NavigationViewModel.Instance,
                 Mode = BindingMode.TwoWay,
                 UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
             });
             // Toggle bindings below use IsCheckedProperty; a null (indeterminate) state is passed
             // to the source as is.
-            this.cbWirelessSleep.SetBinding(ToggleButton.IsCheckedProperty, new Binding("IsEnabledWirelessSleep") {
+            this.cbWirelessSleep.SetBinding(ToggleButton.IsCheckedProperty, new Binding("WirelessSleep") {
                 Source = NavigationViewModel.Instance,
                 Mode = BindingMode.TwoWay,
                 UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
@@ -40,34 +43,34 @@ namespace RenraDex.Keyboard.LT67
             });
             // sldSleepTime is a NumUpDown, yet it is bound through RangeBase.ValueProperty, so it
             // must expose that dependency property.
-            this.sldSleepTime.SetBinding(RangeBase.ValueProperty, new Binding("MinutesOfSleep") {
+            this.sldSleepTime.SetBinding(RangeBase.ValueProperty, new Binding("SleepTime") {
                 Source = NavigationViewModel.Instance,
                 Mode = BindingMode.TwoWay,
                 UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
             });
-            this.cbComboWakeUp.SetBinding(ToggleButton.IsCheckedProperty, new Binding("IsEnabledComboWakeUp") {
+            this.cbComboWakeUp.SetBinding(ToggleButton.IsCheckedProperty, new Binding("ComboWakeUp") {
                 Source = NavigationViewModel.Instance,
                 Mode = BindingMode.TwoWay,
                 UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
             });
-            this.cbFnAltSwap.SetBinding(ToggleButton.IsCheckedProperty, new Binding("IsEnabledFnAltSwap") {
+            this.cbFnAltSwap.SetBinding(ToggleButton.IsCheckedProperty, new Binding("FnAltSwap") {
                 Source = NavigationViewModel.Instance,
                 Mode = BindingMode.TwoWay,
                 UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
             });
-            this.cbAutoLightOff.SetBinding(ToggleButton.IsCheckedProperty, new Binding("IsEnabledAutoLightOff") {
+            this.cbAutoLightOff.SetBinding(ToggleButton.IsCheckedProperty, new Binding("AutoLightOff") {
                 Source = NavigationViewModel.Instance,
                 Mode = BindingMode.TwoWay,
                 UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
             });
             // Power limit and dynamic brightness are independent flags; nothing here enforces a
             // relation between them.
-            this.cbPowerLimit.SetBinding(ToggleButton.IsCheckedProperty, new Binding("IsEnabledPowerLimit") {
+            this.cbPowerLimit.SetBinding(ToggleButton.IsCheckedProperty, new Binding("PowerLimit") {
                 Source = NavigationViewModel.Instance,
                 Mode = BindingMode.TwoWay,
                 UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
             });
-            this.cbDynBright.SetBinding(ToggleButton.IsCheckedProperty, new Binding("IsEnabledDynBright") {
+            this.cbDynBright.SetBinding(ToggleButton.IsCheckedProperty, new Binding("DynBright") {
                 Source = NavigationViewModel.Instance,
                 Mode = BindingMode.TwoWay,
                 UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
