@@ -1,0 +1,15 @@
+using System.Windows.Controls;
+
+namespace RenraDex.Keyboard.LT67
+{
+    public partial class MB_BlinkView : Page
+    {
+        public MB_BlinkView()
+        {
+            InitializeComponent();
+            DataContext = MB_BlinkViewModel.Instance;
+            Loaded += (s, e) => MB_BlinkViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MB_BlinkViewModel.Instance.UnloadedCmd.Execute(null);
+        }
+    }
+}

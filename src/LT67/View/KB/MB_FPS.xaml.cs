@@ -1,0 +1,15 @@
+using System.Windows.Controls;
+
+namespace RenraDex.Keyboard.LT67
+{
+    public partial class MB_FpsView : Page
+    {
+        public MB_FpsView()
+        {
+            InitializeComponent();
+            DataContext = MB_FpsViewModel.Instance;
+            Loaded += (s, e) => MB_FpsViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MB_FpsViewModel.Instance.UnloadedCmd.Execute(null);
+        }
+    }
+}

@@ -1,0 +1,15 @@
+using System.Windows.Controls;
+
+namespace RenraDex.Keyboard.LT67
+{
+    public partial class MB_RotationView : Page
+    {
+        public MB_RotationView()
+        {
+            InitializeComponent();
+            DataContext = MB_RotationViewModel.Instance;
+            Loaded += (s, e) => MB_RotationViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MB_RotationViewModel.Instance.UnloadedCmd.Execute(null);
+        }
+    }
+}
