@@ -189,5 +189,47 @@ namespace RenraDex.Tests
 			page.LoadedCmd.Execute(null);
 			Assert.True(page.IsEnabled);
 		}
+
+		// The rows of the effect pages the MixBottom and MixCircleSetting frames open: mode, then speed low and high.
+		[Fact]
+		public void EffectPagesQueueTheirModeAndSpeed()
+		{
+			var (nav, dev) = OpenPage();
+			var gradient = new MB_GradientViewModel();
+			gradient.GradientSpeed = 500;
+			nav.MB_Mode = 4;
+			gradient.PageThread_Proc();
+			Assert.Equal(new byte[] { 8, 5, 4, 0, 0xF4, 0x01 }, LastRow(dev.sendBuf.data, dev.sendBuf.writeAddr, 6));
+			Assert.Equal(4, nav.fastConnList[0].mb_mode);
+
+			var apm = new MC_ApmGradientViewModel();
+			apm.StreamSpeed = 0x0203;
+			apm.PageThread_Proc();
+			Assert.Equal(new byte[] { 8, 0x0B, 0, 1, 3, 2 }, LastRow(dev.sendBuf.data, dev.sendBuf.writeAddr, 6));
+		}
+
+		// The About page's channel setting queues the receiver channel row.
+		[Fact]
+		public void AboutChannelQueuesTheReceiverChannelRow()
+		{
+			var (nav, dev) = OpenPage();
+			var about = new AboutViewModel();
+			about.G24_Channel = 7;
+			about.PageThread_Proc();
+			Assert.Equal(new byte[] { (byte)HEAD_CMD.MASTER_PROC, (byte)MASTER_CMD.G24_SET, 7 }, LastRow(dev.sendBuf.data, dev.sendBuf.writeAddr, 3));
+		}
+
+		// The Setting page's light-mode buttons reach the device config row.
+		[Fact]
+		public void SettingLightModeReachesTheDeviceConfigRow()
+		{
+			var (nav, dev) = OpenPage();
+			var setting = new SettingViewModel();
+			uint task = nav.newTaskID;
+			setting.PageCmd.Execute("PWM");
+			Assert.NotEqual(task, nav.newTaskID);
+			nav.PageThread_Proc();
+			Assert.Equal(3, LastRow(dev.naviSendBuf.data, dev.naviSendBuf.writeAddr, 14)[(int)DEV_INDEX.LIGHT_MODE]);
+		}
 	}
 }
