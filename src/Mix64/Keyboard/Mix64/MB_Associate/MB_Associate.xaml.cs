@@ -1,0 +1,15 @@
+using System.Windows.Controls;
+
+namespace RenraDex.Keyboard.Mix64
+{
+    public partial class MB_AssociateView : Page
+    {
+        public MB_AssociateView()
+        {
+            InitializeComponent();
+            DataContext = MB_AssociateViewModel.Instance;
+            Loaded += (s, e) => MB_AssociateViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MB_AssociateViewModel.Instance.UnloadedCmd.Execute(null);
+        }
+    }
+}

@@ -1,0 +1,15 @@
+using System.Windows.Controls;
+
+namespace RenraDex.Keyboard.Mix64
+{
+    public partial class MB_LadderView : Page
+    {
+        public MB_LadderView()
+        {
+            InitializeComponent();
+            DataContext = MB_LadderViewModel.Instance;
+            Loaded += (s, e) => MB_LadderViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MB_LadderViewModel.Instance.UnloadedCmd.Execute(null);
+        }
+    }
+}

@@ -1,0 +1,15 @@
+using System.Windows.Controls;
+
+namespace RenraDex.Keyboard.Mix64
+{
+    public partial class MB_RainView : Page
+    {
+        public MB_RainView()
+        {
+            InitializeComponent();
+            DataContext = MB_RainViewModel.Instance;
+            Loaded += (s, e) => MB_RainViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MB_RainViewModel.Instance.UnloadedCmd.Execute(null);
+        }
+    }
+}
