@@ -198,5 +198,62 @@ namespace RenraDex.Tests
 			Assert.True(circle.IsNaviEnabled);
 			Assert.False(MC_BreathViewModel.Instance.IsEnabled);
 		}
+
+		// An effect page as its frame loads it (LoadedCmd runs OPEN, whose page thread queues a row), then each of the
+		// user's settings, which the page thread sends as a row of its own.
+		static byte[] RowOnLoad<T>(T page, USBLib.UsbDevice dev, int len, params Action<T>[] settings) where T : global::Helpers.ViewModelBase
+		{
+			int before = dev.sendBuf.writeAddr;
+			page.LoadedCmd.Execute(null);
+			Assert.True(SpinWait.SpinUntil(() => dev.sendBuf.writeAddr != before, 2000));
+			foreach (var set in settings)
+			{
+				before = dev.sendBuf.writeAddr;
+				set(page);
+				Assert.True(SpinWait.SpinUntil(() => dev.sendBuf.writeAddr != before, 2000));
+			}
+			page.UnloadedCmd.Execute(null);
+			return LastRow(dev.sendBuf.data, dev.sendBuf.writeAddr, len);
+		}
+
+		// The backlight effects whose rows hold no colour: mode, direction (shared by roll, stream and wind), speed.
+		[Fact]
+		public void BacklightEffectPagesSendTheirModeDirectionAndSpeedOnLoad()
+		{
+			var (_, dev) = OpenPage();
+			Assert.Equal(new byte[] { 8, 5, (byte)MB_MODE_CMD.GRADIENT, 0, 2, 1 }, RowOnLoad(new MB_GradientViewModel(), dev, 6, p => p.GradientSpeed = 0x0102));
+			Assert.Equal(new byte[] { 8, 5, (byte)MB_MODE_CMD.RIPPLE, 0, 4, 3 }, RowOnLoad(new MB_RippleViewModel(), dev, 6, p => p.RippleSpeed = 0x0304));
+			Assert.Equal(new byte[] { 8, 5, (byte)MB_MODE_CMD.ROLL, 1, 6, 5 }, RowOnLoad(new MB_RollViewModel(), dev, 6, p => p.RollSpeed = 0x0506, p => p.Dir = 1));
+			Assert.Equal(new byte[] { 8, 5, (byte)MB_MODE_CMD.STREAM, 1, 8, 7 }, RowOnLoad(new MB_StreamViewModel(), dev, 6, p => p.StreamSpeed = 0x0708));
+			Assert.Equal(new byte[] { 8, 5, (byte)MB_MODE_CMD.WIND, 2, 10, 9 }, RowOnLoad(new MB_WindViewModel(), dev, 6, p => p.WindSpeed = 0x090A, p => p.Dir = 2));
+			Assert.Equal(new byte[] { 8, 5, (byte)MB_MODE_CMD.STAR, 0, 12, 11, 14, 13 }, RowOnLoad(new MB_StarViewModel(), dev, 8, p => p.StarSpeed = 0x0B0C, p => p.StarCnt = 0x0D0E));
+		}
+
+		// The EQ page's row (its OPEN names MessageBox, which doesn't load under Mono: the mode is set as OPEN sets it).
+		[Fact]
+		public void EqPageSendsItsSpeedsAndSignedGains()
+		{
+			var (nav, dev) = OpenPage();
+			nav.fastConnList[0].spec_gain = new sbyte[6];      // as the fast-connect reply leaves it
+			var eq = new MB_EqViewModel { EqMode = 2, EqButtomMode = 1, StreamSpeed = 0x0102, SpecSpeed = 0x0304, MainGain = -1, SpecGain1 = -10, SpecGain6 = 5 };
+			nav.MB_Mode = (byte)MB_MODE_CMD.EQ;
+			eq.PageThread_Proc();
+			var row = LastRow(dev.sendBuf.data, dev.sendBuf.writeAddr, 17);
+			Assert.Equal(new byte[] { 8, 5, (byte)MB_MODE_CMD.EQ }, new[] { row[0], row[1], row[2] });
+			Assert.Equal(new byte[] { 2, 1, 4, 3, 2, 1, 0xFF, 0xF6 }, new[] { row[4], row[5], row[6], row[7], row[8], row[9], row[10], row[11] });
+			Assert.Equal(5, row[16]);
+		}
+
+		// The light-ring effects whose rows hold no colour: mode at byte 3, speed.
+		[Fact]
+		public void LightRingEffectPagesSendTheirModeAndSpeedOnLoad()
+		{
+			var (_, dev) = OpenPage();
+			Assert.Equal(new byte[] { 8, 0x0B, 0, (byte)MC_MODE_CMD.APM_GRADIENT, 2, 1 }, RowOnLoad(new MC_ApmGradientViewModel(), dev, 6, p => p.StreamSpeed = 0x0102));
+			Assert.Equal(new byte[] { 8, 0x0B, 0, (byte)MC_MODE_CMD.APM_STREAM, 4, 3 }, RowOnLoad(new MC_ApmStreamViewModel(), dev, 6, p => p.StreamSpeed = 0x0304));
+			Assert.Equal(new byte[] { 8, 0x0B, 0, (byte)MC_MODE_CMD.GRADIENT, 6, 5 }, RowOnLoad(new MC_GradientViewModel(), dev, 6, p => p.GradientSpeed = 0x0506));
+			Assert.Equal(new byte[] { 8, 0x0B, 0, (byte)MC_MODE_CMD.STREAM, 8, 7 }, RowOnLoad(new MC_StreamViewModel(), dev, 6, p => p.StreamSpeed = 0x0708));
+			Assert.Equal(new byte[] { 8, 0x0B, 0, (byte)MC_MODE_CMD.STAR, 10, 9 }, RowOnLoad(new MC_StarViewModel(), dev, 6, p => p.StarSpeed = 0x090A));
+		}
 	}
 }
