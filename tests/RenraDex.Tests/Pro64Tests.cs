@@ -57,6 +57,16 @@ namespace RenraDex.Tests
 
 		static int Off<T>(string field) => (int)Marshal.OffsetOf(typeof(T), field);
 
+		// Loads an effect page as its Frame does and runs one pass of its worker (no thread started).
+		static byte[] RowOnLoad(global::Helpers.ViewModelBase page, USBLib.UsbDevice dev, int len)
+		{
+			page.tPage = new Thread(() => { });
+			page.mre = new ManualResetEvent(false);
+			page.LoadedCmd.Execute(null);
+			page.PageThread_Proc();
+			return LastRow(dev.sendBuf.data, dev.sendBuf.writeAddr, len);
+		}
+
 		[Fact]
 		public void DeviceConfigSpreadOverTwoPacketsFillsDevCfgAndAsksForTheLayerKeys()
 		{
@@ -147,6 +157,48 @@ namespace RenraDex.Tests
 			var d = Reply(INIT_CMD.KEY_M1_CRC_INIT, 1, 1, new byte[] { 1, 2, 3, 4 }, 0);
 			nav.HidRcvProc("pro64", ref d);
 			Assert.Equal((byte)INIT_CMD.KEY_M1_INIT, LastRow(dev.sendBuf.data, dev.sendBuf.writeAddr, 3)[2]);
+		}
+
+		// Each backlight page selects its mode on load; its row carries that mode and its speed.
+		[Fact]
+		public void BacklightPagesQueueTheirModeAndSpeedOnLoad()
+		{
+			var (nav, dev) = OpenPage();
+			Assert.Equal(new byte[] { 8, 5, 7, 0x2C, 1 }, RowOnLoad(new MB_RollViewModel { RollSpeed = 300 }, dev, 5));
+			Assert.Equal(new byte[] { 8, 5, 8, 0x2C, 1 }, RowOnLoad(new MB_RippleViewModel { RippleSpeed = 300 }, dev, 5));
+			Assert.Equal(new byte[] { 8, 5, 5, 0x2C, 1 }, RowOnLoad(new MB_StreamViewModel { StreamSpeed = 300 }, dev, 5));
+			Assert.Equal(new byte[] { 8, 5, 9, 0x2C, 1 }, RowOnLoad(new MB_WindViewModel { WindSpeed = 300 }, dev, 5));
+			Assert.Equal(new byte[] { 8, 5, 4, 0x2C, 1 }, RowOnLoad(new MB_GradientViewModel { GradientSpeed = 300 }, dev, 5));
+			Assert.Equal(new byte[] { 8, 5, 6, 0x2C, 1, 20, 0 }, RowOnLoad(new MB_StarViewModel { StarSpeed = 300, StarCnt = 20 }, dev, 7));
+			Assert.Equal(6, nav.fastConnList[0].mb_mode);
+		}
+
+		// The EQ page's PageCmd names MessageBox (no WPF under Mono), so its OPEN's mode is set here.
+		[Fact]
+		public void EqPageRowCarriesItsSpeedsAndSignedGains()
+		{
+			var (nav, dev) = OpenPage();
+			nav.fastConnList[0].spec_gain = new sbyte[6];   // as the fast-connect reply leaves it
+			var eq = new MB_EqViewModel { EqMode = 2, EqButtomMode = 1, StreamSpeed = 12000, SpecSpeed = 1500, MainGain = -10, SpecGain1 = 3, SpecGain6 = -1 };
+			nav.MB_Mode = 1;
+
+			eq.PageThread_Proc();
+
+			Assert.Equal(new byte[] { 8, 5, 1, 0xE0, 0x2E, 0xDC, 0x05, 2, 1, 0xF6, 3, 0, 0, 0, 0, 0xFF }, LastRow(dev.sendBuf.data, dev.sendBuf.writeAddr, 16));
+			Assert.Equal(new sbyte[] { 3, 0, 0, 0, 0, -1 }, nav.fastConnList[0].spec_gain);
+		}
+
+		// The light-circle pages put their mode in byte 3 and the speed after it.
+		[Fact]
+		public void CirclePagesQueueTheirModeAndSpeedOnLoad()
+		{
+			var (nav, dev) = OpenPage();
+			Assert.Equal(new byte[] { 8, 11, 0, 1, 0x2C, 1 }, RowOnLoad(new MC_ApmGradientViewModel { StreamSpeed = 300 }, dev, 6));
+			Assert.Equal(new byte[] { 8, 11, 0, 2, 0x2C, 1 }, RowOnLoad(new MC_ApmStreamViewModel { StreamSpeed = 300 }, dev, 6));
+			Assert.Equal(new byte[] { 8, 11, 0, 4, 0x2C, 1 }, RowOnLoad(new MC_GradientViewModel { GradientSpeed = 300 }, dev, 6));
+			Assert.Equal(new byte[] { 8, 11, 0, 5, 0x2C, 1 }, RowOnLoad(new MC_StreamViewModel { StreamSpeed = 300 }, dev, 6));
+			Assert.Equal(new byte[] { 8, 11, 0, 6, 0x2C, 1 }, RowOnLoad(new MC_StarViewModel { StarSpeed = 300 }, dev, 6));
+			Assert.Equal(6, nav.MC_Mode);
 		}
 
 		// Loading the breath page runs OPEN, which enables it.
