@@ -14,6 +14,9 @@ namespace RenraDex.Keyboard.Mix96
         public CBKTrigView()
         {
             InitializeComponent();
+            DataContext = CBKTrigViewModel.Instance;
+            Loaded += (s, e) => CBKTrigViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => CBKTrigViewModel.Instance.UnloadedCmd.Execute(null);
         }
 
         private void Storyboard_Completed(object sender, EventArgs e)

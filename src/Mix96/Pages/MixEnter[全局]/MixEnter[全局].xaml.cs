@@ -8,7 +8,7 @@ namespace RenraDex.Keyboard.Mix96
         {
             InitializeComponent();
             DataContext = MixEnterViewModel.Instance;
-            Loaded += (s, e) => MixEnterViewModel.Instance.LoadedCmd.Execute(null);
+            Loaded += (s, e) => MixEnterViewModel.Instance.LoadedCmd.Execute(gdKeys);
             Unloaded += (s, e) => MixEnterViewModel.Instance.UnloadedCmd.Execute(null);
         }
     }
