@@ -14,6 +14,9 @@ namespace RenraDex.Keyboard.XKL68
         public CBKMediaView()
         {
             InitializeComponent();
+            DataContext = CBKMediaViewModel.Instance;
+            Loaded += (s, e) => CBKMediaViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => CBKMediaViewModel.Instance.UnloadedCmd.Execute(null);
         }
 
         /// <summary>

@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.InteropServices;
+using RenraDex.FastConnect;
 using USBLib;
 
 namespace RenraDex.Keyboard.XKL68
@@ -8,11 +10,15 @@ namespace RenraDex.Keyboard.XKL68
     /// <summary>
     /// The receive side of XKL68's page (the caller, LoadedCmd, names HidRcvProc): the fast-connect
     /// report, battery and Fn, and the init chain OPEN starts with INIT_START, which fills devCfg,
-    /// g24, layer_key, mixButtom and mixCircle from the replies and ends with INIT_END.
+    /// g24, layer_key, the key memories M1 and M2 and the combo keys (CRC, table, macro steps: a
+    /// table whose CRC matches the cache in driverDir is read from the cache and not asked for),
+    /// mixButtom and mixCircle from the replies and ends with INIT_END.
     /// </summary>
     public partial class NavigationViewModel
     {
         private byte[] initBuf = new byte[24576];
+        private byte[] seqBuf = new byte[64 * 1024];
+        private bool kmp1Ready, kmp2Ready, cbkReady;
 
         public void HidRcvProc(string dev_path, ref byte[] data)
         {
@@ -48,6 +54,7 @@ namespace RenraDex.Keyboard.XKL68
 
         private void InitStep(byte[] fData)
         {
+            int at = (int)INIT_INDEX.INIT_DATA;
             switch ((INIT_CMD)fData[(int)INIT_INDEX.INIT_MODE])
             {
                 case INIT_CMD.INIT_START:
@@ -55,6 +62,7 @@ namespace RenraDex.Keyboard.XKL68
                     break;
                 case INIT_CMD.INFO_INIT:
                     RomVer = InitReply.RomVersion(fData);
+                    driverDir = MainWindowViewModel.Instance.mainFolderPath + "\\" + fData[at + 3] + fData[at + 2] + fData[at + 1] + fData[at] + "\\KeyProgMemory";
                     SetInitCmd(INIT_CMD.DEV_INIT);
                     break;
                 case INIT_CMD.DEV_INIT:
@@ -76,6 +84,60 @@ namespace RenraDex.Keyboard.XKL68
                     if (InitReply.Collect(initBuf, fData))
                     {
                         layer_key = InitReply.ReadArray<layer_key_t>(initBuf, layer_key.Length);
+                        SetInitCmd(INIT_CMD.KEY_M1_CRC_INIT);
+                    }
+                    break;
+                case INIT_CMD.KEY_M1_CRC_INIT:
+                    kmp1Ready = UserFileToSelectedKeyProg(MEM_NUM.KEY_M1, BitConverter.ToUInt32(fData, at));
+                    SetInitCmd(kmp1Ready ? INIT_CMD.KEY_M1_INIT : INIT_CMD.KEY_M2_CRC_INIT);
+                    break;
+                case INIT_CMD.KEY_M1_INIT:
+                    if (InitReply.Collect(initBuf, fData))
+                    {
+                        fullKeyProgM1 = InitReply.ToFullKeyProg(initBuf);
+                        SetInitCmd(fullKeyProgM1.allStep > 0 ? INIT_CMD.KEY_M1_SEQ_INIT : INIT_CMD.KEY_M2_CRC_INIT);
+                    }
+                    break;
+                case INIT_CMD.KEY_M1_SEQ_INIT:
+                    if (InitReply.Collect(seqBuf, fData))
+                    {
+                        InitReply.ToKeySeq(fullKeyProgM1, seqBuf);
+                        SetInitCmd(INIT_CMD.KEY_M2_CRC_INIT);
+                    }
+                    break;
+                case INIT_CMD.KEY_M2_CRC_INIT:
+                    kmp2Ready = UserFileToSelectedKeyProg(MEM_NUM.KEY_M2, BitConverter.ToUInt32(fData, at));
+                    SetInitCmd(kmp2Ready ? INIT_CMD.KEY_M2_INIT : INIT_CMD.CBK_M1_CRC_INIT);
+                    break;
+                case INIT_CMD.KEY_M2_INIT:
+                    if (InitReply.Collect(initBuf, fData))
+                    {
+                        fullKeyProgM2 = InitReply.ToFullKeyProg(initBuf);
+                        SetInitCmd(fullKeyProgM2.allStep > 0 ? INIT_CMD.KEY_M2_SEQ_INIT : INIT_CMD.CBK_M1_CRC_INIT);
+                    }
+                    break;
+                case INIT_CMD.KEY_M2_SEQ_INIT:
+                    if (InitReply.Collect(seqBuf, fData))
+                    {
+                        InitReply.ToKeySeq(fullKeyProgM2, seqBuf);
+                        SetInitCmd(INIT_CMD.CBK_M1_CRC_INIT);
+                    }
+                    break;
+                case INIT_CMD.CBK_M1_CRC_INIT:
+                    cbkReady = UserFileToSelectedKeyProg(MEM_NUM.CBK_M1, BitConverter.ToUInt32(fData, at));
+                    SetInitCmd(cbkReady ? INIT_CMD.CBK_M1_INIT : INIT_CMD.MB_INIT);
+                    break;
+                case INIT_CMD.CBK_M1_INIT:
+                    if (InitReply.Collect(initBuf, fData))
+                    {
+                        cbkProg = InitReply.ToComboKeyProg(initBuf);
+                        SetInitCmd(cbkProg.allStep > 0 ? INIT_CMD.CBK_M1_SEQ_INIT : INIT_CMD.MB_INIT);
+                    }
+                    break;
+                case INIT_CMD.CBK_M1_SEQ_INIT:
+                    if (InitReply.Collect(seqBuf, fData))
+                    {
+                        InitReply.ToCbkSeq(cbkProg, seqBuf);
                         SetInitCmd(INIT_CMD.MB_INIT);
                     }
                     break;
@@ -96,6 +158,23 @@ namespace RenraDex.Keyboard.XKL68
                     }
                     break;
                 case INIT_CMD.INIT_END:
+                    // Each table read from the device goes to its cache, and the cache's CRC back.
+                    if (kmp1Ready)
+                    {
+                        MemToBinFile(MEM_NUM.KEY_M1, false, null);
+                        MacroWriteCmd(MASTER_CMD.KEY_M1_CRC, 0x00, Driver_Save.getHashFromFile(driverDir + UIConfig.XKEY_DRIVER_MEM_M1));
+                    }
+                    if (kmp2Ready)
+                    {
+                        MemToBinFile(MEM_NUM.KEY_M2, false, null);
+                        MacroWriteCmd(MASTER_CMD.KEY_M2_CRC, 0x01, Driver_Save.getHashFromFile(driverDir + UIConfig.XKEY_DRIVER_MEM_M2));
+                    }
+                    if (cbkReady)
+                    {
+                        MemToBinFile(MEM_NUM.CBK_M1, false, null);
+                        MacroWriteCmd(MASTER_CMD.CBK_CRC, 0x00, Driver_Save.getHashFromFile(driverDir + UIConfig.XKEY_DRIVER_COMBO));
+                    }
+                    kmp1Ready = kmp2Ready = cbkReady = false;
                     fullKeyProg = (devCfg.keyMemNum == 1) ? fullKeyProgM2 : fullKeyProgM1;
                     IsLoading = false;
                     fastConnList[conn_index].hidDev.ConnMode = UsbDevice.Mode.NORMAL;
@@ -106,7 +185,8 @@ namespace RenraDex.Keyboard.XKL68
 
     /// <summary>
     /// Reassembly of XKL68's init replies (INIT_INDEX: 16-bit pack count at 3, 16-bit pack number
-    /// at 5 counting from 1, last pack's size at 7, data from 8) and the fast-connect report.
+    /// at 5 counting from 1, last pack's size at 7, data from 8), the key and combo-key tables in
+    /// them, and the fast-connect report.
     /// </summary>
     public static class InitReply
     {
@@ -136,13 +216,71 @@ namespace RenraDex.Keyboard.XKL68
             }
         }
 
-        public static T[] ReadArray<T>(byte[] buf, int count) where T : struct
+        public static T[] ReadArray<T>(byte[] buf, int count, int offset = 0) where T : struct
         {
             int size = Marshal.SizeOf(typeof(T));
             T[] a = new T[count];
             for (int i = 0; i < count; i++)
-                a[i] = Read<T>(buf, i * size);
+                a[i] = Read<T>(buf, offset + i * size);
             return a;
+        }
+
+        static ModKey ToModKey(ModeKeyStruct m) => new ModKey { type = m.type, keyRow = m.keyRow, keyCol = m.keyCol, mouseButton = m.mouseButton, mouseX = m.mouseX, mouseY = m.mouseY, mouseWheel = m.mouseWheel, mode = m.mode, interval = m.interval };
+
+        static ProgKey ToProgKey(ProgKeyStruct p) => new ProgKey { step = p.step, isRoll = p.isRoll, isComboMode = p.isComboMode, rollDelay = p.rollDelay };
+
+        /// <summary>KEY_Mx_INIT reply (FullKeyProgStruct): crc, allStep, then KeyStruct[5, 16] row by row.</summary>
+        public static FullKeyProg ToFullKeyProg(byte[] buf)
+        {
+            FullKeyProg fkp = new FullKeyProg { allStep = BitConverter.ToUInt32(buf, 4) };
+            KeyStruct[] ks = ReadArray<KeyStruct>(buf, fkp.key.Length, (int)FKP_OFFSET.INIT_STRUCT_OFFSET);
+            for (int i = 0; i < ks.Length; i++)
+                fkp.key[i / Total.REAL_COLUMN_SIZE, i % Total.REAL_COLUMN_SIZE] = new Key { mode = ks[i].mode, locked = ks[i].locked, media = new MediaKey { index = ks[i].media.index, data = ks[i].media.data }, mod = ToModKey(ks[i].mod), prog = ToProgKey(ks[i].prog) };
+            return fkp;
+        }
+
+        /// <summary>CBK_M1_INIT reply (CBKProgStruct): crc, allStep, a spare byte, key_cnt, then CBKStruct[32].</summary>
+        public static ComboKeyProg ToComboKeyProg(byte[] buf)
+        {
+            ComboKeyProg cbk = new ComboKeyProg { allStep = BitConverter.ToUInt16(buf, 4), key_cnt = buf[7] };
+            CBKStruct[] cs = ReadArray<CBKStruct>(buf, cbk.key.Length, (int)CBKP_OFFSET.INIT_STRUCT_OFFSET);
+            for (int i = 0; i < cs.Length; i++)
+                cbk.key[i] = new ComboKey { index = i, is_actived = cs[i].is_actived, mode = (KEY_MODE)cs[i].mode, media = new MediaKey { index = cs[i].media.index, data = cs[i].media.data },
+                    trig_key = new uint[] { cs[i].trig_key_row0, cs[i].trig_key_row1, cs[i].trig_key_row2, cs[i].trig_key_row3, cs[i].trig_key_row4 }, mod = ToModKey(cs[i].mod), prog = ToProgKey(cs[i].prog) };
+            return cbk;
+        }
+
+        /// <summary>KEY_Mx_SEQ_INIT reply: the steps of every macro key (KEY_MODE.PROG), row by row.</summary>
+        public static void ToKeySeq(FullKeyProg fkp, byte[] seq) => ToSteps(fkp.key.Cast<Key>().Where(k => k.mode == (byte)KEY_MODE.PROG).Select(k => k.prog), seq);
+
+        /// <summary>CBK_M1_SEQ_INIT reply: the steps of every macro combo key, in index order.</summary>
+        public static void ToCbkSeq(ComboKeyProg cbk, byte[] seq) => ToSteps(cbk.key.Where(k => k.mode == KEY_MODE.PROG).Select(k => k.prog), seq);
+
+        /// <summary>
+        /// A SEQ_INIT reply: each macro's steps in turn as SEQ_INDEX lays a step, 8 bytes: interval
+        /// (4), type, column (or mouse button), row, state.
+        /// </summary>
+        static void ToSteps(IEnumerable<ProgKey> macros, byte[] seq)
+        {
+            int at = 0;
+            foreach (ProgKey p in macros)
+            {
+                ProgKey a = new ProgKey(p.step);
+                p.interval = a.interval; p.type = a.type; p.keyCol = a.keyCol; p.keyRow = a.keyRow; p.mouseButton = a.mouseButton; p.status = a.status;
+                for (int m = 0; m < p.step && at + 8 <= seq.Length; m++, at += 8)
+                {
+                    p.interval[m] = BitConverter.ToUInt32(seq, at);
+                    p.type[m] = seq[at + 4];
+                    if (p.type[m] == 1)
+                        p.mouseButton[m] = seq[at + 5];
+                    else
+                    {
+                        p.keyCol[m] = seq[at + 5];
+                        p.keyRow[m] = seq[at + 6];
+                    }
+                    p.status[m] = seq[at + 7];
+                }
+            }
         }
 
         public static string RomVersion(byte[] fData)

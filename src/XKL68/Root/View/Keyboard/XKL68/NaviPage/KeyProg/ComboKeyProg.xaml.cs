@@ -8,7 +8,7 @@ namespace RenraDex.Keyboard.XKL68
         {
             InitializeComponent();
             DataContext = ComboKeyProgViewModel.Instance;
-            Loaded += (s, e) => ComboKeyProgViewModel.Instance.LoadedCmd.Execute(null);
+            Loaded += (s, e) => ComboKeyProgViewModel.Instance.LoadedCmd.Execute(gdKeys);
             Unloaded += (s, e) => ComboKeyProgViewModel.Instance.UnloadedCmd.Execute(null);
         }
     }
