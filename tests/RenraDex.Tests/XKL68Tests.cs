@@ -1,5 +1,6 @@
 using System;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Runtime.Serialization;
 using System.Threading;
 using RenraDex.Keyboard.XKL68;
@@ -31,13 +32,63 @@ namespace RenraDex.Tests
 				var d = new byte[21];
 				d[1] = 8;
 				d[3] = (byte)stage;
-				d[4] = (byte)all;
-				d[6] = (byte)n;
+				d[4] = (byte)all; d[5] = (byte)(all >> 8);
+				d[6] = (byte)n; d[7] = (byte)(n >> 8);
 				int len = Math.Min(12, payload.Length - (n - 1) * 12);
 				d[8] = (byte)len;
 				Array.Copy(payload, (n - 1) * 12, d, 9, len);
 				nav.HidRcvProc("xkl68", ref d);
 			}
+		}
+
+		static byte LastAsked(USBLib.UsbDevice dev) => dev.sendBuf.data[dev.sendBuf.writeAddr - 1, 2];
+
+		[Fact]
+		public void LayerKeysAskForTheKeyMemory_WhoseTableAndMacroStepsRebuildTheKey_ThenTheComboKeys()
+		{
+			var (nav, dev) = OpenPage();
+			Send(nav, INIT_CMD.LAYER_KEY_INIT, new byte[4 * Marshal.SizeOf(typeof(layer_key_t))]);
+			Assert.Equal((byte)INIT_CMD.KEY_M1_CRC_INIT, LastAsked(dev));
+			int size = Marshal.SizeOf(typeof(KeyStruct));
+			var table = new byte[8 + 5 * 16 * size];
+			table[4] = 2;                                   // allStep
+			int k = 8 + (2 * 16 + 3) * size;                // row 2, col 3
+			table[k] = (byte)KEY_MODE.PROG;
+			table[k + 16] = 2;                              // prog.step
+			table[k + 18] = 1;                              // prog.isRoll
+			int m = 8 + (4 * 16 + 15) * size;               // row 4, col 15
+			table[m + 3] = 4;                               // media data
+			table[m + 5] = 4; table[m + 6] = 9;             // mod: row 4, col 9
+			Send(nav, INIT_CMD.KEY_M1_INIT, table);
+			Assert.Equal((byte)INIT_CMD.KEY_M1_SEQ_INIT, LastAsked(dev));
+			// two steps: interval, type, column (or mouse button), row, state
+			Send(nav, INIT_CMD.KEY_M1_SEQ_INIT, new byte[] { 0x2C, 1, 0, 0, 0, 3, 2, 1, 40, 0, 0, 0, 1, 2, 0, 0 });
+			ProgKey p = nav.fullKeyProgM1.key[2, 3].prog;
+			Assert.Equal(new uint[] { 300, 40 }, p.interval);
+			Assert.Equal(new byte[] { 3, 0 }, p.keyCol);
+			Assert.Equal(new byte[] { 0, 2 }, p.mouseButton);
+			Assert.Equal(new byte[] { 1, 0 }, p.status);
+			Assert.Equal(1, p.isRoll);
+			Assert.Equal(9, nav.fullKeyProgM1.key[4, 15].mod.keyCol);
+			Assert.Equal(4, nav.fullKeyProgM1.key[4, 15].media.data);
+			Assert.Equal((byte)INIT_CMD.KEY_M2_CRC_INIT, LastAsked(dev));
+
+			size = Marshal.SizeOf(typeof(CBKStruct));
+			table = new byte[8 + 32 * size];
+			table[4] = 1; table[7] = 1;                     // allStep, key_cnt
+			int c = 8 + 31 * size;
+			table[c] = 1; table[c + 1] = (byte)KEY_MODE.PROG;
+			table[c + 4] = 0x05;                            // trig row 0
+			table[c + 36] = 1;                              // prog.step
+			Send(nav, INIT_CMD.CBK_M1_INIT, table);
+			Assert.Equal((byte)INIT_CMD.CBK_M1_SEQ_INIT, LastAsked(dev));
+			Send(nav, INIT_CMD.CBK_M1_SEQ_INIT, new byte[] { 10, 0, 0, 0, 0, 7, 3, 1 });
+			ComboKey ck = nav.cbkProg.key[31];
+			Assert.True(ck.IsActived);
+			Assert.Equal(5u, ck.trig_key[0]);
+			Assert.Equal(new byte[] { 7 }, ck.prog.keyCol);
+			Assert.Equal(new byte[] { 3 }, ck.prog.keyRow);
+			Assert.Equal((byte)INIT_CMD.MB_INIT, LastAsked(dev));
 		}
 
 		[Fact]
