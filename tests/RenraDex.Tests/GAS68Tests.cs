@@ -80,8 +80,9 @@ namespace RenraDex.Tests
 			table[4] = 2;                                   // allStep
 			int k = 8 + (2 * 15 + 3) * keySize;             // row 2, col 3 (E)
 			table[k] = 1;                                   // Prog
-			table[k + 14] = 2;                              // prog.step
-			table[k + 16] = 1;                              // prog.isRoll
+			int prog = (int)System.Runtime.InteropServices.Marshal.OffsetOf(typeof(KeyStruct), "prog");
+			table[k + prog] = 2;                            // prog.step
+			table[k + prog + 2] = 1;                        // prog.isRoll
 			int m = 8 + (1 * 15 + 5) * keySize;             // row 1, col 5
 			table[m + 2] = 0;                               // mod: key
 			table[m + 3] = 4; table[m + 4] = 9;             // to row 4, col 9
@@ -93,6 +94,7 @@ namespace RenraDex.Tests
 			Send(nav, INIT_CMD.KEY_M1_SEQ_INIT, new byte[] { 0x2C, 1, 40, 0, 0, 0, 3, 3, 2, 2, 0, 0, 1, 0 });
 
 			Assert.Equal(2u, nav.fullKeyProgM1.allStep);
+			Assert.Equal(2, nav.fullKeyProgM1.key[2, 3].prog.step);
 			Assert.Equal(9, nav.fullKeyProgM1.key[1, 5].mod.keyCol);
 			Assert.Equal((byte)INIT_CMD.KEY_M2_CRC_INIT, LastRow(dev.sendBuf.data, dev.sendBuf.writeAddr, 3)[2]);
 		}
@@ -191,6 +193,46 @@ namespace RenraDex.Tests
 			Assert.Equal(1, fc.mb_mode);
 			Assert.Equal(6, fc.spec_count);
 			Assert.Equal(-1, fc.spec_gain[5]);
+		}
+
+		// Each speed page of the backlight sends its mode and speed low byte first; the star page adds its count.
+		[Fact]
+		public void EffectPageRowsCarryModeAndSpeed()
+		{
+			var (nav, dev) = OpenPage();
+			void Row(RenraDex.Helpers.ViewModelBase page, MB_MODE_CMD mode, params byte[] tail)
+			{
+				nav.MB_Mode = (int)mode;
+				page.PageThread_Proc();
+				var want = new byte[3 + tail.Length];
+				want[0] = 8; want[1] = 5; want[2] = (byte)mode;
+				tail.CopyTo(want, 3);
+				Assert.Equal(want, LastRow(dev.sendBuf.data, dev.sendBuf.writeAddr, want.Length));
+			}
+			Row(new MB_GradientViewModel { GradientSpeed = 500 }, MB_MODE_CMD.GRADIENT, 0xF4, 0x01);
+			Row(new MB_StreamViewModel { StreamSpeed = 0x0203 }, MB_MODE_CMD.STREAM, 3, 2);
+			Row(new MB_RollViewModel { RollSpeed = 0x0405 }, MB_MODE_CMD.ROLL, 5, 4);
+			Row(new MB_RippleViewModel { RippleSpeed = 0x0607 }, MB_MODE_CMD.RIPPLE, 7, 6);
+			Row(new MB_WindViewModel { WindSpeed = 0x0809 }, MB_MODE_CMD.WIND, 9, 8);
+			Row(new MB_StarViewModel { StarSpeed = 0x0A0B, StarCnt = 20 }, MB_MODE_CMD.STAR, 0x0B, 0x0A, 20, 0);
+			Assert.Equal((byte)MB_MODE_CMD.STAR, nav.fastConnList[0].mb_mode);
+		}
+
+		// The EQ row: speeds low byte first, the two modes after them, then the signed gains.
+		[Fact]
+		public void EqPageRowCarriesSpeedsModesAndSignedGains()
+		{
+			var (nav, dev) = OpenPage();
+			nav.fastConnList[0].spec_gain = new sbyte[6];   // as the fast connect reply leaves it
+			var page = new MB_EqViewModel { StreamSpeed = 12000, SpecSpeed = 1500, EqMode = 2, EqButtomMode = 3, MainGain = -10, SpecGain6 = 4 };
+			nav.MB_Mode = (int)MB_MODE_CMD.EQ;
+
+			page.PageThread_Proc();
+
+			Assert.Equal(new byte[] { 8, 5, 1, 0xE0, 0x2E, 0xDC, 0x05, 2, 3, 0xF6, 0, 0, 0, 0, 0, 4 },
+				LastRow(dev.sendBuf.data, dev.sendBuf.writeAddr, 16));
+			Assert.Equal(-10, nav.fastConnList[0].main_gain);
+			Assert.Equal(4, nav.fastConnList[0].spec_gain[5]);
 		}
 	}
 }
