@@ -8,7 +8,7 @@ namespace RenraDex.Keyboard.GD64S
         {
             InitializeComponent();
             DataContext = FullKeyProgViewModel.Instance;
-            Loaded += (s, e) => FullKeyProgViewModel.Instance.LoadedCmd.Execute(null);
+            Loaded += (s, e) => FullKeyProgViewModel.Instance.LoadedCmd.Execute(gdKeys);
             Unloaded += (s, e) => FullKeyProgViewModel.Instance.UnloadedCmd.Execute(null);
         }
     }

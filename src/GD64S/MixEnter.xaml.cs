@@ -8,7 +8,7 @@ namespace RenraDex.Keyboard.GD64S
         {
             InitializeComponent();
             DataContext = MixEnterViewModel.Instance;
-            Loaded += (s, e) => MixEnterViewModel.Instance.LoadedCmd.Execute(null);
+            Loaded += (s, e) => MixEnterViewModel.Instance.LoadedCmd.Execute(gdKeys);
             Unloaded += (s, e) => MixEnterViewModel.Instance.UnloadedCmd.Execute(null);
         }
     }

@@ -8,7 +8,7 @@ namespace RenraDex.Keyboard.GD64S
         {
             InitializeComponent();
             DataContext = MixTopViewModel.Instance;
-            Loaded += (s, e) => MixTopViewModel.Instance.LoadedCmd.Execute(null);
+            Loaded += (s, e) => MixTopViewModel.Instance.LoadedCmd.Execute(gdKeys);
             Unloaded += (s, e) => MixTopViewModel.Instance.UnloadedCmd.Execute(null);
         }
     }
