@@ -213,6 +213,45 @@ namespace RenraDex.Tests
 			Assert.Equal(4, nav.fastConnList[0].mb_mode);
 		}
 
+		// The other speed pages of the backlight send their mode and speed the same way; the star page adds its count.
+		[Fact]
+		public void EffectPageRowsCarryModeAndSpeed()
+		{
+			var (nav, dev) = OpenPage();
+			void Row(RenraDex.Helpers.ViewModelBase page, MB_MODE_CMD mode, params byte[] tail)
+			{
+				nav.MB_Mode = (int)mode;
+				page.PageThread_Proc();
+				var want = new byte[3 + tail.Length];
+				want[0] = 8; want[1] = 5; want[2] = (byte)mode;
+				tail.CopyTo(want, 3);
+				Assert.Equal(want, LastRow(dev.sendBuf.data, dev.sendBuf.writeAddr, want.Length));
+			}
+			Row(new MB_StreamViewModel { StreamSpeed = 0x0203 }, MB_MODE_CMD.STREAM, 3, 2);
+			Row(new MB_RollViewModel { RollSpeed = 0x0405 }, MB_MODE_CMD.ROLL, 5, 4);
+			Row(new MB_RippleViewModel { RippleSpeed = 0x0607 }, MB_MODE_CMD.RIPPLE, 7, 6);
+			Row(new MB_WindViewModel { WindSpeed = 0x0809 }, MB_MODE_CMD.WIND, 9, 8);
+			Row(new MB_StarViewModel { StarSpeed = 0x0A0B, StarCnt = 20 }, MB_MODE_CMD.STAR, 0x0B, 0x0A, 20, 0);
+			Assert.Equal((byte)MB_MODE_CMD.STAR, nav.fastConnList[0].mb_mode);
+		}
+
+		// The EQ row: speeds low byte first, the two modes after them, then the signed gains.
+		[Fact]
+		public void EqPageRowCarriesSpeedsModesAndSignedGains()
+		{
+			var (nav, dev) = OpenPage();
+			nav.fastConnList[0].spec_gain = new sbyte[6];   // as the fast connect reply leaves it
+			var page = new MB_EqViewModel { StreamSpeed = 12000, SpecSpeed = 1500, EqMode = 2, EqButtomMode = 3, MainGain = -10, SpecGain6 = 4 };
+			nav.MB_Mode = (int)MB_MODE_CMD.EQ;
+
+			page.PageThread_Proc();
+
+			Assert.Equal(new byte[] { 8, 5, 1, 0xE0, 0x2E, 0xDC, 0x05, 2, 3, 0xF6, 0, 0, 0, 0, 0, 4 },
+				LastRow(dev.sendBuf.data, dev.sendBuf.writeAddr, 16));
+			Assert.Equal(-10, nav.fastConnList[0].main_gain);
+			Assert.Equal(4, nav.fastConnList[0].spec_gain[5]);
+		}
+
 		[Fact]
 		public void RecordedStepNamesTheKeyTheHookFoundForItsVirtualKey()
 		{

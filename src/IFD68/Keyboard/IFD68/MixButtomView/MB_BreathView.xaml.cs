@@ -1,0 +1,15 @@
+using System.Windows.Controls;
+
+namespace RenraDex.Keyboard.IFD68
+{
+    public partial class MB_BreathView : Page
+    {
+        public MB_BreathView()
+        {
+            InitializeComponent();
+            DataContext = MB_BreathViewModel.Instance;
+            Loaded += (s, e) => MB_BreathViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MB_BreathViewModel.Instance.UnloadedCmd.Execute(null);
+        }
+    }
+}

@@ -1,0 +1,15 @@
+using System.Windows.Controls;
+
+namespace RenraDex.Keyboard.IFD68
+{
+    public partial class MB_RippleView : Page
+    {
+        public MB_RippleView()
+        {
+            InitializeComponent();
+            DataContext = MB_RippleViewModel.Instance;
+            Loaded += (s, e) => MB_RippleViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MB_RippleViewModel.Instance.UnloadedCmd.Execute(null);
+        }
+    }
+}

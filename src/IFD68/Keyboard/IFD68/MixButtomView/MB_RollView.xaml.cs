@@ -1,0 +1,15 @@
+using System.Windows.Controls;
+
+namespace RenraDex.Keyboard.IFD68
+{
+    public partial class MB_RollView : Page
+    {
+        public MB_RollView()
+        {
+            InitializeComponent();
+            DataContext = MB_RollViewModel.Instance;
+            Loaded += (s, e) => MB_RollViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MB_RollViewModel.Instance.UnloadedCmd.Execute(null);
+        }
+    }
+}

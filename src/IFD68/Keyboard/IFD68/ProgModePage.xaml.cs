@@ -1,0 +1,15 @@
+using System.Windows.Controls;
+
+namespace RenraDex.Keyboard.IFD68
+{
+    public partial class ProgModePage : Page
+    {
+        public ProgModePage()
+        {
+            InitializeComponent();
+            DataContext = ProgModeViewModel.Instance;
+            Loaded += (s, e) => ProgModeViewModel.Instance.LoadedCmd.Execute(gdMouse);
+            Unloaded += (s, e) => ProgModeViewModel.Instance.UnloadedCmd.Execute(null);
+        }
+    }
+}
