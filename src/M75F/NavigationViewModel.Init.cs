@@ -14,6 +14,7 @@ namespace RenraDex.Keyboard.M75F
         private bool kmp1Ready;
         private bool kmp2Ready;
         private bool meReady;
+        private bool cbkReady;
 
         /// <summary>
         /// Handles the device's reports: 02 fast-connect state, and on the command channel the
@@ -75,9 +76,10 @@ namespace RenraDex.Keyboard.M75F
         }
 
         /// <summary>
-        /// One step of the init chain: INIT_START → INFO → DEV → LIGHT → LAYER_KEY → M1 (CRC, table,
-        /// steps) → M2 → MB → MT → ME (CRC, table, steps) → MC → MW → INDICATOR → INIT_END. A table
-        /// whose cache CRC matches the device's is loaded from the cache instead.
+        /// One step of the init chain: INIT_START → INFO → G24 → DEV → LIGHT → LAYER_KEY → M1 (CRC,
+        /// table, steps) → M2 → combo keys (CRC, table, steps) → MB → MT → ME (CRC, table, steps) →
+        /// MC → MW → INDICATOR → INIT_END. A table whose cache CRC matches the device's is loaded
+        /// from the cache instead.
         /// </summary>
         private void InitStep(byte step, byte[] data)
         {
@@ -90,7 +92,14 @@ namespace RenraDex.Keyboard.M75F
                     break;
                 case INIT_CMD.INFO_INIT:
                     DevInfo(fData, at);
-                    InitCmd_Execute(INIT_CMD.DEV_INIT);
+                    InitCmd_Execute(INIT_CMD.G24_INIT);
+                    break;
+                case INIT_CMD.G24_INIT:
+                    if (InitReply.Collect(this.data, data))
+                    {
+                        g24 = InitReply.Read<G24_Config>(this.data, 0);
+                        InitCmd_Execute(INIT_CMD.DEV_INIT);
+                    }
                     break;
                 case INIT_CMD.DEV_INIT:
                     if (InitReply.Collect(this.data, data))
@@ -134,19 +143,37 @@ namespace RenraDex.Keyboard.M75F
                     break;
                 case INIT_CMD.KEY_M2_CRC_INIT:
                     kmp2Ready = LoadMemFromFile(MEM_NUM.KEY_M2, BitConverter.ToUInt32(fData, at));
-                    InitCmd_Execute(kmp2Ready ? INIT_CMD.KEY_M2_INIT : INIT_CMD.MB_INIT);
+                    InitCmd_Execute(kmp2Ready ? INIT_CMD.KEY_M2_INIT : INIT_CMD.CBK_M1_CRC_INIT);
                     break;
                 case INIT_CMD.KEY_M2_INIT:
                     if (InitReply.Collect(this.data, data))
                     {
                         fullKeyProgM2 = InitReply.ToFullKeyProg(this.data);
-                        InitCmd_Execute(fullKeyProgM2.allStep > 0 ? INIT_CMD.KEY_M2_SEQ_INIT : INIT_CMD.MB_INIT);
+                        InitCmd_Execute(fullKeyProgM2.allStep > 0 ? INIT_CMD.KEY_M2_SEQ_INIT : INIT_CMD.CBK_M1_CRC_INIT);
                     }
                     break;
                 case INIT_CMD.KEY_M2_SEQ_INIT:
                     if (InitReply.Collect(seqBuf, data))
                     {
                         InitReply.ToKeySeq(fullKeyProgM2, seqBuf);
+                        InitCmd_Execute(INIT_CMD.CBK_M1_CRC_INIT);
+                    }
+                    break;
+                case INIT_CMD.CBK_M1_CRC_INIT:
+                    cbkReady = LoadMemFromFile(MEM_NUM.CBK_M1, BitConverter.ToUInt32(fData, at));
+                    InitCmd_Execute(cbkReady ? INIT_CMD.CBK_M1_INIT : INIT_CMD.MB_INIT);
+                    break;
+                case INIT_CMD.CBK_M1_INIT:
+                    if (InitReply.Collect(this.data, data))
+                    {
+                        cbkProg = InitReply.ToComboKeyProg(this.data);
+                        InitCmd_Execute(cbkProg.allStep > 0 ? INIT_CMD.CBK_M1_SEQ_INIT : INIT_CMD.MB_INIT);
+                    }
+                    break;
+                case INIT_CMD.CBK_M1_SEQ_INIT:
+                    if (InitReply.Collect(seqBuf, data))
+                    {
+                        InitReply.ToComboSeq(cbkProg, seqBuf);
                         InitCmd_Execute(INIT_CMD.MB_INIT);
                     }
                     break;
@@ -248,6 +275,12 @@ namespace RenraDex.Keyboard.M75F
                 MemToBinFile(MEM_NUM.KEY_M2, false, null);
                 SendConnCode(MASTER_CMD.KEY_M2_CRC, 0x01, FileUidHelper.ReadUid(dirRoot + "\\KEY_M2.dat"));
                 kmp2Ready = false;
+            }
+            if (cbkReady)
+            {
+                MemToBinFile(MEM_NUM.CBK_M1, false, null);
+                SendConnCode(MASTER_CMD.CBK_CRC, 0x00, FileUidHelper.ReadUid(dirRoot + "\\CBK_M1.dat"));
+                cbkReady = false;
             }
             if (meReady)
             {

@@ -6,8 +6,8 @@ namespace RenraDex.Keyboard.M96F
     /// <summary>
     /// Reassembles the multi-packet replies of the init state machine (INIT_INDEX) and turns them
     /// into the model's tables. A reply's payload is laid end to end, 12 bytes a packet, so struct
-    /// byte n sits at buffer offset n: FullKeyProgStruct keys at FKP_OFFSET, MixEnter keys at
-    /// ME_OFFSET.
+    /// byte n sits at buffer offset n: FullKeyProgStruct keys at FKP_OFFSET, CBKProgStruct keys at
+    /// CBKP_OFFSET, MixEnter keys at ME_OFFSET.
     /// </summary>
     public static class InitReply
     {
@@ -67,21 +67,47 @@ namespace RenraDex.Keyboard.M96F
                     Key key = fkp.key[i, j];
                     key.mode = ks.mode;
                     key.locked = ks.locked;
-                    key.mod = new ModKey
-                    {
-                        type = ks.mod.type, keyRow = ks.mod.keyRow, keyCol = ks.mod.keyCol, mouseButton = ks.mod.mouseButton,
-                        mouseX = ks.mod.mouseX, mouseY = ks.mod.mouseY, mouseWheel = ks.mod.mouseWheel, mode = ks.mod.mode, interval = ks.mod.interval
-                    };
-                    key.prog = new ProgKey(0) { step = ks.prog.step, isRoll = ks.prog.isRoll, isComboMode = ks.prog.isComboMode, rollDelay = ks.prog.rollDelay };
+                    key.mod = Mod(ks.mod);
+                    key.prog = Prog(ks.prog);
                     key.media = new MediaKey { index = ks.media.index, data = ks.media.data };
                 }
             }
             return fkp;
         }
 
+        static ModKey Mod(ModeKeyStruct m)
+        {
+            return new ModKey
+            {
+                type = m.type, keyRow = m.keyRow, keyCol = m.keyCol, mouseButton = m.mouseButton,
+                mouseX = m.mouseX, mouseY = m.mouseY, mouseWheel = m.mouseWheel, mode = m.mode, interval = m.interval
+            };
+        }
+
+        static ProgKey Prog(ProgKeyStruct p)
+        {
+            return new ProgKey(0) { step = p.step, isRoll = p.isRoll, isComboMode = p.isComboMode, rollDelay = p.rollDelay };
+        }
+
         /// <summary>
-        /// KEY_Mx_SEQ_INIT reply: for each Prog key (mode 1) in row order, its steps' intervals (two
-        /// bytes each), then types, columns, rows, mouse buttons and states, one byte each.
+        /// The steps of one macro from a *_SEQ_INIT reply at seq[at]: intervals (two bytes each),
+        /// then types, columns, rows, mouse buttons and states, one byte each.
+        /// </summary>
+        static ProgKey Steps(ProgKey p, byte[] seq, ref int at)
+        {
+            int n = p.step;
+            ProgKey full = new ProgKey((UInt16)n) { step = p.step, isRoll = p.isRoll, isComboMode = p.isComboMode, rollDelay = p.rollDelay };
+            for (int m = 0; m < n; m++, at += 2) full.interval[m] = (UInt32)(seq[at] | (seq[at + 1] << 8));
+            for (int m = 0; m < n; m++) full.type[m] = seq[at++];
+            for (int m = 0; m < n; m++) full.keyCol[m] = seq[at++];
+            for (int m = 0; m < n; m++) full.keyRow[m] = seq[at++];
+            for (int m = 0; m < n; m++) full.mouseButton[m] = seq[at++];
+            for (int m = 0; m < n; m++) full.status[m] = seq[at++];
+            return full;
+        }
+
+        /// <summary>
+        /// KEY_Mx_SEQ_INIT reply: the steps of each Prog key (mode 1) in row order.
         /// </summary>
         public static void ToKeySeq(FullKeyProg fkp, byte[] seq)
         {
@@ -90,20 +116,47 @@ namespace RenraDex.Keyboard.M96F
             {
                 for (int j = 0; j < 15; j++)
                 {
-                    ProgKey p = fkp.key[i, j].prog;
-                    if (fkp.key[i, j].mode != 0x01 || p == null)
+                    if (fkp.key[i, j].mode == 0x01 && fkp.key[i, j].prog != null)
                     {
-                        continue;
+                        fkp.key[i, j].prog = Steps(fkp.key[i, j].prog, seq, ref at);
                     }
-                    int n = p.step;
-                    ProgKey full = new ProgKey((UInt16)n) { step = p.step, isRoll = p.isRoll, isComboMode = p.isComboMode, rollDelay = p.rollDelay };
-                    for (int m = 0; m < n; m++, at += 2) full.interval[m] = (UInt32)(seq[at] | (seq[at + 1] << 8));
-                    for (int m = 0; m < n; m++) full.type[m] = seq[at++];
-                    for (int m = 0; m < n; m++) full.keyCol[m] = seq[at++];
-                    for (int m = 0; m < n; m++) full.keyRow[m] = seq[at++];
-                    for (int m = 0; m < n; m++) full.mouseButton[m] = seq[at++];
-                    for (int m = 0; m < n; m++) full.status[m] = seq[at++];
-                    fkp.key[i, j].prog = full;
+                }
+            }
+        }
+
+        /// <summary>
+        /// CBK_M1_INIT reply: crc, allStep, a spare byte, key_cnt, then CBKStructR6[32].
+        /// </summary>
+        public static ComboKeyProg ToComboKeyProg(byte[] buf)
+        {
+            ComboKeyProg cbk = new ComboKeyProg();
+            cbk.allStep = BitConverter.ToUInt16(buf, 4);
+            cbk.key_cnt = buf[7];
+            for (int i = 0; i < cbk.key.Length; i++)
+            {
+                CBKStructR6 cs = Read<CBKStructR6>(buf, (int)CBKP_OFFSET.INIT_STRUCT_OFFSET + i * Size<CBKStructR6>());
+                ComboKey k = cbk.key[i];
+                k.is_actived = cs.is_actived;
+                k.mode = (KEY_MODE)cs.mode;
+                k.trig_key = new uint[] { cs.trig_key_row0, cs.trig_key_row1, cs.trig_key_row2, cs.trig_key_row3, cs.trig_key_row4, cs.trig_key_row5 };
+                k.mod = Mod(cs.mod);
+                k.prog = Prog(cs.prog);
+                k.media = new MediaKey { index = cs.media.index, data = cs.media.data };
+            }
+            return cbk;
+        }
+
+        /// <summary>
+        /// CBK_M1_SEQ_INIT reply: the steps of each Prog combo key in list order.
+        /// </summary>
+        public static void ToComboSeq(ComboKeyProg cbk, byte[] seq)
+        {
+            int at = 0;
+            foreach (ComboKey k in cbk.key)
+            {
+                if (k.mode == KEY_MODE.PROG)
+                {
+                    k.prog = Steps(k.prog, seq, ref at);
                 }
             }
         }

@@ -73,6 +73,45 @@ namespace RenraDex.Tests
 		}
 
 		[Fact]
+		public void RadioReplyFillsTheIdAndChannelTheAboutPageShowsAndAsksForTheDeviceConfig()
+		{
+			var (nav, dev) = OpenPage();
+			Send(nav, INIT_CMD.G24_INIT, new byte[] { 0, 0, 0, 7, 0x78, 0x56, 0x34, 0x12 });
+			Assert.Equal(7, nav.g24.channel);
+			Assert.Equal(0x12345678u, nav.g24.addr);
+			Assert.Equal(new byte[] { 8, 0, (byte)INIT_CMD.DEV_INIT }, LastRow(dev.sendBuf.data, dev.sendBuf.writeAddr, 3));
+		}
+
+		[Fact]
+		public void ComboKeyTableAndItsMacroStepsRebuildTheComboKeyThenAskForTheBacklight()
+		{
+			var (nav, dev) = OpenPage();
+			int size = InitReply.Size<CBKStructR6>();
+			var table = new byte[8 + 32 * size];
+			table[4] = 2;                                   // allStep
+			table[7] = 2;                                   // key_cnt
+			int key = 8 + size;                             // combo key 1
+			table[key] = 1;                                 // is_actived
+			table[key + 1] = 1;                             // mode: macro
+			table[key + 4 + 5 * 4] = 0x10;                  // trigger, row 5
+			table[key + 40] = 2;                            // prog.step
+			Send(nav, INIT_CMD.CBK_M1_INIT, table);
+			Assert.Equal(new byte[] { 8, 0, (byte)INIT_CMD.CBK_M1_SEQ_INIT }, LastRow(dev.sendBuf.data, dev.sendBuf.writeAddr, 3));
+
+			// intervals 300 and 5, types, columns, rows, buttons, states
+			Send(nav, INIT_CMD.CBK_M1_SEQ_INIT, new byte[] { 0x2C, 1, 5, 0, 0, 0, 4, 4, 2, 2, 0, 0, 1, 0 });
+
+			ComboKey k = nav.cbkProg.key[1];
+			Assert.Equal(2, nav.cbkProg.key_cnt);
+			Assert.True(k.IsActived);
+			Assert.Equal(0x10u, k.trig_key[5]);
+			Assert.Equal(new uint[] { 300, 5 }, k.prog.interval);
+			Assert.Equal(new byte[] { 4, 4 }, k.prog.keyCol);
+			Assert.Equal(new byte[] { 1, 0 }, k.prog.status);
+			Assert.Equal(new byte[] { 8, 0, (byte)INIT_CMD.MB_INIT }, LastRow(dev.sendBuf.data, dev.sendBuf.writeAddr, 3));
+		}
+
+		[Fact]
 		public void LeavingThePageSendsSaveAndLeave()
 		{
 			var (nav, dev) = OpenPage();
