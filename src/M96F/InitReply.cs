@@ -52,7 +52,7 @@ namespace RenraDex.Keyboard.M96F
         }
 
         /// <summary>
-        /// KEY_Mx_INIT reply: crc, allStep, then KeyStruct[6, 15] row by row.
+        /// KEY_Mx_INIT reply: crc, allStep, then KeyStruct[6, 18] row by row.
         /// </summary>
         public static FullKeyProg ToFullKeyProg(byte[] buf)
         {
@@ -61,9 +61,9 @@ namespace RenraDex.Keyboard.M96F
             int size = Size<KeyStruct>();
             for (int i = 0; i < 6; i++)
             {
-                for (int j = 0; j < 15; j++)
+                for (int j = 0; j < 18; j++)
                 {
-                    KeyStruct ks = Read<KeyStruct>(buf, (int)FKP_OFFSET.INIT_STRUCT_OFFSET + (i * 15 + j) * size);
+                    KeyStruct ks = Read<KeyStruct>(buf, (int)FKP_OFFSET.INIT_STRUCT_OFFSET + (i * 18 + j) * size);
                     Key key = fkp.key[i, j];
                     key.mode = ks.mode;
                     key.locked = ks.locked;
@@ -114,7 +114,7 @@ namespace RenraDex.Keyboard.M96F
             int at = 0;
             for (int i = 0; i < 6; i++)
             {
-                for (int j = 0; j < 15; j++)
+                for (int j = 0; j < 18; j++)
                 {
                     if (fkp.key[i, j].mode == 0x01 && fkp.key[i, j].prog != null)
                     {
@@ -163,7 +163,7 @@ namespace RenraDex.Keyboard.M96F
 
         /// <summary>
         /// ME_INIT reply: crc, allStep (two bytes), entire mode, custom flag and colour, one spare
-        /// byte, then ME_KeyStruct[15, 6] column by column.
+        /// byte, then ME_KeyStruct[18, 6] column by column.
         /// </summary>
         public static MixEnter ToMixEnter(byte[] buf)
         {
@@ -175,7 +175,7 @@ namespace RenraDex.Keyboard.M96F
             me.entireG = buf[9];
             me.entireB = buf[10];
             int size = Size<ME_KeyStruct>();
-            for (int i = 0; i < 15; i++)
+            for (int i = 0; i < 18; i++)
             {
                 for (int j = 0; j < 6; j++)
                 {
@@ -200,7 +200,7 @@ namespace RenraDex.Keyboard.M96F
         public static void ToMeSeq(MixEnter me, byte[] seq)
         {
             int at = 0;
-            for (int i = 0; i < 15; i++)
+            for (int i = 0; i < 18; i++)
             {
                 for (int j = 0; j < 6; j++)
                 {
@@ -220,13 +220,13 @@ namespace RenraDex.Keyboard.M96F
         }
 
         /// <summary>
-        /// MT_INIT reply: MT_Led[15, 6] column by column.
+        /// MT_INIT reply: MT_Led[18, 6] column by column.
         /// </summary>
         public static MixTop ToMixTop(byte[] buf)
         {
-            MixTop mt = new MixTop { led = new MT_Led[15, 6] };
+            MixTop mt = new MixTop { led = new MT_Led[18, 6] };
             int size = Size<MT_Led>();
-            for (int i = 0; i < 15; i++)
+            for (int i = 0; i < 18; i++)
             {
                 for (int j = 0; j < 6; j++)
                 {

@@ -612,9 +612,9 @@ namespace RenraDex.Keyboard.M96F
                     mixTopIO.uid = 0x20910003;
                     if (mixTopIO.led == null)
                     {
-                        mixTopIO.led = new MT_Led[15, 6];
+                        mixTopIO.led = new MT_Led[18, 6];
                     }
-                    for (int i = 0; i < 15; i++)
+                    for (int i = 0; i < 18; i++)
                     {
                         for (int j = 0; j < 6; j++)
                         {
@@ -757,7 +757,7 @@ namespace RenraDex.Keyboard.M96F
                     break;
                 case MEM_NUM.MT_M1:
                     mixTopIO = (MixTopIO)formatter.Deserialize(stream);
-                    for (int i = 0; i < 15; i++)
+                    for (int i = 0; i < 18; i++)
                     {
                         for (int j = 0; j < 6; j++)
                         {

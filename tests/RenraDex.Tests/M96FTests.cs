@@ -72,6 +72,24 @@ namespace RenraDex.Tests
 			Assert.Equal(new byte[] { 8, 0, (byte)INIT_CMD.LIGHT_INIT }, LastRow(dev.sendBuf.data, dev.sendBuf.writeAddr, 3));
 		}
 
+		// The board is 18 columns wide: the key, light and Enter tables reach column 17.
+		[Fact]
+		public void KeyAndLightTablesFillTheLastColumn()
+		{
+			var (nav, dev) = OpenPage();
+			int keySize = InitReply.Size<KeyStruct>();
+			var keys = new byte[8 + 6 * 18 * keySize];
+			keys[8 + (2 * 18 + 17) * keySize] = 2;           // row 2, column 17: media
+			Send(nav, INIT_CMD.KEY_M1_INIT, keys);
+			Assert.Equal(2, nav.fullKeyProgM1.key[2, 17].mode);
+
+			int ledSize = InitReply.Size<MT_Led>();
+			var leds = new byte[18 * 6 * ledSize];
+			leds[(17 * 6 + 5) * ledSize] = 1;               // column 17, row 5: on
+			Send(nav, INIT_CMD.MT_INIT, leds);
+			Assert.Equal(1, nav.mixTop.led[17, 5].actived);
+		}
+
 		[Fact]
 		public void RadioReplyFillsTheIdAndChannelTheAboutPageShowsAndAsksForTheDeviceConfig()
 		{
