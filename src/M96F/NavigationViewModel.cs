@@ -295,6 +295,17 @@ namespace RenraDex.Keyboard.M96F
         /// <param name="parameter"></param>
         public override void PageCmd_Execute(object parameter)
         {
+            // The setting page's DC, DC_PLUS and PWM map to LightMode 1, 2 and 3, as on M75F.
+            SettingPageCmd setCmd;
+            if (Enum.TryParse((string)parameter, true, out setCmd))
+            {
+                switch (setCmd)
+                {
+                    case SettingPageCmd.DC: LightMode = 1; return;
+                    case SettingPageCmd.DC_PLUS: LightMode = 2; return;
+                    case SettingPageCmd.PWM: LightMode = 3; return;
+                }
+            }
             NaviPageCMD curPageEnum = (NaviPageCMD)Enum.Parse(typeof(NaviPageCMD), (string)parameter, true);
             if (curPageEnum != GetPageEnum(CurPage))
             {
