@@ -1,0 +1,15 @@
+using System.Windows.Controls;
+
+namespace RenraDex.Keyboard.M96F
+{
+    public partial class ProgModePage : Page
+    {
+        public ProgModePage()
+        {
+            InitializeComponent();
+            DataContext = ProgModeViewModel.Instance;
+            Loaded += (s, e) => ProgModeViewModel.Instance.LoadedCmd.Execute(gdKeys);
+            Unloaded += (s, e) => ProgModeViewModel.Instance.UnloadedCmd.Execute(null);
+        }
+    }
+}
