@@ -295,6 +295,17 @@ namespace RenraDex.Keyboard.M96F
         /// <param name="parameter"></param>
         public override void PageCmd_Execute(object parameter)
         {
+            // The setting page's DC, DC_PLUS and PWM map to LightMode 1, 2 and 3, as on M75F.
+            SettingPageCmd setCmd;
+            if (Enum.TryParse((string)parameter, true, out setCmd))
+            {
+                switch (setCmd)
+                {
+                    case SettingPageCmd.DC: LightMode = 1; return;
+                    case SettingPageCmd.DC_PLUS: LightMode = 2; return;
+                    case SettingPageCmd.PWM: LightMode = 3; return;
+                }
+            }
             NaviPageCMD curPageEnum = (NaviPageCMD)Enum.Parse(typeof(NaviPageCMD), (string)parameter, true);
             if (curPageEnum != GetPageEnum(CurPage))
             {
@@ -612,9 +623,9 @@ namespace RenraDex.Keyboard.M96F
                     mixTopIO.uid = 0x20910003;
                     if (mixTopIO.led == null)
                     {
-                        mixTopIO.led = new MT_Led[15, 6];
+                        mixTopIO.led = new MT_Led[18, 6];
                     }
-                    for (int i = 0; i < 15; i++)
+                    for (int i = 0; i < 18; i++)
                     {
                         for (int j = 0; j < 6; j++)
                         {
@@ -757,7 +768,7 @@ namespace RenraDex.Keyboard.M96F
                     break;
                 case MEM_NUM.MT_M1:
                     mixTopIO = (MixTopIO)formatter.Deserialize(stream);
-                    for (int i = 0; i < 15; i++)
+                    for (int i = 0; i < 18; i++)
                     {
                         for (int j = 0; j < 6; j++)
                         {
