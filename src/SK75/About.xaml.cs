@@ -14,6 +14,9 @@ namespace RenraDex.Keyboard.SK75
         public About()
         {
             InitializeComponent();
+            DataContext = AboutViewModel.Instance;
+            Loaded += (s, e) => AboutViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => AboutViewModel.Instance.UnloadedCmd.Execute(null);
         }
         /// <summary>
         /// Handler is wired from the grid in XAML and currently does nothing.

@@ -11,6 +11,9 @@ namespace RenraDex.Keyboard.SK75
         public CBKMediaView()
         {
             InitializeComponent();
+            DataContext = CBKMediaViewModel.Instance;
+            Loaded += (s, e) => CBKMediaViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => CBKMediaViewModel.Instance.UnloadedCmd.Execute(null);
         }
         /// <summary>
         /// When the sbClose storyboard finishes, the combo-key page is told to close this sub-view.

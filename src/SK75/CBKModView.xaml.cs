@@ -11,6 +11,9 @@ namespace RenraDex.Keyboard.SK75
         public CBKModView()
         {
             InitializeComponent();
+            DataContext = CBKModViewModel.Instance;
+            Loaded += (s, e) => CBKModViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => CBKModViewModel.Instance.UnloadedCmd.Execute(null);
         }
         /// <summary>
         /// When the sbClose storyboard finishes, the combo-key page is told to close this sub-view.

@@ -11,6 +11,9 @@ namespace RenraDex.Keyboard.SK75
         public CBKProgView()
         {
             InitializeComponent();
+            DataContext = CBKProgViewModel.Instance;
+            Loaded += (s, e) => CBKProgViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => CBKProgViewModel.Instance.UnloadedCmd.Execute(null);
         }
         /// <summary>
         /// When the sbClose storyboard finishes, the combo-key page is told to close this sub-view.

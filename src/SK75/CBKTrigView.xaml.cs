@@ -12,6 +12,9 @@ namespace RenraDex.Keyboard.SK75
         public CBKTrigView()
         {
             InitializeComponent();
+            DataContext = CBKTrigViewModel.Instance;
+            Loaded += (s, e) => CBKTrigViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => CBKTrigViewModel.Instance.UnloadedCmd.Execute(null);
         }
         /// <summary>
         /// When the sbClose storyboard finishes, the combo-key page is told to close this sub-view.

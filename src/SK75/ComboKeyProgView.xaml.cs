@@ -11,6 +11,9 @@ namespace RenraDex.Keyboard.SK75
         public ComboKeyProgView()
         {
             InitializeComponent();
+            DataContext = ComboKeyProgViewModel.Instance;
+            Loaded += (s, e) => ComboKeyProgViewModel.Instance.LoadedCmd.Execute(gdKB);
+            Unloaded += (s, e) => ComboKeyProgViewModel.Instance.UnloadedCmd.Execute(null);
         }
         /// <summary>
         /// Navigation handler for the inner frame; it cancels nothing, so back and forward are

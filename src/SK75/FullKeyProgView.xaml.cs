@@ -16,6 +16,9 @@ namespace RenraDex.Keyboard.SK75
         {
             // The Win+Lock label is shown only while NavigationViewModel reports the Win key locked.
             InitializeComponent();
+            DataContext = FullKeyProgViewModel.Instance;
+            Loaded += (s, e) => FullKeyProgViewModel.Instance.LoadedCmd.Execute(gdKB);
+            Unloaded += (s, e) => FullKeyProgViewModel.Instance.UnloadedCmd.Execute(null);
             // Win+Lock灯功能对应部分
             txtWinLock.SetBinding(VisibilityProperty, new Binding
             {

@@ -11,6 +11,9 @@ namespace RenraDex.Keyboard.SK75
         public KeyLayerView()
         {
             InitializeComponent();
+            DataContext = KeyLayerViewModel.Instance;
+            Loaded += (s, e) => KeyLayerViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => KeyLayerViewModel.Instance.UnloadedCmd.Execute(null);
         }
         /// <summary>
         /// When the sbClose storyboard finishes, the full-key page is told to close this layer

@@ -10,6 +10,9 @@ namespace RenraDex.Keyboard.SK75 {
     public partial class MB_WaveView : Page {
         public MB_WaveView() {
             InitializeComponent();
+            DataContext = MB_WaveViewModel.Instance;
+            Loaded += (s, e) => MB_WaveViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MB_WaveViewModel.Instance.UnloadedCmd.Execute(null);
             // Two-way binding to the wave view model's WaveColor; each picker change updates the
             // source immediately.
             cpWave.SetBinding(ColorControl.ColorControlPanel.SelectBrushProperty, new Binding() { Source = MB_WaveViewModel.Instance, Path = new PropertyPath(nameof(MB_WaveViewModel.Instance.WaveColor)), Mode = BindingMode.TwoWay, UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged });

@@ -10,6 +10,9 @@ namespace RenraDex.Keyboard.SK75 {
     public partial class MB_WindView : Page {
         public MB_WindView() {
             InitializeComponent();
+            DataContext = MB_WindViewModel.Instance;
+            Loaded += (s, e) => MB_WindViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MB_WindViewModel.Instance.UnloadedCmd.Execute(null);
             // Two-way binding to the wind view model's WindColor; each picker change updates the
             // source immediately.
             cpWind.SetBinding(ColorControl.ColorControlPanel.SelectBrushProperty, new Binding() { Source = MB_WindViewModel.Instance, Path = new PropertyPath(nameof(MB_WindViewModel.Instance.WindColor)), Mode = BindingMode.TwoWay, UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged });

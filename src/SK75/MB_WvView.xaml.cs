@@ -8,6 +8,9 @@ namespace RenraDex.Keyboard.SK75 {
     public partial class MB_WvView : Page {
         public MB_WvView() {
             InitializeComponent();
+            DataContext = MB_WvViewModel.Instance;
+            Loaded += (s, e) => MB_WvViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MB_WvViewModel.Instance.UnloadedCmd.Execute(null);
         }
 
         /// <summary>

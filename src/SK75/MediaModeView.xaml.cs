@@ -11,6 +11,9 @@ namespace RenraDex.Keyboard.SK75
         public MediaModeView()
         {
             InitializeComponent();
+            DataContext = MediaModeViewModel.Instance;
+            Loaded += (s, e) => MediaModeViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MediaModeViewModel.Instance.UnloadedCmd.Execute(null);
         }
         /// <summary>
         /// When the sbClose storyboard finishes, the full-key page is told to close this media

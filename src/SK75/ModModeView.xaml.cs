@@ -16,6 +16,9 @@ namespace RenraDex.Keyboard.SK75
         public ModModeView()
         {
             InitializeComponent();
+            DataContext = ModModeViewModel.Instance;
+            Loaded += (s, e) => ModModeViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => ModModeViewModel.Instance.UnloadedCmd.Execute(null);
         }
         /// <summary>
         /// Runs when Storyboard1 in this page's resources finishes, and tells the shared view model

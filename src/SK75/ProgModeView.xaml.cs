@@ -16,6 +16,9 @@ namespace RenraDex.Keyboard.SK75
         public ProgModeView()
         {
             InitializeComponent();
+            DataContext = ProgModeViewModel.Instance;
+            Loaded += (s, e) => ProgModeViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => ProgModeViewModel.Instance.UnloadedCmd.Execute(null);
         }
 
         /// <summary>
