@@ -6,9 +6,9 @@ using USBLib;
 namespace RenraDex.Keyboard.SK75
 {
     /// <summary>
-    /// The device's replies: fast-connect state, and the init chain OPEN starts (INIT_START → DEV_INIT → LIGHT_INIT →
-    /// MB_INIT → MT_INIT → MC_INIT → MW_INIT → INDICATOR_INIT → INIT_END). Each step's reply comes in packs (INIT_INDEX)
-    /// whose payloads are joined, then copied into the step's struct.
+    /// The device's replies: fast-connect state (with the EQ settings the EQ engine reads), and the init chain OPEN
+    /// starts (INIT_START → DEV_INIT → LIGHT_INIT → MB_INIT → MT_INIT → MC_INIT → MW_INIT → INDICATOR_INIT → INIT_END).
+    /// Each step's reply comes in packs (INIT_INDEX) whose payloads are joined, then copied into the step's struct.
     /// </summary>
     public partial class NavigationViewModel
     {
@@ -27,6 +27,13 @@ namespace RenraDex.Keyboard.SK75
                     fc.is_low_power = (byte)((fData[(int)FAST_CONN_CMD_INDEX.FC_DEV_MODE] & (byte)power_mode_t.POWER_MODE_BIT) != 0 ? 1 : 0);
                     fc.is_mb_actived = fData[(int)FAST_CONN_CMD_INDEX.FC_MB_ACTIVE];
                     fc.mb_mode = fData[(int)FAST_CONN_CMD_INDEX.FC_MB_MODE];
+                    fc.eq_stream_speed = BitConverter.ToUInt16(fData, (int)FAST_CONN_CMD_INDEX.FC_EQ_STREAM_SPEED);
+                    fc.eq_spec_style = BitConverter.ToUInt16(fData, (int)FAST_CONN_CMD_INDEX.FC_EQ_SPEC_SPEED);
+                    fc.spec_count = fData[(int)FAST_CONN_CMD_INDEX.FC_EQ_SPEC_COUNT];
+                    fc.main_gain = (sbyte)fData[(int)FAST_CONN_CMD_INDEX.FC_EQ_MAIN_GAIN];
+                    fc.spec_gain = new sbyte[6];
+                    for (int i = 0; i < 6; i++)
+                        fc.spec_gain[i] = (sbyte)fData[(int)FAST_CONN_CMD_INDEX.FC_EQ_SPEC_GAIN + i];
                     fc.light_sync_state = fData[(int)FAST_CONN_CMD_INDEX.FC_LIGHT_SYNC_ACTIVE];
                     fc.hidDev.ConnMode = UsbDevice.Mode.FAST_CONN;
                 }
@@ -41,7 +48,17 @@ namespace RenraDex.Keyboard.SK75
             {
                 case INIT_CMD.DEV_INIT: devCfg = BytesTo<DevCfg>(initBuf); break;
                 case INIT_CMD.LIGHT_INIT: lightCfg = BytesTo<LightCfg>(initBuf); break;
-                case INIT_CMD.MB_INIT: mixButtom = BytesTo<MixButtom>(initBuf); break;
+                case INIT_CMD.MB_INIT:
+                    mixButtom = BytesTo<MixButtom>(initBuf);
+                    // The EQ engine and the EQ page read the connection's copy (as SK87 and M75F).
+                    FastConn c = fastConnList[conn_index];
+                    c.mb_mode = mixButtom.mode;
+                    c.eq_stream_speed = mixButtom.eq.stream_speed;
+                    c.eq_spec_style = mixButtom.eq.spec_speed;
+                    c.spec_count = mixButtom.eq.spec_count;
+                    c.main_gain = mixButtom.eq.main_gain;
+                    c.spec_gain = new sbyte[] { mixButtom.eq.spec_gain1, mixButtom.eq.spec_gain2, mixButtom.eq.spec_gain3, mixButtom.eq.spec_gain4, mixButtom.eq.spec_gain5, mixButtom.eq.spec_gain6 };
+                    break;
                 case INIT_CMD.MT_INIT: mixTop = BytesTo<MixTop>(initBuf); break;
                 case INIT_CMD.MC_INIT: mixCircle = BytesTo<MixCircle>(initBuf); break;
                 case INIT_CMD.MW_INIT: mixWheel = BytesTo<MixWheel>(initBuf); break;
