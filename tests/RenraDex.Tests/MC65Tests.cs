@@ -151,9 +151,12 @@ namespace RenraDex.Tests
 		[Fact]
 		public void CircleSubCloseClosesTheOpenEffectPage()
 		{
+			var (_, dev) = OpenPage();
 			var host = MixCircleViewModel.Instance;
 			host.PageCmd.Execute("MC_STREAM");
 			MC_StreamViewModel.Instance.LoadedCmd.Execute(null);
+			// the page's thread sends its row before the close, so none lands in a later test's ring
+			Assert.True(SpinWait.SpinUntil(() => dev.sendBuf.writeAddr > 0, 2000));
 			host.PageCmd.Execute("SUB_CLOSE");
 			Assert.False(MC_StreamViewModel.Instance.IsEnabled);
 		}
