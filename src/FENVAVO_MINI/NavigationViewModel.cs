@@ -41,6 +41,7 @@ namespace RenraDex.Keyboard.FENVAVO_MINI
         private bool isLoading = false;
         private bool isFirstLoad = false;
         private bool isHitTestVisible = false;
+        private bool enableChangeIDAndChannel = true;
         unsafe private byte[] rxBuf = new byte[24 * 1024];
 
         //标准属性
@@ -110,6 +111,15 @@ namespace RenraDex.Keyboard.FENVAVO_MINI
         public int G24_CHANNEL_TEXT
         {
             get { return this.g24_id.g24_channel + 1; }
+        }
+        public bool EnableChangeIDAndChannel
+        {
+            get { return this.enableChangeIDAndChannel; }
+            set
+            {
+                this.enableChangeIDAndChannel = value;
+                this.RaisePropertyChanged("EnableChangeIDAndChannel");
+            }
         }
         public byte DevMode
         {
