@@ -37,14 +37,14 @@ namespace RenraDex.Keyboard.Pro84
             Loaded += (s, e) => MC_NormallyViewModel.Instance.LoadedCmd.Execute(null);
             Unloaded += (s, e) => MC_NormallyViewModel.Instance.UnloadedCmd.Execute(null);
 
-            // Two-way with PropertyChanged: every colour change in the picker writes SetBrush on
+            // Two-way with PropertyChanged: every colour change in the picker writes NormallyColor on
             // the shared MC_NormallyViewModel at once, and changes made there repaint the picker,
             // so all views using that instance stay in sync.
             this.cpNormally.SetBinding(ColorControl.ColorControlPanel.SelectBrushProperty,
                 new Binding()
                 {
                     Source = MC_NormallyViewModel.Instance,
-                    Path = new PropertyPath("SetBrush"),
+                    Path = new PropertyPath("NormallyColor"),
                     Mode = BindingMode.TwoWay,
                     UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
                 });
