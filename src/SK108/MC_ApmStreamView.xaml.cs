@@ -12,6 +12,9 @@ namespace RenraDex.Keyboard.SK108
         public MC_ApmStreamView()
         {
             InitializeComponent();  
+            DataContext = MC_ApmStreamViewModel.Instance;
+            Loaded += (s, e) => MC_ApmStreamViewModel.Instance.LoadedCmd.Execute(null);
+            Unloaded += (s, e) => MC_ApmStreamViewModel.Instance.UnloadedCmd.Execute(null);
         }
 
         private void MC_ApmStream_Completeed(object sender, EventArgs e)
