@@ -11,7 +11,7 @@ namespace RenraDex.Keyboard.U87
         {
             InitializeComponent();
             DataContext = CBKProgViewModel.Instance;
-            Loaded += (s, e) => CBKProgViewModel.Instance.LoadedCmd.Execute(null);
+            Loaded += (s, e) => CBKProgViewModel.Instance.LoadedCmd.Execute(gdKeys);
             Unloaded += (s, e) => CBKProgViewModel.Instance.UnloadedCmd.Execute(null);
         }
     }
