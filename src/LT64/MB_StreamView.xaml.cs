@@ -6,7 +6,7 @@ namespace RenraDex.Keyboard.LT64
     public partial class MB_StreamView
     {
         /// <summary>
-        /// Page for the stream effect. The picker mirrors the shared view-model's main-board colour
+        /// Page for the stream effect. The picker mirrors the shared view-model's stream colour
         /// in both directions.
         /// </summary>
         public MB_StreamView()
@@ -21,7 +21,7 @@ namespace RenraDex.Keyboard.LT64
                 new System.Windows.Data.Binding
                 {
                     Source = MB_StreamViewModel.Instance,
-                    Path = new System.Windows.PropertyPath(@"CtrlMainBoard.Color"),
+                    Path = new System.Windows.PropertyPath(@"StreamColor"),
                     Mode = System.Windows.Data.BindingMode.TwoWay,
                     UpdateSourceTrigger = System.Windows.Data.UpdateSourceTrigger.PropertyChanged
                 }

@@ -16,7 +16,7 @@ namespace RenraDex.Keyboard.LT64
             cpWave.SetBinding(ColorControl.ColorControlPanel.SelectBrushProperty, new System.Windows.Data.Binding
             {
                 Source = MB_WaveViewModel.Instance,
-                Path = new System.Windows.PropertyPath(@"CtrlMainBoard.Color"),
+                Path = new System.Windows.PropertyPath(@"WaveColor"),
                 Mode = System.Windows.Data.BindingMode.TwoWay,
                 UpdateSourceTrigger = System.Windows.Data.UpdateSourceTrigger.PropertyChanged
             });

@@ -16,7 +16,7 @@ namespace RenraDex.Keyboard.LT64
             cpWind.SetBinding(ColorControl.ColorControlPanel.SelectBrushProperty, new System.Windows.Data.Binding
             {
                 Source = MB_WindViewModel.Instance,
-                Path = new System.Windows.PropertyPath(@"CtrlMainBoard.Color"),
+                Path = new System.Windows.PropertyPath(@"WindColor"),
                 Mode = System.Windows.Data.BindingMode.TwoWay,
                 UpdateSourceTrigger = System.Windows.Data.UpdateSourceTrigger.PropertyChanged
             });

@@ -17,7 +17,7 @@ namespace RenraDex.Keyboard.LT64
                 new System.Windows.Data.Binding
                 {
                     Source = MB_WvViewModel.Instance,
-                    Path = new System.Windows.PropertyPath(@"CtrlMainBoard.Color"),
+                    Path = new System.Windows.PropertyPath(@"WvColor"),
                     Mode = System.Windows.Data.BindingMode.TwoWay,
                     UpdateSourceTrigger = System.Windows.Data.UpdateSourceTrigger.PropertyChanged
                 }

@@ -158,8 +158,6 @@ namespace RenraDex.Keyboard.LT67
             DataContext = MC_NormallyViewModel.Instance;
             Loaded += (s, e) => MC_NormallyViewModel.Instance.LoadedCmd.Execute(null);
             Unloaded += (s, e) => MC_NormallyViewModel.Instance.UnloadedCmd.Execute(null);
-            // This page's XAML has a picker but no cbIsCustomRGB button, unlike the other picker
-            // pages.
             cpNormally.SetBinding(ColorControlPanel.SelectBrushProperty, new Binding() { Source = MC_NormallyViewModel.Instance, Path = new PropertyPath(LThelper.GetL(20778)), Mode = BindingMode.TwoWay, UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged });
         }
 

@@ -17,13 +17,13 @@ namespace RenraDex.Keyboard.M64F
             Loaded += (s, e) => MC_ApmReptileViewModel.Instance.LoadedCmd.Execute(null);
             Unloaded += (s, e) => MC_ApmReptileViewModel.Instance.UnloadedCmd.Execute(null);
 
-            // Two-way, so a colour picked in the panel reaches CurrentBrush at once, and a brush
+            // Two-way, so a colour picked in the panel reaches ApmReptileColor at once, and a brush
             // set in the view model shows in the panel.
             cpApmReptile.SetBinding(ColorControl.ColorControlPanel.SelectBrushProperty,
                                 new Binding
                                 {
                                     Source = MC_ApmReptileViewModel.Instance,
-                                    Path = new PropertyPath("CurrentBrush"),
+                                    Path = new PropertyPath("ApmReptileColor"),
                                     Mode = BindingMode.TwoWay,
                                     UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
                                 });

@@ -26,13 +26,13 @@ namespace RenraDex.Keyboard.M64F
             Unloaded += (s, e) => MixButtomViewModel.Instance.UnloadedCmd.Execute(null);
 
             // Two-way, so a brightness changed in the view model moves the slider, and each slider
-            // step is written to CurBright as it happens. Source holds the Instance object present
+            // step is written to Bright as it happens. Source holds the Instance object present
             // now; if Instance were replaced later, this slider would stay on the old one.
             sldBright.SetBinding(Slider.ValueProperty,
                                   new Binding
                                   {
                                       Source = NavigationViewModel.Instance,
-                                      Path = new PropertyPath("CurBright"),
+                                      Path = new PropertyPath("Bright"),
                                       Mode = BindingMode.TwoWay,
                                       UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
                                   });
