@@ -16,7 +16,7 @@ namespace RenraDex.Keyboard.LT67
             DataContext = ME_AreaViewModel.Instance;
             Loaded += (s, e) => ME_AreaViewModel.Instance.LoadedCmd.Execute(null);
             Unloaded += (s, e) => ME_AreaViewModel.Instance.UnloadedCmd.Execute(null);
-            tb.SetBinding(RangeBase.ValueProperty, new System.Windows.Data.Binding()
+            tb.SetBinding(ToggleButton.IsCheckedProperty, new System.Windows.Data.Binding()
             {
                 Source = MixEnterViewModel.Instance,
                 Path = new System.Windows.PropertyPath(nameof(MixEnterViewModel.Instance.IsCustomRGB)),

@@ -16,7 +16,7 @@ namespace RenraDex.Keyboard.LT67
             DataContext = ME_CustomViewModel.Instance;
             Loaded += (s, e) => ME_CustomViewModel.Instance.LoadedCmd.Execute(null);
             Unloaded += (s, e) => ME_CustomViewModel.Instance.UnloadedCmd.Execute(null);
-            tb.SetBinding(RangeBase.ValueProperty, new System.Windows.Data.Binding()
+            tb.SetBinding(ToggleButton.IsCheckedProperty, new System.Windows.Data.Binding()
             {
                 Source = MixEnterViewModel.Instance,
                 Path = new System.Windows.PropertyPath(nameof(MixEnterViewModel.Instance.IsCustomRGB)),
