@@ -16,7 +16,6 @@ namespace RenraDex.Keyboard.SK75 {
             // Ties the picker's selected brush two-way to the stream view model's StreamColor, so
             // picking a colour writes it back at once rather than on focus loss.
             cpStream.SetBinding(ColorControl.ColorControlPanel.SelectBrushProperty, new Binding() { Source = MB_StreamViewModel.Instance, Path = new PropertyPath(nameof(MB_StreamViewModel.Instance.StreamColor)), Mode = BindingMode.TwoWay, UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged });
-            cpStream.SetBinding(ColorControl.ColorControlPanel.SelectBrushProperty, new Binding() { Source = MB_StreamViewModel.Instance, Path = new PropertyPath(nameof(MB_StreamViewModel.Instance.StreamColor)), Mode = BindingMode.TwoWay, UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged });
         }
 
         /// <summary>
