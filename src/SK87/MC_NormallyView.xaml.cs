@@ -17,7 +17,7 @@ namespace RenraDex.Keyboard.SK87
             cpNormally.SetBinding(ColorControl.ColorControlPanel.SelectBrushProperty, new System.Windows.Data.Binding()
             {
                 Source = MC_NormallyViewModel.Instance,
-                Path = new PropertyPath("SelectBrush"),
+                Path = new PropertyPath("NormallyColor"),
                 Mode = System.Windows.Data.BindingMode.TwoWay,
                 UpdateSourceTrigger = System.Windows.Data.UpdateSourceTrigger.PropertyChanged
             });
