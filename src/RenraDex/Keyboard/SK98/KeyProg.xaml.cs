@@ -8,7 +8,7 @@ namespace RenraDex.Keyboard.SK98
         {
             InitializeComponent();
             DataContext = ProgModeViewModel.Instance;
-            Loaded += (s, e) => ProgModeViewModel.Instance.LoadedCmd.Execute(null);
+            Loaded += (s, e) => ProgModeViewModel.Instance.LoadedCmd.Execute(gdKeys);
             Unloaded += (s, e) => ProgModeViewModel.Instance.UnloadedCmd.Execute(null);
         }
     }
