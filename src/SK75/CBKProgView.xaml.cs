@@ -12,7 +12,7 @@ namespace RenraDex.Keyboard.SK75
         {
             InitializeComponent();
             DataContext = CBKProgViewModel.Instance;
-            Loaded += (s, e) => CBKProgViewModel.Instance.LoadedCmd.Execute(null);
+            Loaded += (s, e) => CBKProgViewModel.Instance.LoadedCmd.Execute(gdMouse);
             Unloaded += (s, e) => CBKProgViewModel.Instance.UnloadedCmd.Execute(null);
         }
         /// <summary>

@@ -17,7 +17,7 @@ namespace RenraDex.Keyboard.SK75
         {
             InitializeComponent();
             DataContext = ProgModeViewModel.Instance;
-            Loaded += (s, e) => ProgModeViewModel.Instance.LoadedCmd.Execute(null);
+            Loaded += (s, e) => ProgModeViewModel.Instance.LoadedCmd.Execute(gdMouse);
             Unloaded += (s, e) => ProgModeViewModel.Instance.UnloadedCmd.Execute(null);
         }
 
