@@ -17,12 +17,12 @@ namespace RenraDex.Keyboard.Mon65
             Unloaded += (s, e) => MB_BreathViewModel.Instance.UnloadedCmd.Execute(null);
             // Set after InitializeComponent, when cpBreath exists. Binds to
             // MB_BreathViewModel.Instance directly; TwoWay with PropertyChanged keeps the panel
-            // and ColorBrush in step.
+            // and BreathColor in step.
             this.cpBreath.SetBinding(ColorControl.ColorControlPanel.SelectBrushProperty,
                     new System.Windows.Data.Binding()
                     {
                         Source = MB_BreathViewModel.Instance,
-                        Path = new System.Windows.PropertyPath("ColorBrush"),
+                        Path = new System.Windows.PropertyPath("BreathColor"),
                         Mode = System.Windows.Data.BindingMode.TwoWay,
                         UpdateSourceTrigger = System.Windows.Data.UpdateSourceTrigger.PropertyChanged
                     });

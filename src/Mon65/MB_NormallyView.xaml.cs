@@ -22,7 +22,7 @@ namespace RenraDex.Keyboard.Mon65
                     new System.Windows.Data.Binding()
                     {
                         Source = MB_NormallyViewModel.Instance,
-                        Path = new System.Windows.PropertyPath("ColorBrush"),
+                        Path = new System.Windows.PropertyPath("NormallyColor"),
                         Mode = System.Windows.Data.BindingMode.TwoWay,
                         UpdateSourceTrigger = System.Windows.Data.UpdateSourceTrigger.PropertyChanged
                     });

@@ -13,7 +13,7 @@ namespace RenraDex.Keyboard.Mon65
         {
             // This has to run before the bindings, because sldBright and the buttons stay null
             // until the XAML is loaded. Every change of sldBright is written straight into
-            // Brightness.
+            // MixCircleBright.
             InitializeComponent();
             DataContext = MixCircleViewModel.Instance;
             Loaded += (s, e) => MixCircleViewModel.Instance.LoadedCmd.Execute(null);
@@ -22,7 +22,7 @@ namespace RenraDex.Keyboard.Mon65
             sldBright.SetBinding(System.Windows.Controls.Primitives.RangeBase.ValueProperty, new System.Windows.Data.Binding()
             {
                 Source = NavigationViewModel.Instance,
-                Path = new System.Windows.PropertyPath("Brightness"),
+                Path = new System.Windows.PropertyPath("MixCircleBright"),
                 Mode = System.Windows.Data.BindingMode.TwoWay,
                 UpdateSourceTrigger = System.Windows.Data.UpdateSourceTrigger.PropertyChanged
             });

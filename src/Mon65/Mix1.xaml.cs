@@ -22,7 +22,7 @@ namespace RenraDex.Keyboard.Mon65
             cpBreath.SetBinding(ColorControlPanel.SelectBrushProperty, new System.Windows.Data.Binding()
             {
                 Source = MC_BreathViewModel.Instance,
-                Path = new System.Windows.PropertyPath("BrushCollection"),
+                Path = new System.Windows.PropertyPath("BreathColor"),
                 Mode = System.Windows.Data.BindingMode.TwoWay,
                 UpdateSourceTrigger = System.Windows.Data.UpdateSourceTrigger.PropertyChanged
             });

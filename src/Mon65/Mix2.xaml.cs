@@ -22,7 +22,7 @@ namespace RenraDex.Keyboard.Mon65
             cpNormally.SetBinding(ColorControlPanel.SelectBrushProperty, new System.Windows.Data.Binding()
             {
                 Source = MC_NormallyViewModel.Instance,
-                Path = new System.Windows.PropertyPath("BrushCollection"),
+                Path = new System.Windows.PropertyPath("NormallyColor"),
                 Mode = System.Windows.Data.BindingMode.TwoWay,
                 UpdateSourceTrigger = System.Windows.Data.UpdateSourceTrigger.PropertyChanged
             });

@@ -11,7 +11,7 @@ namespace RenraDex.Keyboard.Mon65
         public ME_AreaView()
         {
             // Both bindings are two-way on the MixEnterViewModel singleton. Toggling tb sets
-            // IsCustomRGB, and each colour pick goes into AreaMode_BrushCollection at once.
+            // IsCustomRGB, and each colour pick goes into CustomColor at once.
             InitializeComponent();
             DataContext = ME_AreaViewModel.Instance;
             Loaded += (s, e) => ME_AreaViewModel.Instance.LoadedCmd.Execute(null);
@@ -28,7 +28,7 @@ namespace RenraDex.Keyboard.Mon65
             cpArea.SetBinding(ColorControlPanel.SelectBrushProperty, new System.Windows.Data.Binding()
             {
                 Source = MixEnterViewModel.Instance,
-                Path = new System.Windows.PropertyPath("AreaMode_BrushCollection"),
+                Path = new System.Windows.PropertyPath("CustomColor"),
                 Mode = System.Windows.Data.BindingMode.TwoWay,
                 UpdateSourceTrigger = System.Windows.Data.UpdateSourceTrigger.PropertyChanged
             });

@@ -22,7 +22,7 @@ namespace RenraDex.Keyboard.Mon65
             cpBlink.SetBinding(ColorControlPanel.SelectBrushProperty, new System.Windows.Data.Binding()
             {
                 Source = MC_BlinkViewModel.Instance,
-                Path = new System.Windows.PropertyPath("BrushCollection"),
+                Path = new System.Windows.PropertyPath("BlinkColor"),
                 Mode = System.Windows.Data.BindingMode.TwoWay,
                 UpdateSourceTrigger = System.Windows.Data.UpdateSourceTrigger.PropertyChanged
             });

@@ -13,7 +13,7 @@ namespace RenraDex.Keyboard.Mon65
         {
             InitializeComponent();
             DataContext = ProgModeViewModel.Instance;
-            Loaded += (s, e) => ProgModeViewModel.Instance.LoadedCmd.Execute(null);
+            Loaded += (s, e) => ProgModeViewModel.Instance.LoadedCmd.Execute(gdKeys);
             Unloaded += (s, e) => ProgModeViewModel.Instance.UnloadedCmd.Execute(null);
         }
 
