@@ -220,7 +220,6 @@ namespace RenraDex.Keyboard.Mix64
         public ComboKeyProgViewModel()
         {
             KeyUpDown = new RelayCommand(KeyUpDown_Execute);
-            KeyCmd = new RelayCommand(KeyCmd_Execute);
         }
 
         /// <summary>
