@@ -529,7 +529,7 @@ namespace RenraDex.Keyboard.ID68
             {
                 // 内存1编程
                 case ("效果模式"):
-                case ("0x0035"):                    
+                case ("0"):                    
                     // Only memories 1 and 2 swap in their own key data and reload the page;
                     // memories 3 and 4 only change the memory number and leave the shown data as
                     // it was.
@@ -540,7 +540,7 @@ namespace RenraDex.Keyboard.ID68
 
                 // 内存2编程
                 case ("常规模式"):
-                case ("0x0002"):
+                case ("1"):
                     NavigationViewModel.Instance.devCfg.keyMemNum = 1;
                     NavigationViewModel.Instance.fullKeyProg = NavigationViewModel.Instance.fullKeyProgM2;
                     ReloadEntirePage();
@@ -548,13 +548,13 @@ namespace RenraDex.Keyboard.ID68
 
                 // 内存3编程
                 case ("CmdLYH"):
-                case ("0x0036"):
+                case ("2"):
                     NavigationViewModel.Instance.devCfg.keyMemNum = 2;
                     break;
 
                 // 内存4编程
                 case ("涂鸦模式"):
-                case ("0x000F"):
+                case ("3"):
                     NavigationViewModel.Instance.devCfg.keyMemNum = 3;
                     break;
             }
