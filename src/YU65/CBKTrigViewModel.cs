@@ -129,7 +129,7 @@ namespace RenraDex.Keyboard.YU65
         public override void LoadedCmd_Execute(object parameter)
         {
             IsTipShow = false;
-            PageCmd.Execute("MOD");
+            PageCmd.Execute("OPEN");
         }
 
         public override void UnloadedCmd_Execute(object parameter)

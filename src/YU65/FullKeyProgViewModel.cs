@@ -453,12 +453,12 @@ namespace RenraDex.Keyboard.YU65
             SelectorHide();
             KeySelectedClear();
             // "M1" and "M2" switch the active profile and redraw the keys. "M3" and "M4" only
-            // change keyMemNum; they do not swap fullKeyProg or redraw. The longer aliases behave
-            // the same as their short forms.
+            // change keyMemNum; they do not swap fullKeyProg or redraw. The digits "0" to "3", which
+            // DecideMemSelOrRefresh sends, behave the same as "M1" to "M4".
             switch (parameter.ToString())
             {
                 case "M1":
-                case "Fn干扰Prog":
+                case "0":
                     {
                         NavigationViewModel.Instance.devCfg.keyMemNum = 0;
                         NavigationViewModel.Instance.fullKeyProg = NavigationViewModel.Instance.fullKeyProgM1;
@@ -466,7 +466,7 @@ namespace RenraDex.Keyboard.YU65
                         break;
                     }
                 case "M2":
-                case "Prog1":
+                case "1":
                     {
                         NavigationViewModel.Instance.devCfg.keyMemNum = 1;
                         NavigationViewModel.Instance.fullKeyProg = NavigationViewModel.Instance.fullKeyProgM2;
@@ -474,13 +474,13 @@ namespace RenraDex.Keyboard.YU65
                         break;
                     }
                 case "M3":
-                case "Prog2":
+                case "2":
                     {
                         NavigationViewModel.Instance.devCfg.keyMemNum = 2;
                         break;
                     }
                 case "M4":
-                case "Prog3":
+                case "3":
                     {
                         NavigationViewModel.Instance.devCfg.keyMemNum = 3;
                         break;
