@@ -135,8 +135,8 @@ namespace RenraDex.Keyboard.LT64
         {
             // 组合键录入提示信息隐藏
             IsTipShow = false;
-            // Mod或进入录入模式界面
-            PageCmd.Execute("MOD");
+            // 进入录入模式界面
+            PageCmd.Execute("OPEN");
         }
         public override void UnloadedCmd_Execute(object parameter)
         {
