@@ -100,8 +100,6 @@ namespace RenraDex.Keyboard.M64F
         ///////////页面命令////////////////////
         public override void LoadedCmd_Execute(object parameter)
         {
-            // Enum.Parse accepts a numeric string and yields the member with that underlying
-            // value. The switch below acts only if that value matches one of its cases.
             PageCmd.Execute("OPEN");
         }
         public override bool PageCmd_CanExecute(object parameter)

@@ -101,8 +101,6 @@ namespace RenraDex.Keyboard.M64F
         ///////////页面命令////////////////////
         public override void LoadedCmd_Execute(object parameter)
         {
-            // This numeric string goes through Enum.Parse below. The switch acts only if the value
-            // matches one of its cases.
             PageCmd.Execute("OPEN");
         }
         public override bool PageCmd_CanExecute(object parameter)

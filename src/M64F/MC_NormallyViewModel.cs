@@ -92,8 +92,6 @@ namespace RenraDex.Keyboard.M64F
         ///////////页面命令////////////////////
         public override void LoadedCmd_Execute(object parameter)
         {
-            // Enum.Parse maps a numeric string to the member with that value. The switch ignores
-            // values that match no case.
             PageCmd.Execute("OPEN");
         }
         public override bool PageCmd_CanExecute(object parameter)

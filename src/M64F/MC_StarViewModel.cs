@@ -61,7 +61,6 @@ namespace RenraDex.Keyboard.M64F
         ///////////页面命令////////////////////
         public override void LoadedCmd_Execute(object parameter)
         {
-            // Enum.Parse reads this as a numeric value. The switch acts only if it matches a case.
             PageCmd.Execute("OPEN");
         }
         public override bool PageCmd_CanExecute(object parameter)

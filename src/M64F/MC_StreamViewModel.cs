@@ -61,8 +61,6 @@ namespace RenraDex.Keyboard.M64F
         ///////////页面命令////////////////////
         public override void LoadedCmd_Execute(object parameter)
         {
-            // Enum.Parse turns this numeric string into an enum value. The switch acts only if
-            // that value matches one of its cases.
             PageCmd.Execute("OPEN");
         }
         public override bool PageCmd_CanExecute(object parameter)
