@@ -435,11 +435,11 @@ namespace RenraDex.Keyboard.LT67
             CurPage = null;
             SelectorHide();
             KeySelectedClear();
-            // "1"/"M1" through "4"/"M4" select profile slots 0 to 3. Only slots 0 and 1 also swap
+            // "0"/"M1" through "3"/"M4" select profile slots 0 to 3. Only slots 0 and 1 also swap
             // in fullKeyProg and redraw. Slots 3 and 4 change only the number.
             switch (parameter.ToString())
             {
-                case "1":
+                case "0":
                 case "M1":
                     {
                         NavigationViewModel.Instance.devCfg.keyMemNum = 0;
@@ -447,7 +447,7 @@ namespace RenraDex.Keyboard.LT67
                         ReadFromMem();
                         break;
                     }
-                case "2":
+                case "1":
                 case "M2":
                     {
                         NavigationViewModel.Instance.devCfg.keyMemNum = 1;
@@ -455,13 +455,13 @@ namespace RenraDex.Keyboard.LT67
                         ReadFromMem();
                         break;
                     }
-                case "3":
+                case "2":
                 case "M3":
                     {
                         NavigationViewModel.Instance.devCfg.keyMemNum = 2;
                         break;
                     }
-                case "4":
+                case "3":
                 case "M4":
                     {
                         NavigationViewModel.Instance.devCfg.keyMemNum = 3;
