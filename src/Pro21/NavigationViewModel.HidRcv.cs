@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using USBLib;
 
 namespace RenraDex.Keyboard.Pro21
@@ -41,6 +42,9 @@ namespace RenraDex.Keyboard.Pro21
                 {
                     FastConnState(fc, fData);
                     fc.hidDev.ConnMode = UsbDevice.Mode.FAST_CONN;
+#if LightSync
+                    SyncListAdd(fc);
+#endif
                 }
                 return;
             }
@@ -64,6 +68,17 @@ namespace RenraDex.Keyboard.Pro21
                     break;
             }
         }
+
+#if LightSync
+        /// <summary>The light-sync page lists the keyboard once (unplugging takes it off).</summary>
+        void SyncListAdd(FastConn fc)
+        {
+            if (!RenraDex.LightSync.SyncDeviceViewModel.Instance.SyncList.Any(s => s.dev_path == fc.dev_path))
+            {
+                RenraDex.LightSync.SyncDeviceViewModel.Instance.SyncList_Add(fc);
+            }
+        }
+#endif
 
         /// <summary>
         /// The fast-connect reply (FAST_CONN_CMD_INDEX) tells the EQ engine the device's mode, MB

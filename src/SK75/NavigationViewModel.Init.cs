@@ -36,6 +36,9 @@ namespace RenraDex.Keyboard.SK75
                         fc.spec_gain[i] = (sbyte)fData[(int)FAST_CONN_CMD_INDEX.FC_EQ_SPEC_GAIN + i];
                     fc.light_sync_state = fData[(int)FAST_CONN_CMD_INDEX.FC_LIGHT_SYNC_ACTIVE];
                     fc.hidDev.ConnMode = UsbDevice.Mode.FAST_CONN;
+#if LightSync
+                    SyncListAdd(fc);
+#endif
                 }
                 return;
             }
@@ -72,6 +75,17 @@ namespace RenraDex.Keyboard.SK75
             if (next > 0 && next < InitChain.Length)
                 INIT_CMD_SEND(InitChain[next]);
         }
+
+#if LightSync
+        /// <summary>The light-sync page lists the keyboard once (unplugging takes it off).</summary>
+        void SyncListAdd(FastConn fc)
+        {
+            if (!LightSync.SyncDeviceViewModel.Instance.SyncList.Any(s => s.dev_path == fc.dev_path))
+            {
+                LightSync.SyncDeviceViewModel.Instance.SyncList_Add(fc);
+            }
+        }
+#endif
 
         /// <summary>Copies one pack's payload to its place in buf; true when it was the last pack.</summary>
         public static bool InitPack(byte[] fData, byte[] buf)

@@ -20,6 +20,9 @@ namespace RenraDex.Keyboard.U98
                 {
                     FastConnState(fastConnList[index_conn], fData);
                     fastConnList[index_conn].hidDev.ConnMode = USBLib.UsbDevice.Mode.FAST_CONN;
+#if LightSync
+                    SyncListAdd(fastConnList[index_conn]);
+#endif
                 }
                 return;
             }
@@ -49,6 +52,17 @@ namespace RenraDex.Keyboard.U98
                     break;
             }
         }
+
+#if LightSync
+        /// <summary>The light-sync page lists the keyboard once (unplugging takes it off).</summary>
+        void SyncListAdd(FastConn fc)
+        {
+            if (!LightSync.SyncDeviceViewModel.Instance.SyncList.Any(s => s.dev_path == fc.dev_path))
+            {
+                LightSync.SyncDeviceViewModel.Instance.SyncList_Add(fc);
+            }
+        }
+#endif
 
         /// <summary>
         /// The fast-connect reply (FAST_CONN_CMD_INDEX) tells the EQ engine the device's mode, MB

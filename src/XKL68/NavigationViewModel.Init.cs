@@ -30,6 +30,9 @@ namespace RenraDex.Keyboard.XKL68
                 {
                     InitReply.FastConnState(fastConnList[i], fData);
                     fastConnList[i].hidDev.ConnMode = UsbDevice.Mode.FAST_CONN;
+#if LightSync
+                    SyncListAdd(fastConnList[i]);
+#endif
                 }
                 return;
             }
@@ -51,6 +54,17 @@ namespace RenraDex.Keyboard.XKL68
                     break;
             }
         }
+
+#if LightSync
+        /// <summary>The light-sync page lists the keyboard once (unplugging takes it off).</summary>
+        void SyncListAdd(FastConn fc)
+        {
+            if (!LightSync.SyncDeviceViewModel.Instance.SyncList.Any(s => s.dev_path == fc.dev_path))
+            {
+                LightSync.SyncDeviceViewModel.Instance.SyncList_Add(fc);
+            }
+        }
+#endif
 
         private void InitStep(byte[] fData)
         {
