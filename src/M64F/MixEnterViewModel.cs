@@ -417,11 +417,11 @@ namespace RenraDex.Keyboard.M64F
                     PageCmd.Execute("SELECTOR_RETURN");
                     break;
                 case MixEnterPageCmd.SINGLE:
-                    CurPage = new Uri("UNREADABLE_3", UriKind.Relative);
+                    CurPage = new Uri("MixEnter/MixEnter_Single.xaml", UriKind.Relative);
                     HideSelector();
                     break;
                 case MixEnterPageCmd.AREA:
-                    CurPage = new Uri("UNREADABLE_4", UriKind.Relative);
+                    CurPage = new Uri("MixEnter/MixEnter_Area.xaml", UriKind.Relative);
                     HideSelector();
                     break;
                 case MixEnterPageCmd.LAZER:
