@@ -123,8 +123,7 @@ namespace RenraDex.Keyboard.MC65
             set
             {
                 _comMode = value;
-                // Raises "IsComMode", not the property name "IsComboMode".
-                RaisePropertyChanged("IsComMode");
+                RaisePropertyChanged("IsComboMode");
             }
         }
 
