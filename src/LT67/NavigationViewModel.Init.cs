@@ -214,7 +214,8 @@ namespace RenraDex.Keyboard.LT67
 
         /// <summary>
         /// INFO reply: the serial number (DI_SERIAL_NUM) names the device's cache folder and is its
-        /// id; then the ROM version (DI_ROM_VER). Offsets count from the payload.
+        /// id; then the ROM version (DI_ROM_VER). Offsets count from the payload. The EQ gains are read
+        /// from that folder; when its file is missing, the default gains are made and written there.
         /// </summary>
         private void DevInfo(byte[] fData, int at)
         {
@@ -223,6 +224,10 @@ namespace RenraDex.Keyboard.LT67
             string serial = BitConverter.ToUInt32(fData, sn).ToString("X8");
             FactoryPath_LT67 = MainWindowViewModel.Instance.mainFolderPath + "\\" + serial + "\\KeyProgMemory";
             RomVer = "v" + fData[ver] + "." + fData[ver + 1] + "." + fData[ver + 2] + "." + fData[ver + 3];
+            if (!BinFileToEqGain(FactoryPath_LT67 + @"\EqGain.bin"))
+            {
+                EqGainSave();
+            }
         }
 
         /// <summary>

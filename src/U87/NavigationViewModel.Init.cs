@@ -32,6 +32,10 @@ namespace RenraDex.Keyboard.U87
                 int sn = (int)DEV_INFO_CMD_INDEX.DI_SERIAL_NUM, rv = (int)DEV_INFO_CMD_INDEX.DI_ROM_VER;
                 programUrl = MainWindowViewModel.Instance.mainFolderPath + "\\" + fData[sn + 3] + fData[sn + 2] + fData[sn + 1] + fData[sn] + "\\KeyProgMemory\\";
                 RomVer = "v" + fData[rv] + "." + fData[rv + 1] + "." + fData[rv + 2] + "." + fData[rv + 3];
+                if (!BinFileToEqGain(programUrl + QuareNoEntityFramework.Sign.StringResource.s043))
+                {
+                    EqGainSave();
+                }
                 INIT_CMD_sEND(INIT_CMD.DEV_INIT);
                 return;
             }
