@@ -233,6 +233,10 @@ namespace RenraDex.Keyboard.ID68
             RefreshKeyMem();
             IsLoading = false;
             fastConnList[conn_index].hidDev.ConnMode = USBLib.UsbDevice.Mode.NORMAL;
+            if (MainWindowViewModel.Instance.EnabledLevel < 0)
+            {
+                MainWindowViewModel.Instance.EnabledLevel++;
+            }
         }
     }
 }

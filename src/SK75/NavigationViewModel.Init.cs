@@ -66,6 +66,10 @@ namespace RenraDex.Keyboard.SK75
                 case INIT_CMD.INIT_END:
                     fastConnList[conn_index].hidDev.ConnMode = UsbDevice.Mode.NORMAL;
                     IsLoading = false;
+                    if (MainWindowViewModel.Instance.EnabledLevel < 0)
+                    {
+                        MainWindowViewModel.Instance.EnabledLevel++;
+                    }
                     return;
             }
             int next = Array.IndexOf(InitChain, step) + 1;

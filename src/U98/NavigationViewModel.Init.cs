@@ -163,6 +163,10 @@ namespace RenraDex.Keyboard.U98
                     fullKeyProg = (devCfg.keyMemNum == 1) ? fullKeyProgM2 : fullKeyProgM1;
                     IsLoading = false;
                     fastConnList[conn_index].hidDev.ConnMode = USBLib.UsbDevice.Mode.NORMAL;
+                    if (MainWindowViewModel.Instance.EnabledLevel < 0)
+                    {
+                        MainWindowViewModel.Instance.EnabledLevel++;
+                    }
                     break;
             }
         }

@@ -178,6 +178,10 @@ namespace RenraDex.Keyboard.XKL68
                     fullKeyProg = (devCfg.keyMemNum == 1) ? fullKeyProgM2 : fullKeyProgM1;
                     IsLoading = false;
                     fastConnList[conn_index].hidDev.ConnMode = UsbDevice.Mode.NORMAL;
+                    if (MainWindowViewModel.Instance.EnabledLevel < 0)
+                    {
+                        MainWindowViewModel.Instance.EnabledLevel++;
+                    }
                     break;
             }
         }

@@ -229,6 +229,10 @@ namespace RenraDex.Keyboard.YU65
             DecideMemSelOrRefresh();
             IsLoading = false;
             fastConnList[conn_index].hidDev.ConnMode = USBLib.UsbDevice.Mode.NORMAL;
+            if (MainWindowViewModel.Instance.EnabledLevel < 0)
+            {
+                MainWindowViewModel.Instance.EnabledLevel++;
+            }
         }
     }
 }

@@ -88,5 +88,23 @@ namespace RenraDex.Tests
 			Assert.Equal("Keyboard/SK61/NaviPage.xaml", vm.CurPage.ToString());
 			Assert.Equal(0, b.naviSendBuf.writeAddr);
 		}
+
+		// DevOpen lowers the level to -1 while the model reads its keyboard; the chain's INIT_END gives the window back.
+		[Fact]
+		public void InitEndRaisesTheLevelDevOpenLowered()
+		{
+			USBLib.UsbDevice dev = Keyboard();
+			typeof(USBLib.UsbDevice).GetField("initWatchEvent", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(dev, new System.Threading.ManualResetEvent(false));
+			var sk75 = RenraDex.Keyboard.SK75.NavigationViewModel.Instance = new RenraDex.Keyboard.SK75.NavigationViewModel();
+			sk75.fastConnList.Add(new FastConn("sk75") { hidDev = dev });
+			sk75.conn_index = 0;
+			MainWindowViewModel.Instance.EnabledLevel = -1;
+
+			var end = new byte[65];
+			end[1] = 8; end[3] = (byte)RenraDex.Keyboard.SK75.INIT_CMD.INIT_END; end[4] = 1;
+			sk75.HidRcvProc("sk75", ref end);
+
+			Assert.Equal(0, MainWindowViewModel.Instance.EnabledLevel);
+		}
 	}
 }
