@@ -192,6 +192,10 @@ namespace RenraDex.Keyboard.XKL68
                     fullKeyProg = (devCfg.keyMemNum == 1) ? fullKeyProgM2 : fullKeyProgM1;
                     IsLoading = false;
                     fastConnList[conn_index].hidDev.ConnMode = UsbDevice.Mode.NORMAL;
+                    if (MainWindowViewModel.Instance.EnabledLevel < 0)
+                    {
+                        MainWindowViewModel.Instance.EnabledLevel++;
+                    }
                     break;
             }
         }
