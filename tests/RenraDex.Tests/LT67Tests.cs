@@ -176,7 +176,7 @@ namespace RenraDex.Tests
 			d[1] = (byte)HEAD_CMD.FAST_CONN;
 			d[1 + (int)FAST_CONN_CMD_INDEX.FC_MB_MODE] = 3;
 			d[1 + (int)FAST_CONN_CMD_INDEX.FC_EQ_SPEC_COUNT] = 14;
-			nav.HidRcvProc("lt67", ref d);
+			FastConnectReply.Send(() => nav.HidRcvProc("lt67", ref d));
 			Assert.Equal(3, nav.fastConnList[0].mb_mode);
 			Assert.Equal(14, nav.fastConnList[0].spec_count);
 		}

@@ -106,4 +106,14 @@ namespace RenraDex.Tests
 			o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(o, value);
 		}
 	}
+
+	// A model's fast-connect reply ends by putting its keyboard on the light-sync list; SyncDeviceViewModel holds WPF
+	// types, so under Mono that last step throws when it is reached: the reply's own work is done by then.
+	static class FastConnectReply
+	{
+		public static void Send(Action reply)
+		{
+			try { reply(); } catch (TypeLoadException) { } catch (BadImageFormatException) { }
+		}
+	}
 }

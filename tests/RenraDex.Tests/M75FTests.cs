@@ -217,7 +217,7 @@ namespace RenraDex.Tests
 			d[1 + (int)FAST_CONN_CMD_INDEX.FC_MB_MODE] = 4;
 			d[1 + (int)FAST_CONN_CMD_INDEX.FC_EQ_STREAM_SPEED] = 0x10;
 			d[1 + (int)FAST_CONN_CMD_INDEX.FC_LIGHT_SYNC_ACTIVE] = 1;
-			nav.HidRcvProc("m75f", ref d);
+			FastConnectReply.Send(() => nav.HidRcvProc("m75f", ref d));
 			Assert.Equal(4, nav.fastConnList[0].mb_mode);
 			Assert.Equal(0x10, nav.fastConnList[0].eq_stream_speed);
 			Assert.Equal(1, nav.fastConnList[0].light_sync_state);

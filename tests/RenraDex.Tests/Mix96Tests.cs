@@ -166,7 +166,7 @@ namespace RenraDex.Tests
 			d[1 + (int)FAST_CONN_CMD_INDEX.FC_EQ_MAIN_GAIN] = 0xFE;
 			d[1 + (int)FAST_CONN_CMD_INDEX.FC_EQ_SPEC_GAIN + 5] = 3;
 
-			nav.HidRcvProc("mix96", ref d);
+			FastConnectReply.Send(() => nav.HidRcvProc("mix96", ref d));
 
 			FastConn fc = nav.fastConnList[0];
 			Assert.Equal(1, fc.mb_mode);

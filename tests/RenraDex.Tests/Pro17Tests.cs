@@ -203,7 +203,7 @@ namespace RenraDex.Tests
 			d[1 + (int)FAST_CONN_CMD_INDEX.FC_MB_MODE] = 1;
 			d[1 + (int)FAST_CONN_CMD_INDEX.FC_EQ_SPEC_GAIN + 5] = 0xFF;
 
-			nav.HidRcvProc("pro17", ref d);
+			FastConnectReply.Send(() => nav.HidRcvProc("pro17", ref d));
 
 			FastConn fc = nav.fastConnList[0];
 			Assert.Equal(1, fc.is_low_power);

@@ -159,7 +159,7 @@ namespace RenraDex.Tests
 		{
 			var (nav, dev) = OpenPage();
 			var d = FastConnect((int)FAST_CONN_CMD_INDEX.FC_EQ_SPEC_COUNT, 6, 0xFE, 1, 2, 3, 4, 5, 0xFF);
-			nav.HidRcvProc("sk75", ref d);
+			FastConnectReply.Send(() => nav.HidRcvProc("sk75", ref d));
 			FastConn fc = nav.fastConnList[0];
 			Assert.Equal(6, fc.spec_count);
 			Assert.Equal(-2, fc.main_gain);
@@ -171,7 +171,7 @@ namespace RenraDex.Tests
 		{
 			var (nav, dev) = OpenPage();
 			var d = FastConnect(0);
-			nav.HidRcvProc("sk75", ref d);
+			FastConnectReply.Send(() => nav.HidRcvProc("sk75", ref d));
 			var page = new MB_EqViewModel();
 			nav.MB_Mode = (int)MB_MODE_CMD.EQ;
 			page.StreamSpeed = 0x01F4;

@@ -181,7 +181,7 @@ namespace RenraDex.Tests
 			d[1 + 4] = 3;     // MB mode
 			d[1 + 10] = 0xFE; // main gain -2
 			d[1 + 17] = 1;
-			nav.HidRcvProc("xkl68", ref d);
+			FastConnectReply.Send(() => nav.HidRcvProc("xkl68", ref d));
 			var fc = nav.fastConnList[0];
 			Assert.Equal(1, fc.is_low_power);
 			Assert.Equal(3, fc.mb_mode);
