@@ -247,7 +247,7 @@ namespace RenraDex.Keyboard.BraveRel
 
         public override void LoadedCmd_Execute(object parameter)
         {
-            // Starts a new polling thread on every load, before the page is opened.
+            // Starts the polling thread on the first load, before the page is opened.
             test_thread_init();
             PageCmd.Execute("OPEN");
         }
@@ -414,9 +414,15 @@ namespace RenraDex.Keyboard.BraveRel
             }
         }
 
+        private Thread testThread;
+
         void test_thread_init()
         {
-            Thread testThread = new Thread(new ThreadStart(test_thread_proc));
+            if (testThread != null)
+            {
+                return;
+            }
+            testThread = new Thread(new ThreadStart(test_thread_proc));
             testThread.Start();
         }
 
