@@ -125,7 +125,14 @@ namespace RenraDex.Keyboard.BraveRel
             set
             {
                 _CurLedReset = value;
+                _CurLedActiced = false;
+                _CurLedMode = 1;
+                _CurLedColor = new SolidColorBrush(Color.FromRgb(255, 0, 255));
                 mtkb[curLedCol].IsActived = false;
+                mtkb[curLedCol].Mode = 1;
+                mtkb[curLedCol].LedColor = _CurLedColor;
+                OnPropertyChanged("CurLedActiced");
+                OnPropertyChanged("CurLedColor");
                 newTaskID++;
             }
         }
@@ -208,12 +215,21 @@ namespace RenraDex.Keyboard.BraveRel
             {
                 // ClearBinding drops the bound value, so each property is written back right after
                 // clearing. This keeps the button showing what the user chose.
-                BindingOperations.ClearBinding(curLed, MixTopKeyboardButton.LedColorProperty);
-                curLed.LedColor = CurLedColor;
-                BindingOperations.ClearBinding(curLed, MixTopKeyboardButton.ModeProperty);
-                curLed.Mode = CurLedMode;
-                BindingOperations.ClearBinding(curLed, MixTopKeyboardButton.IsActivedProperty);
-                curLed.IsActived = CurLedActiced;
+                if (BindingOperations.IsDataBound(curLed, MixTopKeyboardButton.LedColorProperty))
+                {
+                    BindingOperations.ClearBinding(curLed, MixTopKeyboardButton.LedColorProperty);
+                    curLed.LedColor = CurLedColor;
+                }
+                if (BindingOperations.IsDataBound(curLed, MixTopKeyboardButton.ModeProperty))
+                {
+                    BindingOperations.ClearBinding(curLed, MixTopKeyboardButton.ModeProperty);
+                    curLed.Mode = CurLedMode;
+                }
+                if (BindingOperations.IsDataBound(curLed, MixTopKeyboardButton.IsActivedProperty))
+                {
+                    BindingOperations.ClearBinding(curLed, MixTopKeyboardButton.IsActivedProperty);
+                    curLed.IsActived = CurLedActiced;
+                }
 
                 curLed.IsChecked = false;
 
@@ -243,6 +259,7 @@ namespace RenraDex.Keyboard.BraveRel
         {
             if (CurPage != null)
             {
+                CurLed_ClearBinding();
                 CurPage = null;
             }
             // parameter must be a MixTopKeyboardButton, or the next line throws. ColNum is cast to
