@@ -188,14 +188,15 @@ namespace RenraDex.Keyboard.BraveRel_Max
                 mre_bat.WaitOne();
                 // A conn_index of -1 means no device is connected, so nothing is queued, but the
                 // loop keeps waking.
-                if (NavigationViewModel.Instance.conn_index != -1)
+                var idx = NavigationViewModel.Instance.conn_index;
+                if (idx != -1)
                 {
-                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 8;
-                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 0xB1;
+                    NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.writeAddr, 0] = 8;
+                    NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.writeAddr, 1] = 0xB1;
                     // The send buffer is a ring of 512 report slots: the write index advances and
                     // wraps, so 511 becomes 0.
-                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr++;
-                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr %= 512;
+                    NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.writeAddr++;
+                    NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.writeAddr %= 512;
                 }
                 Thread.Sleep(1500);
             }
