@@ -257,7 +257,7 @@ namespace RenraDex.Keyboard.BraveRel_Max
 		}
 
 		/// <summary>
-		/// Starts a new background text-polling thread on every load, then opens the page through
+		/// Starts the background text-polling thread on the first load, then opens the page through
 		/// the same command path the UI uses.
 		/// </summary>
 		public override void LoadedCmd_Execute(object parameter)
@@ -405,13 +405,17 @@ namespace RenraDex.Keyboard.BraveRel_Max
 
 		private void TestText()
 		{
-			Thread thread = new Thread(new ThreadStart(this.TestTextLoop));
-			thread.Start();
+			if (this.testThread != null)
+			{
+				return;
+			}
+			this.testThread = new Thread(new ThreadStart(this.TestTextLoop));
+			this.testThread.Start();
 		}
 
 		/// <summary>
-		/// Never exits and refreshes TTTT about once a millisecond. Each call to TestText adds
-		/// another such thread.
+		/// Never exits and refreshes TTTT about once a millisecond. TestText starts only one such
+		/// thread.
 		/// </summary>
 		private void TestTextLoop()
 		{
@@ -425,5 +429,7 @@ namespace RenraDex.Keyboard.BraveRel_Max
 		private static MB_EqViewModel instance;
 
 		private string testText;
+
+		private Thread testThread;
 	}
 }
