@@ -137,14 +137,14 @@ namespace RenraDex.Keyboard.BraveRel_Max
             }
             // If the open unit itself was removed, the page closes and the main page is shown
             // again.
-            if (index == conn_index)
+            if (index != -1 && index == conn_index)
             {
                 conn_index = -1;
                 CurPage = null;
                 IsEnabled = false;
                 MainWindowViewModel.Instance.IsPageShow = true;
             }
-            else if (index < conn_index)
+            else if (index != -1 && index < conn_index)
             {
                 conn_index--;
             }
