@@ -375,8 +375,8 @@ namespace RenraDex.Keyboard
                             m = MainWindowViewModel.Instance;
                             e = m.EnabledLevel;
                             // The level is lowered for the duration of the dialog. It is raised
-                            // again only when the import fails or is cancelled. On success it
-                            // stays lowered.
+                            // again only when the import fails, is cancelled or no keyboard is
+                            // connected. On success with a keyboard it stays lowered.
                             m.EnabledLevel = e - 1;
 
                             Microsoft.Win32.OpenFileDialog fileOpener = new Microsoft.Win32.OpenFileDialog();
@@ -407,7 +407,16 @@ namespace RenraDex.Keyboard
 
                                 // fifo_reset writes to the connection at conn_index without
                                 // checking it.
-                                fifo_reset();
+                                if (NavigationViewModel.Instance.conn_index != -1)
+                                {
+                                    fifo_reset();
+                                }
+                                else if (MainWindowViewModel.Instance.EnabledLevel < 0)
+                                {
+                                    m = MainWindowViewModel.Instance;
+                                    e = m.EnabledLevel;
+                                    m.EnabledLevel = e + 1;
+                                }
                             }
                             else
                             {
