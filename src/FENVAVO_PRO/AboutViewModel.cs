@@ -199,14 +199,25 @@ namespace RenraDex.Keyboard.FENVAVO_PRO
             while (true)
             {
                 this.mre_batLevel.WaitOne();
-                if (NavigationViewModel.Instance.conn_index != -1)
+                int idx = NavigationViewModel.Instance.conn_index;
+                if (idx != -1)
                 {
-                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 8;
-                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 177;
+                    try
+                    {
+                        var w = NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.writeAddr;
+                        NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.data[w, 0] = 8;
+                        NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.data[w, 1] = 177;
 
-                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr++;
-                    // Wraps the write index into the 512-slot send ring.
-                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr %= 512;
+                        NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.writeAddr++;
+                        // Wraps the write index into the 512-slot send ring.
+                        NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.writeAddr %= 512;
+                    }
+                    catch (ArgumentOutOfRangeException)
+                    {
+                    }
+                    catch (IndexOutOfRangeException)
+                    {
+                    }
                 }
                 System.Threading.Thread.Sleep(1500);
             }
