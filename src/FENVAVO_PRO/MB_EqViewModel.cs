@@ -270,7 +270,7 @@ namespace RenraDex.Keyboard.FENVAVO_PRO
         {
             StartTestValueThread();
 
-            // This runs on every load, so each load starts another polling thread.
+            // This runs on every load, but the polling thread is only started once.
             PageCmd.Execute("OPEN");
         }
 
@@ -413,14 +413,18 @@ namespace RenraDex.Keyboard.FENVAVO_PRO
         public string TTTT { get => testValue; set { 
                 testValue = value; 
                 NotifyPropertyChanged("TTTT"); } }
+        private Thread testValueThread;
         /// <summary>
-        /// The polling thread is a foreground thread that loops forever, copying
+        /// The polling thread is a foreground thread, started once, that loops forever, copying
         /// CommonMusic.Instance.TestValue into TTTT about every millisecond. Each copy raises a
         /// property-changed notification.
         /// </summary>
         private void StartTestValueThread()
         {
+            if (testValueThread != null)
+                return;
             Thread thread = new Thread(this.TestValueLoop);
+            testValueThread = thread;
             thread.Start();
         }
         private void TestValueLoop()
