@@ -207,7 +207,7 @@ namespace RenraDex.Keyboard.FENVAVO_PRO {
 				CurPage = null;
 				IsEnabled = false;
 				MainWindowViewModel.Instance.IsPageShow = true;
-			} else if (hid_disconnect < conn_index) { // 改变索引
+			} else if (hid_disconnect != -1 && hid_disconnect < conn_index) { // 改变索引
 				conn_index--;
 			}
 		}
