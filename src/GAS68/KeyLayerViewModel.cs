@@ -294,6 +294,7 @@ namespace RenraDex.Keyboard.GAS68
             while (true)
             {
                 waitSignal.WaitOne();
+                Hook hook = this.hook;
                 if(hook != null)
                 {
                     // Equal read and write indices mean the FIFO is empty.
