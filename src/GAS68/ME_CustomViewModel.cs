@@ -513,7 +513,7 @@ namespace RenraDex.Keyboard.GAS68 {
         /// and one packet per step in the device send ring. Nothing is done without a connection.
         /// </summary>
         void SaveProg() {
-            if (NavigationViewModel.Instance.conn_index == -1) return;
+            if (NavigationViewModel.Instance.conn_index == -1 || NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev == null) return;
 
             // EnabledLevel is lowered before the work; it is raised back here only when nothing
             // was saved and the level is negative.
@@ -522,7 +522,7 @@ namespace RenraDex.Keyboard.GAS68 {
             ME_Custom tmp = null;
             // A fresh take wins over the saved macro; either way the delays are rebuilt from the
             // edited intervals in ProgList first.
-            if (progTmp != null && progTmp.step > 0) {
+            if (progTmp != null && progTmp.step > 0 && (progTmp.downCnt <= progTmp.upCnt)) {
                 //Prog dalay renew
                 ProgDelayRenew(progTmp);
 
@@ -712,6 +712,7 @@ namespace RenraDex.Keyboard.GAS68 {
         void ProgFunc() {
             while (true) {
                 MRE.WaitOne();
+                Hook hook = this.hook;
                 if (hook != null) {
                     if (hook.hookFIFO.readAddr != hook.hookFIFO.writeAddr) {
                         if (hook.hookFIFO.data[hook.hookFIFO.readAddr].type == 0) {
