@@ -54,6 +54,7 @@ namespace RenraDex.Keyboard.GAS68
         {
             // The page reference is dropped on unload so the next load starts with no sub-page
             // shown.
+            if (CurPage != null) PageCmd.Execute("SUB_CLOSE");
             if (CurPage != null) CurPage = null;
 
             base.UnloadedCmd_Execute(parameter);
