@@ -317,7 +317,7 @@ namespace RenraDex.Keyboard.GAS68
         public void KeyCmd_Execute(object parameter)
         {
             // Picking a new key closes any open mode page first.
-            if (CurPage != null) { CurPage = null; }
+            if (CurPage != null) { CurLed_ClearBinding(); CurPage = null; }
             // The parameter must be a MixTopKeyboardButton, or curLed is null and the next line
             // throws.
             curLed = parameter as MixTopKeyboardButton;
