@@ -470,8 +470,9 @@ namespace RenraDex.Keyboard.GAS68
                 // queues, taking at most one entry from each per pass.
                 queueWorkEvent.WaitOne();
 
-                // hook can be set to null on the UI thread at any time, so this check only skips
-                // passes where it is already null.
+                // hook can be set to null on the UI thread at any time, so each pass works on its
+                // own copy of the reference.
+                Hook hook = this.hook;
                 if (hook != null)
                 {
                     if (hook.hookFIFO.readAddr != hook.hookFIFO.writeAddr)
