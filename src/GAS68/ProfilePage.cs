@@ -689,9 +689,6 @@ namespace RenraDex.Keyboard.GAS68
             if (NavigationViewModel.Instance.conn_index != -1)
             {
                 MainWindowViewModel.Instance.EnabledLevel--;
-                // The total is taken before this save changes any mode. It therefore counts the
-                // custom steps stored so far, not the mode now being written.
-                UInt16 allStep = MixEnterViewModel.Instance.GetAllStep();
                 // Whether the whole board or the current key is stored depends on MixEnterEntire,
                 // not on which button is selected.
                 if (NavigationViewModel.Instance.MixEnterEntire)
@@ -710,6 +707,9 @@ namespace RenraDex.Keyboard.GAS68
                     NavigationViewModel.Instance.mixEnter.key[MixEnterViewModel.Instance.curKeyColNum, MixEnterViewModel.Instance.curKeyRowNum].g = CustomColor.Color.G;
                     NavigationViewModel.Instance.mixEnter.key[MixEnterViewModel.Instance.curKeyColNum, MixEnterViewModel.Instance.curKeyRowNum].b = CustomColor.Color.B;
                 }
+                // The total is taken after this save changes the mode, so it counts the mode now
+                // being written.
+                UInt16 allStep = MixEnterViewModel.Instance.GetAllStep();
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 0x08;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 0x09;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = 0;
