@@ -459,7 +459,7 @@ namespace RenraDex.Keyboard.GAS68
             {
                 MainWindowViewModel.Instance.EnabledLevel--;
                 ProgKey pk = null;
-                if (pkNow != null && pkNow.step > 0)
+                if (pkNow != null && pkNow.step > 0 && pkNow.downCnt <= pkNow.upCnt)
                 {
                     pkNow.isRoll = IsRoll;
                     if (RollDelay < 1) RollDelay = 1;
@@ -611,6 +611,7 @@ namespace RenraDex.Keyboard.GAS68
             while (true)
             {
                 mre.WaitOne();
+                Hook hook = this.hook;
                 if (hook != null)
                 {
                     if (hook.hookFIFO.readAddr != hook.hookFIFO.writeAddr)
