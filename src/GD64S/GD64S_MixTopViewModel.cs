@@ -206,16 +206,21 @@ namespace RenraDex.Keyboard.GD64S {
             }
             set {
                 curLedReset = value;
-                // Reset only switches the affected buttons off in the UI; the stored colours are
-                // reset by the page thread, and only for the selected key.
+                // Reset switches the affected buttons off in the UI and puts them back to steady
+                // mode with the default colour; the stored colours are reset by the page thread,
+                // and only for the selected key.
                 switch (MixTopRegion) {
                     case 1:
                         mtkb[row, col].IsActived = false;
+                        mtkb[row, col].Mode = 1;
+                        mtkb[row, col].LedColor = new SolidColorBrush(Color.FromRgb(0xff, 0x00, 0xff));
                     break;
                     case 2:
                         for (uint n = 0; n < 14; n++) {
                             if (mtkb[row, n] != null) {
                                 mtkb[row, n].IsActived = false;
+                                mtkb[row, n].Mode = 1;
+                                mtkb[row, n].LedColor = new SolidColorBrush(Color.FromRgb(0xff, 0x00, 0xff));
                             }
                         }
                     break;
@@ -224,6 +229,8 @@ namespace RenraDex.Keyboard.GD64S {
                             for (uint n = 0; n < 5; n++) {
                                 if (mtkb[n, m] != null) {
                                     mtkb[n, m].IsActived = false;
+                                    mtkb[n, m].Mode = 1;
+                                    mtkb[n, m].LedColor = new SolidColorBrush(Color.FromRgb(0xff, 0x00, 0xff));
                                 }
                             }
                         }
