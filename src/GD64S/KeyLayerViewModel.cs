@@ -312,6 +312,7 @@ namespace RenraDex.Keyboard.GD64S
             while (true)
             {
                 _ProgAckEvent.WaitOne();
+                Hook hook = this.hook;
                 // The hook can be set to null by the UI thread between passes, so it is checked
                 // every time.
                 if (hook != null)
