@@ -735,9 +735,8 @@ namespace RenraDex.Keyboard.GD64S
             if (NavigationViewModel.Instance.conn_index != -1)
             {
                 MainWindowViewModel.Instance.EnabledLevel--;
-                // The step total is taken before the key is changed, but the mode written here
-                // never adds custom steps, so the total stays valid.
-                ushort step = Instance.GetAllStep(); //获得当前总进度
+                // The step total is taken after the key is changed, so it matches the stored
+                // modes.
                 // The board or key branch follows MixEnterEntire, while bytes 5 to 7 below follow
                 // the 255 sentinel; the two must agree or the report will not match the stored
                 // data.
@@ -757,6 +756,7 @@ namespace RenraDex.Keyboard.GD64S
                     NavigationViewModel.Instance.mixEnter.key[Instance.curKeyColNum, Instance.curKeyRowNum].g = CustomColor.Color.G; //保存G强度
                     NavigationViewModel.Instance.mixEnter.key[Instance.curKeyColNum, Instance.curKeyRowNum].b = CustomColor.Color.B; //保存B强度
                 }
+                ushort step = Instance.GetAllStep(); //获得当前总进度
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 0x08;   //MixEnter
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 0x09;   //MixEnter
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = 0x00;   //Save Single Key
