@@ -443,6 +443,7 @@ namespace RenraDex.Keyboard.GD64S
             while (true)
             {
                 set.WaitOne();
+                Hook hook = this.hook;
                 if (hook != null)
                 {
                     if (hook.hookFIFO.readAddr != hook.hookFIFO.writeAddr)
