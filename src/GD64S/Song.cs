@@ -133,6 +133,10 @@ namespace RenraDex.Keyboard.GD64S
             {
                 this.duration = duration.Substring(0, 8);
             }
+            else
+            {
+                this.duration = duration;
+            }
             this.filePath = filePath;
             this.isPlaying = false;
         }
