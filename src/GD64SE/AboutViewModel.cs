@@ -50,7 +50,7 @@ namespace RenraDex.Keyboard.GD64SE
             set
             {
                 isNaviEnabled = value;
-                OnPropertyChanged("isNaviEnabled");
+                OnPropertyChanged("IsNaviEnabled");
             }
         }
 
