@@ -322,6 +322,7 @@ namespace RenraDex.Keyboard.GD64SE
                 // writer.
                 ProgThreadEvent.WaitOne();
 
+                Hook hook = this.hook;
                 if (hook != null)
                 {
                     if (hook.hookFIFO.readAddr != hook.hookFIFO.writeAddr)
