@@ -779,6 +779,7 @@ namespace RenraDex.Keyboard.GD64SE
 
                 // Each pass reads at most one entry from each FIFO and then sleeps 1 ms. Both read
                 // indexes wrap at MAX_PROG_STEP.
+                Hook hook = this.hook;
                 if (hook != null)
                 {
                     if (hook.hookFIFO.readAddr != hook.hookFIFO.writeAddr)
