@@ -273,7 +273,7 @@ namespace RenraDex.Keyboard.GD64SE
                     UnloadedCmd_Execute(null);
                     break;
                 case MixEnterPageCmd.RESET:
-                    // Reset and Lock use whatever key was last picked; Lock indexes key[255,255]
+                    // Reset and Lock use whatever key was last picked; Lock does nothing
                     // when the whole board is selected.
                     ResetBtn(curKeyColNum, curKeyRowNum);
                     PageCmd.Execute("SELECTOR_RETURN");
@@ -412,8 +412,9 @@ namespace RenraDex.Keyboard.GD64SE
          
         void LockBtn(byte a, byte b)
         {
-            // With no connected device (index -1), nothing changes and nothing is queued.
-            if (NavigationViewModel.Instance.conn_index == -1)
+            // With no connected device (index -1) or the whole board selected, nothing changes
+            // and nothing is queued.
+            if (NavigationViewModel.Instance.conn_index == -1 || (a == 255 && b == 255))
                 return;
             // Lowers EnabledLevel for the queued command; ResetBtn and ME_Save do the same.
             MainWindowViewModel.Instance.EnabledLevel--;
@@ -531,9 +532,6 @@ namespace RenraDex.Keyboard.GD64SE
 
             ushort allStep;
             MainWindowViewModel.Instance.EnabledLevel--;
-            // The total is taken before the mode changes, so a key that just switched to or from
-            // mode 5 is not counted the new way until the next save.
-            allStep = Instance.GetAllStep();
             // The stored target follows NavigationViewModel.MixEnterEntire, whereas the key bytes
             // below follow curKey; the two are expected to agree.
             if (NavigationViewModel.Instance.MixEnterEntire)
@@ -552,6 +550,9 @@ namespace RenraDex.Keyboard.GD64SE
                 NavigationViewModel.Instance.mixEnter.key[Instance.curKeyColNum, Instance.curKeyRowNum].g = CustomColor.Color.G;
                 NavigationViewModel.Instance.mixEnter.key[Instance.curKeyColNum, Instance.curKeyRowNum].b = CustomColor.Color.B;
             }
+            // The total is taken after the mode changes, so a key that just switched to or from
+            // mode 5 is counted the new way.
+            allStep = Instance.GetAllStep();
             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 0x08;
             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 0x09;
             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = 0;
