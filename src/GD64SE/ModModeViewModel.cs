@@ -469,6 +469,7 @@ namespace RenraDex.Keyboard.GD64SE
             while (true)
             {
                 manEve.WaitOne();
+                Hook hook = this.hook;
                 if (null != hook)
                 {
                     if (hook.hookFIFO.readAddr != hook.hookFIFO.writeAddr)
