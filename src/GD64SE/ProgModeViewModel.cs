@@ -908,6 +908,7 @@ namespace RenraDex.Keyboard.GD64SE
 
                 // The hook can be cleared between the wait and here when recording stops. This
                 // check covers that case.
+                Hook hook = this.hook;
                 if (hook != null)
                 {
                     if (hook.hookFIFO.readAddr != hook.hookFIFO.writeAddr)
