@@ -26,6 +26,7 @@ namespace RenraDex.Keyboard.ID68
         /// </summary>
         private ManualResetEvent bat_suspendEvent = new ManualResetEvent(false);
         private ManualResetEvent qq_suspendEvent = new ManualResetEvent(false);
+        private static readonly object sendBufLock = new object();
         public AboutViewModel()
         {
         }
@@ -205,6 +206,8 @@ namespace RenraDex.Keyboard.ID68
 
         public override void PageThread_Proc()
         {
+            lock (sendBufLock)
+            {
             if (NavigationViewModel.Instance.conn_index != -1)
             {
                 // Queues a report with the current channel in byte 2 into the next slot of the
@@ -217,6 +220,7 @@ namespace RenraDex.Keyboard.ID68
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr++;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr %= 512;
             }
+            }
         }
         private void BatLevelThread_Proc()
         {
@@ -227,12 +231,15 @@ namespace RenraDex.Keyboard.ID68
                 bat_suspendEvent.WaitOne();
                 // Nothing is queued while no device is connected (conn_index is -1), but the loop
                 // still sleeps and checks again.
+                lock (sendBufLock)
+                {
                 if (NavigationViewModel.Instance.conn_index != -1)
                 {
                     NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 0x08;
                     NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 0xb1;
                     NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr++;
                     NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr %= 512;
+                }
                 }
                 Thread.Sleep(1500);
             }
