@@ -425,8 +425,9 @@ namespace RenraDex.Keyboard.ID68
             while(true)
             {
                 mHook.WaitOne();
-                // hook can be set to null by UnloadedCmd_Execute, SAVE or CLOSE on the UI thread
-                // between this check and the reads below.
+                // The hook field can be set to null by UnloadedCmd_Execute, SAVE or CLOSE on the UI
+                // thread at any time, so it is read once per pass into a local.
+                Hook hook=this.hook;
                 if(hook!=null)
                 {
                     //KeyboardHook
