@@ -469,6 +469,7 @@ namespace RenraDex.Keyboard.ID68
                 // The thread blocks here while hook_event is reset. Recording is paused by Reset
                 // before the hook is cleared and set to null.
                 hook_event.WaitOne();
+                Hook hook = this.hook;
                 // hook is null between recordings, and the loop then does nothing until the event
                 // is set again.
                 if (hook != null)
