@@ -26,7 +26,7 @@ namespace RenraDex.Keyboard.ID68
 
         /// <summary>
         /// Only trig_key is allocated here; mod, prog and media stay null until assigned, and Clone
-        /// calls Clone on all three.
+        /// keeps a null one null.
         /// </summary>
         public ComboKey()
         { trig_key = new uint[5]; }//初始化
@@ -46,7 +46,7 @@ namespace RenraDex.Keyboard.ID68
 
         //克隆方法
         public ComboKey Clone()
-        { return new ComboKey() { index = index, is_actived = is_actived, trig_key = (uint[])trig_key.Clone(), mode = mode, mod = mod.Clone(), prog = prog.Clone(), media = media.Clone() }; }
+        { return new ComboKey() { index = index, is_actived = is_actived, trig_key = (uint[])trig_key.Clone(), mode = mode, mod = mod == null ? null : mod.Clone(), prog = prog == null ? null : prog.Clone(), media = media == null ? null : media.Clone() }; }
 
 
 
