@@ -399,8 +399,8 @@ namespace RenraDex.Keyboard.ID68
                 // 导入按键数据
                 case FullKeyProgPageCmd.IMPORT:
                     // The enabled level is lowered before the dialog opens; on a successful import
-                    // it is left lowered, and only when nothing was imported is it raised again,
-                    // and then only if it is below zero.
+                    // with a device it is left lowered, and only when nothing was imported or sent is
+                    // it raised again, and then only if it is below zero.
                     MainWindowViewModel.Instance.EnabledLevel--;
                     OpenFileDialog fileIn = new OpenFileDialog();
                     fileIn.Filter = "所有文件(*.*)|*.*";
@@ -413,7 +413,14 @@ namespace RenraDex.Keyboard.ID68
                             // number is queued for the device.
                             NavigationViewModel.Instance.MemToBinFile((NavigationViewModel.MEM_NUM)NavigationViewModel.Instance.devCfg.keyMemNum, false, null);
                             ReloadEntirePage();
-                            UpdateSendBuf();
+                            if (NavigationViewModel.Instance.conn_index != -1)
+                            {
+                                UpdateSendBuf();
+                            }
+                            else if (MainWindowViewModel.Instance.EnabledLevel < 0)
+                            {
+                                MainWindowViewModel.Instance.EnabledLevel++;
+                            }
                             break;
                         }
                     }
