@@ -357,8 +357,9 @@ namespace RenraDex.Keyboard.ID68
                 // Blocks only until the flag is first set; it is never reset here, so afterwards
                 // the loop keeps running every 1 ms.
                 _keyLayerEventThreadFlag.WaitOne();
-                // hook can be set to null by the UI thread between checks, since this loop reads
-                // the field several times per pass.
+                // The field is read once per pass, since the UI thread can set it to null at any
+                // time.
+                Hook hook = this.hook;
                 if (hook != null)
                 {
                     if (hook.hookFIFO.readAddr != hook.hookFIFO.writeAddr)
