@@ -68,8 +68,8 @@ namespace RenraDex.Keyboard.ID68
                     // The thread is created only once. Later opens resume it through mre.
                     if (tPage == null) PageThreadInit(30);
                     mre.Set();
-                    // MB_Mode is set to 2 here. The page thread later copies MB_Mode into byte 2,
-                    // so a change to MB_Mode from elsewhere changes what is sent.
+                    // MB_Mode is set to 2 here. The page thread always writes 2 into byte 2,
+                    // so a change to MB_Mode from elsewhere does not change what is sent.
                     NavigationViewModel.Instance.MB_Mode = 2;
                     newTaskID++;
                     IsEnabled = true;
@@ -91,9 +91,8 @@ namespace RenraDex.Keyboard.ID68
             {
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 8;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 5;
-                // The effect number is taken from MB_Mode at send time, not from a constant. The
-                // cast keeps only its low byte.
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = (Byte)NavigationViewModel.Instance.MB_Mode;
+                // The effect number is this page's constant 2, not read from the shared MB_Mode.
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = 2;
                 // Bytes 3 to 7 are left untouched, so they carry over whatever an earlier command
                 // left in this slot.
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 8] = IsCustomRGB;
