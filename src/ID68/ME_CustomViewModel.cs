@@ -745,13 +745,14 @@ namespace RenraDex.Keyboard.ID68
                 // most one keyboard event and one click per pass, then sleeps 1 ms.
                 mreProgCapture.WaitOne();   //等待收到开启信号
 
-                if (hook != null)
+                Hook h = hook;
+                if (h != null)
                 {
-                    if (hook.hookFIFO.readAddr != hook.hookFIFO.writeAddr)
+                    if (h.hookFIFO.readAddr != h.hookFIFO.writeAddr)
                     {
-                        if(hook.hookFIFO.data[hook.hookFIFO.readAddr].type == (int)HookMode.KB)
+                        if(h.hookFIFO.data[h.hookFIFO.readAddr].type == (int)HookMode.KB)
                         {
-                            Keyboard_Hook(hook.hookFIFO.data[hook.hookFIFO.readAddr].delay, hook.hookFIFO.data[hook.hookFIFO.readAddr].wParam, hook.hookFIFO.data[hook.hookFIFO.readAddr].hwnd, false);
+                            Keyboard_Hook(h.hookFIFO.data[h.hookFIFO.readAddr].delay, h.hookFIFO.data[h.hookFIFO.readAddr].wParam, h.hookFIFO.data[h.hookFIFO.readAddr].hwnd, false);
                         }
                         else
                         {
@@ -761,13 +762,13 @@ namespace RenraDex.Keyboard.ID68
                         }
                         // Both FIFOs wrap at hook.MAX_PROG_STEP. The read index advances only
                         // after the event has been handled on the UI thread.
-                        hook.hookFIFO.readAddr++; hook.hookFIFO.readAddr %= hook.MAX_PROG_STEP;
+                        h.hookFIFO.readAddr++; h.hookFIFO.readAddr %= h.MAX_PROG_STEP;
                     }
 
-                    if (hook.clickKeyboardFIFO.readAddr != hook.clickKeyboardFIFO.writeAddr)
+                    if (h.clickKeyboardFIFO.readAddr != h.clickKeyboardFIFO.writeAddr)
                     {
-                        Mouse_Enter(hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.readAddr].delay, hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.readAddr].state, hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.readAddr].row, hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.readAddr].col);
-                        hook.clickKeyboardFIFO.readAddr++; hook.clickKeyboardFIFO.readAddr %= hook.MAX_PROG_STEP;
+                        Mouse_Enter(h.clickKeyboardFIFO.data[h.clickKeyboardFIFO.readAddr].delay, h.clickKeyboardFIFO.data[h.clickKeyboardFIFO.readAddr].state, h.clickKeyboardFIFO.data[h.clickKeyboardFIFO.readAddr].row, h.clickKeyboardFIFO.data[h.clickKeyboardFIFO.readAddr].col);
+                        h.clickKeyboardFIFO.readAddr++; h.clickKeyboardFIFO.readAddr %= h.MAX_PROG_STEP;
                     }
                 }
 
