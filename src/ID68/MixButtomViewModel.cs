@@ -90,7 +90,8 @@ namespace RenraDex.Keyboard.ID68
             if (CurPage != null)
             {
                 // Clearing CurPage on unload leaves no sub-page shown. The sub-page's own view
-                // model is not closed here.
+                // model is closed first through SUB_CLOSE.
+                PageCmd_Execute(MixButtomPageCmd.SUB_CLOSE.ToString());
                 CurPage = null;
             }
         }
