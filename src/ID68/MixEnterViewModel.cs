@@ -369,8 +369,8 @@ namespace RenraDex.Keyboard.ID68
                     }
                     break;
                 case MixEnterPageCmd.IMPORT:
-                    // The import lowers EnabledLevel first. On cancel or a failed load it is
-                    // raised back, but only while it is below zero.
+                    // The import lowers EnabledLevel first. On cancel, a failed load or a load with
+                    // no device it is raised back, but only while it is below zero.
                     MainWindowViewModel.Instance.EnabledLevel--;
 
                     Microsoft.Win32.OpenFileDialog ot = new Microsoft.Win32.OpenFileDialog();
@@ -385,7 +385,14 @@ namespace RenraDex.Keyboard.ID68
                         {
                             NavigationViewModel.Instance.MemToBinFile(NavigationViewModel.MEM_NUM.ME_M1, false, null);
                             ReloadAllKey();
-                            ME_Init();
+                            if (NavigationViewModel.Instance.conn_index != -1)
+                            {
+                                ME_Init();
+                            }
+                            else if (MainWindowViewModel.Instance.EnabledLevel < 0)
+                            {
+                                MainWindowViewModel.Instance.EnabledLevel++;
+                            }
                         }
                         else
                         {
