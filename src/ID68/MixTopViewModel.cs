@@ -413,12 +413,15 @@ namespace RenraDex.Keyboard.ID68
         {
             if (curLed == null)
                 return;
-            BindingOperations.ClearBinding(curLed, MixTopKeyboardButton.LedColorProperty);
-            curLed.LedColor = CurLedColor;
-            BindingOperations.ClearBinding(curLed, MixTopKeyboardButton.ModeProperty);
-            curLed.Mode = CurLedMode;
-            BindingOperations.ClearBinding(curLed, MixTopKeyboardButton.IsActivedProperty);
-            curLed.IsActived = CurLedActiced;
+            if (BindingOperations.IsDataBound(curLed, MixTopKeyboardButton.LedColorProperty))
+            {
+                BindingOperations.ClearBinding(curLed, MixTopKeyboardButton.LedColorProperty);
+                curLed.LedColor = CurLedColor;
+                BindingOperations.ClearBinding(curLed, MixTopKeyboardButton.ModeProperty);
+                curLed.Mode = CurLedMode;
+                BindingOperations.ClearBinding(curLed, MixTopKeyboardButton.IsActivedProperty);
+                curLed.IsActived = CurLedActiced;
+            }
             curLed.IsChecked = false;
             curLed = null;
         }
@@ -628,7 +631,7 @@ namespace RenraDex.Keyboard.ID68
                 case MixTopPageCmd.IMPORT:
                     // The window stays at a lowered EnabledLevel while importing. On cancel or a
                     // failed load it is raised again, but only if it is below zero. A successful
-                    // import leaves it lowered here.
+                    // import with a device leaves it lowered here.
                     MainWindowViewModel.Instance.EnabledLevel--;
                     Microsoft.Win32.OpenFileDialog ofd = new Microsoft.Win32.OpenFileDialog();
                     ofd.Filter = "chk|*.chk";
@@ -642,9 +645,12 @@ namespace RenraDex.Keyboard.ID68
                             break;
                         }
                         // The buttons are refreshed from the loaded data, then a set command is
-                        // queued to the device.
+                        // queued to the device; with no device the level is raised again instead.
                         MTMem_Refresh();
-                        SendSetCmd_to_CurDevice();
+                        if (NavigationViewModel.Instance.conn_index != -1)
+                            SendSetCmd_to_CurDevice();
+                        else if (MainWindowViewModel.Instance.EnabledLevel < 0)
+                            MainWindowViewModel.Instance.EnabledLevel++;
                     }
                     else
                     {
