@@ -539,10 +539,6 @@ namespace RenraDex.Keyboard.ID68
         RenraDex.Keyboard.ID68.NavigationViewModel.Instance.fullKeyProg.key[(int)RenraDex.Keyboard.ID68.FullKeyProgViewModel.Instance.curPhyRow, (int)RenraDex.Keyboard.ID68.FullKeyProgViewModel.Instance.curPhyCol].mode = 0;
         RenraDex.Keyboard.ID68.NavigationViewModel.Instance.fullKeyProg.key[(int)RenraDex.Keyboard.ID68.FullKeyProgViewModel.Instance.curPhyRow, (int)RenraDex.Keyboard.ID68.FullKeyProgViewModel.Instance.curPhyCol].mod = this.modKey;
         this.SendModData(this.modKey, RenraDex.Keyboard.ID68.FullKeyProgViewModel.Instance.curPhyRow, RenraDex.Keyboard.ID68.FullKeyProgViewModel.Instance.curPhyCol, RenraDex.Keyboard.ID68.PROG_CMD.PROG_SINGE_SET);
-        // This advances the ring by one more slot after SendModData has already advanced it. The
-        // slot in between is left unwritten by this method.
-        RenraDex.Keyboard.ID68.NavigationViewModel.Instance.fastConnList[RenraDex.Keyboard.ID68.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr++;
-        RenraDex.Keyboard.ID68.NavigationViewModel.Instance.fastConnList[RenraDex.Keyboard.ID68.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr %= 512;
         RenraDex.Keyboard.ID68.FullKeyProgViewModel.Instance.ReloadKey(RenraDex.Keyboard.ID68.FullKeyProgViewModel.Instance.curPhyRow, RenraDex.Keyboard.ID68.FullKeyProgViewModel.Instance.curPhyCol);
       }
     }
@@ -556,17 +552,18 @@ namespace RenraDex.Keyboard.ID68
       while (true)
       {
         this.hookEvent.WaitOne();
-        // The UI thread can set hook to null at any time, so this check is repeated on every pass.
-        bool flag = this.hook != null;
+        // The UI thread can set hook to null at any time, so a local copy is taken and checked on every pass.
+        Hook curHook = this.hook;
+        bool flag = curHook != null;
         if (flag)
         {
-          bool flag2 = this.hook.hookFIFO.readAddr != this.hook.hookFIFO.writeAddr;
+          bool flag2 = curHook.hookFIFO.readAddr != curHook.hookFIFO.writeAddr;
           if (flag2)
           {
-            bool flag3 = this.hook.hookFIFO.data[(int)this.hook.hookFIFO.readAddr].type == 0;
+            bool flag3 = curHook.hookFIFO.data[(int)curHook.hookFIFO.readAddr].type == 0;
             if (flag3)
             {
-              this.OnHookKey(this.hook.hookFIFO.data[(int)this.hook.hookFIFO.readAddr].wParam, this.hook.hookFIFO.data[(int)this.hook.hookFIFO.readAddr].hwnd);
+              this.OnHookKey(curHook.hookFIFO.data[(int)curHook.hookFIFO.readAddr].wParam, curHook.hookFIFO.data[(int)curHook.hookFIFO.readAddr].hwnd);
             }
             else
             {
@@ -574,16 +571,16 @@ namespace RenraDex.Keyboard.ID68
               {
               }
             }
-            this.hook.hookFIFO.readAddr += 1;
-            this.hook.hookFIFO.readAddr %= this.hook.MAX_PROG_STEP;
+            curHook.hookFIFO.readAddr += 1;
+            curHook.hookFIFO.readAddr %= curHook.MAX_PROG_STEP;
           }
-          bool flag4 = this.hook.clickKeyboardFIFO.readAddr != this.hook.clickKeyboardFIFO.writeAddr;
+          bool flag4 = curHook.clickKeyboardFIFO.readAddr != curHook.clickKeyboardFIFO.writeAddr;
           if (flag4)
           {
-            bool flag5 = this.hook.clickKeyboardFIFO.data[(int)this.hook.clickKeyboardFIFO.readAddr].type == 0;
+            bool flag5 = curHook.clickKeyboardFIFO.data[(int)curHook.clickKeyboardFIFO.readAddr].type == 0;
             if (flag5)
             {
-              this.OnClickKeyboard(this.hook.clickKeyboardFIFO.data[(int)this.hook.clickKeyboardFIFO.readAddr].state, this.hook.clickKeyboardFIFO.data[(int)this.hook.clickKeyboardFIFO.readAddr].row, this.hook.clickKeyboardFIFO.data[(int)this.hook.clickKeyboardFIFO.readAddr].col);
+              this.OnClickKeyboard(curHook.clickKeyboardFIFO.data[(int)curHook.clickKeyboardFIFO.readAddr].state, curHook.clickKeyboardFIFO.data[(int)curHook.clickKeyboardFIFO.readAddr].row, curHook.clickKeyboardFIFO.data[(int)curHook.clickKeyboardFIFO.readAddr].col);
             }
             else
             {
@@ -591,8 +588,8 @@ namespace RenraDex.Keyboard.ID68
               {
               }
             }
-            this.hook.clickKeyboardFIFO.readAddr += 1;
-            this.hook.clickKeyboardFIFO.readAddr %= this.hook.MAX_PROG_STEP;
+            curHook.clickKeyboardFIFO.readAddr += 1;
+            curHook.clickKeyboardFIFO.readAddr %= curHook.MAX_PROG_STEP;
           }
         }
         System.Threading.Thread.Sleep(1);
