@@ -340,8 +340,8 @@ namespace RenraDex.Keyboard.ID68
 
             IsTipShow = false;
 
-            // Loading the page runs the same save path as the "Save" page command.
-            PageCmd.Execute("Save"); //save
+            // Loading the page runs the same open path as the "Open" page command.
+            PageCmd.Execute("Open"); //open
         }
 
         public override void UnloadedCmd_Execute(object parameter)
@@ -911,6 +911,8 @@ namespace RenraDex.Keyboard.ID68
             while (true)
             {
                 PROG_MODE_WAIT.WaitOne();
+
+                Hook hook = this.hook;
 
                 if (hook != null)
                 {
