@@ -336,15 +336,16 @@ namespace RenraDex.Keyboard.IFD68
                 // Blocks until OPEN has signalled the event; after that the loop polls about once
                 // per millisecond.
                 manualResetEvent.WaitOne();
-                if (this.hook != null)
+                Hook hook = this.hook;
+                if (hook != null)
                 {
                     // The ring is empty when the read and write indices are equal, and at most one
                     // entry of each ring is taken per pass.
-                    if (this.hook.hookFIFO.readAddr != this.hook.hookFIFO.writeAddr)
+                    if (hook.hookFIFO.readAddr != hook.hookFIFO.writeAddr)
                     {
-                        if (this.hook.hookFIFO.data[this.hook.hookFIFO.readAddr].type == 0)
+                        if (hook.hookFIFO.data[hook.hookFIFO.readAddr].type == 0)
                         {
-                            Hook_ProcessSetEvent(this.hook.hookFIFO.data[this.hook.hookFIFO.readAddr].wParam, this.hook.hookFIFO.data[this.hook.hookFIFO.readAddr].hwnd);
+                            Hook_ProcessSetEvent(hook.hookFIFO.data[hook.hookFIFO.readAddr].wParam, hook.hookFIFO.data[hook.hookFIFO.readAddr].hwnd);
                         }
                         else
                         {
@@ -354,15 +355,15 @@ namespace RenraDex.Keyboard.IFD68
                             }
                         }
 
-                        this.hook.hookFIFO.readAddr++;
-                        this.hook.hookFIFO.readAddr %= this.hook.MAX_PROG_STEP;
+                        hook.hookFIFO.readAddr++;
+                        hook.hookFIFO.readAddr %= hook.MAX_PROG_STEP;
                     }
 
-                    if (this.hook.clickKeyboardFIFO.readAddr != this.hook.clickKeyboardFIFO.writeAddr)
+                    if (hook.clickKeyboardFIFO.readAddr != hook.clickKeyboardFIFO.writeAddr)
                     {
-                        if (this.hook.clickKeyboardFIFO.data[this.hook.clickKeyboardFIFO.readAddr].type == 0)
+                        if (hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.readAddr].type == 0)
                         {
-                            Hook_MouseSetEvent(this.hook.clickKeyboardFIFO.data[this.hook.clickKeyboardFIFO.readAddr].state, this.hook.clickKeyboardFIFO.data[this.hook.clickKeyboardFIFO.readAddr].row, this.hook.clickKeyboardFIFO.data[this.hook.clickKeyboardFIFO.readAddr].col);
+                            Hook_MouseSetEvent(hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.readAddr].state, hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.readAddr].row, hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.readAddr].col);
                         }
                         else
                         {
@@ -371,8 +372,8 @@ namespace RenraDex.Keyboard.IFD68
                             }
                         }
 
-                        this.hook.clickKeyboardFIFO.readAddr++;
-                        this.hook.clickKeyboardFIFO.readAddr %= this.hook.MAX_PROG_STEP;
+                        hook.clickKeyboardFIFO.readAddr++;
+                        hook.clickKeyboardFIFO.readAddr %= hook.MAX_PROG_STEP;
                     }
                 }
 
