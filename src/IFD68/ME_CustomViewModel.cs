@@ -862,6 +862,7 @@ namespace RenraDex.Keyboard.IFD68
                 // The thread waits here while no recording is running. While it runs, each 1 ms
                 // pass takes at most one entry from each FIFO.
                 thunderMRE.WaitOne();
+                Hook hook = this.hook;
                 if (hook != null)
                 {
                     if (hook.hookFIFO.readAddr != hook.hookFIFO.writeAddr)
