@@ -74,6 +74,7 @@ namespace RenraDex.Keyboard.IFD68
         {
             if (CurPage != null)
             {
+                PageCmd.Execute("SUB_CLOSE");
                 CurPage = null;
             }
             base.UnloadedCmd_Execute(parameter);
