@@ -469,14 +469,17 @@ namespace RenraDex.Keyboard.IFD68
             {
                 if (null != curKey)
                 {
-                    BindingOperations.ClearBinding(curKey, MixEnterButton.IsCustomRGBProperty);
                     // The IsCustomRGB and CustomColor properties read curKey, which is still the
-                    // previous key at this point; this is why the write-back must come before
+                    // previous key at this point; this is why the values are read before
                     // curKey is reassigned.
-                    curKey.IsCustomRGB = Convert.ToBoolean(IsCustomRGB);
+                    bool prevCustomRGB = Convert.ToBoolean(IsCustomRGB);
+                    System.Windows.Media.SolidColorBrush prevCustomColor = CustomColor;
+
+                    BindingOperations.ClearBinding(curKey, MixEnterButton.IsCustomRGBProperty);
+                    curKey.IsCustomRGB = prevCustomRGB;
 
                     BindingOperations.ClearBinding(curKey, MixEnterButton.CustomColorProperty);
-                    curKey.CustomColor = CustomColor;
+                    curKey.CustomColor = prevCustomColor;
                 }
 
                 curKey = parameter as MixEnterButton;
@@ -842,14 +845,20 @@ namespace RenraDex.Keyboard.IFD68
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 3] = (byte)allStep;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 4] = (byte)(allStep >> 8);
 
-                // The position and lock bytes are left unwritten for the whole board, so those
-                // slots keep whatever was in the buffer entry before.
+                // For the whole board the position bytes carry the 255,255 sentinel and the lock
+                // byte is 0.
                 if ((255 != curKeyColNum) || (255 != curKeyRowNum))
                 {
                     NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 5] = Instance.curKeyColNum;
                     NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 6] = Instance.curKeyRowNum;
 
                     NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 7] = NavigationViewModel.Instance.mixEnter.key[Instance.curKeyColNum, Instance.curKeyRowNum].locked;
+                }
+                else
+                {
+                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 5] = Instance.curKeyColNum;
+                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 6] = Instance.curKeyRowNum;
+                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 7] = 0;
                 }
 
                 // Bytes 8 to 12 carry the mode, the custom-colour flag and the R, G, B values.
