@@ -504,6 +504,7 @@ namespace RenraDex.Keyboard.IFD68
 			while (true)
 			{
 				sendEvent.WaitOne();
+				Hook hook = this.hook;
 				//检查keyfifo fifo中有没有按键
 				if (hook != null)
 				{
