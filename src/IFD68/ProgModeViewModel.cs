@@ -160,7 +160,7 @@ namespace RenraDex.Keyboard.IFD68
                         {
                             // The event is reset before the hook is cleared and set to null, so
                             // the worker stops picking up new rounds. A round that is already in
-                            // progress can still see the hook as null and skip its work.
+                            // progress finishes on its own copy of the hook.
                             hookEvent.Reset();
                             hook.HookClear();
                             hook = null;
@@ -772,6 +772,7 @@ namespace RenraDex.Keyboard.IFD68
             while (true)
             {
                 hookEvent.WaitOne();
+                Hook hook = this.hook;
                 if (hook != null)
                 {
                     // A ring buffer is empty when its read and write indexes are equal.
