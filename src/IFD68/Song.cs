@@ -40,7 +40,7 @@ namespace RenraDex.Keyboard.IFD68
             set
             {
                 this.num = value;
-                this.OnPropertyChanged("IF68SongNum");
+                this.OnPropertyChanged("Num");
             }
         }
 
