@@ -294,6 +294,7 @@ namespace RenraDex.Keyboard.IFDNL68
             {
                 threadSignal.WaitOne();
 
+                Hook hook = this.hook;
                 if (hook != null)
                 {
                     if (hook.hookFIFO.readAddr != hook.hookFIFO.writeAddr)
