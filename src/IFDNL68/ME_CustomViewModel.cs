@@ -154,6 +154,7 @@ namespace RenraDex.Keyboard.IFDNL68
                             }
                             else
                             {
+                                tempProg.step = 0;
                                 if(oldProg.step > 0)
                                 {
                                     AddProgList(oldProg);
@@ -696,6 +697,7 @@ namespace RenraDex.Keyboard.IFDNL68
                 // from each hook queue.
                 recordMre.WaitOne();
 
+                Hook hook = this.hook;
                 if (hook != null)
                 {
                     if (hook.hookFIFO.readAddr != hook.hookFIFO.writeAddr)
