@@ -201,7 +201,7 @@ namespace RenraDex.Keyboard.IFDNL68
                 NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].mode = 2;
                 // Store the edited copy before UpdateAllStep, so the checksum covers the new media
                 // value.
-                NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].media = media;
+                NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].media = media.Clone();
 
 
                 // Report command bytes are 8 and 3.
