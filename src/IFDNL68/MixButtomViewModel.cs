@@ -60,6 +60,7 @@ namespace RenraDex.Keyboard.IFDNL68
             // Drops the sub-page reference so the next load starts with no sub-effect page shown.
             if (CurPage != null)
             {
+                this.PageCmd_Execute(MixButtomPageCmd.SUB_CLOSE.ToString());
                 CurPage = null;
             }
             base.UnloadedCmd_Execute(parameter);
