@@ -185,9 +185,9 @@ namespace RenraDex.Keyboard.IFDNL68
             set
             {
                 _IsNaviEnabled = value;
-                // Raises the notification for IsEnabled, not IsNaviEnabled, so bindings to
-                // IsNaviEnabled itself are not told of the change.
-                OnPropertyChanged(nameof(IsEnabled));
+                // Raises the notification for IsNaviEnabled, so bindings to it are told of the
+                // change.
+                OnPropertyChanged(nameof(IsNaviEnabled));
             }
         }
         private bool _IsNaviEnabled = true;
