@@ -754,10 +754,6 @@ namespace RenraDex.Keyboard.IFDNL68
             {
                 MainWindowViewModel.Instance.EnabledLevel--;
 
-                // The total is taken before this key's mode changes, so it counts the config as it
-                // stood before the save.
-                ushort allStep = Instance.GetAllStep();
-
                 //整体设置参数
                 if (NavigationViewModel.Instance.MixEnterEntire)
                 {
@@ -779,6 +775,10 @@ namespace RenraDex.Keyboard.IFDNL68
                     NavigationViewModel.Instance.mixEnter.key[Instance.curKeyColNum, Instance.curKeyRowNum].b = CustomColor.Color.B;
 
                 }
+
+                // The total is taken after this key's mode changes, so it counts the config as it
+                // stands after the save.
+                ushort allStep = Instance.GetAllStep();
 
 
                 //实际发送命令 
