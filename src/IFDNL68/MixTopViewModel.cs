@@ -48,10 +48,10 @@ namespace RenraDex.Keyboard.IFDNL68
         {
             get
             {
-                // The last character of RomVer is compared with "AA", the text
+                // The end of RomVer is compared with "AA", the text
                 // BitConverter.ToString gives for byte 0xAA; on a match the Fn and Alt margins
                 // keep their own values, otherwise they swap places.
-                if (NavigationViewModel.Instance.RomVer.Substring(NavigationViewModel.Instance.RomVer.Length - 1, 1) == BitConverter.ToString(new byte[] { 0xAA }))
+                if (NavigationViewModel.Instance.RomVer.EndsWith(BitConverter.ToString(new byte[] { 0xAA }), StringComparison.Ordinal))
                 {
                     return _fnMargin;
                 }
@@ -66,7 +66,7 @@ namespace RenraDex.Keyboard.IFDNL68
         {
             get
             {
-                if (NavigationViewModel.Instance.RomVer.Substring(NavigationViewModel.Instance.RomVer.Length - 1, 1) == BitConverter.ToString(new byte[] { 0xAA }))
+                if (NavigationViewModel.Instance.RomVer.EndsWith(BitConverter.ToString(new byte[] { 0xAA }), StringComparison.Ordinal))
                 {
                     return _altMargin;
                 }
@@ -415,6 +415,7 @@ namespace RenraDex.Keyboard.IFDNL68
             // Closes any open sub-page before another light is picked.
             if (CurPage != null)
             {
+                CurLed_ClearBinding();
                 CurPage = null;
             }
 
