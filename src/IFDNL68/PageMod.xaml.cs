@@ -532,6 +532,7 @@ namespace RenraDex.Keyboard.IFDNL68
 
                 // The loop blocks here until the first OPEN signals the event.
                 signalEvent.WaitOne();
+                var hook = this.hook;
                 if (hook != null)
                 {
                     /*非阻塞式Hook处理*/
