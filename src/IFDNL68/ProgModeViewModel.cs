@@ -761,6 +761,7 @@ namespace RenraDex.Keyboard.IFDNL68
                 // on stop.
                 eventProgTask.WaitOne();
 
+                Hook hook = this.hook;
                 if (hook != null)
                 {
                     if (hook.hookFIFO.readAddr != hook.hookFIFO.writeAddr)
