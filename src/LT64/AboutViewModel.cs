@@ -159,6 +159,7 @@ namespace RenraDex.Keyboard.LT64
         }
 
         private Thread thr_bat = null;
+        private static readonly object sendLock = new object();
         private Thread thr_about = null;
         public override void PageCmd_Execute(object parameter)
         {
@@ -214,6 +215,7 @@ namespace RenraDex.Keyboard.LT64
         }
         public override void PageThread_Proc()
         {
+            lock (sendLock)
             if (NavigationViewModel.Instance.conn_index != -1)
             {
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 8;
@@ -229,6 +231,7 @@ namespace RenraDex.Keyboard.LT64
             while (true)
             {
                 bat_event.WaitOne();
+                lock (sendLock)
                 if (NavigationViewModel.Instance.conn_index != -1)
                 {
                     NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 8;
