@@ -469,6 +469,7 @@ namespace RenraDex.Keyboard.LT64
                 hookReset.WaitOne();
                 // hook is replaced or nulled on the UI thread. While it is null the loop only
                 // sleeps.
+                Hook hook = this.hook;
                 if (hook != null)
                 {
                     // At most one entry from each FIFO is handled per pass. Both indexes wrap at
