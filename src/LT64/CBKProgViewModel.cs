@@ -432,11 +432,11 @@ namespace RenraDex.Keyboard.LT64
                         // A press is recorded only if that key is not already held by the keyboard
                         // or by the on-screen button. Auto-repeat and a press from the other
                         // source add no duplicate step. The held flag is still set afterwards.
+                        // EnterDetected may change the row and column for this vkCode. The mapped
+                        // position is what gets checked, stored and marked as held.
+                        KeyList.EnterDetected(vkCode, ref kbRow, ref kbCol);
                         if (!ComboKeyProgViewModel.Instance.pkb[kbRow, kbCol].IsKeyDown && !ComboKeyProgViewModel.Instance.pkb[kbRow, kbCol].IsMouseDown)
                         {
-                            // EnterDetected may change the row and column for this vkCode. It runs
-                            // only for a new press, so the mapped position is what gets stored.
-                            KeyList.EnterDetected(vkCode, ref kbRow, ref kbCol);
                             progNew.downCnt++;
                             // Once 600 steps are stored, further presses only raise the full tip.
                             // downCnt still counts them, so the balance check at stop still sees
@@ -883,6 +883,7 @@ namespace RenraDex.Keyboard.LT64
             while (true)
             {
                 _resetEvent.WaitOne();
+                Hook hook = this.hook;
                 if (hook != null)
                 {
                     if (hook.hookFIFO.readAddr != hook.hookFIFO.writeAddr)
