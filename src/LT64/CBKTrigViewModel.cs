@@ -454,6 +454,7 @@ namespace RenraDex.Keyboard.LT64
                 // before HookClear and before setting hook to null, so the loop parks instead of
                 // reading a cleared hook.
                 AcceptMessageEvent.WaitOne();
+                Hook hook = this.hook;
                 if (hook != null)
                 {
                     if (hook.hookFIFO.readAddr != hook.hookFIFO.writeAddr)
