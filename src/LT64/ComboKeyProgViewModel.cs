@@ -350,7 +350,14 @@ namespace RenraDex.Keyboard.LT64
                             // the buffer (operation 6).
                             NavigationViewModel.Instance.MemToBinFile(NavigationViewModel.MEM_NUM.CBK_M1, false, null);
                             UpdateCBKList();
-                            read_buf_cmd();
+                            if (NavigationViewModel.Instance.conn_index != -1)
+                            {
+                                read_buf_cmd();
+                            }
+                            else if (MainWindowViewModel.Instance.EnabledLevel < 0)
+                            {
+                                MainWindowViewModel.Instance.EnabledLevel++;
+                            }
                         }
                         else
                         {
@@ -605,9 +612,9 @@ namespace RenraDex.Keyboard.LT64
             if (CBKList != null)
             {
                 CBKList.Clear();
-                // The loop covers only the first key_cnt slots. Each ComboKey gets its position in
+                // The loop covers all 32 slots and lists the used ones. Each ComboKey gets its position in
                 // the list as its Index, and that is the index later sent in the enable command.
-                for (int i = 0; i < NavigationViewModel.Instance.cbkProg.key_cnt; i++)
+                for (int i = 0; i < 32; i++)
                 {
                     if (NavigationViewModel.Instance.cbkProg.key[i].IsUsed == true)
                     {
@@ -620,7 +627,7 @@ namespace RenraDex.Keyboard.LT64
 
                         // Subscribing here lets a change to IsActived on a list item queue an
                         // enable or disable command right away.
-                        CBKList[i].PropertyChanged += Instance_PropertyChanged;
+                        CBKList[CBKList.Count - 1].PropertyChanged += Instance_PropertyChanged;
                     }
                 }
             }
