@@ -370,7 +370,14 @@ namespace RenraDex.Keyboard.LT64
                             // and the device is told which slot is active.
                             NavigationViewModel.Instance.MemToBinFile((NavigationViewModel.MEM_NUM)NavigationViewModel.Instance.devCfg.keyMemNum, false, null);
                             this.ReloadProg();
-                            this.MemUpate();
+                            if (NavigationViewModel.Instance.conn_index != -1)
+                            {
+                                this.MemUpate();
+                            }
+                            else if (MainWindowViewModel.Instance.EnabledLevel < 0)
+                            {
+                                MainWindowViewModel.Instance.EnabledLevel++;
+                            }
                             return;
                         }
                         else
