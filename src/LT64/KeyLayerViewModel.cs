@@ -172,7 +172,7 @@ namespace RenraDex.Keyboard.LT64
         /// </summary>
         void SaveLayerKey()
         {
-            if (NavigationViewModel.Instance.conn_index != -1)
+            if (NavigationViewModel.Instance.conn_index != -1 && NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev != null)
             {
                 // EnabledLevel goes down once for every save that reaches a device.
                 MainWindowViewModel.Instance.EnabledLevel--;
@@ -299,8 +299,9 @@ namespace RenraDex.Keyboard.LT64
             while (true)
             {
                 signal_hook.WaitOne();
-                // hook can be set to null by the UI thread at any time, so it is checked on every
-                // pass.
+                // hook can be set to null by the UI thread at any time, so it is read once and
+                // checked on every pass.
+                Hook hook = this.hook;
                 if (hook != null)
                 {
                     // When readAddr equals writeAddr the ring is empty. Both indices wrap at
