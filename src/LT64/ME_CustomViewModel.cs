@@ -803,6 +803,7 @@ namespace RenraDex.Keyboard.LT64
             while (true)
             {
                 mEvent.WaitOne();
+                Hook hook = this.hook;
                 if (hook != null)
                 {
                     if (hook.hookFIFO.readAddr != hook.hookFIFO.writeAddr)
