@@ -454,7 +454,14 @@ namespace RenraDex.Keyboard.LT64
                         }
                         // The position 255, 255 refreshes the whole-board button.
                         ReloadKey(255, 255); // 重装键盘全部
-                        ReFactory();
+                        if (NavigationViewModel.Instance.conn_index != -1)
+                        {
+                            ReFactory();
+                        }
+                        else if (MainWindowViewModel.Instance.EnabledLevel < 0)
+                        {
+                            MainWindowViewModel.Instance.EnabledLevel++;
+                        }
                     }
                     else
                     {
