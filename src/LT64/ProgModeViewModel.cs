@@ -649,7 +649,7 @@ namespace RenraDex.Keyboard.LT64
                 MainWindowViewModel.Instance.EnabledLevel--;
                 ProgKey prog_key = null;
                 // A fresh recording takes priority over the macro loaded at OPEN.
-                if (m_TempProgKey != null && m_TempProgKey.step > 0)
+                if (m_TempProgKey != null && m_TempProgKey.step > 0 && m_TempProgKey.downCnt <= m_TempProgKey.upCnt)
                 {
                     m_TempProgKey.isRoll = IsRoll;
                     m_TempProgKey.isComboMode = IsComboMode;
@@ -723,6 +723,7 @@ namespace RenraDex.Keyboard.LT64
                 // This blocks while not recording. Each pass takes at most one entry from each of
                 // the three buffers.
                 MacroProgAutoResetEvent.WaitOne();
+                Hook hook = this.hook;
                 if(hook != null)
                 {
                     if(hook.hookFIFO.readAddr != hook.hookFIFO.writeAddr)
