@@ -591,6 +591,7 @@ namespace RenraDex.Keyboard.LT67
             {
                 //等待阻塞
                 mre.WaitOne();
+                Hook hook = this.hook;
                 if (hook != null)
                 {
                     if (hook.hookFIFO.readAddr != hook.hookFIFO.writeAddr)
