@@ -154,8 +154,8 @@ namespace RenraDex.Keyboard.LT67
                         if (hook != null)
                         {
                             // The event is reset before the hook is cleared so MainLoop stops
-                            // waking up. MainLoop also checks hook for null, so an iteration
-                            // already running skips the FIFOs once hook is null.
+                            // waking up. MainLoop reads hook once per pass, so a pass already
+                            // running finishes on its own copy and the next one sees null.
                             ThreadStop.Reset();
                             hook.HookClear(); hook = null;
                         }
@@ -630,6 +630,7 @@ namespace RenraDex.Keyboard.LT67
         private void SetCBKTriggerKey()
         {
             if (NavigationViewModel.Instance.conn_index == -1) return;
+            if (NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev == null) return;
 
             // The window's enabled level is lowered here. This method only raises it again on the
             // paths that send nothing.
@@ -739,6 +740,7 @@ namespace RenraDex.Keyboard.LT67
                 // on every pass.
                 ThreadStop.WaitOne(); // Wait to be run
 
+                Hook hook = this.hook;
                 if (hook != null)
                 {
                     if (hook.hookFIFO.readAddr != hook.hookFIFO.writeAddr)
