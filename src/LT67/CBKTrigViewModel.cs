@@ -469,9 +469,10 @@ namespace RenraDex.Keyboard.LT67
             while (true)
             {
                 hook_start_ev.WaitOne();
+                Hook hook = this.hook;
 
-                // hook can be set to null from the UI thread while this loop is running, so it is
-                // checked again on every pass.
+                // hook can be set to null from the UI thread while this loop is running, so each
+                // pass takes its own copy and checks that.
                 if (hook != null)
                 {
                     #region
