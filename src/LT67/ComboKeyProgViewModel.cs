@@ -306,7 +306,8 @@ namespace RenraDex.Keyboard.LT67
                     {
                         // Interaction is held off while the file dialog is up. It is restored here
                         // only on cancel or a failed load; on success, SendImportCmd sends the
-                        // report and leaves the level lowered.
+                        // report and leaves the level lowered, or restores it when no device is
+                        // connected.
                         RenraDex.MainWindowViewModel.Instance.EnabledLevel--;
                         Microsoft.Win32.OpenFileDialog openFileDialog = new Microsoft.Win32.OpenFileDialog();
                         openFileDialog.Filter = (CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(138044));
@@ -700,6 +701,14 @@ namespace RenraDex.Keyboard.LT67
         /// </summary>
         private void SendImportCmd()
         {
+            if (NavigationViewModel.Instance.conn_index == -1)
+            {
+                if (RenraDex.MainWindowViewModel.Instance.EnabledLevel < 0)
+                {
+                    RenraDex.MainWindowViewModel.Instance.EnabledLevel++;
+                }
+                return;
+            }
             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[(int)NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 8;
             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[(int)NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 13;
             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[(int)NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = 6;
