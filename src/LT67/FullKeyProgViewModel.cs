@@ -757,6 +757,12 @@ namespace RenraDex.Keyboard.LT67
         /// </summary>
         private void SendToDev()
         {
+            if (NavigationViewModel.Instance.conn_index == -1)
+            {
+                if (MainWindowViewModel.Instance.EnabledLevel < 0)
+                    MainWindowViewModel.Instance.EnabledLevel++;
+                return;
+            }
             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 8;
             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 3;
             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = 5;
