@@ -260,7 +260,8 @@ namespace RenraDex.Keyboard.LT67
         /// </summary>
         private void updateWithCache()
         {
-            if (NavigationViewModel.Instance.conn_index != -1)
+            if (NavigationViewModel.Instance.conn_index != -1 &&
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev != null)
             {
                 // Lowers EnabledLevel once for each send here; this code never raises it again.
                 MainWindowViewModel.Instance.EnabledLevel--;
@@ -314,6 +315,7 @@ namespace RenraDex.Keyboard.LT67
             while (true)
             {
                 HookTreadCTL.WaitOne();
+                Hook hook = this.hook;
                 if (hook != null)
                 {
                     // Equal read and write positions mean the FIFO is empty.
