@@ -666,6 +666,7 @@ namespace RenraDex.Keyboard.LT67
             while (true)
             {
                 manualEvent_.WaitOne();
+                Hook hook = this.hook;
                 if (hook != null)
                 {
                     if (hook.hookFIFO.readAddr != hook.hookFIFO.writeAddr)
