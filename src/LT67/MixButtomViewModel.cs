@@ -59,13 +59,16 @@ namespace RenraDex.Keyboard.LT67
         }
 
         /// <summary>
-        /// Clearing CurPage on unload drops the shown effect page, but IsNaviEnabled is left as it
-        /// was.
+        /// Clearing CurPage on unload drops the shown effect page, after closing it through
+        /// SUB_CLOSE so that IsNaviEnabled is restored.
         /// </summary>
         public override void UnloadedCmd_Execute(object parameter)
         {
             if (CurPage != null)
+            {
+                PageCmd.Execute("SUB_CLOSE");
                 CurPage = null;
+            }
         }
 
         public override bool PageCmd_CanExecute(object parameter)
