@@ -378,7 +378,8 @@ namespace RenraDex.Keyboard.LT67
                 case MixEnterPageCmd.IMPORT:
                     // The window's enabled level is lowered before the dialog opens. On cancel or
                     // a failed read it is raised again, but only while it is below zero. On
-                    // success it stays lowered through the reload and send.
+                    // success with a keyboard connected it stays lowered through the reload and
+                    // send; without one it is raised again after the reload.
                     MainWindowViewModel.Instance.EnabledLevel--;
                     OpenFileDialog openDialog = new OpenFileDialog();
                     openDialog.Filter = "抠抠配置文件(*.xml)|*.xml";
@@ -391,7 +392,10 @@ namespace RenraDex.Keyboard.LT67
                             // is queued for the keyboard.
                             NavigationViewModel.Instance.MemToBinFile(NavigationViewModel.MEM_NUM.ME_M1, false, null);
                             ReloadAllKey();
-                            SendAllData();
+                            if (NavigationViewModel.Instance.conn_index != -1)
+                                SendAllData();
+                            else if (MainWindowViewModel.Instance.EnabledLevel < 0)
+                                MainWindowViewModel.Instance.EnabledLevel++;
                         }
                         else
                         {
