@@ -642,6 +642,11 @@ namespace RenraDex.Keyboard.LT67
             {
                 this.CurPage = null;
             }
+            bool flag2 = this.curLed != null && BindingOperations.IsDataBound(this.curLed, MixTopKeyboardButton.ModeProperty);
+            if (flag2)
+            {
+                this.CurLed_ClearBinding();
+            }
             this.curLed = (parameter as MixTopKeyboardButton);
             this.curCol = this.curLed.ColNum;
             this.curRow = this.curLed.RowNum;
@@ -870,7 +875,7 @@ namespace RenraDex.Keyboard.LT67
                     {
                         // The window's EnabledLevel is lowered while the dialog is open. It is
                         // raised back on cancel or a failed load only if it went below zero. A
-                        // successful import leaves it lowered here.
+                        // successful import leaves it lowered here while a device is connected.
                         MainWindowViewModel expr_180 = MainWindowViewModel.Instance;
                         int enabledLevel;
                         expr_180.EnabledLevel = (enabledLevel = expr_180.EnabledLevel - 1);
@@ -894,7 +899,14 @@ namespace RenraDex.Keyboard.LT67
                             // After a good load the buttons are refreshed from memory before the
                             // device is told to reload, so screen and device show the same data.
                             this.LoadKeysFromMem();
-                            this.SendReloadCmd();
+                            if (NavigationViewModel.Instance.conn_index != -1)
+                            {
+                                this.SendReloadCmd();
+                            }
+                            else if (MainWindowViewModel.Instance.EnabledLevel < 0)
+                            {
+                                MainWindowViewModel.Instance.EnabledLevel++;
+                            }
                         }
                         else
                         {
