@@ -26,6 +26,7 @@ namespace RenraDex.Keyboard.M64F
         private ManualResetEvent reset_bat_event = new ManualResetEvent(false);
         private ManualResetEvent reset_av_event = new ManualResetEvent(false);
         private Thread av_thread;
+        private readonly object sendBufLock = new object();
 
         public AboutViewModel()
         {
@@ -216,6 +217,8 @@ namespace RenraDex.Keyboard.M64F
         /// </summary>
         public override void PageThread_Proc()
         {
+            lock (sendBufLock)
+            {
             if (NavigationViewModel.Instance.conn_index != -1)
             {
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 0x08;
@@ -223,6 +226,7 @@ namespace RenraDex.Keyboard.M64F
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = G24_Channel;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr++;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr %= 512;
+            }
             }
 
         }
@@ -233,12 +237,15 @@ namespace RenraDex.Keyboard.M64F
             {
                 // Blocks while the page is unloaded, so no battery request is queued then.
                 reset_bat_event.WaitOne();
+                lock (sendBufLock)
+                {
                 if (NavigationViewModel.Instance.conn_index != -1)
                 {
                     NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 0x08;
                     NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 0xB1;
                     NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr++;
                     NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr %= 512;
+                }
                 }
                 // Roughly one battery request every 1.5 s while the page is open.
                 Thread.Sleep(1500);
