@@ -545,6 +545,7 @@ namespace RenraDex.Keyboard.M64F
 			while (true)
 			{
 				show_ev.WaitOne();
+				Hook hook = this.hook;
 				if (hook != null)
 				{
 					// Each FIFO is a ring whose size is MAX_PROG_STEP. Read and write positions
