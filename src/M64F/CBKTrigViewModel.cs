@@ -474,8 +474,9 @@ namespace RenraDex.Keyboard.M64F
             {
                 manualResetEvent.WaitOne();
 
-                // The hook field can be cleared from the UI thread between the wait and this
-                // check. This test only covers the start of each pass.
+                // The hook field can be cleared from the UI thread at any time, so each pass
+                // works on a local copy taken once here.
+                Hook hook = this.hook;
                 if (hook != null)
                 {
                     // Equal read and write positions mean the buffer is empty. Only one entry is
@@ -506,10 +507,10 @@ namespace RenraDex.Keyboard.M64F
                     if (hook.clickKeyboardFIFO.readAddr != hook.clickKeyboardFIFO.writeAddr)
                     {
                         Hook_ClickKeyboardEvent(
-                            (uint)this.hook.clickKeyboardFIFO.data[this.hook.clickKeyboardFIFO.readAddr].delay,
-                            this.hook.clickKeyboardFIFO.data[this.hook.clickKeyboardFIFO.readAddr].state,
-                            this.hook.clickKeyboardFIFO.data[this.hook.clickKeyboardFIFO.readAddr].row,
-                            this.hook.clickKeyboardFIFO.data[this.hook.clickKeyboardFIFO.readAddr].col);
+                            (uint)hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.readAddr].delay,
+                            hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.readAddr].state,
+                            hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.readAddr].row,
+                            hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.readAddr].col);
 
 
                         hook.clickKeyboardFIFO.readAddr += 1;
