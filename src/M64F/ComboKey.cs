@@ -44,6 +44,7 @@ namespace RenraDex.Keyboard.M64F
             ComboKey c = new ComboKey();
             c.index = this.index;
             c.is_actived = this.is_actived;
+            c.isComboMode = this.isComboMode;
             c.trig_key = (uint[])(this.trig_key.Clone());
             c.mode = this.mode;
             c.mod = this.mod.Clone();
