@@ -395,7 +395,14 @@ namespace RenraDex.Keyboard.M64F
                             // told to re-read it.
                             UpdateCBKList();
 
-                            cbk_import_cmd();
+                            if (NavigationViewModel.Instance.conn_index != -1)
+                            {
+                                cbk_import_cmd();
+                            }
+                            else if (MainWindowViewModel.Instance.EnabledLevel < 0)
+                            {
+                                MainWindowViewModel.Instance.EnabledLevel++;
+                            }
                             
                         }
                         else
