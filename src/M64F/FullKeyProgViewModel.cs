@@ -356,10 +356,17 @@ namespace RenraDex.Keyboard.M64F
                         }
                         // After a good import, the loaded slot is written back through
                         // MemToBinFile with no file name. The buttons are then refreshed, and the
-                        // device is told to save that slot.
+                        // device, if connected, is told to save that slot.
                         NavigationViewModel.Instance.MemToBinFile((NavigationViewModel.MEM_NUM)NavigationViewModel.Instance.devCfg.keyMemNum, false, null);
                         ReloadKeys();
-                        SendSaveMemFlag();
+                        if (NavigationViewModel.Instance.conn_index != -1)
+                        {
+                            SendSaveMemFlag();
+                        }
+                        else if (MainWindowViewModel.Instance.EnabledLevel < 0)
+                        {
+                            MainWindowViewModel.Instance.EnabledLevel += 1;
+                        }
                     }
                     else
                     {
