@@ -247,7 +247,7 @@ namespace RenraDex.Keyboard.M64F
         /// </summary>
         private void LayerKeySave()
         {
-            if (NavigationViewModel.Instance.conn_index != -1)
+            if ((NavigationViewModel.Instance.conn_index != -1) && (NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev != null))
             {
                 // EnabledLevel is lowered before the packet is queued.
                 MainWindowViewModel.Instance.EnabledLevel--;
@@ -294,6 +294,7 @@ namespace RenraDex.Keyboard.M64F
             while (true)
             {
                 manualResetEvent_use_hook.WaitOne();//在有Set方法调用之前，线程会阻塞在这里
+                Hook hook = this.hook;
                 if (hook != null)
                 {
                     if (hook.hookFIFO.readAddr != hook.hookFIFO.writeAddr)
