@@ -374,18 +374,28 @@ namespace RenraDex.Keyboard.M64F
         }
         /// <summary>
         /// Detaching a binding leaves the property at its local value. Writing the bound value back
-        /// afterwards keeps the key showing its last edit once it is deselected.
+        /// afterwards keeps the key showing its last edit once it is deselected. A key that was
+        /// never bound keeps its own values.
         /// </summary>
         public void CurLed_ClearBinding()
         {
             if (curLed != null)
             {
-                System.Windows.Data.BindingOperations.ClearBinding(this.curLed, MixTopKeyboardButton.LedColorProperty);
-                curLed.LedColor = CurLedColor;
-                System.Windows.Data.BindingOperations.ClearBinding(this.curLed, MixTopKeyboardButton.ModeProperty);
-                curLed.Mode = CurLedMode;
-                System.Windows.Data.BindingOperations.ClearBinding(this.curLed, MixTopKeyboardButton.IsActivedProperty);
-                curLed.IsActived = CurLedActiced;
+                if (System.Windows.Data.BindingOperations.IsDataBound(this.curLed, MixTopKeyboardButton.LedColorProperty))
+                {
+                    System.Windows.Data.BindingOperations.ClearBinding(this.curLed, MixTopKeyboardButton.LedColorProperty);
+                    curLed.LedColor = CurLedColor;
+                }
+                if (System.Windows.Data.BindingOperations.IsDataBound(this.curLed, MixTopKeyboardButton.ModeProperty))
+                {
+                    System.Windows.Data.BindingOperations.ClearBinding(this.curLed, MixTopKeyboardButton.ModeProperty);
+                    curLed.Mode = CurLedMode;
+                }
+                if (System.Windows.Data.BindingOperations.IsDataBound(this.curLed, MixTopKeyboardButton.IsActivedProperty))
+                {
+                    System.Windows.Data.BindingOperations.ClearBinding(this.curLed, MixTopKeyboardButton.IsActivedProperty);
+                    curLed.IsActived = CurLedActiced;
+                }
                 curLed.IsChecked = false;
                 curLed = null;
             }
@@ -415,6 +425,7 @@ namespace RenraDex.Keyboard.M64F
             {
                 CurPage = null;
             }
+            CurLed_ClearBinding();
             curLed = parameter as MixTopKeyboardButton;
             curBtnCol = curLed.ColNum;
             curBtnRow = curLed.RowNum;
@@ -611,7 +622,10 @@ namespace RenraDex.Keyboard.M64F
                             // The UI is refreshed from the newly loaded memory before the device
                             // is signalled.
                             LoadData();
-                            mix_top_send_flag();
+                            if (NavigationViewModel.Instance.conn_index != -1)
+                                mix_top_send_flag();
+                            else if (MainWindowViewModel.Instance.EnabledLevel < 0)
+                                MainWindowViewModel.Instance.EnabledLevel++;
                         }
                         else
                         {
