@@ -365,6 +365,7 @@ namespace RenraDex.Keyboard.M64F
             while (true)
             {
                 hook_mutex.WaitOne();
+                Hook hook = this.hook;
                 if (hook != null)
                 {
                     if (hook.hookFIFO.readAddr != hook.hookFIFO.writeAddr)
