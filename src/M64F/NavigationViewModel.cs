@@ -1273,6 +1273,7 @@ namespace RenraDex.Keyboard.M64F
             }
 
             IFormatter formatter = new BinaryFormatter();
+            formatter.Binder = new ImportBinder();
             if (!File.Exists(full_name))
             {
                 return false;
@@ -1474,6 +1475,45 @@ namespace RenraDex.Keyboard.M64F
             }
 
             return true;
+        }
+
+        private sealed class ImportBinder : SerializationBinder
+        {
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                Type t = Type.GetType(typeName + ", " + assemblyName);
+                if (t == null || !IsAllowed(t))
+                {
+                    throw new SerializationException(typeName);
+                }
+                return t;
+            }
+
+            private static bool IsAllowed(Type t)
+            {
+                while (t.IsArray)
+                {
+                    t = t.GetElementType();
+                }
+                if (t.IsGenericType)
+                {
+                    Type def = t.GetGenericTypeDefinition();
+                    Type outer = def.DeclaringType ?? def;
+                    if (def.Assembly != typeof(FullKeyProg).Assembly && outer != typeof(List<>) && outer != typeof(ObservableCollection<>))
+                    {
+                        return false;
+                    }
+                    foreach (Type arg in t.GetGenericArguments())
+                    {
+                        if (!IsAllowed(arg))
+                        {
+                            return false;
+                        }
+                    }
+                    return true;
+                }
+                return t.Assembly == typeof(FullKeyProg).Assembly || t.IsPrimitive || t.IsEnum || t == typeof(string);
+            }
         }
 
         public void EqGainSave()
