@@ -332,11 +332,11 @@ namespace RenraDex.Keyboard.M64F
                             // while the key is held add nothing. A physical key and the on-screen
                             // key share this check, so a key held by either source records one
                             // press.
+                            // EnterDetected may change row and column through ref before they
+                            // are checked and stored.
+                            KeyList.EnterDetected(key, ref row, ref col);
                             if (!FullKeyProgViewModel.Instance.pkb[row, col].IsKeyDown && !FullKeyProgViewModel.Instance.pkb[row, col].IsMouseDown)
                             {
-                                // EnterDetected may change row and column through ref before they
-                                // are stored.
-                                KeyList.EnterDetected(key, ref row, ref col);
                                 newProg.downCnt++;
                                 // Past 600 steps the press is still counted in downCnt but is not
                                 // stored, and the full tip is shown.
@@ -615,7 +615,7 @@ namespace RenraDex.Keyboard.M64F
 
         private void saveProg()
         {
-            if (NavigationViewModel.Instance.conn_index != -1)
+            if (NavigationViewModel.Instance.conn_index != -1 && NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev != null)
             {
                 // EnabledLevel is lowered before work starts. It is raised again below only when
                 // nothing was sent; after a send it stays lowered here.
@@ -692,6 +692,7 @@ namespace RenraDex.Keyboard.M64F
                 // The loop blocks here while not recording. Each pass handles at most one entry
                 // from each FIFO and sleeps 1 ms only when all three are empty.
                 mre.WaitOne();
+                Hook hook = this.hook;
                 if (hook != null)
                 {
                     if (hook.hookFIFO.readAddr != hook.hookFIFO.writeAddr)
