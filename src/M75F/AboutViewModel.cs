@@ -191,6 +191,7 @@ namespace RenraDex.Keyboard.M75F {
 
         private ManualResetEvent _evtIndWork = new ManualResetEvent(false);
         private ManualResetEvent _evtGetInfo = new ManualResetEvent(false);
+        private static readonly object _sendLock = new object();
 
 
         public void BatLevelInit() {
@@ -214,14 +215,17 @@ namespace RenraDex.Keyboard.M75F {
         /// current channel. Nothing is queued while conn_index is -1.
         /// </summary>
         public override void PageThread_Proc() {
-            if (NavigationViewModel.Instance.conn_index != -1) {
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 0x08;
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 0x0F;
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = G24_Channel;
-                // Advancing writeAddr publishes the slot. The modulo keeps it inside the 512-slot
-                // ring, so 511 moves on to 0.
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr++;
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr %= 512;
+            lock (_sendLock) {
+                var idx = NavigationViewModel.Instance.conn_index;
+                if (idx != -1) {
+                    NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.writeAddr, 0] = 0x08;
+                    NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.writeAddr, 1] = 0x0F;
+                    NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.writeAddr, 2] = G24_Channel;
+                    // Advancing writeAddr publishes the slot. The modulo keeps it inside the 512-slot
+                    // ring, so 511 moves on to 0.
+                    NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.writeAddr++;
+                    NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.writeAddr %= 512;
+                }
             }
         }
         /// <summary>
@@ -231,11 +235,14 @@ namespace RenraDex.Keyboard.M75F {
         private void BatteryHandle() {
             while (true) {
                 _evtIndWork.WaitOne();
-                if (NavigationViewModel.Instance.conn_index != -1) {
-                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 0x08;
-                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 0xB1;
-                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr++;
-                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr %= 512;
+                lock (_sendLock) {
+                    var idx = NavigationViewModel.Instance.conn_index;
+                    if (idx != -1) {
+                        NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.writeAddr, 0] = 0x08;
+                        NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.writeAddr, 1] = 0xB1;
+                        NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.writeAddr++;
+                        NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.writeAddr %= 512;
+                    }
                 }
                 // The sleep runs even without a connection, so the loop never spins.
                 Thread.Sleep(1500);
