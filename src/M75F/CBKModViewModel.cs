@@ -526,6 +526,7 @@ namespace RenraDex.Keyboard.M75F
             {
                 mre.WaitOne();
 
+                Hook hook = this.hook;
                 if (hook != null)
                 {
                     // When the read and write addresses are equal, the FIFO is empty. The read
