@@ -920,7 +920,8 @@ namespace RenraDex.Keyboard.M75F
         /// </summary>
         private void SaveProgData()
         {
-            if (NavigationViewModel.Instance.conn_index != -1)
+            if (NavigationViewModel.Instance.conn_index != -1
+                && NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev != null)
             {
                 // EnabledLevel is lowered for the save. When the data is rejected it is raised
                 // back, but only while it is below zero.
@@ -1014,6 +1015,7 @@ namespace RenraDex.Keyboard.M75F
             {
                 RecordLedIsRun.WaitOne();
 
+                Hook hook = this.hook;
                 if (hook != null)
                 {
                     // Each pass takes at most one entry from each of the three rings in turn, so
