@@ -532,7 +532,8 @@ namespace RenraDex.Keyboard.M75F
             {
                 TrigWaitEvt.WaitOne();
 
-                if (this.hook != null)
+                Hook hook = this.hook;
+                if (hook != null)
                 {
                     // Each FIFO is a ring buffer. Equal read and write positions mean it is empty.
                     if (hook.hookFIFO.readAddr != hook.hookFIFO.writeAddr)
