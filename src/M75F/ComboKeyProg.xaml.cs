@@ -646,6 +646,14 @@ namespace RenraDex.Keyboard.M75F
         //导入命令
         void import_cmd()
         {
+            if (NavigationViewModel.Instance.conn_index == -1)
+            {
+                if (MainWindowViewModel.Instance.EnabledLevel < 0)
+                {
+                    ++MainWindowViewModel.Instance.EnabledLevel;
+                }
+                return;
+            }
             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 8;
             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 13;
             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = 0x06;
