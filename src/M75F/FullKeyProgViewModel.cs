@@ -352,6 +352,7 @@ namespace RenraDex.Keyboard.M75F
                     this.ReloadAllKey();
                     break;
                 case "ADDD":
+                case "KEYMEM1":
                 case "123S":
                     NavigationViewModel.Instance.devCfg.keyMemNum = (byte)1;
                     NavigationViewModel.Instance.fullKeyProg = NavigationViewModel.Instance.fullKeyProgM2;
@@ -361,7 +362,6 @@ namespace RenraDex.Keyboard.M75F
                 case "ADDS":
                     NavigationViewModel.Instance.devCfg.keyMemNum = (byte)2;
                     break;
-                case "KEYMEM1":
                 case "KEYMEM3":
                     NavigationViewModel.Instance.devCfg.keyMemNum = (byte)3;
                     break;
@@ -637,8 +637,14 @@ namespace RenraDex.Keyboard.M75F
 
         private void SendKeyMemNumOver()
         {
-            // Unlike ToggleKeyLock and ResetKey, this does not check conn_index. It indexes
-            // fastConnList with whatever value conn_index holds.
+            // With no device connected, the lowered EnabledLevel is raised again and nothing is
+            // sent.
+            if (NavigationViewModel.Instance.conn_index == -1)
+            {
+                if (MainWindowViewModel.Instance.EnabledLevel < 0)
+                    ++MainWindowViewModel.Instance.EnabledLevel;
+                return;
+            }
             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[(int)NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = (byte)8;
             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[(int)NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = (byte)3;
             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[(int)NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = (byte)5;
