@@ -337,6 +337,7 @@ namespace RenraDex.Keyboard.M75F
             {
                 mre_hookProcess.WaitOne();
 
+                Hook hook = this.hook;
                 if (hook != null)
                 {
                     if (hook.hookFIFO.readAddr != hook.hookFIFO.writeAddr)
