@@ -792,6 +792,7 @@ NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_inde
             while (true)
             {
                 mse.WaitOne();
+                Hook hook = this.hook;
                 if (hook != null)
                 {
                     if (hook.hookFIFO.readAddr != hook.hookFIFO.writeAddr)
