@@ -545,8 +545,6 @@ namespace RenraDex.Keyboard.M75F
                 // This queues a single-key set command for the current physical key.
                 SendModData(LLV, FullKeyProgViewModel.Instance.curPhyRow,
                     FullKeyProgViewModel.Instance.curPhyCol, PROG_CMD.PROG_SINGE_SET);
-                ++NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr;
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr %= 512;
                 FullKeyProgViewModel.Instance.ReloadKey(FullKeyProgViewModel.Instance.curPhyRow,
                             FullKeyProgViewModel.Instance.curPhyCol);
             }
@@ -559,6 +557,7 @@ namespace RenraDex.Keyboard.M75F
                 // The event is never reset once set. After the first OPEN, the loop polls with a 1
                 // ms sleep instead of blocking.
                 workEvent.WaitOne();
+                Hook hook = this.hook;
                 if (hook != null)
                 {
                     // Equal read and write indices mean the FIFO is empty. At most one entry is
