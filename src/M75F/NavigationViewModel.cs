@@ -684,6 +684,7 @@ namespace RenraDex.Keyboard.M75F
                 return false;
             }
             IFormatter formatter = new BinaryFormatter();
+            formatter.Binder = new ImportBinder();
             if (!File.Exists(full_name))
             {
                 return false;
@@ -1558,6 +1559,37 @@ namespace RenraDex.Keyboard.M75F
             FullKeyProgViewModel.Instance.MemCmd_Execute((devCfg.keyMemNum).ToString());
         }
         #endregion
+
+        /// <summary>
+        /// 导入配置文件时只允许配置相关类型
+        /// </summary>
+        private sealed class ImportBinder : SerializationBinder
+        {
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                Type t = Type.GetType(typeName + ", " + assemblyName);
+                if (t == null || !IsAllowedImportType(t))
+                {
+                    throw new SerializationException(typeName);
+                }
+                return t;
+            }
+
+            private static bool IsAllowedImportType(Type t)
+            {
+                if (t.IsArray)
+                    return IsAllowedImportType(t.GetElementType());
+                if (t.IsPrimitive || t.IsEnum || t == typeof(string) || t == typeof(decimal) || t == typeof(DateTime))
+                    return true;
+                if (typeof(Delegate).IsAssignableFrom(t))
+                    return false;
+                if (t.Assembly == typeof(NavigationViewModel).Assembly || t.Assembly == typeof(FullKeyProg).Assembly)
+                    return true;
+                if (t.IsGenericType && t.Assembly == typeof(object).Assembly)
+                    return t.GetGenericArguments().All(IsAllowedImportType);
+                return false;
+            }
+        }
 
         /// <summary>
         /// 存储区编号
