@@ -496,11 +496,11 @@ namespace RenraDex.Keyboard.M75F
                     // Held keys send repeated down messages. A press is recorded only when the key
                     // is held neither physically nor through the on-screen button, so a key held
                     // both ways counts once.
+                    KeyList.EnterDetected(keyCode, ref row, ref col);
                     if (FullKeyProgViewModel.Instance.pkb[row, col].IsKeyDown == false)
                     {
                         if (FullKeyProgViewModel.Instance.pkb[row, col].IsMouseDown == false)
                         {
-                            KeyList.EnterDetected(keyCode, ref row, ref col);
                             curKeydown.downCnt++;
                             if (curKeydown.step < 600)
                             {
@@ -921,6 +921,7 @@ namespace RenraDex.Keyboard.M75F
                 // Blocks while recording is off. IsRecording calls Set when recording starts and
                 // Reset when it stops, so this thread only drains the FIFOs during a recording.
                 mre.WaitOne();
+                Hook hook = this.hook;
                 if (hook != null)
                 {
                     if (hook.hookFIFO.readAddr != hook.hookFIFO.writeAddr)
