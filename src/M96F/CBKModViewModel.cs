@@ -549,6 +549,7 @@ namespace RenraDex.Keyboard.M96F
             while (true)
             {
                 manualResetEvent.WaitOne();
+                Hook hook = this.hook;
                 if(hook != null)
                 {
 
