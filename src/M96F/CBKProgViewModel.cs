@@ -851,6 +851,8 @@ namespace RenraDex.Keyboard.M96F
                 // Blocks here while recording is off; Reset in IsRecording parks the thread again.
                 recordProgHandle.WaitOne();
 
+                // Local copy, so the whole pass works on one hook even if recording stops meanwhile.
+                Hook hook = this.hook;
                 if (hook != null) {
                     // Each pass takes at most one entry from each of the three queues, so
                     // keyboard, on-screen and mouse events are interleaved.
