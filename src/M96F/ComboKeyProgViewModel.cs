@@ -544,7 +544,7 @@ namespace RenraDex.Keyboard.M96F
                             NavigationViewModel.Instance.cbkProg.key[i].prog,
                             NavigationViewModel.Instance.cbkProg.key[i].media
                         ));
-                        CBKList[i].PropertyChanged += ComboKey_PropertyChanged;
+                        CBKList[CBKList.Count - 1].PropertyChanged += ComboKey_PropertyChanged;
                     }
                 }
             }
@@ -593,6 +593,14 @@ namespace RenraDex.Keyboard.M96F
         }
         private void cbk_import_cmd()
         {
+            if (NavigationViewModel.Instance.conn_index == -1)
+            {
+                if (MainWindowViewModel.Instance.EnabledLevel < 0)
+                {
+                    MainWindowViewModel.Instance.EnabledLevel++;
+                }
+                return;
+            }
             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 0x08;
             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 0x0d;
             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = 0x06;
