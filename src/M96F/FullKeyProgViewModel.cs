@@ -922,13 +922,16 @@ namespace RenraDex.Keyboard.M96F
                             // reported to the device.
                             NavigationViewModel.Instance.MemToBinFile((MEM_NUM)NavigationViewModel.Instance.devCfg.keyMemNum, false, null);
                             ReloadAllKey();
-                            Key_PlayRecord();
+                            if (NavigationViewModel.Instance.conn_index != -1)
+                                Key_PlayRecord();
+                            else if (MainWindowViewModel.Instance.EnabledLevel < 0)
+                                MainWindowViewModel.Instance.EnabledLevel++;
                         }
                         else
                         {
                             // On a failed import or a cancelled dialog, the level lowered above is
                             // restored, but only while it is below zero. A successful import
-                            // leaves it lowered.
+                            // to a connected device leaves it lowered.
                             if (MainWindowViewModel.Instance.EnabledLevel < 0)
                                 MainWindowViewModel.Instance.EnabledLevel++;
                         }
