@@ -349,8 +349,9 @@ namespace RenraDex.Keyboard.M96F
             {
                 hookThreadStart.WaitOne();
 
-                // hook is set to null from the UI thread on SAVE, CLOSE and unload, so it can
-                // change between these reads.
+                // hook is set to null from the UI thread on SAVE, CLOSE and unload, so it is
+                // read once into a local for this pass.
+                Hook hook = this.hook;
                 if (hook != null)
                 {
                     if (hook.hookFIFO.readAddr != hook.hookFIFO.writeAddr)
