@@ -612,7 +612,7 @@ namespace RenraDex.Keyboard.M96F
             {
                 MainWindowViewModel.Instance.EnabledLevel -= 1;
                 ME_Custom me_prog = null;
-                if (this.tmpMela != null && this.tmpMela.step > 0) {
+                if (this.tmpMela != null && this.tmpMela.step > 0 && this.tmpMela.downCnt <= this.tmpMela.upCnt) {
                     this.Convert_Delay(this.tmpMela);
                     this.tmpMela.isRoll = IsRoll;
 
@@ -709,28 +709,29 @@ namespace RenraDex.Keyboard.M96F
         {
             for (; ; ) {
                 this.hookThreadSignal.WaitOne();
-                if (this.hook != null)
+                Hook hook = this.hook;
+                if (hook != null)
                 {
                     // Equal read and write addresses mean the keyboard FIFO is empty.
-                    if (this.hook.hookFIFO.readAddr != this.hook.hookFIFO.writeAddr) {
-                        if (this.hook.hookFIFO.data[this.hook.hookFIFO.readAddr].type == 0) {
-                            this.mouseOp(this.hook.hookFIFO.data[this.hook.hookFIFO.readAddr].delay, this.hook.hookFIFO.data[this.hook.hookFIFO.readAddr].wParam, this.hook.hookFIFO.data[this.hook.hookFIFO.readAddr].hwnd, false);
+                    if (hook.hookFIFO.readAddr != hook.hookFIFO.writeAddr) {
+                        if (hook.hookFIFO.data[hook.hookFIFO.readAddr].type == 0) {
+                            this.mouseOp(hook.hookFIFO.data[hook.hookFIFO.readAddr].delay, hook.hookFIFO.data[hook.hookFIFO.readAddr].wParam, hook.hookFIFO.data[hook.hookFIFO.readAddr].hwnd, false);
                         } else {
                             while (true) ;
                         }
                         // The read index wraps at MAX_PROG_STEP, so it must use the same ring size
                         // as the hook's writer.
-                        this.hook.hookFIFO.readAddr++;
-                        this.hook.hookFIFO.readAddr %= (ushort)this.hook.MAX_PROG_STEP;
+                        hook.hookFIFO.readAddr++;
+                        hook.hookFIFO.readAddr %= (ushort)hook.MAX_PROG_STEP;
                     }
 
                     // Clicks on the on-screen keyboard arrive through a separate FIFO. They are
                     // replayed through MouseOp with the row and column already resolved.
-                    if (this.hook.clickKeyboardFIFO.readAddr != this.hook.clickKeyboardFIFO.writeAddr)
+                    if (hook.clickKeyboardFIFO.readAddr != hook.clickKeyboardFIFO.writeAddr)
                     {
-                        this.MouseOp(this.hook.clickKeyboardFIFO.data[this.hook.clickKeyboardFIFO.readAddr].delay, this.hook.clickKeyboardFIFO.data[this.hook.clickKeyboardFIFO.readAddr].state, this.hook.clickKeyboardFIFO.data[this.hook.clickKeyboardFIFO.readAddr].row, this.hook.clickKeyboardFIFO.data[this.hook.clickKeyboardFIFO.readAddr].col);
-                        this.hook.clickKeyboardFIFO.readAddr++;
-                        this.hook.clickKeyboardFIFO.readAddr %= (ushort)this.hook.MAX_PROG_STEP;
+                        this.MouseOp(hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.readAddr].delay, hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.readAddr].state, hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.readAddr].row, hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.readAddr].col);
+                        hook.clickKeyboardFIFO.readAddr++;
+                        hook.clickKeyboardFIFO.readAddr %= (ushort)hook.MAX_PROG_STEP;
                     }
                 }
                 Thread.Sleep(1);
