@@ -83,6 +83,8 @@ namespace RenraDex.Keyboard.M96F
             {
                 this.CurPage = null;
             }
+
+            IsNaviEnabled = true;
         }
 
         public override Boolean PageCmd_CanExecute(object parameter)
