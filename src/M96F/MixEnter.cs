@@ -170,6 +170,8 @@ namespace RenraDex.Keyboard.M96F
             clone.isRoll        = this.isRoll;
             clone.rollDelay     = this.rollDelay;
             clone.step          = this.step;
+            clone.downCnt       = this.downCnt;
+            clone.upCnt         = this.upCnt;
             if (this.step > 0)
             {
                 clone.delay     = (uint[])this.delay.Clone();
