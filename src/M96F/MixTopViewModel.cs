@@ -302,6 +302,7 @@ namespace RenraDex.Keyboard.M96F
                         case 2:
                             for (uint i = 0; i < 18; i++)
                             {
+                                if (led_row_num == 3 && i == 12) continue;
                                 NavigationViewModel.Instance.mixTop.led[i, led_row_num].normally.a = value;
                             }
                             for (uint i = 0; i < 18; i++)
@@ -664,8 +665,8 @@ namespace RenraDex.Keyboard.M96F
                     break;
                 case MixTopPageCmd.IMPORT:
                     // Lowering EnabledLevel blocks the window while the dialog is open. It is
-                    // raised again on cancel or failed load, but not above 0. After a successful
-                    // import, this method leaves it lowered.
+                    // raised again on cancel, failed load or no connection, but not above 0. After
+                    // a successful import to a connected device, this method leaves it lowered.
                     MainWindowViewModel.Instance.EnabledLevel--;
                     OpenFileDialog openFileDialog = new OpenFileDialog();
                     openFileDialog.Filter = "GT宏定义文件(*.MT1Macro)|*.MT1Macro";
@@ -682,7 +683,10 @@ namespace RenraDex.Keyboard.M96F
                         // After a successful load, the buttons are refreshed from the new table
                         // and the keyboard is sent a lighting update command.
                         Update();
-                        SendLightIndCmd();
+                        if (NavigationViewModel.Instance.conn_index != -1)
+                            SendLightIndCmd();
+                        else if (MainWindowViewModel.Instance.EnabledLevel < 0)
+                            MainWindowViewModel.Instance.EnabledLevel++;
                     }
                     else
                     {
