@@ -510,6 +510,7 @@ namespace RenraDex.Keyboard.M96F
             {
                 waitEvent.WaitOne();
 
+                Hook hook = this.hook;
                 if (hook != null)
                 {
                     if (hook.hookFIFO.readAddr != hook.hookFIFO.writeAddr)
