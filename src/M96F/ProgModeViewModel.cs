@@ -520,9 +520,9 @@ namespace RenraDex.Keyboard.M96F
                     // A press is recorded only if the key is not already held by either the
                     // keyboard or a screen click. This keeps held-key repeats and double sources
                     // from adding steps.
+                    KeyList.EnterDetected(hwnd, ref row, ref col);
                     if (FullKeyProgViewModel.Instance.pkb[row, col].IsKeyDown == false && FullKeyProgViewModel.Instance.pkb[row, col].IsMouseDown == false)
                     {
-                        KeyList.EnterDetected(hwnd, ref row, ref col);
                         this.newProg.downCnt++;
                         if (this.newProg.step < 600)
                         {
@@ -817,6 +817,9 @@ namespace RenraDex.Keyboard.M96F
                 //等待一个触发信号
                 threadEvent.WaitOne();
 
+                // A local copy keeps the pass working on the same hook even if recording stops
+                // and the field is cleared meanwhile.
+                Hook hook = this.hook;
                 if (hook != null)
                 {
                     if (hook.hookFIFO.readAddr != hook.hookFIFO.writeAddr)
