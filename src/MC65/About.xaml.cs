@@ -52,6 +52,7 @@ namespace RenraDex.Keyboard.MC65
         /// </summary>
         private ManualResetEvent evnt_Timer60s_1 = new ManualResetEvent(false);
         private ManualResetEvent evnt_Timer60s_2 = new ManualResetEvent(false);
+        private static readonly object sendLock = new object();
 
         private bool isNaviEnabled = true;
 
@@ -243,6 +244,7 @@ namespace RenraDex.Keyboard.MC65
         /// </summary>
         public override void PageThread_Proc()
         {
+            lock (sendLock)
             if (NavigationViewModel.Instance.conn_index != -1)
             {
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.
@@ -269,6 +271,7 @@ namespace RenraDex.Keyboard.MC65
             while (true)
             {
                 evnt_Timer60s_1.WaitOne();
+                lock (sendLock)
                 if (NavigationViewModel.Instance.conn_index != -1)
                 {
                     NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.
