@@ -311,6 +311,7 @@ namespace RenraDex.Keyboard.MC65
             while (true)
             {
                 _event.WaitOne();
+                Hook hook = this.hook;
                 if (hook != null)
                 {
                     if (hook.hookFIFO.readAddr != hook.hookFIFO.writeAddr)
