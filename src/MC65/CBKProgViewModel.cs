@@ -422,9 +422,9 @@ namespace RenraDex.Keyboard.MC65
                         {
                             // A down event is recorded only if the key is not already held by
                             // either source. This drops auto-repeat and duplicate presses.
+                            KeyList.EnterDetected(key, ref row, ref col);
                             if (!ComboKeyProgViewModel.Instance.pkb[row, col].IsKeyDown && !ComboKeyProgViewModel.Instance.pkb[row, col].IsMouseDown)
                             {
-                                KeyList.EnterDetected(key, ref row, ref col);
                                 // downCnt is counted even when the 600-step limit is reached, so
                                 // the press/release balance check on stop still sees every press.
                                 cur_new_prog.downCnt++;//计算宏中按下的键，需要计算宏中按下操作数和弹起操作数是否相等
@@ -871,6 +871,7 @@ namespace RenraDex.Keyboard.MC65
                 // event from each FIFO per pass, in the order system hook, on-screen keys,
                 // on-screen mouse.
                 resetEvent.WaitOne();
+                Hook hook = this.hook;
                 
                 if (hook != null)
                 {
