@@ -491,6 +491,7 @@ namespace RenraDex.Keyboard.MC65
             while (true)
             {
                 m_clockEvent.WaitOne();
+                Hook hook = this.hook;
                 if (hook != null)
                 {
                     #region 鼠标键盘钩子钩取操作，分别处理按键信息
