@@ -52,6 +52,7 @@ namespace RenraDex.Keyboard.MC65
             ComboKey newck = new ComboKey();
             newck.index = this.index;
             newck.is_actived = this.is_actived;
+            newck.isComboMode = this.isComboMode;
             newck.trig_key = (UInt32[])trig_key.Clone();
             newck.mode = this.mode;
             newck.mod = this.mod.Clone();
