@@ -616,6 +616,14 @@ namespace RenraDex.Keyboard.MC65
         }
         private void cbk_file_exp_set()
         {
+            if (NavigationViewModel.Instance.conn_index == -1)
+            {
+                if (MainWindowViewModel.Instance.EnabledLevel < 0)
+                {
+                    MainWindowViewModel.Instance.EnabledLevel++;
+                }
+                return;
+            }
             // Carries only the header and the FAST_SET subcode; the other bytes of the row keep
             // whatever was written there earlier.
             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = (byte)(HEAD_CMD.MASTER_PROC);
