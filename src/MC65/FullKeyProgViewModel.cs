@@ -349,11 +349,14 @@ namespace RenraDex.Keyboard.MC65
                         }
 
                         // The second call, with false and no file name, stores the imported
-                        // profile. Only then are the buttons reloaded and the device told to
-                        // reload that profile slot.
+                        // profile. Only then are the buttons reloaded and, when connected, the
+                        // device told to reload that profile slot.
                         NavigationViewModel.Instance.MemToBinFile((NavigationViewModel.MEM_NUM)KeyMemNum, false, null);
                         Reload_fullKey();
-                        CfgTell_MCU_Reload_fullKeyProg();
+                        if (NavigationViewModel.Instance.conn_index != -1)
+                            CfgTell_MCU_Reload_fullKeyProg();
+                        else if (MainWindowViewModel.Instance.EnabledLevel < 0)
+                            MainWindowViewModel.Instance.EnabledLevel++;
                     }
                     else if (MainWindowViewModel.Instance.EnabledLevel < 0)
                         MainWindowViewModel.Instance.EnabledLevel++;
