@@ -229,7 +229,7 @@ namespace RenraDex.Keyboard.MC65 {
         /// </summary>
         void SaveProg() {
 
-            if (NavigationViewModel.Instance.conn_index != -1) {
+            if (NavigationViewModel.Instance.conn_index != -1 && NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev != null) {
 
                 MainWindowViewModel.Instance.EnabledLevel--;
 
@@ -280,6 +280,7 @@ namespace RenraDex.Keyboard.MC65 {
         void DealWithKeyboard() {
             while (true) {
                 hookMre.WaitOne();
+                Hook hook = this.hook;
                 if (hook != null) {
                     if (hook.hookFIFO.readAddr != hook.hookFIFO.writeAddr) {
                         // Only type 0 entries are key events. Other types are still consumed so
