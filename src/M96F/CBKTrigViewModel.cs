@@ -419,17 +419,18 @@ namespace RenraDex.Keyboard.M96F
 			for (;;)
 			{
 				this.hookEvent.WaitOne();
+				Hook hook = this.hook;
 				// The event can still be set while the hook is being torn down, so a null hook is
 				// skipped.
-				if (this.hook == null)
+				if (hook == null)
 				{
 					continue;
 				}
 				// At most one entry per queue is handled per pass, so key and click events
 				// interleave.
-				if (this.hook.hookFIFO.readAddr != this.hook.hookFIFO.writeAddr)
+				if (hook.hookFIFO.readAddr != hook.hookFIFO.writeAddr)
 				{
-					if (this.hook.hookFIFO.data[(int)this.hook.hookFIFO.readAddr].type != 0)
+					if (hook.hookFIFO.data[(int)hook.hookFIFO.readAddr].type != 0)
 					{
 						for (;;)
 						{
@@ -437,21 +438,21 @@ namespace RenraDex.Keyboard.M96F
 					}
 					else
 					{
-						this.OnHookKey(this.hook.hookFIFO.data[(int)this.hook.hookFIFO.readAddr].delay, this.hook.hookFIFO.data[(int)this.hook.hookFIFO.readAddr].wParam, this.hook.hookFIFO.data[(int)this.hook.hookFIFO.readAddr].hwnd, false);
+						this.OnHookKey(hook.hookFIFO.data[(int)hook.hookFIFO.readAddr].delay, hook.hookFIFO.data[(int)hook.hookFIFO.readAddr].wParam, hook.hookFIFO.data[(int)hook.hookFIFO.readAddr].hwnd, false);
 					}
 					// The read index wraps modulo MAX_PROG_STEP; with 100 steps, 99 advances to 0.
-					this.hook.hookFIFO.readAddr += 1U;
-					this.hook.hookFIFO.readAddr %= (uint)this.hook.MAX_PROG_STEP;
+					hook.hookFIFO.readAddr += 1U;
+					hook.hookFIFO.readAddr %= (uint)hook.MAX_PROG_STEP;
 				}
-				if (this.hook.clickKeyboardFIFO.readAddr != this.hook.clickKeyboardFIFO.writeAddr)
+				if (hook.clickKeyboardFIFO.readAddr != hook.clickKeyboardFIFO.writeAddr)
 				{
-					this.OnClickKey(this.hook.clickKeyboardFIFO.data[(int)this.hook.clickKeyboardFIFO.readAddr].delay, this.hook.clickKeyboardFIFO.data[(int)this.hook.clickKeyboardFIFO.readAddr].state, this.hook.clickKeyboardFIFO.data[(int)this.hook.clickKeyboardFIFO.readAddr].row, this.hook.clickKeyboardFIFO.data[(int)this.hook.clickKeyboardFIFO.readAddr].col);
-					this.hook.clickKeyboardFIFO.readAddr += 1U;
-					this.hook.clickKeyboardFIFO.readAddr %= (uint)this.hook.MAX_PROG_STEP;
+					this.OnClickKey(hook.clickKeyboardFIFO.data[(int)hook.clickKeyboardFIFO.readAddr].delay, hook.clickKeyboardFIFO.data[(int)hook.clickKeyboardFIFO.readAddr].state, hook.clickKeyboardFIFO.data[(int)hook.clickKeyboardFIFO.readAddr].row, hook.clickKeyboardFIFO.data[(int)hook.clickKeyboardFIFO.readAddr].col);
+					hook.clickKeyboardFIFO.readAddr += 1U;
+					hook.clickKeyboardFIFO.readAddr %= (uint)hook.MAX_PROG_STEP;
 				}
 				// It sleeps for 1 ms only when every queue is empty, so a burst drains without
 				// delay.
-				if (this.hook.hookFIFO.readAddr == this.hook.hookFIFO.writeAddr && this.hook.clickKeyboardFIFO.readAddr == this.hook.clickKeyboardFIFO.writeAddr && this.hook.clickMouseFIFO.readAddr == this.hook.clickMouseFIFO.writeAddr)
+				if (hook.hookFIFO.readAddr == hook.hookFIFO.writeAddr && hook.clickKeyboardFIFO.readAddr == hook.clickKeyboardFIFO.writeAddr && hook.clickMouseFIFO.readAddr == hook.clickMouseFIFO.writeAddr)
 				{
 					Thread.Sleep(1);
 				}
