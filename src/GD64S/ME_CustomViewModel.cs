@@ -810,6 +810,7 @@ namespace RenraDex.Keyboard.GD64S
                 // This blocks while no recording is running. Set and Reset in IsRecording control
                 // it.
                 mEvent.WaitOne();
+                Hook hook = this.hook;
                 if (hook != null)
                 {
                     // At most one entry from each FIFO is handled per 1 ms pass, and both read
