@@ -619,7 +619,7 @@ namespace RenraDex.Keyboard.GD64S
                 --MainWindowViewModel.Instance.EnabledLevel;
                 ME_Custom replaceTemp = null;
 
-                if ((progNew != null) && (progNew.step > 0))
+                if ((progNew != null) && (progNew.step > 0) && (progNew.downCnt <= progNew.upCnt))
                 {
                     // Uses the list's intervals to turn delays back into cumulative times before
                     // the repeat delay is added to the last one.
