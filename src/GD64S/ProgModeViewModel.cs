@@ -89,11 +89,11 @@ namespace RenraDex.Keyboard.GD64S
                         // A down step is recorded only if the key is held neither by the physical
                         // keyboard nor by an on-screen click. Auto-repeat and a second source
                         // pressing the same key therefore add no extra down steps.
+                        // EnterDetected may change row and col in place, so it runs before the
+                        // held check and before they are stored in the step.
+                        KeyList.EnterDetected(hwd, ref row, ref col);
                         if (!FullKeyProgViewModel.Instance.pkb[row, col].IsKeyDown && !FullKeyProgViewModel.Instance.pkb[row, col].IsMouseDown)
                         {
-                            // EnterDetected may change row and col in place, so it runs before
-                            // they are stored in the step.
-                            KeyList.EnterDetected(hwd, ref row, ref col);
                             // downCnt is raised even when the step table is full. The balance
                             // check against upCnt at the end of recording therefore still sees
                             // every press.
@@ -269,6 +269,7 @@ namespace RenraDex.Keyboard.GD64S
                 ks.WaitOne();
                 // hook can be set to null by the UI thread when recording stops, so it is checked
                 // on every pass.
+                Hook hook = this.hook;
                 if (hook != null)
                 {
                     if (hook.hookFIFO.readAddr != hook.hookFIFO.writeAddr)
