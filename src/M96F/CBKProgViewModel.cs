@@ -468,9 +468,9 @@ namespace RenraDex.Keyboard.M96F
                         // WM_KEYDOWN/WM_SYSKEYDOWN and 0x101/0x105 are WM_KEYUP/WM_SYSKEYUP.
                         if (column == 0x100 || column == 0x104) {
                             // HOOK_KEYDOWN
+                            KeyList.EnterDetected(row, ref curRow, ref curCol);
                             if (!ComboKeyProgViewModel.Instance.pkb[curRow, curCol].IsKeyDown
                                     && !ComboKeyProgViewModel.Instance.pkb[curRow, curCol].IsMouseDown) {
-                                KeyList.EnterDetected(row, ref curRow, ref curCol);
                                 // The count goes up even when the list is full, so downCnt and
                                 // upCnt stay paired for the completeness check when recording
                                 // stops.
