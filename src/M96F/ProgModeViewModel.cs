@@ -401,7 +401,7 @@ namespace RenraDex.Keyboard.M96F
                             ProgKey result = null;
                             // A fresh recording takes priority over the macro loaded when the page
                             // opened.
-                            if (newProg != null && newProg.step > 0)
+                            if (newProg != null && newProg.step > 0 && newProg.downCnt <= newProg.upCnt)
                             {
                                 newProg.isRoll = IsRoll;
                                 newProg.isComboMode = IsComboMode;
