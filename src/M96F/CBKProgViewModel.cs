@@ -757,7 +757,7 @@ namespace RenraDex.Keyboard.M96F
             NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].mode = CBKTrigViewModel.Instance.cur_cbk.mode;
             // The recorded macro is stored only when a capture produced steps; otherwise the prog
             // already assigned in SaveProg stays.
-            if (_progKey != null && _progKey.step > 0) {
+            if (_progKey != null && _progKey.step > 0 && _progKey.downCnt <= _progKey.upCnt) {
                 NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].prog = _progKey.Clone();
             }
         }
@@ -771,7 +771,7 @@ namespace RenraDex.Keyboard.M96F
                 // back only while it is below 0.
                 MainWindowViewModel.Instance.EnabledLevel--;
                 ProgKey progKey = null;
-                if (_progKey != null && _progKey.step > 0) {
+                if (_progKey != null && _progKey.step > 0 && _progKey.downCnt <= _progKey.upCnt) {
                     _progKey.isRoll = IsRoll;
                     _progKey.isComboMode = IsComboMode;
 
