@@ -394,7 +394,7 @@ namespace RenraDex.Keyboard.GD64S
                 ProgKey pk = null;
 
                 // 保存数据
-                if (Sc_PK != null && Sc_PK.step > 0)
+                if (Sc_PK != null && Sc_PK.step > 0 && Sc_PK.downCnt <= Sc_PK.upCnt)
                 {
                     Sc_PK.isRoll = IsRoll;
                     // The repeat delay is forced to at least 1 before saving. For a new recording
