@@ -82,6 +82,7 @@ namespace RenraDex.Keyboard.GD64S
             {
                 CurPage = null;
             }
+            IsNaviEnabled = true;
             base.UnloadedCmd_Execute(parameter);
         }
         public override bool PageCmd_CanExecute(object parameter)
