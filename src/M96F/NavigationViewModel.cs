@@ -375,6 +375,7 @@ namespace RenraDex.Keyboard.M96F
                     case NaviPageCMD.MIX_CIRCLE:
                         {
                             MixCircleViewModel.Instance.CurPage = null;
+                            MixCircleViewModel.Instance.IsNaviEnabled = true;
                             CurPage = new Uri("Keyboard/M96F/ModeSet/MixCircle.xaml", UriKind.Relative);
                             break;
                         }
