@@ -368,6 +368,7 @@ namespace RenraDex.Keyboard.GD64S
                     break;
                 case NaviPageCMD.MIX_CIRCLE:
                     MixCircleViewModel.Instance.CurPage = null;
+                    MixCircleViewModel.Instance.IsNaviEnabled = true;
                     base.CurPage = new Uri("MixCircle.xaml", UriKind.Relative);
                     break;
                 case NaviPageCMD.ABOUT:
