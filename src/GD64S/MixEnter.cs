@@ -80,6 +80,8 @@ namespace RenraDex.Keyboard.GD64S
             pk.isRoll = this.isRoll;
             pk.rollDelay = this.rollDelay;
             pk.step = this.step;
+            pk.downCnt = this.downCnt;
+            pk.upCnt = this.upCnt;
             // Guards the Clone calls, which would throw on null arrays when a recording has no
             // steps.
             if (this.step > 0)
