@@ -1199,8 +1199,9 @@ namespace RenraDex.Keyboard.GD64S
 			progKey.step = this.step;
 			progKey.isRoll = this.isRoll;
 			progKey.rollDelay = this.rollDelay;
+			progKey.upCnt = this.upCnt;
+			progKey.downCnt = this.downCnt;
 			// With step == 0 the clone keeps null arrays even if the source has allocated ones.
-			// upCnt and downCnt are never copied, so they start at 0 in the clone.
 			if (this.step > 0)
 			{
 				// Array.Clone makes a shallow copy, which is a full copy for value-type elements,
