@@ -469,9 +469,6 @@ namespace RenraDex.Keyboard.M96F
         public byte[] mouseButton;                       // 宏的键类型是鼠标时，数据是鼠标按键
         public byte[] status;                            // 键的按下/弹起状态
 
-        /// <summary>
-        /// Not copied by Clone, so a cloned macro starts with both counts at zero.
-        /// </summary>
         public int upCnt = 0, downCnt = 0;
 
         /// <summary>
@@ -504,6 +501,8 @@ namespace RenraDex.Keyboard.M96F
             output.isRoll = this.isRoll;
             output.isComboMode = this.isComboMode;
             output.rollDelay = this.rollDelay;
+            output.upCnt = this.upCnt;
+            output.downCnt = this.downCnt;
             // With step 0 the arrays are not copied and stay null in the clone even if the source
             // had arrays allocated.
             if (this.step > 0)
