@@ -292,6 +292,7 @@ namespace RenraDex.Keyboard.M96F
             ComboKey combo     = new ComboKey();
             combo.index        = this.index;
             combo.is_actived   = this.is_actived;
+            combo.isComboMode  = this.isComboMode;
             combo.trig_key     = (uint[])trig_key.Clone();
             combo.mode         = this.mode;
             combo.mod          = this.mod.Clone();
