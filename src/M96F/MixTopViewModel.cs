@@ -360,7 +360,8 @@ namespace RenraDex.Keyboard.M96F
             }
             set
             {
-                // Setting the flag also switches the chosen scope off on screen and queues a send.
+                // Setting the flag also switches the chosen scope off on screen, puts it back to
+                // steady mode with the default colour and queues a send.
                 curLedResetFlag = value;
                 switch (MT_SingleState)
                 {
@@ -372,6 +373,8 @@ namespace RenraDex.Keyboard.M96F
                                 if (mtkb[j, i] != null)
                                 {
                                     mtkb[j, i].IsActived = false;
+                                    mtkb[j, i].Mode = 1;
+                                    mtkb[j, i].LedColor = new SolidColorBrush(Color.FromRgb(0xff, 0x00, 0xff));
                                 }
                             }
                         }
@@ -383,13 +386,21 @@ namespace RenraDex.Keyboard.M96F
                             if (mtkb[led_row_num, i] != null)
                             {
                                 mtkb[led_row_num, i].IsActived = false;
+                                mtkb[led_row_num, i].Mode = 1;
+                                mtkb[led_row_num, i].LedColor = new SolidColorBrush(Color.FromRgb(0xff, 0x00, 0xff));
                             }
                         }
                         if (led_row_num == 0)
+                        {
                             mtkb[3, 12].IsActived = false;
+                            mtkb[3, 12].Mode = 1;
+                            mtkb[3, 12].LedColor = new SolidColorBrush(Color.FromRgb(0xff, 0x00, 0xff));
+                        }
                         break;
                     case 1:
                         mtkb[led_row_num, led_col_num].IsActived = false;
+                        mtkb[led_row_num, led_col_num].Mode = 1;
+                        mtkb[led_row_num, led_col_num].LedColor = new SolidColorBrush(Color.FromRgb(0xff, 0x00, 0xff));
                         break;
                     default:
                         break;
