@@ -416,7 +416,7 @@ namespace RenraDex.Keyboard.M96F
 
                 case MixEnterPageCmd.IMPORT:
                     // The UI enable level is lowered for the whole import. It is restored only on
-                    // cancel or failure. On success it stays lowered.
+                    // cancel, failure or no connection. On success it stays lowered.
                     --MainWindowViewModel.Instance.EnabledLevel;
                     OpenFileDialog openFileDialog = new OpenFileDialog();
                     openFileDialog.Filter = "bin files (*.bin)|*.bin|All files (*.*)|*.*";
@@ -439,7 +439,10 @@ namespace RenraDex.Keyboard.M96F
                             // file, and only then are the key visuals and device refreshed.
                             NavigationViewModel.Instance.MemToBinFile(NavigationViewModel.MEM_NUM.ME_M1, false, null);
                             this.ReloadKeyAll();
-                            me_save();
+                            if (NavigationViewModel.Instance.conn_index != -1)
+                                me_save();
+                            else if (MainWindowViewModel.Instance.EnabledLevel < 0)
+                                ++MainWindowViewModel.Instance.EnabledLevel;
                         }
                     }
                     else
