@@ -26,6 +26,7 @@ namespace RenraDex.Keyboard.M96F
         /// WaitOne. The threads are never ended, only paused.
         /// </summary>
         private ManualResetEvent BatLevelThreadON = new ManualResetEvent(false);
+        private static readonly object sendLock = new object();
         private ManualResetEvent LagTestTimeThreadON = new ManualResetEvent(false);
 
         public AboutViewModel()
@@ -234,6 +235,7 @@ namespace RenraDex.Keyboard.M96F
         public override void PageThread_Proc()
         {
             // When conn_index is -1 there is no connected device, and this cycle queues nothing.
+            lock (sendLock)
             if (NavigationViewModel.Instance.conn_index != -1)
             {
                 // Queues one report. Byte 0 = 8 and byte 1 = 15 are the command, and byte 2 is the
@@ -242,7 +244,7 @@ namespace RenraDex.Keyboard.M96F
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 15;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = G24_Channel;
                 // Moves the write index forward around a 512-row ring. For example, 511 becomes 0.
-                // The other writers in this file use the same wrap.
+                // The other writers in this file use the same wrap and the same lock.
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr++; NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr %= 512;
             }
 
@@ -255,6 +257,7 @@ namespace RenraDex.Keyboard.M96F
 
                 // While the page is open, a battery request is queued about every 1.5 s, but only
                 // when a device is connected.
+                lock (sendLock)
                 if (NavigationViewModel.Instance.conn_index != -1)
                 {
                     NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 8;
