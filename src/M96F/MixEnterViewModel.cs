@@ -468,10 +468,12 @@ namespace RenraDex.Keyboard.M96F
                 // from following the new key's values.
                 if (curKey != null)
                 {
+                    bool oldCustomRGB = Convert.ToBoolean(IsCustomRGB);
+                    SolidColorBrush oldColor = CustomColor;
                     BindingOperations.ClearBinding(curKey, MixEnterButton.IsCustomRGBProperty);
-                    curKey.IsCustomRGB = Convert.ToBoolean(IsCustomRGB);
+                    curKey.IsCustomRGB = oldCustomRGB;
                     BindingOperations.ClearBinding(curKey, MixEnterButton.CustomColorProperty);
-                    curKey.CustomColor = CustomColor;
+                    curKey.CustomColor = oldColor;
                 }
                 curKey = (parameter as MixEnterButton);
                 if (curKey.IsEntireButton)
