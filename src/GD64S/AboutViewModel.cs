@@ -42,9 +42,7 @@ namespace RenraDex.Keyboard.GD64S
             {
                
                 naviEnabled = value;
-                // Raises "IsEnabled" rather than "IsNaviEnabled", so bindings to IsNaviEnabled are
-                // not notified by this setter.
-                OnPropertyChanged("IsEnabled");
+                OnPropertyChanged("IsNaviEnabled");
             }
         }
 
