@@ -453,10 +453,12 @@ namespace RenraDex.Keyboard.GD64S
                     // Before switching keys the bindings on the previous key are cleared and the
                     // current values are written back as plain values, so the old key keeps its
                     // colour after the selection moves on.
+                    bool oldCustomRGB = Convert.ToBoolean(IsCustomRGB);
+                    SolidColorBrush oldColor = CustomColor;
                     BindingOperations.ClearBinding(curKey, MixEnterButton.IsCustomRGBProperty);
-                    curKey.IsCustomRGB = Convert.ToBoolean(IsCustomRGB);
+                    curKey.IsCustomRGB = oldCustomRGB;
                     BindingOperations.ClearBinding(curKey, MixEnterButton.CustomColorProperty);
-                    curKey.CustomColor = CustomColor;
+                    curKey.CustomColor = oldColor;
                 }
                 curKey = parameter as MixEnterButton; //将此时按下按键的指针给到当前按键
                 if (curKey.IsEntireButton) //如果是总体按键
