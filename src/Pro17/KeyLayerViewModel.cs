@@ -327,6 +327,7 @@ namespace RenraDex.Keyboard.Pro17
             {
                 // Blocks only until the first open, because the event is never reset afterwards.
                 _hookFIFOEvent.WaitOne();
+                Hook hook = this.hook;
              if(hook != null)
              {
                 /* 键盘 */
