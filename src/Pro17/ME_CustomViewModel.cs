@@ -526,7 +526,7 @@ namespace RenraDex.Keyboard.Pro17
 
                 ME_Custom sss = null;
                 //MkiArr 的判定要在更上层，防止MKI转换出错修改Data
-                if (tempMkiArr != null && tempMkiArr.step > 0)
+                if (tempMkiArr != null && tempMkiArr.step > 0 && tempMkiArr.downCnt <= tempMkiArr.upCnt)
                 {
                     UpdateData(tempMkiArr);
                     tempMkiArr.isRoll = IsRoll;
@@ -880,6 +880,7 @@ namespace RenraDex.Keyboard.Pro17
             while (true)
             {
                 myReset.WaitOne();
+                Hook hook = this.hook;
                 if (hook != null)
                 {
                     // Equal read and write positions mean the queue is empty. The read position
