@@ -384,12 +384,11 @@ namespace RenraDex.Keyboard.Pro17
                         // A step is recorded only on the first down of a key that is not already
                         // held by keyboard or mouse. This means auto-repeat does not fill the
                         // macro with repeated presses.
+                        // EnterDetected may move row and col, so it is called before the held
+                        // check and before the indices are stored.
+                        KeyList.EnterDetected(vkCode, ref row, ref col);
                         if (!FullKeyProgViewModel.Instance.pkb[(int)row, (int)col].IsKeyDown && !FullKeyProgViewModel.Instance.pkb[(int)row, (int)col].IsMouseDown)
                         {
-                            // EnterDetected may move row and col, so it is called before the
-                            // indices are stored. The pkb flags below still use the row and col
-                            // from before the call.
-                            KeyList.EnterDetected(vkCode, ref row, ref col);
                             // downCnt is counted even when the 500-step buffer is full. Stopping a
                             // recording compares it with upCnt to decide whether the recording is
                             // kept.
@@ -596,7 +595,7 @@ namespace RenraDex.Keyboard.Pro17
                 int level = mainWindow.EnabledLevel - 1;
                 mainWindow.EnabledLevel = level;
                 ProgKey progKey = null;
-                if (this.recordProg != null && this.recordProg.step > 0)
+                if (this.recordProg != null && this.recordProg.step > 0 && this.recordProg.downCnt <= this.recordProg.upCnt)
                 {
                     this.recordProg.isRoll = this.IsRoll;
                     // A repeat delay of 0 is raised to 1 before it is stored. For a new recording
@@ -771,36 +770,37 @@ namespace RenraDex.Keyboard.Pro17
             while (true)
             {
                 this.hookEvent.WaitOne();
-                if (this.hook != null)
+                Hook hook = this.hook;
+                if (hook != null)
                 {
                     // The FIFOs are rings of MAX_PROG_STEP entries. A read index equal to the
                     // write index means the ring is empty.
-                    if (this.hook.hookFIFO.readAddr != this.hook.hookFIFO.writeAddr)
+                    if (hook.hookFIFO.readAddr != hook.hookFIFO.writeAddr)
                     {
                         // Only type 0 entries are recorded. Other entries are skipped, but their
                         // slot is still consumed.
-                        if (this.hook.hookFIFO.data[(int)this.hook.hookFIFO.readAddr].type == 0)
+                        if (hook.hookFIFO.data[(int)hook.hookFIFO.readAddr].type == 0)
                         {
                             // The virtual key code is read from the hwnd field, and the window
                             // message from wParam.
-                            this.ProcessKeyHook(this.hook.hookFIFO.data[(int)this.hook.hookFIFO.readAddr].delay, this.hook.hookFIFO.data[(int)this.hook.hookFIFO.readAddr].wParam, this.hook.hookFIFO.data[(int)this.hook.hookFIFO.readAddr].hwnd, false);
+                            this.ProcessKeyHook(hook.hookFIFO.data[(int)hook.hookFIFO.readAddr].delay, hook.hookFIFO.data[(int)hook.hookFIFO.readAddr].wParam, hook.hookFIFO.data[(int)hook.hookFIFO.readAddr].hwnd, false);
                         }
-                        this.hook.hookFIFO.readAddr += 1u;
-                        this.hook.hookFIFO.readAddr %= this.hook.MAX_PROG_STEP;
+                        hook.hookFIFO.readAddr += 1u;
+                        hook.hookFIFO.readAddr %= hook.MAX_PROG_STEP;
                     }
-                    if (this.hook.clickKeyboardFIFO.readAddr != this.hook.clickKeyboardFIFO.writeAddr)
+                    if (hook.clickKeyboardFIFO.readAddr != hook.clickKeyboardFIFO.writeAddr)
                     {
-                        this.ProcessKeyClick(this.hook.clickKeyboardFIFO.data[(int)this.hook.clickKeyboardFIFO.readAddr].delay, this.hook.clickKeyboardFIFO.data[(int)this.hook.clickKeyboardFIFO.readAddr].state, this.hook.clickKeyboardFIFO.data[(int)this.hook.clickKeyboardFIFO.readAddr].row, this.hook.clickKeyboardFIFO.data[(int)this.hook.clickKeyboardFIFO.readAddr].col);
-                        this.hook.clickKeyboardFIFO.readAddr += 1u;
-                        this.hook.clickKeyboardFIFO.readAddr %= this.hook.MAX_PROG_STEP;
+                        this.ProcessKeyClick(hook.clickKeyboardFIFO.data[(int)hook.clickKeyboardFIFO.readAddr].delay, hook.clickKeyboardFIFO.data[(int)hook.clickKeyboardFIFO.readAddr].state, hook.clickKeyboardFIFO.data[(int)hook.clickKeyboardFIFO.readAddr].row, hook.clickKeyboardFIFO.data[(int)hook.clickKeyboardFIFO.readAddr].col);
+                        hook.clickKeyboardFIFO.readAddr += 1u;
+                        hook.clickKeyboardFIFO.readAddr %= hook.MAX_PROG_STEP;
                     }
-                    if (this.hook.clickMouseFIFO.readAddr != this.hook.clickMouseFIFO.writeAddr)
+                    if (hook.clickMouseFIFO.readAddr != hook.clickMouseFIFO.writeAddr)
                     {
-                        this.ProcessMouseClick(this.hook.clickMouseFIFO.data[(int)this.hook.clickMouseFIFO.readAddr].delay, (int)this.hook.clickMouseFIFO.data[(int)this.hook.clickMouseFIFO.readAddr].state, (int)this.hook.clickMouseFIFO.data[(int)this.hook.clickMouseFIFO.readAddr].row);
-                        this.hook.clickMouseFIFO.readAddr += 1u;
-                        this.hook.clickMouseFIFO.readAddr %= this.hook.MAX_PROG_STEP;
+                        this.ProcessMouseClick(hook.clickMouseFIFO.data[(int)hook.clickMouseFIFO.readAddr].delay, (int)hook.clickMouseFIFO.data[(int)hook.clickMouseFIFO.readAddr].state, (int)hook.clickMouseFIFO.data[(int)hook.clickMouseFIFO.readAddr].row);
+                        hook.clickMouseFIFO.readAddr += 1u;
+                        hook.clickMouseFIFO.readAddr %= hook.MAX_PROG_STEP;
                     }
-                    if (this.hook.hookFIFO.readAddr == this.hook.hookFIFO.writeAddr && this.hook.clickKeyboardFIFO.readAddr == this.hook.clickKeyboardFIFO.writeAddr && this.hook.clickMouseFIFO.readAddr == this.hook.clickMouseFIFO.writeAddr)
+                    if (hook.hookFIFO.readAddr == hook.hookFIFO.writeAddr && hook.clickKeyboardFIFO.readAddr == hook.clickKeyboardFIFO.writeAddr && hook.clickMouseFIFO.readAddr == hook.clickMouseFIFO.writeAddr)
                     {
                         Thread.Sleep(1);
                     }
