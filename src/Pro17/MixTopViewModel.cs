@@ -291,8 +291,8 @@ namespace RenraDex.Keyboard.Pro17
                 }
                 return false;
             }
-            // Setting this property turns off every light in the current region whatever value is
-            // given, and it always queues a report.
+            // Setting this property turns off every light in the current region, back in steady
+            // mode with the default colour, whatever value is given, and it always queues a report.
             set
             {
                 _CurLedReset = value;
@@ -300,6 +300,8 @@ namespace RenraDex.Keyboard.Pro17
                 {
                     case (byte)KB_MIXTOP_REGION.SINGLE:
                         mtkb[ledRow, ledCol].IsActived = false;
+                        mtkb[ledRow, ledCol].Mode = 1;
+                        mtkb[ledRow, ledCol].LedColor = new SolidColorBrush(Color.FromRgb(0xff, 0x00, 0xff));
                         break;
                     case (byte)KB_MIXTOP_REGION.ROW:
                         for (UInt32 i = 0; i < 4; i++)
@@ -307,6 +309,8 @@ namespace RenraDex.Keyboard.Pro17
                             if (mtkb[ledRow, i] != default(MixTopKeyboardButton))
                             {
                                 mtkb[ledRow, i].IsActived = false;
+                                mtkb[ledRow, i].Mode = 1;
+                                mtkb[ledRow, i].LedColor = new SolidColorBrush(Color.FromRgb(0xff, 0x00, 0xff));
                             }
                         }
                         break;
@@ -318,6 +322,8 @@ namespace RenraDex.Keyboard.Pro17
                                 if (mtkb[j, i] != default(MixTopKeyboardButton))
                                 {
                                     mtkb[j, i].IsActived = false;
+                                    mtkb[j, i].Mode = 1;
+                                    mtkb[j, i].LedColor = new SolidColorBrush(Color.FromRgb(0xff, 0x00, 0xff));
                                 }
                             }
                         }
