@@ -366,6 +366,7 @@ namespace RenraDex.Keyboard.Pro21
             while (true)
             {
                 autoEvent.WaitOne();
+                Hook hook = this.hook;
                 // The hook can be nulled by the UI thread at any time. The loop then only idles.
                 if (hook != null)
                 {
