@@ -567,7 +567,7 @@ namespace RenraDex.Keyboard.Pro21
             
             // A new recording wins over the key's previous macro, which is saved with its edited
             // delays instead.
-            if (progBackup != null && progBackup.step > 0)
+            if (progBackup != null && progBackup.step > 0 && progBackup.downCnt <= progBackup.upCnt)
             {
                 ProgToDatabase(progBackup);
 
@@ -768,6 +768,7 @@ namespace RenraDex.Keyboard.Pro21
             while (true)
             {
                 resetEvent.WaitOne();
+                Hook hook = this.hook;
                 // hook is null between recordings, or for a moment after the event is reset.
                 if (hook != null)
                 {
