@@ -355,9 +355,9 @@ namespace RenraDex.Keyboard.Pro21
                         // A press is recorded only if the key is up from both sources, keyboard
                         // and on-screen mouse. The same key pressed both ways therefore records a
                         // single down.
+                        KeyList.EnterDetected(wParam, ref btmRow, ref btmCol);
                         if ((!FullKeyProgViewModel.Instance.pkb[btmRow, btmCol].IsKeyDown) && (!FullKeyProgViewModel.Instance.pkb[btmRow, btmCol].IsMouseDown))
                         {//两个功能全为弹起，才会记入新的
-                            KeyList.EnterDetected(wParam, ref btmRow, ref btmCol);
                             // downCnt is counted even when the 500-step cap is hit, so the balance
                             // check at stop still compares real presses and releases.
                             progKeyEx.downCnt++;
@@ -559,7 +559,7 @@ namespace RenraDex.Keyboard.Pro21
                 MainWindowViewModel.Instance.EnabledLevel--;
 
                 ProgKey key = null;
-                if ((progKeyEx != null) && (progKeyEx.step > 0))
+                if ((progKeyEx != null) && (progKeyEx.step > 0) && (progKeyEx.downCnt <= progKeyEx.upCnt))
                 { //先判断编程步数
                     progKeyEx.isRoll = IsRoll;
                     // A new recording always carries a rollDelay of at least 1. An old macro gets
@@ -722,6 +722,7 @@ namespace RenraDex.Keyboard.Pro21
                     // Blocks while recording is stopped, because IsRecording resets the event. The
                     // thread never exits; it only parks here.
                     recordEvent.WaitOne();
+                    Hook hook = this.hook;
                     if (hook != null)
                     {
                         // Each queue is a ring: equal read and write positions mean empty, and
