@@ -288,7 +288,8 @@ namespace RenraDex.Keyboard.Pro21
 
         /// <summary>
         /// Read-once: reading true clears the flag, so a second read returns false. Setting it
-        /// clears IsActived across the region at once.
+        /// clears IsActived across the region at once and puts it back to steady mode with the
+        /// default colour.
         /// </summary>
         public bool CurLedReset
         {
@@ -309,6 +310,8 @@ namespace RenraDex.Keyboard.Pro21
                 {
                     case 1:
                         mtkb[_curLedRow, _curLedCol].IsActived = false;
+                        mtkb[_curLedRow, _curLedCol].Mode = 1;
+                        mtkb[_curLedRow, _curLedCol].LedColor = new SolidColorBrush(Color.FromRgb(0xff, 0x00, 0xff));
                         break;
                     case 2:
                         for (uint i = 0; i < 4; i++)
@@ -316,6 +319,8 @@ namespace RenraDex.Keyboard.Pro21
                             if (mtkb[_curLedRow, i] != null)
                             {
                                 mtkb[_curLedRow, i].IsActived = false;
+                                mtkb[_curLedRow, i].Mode = 1;
+                                mtkb[_curLedRow, i].LedColor = new SolidColorBrush(Color.FromRgb(0xff, 0x00, 0xff));
                             }
                         }
                         break;
@@ -327,6 +332,8 @@ namespace RenraDex.Keyboard.Pro21
                                 if (mtkb[j, i] != null)
                                 {
                                     mtkb[j, i].IsActived = false;
+                                    mtkb[j, i].Mode = 1;
+                                    mtkb[j, i].LedColor = new SolidColorBrush(Color.FromRgb(0xff, 0x00, 0xff));
                                 }
                             }
                         }
