@@ -283,6 +283,7 @@ namespace RenraDex.Keyboard.Pro64
             while(true)
             {
                 this.threadEvent.WaitOne();
+                Hook hook = this.hook;
                 if (hook != null)
                 {
                     if (hook.hookFIFO.readAddr != hook.hookFIFO.writeAddr)
