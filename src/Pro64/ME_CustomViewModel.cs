@@ -566,7 +566,7 @@ namespace RenraDex.Keyboard.Pro64
                 MainWindowViewModel.Instance.EnabledLevel--;
                 ME_Custom temp = null;
                 //**************************从软件中装载到硬件中装载模块**************************
-                if(_temp != null && _temp.step > 0)
+                if(_temp != null && _temp.step > 0 && _temp.downCnt <= _temp.upCnt)
                 {
                     PopulateMacroStepList(_temp);
                     _temp.isRoll = IsRoll;
@@ -776,6 +776,7 @@ namespace RenraDex.Keyboard.Pro64
             while (true)
             {
                 mEvent.WaitOne();
+                Hook hook = this.hook;
                 if (hook != null)
                 {
                     //第1类kb事件，执行远程下载宏
