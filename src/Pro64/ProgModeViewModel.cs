@@ -398,12 +398,12 @@ namespace RenraDex.Keyboard.Pro64
                         // A press is recorded only when the key is not already held by the
                         // keyboard or the on-screen mouse, so auto-repeat and double sources add
                         // no extra down steps. The held flag is set either way.
+                        // Row and column are passed by reference so EnterDetected can move
+                        // them before the held check and before the step is stored.
+                        KeyList.EnterDetected(wParam, ref keyRow, ref keyCol);
                         if (!FullKeyProgViewModel.Instance.pkb[keyRow, keyCol].IsKeyDown
                             && !FullKeyProgViewModel.Instance.pkb[keyRow, keyCol].IsMouseDown)
                         {
-                            // Row and column are passed by reference so EnterDetected can move
-                            // them before the step is stored.
-                            KeyList.EnterDetected(wParam, ref keyRow, ref keyCol);
                             progKeyTemp.downCnt++;
                             // 800 is the step limit, matching the capacity given to ProgKey(800).
                             // Past it the step is dropped and the full tip is shown, but downCnt
@@ -612,7 +612,7 @@ namespace RenraDex.Keyboard.Pro64
                 ProgKey progResult = null;
                 // A fresh recording takes priority over the macro loaded at open. Its roll delay
                 // is kept at least 1 even when repeat is off.
-                if ((progKeyTemp != null) && (progKeyTemp.step > 0))
+                if ((progKeyTemp != null) && (progKeyTemp.step > 0) && (progKeyTemp.downCnt <= progKeyTemp.upCnt))
                 {
                     progKeyTemp.isRoll = IsRoll;
                     if (RollDelay < 1)
@@ -889,6 +889,7 @@ namespace RenraDex.Keyboard.Pro64
             {
                 // Blocks here whenever the event is reset, which happens when recording stops.
                 ms.WaitOne();
+                Hook hook = this.hook;
                 // Checked on every pass because recording can stop and set the hook to null
                 // between the wait and this line.
                 if (hook != null)
