@@ -256,12 +256,18 @@ namespace RenraDex.Keyboard.Pro64
                 {
                     case 1:
                         mtkb[curLedRow, curLedCol].IsActived = false;
+                        mtkb[curLedRow, curLedCol].Mode = (byte)MT_MODE_CMD.NORMALLY;
+                        mtkb[curLedRow, curLedCol].LedColor = new SolidColorBrush(Color.FromRgb(0xff, 0x00, 0xff));
                         break;
                     case 2:
                         for (uint horCol = 0; horCol < 14; horCol++)
                         {
                             if (mtkb[curLedRow, horCol] != null)
+                            {
                                 mtkb[curLedRow, horCol].IsActived = false;
+                                mtkb[curLedRow, horCol].Mode = (byte)MT_MODE_CMD.NORMALLY;
+                                mtkb[curLedRow, horCol].LedColor = new SolidColorBrush(Color.FromRgb(0xff, 0x00, 0xff));
+                            }
                         }
                         break;
                     case 5:
@@ -270,7 +276,11 @@ namespace RenraDex.Keyboard.Pro64
                             for (uint horCol = 0; horCol < 14; horCol++)
                             {
                                 if (mtkb[verRow, horCol] != null)
+                                {
                                     mtkb[verRow, horCol].IsActived = false;
+                                    mtkb[verRow, horCol].Mode = (byte)MT_MODE_CMD.NORMALLY;
+                                    mtkb[verRow, horCol].LedColor = new SolidColorBrush(Color.FromRgb(0xff, 0x00, 0xff));
+                                }
                             }
                         }
                         break;
