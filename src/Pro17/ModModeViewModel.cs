@@ -543,6 +543,7 @@ namespace RenraDex.Keyboard.Pro17
             while (true)
             {
                 event_hook_receive.WaitOne();
+                Hook hook = this.hook;
                 if (hook != null)
                 {
                     if (hook.hookFIFO.readAddr != hook.hookFIFO.writeAddr)
