@@ -528,9 +528,10 @@ namespace RenraDex.Keyboard.Pro64
             while (true)
             {
                 threadEvent_hid.WaitOne();
+                Hook hook = this.hook;
 
-                // The hook can be set to null from the UI thread at any point. This check covers
-                // only the start of a pass.
+                // The hook can be set to null from the UI thread at any point, so the pass works
+                // on the copy read above.
                 if(hook != null)
                 {
                     if (hook.hookFIFO.readAddr != hook.hookFIFO.writeAddr)
