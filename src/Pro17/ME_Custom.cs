@@ -45,6 +45,8 @@ namespace RenraDex.Keyboard.Pro17
             p.isMulti = this.isMulti;
             p.isRoll = this.isRoll;
             p.rollDelay = this.rollDelay;
+            p.downCnt = this.downCnt;
+            p.upCnt = this.upCnt;
             p.step = this.step;
             // When step is 0 the arrays are not copied and the clone keeps them null.
             if (this.step > 0)
