@@ -58,6 +58,8 @@ namespace RenraDex.Keyboard.Pro17
             p.step = this.step;
             p.isRoll = this.isRoll;
             p.rollDelay = this.rollDelay;
+            p.downCnt = this.downCnt;
+            p.upCnt = this.upCnt;
             // When step is 0 the arrays are not copied and the clone's arrays stay null, even if
             // the source has allocated arrays.
             if (this.step > 0)
