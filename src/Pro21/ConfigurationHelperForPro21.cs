@@ -87,6 +87,8 @@ namespace RenraDex.Keyboard.Pro21
             key.step = this.step;
             key.isRoll = this.isRoll;
             key.rollDelay = this.rollDelay;
+            key.downCnt = this.downCnt;
+            key.upCnt = this.upCnt;
             // When step is 0 the arrays are not copied, so the clone's arrays stay null even if
             // the source's arrays exist.
             if (this.step > 0)
