@@ -94,6 +94,8 @@ namespace RenraDex.Keyboard.Pro21
             key.isMulti = this.isMulti;
             key.isRoll = this.isRoll;
             key.rollDelay = this.rollDelay;
+            key.downCnt = this.downCnt;
+            key.upCnt = this.upCnt;
             key.step = this.step;
             // When step is 0 the arrays are left null in the clone, the same as with
             // ProgKey.Clone.
