@@ -46,7 +46,7 @@ namespace RenraDex.Keyboard.Pro64
         }
         /// <summary>
         /// Copies the arrays only when step &gt; 0. With step 0 the copy keeps null arrays even if
-        /// the source had them. downCnt and upCnt are not copied and stay zero in the clone.
+        /// the source had them.
         /// </summary>
         public ME_Custom Clone()
         {
@@ -54,6 +54,8 @@ namespace RenraDex.Keyboard.Pro64
             t.isMulti = isMulti;
             t.isRoll = isRoll;
             t.rollDelay = rollDelay;
+            t.downCnt = downCnt;
+            t.upCnt = upCnt;
             t.step = step;
             if (step > 0)
             {
