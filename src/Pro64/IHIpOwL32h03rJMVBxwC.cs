@@ -81,6 +81,8 @@ namespace RenraDex.Keyboard.Pro64
 			c.step = this.step;
 			c.isRoll = this.isRoll;
 			c.rollDelay = this.rollDelay;
+			c.downCnt = this.downCnt;
+			c.upCnt = this.upCnt;
 			// With step 0 the copy keeps null arrays; otherwise every source array must be
 			// non-null or Clone throws.
 			if (this.step > 0)
