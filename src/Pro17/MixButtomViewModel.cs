@@ -78,6 +78,7 @@ namespace RenraDex.Keyboard.Pro17
             {
                 CurPage = null;
             }
+            IsNaviEnabled = true;
 
             base.UnloadedCmd_Execute(parameter);
         }
