@@ -65,6 +65,7 @@ namespace RenraDex.Keyboard.Pro21
         public override void UnloadedCmd_Execute(object parameter)
         {//卸载页面
             if (CurPage != null) CurPage = null;
+            IsNaviEnabled = true;
             base.UnloadedCmd_Execute(parameter);
         }
         public override bool PageCmd_CanExecute(object parameter)
