@@ -87,6 +87,7 @@ namespace RenraDex.Keyboard.Pro64
         {
             if (CurPage != null)
                 CurPage = null;
+            IsNaviEnabled = true;
 
             base.UnloadedCmd_Execute(parameter);
         }
