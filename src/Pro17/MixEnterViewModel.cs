@@ -500,10 +500,12 @@ namespace RenraDex.Keyboard.Pro17
                 {
                     // The previously selected key is cut loose from its bindings and keeps its
                     // current values, so editing the next key cannot spill back onto it.
+                    bool oldCustomRGB = Convert.ToBoolean(this.IsCustomRGB);
+                    SolidColorBrush oldColor = this.CustomColor;
                     BindingOperations.ClearBinding(curKey, UserControl.MixEnterButton.IsCustomRGBProperty);
-                    curKey.IsCustomRGB = Convert.ToBoolean(this.IsCustomRGB);
+                    curKey.IsCustomRGB = oldCustomRGB;
                     BindingOperations.ClearBinding(curKey, UserControl.MixEnterButton.CustomColorProperty);
-                    curKey.CustomColor = this.CustomColor;
+                    curKey.CustomColor = oldColor;
                 }
                 
                 //存储当前按钮
@@ -812,9 +814,6 @@ namespace RenraDex.Keyboard.Pro17
             if (NavigationViewModel.Instance.conn_index != -1)
             {
                 MainWindowViewModel.Instance.EnabledLevel--;
-                // The step total is read before the mode changes, so a key just switched into or
-                // out of mode 5 is counted as it was before.
-                UInt16 allStep = Instance.GetAllStep();
                 if (NavigationViewModel.Instance.MixEnterEntire)
                 {
                     NavigationViewModel.Instance.mixEnter.entireMode = (byte)mode;
@@ -831,6 +830,8 @@ namespace RenraDex.Keyboard.Pro17
                     NavigationViewModel.Instance.mixEnter.key[Instance.curKeyColNum, Instance.curKeyRowNum].g = CustomColor.Color.G;
                     NavigationViewModel.Instance.mixEnter.key[Instance.curKeyColNum, Instance.curKeyRowNum].b = CustomColor.Color.B;
                 }
+                // The step total is read after the mode changes, so it matches the stored modes.
+                UInt16 allStep = Instance.GetAllStep();
 
 
                 //确定命令（时间戳可以不设置置）
