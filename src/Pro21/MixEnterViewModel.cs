@@ -420,10 +420,12 @@ namespace RenraDex.Keyboard.Pro21
                 {
                     // IsCustomRGB and CustomColor here forward to whichever key is curKey. The
                     // previous key's bindings on them are cleared before curKey moves on.
+                    bool oldCustomRGB = Convert.ToBoolean(IsCustomRGB);
+                    SolidColorBrush oldColor = CustomColor;
                     BindingOperations.ClearBinding(curKey, MixEnterButton.IsCustomRGBProperty);
-                    curKey.IsCustomRGB = Convert.ToBoolean(IsCustomRGB);
+                    curKey.IsCustomRGB = oldCustomRGB;
                     BindingOperations.ClearBinding(curKey, MixEnterButton.CustomColorProperty);
-                    curKey.CustomColor = CustomColor;
+                    curKey.CustomColor = oldColor;
                 }
                 curKey = parameter as MixEnterButton;
 
@@ -687,9 +689,6 @@ namespace RenraDex.Keyboard.Pro21
             if (NavigationViewModel.Instance.conn_index != -1)
             {
                 MainWindowViewModel.Instance.EnabledLevel--;
-                // The total is read before the new mode is stored, so bytes 3 and 4 carry the
-                // total from before this save.
-                ushort allstep = Instance.GetAllStep();
 
                 if (NavigationViewModel.Instance.MixEnterEntire == true)
                 {
@@ -711,6 +710,9 @@ namespace RenraDex.Keyboard.Pro21
                     NavigationViewModel.Instance.mixEnter.key[Instance.curKeyColNum, Instance.curKeyRowNum].g = CustomColor.Color.G;
                     NavigationViewModel.Instance.mixEnter.key[Instance.curKeyColNum, Instance.curKeyRowNum].b = CustomColor.Color.B;
                 }
+                // The total is read after the new mode is stored, so bytes 3 and 4 carry the
+                // total after this save.
+                ushort allstep = Instance.GetAllStep();
 
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = (byte)HEAD_CMD.MASTER_PROC;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = (byte)MASTER_CMD.ME;
