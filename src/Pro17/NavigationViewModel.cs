@@ -761,6 +761,7 @@ namespace RenraDex.Keyboard.Pro17
                 case NaviPageCMD.MIX_CIRCLE:
                     fastConnList[conn_index].light_sync_state = 0;//退出当前灯控页面，强制退出轮询灯效的脚本
                     MixCircleViewModel.Instance.CurPage = null;
+                    MixCircleViewModel.Instance.IsNaviEnabled = true;
                     CurPage = new Uri("/Pages/Pro17/MixCirclePage.xaml", UriKind.Relative);
                     break;
 
