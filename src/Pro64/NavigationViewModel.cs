@@ -322,6 +322,7 @@ namespace RenraDex.Keyboard.Pro64
                     break;
                 case NaviPageCMD.MIX_CIRCLE:
                     MixCircleViewModel.Instance.CurPage = null;
+                    MixCircleViewModel.Instance.IsNaviEnabled = true;
                     base.CurPage = new Uri("MixCircle.xaml", UriKind.Relative);
                     break;
                 case NaviPageCMD.ABOUT:
