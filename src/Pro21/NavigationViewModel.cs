@@ -343,7 +343,7 @@ namespace RenraDex.Keyboard.Pro21
 					devCfg.multiPlexConfig |= 0x10;
 				else
 					devCfg.multiPlexConfig &= 0xEF;
-				this.OnPropertyChanged("MixEnterEnable");
+				this.OnPropertyChanged("MixEnterEntire");
 				newTaskID++;
 			}
 		}
@@ -588,6 +588,7 @@ namespace RenraDex.Keyboard.Pro21
 					case NaviPageCMD.MIX_CIRCLE:
 						this.fastConnList[conn_index].light_sync_state = 0;
 						MixCircleViewModel.Instance.CurPage = null;
+						MixCircleViewModel.Instance.IsNaviEnabled = true;
 						this.CurPage = new System.Uri("/窗体/区别/_10_3_MixCircleableLight.xaml", System.UriKind.Relative);
 						break;
 					case NaviPageCMD.CLOSE:
