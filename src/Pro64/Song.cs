@@ -75,8 +75,8 @@ namespace RenraDex.Keyboard.Pro64
         }
         /// <summary>
         /// The only constructor that accepts a short duration. Strings of 8 characters or fewer
-        /// leave Duration null rather than storing them, and only longer strings are cut to 8. Num
-        /// and ActualIndex stay 0.
+        /// are stored as they are, and only longer strings are cut to 8. Num and ActualIndex stay
+        /// 0.
         /// </summary>
         public Song(string title, string artist, string album, string duration, string filePath)
         {
@@ -94,6 +94,8 @@ namespace RenraDex.Keyboard.Pro64
                 this._Album = album;
             if (duration.Length > 8)
                 this._Duration = duration.Substring(0, 8);
+            else
+                this._Duration = duration;
             this._FilePath = filePath;
             _IsPlaying = false;
         }
