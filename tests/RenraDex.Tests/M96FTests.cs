@@ -147,5 +147,20 @@ namespace RenraDex.Tests
 			page.LoadedCmd.Execute(null);
 			Assert.True(page.IsEnabled);
 		}
+
+		// Leaving the backlight page while an effect page is open, then coming back, leaves the effect list usable.
+		[Fact]
+		public void BacklightPageLeftWithAnEffectOpenFreesTheEffectListOnReturn()
+		{
+			// The state MB_BREATH leaves (its page command also reaches a WPF-typed page, so it is set here).
+			var mb = MixButtomViewModel.Instance = new MixButtomViewModel();
+			mb.CurPage = new Uri("CydaVex/Keyboard/V7.0/M96F/MB_BreathPage.xaml", UriKind.Relative);
+			mb.IsNaviEnabled = false;
+
+			mb.UnloadedCmd.Execute(null);
+
+			Assert.Null(mb.CurPage);
+			Assert.True(mb.IsNaviEnabled);
+		}
 	}
 }
