@@ -852,6 +852,7 @@ namespace RenraDex.Keyboard.LT67
             while (true)
             {
                 MouseHookModeChange.WaitOne();
+                Hook hook = this.hook;
                 if (hook != null)
                 {
                     if (hook.hookFIFO.readAddr != hook.hookFIFO.writeAddr)
