@@ -48,6 +48,8 @@ namespace RenraDex.Keyboard.LT67
         string _bat_level = "";
         Thread _BatLevelThread = null;
         Thread _DispalyThread = null;
+        // The page thread and the battery thread both queue rows into the same send ring.
+        private readonly object sendBufLock = new object();
         ManualResetEvent _BatLevelProcess = new ManualResetEvent(false);
         ManualResetEvent _DispalyProcess = new ManualResetEvent(false);
 
@@ -182,6 +184,8 @@ namespace RenraDex.Keyboard.LT67
         /// </summary>
         public override void PageThread_Proc()
         {
+            lock (sendBufLock)
+            {
             if (NavigationViewModel.Instance.conn_index != -1) 
             {
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = (byte)HEAD_CMD.MASTER_PROC;
@@ -192,6 +196,7 @@ namespace RenraDex.Keyboard.LT67
                 // an empty row.
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr ++;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr %= 512;
+            }
             }
         }
 
@@ -204,12 +209,26 @@ namespace RenraDex.Keyboard.LT67
             while (true)
             {
                 _BatLevelProcess.WaitOne();
-                if (NavigationViewModel.Instance.conn_index != -1) 
+                lock (sendBufLock)
                 {
-                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = (byte)HEAD_CMD.MASTER_PROC;
-                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = (byte)MASTER_CMD.BAT; 
-                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr++;
-                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr %= 512;
+                int idx = NavigationViewModel.Instance.conn_index;
+                if (idx != -1) 
+                {
+                    try
+                    {
+                        var w = NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.writeAddr;
+                        NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.data[w, 0] = (byte)HEAD_CMD.MASTER_PROC;
+                        NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.data[w, 1] = (byte)MASTER_CMD.BAT; 
+                        NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.writeAddr++;
+                        NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.writeAddr %= 512;
+                    }
+                    catch (ArgumentOutOfRangeException)
+                    {
+                    }
+                    catch (IndexOutOfRangeException)
+                    {
+                    }
+                }
                 }
                 Thread.Sleep(1500);
             }
