@@ -49,12 +49,16 @@ namespace RenraDex.Keyboard.FENVAVO_PRO
         }
 
         /// <summary>
-        /// Dropping CurPage on unload means the next load starts with no sub-page.
+        /// Dropping CurPage on unload means the next load starts with no sub-page. The sub-page is
+        /// closed through SUB_CLOSE first, so navigation is enabled again.
         /// </summary>
         public override void UnloadedCmd_Execute(object parameter)
         {
             if (CurPage != null)
+            {
+                PageCmd.Execute("SUB_CLOSE");
                 CurPage = null;
+            }
         }
 
         public override bool PageCmd_CanExecute(object parameter)
