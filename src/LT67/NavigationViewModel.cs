@@ -661,7 +661,7 @@ namespace RenraDex.Keyboard.LT67
                 IsEnabled = false;
                 MainWindowViewModel.Instance.IsPageShow = true;
             }
-            else if (index < conn_index)
+            else if (index != -1 && index < conn_index)
             {
                 conn_index--;
             }
