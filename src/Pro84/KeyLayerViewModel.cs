@@ -298,8 +298,9 @@ namespace RenraDex.Keyboard.Pro84
                 // The event is set once and never reset in the code shown, so after the first OPEN
                 // the loop keeps running and polls every millisecond.
                 hookEvent.WaitOne();
-                // hook is nulled from the UI thread on SAVE, CLOSE and unload, so it may change
-                // between this check and the reads below.
+                Hook hook = this.hook;
+                // hook is nulled from the UI thread on SAVE, CLOSE and unload, so each pass reads
+                // it once and works on that copy.
                 if (hook != null)
                 {
                     // 處理鍵盤
