@@ -772,6 +772,7 @@ namespace RenraDex.Keyboard.Pro84
             while (true)
             {
                 hookReceEvent.WaitOne();
+                Hook hook = this.hook;
                 // hook is null while not recording. After the event is reset the thread waits
                 // instead of polling.
                 if (hook != null)
