@@ -453,6 +453,7 @@ namespace RenraDex.Keyboard.Pro84
             while (true)
             {
                 mre.WaitOne();
+                Hook hook = this.hook;
                 if (hook != null)
                 {
                     //hook获取
