@@ -790,6 +790,7 @@ namespace RenraDex.Keyboard.Pro84
                 // The worker blocks here whenever recording is off. It is created once and reused
                 // on later page openings.
                 m_resetEvent.WaitOne();
+                Hook hook = this.hook;
                 if (hook != null)
                 {
                     if (hook.hookFIFO.readAddr != hook.hookFIFO.writeAddr)
