@@ -367,6 +367,7 @@ namespace RenraDex.Keyboard.Pro96
             while (true)
             {
                 keyLayerProgThreadSync.WaitOne();
+                Hook hook = this.hook;
 
 
                 if (hook != null)
