@@ -776,6 +776,7 @@ namespace RenraDex.Keyboard.Pro96
                 // Blocks while no recording is running; once the event is set, the loop polls both
                 // queues about every millisecond.
                 inputEvt.WaitOne();
+                Hook hook = this.hook;
                 if (hook != null)
                 {
                     // Each queue is a ring that is empty when its read and write indexes are
