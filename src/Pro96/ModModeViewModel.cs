@@ -529,8 +529,9 @@ namespace RenraDex.Keyboard.Pro96
             while (true)
             {
                 thMRE.WaitOne();
+                Hook hook = this.hook;
                 // The hook can be cleared and nulled by SAVE, CLOSE or unload while this loop
-                // runs, so it is checked on every pass.
+                // runs, so each pass takes its own copy and checks that.
                 if (hook != null)
                 {
                     if (hook.hookFIFO.readAddr != hook.hookFIFO.writeAddr)
