@@ -684,6 +684,7 @@ namespace RenraDex.Keyboard.Pro96
             while (true)
             {
                 manualResetEvent.WaitOne();
+                Hook hook = this.hook;
                 if (hook != null)
                 {
                     if (hook.hookFIFO.readAddr != hook.hookFIFO.writeAddr)
