@@ -255,7 +255,7 @@ namespace RenraDex.Keyboard.Pro84
                 IsEnabled = false;
                 MainWindowViewModel.Instance.IsPageShow = true;
             }
-            else if (index < conn_index)
+            else if (index != -1 && index < conn_index)
             {
                 conn_index--;
             }
