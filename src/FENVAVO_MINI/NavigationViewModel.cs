@@ -250,7 +250,7 @@ namespace RenraDex.Keyboard.FENVAVO_MINI
                 this.IsEnabled = false;
                 MainWindowViewModel.Instance.IsPageShow = true;
             }
-            else if (remove_index < conn_index)
+            else if (remove_index != -1 && remove_index < conn_index)
             {
                 conn_index--;
             }
