@@ -73,12 +73,14 @@ namespace RenraDex.Keyboard.Pro84
         }
         /// <summary>
         /// Drops the current sub-page reference before the base unload runs, so a reload starts
-        /// with no page shown.
+        /// with no page shown. The sub-page is closed through SUB_CLOSE first, so navigation is
+        /// enabled again.
         /// </summary>
         public override void UnloadedCmd_Execute(object parameter)
 		{
             if (CurPage != null)
             {
+                PageCmd.Execute("SUB_CLOSE");
                 CurPage = null;
             }
             base.UnloadedCmd_Execute(parameter);
