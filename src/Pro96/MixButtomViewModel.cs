@@ -65,12 +65,14 @@ namespace RenraDex.Keyboard.Pro96
 
         /// <summary>
         /// The hosted page is cleared before the base unload runs, so no sub-page URI remains when
-        /// this view is loaded again.
+        /// this view is loaded again. The page is closed through SUB_CLOSE first, so navigation is
+        /// enabled again.
         /// </summary>
         public override void UnloadedCmd_Execute(object parameter)
         {
             if (CurPage != default)
             {
+                PageCmd.Execute("SUB_CLOSE");
                 CurPage = default;
             }
             base.UnloadedCmd_Execute(parameter);
