@@ -161,16 +161,27 @@ namespace RenraDex.Keyboard.Pro84
 
 				// -1 means no keyboard is connected, so no request is queued, but the loop keeps
 				// its 1.5 s rhythm.
-				if (NavigationViewModel.Instance.conn_index != -1)
+				int idx = NavigationViewModel.Instance.conn_index;
+				if (idx != -1)
 				{
-					// Queues a two-byte request (0x08, 0xB1) into the device's send ring at
-					// writeAddr; another component is expected to drain it.
-					NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 0x08;
-					NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 0xB1;
-					NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr++;
-					// Wraps the ring index at 512 slots, so 511 becomes 512 and then 0; writing
-					// stays within the ring.
-					NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr %= 512;
+					try
+					{
+						// Queues a two-byte request (0x08, 0xB1) into the device's send ring at
+						// writeAddr; another component is expected to drain it.
+						var w = NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.writeAddr;
+						NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.data[w, 0] = 0x08;
+						NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.data[w, 1] = 0xB1;
+						NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.writeAddr++;
+						// Wraps the ring index at 512 slots, so 511 becomes 512 and then 0; writing
+						// stays within the ring.
+						NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.writeAddr %= 512;
+					}
+					catch (ArgumentOutOfRangeException)
+					{
+					}
+					catch (IndexOutOfRangeException)
+					{
+					}
 				}
 
 				Thread.Sleep(500 + 1000); //delay 1500 ms
