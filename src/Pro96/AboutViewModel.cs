@@ -174,15 +174,26 @@ namespace RenraDex.Keyboard.Pro96
                 _setBatLevel.WaitOne();
                 // A conn_index of -1 means nothing is connected, so no request is queued. The loop
                 // still sleeps and checks again.
-                if (NavigationViewModel.Instance.conn_index != -1)
+                int idx = NavigationViewModel.Instance.conn_index;
+                if (idx != -1)
                 {
-                    // Writes the two-byte request into the row at writeAddr of the send ring
-                    // buffer, then advances writeAddr and wraps it at 512. For example, 511
-                    // becomes 512 and then 0, so the next request reuses row 0.
-                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 0x08;
-                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 0xB1;
-                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr++;
-                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr %= 512;
+                    try
+                    {
+                        // Writes the two-byte request into the row at writeAddr of the send ring
+                        // buffer, then advances writeAddr and wraps it at 512. For example, 511
+                        // becomes 512 and then 0, so the next request reuses row 0.
+                        var w = NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.writeAddr;
+                        NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.data[w, 0] = 0x08;
+                        NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.data[w, 1] = 0xB1;
+                        NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.writeAddr++;
+                        NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.writeAddr %= 512;
+                    }
+                    catch (ArgumentOutOfRangeException)
+                    {
+                    }
+                    catch (IndexOutOfRangeException)
+                    {
+                    }
                 }
                 // Queues at most one request every 1.5 seconds.
                 Thread.Sleep(1500);
