@@ -490,6 +490,13 @@ namespace RenraDex.Keyboard.Pro84
                 CurPage = null;
             }
 
+            // A key still bound to an open colour page is released first, so it keeps its own
+            // values instead of following the next key.
+            if (curLed != null && BindingOperations.IsDataBound(curLed, MixTopKeyboardButton.ModeProperty))
+            {
+                CurLed_ClearBinding();
+            }
+
             // The parameter must be a MixTopKeyboardButton; anything else leaves curLed null and
             // the next line throws.
             curLed = parameter as MixTopKeyboardButton;
