@@ -445,6 +445,13 @@ namespace RenraDex.Keyboard.Pro96
                 CurPage = null;
             }
 
+            // A key still bound to an open colour page is released first, so it keeps its own
+            // values instead of following the next key.
+            if (curLed != null && BindingOperations.IsDataBound(curLed, MixTopKeyboardButton.ModeProperty))
+            {
+                CurLed_ClearBinding();
+            }
+
             // Throws if the parameter is not a MixTopKeyboardButton; X is the column and Y the
             // row.
             curLed = parameter as MixTopKeyboardButton;
