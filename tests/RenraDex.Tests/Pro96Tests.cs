@@ -224,5 +224,17 @@ namespace RenraDex.Tests
 			page.LoadedCmd.Execute(null);
 			Assert.True(page.IsEnabled);
 		}
+
+		// A disconnect from a device that is not in the list leaves the open device's index alone.
+		[Fact]
+		public void DisconnectOfAnUnlistedDeviceKeepsTheOpenDevice()
+		{
+			var (nav, _) = OpenPage();
+			nav.fastConnList.Add(new FastConn("second"));
+			nav.conn_index = 1;
+			nav.Hid_Disconnected(FormatterServices.GetUninitializedObject(typeof(USBLib.UsbDevice)), EventArgs.Empty);
+			Assert.Equal(1, nav.conn_index);
+			Assert.Equal(2, nav.fastConnList.Count);
+		}
 	}
 }
