@@ -347,11 +347,11 @@ namespace RenraDex.Keyboard.LT67
                 // but adds no step.
                 if (wParam == (int)Hook.WM_KEYDOWN || wParam == (int)Hook.WM_SYSKEYDOWN)
                 {
+                    // EnterDetected can change row and col through ref, so the held check and the
+                    // step use the adjusted cell, not the one from the table.
+                    KeyList.EnterDetected(vkCode, ref row, ref col);
                     if (!ComboKeyProgViewModel.Instance.pkb[row, col].IsKeyDown && !ComboKeyProgViewModel.Instance.pkb[row, col].IsMouseDown)
                     {
-                        // EnterDetected can change row and col through ref, so the step is stored
-                        // with the adjusted cell, not the one from the table.
-                        KeyList.EnterDetected(vkCode, ref row, ref col);
                         pk.downCnt++;
                         if (pk.step < 600)
                         {
