@@ -446,9 +446,9 @@ namespace RenraDex.Keyboard.LT67
                             // pressing the same key therefore add no step. downCnt still rises
                             // when the macro is full, so the press and release counts stay
                             // comparable.
+                            KeyList.EnterDetected(hwnd, ref row, ref col);
                             if (FullKeyProgViewModel.Instance.pkb[row, col].IsKeyDown == false && FullKeyProgViewModel.Instance.pkb[row, col].IsMouseDown == false)
                             {
-                                KeyList.EnterDetected(hwnd, ref row, ref col);
                                 curProg.downCnt++;
                                 if (curProg.step < MCU.MAX_PROG_STEP)
                                 {
