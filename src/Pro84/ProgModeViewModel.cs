@@ -319,9 +319,9 @@ namespace RenraDex.Keyboard.Pro84
                         // Holding a key makes Windows repeat its down message. A step is recorded
                         // only when the key is not already marked down by either the keyboard or
                         // an on-screen click, so each press is stored once.
+                        KeyList.EnterDetected(scan_code, ref row, ref col);
                         if (FullKeyProgViewModel.Instance.pkb[row, col].IsKeyDown == false && FullKeyProgViewModel.Instance.pkb[row, col].IsMouseDown == false)
                         {
-                            KeyList.EnterDetected(scan_code, ref row, ref col);
                             if (TestKey.step < 800)
                             {
                                 TestKey.interval[TestKey.step] = interval;
