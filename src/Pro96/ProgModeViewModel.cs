@@ -393,9 +393,9 @@ namespace RenraDex.Keyboard.Pro96
                         // A down step is recorded only when the key is not already held by
                         // keyboard or on-screen click, so auto-repeat adds no steps. downCnt still
                         // counts presses past the 800-step limit.
+                        KeyList.EnterDetected(vkCode, ref row, ref col);
                         if (!FullKeyProgViewModel.Instance.pkb[row, col].IsKeyDown && !FullKeyProgViewModel.Instance.pkb[row, col].IsMouseDown)
                         {
-                            KeyList.EnterDetected(vkCode, ref row, ref col);
 
                             outProg.downCnt++;
                             if (outProg.step < 800)
