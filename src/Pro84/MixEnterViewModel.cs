@@ -712,9 +712,6 @@ namespace RenraDex.Keyboard.Pro84
             if (NavigationViewModel.Instance.conn_index != -1)
             {
                 MainWindowViewModel.Instance.EnabledLevel--;
-                // The step total is sent with every save, so the device knows the full custom
-                // length after any change.
-                ushort allStepNum = Instance.GetAllStep();
                 // The whole-board flag in NavigationViewModel, not curKey, picks whether the
                 // entire settings or one key's are written.
                 if (NavigationViewModel.Instance.MixEnterEntire == true)
@@ -733,6 +730,10 @@ namespace RenraDex.Keyboard.Pro84
                     NavigationViewModel.Instance.mixEnter.key[Instance.curKeyColNum, Instance.curKeyRowNum].g = CustomColor.Color.G;
                     NavigationViewModel.Instance.mixEnter.key[Instance.curKeyColNum, Instance.curKeyRowNum].b = CustomColor.Color.B;
                 }
+                // The step total is sent with every save, so the device knows the full custom
+                // length after any change. It is taken after the mode is written, so it matches the
+                // stored modes.
+                ushort allStepNum = Instance.GetAllStep();
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 8;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 9;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = 0;
