@@ -665,9 +665,6 @@ namespace RenraDex.Keyboard.Pro96
             if (NavigationViewModel.Instance.conn_index != -1)
             {
                 --MainWindowViewModel.Instance.EnabledLevel;
-                // The step total is taken before the mode is written, so if this key moves into or
-                // out of mode 5 the count sent still reflects its old mode.
-                UInt16 AllStep = Instance.GetAllStep();//更新AllStep在MixEnter_Save会使用到
                 #region Instance.KeyCmd_Execute
                 if (NavigationViewModel.Instance.MixEnterEntire)
                 {
@@ -686,6 +683,8 @@ namespace RenraDex.Keyboard.Pro96
                     NavigationViewModel.Instance.mixEnter.key[Instance.curKeyColNum, Instance.curKeyRowNum].b = CustomColor.Color.B;
                 }
                 #endregion
+                // The step total is taken after the mode is written, so it matches the stored modes.
+                UInt16 AllStep = Instance.GetAllStep();//更新AllStep在MixEnter_Save会使用到
                 #region MixEnter_Save
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 8;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 9;
