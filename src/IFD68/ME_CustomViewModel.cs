@@ -242,6 +242,7 @@ namespace RenraDex.Keyboard.IFD68
                             }
                             else
                             {
+                                tem.step = 0;
                                 if (rawProg.step > 0)
                                 {
                                     ShowProg(rawProg);
