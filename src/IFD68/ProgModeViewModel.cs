@@ -185,10 +185,14 @@ namespace RenraDex.Keyboard.IFD68
                                 UpdateProgList(inputProg);
                                 FullKeyProgViewModel.Instance.ProgFlagInit(inputProg);
                             }
-                            else if (curProg.step > 0)
+                            else
                             {
-                                UpdateProgList(curProg);
-                                FullKeyProgViewModel.Instance.ProgFlagInit(curProg);
+                                inputProg.step = 0;
+                                if (curProg.step > 0)
+                                {
+                                    UpdateProgList(curProg);
+                                    FullKeyProgViewModel.Instance.ProgFlagInit(curProg);
+                                }
                             }
                         }
                         else
@@ -373,10 +377,10 @@ namespace RenraDex.Keyboard.IFD68
                         // A step is recorded only on the first press. Auto-repeat key-down
                         // messages, or a physical press while the same key is held through an
                         // on-screen click, add nothing.
+                        KeyList.EnterDetected(which, ref row, ref col);
                         if (FullKeyProgViewModel.Instance.pkb[row, col].IsKeyDown == false
                             && FullKeyProgViewModel.Instance.pkb[row, col].IsMouseDown == false)
                         {
-                            KeyList.EnterDetected(which, ref row, ref col);
                             inputProg.downCnt++;
                             // Once the 600-step buffer is full, further events still update the
                             // counters and key state but add no steps, and the tip for a full
