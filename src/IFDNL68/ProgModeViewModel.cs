@@ -181,10 +181,14 @@ namespace RenraDex.Keyboard.IFDNL68
                                 ProgListUpdate(progData);
                                 FullKeyProgViewModel.Instance.ProgFlagInit(progData);
                             }
-                            else if (oldProg.step > 0)
+                            else
                             {
-                                ProgListUpdate(oldProg);
-                                FullKeyProgViewModel.Instance.ProgFlagInit(oldProg);
+                                progData.step = 0;
+                                if (oldProg.step > 0)
+                                {
+                                    ProgListUpdate(oldProg);
+                                    FullKeyProgViewModel.Instance.ProgFlagInit(oldProg);
+                                }
                             }
                         }
                         else
@@ -368,9 +372,9 @@ namespace RenraDex.Keyboard.IFDNL68
                     {
                         // A key already held by the keyboard or by an on-screen click is not
                         // recorded again, so auto-repeat adds only one press.
+                        KeyList.EnterDetected(vkCode, ref row, ref col);
                         if (FullKeyProgViewModel.Instance.pkb[row, col].IsKeyDown == false && FullKeyProgViewModel.Instance.pkb[row, col].IsMouseDown == false)
                         {
-                            KeyList.EnterDetected(vkCode, ref row, ref col);
 
                             progData.downCnt++;
                             // Steps past 600 are dropped, and only the full tip is shown. downCnt
