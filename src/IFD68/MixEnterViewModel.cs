@@ -810,10 +810,6 @@ namespace RenraDex.Keyboard.IFD68
 
 
 
-                // The step total is taken before the mode is written, so changing a key into or
-                // out of custom mode is not reflected in this command.
-                allStep = Instance.GetAllStep();
-
 
 
                 if (NavigationViewModel.Instance.MixEnterEntire)
@@ -834,6 +830,10 @@ namespace RenraDex.Keyboard.IFD68
                     NavigationViewModel.Instance.mixEnter.key[Instance.curKeyColNum, Instance.curKeyRowNum].b = Instance.CustomColor.Color.B;
 
                 }
+
+                // The step total is taken after the mode is written, so changing a key into or
+                // out of custom mode is reflected in this command.
+                allStep = Instance.GetAllStep();
 
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 8;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 9;
