@@ -433,6 +433,7 @@ namespace RenraDex.Keyboard.IFD68
             // 当前页面显示灯光设置 并且选中按键
             if(CurPage != null)
             {
+                CurLed_ClearBinding();
                 CurPage = null;
             }
             curLed = parameter as MixTopKeyboardButton;
