@@ -435,12 +435,16 @@ namespace RenraDex.Keyboard.IFDNL68
                 //清空之前选择的按键
                 if (curKey != null)
                 {
+                    // IsCustomRGB and CustomColor read curKey, so they are read before the bindings go.
+                    bool prevCustomRGB = Convert.ToBoolean(IsCustomRGB);
+                    SolidColorBrush prevCustomColor = CustomColor;
+
                     //清除绑定
                     BindingOperations.ClearBinding(curKey, MixEnterButton.IsCustomRGBProperty);
-                    curKey.IsCustomRGB = Convert.ToBoolean(IsCustomRGB);
+                    curKey.IsCustomRGB = prevCustomRGB;
 
                     BindingOperations.ClearBinding(curKey, MixEnterButton.CustomColorProperty);
-                    curKey.CustomColor = CustomColor;
+                    curKey.CustomColor = prevCustomColor;
                 }
 
                 //记录选中键
@@ -795,6 +799,12 @@ namespace RenraDex.Keyboard.IFDNL68
                     NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 5] = Instance.curKeyColNum;
                     NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 6] = Instance.curKeyRowNum;
                     NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 7] = NavigationViewModel.Instance.mixEnter.key[Instance.curKeyColNum, Instance.curKeyRowNum].locked;
+                }
+                else
+                {
+                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 5] = Instance.curKeyColNum;
+                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 6] = Instance.curKeyRowNum;
+                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 7] = 0;
                 }
 
                 // Bytes 8 to 12 carry mode, custom flag and the red, green and blue colour values.
