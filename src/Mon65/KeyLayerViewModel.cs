@@ -324,6 +324,7 @@ namespace RenraDex.Keyboard.Mon65
             while (true)
             {
                 _HookListenEvent.WaitOne();
+                Hook hook = this.hook;
                 if (hook != null)
                 {
                     if (hook.hookFIFO.readAddr != hook.hookFIFO.writeAddr)
