@@ -245,6 +245,7 @@ namespace RenraDex.Keyboard.Mon65
                             }
                             else
                             {
+                                recordTemp.step = 0;
                                 if (recordViewTemp.step > 0)
                                 {
                                     AddProgToProgList(recordViewTemp);
@@ -826,6 +827,7 @@ namespace RenraDex.Keyboard.Mon65
                     // Blocks whenever no recording is running; IsRecording sets and resets the
                     // event.
                     manualReset.WaitOne();
+                    Hook hook = this.hook;
                     if (hook != null)
                     {
                         
