@@ -406,6 +406,7 @@ namespace RenraDex.Keyboard.Mon65
 				decodeSignal.WaitOne();
 				// The hook is cleared and set to null from the UI thread, so it is checked once
 				// per pass.
+				Hook hook = this.hook;
 				if(hook != null){
 					if(hook.hookFIFO.readAddr != hook.hookFIFO.writeAddr){
 						if(hook.hookFIFO.data[hook.hookFIFO.readAddr].type == 0){
