@@ -204,10 +204,14 @@ namespace RenraDex.Keyboard.Mon65
                                 ShowProgList(recordCurrKey);
                                 FullKeyProgViewModel.Instance.ProgFlagInit(recordCurrKey);
                             }
-                            else if (currKey.step > 0)
+                            else
                             {
-                                ShowProgList(currKey);
-                                FullKeyProgViewModel.Instance.ProgFlagInit(currKey);
+                                recordCurrKey.step = 0;
+                                if (currKey.step > 0)
+                                {
+                                    ShowProgList(currKey);
+                                    FullKeyProgViewModel.Instance.ProgFlagInit(currKey);
+                                }
                             }
                         }
                         else
@@ -371,14 +375,14 @@ namespace RenraDex.Keyboard.Mon65
                     {
                         case WM_KEYDOWN:
                         case WM_SYSKEYDOWN:
+                            // EnterDetected may change row and col through ref, so the mapped
+                            // position, not the table lookup, is checked and stored.
+                            KeyList.EnterDetected(vkCode, ref row, ref col);
                             // Only the first press counts. Auto-repeat keydowns, or a press on a
                             // key already held through its on-screen button, record no step; they
                             // only refresh the held flags below.
                             if (!(FullKeyProgViewModel.Instance.pkb[row, col].IsKeyDown || FullKeyProgViewModel.Instance.pkb[row, col].IsMouseDown))
                             {
-                                // EnterDetected may change row and col through ref, so the mapped
-                                // position, not the table lookup, is stored.
-                                KeyList.EnterDetected(vkCode, ref row, ref col);
                                 recordCurrKey.downCnt++;
                                 if (recordCurrKey.step < 600)
                                 {
@@ -730,6 +734,7 @@ namespace RenraDex.Keyboard.Mon65
             {
                 // Blocks while not recording, so the thread costs nothing between recordings.
                 evWaitRecord.WaitOne();
+                Hook hook = this.hook;
                 if (hook != null)
                 {
                     if (hook.hookFIFO.readAddr != hook.hookFIFO.writeAddr)
