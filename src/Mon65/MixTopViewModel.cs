@@ -347,6 +347,7 @@ namespace RenraDex.Keyboard.Mon65
         {
             if (CurPage != null)
             {
+                CurLed_ClearBinding();
                 CurPage = null;
             }
             curLed = parameter as MixTopKeyboardButton;
