@@ -493,13 +493,15 @@ namespace RenraDex.Keyboard.Mon65
                 // 取消前次键盘按键绑定
                 if (this.curKey != null)
                 {//清除绑定
-                    // Each binding is cleared first, then the current value is written back as a
-                    // local value, so the old key keeps its last colour and RGB flag instead of
-                    // following the next key.
+                    // The current values are read first (both read curKey), then each binding is
+                    // cleared and the value written back as a local value, so the old key keeps its
+                    // last colour and RGB flag instead of following the next key.
+                    bool prevCustomRGB = Convert.ToBoolean(this.IsCustomRGB);
+                    SolidColorBrush prevCustomColor = this.CustomColor;
                     BindingOperations.ClearBinding(this.curKey, RenraDex.UserControl.MixEnterButton.IsCustomRGBProperty);
-                    this.curKey.IsCustomRGB = Convert.ToBoolean(this.IsCustomRGB);
+                    this.curKey.IsCustomRGB = prevCustomRGB;
                     BindingOperations.ClearBinding(this.curKey, RenraDex.UserControl.MixEnterButton.CustomColorProperty);
-                    this.curKey.CustomColor = this.CustomColor;
+                    this.curKey.CustomColor = prevCustomColor;
                 }
 
                 this.curKey = parameter as RenraDex.UserControl.MixEnterButton;
@@ -811,10 +813,6 @@ namespace RenraDex.Keyboard.Mon65
                 MainWindowViewModel.Instance.EnabledLevel--;
                 UInt16 ME_step;
 
-                // The step count comes from stored data before this save changes the mode, so
-                // switching a key into or out of mode 5 is not counted until a later save.
-                ME_step = MixEnterViewModel.Instance.GetAllStep();
-
 
 
                 //--->3.执行"执行流程步骤总数"和"百键混合工程设置"燃灯操作【步骤总数 = 各灯按键执行流程总和】
@@ -834,6 +832,9 @@ namespace RenraDex.Keyboard.Mon65
                     NavigationViewModel.Instance.mixEnter.key[MixEnterViewModel.Instance.curKeyColNum, MixEnterViewModel.Instance.curKeyRowNum].g = this.CustomColor.Color.G;
                     NavigationViewModel.Instance.mixEnter.key[MixEnterViewModel.Instance.curKeyColNum, MixEnterViewModel.Instance.curKeyRowNum].b = this.CustomColor.Color.B;
                 }
+                // The step count is taken after this save changes the mode, so switching a key
+                // into or out of mode 5 is counted.
+                ME_step = MixEnterViewModel.Instance.GetAllStep();
 
                 //--->3.1 预进入"总步骤数"
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 8;
@@ -847,6 +848,12 @@ namespace RenraDex.Keyboard.Mon65
                     NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 5] = MixEnterViewModel.Instance.curKeyColNum;
                     NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 6] = MixEnterViewModel.Instance.curKeyRowNum;
                     NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 7] = NavigationViewModel.Instance.mixEnter.key[MixEnterViewModel.Instance.curKeyColNum, MixEnterViewModel.Instance.curKeyRowNum].locked;
+                }
+                else
+                {
+                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 5] = MixEnterViewModel.Instance.curKeyColNum;
+                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 6] = MixEnterViewModel.Instance.curKeyRowNum;
+                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 7] = 0;
                 }
                 // Bytes 8-12 carry mode, custom flag and R, G, B taken from the current key's
                 // bound values.
