@@ -78,6 +78,7 @@ namespace RenraDex.Keyboard.Mon65
         {
             if (CurPage != null)
             {
+                PageCmd.Execute("SUB_CLOSE");
                 this.CurPage = null;
             }
             base.UnloadedCmd_Execute(parameter);
