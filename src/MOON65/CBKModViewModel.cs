@@ -804,6 +804,7 @@ namespace RenraDex.Keyboard.MOON65
 
 
 
+                Hook hook = this.hook;
                 if (hook != null)
                 {
 
