@@ -202,9 +202,13 @@ namespace RenraDex.Keyboard.MOON65
 
                                 DrawTaggedProg(current_prog);
                             }
-                            else if (tmp_prog.step > 0)
+                            else
                             {
-                                DrawTaggedProg(tmp_prog);
+                                current_prog.step = 0;
+                                if (tmp_prog.step > 0)
+                                {
+                                    DrawTaggedProg(tmp_prog);
+                                }
                             }
                         }
                         else
@@ -437,6 +441,7 @@ namespace RenraDex.Keyboard.MOON65
                     case Hook.WM_KEYDOWN:
                     case Hook.WM_SYSKEYDOWN:
                         {
+                            KeyList.pad_enter_detect(wParam, ref row, ref col);
                             // A press adds a step only when the key is not already marked down by
                             // either source. Auto-repeat downs from the hook, or the same press
                             // reported by both the hook and the device, therefore add only one
@@ -444,7 +449,6 @@ namespace RenraDex.Keyboard.MOON65
                             if (!ComboKeyProgViewModel.Instance.pkb[row, col].IsKeyDown && !ComboKeyProgViewModel.Instance.pkb[row, col].IsMouseDown)
                             {
                                 //因触发热键时，一些按键蓝色表示已按下就不触发上下键事件了。
-                                KeyList.pad_enter_detect(wParam, ref row, ref col);
                                 // down_cnt grows even when the buffer is full. The press/release
                                 // balance check in IsRecording therefore still counts presses that
                                 // were not stored.
@@ -894,6 +898,7 @@ namespace RenraDex.Keyboard.MOON65
                 // when it stops.
                 progCaptureStartSws.WaitOne();
                 // The hook can be cleared between the wait and this check. Each pass re-checks it.
+                Hook hook = this.hook;
                 if (hook != null)
                 {
                     /* hook过程监听事件 */
