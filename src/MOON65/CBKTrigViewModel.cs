@@ -494,6 +494,7 @@ namespace RenraDex.Keyboard.MOON65
                 // OPEN calls Set() again.
                 threadManualEvent.WaitOne();
 
+                Hook hook = this.hook;
                 if (hook != null)
                 {
                     // The queues are ring buffers where readAddr equal to writeAddr means empty.
