@@ -281,6 +281,7 @@ namespace RenraDex.Keyboard.MOON65
                 // 线程重启
                 mevent.WaitOne();
                 // hook becomes null between OPEN and CLOSE/SAVE/unload; the loop then only sleeps.
+                Hook hook = this.hook;
                 if (hook != null)
                 { 
                     // Equal read and write positions mean the queue is empty.
