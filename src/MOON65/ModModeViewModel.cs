@@ -567,8 +567,6 @@ namespace RenraDex.Keyboard.MOON65
             NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].mod = _mod_key;
 
             SendModData(_mod_key, FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol, PROG_CMD.PROG_SINGE_SET);
-            NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr++;
-            NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr %= 512;
 
             FullKeyProgViewModel.Instance.ReloadKey(FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol);
         }
@@ -585,6 +583,7 @@ namespace RenraDex.Keyboard.MOON65
 
 
 
+                Hook hook = this.hook;
                 if (hook != null)
                 {
                     // When readAddr equals writeAddr the FIFO is empty. The read index wraps at
