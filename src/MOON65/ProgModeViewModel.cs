@@ -211,10 +211,14 @@ namespace RenraDex.Keyboard.MOON65
                                 PROG_TO_LIST_VIEW(left_m_key_prog_cache_hold);
                                 FullKeyProgViewModel.Instance.ProgFlagInit(left_m_key_prog_cache_hold);
                             }
-                            else if (left_m_key_prog_cache.step > 0)
+                            else
                             {
-                                PROG_TO_LIST_VIEW(left_m_key_prog_cache);
-                                FullKeyProgViewModel.Instance.ProgFlagInit(left_m_key_prog_cache);
+                                left_m_key_prog_cache_hold.step = 0;
+                                if (left_m_key_prog_cache.step > 0)
+                                {
+                                    PROG_TO_LIST_VIEW(left_m_key_prog_cache);
+                                    FullKeyProgViewModel.Instance.ProgFlagInit(left_m_key_prog_cache);
+                                }
                             }
                         }
                         else
@@ -381,15 +385,14 @@ namespace RenraDex.Keyboard.MOON65
                         // both kinds are handled.
                         if (msg == 0x100 || msg == 0x104)
                         {
+                            // Positions are adjusted after the table lookup. The bounds and
+                            // 0xFF checks apply to the raw lookup result.
+                            KeyList.pad_enter_detect(vk_code, ref key_row, ref key_col);
                             // A key that is already held, by keyboard or by the on-screen mouse
                             // click, records no new step. Auto-repeat downs are dropped this way,
                             // and the held flag is still set below.
                             if (!FullKeyProgViewModel.Instance.pkb[key_row, key_col].IsKeyDown && !FullKeyProgViewModel.Instance.pkb[key_row, key_col].IsMouseDown)
                             {
-                                // Positions are adjusted after the table lookup. The bounds and
-                                // 0xFF checks apply to the raw lookup result.
-                                KeyList.pad_enter_detect(vk_code, ref key_row, ref key_col);
-
                                 // down_cnt counts every new press, even one dropped because the
                                 // buffer is full. The balance check on stop therefore compares
                                 // presses, not stored steps.
@@ -829,6 +832,7 @@ namespace RenraDex.Keyboard.MOON65
                 // The thread blocks here while recording is off. Each pass takes at most one entry
                 // from each FIFO.
                 m_key_hook_event.WaitOne();
+                Hook hook = this.hook;
                 if (hook != null)
                 {
 
