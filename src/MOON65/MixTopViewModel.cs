@@ -414,6 +414,7 @@ namespace RenraDex.Keyboard.MOON65
             // Picking another key closes any open settings sub-page first.
             if (CurPage != null)
             {
+                CurLed_ClearBinding();
                 CurPage = null;
             }
             // Rows and columns are cached because the page thread addresses the model by them
