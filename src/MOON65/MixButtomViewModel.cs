@@ -77,6 +77,7 @@ namespace RenraDex.Keyboard.MOON65
             // sub-page shown.
             if(CurPage != null)
             {
+                PageCmd.Execute("sub_close");
                 CurPage = null;//销毁当前子界面
             }
         }
