@@ -211,6 +211,7 @@ namespace RenraDex.Keyboard.MOON65
         /// </summary>
         public override void PageThread_Proc()
         {
+            lock (sendBufLock)
             if (NavigationViewModel.Instance.conn_index != -1)
             {
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 0x08;
@@ -234,6 +235,7 @@ namespace RenraDex.Keyboard.MOON65
         Thread groupMsgThread;
         ManualResetEvent mre_batt = new ManualResetEvent(false);
         ManualResetEvent mre_groupMsg = new ManualResetEvent(false);
+        private static readonly object sendBufLock = new object();
         private void GroupMsgInit()
         {
             groupMsgThread = new Thread(new ThreadStart(group_msg_work));
@@ -251,6 +253,7 @@ namespace RenraDex.Keyboard.MOON65
             while (true)
             {
                 mre_batt.WaitOne();
+                lock (sendBufLock)
                 if (NavigationViewModel.Instance.conn_index != -1)
                 {
                     NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 0x08;
