@@ -592,8 +592,8 @@ namespace RenraDex.Keyboard.YU65
             {
                 mre.WaitOne();
 
-                // The UI thread can set hook to null at any time, so this check and the reads
-                // after it are not atomic with that change.
+                // The UI thread can set hook to null at any time, so the pass works on its own copy.
+                Hook hook = this.hook;
                 if (hook != null)
                 {
                     // The queue is empty when readAddr equals writeAddr. The read index wraps at
