@@ -217,9 +217,13 @@ namespace RenraDex.Keyboard.YU65
                                 UpdateProgStep(keys);
                                 
                             }
-                            else if(preKeys.step > 0)
+                            else
                             {
-                                UpdateProgStep(preKeys);
+                                keys.step = 0;
+                                if(preKeys.step > 0)
+                                {
+                                    UpdateProgStep(preKeys);
+                                }
                             }
                         }
                         else
@@ -437,9 +441,9 @@ namespace RenraDex.Keyboard.YU65
                                     // A key that is already held, either by the keyboard or by an
                                     // on-screen click, records no new press. Auto-repeat key-downs
                                     // are dropped this way, so downCnt counts real presses only.
+                                    KeyList.EnterDetected(hwnd, ref row, ref col);
                                     if (ComboKeyProgViewModel.Instance.pkb[row, col].IsKeyDown == false && ComboKeyProgViewModel.Instance.pkb[row, col].IsMouseDown == false)
                                     {
-                                        KeyList.EnterDetected(hwnd, ref row, ref col);
                                         keys.downCnt++;
                                         if (keys.step < 600)
                                         {
@@ -843,6 +847,7 @@ namespace RenraDex.Keyboard.YU65
                 // The thread blocks here while no recording is active, so it uses no CPU between
                 // sessions.
                 manualEvent.WaitOne();
+                Hook hook = this.hook;
                 if (hook != null)
                 {
                     if (hook.hookFIFO.readAddr != hook.hookFIFO.writeAddr)
