@@ -460,6 +460,7 @@ namespace RenraDex.Keyboard.YU65
             {
                 hook_signtrig_key.WaitOne();
 
+                Hook hook = this.hook;
                 if (hook != null)
                 {
                     if (hook.hookFIFO.readAddr != hook.hookFIFO.writeAddr)
