@@ -331,8 +331,7 @@ namespace RenraDex.Keyboard.YU65
             while (true)
             {
                 hookEvent.WaitOne();
-                // hook is read twice in this block; if another thread sets it to null between the
-                // two reads, the next access throws.
+                Hook hook = this.hook;
                 if (hook != null)
                 {
                     if (hook.hookFIFO.readAddr != hook.hookFIFO.writeAddr)
