@@ -388,6 +388,7 @@ namespace RenraDex.Keyboard.YU65
             while(true)
             {
                 _auto_event.WaitOne();
+                Hook hook = this.hook;
                 if (hook != null)
                 { 
                     #region Keyboard
@@ -496,10 +497,6 @@ namespace RenraDex.Keyboard.YU65
                 NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].mode = 0x00;//这样就中断了钩子程序的执行
                 NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].mod = mod_key;//将mod_key传递给后端
                 SendModData(mod_key, FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol, PROG_CMD.PROG_SINGE_SET);
-                // The second increment skips one more slot after SendModData already advanced
-                // writeAddr, so each save moves the send pointer by two, wrapping at 512.
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr++;//指针交换功能
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr %= 512;
                 FullKeyProgViewModel.Instance.ReloadKey(FullKeyProgViewModel.Instance.curPhyRow,FullKeyProgViewModel.Instance.curPhyCol);
             }
         }
