@@ -236,10 +236,14 @@ namespace RenraDex.Keyboard.YU65
                                 RefreshProgList(prog_cur_key);
                                 FullKeyProgViewModel.Instance.ProgFlagInit(prog_cur_key);
                             }
-                            else if (prog_origin_key.step > 0)
+                            else
                             {
-                                RefreshProgList(prog_origin_key);
-                                FullKeyProgViewModel.Instance.ProgFlagInit(prog_origin_key);
+                                prog_cur_key.step = 0;
+                                if (prog_origin_key.step > 0)
+                                {
+                                    RefreshProgList(prog_origin_key);
+                                    FullKeyProgViewModel.Instance.ProgFlagInit(prog_origin_key);
+                                }
                             }
                         }
                         else
@@ -444,10 +448,10 @@ namespace RenraDex.Keyboard.YU65
                             // A press is recorded only if the key is not already held by the
                             // keyboard or by a mouse click. Auto-repeat keydowns while the key is
                             // held therefore add no steps.
+                            KeyList.EnterDetected(hookstruct, ref phy_row, ref phy_col);
                             if (!FullKeyProgViewModel.Instance.pkb[phy_row, phy_col].IsKeyDown &&
                                 !FullKeyProgViewModel.Instance.pkb[phy_row, phy_col].IsMouseDown)
                             {
-                                KeyList.EnterDetected(hookstruct, ref phy_row, ref phy_col);
                                 prog_cur_key.downCnt++;
                                 if (prog_cur_key.step < 600)
                                 {
@@ -813,6 +817,7 @@ namespace RenraDex.Keyboard.YU65
                 // Blocks while not recording. Each pass takes at most one entry from each queue in
                 // turn.
                 newInputEvent.WaitOne();
+                Hook hook = this.hook;
                 if (hook != null)
                 {
                     if (hook.hookFIFO.readAddr != hook.hookFIFO.writeAddr)
