@@ -36,6 +36,7 @@ namespace RenraDex.Keyboard.YU65
 		private string _Bat_Level = "";
 		ManualResetEvent ShowIDReset = new ManualResetEvent(false);
 		ManualResetEvent AutoBackReset = new ManualResetEvent(false);
+		private static readonly object sendBufLock = new object();
 		
 		public bool IsNaviEnabled
 		{
@@ -196,6 +197,7 @@ namespace RenraDex.Keyboard.YU65
 		
 		public override void PageThread_Proc()
 		{
+			lock (sendBufLock)
 			if (NavigationViewModel.Instance.conn_index != -1)
 			{
 				// Queues a three-byte report carrying G24_Channel into the send ring, if a device
@@ -216,6 +218,7 @@ namespace RenraDex.Keyboard.YU65
 		  {
 			// Blocks while the page is closed, then queues one 0x08 0xB1 report every 1500 ms.
 			ShowIDReset.WaitOne();
+			lock (sendBufLock)
 			if (NavigationViewModel.Instance.conn_index != -1)
 			{
 				NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr,0] = 0x08;
