@@ -475,8 +475,6 @@ namespace RenraDex.Keyboard.MC65
 				NavigationViewModel.Instance.fullKeyProg.key[(int)FullKeyProgViewModel.Instance.curPhyRow, (int)FullKeyProgViewModel.Instance.curPhyCol].mode = 0;
 				NavigationViewModel.Instance.fullKeyProg.key[(int)FullKeyProgViewModel.Instance.curPhyRow, (int)FullKeyProgViewModel.Instance.curPhyCol].mod = this.modKey;
 				this.SendModData(this.modKey, (byte)FullKeyProgViewModel.Instance.curPhyRow, (byte)FullKeyProgViewModel.Instance.curPhyCol, PROG_CMD.PROG_SINGE_SET);
-				NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr += 1;
-				NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr %= 512;
 				FullKeyProgViewModel.Instance.ReloadKey(FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol);
 			}
 		}
@@ -487,28 +485,29 @@ namespace RenraDex.Keyboard.MC65
 			while (true)
 			{
 				this.hookEvent.WaitOne();
-				// hook is replaced or set to null from the UI thread, so every pass checks it
-				// again.
-				if (this.hook != null)
+				// hook is replaced or set to null from the UI thread, so every pass works on its
+				// own copy of the reference.
+				Hook hook = this.hook;
+				if (hook != null)
 				{
-					if (this.hook.hookFIFO.readAddr != this.hook.hookFIFO.writeAddr)
+					if (hook.hookFIFO.readAddr != hook.hookFIFO.writeAddr)
 					{
-						if (this.hook.hookFIFO.data[(int)this.hook.hookFIFO.readAddr].type == 0)
+						if (hook.hookFIFO.data[(int)hook.hookFIFO.readAddr].type == 0)
 						{
-							this.SetModStatus((int)this.hook.hookFIFO.data[(int)this.hook.hookFIFO.readAddr].wParam, this.hook.hookFIFO.data[(int)this.hook.hookFIFO.readAddr].hwnd);
+							this.SetModStatus((int)hook.hookFIFO.data[(int)hook.hookFIFO.readAddr].wParam, hook.hookFIFO.data[(int)hook.hookFIFO.readAddr].hwnd);
 						}
-						this.hook.hookFIFO.readAddr += 1;
+						hook.hookFIFO.readAddr += 1;
 						// Both FIFOs wrap at MAX_PROG_STEP, the same bound the writer must use.
-						this.hook.hookFIFO.readAddr %= this.hook.MAX_PROG_STEP;
+						hook.hookFIFO.readAddr %= hook.MAX_PROG_STEP;
 					}
-					if (this.hook.clickKeyboardFIFO.readAddr != this.hook.clickKeyboardFIFO.writeAddr)
+					if (hook.clickKeyboardFIFO.readAddr != hook.clickKeyboardFIFO.writeAddr)
 					{
-						if (this.hook.clickKeyboardFIFO.data[(int)this.hook.clickKeyboardFIFO.readAddr].type == 0)
+						if (hook.clickKeyboardFIFO.data[(int)hook.clickKeyboardFIFO.readAddr].type == 0)
 						{
-							this.ReadMouseData(this.hook.clickKeyboardFIFO.data[(int)this.hook.clickKeyboardFIFO.readAddr].state, this.hook.clickKeyboardFIFO.data[(int)this.hook.clickKeyboardFIFO.readAddr].row, this.hook.clickKeyboardFIFO.data[(int)this.hook.clickKeyboardFIFO.readAddr].col);
+							this.ReadMouseData(hook.clickKeyboardFIFO.data[(int)hook.clickKeyboardFIFO.readAddr].state, hook.clickKeyboardFIFO.data[(int)hook.clickKeyboardFIFO.readAddr].row, hook.clickKeyboardFIFO.data[(int)hook.clickKeyboardFIFO.readAddr].col);
 						}
-						this.hook.clickKeyboardFIFO.readAddr += 1;
-						this.hook.clickKeyboardFIFO.readAddr %= this.hook.MAX_PROG_STEP;
+						hook.clickKeyboardFIFO.readAddr += 1;
+						hook.clickKeyboardFIFO.readAddr %= hook.MAX_PROG_STEP;
 					}
 				}
 				Thread.Sleep(1);
