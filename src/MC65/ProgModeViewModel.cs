@@ -438,12 +438,12 @@ namespace RenraDex.Keyboard.MC65
                     {
                         // A press counts only when the key is not already held by keyboard or
                         // on-screen mouse. Auto-repeat of a held key therefore adds no steps.
+                        // EnterDetected may change row and col, so the check and the step use the
+                        // adjusted position.
+                        KeyList.EnterDetected(vk, ref row, ref col);
                         if (!FullKeyProgViewModel.Instance.pkb[row, col].IsKeyDown &&
                             !FullKeyProgViewModel.Instance.pkb[row, col].IsMouseDown)
                         {
-                            // EnterDetected may change row and col, so the step is stored with the
-                            // adjusted position.
-                            KeyList.EnterDetected(vk, ref row, ref col);
                             tempProg.downCnt++;
 
                             // downCnt grows even when the step is dropped for being full, so the
@@ -767,7 +767,7 @@ namespace RenraDex.Keyboard.MC65
                 ProgKey writeProg = null;
                 //[3] 发送到切换到Apply/Ok页面
                 //[3.1] 点Apply，更新新的录制的按键宏
-                if(tempProg != null && tempProg.step > 0)
+                if(tempProg != null && tempProg.step > 0 && tempProg.downCnt <= tempProg.upCnt)
                 {
                     tempProg.isRoll = IsRoll;
                     tempProg.isComboMode = IsComboMode;
@@ -854,6 +854,7 @@ namespace RenraDex.Keyboard.MC65
                 // Blocks while not recording. Once released, the loop keeps polling until the
                 // event is reset.
                 event1.WaitOne();
+                Hook hook = this.hook;
                 if (hook != null)
                 {
                     // Each pass takes at most one entry from each of the three FIFOs, in order:
