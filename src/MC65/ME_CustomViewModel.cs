@@ -572,14 +572,14 @@ namespace RenraDex.Keyboard.MC65 {
         #endregion
         #region ProgPrepare-录制键盘映射
         private void ProgPrepare() {
-            if (NavigationViewModel.Instance.conn_index != -1) {
+            if (NavigationViewModel.Instance.conn_index != -1 && NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev != null) {
                 // EnabledLevel is lowered before sending. The else branch below gives it back only
                 // when nothing is sent and the level is negative.
                 MainWindowViewModel.Instance.EnabledLevel--;
                 ME_Custom prog = null;
                 // A fresh recording takes priority over the loaded macro. Either way, delays are
                 // recomputed from the intervals currently shown.
-                if (recordProgTemp != null && recordProgTemp.step > 0) {//模式：REC
+                if (recordProgTemp != null && recordProgTemp.step > 0 && recordProgTemp.downCnt <= recordProgTemp.upCnt) {//模式：REC
                     TotalDelay_Diff(recordProgTemp);//每个按键动作间隔为:增量模式
                     recordProgTemp.isRoll = IsRoll;
                     // A repeat gap of zero is raised to 1 before saving.
@@ -667,6 +667,7 @@ namespace RenraDex.Keyboard.MC65 {
             while (true) {
                 //主要用于录制宏命令与实时读取下位机,控制线程是否进入循环
                 hookLoop.WaitOne();
+                Hook hook = this.hook;
                 if (hook != null) {
                     // Equal read and write positions mean the FIFO is empty. The read position
                     // wraps at MAX_PROG_STEP like the writer's.
