@@ -244,7 +244,7 @@ namespace RenraDex.Keyboard.GAS68
         /// </summary>
         private void Set_Layer_Key()
         {
-            if(NavigationViewModel.Instance.conn_index != -1)
+            if(NavigationViewModel.Instance.conn_index != -1 && (NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev != null))
             {
                 // Lowers the window's enabled level while the send is pending.
                 MainWindowViewModel.Instance.EnabledLevel--;
