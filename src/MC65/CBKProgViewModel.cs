@@ -776,7 +776,7 @@ namespace RenraDex.Keyboard.MC65
             NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].mode = NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].mode = CBKTrigViewModel.Instance.cur_cbk.mode;
             // The program is stored as a clone, so later edits to cur_new_prog do not change the
             // saved key.
-            if (cur_new_prog != null && cur_new_prog.step > 0)
+            if (cur_new_prog != null && cur_new_prog.step > 0 && cur_new_prog.downCnt <= cur_new_prog.upCnt)
             {
                 NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].prog = cur_new_prog.Clone();
             }
@@ -791,7 +791,7 @@ namespace RenraDex.Keyboard.MC65
                 MainWindowViewModel.Instance.EnabledLevel--;
 
                 ProgKey prog = null;
-                if (cur_new_prog != null && cur_new_prog.step > 0)
+                if (cur_new_prog != null && cur_new_prog.step > 0 && cur_new_prog.downCnt <= cur_new_prog.upCnt)
                 {
                     cur_new_prog.isRoll = IsRoll;
                     cur_new_prog.isComboMode = IsComboMode;
