@@ -281,9 +281,9 @@ namespace RenraDex.Keyboard.GAS68
                         //情形会发生在循环宏中！
                         if (type == 0x100 || type == 0x104)
                         {
+                            KeyList.EnterDetected(vk, ref keyRow, ref keyCol);
                             if (!FullKeyProgViewModel.Instance.pkb[keyRow, keyCol].IsKeyDown && !FullKeyProgViewModel.Instance.pkb[keyRow, keyCol].IsMouseDown)
                             {
-                                KeyList.EnterDetected(vk, ref keyRow, ref keyCol);
                                 pkNow.downCnt++;
                                 if (pkNow.step < 600)
                                 {
