@@ -422,6 +422,7 @@ namespace RenraDex.Keyboard.MC65
             // Opening a new LED closes any open detail page first.
             if (CurPage != null)
             {
+                CurLed_ClearBinding();
                 CurPage = null;
             }
             // The parameter must be a MixTopKeyboardButton. Any other type would make curLed null,
