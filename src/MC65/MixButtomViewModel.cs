@@ -67,6 +67,7 @@ namespace RenraDex.Keyboard.MC65
         {
             if (this.CurPage != null)                       //如果处于设置页面，则先退出设置
             {
+                this.PageCmd.Execute("SUB_CLOSE");
                 this.CurPage = null;                        //清空界面
             }
         }
