@@ -550,7 +550,10 @@ namespace RenraDex.Keyboard.MC65
                         this.ME_KeyLoad();
 
                         // 给按键矩阵新区域初始化进度指示
-                        this.ME_Progressbar();
+                        if (NavigationViewModel.Instance.conn_index != -1)
+                            this.ME_Progressbar();
+                        else if (MainWindowViewModel.Instance.EnabledLevel < 0)
+                            ++MainWindowViewModel.Instance.EnabledLevel;
                     }
                     else
                     {
