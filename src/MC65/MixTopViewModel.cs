@@ -631,10 +631,14 @@ namespace RenraDex.Keyboard.MC65
                 }
                 else
                 {
-                    // After a successful import, the buttons are reloaded from memory and one
-                    // frame with command 7 is queued. This path does not restore EnabledLevel.
+                    // After a successful import, the buttons are reloaded from memory and, when
+                    // connected, one frame with command 7 is queued; that path does not restore
+                    // EnabledLevel.
                     PageCmd_Init();
-                    mixTop_PlayFinish();
+                    if (NavigationViewModel.Instance.conn_index != -1)
+                        mixTop_PlayFinish();
+                    else if (MainWindowViewModel.Instance.EnabledLevel < 0)
+                        MainWindowViewModel.Instance.EnabledLevel++;
                 }
             }else
             {
