@@ -55,7 +55,7 @@ namespace RenraDex.Keyboard.GAS68
             set
             {
                 cur_layer_key.is_actived = Convert.ToByte(value);
-                OnPropertyChanged("IsActicedChange");
+                OnPropertyChanged("IsActiced");
             }
         }
 
@@ -99,7 +99,7 @@ namespace RenraDex.Keyboard.GAS68
                     // The stored row is one less than the keyStr row, so the display lookup adds 1
                     // back; the key handlers subtract 1 when storing.
                     cur_layer_key = NavigationViewModel.Instance.layer_key[FullKeyProgViewModel.Instance.cur_layer_key_index];
-                    OnPropertyChanged("IsActicedChange");
+                    OnPropertyChanged("IsActiced");
                     DesContent = KeyList.keyStr[cur_layer_key.row+1, cur_layer_key.col].ToString();
                     if (NavigationViewModel.Instance.conn_index != -1 && (NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev != null))
                     {
