@@ -701,10 +701,6 @@ namespace RenraDex
                     {
                         MainWindowViewModel.Instance.EnabledLevel--;
 
-                        // The step total is computed before this save's mode is written, so it
-                        // shows the stored state from before the change.
-                        UInt16 gas = Instance.GetAllStep();
-
                         // The choice between whole board and single key follows
                         // NavigationViewModel.MixEnterEntire, not curKey's indices.
                         if (NavigationViewModel.Instance.MixEnterEntire)    //整体
@@ -723,6 +719,9 @@ namespace RenraDex
                             NavigationViewModel.Instance.mixEnter.key[Instance.curKeyColNum, Instance.curKeyRowNum].g = CustomColor.Color.G;
                             NavigationViewModel.Instance.mixEnter.key[Instance.curKeyColNum, Instance.curKeyRowNum].b = CustomColor.Color.B;
                         }
+                        // The step total is computed after this save's mode is written, so it
+                        // counts the mode now being stored.
+                        UInt16 gas = Instance.GetAllStep();
                         //数据发送
                         NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 0x08;           //端口
                         NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 0x09;           //信息类型
