@@ -51,8 +51,9 @@ namespace RenraDex.LightSync
 
         public override void UnloadedCmd_Execute(object parameter)
         {
-            // Clears the shown sub-page before the base unload, so a reload starts with no
-            // sub-page. CurPage is cleared directly, so the sub-page does not receive a "close".
+            // Closes and clears the shown sub-page before the base unload, so a reload starts with
+            // no sub-page and navigation on.
+            if (CurPage != null) PageCmd.Execute("SUB_CLOSE");
             if (CurPage != null)
                 CurPage = null;          
             base.UnloadedCmd_Execute(parameter);
