@@ -234,5 +234,23 @@ namespace RenraDex.Tests
 			Assert.Equal(-10, nav.fastConnList[0].main_gain);
 			Assert.Equal(4, nav.fastConnList[0].spec_gain[5]);
 		}
+
+		// Leaving the backlight page while an effect page is open closes that page and frees the navigation.
+		[Fact]
+		public void LeavingTheBacklightPageWithAnEffectOpenClosesItAndFreesTheNavigation()
+		{
+			OpenPage();
+			var roll = MB_RollViewModel.Instance = new MB_RollViewModel();
+			roll.mre = new ManualResetEvent(true);
+			roll.IsEnabled = true;
+			var mb = MixButtomViewModel.Instance = new MixButtomViewModel();
+			mb.PageCmd.Execute("MB_ROLL");
+
+			mb.UnloadedCmd.Execute(null);
+
+			Assert.False(roll.IsEnabled);
+			Assert.Null(mb.CurPage);
+			Assert.True(mb.IsNaviEnabled);
+		}
 	}
 }

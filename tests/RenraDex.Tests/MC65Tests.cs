@@ -160,5 +160,14 @@ namespace RenraDex.Tests
 			host.PageCmd.Execute("SUB_CLOSE");
 			Assert.False(MC_StreamViewModel.Instance.IsEnabled);
 		}
+
+		// A cloned combo keeps its combo-mode flag, as ComboKeyProg's shift on removal relies on.
+		[Fact]
+		public void ComboCloneKeepsTheComboModeFlag()
+		{
+			var ck = new ComboKey { isComboMode = 1, mod = new ModKey(), prog = new ProgKey(), media = new MediaKey() };
+
+			Assert.Equal(1, ck.Clone().isComboMode);
+		}
 	}
 }
