@@ -54,18 +54,17 @@ namespace RenraDex
 			}
 		}
 
-		/// <summary>Time in ms between two recorded events.</summary>
+		/// <summary>Time in ms since the first recorded event, whose time is 0 (the pages' loops keep steps 0 and 1 as recorded).</summary>
 		public class ProgTimer
 		{
-			private readonly Stopwatch watch = Stopwatch.StartNew();
+			private readonly Stopwatch watch = new Stopwatch();
 
 			public uint GetDelay()
 			{
 				lock (watch)
 				{
-					uint delay = (uint)watch.ElapsedMilliseconds;
-					watch.Restart();
-					return delay;
+					watch.Start();
+					return (uint)watch.ElapsedMilliseconds;
 				}
 			}
 		}

@@ -7,16 +7,15 @@ namespace RenraDex.Tests
 	public class HookTests
 	{
 		[Fact]
-		public void MacroStepDelayCountsFromThePreviousEvent()
+		public void MacroStepDelayCountsFromTheFirstEvent()
 		{
 			Hook.ProgTimer progTim = new Hook.ProgTimer();
 			Thread.Sleep(60);
-			progTim.GetDelay();
-			uint next = progTim.GetDelay();
+			uint first = progTim.GetDelay();
 			Thread.Sleep(60);
 			uint later = progTim.GetDelay();
 
-			Assert.True(next < 50);
+			Assert.True(first < 50);
 			Assert.InRange(later, 55u, 5000u);
 		}
 	}
