@@ -507,6 +507,7 @@ namespace RenraDex.Keyboard.LT64
             while (true)
             {
                 timEvent.WaitOne();
+                Hook hook = this.hook;
                 if (hook != null)
                 {
                     // Equal read and write indexes mean the queue is empty. At most one entry from
