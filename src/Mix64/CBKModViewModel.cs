@@ -499,13 +499,14 @@ namespace RenraDex.Keyboard.Mix64
 				// The event is never reset here, so after the first OPEN the loop keeps polling
 				// even while hook is null.
 				this.hookLaunchMre.WaitOne();
-				if (this.hook != null)
+				Hook hook = this.hook;
+				if (hook != null)
 				{
-					if (this.hook.hookFIFO.readAddr != this.hook.hookFIFO.writeAddr)
+					if (hook.hookFIFO.readAddr != hook.hookFIFO.writeAddr)
 					{
-						if (this.hook.hookFIFO.data[(int)this.hook.hookFIFO.readAddr].type == 0)
+						if (hook.hookFIFO.data[(int)hook.hookFIFO.readAddr].type == 0)
 						{
-							this.DetectKeyDown((int)this.hook.hookFIFO.data[(int)this.hook.hookFIFO.readAddr].wParam, this.hook.hookFIFO.data[(int)this.hook.hookFIFO.readAddr].hwnd);
+							this.DetectKeyDown((int)hook.hookFIFO.data[(int)hook.hookFIFO.readAddr].wParam, hook.hookFIFO.data[(int)hook.hookFIFO.readAddr].hwnd);
 						}
 						else
 						{
@@ -515,14 +516,14 @@ namespace RenraDex.Keyboard.Mix64
 						}
 						// Read positions wrap at MAX_PROG_STEP, which must match the size the hook
 						// uses for its write positions.
-						this.hook.hookFIFO.readAddr += 1u;
-						this.hook.hookFIFO.readAddr %= this.hook.MAX_PROG_STEP;
+						hook.hookFIFO.readAddr += 1u;
+						hook.hookFIFO.readAddr %= hook.MAX_PROG_STEP;
 					}
-					if (this.hook.clickKeyboardFIFO.readAddr != this.hook.clickKeyboardFIFO.writeAddr)
+					if (hook.clickKeyboardFIFO.readAddr != hook.clickKeyboardFIFO.writeAddr)
 					{
-						if (this.hook.clickKeyboardFIFO.data[(int)this.hook.clickKeyboardFIFO.readAddr].type == 0)
+						if (hook.clickKeyboardFIFO.data[(int)hook.clickKeyboardFIFO.readAddr].type == 0)
 						{
-							this.HookDetect(this.hook.clickKeyboardFIFO.data[(int)this.hook.clickKeyboardFIFO.readAddr].state, this.hook.clickKeyboardFIFO.data[(int)this.hook.clickKeyboardFIFO.readAddr].row, this.hook.clickKeyboardFIFO.data[(int)this.hook.clickKeyboardFIFO.readAddr].col);
+							this.HookDetect(hook.clickKeyboardFIFO.data[(int)hook.clickKeyboardFIFO.readAddr].state, hook.clickKeyboardFIFO.data[(int)hook.clickKeyboardFIFO.readAddr].row, hook.clickKeyboardFIFO.data[(int)hook.clickKeyboardFIFO.readAddr].col);
 						}
 						else
 						{
@@ -530,8 +531,8 @@ namespace RenraDex.Keyboard.Mix64
 							{
 							}
 						}
-						this.hook.clickKeyboardFIFO.readAddr += 1u;
-						this.hook.clickKeyboardFIFO.readAddr %= this.hook.MAX_PROG_STEP;
+						hook.clickKeyboardFIFO.readAddr += 1u;
+						hook.clickKeyboardFIFO.readAddr %= hook.MAX_PROG_STEP;
 					}
 				}
 				Thread.Sleep(1);
