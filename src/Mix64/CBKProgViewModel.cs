@@ -718,6 +718,7 @@ namespace RenraDex.Keyboard.Mix64
             {
                 RecordEvent.WaitOne();
 
+                Hook hook = this.hook;
                 if (hook != null)
                 {
                     if (hook.hookFIFO.readAddr != hook.hookFIFO.writeAddr)
