@@ -435,6 +435,7 @@ namespace RenraDex.Keyboard.Mix64
                 hook_evt.WaitOne();
                 // hook may be set to null from the UI thread between checks, since resetting the
                 // event does not stop a pass already running.
+                Hook hook = this.hook;
                 if (hook != null)
                 {
                     if (hook.hookFIFO.readAddr != hook.hookFIFO.writeAddr)
