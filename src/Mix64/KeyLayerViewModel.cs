@@ -354,42 +354,43 @@ namespace RenraDex.Keyboard.Mix64
             {
                 // Blocks only until the first OPEN. After that the event stays set.
                 _hook_thread_mre.WaitOne();
-                if (this.hook != null)
+                Hook hook = this.hook;
+                if (hook != null)
                 {
                     // The read and write positions being equal means the queue is empty. At most
                     // one event is taken from each queue per pass.
-                    if (this.hook.hookFIFO.readAddr != this.hook.hookFIFO.writeAddr)
+                    if (hook.hookFIFO.readAddr != hook.hookFIFO.writeAddr)
                     {
-                        if (this.hook.hookFIFO.data[this.hook.hookFIFO.readAddr].type == 0)        // KEYBOARD
+                        if (hook.hookFIFO.data[hook.hookFIFO.readAddr].type == 0)        // KEYBOARD
                         {
                             // For keyboard entries, the hwnd field of the queued entry carries the
                             // virtual-key code.
-                            HookDealKey(this.hook.hookFIFO.data[this.hook.hookFIFO.readAddr].wParam, this.hook.hookFIFO.data[this.hook.hookFIFO.readAddr].hwnd);
+                            HookDealKey(hook.hookFIFO.data[hook.hookFIFO.readAddr].wParam, hook.hookFIFO.data[hook.hookFIFO.readAddr].hwnd);
                         }
                         else    // MOUSE
                         {
                             for (; ; ) ;
                         }
-                        this.hook.hookFIFO.readAddr++;
+                        hook.hookFIFO.readAddr++;
                         // The read position wraps at the hook's MAX_PROG_STEP, which must match
                         // the size the writer wraps at.
-                        this.hook.hookFIFO.readAddr %= this.hook.MAX_PROG_STEP;
+                        hook.hookFIFO.readAddr %= hook.MAX_PROG_STEP;
                     }
 
-                    if (this.hook.clickKeyboardFIFO.readAddr != this.hook.clickKeyboardFIFO.writeAddr)
+                    if (hook.clickKeyboardFIFO.readAddr != hook.clickKeyboardFIFO.writeAddr)
                     {
-                        if (this.hook.clickKeyboardFIFO.data[this.hook.clickKeyboardFIFO.readAddr].type == 0) // KEYBOARD
+                        if (hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.readAddr].type == 0) // KEYBOARD
                         {
                             // Entries from the on-screen keyboard carry the press state and a
                             // physical row and column.
-                            HookDealMouse(this.hook.clickKeyboardFIFO.data[this.hook.clickKeyboardFIFO.readAddr].state, this.hook.clickKeyboardFIFO.data[this.hook.clickKeyboardFIFO.readAddr].row, this.hook.clickKeyboardFIFO.data[this.hook.clickKeyboardFIFO.readAddr].col);
+                            HookDealMouse(hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.readAddr].state, hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.readAddr].row, hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.readAddr].col);
                         }
                         else
                         {
                             for (; ; ) ;
                         }
-                        this.hook.clickKeyboardFIFO.readAddr++;
-                        this.hook.clickKeyboardFIFO.readAddr %= this.hook.MAX_PROG_STEP;
+                        hook.clickKeyboardFIFO.readAddr++;
+                        hook.clickKeyboardFIFO.readAddr %= hook.MAX_PROG_STEP;
                     }
                 }
                 // A 1 ms sleep between passes keeps the idle loop from spinning.
