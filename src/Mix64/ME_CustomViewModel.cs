@@ -751,6 +751,7 @@ namespace RenraDex.Keyboard.Mix64
             {
                 // The thread blocks here while not recording.
                 thread_handle.WaitOne();
+                Hook hook = this.hook;
                 if (hook != null)
                 {
                     // At most one entry from each FIFO is handled per pass. Both read indices wrap
