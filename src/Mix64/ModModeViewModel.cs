@@ -493,6 +493,7 @@ namespace RenraDex.Keyboard.Mix64
                 mEvent.WaitOne();
                 // hook is replaced or set to null on the UI thread, so this thread must expect it
                 // to be null between passes.
+                Hook hook = this.hook;
                 if (hook != null)
                 {
                     if (hook.hookFIFO.readAddr != hook.hookFIFO.writeAddr)
