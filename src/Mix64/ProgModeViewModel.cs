@@ -793,6 +793,7 @@ namespace RenraDex.Keyboard.Mix64
                 // Blocks here while recording is off; the event stays set for the whole recording.
                 hookEvent.WaitOne();//收到一个信号stop为false则停止工作
 
+                Hook hook = this.hook;
                 if (hook != null)
                 {
                     //LowLevelHooks KeyBoard
