@@ -534,6 +534,7 @@ namespace RenraDex.Keyboard.Mix96
             {
                 resetEvent.WaitOne();
 
+                Hook hook = this.hook;
                 if (hook != null)
                 {
                     if (hook.hookFIFO.readAddr != hook.hookFIFO.writeAddr)
