@@ -837,6 +837,7 @@ namespace RenraDex.Keyboard.Mix96
                 // The thread blocks here whenever recording is off, because mre is reset on stop.
                 mre.WaitOne();
                 //loop
+                Hook hook = this.hook;
                 if (hook != null)
                 {
                     // Each pass takes at most one entry from each FIFO, so key, on-screen and
