@@ -519,6 +519,7 @@ namespace RenraDex.Keyboard.Mix96
                 // hook, so the worker parks instead of reading a half-torn-down hook; hook is
                 // still re-checked below because the event can be reset after WaitOne returns.
                 ManualResetEvent.WaitOne();
+                Hook hook = this.hook;
                 if (hook != null)
                 {
                     //先处理键盘事件
