@@ -168,6 +168,7 @@ namespace RenraDex.Keyboard.Mix96
             {
                 hook_signal.WaitOne();
                 //---------------根据数据判断按键按下和松开
+                Hook hook = this.hook;
                 if (hook != null)
                 {
                     // Equal read and write indexes mean the queue is empty.
