@@ -817,6 +817,7 @@ namespace RenraDex.Keyboard.Mix96
                 // still finish.
                 detectedEvent.WaitOne();
 
+                Hook hook = this.hook;
                 if (hook != null)
                 {
                     // Reads at most one entry from each FIFO per pass, then sleeps 1 ms. A fast
