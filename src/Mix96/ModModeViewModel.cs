@@ -554,6 +554,7 @@ namespace RenraDex.Keyboard.Mix96
                 evtStart.WaitOne();
                 // The hook is swapped and cleared on the UI thread, so it can become null between
                 // passes. This check keeps the loop from reading a cleared hook.
+                Hook hook = this.hook;
                 if (hook != null)
                 {
                     if (hook.hookFIFO.readAddr != hook.hookFIFO.writeAddr)
