@@ -815,6 +815,7 @@ namespace RenraDex.Keyboard.Mix96
                 // Blocks here whenever recording is off.
                 is_progress_llhook_ready.WaitOne();
 
+                Hook hook = this.hook;
                 if (hook != null)
                 {
                     if (hook.hookFIFO.readAddr != hook.hookFIFO.writeAddr)
