@@ -36,13 +36,14 @@ namespace RenraDex.Keyboard.MixSe64
                 // evtHook is a manual-reset event, so once OPEN calls Set the loop stops blocking
                 // here on later passes. When no hook exists, it just polls every 1 ms.
                 this.evtHook.WaitOne();
-                if (this.hook != null)
+                Hook hook = this.hook;
+                if (hook != null)
                 {
-                    if (this.hook.hookFIFO.readAddr != this.hook.hookFIFO.writeAddr)
+                    if (hook.hookFIFO.readAddr != hook.hookFIFO.writeAddr)
                     {
-                        if (this.hook.hookFIFO.data[this.hook.hookFIFO.readAddr].type == 0)
+                        if (hook.hookFIFO.data[hook.hookFIFO.readAddr].type == 0)
                         {
-                            this.hookKeyProcess(this.hook.hookFIFO.data[this.hook.hookFIFO.readAddr].wParam, this.hook.hookFIFO.data[this.hook.hookFIFO.readAddr].hwnd);
+                            hookKeyProcess(hook.hookFIFO.data[hook.hookFIFO.readAddr].wParam, hook.hookFIFO.data[hook.hookFIFO.readAddr].hwnd);
                         }
                         else
                         {
@@ -50,14 +51,14 @@ namespace RenraDex.Keyboard.MixSe64
                             {
                             }
                         }
-                        this.hook.hookFIFO.readAddr++;
-                        this.hook.hookFIFO.readAddr %= this.hook.MAX_PROG_STEP;
+                        hook.hookFIFO.readAddr++;
+                        hook.hookFIFO.readAddr %= hook.MAX_PROG_STEP;
                     }
-                    if (this.hook.clickKeyboardFIFO.readAddr != this.hook.clickKeyboardFIFO.writeAddr)
+                    if (hook.clickKeyboardFIFO.readAddr != hook.clickKeyboardFIFO.writeAddr)
                     {
-                        if (this.hook.clickKeyboardFIFO.data[this.hook.clickKeyboardFIFO.readAddr].type == 0)
+                        if (hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.readAddr].type == 0)
                         {
-                            this.clickKeyProcess(this.hook.clickKeyboardFIFO.data[this.hook.clickKeyboardFIFO.readAddr].state, this.hook.clickKeyboardFIFO.data[this.hook.clickKeyboardFIFO.readAddr].row, this.hook.clickKeyboardFIFO.data[this.hook.clickKeyboardFIFO.readAddr].col);
+                            this.clickKeyProcess(hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.readAddr].state, hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.readAddr].row, hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.readAddr].col);
                         }
                         else
                         {
@@ -65,8 +66,8 @@ namespace RenraDex.Keyboard.MixSe64
                             {
                             }
                         }
-                        this.hook.clickKeyboardFIFO.readAddr++;
-                        this.hook.clickKeyboardFIFO.readAddr %= this.hook.MAX_PROG_STEP;
+                        hook.clickKeyboardFIFO.readAddr++;
+                        hook.clickKeyboardFIFO.readAddr %= hook.MAX_PROG_STEP;
                     }
                 }
                 Thread.Sleep(1);
