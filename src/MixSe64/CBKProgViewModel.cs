@@ -811,6 +811,7 @@ namespace RenraDex.Keyboard.MixSe64
             {
                 // Blocks while no recording is active.
                 CBKProg_WH.WaitOne();
+                Hook hook = this.hook;
                 if (hook != null)
                 {
                     // Each pass takes at most one entry from each of the three rings, in the order
