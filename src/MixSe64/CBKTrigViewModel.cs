@@ -486,6 +486,7 @@ namespace RenraDex.Keyboard.MixSe64
                 // whenever no hook is active. Teardown resets the event before clearing the hook,
                 // so the loop stops picking up new work before the hook goes away.
                 manualResetEvent.WaitOne();
+                Hook hook = this.hook;
                 if (hook != null)
                 {
                     // hookFIFO is a ring buffer, and equal read and write addresses mean it is
