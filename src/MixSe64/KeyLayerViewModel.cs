@@ -332,6 +332,7 @@ namespace RenraDex.Keyboard.MixSe64
             while (true)
             {
                 HookKey_Handle.WaitOne();
+                Hook hook = this.hook;
                 if (null != hook)
                 {
                     // Equal read and write indexes mean the FIFO is empty.
