@@ -494,6 +494,7 @@ namespace RenraDex.Keyboard.MixSe64
             while (true)
             {
                 HookEvent.WaitOne();
+                Hook hook = this.hook;
                 if (hook != null)
                 {
 
