@@ -771,6 +771,7 @@ namespace RenraDex.Keyboard.MixSe64
                 hookWEvent.WaitOne();
                 // hook is cleared when recording stops, so a pass that starts after that reads
                 // nothing.
+                Hook hook = this.hook;
                 if (hook != null)
                 {
                     if (hook.hookFIFO.readAddr != hook.hookFIFO.writeAddr)
