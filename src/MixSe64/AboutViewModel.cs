@@ -26,6 +26,7 @@ namespace RenraDex.Keyboard.MixSe64 {
 
         private System.Threading.Thread batThread;
         private System.Threading.Thread wakeupThread;
+        private static readonly object sendLock = new object();
         private bool isNaviEnabled = true;
         private string bat_level = "";
         private System.Threading.ManualResetEvent watchMre1 = new System.Threading.ManualResetEvent( false );
@@ -178,6 +179,7 @@ namespace RenraDex.Keyboard.MixSe64 {
         /// (conn_index is not -1).
         /// </summary>
         public override void PageThread_Proc() {
+            lock( sendLock )
             if( NavigationViewModel.Instance.conn_index != -1 ) {
                 NavigationViewModel.Instance.
                     fastConnList[NavigationViewModel.Instance.conn_index].
@@ -206,6 +208,7 @@ namespace RenraDex.Keyboard.MixSe64 {
         private void WakeupThread_Proc() {
             while( true ) {
                 watchMre1.WaitOne();
+                lock( sendLock )
                 if( NavigationViewModel.Instance.conn_index != -1 ) {
                     NavigationViewModel.Instance.
                         fastConnList[NavigationViewModel.Instance.conn_index].
