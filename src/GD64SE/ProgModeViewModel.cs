@@ -472,11 +472,10 @@ namespace RenraDex.Keyboard.GD64SE
                     {
                         // A down is recorded only while neither the key nor the mouse holds this
                         // key. Repeated downs from a held key therefore add no steps.
+                        KeyList.EnterDetected(hwnd, ref row, ref col);
                         if (!FullKeyProgViewModel.Instance.pkb[row, col].IsKeyDown
                             && !FullKeyProgViewModel.Instance.pkb[row, col].IsMouseDown)
                         {
-                            KeyList.EnterDetected(hwnd, ref row, ref col);
-
                             // downCnt rises even when the list is full, so the down/up balance
                             // still decides whether the recording is kept.
                             recordProg.downCnt++;
