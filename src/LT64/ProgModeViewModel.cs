@@ -373,9 +373,9 @@ namespace RenraDex.Keyboard.LT64
                             // A key counts as held if either the physical key or an on-screen
                             // click holds it. Only the first press records a step, so repeated
                             // down messages for a held key add nothing.
+                            KeyList.EnterDetected(hwnd, ref row_index, ref col_index);
                             if (!FullKeyProgViewModel.Instance.pkb[row_index, col_index].IsKeyDown && !FullKeyProgViewModel.Instance.pkb[row_index, col_index].IsMouseDown) // 如果之前按键处于弹起状态
                             {
-                                KeyList.EnterDetected(hwnd, ref row_index, ref col_index);
                                 m_TempProgKey.downCnt++;
                                 // Once 600 steps are reached, further steps are dropped and the
                                 // full tip is shown. downCnt still counts the press.
