@@ -367,9 +367,9 @@ namespace RenraDex.Keyboard.Mix64
                     {
                         if (wParam == Hook.WM_KEYDOWN || wParam == Hook.WM_SYSKEYDOWN)
                         {
+                            KeyList.EnterDetected(hwnd,ref row,ref col);
                             if (!ComboKeyProgViewModel.Instance.pkb[row, col].IsKeyDown && !ComboKeyProgViewModel.Instance.pkb[row, col].IsMouseDown)
                             {
-                                KeyList.EnterDetected(hwnd,ref row,ref col);
                                 ProgStepTotal.downCnt++;
                                 if (ProgStepTotal.step < 360)
                                 {
