@@ -389,10 +389,10 @@ namespace RenraDex.Keyboard.Mix64
                         {
                             // A key already held by keyboard or mouse input adds no second press
                             // step, so auto-repeat while holding a key is recorded once.
+                            KeyList.EnterDetected(lParam, ref row, ref col);
                             if (FullKeyProgViewModel.Instance.pkb[row, col].IsKeyDown == false
                                 && FullKeyProgViewModel.Instance.pkb[row, col].IsMouseDown == false)
                             {
-                                KeyList.EnterDetected(lParam, ref row, ref col);
                                 newKey.downCnt++;
                                 if (newKey.step < 360)
                                 {
