@@ -402,12 +402,11 @@ namespace RenraDex.Keyboard.Mix96
                                     // A down event counts only when the key is not already held by
                                     // either the physical key or an on-screen click. This keeps
                                     // auto-repeat and double sources from adding extra presses.
+                                    // EnterDetected may replace row and col, so the held check,
+                                    // the flags and the stored step all use the adjusted position.
+                                    KeyList.EnterDetected(vkcode, ref row, ref col);
                                     if (!ComboKeyProgViewModel.Instance.pkb[row, col].IsKeyDown && !ComboKeyProgViewModel.Instance.pkb[row, col].IsMouseDown)
                                     {
-                                        // EnterDetected may replace row and col, so the flags and
-                                        // the stored step both use the adjusted position.
-                                        KeyList.EnterDetected(vkcode, ref row, ref col);
-
                                         // downCnt is raised even when the buffer is full, so the
                                         // press/release balance checked on stop stays correct.
                                         progInten.downCnt++;
