@@ -408,11 +408,10 @@ namespace RenraDex.Keyboard.Mix96
                             // A press is recorded only when the key is held by neither the
                             // keyboard nor the on-screen mouse click. This drops auto-repeat downs
                             // and keeps a key held both ways down to one press.
+                            KeyList.EnterDetected(vk_code, ref row, ref col);
                             if ((FullKeyProgViewModel.Instance.pkb[row, col].IsKeyDown == false)
                                 && (FullKeyProgViewModel.Instance.pkb[row, col].IsMouseDown == false))
                             {
-                                KeyList.EnterDetected(vk_code, ref row, ref col);
-
                                 _keyProgress.downCnt++;
                                 // 360 matches the capacity given to ProgKey (30 * 12). When the
                                 // buffer is full the step is dropped and the full tip is shown,
