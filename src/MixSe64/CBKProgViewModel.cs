@@ -404,9 +404,9 @@ namespace RenraDex.Keyboard.MixSe64
                         // keyboard or the mouse path. Auto-repeat downs while a key is held
                         // therefore add no steps, and a cell pressed from both sources counts
                         // once.
+                        KeyList.EnterDetected(hwnd, ref i, ref j);
                         if (ComboKeyProgViewModel.Instance.pkb[i, j].IsKeyDown == false && ComboKeyProgViewModel.Instance.pkb[i, j].IsMouseDown == false)
                         {
-                            KeyList.EnterDetected(hwnd, ref i, ref j);
                             // downCnt grows even when the list is full. This keeps the
                             // press/release balance checked on stop accurate.
                             prog_key_cur.downCnt++;
