@@ -409,9 +409,9 @@ namespace RenraDex.Keyboard.MixSe64
                     // One physical press gives one down step. Auto-repeat downs, or a second
                     // source pressing a key that is already held, add nothing, because the held
                     // flags cover both keyboard and mouse sources.
+                    KeyList.EnterDetected(vkCode, ref row, ref col);
                     if (!FullKeyProgViewModel.Instance.pkb[row, col].IsKeyDown && !FullKeyProgViewModel.Instance.pkb[row, col].IsMouseDown)
                     {
-                        KeyList.EnterDetected(vkCode, ref row, ref col);
                         // downCnt is counted even when the step buffer is full, so the down/up
                         // balance check on stop still reflects every press.
                         tmpKey.downCnt++;
