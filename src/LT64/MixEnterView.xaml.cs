@@ -632,9 +632,9 @@ namespace RenraDex.Keyboard.LT64
         // 上锁
         private void VKLock(byte curCol, byte curRow)
         {
-            // A conn_index of -1 means no device is connected. In that case nothing changes,
-            // neither the stored lock nor the button.
-            if (NavigationViewModel.Instance.conn_index != -1)
+            // A conn_index of -1 means no device is connected. In that case, or with the whole
+            // board (255, 255) selected, nothing changes, neither the stored lock nor the button.
+            if (NavigationViewModel.Instance.conn_index != -1 && (curCol != 255 || curRow != 255))
             {
                 MainWindowViewModel.Instance.EnabledLevel--;
 
