@@ -606,8 +606,8 @@ namespace RenraDex.Keyboard.Mix64
         private void KeyLock(byte _curKeyColNum, byte _curKeyRowNum)
         {
             // conn_index of -1 means no device is connected; the lock is then not applied at all,
-            // not even locally.
-            if (NavigationViewModel.Instance.conn_index != -1)
+            // not even locally. Nor is it with the whole board (MIX_ENTIRE) selected.
+            if (NavigationViewModel.Instance.conn_index != -1 && (_curKeyColNum != Constants.MIX_ENTIRE || _curKeyRowNum != Constants.MIX_ENTIRE))
             {
                 MainWindowViewModel.Instance.EnabledLevel--;
 
