@@ -321,7 +321,7 @@ namespace RenraDex.Keyboard.Mix96
                     break;
                 case MixEnterPageCmd.LOCK:
                     // Uses the current key's position. With the whole-board button selected this
-                    // is 0xFF, 0xFF, which is outside meb.
+                    // is 0xFF, 0xFF, which is outside meb, so nothing is locked.
                     CanKeyLocked(curKeyColNum, curKeyRowNum);
                     PageCmd.Execute("SELECTOR_RETURN");
                     break;
@@ -571,11 +571,12 @@ namespace RenraDex.Keyboard.Mix96
 
         /// <summary>
         /// Toggles the lock between 0 and 1 in memory and on the button, then queues
-        /// CMD_SET_KEY_LOCK with the new value. With no connection (conn_index -1) nothing changes.
+        /// CMD_SET_KEY_LOCK with the new value. With no connection (conn_index -1) or the whole
+        /// board (0xFF, 0xFF) selected nothing changes.
         /// </summary>
         private void CanKeyLocked(byte colNum, byte rowNum)
         {
-            if (NavigationViewModel.Instance.conn_index != -1)
+            if (NavigationViewModel.Instance.conn_index != -1 && (colNum != 0xFF || rowNum != 0xFF))
             {
                 MainWindowViewModel.Instance.EnabledLevel--;
                 if (NavigationViewModel.Instance.mixEnter.key[colNum, rowNum].locked == 1)
