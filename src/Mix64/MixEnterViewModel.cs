@@ -447,7 +447,14 @@ namespace RenraDex.Keyboard.Mix64
                     // EnabledLevel lowered as for other sends.
                     NavigationViewModel.Instance.MemToBinFile(NavigationViewModel.MEM_NUM.ME_M1, false, null);
                     AllKeysReload();
-                    ConfirmOverwritten();
+                    if (NavigationViewModel.Instance.conn_index != -1)
+                    {
+                        ConfirmOverwritten();
+                    }
+                    else if (MainWindowViewModel.Instance.EnabledLevel < 0)
+                    {
+                        MainWindowViewModel.Instance.EnabledLevel++;
+                    }
                 }
                 else
                 {
