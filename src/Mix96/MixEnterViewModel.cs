@@ -399,7 +399,14 @@ namespace RenraDex.Keyboard.Mix96
                             // refreshed, and the device is told to reload, in that order.
                             NavigationViewModel.Instance.MemToBinFile(MEM_NUM.ME_M1, false, null);
                             ReloadAll();
-                            SendMixEnterReloadCmd();
+                            if (NavigationViewModel.Instance.conn_index != -1)
+                            {
+                                SendMixEnterReloadCmd();
+                            }
+                            else if (MainWindowViewModel.Instance.EnabledLevel < 0)
+                            {
+                                MainWindowViewModel.Instance.EnabledLevel++;
+                            }
                         }
                         else
                         {
