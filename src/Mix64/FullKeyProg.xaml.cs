@@ -323,7 +323,14 @@ namespace RenraDex.Keyboard.Mix64
                                 // queued for the current slot.
                                 NavigationViewModel.Instance.MemToBinFile((NavigationViewModel.MEM_NUM)NavigationViewModel.Instance.devCfg.keyMemNum, false, null);
                                 ReloadAllKey();
-                                Write_FullKeyProgOver();
+                                if (NavigationViewModel.Instance.conn_index != -1)
+                                {
+                                    Write_FullKeyProgOver();
+                                }
+                                else if (MainWindowViewModel.Instance.EnabledLevel < 0)
+                                {
+                                    MainWindowViewModel.Instance.EnabledLevel++;
+                                }
                             }
                         }
                         else
