@@ -395,7 +395,14 @@ namespace RenraDex.Keyboard.Mix96
                             // bank through the IAP command.
                             NavigationViewModel.Instance.MemToBinFile((NavigationViewModel.MEM_NUM)NavigationViewModel.Instance.devCfg.keyMemNum, false, null);
                             ReloadKeys();
-                            SentIapCmdProcess();
+                            if (NavigationViewModel.Instance.conn_index != -1)
+                            {
+                                SentIapCmdProcess();
+                            }
+                            else if (MainWindowViewModel.Instance.EnabledLevel < 0)
+                            {
+                                MainWindowViewModel.Instance.EnabledLevel++;
+                            }
                         }
                         else
                         {
