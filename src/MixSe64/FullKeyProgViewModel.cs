@@ -339,7 +339,14 @@ namespace RenraDex.Keyboard.MixSe64
                             // name, then the screen is redrawn and the device told to reload.
                             NavigationViewModel.Instance.MemToBinFile((NavigationViewModel.MEM_NUM) NavigationViewModel.Instance.devCfg.keyMemNum, false, null);
                             this.ReloadKeyAll();
-                            this.sendKeyProgUpdateCmd();
+                            if (NavigationViewModel.Instance.conn_index != -1)
+                            {
+                                this.sendKeyProgUpdateCmd();
+                            }
+                            else if (MainWindowViewModel.Instance.EnabledLevel < 0)
+                            {
+                                MainWindowViewModel.Instance.EnabledLevel++;
+                            }
                         }
                     }
                     else
