@@ -351,7 +351,14 @@ namespace RenraDex.Keyboard.Mix64
                             // the import command is queued.
                             NavigationViewModel.Instance.MemToBinFile(NavigationViewModel.MEM_NUM.CBK_M1, false, null);
                             UpdateCBKList();
-                            SendImportCmd();
+                            if (NavigationViewModel.Instance.conn_index != -1)
+                            {
+                                SendImportCmd();
+                            }
+                            else if (MainWindowViewModel.Instance.EnabledLevel < 0)
+                            {
+                                MainWindowViewModel.Instance.EnabledLevel++;
+                            }
                         }
                         else
                         {
