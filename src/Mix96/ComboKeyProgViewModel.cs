@@ -307,7 +307,14 @@ namespace RenraDex.Keyboard.Mix96
 						// to import.
 						NavigationViewModel.Instance.MemToBinFile(NavigationViewModel.MEM_NUM.CBK_M1, is_export: false, null);
 						UpdateCBKList();
-						cbk_import();
+						if (NavigationViewModel.Instance.conn_index != -1)
+						{
+							cbk_import();
+						}
+						else if (MainWindowViewModel.Instance.EnabledLevel < 0)
+						{
+							MainWindowViewModel.Instance.EnabledLevel++;
+						}
 					}
 					else if (MainWindowViewModel.Instance.EnabledLevel < 0)
 					{
