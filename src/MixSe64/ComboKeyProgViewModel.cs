@@ -350,7 +350,14 @@ namespace RenraDex.Keyboard.MixSe64
                         {
                             NavigationViewModel.Instance.MemToBinFile(NavigationViewModel.MEM_NUM.CBK_M1, false, null);
                             UpdateCBKList();
-                            fast_cmd_succeed();
+                            if (NavigationViewModel.Instance.conn_index != -1)
+                            {
+                                fast_cmd_succeed();
+                            }
+                            else if (MainWindowViewModel.Instance.EnabledLevel < 0)
+                            {
+                                MainWindowViewModel.Instance.EnabledLevel++;
+                            }
                         }
                         else
                         {
