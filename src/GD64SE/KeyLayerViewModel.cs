@@ -251,7 +251,7 @@ namespace RenraDex.Keyboard.GD64SE
 
         private void SaveSetting()
         {
-            if (NavigationViewModel.Instance.conn_index != -1)
+            if (NavigationViewModel.Instance.conn_index != -1 && NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev != null)
             {
                 // The enabled level is lowered before the packet is queued. Nothing in this method
                 // raises it again.
