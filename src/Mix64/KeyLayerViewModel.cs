@@ -301,7 +301,7 @@ namespace RenraDex.Keyboard.Mix64
         /// </summary>
         private void SendKeyLayerData()
         {
-            if (NavigationViewModel.Instance.conn_index != -1)
+            if (NavigationViewModel.Instance.conn_index != -1 && NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev != null)
             {
                 MainWindowViewModel.Instance.EnabledLevel--;
                 // Two active layer keys may not share a physical key. Any other active entry on
