@@ -296,7 +296,7 @@ namespace RenraDex.Keyboard.Mix96
 
         private void SaveToKeymap()
         {
-            if (NavigationViewModel.Instance.conn_index != -1)
+            if (NavigationViewModel.Instance.conn_index != -1 && NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev != null)
             {
                 // Lowers the window's enabled level while the save is in progress.
                 MainWindowViewModel.Instance.EnabledLevel--;
