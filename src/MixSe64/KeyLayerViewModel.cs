@@ -283,7 +283,7 @@ namespace RenraDex.Keyboard.MixSe64
         private void KeyLayerViewModel_SaveCmd()
         {
             // Nothing is saved or sent when no device is connected (conn_index of -1).
-            if (NavigationViewModel.Instance.conn_index != -1)
+            if (NavigationViewModel.Instance.conn_index != -1 && NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev != null)
             {
                 MainWindowViewModel.Instance.EnabledLevel--;
                 if (_layerkey.is_actived == 1)
