@@ -700,7 +700,7 @@ namespace RenraDex.Keyboard.GD64SE
 
             // A fresh recording wins over the program loaded when the page opened. The repeat
             // delay is clamped to at least 1 before it is stored.
-            if (recordProg != null && recordProg.step > 0)
+            if (recordProg != null && recordProg.step > 0 && recordProg.downCnt <= recordProg.upCnt)
             {
                 recordProg.isRoll = IsRoll;
                 if (RollDelay < 1)
