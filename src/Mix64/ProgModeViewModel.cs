@@ -698,7 +698,7 @@ namespace RenraDex.Keyboard.Mix64
 
                 ProgKey key = null;
 
-                if (newKey != null && newKey.step > 0)
+                if (newKey != null && newKey.step > 0 && newKey.downCnt <= newKey.upCnt)
                 {
                     newKey.isRoll = IsRoll;
 
