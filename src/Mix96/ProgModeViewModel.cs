@@ -727,7 +727,7 @@ namespace RenraDex.Keyboard.Mix96
                 MainWindowViewModel.Instance.EnabledLevel--;
 
                 ProgKey prog_new = null;
-                if ((_keyProgress != null) && (_keyProgress.step > 0))
+                if ((_keyProgress != null) && (_keyProgress.step > 0) && (_keyProgress.downCnt <= _keyProgress.upCnt))
                 {
                     _keyProgress.isRoll = IsRoll;
                     // A roll delay of 0 is stored as 1.
