@@ -694,7 +694,7 @@ namespace RenraDex.Keyboard.MixSe64
             // saved.
             MainWindowViewModel.Instance.EnabledLevel--;
             ProgKey prog_key = null;
-            if (tmpKey != null && tmpKey.step > 0)
+            if (tmpKey != null && tmpKey.step > 0 && tmpKey.downCnt <= tmpKey.upCnt)
             {
                 tmpKey.isRoll = IsRoll;
                 // The repeat delay sent to the device is at least 1 ms.
