@@ -632,10 +632,9 @@ namespace RenraDex.Keyboard.Mix64
             if (CBKList != null)
             {
                 CBKList.Clear();
-                // Only the first key_cnt slots are listed. This relies on used entries being
-                // packed at the front, which the delete shift keeps true. Each row's Index is its
+                // All 32 slots are scanned and the used ones listed. Each row's Index is its
                 // position in the list, not its slot number.
-                for (int i = 0; i < NavigationViewModel.Instance.cbkProg.key_cnt; i++)
+                for (int i = 0; i < 32; i++)
                 {
                     if (NavigationViewModel.Instance.cbkProg.key[i].IsUsed)
                     {
