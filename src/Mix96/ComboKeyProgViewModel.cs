@@ -543,16 +543,14 @@ namespace RenraDex.Keyboard.Mix96
 			if (CBKList != null)
 			{
 				CBKList.Clear();
-				for (int i = 0; i < NavigationViewModel.Instance.cbkProg.key_cnt; i++)
+				for (int i = 0; i < 32; i++)
 				{
 					if (NavigationViewModel.Instance.cbkProg.key[i].IsUsed)
 					{
 						// Each item is numbered by its position in the list, so list positions and
 						// ComboKey.Index stay equal.
 						CBKList.Add(new ComboKey(NavigationViewModel.Instance.cbkProg.key[i].trig_key, CBKList.Count, NavigationViewModel.Instance.cbkProg.key[i].mode, NavigationViewModel.Instance.cbkProg.key[i].mod, NavigationViewModel.Instance.cbkProg.key[i].prog, NavigationViewModel.Instance.cbkProg.key[i].media));
-						// CBKList[i] matches the item just added only while every slot below i is
-						// used; the packing kept by DEL keeps that true.
-						CBKList[i].PropertyChanged += _cbk_PropertyChanged;
+						CBKList[CBKList.Count - 1].PropertyChanged += _cbk_PropertyChanged;
 					}
 				}
 			}
