@@ -585,9 +585,9 @@ namespace RenraDex.Keyboard.MixSe64
             return allStep;
         }
         /// <summary>
-        /// Rebuilds the displayed list from the first key_cnt slots. Each ComboKey gets its
-        /// position in CBKList as its Index, so indices stay contiguous even if a slot in that
-        /// range is unused. A handler is attached to each item so that toggling IsActived is sent
+        /// Rebuilds the displayed list from the used slots among all 32. Each ComboKey gets its
+        /// position in CBKList as its Index, so indices stay contiguous even if a slot before a
+        /// used one is unused. A handler is attached to each item so that toggling IsActived is sent
         /// to the device.
         /// </summary>
         public void UpdateCBKList()
@@ -595,7 +595,7 @@ namespace RenraDex.Keyboard.MixSe64
             if (CBKList != null)
             {
                 CBKList.Clear();
-                for (int i = 0; i < NavigationViewModel.Instance.cbkProg.key_cnt; i++)
+                for (int i = 0; i < 32; i++)
                 {
                     if (NavigationViewModel.Instance.cbkProg.key[i].IsUsed)
                     {
