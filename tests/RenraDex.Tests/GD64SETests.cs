@@ -200,5 +200,18 @@ namespace RenraDex.Tests
 
 			Assert.Equal(new byte[] { 8, 5, (byte)MB_MODE_CMD.GRADIENT, 0xF4, 0x01 }, LastRow(dev.sendBuf.data, dev.sendBuf.writeAddr, 5));
 		}
+
+		// The about page's navigation switch is noticed under the name views bind to.
+		[Fact]
+		public void AboutNaviSwitchIsNoticedUnderItsPropertyName()
+		{
+			var page = new AboutViewModel();
+			var notices = new System.Collections.Generic.List<string>();
+			page.PropertyChanged += (s, e) => notices.Add(e.PropertyName);
+
+			page.IsNaviEnabled = false;
+
+			Assert.Equal(new[] { "IsNaviEnabled" }, notices);
+		}
 	}
 }
