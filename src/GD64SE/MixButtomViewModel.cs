@@ -56,10 +56,14 @@ namespace RenraDex.Keyboard.GD64SE
 
         public override void UnloadedCmd_Execute(object parameter)
         {
-            // CurPage is cleared before the base unload runs, so a page left open is not shown
-            // again when the screen is loaded.
+            // A page left open is closed through SUB_CLOSE, which turns navigation back on, and
+            // CurPage is cleared before the base unload runs, so it is not shown again when the
+            // screen is loaded.
             if (CurPage != null)
+            {
+                PageCmd.Execute(MixButtomPageCmd.SUB_CLOSE.ToString());
                 CurPage = null;
+            }
             base.UnloadedCmd_Execute(parameter);
         }
 
