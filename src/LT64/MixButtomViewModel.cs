@@ -98,9 +98,11 @@ namespace RenraDex.Keyboard.LT64
         /// <param name="parameter"></param>
         public override void UnloadedCmd_Execute(object parameter)
         {
-            // Clears the hosted sub-page when the host view unloads.
+            // Clears the hosted sub-page when the host view unloads, after closing it through
+            // SUB_CLOSE so that navigation is turned back on.
             if (CurPage != null)
             {
+                PageCmd.Execute("SUB_CLOSE");
                 CurPage = null;
             }
         }
