@@ -62,13 +62,16 @@ namespace RenraDex.Keyboard.Mix64
             PageCmd.Execute("OPEN");
         }
         /// <summary>
-        /// Dropping CurPage on unload clears the hosted page. It does not send CLOSE to that page's
-        /// view model, so its loop is not paused here.
+        /// Dropping CurPage on unload clears the hosted page, after closing it through SUB_CLOSE
+        /// so that its view model gets CLOSE and navigation is turned back on.
         /// </summary>
         public override void UnloadedCmd_Execute(object parameter)
         {
             if (CurPage != null)
+            {
+                PageCmd.Execute(MixButtomPageCmd.SUB_CLOSE.ToString());
                 CurPage = null;
+            }
         }
         public override bool PageCmd_CanExecute(object parameter)
         {
