@@ -67,9 +67,11 @@ namespace RenraDex.Keyboard.Mix96
         public override void UnloadedCmd_Execute(object parameter)
         {
             // Clearing CurPage on unload drops the child frame's page, so the next load starts
-            // with no child page shown.
+            // with no child page shown. SUB_CLOSE first closes that page and turns navigation
+            // back on.
             if (CurPage != null)
             {
+                PageCmd.Execute(MixButtomPageCmd.SUB_CLOSE.ToString());
                 CurPage = null;
             }
         }
