@@ -545,11 +545,11 @@ namespace RenraDex.Keyboard.M75F
                             // A key already held, by the hook or by an on-screen click, adds no
                             // second down step, so auto-repeat keydowns are dropped. The held flag
                             // for this source is still set below.
+                            KeyList.EnterDetected(hwnd, ref row, ref col);
                             if (!ComboKeyProgViewModel.Instance.pkb[row, col].IsKeyDown
                                 && !ComboKeyProgViewModel.Instance.pkb[row, col].IsMouseDown)
                             {
                                 #region//按下一个键的具体事务
-                                KeyList.EnterDetected(hwnd, ref row, ref col);
                                 pkProg.downCnt++;
                                 // Past 600 steps the down still counts toward downCnt but is not
                                 // stored, and the full tip is shown instead. The counts stay
