@@ -351,9 +351,9 @@ namespace RenraDex.Keyboard.M75F
                             { 
                                 // Auto-repeat key-downs arrive while the key is already marked
                                 // down, so only the first press shows the tip.
+                                KeyList.EnterDetected(vkCode, ref row, ref col);
                                 if (!ComboKeyProgViewModel.Instance.pkb[row, col].IsKeyDown && !ComboKeyProgViewModel.Instance.pkb[row, col].IsMouseDown)
                                 {
-                                    KeyList.EnterDetected(vkCode, ref row, ref col);
                                     ProgFullTipShow = true;
                                 }
 
