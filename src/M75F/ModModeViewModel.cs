@@ -541,7 +541,7 @@ namespace RenraDex.Keyboard.M75F
                     (byte)KEY_MODE.MOD;
 
                 NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow,
-                             FullKeyProgViewModel.Instance.curPhyCol].mod = LLV;
+                             FullKeyProgViewModel.Instance.curPhyCol].mod = LLV.Clone();
                 // This queues a single-key set command for the current physical key.
                 SendModData(LLV, FullKeyProgViewModel.Instance.curPhyRow,
                     FullKeyProgViewModel.Instance.curPhyCol, PROG_CMD.PROG_SINGE_SET);
