@@ -838,6 +838,14 @@ namespace RenraDex.Keyboard.M75F
         /// </summary>
         private void ShowINIFileData()
         {
+            if (NavigationViewModel.Instance.conn_index == -1)
+            {
+                if (MainWindowViewModel.Instance.EnabledLevel < 0)
+                {
+                    MainWindowViewModel.Instance.EnabledLevel++;
+                }
+                return;
+            }
             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 0x08;
             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 0x09;
             // Command 0x05 carries no payload. It only tells the device that imported data should
