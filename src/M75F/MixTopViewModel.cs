@@ -1009,7 +1009,11 @@ namespace RenraDex.Keyboard.M75F
         private void SyncMemoryCMD()
         {
             if (NavigationViewModel.Instance.conn_index == -1)
+            {
+                if (MainWindowViewModel.Instance.EnabledLevel < 0)
+                    MainWindowViewModel.Instance.EnabledLevel++;
                 return;
+            }
 
             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[
                             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = (byte)HEAD_CMD.MASTER_PROC;
