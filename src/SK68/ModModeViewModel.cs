@@ -477,7 +477,7 @@ namespace RenraDex.Keyboard.SK68
                 }
                 // The key's own mode goes to 0 while the remap type lives in mod.mode.
                 NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].mode = 0;
-                NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].mod = mod;
+                NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].mod = mod.Clone();
                 // Each save fills one 20-byte row at writeAddr of the device send buffer: bytes
                 // 0-1 are fixed header values, 3-4 the physical key, 5 the lock flag in the high
                 // nibble, 6-17 the ModKey fields little-endian, 18-19 the profile CRC.
