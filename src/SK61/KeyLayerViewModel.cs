@@ -339,6 +339,7 @@ namespace RenraDex.Keyboard.SK61
             {
                 hookevent.WaitOne();
 
+                Hook hook = this.hook;
                 if (hook != null)
                 {
                     if (hook.hookFIFO.readAddr != hook.hookFIFO.writeAddr)
