@@ -709,6 +709,7 @@ namespace RenraDex.Keyboard.SK61
             while (true)
             {
                 resetEvent.WaitOne();    
+                Hook hook = this.hook;
                 if(hook!=null)
                 {
                     // Equal read and write positions mean the queue is empty.
