@@ -419,6 +419,7 @@ namespace RenraDex.Keyboard.SK61
                 m_ManualResetEvent.WaitOne();
                 // hook is replaced or cleared from the UI thread, so it is checked on each pass;
                 // the thread itself is never stopped.
+                Hook hook = this.hook;
                 if (hook != null)
                 {
                     if (hook.hookFIFO.readAddr != hook.hookFIFO.writeAddr)
