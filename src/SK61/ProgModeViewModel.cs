@@ -457,9 +457,9 @@ namespace RenraDex.Keyboard.SK61
                             // A press is recorded only when the key is neither held by keyboard
                             // nor by mouse. Auto-repeat downs and a second source pressing the
                             // same key therefore add no step.
+                            KeyList.EnterDetected(hwnd, ref row, ref col);//检测到Enter键，设置成主键盘的回车
                             if (!FullKeyProgViewModel.Instance.pkb[row, col].IsKeyDown && !FullKeyProgViewModel.Instance.pkb[row, col].IsMouseDown)
                             {
-                                KeyList.EnterDetected(hwnd, ref row, ref col);//检测到Enter键，设置成主键盘的回车
                                 // downCnt counts presses even after the buffer is full. The
                                 // downCnt <= upCnt check at stop depends on this count.
                                 progToRec.downCnt++;
@@ -845,6 +845,7 @@ namespace RenraDex.Keyboard.SK61
             {
                 // Blocks here whenever recording is off. IsRecording sets and resets progMre.
                 progMre.WaitOne();
+                Hook hook = this.hook;
                 if (hook != null)
                 {
                     // At most one entry from each FIFO is handled per pass. This interleaves
