@@ -274,6 +274,7 @@ namespace RenraDex.Keyboard.SK68
                 manul.WaitOne();
                 // hook is set to null by SAVE, CLOSE and unload on another thread, so with no hook
                 // this pass does nothing except sleep.
+                Hook hook = this.hook;
                 if (hook != null)
                 {
                     // The FIFO is empty when the read and write positions are equal; the read
