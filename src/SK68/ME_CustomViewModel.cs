@@ -804,6 +804,7 @@ namespace RenraDex.Keyboard.SK68
                 //等待置位
                 mre.WaitOne();
 
+                Hook hook = this.hook;
                 if (null != hook)
                 {
                     // Each FIFO is a ring buffer of MAX_PROG_STEP entries. Equal read and write
