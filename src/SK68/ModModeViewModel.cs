@@ -525,6 +525,7 @@ namespace RenraDex.Keyboard.SK68
                 // stops it spinning a core.
                 KeyThrdEvent.WaitOne();
 
+                Hook hook = this.hook;
                 if (hook != null)
                 {
                     if (hook.hookFIFO.readAddr != hook.hookFIFO.writeAddr)
