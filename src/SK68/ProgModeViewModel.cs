@@ -457,11 +457,11 @@ namespace RenraDex.Keyboard.SK68
                     {
                         // A down is recorded only if the key is not already held by either source,
                         // so auto-repeat and a second press from the other source add no steps.
+                        // The row and column are passed by ref, so the detected position may
+                        // replace the one read from the table.
+                        KeyList.EnterDetected(kCode, ref row, ref col);
                         if (!FullKeyProgViewModel.Instance.pkb[row, col].IsKeyDown && !FullKeyProgViewModel.Instance.pkb[row, col].IsMouseDown)
                         {
-                            // The row and column are passed by ref, so the detected position may
-                            // replace the one read from the table.
-                            KeyList.EnterDetected(kCode, ref row, ref col);
 
                             prog_new.downCnt++;            //按下、抬起次数++
                                                           //更新按键的状态
@@ -855,6 +855,7 @@ namespace RenraDex.Keyboard.SK68
                 // Blocks here whenever recording is off, so the loop does not spin between
                 // sessions.
                 probeEvent.WaitOne();
+                Hook hook = this.hook;
                 if (hook != null)
                 {
                     //按键钩子处理
