@@ -586,6 +586,7 @@ namespace RenraDex.Keyboard.SK75
                 mre.WaitOne();
                 // hook is set to null on SAVE, CLOSE and unload. Once it is null, queued hook
                 // entries are no longer read.
+                Hook hook = this.hook;
                 if (hook != null)
                 {
                     // readAddr catching up to writeAddr means the FIFO is empty. Both indexes wrap
