@@ -311,9 +311,9 @@ namespace RenraDex.Keyboard.SK75 {
                         {
                             // A key that is already held, by keyboard or by on-screen mouse,
                             // records no new down step. This stops auto-repeat from adding steps.
+                            KeyList.EnterDetected(vk, ref row, ref col);
                             if (!ComboKeyProgViewModel.Instance.pkb[row, col].IsKeyDown && !ComboKeyProgViewModel.Instance.pkb[row, col].IsMouseDown)
                             {
-                                KeyList.EnterDetected(vk, ref row, ref col);
                                 this.progNew.downCnt++;
                                 // When the 600-step buffer is full, the event is counted but not
                                 // stored, and the "full" tip is shown instead.
@@ -488,44 +488,45 @@ namespace RenraDex.Keyboard.SK75 {
             while (true)
             {
                 this.back_manualResetEvent.WaitOne();
-                if (this.hook != null)
+                Hook hook = this.hook;
+                if (hook != null)
                 {
-                    if (this.hook.hookFIFO.readAddr != this.hook.hookFIFO.writeAddr)
+                    if (hook.hookFIFO.readAddr != hook.hookFIFO.writeAddr)
                     {
                         // Only type 0 entries are turned into steps. Any other type is skipped,
                         // but readAddr still moves past it.
-                        switch (this.hook.hookFIFO.data[(int) this.hook.hookFIFO.readAddr].type)
+                        switch (hook.hookFIFO.data[(int) hook.hookFIFO.readAddr].type)
                         {
                             case 0:
-                                this.GetTriggerKey(this.hook.hookFIFO.data[(int) this.hook.hookFIFO.readAddr].delay, this.hook.hookFIFO.data[(int) this.hook.hookFIFO.readAddr].wParam, this.hook.hookFIFO.data[(int) this.hook.hookFIFO.readAddr].hwnd, false);
+                                this.GetTriggerKey(hook.hookFIFO.data[(int) hook.hookFIFO.readAddr].delay, hook.hookFIFO.data[(int) hook.hookFIFO.readAddr].wParam, hook.hookFIFO.data[(int) hook.hookFIFO.readAddr].hwnd, false);
                                 break;
 
                             default:
                                 break;
                         }
-                        this.hook.hookFIFO.readAddr = (ushort) (this.hook.hookFIFO.readAddr + 1);
+                        hook.hookFIFO.readAddr = (ushort) (hook.hookFIFO.readAddr + 1);
                         // Read indexes wrap at MAX_PROG_STEP, in the same way the writers wrap
                         // writeAddr. Equal read and write indexes mean the FIFO is empty.
-                        this.hook.hookFIFO.readAddr = (ushort) (this.hook.hookFIFO.readAddr % ((ushort) this.hook.MAX_PROG_STEP));
+                        hook.hookFIFO.readAddr = (ushort) (hook.hookFIFO.readAddr % ((ushort) hook.MAX_PROG_STEP));
                     }
-                    if (this.hook.clickKeyboardFIFO.readAddr != this.hook.clickKeyboardFIFO.writeAddr)
+                    if (hook.clickKeyboardFIFO.readAddr != hook.clickKeyboardFIFO.writeAddr)
                     {
-                        this.GetMouseOpEvent(this.hook.clickKeyboardFIFO.data[(int) this.hook.clickKeyboardFIFO.readAddr].delay, this.hook.clickKeyboardFIFO.data[(int) this.hook.clickKeyboardFIFO.readAddr].state, this.hook.clickKeyboardFIFO.data[(int) this.hook.clickKeyboardFIFO.readAddr].row, this.hook.clickKeyboardFIFO.data[(int) this.hook.clickKeyboardFIFO.readAddr].col);
-                        this.hook.clickKeyboardFIFO.readAddr = (ushort) (this.hook.clickKeyboardFIFO.readAddr + 1);
-                        this.hook.clickKeyboardFIFO.readAddr = (ushort) (this.hook.clickKeyboardFIFO.readAddr % ((ushort) this.hook.MAX_PROG_STEP));
+                        this.GetMouseOpEvent(hook.clickKeyboardFIFO.data[(int) hook.clickKeyboardFIFO.readAddr].delay, hook.clickKeyboardFIFO.data[(int) hook.clickKeyboardFIFO.readAddr].state, hook.clickKeyboardFIFO.data[(int) hook.clickKeyboardFIFO.readAddr].row, hook.clickKeyboardFIFO.data[(int) hook.clickKeyboardFIFO.readAddr].col);
+                        hook.clickKeyboardFIFO.readAddr = (ushort) (hook.clickKeyboardFIFO.readAddr + 1);
+                        hook.clickKeyboardFIFO.readAddr = (ushort) (hook.clickKeyboardFIFO.readAddr % ((ushort) hook.MAX_PROG_STEP));
                     }
-                    if (this.hook.clickMouseFIFO.readAddr != this.hook.clickMouseFIFO.writeAddr)
+                    if (hook.clickMouseFIFO.readAddr != hook.clickMouseFIFO.writeAddr)
                     {
                         // The row field of a clickMouseFIFO entry carries the mouse button number
                         // that ProgMouseCmd_Execute wrote into it.
-                        this.GetMouseClickEvent(this.hook.clickMouseFIFO.data[(int) this.hook.clickMouseFIFO.readAddr].delay, this.hook.clickMouseFIFO.data[(int) this.hook.clickMouseFIFO.readAddr].state, this.hook.clickMouseFIFO.data[(int) this.hook.clickMouseFIFO.readAddr].row);
-                        this.hook.clickMouseFIFO.readAddr = (ushort) (this.hook.clickMouseFIFO.readAddr + 1);
-                        this.hook.clickMouseFIFO.readAddr = (ushort) (this.hook.clickMouseFIFO.readAddr % ((ushort) this.hook.MAX_PROG_STEP));
+                        this.GetMouseClickEvent(hook.clickMouseFIFO.data[(int) hook.clickMouseFIFO.readAddr].delay, hook.clickMouseFIFO.data[(int) hook.clickMouseFIFO.readAddr].state, hook.clickMouseFIFO.data[(int) hook.clickMouseFIFO.readAddr].row);
+                        hook.clickMouseFIFO.readAddr = (ushort) (hook.clickMouseFIFO.readAddr + 1);
+                        hook.clickMouseFIFO.readAddr = (ushort) (hook.clickMouseFIFO.readAddr % ((ushort) hook.MAX_PROG_STEP));
                     }
                     // Sleeps 1 ms only when all three FIFOs are empty. This keeps the
                     // highest-priority thread from spinning while still draining bursts without
                     // delay.
-                    if (((this.hook.hookFIFO.readAddr == this.hook.hookFIFO.writeAddr) && (this.hook.clickKeyboardFIFO.readAddr == this.hook.clickKeyboardFIFO.writeAddr)) && (this.hook.clickMouseFIFO.readAddr == this.hook.clickMouseFIFO.writeAddr))
+                    if (((hook.hookFIFO.readAddr == hook.hookFIFO.writeAddr) && (hook.clickKeyboardFIFO.readAddr == hook.clickKeyboardFIFO.writeAddr)) && (hook.clickMouseFIFO.readAddr == hook.clickMouseFIFO.writeAddr))
                     {
                         Thread.Sleep(1);
                     }
