@@ -332,12 +332,12 @@ namespace RenraDex.Keyboard.SK75
                     {
                         if ((wParam == Hook.WM_KEYDOWN || wParam == Hook.WM_SYSKEYDOWN))
                         {
-                            // EnterDetected and the tip run only on the first down edge.
-                            // Auto-repeat KEYDOWNs find IsKeyDown already set and skip it.
+                            // The tip runs only on the first down edge. Auto-repeat KEYDOWNs find
+                            // IsKeyDown already set and skip it.
+                            KeyList.EnterDetected(vkCode, ref row, ref col);
                             if (!ComboKeyProgViewModel.Instance.pkb[row, col].IsKeyDown &&
                                 !ComboKeyProgViewModel.Instance.pkb[row, col].IsMouseDown)
                             {
-                                KeyList.EnterDetected(vkCode, ref row, ref col);
                                 ProgFullTipShow = true;
                             }
 
@@ -496,6 +496,7 @@ namespace RenraDex.Keyboard.SK75
                 _hookThreadEvent.WaitOne();
                 // The hook field may be replaced or nulled by the UI thread between iterations, so
                 // each pass re-checks it.
+                Hook hook = this.hook;
                 if (hook != null)
                 {
                     // Each FIFO is a ring buffer; equal read and write positions mean empty. The
