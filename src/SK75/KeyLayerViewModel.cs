@@ -328,6 +328,7 @@ namespace RenraDex.Keyboard.SK75
             while (true)
             {
                 mrKeyboard.WaitOne();
+                Hook hook = this.hook;
                 if (hook != null)
                 {
                     // Equal read and write indexes mean the FIFO is empty.
