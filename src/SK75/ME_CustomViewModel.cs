@@ -742,6 +742,7 @@ namespace RenraDex.Keyboard.SK75
             {
                 _mre.WaitOne();
 
+                Hook hook = this.hook;
                 if (hook != null)
                 {
                     if (hook.hookFIFO.readAddr != hook.hookFIFO.writeAddr)
