@@ -414,6 +414,7 @@ namespace RenraDex.Keyboard.SK75
                 hook_event.WaitOne();
 
                 /* 解析 */
+                Hook hook = this.hook;
                 if (hook != null)
                 {
                     // When readAddr equals writeAddr, the FIFO is empty.
