@@ -450,9 +450,9 @@ namespace RenraDex.Keyboard.SK75
                             // A press adds a step only if the key is not already held by either
                             // the physical keyboard or an on-screen click. This drops auto-repeat
                             // downs and a second source pressing the same key.
+                            KeyList.EnterDetected(hwnd, ref keyRow, ref keyCol);
                             if ((!FullKeyProgViewModel.Instance.pkb[keyRow, keyCol].IsKeyDown) && (!FullKeyProgViewModel.Instance.pkb[keyRow, keyCol].IsMouseDown))
                             {
-                                KeyList.EnterDetected(hwnd, ref keyRow, ref keyCol);
                                 // downCnt counts every accepted press, even after the 600-step cap
                                 // is hit, so the release balance check on stop still holds.
                                 progNew.downCnt++;
@@ -838,6 +838,7 @@ namespace RenraDex.Keyboard.SK75
             while (true)
             {
                 hookEnable.WaitOne();
+                Hook hook = this.hook;
                 if (hook != null)
                 {
                     // readAddr == writeAddr means empty. Both wrap at MAX_PROG_STEP, so more than
