@@ -146,6 +146,7 @@ namespace RenraDex.Keyboard.SK75
 
         Thread batLevel_thread = null;
         ManualResetEvent thread_start_event = new ManualResetEvent(false);
+        private static readonly object _sendLock = new object();
         public void BatLevelInit()
         {
             batLevel_thread = new Thread(new ThreadStart(BatLevelThread));
@@ -170,15 +171,19 @@ namespace RenraDex.Keyboard.SK75
         /// </summary>
         public override void PageThread_Proc()
         {
-            if (NavigationViewModel.Instance.conn_index != -1)
+            lock (_sendLock)
             {
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 0x08;
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 0x0f;
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = G24_Channel;
-                // The ring has 512 slots, so the write index wraps from 511 to 0; the increment
-                // and modulo must stay together or a reader could see index 512.
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr++;
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr %= 512;
+                var idx = NavigationViewModel.Instance.conn_index;
+                if (idx != -1)
+                {
+                    NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.writeAddr, 0] = 0x08;
+                    NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.writeAddr, 1] = 0x0f;
+                    NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.writeAddr, 2] = G24_Channel;
+                    // The ring has 512 slots, so the write index wraps from 511 to 0; the increment
+                    // and modulo must stay together or a reader could see index 512.
+                    NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.writeAddr++;
+                    NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.writeAddr %= 512;
+                }
             }
         }
 
@@ -187,14 +192,18 @@ namespace RenraDex.Keyboard.SK75
             while (true)
             {
                 thread_start_event.WaitOne();
-                // conn_index is read again for every access below, so a disconnect between reads
-                // can still index fastConnList with -1.
-                if (NavigationViewModel.Instance.conn_index != -1)
+                // conn_index is read once, so a disconnect during the writes cannot index
+                // fastConnList with -1.
+                lock (_sendLock)
                 {
-                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 0x08;
-                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 0xb1;
-                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr++;
-                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr %= 512;
+                    var idx = NavigationViewModel.Instance.conn_index;
+                    if (idx != -1)
+                    {
+                        NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.writeAddr, 0] = 0x08;
+                        NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.writeAddr, 1] = 0xb1;
+                        NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.writeAddr++;
+                        NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.writeAddr %= 512;
+                    }
                 }
                 // The sleep runs even while disconnected, so a reconnect is picked up within 1.5
                 // s.
