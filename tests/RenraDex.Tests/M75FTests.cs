@@ -223,6 +223,27 @@ namespace RenraDex.Tests
 			Assert.Equal(1, nav.fastConnList[0].light_sync_state);
 		}
 
+		// The import binder reads back what the model's own export writes: key tables, combo keys, lighting.
+		[Fact]
+		public void ExportedTablesReadBackThroughTheImportBinder()
+		{
+			var binderType = typeof(NavigationViewModel).GetNestedType("ImportBinder", BindingFlags.NonPublic);
+			var cbk = new ComboKeyProg { uid = 0x20910005 };
+			cbk.key[0] = new ComboKey(new uint[6], 0, KEY_MODE.PROG, new ModKey(), new ProgKey(2) { step = 2 }, new MediaKey());
+			var keys = new FullKeyProg { uid = 0x20910001 };
+			keys.key[1, 2].prog = new ProgKey(1) { step = 1 };
+			keys.key[1, 3].mod = new ModKey();
+			keys.key[1, 4].media = new MediaKey();
+			foreach (object saved in new object[] { cbk, keys, new MixEnter(), new MixTopIO { led = new MT_Led[15, 6] } })
+			{
+				var stream = new System.IO.MemoryStream();
+				new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Serialize(stream, saved);
+				stream.Position = 0;
+				var reader = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter { Binder = (SerializationBinder)Activator.CreateInstance(binderType) };
+				Assert.IsType(saved.GetType(), reader.Deserialize(stream));
+			}
+		}
+
 		// Loading the setting page runs OPEN.
 		[Fact]
 		public void SettingPageOpensOnLoad()
