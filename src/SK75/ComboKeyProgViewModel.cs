@@ -349,8 +349,8 @@ namespace RenraDex.Keyboard.SK75
 
                             UpdateCBKList();
 
-                            // The import command goes out after the list is refreshed; conn_index
-                            // is used without a -1 check here, unlike in cbk_remove_cmd.
+                            // The import command goes out after the list is refreshed; like
+                            // cbk_remove_cmd, it sends nothing while conn_index is -1.
                             cbk_import_cmd();
                         }
                         else if (MainWindowViewModel.Instance.EnabledLevel < 0)
@@ -646,8 +646,8 @@ namespace RenraDex.Keyboard.SK75
         {
             if (NavigationViewModel.Instance.conn_index != -1)
             {
-                // Unlike the other commands, this one runs only when a device is connected
-                // (conn_index is not -1), and only then is the enabled level lowered.
+                // Unlike order_actived and cbk_clear_cmd, this one runs only when a device is
+                // connected (conn_index is not -1), and only then is the enabled level lowered.
                 MainWindowViewModel.Instance.EnabledLevel--;
                 // The count and the step total are worked out again before they go into the
                 // packet, so the keyboard gets the values after removal.
@@ -670,6 +670,14 @@ namespace RenraDex.Keyboard.SK75
 
         private void cbk_import_cmd()
         {
+            if (NavigationViewModel.Instance.conn_index == -1)
+            {
+                if (MainWindowViewModel.Instance.EnabledLevel < 0)
+                {
+                    MainWindowViewModel.Instance.EnabledLevel++;
+                }
+                return;
+            }
             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 0x8;
             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 0xD;
             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = 0x6;
