@@ -218,8 +218,8 @@ namespace RenraDex.Keyboard.SK75
                             // is queued.
                             NavigationViewModel.Instance.MemToBinFile((NavigationViewModel.MEM_NUM)(NavigationViewModel.Instance.devCfg.keyMemNum), false, null);
                             EditKeyAllCopy();//复制数据到缓冲界面
-                            // This queue write indexes fastConnList with conn_index and does not
-                            // check for -1 the way KeyLock and ResetKey do.
+                            // Like KeyLock and ResetKey, this queue write sends nothing while
+                            // conn_index is -1.
                             LoadDataToFIFO();//Download
                         }
                         else
@@ -837,6 +837,14 @@ namespace RenraDex.Keyboard.SK75
         /// </summary>
         void LoadDataToFIFO()
         {
+            if (NavigationViewModel.Instance.conn_index == -1)
+            {
+                if (MainWindowViewModel.Instance.EnabledLevel < 0)
+                {
+                    MainWindowViewModel.Instance.EnabledLevel++;
+                }
+                return;
+            }
             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.
                 data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 0x08;
             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.
