@@ -924,6 +924,12 @@ namespace RenraDex.Keyboard.SK75
         /// </summary>
         private void SendAllMTDataToDev()
         {
+            if (NavigationViewModel.Instance.conn_index == -1)
+            {
+                if (MainWindowViewModel.Instance.EnabledLevel < 0)
+                    MainWindowViewModel.Instance.EnabledLevel++;
+                return;
+            }
             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].
                 hidDev.sendBuf.data[
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr,
