@@ -623,9 +623,6 @@ namespace RenraDex.Keyboard.SK61
             if (NavigationViewModel.Instance.conn_index != -1)
             {
                 MainWindowViewModel.Instance.EnabledLevel--;
-                // The step total is read before the new mode is stored, so a key switching into or
-                // out of mode 5 is not yet reflected in the total that is sent.
-                UInt16 all = Instance.GetAllStep();
                 if (NavigationViewModel.Instance.MixEnterEntire)
                 {//全局赋参
                     NavigationViewModel.Instance.mixEnter.entireMode = (byte)mode;
@@ -642,6 +639,9 @@ namespace RenraDex.Keyboard.SK61
                     NavigationViewModel.Instance.mixEnter.key[Instance.curKeyColNum, Instance.curKeyRowNum].g = CustomColor.Color.G;
                     NavigationViewModel.Instance.mixEnter.key[Instance.curKeyColNum, Instance.curKeyRowNum].b = CustomColor.Color.B;
                 }
+                // The step total is read after the new mode is stored, so a key switching into or
+                // out of mode 5 is reflected in the total that is sent.
+                UInt16 all = Instance.GetAllStep();
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 8;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 9;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = 0;
