@@ -684,9 +684,6 @@ namespace RenraDex.Keyboard.SK68
             if (NavigationViewModel.Instance.conn_index != -1)
             {
                 MainWindowViewModel.Instance.EnabledLevel--;
-                // The total is computed before the new mode is stored, so switching this key into
-                // or out of mode 5 is not reflected in this command.
-                ushort allStep = Instance.GetAllStep();
 
                 if (NavigationViewModel.Instance.MixEnterEntire)
                     {
@@ -705,6 +702,9 @@ namespace RenraDex.Keyboard.SK68
                         NavigationViewModel.Instance.mixEnter.key[Instance.curKeyColNum, Instance.curKeyRowNum].g = this.CustomColor.Color.G;
                         NavigationViewModel.Instance.mixEnter.key[Instance.curKeyColNum, Instance.curKeyRowNum].b = this.CustomColor.Color.B;
                     }
+                // The total is computed after the new mode is stored, so switching this key into
+                // or out of mode 5 is reflected in this command.
+                ushort allStep = Instance.GetAllStep();
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[
                     NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.
                         writeAddr, 0] = 8;
