@@ -72,6 +72,7 @@ namespace RenraDex.Keyboard.SK61
         /// </summary>
         public override void UnloadedCmd_Execute(object parameter)
         {
+            PageCmd_Execute(MixButtomPageCmd.SUB_CLOSE.ToString());
             if (this.CurPage != null)
                 CurPage = null;
 
