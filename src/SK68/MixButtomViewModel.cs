@@ -46,8 +46,9 @@ namespace RenraDex.Keyboard.SK68
         }
         public override void UnloadedCmd_Execute(object parameter)
         {
-            // Drops the hosted sub-page when this page unloads, so a later load starts with no
-            // sub-page shown.
+            // Closes the hosted sub-page through SUB_CLOSE, then drops it when this page unloads,
+            // so a later load starts with no sub-page shown.
+            PageCmd_Execute(MixButtomPageCmd.SUB_CLOSE.ToString());
             if (CurPage != null) { CurPage = null; }
             base.UnloadedCmd_Execute(parameter);
         }
