@@ -80,10 +80,11 @@ namespace RenraDex.Keyboard.SK75
             PageCmd.Execute("OPEN");
         }
         /// <summary>
-        /// Drops the displayed settings page without sending Close to its view model.
+        /// Closes the displayed settings page through SUB_CLOSE, then drops it.
         /// </summary>
         public override void UnloadedCmd_Execute(object parameter)
         {
+            PageCmd_Execute(MixButtomPageCmd.SUB_CLOSE.ToString());
             if (CurPage != null)
             {
                 CurPage = null;
