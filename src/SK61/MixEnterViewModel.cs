@@ -376,10 +376,12 @@ namespace RenraDex.Keyboard.SK61
                 // selected key through IsCustomRGB and CustomColor.
                 if (curKey != null)
                 {
+                    bool oldCustomRGB = Convert.ToBoolean(IsCustomRGB);
+                    SolidColorBrush oldColor = CustomColor;
                     BindingOperations.ClearBinding(curKey, MixEnterButton.IsCustomRGBProperty);
-                    curKey.IsCustomRGB = Convert.ToBoolean(IsCustomRGB);
+                    curKey.IsCustomRGB = oldCustomRGB;
                     BindingOperations.ClearBinding(curKey, MixEnterButton.CustomColorProperty);
-                    curKey.CustomColor = CustomColor;
+                    curKey.CustomColor = oldColor;
                 }
                 curKey = parameter as MixEnterButton;
                 if (curKey.IsEntireButton)
