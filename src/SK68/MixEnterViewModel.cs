@@ -383,10 +383,12 @@ namespace RenraDex.Keyboard.SK68
                 // settings while the new key takes over the bindings.
                 if (curKey != null)
                 {
+                    bool oldCustomRGB = Convert.ToBoolean(IsCustomRGB);
+                    SolidColorBrush oldColor = CustomColor;
                     BindingOperations.ClearBinding(curKey, MixEnterButton.IsCustomRGBProperty);
-                    curKey.IsCustomRGB = Convert.ToBoolean(IsCustomRGB);
+                    curKey.IsCustomRGB = oldCustomRGB;
                     BindingOperations.ClearBinding(curKey, MixEnterButton.CustomColorProperty);
-                    curKey.CustomColor = CustomColor;
+                    curKey.CustomColor = oldColor;
                 }
                 curKey = parameter as MixEnterButton;
 
