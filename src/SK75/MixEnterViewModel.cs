@@ -422,13 +422,15 @@ namespace RenraDex.Keyboard.SK75
                 // Restore Previous One to be default
                 if (curKey != null)
                 {
-                    // The bindings are cleared before the values are assigned, so the previous key
-                    // keeps its colour as a local value. At this point IsCustomRGB and CustomColor
-                    // still read the previous key, because curKey has not been replaced yet.
+                    // The values are read before the bindings are cleared and then assigned, so the
+                    // previous key keeps its colour as a local value. At this point IsCustomRGB and
+                    // CustomColor still read the previous key, because curKey has not been replaced yet.
+                    bool oldCustomRGB = Convert.ToBoolean(IsCustomRGB);
+                    SolidColorBrush oldColor = CustomColor;
                     BindingOperations.ClearBinding(curKey, MixEnterButton.IsCustomRGBProperty);
-                    curKey.IsCustomRGB = Convert.ToBoolean(IsCustomRGB);
+                    curKey.IsCustomRGB = oldCustomRGB;
                     BindingOperations.ClearBinding(curKey, MixEnterButton.CustomColorProperty);
-                    curKey.CustomColor = CustomColor;
+                    curKey.CustomColor = oldColor;
                 }
 
                 curKey = parameter as MixEnterButton;
