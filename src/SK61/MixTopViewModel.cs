@@ -442,6 +442,7 @@ namespace RenraDex.Keyboard.SK61
             // key.
             if (CurPage != null)
             {
+                CurLed_ClearBinding();
                 CurPage = null;
             }
 
