@@ -436,6 +436,7 @@ namespace RenraDex.Keyboard.SK68
         {
             if (CurPage != null)
             {
+                CurLed_ClearBinding();
                 CurPage = null;
             }
             // A non-button parameter leaves curLed null and the next line throws.
