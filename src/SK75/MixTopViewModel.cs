@@ -465,6 +465,7 @@ namespace RenraDex.Keyboard.SK75
         {
             if (CurPage != null)
             {
+                CurLed_ClearBinding();
                 CurPage = null;
             }
             curLed = parameter as MixTopKeyboardButton;
