@@ -554,7 +554,14 @@ namespace RenraDex.Keyboard.ID68
                             // queued.
                             NavigationViewModel.Instance.MemToBinFile(NavigationViewModel.MEM_NUM.CBK_M1, false, null);
                             UpdateCBKList();
-                            import_key_cmd();
+                            if (NavigationViewModel.Instance.conn_index != -1)
+                            {
+                                import_key_cmd();
+                            }
+                            else if (MainWindowViewModel.Instance.EnabledLevel < 0)
+                            {
+                                MainWindowViewModel.Instance.EnabledLevel++;
+                            }
                         }
                         else
                         {
@@ -637,8 +644,8 @@ namespace RenraDex.Keyboard.ID68
 
         public void cbk_remove_cmd(byte index)
         {
-            // A remove packet is queued only while a device is connected. The import, clear and
-            // activation packets do not check this.
+            // A remove packet is queued only while a device is connected, as is the import packet.
+            // The clear and activation packets do not check this.
             if (NavigationViewModel.Instance.conn_index != -1)
             {
                 MainWindowViewModel.Instance.EnabledLevel--;
