@@ -634,14 +634,14 @@ namespace RenraDex.Keyboard.ID68
                 fastConnList.RemoveAt(index);
             }
 
-            if (index == conn_index)
+            if (index != -1 && index == conn_index)
             {
                 conn_index = -1;
                 CurPage = null;
                 IsEnabled = false;
                 MainWindowViewModel.Instance.IsPageShow = true;
             }
-            else if (index < conn_index)
+            else if (index != -1 && index < conn_index)
             {
                 conn_index--;
             }
