@@ -442,6 +442,7 @@ namespace RenraDex.Keyboard.ID68
                 while (true)
                 {
                     this.hook_Signal.WaitOne();
+                    Hook hook = this.hook;
                     if (hook != null)
                     {
                         if (hook.hookFIFO.readAddr != hook.hookFIFO.writeAddr)
