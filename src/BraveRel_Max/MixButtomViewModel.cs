@@ -40,12 +40,15 @@ namespace RenraDex.Keyboard.BraveRel_Max
         }
 
         /// <summary>
-        /// Drops the sub-page on unload so it is not still shown when the menu comes back.
+        /// Closes and drops the sub-page on unload so it is not still shown when the menu comes back.
         /// </summary>
         public override void UnloadedCmd_Execute(object parameter)
         {
             if (CurPage != null)
+            {
+                PageCmd_Execute(MixButtomPageCmd.SUB_CLOSE.ToString());
                 CurPage = null;
+            }
         }
 
         public override bool PageCmd_CanExecute(object parameter)
