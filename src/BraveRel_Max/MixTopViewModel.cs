@@ -231,12 +231,15 @@ namespace RenraDex.Keyboard.BraveRel_Max
         {
             if (curLed != null)
             {
-                BindingOperations.ClearBinding(curLed, MixTopKeyboardButton.LedColorProperty);
-                curLed.LedColor = CurLedColor;
-                BindingOperations.ClearBinding(curLed, MixTopKeyboardButton.ModeProperty);
-                curLed.Mode = CurLedMode;
-                BindingOperations.ClearBinding(curLed, MixTopKeyboardButton.IsActivedProperty);
-                curLed.IsActived = CurLedActiced;
+                if (BindingOperations.IsDataBound(curLed, MixTopKeyboardButton.LedColorProperty))
+                {
+                    BindingOperations.ClearBinding(curLed, MixTopKeyboardButton.LedColorProperty);
+                    curLed.LedColor = CurLedColor;
+                    BindingOperations.ClearBinding(curLed, MixTopKeyboardButton.ModeProperty);
+                    curLed.Mode = CurLedMode;
+                    BindingOperations.ClearBinding(curLed, MixTopKeyboardButton.IsActivedProperty);
+                    curLed.IsActived = CurLedActiced;
+                }
                 curLed.IsChecked = false;
                 curLed = null;
             }
