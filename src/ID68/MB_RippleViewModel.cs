@@ -85,8 +85,7 @@ namespace RenraDex.Keyboard.ID68
                     // The thread is created only once. Later opens resume it through mre.
                     if (tPage == null) PageThreadInit(30);
                     mre.Set();
-                    // OPEN records 8 in MB_Mode, but the page thread sends mixButtom.mode in byte
-                    // 2, not MB_Mode.
+                    // OPEN records 8 in MB_Mode, and the page thread always sends 8 in byte 2.
                     NavigationViewModel.Instance.MB_Mode = 8;
                     newTaskID++;
                     IsEnabled = true;
@@ -107,9 +106,8 @@ namespace RenraDex.Keyboard.ID68
             {
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 8;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 5;
-                // Byte 2 is read from mixButtom.mode at send time, so whatever that field holds is
-                // what goes out.
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = NavigationViewModel.Instance.mixButtom.mode;
+                // Byte 2 is this page's constant 8, not read from the shared mixButtom.mode.
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = 8;
                 // The speed is split little-endian into bytes 4 and 5. For example, 513 gives byte
                 // 4 = 1 and byte 5 = 2.
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 4] = (Byte)RippleSpeed;
