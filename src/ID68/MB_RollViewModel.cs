@@ -107,8 +107,7 @@ namespace RenraDex.Keyboard.ID68
                     // mre.
                     if (tPage == null) PageThreadInit(30);
                     mre.Set();
-                    // OPEN sets MB_Mode to 7, but the page thread sends mixButtom.mode in byte 2
-                    // rather than MB_Mode.
+                    // OPEN sets MB_Mode to 7, and the page thread always sends 7 in byte 2.
                     NavigationViewModel.Instance.MB_Mode = 7;
                     newTaskID++;
                     IsEnabled = true;
@@ -133,7 +132,7 @@ namespace RenraDex.Keyboard.ID68
             {
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 8;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 5;
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = NavigationViewModel.Instance.mixButtom.mode;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = 7;
                 // Byte 3 carries the direction. This is the only page shown that fills this byte.
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 3] = Dir;
                 // The speed goes out low byte first. For example, 258 gives byte 4 = 2 and byte 5
