@@ -115,8 +115,7 @@ namespace RenraDex.Keyboard.ID68
 
                     this.mre.Set();
 
-                    // Sets mode 6, but the command reads byte 2 from mixButtom.mode rather than a
-                    // fixed value, so the two agree only if MB_Mode updates mixButtom.mode.
+                    // Sets mode 6, and the command always carries 6 in byte 2.
                     NavigationViewModel.Instance.MB_Mode = 6;
                     ++this.newTaskID;
 
@@ -142,7 +141,7 @@ namespace RenraDex.Keyboard.ID68
             {
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 8;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 5;
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = NavigationViewModel.Instance.mixButtom.mode;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = 6;
                 // Speed goes in bytes 4 and 5, low byte first, e.g. 1000 is written as 0xE8 then
                 // 0x03.
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 4] = (byte)StarSpeed;
