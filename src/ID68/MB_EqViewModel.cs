@@ -549,8 +549,7 @@ namespace RenraDex.Keyboard.ID68
                         }
                         mre.Set();
 
-                        // Unlike the donut page, this page's report takes byte 2 from
-                        // mixButtom.mode rather than a constant.
+                        // As on the donut page, this page's report carries this constant in byte 2.
                         NavigationViewModel.Instance.MB_Mode = 0x01;
 
                         newTaskID++;
@@ -601,7 +600,7 @@ namespace RenraDex.Keyboard.ID68
 
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[offset, 0] = 0x8;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[offset, 1] = 0x5;
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[offset, 2] = NavigationViewModel.Instance.mixButtom.mode;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[offset, 2] = 1;
 
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[offset, 8] = EqMode;
 
