@@ -41,6 +41,7 @@ namespace RenraDex.Keyboard.U87
 
         /* 工作线程 */
         private ManualResetEvent batMre = new ManualResetEvent(false);                        //取电量
+        private static readonly object sendBufLock = new object();
         private ManualResetEvent mrei = new ManualResetEvent(false);                        //取Qq
         #endregion
 
@@ -267,6 +268,8 @@ namespace RenraDex.Keyboard.U87
         public override void PageThread_Proc()
         {
             // conn_index is -1 when no device is connected. In that case nothing is queued.
+            lock (sendBufLock)
+            {
             if (NavigationViewModel.Instance.conn_index != -1)
             {
                 // Queues one report in the send ring of the connected device. Column 0 is the
@@ -279,6 +282,7 @@ namespace RenraDex.Keyboard.U87
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr += 1;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr %= 512;
             }
+            }
         }
 
         /* ADC数据处理线程*/
@@ -289,14 +293,18 @@ namespace RenraDex.Keyboard.U87
             while (true)
             {
                 batMre.WaitOne();
-                if (NavigationViewModel.Instance.conn_index != -1)
+                lock (sendBufLock)
+                {
+                var idx = NavigationViewModel.Instance.conn_index;
+                if (idx != -1)
                 {
                     // A battery request with only a command byte; the reply is handled elsewhere.
                     // One request is queued every 1.5 s while the page is open.
-                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 0x08;
-                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 0xb1;
-                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr += 1;
-                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr %= 512;
+                    NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.writeAddr, 0] = 0x08;
+                    NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.writeAddr, 1] = 0xb1;
+                    NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.writeAddr += 1;
+                    NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.writeAddr %= 512;
+                }
                 }
                 Thread.Sleep(1500);
             }
