@@ -242,6 +242,8 @@ namespace RenraDex.Keyboard.U98
         /// </summary>
         public override void PageThread_Proc()
         {
+            lock (sendBufLock)
+            {
             if (NavigationViewModel.Instance.conn_index != -1)
             {
 
@@ -260,10 +262,12 @@ namespace RenraDex.Keyboard.U98
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr++;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr %= 512;
             }
+            }
         }
 
         ManualResetEvent ae_green = new ManualResetEvent(false);
         ManualResetEvent ae_blue = new ManualResetEvent(false);
+        private static readonly object sendBufLock = new object();
         /// <summary>
         /// Queues a battery read about every 1.5 seconds while ae_blue is set. The reply is not
         /// read here, and Bat_Level is filled in elsewhere.
@@ -276,17 +280,21 @@ namespace RenraDex.Keyboard.U98
                 // finishes.
                 ae_blue.WaitOne();
 
-                if (NavigationViewModel.Instance.conn_index != -1)
+                lock (sendBufLock)
                 {
-                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.
-                        data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.
+                var idx = NavigationViewModel.Instance.conn_index;
+                if (idx != -1)
+                {
+                    NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.
+                        data[NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.
                         writeAddr, 0] = 8;
-                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.
-                        data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.
+                    NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.
+                        data[NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.
                         writeAddr, 1] = (byte)MASTER_CMD.BAT;
 
-                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr++;
-                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr %= 512;
+                    NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.writeAddr++;
+                    NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.writeAddr %= 512;
+                }
                 }
 
                 // The sleep runs even without a connection, so polling picks up again within 1.5
