@@ -20,6 +20,7 @@ namespace RenraDex.Keyboard.XKL68
         Thread numThread = null;
         private string bat_level = ""; 
         ManualResetEvent regled_event = new ManualResetEvent(false);
+        private static readonly object sendBufLock = new object();
         ManualResetEvent reg_event = new ManualResetEvent(false);
         #region 数据
 
@@ -200,6 +201,8 @@ namespace RenraDex.Keyboard.XKL68
         {
             // conn_index -1 means no device; otherwise fastConnList must hold an entry at that
             // index.
+            lock (sendBufLock)
+            {
             if (NavigationViewModel.Instance.conn_index != -1)//已连接
             {
                 //触发读界面寄存器数据
@@ -212,6 +215,7 @@ namespace RenraDex.Keyboard.XKL68
                 // the reader, so a full ring overwrites unread rows.
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr %= 512;
             }
+            }
         }
 
         private void BatLevelProc()
@@ -221,14 +225,18 @@ namespace RenraDex.Keyboard.XKL68
                 // Blocks while the page is unloaded; after a reset the loop finishes its current
                 // pass before it stops here.
                 regled_event.WaitOne();
-                if (NavigationViewModel.Instance.conn_index != -1)//已连接
+                lock (sendBufLock)
+                {
+                var idx = NavigationViewModel.Instance.conn_index;
+                if (idx != -1)//已连接
                 {
                     //触发读界面寄存器数据
                     //write to sendbuf,writeaddr++
-                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 0x08;     //TYPE
-                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 0xb1;     //CMD
-                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr++;
-                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr %= 512;
+                    NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.writeAddr, 0] = 0x08;     //TYPE
+                    NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.writeAddr, 1] = 0xb1;     //CMD
+                    NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.writeAddr++;
+                    NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.writeAddr %= 512;
+                }
                 }
                 // Queues one battery-level request every 1.5 seconds while the page is open.
                 System.Threading.Thread.Sleep(1500);
