@@ -539,6 +539,7 @@ namespace RenraDex.Keyboard.U87
             for (; ; )
             {
                 mREvtMod.WaitOne();
+                Hook hook = this.hook;
                 // hook is set to null on SAVE, CLOSE and unload, so this check stops work between
                 // opens while the thread keeps running.
                 if (hook != null)
