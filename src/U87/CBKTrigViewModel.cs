@@ -458,7 +458,8 @@ namespace RenraDex.Keyboard.U87
                 // The loop blocks here while mre is reset. Every teardown calls mre.Reset() before
                 // HookClear() so the thread is parked before hook becomes null.
                 mre.WaitOne();
-                if (this.hook != null)
+                Hook hook = this.hook;
+                if (hook != null)
                 {
                     //HOOK FIFO DETECT
                     if (hook.hookFIFO.readAddr != hook.hookFIFO.writeAddr)
