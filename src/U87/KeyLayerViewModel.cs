@@ -287,13 +287,14 @@ namespace RenraDex.Keyboard.U87
 				// Blocks only until the first OPEN; after that each loop reads at most one event
 				// per queue and sleeps 1 ms.
 				this.keyHookReset.WaitOne();
-				if (this.hook != null)
+				Hook hook = this.hook;
+				if (hook != null)
 				{
-					if (this.hook.hookFIFO.readAddr != this.hook.hookFIFO.writeAddr)
+					if (hook.hookFIFO.readAddr != hook.hookFIFO.writeAddr)
 					{
-						if (this.hook.hookFIFO.data[(int)this.hook.hookFIFO.readAddr].type == 0)
+						if (hook.hookFIFO.data[(int)hook.hookFIFO.readAddr].type == 0)
 						{
-							this.KeyboardHookHandle(this.hook.hookFIFO.data[(int)this.hook.hookFIFO.readAddr].wParam, this.hook.hookFIFO.data[(int)this.hook.hookFIFO.readAddr].hwnd);
+							this.KeyboardHookHandle(hook.hookFIFO.data[(int)hook.hookFIFO.readAddr].wParam, hook.hookFIFO.data[(int)hook.hookFIFO.readAddr].hwnd);
 						}
 						else
 						{
@@ -303,14 +304,14 @@ namespace RenraDex.Keyboard.U87
 						}
 						// The read index wraps at MAX_PROG_STEP, which must match the size the
 						// hook uses when writing.
-						this.hook.hookFIFO.readAddr += 1;
-						this.hook.hookFIFO.readAddr %= (byte)this.hook.MAX_PROG_STEP;
+						hook.hookFIFO.readAddr += 1;
+						hook.hookFIFO.readAddr %= (byte)hook.MAX_PROG_STEP;
 					}
-					if (this.hook.clickKeyboardFIFO.readAddr != this.hook.clickKeyboardFIFO.writeAddr)
+					if (hook.clickKeyboardFIFO.readAddr != hook.clickKeyboardFIFO.writeAddr)
 					{
-						if (this.hook.clickKeyboardFIFO.data[(int)this.hook.clickKeyboardFIFO.readAddr].type == 0)
+						if (hook.clickKeyboardFIFO.data[(int)hook.clickKeyboardFIFO.readAddr].type == 0)
 						{
-							this.ClickMouseHookHandle(this.hook.clickKeyboardFIFO.data[(int)this.hook.clickKeyboardFIFO.readAddr].state, this.hook.clickKeyboardFIFO.data[(int)this.hook.clickKeyboardFIFO.readAddr].row, this.hook.clickKeyboardFIFO.data[(int)this.hook.clickKeyboardFIFO.readAddr].col);
+							this.ClickMouseHookHandle(hook.clickKeyboardFIFO.data[(int)hook.clickKeyboardFIFO.readAddr].state, hook.clickKeyboardFIFO.data[(int)hook.clickKeyboardFIFO.readAddr].row, hook.clickKeyboardFIFO.data[(int)hook.clickKeyboardFIFO.readAddr].col);
 						}
 						else
 						{
@@ -318,8 +319,8 @@ namespace RenraDex.Keyboard.U87
 							{
 							}
 						}
-						this.hook.clickKeyboardFIFO.readAddr += 1;
-						this.hook.clickKeyboardFIFO.readAddr %= (byte)this.hook.MAX_PROG_STEP;
+						hook.clickKeyboardFIFO.readAddr += 1;
+						hook.clickKeyboardFIFO.readAddr %= (byte)hook.MAX_PROG_STEP;
 					}
 				}
 				Thread.Sleep(1);
