@@ -471,6 +471,7 @@ namespace RenraDex.Keyboard.U87
             while (true)
             {
                 thrdManuEvt.WaitOne();
+                Hook hook = this.hook;
 
                 // hook is cleared to null from the UI thread on SAVE, CLOSE and unload, so this
                 // check stops reads from a hook that has been released.
