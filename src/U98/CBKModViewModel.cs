@@ -520,6 +520,7 @@ namespace RenraDex.Keyboard.U98
             while (true)
             {
                 hookProcessEvent.WaitOne();
+                Hook hook = this.hook;
                 // The hook is set to null on save, close or unload. Checking it here stops the
                 // loop from reading a cleared hook.
                 if (hook != null)
@@ -540,7 +541,7 @@ namespace RenraDex.Keyboard.U98
                         // The read index wraps at the hook's MAX_PROG_STEP, matching the size of
                         // its queue.
                         hook.hookFIFO.readAddr++;
-                        hook.hookFIFO.readAddr %= (this.hook.MAX_PROG_STEP);
+                        hook.hookFIFO.readAddr %= (hook.MAX_PROG_STEP);
                     }
 
                     //process click keyboard
@@ -559,7 +560,7 @@ namespace RenraDex.Keyboard.U98
                             }
                         }
                         hook.clickKeyboardFIFO.readAddr++;
-                        hook.clickKeyboardFIFO.readAddr %= (this.hook.MAX_PROG_STEP);
+                        hook.clickKeyboardFIFO.readAddr %= (hook.MAX_PROG_STEP);
                     }
                 }
                 Thread.Sleep(1);
