@@ -470,6 +470,7 @@ namespace RenraDex.Keyboard.U98
             while (true)
             {
                 HookThreadEvent.WaitOne();
+                Hook hook = this.hook;
                 if (hook != null)
                 {
                     if (hook.hookFIFO.readAddr != hook.hookFIFO.writeAddr)
