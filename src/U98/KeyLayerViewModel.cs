@@ -361,9 +361,10 @@ namespace RenraDex.Keyboard.U98
                 // The event is set on OPEN and never reset here, so after the first open the loop
                 // polls every 1 ms.
                 _waitHandle.WaitOne();              //等待
+                Hook hook = this.hook;
 
-                // hook is replaced or nulled from the UI thread, so each pass rechecks it; it may
-                // change between reads within one pass.
+                // hook is replaced or nulled from the UI thread, so each pass reads it once into a
+                // local and checks that.
                 if (hook != null)
                 {
                     // Equal read and write addresses mean the FIFO is empty; one entry per FIFO is
