@@ -558,6 +558,7 @@ namespace RenraDex.Keyboard.U98
                 {
                     /*根据当前的计算机的操作响应，进行消息的传送显示：键盘和鼠标进行处理*/
                     eventRecord.WaitOne();
+                    Hook hook = this.hook;
                     if (hook != null) {
                         /*处理键盘消息*/
                         if (hook.hookFIFO.readAddr != hook.hookFIFO.writeAddr) {
