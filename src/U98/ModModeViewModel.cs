@@ -416,6 +416,7 @@ namespace RenraDex.Keyboard.U98
                 // Returns at once while the event is signaled. The one-millisecond sleep below
                 // paces the loop.
                 resetEvent.WaitOne();
+                Hook hook = this.hook;
                 // The hook is null while the page is closed, and the loop then only sleeps.
                 if (hook != null)
                 {
@@ -438,7 +439,7 @@ namespace RenraDex.Keyboard.U98
                     }
                     if (hook.clickKeyboardFIFO.readAddr != hook.clickKeyboardFIFO.writeAddr)
                     {
-                        if (this.hook.clickKeyboardFIFO.data[this.hook.clickKeyboardFIFO.readAddr].type == 0)
+                        if (hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.readAddr].type == 0)
                         {
                             this.ProcessClickKey(hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.readAddr].state, hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.readAddr].row, hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.readAddr].col);
                         }
