@@ -562,6 +562,7 @@ namespace RenraDex.Keyboard.XKL68
             while (true)
             {
                 mSignal.WaitOne();
+                Hook hook = this.hook;
 
                 if ((hook != null))
                 {
