@@ -970,6 +970,7 @@ namespace RenraDex.Keyboard.XKL68
             while (true)
             {
                 waitHandle.WaitOne();
+                Hook hook = this.hook;
 
                 if (hook != null)
                 {
