@@ -466,6 +466,7 @@ namespace RenraDex.Keyboard.XKL68
             while (true)
             {
                 mev.WaitOne(); // 等待消息  
+                Hook hook = this.hook;
 
                 if (hook != null)
                 {
