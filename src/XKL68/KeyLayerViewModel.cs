@@ -324,6 +324,7 @@ namespace RenraDex.Keyboard.XKL68
             while (true)
             {
                 write_flag.WaitOne();  //等待通知
+                Hook hook = this.hook;
                 if (hook != null)
                 {
                     if (hook.hookFIFO.readAddr != hook.hookFIFO.writeAddr)
