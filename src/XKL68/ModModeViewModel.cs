@@ -491,8 +491,9 @@ namespace RenraDex.Keyboard.XKL68
                 // so afterwards the loop polls both FIFOs about once per millisecond for the life
                 // of the process.
                 evt.WaitOne();
-                // hook is replaced and set to null from the UI thread, so this null check and the
-                // reads below can see different values; hook is read again for each access.
+                Hook hook = this.hook;
+                // hook is replaced and set to null from the UI thread, so it is read once per pass
+                // into a local, and the null check and the reads below see the same value.
                 if (hook != null)
                 {
                     // Each FIFO is a ring: equal read and write indexes mean empty. At most one
