@@ -875,6 +875,7 @@ namespace RenraDex.Keyboard.U87
                 // Blocks here whenever the recording is stopped. The hook null check covers the
                 // gap while a stop is clearing the hook.
                 mre.WaitOne();
+                Hook hook = this.hook;
                 if (hook != null)
                 {
                     if (hook.hookFIFO.readAddr != hook.hookFIFO.writeAddr)
