@@ -680,6 +680,7 @@ namespace RenraDex.Keyboard.U87
                 // Blocks while no recording is running. The event is set when recording starts and
                 // reset when it stops, so the thread uses no CPU between recordings.
                 currProgEvent.WaitOne();
+                Hook hook = this.hook;
                 if (hook != null)
                 {
                     // Each FIFO is a ring buffer. It is empty when the read and write positions
