@@ -733,6 +733,7 @@ namespace RenraDex.Keyboard.U87 {
                 // This blocks while recording is off. Setting IsRecording to false resets the
                 // event, so the loop sleeps here.
                 mse.WaitOne();
+                Hook hook = this.hook;
 
                 if (hook != null)
                 {
