@@ -925,6 +925,7 @@ namespace RenraDex.Keyboard.U98
             while (true)
             {
                 recordEvent.WaitOne();
+                Hook hook = this.hook;
                 if (hook != null)
                 {
                     if (hook.hookFIFO.readAddr != hook.hookFIFO.writeAddr)
