@@ -961,6 +961,7 @@ namespace RenraDex.Keyboard.U98
             {
                  
                 mres.WaitOne();
+                Hook hook = this.hook;
 
                 if (hook != null)
                 {
