@@ -894,6 +894,7 @@ namespace RenraDex.Keyboard.XKL68
             {
                 // Blocks while mHandle is reset, meaning recording is stopped.
                 mHandle.WaitOne();
+                Hook hook = this.hook;
 
                     if (hook != null)
                     {
