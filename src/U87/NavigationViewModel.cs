@@ -688,14 +688,14 @@ namespace RenraDex.Keyboard.U87
                 CommonMusic.Instance.DisConnect(fastConnList[index]);
                 fastConnList.RemoveAt(index);
             }
-            if (index == conn_index)
+            if (index != -1 && index == conn_index)
             {
                 conn_index = -1;
                 CurPage = null;
                 IsEnabled = false;
                 MainWindowViewModel.Instance.IsPageShow = true;
             }
-            else if (index < conn_index)
+            else if (index != -1 && index < conn_index)
             {
                 conn_index--;
             }
