@@ -743,7 +743,7 @@ namespace RenraDex.Keyboard.U98
                 CommonMusic.Instance.DisConnect(fastConnList[index]);
                 fastConnList.RemoveAt(index);
             }
-            if (index == conn_index)
+            if (index != -1 && index == conn_index)
             {
                 conn_index = -1;
                 CurPage = null;
@@ -751,7 +751,7 @@ namespace RenraDex.Keyboard.U98
                 MainWindowViewModel.Instance.IsPageShow = true;
                 return;
             }
-            if (index < conn_index)
+            if (index != -1 && index < conn_index)
             {
                 conn_index--;
             }
