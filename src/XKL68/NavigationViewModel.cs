@@ -813,7 +813,7 @@ namespace RenraDex.Keyboard.XKL68
             }
 
             //当下标相同时判定该设备为当前对象
-            if (index == conn_index)
+            if (index != -1 && index == conn_index)
             {
                 conn_index = -1;
                 CurPage = null;
@@ -821,7 +821,7 @@ namespace RenraDex.Keyboard.XKL68
                 this.IsEnabled = false;
                 MainWindowViewModel.Instance.IsPageShow = true;
             }
-            else if (index < conn_index)
+            else if (index != -1 && index < conn_index)
             {
                 conn_index--;
             }
