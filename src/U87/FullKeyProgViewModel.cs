@@ -416,7 +416,14 @@ namespace RenraDex.Keyboard.U87
                             NavigationViewModel.Instance.MemToBinFile(
                                 (NavigationViewModel.MEM_NUM)NavigationViewModel.Instance.devCfg.keyMemNum, false, null);
                             this.ReloadKeyAll();
-                            this.SendHidCmdMemRead();
+                            if (NavigationViewModel.Instance.conn_index != -1)
+                            {
+                                this.SendHidCmdMemRead();
+                            }
+                            else if (MainWindowViewModel.Instance.EnabledLevel < 0)
+                            {
+                                MainWindowViewModel.Instance.EnabledLevel += 1;
+                            }
                         }
                         else
                         {
