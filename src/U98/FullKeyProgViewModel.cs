@@ -532,7 +532,14 @@ namespace RenraDex.Keyboard.U98
 
                         Reload_All_KeyLable();
 
-                        MemWriteReady();
+                        if (NavigationViewModel.Instance.conn_index != -1)
+                        {
+                            MemWriteReady();
+                        }
+                        else if (MainWindowViewModel.Instance.EnabledLevel < 0)
+                        {
+                            MainWindowViewModel.Instance.EnabledLevel++;
+                        }
                     }
                     else
                     {
@@ -880,7 +887,7 @@ namespace RenraDex.Keyboard.U98
         private void MemWriteReady()
         {
             // Report with byte 2 = 5 and byte 3 = the current memory number, queued after an
-            // import. It uses conn_index without checking it for -1.
+            // import. Its caller checks conn_index for -1 first.
             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 8;
             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 3;
             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = 5;
