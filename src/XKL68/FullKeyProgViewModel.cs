@@ -330,7 +330,8 @@ namespace RenraDex.Keyboard.XKL68
                         NavigationViewModel.Instance.MemToBinFile((NavigationViewModel.MEM_NUM)NavigationViewModel.Instance.devCfg.keyMemNum, false, null);
 
                         this.ReloadAllKey();
-                        Send_Load_KeyMatrixCmd();
+                        if (NavigationViewModel.Instance.conn_index != -1) Send_Load_KeyMatrixCmd();
+                        else if (MainWindowViewModel.Instance.EnabledLevel < 0) MainWindowViewModel.Instance.EnabledLevel++;
                     }
                     else
                     {
