@@ -279,8 +279,8 @@ namespace RenraDex.Keyboard.U87
 				case ComboKeyProgPageCmd.IMPORT:
 					{
 						// The window is disabled while the dialog is open. It is re-enabled here
-						// only on cancel or a failed load, and only if the level is below zero. A
-						// successful import leaves the level to the queued command.
+						// only on cancel, a failed load or with no device, and only if the level is below
+						// zero. A successful import leaves the level to the queued command.
 						MainWindowViewModel.Instance.EnabledLevel--;
 						OpenFileDialog openFileDialog = new OpenFileDialog();
 						openFileDialog.Filter = MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(119144);
@@ -294,7 +294,14 @@ namespace RenraDex.Keyboard.U87
 								// path, so it survives a restart.
 								NavigationViewModel.Instance.MemToBinFile(NavigationViewModel.MEM_NUM.CBK_M1, false, null);
 								UpdateCBKList();//更新界面
-								SendImportCmd();
+								if (NavigationViewModel.Instance.conn_index != -1)
+								{
+									SendImportCmd();
+								}
+								else if (MainWindowViewModel.Instance.EnabledLevel < 0)
+								{
+									MainWindowViewModel.Instance.EnabledLevel++;
+								}
 							}
 							else
 							{
