@@ -259,9 +259,9 @@ namespace RenraDex.Keyboard.U98 {
                     break;
                 case ComboKeyProgPageCmd.IMPORT: {
                         // The window's enabled level is lowered while the dialog and file load
-                        // run. It is raised again here only on cancel or a failed load, and only
-                        // when it is negative. After a successful import it stays lowered in this
-                        // method.
+                        // run. It is raised again here only on cancel, a failed load or with no
+                        // device, and only when it is negative. After a successful import it stays
+                        // lowered in this method.
                         MainWindowViewModel.Instance.EnabledLevel--;
                         OpenFileDialog openFileDialog = new OpenFileDialog();
                         openFileDialog.Filter = "bin文件|*.bin";
@@ -278,7 +278,12 @@ namespace RenraDex.Keyboard.U98 {
                                 NavigationViewModel.Instance.MemToBinFile(NavigationViewModel.MEM_NUM.CBK_M1, false, null);
                                 // 更新宏列表至UI界面
                                 UpdateCBKList();
-                                cbk_file_import();
+                                if (NavigationViewModel.Instance.conn_index != -1) {
+                                    cbk_file_import();
+                                }
+                                else if (MainWindowViewModel.Instance.EnabledLevel < 0) {
+                                    MainWindowViewModel.Instance.EnabledLevel++;
+                                }
                             }
                         }
                         else {
