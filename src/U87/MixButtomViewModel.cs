@@ -71,13 +71,14 @@ namespace RenraDex.Keyboard.U87
         }
 
         /// <summary>
-        /// Drops the hosted page when this view unloads, so the next load starts with the list and
-        /// no page.
+        /// Closes and drops the hosted page when this view unloads, so the next load starts with the
+        /// list and no page.
         /// </summary>
         public override void UnloadedCmd_Execute(object parameter)
         {
             if (CurPage != null)
             {
+                PageCmd_Execute(MixButtomPageCmd.SUB_CLOSE.ToString());
                 CurPage = null;
             }
         }
