@@ -407,8 +407,8 @@ namespace RenraDex.Keyboard.U87
                     }
                     break;
                 case MixEnterPageCmd.IMPORT:
-                    // The UI is disabled while the dialog and the load are running. On a cancel or
-                    // a failed load, the level is raised again only while it is negative.
+                    // The UI is disabled while the dialog and the load are running. On a cancel, a
+                    // failed load or with no device, the level is raised again only while it is negative.
                     MainWindowViewModel.Instance.EnabledLevel--;
                     OpenFileDialog openFileDialog = new OpenFileDialog();
                     openFileDialog.Filter = "灵刃配置文件(*.bin)|*.bin";
@@ -426,7 +426,14 @@ namespace RenraDex.Keyboard.U87
                         // and then the board is repainted and a save frame is queued.
                         NavigationViewModel.Instance.MemToBinFile(NavigationViewModel.MEM_NUM.ME_M1, false, null);
                         ReloadMixEnter();
-                        SendMeSaveData();
+                        if (NavigationViewModel.Instance.conn_index != -1)
+                        {
+                            SendMeSaveData();
+                        }
+                        else if (MainWindowViewModel.Instance.EnabledLevel < 0)
+                        {
+                            MainWindowViewModel.Instance.EnabledLevel++;
+                        }
                     }
                     else
                     {
