@@ -386,12 +386,15 @@ namespace RenraDex.Keyboard.U87
             // values.
             if (curLed != null)
             {
-                BindingOperations.ClearBinding(curLed, MixTopKeyboardButton.LedColorProperty);
-                curLed.LedColor = CurLedColor;
-                BindingOperations.ClearBinding(curLed, MixTopKeyboardButton.ModeProperty);
-                curLed.Mode = CurLedMode;
-                BindingOperations.ClearBinding(curLed, MixTopKeyboardButton.IsActivedProperty);
-                curLed.IsActived = CurLedActiced;
+                if (BindingOperations.IsDataBound(curLed, MixTopKeyboardButton.LedColorProperty))
+                {
+                    BindingOperations.ClearBinding(curLed, MixTopKeyboardButton.LedColorProperty);
+                    curLed.LedColor = CurLedColor;
+                    BindingOperations.ClearBinding(curLed, MixTopKeyboardButton.ModeProperty);
+                    curLed.Mode = CurLedMode;
+                    BindingOperations.ClearBinding(curLed, MixTopKeyboardButton.IsActivedProperty);
+                    curLed.IsActived = CurLedActiced;
+                }
                 curLed.IsChecked = false;
                 curLed = null;
             }
@@ -643,7 +646,10 @@ namespace RenraDex.Keyboard.U87
                             break;
                         }
                         ReFreshMixTopPage(); //刷新
-                        SendMTDefaultData();
+                        if (NavigationViewModel.Instance.conn_index != -1)
+                            SendMTDefaultData();
+                        else if (MainWindowViewModel.Instance.EnabledLevel < 0)
+                            MainWindowViewModel.Instance.EnabledLevel++;
                     }
                     else
                     {
