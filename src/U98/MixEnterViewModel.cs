@@ -407,7 +407,14 @@ namespace RenraDex.Keyboard.U98
                         // before redrawing the keys and telling the device to import.
                         NavigationViewModel.Instance.MemToBinFile(NavigationViewModel.MEM_NUM.ME_M1, false, null);
                         ReloadAllKeys();
-                        MixEnterImport_Send();
+                        if (NavigationViewModel.Instance.conn_index != -1)
+                        {
+                            MixEnterImport_Send();
+                        }
+                        else if (MainWindowViewModel.Instance.EnabledLevel < 0)
+                        {
+                            MainWindowViewModel.Instance.EnabledLevel++;
+                        }
                     }
                     else
                     {
