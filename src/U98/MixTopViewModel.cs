@@ -491,12 +491,15 @@ namespace RenraDex.Keyboard.U98
         {
             if (curLed != null)
             {
-                BindingOperations.ClearBinding(curLed, MixTopKeyboardButton.LedColorProperty);
-                curLed.LedColor = CurLedColor;
-                BindingOperations.ClearBinding(curLed, MixTopKeyboardButton.ModeProperty);
-                curLed.Mode = CurLedMode;
-                BindingOperations.ClearBinding(curLed, MixTopKeyboardButton.IsActivedProperty);
-                curLed.IsActived = CurLedActiced;
+                if (BindingOperations.IsDataBound(curLed, MixTopKeyboardButton.LedColorProperty))
+                {
+                    BindingOperations.ClearBinding(curLed, MixTopKeyboardButton.LedColorProperty);
+                    curLed.LedColor = CurLedColor;
+                    BindingOperations.ClearBinding(curLed, MixTopKeyboardButton.ModeProperty);
+                    curLed.Mode = CurLedMode;
+                    BindingOperations.ClearBinding(curLed, MixTopKeyboardButton.IsActivedProperty);
+                    curLed.IsActived = CurLedActiced;
+                }
                 // Unchecking is needed for the button highlight to show correctly, as in
                 // SELECTOR_RETURN.
                 curLed.IsChecked = false;
@@ -758,7 +761,7 @@ namespace RenraDex.Keyboard.U98
                 case MixTopPageCmd.IMPORT:
                     {
                         // Lowers EnabledLevel while the dialog is open. It is raised again on
-                        // cancel or on a failed load, but only while it is below zero.
+                        // cancel, on a failed load or with no device, but only while it is below zero.
                         MainWindowViewModel.Instance.EnabledLevel--;
                         Microsoft.Win32.OpenFileDialog ofd = new Microsoft.Win32.OpenFileDialog();
                         ofd.Filter = "Bin文件(*.bin)|*.bin";
@@ -770,7 +773,14 @@ namespace RenraDex.Keyboard.U98
                             if (NavigationViewModel.Instance.BinFileToMem(NavigationViewModel.MEM_NUM.MT_M1, ofd.FileName) == true)
                             {
                                 UpdateTime();
-                                MT_ResetStateSend();
+                                if (NavigationViewModel.Instance.conn_index != -1)
+                                {
+                                    MT_ResetStateSend();
+                                }
+                                else if (MainWindowViewModel.Instance.EnabledLevel < 0)
+                                {
+                                    MainWindowViewModel.Instance.EnabledLevel++;
+                                }
                             }
                             else
                             {
