@@ -129,8 +129,7 @@ namespace RenraDex.Keyboard.U87
                         }
                         mre.Set();
 
-                        // This sets MB_Mode, whereas the report below reads mixButtom.mode. The
-                        // two fields are separate here.
+                        // This sets MB_Mode; the report below always carries 8 in byte 2.
                         NavigationViewModel.Instance.MB_Mode = 8;    //模式
 
                         newTaskID++;
@@ -154,9 +153,9 @@ namespace RenraDex.Keyboard.U87
             {
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 8;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 5;
-                // Byte 2 comes from mixButtom.mode at the time of the pass, not from a constant.
+                // Byte 2 is this page's constant 8, not read from the shared mixButtom.mode.
                 // Bytes 3, 6 and 7 are not written.
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = NavigationViewModel.Instance.mixButtom.mode;    //模式
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = 8;    //模式
                 // Speed is sent little-endian in bytes 4 and 5. For example, 300 gives 0x2C and
                 // then 0x01.
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 4] = (byte)RippleSpeed;    //速度
