@@ -149,8 +149,7 @@ namespace RenraDex.Keyboard.U87
                         // The worker is released before MB_Mode is set, so a pass can run first.
                         mre.Set();
 
-                        // This sets MB_Mode, while the report reads mixButtom.mode; the two are
-                        // separate fields here.
+                        // This sets MB_Mode; the report always carries 7 in byte 2.
                         NavigationViewModel.Instance.MB_Mode = 7;    //模式
 
                         newTaskID++;
@@ -175,8 +174,8 @@ namespace RenraDex.Keyboard.U87
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 8;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 5;
                 // This is the only page in these files that fills byte 3, the direction. Byte 2
-                // takes mixButtom.mode at the time of the pass.
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = NavigationViewModel.Instance.mixButtom.mode;    //模式
+                // is this page's constant 7.
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = 7;    //模式
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 3] = Dir;    //方向
                 // Speed is sent little-endian. For example, 1000 (0x03E8) gives byte 4 = 0xE8 and
                 // byte 5 = 0x03.
