@@ -143,8 +143,7 @@ namespace RenraDex.Keyboard.U87
 
                         mre.Set();  //恢复页面线程
 
-                        // Mode 6 selects this effect; the report takes its mode byte from
-                        // mixButtom.mode, not from this value.
+                        // Mode 6 selects this effect; the report always carries 6 as its mode byte.
                         NavigationViewModel.Instance.MB_Mode = 6;
                         newTaskID++;
                         IsEnabled = true;
@@ -179,7 +178,7 @@ namespace RenraDex.Keyboard.U87
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[
                        NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 0x05;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[
-                       NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = NavigationViewModel.Instance.mixButtom.mode;
+                       NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = 6;
 
 
                 // Speed and star count are each little-endian 16 bits: speed in bytes 4 and 5,
