@@ -476,8 +476,7 @@ namespace RenraDex.Keyboard.U98
                 case MB_EqPageCmd.OPEN:
                     if (tPage == null) PageThreadInit(30);///不启动的话访问SendData就来不及
                     mre.Set();
-                    // 0x01 is the mode for this page. The report's byte 2 is taken from
-                    // mixButtom.mode, so it follows whatever mode is set there.
+                    // 0x01 is the mode for this page, and the report always carries it in byte 2.
                     NavigationViewModel.Instance.MB_Mode = 0x01;
                     newTaskID++;
                     IsEnabled = true;
@@ -516,7 +515,7 @@ namespace RenraDex.Keyboard.U98
                 //页面功能设置
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr,0] = 8;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr,1] = 5;
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = NavigationViewModel.Instance.mixButtom.mode;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = 0x01;
 
                 //数据
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 8] = EqMode;
