@@ -35,8 +35,8 @@ namespace RenraDex.Keyboard.U87 {
         }
 
         /// <summary>
-        /// Deep copy of the arrays and of mod, prog and media; any of those three being null makes
-        /// this throw.
+        /// Deep copy of the arrays and of mod, prog and media; any of those three that is null stays
+        /// null in the copy.
         /// </summary>
         public ComboKey Clone() {
             return new ComboKey() {
@@ -44,9 +44,9 @@ namespace RenraDex.Keyboard.U87 {
                 is_actived = is_actived,
                 trig_key = (uint[])trig_key.Clone(),
                 mode = mode,
-                mod = mod.Clone(),
-                prog = prog.Clone(),
-                media = media.Clone()
+                mod = mod == null ? null : mod.Clone(),
+                prog = prog == null ? null : prog.Clone(),
+                media = media == null ? null : media.Clone()
             };
         }
 
