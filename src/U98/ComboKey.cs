@@ -33,8 +33,8 @@ namespace RenraDex.Keyboard.U98
 
         /// <summary>
         /// Deep copy: the trigger array and the mod, prog and media parts are cloned, so edits to
-        /// the copy leave this one alone. isComboMode is not copied and stays 0. mod, prog and
-        /// media must be non-null or this throws.
+        /// the copy leave this one alone. isComboMode is not copied and stays 0. A null mod, prog
+        /// or media stays null in the copy.
         /// </summary>
         public ComboKey Clone()
         {
@@ -43,9 +43,9 @@ namespace RenraDex.Keyboard.U98
             c.is_actived = this.is_actived;
             c.trig_key = this.trig_key.Clone() as uint[];
             c.mode = this.mode;
-            c.mod = this.mod.Clone();
-            c.prog = this.prog.Clone();
-            c.media = this.media.Clone();
+            c.mod = this.mod == null ? null : this.mod.Clone();
+            c.prog = this.prog == null ? null : this.prog.Clone();
+            c.media = this.media == null ? null : this.media.Clone();
 
             return c;
         }
