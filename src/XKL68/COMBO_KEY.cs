@@ -43,17 +43,16 @@ namespace RenraDex.Keyboard.XKL68//static 复合键驱动程序
         //克隆方法
         public ComboKey Clone()
         {
-            // Clone dereferences mod, prog and media unconditionally, so all three must be
-            // non-null even when mode uses only one of them.
+            // A null mod, prog or media, as in a fresh entry, stays null in the copy.
             return new ComboKey
             {
                 index = this.index,
                 is_actived = this.is_actived,
                 trig_key = (uint[])trig_key.Clone(),
                 mode = this.mode,
-                mod = this.mod.Clone(),
-                prog = this.prog.Clone(),
-                media = this.media.Clone(),
+                mod = this.mod == null ? null : this.mod.Clone(),
+                prog = this.prog == null ? null : this.prog.Clone(),
+                media = this.media == null ? null : this.media.Clone(),
             };
         }
         /// <summary>
