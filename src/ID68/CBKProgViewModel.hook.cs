@@ -41,9 +41,9 @@ namespace RenraDex.Keyboard.ID68
                         {
                             // A key that is already down, by keyboard or by mouse, records no
                             // further press. This removes auto-repeat.
+                            KeyList.EnterDetected(hwnd, ref row, ref col);
                             if (!ComboKeyProgViewModel.Instance.pkb[row, col].IsKeyDown && !ComboKeyProgViewModel.Instance.pkb[row, col].IsMouseDown)
                             {
-                                KeyList.EnterDetected(hwnd, ref row, ref col);
                                 // downCnt is counted even when the step is dropped at 600. The
                                 // release check on stop compares these counts, not the steps.
                                 p.downCnt++;
