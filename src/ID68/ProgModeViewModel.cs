@@ -478,13 +478,12 @@ namespace RenraDex.Keyboard.ID68
                             // A press is recorded only when the key is held neither by the
                             // keyboard nor by an on-screen click. A real press together with a
                             // click on the same key gives one step.
+                            // EnterDetected may change phyRow and phyCol, and the changed
+                            // values are used for the held check, the step and the held flags.
+                            KeyList.EnterDetected(hwnd, ref phyRow, ref phyCol);
                             if (FullKeyProgViewModel.Instance.pkb[phyRow, phyCol].IsKeyDown == false
                                 && FullKeyProgViewModel.Instance.pkb[phyRow, phyCol].IsMouseDown == false)
                             {
-                                // EnterDetected may change phyRow and phyCol, and the changed
-                                // values are used for both the step and the held flags.
-                                KeyList.EnterDetected(hwnd, ref phyRow, ref phyCol);
-
                                 // The press is counted even when the buffer is full. The release
                                 // balance check then still sees it.
                                 key_prog_record.downCnt++;
