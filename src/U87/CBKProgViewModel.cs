@@ -429,12 +429,11 @@ namespace RenraDex.Keyboard.U87
                             // A down is recorded only when the key is not already held by either
                             // source. Auto-repeat downs of a held key, or a press that is already
                             // held through the on-screen keyboard, add no step.
+                            // EnterDetected may change row and col, so the held check, the step
+                            // and the pkb flags below all use the adjusted position.
+                            KeyList.EnterDetected(wParam, ref row, ref col);
                             if (!ComboKeyProgViewModel.Instance.pkb[row, col].IsKeyDown && !ComboKeyProgViewModel.Instance.pkb[row, col].IsMouseDown)
                             {
-                                // EnterDetected may change row and col, so the step stores the
-                                // adjusted position. The pkb flags below still use the position
-                                // read from VK_TO_INDEX.
-                                KeyList.EnterDetected(wParam, ref row, ref col);
                                 // downCnt is increased even when the buffer is full, so the
                                 // balance check at stop still counts presses that were not stored.
                                 progKey.downCnt++;
