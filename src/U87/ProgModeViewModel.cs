@@ -362,9 +362,9 @@ namespace RenraDex.Keyboard.U87 {
                                 // Auto-repeat and a key held both physically and on screen both
                                 // send repeated downs. Only the first down is recorded, and the
                                 // flags are still set.
+                                KeyList.EnterDetected(vkCode, ref row, ref col);
                                 if (FullKeyProgViewModel.Instance.pkb[row, col].IsKeyDown == false && FullKeyProgViewModel.Instance.pkb[row, col].IsMouseDown == false)
                                 {
-                                    KeyList.EnterDetected(vkCode, ref row, ref col);
                                     latestProg.downCnt++;
                                     // At 600 steps no more steps are stored, but downCnt and upCnt
                                     // still count, and the full-macro tip is shown.
