@@ -479,10 +479,10 @@ namespace RenraDex.Keyboard.U98
                         // A press is recorded only if the key is not already held by either the
                         // keyboard or the on-screen button. Auto-repeat and double sources
                         // therefore add one down step, not many.
+                        //从按键列表中查询出其row和col信息
+                        KeyList.EnterDetected(lParam, ref rowActual, ref colActual);
                         if (!ComboKeyProgViewModel.Instance.pkb[rowActual, colActual].IsKeyDown && !ComboKeyProgViewModel.Instance.pkb[rowActual, colActual].IsMouseDown)
                         {
-                            //从按键列表中查询出其row和col信息
-                            KeyList.EnterDetected(lParam, ref rowActual, ref colActual);
                             CBKProg_TMP.downCnt++;
                             if (CBKProg_TMP.step < 600)
                             {
