@@ -478,9 +478,9 @@ namespace RenraDex.Keyboard.U98
                                     // A press is recorded only when the key is not already held by
                                     // keyboard or mouse. Auto-repeat and a second source therefore
                                     // add no extra down steps.
+                                    KeyList.EnterDetected(vkCode, ref phy_row, ref phy_col);
                                     if ((!FullKeyProgViewModel.Instance.pkb[phy_row, phy_col].IsKeyDown) && (!FullKeyProgViewModel.Instance.pkb[phy_row, phy_col].IsMouseDown))
                                     {
-                                        KeyList.EnterDetected(vkCode, ref phy_row, ref phy_col);
 
                                         
                                         Ss2.downCnt++;
