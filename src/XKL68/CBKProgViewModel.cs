@@ -502,10 +502,10 @@ namespace RenraDex.Keyboard.XKL68
                             // A press is recorded only if the key is not already held, either
                             // physically or by an on-screen click. This drops auto-repeat presses
                             // and keeps one down step per hold.
+                            KeyList.EnterDetected(hookHwndTmp, ref row, ref col);
                             if ((ComboKeyProgViewModel.Instance.pkb[row, col].IsKeyDown == false)
                                 && (ComboKeyProgViewModel.Instance.pkb[row, col].IsMouseDown == false))
                             {
-                                KeyList.EnterDetected(hookHwndTmp, ref row, ref col);
                                 prog_key.downCnt++;
 
                                 // Once 600 steps are reached, events still count in downCnt/upCnt
