@@ -492,9 +492,9 @@ namespace RenraDex.Keyboard.XKL68
 						    // A press is recorded only when the key is held neither by keyboard
 						    // nor by mouse. Repeated key-down events while holding therefore add
 						    // no steps.
+						    KeyList.EnterDetected(hwnd, ref row, ref col);
 						    if (!FullKeyProgViewModel.Instance.pkb[row, col].IsKeyDown && !FullKeyProgViewModel.Instance.pkb[row, col].IsMouseDown)
 						    {
-							    KeyList.EnterDetected(hwnd, ref row, ref col);
 
 							    fullProgListIn.downCnt++;
 
