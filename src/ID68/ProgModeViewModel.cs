@@ -88,7 +88,7 @@ namespace RenraDex.Keyboard.ID68
                         RollDelay = 30;
                     }
                 }
-                NotifyPropertyChanged("IsRollState");
+                NotifyPropertyChanged("IsRoll");
             }
         }
 
@@ -100,7 +100,7 @@ namespace RenraDex.Keyboard.ID68
             {
                 _isComboMode = value;
 
-                NotifyPropertyChanged("IsComboModeState");
+                NotifyPropertyChanged("IsComboMode");
             }
         }
 
