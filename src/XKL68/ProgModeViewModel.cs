@@ -119,10 +119,7 @@ namespace RenraDex.Keyboard.XKL68
             set
             {
                 isComboMode = value;
-                // This raises "DelayVisiblity", not "IsComboMode". Bindings that depend on the
-                // delay field's visibility refresh, but a binding to IsComboMode itself is not
-                // notified.
-                OnPropertyChanged("DelayVisiblity");
+                OnPropertyChanged("IsComboMode");
             }
         }
 
