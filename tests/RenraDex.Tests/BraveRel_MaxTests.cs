@@ -193,5 +193,28 @@ namespace RenraDex.Tests
 			page.PageThread_Proc();
 			Assert.Equal(new byte[] { 8, 9, 2, 0x50, 0x01 }, LastRow(dev.sendBuf.data, dev.sendBuf.writeAddr, 5));
 		}
+
+		// A disconnect from a device the list does not hold leaves the open unit where it is.
+		[Fact]
+		public void DisconnectOfAnUnlistedDeviceKeepsTheOpenUnit()
+		{
+			var (nav, _) = OpenPage();
+			nav.fastConnList.Add(new FastConn("braverelmax-2"));
+			nav.conn_index = 1;
+			var other = (USBLib.UsbDevice)FormatterServices.GetUninitializedObject(typeof(USBLib.UsbDevice));
+			typeof(USBLib.UsbDevice).GetField("devPath", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(other, "elsewhere");
+			nav.Hid_Disconnected(other, EventArgs.Empty);
+			Assert.Equal(1, nav.conn_index);
+		}
+
+		// The stream page's row carries its own mode, whatever another page left in the shared mode.
+		[Fact]
+		public void BacklightStreamRowCarriesItsOwnMode()
+		{
+			var (nav, dev) = OpenPage();
+			nav.MB_Mode = (int)MB_MODE_CMD.EQ;
+			new MB_StreamViewModel().PageThread_Proc();
+			Assert.Equal((byte)MB_MODE_CMD.STREAM, LastRow(dev.sendBuf.data, dev.sendBuf.writeAddr, 3)[2]);
+		}
 	}
 }

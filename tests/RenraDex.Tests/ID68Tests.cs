@@ -171,5 +171,16 @@ namespace RenraDex.Tests
 			page.LoadedCmd.Execute(null);
 			Assert.True(page.IsEnabled);
 		}
+
+		// A fresh combo entry has no mod, prog or media; its copy keeps them null.
+		[Fact]
+		public void FreshComboKeyClones()
+		{
+			var key = new ComboKey();
+			key.trig_key[1] = 6;
+			var copy = key.Clone();
+			Assert.Equal(6u, copy.trig_key[1]);
+			Assert.Null(copy.mod);
+		}
 	}
 }
