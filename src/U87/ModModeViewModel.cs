@@ -613,12 +613,6 @@ namespace RenraDex.Keyboard.U87
 
                 SendModData(storeMod, Keyboard.U87.FullKeyProgViewModel.Instance.curPhyRow, Keyboard.U87.FullKeyProgViewModel.Instance.curPhyCol, PROG_CMD.PROG_SINGE_SET);
 
-                Keyboard.U87.NavigationViewModel.Instance.fastConnList[Keyboard.U87.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr++;
-                if (Keyboard.U87.NavigationViewModel.Instance.fastConnList[Keyboard.U87.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr >= 512)
-                {
-                    Keyboard.U87.NavigationViewModel.Instance.fastConnList[Keyboard.U87.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr = 0;
-                }
-
                 Keyboard.U87.FullKeyProgViewModel.Instance.ReloadKey(Keyboard.U87.FullKeyProgViewModel.Instance.curPhyRow, Keyboard.U87.FullKeyProgViewModel.Instance.curPhyCol);
             }
         }
