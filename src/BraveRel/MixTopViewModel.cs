@@ -257,9 +257,9 @@ namespace RenraDex.Keyboard.BraveRel
         }
         public void KeyCmd_Execute( object parameter)
         {
+            CurLed_ClearBinding();
             if (CurPage != null)
             {
-                CurLed_ClearBinding();
                 CurPage = null;
             }
             // parameter must be a MixTopKeyboardButton, or the next line throws. ColNum is cast to
