@@ -68,6 +68,16 @@ namespace RenraDex.Tests
 			Assert.Equal("", KeyList.keyStr[0, 1]);
 		}
 
+		// Num Lock, Scroll Lock and the bracket, backslash and quote keys sit at their own codes.
+		[Fact]
+		public void KeyTableFindsLockAndBracketKeysAtTheirCodes()
+		{
+			Assert.Equal(new byte[] { 1, 14 }, new[] { KeyList.VK_TO_INDEX[144, 0], KeyList.VK_TO_INDEX[144, 1] });
+			Assert.Equal(new byte[] { 1, 18 }, new[] { KeyList.VK_TO_INDEX[145, 0], KeyList.VK_TO_INDEX[145, 1] });
+			Assert.Equal(new byte[] { 2, 11 }, new[] { KeyList.VK_TO_INDEX[219, 0], KeyList.VK_TO_INDEX[219, 1] });
+			Assert.Equal(new byte[] { 3, 11 }, new[] { KeyList.VK_TO_INDEX[222, 0], KeyList.VK_TO_INDEX[222, 1] });
+		}
+
 		[Fact]
 		public void OpenStartsTheInitChainOnTheOpenedDevice()
 		{

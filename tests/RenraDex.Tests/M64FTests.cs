@@ -1,7 +1,9 @@
 using System;
 using System.Reflection;
 using System.Runtime.InteropServices;
+using System.IO;
 using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
 using System.Threading;
 using RenraDex.Keyboard.M64F;
 using Xunit;
@@ -196,6 +198,28 @@ namespace RenraDex.Tests
 			MC_StreamViewModel.Instance.PageThread_Proc();
 			var row = LastRow(dev.sendBuf.data, dev.sendBuf.writeAddr, 6);
 			Assert.Equal(new byte[] { 8, (byte)MASTER_CMD.MC, 0, 5, 1, 2 }, row);
+		}
+
+		// A copy of a combo binding keeps its combo-mode flag.
+		[Fact]
+		public void ComboKeyCloneKeepsItsComboMode()
+		{
+			var cbk = new ComboKey { isComboMode = 1, mod = new ModKey(), prog = new ProgKey(), media = new MediaKey() };
+			Assert.Equal(1, cbk.Clone().isComboMode);
+		}
+
+		// Each table the export writes reads back through the import's binder.
+		[Fact]
+		public void ExportedTablesLoadThroughTheImportBinder()
+		{
+			var binder = (SerializationBinder)Activator.CreateInstance(typeof(NavigationViewModel).GetNestedType("ImportBinder", BindingFlags.NonPublic));
+			foreach (object table in new object[] { new FullKeyProg(), new ComboKeyProg(), new MixEnter(), new MixTopIO { led = new MT_Led[14, 5] } })
+			{
+				var s = new MemoryStream();
+				new BinaryFormatter().Serialize(s, table);
+				s.Position = 0;
+				Assert.IsType(table.GetType(), new BinaryFormatter { Binder = binder }.Deserialize(s));
+			}
 		}
 
 		// Loading the donut page runs OPEN.
