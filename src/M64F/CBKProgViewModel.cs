@@ -781,6 +781,7 @@ namespace RenraDex.Keyboard.M64F
             {
                 //等待线程激活 
                 evtHook.WaitOne();
+                Hook hook = this.hook;
                 if (hook != null)
                 {
                     //获取FIFO信息                 
