@@ -411,6 +411,7 @@ namespace RenraDex.Keyboard.M64F
             while (true)
             {
                 recordDetect.WaitOne();
+                Hook hook = this.hook;
                 if (hook != null)
                 {
                     if (hook.hookFIFO.readAddr != hook.hookFIFO.writeAddr)
