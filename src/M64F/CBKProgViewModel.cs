@@ -391,12 +391,11 @@ namespace RenraDex.Keyboard.M64F
                             // A press is recorded only if the key is not already down from either
                             // source. This drops key auto-repeat and a second press of a key that
                             // is already held.
+                            // May change row and col before they are checked and stored, so the
+                            // step records the adjusted position.
+                            KeyList.EnterDetected(vkCode, ref row, ref col);
                             if (ComboKeyProgViewModel.Instance.pkb[row, col].IsKeyDown == false && ComboKeyProgViewModel.Instance.pkb[row, col].IsMouseDown == false)
                             {
-                                // May change row and col before they are stored, so the step
-                                // records the adjusted position.
-                                KeyList.EnterDetected(vkCode, ref row, ref col);
-
                                 //根据时间间隔和帧序号，保存下当前帧信息，用于后续UI编辑和发送
                                 curProgKey.downCnt++;
                                 if (curProgKey.step < 600)
