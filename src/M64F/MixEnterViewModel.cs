@@ -474,13 +474,20 @@ namespace RenraDex.Keyboard.M64F
                         if (openDialog.ShowDialog() == true)
                         {
                             // On a successful import, the loaded memory is written out again, the
-                            // caps are redrawn, and then a reset command is queued so that the
-                            // device reloads its settings.
+                            // caps are redrawn, and then, if a device is connected, a reset command
+                            // is queued so that the device reloads its settings.
                             if (NavigationViewModel.Instance.BinFileToMem(NavigationViewModel.MEM_NUM.ME_M1, openDialog.FileName))
                             {
                                 NavigationViewModel.Instance.MemToBinFile(NavigationViewModel.MEM_NUM.ME_M1, false, null);
                                 ReloadMEUI();
-                                WriteNavigationMixEnter();
+                                if (NavigationViewModel.Instance.conn_index != -1)
+                                {
+                                    WriteNavigationMixEnter();
+                                }
+                                else if (MainWindowViewModel.Instance.EnabledLevel < 0)
+                                {
+                                    MainWindowViewModel.Instance.EnabledLevel += 1;
+                                }
                             }
                             else if (MainWindowViewModel.Instance.EnabledLevel < 0)
                             {
