@@ -337,17 +337,18 @@ namespace RenraDex.Keyboard.SK108
 				// Blocks until OPEN first sets thread_ev; the event is never reset here, so after
 				// that the loop polls every millisecond for the life of the process.
 				this.thread_ev.WaitOne();
-				if (this.hook != null)
+				Hook hook = this.hook;
+				if (hook != null)
 				{
 					// Both FIFOs are ring buffers: equal read and write indexes mean empty, and at
 					// most one entry per FIFO is consumed per pass.
-					if (this.hook.hookFIFO.readAddr != this.hook.hookFIFO.writeAddr)
+					if (hook.hookFIFO.readAddr != hook.hookFIFO.writeAddr)
 					{
-						if (this.hook.hookFIFO.data[this.hook.hookFIFO.readAddr].type == 0)
+						if (hook.hookFIFO.data[hook.hookFIFO.readAddr].type == 0)
 						{
 							// The hwnd field of the hook entry is passed as the virtual-key code
 							// and wParam as the message type.
-							this.KeyboardDetected(this.hook.hookFIFO.data[this.hook.hookFIFO.readAddr].wParam, this.hook.hookFIFO.data[this.hook.hookFIFO.readAddr].hwnd);
+							this.KeyboardDetected(hook.hookFIFO.data[hook.hookFIFO.readAddr].wParam, hook.hookFIFO.data[hook.hookFIFO.readAddr].hwnd);
 						}
 						else
 						{
@@ -358,18 +359,18 @@ namespace RenraDex.Keyboard.SK108
 
 						// The read index wraps at MAX_PROG_STEP, so it has to match the size the
 						// hook uses for its write index.
-						this.hook.hookFIFO.readAddr++;
-						this.hook.hookFIFO.readAddr %= this.hook.MAX_PROG_STEP;
+						hook.hookFIFO.readAddr++;
+						hook.hookFIFO.readAddr %= hook.MAX_PROG_STEP;
 					}
 
-					if (this.hook.clickKeyboardFIFO.readAddr != this.hook.clickKeyboardFIFO.writeAddr)
+					if (hook.clickKeyboardFIFO.readAddr != hook.clickKeyboardFIFO.writeAddr)
 					{
-						if (this.hook.clickKeyboardFIFO.data[this.hook.clickKeyboardFIFO.readAddr].type == 0)
+						if (hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.readAddr].type == 0)
 						{
 							this.KeyboardClickDetected(
-								this.hook.clickKeyboardFIFO.data[this.hook.clickKeyboardFIFO.readAddr].state,
-								this.hook.clickKeyboardFIFO.data[this.hook.clickKeyboardFIFO.readAddr].row,
-								this.hook.clickKeyboardFIFO.data[this.hook.clickKeyboardFIFO.readAddr].col);
+								hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.readAddr].state,
+								hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.readAddr].row,
+								hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.readAddr].col);
 						}
 						else
 						{
@@ -378,8 +379,8 @@ namespace RenraDex.Keyboard.SK108
 							}
 						}
 
-						this.hook.clickKeyboardFIFO.readAddr++;
-						this.hook.clickKeyboardFIFO.readAddr %= this.hook.MAX_PROG_STEP;
+						hook.clickKeyboardFIFO.readAddr++;
+						hook.clickKeyboardFIFO.readAddr %= hook.MAX_PROG_STEP;
 					}
 				}
 
