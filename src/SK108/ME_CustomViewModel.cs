@@ -745,6 +745,7 @@ namespace RenraDex.Keyboard.SK108
                 // event when capture starts and resets it when capture stops, so the thread stays
                 // alive but idle between recordings.
                 manualEvent.WaitOne();
+                Hook hook = this.hook;
                 // hook is nulled on stop before the event is reset, so one more pass may run. This
                 // check stops that pass from touching a cleared hook.
                 if (hook != null)
