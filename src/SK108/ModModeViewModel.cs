@@ -527,6 +527,7 @@ namespace RenraDex.Keyboard.SK108
                 // This blocks only until the first OPEN sets the event; after that it returns at
                 // once.
                 hookHandleTriger.WaitOne();
+                Hook hook = this.hook;
                 // hook is set to null on the UI thread by SAVE, CLOSE and unload. The loop only
                 // handles events while a hook exists.
                 if (hook != null)
