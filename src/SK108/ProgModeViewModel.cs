@@ -747,6 +747,7 @@ namespace RenraDex.Keyboard.SK108
                 // Blocks while recording is off. threadEvt is set when recording starts and reset
                 // when it stops.
                 threadEvt.WaitOne();
+                Hook hook = this.hook;
                 if (hook != null)
                 {
                     if (hook.hookFIFO.readAddr != hook.hookFIFO.writeAddr)
