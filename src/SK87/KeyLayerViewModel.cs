@@ -261,6 +261,7 @@ namespace RenraDex.Keyboard.SK87
             while (true)
             {
                 mre.WaitOne();
+                Hook hook = this.hook;
                 // The hook can be cleared by SAVE, CLOSE or unload while this loop runs, so it is
                 // re-checked on every pass.
                 if (hook != null)
