@@ -684,6 +684,7 @@ namespace RenraDex.Keyboard.SK87
             {
                 // Blocks here whenever no recording is running.
                 mre.WaitOne();
+                Hook hook = this.hook;
 
                 if (hook != null)
                 {
