@@ -551,6 +551,7 @@ namespace RenraDex.Keyboard.SK87
                 // Once the event is set the wait returns immediately on every pass, so pacing
                 // comes from the sleep at the end of the loop.
                 evt.WaitOne();
+                Hook hook = this.hook;
                 // The hook field is replaced on OPEN and cleared on SAVE, CLOSE and unload, so
                 // queue entries are only read while a hook exists.
                 if (hook != null)
