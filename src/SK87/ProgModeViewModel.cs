@@ -562,6 +562,7 @@ namespace RenraDex.Keyboard.SK87
             {
                 //等待事件通知,得到事件后继续运行
                 threadFlags.WaitOne();
+                Hook hook = this.hook;
 
                 if (hook != null)
                 {
