@@ -859,6 +859,7 @@ namespace RenraDex.Keyboard.SK98
             while (true)
             {
                 hookGoOn.WaitOne();
+                Hook hook = this.hook;
                 if (hook != null)
                 {
                     if (hook.hookFIFO.readAddr != hook.hookFIFO.writeAddr)
