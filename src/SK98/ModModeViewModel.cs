@@ -503,6 +503,7 @@ namespace RenraDex.Keyboard.SK98
             while (true)
             {
                 m_FullSignal.WaitOne();
+                Hook hook = this.hook;
                 // hook can be cleared to null from the UI thread between passes, so each pass
                 // checks it again.
                 if (hook != null)
