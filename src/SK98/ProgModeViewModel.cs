@@ -717,30 +717,31 @@ namespace RenraDex.Keyboard.SK98
             while (true)
             {
                 this.progReset.WaitOne();
-                if (this.hook != null)
+                Hook hook = this.hook;
+                if (hook != null)
                 {
                     if (hook.hookFIFO.readAddr != hook.hookFIFO.writeAddr)
                     {
                         // Only type 0 entries are expected in the keyboard FIFO. The hwnd field is
                         // passed on as the virtual-key code.
-                        if (this.hook.hookFIFO.data[this.hook.hookFIFO.readAddr].type == 0) this.KeyboardHookProcInvoke(this.hook.hookFIFO.data[this.hook.hookFIFO.readAddr].delay, this.hook.hookFIFO.data[this.hook.hookFIFO.readAddr].wParam, this.hook.hookFIFO.data[this.hook.hookFIFO.readAddr].hwnd, false);
+                        if (hook.hookFIFO.data[hook.hookFIFO.readAddr].type == 0) this.KeyboardHookProcInvoke(hook.hookFIFO.data[hook.hookFIFO.readAddr].delay, hook.hookFIFO.data[hook.hookFIFO.readAddr].wParam, hook.hookFIFO.data[hook.hookFIFO.readAddr].hwnd, false);
                         else { while (true) { } }
-                        this.hook.hookFIFO.readAddr++;
-                        this.hook.hookFIFO.readAddr %= this.hook.MAX_PROG_STEP;
+                        hook.hookFIFO.readAddr++;
+                        hook.hookFIFO.readAddr %= hook.MAX_PROG_STEP;
                     }
                     if (hook.clickKeyboardFIFO.readAddr != hook.clickKeyboardFIFO.writeAddr)
                     {
-                        this.KeyboardClickProcInvoke(this.hook.clickKeyboardFIFO.data[this.hook.clickKeyboardFIFO.readAddr].state, this.hook.clickKeyboardFIFO.data[this.hook.clickKeyboardFIFO.readAddr].row, this.hook.clickKeyboardFIFO.data[this.hook.clickKeyboardFIFO.readAddr].col, this.hook.clickKeyboardFIFO.data[this.hook.clickKeyboardFIFO.readAddr].delay);
-                        this.hook.clickKeyboardFIFO.readAddr++;
-                        this.hook.clickKeyboardFIFO.readAddr %= this.hook.MAX_PROG_STEP;
+                        this.KeyboardClickProcInvoke(hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.readAddr].state, hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.readAddr].row, hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.readAddr].col, hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.readAddr].delay);
+                        hook.clickKeyboardFIFO.readAddr++;
+                        hook.clickKeyboardFIFO.readAddr %= hook.MAX_PROG_STEP;
                     }
                     if (hook.clickMouseFIFO.readAddr != hook.clickMouseFIFO.writeAddr)
                     {
-                        this.MouseClickProcInvoke(this.hook.clickMouseFIFO.data[this.hook.clickMouseFIFO.readAddr].delay, this.hook.clickMouseFIFO.data[this.hook.clickMouseFIFO.readAddr].state, this.hook.clickMouseFIFO.data[this.hook.clickMouseFIFO.readAddr].row);
-                        this.hook.clickMouseFIFO.readAddr++;
-                        this.hook.clickMouseFIFO.readAddr %= this.hook.MAX_PROG_STEP;
+                        this.MouseClickProcInvoke(hook.clickMouseFIFO.data[hook.clickMouseFIFO.readAddr].delay, hook.clickMouseFIFO.data[hook.clickMouseFIFO.readAddr].state, hook.clickMouseFIFO.data[hook.clickMouseFIFO.readAddr].row);
+                        hook.clickMouseFIFO.readAddr++;
+                        hook.clickMouseFIFO.readAddr %= hook.MAX_PROG_STEP;
                     }
-                    if (this.hook.hookFIFO.readAddr == this.hook.hookFIFO.writeAddr && this.hook.clickKeyboardFIFO.readAddr == this.hook.clickKeyboardFIFO.writeAddr && this.hook.clickMouseFIFO.readAddr == this.hook.clickMouseFIFO.writeAddr)
+                    if (hook.hookFIFO.readAddr == hook.hookFIFO.writeAddr && hook.clickKeyboardFIFO.readAddr == hook.clickKeyboardFIFO.writeAddr && hook.clickMouseFIFO.readAddr == hook.clickMouseFIFO.writeAddr)
                     {
                         Thread.Sleep(1);
                     }
