@@ -329,6 +329,7 @@ namespace RenraDex.Keyboard.SK98
                 // This blocks only until the first open; the event is never reset, so afterwards
                 // the loop runs about every millisecond.
                 processing_event.WaitOne();
+                Hook hook = this.hook;
 
                 if (hook != null)
                 {
