@@ -387,9 +387,9 @@ namespace RenraDex.Keyboard.SK108
                     // Held keys auto-repeat WM_KEYDOWN. A down step is only recorded when the key
                     // is not already down from either the keyboard or a mouse click, so a long
                     // press stays a single step.
+                    KeyList.EnterDetected(vkCode, ref row, ref col);
                     if (!FullKeyProgViewModel.Instance.pkb[row, col].IsKeyDown && !FullKeyProgViewModel.Instance.pkb[row, col].IsMouseDown)
                     {
-                        KeyList.EnterDetected(vkCode, ref row, ref col);
                         by.downCnt++;
                         if (by.step < MAX_PROG_STEP)
                         {
