@@ -390,9 +390,9 @@ namespace RenraDex.Keyboard.SK87
                     if (msg == 256 || msg == 260)
                     {
                         //正常按下
+                        KeyList.EnterDetected(vk, ref row, ref col);
                         if (!FullKeyProgViewModel.Instance.pkb[row, col].IsKeyDown && !FullKeyProgViewModel.Instance.pkb[row, col].IsMouseDown)
                         {
-                            KeyList.EnterDetected(vk, ref row, ref col);
                             // downCnt is counted even when the step buffer is full, so the
                             // stop-recording check still sees unreleased keys.
                             curkey.downCnt++;
