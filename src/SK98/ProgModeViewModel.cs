@@ -329,9 +329,9 @@ namespace RenraDex.Keyboard.SK98
                     // A down is recorded only if this key is not already held from either the
                     // keyboard or the mouse path, so auto-repeat and a second source for the same
                     // key add no extra steps. The held flag is still set afterwards either way.
+                    KeyList.EnterDetected(vkCode, ref row, ref col);
                     if (!FullKeyProgViewModel.Instance.pkb[row, col].IsKeyDown && !FullKeyProgViewModel.Instance.pkb[row, col].IsMouseDown)
                     {
-                        KeyList.EnterDetected(vkCode, ref row, ref col);
                         progModeViewModel.progKey.downCnt++;
                         // 800 is the step capacity given to ProgKey when recording starts. Once it
                         // is reached, further events are not stored and the full tip is shown
