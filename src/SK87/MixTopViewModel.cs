@@ -454,19 +454,28 @@ namespace RenraDex.Keyboard.SK87
         }
 
         /// <summary>
-        /// ClearBinding drops the bound value. Each property is written back right after, so the
-        /// button keeps what was last shown.
+        /// ClearBinding drops the bound value. Each bound property is written back right after, so
+        /// the button keeps what was last shown; a button never bound keeps its own values.
         /// </summary>
         public void CurLed_ClearBinding()
         {
             if (curLed != null)
             {
-                BindingOperations.ClearBinding(curLed, MixTopKeyboardButton.LedColorProperty);
-                curLed.LedColor = CurLedColor;
-                BindingOperations.ClearBinding(curLed, MixTopKeyboardButton.ModeProperty);
-                curLed.Mode = CurLedMode;
-                BindingOperations.ClearBinding(curLed, MixTopKeyboardButton.IsActivedProperty);
-                curLed.IsActived = CurLedActiced;
+                if (BindingOperations.IsDataBound(curLed, MixTopKeyboardButton.LedColorProperty))
+                {
+                    BindingOperations.ClearBinding(curLed, MixTopKeyboardButton.LedColorProperty);
+                    curLed.LedColor = CurLedColor;
+                }
+                if (BindingOperations.IsDataBound(curLed, MixTopKeyboardButton.ModeProperty))
+                {
+                    BindingOperations.ClearBinding(curLed, MixTopKeyboardButton.ModeProperty);
+                    curLed.Mode = CurLedMode;
+                }
+                if (BindingOperations.IsDataBound(curLed, MixTopKeyboardButton.IsActivedProperty))
+                {
+                    BindingOperations.ClearBinding(curLed, MixTopKeyboardButton.IsActivedProperty);
+                    curLed.IsActived = CurLedActiced;
+                }
 
                 curLed.IsChecked = false;
                 curLed = null;
@@ -504,6 +513,7 @@ namespace RenraDex.Keyboard.SK87
             {
                 CurPage = null;
             }
+            CurLed_ClearBinding();
             curLed = (MixTopKeyboardButton)parameter;
             if (curLed.IsIndicator)
             {
