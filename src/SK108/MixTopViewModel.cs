@@ -404,20 +404,30 @@ namespace RenraDex.Keyboard.SK108
         public void CurLed_ClearBinding()
         {
             // Clearing a binding drops the value it supplied. Each property is therefore written
-            // back by hand right after its ClearBinding, so the key keeps its last shown state.
+            // back by hand right after its ClearBinding, so the key keeps its last shown state; a
+            // key never bound keeps its own values.
             if (curLed != null)
             {
-                System.Windows.Data.BindingOperations.ClearBinding(curLed, MixTopKeyboardButton.LedColorProperty);
-                //以本页的属性绑定到相应当前灯具，离开本页时，重绑定停止提交属性修改，需赋值
-                curLed.LedColor = CurLedColor;
+                if (System.Windows.Data.BindingOperations.IsDataBound(curLed, MixTopKeyboardButton.LedColorProperty))
+                {
+                    System.Windows.Data.BindingOperations.ClearBinding(curLed, MixTopKeyboardButton.LedColorProperty);
+                    //以本页的属性绑定到相应当前灯具，离开本页时，重绑定停止提交属性修改，需赋值
+                    curLed.LedColor = CurLedColor;
+                }
 
-                System.Windows.Data.BindingOperations.ClearBinding(curLed, MixTopKeyboardButton.ModeProperty);
-                //以本页的属性绑定到相应当前灯具，离开本页时，重绑定停止提交属性修改，需赋值
-                curLed.Mode = CurLedMode;
+                if (System.Windows.Data.BindingOperations.IsDataBound(curLed, MixTopKeyboardButton.ModeProperty))
+                {
+                    System.Windows.Data.BindingOperations.ClearBinding(curLed, MixTopKeyboardButton.ModeProperty);
+                    //以本页的属性绑定到相应当前灯具，离开本页时，重绑定停止提交属性修改，需赋值
+                    curLed.Mode = CurLedMode;
+                }
 
-                System.Windows.Data.BindingOperations.ClearBinding(curLed, MixTopKeyboardButton.IsActivedProperty);
-                //以本页的属性绑定到相应当前灯具，离开本页时，重绑定停止提交属性修改，需赋值
-                curLed.IsActived = CurLedActiced;
+                if (System.Windows.Data.BindingOperations.IsDataBound(curLed, MixTopKeyboardButton.IsActivedProperty))
+                {
+                    System.Windows.Data.BindingOperations.ClearBinding(curLed, MixTopKeyboardButton.IsActivedProperty);
+                    //以本页的属性绑定到相应当前灯具，离开本页时，重绑定停止提交属性修改，需赋值
+                    curLed.IsActived = CurLedActiced;
+                }
                 curLed.IsChecked = false;
                 curLed = null;
             }
@@ -442,6 +452,7 @@ namespace RenraDex.Keyboard.SK108
             {
                 CurPage = null;
             }
+            CurLed_ClearBinding();
             curLed = parameter as MixTopKeyboardButton;
             if (curLed.IsIndicator)
             {
