@@ -534,10 +534,12 @@ namespace RenraDex.Keyboard.M64F
                 // new key.
                 if (curKey != null)
                 {
+                    var isCustomRGB = Convert.ToBoolean(IsCustomRGB);
+                    var customColor = CustomColor;
                     BindingOperations.ClearBinding(this.curKey, MixEnterButton.IsCustomRGBProperty);
-                    curKey.IsCustomRGB = Convert.ToBoolean(IsCustomRGB);
+                    curKey.IsCustomRGB = isCustomRGB;
                     BindingOperations.ClearBinding(this.curKey, MixEnterButton.CustomColorProperty);
-                    curKey.CustomColor = CustomColor;
+                    curKey.CustomColor = customColor;
                 }
 
                 this.curKey = parameter as MixEnterButton;
