@@ -435,11 +435,13 @@ namespace RenraDex.Keyboard.SK108
                     // Before switching, the old key's bindings to this view model are removed and
                     // its current values are written back locally; otherwise it would follow the
                     // newly picked key's colour and flag.
+                    var isCustomRGB = Convert.ToBoolean(IsCustomRGB);
+                    var customColor = CustomColor;
                     BindingOperations.ClearBinding(curKey, MixEnterButton.IsCustomRGBProperty);
-                    curKey.IsCustomRGB = Convert.ToBoolean(IsCustomRGB);
+                    curKey.IsCustomRGB = isCustomRGB;
 
                     BindingOperations.ClearBinding(curKey, MixEnterButton.CustomColorProperty);
-                    curKey.CustomColor = CustomColor;
+                    curKey.CustomColor = customColor;
                 }
 
                 curKey = (parameter as MixEnterButton);
