@@ -393,10 +393,12 @@ namespace RenraDex.Keyboard.SK87
                     // The previous key is unbound from the editor before its colour values are
                     // written back. Otherwise the values would keep tracking edits made to the
                     // next key.
+                    var isCustomRGB = System.Convert.ToBoolean(IsCustomRGB);
+                    var customColor = CustomColor;
                     System.Windows.Data.BindingOperations.ClearBinding(curKey, UserControl.MixEnterButton.IsCustomRGBProperty);
-                    curKey.IsCustomRGB = System.Convert.ToBoolean(IsCustomRGB);
+                    curKey.IsCustomRGB = isCustomRGB;
                     System.Windows.Data.BindingOperations.ClearBinding(curKey, UserControl.MixEnterButton.CustomColorProperty);
-                    curKey.CustomColor = CustomColor;
+                    curKey.CustomColor = customColor;
                 }
                 curKey = parameter as MixEnterButton;
                 if (curKey.IsEntireButton)
