@@ -375,10 +375,12 @@ namespace RenraDex.Keyboard.SK98
                 // current.
                 if (curKey != null)
                 {
+                    var isCustomRGB = Convert.ToBoolean(IsCustomRGB);
+                    var customColor = CustomColor;
                     BindingOperations.ClearBinding(curKey, MixEnterButton.IsCustomRGBProperty);
-                    curKey.IsCustomRGB = Convert.ToBoolean(IsCustomRGB);
+                    curKey.IsCustomRGB = isCustomRGB;
                     BindingOperations.ClearBinding(curKey, MixEnterButton.CustomColorProperty);
-                    curKey.CustomColor = CustomColor;
+                    curKey.CustomColor = customColor;
                 }
                 curKey = parameter as MixEnterButton;
                 if (curKey.IsEntireButton)
