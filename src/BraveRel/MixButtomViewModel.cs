@@ -33,7 +33,10 @@ namespace RenraDex.Keyboard.BraveRel
         public override void UnloadedCmd_Execute(object parameter)
         {
             if (CurPage != null)
+            {
+                PageCmd.Execute("SUB_CLOSE");
                 CurPage = null;
+            }
         }
 
         public override bool PageCmd_CanExecute(object parameter)
