@@ -61,10 +61,11 @@ namespace RenraDex.Keyboard.M64F
         }
         public override void UnloadedCmd_Execute(object parameter)
         {
-            // Clearing CurPage on unload drops the hosted sub-page. It does not send CLOSE to that
-            // sub-page's view model.
+            // Clearing CurPage on unload drops the hosted sub-page. SUB_CLOSE first sends CLOSE to
+            // that sub-page's view model and enables navigation again.
             if (this.CurPage != null)
             {
+                this.PageCmd.Execute("SUB_CLOSE");
                 this.CurPage = null;
             }
         }
