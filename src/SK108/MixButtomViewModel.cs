@@ -64,9 +64,11 @@ namespace RenraDex.Keyboard.SK108
         }
         public override void UnloadedCmd_Execute(object parameter)
         {
-            // The CurPage reset runs before the base unload logic.
+            // The CurPage reset runs before the base unload logic. SUB_CLOSE first closes the
+            // sub-page and enables navigation again.
             if (CurPage != null)
             {
+                PageCmd.Execute("SUB_CLOSE");
                 CurPage = null;
             }
             base.UnloadedCmd_Execute(parameter);
