@@ -93,8 +93,12 @@ namespace RenraDex.Keyboard.SK87
         public override void UnloadedCmd_Execute(object parameter)
         {
             // Clearing CurPage on unload means the next load starts with no sub-page shown.
+            // SUB_CLOSE first closes that sub-page and enables navigation again.
             if (this.CurPage != null)
+            {
+                this.PageCmd.Execute("SUB_CLOSE");
                 this.CurPage = null;
+            }
 
             base.UnloadedCmd_Execute(parameter);
         }
