@@ -56,7 +56,7 @@ namespace RenraDex.Keyboard.SK98
         /// </summary>
         public override void UnloadedCmd_Execute(object parameter)
         {
-            if (CurPage != null ) { CurPage = null; }
+            if (CurPage != null ) { PageCmd.Execute("SUB_CLOSE"); CurPage = null; }
 
             base.UnloadedCmd_Execute(parameter);
         }
