@@ -50,9 +50,7 @@ namespace RenraDex.Keyboard.SK108
                     NavigationViewModel.Instance.mixButtom.normally.g = value.Color.G;
                     NavigationViewModel.Instance.mixButtom.normally.b = value.Color.B;
                     newTaskID++;
-                    // The property name passed here is the string shown, not "NormallyColor", so
-                    // bindings listening for NormallyColor are not notified by this call.
-                    NotifyPropertyChanged("0800000000\n");
+                    NotifyPropertyChanged("NormallyColor");
                 }
             }
         }
