@@ -44,8 +44,7 @@ namespace RenraDex.Keyboard.SK108
             set
             {
                 // Nothing happens unless at least one channel changed. Then all three channels are
-                // stored, newTaskID is bumped, and a change is raised for LEDPageLine rather than
-                // for NormallyColor.
+                // stored, newTaskID is bumped, and a change is raised for NormallyColor.
                 if (NavigationViewModel.Instance.mixCircle.normally.r != value.Color.R
                     || NavigationViewModel.Instance.mixCircle.normally.g != value.Color.G
                     || NavigationViewModel.Instance.mixCircle.normally.b != value.Color.B)
@@ -55,7 +54,7 @@ namespace RenraDex.Keyboard.SK108
                     NavigationViewModel.Instance.mixCircle.normally.b = value.Color.B;
                     newTaskID++;
 
-                    this.RaisePropertyChanged("LEDPageLine");
+                    this.RaisePropertyChanged("NormallyColor");
                 }
             }
         }
