@@ -224,5 +224,15 @@ namespace RenraDex.Tests
 			host.PageCmd.Execute("SUB_CLOSE");
 			Assert.False(MB_BreathViewModel.Instance.IsEnabled);
 		}
+
+		// Leaving the backlight page while an effect page is open unlocks the navigation again.
+		[Fact]
+		public void LeavingTheBacklightPageWithAnEffectOpenUnlocksNavigation()
+		{
+			var host = MixButtomViewModel.Instance;
+			host.PageCmd.Execute("MB_BREATH");
+			host.UnloadedCmd.Execute(null);
+			Assert.True(host.IsNaviEnabled);
+		}
 	}
 }
