@@ -232,7 +232,7 @@ namespace RenraDex.Keyboard.MC65
                                 }
                                 else
                                 {
-                                    using (FileStream FileStreamReadXls = File.Open(NavigationViewModel.Instance.picListIO.pic[i].path, FileMode.Open))
+                                    using (FileStream FileStreamReadXls = File.Open(NavigationViewModel.Instance.picListIO.pic[i].path, FileMode.Open, FileAccess.Read, FileShare.Read))
                                     {
                                         BinaryReader binReader = new BinaryReader(FileStreamReadXls);
                                         FileInfo f = new FileInfo(NavigationViewModel.Instance.picListIO.pic[i].path);
@@ -303,7 +303,7 @@ namespace RenraDex.Keyboard.MC65
             {
                 case FileExtension.BMP:
                     {
-                        FileStream bmpstream = new FileStream(path, FileMode.Open);
+                        FileStream bmpstream = new FileStream(path, FileMode.Open, FileAccess.Read);
                         BmpBitmapDecoder bbd = new BmpBitmapDecoder(bmpstream, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default);
                         byte[][] data = new byte[bbd.Frames.Count][];
                         byte[][] mixdata = new byte[bbd.Frames.Count][];
@@ -337,7 +337,7 @@ namespace RenraDex.Keyboard.MC65
                     }
                 case FileExtension.JPG:
                     {
-                        FileStream jpgstream = new FileStream(path, FileMode.Open);
+                        FileStream jpgstream = new FileStream(path, FileMode.Open, FileAccess.Read);
                         JpegBitmapDecoder bbd = new JpegBitmapDecoder(jpgstream, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default);
                         byte[][] data = new byte[bbd.Frames.Count][];
                         byte[][] mixdata = new byte[bbd.Frames.Count][];
@@ -363,7 +363,7 @@ namespace RenraDex.Keyboard.MC65
                     }
                 case FileExtension.PNG:
                     {
-                        FileStream pngstream = new FileStream(path, FileMode.Open);
+                        FileStream pngstream = new FileStream(path, FileMode.Open, FileAccess.Read);
                         PngBitmapDecoder pbd = new PngBitmapDecoder(pngstream, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default);
                         byte[][] data = new byte[pbd.Frames.Count][];
                         byte[][] mixdata = new byte[pbd.Frames.Count][];
@@ -393,7 +393,8 @@ namespace RenraDex.Keyboard.MC65
                         // file separately and closes it again.
                         GifDelay = GIF_GetDelay(path);
                         picType = 1;
-                        FileStream gifstream = new FileStream(path, FileMode.Open);
+                        TempBuff = null;
+                        FileStream gifstream = new FileStream(path, FileMode.Open, FileAccess.Read);
                         GifBitmapDecoder gbd = new GifBitmapDecoder(gifstream, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default);
                         byte[][] data = new byte[gbd.Frames.Count][];
                         byte[][] mixdata = new byte[gbd.Frames.Count][];
@@ -783,6 +784,11 @@ namespace RenraDex.Keyboard.MC65
                 // The loaded frames, PicCnt, GifDelay and picType are all filled in here. The
                 // packet counts and header fields below depend on them.
                 PicData = FormatChange(openFileDialog1.FileName, false, 64, 128, false, out picType);
+                if (PicData == null)
+                {
+                    IsPicTrans = false;
+                    return;
+                }
                 // 64×128 pixels at 2 bytes each is 16384 bytes. Any other frame length shows the
                 // warning, but processing carries on.
                 if (PicData[0].Length % 16384 != 0)
@@ -817,7 +823,7 @@ namespace RenraDex.Keyboard.MC65
                 PicUID = ListUidSort();
 
                 string path = openFileDialog1.FileName;
-                using (FileStream FileStreamReadXls = File.Open(path, FileMode.Open))
+                using (FileStream FileStreamReadXls = File.Open(path, FileMode.Open, FileAccess.Read, FileShare.Read))
                 {
                     BinaryReader binReader = new BinaryReader(FileStreamReadXls);
                     FileInfo f = new FileInfo(path);
