@@ -427,6 +427,10 @@ namespace RenraDex.Keyboard.MC65
             }
             // The parameter must be a MixTopKeyboardButton. Any other type would make curLed null,
             // and the next line would throw.
+            if (!ReferenceEquals(curLed, parameter))
+            {
+                CurLed_ClearBinding();
+            }
             curLed = parameter as MixTopKeyboardButton;
             MixTopLed_Col = curLed.ColNum;
             MixTopLed_Row = curLed.RowNum;
