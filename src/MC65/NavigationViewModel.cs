@@ -124,7 +124,7 @@ namespace RenraDex.Keyboard.MC65
             set
             {
                 _isHittestVisible = value;
-                RaisePropertyChanged("HitTestVisible");
+                RaisePropertyChanged("IsHitTestVisible");
             }
         }
         #endregion
