@@ -655,7 +655,7 @@ namespace RenraDex.Keyboard.MOON65
 
                         // The handler forwards each IsActived change to the keyboard as a state
                         // report.
-                        CBKList[i].PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(CBKItemChange);
+                        CBKList[CBKList.Count - 1].PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(CBKItemChange);
                     }
                 }
             }
@@ -737,11 +737,20 @@ namespace RenraDex.Keyboard.MOON65
         }
 
         /// <summary>
-        /// Unlike cbk_remove_cmd, this does not check conn_index, so it needs a valid connection
-        /// index when called.
+        /// Like cbk_remove_cmd, nothing is queued when no device is connected (conn_index -1);
+        /// the UI level IMPORT lowered is then put back.
         /// </summary>
         private void CBKN_WRITE_send()
         {
+                if (NavigationViewModel.Instance.conn_index == -1)
+                {
+                    if (MainWindowViewModel.Instance.EnabledLevel < 0)
+                    {
+                        MainWindowViewModel.Instance.EnabledLevel++;
+                    }
+                    return;
+                }
+
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.
                 data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 8;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.
