@@ -296,7 +296,7 @@ namespace RenraDex.Keyboard.MOON65
                     break;
                 case full_key_prog_page_cmd.IMPORT:
                     // EnabledLevel is lowered before the dialog. The cancel and failure paths
-                    // restore it; on success it stays lowered.
+                    // restore it; on success with a device connected it stays lowered.
                     MainWindowViewModel.Instance.EnabledLevel--;
                     var openFileDiglog = new OpenFileDialog();
                     openFileDiglog.Filter = "tdm files (*.tdm)|*.tdm";
@@ -313,10 +313,17 @@ namespace RenraDex.Keyboard.MOON65
                             break;
                         }
                         // On success the loaded slot is written back to memory, the screen is
-                        // redrawn and a write command is queued, in that order.
+                        // redrawn and, when a device is connected, a write command is queued.
                         NavigationViewModel.Instance.MemToBinFile((NavigationViewModel.MEM_NUM)NavigationViewModel.Instance.dev_cfg.keyMemNum, false, null);
                         ReloadDisp();
-                        WriteMemTo();
+                        if (NavigationViewModel.Instance.conn_index != -1)
+                        {
+                            WriteMemTo();
+                        }
+                        else if (MainWindowViewModel.Instance.EnabledLevel < 0)
+                        {
+                            MainWindowViewModel.Instance.EnabledLevel++;
+                        }
                     }
                     else
                     {
