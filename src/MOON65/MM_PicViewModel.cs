@@ -640,6 +640,11 @@ namespace RenraDex.Keyboard.MOON65
                 // The out parameter writes straight into PicType_field, so PicType becomes 1 for
                 // GIF and 0 otherwise.
                 this.PicData = SplitPic(ofd.FileName, false, 64, 128, false, out this.PicType_field);
+                if (this.PicData == null)
+                {
+                    IsPicTrans = false;
+                    return;
+                }
                 // A full 64×128 frame at 2 bytes per pixel is 16384 bytes; any other length only
                 // raises a message and the transfer continues.
                 if (this.PicData[0].Length % (128 * 64 * 2) != 0)
