@@ -360,7 +360,10 @@ namespace RenraDex.Keyboard.MOON65
                             // an idle command is queued, in that order.
                             NavigationViewModel.Instance.MemToBinFile(NavigationViewModel.MEM_NUM.ME_M1, false, null);
                             LoadMixEnter();
-                            SendIDEL();
+                            if (NavigationViewModel.Instance.conn_index != -1)
+                                SendIDEL();
+                            else if (MainWindowViewModel.Instance.EnabledLevel < 0)
+                                MainWindowViewModel.Instance.EnabledLevel++;      //恢复隐式消息运行
                         }
                         else
                         {
@@ -402,12 +405,14 @@ namespace RenraDex.Keyboard.MOON65
                     // The bindings on the previously chosen key are cleared and its current values
                     // copied onto it as plain values. This keeps them fixed when curKey moves to
                     // another button.
+                    byte curCustomRGB = IsCustomRGB;
+                    System.Windows.Media.SolidColorBrush curCustomColor = CustomColor;
                     BindingOperations.ClearBinding(curKey, MixEnterButton.IsCustomRGBProperty);
 
-                    curKey.IsCustomRGB = Convert.ToBoolean(IsCustomRGB);
+                    curKey.IsCustomRGB = Convert.ToBoolean(curCustomRGB);
                     BindingOperations.ClearBinding(curKey, MixEnterButton.CustomColorProperty);
 
-                    curKey.CustomColor = CustomColor;
+                    curKey.CustomColor = curCustomColor;
                 }
 
                 curKey = parameter as MixEnterButton;
