@@ -80,6 +80,7 @@ namespace RenraDex.Keyboard.MOON65
             if (CurPage != null)
             {
                 CurPage = null;
+                IsNaviEnabled = true;
             }
         }
 
