@@ -601,7 +601,7 @@ namespace RenraDex.Keyboard.MOON65
                     break;
                 case mt_page_cmd.IMPORT:
                     // The UI enable level is lowered during import. It is restored here only on
-                    // cancel or failed load, and only while it is below zero.
+                    // cancel, failed load or no connected device, and only while it is below zero.
                     --MainWindowViewModel.Instance.EnabledLevel;
                     OpenFileDialog dialog2 = new OpenFileDialog();
                     dialog2.Filter = "BIN文件|*.BIN|所有文件|*.*";
@@ -619,6 +619,14 @@ namespace RenraDex.Keyboard.MOON65
                         // After a successful load, the model is pushed into the buttons and a
                         // command 0x07 packet is queued.
                         M3w_MemReadCmd();
+                        if (NavigationViewModel.Instance.conn_index == -1)
+                        {
+                            if (MainWindowViewModel.Instance.EnabledLevel < 0)
+                            {
+                                ++MainWindowViewModel.Instance.EnabledLevel;
+                            }
+                            break;
+                        }
                         M3w_FlashWriteAllCmd();
                     }
                     else
