@@ -521,7 +521,7 @@ namespace RenraDex.Keyboard.MOON65
             }
             else
             {
-                if (i < conn_index)
+                if (i != -1 && i < conn_index)
                 { conn_index--; }
             }
         }
