@@ -23,8 +23,8 @@ namespace RenraDex.Keyboard.Mix64
         public ProgKey prog;
         public MediaKey media;
         /// <summary>
-        /// Parameterless constructor leaves mod, prog and media null, so Clone and CMDText on such
-        /// an instance hit a null reference.
+        /// Parameterless constructor leaves mod, prog and media null, so CMDText on such an
+        /// instance hits a null reference.
         /// </summary>
         public ComboKey() { trig_key = new uint[5]; }
         public ComboKey(uint[] trig, int index, KEY_MODE mode, ModKey mod, ProgKey prog, MediaKey media)
@@ -49,9 +49,9 @@ namespace RenraDex.Keyboard.Mix64
                 is_actived = is_actived,
                 trig_key = trig_key.Clone() as uint[],
                 mode = mode,
-                mod = mod.Clone(),
-                prog = prog.Clone(),
-                media = media.Clone()
+                mod = mod == null ? null : mod.Clone(),
+                prog = prog == null ? null : prog.Clone(),
+                media = media == null ? null : media.Clone()
             };
         }
         public event PropertyChangedEventHandler PropertyChanged;
