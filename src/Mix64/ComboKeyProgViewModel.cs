@@ -220,6 +220,7 @@ namespace RenraDex.Keyboard.Mix64
         public ComboKeyProgViewModel()
         {
             KeyUpDown = new RelayCommand(KeyUpDown_Execute);
+            KeyCmd = new RelayCommand(KeyCmd_Execute);
         }
 
         /// <summary>
