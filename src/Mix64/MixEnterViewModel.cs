@@ -486,11 +486,14 @@ namespace RenraDex.Keyboard.Mix64
                     // The previous key's colour properties are bound to this view model. The
                     // binding is cleared and the current value written back locally, so the old
                     // key keeps its colour instead of following the next selection.
+                    bool isCustomRGB = curKey.IsCustomRGB;
+                    SolidColorBrush customColor = curKey.CustomColor;
+
                     BindingOperations.ClearBinding(curKey, MixEnterButton.IsCustomRGBProperty);
-                    curKey.IsCustomRGB = Convert.ToBoolean(IsCustomRGB);
+                    curKey.IsCustomRGB = isCustomRGB;
 
                     BindingOperations.ClearBinding(curKey, MixEnterButton.CustomColorProperty);
-                    curKey.CustomColor = CustomColor;
+                    curKey.CustomColor = customColor;
                 }
 
                 curKey = parameter as MixEnterButton;
