@@ -647,7 +647,14 @@ namespace RenraDex.Keyboard.Mix64
                         // After a successful load the buttons are rebuilt from the new data, and
                         // the device is sent a refresh packet.
                         MtkbLedInfo_Init();
-                        SendMT_RefreshData();
+                        if (NavigationViewModel.Instance.conn_index != -1)
+                        {
+                            SendMT_RefreshData();
+                        }
+                        else if (MainWindowViewModel.Instance.EnabledLevel < 0)
+                        {
+                            MainWindowViewModel.Instance.EnabledLevel++;
+                        }
                     }
                     else
                     {
