@@ -25,10 +25,9 @@ namespace RenraDex.Keyboard.Mix96
 
         public byte Dir
         {
-            // Reads and writes the ladder's dir field, so roll and ladder share one direction
-            // setting.
-            get { return NavigationViewModel.Instance.mixButtom.ladder.dir; }
-            set { NavigationViewModel.Instance.mixButtom.ladder.dir = value; newTaskID++; }
+            // Reads and writes the roll's own dir field.
+            get { return NavigationViewModel.Instance.mixButtom.roll.dir; }
+            set { NavigationViewModel.Instance.mixButtom.roll.dir = value; newTaskID++; }
         }
 
         public override void LoadedCmd_Execute(object parameter)
