@@ -347,7 +347,7 @@ namespace RenraDex.Keyboard.Mix96
                             MainWindowViewModel.Instance.EnabledLevel--;
 
                             ME_Custom curVm = null;
-                            if (clickKeyboardVm != null && clickKeyboardVm.step > 0)
+                            if (clickKeyboardVm != null && clickKeyboardVm.step > 0 && clickKeyboardVm.downCnt <= clickKeyboardVm.upCnt)
                             {
                                 // The list shows intervals, but the device is sent times measured
                                 // from the macro start, so the intervals are turned back into
