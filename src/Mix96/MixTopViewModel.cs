@@ -347,6 +347,7 @@ namespace RenraDex.Keyboard.Mix96
         {
             if (CurPage != null)
             {
+                CurLed_ClearBinding();
                 CurPage = null;
             }
             // The parameter must be a MixTopKeyboardButton. Any other object leaves curLed null,
@@ -693,7 +694,14 @@ namespace RenraDex.Keyboard.Mix96
         /// </summary>
         private void MT_FileOverCMD()
         {
-            // Uses conn_index directly, so with no connection (-1) the list index throws.
+            // With no connection (-1) there is no send buffer, so nothing is queued and the UI
+            // enable level lowered by the import is raised back.
+            if (NavigationViewModel.Instance.conn_index == -1)
+            {
+                if (MainWindowViewModel.Instance.EnabledLevel < 0)
+                    MainWindowViewModel.Instance.EnabledLevel++;
+                return;
+            }
             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 8;
             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 8;
             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = 7;
