@@ -1123,6 +1123,7 @@ namespace RenraDex.Keyboard.Mix96
                 return false;
             }
             IFormatter formatter = new BinaryFormatter();
+            formatter.Binder = new ImportBinder();
             if (!File.Exists(full_name))
             {
                 return false;
@@ -1244,6 +1245,34 @@ namespace RenraDex.Keyboard.Mix96
         }
         private void AssociateList_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
+        }
+        private sealed class ImportBinder : SerializationBinder
+        {
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                Type t = Type.GetType(typeName + ", " + assemblyName);
+                if (t == null || !IsAllowed(t))
+                {
+                    throw new SerializationException("Unexpected type in file: " + typeName);
+                }
+                return t;
+            }
+            private static bool IsAllowed(Type t)
+            {
+                if (t.IsArray) return IsAllowed(t.GetElementType());
+                if (t.IsPrimitive || t.IsEnum || t == typeof(string) || t == typeof(decimal) || t == typeof(DateTime)) return true;
+                // ComboKey's PropertyChanged event field is declared with this type, and the
+                // reader binds declared field types too; a delegate value itself comes as a
+                // DelegateSerializationHolder, which is refused.
+                if (typeof(Delegate).IsAssignableFrom(t)) return t == typeof(System.ComponentModel.PropertyChangedEventHandler);
+                if (t.IsGenericType && !t.IsGenericTypeDefinition)
+                {
+                    Type d = t.GetGenericTypeDefinition();
+                    if (d != typeof(List<>) && d != typeof(ObservableCollection<>) && d.DeclaringType != typeof(ObservableCollection<>)) return false;
+                    return t.GetGenericArguments().All(IsAllowed);
+                }
+                return t.Assembly == typeof(NavigationViewModel).Assembly || t.Assembly == typeof(FullKeyProg).Assembly;
+            }
         }
         #endregion
         #region SystemCmd
