@@ -4,7 +4,7 @@ using System.ComponentModel;
 namespace RenraDex.Keyboard.MixSe64
 {
     [Serializable]
-    public class ComboKey
+    public class ComboKey : INotifyPropertyChanged
     {
         /// <summary>
         /// Note says this index differs from the client, which counts in reverse order; convert
