@@ -174,7 +174,7 @@ public class KeyList
         { 4, 0 },
         { 4, 11 },
         { 5, 0 },
-        { 0xff, 0xff },
+        { 5, 10 },
         { 5, 2 },
         { 5, 9 },
         { 0xff, 0xff },
