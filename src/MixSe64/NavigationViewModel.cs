@@ -711,8 +711,6 @@ namespace RenraDex.Keyboard.MixSe64 {
             case MEM_NUM.MB_ASSOCIATE_M1:
                 if (fastConnList[conn_index].associateIO.list == null) {
                     fastConnList[conn_index].associateIO.list = new System.Collections.ObjectModel.ObservableCollection<MixButtomAssociate>();
-                } else {
-                    fastConnList[conn_index].associateIO.list.Clear();
                 }
                 fastConnList[conn_index].associateIO.uid = 543752196u;
                 formatter.Serialize(stream, fastConnList[conn_index].associateIO);
