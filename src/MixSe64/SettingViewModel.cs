@@ -90,8 +90,9 @@ namespace RenraDex.Keyboard.MixSe64
                 case SettingPageCmd.PWM:
                     NavigationViewModel.Instance.LightMode = 3;
                     break;
-                // CLOSE changes nothing here.
+                // CLOSE turns the page off again.
                 case SettingPageCmd.CLOSE:
+                    IsEnabled = false;
                     break;
 
             }
