@@ -320,6 +320,10 @@ namespace RenraDex.Keyboard.Mon65
             {
                 m_Duration = duration.Substring(0, 8);
             }
+            else
+            {
+                m_Duration = duration;
+            }
             m_FilePath = filePath;
             m_IsPlaying = false;
         }
