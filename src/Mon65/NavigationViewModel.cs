@@ -616,7 +616,7 @@ namespace RenraDex.Keyboard.Mon65
                 IsEnabled = false;
                 MainWindowViewModel.Instance.IsPageShow = true;
             }
-            else if (index < conn_index)
+            else if (index != -1 && index < conn_index)
             {
                 conn_index--;
             }
@@ -948,7 +948,7 @@ namespace RenraDex.Keyboard.Mon65
                 Directory.CreateDirectory(PMPath);
             }
             IFormatter formatter = new BinaryFormatter();
-            Stream stream2 = new FileStream(path, FileMode.OpenOrCreate, FileAccess.Write, FileShare.None);
+            Stream stream2 = new FileStream(path, FileMode.Create, FileAccess.Write, FileShare.None);
             switch (num)
             {
                 case NavigationViewModel.MEM_NUM.KEY_M1:
