@@ -76,6 +76,7 @@ namespace RenraDex.Keyboard.Pro17
             // sends no CLOSE to a sub view model.
             if (CurPage != null)
             {
+                PageCmd.Execute("SUB_CLOSE");
                 CurPage = null;
             }
             IsNaviEnabled = true;
