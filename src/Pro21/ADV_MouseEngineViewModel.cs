@@ -612,16 +612,16 @@ namespace RenraDex.Keyboard.Pro21 {
 			this._batManualResetEvent.WaitOne();
 			// conn_index is -1 when no device is connected. In that case nothing is queued and the
 			// loop only sleeps.
-			bool flag = NavigationViewModel.Instance.conn_index != -1;
+			int connIndex = NavigationViewModel.Instance.conn_index;
+			bool flag = connIndex != -1;
 			if (flag)
 			{
 				// Writes a two-byte request into the slot at writeAddr of the connected device's
 				// send ring buffer, then advances writeAddr. The ring has 512 slots, so 511 wraps
 				// to 0. The reply is handled elsewhere and is not read here.
-				NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 8;
-				NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 177;
-				NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr++;
-				NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr %= 512;
+				NavigationViewModel.Instance.fastConnList[connIndex].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[connIndex].hidDev.sendBuf.writeAddr, 0] = 8;
+				NavigationViewModel.Instance.fastConnList[connIndex].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[connIndex].hidDev.sendBuf.writeAddr, 1] = 177;
+				NavigationViewModel.Instance.fastConnList[connIndex].hidDev.sendBuf.writeAddr = (NavigationViewModel.Instance.fastConnList[connIndex].hidDev.sendBuf.writeAddr + 1) % 512;
 			}
 			Thread.Sleep(1500);
 		}
