@@ -355,7 +355,7 @@ namespace RenraDex.Keyboard.Pro21
             CurPage = null;
 
             HideSelector();
-            KeySelectedClear();
+            if (pkb != null) KeySelectedClear();
 
             string pStr = parameter.ToString();
 
