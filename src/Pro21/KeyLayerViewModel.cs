@@ -316,7 +316,7 @@ namespace RenraDex.Keyboard.Pro21
         private void SaveLayerJson()
         {
             // Nothing is stored or sent without a connected device.
-            if (NavigationViewModel.Instance.conn_index != -1)
+            if (NavigationViewModel.Instance.conn_index != -1 && NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev != null)
             {
                 MainWindowViewModel.Instance.EnabledLevel--;
                 // An active layer key must not share a position with another active layer key. Any
