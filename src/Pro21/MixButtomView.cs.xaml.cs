@@ -64,6 +64,7 @@ namespace RenraDex.Keyboard.Pro21
         /// </summary>
         public override void UnloadedCmd_Execute(object parameter)
         {//卸载页面
+            PageCmd.Execute("SUB_CLOSE");
             if (CurPage != null) CurPage = null;
             IsNaviEnabled = true;
             base.UnloadedCmd_Execute(parameter);
