@@ -187,17 +187,18 @@ namespace RenraDex.Keyboard.Pro64
 
                 // A conn_index of -1 means no keyboard is connected, so this cycle queues nothing
                 // and simply sleeps.
-                if (NavigationViewModel.Instance.conn_index != -1)
+                var connIndex = NavigationViewModel.Instance.conn_index;
+                if (connIndex != -1)
                 {
                     // Queues a two-byte HID command (0x08, 0xb1) into the connected device's
                     // ring-style send buffer at writeAddr. Both bytes must be written before
                     // writeAddr advances.
-                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 0x08;
-                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 0xb1;
-                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr++;
+                    NavigationViewModel.Instance.fastConnList[connIndex].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[connIndex].hidDev.sendBuf.writeAddr, 0] = 0x08;
+                    NavigationViewModel.Instance.fastConnList[connIndex].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[connIndex].hidDev.sendBuf.writeAddr, 1] = 0xb1;
+                    NavigationViewModel.Instance.fastConnList[connIndex].hidDev.sendBuf.writeAddr++;
                     // Wraps the write index into 0..511 so it stays inside the 512-slot send
                     // buffer; for example, 511 + 1 becomes 0.
-                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr %= 512;
+                    NavigationViewModel.Instance.fastConnList[connIndex].hidDev.sendBuf.writeAddr %= 512;
                 }
 
                 // Sets the 1.5 s polling interval for the battery request while the page is open.
