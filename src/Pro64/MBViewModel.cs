@@ -401,7 +401,7 @@ namespace RenraDex.Keyboard.Pro64
                     {
                         // This opens the Control Panel sound settings; any failure to start the
                         // process is caught and shown as a message box.
-                        System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("ctrlpanel.cpl", "Sounds"));
+                        System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("control", "mmsys.cpl"));
                     }
                     catch 
                     {
