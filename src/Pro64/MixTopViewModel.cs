@@ -252,6 +252,10 @@ namespace RenraDex.Keyboard.Pro64
             {
                 this.curLedReset = value;
                 // The setter runs the clearing even when set to false.
+                this.curLedActiced = false;
+                this.curLedMode = (byte)MT_MODE_CMD.NORMALLY;
+                this.curLedColor = new SolidColorBrush(Color.FromRgb(255, 0, 255));
+                RaisePropertyChanged("CurLedColor");
                 switch (MixTopRegion)
                 {
                     case 1:
