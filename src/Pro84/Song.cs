@@ -70,9 +70,9 @@ namespace RenraDex.Keyboard.Pro84
             if (DisplayText.GetWidth(album) > 12) { Album = DisplayText.Cut(album, 12) + "..."; }
             else { Album = album; }
 
-            // Unlike the other constructors, this one leaves Duration null when duration is 8
-            // characters or fewer. Index stays 0 here.
-            if (duration.Length > 8) { Duration = duration.Substring(0, 8); }
+            // Unlike the other constructors, this one leaves Duration null when duration is shorter
+            // than 8 characters. Index stays 0 here.
+            if (duration.Length >= 8) { Duration = duration.Substring(0, 8); }
             FilePath = filePath;
             this.isPlaying = false;
         }
