@@ -301,7 +301,8 @@ namespace RenraDex.Keyboard.Pro96
         // 快速保存
         private void SaveCurrent()
         {
-            if (NavigationViewModel.Instance.conn_index != -1)
+            if (NavigationViewModel.Instance.conn_index != -1
+                && NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev != null)
             {
                 //准备退出层键编程              
                 MainWindowViewModel.Instance.EnabledLevel--;
