@@ -306,7 +306,7 @@ namespace RenraDex.Keyboard.Pro96
             }
             // Only this constructor guards the length; a short duration leaves _Duration null
             // rather than keeping it.
-            if(duration.Length >8)
+            if(duration.Length >=8)
                 _Duration = duration.Substring(0, 8);
             _FilePath = filePath;
             _IsPlaying = false;
