@@ -279,10 +279,10 @@ namespace RenraDex.Keyboard.Pro96
                 FullKeyProgViewModel.Instance.Key_ModReset(FullKeyProgViewModel.Instance.curPhyRow,
                                                            FullKeyProgViewModel.Instance.curPhyCol);
 
-                // Stores the clone by reference. Later button clicks on this page would change the
-                // stored key too, until the next OPEN clones it again.
+                // Stores a copy of the working object, so later button clicks on this page do not
+                // change the stored key until the next SAVE.
                 NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].mode = (byte)KeyMode.multimedia;
-                NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].media = _media;
+                NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].media = _media.Clone();
 
                 //调用函数发送当前修改
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 8;
