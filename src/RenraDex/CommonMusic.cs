@@ -112,6 +112,7 @@ namespace RenraDex
                                 }
                             }
 
+                            lock (fastConns)
                             if (currentSoundDevice != null && fastConns.Count > 0)
                             {
                                 for (int count = 0; count < fastConns.Count; count++)
@@ -681,8 +682,11 @@ namespace RenraDex
         /// </summary>
         public void Connect(FastConn fc)
         {
-            if (!fastConns.Contains(fc))
-                fastConns.Add(fc);
+            lock (fastConns)
+            {
+                if (!fastConns.Contains(fc))
+                    fastConns.Add(fc);
+            }
         }
 
         public void DisConnect(FastConn fc)
