@@ -29,7 +29,7 @@ namespace RenraDex
 
             // The command always gets a null parameter, and the event is marked handled only when
             // the command runs.
-            if (command.CanExecute(null))
+            if (command != null && command.CanExecute(null))
             {
                 command.Execute(null);
                 e.Handled = true;
