@@ -1387,7 +1387,7 @@ namespace RenraDex.LightSync
 #if Pro17
 					for (int i = 0; i < RenraDex.Keyboard.Pro17.NavigationViewModel.Instance.fastConnList.Count; i++)
 					{
-						bool flag3 = RenraDex.Keyboard.Pro17.NavigationViewModel.Instance.fastConnList[i].light_sync_old_state != RenraDex.Keyboard.Pro17.NavigationViewModel.Instance.fastConnList[i].light_sync_state;
+						bool flag3 = RenraDex.Keyboard.Pro17.NavigationViewModel.Instance.fastConnList[i].hidDev != null && RenraDex.Keyboard.Pro17.NavigationViewModel.Instance.fastConnList[i].light_sync_old_state != RenraDex.Keyboard.Pro17.NavigationViewModel.Instance.fastConnList[i].light_sync_state;
 						if (flag3)
 						{
 							// Leaving sync (state 0) sends one non-sync command at once, carrying
@@ -1419,7 +1419,7 @@ namespace RenraDex.LightSync
 #if SK108
 					for (int j = 0; j < RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList.Count; j++)
 					{
-						bool flag5 = RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList[j].light_sync_old_state != RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList[j].light_sync_state;
+						bool flag5 = RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList[j].hidDev != null && RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList[j].light_sync_old_state != RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList[j].light_sync_state;
 						if (flag5)
 						{
 							bool flag6 = RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList[j].light_sync_state == 0;
@@ -1441,7 +1441,7 @@ namespace RenraDex.LightSync
 #if SK87
 					for (int k = 0; k < RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList.Count; k++)
 					{
-						bool flag7 = RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList[k].light_sync_old_state != RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList[k].light_sync_state;
+						bool flag7 = RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList[k].hidDev != null && RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList[k].light_sync_old_state != RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList[k].light_sync_state;
 						if (flag7)
 						{
 							bool flag8 = RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList[k].light_sync_state == 0;
@@ -1463,7 +1463,7 @@ namespace RenraDex.LightSync
 #if GD64SE
 					for (int l = 0; l < RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList.Count; l++)
 					{
-						bool flag9 = RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList[l].light_sync_old_state != RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList[l].light_sync_state;
+						bool flag9 = RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList[l].hidDev != null && RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList[l].light_sync_old_state != RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList[l].light_sync_state;
 						if (flag9)
 						{
 							bool flag10 = RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList[l].light_sync_state == 0;
@@ -1485,7 +1485,7 @@ namespace RenraDex.LightSync
 #if GD64S
 					for (int m = 0; m < RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList.Count; m++)
 					{
-						bool flag11 = RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList[m].light_sync_old_state != RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList[m].light_sync_state;
+						bool flag11 = RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList[m].hidDev != null && RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList[m].light_sync_old_state != RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList[m].light_sync_state;
 						if (flag11)
 						{
 							bool flag12 = RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList[m].light_sync_state == 0;
@@ -1507,7 +1507,7 @@ namespace RenraDex.LightSync
 #if Mix96
 					for (int n = 0; n < RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList.Count; n++)
 					{
-						bool flag13 = RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList[n].light_sync_old_state != RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList[n].light_sync_state;
+						bool flag13 = RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList[n].hidDev != null && RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList[n].light_sync_old_state != RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList[n].light_sync_state;
 						if (flag13)
 						{
 							bool flag14 = RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList[n].light_sync_state == 0;
@@ -1529,7 +1529,7 @@ namespace RenraDex.LightSync
 #if Mix64
 					for (int num = 0; num < RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList.Count; num++)
 					{
-						bool flag15 = RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList[num].light_sync_old_state != RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList[num].light_sync_state;
+						bool flag15 = RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList[num].hidDev != null && RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList[num].light_sync_old_state != RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList[num].light_sync_state;
 						if (flag15)
 						{
 							bool flag16 = RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList[num].light_sync_state == 0;
@@ -1705,7 +1705,7 @@ namespace RenraDex.LightSync
 #if Pro64
 					for (int num8 = 0; num8 < RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList.Count; num8++)
 					{
-						bool flag29 = RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList[num8].light_sync_old_state != RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList[num8].light_sync_state;
+						bool flag29 = RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList[num8].hidDev != null && RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList[num8].light_sync_old_state != RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList[num8].light_sync_state;
 						if (flag29)
 						{
 							bool flag30 = RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList[num8].light_sync_state == 0;
@@ -1727,7 +1727,7 @@ namespace RenraDex.LightSync
 #if IFD68
 					for (int num9 = 0; num9 < RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList.Count; num9++)
 					{
-						bool flag31 = RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList[num9].light_sync_old_state != RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList[num9].light_sync_state;
+						bool flag31 = RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList[num9].hidDev != null && RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList[num9].light_sync_old_state != RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList[num9].light_sync_state;
 						if (flag31)
 						{
 							bool flag32 = RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList[num9].light_sync_state == 0;
@@ -1749,7 +1749,7 @@ namespace RenraDex.LightSync
 #if SK68
 					for (int num10 = 0; num10 < RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList.Count; num10++)
 					{
-						bool flag33 = RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList[num10].light_sync_old_state != RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList[num10].light_sync_state;
+						bool flag33 = RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList[num10].hidDev != null && RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList[num10].light_sync_old_state != RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList[num10].light_sync_state;
 						if (flag33)
 						{
 							bool flag34 = RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList[num10].light_sync_state == 0;
@@ -1771,7 +1771,7 @@ namespace RenraDex.LightSync
 #if Pro96
 					for (int num11 = 0; num11 < RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList.Count; num11++)
 					{
-						bool flag35 = RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList[num11].light_sync_old_state != RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList[num11].light_sync_state;
+						bool flag35 = RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList[num11].hidDev != null && RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList[num11].light_sync_old_state != RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList[num11].light_sync_state;
 						if (flag35)
 						{
 							bool flag36 = RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList[num11].light_sync_state == 0;
@@ -1793,7 +1793,7 @@ namespace RenraDex.LightSync
 #if Pro84
 					for (int num12 = 0; num12 < RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList.Count; num12++)
 					{
-						bool flag37 = RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList[num12].light_sync_old_state != RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList[num12].light_sync_state;
+						bool flag37 = RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList[num12].hidDev != null && RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList[num12].light_sync_old_state != RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList[num12].light_sync_state;
 						if (flag37)
 						{
 							bool flag38 = RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList[num12].light_sync_state == 0;
@@ -1815,7 +1815,7 @@ namespace RenraDex.LightSync
 #if SK61
 					for (int num13 = 0; num13 < RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList.Count; num13++)
 					{
-						bool flag39 = RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList[num13].light_sync_old_state != RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList[num13].light_sync_state;
+						bool flag39 = RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList[num13].hidDev != null && RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList[num13].light_sync_old_state != RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList[num13].light_sync_state;
 						if (flag39)
 						{
 							bool flag40 = RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList[num13].light_sync_state == 0;
@@ -1837,7 +1837,7 @@ namespace RenraDex.LightSync
 #if Pro21
 					for (int num14 = 0; num14 < RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList.Count; num14++)
 					{
-						bool flag41 = RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList[num14].light_sync_old_state != RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList[num14].light_sync_state;
+						bool flag41 = RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList[num14].hidDev != null && RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList[num14].light_sync_old_state != RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList[num14].light_sync_state;
 						if (flag41)
 						{
 							bool flag42 = RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList[num14].light_sync_state == 0;
@@ -1859,7 +1859,7 @@ namespace RenraDex.LightSync
 #if SK98
 					for (int num15 = 0; num15 < RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList.Count; num15++)
 					{
-						bool flag43 = RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList[num15].light_sync_old_state != RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList[num15].light_sync_state;
+						bool flag43 = RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList[num15].hidDev != null && RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList[num15].light_sync_old_state != RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList[num15].light_sync_state;
 						if (flag43)
 						{
 							bool flag44 = RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList[num15].light_sync_state == 0;
