@@ -59,18 +59,27 @@ namespace RenraDex
                 DeviceControl.GetMachinRouteList(ref DeviceUserInfos);
                 for (int i = 0; i < DeviceUserInfos.Count; i++)
                 {
-                    // IsConnect has only nine entries, so this indexing needs at most nine records
-                    // in the device list. Every added card starts with the reserved-device icon,
+                    // IsConnect has only nine entries, so records beyond them start unlinked.
+                    // Every added card starts with the reserved-device icon,
                     // and its type and channel come from the record.
                     DevDatas.Add(new DevData(DeviceUserInfos[i].MACHIN_NAME.Trim(), Brushes.DarkViolet,
                         new BitmapImage(new Uri("Img/Menu/预留设备.png", UriKind.Relative)), DeviceUserInfos[i].MACHIN_TYPE, DeviceUserInfos[i].ROUTE_CHANNEL,
-                        IsConnect[i]));
+                        i < IsConnect.Length && IsConnect[i]));
                     // Each dynamic card shares DevOpen with the fixed cards. Without this
                     // subscription, clicking the card would neither open nor close the machine.
                     DevDatas.Last().PropertyChanged+=DevOpen;
                 }
             }
         }
+        private bool _switching;
+
+        private static BitmapImage FrozenIcon(string path)
+        {
+            BitmapImage icon = new BitmapImage(new Uri(path, UriKind.Relative));
+            icon.Freeze();
+            return icon;
+        }
+
         private void UpdateMachin()
         {
 
@@ -93,13 +102,14 @@ namespace RenraDex
                         strMachin += DevDatas[i].DeviceName.ToString().Trim() + "/";
                     }
                 }
-                // For each entry in the device list, the cards from index iLength onward are
+                int iStart = DevDatas.Count - iLength;
+                // For each entry in the device list, the cards from the first dynamic card onward are
                 // compared by their trimmed name.
                 for (int i = 0; i < iLength; i++)
                 {
                     string strName = DeviceUserInfos[i].MACHIN_NAME.Trim();
 
-                    for (int j = (iLength); j < DevDatas.Count; j++)
+                    for (int j = iStart; j < DevDatas.Count; j++)
                     {
                         if (DevDatas[j].DeviceName== strName)
                         {
@@ -108,37 +118,38 @@ namespace RenraDex
                                 strMachin += DevDatas[j].DeviceName.Trim() + "/";
                                 DevDatas[j].DeviceName = strName;
                                 DevDatas[j].DeviceColor = Brushes.DarkViolet;
-                                DevDatas[j].DeviceIcon = new BitmapImage(new Uri("Img/Menu/在运行.png", UriKind.Relative));
+                                DevDatas[j].DeviceIcon = FrozenIcon("Img/Menu/在运行.png");
                                 DevDatas[j].Routechannel = DeviceUserInfos[i].ROUTE_CHANNEL;
                                 DevDatas[j].DevType = DeviceUserInfos[i].MACHIN_TYPE;
-                                // IsConnect has nine entries, so j must stay below 9 here.
-                                DevDatas[j].IsLinked = IsConnect[j];
+                                // IsConnect has nine entries, so only indexes below 9 take a flag from it.
+                                if (j < IsConnect.Length) DevDatas[j].IsLinked = IsConnect[j];
                             }
                             else//关闭“在运行”
                             {
                                 DevDatas[j].DeviceName = strName;
                                 DevDatas[j].DeviceColor = Brushes.DarkViolet;
-                                DevDatas[j].DeviceIcon = new BitmapImage(new Uri("Img/Menu/预留设备.png", UriKind.Relative));
+                                DevDatas[j].DeviceIcon = FrozenIcon("Img/Menu/预留设备.png");
                                 DevDatas[j].Routechannel = DeviceUserInfos[i].ROUTE_CHANNEL;
                                 DevDatas[j].DevType = DeviceUserInfos[i].MACHIN_TYPE;
-                                DevDatas[j].IsLinked = IsConnect[j];
+                                if (j < IsConnect.Length) DevDatas[j].IsLinked = IsConnect[j];
 
                             }
                         }
                         else
                         {
                             // The trailing "/" keeps one name from matching only as the start of
-                            // another listed name. A card whose name is not in the running list
-                            // takes over this entry's name, type and channel, and is shown as a
-                            // reserved device.
-                            if (!strMachin.Contains(DevDatas[j].DeviceName.Trim() + "/"))
+                            // another listed name. The card at this entry's position, if its name is
+                            // not in the running list, takes over this entry's name, type and channel,
+                            // and is shown as a reserved device.
+                            if (j - iStart == i && !strMachin.Contains(DevDatas[j].DeviceName.Trim() + "/"))
                             {
                                 DevDatas[j].DeviceName = strName;
                                 DevDatas[j].DeviceColor = Brushes.DarkViolet;
-                                DevDatas[j].DeviceIcon = new BitmapImage(new Uri("Img/Menu/预留设备.png", UriKind.Relative));
+                                DevDatas[j].DeviceIcon = FrozenIcon("Img/Menu/预留设备.png");
                                 DevDatas[j].Routechannel = DeviceUserInfos[i].ROUTE_CHANNEL;
                                 DevDatas[j].DevType = DeviceUserInfos[i].MACHIN_TYPE;
-                                DevDatas[j].IsLinked = IsConnect[j];
+                                if (j < IsConnect.Length) DevDatas[j].IsLinked = IsConnect[j];
+                                DevDatas[j].PropertyChanged -= DevOpen;
                                 DevDatas[j].PropertyChanged += DevOpen;
                             }
                             
@@ -238,6 +249,7 @@ namespace RenraDex
             // Only changes to IsLinked start a switch. Name, icon and color changes raised by this
             // handler are ignored here.
             if (e.PropertyName !="IsLinked") return;
+            if (_switching) return;
 
             // DevGrid 1 to 4 selects conditioning machine, drip line, feeder and packaging
             // machine. The same number is the first argument to TurnOnOfMachin, and the same call
@@ -256,7 +268,9 @@ namespace RenraDex
                         dev.DeviceName = new DevTypeEnum().GetEnumDescription(dev.DevType).ToString() + "" + (dev.Routechannel + 1);
                         dev.DeviceColor = Brushes.DarkViolet;
                         dev.DeviceIcon = new BitmapImage(new Uri("/RenraDex;component/Img/processor_w.png", UriKind.Relative));
+                        _switching = true;
                         dev.IsLinked = true;
+                        _switching = false;
                         // The device call runs off the UI thread, so the card is updated before
                         // the machine answers. A failure inside the task is not seen here.
                         Task.Run(() => DeviceControl.TurnOnOfMachin(1, dev.Routechannel));
@@ -309,7 +323,9 @@ namespace RenraDex
                         dev.DeviceName = new DevTypeEnum().GetEnumDescription(dev.DevType).ToString() + "" + (dev.Routechannel + 1);
                         dev.DeviceColor = Brushes.DarkViolet;
                         dev.DeviceIcon = new BitmapImage(new Uri("/RenraDex;component/Img/dripline_w.png", UriKind.Relative));
+                        _switching = true;
                         dev.IsLinked = true;
+                        _switching = false;
                         Task.Run(() => DeviceControl.TurnOnOfMachin(2, dev.Routechannel));
                     }
                 }
@@ -359,7 +375,9 @@ namespace RenraDex
                         dev.DeviceName = new DevTypeEnum().GetEnumDescription(dev.DevType).ToString() + "" + (dev.Routechannel + 1);
                         dev.DeviceColor = Brushes.DarkViolet;
                         dev.DeviceIcon = new BitmapImage(new Uri("/RenraDex;component/Img/feeder_w.png", UriKind.Relative));
+                        _switching = true;
                         dev.IsLinked = true;
+                        _switching = false;
                         Task.Run(() => DeviceControl.TurnOnOfMachin(3, dev.Routechannel));
                     }
                 }
@@ -389,7 +407,9 @@ namespace RenraDex
                         dev.DeviceName = new DevTypeEnum().GetEnumDescription(dev.DevType).ToString() + "" + (dev.Routechannel + 1);
                         dev.DeviceColor = Brushes.DarkViolet;
                         dev.DeviceIcon = new BitmapImage(new Uri("/RenraDex;component/Img/package_w.png", UriKind.Relative));
+                        _switching = true;
                         dev.IsLinked = true;
+                        _switching = false;
                         Task.Run(() => DeviceControl.TurnOnOfMachin(4, dev.Routechannel));
                     }
                 }
