@@ -747,7 +747,7 @@ namespace RenraDex
                 {
                     return DEV_PID_INDEX.SK87MAX_BLE;
                 }
-                else if (strTempPath.Contains(CalvaTecSeries[18, 1]))
+                else if (strTempPath.Contains(CalvaTecSeries[78, 1]))
                 {
                     return DEV_PID_INDEX.SK87MAX_BLE_WIN7;
                 }
@@ -764,7 +764,7 @@ namespace RenraDex
                 {
                     return DEV_PID_INDEX.SK98MAX_BLE;
                 }
-                else if (strTempPath.Contains(CalvaTecSeries[14, 1]))
+                else if (strTempPath.Contains(CalvaTecSeries[87, 1]))
                 {
                     return DEV_PID_INDEX.SK98MAX_BLE_WIN7;
                 }
