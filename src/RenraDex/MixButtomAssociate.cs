@@ -18,7 +18,7 @@ namespace RenraDex
             this.index = index;
             this.full_name = full_name;
             this.file_name = file_name;
-            this.mode = 0;
+            this.mode = mode;
         }
 
         public event PropertyChangedEventHandler PropertyChanged;
