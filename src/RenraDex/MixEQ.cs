@@ -290,9 +290,9 @@ namespace RenraDex
                     }
                 }
 
-                // The manual choice is used only while all three dst fields are non-empty. On the
-                // first pass they are empty, so the default device is taken.
-                if (_is_device_manual && dst_device_id != "" && dst_device_name != "" && dst_device_driver != "")
+                // The manual choice is used only while all three manual fields are non-empty.
+                // Otherwise the default device is taken.
+                if (_is_device_manual && manual_device_id != "" && manual_device_name != "" && manual_device_driver != "")
                 {
                     dst_device_id = manual_device_id;
                     dst_device_name = manual_device_name;
@@ -428,13 +428,18 @@ namespace RenraDex
                 cur_peak_raw = 0;
                 curr_max_fft_val = 0;
                 cur_freq_index = 0;
-                if (curr_dev != null && conn_ptr_list.Count > 0)
+                List<FastConn> conn_snapshot;
+                lock (conn_ptr_list)
                 {
-                    for (int i = 0; i < conn_ptr_list.Count; i++)
+                    conn_snapshot = new List<FastConn>(conn_ptr_list);
+                }
+                if (curr_dev != null && conn_snapshot.Count > 0)
+                {
+                    for (int i = 0; i < conn_snapshot.Count; i++)
                     {
-                        if (conn_ptr_list[i].hidDev != null && conn_ptr_list[i].hidDev.IsConnected && conn_ptr_list[i].is_low_power != 1)
+                        if (conn_snapshot[i].hidDev != null && conn_snapshot[i].hidDev.IsConnected && conn_snapshot[i].is_low_power != 1)
                         {
-                            conn = conn_ptr_list[i];
+                            conn = conn_snapshot[i];
                             if (conn.is_mb_actived == 1)
                             {
                                 
@@ -841,9 +846,12 @@ namespace RenraDex
         public void Connect(FastConn fc)
         {
             // Adding the same connection twice has no effect.
-            if(!conn_ptr_list.Contains(fc))
+            lock (conn_ptr_list)
             {
-                conn_ptr_list.Add(fc);
+                if(!conn_ptr_list.Contains(fc))
+                {
+                    conn_ptr_list.Add(fc);
+                }
             }
         }
 
