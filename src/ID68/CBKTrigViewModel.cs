@@ -199,6 +199,10 @@ namespace RenraDex.Keyboard.ID68
                                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.HOOK_OP_CMD();
                             }
                         }
+                        if (hook != null)
+                        {
+                            hook.HookClear();
+                        }
                         hook = new Hook(HookMode.KB);
                
                         // Setting the event releases Hook_Run to start draining the new hook's
