@@ -191,6 +191,10 @@ namespace RenraDex.Keyboard.M96F
 					{
 						NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.HOOK_OP_CMD();
 					}
+					if (this.hook != null)
+					{
+						this.hook.HookClear();
+					}
 					this.hook = new Hook(HookMode.KB);
 					this.hookEvent.Set();
 				}
