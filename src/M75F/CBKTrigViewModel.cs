@@ -230,6 +230,10 @@ namespace RenraDex.Keyboard.M75F
                                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.HOOK_OP_CMD();
                             }
 
+                            if (hook != null)
+                            {
+                                hook.HookClear();
+                            }
                             // The hook must exist before TrigWaitEvt is set, or the loop would
                             // spin with no FIFOs to read.
                             hook = new Hook(HookMode.KB);
