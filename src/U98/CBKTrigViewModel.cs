@@ -196,6 +196,10 @@ namespace RenraDex.Keyboard.U98
                             }
                         }
 
+                        if (hook != null)
+                        {
+                            hook.HookClear();
+                        }
                         // The hook is assigned before the event is Set, so the consumer loop never
                         // wakes up to a null hook for a new recording.
                         hook = new Hook(HookMode.KB);
