@@ -4,7 +4,7 @@ using RenraDex.Helpers;
 namespace RenraDex.Keyboard.Mix64
 {
     /// <summary>
-    /// Page view model for the roll effect: speed in mixButtom.roll, direction in mixButtom.ladder.
+    /// Page view model for the roll effect: speed and direction in mixButtom.roll.
     /// </summary>
     public class MB_RollViewModel : ViewModelBase
     {
@@ -51,16 +51,15 @@ namespace RenraDex.Keyboard.Mix64
         /// </summary>
         public byte Dir
         {
-            // Reads and writes ladder.dir, so this direction is shared with the ladder page and
-            // changing one changes both. Always bumps newTaskID.
+            // Reads and writes the roll's own dir field. Always bumps newTaskID.
             set
             {
-                NavigationViewModel.Instance.mixButtom.ladder.dir = value;
+                NavigationViewModel.Instance.mixButtom.roll.dir = value;
                 newTaskID++;
             }
             get
             {
-                return NavigationViewModel.Instance.mixButtom.ladder.dir;
+                return NavigationViewModel.Instance.mixButtom.roll.dir;
             }
         }
 
@@ -112,7 +111,7 @@ namespace RenraDex.Keyboard.Mix64
                 // Mode byte comes from mixButtom.mode, not from MB_Mode set on open.
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2/*灯光模式*/] = NavigationViewModel.Instance.mixButtom.mode;
 
-                // Direction byte is the ladder direction shared through Dir.
+                // Direction byte is the roll direction from Dir.
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 3/*方向*/] = Dir;
                 // Little-endian speed in bytes 4 and 5; e.g. 1000 gives 0xE8 then 0x03.
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 4/*速度*/] = (byte)(RollSpeed);

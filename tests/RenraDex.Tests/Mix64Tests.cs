@@ -216,7 +216,7 @@ namespace RenraDex.Tests
 			return LastRow(dev.sendBuf.data, dev.sendBuf.writeAddr, len);
 		}
 
-		// The backlight effects whose rows hold no colour: mode, direction (shared by roll, stream and wind), speed.
+		// The backlight effects whose rows hold no colour: mode, direction (roll's own; shared by stream and wind), speed.
 		[Fact]
 		public void BacklightEffectPagesSendTheirModeDirectionAndSpeedOnLoad()
 		{
@@ -224,7 +224,7 @@ namespace RenraDex.Tests
 			Assert.Equal(new byte[] { 8, 5, (byte)MB_MODE_CMD.GRADIENT, 0, 2, 1 }, RowOnLoad(new MB_GradientViewModel(), dev, 6, p => p.GradientSpeed = 0x0102));
 			Assert.Equal(new byte[] { 8, 5, (byte)MB_MODE_CMD.RIPPLE, 0, 4, 3 }, RowOnLoad(new MB_RippleViewModel(), dev, 6, p => p.RippleSpeed = 0x0304));
 			Assert.Equal(new byte[] { 8, 5, (byte)MB_MODE_CMD.ROLL, 1, 6, 5 }, RowOnLoad(new MB_RollViewModel(), dev, 6, p => p.RollSpeed = 0x0506, p => p.Dir = 1));
-			Assert.Equal(new byte[] { 8, 5, (byte)MB_MODE_CMD.STREAM, 1, 8, 7 }, RowOnLoad(new MB_StreamViewModel(), dev, 6, p => p.StreamSpeed = 0x0708));
+			Assert.Equal(new byte[] { 8, 5, (byte)MB_MODE_CMD.STREAM, 0, 8, 7 }, RowOnLoad(new MB_StreamViewModel(), dev, 6, p => p.StreamSpeed = 0x0708));
 			Assert.Equal(new byte[] { 8, 5, (byte)MB_MODE_CMD.WIND, 2, 10, 9 }, RowOnLoad(new MB_WindViewModel(), dev, 6, p => p.WindSpeed = 0x090A, p => p.Dir = 2));
 			Assert.Equal(new byte[] { 8, 5, (byte)MB_MODE_CMD.STAR, 0, 12, 11, 14, 13 }, RowOnLoad(new MB_StarViewModel(), dev, 8, p => p.StarSpeed = 0x0B0C, p => p.StarCnt = 0x0D0E));
 		}
