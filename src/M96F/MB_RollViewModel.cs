@@ -7,8 +7,8 @@ using System.Windows.Media;
 namespace RenraDex.Keyboard.M96F
 {
     /// <summary>
-    /// View model for the roll lighting page; speed, colour and flag use mixButtom.roll, but
-    /// direction uses mixButtom.ladder.
+    /// View model for the roll lighting page; speed, colour, flag and direction use
+    /// mixButtom.roll.
     /// </summary>
     public class MB_RollViewModel : Helpers.ViewModelBase
     {
@@ -64,19 +64,18 @@ namespace RenraDex.Keyboard.M96F
             }
         }
         /// <summary>
-        /// Direction is read and written in the ladder settings, so it is shared with anything else
-        /// using mixButtom.ladder.dir.
+        /// Direction is read and written in the roll's own settings.
         /// </summary>
         public byte Dir
         {
             set
             {
-                NavigationViewModel.Instance.mixButtom.ladder.dir = value;
+                NavigationViewModel.Instance.mixButtom.roll.dir = value;
                 newTaskID++;    //通知线程更新数据
             }
             get
             {
-                return NavigationViewModel.Instance.mixButtom.ladder.dir;
+                return NavigationViewModel.Instance.mixButtom.roll.dir;
             }
         }
         public SolidColorBrush RollColor
