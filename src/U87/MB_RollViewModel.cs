@@ -8,8 +8,8 @@ using System.Windows.Media.Effects;
 namespace RenraDex.Keyboard.U87
 {
     /// <summary>
-    /// View model for the roll lighting page. Its speed, colour and custom flag come from
-    /// mixButtom.roll, but the direction is read from mixButtom.ladder.
+    /// View model for the roll lighting page. Its speed, colour, custom flag and direction come
+    /// from mixButtom.roll.
     /// </summary>
     public class MB_RollViewModel : ViewModelBase
     {
@@ -81,14 +81,13 @@ namespace RenraDex.Keyboard.U87
         {
             get
             {
-                // Direction is stored in mixButtom.ladder, not mixButtom.roll, so any other code
-                // using ladder.dir sees the same value.
-                return NavigationViewModel.Instance.mixButtom.ladder.dir;
+                // Direction is stored in mixButtom.roll's own dir field.
+                return NavigationViewModel.Instance.mixButtom.roll.dir;
             }
             set
             {
                 // The setter bumps newTaskID on every write, even when the value is unchanged.
-                NavigationViewModel.Instance.mixButtom.ladder.dir = value;
+                NavigationViewModel.Instance.mixButtom.roll.dir = value;
                 newTaskID++;
             }
         }
