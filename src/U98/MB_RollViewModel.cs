@@ -5,8 +5,8 @@ using System.Windows.Media;
 namespace RenraDex.Keyboard.U98
 {
     /// <summary>
-    /// Page view model for the roll effect. Its colour, speed and custom flag come from
-    /// mixButtom.roll, but its direction comes from mixButtom.ladder.
+    /// Page view model for the roll effect. Its colour, speed, custom flag and direction come
+    /// from mixButtom.roll.
     /// </summary>
     public class MB_RollViewModel : ViewModelBase
     {
@@ -59,12 +59,11 @@ namespace RenraDex.Keyboard.U98
         /// </summary>
         public Byte Dir
         {
-            // Direction is read from and written to the ladder record, so it shares that value
-            // with whatever else uses mixButtom.ladder.dir.
-            get { return NavigationViewModel.Instance.mixButtom.ladder.dir; }
+            // Direction is read from and written to the roll's own record.
+            get { return NavigationViewModel.Instance.mixButtom.roll.dir; }
             set
             {
-                NavigationViewModel.Instance.mixButtom.ladder.dir = value;
+                NavigationViewModel.Instance.mixButtom.roll.dir = value;
                 // Every assignment bumps newTaskID, even when the direction is unchanged.
                 newTaskID++;
             }
