@@ -49,8 +49,7 @@ namespace RenraDex.Keyboard.Mix96
         public byte Dir
         {
             get { return NavigationViewModel.Instance.mixButtom.ladder.dir; }
-            // Ladder and roll pages both read and write mixButtom.ladder.dir, so a direction
-            // chosen on one page shows on the other.
+            // The ladder page's own direction; the roll page keeps its own in mixButtom.roll.dir.
             set { NavigationViewModel.Instance.mixButtom.ladder.dir = value; newTaskID++; }
         }
 
