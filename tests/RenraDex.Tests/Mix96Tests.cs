@@ -1,6 +1,8 @@
 using System;
+using System.IO;
 using System.Reflection;
 using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
 using System.Runtime.InteropServices;
 using System.Threading;
 using RenraDex.Keyboard.Mix96;
@@ -184,6 +186,43 @@ namespace RenraDex.Tests
 			MC_BreathViewModel.Instance.LoadedCmd.Execute(null);
 			nav.MC_Sync = true;
 			Assert.True(circle.IsNaviEnabled);
+		}
+
+		// The roll page sends the roll's own direction (as the device's init reply stored it) and a new
+		// direction set there leaves the ladder's untouched.
+		[Fact]
+		public void RollPageSendsAndSetsTheRollsOwnDirection()
+		{
+			var (nav, dev) = OpenPage();
+			nav.mixButtom.roll.dir = 2;
+			nav.mixButtom.ladder.dir = 0;
+			var roll = new MB_RollViewModel();
+
+			roll.PageThread_Proc();
+			Assert.Equal(2, LastRow(dev.sendBuf.data, dev.sendBuf.writeAddr, 4)[3]);
+
+			roll.Dir = 1;
+			Assert.Equal(1, nav.mixButtom.roll.dir);
+			Assert.Equal(0, nav.mixButtom.ladder.dir);
+		}
+
+		// Each table an export writes loads again through the import's type binder.
+		[Fact]
+		public void ExportedTablesLoadThroughTheImportBinder()
+		{
+			var binder = (SerializationBinder)Activator.CreateInstance(typeof(NavigationViewModel).GetNestedType("ImportBinder", BindingFlags.NonPublic));
+			foreach (object table in new object[] { new FullKeyProg(), new ComboKeyProg(), new MixEnter(), new MixTopIO { led = new MT_Led[18, 6] } })
+			{
+				var s = new MemoryStream();
+				new BinaryFormatter().Serialize(s, table);
+				s.Position = 0;
+				Assert.IsType(table.GetType(), new BinaryFormatter { Binder = binder }.Deserialize(s));
+			}
+			// On .NET Framework the reader also binds each field's declared type (Mono skips the class-typed ones),
+			// ComboKey's PropertyChanged event field among them.
+			foreach (Type t in new[] { typeof(FullKeyProg), typeof(Key), typeof(ModKey), typeof(ProgKey), typeof(MediaKey), typeof(ComboKeyProg), typeof(ComboKey), typeof(MixEnter), typeof(ME_Key), typeof(ME_Custom), typeof(MixTopIO), typeof(MT_Led), typeof(MT_Light) })
+				foreach (FieldInfo f in FormatterServices.GetSerializableMembers(t))
+					Assert.Equal(f.FieldType, binder.BindToType(f.FieldType.Assembly.FullName, f.FieldType.FullName));
 		}
 	}
 }
