@@ -188,9 +188,9 @@ namespace RenraDex.Keyboard.MOON65
         /// </summary>
         private void Key_LayerReset()
         {
-            // Nothing is stored or sent while no device is connected (conn_index -1), so edits
-            // made then are lost.
-            if (NavigationViewModel.Instance.conn_index != -1)
+            // Nothing is stored or sent while no device is connected (conn_index -1 or no device
+            // handle), so edits made then are lost.
+            if (NavigationViewModel.Instance.conn_index != -1 && NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev != null)
             {
               
                 MainWindowViewModel.Instance.EnabledLevel--;
