@@ -392,10 +392,7 @@ namespace RenraDex.Keyboard.ID68
                     if (NavigationViewModel.Instance.cbkProg.key[i].IsUsed == true)
                     {
                         CBKList.Add(new ComboKey(NavigationViewModel.Instance.cbkProg.key[i].trig_key, CBKList.Count, NavigationViewModel.Instance.cbkProg.key[i].mode, NavigationViewModel.Instance.cbkProg.key[i].mod, NavigationViewModel.Instance.cbkProg.key[i].prog, NavigationViewModel.Instance.cbkProg.key[i].media));
-                        // CBKList[i] means the item just added only while every slot before i is
-                        // used. A gap before i would attach the handler to the wrong item, or
-                        // throw.
-                        CBKList[i].PropertyChanged += new PropertyChangedEventHandler((object sender, PropertyChangedEventArgs e) =>
+                        CBKList[CBKList.Count - 1].PropertyChanged += new PropertyChangedEventHandler((object sender, PropertyChangedEventArgs e) =>
                          {
                              if (e.PropertyName == "IsActived")
                              {
