@@ -640,7 +640,7 @@ namespace RenraDex.Keyboard.LT67
                         // The index given to each entry is its position in the list, counted
                         // before it is added.
                         this.CBKList.Add(new RenraDex.Keyboard.LT67.ComboKey(NavigationViewModel.Instance.cbkProg.key[i].trig_key, this.CBKList.Count, NavigationViewModel.Instance.cbkProg.key[i].mode, NavigationViewModel.Instance.cbkProg.key[i].mod, NavigationViewModel.Instance.cbkProg.key[i].prog, NavigationViewModel.Instance.cbkProg.key[i].media));
-                        this.CBKList[i].PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(this.ComboKey_PropertyChanged);
+                        this.CBKList[this.CBKList.Count - 1].PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(this.ComboKey_PropertyChanged);
                     }
                 }
             }
