@@ -609,9 +609,7 @@ namespace RenraDex.Keyboard.SK75
                             NavigationViewModel.Instance.cbkProg.key[i].prog,
                             NavigationViewModel.Instance.cbkProg.key[i].media));
 
-                        // CBKList[i] is the item just added only while i equals Count - 1, which
-                        // again needs the slots packed with no gaps.
-                        CBKList[i].PropertyChanged += CBKList_Changed;
+                        CBKList[CBKList.Count - 1].PropertyChanged += CBKList_Changed;
                     }
                 }
             }
