@@ -552,9 +552,7 @@ namespace RenraDex.Keyboard.U87
 					{
 						//index范围应该可以和列表元素个数相同
 						CBKList.Add(new ComboKey(NavigationViewModel.Instance.cbkProg.key[i].trig_key, CBKList.Count, NavigationViewModel.Instance.cbkProg.key[i].mode, NavigationViewModel.Instance.cbkProg.key[i].mod, NavigationViewModel.Instance.cbkProg.key[i].prog, NavigationViewModel.Instance.cbkProg.key[i].media));
-						// CBKList[i] matches the item just added only while every slot below
-						// key_cnt is used. This holds because deletion keeps the slots packed.
-						CBKList[i].PropertyChanged += ComboKey_PropertyChanged;
+						CBKList[CBKList.Count - 1].PropertyChanged += ComboKey_PropertyChanged;
 
 					}
 				}
