@@ -502,7 +502,7 @@ namespace RenraDex.Keyboard.U98 {
                         ));
                         // Each rebuilt entry is subscribed so that switching a macro on or off in
                         // the list queues an on/off command for the keyboard through cbk_onoff.
-                        CBKList[i].PropertyChanged += ComboKey_PropertyChanged;
+                        CBKList[CBKList.Count - 1].PropertyChanged += ComboKey_PropertyChanged;
                     }
                 }
             }
