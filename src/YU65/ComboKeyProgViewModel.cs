@@ -571,9 +571,7 @@ namespace RenraDex.Keyboard.YU65
 						// The ComboKey index is CBKList.Count at insertion, so it matches the
 						// position in the list. That index goes to the device in SendActiveCmd.
 						CBKList.Add(new ComboKey(NavigationViewModel.Instance.cbkProg.key[i].trig_key, CBKList.Count, NavigationViewModel.Instance.cbkProg.key[i].mode, NavigationViewModel.Instance.cbkProg.key[i].mod, NavigationViewModel.Instance.cbkProg.key[i].prog, NavigationViewModel.Instance.cbkProg.key[i].media));
-						// Indexing by i only matches the item just added while entries 0 to
-						// key_cnt-1 are all used. A gap would subscribe the wrong item or throw.
-						CBKList[i].PropertyChanged += ComboKey_PropertyChanged;
+						CBKList[CBKList.Count - 1].PropertyChanged += ComboKey_PropertyChanged;
 					}
 				}
 			}
