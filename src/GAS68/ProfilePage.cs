@@ -313,8 +313,9 @@ namespace RenraDex.Keyboard.GAS68
                     // The binding is cleared and the current value written back as a local value,
                     // so the key being left keeps its colour settings. Otherwise it would keep
                     // following the shared properties once curKey changes.
+                    bool curCustomRGB = Convert.ToBoolean(IsCustomRGB);
                     System.Windows.Data.BindingOperations.ClearBinding(curKey, UserControl.MixEnterButton.IsCustomRGBProperty);
-                    curKey.IsCustomRGB = Convert.ToBoolean(IsCustomRGB);
+                    curKey.IsCustomRGB = curCustomRGB;
                     System.Windows.Data.BindingOperations.ClearBinding(curKey, UserControl.MixEnterButton.CustomColorProperty);
                     // CustomColor still reads the old curKey here, because curKey is replaced only
                     // on the next line.
