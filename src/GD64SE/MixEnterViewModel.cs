@@ -316,8 +316,9 @@ namespace RenraDex.Keyboard.GD64SE
                 {
                     // Before leaving the old key, breaks its bindings and writes its current
                     // colour into it directly, so the next selection does not overwrite it.
+                    bool curCustomRGB = Convert.ToBoolean(IsCustomRGB);
                     BindingOperations.ClearBinding(curKey, MixEnterButton.IsCustomRGBProperty);
-                    curKey.IsCustomRGB = Convert.ToBoolean(IsCustomRGB);
+                    curKey.IsCustomRGB = curCustomRGB;
                     BindingOperations.ClearBinding(curKey, MixEnterButton.CustomColorProperty);
                     curKey.CustomColor = CustomColor;
                 }
