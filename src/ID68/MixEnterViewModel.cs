@@ -430,8 +430,9 @@ namespace RenraDex.Keyboard.ID68
                 // newly chosen key.
                 if (curKey != null)
                 {
+                    bool curCustomRGB = Convert.ToBoolean(this.IsCustomRGB);
                     System.Windows.Data.BindingOperations.ClearBinding(curKey, UserControl.MixEnterButton.IsCustomRGBProperty);
-                    curKey.IsCustomRGB = Convert.ToBoolean(this.IsCustomRGB);
+                    curKey.IsCustomRGB = curCustomRGB;
                     System.Windows.Data.BindingOperations.ClearBinding(curKey, UserControl.MixEnterButton.CustomColorProperty);
                     curKey.CustomColor = this.CustomColor;
                 }
