@@ -499,8 +499,9 @@ namespace RenraDex.Keyboard.LT64
                 // this point.
                 if (curKey != null)
                 {
+                    bool curCustomRGB = Convert.ToBoolean(IsCustomRGB);
                     BindingOperations.ClearBinding(curKey, MixEnterButton.IsCustomRGBProperty);
-                    curKey.IsCustomRGB = Convert.ToBoolean(IsCustomRGB);
+                    curKey.IsCustomRGB = curCustomRGB;
                     BindingOperations.ClearBinding(curKey, MixEnterButton.CustomColorProperty);
                     curKey.CustomColor = CustomColor;
                 }
