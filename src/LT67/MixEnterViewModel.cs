@@ -438,8 +438,9 @@ namespace RenraDex.Keyboard.LT67
                     // Before switching keys, the old key's bindings are cleared and its current
                     // values are set as plain local values. That way it keeps its colour and flag
                     // instead of following the next selected key.
+                    bool curCustomRGB = Convert.ToBoolean(IsCustomRGB);
                     BindingOperations.ClearBinding(curKey, MixEnterButton.IsCustomRGBProperty);
-                    curKey.IsCustomRGB = Convert.ToBoolean(IsCustomRGB);
+                    curKey.IsCustomRGB = curCustomRGB;
                     BindingOperations.ClearBinding(curKey, MixEnterButton.CustomColorProperty);
                     curKey.CustomColor = CustomColor;
                 }
