@@ -480,8 +480,9 @@ namespace RenraDex.Keyboard.M75F
                 if (curKey != null)
                 {
                     //上次自定义设置的色值保存
+                    bool curCustomRGB = Convert.ToBoolean(IsCustomRGB);
                     System.Windows.Data.BindingOperations.ClearBinding(curKey, MixEnterButton.IsCustomRGBProperty);
-                    curKey.IsCustomRGB = Convert.ToBoolean(IsCustomRGB);
+                    curKey.IsCustomRGB = curCustomRGB;
                     System.Windows.Data.BindingOperations.ClearBinding(curKey, MixEnterButton.CustomColorProperty);
                     curKey.CustomColor = CustomColor;
                 }
