@@ -593,10 +593,11 @@ namespace RenraDex.Keyboard.MC65
                 if (curKey != null)
                 {
                     // 先解除绑定，否则值改变将会把此值强制绑定
+                    bool curCustomRGB = Convert.ToBoolean(IsCustomRGB);
                     BindingOperations.ClearBinding(curKey, MixEnterButton.IsCustomRGBProperty);
 
                     // 还原
-                    curKey.IsCustomRGB = Convert.ToBoolean(IsCustomRGB);
+                    curKey.IsCustomRGB = curCustomRGB;
 
                     // 解除绑定
                     BindingOperations.ClearBinding(curKey, MixEnterButton.CustomColorProperty);
