@@ -446,10 +446,11 @@ namespace RenraDex.Keyboard.Mix96
             {
                 if (curKey != null)
                 {
+                    bool curCustomRGB = Convert.ToBoolean(IsCustomRGB);
                     BindingOperations.ClearBinding(curKey, MixEnterButton.IsCustomRGBProperty);
                     // Reads IsCustomRGB and CustomColor while curKey is still the old key, since
                     // both go through curKey.
-                    curKey.IsCustomRGB = Convert.ToBoolean(IsCustomRGB);
+                    curKey.IsCustomRGB = curCustomRGB;
                     BindingOperations.ClearBinding(curKey, MixEnterButton.CustomColorProperty);
                     curKey.CustomColor = CustomColor;
                 }
