@@ -445,8 +445,9 @@ namespace RenraDex
                             // Before switching keys, the bindings on the previous key are cleared
                             // and the current values are written back as plain values, so the new
                             // key's edits do not flow into the old button.
+                            bool curCustomRGB = Convert.ToBoolean(IsCustomRGB);
                             BindingOperations.ClearBinding(curKey,MixEnterButton.IsCustomRGBProperty);
-                            curKey.IsCustomRGB = Convert.ToBoolean(IsCustomRGB);
+                            curKey.IsCustomRGB = curCustomRGB;
                             BindingOperations.ClearBinding(curKey, MixEnterButton.CustomColorProperty);
                             curKey.CustomColor = CustomColor;
                         }
