@@ -473,8 +473,9 @@ namespace RenraDex.Keyboard.U87
                     // Before switching keys, the previous key is detached from the shared
                     // IsCustomRGB and CustomColor bindings. Its current values are copied into it,
                     // so that key keeps its own settings.
+                    bool curCustomRGB = Convert.ToBoolean(IsCustomRGB);
                     BindingOperations.ClearBinding(curKey, MixEnterButton.IsCustomRGBProperty);
-                    curKey.IsCustomRGB = Convert.ToBoolean(IsCustomRGB);
+                    curKey.IsCustomRGB = curCustomRGB;
                     BindingOperations.ClearBinding(curKey, MixEnterButton.CustomColorProperty);
                     curKey.CustomColor = CustomColor;
                 }
