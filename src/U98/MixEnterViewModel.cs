@@ -446,10 +446,11 @@ namespace RenraDex.Keyboard.U98
                     // Breaks the old key's bindings and freezes its current values on it, so the
                     // shared IsCustomRGB and CustomColor on this view model can rebind to the next
                     // key without dragging the old key along.
+                    bool curCustomRGB = Convert.ToBoolean(this.IsCustomRGB);
                     System.Windows.Data.BindingOperations.ClearBinding(curKey, MixEnterButton.IsCustomRGBProperty);//清除原Key键IsCustomRGB的绑定
                     // Reading this.IsCustomRGB still goes through curKey at this point, because
                     // curKey has not yet been replaced.
-                    this.curKey.IsCustomRGB = Convert.ToBoolean(this.IsCustomRGB);//这种修改会破坏原Key键的依赖属性与绑定源的绑定依赖
+                    this.curKey.IsCustomRGB = curCustomRGB;//这种修改会破坏原Key键的依赖属性与绑定源的绑定依赖
                     /*
                         上述两行代码复合运用
                         作用-1：修改数据源会使数据时时显示在控件上，清除绑定后，这种改变只会影响控件，不会影响数据源数据（这种控件独立性的特点如果在wpf模块中涉及到数据共享的关联性的需求，要注意也设计这个特点的使用）
