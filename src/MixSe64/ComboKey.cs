@@ -219,9 +219,8 @@ namespace RenraDex.Keyboard.MixSe64
             set
             {
                 is_actived = (byte)(value ? 1 : 0);
-                // This raises "CmdText" while the property is named CMDText; bindings listen by
-                // name.
-                OnPropertyChanged("CmdText");
+                // Raised under the property's own name: bindings and cbk_changed listen by name.
+                OnPropertyChanged("IsActived");
             }
         }
         /// <summary>
