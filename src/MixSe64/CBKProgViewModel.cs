@@ -214,6 +214,7 @@ namespace RenraDex.Keyboard.MixSe64
                         if (is_close == true)
                         {
                             is_close = false;
+                            prog_key_cur = new ProgKey((ushort)360);
                         }
                         else
                         {
@@ -226,9 +227,13 @@ namespace RenraDex.Keyboard.MixSe64
                                 PKC_SinglePress_Map();
                                 PatchUiList(prog_key_cur);
                             }
-                            else if (prog_key_origin.step > 0)
+                            else
                             {
-                                PatchUiList(prog_key_origin);
+                                // The rejected capture is dropped, so Save falls back to the
+                                // stored macro shown here.
+                                prog_key_cur = new ProgKey((ushort)360);
+                                if (prog_key_origin.step > 0)
+                                    PatchUiList(prog_key_origin);
                             }
                         }
                         ComboKeyProgViewModel.Instance.KeyDownClear();
