@@ -580,8 +580,8 @@ namespace RenraDex.Keyboard.MixSe64
             //  计算键时间间隔
             for (int i = tmpKey.step - 1; i > 1; i--)
             {
-                // Walk backwards so each subtraction still sees the earlier absolute time. Index 0
-                // is left as recorded. Example: times [10, 40, 100, 180] become [10, 30,
+                // Walk backwards so each subtraction still sees the earlier absolute time. Indices
+                // 0 and 1 are left as recorded. Example: times [10, 40, 100, 180] become [10, 40,
                 // 60, 80].
                 tmpKey.interval[i] -= tmpKey.interval[i - 1];
             }
