@@ -78,8 +78,9 @@ namespace RenraDex.Keyboard.Mix64
                 case SettingPageCmd.PWM:
                     NavigationViewModel.Instance.LightMode = 3;
                     break;
-                // CLOSE is accepted but leaves every state as it is.
+                // CLOSE turns the page off again.
                 case SettingPageCmd.CLOSE:
+                    IsEnabled = false;
                     break;
             }
         }
