@@ -65,6 +65,15 @@ namespace RenraDex.Tests
 		}
 
 		[Fact]
+		public void RightCtrlFindsItsKeyOnTheBoard()
+		{
+			byte row = KeyList.VK_TO_INDEX[0xA3, 0], col = KeyList.VK_TO_INDEX[0xA3, 1];
+			Assert.Equal(new byte[] { 5, 10 }, new[] { row, col });
+			Assert.Equal("Ctrl", KeyList.keyStr[row, col]);
+			Assert.True(KeyList.IsPhyKey(row, col));
+		}
+
+		[Fact]
 		public void CodesOffTheBoardAreNoKeys()
 		{
 			Assert.False(KeyList.IsPhyKey(KeyList.VK_TO_INDEX[0x0A, 0], KeyList.VK_TO_INDEX[0x0A, 1]));
