@@ -651,7 +651,7 @@ namespace RenraDex.Keyboard.Mix64
                 // only when it went below zero.
                 MainWindowViewModel.Instance.EnabledLevel--;
                 ME_Custom item = null;
-                if (tmp_prog != null && tmp_prog.step > 0)
+                if (tmp_prog != null && tmp_prog.step > 0 && tmp_prog.downCnt <= tmp_prog.upCnt)
                 {
                     // The edited intervals are written back as absolute times before rollDelay is
                     // computed, because rollDelay reads the last step's delay.
