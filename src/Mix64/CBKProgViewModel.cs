@@ -632,7 +632,7 @@ namespace RenraDex.Keyboard.Mix64
             {
                 MainWindowViewModel.Instance.EnabledLevel--;
                 ProgKey prog = null;
-                if (ProgStepTotal != null && ProgStepTotal.step > 0)
+                if (ProgStepTotal != null && ProgStepTotal.step > 0 && ProgStepTotal.downCnt <= ProgStepTotal.upCnt)
                 {
                     ProgStepTotal.isRoll = IsRoll;
                     if (RollDelay < 1)
@@ -695,7 +695,7 @@ namespace RenraDex.Keyboard.Mix64
             NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].trig_key = (uint[])CBKTrigViewModel.Instance.cur_cbk.trig_key.Clone();
             NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].is_actived = 1;
             NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].mode = CBKTrigViewModel.Instance.cur_cbk.mode;
-            if (ProgStepTotal != null && ProgStepTotal.step > 0)
+            if (ProgStepTotal != null && ProgStepTotal.step > 0 && ProgStepTotal.downCnt <= ProgStepTotal.upCnt)
             {
                 NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].prog = ProgStepTotal.Clone();
             }
