@@ -40,17 +40,17 @@ namespace RenraDex.Keyboard.LT64
 
         public ComboKey Clone()
         {
-            // Deep copy; mod, prog and media must be non-null here or Clone throws. isComboMode is
-            // not copied.
+            // Deep copy; a null mod, prog or media stays null in the copy. isComboMode is not
+            // copied.
             return new ComboKey
             {
                 index = this.index,
                 is_actived = this.is_actived,
                 trig_key = (uint[])this.trig_key.Clone(),
                 mode = this.mode,
-                mod = this.mod.Clone(),
-                prog = this.prog.Clone(),
-                media = this.media.Clone()
+                mod = this.mod == null ? null : this.mod.Clone(),
+                prog = this.prog == null ? null : this.prog.Clone(),
+                media = this.media == null ? null : this.media.Clone()
             };
         }
 
