@@ -28,8 +28,8 @@ namespace RenraDex.Keyboard.LT67
         public MediaKey media;
 
         /// <summary>
-        /// Only the trigger array is allocated; mod, prog and media stay null, so Clone and CMDText
-        /// on such an object need them set first.
+        /// Only the trigger array is allocated; mod, prog and media stay null, so CMDText on such
+        /// an object needs them set first.
         /// </summary>
         public ComboKey()
         {
@@ -59,9 +59,9 @@ namespace RenraDex.Keyboard.LT67
             key.is_actived = this.is_actived;
             key.trig_key = (uint[])this.trig_key.Clone();
             key.mode = this.mode;
-            key.mod = this.mod.Clone();
-            key.prog = this.prog.Clone();
-            key.media = this.media.Clone();
+            key.mod = this.mod == null ? null : this.mod.Clone();
+            key.prog = this.prog == null ? null : this.prog.Clone();
+            key.media = this.media == null ? null : this.media.Clone();
 
             return key;
         }
