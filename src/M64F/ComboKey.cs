@@ -37,7 +37,7 @@ namespace RenraDex.Keyboard.M64F
         }
 
         /// <summary>
-        /// Deep copy of trig_key, mod, prog and media, so all four must be non-null.
+        /// Deep copy of trig_key, mod, prog and media; a null mod, prog or media stays null.
         /// </summary>
         public ComboKey Clone()
         {
@@ -47,9 +47,9 @@ namespace RenraDex.Keyboard.M64F
             c.isComboMode = this.isComboMode;
             c.trig_key = (uint[])(this.trig_key.Clone());
             c.mode = this.mode;
-            c.mod = this.mod.Clone();
-            c.prog = this.prog.Clone();
-            c.media = this.media.Clone();
+            c.mod = this.mod == null ? null : this.mod.Clone();
+            c.prog = this.prog == null ? null : this.prog.Clone();
+            c.media = this.media == null ? null : this.media.Clone();
             return c;
         }
         public event PropertyChangedEventHandler PropertyChanged;
