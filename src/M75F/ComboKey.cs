@@ -40,7 +40,7 @@ namespace RenraDex.Keyboard.M75F
         }
 
         /// <summary>
-        /// Deep copy: mod, prog and media must be non-null or this throws.
+        /// Deep copy: a null mod, prog or media stays null in the copy.
         /// </summary>
         public ComboKey Clone()
         {
@@ -50,9 +50,9 @@ namespace RenraDex.Keyboard.M75F
                 is_actived = this.is_actived,
                 trig_key = (UInt32[])(this.trig_key.Clone()),
                 mode = this.mode,
-                mod = this.mod.Clone(),
-                prog = this.prog.Clone(),
-                media = this.media.Clone(),
+                mod = this.mod == null ? null : this.mod.Clone(),
+                prog = this.prog == null ? null : this.prog.Clone(),
+                media = this.media == null ? null : this.media.Clone(),
             };
             return ck;
         }
