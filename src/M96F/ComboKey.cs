@@ -284,8 +284,7 @@ namespace RenraDex.Keyboard.M96F
         }
 
         /// <summary>
-        /// The copy of trig_key is independent. mod, prog and media must be non-null here, or Clone
-        /// throws.
+        /// The copy of trig_key is independent. A null mod, prog or media stays null in the copy.
         /// </summary>
         public ComboKey Clone()
         {
@@ -295,9 +294,9 @@ namespace RenraDex.Keyboard.M96F
             combo.isComboMode  = this.isComboMode;
             combo.trig_key     = (uint[])trig_key.Clone();
             combo.mode         = this.mode;
-            combo.mod          = this.mod.Clone();
-            combo.prog         = this.prog.Clone();
-            combo.media        = this.media.Clone();
+            combo.mod          = this.mod == null ? null : this.mod.Clone();
+            combo.prog         = this.prog == null ? null : this.prog.Clone();
+            combo.media        = this.media == null ? null : this.media.Clone();
             return combo;
         }
     }
