@@ -44,8 +44,8 @@ namespace RenraDex.Keyboard.MC65
         }
 
         /// <summary>
-        /// Deep copy, so editing the clone leaves this combo unchanged. mod, prog and media must
-        /// all be non-null, or this throws NullReferenceException.
+        /// Deep copy, so editing the clone leaves this combo unchanged. A null mod, prog or media
+        /// stays null in the copy.
         /// </summary>
         public ComboKey Clone()
         {
@@ -55,9 +55,9 @@ namespace RenraDex.Keyboard.MC65
             newck.isComboMode = this.isComboMode;
             newck.trig_key = (UInt32[])trig_key.Clone();
             newck.mode = this.mode;
-            newck.mod = this.mod.Clone();
-            newck.prog = this.prog.Clone();
-            newck.media = this.media.Clone();
+            newck.mod = this.mod == null ? null : this.mod.Clone();
+            newck.prog = this.prog == null ? null : this.prog.Clone();
+            newck.media = this.media == null ? null : this.media.Clone();
             return newck;
         }
 
