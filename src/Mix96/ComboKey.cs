@@ -44,8 +44,7 @@ namespace RenraDex.Keyboard.Mix96
 
         /// <summary>
         /// Deep copy: the trigger array and the mod, prog and media objects are cloned rather than
-        /// shared, so editing the copy leaves the original intact. Clone throws if any of them is
-        /// null.
+        /// shared, so editing the copy leaves the original intact; a null one stays null.
         /// </summary>
         public ComboKey Clone()
         {
@@ -54,9 +53,9 @@ namespace RenraDex.Keyboard.Mix96
             ck.is_actived = is_actived;
             ck.trig_key = (uint[])trig_key.Clone();
             ck.mode = mode;
-            ck.mod = mod.Clone();
-            ck.prog = prog.Clone();
-            ck.media = media.Clone();
+            ck.mod = mod == null ? null : mod.Clone();
+            ck.prog = prog == null ? null : prog.Clone();
+            ck.media = media == null ? null : media.Clone();
             return ck;
         }
 
