@@ -43,13 +43,13 @@ namespace RenraDex.Keyboard.MixSe64
             ck.index = index;
             ck.is_actived = is_actived;
 
-            // Arrays are cloned so editing the copy's triggers never changes the source; mod, prog
-            // and media must be non-null here or Clone throws.
+            // Arrays are cloned so editing the copy's triggers never changes the source; a null mod,
+            // prog or media stays null.
             ck.trig_key = (UInt32[])this.trig_key.Clone();
             ck.mode = mode;
-            ck.mod = mod.Clone();
-            ck.prog = prog.Clone();
-            ck.media = media.Clone();
+            ck.mod = mod == null ? null : mod.Clone();
+            ck.prog = prog == null ? null : prog.Clone();
+            ck.media = media == null ? null : media.Clone();
 
             return ck;
         }
