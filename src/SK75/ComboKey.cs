@@ -260,7 +260,7 @@ namespace RenraDex.Keyboard.SK75
         }
 
         /// <summary>
-        /// Deep copy; mod, prog and media must all be non-null or this throws.
+        /// Deep copy; a null mod, prog or media stays null in the copy.
         /// </summary>
         public ComboKey Clone()
         {
@@ -271,9 +271,9 @@ namespace RenraDex.Keyboard.SK75
             clone.trig_key = (uint[])this.trig_key.Clone();
 
             clone.mode = this.mode;
-            clone.mod = this.mod.Clone();
-            clone.prog = this.prog.Clone();
-            clone.media = this.media.Clone();
+            clone.mod = this.mod == null ? null : this.mod.Clone();
+            clone.prog = this.prog == null ? null : this.prog.Clone();
+            clone.media = this.media == null ? null : this.media.Clone();
 
             return clone;
         }
