@@ -37,7 +37,7 @@ namespace RenraDex.Keyboard.YU65
 		}
 
 		/// <summary>
-		/// mod, prog and media must be non-null here, because each is cloned without a null check.
+		/// A null mod, prog or media stays null in the copy.
 		/// </summary>
 		public ComboKey Clone()
 		{
@@ -46,9 +46,9 @@ namespace RenraDex.Keyboard.YU65
 			comboKey.is_actived = is_actived;
 			comboKey.trig_key = (uint[])trig_key.Clone();
 			comboKey.mode = mode;
-			comboKey.mod = mod.Clone();
-			comboKey.prog = prog.Clone();
-			comboKey.media = media.Clone();
+			comboKey.mod = mod == null ? null : mod.Clone();
+			comboKey.prog = prog == null ? null : prog.Clone();
+			comboKey.media = media == null ? null : media.Clone();
 			return comboKey;
 		}
 
