@@ -44,6 +44,7 @@ namespace RenraDex.Keyboard.ID68
         public ComboKeyProgViewModel()
         {
             this.KeyUpDown = new RelayCommand(new Action<object>(this.KeyUpDown_Execute));
+            this.KeyCmd = new RelayCommand(new Action<object>(this.KeyCmd_Execute));
         }
 
         public ObservableCollection<ComboKey> CBKList
