@@ -55,6 +55,7 @@ namespace RenraDex.Keyboard.LT64
         public ComboKeyProgViewModel()
         {
             KeyUpDown = new Helpers.RelayCommand(KeyUpDown_Execute);
+            KeyCmd = new Helpers.RelayCommand(KeyCmd_Execute);
         }
 
         public ObservableCollection<ComboKey> CBKList
