@@ -128,6 +128,7 @@ namespace RenraDex.Keyboard.LT67
         public ComboKeyProgViewModel()
         {
             this.KeyUpDown = new Helpers.RelayCommand(new System.Action<object>(this.KeyUpDown_Execute));
+            this.KeyCmd = new Helpers.RelayCommand(new System.Action<object>(this.KeyCmd_Execute));
         }
 
         public Helpers.RelayCommand KeyUpDown
