@@ -147,6 +147,7 @@ namespace RenraDex.Keyboard.M64F
         public ComboKeyProgViewModel()
         {
             KeyUpDown = new RelayCommand(KeyUpDown_Execute);
+            KeyCmd = new RelayCommand(KeyCmd_Execute);
         }
 
         #endregion
