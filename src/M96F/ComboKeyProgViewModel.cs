@@ -34,6 +34,7 @@ namespace RenraDex.Keyboard.M96F
         public ComboKeyProgViewModel()
         {
             KeyUpDown = new RelayCommand(new Action<object>(KeyUpDown_Execute));
+            KeyCmd = new RelayCommand(new Action<object>(KeyCmd_Execute));
         }
 
         #endregion
