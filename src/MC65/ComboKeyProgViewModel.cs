@@ -214,6 +214,7 @@ namespace RenraDex.Keyboard.MC65
             : base()
         {
             KeyUpDown = new RelayCommand(KeyUpDown_Execute);
+            KeyCmd = new RelayCommand(KeyCmd_Execute);
         }
         public ProgKeyboardButton[,] pkb = null;
         public override void LoadedCmd_Execute(object parameter)
