@@ -39,6 +39,7 @@ namespace RenraDex.Keyboard.MOON65
         public ComboKeyProgViewModel()
         {
             KeyUpDown = new Helpers.RelayCommand(new Action<object>(KeyUpDown_Execute));
+            KeyCmd = new Helpers.RelayCommand(new Action<object>(KeyCmd_Execute));
         }
 
         #region GET SET VARIABLE
