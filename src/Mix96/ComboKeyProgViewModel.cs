@@ -101,6 +101,7 @@ namespace RenraDex.Keyboard.Mix96
 		public ComboKeyProgViewModel()
 		{
 			KeyUpDown = new RelayCommand(KeyUpDown_Execute);
+			KeyCmd = new RelayCommand(KeyCmd_Execute);
 		}
 
 		public void KeyUpDown_Execute(object parameter)
