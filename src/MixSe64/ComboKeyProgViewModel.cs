@@ -120,6 +120,7 @@ namespace RenraDex.Keyboard.MixSe64
         public ComboKeyProgViewModel()
         {
             KeyUpDown = new RelayCommand(KeyUpDown_Execute);
+            KeyCmd = new RelayCommand(KeyCmd_Execute);
         }
 
         /// <summary>
