@@ -42,6 +42,7 @@ namespace RenraDex.Keyboard.SK75
         public ComboKeyProgViewModel()
         {
             KeyUpDown = new RelayCommand(KeyUpDown_Execute);
+            KeyCmd = new RelayCommand(KeyCmd_Execute);
         }
 
         public ObservableCollection<ComboKey> CBKList
