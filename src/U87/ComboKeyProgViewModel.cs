@@ -30,6 +30,7 @@ namespace RenraDex.Keyboard.U87
 		public ComboKeyProgViewModel()
 		{
 			KeyUpDown = new RelayCommand(new Action<object>(KeyUpDown_Execute));
+			KeyCmd = new RelayCommand(new Action<object>(KeyCmd_Execute));
 		}
 
 		public static ComboKeyProgViewModel Instance
