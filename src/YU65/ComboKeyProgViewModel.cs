@@ -54,6 +54,7 @@ namespace RenraDex.Keyboard.YU65
 		public ComboKeyProgViewModel()
 		{
 			KeyUpDown = new Helpers.RelayCommand(KeyUpDown_Execute);
+			KeyCmd = new Helpers.RelayCommand(KeyCmd_Execute);
 		}
 
 		public ObservableCollection<ComboKey> CBKList
