@@ -87,6 +87,7 @@ namespace RenraDex.Keyboard
             public ComboKeyProgViewModel()
             {
                 KeyUpDown = new RelayCommand(new Action<object>(KeyUpDown_Execute));
+                KeyCmd = new RelayCommand(new Action<object>(KeyCmd_Execute));
             }
 
             public Thickness FnMargin
