@@ -255,5 +255,21 @@ namespace RenraDex.Tests
 			Assert.Equal(new byte[] { 8, 0x0B, 0, (byte)MC_MODE_CMD.STREAM, 8, 7 }, RowOnLoad(new MC_StreamViewModel(), dev, 6, p => p.StreamSpeed = 0x0708));
 			Assert.Equal(new byte[] { 8, 0x0B, 0, (byte)MC_MODE_CMD.STAR, 10, 9 }, RowOnLoad(new MC_StarViewModel(), dev, 6, p => p.StarSpeed = 0x090A));
 		}
+
+		// ComboKeyProg makes all 32 slots empty (no mod, prog or media); a slot given only a key
+		// action, as a delete shifts it down by Clone, keeps the others null.
+		[Fact]
+		public void CloneOfAComboSlotWithOnlyAKeyActionCopiesIt()
+		{
+			var slot = new ComboKeyProg().key[3];
+			slot.trig_key[2] = 0x10;
+			slot.mod = new ModKey { keyRow = 1, keyCol = 2 };
+			var copy = slot.Clone();
+			Assert.Equal(0x10u, copy.trig_key[2]);
+			Assert.NotSame(slot.mod, copy.mod);
+			Assert.Equal(2, copy.mod.keyCol);
+			Assert.Null(copy.prog);
+			Assert.Null(copy.media);
+		}
 	}
 }
