@@ -33,6 +33,18 @@ namespace RenraDex.Tests
 			Assert.Equal(DEV.NO_DEVICE, Recognise(vm, @"\\?\hid#vid_046d&pid_c52b&mi_00#7&1&0&0000#{4d1e55b2-f16f-11cf-88cb-001111000030}"));
 		}
 
+		// The MAX keyboards' wireless Windows 7 modes have rows of their own, after the SK87/SK98 rows.
+		[Fact]
+		public void MaxKeyboardsWirelessWin7ModeIsRecognisedByItsOwnRow()
+		{
+			var vm = new MainWindowViewModel();
+
+			Assert.Equal(DEV.SK87MAX_BLE_WIN7, Recognise(vm, PathOf(vm, (int)DEV.SK87MAX_BLE_WIN7)));
+			Assert.Equal(DEV.SK98MAX_BLE_WIN7, Recognise(vm, PathOf(vm, (int)DEV.SK98MAX_BLE_WIN7)));
+			Assert.Equal(DEV.SK87_BLE_WIN7, Recognise(vm, PathOf(vm, (int)DEV.SK87_BLE_WIN7)));
+			Assert.Equal(DEV.SK98_BLE_WIN7, Recognise(vm, PathOf(vm, (int)DEV.SK98_BLE_WIN7)));
+		}
+
 		static USBLib.UsbDevice Keyboard()
 		{
 			var dev = (USBLib.UsbDevice)FormatterServices.GetUninitializedObject(typeof(USBLib.UsbDevice));
