@@ -212,6 +212,7 @@ namespace RenraDex.Keyboard.Pro96
                                     MixEnterViewModel.Instance.ProgFlagInit(orgPRG);
                                 }
                                 MixEnterViewModel.Instance.KeyDownClear();//去除标记
+                                newPRG = null;
                             }
                         }
                         else
@@ -438,6 +439,10 @@ namespace RenraDex.Keyboard.Pro96
                 // events stay in order.
                 App.Current.Dispatcher.Invoke(new Action(() =>
                 {
+                    if (newPRG == null)
+                    {
+                        return;
+                    }
                     if (mode == WM_KEYDOWN || mode == WM_SYSKEYDOWN)
                     {
                         // A press is recorded only when the same key is held neither as a key nor
@@ -519,6 +524,10 @@ namespace RenraDex.Keyboard.Pro96
             {
                 // state 1 is a press and anything else a release, with the same dedup and 800-step
                 // rules as Hook_Input.
+                if (newPRG == null)
+                {
+                    return;
+                }
                 if (state == 1)
                 {
                     if (MixEnterViewModel.Instance.meb[colNum, rowNum].IsKeyDown == false && MixEnterViewModel.Instance.meb[colNum, rowNum].IsMouseDown == false)
