@@ -473,7 +473,7 @@ namespace RenraDex.Keyboard.Pro96
                 // The key's own mode is reset to 0 and the new mapping is stored before
                 // UpdateAllStep runs, so that call sees the updated key.
                 NavigationViewModel.Instance.fullKeyProg.key[(int)FullKeyProgViewModel.Instance.curPhyRow, (int)FullKeyProgViewModel.Instance.curPhyCol].mode = 0;
-                NavigationViewModel.Instance.fullKeyProg.key[(int)FullKeyProgViewModel.Instance.curPhyRow, (int)FullKeyProgViewModel.Instance.curPhyCol].mod = tempMod;
+                NavigationViewModel.Instance.fullKeyProg.key[(int)FullKeyProgViewModel.Instance.curPhyRow, (int)FullKeyProgViewModel.Instance.curPhyCol].mod = tempMod.Clone();
 
                 // Builds one 20-byte record in the send ring at writeAddr. Bytes 0 and 1 are the
                 // command, bytes 3 and 4 are the physical row and column, and bytes 18 and 19 hold
