@@ -214,6 +214,7 @@ namespace RenraDex.Keyboard.Pro84
                                 // Clears held-key flags so presses left open by a rejected
                                 // recording do not block the next one.
                                 MixEnterViewModel.Instance.KeyDownClear();
+                                mixEnterProg = null;
                             }
                         }
                         else
@@ -447,6 +448,10 @@ namespace RenraDex.Keyboard.Pro84
                 // applied in order.
                 Application.Current.Dispatcher.Invoke(() =>
                 {
+                    if (mixEnterProg == null)
+                    {
+                        return;
+                    }
                     if (wParam == (int)Hook.WM_KEYDOWN || wParam == (int)Hook.WM_SYSKEYDOWN)
                     {
                         // Only the first press of a key is recorded. Auto-repeat downs while it is
@@ -526,6 +531,10 @@ namespace RenraDex.Keyboard.Pro84
             // so no table lookup or physical-key check is done.
             Application.Current.Dispatcher.Invoke(() =>
             {
+                if (mixEnterProg == null)
+                {
+                    return;
+                }
                 if (state == 1)
                 {
                     //本身按键没按下，只有一次按下时间
