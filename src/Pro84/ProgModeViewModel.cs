@@ -605,7 +605,8 @@ namespace RenraDex.Keyboard.Pro84
                 // raise it again, but never above 0.
                 MainWindowViewModel.Instance.EnabledLevel = MainWindowViewModel.Instance.EnabledLevel - 1;
                 ProgKey prog = null;
-                if (TestKey != null && TestKey.step > 0)
+                // A recording rejected when it stopped (a press left unreleased) is not saved.
+                if (TestKey != null && TestKey.step > 0 && TestKey.downCnt <= TestKey.upCnt)
                 {
                     TestKey.isRoll = IsRoll;
                     // A delay of 0 is raised to 1 before being written to the device.
