@@ -514,7 +514,8 @@ namespace RenraDex.Keyboard.Pro96
             {
                 MainWindowViewModel.Instance.EnabledLevel--;
                 ProgKey key = null;
-                if (outProg != null && outProg.step > 0)
+                // A recording rejected when it stopped (a press left unreleased) is not saved.
+                if (outProg != null && outProg.step > 0 && outProg.downCnt <= outProg.upCnt)
                 {
                     outProg.isRoll = this.IsRoll;
                     // A looping delay below 1 is raised to 1 before it is stored. For a loaded
