@@ -244,9 +244,9 @@ namespace RenraDex.Keyboard.Pro84
 
         private void PageSave()
         {
-            // With no device connected (conn_index -1), nothing is saved locally either, because
+            // With no device connected (conn_index -1 or no HID handle), nothing is saved locally either, because
             // the write-back to the shared table is also inside this block.
-            if (NavigationViewModel.Instance.conn_index != -1)
+            if ((NavigationViewModel.Instance.conn_index != -1) && (NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev != null))
             {
                 MainWindowViewModel.Instance.EnabledLevel--;
                 // Exactly four layer-key slots exist; the report below packs three bytes per slot
