@@ -91,7 +91,7 @@ namespace RenraDex.Keyboard.SK61
             this.filePath = filePath;
         }
         /// <summary>
-        /// Unlike the others, this constructor only cuts duration when it is longer than 8
+        /// Unlike the others, this constructor only cuts duration when it is at least 8
         /// characters, and leaves the field unset otherwise.
         /// </summary>
         public Song(string title, string artist, string album, string duration, string filePath)
@@ -120,7 +120,7 @@ namespace RenraDex.Keyboard.SK61
             {
                 this.album = album;
             }
-            if (duration.Length > 8)
+            if (duration.Length >= 8)
             {
                 this.duration = duration.Substring(0, 8);
             }
