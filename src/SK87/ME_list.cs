@@ -366,7 +366,7 @@ namespace RenraDex.Keyboard.SK87
             {
                 this.album = album;
             }
-            if (duration.Length > 8)
+            if (duration.Length >= 8)
             {
                 this.duration = duration.Substring(0, 8);
             }
