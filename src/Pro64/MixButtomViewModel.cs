@@ -85,6 +85,8 @@ namespace RenraDex.Keyboard.Pro64
         /// </summary>
         public override void UnloadedCmd_Execute(object parameter)
         {
+            // An open sub-page gets CLOSE first, so its sender stops.
+            PageCmd.Execute("SUB_CLOSE");
             if (CurPage != null)
                 CurPage = null;
             IsNaviEnabled = true;
