@@ -185,15 +185,16 @@ namespace RenraDex.Keyboard.BraveRel
 			while (true)
 			{
 				this.batLevelReset.WaitOne();
-                if (NavigationViewModel.Instance.conn_index != -1)
+                var idx = NavigationViewModel.Instance.conn_index;
+                if (idx != -1)
 				{
                     // Writes bytes 8 and 177 into the send ring buffer at slot writeAddr.
-                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 8;
-                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 177;
+                    NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.writeAddr, 0] = 8;
+                    NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.writeAddr, 1] = 177;
                     // Advances the write slot and wraps it at 512. For example, slot 511 moves
                     // back to 0.
-                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr++;
-                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr %= 512;
+                    NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.writeAddr++;
+                    NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.writeAddr %= 512;
 				}
 				Thread.Sleep(1500);
 			}
