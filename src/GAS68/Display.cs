@@ -322,15 +322,16 @@ namespace RenraDex.Keyboard.GAS68
                 NavigationViewModel nav = NavigationViewModel.Instance;
                 // conn_index of -1 means no keyboard is connected, so nothing is queued, but the
                 // sleep still runs.
-                if (nav.conn_index != -1) {
+                var idx = nav.conn_index;
+                if (idx != -1) {
                     // Writes a two-byte request into the next slot of the connection's ring send
                     // buffer; the device thread is expected to send it and report the level
                     // through Bat_Level.
-                    nav.fastConnList[nav.conn_index].hidDev.sendBuf.data[nav.fastConnList[nav.conn_index].hidDev.sendBuf.writeAddr, 0] = 8;
-                    nav.fastConnList[nav.conn_index].hidDev.sendBuf.data[nav.fastConnList[nav.conn_index].hidDev.sendBuf.writeAddr, 1] = 177;
-                    nav.fastConnList[nav.conn_index].hidDev.sendBuf.writeAddr++;
+                    nav.fastConnList[idx].hidDev.sendBuf.data[nav.fastConnList[idx].hidDev.sendBuf.writeAddr, 0] = 8;
+                    nav.fastConnList[idx].hidDev.sendBuf.data[nav.fastConnList[idx].hidDev.sendBuf.writeAddr, 1] = 177;
+                    nav.fastConnList[idx].hidDev.sendBuf.writeAddr++;
                     // Wraps the write position so the buffer holds 512 slots: 511 advances to 0.
-                    nav.fastConnList[nav.conn_index].hidDev.sendBuf.writeAddr %= 512;
+                    nav.fastConnList[idx].hidDev.sendBuf.writeAddr %= 512;
                 }
                 System.Threading.Thread.Sleep(1500);
             }
