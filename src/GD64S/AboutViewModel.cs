@@ -191,25 +191,26 @@ namespace RenraDex.Keyboard.GD64S
                 // Blocks here while the event is reset, which is how leaving the page pauses this
                 // loop. A pass that is already past this call still finishes its write and sleep.
                 thrAboutConnectEvent.WaitOne();
-                // Reads conn_index anew on each access, so the index used for the write below can
-                // differ from the one checked here if the connection changes between reads.
-                if (NavigationViewModel.Instance.conn_index != -1)
+                // conn_index is read once, so a disconnect between the check and the writes can't
+                // make them index the list with -1.
+                var idx = NavigationViewModel.Instance.conn_index;
+                if (idx != -1)
                 {
                     // Each request takes one row of the send ring: byte 0 is 0x08 and byte 1 is
                     // 0xB1. Only the row at the current writeAddr is filled before the index
                     // advances.
-                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].
-                        hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].
+                    NavigationViewModel.Instance.fastConnList[idx].
+                        hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[idx].
                         hidDev.sendBuf.writeAddr, 0] = 0x08;
-                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].
-                        hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].
+                    NavigationViewModel.Instance.fastConnList[idx].
+                        hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[idx].
                         hidDev.sendBuf.writeAddr, 1] = 0xB1;
 
                     // Advancing then wrapping keeps writeAddr in 0..511. For example, 511 becomes
                     // 512 and then 0, so the ring reuses row 0.
-                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].
+                    NavigationViewModel.Instance.fastConnList[idx].
                         hidDev.sendBuf.writeAddr++;
-                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].
+                    NavigationViewModel.Instance.fastConnList[idx].
                         hidDev.sendBuf.writeAddr %= 512; 
 
                 }
