@@ -176,16 +176,17 @@ namespace RenraDex.Keyboard.GD64SE
                 evReadBatData.WaitOne();
 
                 /* read battery command */
-                if (NavigationViewModel.Instance.conn_index != -1)
+                var idx = NavigationViewModel.Instance.conn_index;
+                if (idx != -1)
                 {
                     // Both bytes of the query are written into the current slot before writeAddr
                     // advances past it.
-                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 0x08;
-                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 0xb1;
-                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr++;
+                    NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.writeAddr, 0] = 0x08;
+                    NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.writeAddr, 1] = 0xb1;
+                    NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.writeAddr++;
                     // Keeps writeAddr inside the 512-slot ring; for example, 511 advances to 512
                     // and wraps to 0.
-                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr %= 512;
+                    NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.writeAddr %= 512;
                 }
 
                 // Queues one battery query every 1.5 seconds while the page is open.
