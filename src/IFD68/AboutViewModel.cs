@@ -210,16 +210,17 @@ namespace RenraDex.Keyboard.IFD68
                 eventBatLevelLoopRun.WaitOne();
                 // conn_index is -1 when no keyboard is connected, and then nothing is queued for
                 // that cycle.
-                if (NavigationViewModel.Instance.conn_index != -1)
+                var idx = NavigationViewModel.Instance.conn_index;
+                if (idx != -1)
                 {
                     // Queues a two-byte request (8, 177) into the slot at writeAddr of the
                     // connected device's send buffer; the reply is handled outside this class.
-                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 8;
-                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 177;
-                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr++;
+                    NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.writeAddr, 0] = 8;
+                    NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.writeAddr, 1] = 177;
+                    NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.writeAddr++;
                     // The send buffer is used as a ring of 512 slots, so the write index wraps
                     // back to 0 after slot 511.
-                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr %= 512;
+                    NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.writeAddr %= 512;
                 }
                 // One request every 1.5 seconds while the page is open.
                 Thread.Sleep(1500);
