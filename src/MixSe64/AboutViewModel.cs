@@ -208,19 +208,20 @@ namespace RenraDex.Keyboard.MixSe64 {
         private void WakeupThread_Proc() {
             while( true ) {
                 watchMre1.WaitOne();
+                var idx = NavigationViewModel.Instance.conn_index;
                 lock( sendLock )
-                if( NavigationViewModel.Instance.conn_index != -1 ) {
+                if( idx != -1 ) {
                     NavigationViewModel.Instance.
-                        fastConnList[NavigationViewModel.Instance.conn_index].
-                        hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].
+                        fastConnList[idx].
+                        hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[idx].
                         hidDev.sendBuf.writeAddr, 0] = 0x08;
                     NavigationViewModel.Instance.
-                        fastConnList[NavigationViewModel.Instance.conn_index].
-                        hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].
+                        fastConnList[idx].
+                        hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[idx].
                         hidDev.sendBuf.writeAddr, 1] = 0xB1;
 
-                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr++;
-                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr %= 512;
+                    NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.writeAddr++;
+                    NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.writeAddr %= 512;
                 }
                 System.Threading.Thread.Sleep(3000);
             }
