@@ -137,18 +137,19 @@ namespace RenraDex.Keyboard.SK87
 
                 // A value of -1 means no device is connected, so no request is queued and the loop
                 // only sleeps.
-                if (NavigationViewModel.Instance.conn_index != -1)//当前设备连接
+                var idx = NavigationViewModel.Instance.conn_index;
+                if (idx != -1)//当前设备连接
                 {
                     // Writes a two-byte request (0x8, 0xB1) into the current send slot of the
                     // connected device. Another thread is assumed to drain this ring and send it.
-                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 0x8;
-                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 0xB1;
+                    NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.writeAddr, 0] = 0x8;
+                    NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.writeAddr, 1] = 0xB1;
 
                     // Advances the ring write index and wraps it at 512, so the 512th slot is
                     // followed by slot 0. Nothing here checks whether the reader has caught up, so
                     // unsent entries can be overwritten.
-                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr++;
-                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr %= 512;
+                    NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.writeAddr++;
+                    NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.writeAddr %= 512;
                 }
 
                 // Sets the polling period. One battery request is queued about every 1.5 s while
