@@ -192,22 +192,23 @@ namespace RenraDex.Keyboard.SK98
 
                 // A conn_index of -1 means no device is selected. On that pass nothing is queued,
                 // but the loop still sleeps and waits again.
-                if (NavigationViewModel.Instance.conn_index != -1)
+                var idx = NavigationViewModel.Instance.conn_index;
+                if (idx != -1)
                 {
                     // Queues one two-byte request in the device's send ring: byte 0 is 8, byte 1
                     // is 177. The slot at writeAddr is filled before writeAddr advances, so the
                     // slot must be complete before the index moves past it.
-                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data
-                            [NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 8;
+                    NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.data
+                            [NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.writeAddr, 0] = 8;
 
-                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data
-                            [NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 177;
+                    NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.data
+                            [NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.writeAddr, 1] = 177;
 
-                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr++;
+                    NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.writeAddr++;
 
                     // The send ring holds 512 slots, so writeAddr wraps to 0 after 511. For
                     // example, 511 + 1 = 512 becomes 0.
-                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr %= 512;
+                    NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.writeAddr %= 512;
                 }
                 // Spaces the requests 1.5 seconds apart while the page stays open.
                 Thread.Sleep(1500);
