@@ -218,13 +218,14 @@ namespace RenraDex.Keyboard.YU65
 		  {
 			// Blocks while the page is closed, then queues one 0x08 0xB1 report every 1500 ms.
 			ShowIDReset.WaitOne();
+			var idx = NavigationViewModel.Instance.conn_index;
 			lock (sendBufLock)
-			if (NavigationViewModel.Instance.conn_index != -1)
+			if (idx != -1)
 			{
-				NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr,0] = 0x08;
-				NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr,1] = 0xB1;
-				NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr++;
-				NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr %= 512;
+				NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.writeAddr,0] = 0x08;
+				NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.writeAddr,1] = 0xB1;
+				NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.writeAddr++;
+				NavigationViewModel.Instance.fastConnList[idx].hidDev.sendBuf.writeAddr %= 512;
 			}
 			Thread.Sleep(1500);
 		  }
