@@ -305,6 +305,10 @@ namespace RenraDex.Keyboard.Pro21
             set
             {
                 _curLedReset = value;
+                _curLedActived = false;
+                _curLedMode = 1;
+                _curLedColor = new SolidColorBrush(Color.FromRgb(0xff, 0x00, 0xff));
+                RaisePropertyChange("CurLedColor");
 
                 switch (MixTopRegion)
                 {
