@@ -206,6 +206,10 @@ namespace RenraDex.Keyboard.GD64S {
             }
             set {
                 curLedReset = value;
+                activedDev = false;
+                mode_gradient = 1;
+                curLedColor = new SolidColorBrush(Color.FromRgb(0xff, 0x00, 0xff));
+                NotifyPropertyChanged("CurLedColor");
                 // Reset switches the affected buttons off in the UI and puts them back to steady
                 // mode with the default colour; the stored colours are reset by the page thread,
                 // and only for the selected key.
