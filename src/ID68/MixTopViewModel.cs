@@ -339,6 +339,9 @@ namespace RenraDex.Keyboard.ID68
             set
             {
                 _curLedReset = value;
+                _curLedActiced = false;
+                _curLedMode = 1;
+                _curLedColor = new SolidColorBrush(Color.FromRgb(0xff, 0x00, 0xff));
                 // Reset only turns the buttons off on screen. The led table is rewritten later by
                 // PageThread_Proc when it reads the flag.
                 switch (MT_SingleState)
