@@ -320,6 +320,9 @@ namespace RenraDex.Keyboard.IFD68
             set
             {
                 resetFlag = value;
+                LedActiced = false;
+                LedMode = 1;
+                color = new SolidColorBrush(Color.FromRgb(0xff, 0x00, 0xff));
                 // Reset switches keys off on screen only; colour and mode are restored in the
                 // stored table by PageThread_Proc.
                 switch (MixTopRegion)
