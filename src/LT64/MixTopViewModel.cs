@@ -335,6 +335,9 @@ namespace RenraDex.Keyboard.LT64
             set
             {
                 isReset = value;
+                curLedActiced = false;
+                curLedMode = (byte)MT_MODE_CMD.NORMALLY;
+                curLedColor = new SolidColorBrush(Color.FromRgb(0xff, 0x00, 0xff));
                 switch (MT_SingleState)
                 {
                     case 1:
