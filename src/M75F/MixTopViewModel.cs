@@ -417,6 +417,9 @@ namespace RenraDex.Keyboard.M75F
                 // worker on its next pass.
                 if (!IsIndicator)
                 {
+                    this.curLedActiced = false;
+                    this.curLedMode = (byte)MT_MODE_CMD.NORMALLY;
+                    this.curLedColor = new SolidColorBrush(Color.FromRgb(0xff, 0x00, 0xff));
                     switch (this.MT_SingleState)
                     {
                         case 1://单键
