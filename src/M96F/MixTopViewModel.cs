@@ -363,6 +363,10 @@ namespace RenraDex.Keyboard.M96F
                 // Setting the flag also switches the chosen scope off on screen, puts it back to
                 // steady mode with the default colour and queues a send.
                 curLedResetFlag = value;
+                curLedActiced = false;
+                curLedMode = 1;
+                curLedColor = new SolidColorBrush(Color.FromRgb(0xff, 0x00, 0xff));
+                RaisePropertyChanged("CurLedColor");
                 switch (MT_SingleState)
                 {
                     case 5:
