@@ -325,6 +325,9 @@ namespace RenraDex.Keyboard.MC65
             set
             {
                 curLedReset = value;
+                _curLedActiced = false;
+                _curLedMode = (byte)MT_MODE_CMD.NORMALLY;
+                _curLedColor = new SolidColorBrush(Color.FromRgb(0xff, 0x00, 0xff));
 
                 // Resetting only turns the buttons off in the UI. The stored colours are reset
                 // later by PageThread_Proc.
