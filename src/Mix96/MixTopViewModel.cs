@@ -302,6 +302,9 @@ namespace RenraDex.Keyboard.Mix96
             set
             {
                 reset = value;
+                curLedActiced = false;
+                curLedMode = 1;
+                curLedColor = new SolidColorBrush(Color.FromRgb(0xff, 0x00, 0xff));
                 switch (MT_SingleState)
                 {
                     case (byte)MT_STATE.SINGLE_KEY:
