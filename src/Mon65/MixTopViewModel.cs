@@ -271,6 +271,9 @@ namespace RenraDex.Keyboard.Mon65
             set
             {
                 _curLedReset = value;
+                _curLedActiced = false;
+                _curLedMode = (byte)MT_MODE_CMD.NORMALLY;
+                _curLedColor = new SolidColorBrush(Color.FromRgb(0xff, 0x00, 0xff));
                 // A reset only turns the targeted LEDs off on screen; stored colours are restored
                 // to defaults later on the page thread.
                 switch (MixTopRegion)
