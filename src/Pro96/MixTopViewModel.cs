@@ -331,6 +331,9 @@ namespace RenraDex.Keyboard.Pro96
                 // Reset turns the buttons of the region off on screen; the stored defaults are
                 // written by the page thread.
                 _ResetCurLed = value;
+                _currentLedEnabled = false;
+                _currentLedMode = 1;
+                _currentLedColor = new SolidColorBrush(Color.FromRgb(0xff, 0x00, 0xff));
                 switch (MixTopRegion)
                 {
                     case 0x01:
