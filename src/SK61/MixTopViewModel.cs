@@ -340,6 +340,9 @@ namespace RenraDex.Keyboard.SK61
                 // Reset only clears the lit state in the view; mode and color on the keys are left
                 // alone.
                 curLedReset = value;
+                curLedActiced = false;
+                curLedMode = 1;
+                curLedColor = new SolidColorBrush(Color.FromRgb(0xff, 0x00, 0xff));
                 switch (MixTopRegion)
                 {
                     case 1:
