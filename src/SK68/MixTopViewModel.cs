@@ -311,6 +311,9 @@ namespace RenraDex.Keyboard.SK68
             set
             {
                 _bCurLedReset = value;
+                _curLedActiced = false;
+                _curLedMode = 1;
+                _curLedColor = new SolidColorBrush(Color.FromRgb(0xff, 0x00, 0xff));
                 // Setting the property deactivates the selected region whatever value is assigned;
                 // the value itself only arms the one-shot flag read by the page thread.
                 switch (MixTopRegion)
