@@ -321,6 +321,9 @@ namespace RenraDex.Keyboard.U87
                 _curLedReset = value;
                 if (!IsIndicator)
                 {
+                    _curLedActiced = false;
+                    _curLedMode = (byte)MT_MODE_CMD.NORMALLY;
+                    _curLedColor = new SolidColorBrush(Color.FromRgb(0xff, 0x00, 0xff));
                     switch (MT_SingleState)
                     {
                         case 1:     //单灯
