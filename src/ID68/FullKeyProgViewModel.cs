@@ -529,7 +529,7 @@ namespace RenraDex.Keyboard.ID68
         {
             CurPage = null;
             SelectorHide();
-            KeySelectedClear();
+            if (pkb != null) KeySelectedClear();
 
             // 使用查表法，进行接口优化
             switch (parameter.ToString())
