@@ -464,7 +464,7 @@ namespace RenraDex.Keyboard.LT64
         {
             this.CurPage = null;
             this.KeyHexagonHide();
-            this.KeySelectedClear();
+            if (this.pkb != null) this.KeySelectedClear();
             string a = parameter.ToString();
             // Two parameter strings map to each slot. Only slots 0 and 1 swap fullKeyProg and
             // redraw the grid; slots 2 and 3 change only keyMemNum.
