@@ -434,7 +434,7 @@ namespace RenraDex.Keyboard.LT67
         {
             CurPage = null;
             SelectorHide();
-            KeySelectedClear();
+            if (pkb != null) KeySelectedClear();
             // "0"/"M1" through "3"/"M4" select profile slots 0 to 3. Only slots 0 and 1 also swap
             // in fullKeyProg and redraw. Slots 3 and 4 change only the number.
             switch (parameter.ToString())
