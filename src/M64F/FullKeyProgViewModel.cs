@@ -419,7 +419,7 @@ namespace RenraDex.Keyboard.M64F
         {
             CurPage = null;
             SelectorHidden();
-            KeySelectedClear();
+            if (pkb != null) KeySelectedClear();
 
             // Slots 0 and 1 swap in their own key set and refresh the buttons. Slots 2 and 3 only
             // change keyMemNum and keep the current fullKeyProg. Any other value changes nothing.
