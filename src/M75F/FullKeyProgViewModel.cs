@@ -341,7 +341,7 @@ namespace RenraDex.Keyboard.M75F
         {
             this.CurPage = (Uri)null;
             this.HideSelector();
-            this.KeySelectedClear();
+            if (this.pkb != null) this.KeySelectedClear();
             string str = parameter.ToString();
             switch (str)
             {
