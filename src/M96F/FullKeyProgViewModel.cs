@@ -423,7 +423,7 @@ namespace RenraDex.Keyboard.M96F
             // so no key stays selected across slots.
             CurPage = null;
             SelectorHide();
-            KeySelectedClear();
+            if (pkb != null) KeySelectedClear();
             string par = parameter.ToString();
             switch (par)
             {
