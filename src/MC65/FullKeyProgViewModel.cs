@@ -435,7 +435,7 @@ namespace RenraDex.Keyboard.MC65
         {
             CurPage = null;
             HideSelector();
-            KeySelectedClear();
+            if (pkb != null) KeySelectedClear();
             switch (parameter.ToString())
             {
                 case "MemM1":
