@@ -398,7 +398,7 @@ namespace RenraDex.Keyboard.MOON65
         {
             CurPage = null;
             SelectorInvisible();
-            KeySelectedClear();
+            if (pkb != null) KeySelectedClear();
             // M1 and M2 switch the active profile and redraw it. BT and 2P only set the slot
             // number. "FullKeyProgPorgPage" acts like M2.
             switch (parameter.ToString())
