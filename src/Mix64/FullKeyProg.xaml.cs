@@ -395,7 +395,7 @@ namespace RenraDex.Keyboard.Mix64
         {
             CurPage = null;
             SelectorHide();
-            KeySelectedClear();
+            if (pkb != null) KeySelectedClear();
             // Both the short "M1".."M4" names and the digit-key names select the same slot. Slots
             // 3 and 4 change only keyMemNum here.
             switch (parameter.ToString())
