@@ -515,7 +515,7 @@ namespace RenraDex.Keyboard.Mix96
         {
             CurPage = null;
             SetSelectedBoxHidden();
-            KeySelectedClear();
+            if (pkb != null) KeySelectedClear();
             string para = parameter.ToString();
             switch (para)
             {
