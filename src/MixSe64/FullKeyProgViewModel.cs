@@ -202,7 +202,7 @@ namespace RenraDex.Keyboard.MixSe64
             // carries over to the other bank.
             base.CurPage = null;
             this.HideSelector();
-            this.KeySelectedClear();
+            if (this.pkb != null) this.KeySelectedClear();
             string strA = parameter.ToString();
             switch (strA)
             {
