@@ -377,7 +377,7 @@ namespace RenraDex.Keyboard.Pro17
 		{
 			base.CurPage = null;
 			this.HideSelector();
-			this.KeySelectedClear();
+			if (this.pkb != null) this.KeySelectedClear();
 			string @string = parameter.ToString();
 			// Each profile accepts two spellings. keyMemNum is zero-based, so slot 0 goes with
 			// fullKeyProgM1.
