@@ -478,7 +478,7 @@ namespace RenraDex.Keyboard.SK75
             // never actually changes.
             CurPage = null;//防止子页面在Memory changed下收到command，导致禁用成功但模式未切
             SelectorHide();
-            KeySelectedClear();
+            if (pkb != null) KeySelectedClear();
             switch (parameter.ToString())
             {
                 case "0":
