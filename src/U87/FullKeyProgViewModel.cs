@@ -482,7 +482,7 @@ namespace RenraDex.Keyboard.U87
             // before the slot changes.
             CurPage = null;
             SelectorReturn();
-            KeySelectedClear();
+            if (pkb != null) KeySelectedClear();
 
             switch (parameter.ToString())
             {
