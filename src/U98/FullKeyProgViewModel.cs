@@ -362,7 +362,7 @@ namespace RenraDex.Keyboard.U98
         {
             CurPage = null;
             SelectorVisible_Hide();
-            KeySelectedClear();
+            if (pkb != null) KeySelectedClear();
             string str = parameter.ToString();
             uint hash = ComputeStringHash(str);
 
