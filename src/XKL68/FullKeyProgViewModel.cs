@@ -372,7 +372,7 @@ namespace RenraDex.Keyboard.XKL68
             // profiles. This stops an edit from carrying over to another slot.
             this.CurPage = null;
             this.SelectorHide();
-            this.KeySelectedClear();
+            if (this.pkb != null) this.KeySelectedClear();
 
             switch (parameter.ToString())
             {
