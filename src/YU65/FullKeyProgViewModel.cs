@@ -451,7 +451,7 @@ namespace RenraDex.Keyboard.YU65
         {
             CurPage = null;
             SelectorHide();
-            KeySelectedClear();
+            if (pkb != null) KeySelectedClear();
             // "M1" and "M2" switch the active profile and redraw the keys. "M3" and "M4" only
             // change keyMemNum; they do not swap fullKeyProg or redraw. The digits "0" to "3", which
             // DecideMemSelOrRefresh sends, behave the same as "M1" to "M4".
