@@ -233,7 +233,7 @@ namespace RenraDex.Keyboard.Pro64
         /// </summary>
         private void KeyLayerSave()
         {
-            if(NavigationViewModel.Instance.conn_index != -1)
+            if(NavigationViewModel.Instance.conn_index != -1 && NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev != null)
             {
                 MainWindowViewModel.Instance.EnabledLevel--;
                 // If this slot is active, any other active slot on the same key is cleared and
