@@ -434,8 +434,9 @@ namespace RenraDex.Keyboard.Pro64
 
         private void ThreadStepProg()
         {
-            // When no device is connected (conn_index is -1), nothing is stored or sent.
-            if (NavigationViewModel.Instance.conn_index != -1)
+            // When no device is connected (conn_index is -1 or its device handle is null), nothing
+            // is stored or sent.
+            if (NavigationViewModel.Instance.conn_index != -1 && NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev != null)
             {
                 // EnabledLevel is lowered here before the report is queued. Nothing in this method
                 // raises it again.
