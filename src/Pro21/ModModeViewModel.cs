@@ -314,7 +314,7 @@ namespace RenraDex.Keyboard.Pro21
 
     private void KeyModDesUpdate()
     {
-      if (NavigationViewModel.Instance.conn_index == -1)
+      if (NavigationViewModel.Instance.conn_index == -1 || NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev == null)
         return;
       MainWindowViewModel.Instance.EnabledLevel--;
       var row = FullKeyProgViewModel.Instance.curPhyRow;
