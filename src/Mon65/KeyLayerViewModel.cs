@@ -269,7 +269,7 @@ namespace RenraDex.Keyboard.Mon65
         /// </summary>
         private void LAYER_KEY_SAVE()
         {
-            if (NavigationViewModel.Instance.conn_index != -1)
+            if (NavigationViewModel.Instance.conn_index != -1 && NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev != null)
             {
                 // Lowers the main window's enabled level while the queued command is pending.
                 MainWindowViewModel.Instance.EnabledLevel--;
