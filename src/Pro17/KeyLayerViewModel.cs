@@ -284,7 +284,8 @@ namespace RenraDex.Keyboard.Pro17
         /// </summary>
         private void KeyLayerSave()
         {
-            if (NavigationViewModel.Instance.conn_index != -1)
+            if (NavigationViewModel.Instance.conn_index != -1
+                && NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev != null)
             {
                 // Lowers the main window's enabled level for the time the send is pending.
                 MainWindowViewModel.Instance.EnabledLevel--;
