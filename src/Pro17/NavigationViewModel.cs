@@ -626,7 +626,7 @@ namespace RenraDex.Keyboard.Pro17
                 IsEnabled = false;
                 MainWindowViewModel.Instance.IsPageShow = true;
             }
-            else if(i < conn_index)
+            else if(i != -1 && i < conn_index)
             {
                 conn_index--;//退出当前的连接
             }
