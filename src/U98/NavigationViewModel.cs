@@ -1130,7 +1130,7 @@ namespace RenraDex.Keyboard.U98
             #endregion
 
             IFormatter formatter = new BinaryFormatter();
-            Stream stream = new FileStream(fullname, FileMode.OpenOrCreate, FileAccess.Write, FileShare.None);
+            Stream stream = new FileStream(fullname, FileMode.Create, FileAccess.Write, FileShare.None);
 
             switch (num)
             {
@@ -1420,7 +1420,7 @@ namespace RenraDex.Keyboard.U98
             #endregion
 
             IFormatter formatter = new BinaryFormatter();
-            Stream stream = new FileStream(fullname, FileMode.OpenOrCreate, FileAccess.Write, FileShare.None);
+            Stream stream = new FileStream(fullname, FileMode.Create, FileAccess.Write, FileShare.None);
 
             if (num == MEM_NUM.EQ_GAIN)
             {
