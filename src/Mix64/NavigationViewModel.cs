@@ -755,7 +755,7 @@ namespace RenraDex.Keyboard.Mix64
             System.Runtime.Serialization.IFormatter formatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
             System.IO.Stream outputStream;
 
-            outputStream = new System.IO.FileStream(path, System.IO.FileMode.OpenOrCreate, System.IO.FileAccess.Write, System.IO.FileShare.None);
+            outputStream = new System.IO.FileStream(path, System.IO.FileMode.Create, System.IO.FileAccess.Write, System.IO.FileShare.None);
             switch (num)
             {
                 case MEM_NUM.KEY_M1:
