@@ -678,7 +678,7 @@ namespace RenraDex.Keyboard.MixSe64 {
                 return;
             }
             System.Runtime.Serialization.IFormatter formatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
-            System.IO.Stream stream = new System.IO.FileStream(fileName, System.IO.FileMode.OpenOrCreate, System.IO.FileAccess.Write, System.IO.FileShare.None);
+            System.IO.Stream stream = new System.IO.FileStream(fileName, System.IO.FileMode.Create, System.IO.FileAccess.Write, System.IO.FileShare.None);
             switch (num) {
             case MEM_NUM.KEY_M1:
                 fullKeyProgM1.uid = 543752193u;
