@@ -1056,7 +1056,7 @@ namespace RenraDex.Keyboard.LT67
 
 
             IFormatter formatter = new BinaryFormatter();
-            Stream stream = new FileStream(binPath, FileMode.OpenOrCreate, FileAccess.Write, FileShare.None);
+            Stream stream = new FileStream(binPath, FileMode.Create, FileAccess.Write, FileShare.None);
             
            
             switch (num)
@@ -1156,7 +1156,7 @@ namespace RenraDex.Keyboard.LT67
 
 
             IFormatter formatter = new BinaryFormatter();
-            Stream stream = new FileStream(binPath, FileMode.OpenOrCreate, FileAccess.Write, FileShare.None);
+            Stream stream = new FileStream(binPath, FileMode.Create, FileAccess.Write, FileShare.None);
 
 
             switch (num)
