@@ -1014,7 +1014,7 @@ namespace RenraDex.Keyboard.ID68
             IFormatter formatter = new BinaryFormatter();
 
             {
-                Stream writeStream = new FileStream(bin_path, FileMode.OpenOrCreate, FileAccess.Write, FileShare.None);
+                Stream writeStream = new FileStream(bin_path, FileMode.Create, FileAccess.Write, FileShare.None);
 
                 switch (num)
                 {
@@ -1125,7 +1125,7 @@ namespace RenraDex.Keyboard.ID68
             IFormatter formatter = new BinaryFormatter();
 
             {
-                Stream writeStream = new FileStream(bin_path, FileMode.OpenOrCreate, FileAccess.Write, FileShare.None);
+                Stream writeStream = new FileStream(bin_path, FileMode.Create, FileAccess.Write, FileShare.None);
 
                 if (num == MEM_NUM.EQ_GAIN)
                 {
