@@ -2197,7 +2197,7 @@ namespace RenraDex.Keyboard.MOON65
             }
 
             IFormatter formatter = new BinaryFormatter();
-            Stream stream = new FileStream(fullPath, FileMode.OpenOrCreate, FileAccess.Write, FileShare.None);
+            Stream stream = new FileStream(fullPath, FileMode.Create, FileAccess.Write, FileShare.None);
             switch (num)
             {
                 case MEM_NUM.KEY_M1:
@@ -2308,7 +2308,7 @@ namespace RenraDex.Keyboard.MOON65
             }
 
             IFormatter formatter = new BinaryFormatter();
-            Stream stream = new FileStream(fullPath, FileMode.OpenOrCreate, FileAccess.Write, FileShare.None);
+            Stream stream = new FileStream(fullPath, FileMode.Create, FileAccess.Write, FileShare.None);
             if (num == MEM_NUM.EQ_GAIN)
             {
                 eq_gain.uid = 0x20CC0007;
