@@ -1101,7 +1101,7 @@ namespace RenraDex.Keyboard.SK75
                 return;
             }
             IFormatter formatter = new BinaryFormatter();
-            Stream stream2 = new FileStream(path, FileMode.OpenOrCreate, FileAccess.Write, FileShare.None);
+            Stream stream2 = new FileStream(path, FileMode.Create, FileAccess.Write, FileShare.None);
             switch (num)
             {
                 case MEM_NUM.KEY_M1:
