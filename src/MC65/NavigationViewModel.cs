@@ -1088,7 +1088,7 @@ namespace RenraDex.Keyboard.MC65
             }
 
             IFormatter formatter = new BinaryFormatter();
-            Stream stream = new FileStream(PathUsed, FileMode.OpenOrCreate, FileAccess.Write, FileShare.None);
+            Stream stream = new FileStream(PathUsed, FileMode.Create, FileAccess.Write, FileShare.None);
             switch (num)
             {
                 case MEM_NUM.KEY_M1:
@@ -1212,7 +1212,7 @@ namespace RenraDex.Keyboard.MC65
             }
 
             IFormatter formatter = new BinaryFormatter();
-            Stream stream = new FileStream(PathUsed, FileMode.OpenOrCreate, FileAccess.Write, FileShare.None);
+            Stream stream = new FileStream(PathUsed, FileMode.Create, FileAccess.Write, FileShare.None);
             if( num == MEM_NUM.EQ_GAIN )
             {
                 eqGainData.uid = 0x20B90007;
