@@ -601,7 +601,7 @@ namespace RenraDex.Keyboard.M96F
                 return;
             }
             IFormatter formatter = new BinaryFormatter();
-            Stream stream = new FileStream(fileName, FileMode.OpenOrCreate, FileAccess.Write, FileShare.None);
+            Stream stream = new FileStream(fileName, FileMode.Create, FileAccess.Write, FileShare.None);
             switch (num)
             {
                 case MEM_NUM.KEY_M1:
