@@ -1152,7 +1152,7 @@ namespace RenraDex.Keyboard.XKL68
             }
 
             IFormatter formatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
-            Stream bitStream = new FileStream(fullPath, FileMode.OpenOrCreate, FileAccess.Write, FileShare.None);
+            Stream bitStream = new FileStream(fullPath, FileMode.Create, FileAccess.Write, FileShare.None);
 
             switch (num)
             {
@@ -1220,7 +1220,7 @@ namespace RenraDex.Keyboard.XKL68
             }
 
             IFormatter formatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
-            Stream bitStream = new FileStream(fullPath, FileMode.OpenOrCreate, FileAccess.Write, FileShare.None);
+            Stream bitStream = new FileStream(fullPath, FileMode.Create, FileAccess.Write, FileShare.None);
 
             if(num == MEM_NUM.EQ_GAIN)
             {
