@@ -902,7 +902,7 @@ namespace RenraDex.Keyboard.YU65
                 return;
             }
             System.Runtime.Serialization.IFormatter formatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
-            Stream stream = new FileStream(fileName, FileMode.OpenOrCreate, FileAccess.Write, FileShare.None);
+            Stream stream = new FileStream(fileName, FileMode.Create, FileAccess.Write, FileShare.None);
             switch (num)
             {
                 case MEM_NUM.KEY_M1:
@@ -1060,7 +1060,7 @@ namespace RenraDex.Keyboard.YU65
                 return;
             }
             System.Runtime.Serialization.IFormatter formatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
-            Stream stream = new FileStream(fileName, FileMode.OpenOrCreate, FileAccess.Write, FileShare.None);
+            Stream stream = new FileStream(fileName, FileMode.Create, FileAccess.Write, FileShare.None);
             if (num == MEM_NUM.EQ_GAIN)
             {
                 eqGainData.uid = 550699015u;
