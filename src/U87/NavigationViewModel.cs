@@ -1020,7 +1020,7 @@ namespace RenraDex.Keyboard.U87
                 return;
             }
             IFormatter formatter = new BinaryFormatter();
-            Stream streamWrite = new FileStream(file_url, FileMode.OpenOrCreate, FileAccess.Write, FileShare.None);
+            Stream streamWrite = new FileStream(file_url, FileMode.Create, FileAccess.Write, FileShare.None);
             switch (num)
             {
                 case MEM_NUM.KEY_M1:
@@ -1273,7 +1273,7 @@ namespace RenraDex.Keyboard.U87
                 return;
             }
             IFormatter formatter = new BinaryFormatter();
-            Stream streamWrite = new FileStream(file_url, FileMode.OpenOrCreate, FileAccess.Write, FileShare.None);
+            Stream streamWrite = new FileStream(file_url, FileMode.Create, FileAccess.Write, FileShare.None);
             if (num == MEM_NUM.EQ_GAIN)
             {
                 eqGainData.uid = 0x20AD0007;
