@@ -1133,7 +1133,7 @@ namespace RenraDex.Keyboard.M64F
             }
 
             IFormatter formatter = new BinaryFormatter();
-            Stream stream = new FileStream(mem_path_name, FileMode.OpenOrCreate, FileAccess.Write,FileShare.None);
+            Stream stream = new FileStream(mem_path_name, FileMode.Create, FileAccess.Write,FileShare.None);
 
             switch (num)
             {
@@ -1233,7 +1233,7 @@ namespace RenraDex.Keyboard.M64F
             }
 
             IFormatter formatter = new BinaryFormatter();
-            Stream stream = new FileStream(mem_path_name, FileMode.OpenOrCreate, FileAccess.Write, FileShare.None);
+            Stream stream = new FileStream(mem_path_name, FileMode.Create, FileAccess.Write, FileShare.None);
             if (num == MEM_NUM.EQ_GAIN)
             {
                 eqGainData.uid = 0x207A0007;
