@@ -1058,7 +1058,7 @@ namespace RenraDex.Keyboard.Mix96
                 return;
             }
             IFormatter formatter = new BinaryFormatter();
-            Stream stream = new FileStream(full, FileMode.OpenOrCreate, FileAccess.Write, FileShare.None);
+            Stream stream = new FileStream(full, FileMode.Create, FileAccess.Write, FileShare.None);
             switch (num)
             {
                 case MEM_NUM.KEY_M1:
