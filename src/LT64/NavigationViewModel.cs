@@ -1076,7 +1076,7 @@ namespace RenraDex.Keyboard.LT64
 				return;
 			}
 			IFormatter formatter = new BinaryFormatter();
-			Stream serializationStream = new FileStream(text, FileMode.OpenOrCreate, FileAccess.Write, FileShare.None);
+			Stream serializationStream = new FileStream(text, FileMode.Create, FileAccess.Write, FileShare.None);
 			switch (num)
 			{
 			case MEM_NUM.KEY_M1:
@@ -1171,7 +1171,7 @@ namespace RenraDex.Keyboard.LT64
 				return;
 			}
 			IFormatter formatter = new BinaryFormatter();
-			Stream serializationStream = new FileStream(text, FileMode.OpenOrCreate, FileAccess.Write, FileShare.None);
+			Stream serializationStream = new FileStream(text, FileMode.Create, FileAccess.Write, FileShare.None);
 			if (num == MEM_NUM.EQ_GAIN)
 			{
 				eqGainData.uid = 546766855u;
