@@ -375,7 +375,7 @@ namespace RenraDex.LightSync
             }
 
             //保存结构体灯效数据
-            System.IO.Stream stream = new System.IO.FileStream(lightsyncBinPath, System.IO.FileMode.OpenOrCreate, System.IO.FileAccess.Write, System.IO.FileShare.None);
+            System.IO.Stream stream = new System.IO.FileStream(lightsyncBinPath, System.IO.FileMode.Create, System.IO.FileAccess.Write, System.IO.FileShare.None);
             // light_sync_t must stay serializable for BinaryFormatter. Renaming or removing its
             // fields changes what older cache files can be read back into.
             System.Runtime.Serialization.IFormatter fmt = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
