@@ -163,5 +163,19 @@ namespace RenraDex.Tests
 			Assert.True(mb.IsNaviEnabled);
 		}
 
+		// A device the list does not hold goes away: the selected keyboard stays the one driven.
+		[Fact]
+		public void LosingADeviceNotInTheListKeepsTheSelection()
+		{
+			var (nav, dev) = OpenPage();
+			nav.fastConnList.Add(new FastConn("mon65-2") { hidDev = dev });
+			nav.conn_index = 1;
+			var other = (USBLib.UsbDevice)FormatterServices.GetUninitializedObject(typeof(USBLib.UsbDevice));
+
+			nav.Hid_Disconnected(other, EventArgs.Empty);
+
+			Assert.Equal(1, nav.conn_index);
+			Assert.Equal(2, nav.fastConnList.Count);
+		}
 	}
 }

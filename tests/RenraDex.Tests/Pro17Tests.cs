@@ -266,5 +266,38 @@ namespace RenraDex.Tests
 			Assert.True(circle.IsNaviEnabled);
 			Assert.False(MC_BreathViewModel.Instance.IsEnabled);
 		}
+
+		// A device the list does not hold goes away: the selected keyboard stays the one driven.
+		[Fact]
+		public void LosingADeviceNotInTheListKeepsTheSelection()
+		{
+			var (nav, dev) = OpenPage();
+			nav.fastConnList.Add(new FastConn("pro17-2") { hidDev = dev });
+			nav.conn_index = 1;
+			var other = (USBLib.UsbDevice)FormatterServices.GetUninitializedObject(typeof(USBLib.UsbDevice));
+
+			nav.Hid_Disconnected(other, EventArgs.Empty);
+
+			Assert.Equal(1, nav.conn_index);
+			Assert.Equal(2, nav.fastConnList.Count);
+		}
+
+		// Leaving the backlight page with an effect page open closes that effect, so it stops queuing reports.
+		[Fact]
+		public void LeavingTheBacklightPageClosesTheOpenEffect()
+		{
+			OpenPage();
+			var roll = MB_RollViewModel.Instance = new MB_RollViewModel();
+			roll.mre = new ManualResetEvent(true);
+			roll.IsEnabled = true;
+			var mb = MixButtomViewModel.Instance = new MixButtomViewModel();
+			mb.PageCmd.Execute("MB_ROLL");
+
+			mb.UnloadedCmd.Execute(null);
+
+			Assert.False(roll.IsEnabled);
+			Assert.False(roll.mre.WaitOne(0));
+			Assert.True(mb.IsNaviEnabled);
+		}
 	}
 }
