@@ -1512,7 +1512,8 @@ namespace RenraDex.Keyboard.M64F
                     }
                     return true;
                 }
-                return t.Assembly == typeof(FullKeyProg).Assembly || t.IsPrimitive || t.IsEnum || t == typeof(string);
+                // ComboKey's PropertyChanged event field is declared with that type, and the reader binds declared field types too.
+                return t.Assembly == typeof(FullKeyProg).Assembly || t.IsPrimitive || t.IsEnum || t == typeof(string) || t == typeof(System.ComponentModel.PropertyChangedEventHandler);
             }
         }
 

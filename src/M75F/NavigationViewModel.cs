@@ -1581,8 +1581,10 @@ namespace RenraDex.Keyboard.M75F
                     return IsAllowedImportType(t.GetElementType());
                 if (t.IsPrimitive || t.IsEnum || t == typeof(string) || t == typeof(decimal) || t == typeof(DateTime))
                     return true;
+                // ComboKey's PropertyChanged event field is declared with this type, and the reader binds declared field types too;
+                // a delegate value itself comes as a DelegateSerializationHolder, which is refused.
                 if (typeof(Delegate).IsAssignableFrom(t))
-                    return false;
+                    return t == typeof(System.ComponentModel.PropertyChangedEventHandler);
                 if (t.Assembly == typeof(NavigationViewModel).Assembly || t.Assembly == typeof(FullKeyProg).Assembly)
                     return true;
                 if (t.IsGenericType && t.Assembly == typeof(object).Assembly)
