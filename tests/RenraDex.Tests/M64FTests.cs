@@ -220,6 +220,9 @@ namespace RenraDex.Tests
 				s.Position = 0;
 				Assert.IsType(table.GetType(), new BinaryFormatter { Binder = binder }.Deserialize(s));
 			}
+			// On .NET Framework the reader also binds each field's declared type (Mono skips the class-typed ones).
+			foreach (FieldInfo f in FormatterServices.GetSerializableMembers(typeof(ComboKey)))
+				Assert.Equal(f.FieldType, binder.BindToType(f.FieldType.Assembly.FullName, f.FieldType.FullName));
 		}
 
 		// Loading the donut page runs OPEN.

@@ -242,6 +242,10 @@ namespace RenraDex.Tests
 				var reader = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter { Binder = (SerializationBinder)Activator.CreateInstance(binderType) };
 				Assert.IsType(saved.GetType(), reader.Deserialize(stream));
 			}
+			// On .NET Framework the reader also binds each field's declared type (Mono skips the class-typed ones).
+			var binder = (SerializationBinder)Activator.CreateInstance(binderType);
+			foreach (FieldInfo f in FormatterServices.GetSerializableMembers(typeof(ComboKey)))
+				Assert.Equal(f.FieldType, binder.BindToType(f.FieldType.Assembly.FullName, f.FieldType.FullName));
 		}
 
 		// Loading the setting page runs OPEN.
