@@ -359,8 +359,8 @@ namespace RenraDex.Keyboard.MOON65
 
                 case combo_key_prog_page_cmd.IMPORT:
                     // The UI level is lowered before the file dialog opens. On success the method
-                    // returns with it still lowered. On cancel or a failed load it is raised
-                    // again, but only while it is below zero.
+                    // returns with it still lowered. On cancel, a failed load or no device to send
+                    // to it is raised again, but only while it is below zero.
                     MainWindowViewModel.Instance.EnabledLevel--;
                     Microsoft.Win32.OpenFileDialog odlg = new Microsoft.Win32.OpenFileDialog();
                     odlg.Filter = "(*.bin)|*.bin";

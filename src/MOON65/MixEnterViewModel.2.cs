@@ -345,8 +345,8 @@ namespace RenraDex.Keyboard.MOON65
                     break;
                 case me_page_cmd.IMPORT:
                     // The level is lowered before the dialog opens. It is raised again only on
-                    // cancel or on a failed load, and only while it is below 0. On a successful
-                    // import it stays lowered.
+                    // cancel, on a failed load or with no device to send to, and only while it is
+                    // below 0. On a successful import it stays lowered.
                     MainWindowViewModel.Instance.EnabledLevel--;      //关闭隐式消息运行
                     Microsoft.Win32.OpenFileDialog importFileDialog = new Microsoft.Win32.OpenFileDialog();
                     importFileDialog.Filter = "AlienWare SDB Files(.sdb)|*.sdb";
