@@ -530,8 +530,8 @@ namespace RenraDex.Keyboard.Mix96
                 case MixTopPageCmd.IMPORT:
                     {
                         // EnabledLevel is lowered during import and raised again only on a failed
-                        // or cancelled import. On success, restoring it is left to the file-over
-                        // handling elsewhere.
+                        // or cancelled import, or with no device to send to. On success, restoring
+                        // it is left to the file-over handling elsewhere.
                         MainWindowViewModel.Instance.EnabledLevel--;
                         OpenFileDialog dlg = new OpenFileDialog();
                         dlg.Filter = "bin|*.bin";
