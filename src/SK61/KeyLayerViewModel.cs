@@ -278,7 +278,7 @@ namespace RenraDex.Keyboard.SK61
         /// </summary>
         void KeyLayerSaveOption()
         {
-            if (NavigationViewModel.Instance.conn_index != -1)
+            if (NavigationViewModel.Instance.conn_index != -1 && NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev != null)
             {
                 MainWindowViewModel.Instance.EnabledLevel -= 1;
 
