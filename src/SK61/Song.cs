@@ -92,7 +92,7 @@ namespace RenraDex.Keyboard.SK61
         }
         /// <summary>
         /// Unlike the others, this constructor only cuts duration when it is at least 8
-        /// characters, and leaves the field unset otherwise.
+        /// characters, and keeps it whole otherwise.
         /// </summary>
         public Song(string title, string artist, string album, string duration, string filePath)
         {
@@ -123,6 +123,10 @@ namespace RenraDex.Keyboard.SK61
             if (duration.Length >= 8)
             {
                 this.duration = duration.Substring(0, 8);
+            }
+            else
+            {
+                this.duration = duration;
             }
             this.filePath = filePath;
             this.isPlaying = false;
