@@ -495,7 +495,7 @@ namespace RenraDex.Keyboard.SK87
                 // only if it has gone below zero.
                 MainWindowViewModel.Instance.EnabledLevel--;
                 ME_Custom cus = null;
-                if (new_cus != null && new_cus.step != 0)
+                if (new_cus != null && new_cus.step != 0 && new_cus.downCnt <= new_cus.upCnt)
                 {
                     DataConvert_FromStepFirstToDelayFirst(new_cus);
                     new_cus.isRoll = IsRoll;
