@@ -105,6 +105,8 @@ namespace RenraDex.Keyboard.SK87
             newObj.isRoll = this.isRoll;
             newObj.rollDelay = this.rollDelay;
             newObj.step = this.step;
+            newObj.downCnt = this.downCnt;
+            newObj.upCnt = this.upCnt;
             // When step is 0, the copy keeps null arrays even if this object has allocated ones.
             if (this.step > 0)
             {
@@ -369,6 +371,10 @@ namespace RenraDex.Keyboard.SK87
             if (duration.Length >= 8)
             {
                 this.duration = duration.Substring(0, 8);
+            }
+            else
+            {
+                this.duration = duration;
             }
             this.filePath = filePath;
             this.isPlaying = false;
