@@ -42,6 +42,7 @@ namespace RenraDex.Keyboard.U87 {
             return new ComboKey() {
                 index = index,
                 is_actived = is_actived,
+                isComboMode = isComboMode,
                 trig_key = (uint[])trig_key.Clone(),
                 mode = mode,
                 mod = mod == null ? null : mod.Clone(),
