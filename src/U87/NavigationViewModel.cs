@@ -1080,7 +1080,7 @@ namespace RenraDex.Keyboard.U87
                 MessageBox.Show(StringResource.s035);
                 return false;
             }
-            IFormatter formatter = new BinaryFormatter();
+            IFormatter formatter = new BinaryFormatter { Binder = new ProfileBinder() };
             if (!File.Exists(full_name))
             {
                 return false;
@@ -1448,6 +1448,46 @@ namespace RenraDex.Keyboard.U87
         private void KEY_MEM_CMD_SEND()
         {
             FullKeyProgViewModel.Instance.MemCmd_Execute(devCfg.keyMemNum.ToString());
+        }
+
+        private sealed class ProfileBinder : SerializationBinder
+        {
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                Type type = Type.GetType(typeName + ", " + assemblyName, false);
+                if (type == null || !IsAllowed(type))
+                {
+                    throw new SerializationException(typeName);
+                }
+                return type;
+            }
+
+            private static bool IsAllowed(Type type)
+            {
+                if (type.IsArray)
+                {
+                    return IsAllowed(type.GetElementType());
+                }
+                if (type.IsGenericType)
+                {
+                    Type def = type.GetGenericTypeDefinition();
+                    Type outer = def.DeclaringType ?? def;
+                    if (def.Assembly != typeof(FullKeyProg).Assembly && outer != typeof(List<>) && outer != typeof(ObservableCollection<>))
+                    {
+                        return false;
+                    }
+                    foreach (Type arg in type.GetGenericArguments())
+                    {
+                        if (!IsAllowed(arg))
+                        {
+                            return false;
+                        }
+                    }
+                    return true;
+                }
+                // ComboKey's PropertyChanged event field is declared with that type, and the reader binds declared field types too.
+                return type.IsPrimitive || type.IsEnum || type == typeof(string) || type.Assembly == typeof(FullKeyProg).Assembly || type == typeof(System.ComponentModel.PropertyChangedEventHandler);
+            }
         }
     }
 }
