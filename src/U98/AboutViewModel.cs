@@ -49,9 +49,9 @@ namespace RenraDex.Keyboard.U98
             }
             set
             {
-                // The name passed here differs from the property name, so bindings to
-                // IsNaviEnabled are not told of the change.
-                isNaviEnabled = value; SetProperty("IsNavi_Enabled");
+                // The name passed here matches the property name, so bindings to
+                // IsNaviEnabled are told of the change.
+                isNaviEnabled = value; SetProperty("IsNaviEnabled");
             }
         }
         public string G24ID
