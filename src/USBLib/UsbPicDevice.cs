@@ -145,9 +145,13 @@ namespace USBLib
 
                     if (this.readHandle.IsInvalid || this.writeHandle.IsInvalid)
                     {
-                        // An invalid read or write handle ends the whole process rather than
-                        // returning false.
-                        Process.GetCurrentProcess().Kill();
+                        // An invalid read or write handle releases both handles and makes
+                        // Connect return false.
+                        this.writeHandle.Dispose();
+                        this.readHandle.Dispose();
+                        this.writeHandle = null;
+                        this.readHandle = null;
+                        success = false;
                     }
                     else
                     {
