@@ -48,6 +48,7 @@ namespace RenraDex.Keyboard.XKL68//static 复合键驱动程序
             {
                 index = this.index,
                 is_actived = this.is_actived,
+                isComboMode = this.isComboMode,
                 trig_key = (uint[])trig_key.Clone(),
                 mode = this.mode,
                 mod = this.mod == null ? null : this.mod.Clone(),
