@@ -43,7 +43,7 @@ namespace RenraDex.Keyboard.XKL68
             set
             {
                 _isNaviEnabled = value;
-                RaisePropertyChanged("IsEnabled");
+                RaisePropertyChanged("IsNaviEnabled");
             }
         }
 
