@@ -44,6 +44,7 @@ namespace RenraDex.Keyboard.YU65
 			ComboKey comboKey = new ComboKey();
 			comboKey.index = index;
 			comboKey.is_actived = is_actived;
+			comboKey.isComboMode = isComboMode;
 			comboKey.trig_key = (uint[])trig_key.Clone();
 			comboKey.mode = mode;
 			comboKey.mod = mod == null ? null : mod.Clone();
