@@ -328,7 +328,14 @@ namespace RenraDex.Keyboard.YU65
 						// list before telling the device to import.
 						NavigationViewModel.Instance.MemToBinFile(NavigationViewModel.MEM_NUM.CBK_M1, false, null);
 						UpdateCBKList();
-						SendImportCmd();
+						if (NavigationViewModel.Instance.conn_index != -1)
+						{
+							SendImportCmd();
+						}
+						else if (MainWindowViewModel.Instance.EnabledLevel < 0)
+						{
+							MainWindowViewModel.Instance.EnabledLevel++;
+						}
 					}
 					else if (MainWindowViewModel.Instance.EnabledLevel < 0)
 					{
