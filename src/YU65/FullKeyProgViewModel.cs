@@ -341,8 +341,9 @@ namespace RenraDex.Keyboard.YU65
                 case FullKeyProgPageCmd.IMPORT:
                     {
                         // The import lowers EnabledLevel up front. It raises it again only on
-                        // cancel or on a failed load, and only while the level is below zero. On
-                        // success the level is left lowered.
+                        // cancel, on a failed load, or on a success with no device connected, and
+                        // only while the level is below zero. On a success with a device connected
+                        // the level is left lowered.
                         MainWindowViewModel.Instance.EnabledLevel--;
                         OpenFileDialog openFileDialog = new OpenFileDialog();
                         openFileDialog.Filter = Properties.Resources.String280;
@@ -794,7 +795,16 @@ namespace RenraDex.Keyboard.YU65
         private void SendRefreshCmd()
         {
             // Tells the device to reload the stored key profile whose number is in byte 3, using
-            // byte 2 = 0x05. This reads conn_index without checking it for -1.
+            // byte 2 = 0x05. With no device connected nothing is sent and the enabled level is
+            // raised again.
+            if (NavigationViewModel.Instance.conn_index == -1)
+            {
+                if (MainWindowViewModel.Instance.EnabledLevel < 0)
+                {
+                    MainWindowViewModel.Instance.EnabledLevel++;
+                }
+                return;
+            }
             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 0x08;
             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 0x03;
             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = 0x05;
