@@ -41,7 +41,7 @@ namespace RenraDex.Keyboard.YU65
             set
             {
                 _IsNaviEnabled = value;
-                NotifyPropertyChanged("IsEnabled");
+                NotifyPropertyChanged("IsNaviEnabled");
             }
 
             get
