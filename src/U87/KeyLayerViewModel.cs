@@ -263,6 +263,14 @@ namespace RenraDex.Keyboard.U87
 				}
 				NavigationViewModel.Instance.layer_key[FullKeyProgViewModel.Instance.cur_layer_key_index] = this.layer_key;
 				FullKeyProgViewModel.Instance.OnPropertyChanged("LayerKeyContent");
+				if (NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev == null)
+				{
+					if (MainWindowViewModel.Instance.EnabledLevel < 0)
+					{
+						MainWindowViewModel.Instance.EnabledLevel++;
+					}
+					return;
+				}
 				// One queued entry holds all four slots: bytes 0-1 are 8 and 12, then four bytes
 				// per slot starting at 2 + 4*slot (enabled, row, column, release-trigger); slot 3
 				// fills bytes 14 to 17.
