@@ -584,7 +584,11 @@ namespace RenraDex.Keyboard.U87
                 ME_Custom tmp_prog = null;
                 if ((progCustom != null && progCustom.step > 0))  //如果录制了
                 {
-                    UpdateProgCustomDelay(progCustom);
+                    if (!TryUpdateProgCustomDelay(progCustom))
+                    {
+                        if (MainWindowViewModel.Instance.EnabledLevel < 0) { MainWindowViewModel.Instance.EnabledLevel++; }
+                        return;
+                    }
                     progCustom.isRoll=IsRoll;
                     // The roll delay is clamped to at least 1 before the last step's time is added
                     // to it. A freshly recorded macro always gets a roll delay, even when repeat
@@ -601,7 +605,11 @@ namespace RenraDex.Keyboard.U87
                 {
                     if ((progReady != null && progReady.step > 0)) //如果当前已经是自定义按键
                     {
-                        UpdateProgCustomDelay(progReady);
+                        if (!TryUpdateProgCustomDelay(progReady))
+                        {
+                            if (MainWindowViewModel.Instance.EnabledLevel < 0) { MainWindowViewModel.Instance.EnabledLevel++; }
+                            return;
+                        }
                         progReady.isRoll = IsRoll;
                         if (IsRoll == 1)
                         {
@@ -660,6 +668,17 @@ namespace RenraDex.Keyboard.U87
                     a.delay[i] = Convert.ToUInt32(ProgList[i].Interval);
                 }
             }
+        }
+
+        private bool TryUpdateProgCustomDelay(ME_Custom a)
+        {
+            try
+            {
+                UpdateProgCustomDelay(a);
+                return true;
+            }
+            catch (FormatException) { return false; }
+            catch (OverflowException) { return false; }
         }
 
         private void InitHookThread()
