@@ -609,7 +609,7 @@ namespace RenraDex.Keyboard.U87
                 // the locked flag from that record and the step total is recomputed during the
                 // send.
                 Keyboard.U87.NavigationViewModel.Instance.fullKeyProg.key[Keyboard.U87.FullKeyProgViewModel.Instance.curPhyRow, Keyboard.U87.FullKeyProgViewModel.Instance.curPhyCol].mode = 0;
-                Keyboard.U87.NavigationViewModel.Instance.fullKeyProg.key[Keyboard.U87.FullKeyProgViewModel.Instance.curPhyRow, Keyboard.U87.FullKeyProgViewModel.Instance.curPhyCol].mod = storeMod;
+                Keyboard.U87.NavigationViewModel.Instance.fullKeyProg.key[Keyboard.U87.FullKeyProgViewModel.Instance.curPhyRow, Keyboard.U87.FullKeyProgViewModel.Instance.curPhyCol].mod = storeMod.Clone();
 
                 SendModData(storeMod, Keyboard.U87.FullKeyProgViewModel.Instance.curPhyRow, Keyboard.U87.FullKeyProgViewModel.Instance.curPhyCol, PROG_CMD.PROG_SINGE_SET);
 
