@@ -1,6 +1,8 @@
 using System;
+using System.IO;
 using System.Reflection;
 using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
 using System.Threading;
 using RenraDex.Keyboard.U87;
 using Xunit;
@@ -141,6 +143,29 @@ namespace RenraDex.Tests
 			Assert.Equal(-2, fc.main_gain);
 			Assert.Equal(-1, fc.spec_gain[5]);
 			Assert.Equal(1, fc.light_sync_state);
+		}
+
+		// Each table the export writes reads back through the import's binder.
+		[Fact]
+		public void ExportedTablesLoadThroughTheImportBinder()
+		{
+			var binder = (SerializationBinder)Activator.CreateInstance(typeof(NavigationViewModel).GetNestedType("ProfileBinder", BindingFlags.NonPublic));
+			foreach (object table in new object[] { new FullKeyProg(), new ComboKeyProg(), new MixEnter(), new MixTopIO { led = new MT_Led[17, 6] } })
+			{
+				var s = new MemoryStream();
+				new BinaryFormatter().Serialize(s, table);
+				s.Position = 0;
+				Assert.IsType(table.GetType(), new BinaryFormatter { Binder = binder }.Deserialize(s));
+			}
+			// On .NET Framework the reader also binds each field's declared type (Mono skips the class-typed ones).
+			foreach (FieldInfo f in FormatterServices.GetSerializableMembers(typeof(ComboKey)))
+				Assert.Equal(f.FieldType, binder.BindToType(f.FieldType.Assembly.FullName, f.FieldType.FullName));
+		}
+
+		[Fact]
+		public void ACloneKeepsTheComboModeFlag()
+		{
+			Assert.Equal(1, new ComboKey { isComboMode = 1 }.Clone().isComboMode);
 		}
 
 		// Loading the donut page runs OPEN.
