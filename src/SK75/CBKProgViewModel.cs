@@ -693,14 +693,18 @@ namespace RenraDex.Keyboard.SK75 {
                 bool flag = false;
                 if ((prog_key != null) && (prog_key.step > 0))
                 {
+                    KEY_MODE oldMode = NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].mode;
+                    ProgKey oldProg = NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].prog;
                     NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].mode = KEY_MODE.PROG;
                     NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].prog = prog_key;
-                    // If all slots together go over 600 steps, the slot is removed again and the
-                    // user is told that the macro storage is full.
+                    // If all slots together go over 600 steps, the slot gets its previous mode and
+                    // macro back and the user is told that the macro storage is full.
                     if (ComboKeyProgViewModel.Instance.UpdateCntStep() > 600)
                     {
                         flag = true;
-                        ComboKeyProgViewModel.Instance.CBK_Remove((byte) ComboKeyProgViewModel.Instance.new_cbk_index);
+                        NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].mode = oldMode;
+                        NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].prog = oldProg;
+                        ComboKeyProgViewModel.Instance.UpdateCntStep();
                         MessageBox.Show("编程存储空间已满。", "刷新完成");
                     }
                     else
