@@ -276,7 +276,7 @@ namespace RenraDex.Keyboard.SK75
         /// </summary>
         private void SaveCmd()
         {
-            if (NavigationViewModel.Instance.conn_index != -1)
+            if (NavigationViewModel.Instance.conn_index != -1 && NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev != null)
             {
                 // Lowered before the report is queued; the matching increment happens outside this
                 // class.
