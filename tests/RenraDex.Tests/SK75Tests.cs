@@ -1,9 +1,11 @@
 using System;
 using System.Collections;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Resources;
 using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
 using System.Threading;
 using RenraDex.Keyboard.SK75;
 using Xunit;
@@ -221,6 +223,22 @@ namespace RenraDex.Tests
 			page.PageCmd.Execute("PWM");
 			nav.PageThread_Proc();
 			Assert.Equal(3 << 4, LastRow(dev.naviSendBuf.data, dev.naviSendBuf.writeAddr, 3)[2] & 0x30);
+		}
+
+		[Fact]
+		public void ExportedTablesLoadThroughTheImportBinder()
+		{
+			var binder = (SerializationBinder)Activator.CreateInstance(typeof(NavigationViewModel).GetNestedType("ImportTypeBinder", BindingFlags.NonPublic));
+			foreach (object table in new object[] { new FullKeyProg(), new ComboKeyProg(), new MixEnter(), new MixTopIO { led = new MT_Led[0x0F, 0x06] } })
+			{
+				var s = new MemoryStream();
+				new BinaryFormatter().Serialize(s, table);
+				s.Position = 0;
+				Assert.IsType(table.GetType(), new BinaryFormatter { Binder = binder }.Deserialize(s));
+			}
+			// On .NET Framework the reader also binds each field's declared type (Mono skips the class-typed ones).
+			foreach (FieldInfo f in FormatterServices.GetSerializableMembers(typeof(ComboKey)))
+				Assert.Equal(f.FieldType, binder.BindToType(f.FieldType.Assembly.FullName, f.FieldType.FullName));
 		}
 
 		[Fact]
