@@ -79,9 +79,7 @@ namespace RenraDex.Keyboard.XKL68
             set
             {
                 bat_level = value;
-                // The raised property name does not match Bat_Level, so bindings to Bat_Level are
-                // not refreshed by this setter.
-                OnPropertyChanged("BATLEVEL");
+                OnPropertyChanged("Bat_Level");
             }
         }
 
@@ -91,7 +89,7 @@ namespace RenraDex.Keyboard.XKL68
             set
             {
                 group_num = value;
-                OnPropertyChanged("group_num");
+                OnPropertyChanged("Group_Num");
             }
         }
         public uint Group_Num2
@@ -100,7 +98,7 @@ namespace RenraDex.Keyboard.XKL68
             set
             {
                 group_num2 = value;
-                OnPropertyChanged("group_num2");
+                OnPropertyChanged("Group_Num2");
             }
         }
         public uint Group_Num3
@@ -109,7 +107,7 @@ namespace RenraDex.Keyboard.XKL68
             set
             {
                 group_num3 = value;
-                OnPropertyChanged("group_num3");
+                OnPropertyChanged("Group_Num3");
             }
         }
         public uint QQ_Num
