@@ -273,7 +273,7 @@ namespace RenraDex.Keyboard.XKL68
         }
         private void EditedComplete()
         {
-            if (NavigationViewModel.Instance.conn_index != -1)
+            if (NavigationViewModel.Instance.conn_index != -1 && NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev != null)
             {
                 // Decremented only when a device is connected; with conn_index at -1 nothing is
                 // saved or sent and the level is left as it is.
