@@ -1,7 +1,10 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
 using System.Threading;
 using RenraDex.Keyboard.XKL68;
 using Xunit;
@@ -187,6 +190,47 @@ namespace RenraDex.Tests
 			Assert.Equal(3, fc.mb_mode);
 			Assert.Equal(-2, fc.main_gain);
 			Assert.Equal(USBLib.UsbDevice.Mode.FAST_CONN, dev.ConnMode);
+		}
+
+		// A combo binding in combo mode keeps that mode in its copy.
+		[Fact]
+		public void ComboKeyCloneKeepsComboMode()
+		{
+			var ck = new ComboKey { isComboMode = 1 };
+			Assert.Equal(1, ck.Clone().isComboMode);
+		}
+
+		[Fact]
+		public void ExportedTablesLoadThroughTheImportBinder()
+		{
+			var binder = (SerializationBinder)Activator.CreateInstance(typeof(NavigationViewModel).GetNestedType("ImportBinder", BindingFlags.NonPublic));
+			foreach (object table in new object[] { new FullKeyProg(), new ComboKeyProg() })
+			{
+				var s = new MemoryStream();
+				new BinaryFormatter().Serialize(s, table);
+				s.Position = 0;
+				Assert.IsType(table.GetType(), new BinaryFormatter { Binder = binder }.Deserialize(s));
+			}
+			// On .NET Framework the reader also binds each field's declared type (Mono skips the class-typed ones).
+			foreach (FieldInfo f in FormatterServices.GetSerializableMembers(typeof(ComboKey)))
+				Assert.Equal(f.FieldType, binder.BindToType(f.FieldType.Assembly.FullName, f.FieldType.FullName));
+		}
+
+		// Change notices name the properties the pages bind.
+		[Fact]
+		public void AboutAndSettingNoticesNameTheirProperties()
+		{
+			var notices = new List<string>();
+			var about = new AboutViewModel();
+			about.PropertyChanged += (s, e) => notices.Add(e.PropertyName);
+			about.Bat_Level = "77";
+			about.Group_Num = 1;
+			about.Group_Num2 = 2;
+			about.Group_Num3 = 3;
+			var setting = new SettingViewModel();
+			setting.PropertyChanged += (s, e) => notices.Add(e.PropertyName);
+			setting.IsNaviEnabled = false;
+			Assert.Equal(new[] { "Bat_Level", "Group_Num", "Group_Num2", "Group_Num3", "IsNaviEnabled" }, notices);
 		}
 	}
 }
