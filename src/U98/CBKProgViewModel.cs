@@ -389,6 +389,7 @@ namespace RenraDex.Keyboard.U98
             {
                 case ProgModePageCmd.OPEN:
                     {
+                        IsRecording = false;
                         thePageisSelected_Close_Open = false;
 
                         //自动开始录制
