@@ -374,6 +374,7 @@ namespace RenraDex.Keyboard.U98
             {
                 case ProgModePageCmd.OPEN:
                     {
+                        IsRecording = false;
                         is_close = false;
 
                         // Works on a clone, so the stored macro for the current key changes only
