@@ -203,6 +203,7 @@ namespace RenraDex.Keyboard.U98
             // throw.
             switch ((ME_CustomPageCMD)Enum.Parse(typeof(ME_CustomPageCMD), (string)parameter, true)) {
                 case ME_CustomPageCMD.OPEN:
+                    IsRecording = false;
                     IsRecordCancel = false;
                     // The page edits a copy of the key's macro. The stored key changes only when
                     // OpSave replaces it.
