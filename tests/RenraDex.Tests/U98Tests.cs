@@ -135,6 +135,19 @@ namespace RenraDex.Tests
 			Assert.Equal(new byte[] { 8, (byte)MASTER_CMD.G24_SET, 3 }, LastRow(dev.sendBuf.data, dev.sendBuf.writeAddr, 3));
 		}
 
+		// The about page's navigation switch is noticed under the name views bind to.
+		[Fact]
+		public void AboutNaviSwitchIsNoticedUnderItsPropertyName()
+		{
+			var page = new AboutViewModel();
+			var notices = new System.Collections.Generic.List<string>();
+			page.PropertyChanged += (s, e) => notices.Add(e.PropertyName);
+
+			page.IsNaviEnabled = false;
+
+			Assert.Equal(new[] { "IsNaviEnabled" }, notices);
+		}
+
 		[Fact]
 		public void KeyTableMapsKeysToTheGridAndNumpadEnterToItsOwnCell()
 		{
