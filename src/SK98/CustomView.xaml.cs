@@ -264,11 +264,13 @@ namespace RenraDex.Keyboard.SK98
                                     MixEnterViewModel.Instance.ProgFlagInit(_formerProg);
                                 }
                                 MixEnterViewModel.Instance.KeyDownClear();
+                                _recordProg = new ME_Custom((ushort)MAX_PROG_STEP);
                             }
                         }
                         else
                         {
                             _escCapture = false;
+                            _recordProg = new ME_Custom((ushort)MAX_PROG_STEP);
                         }
                         ProgFullTipShow = false;
                     }
@@ -398,9 +400,9 @@ namespace RenraDex.Keyboard.SK98
                 case ME_CustomPageCMD.APPLY_DELAY:
                     if (ProgList.Count > 0)
                     {
-                        // Row 0 has no preceding step, so it gets the fixed text "GAP". Every
+                        // Row 0 has no preceding step, so it gets 0. Every
                         // later row gets the same TotalDelay.
-                        ProgList[0].Interval = "GAP";
+                        ProgList[0].Interval = "0";
                         for(int i = 1; i < ProgList.Count; i++)
                         {
                             ProgList[i].Interval = TotalDelay;
