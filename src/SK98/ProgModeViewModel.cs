@@ -557,7 +557,7 @@ namespace RenraDex.Keyboard.SK98
                 // here only when nothing was sent, and only if the level is below zero.
                 MainWindowViewModel.Instance.EnabledLevel--;
                 ProgKey setKey = null;
-                if (this.progKey != null && this.progKey.step > 0)
+                if (this.progKey != null && this.progKey.step > 0 && this.progKey.downCnt <= this.progKey.upCnt)
                 {
                     // A fresh recording is saved in preference to the copy loaded when the page
                     // opened.
