@@ -665,7 +665,7 @@ namespace RenraDex.Keyboard.SK68
                 MainWindowViewModel.Instance.EnabledLevel--;         
 
                 ProgKey prog = null;
-                if (this.prog_new != null && this.prog_new.step > 0)
+                if (this.prog_new != null && this.prog_new.step > 0 && this.prog_new.downCnt <= this.prog_new.upCnt)
                 {
                     this.prog_new.isRoll = this.IsRoll;
                     // A repeat delay of 0 is raised to 1 before it is saved.
