@@ -547,7 +547,7 @@ namespace RenraDex.Keyboard.SK68
                 
                 ME_Custom a = null;
 
-                if ((tempME_Custom != null) && (tempME_Custom.step > 0))
+                if ((tempME_Custom != null) && (tempME_Custom.step > 0) && (tempME_Custom.downCnt <= tempME_Custom.upCnt))
                 {
                     //录制
                     WriteProgList(tempME_Custom);
