@@ -520,7 +520,7 @@ namespace RenraDex.Keyboard.SK61
                 MainWindowViewModel.Instance.EnabledLevel--;
                 ME_Custom progCB = null;
                 // A fresh recording takes priority over the macro loaded on OPEN.
-                if (progProg != null && progProg.step > 0)
+                if (progProg != null && progProg.step > 0 && progProg.downCnt <= progProg.upCnt)
                 {
                     // The list holds per-step gaps; the device gets running totals from the start
                     // of the macro.
