@@ -667,7 +667,7 @@ namespace RenraDex.Keyboard.SK61
                 // is raised again only when the save fails.
                 MainWindowViewModel.Instance.EnabledLevel--;
                 ProgKey prog = null;
-                if (progToRec != null && progToRec.step > 0)
+                if (progToRec != null && progToRec.step > 0 && progToRec.downCnt <= progToRec.upCnt)
                 {
                     progToRec.isRoll = IsRoll;
                     // A saved new recording always has a repeat delay of at least 1, whether or
