@@ -114,8 +114,8 @@ namespace RenraDex.Keyboard.SK87
                         hook.HookClear(); hook = null; 
                     }
 
-                    // Without a connection nothing is stored or queued, and the edit is dropped.
-                    if (NavigationViewModel.Instance.conn_index != -1)
+                    // Without a connected device nothing is stored or queued, and the edit is dropped.
+                    if (NavigationViewModel.Instance.conn_index != -1 && NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev != null)
                     {
                         MainWindowViewModel.Instance.EnabledLevel--;
 
