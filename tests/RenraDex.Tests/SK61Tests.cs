@@ -232,5 +232,12 @@ namespace RenraDex.Tests
 			host.PageCmd.Execute("SUB_CLOSE");
 			Assert.False(MB_NormallyViewModel.Instance.IsEnabled);
 		}
+
+		// A song whose duration is eight characters or shorter keeps it whole.
+		[Fact]
+		public void ShortSongDurationIsKept()
+		{
+			Assert.Equal("03:25", new Song("t", "a", "b", "03:25", "f.mp3").Duration);
+		}
 	}
 }
