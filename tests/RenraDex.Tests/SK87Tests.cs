@@ -234,5 +234,22 @@ namespace RenraDex.Tests
 			host.UnloadedCmd.Execute(null);
 			Assert.True(host.IsNaviEnabled);
 		}
+
+		// A copied macro keeps its press and release counts.
+		[Fact]
+		public void MacroCloneKeepsItsPressAndReleaseCounts()
+		{
+			var c = new ME_Custom(4) { step = 2, downCnt = 2, upCnt = 1 };
+			var copy = c.Clone();
+			Assert.Equal(2, copy.downCnt);
+			Assert.Equal(1, copy.upCnt);
+		}
+
+		// A song whose duration is eight characters or shorter keeps it whole.
+		[Fact]
+		public void ShortSongDurationIsKept()
+		{
+			Assert.Equal("03:25", new Song("t", "a", "b", "03:25", "f.mp3").Duration);
+		}
 	}
 }
