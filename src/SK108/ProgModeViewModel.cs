@@ -569,7 +569,7 @@ namespace RenraDex.Keyboard.SK108
                 // nothing was queued (no macro or over the limit).
                 MainWindowViewModel.Instance.EnabledLevel--;
                 ProgKey by_temp = null;
-                if (by != null && by.step > 0)
+                if (by != null && by.step > 0 && by.downCnt <= by.upCnt)
                 {
                     by.isRoll = IsRoll;
                     // A roll delay below 1 is raised to 1 before it is stored on the program.
