@@ -559,7 +559,7 @@ namespace RenraDex.Keyboard.SK108
             // when nothing was queued; otherwise it is up to code that drains the send buffer.
             MainWindowViewModel.Instance.EnabledLevel -= 1;
             ME_Custom lastProg = null;
-            if ((progNew != null) && (progNew.step > 0))
+            if ((progNew != null) && (progNew.step > 0) && progNew.downCnt <= progNew.upCnt)
             {
                 GetProgListLast(progNew);
                 progNew.isRoll = IsRoll;
