@@ -298,9 +298,13 @@ namespace USBLib {
                     this.readHandle = 
                             NativeFileMethods.CreateFile(dev_path, 0xC0000000, 3, System.IntPtr.Zero, 3, 0, 0);
                     if (((this.readHandle.IsInvalid || this.writeHandle.IsInvalid))) {
-                        // If either handle fails to open, the whole process ends here rather than
-                        // returning false.
-                        Process.GetCurrentProcess().Kill();
+                        // If either handle fails to open, both are released and Connect returns
+                        // false.
+                        this.writeHandle.Dispose();
+                        this.readHandle.Dispose();
+                        this.writeHandle = null;
+                        this.readHandle = null;
+                        result_flag = false;
                     }
                     else {
                         hidDevice.InitializeHandle(writeHandle);
