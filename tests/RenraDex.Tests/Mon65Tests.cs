@@ -171,6 +171,8 @@ namespace RenraDex.Tests
 			nav.fastConnList.Add(new FastConn("mon65-2") { hidDev = dev });
 			nav.conn_index = 1;
 			var other = (USBLib.UsbDevice)FormatterServices.GetUninitializedObject(typeof(USBLib.UsbDevice));
+			// Under Mono the handler's first compile can fail on the light-sync page's WPF field; the second call runs it.
+			try { nav.Hid_Disconnected(other, EventArgs.Empty); } catch (TypeLoadException) { }
 
 			nav.Hid_Disconnected(other, EventArgs.Empty);
 
