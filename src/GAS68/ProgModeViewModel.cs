@@ -480,6 +480,8 @@ namespace RenraDex.Keyboard.GAS68
                 if (pk != null && pk.step > 0)
                 {
                     {
+                        byte oldMode = NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].mode;
+                        ProgKey oldProg = NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].prog;
                         NavigationViewModel.Instance.fullKeyProg.key[
                             FullKeyProgViewModel.Instance.curPhyRow,
                             FullKeyProgViewModel.Instance.curPhyCol
@@ -492,9 +494,9 @@ namespace RenraDex.Keyboard.GAS68
                         if (progLen > 600)
                         {
                             needRead = true;
-                            FullKeyProgViewModel.Instance.ResetKey(
-                                FullKeyProgViewModel.Instance.curPhyRow,
-                                FullKeyProgViewModel.Instance.curPhyCol);
+                            NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].mode = oldMode;
+                            NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].prog = oldProg;
+                            FullKeyProgViewModel.Instance.UpdateAllStep();
                             MessageBox.Show("宏步骤总数超过600，配置无效", "提示");
                         }
                         else
