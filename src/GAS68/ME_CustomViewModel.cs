@@ -524,7 +524,11 @@ namespace RenraDex.Keyboard.GAS68 {
             // edited intervals in ProgList first.
             if (progTmp != null && progTmp.step > 0 && (progTmp.downCnt <= progTmp.upCnt)) {
                 //Prog dalay renew
-                ProgDelayRenew(progTmp);
+                if (!TryProgDelayRenew(progTmp)) {
+                    if (MainWindowViewModel.Instance.EnabledLevel < 0)
+                        ++MainWindowViewModel.Instance.EnabledLevel;
+                    return;
+                }
 
                 progTmp.isRoll = IsRoll;
 
@@ -541,7 +545,11 @@ namespace RenraDex.Keyboard.GAS68 {
             }
             else if (progOrgin != null && progOrgin.step > 0) {
                 //Prog dalay renew
-                ProgDelayRenew(progOrgin);
+                if (!TryProgDelayRenew(progOrgin)) {
+                    if (MainWindowViewModel.Instance.EnabledLevel < 0)
+                        ++MainWindowViewModel.Instance.EnabledLevel;
+                    return;
+                }
 
                 progOrgin.isRoll = IsRoll;
 
@@ -689,6 +697,15 @@ namespace RenraDex.Keyboard.GAS68 {
 
 
             }
+        }
+
+        bool TryProgDelayRenew(ME_Custom prog) {
+            try {
+                ProgDelayRenew(prog);
+                return true;
+            }
+            catch (FormatException) { return false; }
+            catch (OverflowException) { return false; }
         }
 
         /// <summary>
