@@ -417,11 +417,11 @@ namespace RenraDex.Keyboard.GAS68
                 else
                     tmpMod.mode = 0;
 
-                // The key's own mode is cleared to 0 and the edited copy is stored as its mod.
-                // Later edits start from a fresh Clone when the page opens again, so they do not
-                // change this stored object until SAVE.
+                // The key's own mode is cleared to 0 and a copy of the edited mod is stored, so
+                // further edits on the open page do not change this stored object until the next
+                // SAVE.
                 NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].mode = 0;
-                NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].mod = tmpMod;
+                NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].mod = tmpMod.Clone();
 
                 // Report header written into the next free slot of the device send ring: byte 0 is
                 // 8 and byte 1 is 3, the rest of the slot carries the target key and its new
