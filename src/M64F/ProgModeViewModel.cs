@@ -622,7 +622,7 @@ namespace RenraDex.Keyboard.M64F
                 MainWindowViewModel.Instance.EnabledLevel--;
 
                 ProgKey saveProg = null;
-                if (newProg != null && newProg.step > 0)
+                if (newProg != null && newProg.step > 0 && newProg.downCnt <= newProg.upCnt)
                 {
                     newProg.isRoll = IsRoll;
                     newProg.isComboMode = IsComboMode;
