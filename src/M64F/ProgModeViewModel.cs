@@ -269,6 +269,7 @@ namespace RenraDex.Keyboard.M64F
             switch ((ProgModePageCmd)Enum.Parse(typeof(ProgModePageCmd), (string)parameter, true))
             {
                 case ProgModePageCmd.OPEN:
+                    IsRecording = false;
                     isExitProg = false;
                     // The stored macro is cloned so edits in this page leave the stored one
                     // unchanged until SAVE.
