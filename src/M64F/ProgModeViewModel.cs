@@ -650,14 +650,18 @@ namespace RenraDex.Keyboard.M64F
                 bool isExecute = false;
                 if (saveProg != null && saveProg.step > 0)
                 {
+                    byte oldMode = NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].mode;
+                    ProgKey oldProg = NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].prog;
                     NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].mode = 1;
                     NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].prog = saveProg;
-                    // When the steps over all keys add up to more than 600, the key is reset and a
-                    // message is shown instead of sending anything.
+                    // When the steps over all keys add up to more than 600, the key gets its previous
+                    // mode and macro back and a message is shown instead of sending anything.
                     if (FullKeyProgViewModel.Instance.UpdateAllStep() > 600)
                     {
                         isExecute = true;
-                        FullKeyProgViewModel.Instance.ResetKey(FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol);
+                        NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].mode = oldMode;
+                        NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].prog = oldProg;
+                        FullKeyProgViewModel.Instance.UpdateAllStep();
                         MessageBox.Show("_____", "_____");
                     }
                     else
