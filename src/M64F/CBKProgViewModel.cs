@@ -680,9 +680,9 @@ namespace RenraDex.Keyboard.M64F
             NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].is_actived = 1;
             NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].mode = CBKTrigViewModel.Instance.cur_cbk.mode;
 
-            // Only a recording with steps replaces the stored macro. Otherwise the program set by
-            // Save is kept.
-            if (curProgKey != null && curProgKey.step > 0)
+            // Only a recording with steps and every press released replaces the stored macro.
+            // Otherwise the program set by Save is kept.
+            if (curProgKey != null && curProgKey.step > 0 && curProgKey.downCnt <= curProgKey.upCnt)
             {
                 NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].prog = curProgKey.Clone();
             }
@@ -700,7 +700,7 @@ namespace RenraDex.Keyboard.M64F
                 //以最新的为准刷新，以前为准则用 if (curProgKey != null)
                 bool Del_ProgKey_Flag = false;
 
-                if (curProgKey != null && curProgKey.step > 0)
+                if (curProgKey != null && curProgKey.step > 0 && curProgKey.downCnt <= curProgKey.upCnt)
                 {
                     curProgKey.isRoll = IsRoll;
                     curProgKey.isComboMode = IsComboMode;
