@@ -315,6 +315,7 @@ namespace RenraDex.Keyboard.M64F
             switch ((ProgModePageCmd)Enum.Parse(typeof(ProgModePageCmd), (string)parameter, true))
             {
                 case ProgModePageCmd.OPEN:
+                    IsRecording = false;
                     cancelSave = false;
                     //当打开宏编辑页面时，进行数据初始化，不然如果之前将撤销保存，导致切换到该页面时间显示有问题
                     if (NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].mode == KEY_MODE.PROG &&
