@@ -729,15 +729,19 @@ namespace RenraDex.Keyboard.M64F
                 }
                 if (progKey != null && progKey.step > 0)
                 {
+                    KEY_MODE oldMode = NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].mode;
+                    ProgKey oldProg = NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].prog;
                     NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].mode = KEY_MODE.PROG;
                     NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].prog = progKey;
 
-                    // If the total steps across all combo keys exceed 600, the key is removed
-                    // instead of saved and the user is told.
+                    // If the total steps across all combo keys exceed 600, the key gets its previous
+                    // mode and macro back instead of being saved and the user is told.
                     if (ComboKeyProgViewModel.Instance.UpdateCntStep() > 600)
                     {
                         Del_ProgKey_Flag = true;
-                        ComboKeyProgViewModel.Instance.CBK_Remove((byte)ComboKeyProgViewModel.Instance.new_cbk_index);
+                        NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].mode = oldMode;
+                        NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].prog = oldProg;
+                        ComboKeyProgViewModel.Instance.UpdateCntStep();
                         System.Windows.MessageBox.Show("当前组合按键的文件太大，导致编码器的缓冲区溢出保存失败!", "提示");
                     }
                     else
