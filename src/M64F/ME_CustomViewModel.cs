@@ -718,7 +718,7 @@ namespace RenraDex.Keyboard.M64F
                 // failure path below raises it only while it is negative.
                 MainWindowViewModel.Instance.EnabledLevel--;
                 ME_Custom prog = null;
-                if ((progTemp != null) && (progTemp.step > 0))
+                if ((progTemp != null) && (progTemp.step > 0) && (progTemp.downCnt <= progTemp.upCnt))
                 {
                     DelayConvert(progTemp);
 
