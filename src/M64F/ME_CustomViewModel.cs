@@ -284,6 +284,7 @@ namespace RenraDex.Keyboard.M64F
             switch ((ME_CustomPageCMD)Enum.Parse(typeof(ME_CustomPageCMD), (string)parameter, true))
             {
                 case ME_CustomPageCMD.OPEN:
+                    IsRecording = false;
                     isExitProgRecord = false;
                     // The stored setting is edited through a clone, so the key entry stays as it
                     // was until Save assigns a new one.
