@@ -721,7 +721,11 @@ namespace RenraDex.Keyboard.M64F
                 ME_Custom prog = null;
                 if ((progTemp != null) && (progTemp.step > 0) && (progTemp.downCnt <= progTemp.upCnt))
                 {
-                    DelayConvert(progTemp);
+                    if (!TryDelayConvert(progTemp))
+                    {
+                        if (MainWindowViewModel.Instance.EnabledLevel < 0) { MainWindowViewModel.Instance.EnabledLevel++; }
+                        return;
+                    }
 
                     progTemp.isRoll = IsRoll;
 
@@ -741,7 +745,11 @@ namespace RenraDex.Keyboard.M64F
                 }
                 else if (progSave != null && progSave.step > 0)
                 {
-                    DelayConvert(progSave);
+                    if (!TryDelayConvert(progSave))
+                    {
+                        if (MainWindowViewModel.Instance.EnabledLevel < 0) { MainWindowViewModel.Instance.EnabledLevel++; }
+                        return;
+                    }
 
                     progSave.isRoll = IsRoll;
                     if (IsRoll == 1)
@@ -813,6 +821,17 @@ namespace RenraDex.Keyboard.M64F
                     a.delay[i] = Convert.ToUInt32(ProgList[i].Interval);
                 }
             }
+        }
+
+        bool TryDelayConvert(ME_Custom a)
+        {
+            try
+            {
+                DelayConvert(a);
+                return true;
+            }
+            catch (FormatException) { return false; }
+            catch (OverflowException) { return false; }
         }
 
         ManualResetEvent recordDetect;
