@@ -40,12 +40,12 @@ namespace RenraDex.Keyboard.LT64
 
         public ComboKey Clone()
         {
-            // Deep copy; a null mod, prog or media stays null in the copy. isComboMode is not
-            // copied.
+            // Deep copy; a null mod, prog or media stays null in the copy.
             return new ComboKey
             {
                 index = this.index,
                 is_actived = this.is_actived,
+                isComboMode = this.isComboMode,
                 trig_key = (uint[])this.trig_key.Clone(),
                 mode = this.mode,
                 mod = this.mod == null ? null : this.mod.Clone(),
