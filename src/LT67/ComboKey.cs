@@ -50,13 +50,14 @@ namespace RenraDex.Keyboard.LT67
 
         /// <summary>
         /// Deep copy of the trigger words and action parts, so editing the copy leaves this one
-        /// unchanged; isComboMode is not carried over.
+        /// unchanged.
         /// </summary>
         public ComboKey Clone()
         {
             ComboKey key = new ComboKey();
             key.index = this.index;
             key.is_actived = this.is_actived;
+            key.isComboMode = this.isComboMode;
             key.trig_key = (uint[])this.trig_key.Clone();
             key.mode = this.mode;
             key.mod = this.mod == null ? null : this.mod.Clone();
