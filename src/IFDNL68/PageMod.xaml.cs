@@ -468,9 +468,9 @@ namespace RenraDex.Keyboard.IFDNL68
 
                 /*无论是复合键为普通下的编辑还是组合键编辑界面的编辑均需执行此操作，这与full界面不同*/
                 NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].mode = 0x0;
-                // The slot is replaced by the tempMod object itself rather than a copy. Later
-                // edits to tempMod before the next OPEN would therefore reach the stored key too.
-                NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].mod = tempMod;
+                // The slot gets a copy of tempMod, so later edits to tempMod before the next OPEN
+                // leave the stored key as saved.
+                NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].mod = tempMod.Clone();
 
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 0x8;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 0x3;
