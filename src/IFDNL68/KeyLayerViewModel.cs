@@ -238,12 +238,12 @@ namespace RenraDex.Keyboard.IFDNL68
         }
 
         /// <summary>
-        /// Does nothing when there is no connection (conn_index is -1). Otherwise it lowers
-        /// EnabledLevel and queues one report.
+        /// Does nothing when there is no connection (conn_index is -1) or it has no device.
+        /// Otherwise it lowers EnabledLevel and queues one report.
         /// </summary>
         private void StepSend()
         {
-            if (NavigationViewModel.Instance.conn_index != -1)
+            if (NavigationViewModel.Instance.conn_index != -1 && NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev != null)
             {
                 MainWindowViewModel.Instance.EnabledLevel--;
 
