@@ -300,6 +300,7 @@ namespace RenraDex.Keyboard.LT64
             switch (cmd)
             {
                 case ProgModePageCmd.OPEN:
+                    IsRecording = false;
                     m_CancelRecording = false;
                     // The stored macro is cloned, so edits here leave the device copy untouched
                     // until SAVE.
