@@ -679,15 +679,20 @@ namespace RenraDex.Keyboard.LT64
                 {
                     // Mode 0x01 marks the key as a macro, and the macro is stored locally before
                     // the total is counted. This means the count includes the new macro.
+                    byte oldMode = NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].mode;
+                    ProgKey oldProg = NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].prog;
                     NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].mode = 0x01; // 将按键模式设置为宏编辑 之后在界面结束后传入给每个按键
                     NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].prog = prog_key;
                     ushort totalStep = FullKeyProgViewModel.Instance.UpdateAllStep(); // 保存至本地数据的时候也需要更新下总步骤
                     // The total step count across all keys may not exceed 600. If it does, this
-                    // key is reset and a message is shown, and nothing is sent.
+                    // key gets its previous mode and macro back, a message is shown, and nothing
+                    // is sent.
                     if (totalStep > 600)
                     {
                         isRestore = true;
-                        FullKeyProgViewModel.Instance.ResetKey(FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol);
+                        NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].mode = oldMode;
+                        NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].prog = oldProg;
+                        FullKeyProgViewModel.Instance.UpdateAllStep();
                         MessageBox.Show("编程总步数过多，自动还原按键设置 !", "确认");
                     }
                     else
