@@ -785,7 +785,7 @@ namespace RenraDex.Keyboard.LT64
                 // was sent. After a send, it is left to be restored elsewhere.
                 main_model.EnabledLevel--;
                 ProgKey prog1 = null;
-                if ((progNew != null) && (progNew.step > 0))
+                if ((progNew != null) && (progNew.step > 0) && (progNew.downCnt <= progNew.upCnt))
                 {
                     progNew.isRoll = IsRoll;
                     progNew.isComboMode = IsComboMode;
@@ -831,7 +831,7 @@ namespace RenraDex.Keyboard.LT64
                         ComboKeyProgViewModel.Instance.CBK_ModReset((byte)ComboKeyProgViewModel.Instance.new_cbk_index);
                         ComboKeyProgViewModel.Instance.CBK_MediaReset((byte)ComboKeyProgViewModel.Instance.new_cbk_index);
                         // SetTrigMode_Prog overwrites the key's mode with the trigger page's mode.
-                        // It replaces the prog with a clone of progNew when one was recorded.
+                        // It replaces the prog with a clone of progNew when one was recorded and kept.
                         SetTrigMode_Prog();
                         SendProgData(prog1, (byte)ComboKeyProgViewModel.Instance.new_cbk_index, CBK_CMD.CBK_SET);
                         ComboKeyProgViewModel.Instance.UpdateCBKList();
@@ -858,7 +858,7 @@ namespace RenraDex.Keyboard.LT64
             NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].is_actived = 1;
             NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].mode = CBKTrigViewModel.Instance.cur_cbk.mode;
 
-            if ((progNew != null) && (progNew.step > 0))
+            if ((progNew != null) && (progNew.step > 0) && (progNew.downCnt <= progNew.upCnt))
             {
                 NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].prog = progNew.Clone();
             }
