@@ -343,6 +343,7 @@ namespace RenraDex.Keyboard.LT64
             {
                 case ProgModePageCmd.OPEN:
                     {
+                        IsRecording = false;
                         isPageClosed = false;
                         // The existing program is cloned, so edits made before saving do not
                         // change the stored key.
