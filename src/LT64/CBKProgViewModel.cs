@@ -817,14 +817,19 @@ namespace RenraDex.Keyboard.LT64
                 bool progCountFull = false;
                 if ((prog1 != null) && (prog1.step > 0))
                 {
+                    KEY_MODE oldMode = NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].mode;
+                    ProgKey oldProg = NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].prog;
                     NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].mode = KEY_MODE.PROG;
                     NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].prog = prog1;
                     // The limit of 600 applies to the sum over all combo keys, not just this one.
-                    // An over-limit key is removed rather than left half-saved.
+                    // An over-limit key gets its previous mode and macro back rather than being
+                    // left half-saved.
                     if (ComboKeyProgViewModel.Instance.UpdateCntStep() > 600)
                     {
                         progCountFull = true;
-                        ComboKeyProgViewModel.Instance.CBK_Remove((byte)ComboKeyProgViewModel.Instance.new_cbk_index);
+                        NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].mode = oldMode;
+                        NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].prog = oldProg;
+                        ComboKeyProgViewModel.Instance.UpdateCntStep();
                         MessageBox.Show("Warning: proggram count is large than 600, won't save!", "Tip");
                     }
                     else
