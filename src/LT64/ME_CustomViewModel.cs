@@ -685,7 +685,7 @@ namespace RenraDex.Keyboard.LT64
                 // was sent. After a send it stays lowered until other code raises it.
                 MainWindowViewModel.Instance.EnabledLevel--;
                 LT64.ME_Custom chg_prog = null;
-                if ((tmpProg != null) && (tmpProg.step > 0))
+                if ((tmpProg != null) && (tmpProg.step > 0) && (tmpProg.downCnt <= tmpProg.upCnt))
                 {
                     m768_ProgFlag_Change(tmpProg);
                     tmpProg.isRoll = IsRoll;
