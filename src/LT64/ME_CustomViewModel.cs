@@ -299,6 +299,7 @@ namespace RenraDex.Keyboard.LT64
             {
                 case ME_CustomPageCMD.OPEN:
                     {
+                        IsRecording = false;
                         isChangeKey = false;
                         // The key's macro is cloned, so edits reach the stored key only when SAVE
                         // assigns chg_prog back to it.
