@@ -688,7 +688,14 @@ namespace RenraDex.Keyboard.LT64
                 LT64.ME_Custom chg_prog = null;
                 if ((tmpProg != null) && (tmpProg.step > 0) && (tmpProg.downCnt <= tmpProg.upCnt))
                 {
-                    m768_ProgFlag_Change(tmpProg);
+                    if (!TryProgFlagChange(tmpProg))
+                    {
+                        if (MainWindowViewModel.Instance.EnabledLevel < 0)
+                        {
+                            MainWindowViewModel.Instance.EnabledLevel++;
+                        }
+                        return;
+                    }
                     tmpProg.isRoll = IsRoll;
                     // A roll delay of 0 is raised to 1 before it is stored, so the stored roll
                     // delay is never equal to the last step's delay.
@@ -704,7 +711,14 @@ namespace RenraDex.Keyboard.LT64
                 }
                 else if ((curProg != null) && (curProg.step > 0))
                 {
-                    m768_ProgFlag_Change(curProg);
+                    if (!TryProgFlagChange(curProg))
+                    {
+                        if (MainWindowViewModel.Instance.EnabledLevel < 0)
+                        {
+                            MainWindowViewModel.Instance.EnabledLevel++;
+                        }
+                        return;
+                    }
                     curProg.isRoll = IsRoll;
                     // For a macro that was not re-recorded, rollDelay is only replaced when roll
                     // is on, so the value already stored is kept otherwise.
@@ -783,6 +797,16 @@ namespace RenraDex.Keyboard.LT64
                     progKey.delay[i] = System.Convert.ToUInt32(ProgList[i].Interval);
                 }
             }
+        }
+        bool TryProgFlagChange(LT64.ME_Custom progKey)
+        {
+            try
+            {
+                m768_ProgFlag_Change(progKey);
+                return true;
+            }
+            catch (FormatException) { return false; }
+            catch (OverflowException) { return false; }
         }
         //Keyboard & Mouse Hook.
 
