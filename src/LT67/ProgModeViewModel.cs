@@ -757,7 +757,7 @@ namespace RenraDex.Keyboard.LT67
                 MainWindowViewModel.Instance.EnabledLevel--;
                 {
                     ProgKey prog = null;
-                    if (curProg != null && curProg.step > 0)
+                    if (curProg != null && curProg.step > 0 && curProg.downCnt <= curProg.upCnt)
                     {
                         curProg.isRoll = IsRoll;
                         curProg.isComboMode = IsComboMode;
