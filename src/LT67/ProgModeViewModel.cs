@@ -358,6 +358,7 @@ namespace RenraDex.Keyboard.LT67
             {
                 case ProgModePageCmd.OPEN:
                     {
+                        IsRecording = false;
                         IsThisClose = false;
                         // A clone is edited, so changes reach the stored key only through
                         // ProgSave.
