@@ -800,15 +800,19 @@ namespace RenraDex.Keyboard.LT67
                     bool bErrStep = false;
                     if (prog != null && prog.step > 0)
                     {
+                        byte oldMode = NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].mode;
+                        ProgKey oldProg = NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].prog;
                         NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].mode = MCU.FULL_KEY_PROG_MODE_MACRO; /* 选中 */
                         NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].prog = prog;
                         // The limit applies to the sum of all keys' steps. If it is exceeded, the
-                        // key is reset instead of sent, so the device never receives an over-long
-                        // table.
+                        // key gets its previous mode and macro back instead of being sent, so the
+                        // device never receives an over-long table.
                         if (FullKeyProgViewModel.Instance.UpdateAllStep() > MCU.MAX_PROG_STEP)
                         {
                             bErrStep = true;
-                            FullKeyProgViewModel.Instance.ResetKey(FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol);
+                            NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].mode = oldMode;
+                            NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].prog = oldProg;
+                            FullKeyProgViewModel.Instance.UpdateAllStep();
                             System.Windows.MessageBox.Show("宏步数过长！请减少步数重新设置宏。", "宏操作失败");
                         }
                         else
