@@ -638,7 +638,7 @@ namespace RenraDex.Keyboard.LT67
 
             ProgKey prog_key = null;
             // 对捕获的宏按键处理
-            if (pk != null && pk.step > 0)
+            if (pk != null && pk.step > 0 && pk.downCnt <= pk.upCnt)
             {
                 pk.isRoll = IsRoll;
                 pk.isComboMode = IsComboMode;
@@ -711,7 +711,7 @@ namespace RenraDex.Keyboard.LT67
 
             NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].is_actived = 1; // 设置成开启
             NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].mode = CBKTrigViewModel.Instance.cur_cbk.mode;
-            if (pk != null && pk.step > 0)
+            if (pk != null && pk.step > 0 && pk.downCnt <= pk.upCnt)
                 NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].prog = pk.Clone();
         }
 
