@@ -278,6 +278,7 @@ namespace RenraDex.Keyboard.LT67
             switch ((ProgModePageCmd)Enum.Parse(typeof(ProgModePageCmd), (string)parameter, true))
             {
                 case ProgModePageCmd.OPEN:
+                    IsRecording = false;
                     isClose = false;
                     // A stored macro is loaded as a Clone, so edits made on this page do not touch
                     // cbkProg until SAVE writes it back.
