@@ -667,15 +667,20 @@ namespace RenraDex.Keyboard.LT67
             if (prog_key != null && prog_key.step > 0)
             {
                 // 主按键区域数据更新
+                KEY_MODE oldMode = NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].mode;
+                ProgKey oldProg = NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].prog;
                 NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].mode = KEY_MODE.PROG;
                 NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].prog = prog_key;
 
                 // The step total is checked after this key's macro is put into cbkProg. If it is
-                // over 600, the key is removed and an error is shown instead of sending.
+                // over 600, the key gets its previous mode and macro back and an error is shown
+                // instead of sending.
                 if (ComboKeyProgViewModel.Instance.UpdateCntStep() > 600)
                 {
                     is_all_disable = true;
-                    ComboKeyProgViewModel.Instance.CBK_Remove((byte)ComboKeyProgViewModel.Instance.new_cbk_index);
+                    NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].mode = oldMode;
+                    NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].prog = oldProg;
+                    ComboKeyProgViewModel.Instance.UpdateCntStep();
                     System.Windows.MessageBox.Show(RenraDex.Properties.Resources.cbk_prog_full, RenraDex.Properties.Resources.msgbox_title_str_error);
                 }
                 else
