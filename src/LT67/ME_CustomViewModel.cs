@@ -571,7 +571,7 @@ namespace RenraDex.Keyboard.LT67
             {
                 ME_Custom data_source = null;
                 MainWindowViewModel.Instance.EnabledLevel--;
-                if ((setProg != null) && (setProg.step > 0))
+                if ((setProg != null) && (setProg.step > 0) && (setProg.downCnt <= setProg.upCnt))
                 {
                     ProgList2Prog(setProg);
                     setProg.isRoll = IsRoll;
