@@ -244,6 +244,7 @@ namespace RenraDex.Keyboard.LT67
             {
                 case ME_CustomPageCMD.OPEN:
                     {
+                        IsRecording = false;
                         quit = false;
                         beginProg = NavigationViewModel.Instance.mixEnter.key[MixEnterViewModel.Instance.curKeyColNum, MixEnterViewModel.Instance.curKeyRowNum].custom.Clone();
                         setProg = null;
