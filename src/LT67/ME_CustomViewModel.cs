@@ -574,7 +574,14 @@ namespace RenraDex.Keyboard.LT67
                 MainWindowViewModel.Instance.EnabledLevel--;
                 if ((setProg != null) && (setProg.step > 0) && (setProg.downCnt <= setProg.upCnt))
                 {
-                    ProgList2Prog(setProg);
+                    if (!TryProgList2Prog(setProg))
+                    {
+                        if (MainWindowViewModel.Instance.EnabledLevel < 0)
+                        {
+                            MainWindowViewModel.Instance.EnabledLevel++;
+                        }
+                        return;
+                    }
                     setProg.isRoll = IsRoll;
                     if (RollDelay < 1)
                     {
@@ -585,7 +592,14 @@ namespace RenraDex.Keyboard.LT67
                 }
                 else if ((beginProg != null) && (beginProg.step > 0))
                 {
-                    ProgList2Prog(beginProg);
+                    if (!TryProgList2Prog(beginProg))
+                    {
+                        if (MainWindowViewModel.Instance.EnabledLevel < 0)
+                        {
+                            MainWindowViewModel.Instance.EnabledLevel++;
+                        }
+                        return;
+                    }
                     beginProg.isRoll = IsRoll;
                     if (IsRoll == 1)
                     {
@@ -643,6 +657,17 @@ namespace RenraDex.Keyboard.LT67
                     prog.delay[i] = Convert.ToUInt32(ProgList[i].Interval);
                 }
             }
+        }
+
+        private bool TryProgList2Prog(ME_Custom prog)
+        {
+            try
+            {
+                ProgList2Prog(prog);
+                return true;
+            }
+            catch (FormatException) { return false; }
+            catch (OverflowException) { return false; }
         }
 
         System.Threading.Thread hookThread = null;
