@@ -304,6 +304,7 @@ namespace RenraDex.Keyboard.IFDNL68
             switch (cmd)
             {
                 case ProgModePageCmd.OPEN:
+                    IsRecording = false;
                     isClose = false;
                     // Works on a clone, so edits on this page do not touch the stored key until
                     // SAVE assigns a program back.
