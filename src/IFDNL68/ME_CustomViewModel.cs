@@ -237,6 +237,7 @@ namespace RenraDex.Keyboard.IFDNL68
             {
                 case ME_CustomPageCMD.OPEN:
                     {
+                        IsRecording = false;
                         isCancel = false;
 
                         // A clone is edited so the key's stored sequence stays unchanged until
