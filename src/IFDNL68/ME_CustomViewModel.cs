@@ -501,7 +501,14 @@ namespace RenraDex.Keyboard.IFDNL68
                 {
                     // The edited intervals are turned back into times counted from the start. For
                     // example, intervals 1, 50, 30 become 1, 51, 81.
-                    ApplyDelay(tempProg);
+                    if (!TryApplyDelay(tempProg))
+                    {
+                        if (MainWindowViewModel.Instance.EnabledLevel < 0)
+                        {
+                            MainWindowViewModel.Instance.EnabledLevel++;
+                        }
+                        return;
+                    }
 
                     tempProg.isRoll = IsRoll;
 
@@ -518,7 +525,14 @@ namespace RenraDex.Keyboard.IFDNL68
                 }
                 else if(oldProg != null && oldProg.step > 0)
                 {
-                    ApplyDelay(oldProg);
+                    if (!TryApplyDelay(oldProg))
+                    {
+                        if (MainWindowViewModel.Instance.EnabledLevel < 0)
+                        {
+                            MainWindowViewModel.Instance.EnabledLevel++;
+                        }
+                        return;
+                    }
 
                     oldProg.isRoll = IsRoll;
 
@@ -674,6 +688,17 @@ namespace RenraDex.Keyboard.IFDNL68
                     prog.delay[i] = Convert.ToUInt32(ProgList[i].Interval);
                 }
             }
+        }
+
+        private bool TryApplyDelay(ME_Custom prog)
+        {
+            try
+            {
+                ApplyDelay(prog);
+                return true;
+            }
+            catch (FormatException) { return false; }
+            catch (OverflowException) { return false; }
         }
 
         Thread zptThread;
