@@ -608,15 +608,19 @@ namespace RenraDex.Keyboard.IFDNL68
                 bool isError = false;
                 if (prog != null && prog.step > 0)
                 {
+                    byte oldMode = NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].mode;
+                    ProgKey oldKeyProg = NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].prog;
                     NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].mode = 1;
                     NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].prog = prog;
                     UInt16 tAllStep = FullKeyProgViewModel.Instance.UpdateAllStep();
-                    // The keyboard holds at most 600 steps across all keys. Going over that resets
-                    // this key and warns instead of sending.
+                    // The keyboard holds at most 600 steps across all keys. Going over that puts
+                    // this key's previous mode and macro back and warns instead of sending.
                     if (tAllStep > 600)
                     {
                         isError = true;
-                        FullKeyProgViewModel.Instance.ResetKey(FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol);
+                        NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].mode = oldMode;
+                        NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].prog = oldKeyProg;
+                        FullKeyProgViewModel.Instance.UpdateAllStep();
                         MessageBox.Show(StringLanguageTable.strLangTable[(int)StringTableIndex.PROG_TEXT_KEY_ALL_STEP_ERROR], StringLanguageTable.strLangTable[(int)StringTableIndex.STI_KEY_WARN]);
                     }
                     else
