@@ -828,7 +828,7 @@ namespace RenraDex.Keyboard.M75F
                 // failure, and only while it is below 0.
                 mwvm.EnabledLevel--;
                 ProgKey prog = null;
-                if (curKeydown != null && curKeydown.step > 0)
+                if (curKeydown != null && curKeydown.step > 0 && curKeydown.downCnt <= curKeydown.upCnt)
                 {
                     curKeydown.isRoll = IsRoll;
                     curKeydown.isComboMode = IsComboMode;
