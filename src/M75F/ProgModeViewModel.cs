@@ -406,6 +406,7 @@ namespace RenraDex.Keyboard.M75F
             {
                 //打开页面
                 case ProgModePageCmd.OPEN:
+                    IsRecording = false;
                     isProgPageClose = false;
                     // A clone is edited so the stored program for the key changes only when SAVE
                     // succeeds.
