@@ -860,16 +860,20 @@ namespace RenraDex.Keyboard.M75F
                 bool fail = false;
                 if (prog != null && prog.step > 0)
                 {
+                    byte oldMode = NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].mode;
+                    ProgKey oldProg = NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].prog;
                     NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].mode = 1;
                     NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].prog = prog;
 
                     // The 600-step limit applies to all keys together. If the new program pushes
-                    // the total past it, the key is reset and nothing is sent.
+                    // the total past it, the key gets its previous mode and macro back and nothing
+                    // is sent.
                     if (FullKeyProgViewModel.Instance.UpdateAllStep() > 600)
                     {
                         fail = true;
-                        //编程错误，重置按键
-                        FullKeyProgViewModel.Instance.ResetKey(FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol);
+                        NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].mode = oldMode;
+                        NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].prog = oldProg;
+                        FullKeyProgViewModel.Instance.UpdateAllStep();
                         System.Windows.MessageBox.Show("所选按键的宏功能无法执行，请重新录制", "提示");
                     }
                     else
