@@ -905,9 +905,9 @@ namespace RenraDex.Keyboard.M75F
             NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].trig_key = (uint[])CBKTrigViewModel.Instance.cur_cbk.trig_key.Clone();
             NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].is_actived = 1;//当有模块编辑的时候则将状态设置为激活
             NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].mode = CBKTrigViewModel.Instance.cur_cbk.mode;
-            // The recorded macro is copied into the key only when it has steps, so an existing
-            // macro is kept otherwise.
-            if (pkProg != null && pkProg.step > 0)
+            // The recorded macro is copied into the key only when it has steps and every press
+            // was released, so an existing macro is kept otherwise.
+            if (pkProg != null && pkProg.step > 0 && pkProg.downCnt <= pkProg.upCnt)
             {
                 NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].prog = pkProg.Clone();
             }
@@ -931,7 +931,7 @@ namespace RenraDex.Keyboard.M75F
                 //true：该宏数据无效
                 bool is_kill_data = false;
 
-                if (pkProg != null && pkProg.step > 0)//宏编辑面板中的Prog步骤大于0
+                if (pkProg != null && pkProg.step > 0 && pkProg.downCnt <= pkProg.upCnt)//宏编辑面板中的Prog步骤大于0
                 {
                     pkProg.isRoll = IsRoll;
                     pkProg.isComboMode = IsComboMode;
