@@ -962,13 +962,17 @@ namespace RenraDex.Keyboard.M75F
 
                 if (prog != null && prog.step > 0)//宏编辑区当前宏之前宏存在为有效模式，这是正确流程
                 {
+                    KEY_MODE oldMode = NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].mode;
+                    ProgKey oldProg = NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].prog;
                     NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].mode = KEY_MODE.PROG;
                     NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].prog = prog;
                     //数据大于600步
                     if (ComboKeyProgViewModel.Instance.UpdateCntStep() > 600)
                     {
-                        is_kill_data = true;/*数据无效，则移除该trigger地址*/
-                        ComboKeyProgViewModel.Instance.CBK_Remove((byte)ComboKeyProgViewModel.Instance.new_cbk_index);
+                        is_kill_data = true;/*数据无效，则恢复原有模式和宏*/
+                        NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].mode = oldMode;
+                        NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].prog = oldProg;
+                        ComboKeyProgViewModel.Instance.UpdateCntStep();
                         System.Windows.MessageBox.Show(ConstThis.GetInstance().MAX_TIP_MSG, ConstThis.GetInstance().ERROR);
                     }
                     else
