@@ -696,7 +696,7 @@ NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_inde
                 // only while it is below 0.
                 MainWindowViewModel.Instance.EnabledLevel--;
                 ME_Custom prog_key = null;
-                if (moused != null && moused.step > 0)
+                if (moused != null && moused.step > 0 && moused.downCnt <= moused.upCnt)
                 {
                     OnOperationCancelled(moused);
                     moused.isRoll = IsRoll;
