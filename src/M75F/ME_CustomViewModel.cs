@@ -290,6 +290,7 @@ namespace RenraDex.Keyboard.M75F
             switch ((ME_CustomPageCMD)Enum.Parse(typeof(ME_CustomPageCMD), (String)parameter, true))
             {              
                 case ME_CustomPageCMD.OPEN:
+                    IsRecording = false;
                     IsCancelled = false;
                     // Editing happens on the result of Clone(); the key's stored macro is replaced
                     // only in Save.
