@@ -699,7 +699,11 @@ NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_inde
                 ME_Custom prog_key = null;
                 if (moused != null && moused.step > 0 && moused.downCnt <= moused.upCnt)
                 {
-                    OnOperationCancelled(moused);
+                    if (!TryOnOperationCancelled(moused))
+                    {
+                        if (MainWindowViewModel.Instance.EnabledLevel < 0) { MainWindowViewModel.Instance.EnabledLevel++; }
+                        return;
+                    }
                     moused.isRoll = IsRoll;
                     // A gap of 0 is raised to 1 before saving.
                     if (RollDelay < 1) RollDelay = 1;
@@ -711,7 +715,11 @@ NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_inde
                 }
                 else if (pre_prog != null && pre_prog.step > 0)
                 {
-                    OnOperationCancelled(pre_prog);
+                    if (!TryOnOperationCancelled(pre_prog))
+                    {
+                        if (MainWindowViewModel.Instance.EnabledLevel < 0) { MainWindowViewModel.Instance.EnabledLevel++; }
+                        return;
+                    }
                     pre_prog.isRoll = IsRoll;
                     if (IsRoll == 1)
                     {
@@ -773,6 +781,17 @@ NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_inde
                 }
             }
 
+        }
+
+        private bool TryOnOperationCancelled(ME_Custom a)
+        {
+            try
+            {
+                OnOperationCancelled(a);
+                return true;
+            }
+            catch (FormatException) { return false; }
+            catch (OverflowException) { return false; }
         }
 
         void Start()
