@@ -57,7 +57,7 @@ namespace RenraDex.Keyboard.M96F
                     NavigationViewModel.Instance.mixCircle.normally.b = value.Color.B;
                     newTaskID++;
 
-                    OnPropertyChanged("ChangeKeyColor");
+                    OnPropertyChanged("NormallyColor");
                 }
             }
         }
