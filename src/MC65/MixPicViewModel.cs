@@ -47,7 +47,7 @@ namespace RenraDex.Keyboard.MC65
         public int PicCnt
         {
             get { return picCnt; }
-            set { picCnt = value; SetProperty("压缩前图片总数"); }
+            set { picCnt = value; SetProperty("PicCnt"); }
         }
 
         private int curPicCnt;
@@ -55,7 +55,7 @@ namespace RenraDex.Keyboard.MC65
         public int CurPicCnt
         {
             get { return curPicCnt; }
-            set { curPicCnt = value; SetProperty("当前图片计数"); }
+            set { curPicCnt = value; SetProperty("CurPicCnt"); }
         }
 
         private ushort perPicPackCnt;
@@ -179,7 +179,7 @@ namespace RenraDex.Keyboard.MC65
                     /// CODEREV: 图片传输完成
                     MainWindowViewModel.Instance.EnabledLevel += 1;
                 }
-                SetProperty("图片传输命令开关");
+                SetProperty("IsPicTrans");
             }
         }
 
@@ -284,7 +284,7 @@ namespace RenraDex.Keyboard.MC65
         public bool IsNaviEnabled
         {
             get { return isNaviEnabled; }
-            set { isNaviEnabled = value; SetProperty("二级界面开关"); }
+            set { isNaviEnabled = value; SetProperty("IsNaviEnabled"); }
         }
 
         /// <summary>
