@@ -42,9 +42,8 @@ namespace RenraDex.Keyboard.MC65
                     NavigationViewModel.Instance.mixCircle.normally.r = value.Color.R;
                     NavigationViewModel.Instance.mixCircle.normally.g = value.Color.G;
                     NavigationViewModel.Instance.mixCircle.normally.b = value.Color.B;
-                    // Changing the colour also signals Preview so that bound previews redraw.
                     newTaskID++;
-                    NotifyChanged("Preview");
+                    NotifyChanged("NormallyColor");
                 }
             }
         }
