@@ -48,6 +48,7 @@ namespace RenraDex.Keyboard.M75F
             {
                 index = this.index,
                 is_actived = this.is_actived,
+                isComboMode = this.isComboMode,
                 trig_key = (UInt32[])(this.trig_key.Clone()),
                 mode = this.mode,
                 mod = this.mod == null ? null : this.mod.Clone(),
