@@ -190,7 +190,7 @@ namespace RenraDex.Keyboard.MOON65
         }
 
         /// <summary>
-        /// Deep copy except is_combo, which stays 0; mod, prog and media must be non-null.
+        /// Deep copy; mod, prog and media must be non-null.
         /// </summary>
         public combo_key Clone()
         {
@@ -198,6 +198,7 @@ namespace RenraDex.Keyboard.MOON65
             {
                 index = this.index,
                 is_actived = this.is_actived,
+                is_combo = this.is_combo,
                 trig_key = (uint[])this.trig_key.Clone(),
                 mode = this.mode,
                 mod = this.mod.clone(),
