@@ -275,7 +275,7 @@ namespace RenraDex.Keyboard.M75F
         }
         private void AddStepDisplayToDriver()
         {
-            if (NavigationViewModel.Instance.conn_index != -1)
+            if (NavigationViewModel.Instance.conn_index != -1 && NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev != null)
             {
                 MainWindowViewModel.Instance.EnabledLevel--;
 
