@@ -290,7 +290,7 @@ namespace RenraDex.Keyboard.M96F
         void SendData_SetLayerKey()
         {
             //连接了设备
-            if (NavigationViewModel.Instance.conn_index != -1)
+            if (NavigationViewModel.Instance.conn_index != -1 && NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev != null)
             {
                 // EnabledLevel is only decremented here; nothing in this file increments it again.
                 MainWindowViewModel.Instance.EnabledLevel--;
