@@ -359,6 +359,7 @@ namespace RenraDex.Keyboard.M96F
             switch (pageType)
             {
                 case ProgModePageCmd.OPEN:
+                    IsRecording = false;
                     isPageClosed = false;
                     //打开窗口，加载该窗口的编程数据
                     modKeyProg = NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].prog.Clone();
