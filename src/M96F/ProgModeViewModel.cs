@@ -435,15 +435,19 @@ namespace RenraDex.Keyboard.M96F
                             bool resetProg = false;
                             if (result != null && result.step > 0)
                             {
+                                byte oldMode = NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].mode;
+                                ProgKey oldProg = NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].prog;
                                 NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].mode = 1;
                                 NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].prog = result;
                                 // The limit applies to the sum of steps over all keys, not just
-                                // this one. When saving would pass 600, the key is reset instead
-                                // and nothing is sent.
+                                // this one. When saving would pass 600, the key gets its previous
+                                // mode and macro back and nothing is sent.
                                 if (FullKeyProgViewModel.Instance.UpdateAllStep() > 600)
                                 {
                                     resetProg = true;
-                                    FullKeyProgViewModel.Instance.ResetKey(FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol);
+                                    NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].mode = oldMode;
+                                    NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].prog = oldProg;
+                                    FullKeyProgViewModel.Instance.UpdateAllStep();
                                     MessageBox.Show(Application.Current.FindResource("KeyboardErr_Prog_MaxStep").ToString(), Application.Current.FindResource("App_Name").ToString());
                                 }
                                 else
