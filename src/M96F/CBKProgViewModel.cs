@@ -366,6 +366,7 @@ namespace RenraDex.Keyboard.M96F
             switch (cmd) {
                 case ProgModePageCmd.OPEN:
 
+                    IsRecording = false;
                     IsMouseHookStop = false;
 
                     // Copy origin prog.
