@@ -801,13 +801,18 @@ namespace RenraDex.Keyboard.M96F
                 
                 if (progKey != null && progKey.step > 0) {
 
+                    KEY_MODE oldMode = NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].mode;
+                    ProgKey oldProg = NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].prog;
                     NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].mode = KEY_MODE.PROG;
                     NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].prog = progKey;
 
                     // The limit of 600 applies to the steps of all combos together. A save that
-                    // goes over removes this combo instead of sending it.
+                    // goes over gives this combo its previous mode and macro back instead of
+                    // sending it.
                     if (ComboKeyProgViewModel.Instance.UpdateCntStep() > 600) {
-                        ComboKeyProgViewModel.Instance.CBK_Remove((byte)ComboKeyProgViewModel.Instance.new_cbk_index);
+                        NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].mode = oldMode;
+                        NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].prog = oldProg;
+                        ComboKeyProgViewModel.Instance.UpdateCntStep();
                         MessageBox.Show("Prog is too big!", "Error");
                         if (MainWindowViewModel.Instance.EnabledLevel < 0) {
                             MainWindowViewModel.Instance.EnabledLevel++;
