@@ -247,6 +247,7 @@ namespace RenraDex.Keyboard.M96F
             switch ((ME_CustomPageCMD)Enum.Parse(typeof(ME_CustomPageCMD), (string)parameter, true)) {
                 case ME_CustomPageCMD.OPEN:
                     {
+                        this.IsRecording = false;
                         this.userClosed = false;
                         // The stored macro is cloned, so editing or a rejected recording leaves
                         // the key's saved data intact until Save.
