@@ -614,7 +614,10 @@ namespace RenraDex.Keyboard.M96F
                 MainWindowViewModel.Instance.EnabledLevel -= 1;
                 ME_Custom me_prog = null;
                 if (this.tmpMela != null && this.tmpMela.step > 0 && this.tmpMela.downCnt <= this.tmpMela.upCnt) {
-                    this.Convert_Delay(this.tmpMela);
+                    if (!this.TryConvert_Delay(this.tmpMela)) {
+                        if (MainWindowViewModel.Instance.EnabledLevel < 0) { MainWindowViewModel.Instance.EnabledLevel += 1; }
+                        return;
+                    }
                     this.tmpMela.isRoll = IsRoll;
 
                     // A loop pause of at least 1 is enforced before it is added to the last step
@@ -628,7 +631,10 @@ namespace RenraDex.Keyboard.M96F
                     this.tmpMela.rollDelay = RollDelay + Convert.ToUInt32(this.tmpMela.delay[this.tmpMela.step - 1]);
                     me_prog = this.tmpMela;
                 } else if (this.oldMela != null && this.oldMela.step > 0) {
-                    this.Convert_Delay(this.oldMela);
+                    if (!this.TryConvert_Delay(this.oldMela)) {
+                        if (MainWindowViewModel.Instance.EnabledLevel < 0) { MainWindowViewModel.Instance.EnabledLevel += 1; }
+                        return;
+                    }
                     this.oldMela.isRoll = IsRoll;
                     if (IsRoll == 1)
                     {
@@ -691,6 +697,16 @@ namespace RenraDex.Keyboard.M96F
                     meb.delay[i] = Convert.ToUInt32(this.ProgList[i].Interval);
                 }
             }
+        }
+
+        private bool TryConvert_Delay(ME_Custom meb)
+        {
+            try {
+                this.Convert_Delay(meb);
+                return true;
+            }
+            catch (FormatException) { return false; }
+            catch (OverflowException) { return false; }
         }
 
         private void createTimer()
