@@ -471,9 +471,9 @@ namespace RenraDex.Keyboard.MC65
 					this.modKey.mode = 0;//普通模式
 				}
 				// The key's own mode is reset to 0 and the remap is stored in mod; the stored
-				// object is the working copy itself, not a clone.
+				// object is a clone of the working copy.
 				NavigationViewModel.Instance.fullKeyProg.key[(int)FullKeyProgViewModel.Instance.curPhyRow, (int)FullKeyProgViewModel.Instance.curPhyCol].mode = 0;
-				NavigationViewModel.Instance.fullKeyProg.key[(int)FullKeyProgViewModel.Instance.curPhyRow, (int)FullKeyProgViewModel.Instance.curPhyCol].mod = this.modKey;
+				NavigationViewModel.Instance.fullKeyProg.key[(int)FullKeyProgViewModel.Instance.curPhyRow, (int)FullKeyProgViewModel.Instance.curPhyCol].mod = this.modKey.Clone();
 				this.SendModData(this.modKey, (byte)FullKeyProgViewModel.Instance.curPhyRow, (byte)FullKeyProgViewModel.Instance.curPhyCol, PROG_CMD.PROG_SINGE_SET);
 				FullKeyProgViewModel.Instance.ReloadKey(FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol);
 			}
