@@ -364,6 +364,7 @@ namespace RenraDex.Keyboard.MC65
             switch ((ProgModePageCmd)(Enum.Parse(typeof(ProgModePageCmd), (string)parameter, true)))
             {
                 case ProgModePageCmd.OPEN:
+                    IsRecording = false;
                     IsCancelLastCalc = false;
 
                     // Works on a clone of the stored macro, so edits reach the key only through
