@@ -801,16 +801,20 @@ namespace RenraDex.Keyboard.MC65
                 {
                     // The key is switched to macro mode and given the new steps before the total
                     // is counted, because UpdateAllStep counts the key's current macro.
+                    byte oldMode = NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].mode;
+                    ProgKey oldProg = NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].prog;
                     NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].mode = (byte)KEY_MODE.PROG; //to pkey.type
                     NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].prog = writeProg;
 
                     UInt16 changeSteps = FullKeyProgViewModel.Instance.UpdateAllStep();
-                    // If the total over all keys exceeds 600, the key is reset and nothing is
-                    // sent.
+                    // If the total over all keys exceeds 600, the key gets its previous mode and
+                    // macro back and nothing is sent.
                     if (changeSteps > MAX_PROG_ALL_STEP)
                     {
                         IsSaveFail = true;
-                        FullKeyProgViewModel.Instance.ResetKey(FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol);
+                        NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].mode = oldMode;
+                        NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].prog = oldProg;
+                        FullKeyProgViewModel.Instance.UpdateAllStep();
                         MessageBox.Show("Sbue key memory is 3000", "Prompt");
                     }
                     else
