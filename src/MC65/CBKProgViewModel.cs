@@ -322,6 +322,7 @@ namespace RenraDex.Keyboard.MC65
             switch ((ProgModePageCmd)System.Enum.Parse(typeof(ProgModePageCmd), (string)parameter, true))
             {
                 case ProgModePageCmd.OPEN://打开页面
+                    IsRecording = false;
                     m_Close = false;
      
                     // An existing macro is loaded only if the key is already in PROG mode and has
