@@ -822,6 +822,8 @@ namespace RenraDex.Keyboard.MC65
                 bool failed_flag = false;
                 if (prog != null && prog.step > 0)
                 {
+                    KEY_MODE oldMode = NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].mode;
+                    ProgKey oldProg = NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].prog;
                     NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].mode = KEY_MODE.PROG;
                     NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].prog = prog;
 
@@ -829,7 +831,10 @@ namespace RenraDex.Keyboard.MC65
                     if (ComboKeyProgViewModel.Instance.UpdateCntStep() > 600)
                     {
                         failed_flag = true;
-                        ComboKeyProgViewModel.Instance.CBK_Remove((byte)ComboKeyProgViewModel.Instance.new_cbk_index);//存储失败 切回普通模式
+                        //存储失败 恢复原有模式和宏
+                        NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].mode = oldMode;
+                        NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].prog = oldProg;
+                        ComboKeyProgViewModel.Instance.UpdateCntStep();
                         MessageBox.Show("The macro is too long to be stored,Please reprogram it.", "Prompt");
                     }
                     else
