@@ -247,6 +247,7 @@ namespace RenraDex.Keyboard.MC65 {
         public override void PageCmd_Execute(object parameter) {
             switch ((ME_CustomPageCMD)Enum.Parse(typeof(ME_CustomPageCMD), (string)parameter, true)) {
                 case ME_CustomPageCMD.OPEN:
+                    IsRecording = false;
                     isNormalExitRecord = false;
                     // Works on a clone, so edits change the key's stored macro only when SAVE
                     // assigns it back.
