@@ -310,6 +310,7 @@ namespace RenraDex.Keyboard.MOON65
             {
                 case prog_key_page_cmd.OPEN:
                     {
+                        IsRecording = false;
                         m_cancel_prog_signal = false;
                         //clone function is vital!
                         left_m_key_prog_cache = NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].prog.clone();
