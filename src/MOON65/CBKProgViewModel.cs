@@ -340,6 +340,7 @@ namespace RenraDex.Keyboard.MOON65
             {
                 case prog_key_page_cmd.OPEN:
                     {
+                        IsRecording = false;
                         isClear = false;
                         if (NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].mode == key_mode_t.PROG)
                         {
