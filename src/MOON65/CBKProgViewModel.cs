@@ -658,16 +658,20 @@ namespace RenraDex.Keyboard.MOON65
                 {
                     // The slot must hold the new macro before UpdateCntStep, UpdateCbkTrigKey and
                     // SendProgData run, because all of them read cbkProg.key from here.
+                    key_mode_t oldMode = NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].mode;
+                    prog_key oldProg = NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].prog;
                     NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].mode = key_mode_t.PROG;
                     NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].prog = prog_key;
 
                     // The limit of 600 applies to the total number of steps across all combo
-                    // slots. If the new macro pushes the total past it, the slot is removed again
-                    // and nothing is sent.
+                    // slots. If the new macro pushes the total past it, the slot gets its previous
+                    // mode and macro back and nothing is sent.
                     if (ComboKeyProgViewModel.Instance.UpdateCntStep() > 600)
                     {
                         backHome = true;
-                        ComboKeyProgViewModel.Instance.CBK_Remove((byte)ComboKeyProgViewModel.Instance.new_cbk_index);
+                        NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].mode = oldMode;
+                        NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].prog = oldProg;
+                        ComboKeyProgViewModel.Instance.UpdateCntStep();
                         System.Windows.MessageBox.Show("总宏数量超出阈值!请减少宏数量!", "提示!");
                     }
                     else
