@@ -305,6 +305,7 @@ namespace RenraDex.Keyboard.Mix64
             {
                 case ProgModePageCmd.OPEN:
                     {
+                        IsRecording = false;
                         isDelayEdit = false;
                         // Works on a clone so edits are not written to the stored key until a
                         // save.
