@@ -294,6 +294,7 @@ namespace RenraDex.Keyboard.Mix64
             switch (  (ProgModePageCmd)Enum.Parse(typeof(ProgModePageCmd), (string)parameter, true) )
             {
                 case ProgModePageCmd.OPEN:
+                    IsRecording = false;
                     isClose = false;
                     if (NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].mode == KEY_MODE.PROG && NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].prog.step > 0)
                     {
