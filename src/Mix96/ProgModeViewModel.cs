@@ -316,6 +316,7 @@ namespace RenraDex.Keyboard.Mix96
             {
                 case ProgModePageCmd.OPEN:
                     {
+                        IsRecording = false;
                         _isClose = false;
 
                         // A clone is used so that edits do not touch the stored macro until it is
