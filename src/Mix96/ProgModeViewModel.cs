@@ -760,15 +760,20 @@ namespace RenraDex.Keyboard.Mix96
                 bool no_change = false;
                 if ((prog_new != null) && (prog_new.step > 0))
                 {
+                    byte oldMode = NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].mode;
+                    ProgKey oldProg = NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].prog;
                     NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].mode = 1;
                     NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].prog = prog_new;
                     int all_step = FullKeyProgViewModel.Instance.UpdateAllStep();
-                    // The 360-step limit covers the macros on all keys together. Going over resets
-                    // this key and shows the memory overflow message instead of sending.
+                    // The 360-step limit covers the macros on all keys together. Going over puts
+                    // the key's previous mode and macro back and shows the memory overflow message
+                    // instead of sending.
                     if (all_step > (30 * 12))
                     {
                         no_change = true;
-                        FullKeyProgViewModel.Instance.ResetKey(FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol);
+                        NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].mode = oldMode;
+                        NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].prog = oldProg;
+                        FullKeyProgViewModel.Instance.UpdateAllStep();
                         MessageBox.Show(DriverLan.GetStrByName("TIP_MEMORY_OVERFLOW"), DriverLan.GetStrByName("COMMON_ERROR"));
                     }
                     else
