@@ -302,6 +302,7 @@ namespace RenraDex.Keyboard.Mix96
             {
                 case ProgModePageCmd.OPEN:
                     {
+                        IsRecording = false;
                         pageclose = false;
                         if (NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].mode == KEY_MODE.PROG
                             && NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].prog.step > 0)
