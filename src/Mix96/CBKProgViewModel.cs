@@ -718,7 +718,7 @@ namespace RenraDex.Keyboard.Mix96
             NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].trig_key = (uint[])CBKTrigViewModel.Instance.cur_cbk.trig_key.Clone();
             NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].is_actived = 1;
             NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].mode = CBKTrigViewModel.Instance.cur_cbk.mode;
-            if (progInten != null && progInten.step > 0)
+            if (progInten != null && progInten.step > 0 && progInten.downCnt <= progInten.upCnt)
             {
                 NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].prog = progInten.Clone();
             }
@@ -736,7 +736,7 @@ namespace RenraDex.Keyboard.Mix96
                 MainWindowViewModel.Instance.EnabledLevel--;
 
                 ProgKey pk = null;
-                if ((progInten != null) && (progInten.step > 0))
+                if ((progInten != null) && (progInten.step > 0) && (progInten.downCnt <= progInten.upCnt))
                 {
                     progInten.isRoll = IsRoll;
                     // A looped macro needs a delay of at least 1, so a 0 is raised before it is
