@@ -771,17 +771,21 @@ namespace RenraDex.Keyboard.Mix96
                 bool isNotValid = false;
                 if (pk != null && pk.step > 0)
                 {
+                    KEY_MODE oldMode = NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].mode;
+                    ProgKey oldProg = NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].prog;
                     //在配置列 中指向录制genre宏
                     NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].mode = KEY_MODE.PROG;
                     //将config中的内容更新为prog实例
                     NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].prog = pk;
                     // The step total across all macros, including this one, is checked after it is
-                    // assigned. Over 360, the whole combination is removed instead of sent.
+                    // assigned. Over 360, the combination gets its previous mode and macro back
+                    // instead of being sent.
                     if (ComboKeyProgViewModel.Instance.UpdateCntStep() > 360)
                     {
-                        //删除宏
                         isNotValid = true;
-                        ComboKeyProgViewModel.Instance.CBK_Remove((byte)ComboKeyProgViewModel.Instance.new_cbk_index);
+                        NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].mode = oldMode;
+                        NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].prog = oldProg;
+                        ComboKeyProgViewModel.Instance.UpdateCntStep();
                         System.Windows.MessageBox.Show(Multiple_Language.ProgStepFull, Multiple_Language.WarningTitle);
                     }
                     else
