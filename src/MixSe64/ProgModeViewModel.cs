@@ -344,6 +344,7 @@ namespace RenraDex.Keyboard.MixSe64
             switch ((ProgModePageCmd)Enum.Parse(typeof(ProgModePageCmd), (string)parameter, true))
             {
                 case ProgModePageCmd.OPEN:
+                    IsRecording = false;
                     isThisPageClose = false;
                     // Work on a clone, so the stored key is unchanged until the user saves.
                     oldKey = NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow,  FullKeyProgViewModel.Instance.curPhyCol].prog.Clone();
