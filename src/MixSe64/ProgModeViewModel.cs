@@ -724,14 +724,19 @@ namespace RenraDex.Keyboard.MixSe64
             bool isBack = false;
             if(prog_key != null && prog_key.step > 0)
             {
+                byte oldMode = NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].mode;
+                ProgKey oldProg = NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].prog;
                 NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].mode = 1;
                 NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].prog = prog_key;
                 // The total steps of all keys, including this one, may not exceed 360. If it does,
-                // this key is reset and a message is shown instead of sending.
+                // this key gets its previous mode and macro back and a message is shown instead of
+                // sending.
                 if (FullKeyProgViewModel.Instance.UpdateAllStep() > 360)
                 {
                     isBack = true;
-                    FullKeyProgViewModel.Instance.ResetKey(FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol);
+                    NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].mode = oldMode;
+                    NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].prog = oldProg;
+                    FullKeyProgViewModel.Instance.UpdateAllStep();
                     MessageBox.Show(EncDec._XorB80(EncDec.ByteArray9), EncDec._XorB80(EncDec.ByteArray10));
                 }
                 else
