@@ -331,6 +331,7 @@ namespace RenraDex.Keyboard.MixSe64
             switch (c)
             {
                 case ProgModePageCmd.OPEN:
+                    IsRecording = false;
                     is_close = false;
                     // The stored macro is cloned, so edits here leave the saved key untouched
                     // until Save.
