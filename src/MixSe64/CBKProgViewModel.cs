@@ -766,16 +766,20 @@ namespace RenraDex.Keyboard.MixSe64
                 bool is_back_up = false;
                 if (prog_key != null && prog_key.step > 0)
                 {
+                    KEY_MODE oldMode = NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].mode;
+                    ProgKey oldProg = NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].prog;
                     NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].mode = KEY_MODE.PROG;
                     NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].prog = prog_key;
                     ushort cbk_step_cnt = ComboKeyProgViewModel.Instance.UpdateCntStep();
                     // The step limit of 360 applies to the total across all combination keys. When
-                    // it is exceeded, this key is removed and the user is told, instead of
-                    // anything being sent.
+                    // it is exceeded, this key gets its previous mode and macro back and the user
+                    // is told, instead of anything being sent.
                     if (cbk_step_cnt > 360)
                     {
                         is_back_up = true;
-                        ComboKeyProgViewModel.Instance.CBK_Remove((byte)ComboKeyProgViewModel.Instance.new_cbk_index);
+                        NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].mode = oldMode;
+                        NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].prog = oldProg;
+                        ComboKeyProgViewModel.Instance.UpdateCntStep();
                         MessageBox.Show(Local.CBK_PROG_FULL, Local.TIP);
                     }
                     else
