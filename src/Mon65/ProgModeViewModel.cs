@@ -312,6 +312,7 @@ namespace RenraDex.Keyboard.Mon65
             switch (cmd)
             {
                 case ProgModePageCmd.OPEN:
+                    IsRecording = false;
                     leaveProg = false;
                     // A clone is edited, so the stored macro for the key stays untouched until
                     // SAVE.
