@@ -600,15 +600,20 @@ namespace RenraDex.Keyboard.Mon65
                 bool isDelayBig = false;
                 if (_progKey != null && _progKey.step > 0)
                 {
+                    byte oldMode = NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].mode;
+                    ProgKey oldProg = NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].prog;
                     NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].mode = 1;
                     NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].prog = _progKey;
                     ushort p = FullKeyProgViewModel.Instance.UpdateAllStep();
                     // UpdateAllStep returns the step total across all keys. Above 600 the new
-                    // macro is dropped and the key is reset rather than sent.
+                    // macro is dropped and the key's previous mode and macro are put back rather
+                    // than sent.
                     if (p > 600) //总步数大于600，保存数据不对，要还原
                     {
                         isDelayBig = true;
-                        FullKeyProgViewModel.Instance.ResetKey(FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol);
+                        NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].mode = oldMode;
+                        NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].prog = oldProg;
+                        FullKeyProgViewModel.Instance.UpdateAllStep();
                         System.Windows.MessageBox.Show("超过最大步数，数据已被丢弃，请重新设置宏", "警告");
                     }
                     else
