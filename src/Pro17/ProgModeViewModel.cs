@@ -320,6 +320,7 @@ namespace RenraDex.Keyboard.Pro17
             switch ((ProgModePageCmd)(Enum.Parse(typeof(ProgModePageCmd), (string)parameter, true)))
             {
                 case ProgModePageCmd.OPEN:
+                    this.IsRecording = false;
                     this.isClosing = false;
                     // Works on a clone so that edits do not change the stored program until SAVE.
                     this.savedProg = NavigationViewModel.Instance.fullKeyProg.key[(int)FullKeyProgViewModel.Instance.curPhyRow, (int)FullKeyProgViewModel.Instance.curPhyCol].prog.Clone();
