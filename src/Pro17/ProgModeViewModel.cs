@@ -626,15 +626,19 @@ namespace RenraDex.Keyboard.Pro17
                 bool flag = false;
                 if (progKey != null && progKey.step > 0)
                 {
+                    byte oldMode = NavigationViewModel.Instance.fullKeyProg.key[(int)FullKeyProgViewModel.Instance.curPhyRow, (int)FullKeyProgViewModel.Instance.curPhyCol].mode;
+                    ProgKey oldProg = NavigationViewModel.Instance.fullKeyProg.key[(int)FullKeyProgViewModel.Instance.curPhyRow, (int)FullKeyProgViewModel.Instance.curPhyCol].prog;
                     NavigationViewModel.Instance.fullKeyProg.key[(int)FullKeyProgViewModel.Instance.curPhyRow, (int)FullKeyProgViewModel.Instance.curPhyCol].mode = 1;
                     NavigationViewModel.Instance.fullKeyProg.key[(int)FullKeyProgViewModel.Instance.curPhyRow, (int)FullKeyProgViewModel.Instance.curPhyCol].prog = progKey;
-                    // The total is over all keys, not just this one. Going over 500 undoes this
-                    // key's assignment and sends nothing.
+                    // The total is over all keys, not just this one. Going over 500 puts this
+                    // key's previous mode and macro back and sends nothing.
                     ushort num = FullKeyProgViewModel.Instance.UpdateAllStep();
                     if (num > 500)
                     {
                         flag = true;
-                        FullKeyProgViewModel.Instance.ResetKey(FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol);
+                        NavigationViewModel.Instance.fullKeyProg.key[(int)FullKeyProgViewModel.Instance.curPhyRow, (int)FullKeyProgViewModel.Instance.curPhyCol].mode = oldMode;
+                        NavigationViewModel.Instance.fullKeyProg.key[(int)FullKeyProgViewModel.Instance.curPhyRow, (int)FullKeyProgViewModel.Instance.curPhyCol].prog = oldProg;
+                        FullKeyProgViewModel.Instance.UpdateAllStep();
                         MessageBox.Show("プログラムのステップは500ステップを超えてはいはいけません。", "プログラムモード");
                     }
                     else
