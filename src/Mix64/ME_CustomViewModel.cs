@@ -299,6 +299,7 @@ namespace RenraDex.Keyboard.Mix64
             switch ((ME_CustomPageCMD)Enum.Parse(typeof(ME_CustomPageCMD), (string)parameter, true))
             {
                 case ME_CustomPageCMD.OPEN:
+                    IsRecording = false;
                     IsRecordStop = false;
                     // The key's program is cloned, so edits and cancelled recordings leave the
                     // stored key untouched until SAVE.
