@@ -656,7 +656,11 @@ namespace RenraDex.Keyboard.Mix64
                 {
                     // The edited intervals are written back as absolute times before rollDelay is
                     // computed, because rollDelay reads the last step's delay.
-                    GetRealDelay(tmp_prog);
+                    if (!TryGetRealDelay(tmp_prog))
+                    {
+                        if (MainWindowViewModel.Instance.EnabledLevel < 0) { MainWindowViewModel.Instance.EnabledLevel++; }
+                        return;
+                    }
                     tmp_prog.isRoll = IsRoll;
                     // A repeat delay under 1 is raised to 1 before saving.
                     if (RollDelay < 1)
@@ -671,7 +675,11 @@ namespace RenraDex.Keyboard.Mix64
                 }
                 else if (curProg != null && curProg.step > 0)
                 {
-                    GetRealDelay(curProg);
+                    if (!TryGetRealDelay(curProg))
+                    {
+                        if (MainWindowViewModel.Instance.EnabledLevel < 0) { MainWindowViewModel.Instance.EnabledLevel++; }
+                        return;
+                    }
                     curProg.isRoll = IsRoll;
                     if (IsRoll == 1)
                     {
@@ -708,6 +716,17 @@ namespace RenraDex.Keyboard.Mix64
                     }
                 }
             }
+        }
+
+        private bool TryGetRealDelay(ME_Custom pdata)
+        {
+            try
+            {
+                GetRealDelay(pdata);
+                return true;
+            }
+            catch (FormatException) { return false; }
+            catch (OverflowException) { return false; }
         }
 
         /// <summary>
