@@ -301,6 +301,7 @@ namespace RenraDex.Keyboard.Mix96
             {
                 case ME_CustomPageCMD.OPEN:
                     {
+                        IsRecording = false;
                         isClosing = false;
                         // Works on a clone, so edits and recordings do not change the stored key
                         // until SAVE assigns the result back.
