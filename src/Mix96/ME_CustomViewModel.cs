@@ -353,7 +353,12 @@ namespace RenraDex.Keyboard.Mix96
                                 // The list shows intervals, but the device is sent times measured
                                 // from the macro start, so the intervals are turned back into
                                 // running totals first.
-                                ProgDataAccumulate(clickKeyboardVm);
+                                if (!TryProgDataAccumulate(clickKeyboardVm))
+                                {
+                                    if (MainWindowViewModel.Instance.EnabledLevel < 0)
+                                        MainWindowViewModel.Instance.EnabledLevel++;
+                                    break;
+                                }
                                 clickKeyboardVm.isRoll = IsRoll;
                                 // A repeat delay of 0 is raised to 1 before it is stored. A new
                                 // recording always gets rollDelay set, even when repeat is off.
@@ -366,7 +371,12 @@ namespace RenraDex.Keyboard.Mix96
                             }
                             else if (progVm != null && progVm.step > 0)
                             {
-                                ProgDataAccumulate(progVm);
+                                if (!TryProgDataAccumulate(progVm))
+                                {
+                                    if (MainWindowViewModel.Instance.EnabledLevel < 0)
+                                        MainWindowViewModel.Instance.EnabledLevel++;
+                                    break;
+                                }
                                 progVm.isRoll = IsRoll;
                                 // For a loaded macro, rollDelay is recalculated only when repeat
                                 // is on. Otherwise the cloned value is kept.
@@ -681,6 +691,17 @@ namespace RenraDex.Keyboard.Mix96
                 }
 
             });
+        }
+
+        private bool TryProgDataAccumulate(ME_Custom a)
+        {
+            try
+            {
+                ProgDataAccumulate(a);
+                return true;
+            }
+            catch (FormatException) { return false; }
+            catch (OverflowException) { return false; }
         }
 
         /// <summary>
