@@ -370,6 +370,7 @@ namespace RenraDex.Keyboard.Mon65
             {
 
                 case ME_CustomPageCMD.OPEN:
+                    IsRecording = false;
                     escIsClick = false;
                     // The stored macro is cloned, so edits on this page do not touch the key until
                     // SAVE writes the copy back.
