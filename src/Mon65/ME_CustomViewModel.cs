@@ -647,7 +647,11 @@ namespace RenraDex.Keyboard.Mon65
                 //录制键有效，则使用录制键数据
                 if (recordTemp != null && recordTemp.step > 0)
                 {
-                    UItoObjectProgList(recordTemp);
+                    if (!TryUItoObjectProgList(recordTemp))
+                    {
+                        if (MainWindowViewModel.Instance.EnabledLevel < 0) MainWindowViewModel.Instance.EnabledLevel++;
+                        return;
+                    }
                     recordTemp.isRoll = IsRoll;
                     // The repeat interval has a minimum of 1 before it is combined with the last
                     // step's delay.
@@ -660,7 +664,11 @@ namespace RenraDex.Keyboard.Mon65
                 }
                 else if (recordViewTemp != null && recordViewTemp.step > 0)
                 {
-                    UItoObjectProgList(recordViewTemp);
+                    if (!TryUItoObjectProgList(recordViewTemp))
+                    {
+                        if (MainWindowViewModel.Instance.EnabledLevel < 0) MainWindowViewModel.Instance.EnabledLevel++;
+                        return;
+                    }
                     recordViewTemp.isRoll = IsRoll;
                     // For the stored macro, rollDelay is recalculated only when repeat is on;
                     // otherwise it keeps its old value.
@@ -787,6 +795,17 @@ namespace RenraDex.Keyboard.Mon65
                     if (MainWindowViewModel.Instance.EnabledLevel < 0) MainWindowViewModel.Instance.EnabledLevel++;
                 }
             }
+        }
+
+        private bool TryUItoObjectProgList(ME_Custom temp)
+        {
+            try
+            {
+                UItoObjectProgList(temp);
+                return true;
+            }
+            catch (FormatException) { return false; }
+            catch (OverflowException) { return false; }
         }
 
         /// <summary>
