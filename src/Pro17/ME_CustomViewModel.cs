@@ -256,6 +256,7 @@ namespace RenraDex.Keyboard.Pro17
             switch ((ME_CustomPageCMD)Enum.Parse(typeof(ME_CustomPageCMD), (string)parameter, true))
             {
                 case ME_CustomPageCMD.OPEN:
+                    IsRecording = false;
                     //打开该界面即为编辑，状态首先置为false
                     isClosePage = false;
                     //每次打开编辑器时，以主框框的宏作为编辑目标
