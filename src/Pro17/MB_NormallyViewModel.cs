@@ -44,7 +44,7 @@ namespace RenraDex.Keyboard.Pro17
                     // Bumping newTaskID marks the settings as changed; the base class decides what
                     // that triggers.
                     newTaskID++;
-                    OnPropertyChanged("CLOSE");
+                    OnPropertyChanged("NormallyColor");
                 }
             }
         }
