@@ -261,9 +261,9 @@ namespace RenraDex.Keyboard.Mix64
                 FullKeyProgViewModel.Instance.Key_ProgReset(FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol);
                 FullKeyProgViewModel.Instance.Key_ModReset(FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol);
                 NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].mode = 2;
-                // The working copy itself is stored, not a clone, so later edits to _media_key
-                // also change the stored key until the next OPEN clones again.
-                NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].media = _media_key;
+                // A clone of the working copy is stored, so later edits to _media_key do not
+                // change the stored key without a save.
+                NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].media = _media_key.Clone();
                 /** 发送媒体模式下的按键，主要为二级功能表，此项不改动 */
                 SendMediaData(_media_key, FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol, PROG_CMD.PROG_SINGE_SET);
                 // The key is reloaded after sending, so the grid shows the newly stored media
