@@ -529,7 +529,7 @@ namespace RenraDex.Keyboard.Mix96
                 // Mode 0 on the key entry selects the mapping stored in mod. The mapping is stored
                 // before SendModData because the check value is computed from this table.
                 NavigationViewModel.Instance.fullKeyProg.key[ FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].mode = 0;
-                NavigationViewModel.Instance.fullKeyProg.key[ FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].mod = modKey;
+                NavigationViewModel.Instance.fullKeyProg.key[ FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].mod = modKey.Clone();
 
                 SendModData(modKey, FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol, PROG_CMD.PROG_SINGE_SET);
                 // The write index is advanced a second time after SendModData has already advanced
