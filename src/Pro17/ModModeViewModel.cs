@@ -485,7 +485,7 @@ namespace RenraDex.Keyboard.Pro17
                 // The key's own mode is cleared and its mod replaced by the edited copy. This
                 // happens before UpdateAllStep and the record bytes read from it.
                 NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].mode = 0;
-                NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].mod = modKey;
+                NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].mod = modKey.Clone();
                 // Build one send record in the current slot of the device send buffer. Byte 0 is
                 // 0x08 and byte 1 is 0x03, then byte 3 is the row and byte 4 the column of the key
                 // being edited, byte 5 the locked flag in its high nibble, and bytes 6 to 17 the
