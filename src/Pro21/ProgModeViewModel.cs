@@ -283,6 +283,7 @@ namespace RenraDex.Keyboard.Pro21
             {
                 case ProgModePageCmd.OPEN:
                     {
+                        IsRecording = false;
                         isPageClosed = false;
                         // The stored macro is cloned, so edits and recordings leave the device
                         // configuration untouched until SAVE.
