@@ -569,7 +569,12 @@ namespace RenraDex.Keyboard.Pro21
             // delays instead.
             if (progBackup != null && progBackup.step > 0 && progBackup.downCnt <= progBackup.upCnt)
             {
-                ProgToDatabase(progBackup);
+                if (!TryProgToDatabase(progBackup))
+                {
+                    if (MainWindowViewModel.Instance.EnabledLevel < 0)
+                        MainWindowViewModel.Instance.EnabledLevel += 1;
+                    return;
+                }
 
                 progBackup.isRoll = IsRoll;
                 // A zero pause is raised to 1 before it is added.
@@ -586,7 +591,12 @@ namespace RenraDex.Keyboard.Pro21
             else if (curBackup != null && curBackup.step > 0)
             {
 
-                ProgToDatabase(curBackup);
+                if (!TryProgToDatabase(curBackup))
+                {
+                    if (MainWindowViewModel.Instance.EnabledLevel < 0)
+                        MainWindowViewModel.Instance.EnabledLevel += 1;
+                    return;
+                }
 
                 curBackup.isRoll = IsRoll;
                 if (IsRoll == 1)
@@ -739,6 +749,17 @@ namespace RenraDex.Keyboard.Pro21
                     prog.delay[i] = Convert.ToUInt32(ProgList[i].Interval);
                 }
             }
+        }
+
+        private bool TryProgToDatabase(ME_Custom prog)
+        {
+            try
+            {
+                ProgToDatabase(prog);
+                return true;
+            }
+            catch (FormatException) { return false; }
+            catch (OverflowException) { return false; }
         }
 
         #endregion
