@@ -293,6 +293,7 @@ namespace RenraDex.Keyboard.Pro21
             switch ((ME_CustomPageCMD)Enum.Parse(typeof(ME_CustomPageCMD), (string)parameter, true))
             {
                 case ME_CustomPageCMD.OPEN:
+                    IsRecording = false;
                     isContinue = false;
                     // Works on a clone, so edits change the stored key only when SAVE assigns a
                     // buffer back to it.
