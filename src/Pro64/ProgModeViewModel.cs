@@ -638,6 +638,12 @@ namespace RenraDex.Keyboard.Pro64
                 bool isKeyInvalid = false;
                 if ((progResult != null) && (progResult.step > 0))
                 {
+                    byte oldMode = NavigationViewModel.Instance.fullKeyProg.key[
+                        FullKeyProgViewModel.Instance.curPhyRow,
+                        FullKeyProgViewModel.Instance.curPhyCol].mode;
+                    ProgKey oldProg = NavigationViewModel.Instance.fullKeyProg.key[
+                        FullKeyProgViewModel.Instance.curPhyRow,
+                        FullKeyProgViewModel.Instance.curPhyCol].prog;
                     NavigationViewModel.Instance.fullKeyProg.key[
                         FullKeyProgViewModel.Instance.curPhyRow,
                         FullKeyProgViewModel.Instance.curPhyCol].mode = 1;
@@ -645,14 +651,18 @@ namespace RenraDex.Keyboard.Pro64
                         FullKeyProgViewModel.Instance.curPhyRow,
                         FullKeyProgViewModel.Instance.curPhyCol].prog = progResult;
                     // The total across all keys is checked against the same 800-step limit. Over
-                    // it, the key is reset rather than written.
+                    // it, the key gets its previous mode and macro back rather than being written.
                     ushort dispSize = FullKeyProgViewModel.Instance.UpdateAllStep();
                     if (dispSize > 800)
                     {
                         isKeyInvalid = true;
-                        FullKeyProgViewModel.Instance.ResetKey(
+                        NavigationViewModel.Instance.fullKeyProg.key[
                             FullKeyProgViewModel.Instance.curPhyRow,
-                            FullKeyProgViewModel.Instance.curPhyCol);
+                            FullKeyProgViewModel.Instance.curPhyCol].mode = oldMode;
+                        NavigationViewModel.Instance.fullKeyProg.key[
+                            FullKeyProgViewModel.Instance.curPhyRow,
+                            FullKeyProgViewModel.Instance.curPhyCol].prog = oldProg;
+                        FullKeyProgViewModel.Instance.UpdateAllStep();
                         MessageBox.Show("按键宏的步数超过800", "提示");
                     }
                     else
