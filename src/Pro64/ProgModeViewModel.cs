@@ -329,6 +329,7 @@ namespace RenraDex.Keyboard.Pro64
             switch ((ProgModePageCmd)Enum.Parse(typeof(ProgModePageCmd), (string)parameter, true))
             {
                 case ProgModePageCmd.OPEN:
+                    IsRecording = false;
                     _pageClose = false;
                     // A clone is taken so that edits and roll settings changed on this page leave
                     // the stored layout unchanged until save.
