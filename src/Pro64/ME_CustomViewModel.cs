@@ -568,7 +568,14 @@ namespace RenraDex.Keyboard.Pro64
                 //**************************从软件中装载到硬件中装载模块**************************
                 if(_temp != null && _temp.step > 0 && _temp.downCnt <= _temp.upCnt)
                 {
-                    PopulateMacroStepList(_temp);
+                    if (!TryPopulateMacroStepList(_temp))
+                    {
+                        if(MainWindowViewModel.Instance.EnabledLevel < 0)
+                        {
+                            MainWindowViewModel.Instance.EnabledLevel++;
+                        }
+                        return;
+                    }
                     _temp.isRoll = IsRoll;
                     if (RollDelay < 1)
                     {
@@ -583,7 +590,14 @@ namespace RenraDex.Keyboard.Pro64
                 }
                 else if (_custom != null && _custom.step > 0)
                 {
-                    PopulateMacroStepList(_custom);
+                    if (!TryPopulateMacroStepList(_custom))
+                    {
+                        if(MainWindowViewModel.Instance.EnabledLevel < 0)
+                        {
+                            MainWindowViewModel.Instance.EnabledLevel++;
+                        }
+                        return;
+                    }
                     _custom.isRoll = IsRoll;
                     // For a loaded macro the repeat delay is recalculated only when repeat is on,
                     // so a stored value is kept when repeat is off.
@@ -754,6 +768,17 @@ namespace RenraDex.Keyboard.Pro64
                     a.delay[i] = Convert.ToUInt32(ProgList[i].Interval);
                 }
             }
+        }
+
+        private bool TryPopulateMacroStepList(ME_Custom a)
+        {
+            try
+            {
+                PopulateMacroStepList(a);
+                return true;
+            }
+            catch (FormatException) { return false; }
+            catch (OverflowException) { return false; }
         }
         #endregion
 
