@@ -293,6 +293,7 @@ namespace RenraDex.Keyboard.Pro64
             switch ((ME_CustomPageCMD)Enum.Parse(typeof(ME_CustomPageCMD), (string)parameter, true))
             {
                 case ME_CustomPageCMD.OPEN:
+                    IsRecording = false;
                     _isLoadingMode = false;
                     // Works on a copy so edits and recordings leave the stored key untouched until
                     // SAVE.
