@@ -543,16 +543,20 @@ namespace RenraDex.Keyboard.Pro96
                 bool NO_NEED = false;
                 if (key != null && key.step > 0)
                 {
+                    byte oldMode = NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].mode;
+                    ProgKey oldProg = NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].prog;
                     NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].mode = 1;
                     NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].prog = key;
 
-                    // len is the step total over all keys. Above 0x320 (800) the key is reset and
-                    // nothing is sent.
+                    // len is the step total over all keys. Above 0x320 (800) the key gets its
+                    // previous mode and macro back and nothing is sent.
                     ushort len = FullKeyProgViewModel.Instance.UpdateAllStep();
                     if (len > 0x320)
                     {
                         NO_NEED = true;
-                        FullKeyProgViewModel.Instance.ResetKey(FullKeyProgViewModel.Instance.curPhyRow,FullKeyProgViewModel.Instance.curPhyCol);
+                        NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].mode = oldMode;
+                        NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].prog = oldProg;
+                        FullKeyProgViewModel.Instance.UpdateAllStep();
                         System.Windows.MessageBox.Show("步数超出上限，请删减按键步骤！","警告");
                     }
                     else
