@@ -327,6 +327,7 @@ namespace RenraDex.Keyboard.Pro96
             switch ((ProgModePageCmd)Enum.Parse(typeof(ProgModePageCmd), (String)parameter, true))
             {
                 case ProgModePageCmd.OPEN:
+                    IsRecording = false;
                     pageClose = false;
                     // Works on a copy, so edits reach the stored key only through Save.
                     inProg = NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].prog.Clone();
