@@ -357,7 +357,7 @@ namespace RenraDex.Keyboard.Pro96
                     {
                         // The first step always gets a zero interval. Every later step gets the
                         // typed text.
-                        ProgList[0].Interval = "0000:0000";
+                        ProgList[0].Interval = "0";
                         for (int step = 1; step < ProgList.Count; step++)
                             ProgList[step].Interval = TotalDelay;
                     }
