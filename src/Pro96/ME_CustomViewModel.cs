@@ -587,7 +587,14 @@ namespace RenraDex.Keyboard.Pro96
                 {
                     // ProcessDelay must run before the rollDelay sum below, because that sum reads
                     // the last delay entry, which must already be absolute.
-                    ProcessDelay(newPRG);
+                    if (!TryProcessDelay(newPRG))
+                    {
+                        if (MainWindowViewModel.Instance.EnabledLevel < 0)
+                        {
+                            MainWindowViewModel.Instance.EnabledLevel++;
+                        }
+                        return;
+                    }
                     newPRG.isRoll = IsRoll;
                     // The saved gap is at least 1. For a new recording the loop delay is always
                     // computed, even with looping off; for the opened program it is computed only
@@ -605,7 +612,14 @@ namespace RenraDex.Keyboard.Pro96
                 }
                 else if (orgPRG != null && orgPRG.step > 0)
                 {
-                    ProcessDelay(orgPRG);
+                    if (!TryProcessDelay(orgPRG))
+                    {
+                        if (MainWindowViewModel.Instance.EnabledLevel < 0)
+                        {
+                            MainWindowViewModel.Instance.EnabledLevel++;
+                        }
+                        return;
+                    }
                     orgPRG.isRoll = IsRoll;
                     if (IsRoll == 1)
                     {
@@ -760,6 +774,17 @@ namespace RenraDex.Keyboard.Pro96
                     a.delay[i] = Convert.ToUInt32(ProgList[(int)i].Interval);
                 }
             }
+        }
+
+        private bool TryProcessDelay(ME_Custom a)
+        {
+            try
+            {
+                ProcessDelay(a);
+                return true;
+            }
+            catch (FormatException) { return false; }
+            catch (OverflowException) { return false; }
         }
 
         /// <summary>
