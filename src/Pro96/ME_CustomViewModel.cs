@@ -305,6 +305,7 @@ namespace RenraDex.Keyboard.Pro96
             {
                 /*执行自定义*/
                 case ME_CustomPageCMD.OPEN:
+                    IsRecording = false;
                     fromToWindow = false;
                     {
                         // Works on a clone, so edits stay off the stored key until SAVE assigns a
