@@ -551,6 +551,7 @@ namespace RenraDex.Keyboard.Pro84
             switch ((ProgModePageCmd)Enum.Parse(typeof(ProgModePageCmd), (string)parameter, true))
             {
                 case ProgModePageCmd.OPEN:
+                    IsRecording = false;
                     _IsClose = false;
                     // A clone is edited so the stored configuration changes only when SAVE writes
                     // it back.
