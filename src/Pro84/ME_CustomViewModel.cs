@@ -596,7 +596,12 @@ namespace RenraDex.Keyboard.Pro84
                 if (mixEnterProg != null &&mixEnterProg.step > 0 )
                 {
                     //赋值界面delay到prog中，和界面显示一致
-                    GetProgDelay(mixEnterProg);
+                    if (!TryGetProgDelay(mixEnterProg))
+                    {
+                        if (MainWindowViewModel.Instance.EnabledLevel < 0)
+                            MainWindowViewModel.Instance.EnabledLevel++;
+                        return;
+                    }
 
                     mixEnterProg.isRoll = IsRoll;
                     // The loop gap is held to at least 1 ms so the device always gets a non-zero
@@ -614,7 +619,12 @@ namespace RenraDex.Keyboard.Pro84
                 }
                 else if (softProg != null && softProg.step > 0)
                 {
-                    GetProgDelay(softProg);
+                    if (!TryGetProgDelay(softProg))
+                    {
+                        if (MainWindowViewModel.Instance.EnabledLevel < 0)
+                            MainWindowViewModel.Instance.EnabledLevel++;
+                        return;
+                    }
 
                     softProg.isRoll = IsRoll;
                     // A reloaded program changes rollDelay only when looping is on. A fresh
@@ -766,6 +776,17 @@ namespace RenraDex.Keyboard.Pro84
                     _prog.delay[npp] = Convert.ToUInt32(ProgList[npp].Interval);
                 }
             }
+        }
+
+        private bool TryGetProgDelay(ME_Custom _prog)
+        {
+            try
+            {
+                GetProgDelay(_prog);
+                return true;
+            }
+            catch (FormatException) { return false; }
+            catch (OverflowException) { return false; }
         }
 
         private void CreateThread()
