@@ -316,6 +316,7 @@ namespace RenraDex.Keyboard.Pro84
             {
                 case ME_CustomPageCMD.OPEN:
                     {
+                        IsRecording = false;
                         _IsMouseHookStop = false;
                         //ME进入的自定义
                         softProg = NavigationViewModel.Instance.mixEnter.key[MixEnterViewModel.Instance.curKeyColNum, MixEnterViewModel.Instance.curKeyRowNum].custom.Clone();
