@@ -51,7 +51,7 @@ namespace RenraDex.Keyboard.Pro21
             set
             {
                 // Only a real change of R, G or B is stored. Setting an equal colour leaves
-                // newTaskID and the "UPDATE" notification untouched.
+                // newTaskID and the change notice untouched.
                 if (NavigationViewModel.Instance.mixButtom.normally.r != value.Color.R || NavigationViewModel.Instance.mixButtom.normally.g != value.Color.G || NavigationViewModel.Instance.mixButtom.normally.b != value.Color.B)
                 {
                     NavigationViewModel.Instance.mixButtom.normally.r = value.Color.R;
@@ -59,7 +59,7 @@ namespace RenraDex.Keyboard.Pro21
                     NavigationViewModel.Instance.mixButtom.normally.b = value.Color.B;
                     // Bumped once per colour change, not once per channel.
                     newTaskID++;
-                    RaisePropertyChanged("UPDATE");
+                    RaisePropertyChanged("NormallyColor");
                 }
             }
         }
