@@ -29,9 +29,7 @@ namespace RenraDex.Keyboard.Pro64
                     NavigationViewModel.Instance.mixCircle.normally.g = value.Color.G;
                     NavigationViewModel.Instance.mixCircle.normally.b = value.Color.B;
                     newTaskID++;
-                    // A colour change also raises a change notification for AmbientRedDisable, so
-                    // anything bound to that name re-reads it.
-                    this.OnPropertyChanged("AmbientRedDisable");
+                    this.OnPropertyChanged("NormallyColor");
                 }
             }
         }
