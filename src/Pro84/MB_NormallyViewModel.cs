@@ -52,9 +52,7 @@ namespace RenraDex.Keyboard.Pro84
                     NavigationViewModel.Instance.mixButtom.normally.b = value.Color.B;
 
                     newTaskID++;
-                    // Raises "RefreshMixButtom" rather than "NormallyColor", so anything bound to
-                    // NormallyColor itself is not told of the change by this call.
-                    OnPropertyChanged("RefreshMixButtom");
+                    OnPropertyChanged("NormallyColor");
                 }
             }
         }
