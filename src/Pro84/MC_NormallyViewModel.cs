@@ -41,9 +41,7 @@ namespace RenraDex.Keyboard.Pro84
                     NavigationViewModel.Instance.mixCircle.normally.g = (value.Color.G);
                     NavigationViewModel.Instance.mixCircle.normally.b = (value.Color.B);
                     newTaskID++;
-                    // This raises a change for "BreathColor", a name this class has no property
-                    // for, so bindings to NormallyColor get no notification from here.
-                    OnPropertyChanged("BreathColor");
+                    OnPropertyChanged("NormallyColor");
                 }
             }
         }
