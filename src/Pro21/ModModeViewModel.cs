@@ -334,7 +334,7 @@ namespace RenraDex.Keyboard.Pro21
         this.tmp_key.mode = (byte) 0;
       // The key's own mode is reset to 0 before the new mod is attached.
       NavigationViewModel.Instance.fullKeyProg.key[(int) row, (int) col].mode = (byte) 0;
-      NavigationViewModel.Instance.fullKeyProg.key[(int) row, (int) col].mod = this.tmp_key;
+      NavigationViewModel.Instance.fullKeyProg.key[(int) row, (int) col].mod = this.tmp_key.Clone();
       var hidDev = NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev;
       // One report per slot of the send ring: bytes 0-1 are the command, 3-4 the physical key, 5
       // the lock flag, 6-17 the mapping, 18-19 the step count.
