@@ -466,12 +466,11 @@ namespace RenraDex.Keyboard.Pro64
                     curMod.mode = 0;
                 }
 
-                // The stored key's mode is cleared and its mod is replaced by the edited copy.
-                // After this, curMod is shared with the stored key until the next open clones it
-                // again.
+                // The stored key's mode is cleared and its mod is replaced by a copy of the edited
+                // mapping, so later edits on the open page leave the stored key as saved.
                 NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].mode = 0;
 
-                NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].mod = curMod;
+                NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].mod = curMod.Clone();
 
 
 
