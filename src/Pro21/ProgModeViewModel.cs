@@ -319,9 +319,9 @@ namespace RenraDex.Keyboard.Pro21
                     {
                         if (ProgList.Count > 0)
                         {
-                            // The first step always gets "4.8". Every later step gets the user's
-                            // TotalDelay string as typed.
-                            ProgList[0].Interval = "4.8";
+                            // The first step always gets "5", a whole number its Interval setter
+                            // parses. Every later step gets the user's TotalDelay string as typed.
+                            ProgList[0].Interval = "5";
                             for (int i = 1; i < ProgList.Count; i++)
                             {
                                 ProgList[i].Interval = TotalDelay;
