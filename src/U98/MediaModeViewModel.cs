@@ -278,7 +278,7 @@ namespace RenraDex.Keyboard.U98
                 NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].mode = 0x02;
                 // cur_mediaKey is stored and sent after the reset, so the packet carries the new
                 // mode and media values.
-                NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].media = cur_mediaKey;
+                NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].media = cur_mediaKey.Clone();
                 SendMediaData(cur_mediaKey, FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol, PROG_CMD.PROG_SINGE_SET);
 
                 // ReloadKey runs last so the on-screen key shows the stored media setting.
