@@ -33,7 +33,7 @@ namespace RenraDex.Keyboard.U98
 
         /// <summary>
         /// Deep copy: the trigger array and the mod, prog and media parts are cloned, so edits to
-        /// the copy leave this one alone. isComboMode is not copied and stays 0. A null mod, prog
+        /// the copy leave this one alone. isComboMode is copied as well. A null mod, prog
         /// or media stays null in the copy.
         /// </summary>
         public ComboKey Clone()
@@ -41,6 +41,7 @@ namespace RenraDex.Keyboard.U98
             ComboKey c = new ComboKey();
             c.index = this.index;
             c.is_actived = this.is_actived;
+            c.isComboMode = this.isComboMode;
             c.trig_key = this.trig_key.Clone() as uint[];
             c.mode = this.mode;
             c.mod = this.mod == null ? null : this.mod.Clone();
