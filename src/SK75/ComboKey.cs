@@ -268,6 +268,7 @@ namespace RenraDex.Keyboard.SK75
 
             clone.index = this.index;
             clone.is_actived = this.is_actived;
+            clone.isComboMode = this.isComboMode;
             clone.trig_key = (uint[])this.trig_key.Clone();
 
             clone.mode = this.mode;
