@@ -37,8 +37,7 @@ namespace RenraDex.Keyboard.SK75
                     NavigationViewModel.Instance.mixWheel.normally.b = value.Color.B;
 
                     newTaskID++;
-                    // The notification names "RGBcolor" rather than this property.
-                    RaisePropertyChanged("RGBcolor");
+                    RaisePropertyChanged("NormallyColor");
                 }
             }
         }
