@@ -37,8 +37,7 @@ namespace RenraDex.Keyboard.SK75
                     NavigationViewModel.Instance.mixWheel.rotate.b = value.Color.B;
 
                     newTaskID++;
-                    // The notification names "RGBcolor" rather than RotateColor.
-                    RaisePropertyChanged("RGBcolor");
+                    RaisePropertyChanged("RotateColor");
                 }
             }
         }
