@@ -444,13 +444,13 @@ namespace RenraDex.Keyboard.SK68
 
             }
             // A parameter longer than one character bumps newTaskID and returns early, skipping
-            // the MemNum notification.
+            // the KeyMemNum notification.
             if (parameter.ToString().Length > 1)
             {
                 NavigationViewModel.Instance.newTaskID++;
                 return;
             }
-            NotifyPropertyChanged("MemNum");
+            NotifyPropertyChanged("KeyMemNum");
         }
         private static uint ComputeStringHash(string s)
         {
