@@ -559,7 +559,7 @@ namespace RenraDex.Keyboard.SK75
         void Save_ProgCmd()
         {
             // With no device connected, Save does nothing, and the edit stays only in mod_key.
-            if (NavigationViewModel.Instance.conn_index == -1)
+            if (NavigationViewModel.Instance.conn_index == -1 || NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev == null)
             {
                 /* 设备未连接 */
                 return;
