@@ -339,6 +339,7 @@ namespace RenraDex.Keyboard.GD64S
             {
                 case ME_CustomPageCMD.OPEN:
 
+                    IsRecording = false;
                     isExistProg = false;
 
                     // The stored macro is cloned, so edits on this screen do not touch the key
