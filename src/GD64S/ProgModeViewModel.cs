@@ -874,6 +874,7 @@ namespace RenraDex.Keyboard.GD64S
             switch ((ProgModePageCmd)Enum.Parse(typeof(ProgModePageCmd), (string)parameter, true))
             {
                 case ProgModePageCmd.OPEN:
+                    IsRecording = false;
                     _isStopProg = false;
                     // A clone is taken, so edits on this page do not touch the saved program until
                     // SAVE assigns it.
