@@ -315,6 +315,7 @@ namespace RenraDex.Keyboard.GD64SE
             switch (pageCmd)
             {
                 case ME_CustomPageCMD.OPEN:
+                    IsRecording = false;
                     IsForceQuit = false;
                     // A clone is edited, so the stored key stays unchanged until SAVE writes it
                     // back.
