@@ -603,7 +603,7 @@ namespace RenraDex.Keyboard.GD64SE
                 // raises it back here.
                 MainWindowViewModel.Instance.EnabledLevel--;
                 ME_Custom m = null;
-                if ((_MeNew != null) && (_MeNew.step > 0))
+                if ((_MeNew != null) && (_MeNew.step > 0) && (_MeNew.downCnt <= _MeNew.upCnt))
                 {
                     UIToProg(_MeNew);
                     _MeNew.isRoll = IsRoll;
