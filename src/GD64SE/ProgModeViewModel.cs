@@ -396,6 +396,7 @@ namespace RenraDex.Keyboard.GD64SE
             switch ((ProgModePageCmd)Enum.Parse(typeof(ProgModePageCmd), (string)parameter, true))
             {
                 case ProgModePageCmd.OPEN:
+                    IsRecording = false;
                     _IsPageClosed = false;
 
                     // The key's stored program is cloned, so edits here do not touch it until
