@@ -304,6 +304,7 @@ namespace RenraDex.Keyboard.ID68
             switch ((ME_CustomPageCMD)Enum.Parse(typeof(ME_CustomPageCMD), (string)parameter, true))
             {
                 case ME_CustomPageCMD.OPEN:
+                    IsRecording = false;
                     _spcmd = false;
                     // The dialog works on a clone of the key's stored sequence, so closing without
                     // saving leaves the key unchanged.
