@@ -639,7 +639,7 @@ namespace RenraDex.Keyboard.ID68
                 // branch below raises it again, but only while it is negative.
                 MainWindowViewModel.Instance.EnabledLevel--;
                 ME_Custom prog = null;
-                if(temp != null && temp.step > 0)
+                if(temp != null && temp.step > 0 && temp.downCnt <= temp.upCnt)
                 {
                     //将界面数据转换为录制数据
                     ListToTemp(temp);
