@@ -424,6 +424,8 @@ namespace RenraDex.Keyboard.GD64S
 
                 if (pk != null && pk.step > 0)
                 {
+                    byte oldMode = NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].mode;
+                    ProgKey oldProg = NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].prog;
                     NavigationViewModel.Instance.fullKeyProg.key[
                         FullKeyProgViewModel.Instance.curPhyRow,
                         FullKeyProgViewModel.Instance.curPhyCol].mode = 1;
@@ -433,12 +435,15 @@ namespace RenraDex.Keyboard.GD64S
 
 
                     // The step count is checked across all keys after this key is assigned. If the
-                    // total exceeds 800, the key is reset and the save fails.
+                    // total exceeds 800, the key gets its previous mode and macro back and the save
+                    // fails.
                     ushort totalStep = FullKeyProgViewModel.Instance.UpdateAllStep();                   
                     if (totalStep > MAX_PROG_STEP)
                     {
                         isFail = true;
-                        FullKeyProgViewModel.Instance.ResetKey(FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol);
+                        NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].mode = oldMode;
+                        NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].prog = oldProg;
+                        FullKeyProgViewModel.Instance.UpdateAllStep();
                         MessageBox.Show(LocalText.CommonText.键值编程步数过多, LocalText.CommonText.提示);
                     }
                     else
