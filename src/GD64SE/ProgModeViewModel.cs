@@ -731,16 +731,21 @@ namespace RenraDex.Keyboard.GD64SE
 
             if (prog != null && prog.step > 0)
             {
+                byte oldMode = NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].mode;
+                ProgKey oldProg = NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].prog;
                 NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].mode = 1;
                 NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].prog = prog;
 
                 // The total returned for all keys must not exceed MaxProgStep (800). Above that,
-                // the key is reset, nothing is queued and an error box is shown.
+                // the key gets its previous mode and macro back, nothing is queued and an error
+                // box is shown.
                 ushort timeTotal = FullKeyProgViewModel.Instance.UpdateAllStep();
                 if (timeTotal > MaxProgStep)
                 {
                     restoreEnabled = true;
-                    FullKeyProgViewModel.Instance.ResetKey(FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol);
+                    NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].mode = oldMode;
+                    NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].prog = oldProg;
+                    FullKeyProgViewModel.Instance.UpdateAllStep();
                     MessageBox.Show(GlobalStr.Str_Save_Tips15, GlobalStr.Str_Window_Error);
                 }
                 else
