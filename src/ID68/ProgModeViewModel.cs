@@ -854,15 +854,20 @@ namespace RenraDex.Keyboard.ID68
                 bool isFail = false;
                 if (saveProg != null && saveProg.step > 0)
                 {
+                    byte oldMode = NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].mode;
+                    ProgKey oldProg = NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].prog;
                     NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].mode = (byte)FUNC_MODE.PROG_MODE;
                     NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].prog = saveProg;
 
                     // The key is assigned first and then the total over all keys is checked. If
-                    // the total goes over 600, that key is reset and nothing is sent.
+                    // the total goes over 600, that key gets its previous mode and macro back and
+                    // nothing is sent.
                     if (FullKeyProgViewModel.Instance.UpdateAllStep() > PROG_MAX_STEP)
                     {
                         isFail = true;
-                        FullKeyProgViewModel.Instance.ResetKey(FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol);
+                        NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].mode = oldMode;
+                        NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].prog = oldProg;
+                        FullKeyProgViewModel.Instance.UpdateAllStep();
 
                         MessageBox.Show(LAN.Key_prog_full_tip, LAN.Tip);    // prog buffer full
                     }
