@@ -630,15 +630,20 @@ namespace RenraDex.Keyboard.IFD68
                 if (prog != null && prog.step > 0)
                 {
                     isSaveOK = true;
+                    byte oldMode = NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].mode;
+                    ProgKey oldProg = NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].prog;
                     NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].mode = 1;
                     NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].prog = prog;
                     // The 600-step limit applies to all keys together, not only this one. If it is
-                    // exceeded, the key is reset and nothing is queued for the device.
+                    // exceeded, the key gets its previous mode and macro back and nothing is queued
+                    // for the device.
                     ushort total_step = FullKeyProgViewModel.Instance.UpdateAllStep();
                     if (total_step > 600)
                     {
                         isSaveOK = false;
-                        FullKeyProgViewModel.Instance.ResetKey(FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol);
+                        NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].mode = oldMode;
+                        NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].prog = oldProg;
+                        FullKeyProgViewModel.Instance.UpdateAllStep();
                         MessageBox.Show("Total Step more than 600, Prog config failed!", "Warn");
                     }
                     else
