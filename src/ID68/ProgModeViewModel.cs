@@ -387,6 +387,7 @@ namespace RenraDex.Keyboard.ID68
             {
                 case ProgModePageCmd.OPEN:
                     {
+                        IsRecording = false;
                         IsProgModeClose = false;
 
                         // The stored macro is cloned, so edits and new recordings do not touch the
