@@ -306,6 +306,7 @@ namespace RenraDex.Keyboard.IFD68
             switch (cmd)
             {
                 case ProgModePageCmd.OPEN:
+                    IsRecording = false;
                     isCancel = false;
                     // The stored macro is cloned, so edits and recordings do not touch the saved
                     // configuration until Save replaces it.
