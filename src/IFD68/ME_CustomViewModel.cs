@@ -357,6 +357,7 @@ namespace RenraDex.Keyboard.IFD68
             switch (type)
             {
                 case ME_CustomPageCMD.OPEN:
+                    IsRecording = false;
                     // 恢复时清除停止录制
                     isClickStop = false;
                     // A clone is edited so the stored key keeps its macro until SAVE assigns a
