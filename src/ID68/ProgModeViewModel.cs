@@ -816,7 +816,7 @@ namespace RenraDex.Keyboard.ID68
                 MainWindowViewModel.Instance.EnabledLevel--;
 
                 ProgKey saveProg = null;
-                if (key_prog_record != null && key_prog_record.step > 0)
+                if (key_prog_record != null && key_prog_record.step > 0 && key_prog_record.downCnt <= key_prog_record.upCnt)
                 {
                     key_prog_record.isRoll = IsRoll;
                     key_prog_record.isComboMode = IsComboMode;
