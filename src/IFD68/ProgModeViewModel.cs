@@ -599,7 +599,7 @@ namespace RenraDex.Keyboard.IFD68
 
                 // A fresh recording takes priority over the macro loaded when the page opened. The
                 // loaded macro is used only when nothing new was recorded.
-                if (inputProg != null && inputProg.step > 0)
+                if (inputProg != null && inputProg.step > 0 && inputProg.downCnt <= inputProg.upCnt)
                 {
                     inputProg.isRoll = IsRoll;
                     // The loop delay is clamped to at least 1 before it is stored, so a delay of 0
