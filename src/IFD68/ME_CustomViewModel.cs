@@ -644,7 +644,7 @@ namespace RenraDex.Keyboard.IFD68
                 MainWindowViewModel.Instance.EnabledLevel--;
 
                 // 录制后的优先
-                if (tem != null && tem.step > 0)
+                if (tem != null && tem.step > 0 && tem.downCnt <= tem.upCnt)
                 {
                     RawToProg(tem);
 
