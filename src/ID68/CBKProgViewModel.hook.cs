@@ -366,7 +366,7 @@ namespace RenraDex.Keyboard.ID68
                 // paths where nothing is sent, and it never raises it above 0.
                 MainWindowViewModel.Instance.EnabledLevel--;
                 ProgKey prog = null;
-                if (p != null && p.step > 0)
+                if (p != null && p.step > 0 && p.downCnt <= p.upCnt)
                 {
                     p.isRoll = IsRoll;
                     p.isComboMode = IsComboMode;
