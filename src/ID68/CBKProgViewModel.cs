@@ -347,6 +347,7 @@ namespace RenraDex.Keyboard.ID68
             {
                 case ProgModePageCmd.OPEN:
                     {
+                        IsRecording = false;
                         is_back = false;
                         // The saved macro is cloned, so edits on this page do not change the
                         // stored key until it is saved.
