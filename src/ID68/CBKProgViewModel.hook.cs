@@ -397,14 +397,19 @@ namespace RenraDex.Keyboard.ID68
                 bool falsePush = false;
                 if (prog != null && prog.step > 0)
                 {
+                    KEY_MODE oldMode = NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].mode;
+                    ProgKey oldProg = NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].prog;
                     NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].mode = KEY_MODE.PROG;
                     NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].prog = prog;
                     // This count includes the macro just assigned. When the total across all combo
-                    // keys goes over 600, the key is removed instead of sent.
+                    // keys goes over 600, the key gets its previous mode and macro back instead of
+                    // being sent.
                     if (ComboKeyProgViewModel.Instance.UpdateCntStep() > 600)
                     {
                         falsePush = true;
-                        ComboKeyProgViewModel.Instance.CBK_Remove((byte)ComboKeyProgViewModel.Instance.new_cbk_index);
+                        NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].mode = oldMode;
+                        NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].prog = oldProg;
+                        ComboKeyProgViewModel.Instance.UpdateCntStep();
                         MessageBox.Show("The CBK_ProgKeyCnt is full!", "Hint");
                     }
                     else
