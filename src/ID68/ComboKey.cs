@@ -204,7 +204,7 @@ namespace RenraDex.Keyboard.ID68
                     is_actived = 1;//如果值是true，是激活的
                 else
                     is_actived = 0;//如果是false,不激活
-                OnPropertyChanged("IsShow");
+                OnPropertyChanged("IsActived");
             }
         }
         //功能是否有赋值，有为ture,没有为false
