@@ -57,9 +57,7 @@ namespace RenraDex.Keyboard.GD64S
                     NavigationViewModel.Instance.mixCircle.normally.g = value.Color.G;
                     NavigationViewModel.Instance.mixCircle.normally.b = value.Color.B;
                     newTaskID++;
-                    // Raises change notification under the name KBColor, not NormallyColor, so
-                    // only bindings on KBColor refresh.
-                    NotifyPropertyChanged("KBColor");
+                    NotifyPropertyChanged("NormallyColor");
                 }
             }
         }
