@@ -615,6 +615,15 @@ namespace RenraDex.Keyboard.GD64S
         {
             if (NavigationViewModel.Instance.conn_index != -1)
             {
+                // A delay that is not a whole number stops the save before anything is changed.
+                foreach (ME_CustomStep item in ProgList)
+                {
+                    uint parsed;
+                    if (!uint.TryParse(item.Interval, out parsed))
+                    {
+                        return;
+                    }
+                }
                 // EnabledLevel is lowered here and raised again only in the branch where nothing
                 // is saved.
                 --MainWindowViewModel.Instance.EnabledLevel;
