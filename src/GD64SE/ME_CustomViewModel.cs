@@ -599,6 +599,15 @@ namespace RenraDex.Keyboard.GD64SE
         {
             if (NavigationViewModel.Instance.conn_index != -1)
             {
+                // A delay that is not a whole number stops the save before anything is changed.
+                foreach (ME_CustomStep item in ProgList)
+                {
+                    uint parsed;
+                    if (!uint.TryParse(item.Interval, out parsed))
+                    {
+                        return;
+                    }
+                }
                 // EnabledLevel is lowered before sending. Only the branch with nothing to send
                 // raises it back here.
                 MainWindowViewModel.Instance.EnabledLevel--;
