@@ -635,6 +635,15 @@ namespace RenraDex.Keyboard.ID68
         {
             if (NavigationViewModel.Instance.conn_index != -1)
             {
+                // A delay that is not a whole number stops the save before anything is changed.
+                foreach (ME_CustomStep item in ProgList)
+                {
+                    uint parsed;
+                    if (!uint.TryParse(item.Interval, out parsed))
+                    {
+                        return;
+                    }
+                }
                 // EnabledLevel is lowered before sending. When there is nothing to send, the else
                 // branch below raises it again, but only while it is negative.
                 MainWindowViewModel.Instance.EnabledLevel--;
