@@ -406,7 +406,7 @@ namespace RenraDex.Keyboard.IFD68
                     // 更新Item,方便直接调节
                     if (ProgList.Count > 0)
                     {
-                        ProgList[0].Interval = "0s 0ms";
+                        ProgList[0].Interval = "0";
                         for (int i = 1; i < ProgList.Count; i++)
                         {
                             ProgList[i].Interval = TotalDelay;
@@ -637,6 +637,15 @@ namespace RenraDex.Keyboard.IFD68
         {
             if (NavigationViewModel.Instance.conn_index != -1)
             {
+                // A delay that is not a whole number stops the save before anything is changed.
+                foreach (ME_CustomStep item in ProgList)
+                {
+                    uint parsed;
+                    if (!uint.TryParse(item.Interval, out parsed))
+                    {
+                        return;
+                    }
+                }
                 // 直接保存
                 ME_Custom prog = null;
                 // The enabled level is lowered before the send. It is raised again here only when
