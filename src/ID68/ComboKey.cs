@@ -46,7 +46,7 @@ namespace RenraDex.Keyboard.ID68
 
         //克隆方法
         public ComboKey Clone()
-        { return new ComboKey() { index = index, is_actived = is_actived, trig_key = (uint[])trig_key.Clone(), mode = mode, mod = mod == null ? null : mod.Clone(), prog = prog == null ? null : prog.Clone(), media = media == null ? null : media.Clone() }; }
+        { return new ComboKey() { index = index, is_actived = is_actived, isComboMode = isComboMode, trig_key = (uint[])trig_key.Clone(), mode = mode, mod = mod == null ? null : mod.Clone(), prog = prog == null ? null : prog.Clone(), media = media == null ? null : media.Clone() }; }
 
 
 
