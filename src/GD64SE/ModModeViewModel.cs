@@ -406,7 +406,7 @@ namespace RenraDex.Keyboard.GD64SE
             // The key's own mode is set to invalid and the same value goes into the low nibble of
             // byte 5, so the local table and the packet stay in step.
             NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].mode = (byte)KEY_MODE.KEY_MODE_INVALID;
-            NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].mod = mod;
+            NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].mod = mod.Clone();
             // Packet layout written into the current send slot: [0] report id, [1] command, [2]
             // request status, [3] physical row, [4] physical column, [5] locked flag in the high
             // nibble with the key mode in the low nibble, [6] action type, [7..8] target key row
