@@ -537,7 +537,7 @@ namespace RenraDex.Keyboard.ID68
           }
         }
         RenraDex.Keyboard.ID68.NavigationViewModel.Instance.fullKeyProg.key[(int)RenraDex.Keyboard.ID68.FullKeyProgViewModel.Instance.curPhyRow, (int)RenraDex.Keyboard.ID68.FullKeyProgViewModel.Instance.curPhyCol].mode = 0;
-        RenraDex.Keyboard.ID68.NavigationViewModel.Instance.fullKeyProg.key[(int)RenraDex.Keyboard.ID68.FullKeyProgViewModel.Instance.curPhyRow, (int)RenraDex.Keyboard.ID68.FullKeyProgViewModel.Instance.curPhyCol].mod = this.modKey;
+        RenraDex.Keyboard.ID68.NavigationViewModel.Instance.fullKeyProg.key[(int)RenraDex.Keyboard.ID68.FullKeyProgViewModel.Instance.curPhyRow, (int)RenraDex.Keyboard.ID68.FullKeyProgViewModel.Instance.curPhyCol].mod = this.modKey.Clone();
         this.SendModData(this.modKey, RenraDex.Keyboard.ID68.FullKeyProgViewModel.Instance.curPhyRow, RenraDex.Keyboard.ID68.FullKeyProgViewModel.Instance.curPhyCol, RenraDex.Keyboard.ID68.PROG_CMD.PROG_SINGE_SET);
         RenraDex.Keyboard.ID68.FullKeyProgViewModel.Instance.ReloadKey(RenraDex.Keyboard.ID68.FullKeyProgViewModel.Instance.curPhyRow, RenraDex.Keyboard.ID68.FullKeyProgViewModel.Instance.curPhyCol);
       }
