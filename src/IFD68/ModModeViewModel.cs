@@ -455,7 +455,7 @@ namespace RenraDex.Keyboard.IFD68
 				}
 				//缓存改变后，将按键置成功能键，从mod模式第0个开始
 				NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].mode = 0;
-				NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].mod = tempMod;
+				NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].mod = tempMod.Clone();
 
 				//发送组合键
 				//采用产品自定义hid类型，长度为20字节，以便扩展功能，故采用buf来暂存写入
