@@ -246,7 +246,7 @@ namespace RenraDex.Keyboard.GD64S
         /// </summary>
         private void HookProgStep()
         {
-            if (NavigationViewModel.Instance.conn_index != -1)
+            if (NavigationViewModel.Instance.conn_index != -1 && NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev != null)
             {
                 int tmp_i;
                 MainWindowViewModel WM = MainWindowViewModel.Instance;
