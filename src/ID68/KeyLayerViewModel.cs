@@ -303,7 +303,7 @@ namespace RenraDex.Keyboard.ID68
         private void Click_BtnKeyLayerSave()
         {
             // Nothing is changed or queued while no device is connected.
-            if(NavigationViewModel.Instance.conn_index != -1)
+            if(NavigationViewModel.Instance.conn_index != -1 && NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev != null)
             {
                 MainWindowViewModel.Instance.EnabledLevel--;
                 // An active layer key must not share its row and column with another active slot;
