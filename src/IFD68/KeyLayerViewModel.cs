@@ -262,7 +262,7 @@ namespace RenraDex.Keyboard.IFD68
         private void SaveProg()
         {
             // With no connected device nothing is saved and the local table is left unchanged.
-            if (NavigationViewModel.Instance.conn_index != -1)
+            if (NavigationViewModel.Instance.conn_index != -1 && NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev != null)
             {
                 // Lowers EnabledLevel before the write is queued.
                 MainWindowViewModel.Instance.EnabledLevel -= 1;
