@@ -185,6 +185,9 @@ namespace RenraDex.Tests
 			var page = new MB_GradientViewModel();
 			page.LoadedCmd.Execute(null);
 			Assert.True(page.IsEnabled);
+			// Let the page thread's one pass finish here, so it writes no row into a later test's device.
+			SpinWait.SpinUntil(() => page.oldTaskID == page.newTaskID, 1000);
+			Thread.Sleep(50);
 		}
 	}
 }
