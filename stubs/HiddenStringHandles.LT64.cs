@@ -6,7 +6,7 @@ namespace RenraDex.Keyboard.LT64
 {
 	public static class Globalization
 	{
-		public static string GetString(int id) => MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(id);
+		public static string GetString(int id) => ObfuscatorRuntime.HiddenStrings.Get(id);
 	}
 
 	public static class APPResources

@@ -1,15 +1,15 @@
 // Stand-in for the obfuscator's string heap under two more names that MOON65's view models call it by
 // (RenraDex.Common.LocalizationProvider.instance.lib(id), and kbLight2Config.Ok__ with its id in
 // kbLight1Config.p_hid__). It decodes nothing: each hands on to
-// MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa (the token "#id"). See stubs/HiddenStrings.cs.
-using Heap = MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8;
+// ObfuscatorRuntime.HiddenStrings.Get (the token "#id"). See stubs/HiddenStrings.cs.
+using Heap = ObfuscatorRuntime.HiddenStrings;
 
 namespace RenraDex.Common
 {
 	public class LocalizationProvider
 	{
 		public static readonly LocalizationProvider instance = new LocalizationProvider();
-		public string lib(int id) => Heap.qW4ph6tM0oa(id);
+		public string lib(int id) => Heap.Get(id);
 	}
 }
 
@@ -17,7 +17,7 @@ namespace RenraDex.Keyboard.MOON65
 {
 	public static class kbLight2Config
 	{
-		public static string Ok__(int id) => Heap.qW4ph6tM0oa(id);
+		public static string Ok__(int id) => Heap.Get(id);
 	}
 
 	public static class kbLight1Config

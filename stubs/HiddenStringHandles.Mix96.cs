@@ -36,6 +36,6 @@ namespace RenraDex.Encode3
 {
 	public static class Encode32
 	{
-		public static string Decode(int id) => MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(id);
+		public static string Decode(int id) => ObfuscatorRuntime.HiddenStrings.Get(id);
 	}
 }

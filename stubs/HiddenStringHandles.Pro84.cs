@@ -5,7 +5,7 @@ namespace RenraDex.Keyboard.Pro84
 {
 	public static class SimpleUtil
 	{
-		public static string QString(int id) => MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(id);
+		public static string QString(int id) => ObfuscatorRuntime.HiddenStrings.Get(id);
 	}
 
 	public static class Constants

@@ -1,16 +1,15 @@
 // Stand-in for the obfuscator's string heap under the other names the tree calls it by (the same decryptor
 // renamed per file, and the string-keyed lookups of hidden text). It decodes nothing: an int-keyed handle hands
-// on to MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa (the token "#id"); a string-keyed one gives the
+// on to ObfuscatorRuntime.HiddenStrings.Get (the token "#id"); a string-keyed one gives the
 // token "#" + its own key. See stubs/HiddenStrings.cs.
-using Heap = MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8;
+using Heap = ObfuscatorRuntime.HiddenStrings;
 
 namespace Messages
 {
 	public static class StringTable
 	{
-		public static string qW4ph6tM0oa(int id) => Heap.qW4ph6tM0oa(id);
-		public static string Get(int id) => Heap.qW4ph6tM0oa(id);
-		public static string GetString(int id) => Heap.qW4ph6tM0oa(id);
+		public static string Get(int id) => Heap.Get(id);
+		public static string GetString(int id) => Heap.Get(id);
 	}
 }
 
@@ -18,51 +17,51 @@ namespace CalvaTec_Language
 {
 	public static class Language
 	{
-		public static string ChineseStringMatch(int id) => Heap.qW4ph6tM0oa(id);
+		public static string ChineseStringMatch(int id) => Heap.Get(id);
 	}
 }
 
 public static class StringTable
 {
-	public static string Get(int id) => Heap.qW4ph6tM0oa(id);
-	public static string GetString(int id) => Heap.qW4ph6tM0oa(id);
+	public static string Get(int id) => Heap.Get(id);
+	public static string GetString(int id) => Heap.Get(id);
 
 	public static class Decoder
 	{
-		public static string Get(int id) => Heap.qW4ph6tM0oa(id);
+		public static string Get(int id) => Heap.Get(id);
 	}
 }
 
 public static class Resource3
 {
-	public static string qW4ph6tM0oa(int id) => Heap.qW4ph6tM0oa(id);
+	public static string Get(int id) => Heap.Get(id);
 }
 
 public static class StringPool
 {
-	public static string Get(int id) => Heap.qW4ph6tM0oa(id);
+	public static string Get(int id) => Heap.Get(id);
 }
 
 public static class EncodedStrings
 {
-	public static string Get(int id) => Heap.qW4ph6tM0oa(id);
+	public static string Get(int id) => Heap.Get(id);
 }
 
 public static class ObfuscatedStrings
 {
-	public static string Get(int id) => Heap.qW4ph6tM0oa(id);
+	public static string Get(int id) => Heap.Get(id);
 }
 
 public static class StaticClient
 {
-	public static string GetString(int id) => Heap.qW4ph6tM0oa(id);
+	public static string GetString(int id) => Heap.Get(id);
 }
 
 public static class StringResources
 {
 	public static class Decoder
 	{
-		public static string GetString(int id) => Heap.qW4ph6tM0oa(id);
+		public static string GetString(int id) => Heap.Get(id);
 	}
 }
 
@@ -70,7 +69,7 @@ public sealed class StringDecryptor
 {
 	public static readonly StringDecryptor Instance = new StringDecryptor();
 
-	public string GetString(int id) => Heap.qW4ph6tM0oa(id);
+	public string GetString(int id) => Heap.Get(id);
 }
 
 /// <summary>The hidden-text table keyed by the id written as text: the token "#" + key.</summary>

@@ -3,43 +3,43 @@
 // resource helpers give names under which no embedded assembly is found, so the framework loads as usual.
 using System.IO;
 
-namespace MlaiFgCV25W8mjFowGM
+namespace ObfuscatorRuntime
 {
-	public static class CINYUpC3kqR2iGMoWc8
+	public static class HiddenStrings
 	{
 		/// <summary>The hidden string with this id: the token "#id", the same for the same id.</summary>
-		public static string qW4ph6tM0oa(int id)
+		public static string Get(int id)
 		{
 			return "#" + id;
 		}
 
 		/// <summary>The resource-name transform: the bytes as they are.</summary>
-		public static byte[] xltphqLEtHX(byte[] data)
+		public static byte[] TransformResourceName(byte[] data)
 		{
 			return data;
 		}
 
 		/// <summary>The resource reader: reads the stream as it is.</summary>
-		public class IWjwf3AndrjUqPGYD1x
+		public class ResourceReader
 		{
 			private readonly Stream stream;
 
-			public IWjwf3AndrjUqPGYD1x(Stream stream)
+			public ResourceReader(Stream stream)
 			{
 				this.stream = stream;
 			}
 
-			public Stream fHSkdAnkJf()
+			public Stream BaseStream()
 			{
 				return stream;
 			}
 
-			public int hKYpQFvB1i0(byte[] buffer, int offset, int count)
+			public int Read(byte[] buffer, int offset, int count)
 			{
 				return stream.Read(buffer, offset, count);
 			}
 
-			public void crQpQGAvvfH()
+			public void Close()
 			{
 				stream.Close();
 			}

@@ -44,7 +44,7 @@ namespace RenraDex.Keyboard.BraveRel
 			set
 			{
 				this._isNaviEnabled = value;
-				this.NotifyPropertyChanged(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(20416));
+				this.NotifyPropertyChanged(ObfuscatorRuntime.HiddenStrings.Get(20416));
 			}
 		}
 
@@ -57,7 +57,7 @@ namespace RenraDex.Keyboard.BraveRel
 			set
 			{
 				this._Bat_Level = value;
-				this.NotifyPropertyChanged(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(20446));
+				this.NotifyPropertyChanged(ObfuscatorRuntime.HiddenStrings.Get(20446));
 			}
 		}
 
@@ -70,7 +70,7 @@ namespace RenraDex.Keyboard.BraveRel
 			set
 			{
 				this._Group_Num = value;
-				this.NotifyPropertyChanged(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(16812));
+				this.NotifyPropertyChanged(ObfuscatorRuntime.HiddenStrings.Get(16812));
 			}
 		}
 
@@ -83,7 +83,7 @@ namespace RenraDex.Keyboard.BraveRel
 			set
 			{
 				this._Group_Num2 = value;
-				this.NotifyPropertyChanged(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(16834));
+				this.NotifyPropertyChanged(ObfuscatorRuntime.HiddenStrings.Get(16834));
 			}
 		}
 
@@ -96,7 +96,7 @@ namespace RenraDex.Keyboard.BraveRel
 			set
 			{
 				this._Group_Num3 = value;
-				this.NotifyPropertyChanged(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(16858));
+				this.NotifyPropertyChanged(ObfuscatorRuntime.HiddenStrings.Get(16858));
 			}
 		}
 
@@ -109,13 +109,13 @@ namespace RenraDex.Keyboard.BraveRel
 			set
 			{
 				this._QQ_Num = value;
-				this.NotifyPropertyChanged(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(20468));
+				this.NotifyPropertyChanged(ObfuscatorRuntime.HiddenStrings.Get(20468));
 			}
 		}
 
 		public override void LoadedCmd_Execute(object parameter)
 		{
-			PageCmd.Execute(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(16800));
+			PageCmd.Execute(ObfuscatorRuntime.HiddenStrings.Get(16800));
 		}
 
 		/// <summary>

@@ -44,7 +44,7 @@ namespace RenraDex.Keyboard.BraveRel
             set
             {
                 _SelectorVisible = value;
-                OnPropertyChanged(Resource3.qW4ph6tM0oa(21262));//SelectorVisible
+                OnPropertyChanged(Resource3.Get(21262));//SelectorVisible
             }
         }
 
@@ -65,7 +65,7 @@ namespace RenraDex.Keyboard.BraveRel
                 // a change for the page thread to send.
                 mtkb[curLedCol].IsActived = value;
                 newTaskID++;
-                OnPropertyChanged(Resource3.qW4ph6tM0oa(21296));//CurLedActiced
+                OnPropertyChanged(Resource3.Get(21296));//CurLedActiced
             }
         }
 
@@ -99,7 +99,7 @@ namespace RenraDex.Keyboard.BraveRel
                 {
                     _CurLedColor = value;
                     mtkb[curLedCol].LedColor = value;
-                    OnPropertyChanged(Resource3.qW4ph6tM0oa(20808));//CurLedColor
+                    OnPropertyChanged(Resource3.Get(20808));//CurLedColor
                     newTaskID++;
                 }             
             }
@@ -185,7 +185,7 @@ namespace RenraDex.Keyboard.BraveRel
             curLed.SetBinding(MixTopKeyboardButton.LedColorProperty, new Binding()
             {
                 Source = this,
-                Path = new PropertyPath(Resource3.qW4ph6tM0oa(20808)),//CurLedColor
+                Path = new PropertyPath(Resource3.Get(20808)),//CurLedColor
                 Mode = BindingMode.OneWay,
                 UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
             });
@@ -194,7 +194,7 @@ namespace RenraDex.Keyboard.BraveRel
             curLed.SetBinding(MixTopKeyboardButton.ModeProperty, new Binding()
             {
                 Source = this,
-                Path = new PropertyPath(Resource3.qW4ph6tM0oa(21326)),//CurLedMode
+                Path = new PropertyPath(Resource3.Get(21326)),//CurLedMode
                 Mode = BindingMode.OneWay,
                 UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
             });
@@ -202,7 +202,7 @@ namespace RenraDex.Keyboard.BraveRel
             curLed.SetBinding(MixTopKeyboardButton.IsActivedProperty, new Binding()
             {
                 Source = this,
-                Path = new PropertyPath(Resource3.qW4ph6tM0oa(21296)),//CurLedActiced
+                Path = new PropertyPath(Resource3.Get(21296)),//CurLedActiced
                 Mode = BindingMode.OneWay,
                 UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
             });
@@ -334,7 +334,7 @@ namespace RenraDex.Keyboard.BraveRel
                         break;
                 }
             }
-            PageCmd.Execute(Resource3.qW4ph6tM0oa(16800)); //"Open"
+            PageCmd.Execute(Resource3.Get(16800)); //"Open"
         }
 
         public override bool PageCmd_CanExecute(object parameter)
@@ -364,7 +364,7 @@ namespace RenraDex.Keyboard.BraveRel
                     curLed.LedColor = new SolidColorBrush(Color.FromRgb(NavigationViewModel.Instance.mix_top.led[(int)curLedCol].normally.r, NavigationViewModel.Instance.mix_top.led[(int)curLedCol].normally.g, NavigationViewModel.Instance.mix_top.led[(int)curLedCol].normally.b));
                     curLed.IsActived = true;
                     BindCurLed();
-                    CurPage = new Uri(Resource3.qW4ph6tM0oa(21350), UriKind.Relative); //"KBD_BraveRel_MixTop_MT_Normally.xaml"
+                    CurPage = new Uri(Resource3.Get(21350), UriKind.Relative); //"KBD_BraveRel_MixTop_MT_Normally.xaml"
                     HideSelector();
                     break;
                 case MixTopPageCmd.BREATH:
@@ -374,7 +374,7 @@ namespace RenraDex.Keyboard.BraveRel
                     curLed.LedColor = new SolidColorBrush(Color.FromRgb(NavigationViewModel.Instance.mix_top.led[(int)curLedCol].breath.r, NavigationViewModel.Instance.mix_top.led[(int)curLedCol].breath.g, NavigationViewModel.Instance.mix_top.led[(int)curLedCol].breath.b));
                     curLed.IsActived = true;
                     BindCurLed();
-                    CurPage = new Uri(Resource3.qW4ph6tM0oa(21350), UriKind.Relative); //"KBD_BraveRel_MixTop_MT_Normally.xaml"
+                    CurPage = new Uri(Resource3.Get(21350), UriKind.Relative); //"KBD_BraveRel_MixTop_MT_Normally.xaml"
                     HideSelector();
                     break;
                 case MixTopPageCmd.GRADIENT:
@@ -390,7 +390,7 @@ namespace RenraDex.Keyboard.BraveRel
                     // The flag must be set before the follow-up command so that the page thread
                     // sees it.
                     CurLedReset = true;
-                    PageCmd.Execute(Resource3.qW4ph6tM0oa(21394));
+                    PageCmd.Execute(Resource3.Get(21394));
                     break;
                 case MixTopPageCmd.SELECTOR_RETURN:
                     HideSelector();
@@ -536,7 +536,7 @@ namespace RenraDex.Keyboard.BraveRel
         public override void LoadedCmd_Execute(object parameter)
         {
             IsEnabled = true;
-            PageCmd_Execute(Resource3.qW4ph6tM0oa(16800)); //"Open"
+            PageCmd_Execute(Resource3.Get(16800)); //"Open"
         }
 
         public override void PageCmd_Execute(object parameter)

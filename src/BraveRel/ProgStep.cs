@@ -59,7 +59,7 @@ namespace RenraDex.Keyboard.BraveRel
 				}
 				else
 				{
-					throw new Exception(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(20134));
+					throw new Exception(ObfuscatorRuntime.HiddenStrings.Get(20134));
 				}
 			}
 		}
@@ -71,11 +71,11 @@ namespace RenraDex.Keyboard.BraveRel
 				// Only a status of 1 gives the first label. Every other value gives the second.
 				if (_pk.status[_curstep] == 1)
 				{
-					return MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(20174);
+					return ObfuscatorRuntime.HiddenStrings.Get(20174);
 				}
 				else
 				{
-					return MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(20184);
+					return ObfuscatorRuntime.HiddenStrings.Get(20184);
 				}
 			}
 		}
@@ -91,7 +91,7 @@ namespace RenraDex.Keyboard.BraveRel
 				// Convert.ToUInt16 throws on text that is not a number or on values above 65535,
 				// even though the array holds uint.
 				this._pk.interval[this._curstep] = Convert.ToUInt16(value);
-				this.NotifyPropertyChanged(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(20198));
+				this.NotifyPropertyChanged(ObfuscatorRuntime.HiddenStrings.Get(20198));
 			}
 		}
 

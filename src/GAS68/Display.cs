@@ -9,11 +9,11 @@ namespace RenraDex.Keyboard.GAS68
         /// string for them.
         /// </summary>
         public static readonly string[,] keyStr = new string[,] {
-            { MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(50684), MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(19222), MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(1086), MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(19228), MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(4806), MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(6026), MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(19234), MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(19240), MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(19246), MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(19252), MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(4800), MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(3516), MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(19258), MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(19264), MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(19216) },
-            { MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(19338), MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(19348), MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(19354), MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(19360), MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(19366), MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(19372), MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(19378), MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(19384), MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(19390), MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(19396), MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(19402), MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(19408), MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(19414), MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(19420), MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(19158) },
-            { MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(19496), MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(19508), MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(19514), MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(19520), MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(19526), MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(19532), MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(19538), MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(19544), MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(19550), MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(19556), MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(19562), MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(19568), "", MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(19574), MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(50600) },
-            { MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(19642), "", MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(19660), MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(19666), MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(19672), MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(19678), MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(19684), MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(19690), MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(19696), MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(19702), MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(17728), MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(19708), MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(19732), MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(19714), MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(50616) },
-            { MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(19800), MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(19816), MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(19830), "", "", "", MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(19844), "", "", MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(19858), MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(19888), MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(19872), MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(19896), MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(19902), MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(19908) }
+            { ObfuscatorRuntime.HiddenStrings.Get(50684), ObfuscatorRuntime.HiddenStrings.Get(19222), ObfuscatorRuntime.HiddenStrings.Get(1086), ObfuscatorRuntime.HiddenStrings.Get(19228), ObfuscatorRuntime.HiddenStrings.Get(4806), ObfuscatorRuntime.HiddenStrings.Get(6026), ObfuscatorRuntime.HiddenStrings.Get(19234), ObfuscatorRuntime.HiddenStrings.Get(19240), ObfuscatorRuntime.HiddenStrings.Get(19246), ObfuscatorRuntime.HiddenStrings.Get(19252), ObfuscatorRuntime.HiddenStrings.Get(4800), ObfuscatorRuntime.HiddenStrings.Get(3516), ObfuscatorRuntime.HiddenStrings.Get(19258), ObfuscatorRuntime.HiddenStrings.Get(19264), ObfuscatorRuntime.HiddenStrings.Get(19216) },
+            { ObfuscatorRuntime.HiddenStrings.Get(19338), ObfuscatorRuntime.HiddenStrings.Get(19348), ObfuscatorRuntime.HiddenStrings.Get(19354), ObfuscatorRuntime.HiddenStrings.Get(19360), ObfuscatorRuntime.HiddenStrings.Get(19366), ObfuscatorRuntime.HiddenStrings.Get(19372), ObfuscatorRuntime.HiddenStrings.Get(19378), ObfuscatorRuntime.HiddenStrings.Get(19384), ObfuscatorRuntime.HiddenStrings.Get(19390), ObfuscatorRuntime.HiddenStrings.Get(19396), ObfuscatorRuntime.HiddenStrings.Get(19402), ObfuscatorRuntime.HiddenStrings.Get(19408), ObfuscatorRuntime.HiddenStrings.Get(19414), ObfuscatorRuntime.HiddenStrings.Get(19420), ObfuscatorRuntime.HiddenStrings.Get(19158) },
+            { ObfuscatorRuntime.HiddenStrings.Get(19496), ObfuscatorRuntime.HiddenStrings.Get(19508), ObfuscatorRuntime.HiddenStrings.Get(19514), ObfuscatorRuntime.HiddenStrings.Get(19520), ObfuscatorRuntime.HiddenStrings.Get(19526), ObfuscatorRuntime.HiddenStrings.Get(19532), ObfuscatorRuntime.HiddenStrings.Get(19538), ObfuscatorRuntime.HiddenStrings.Get(19544), ObfuscatorRuntime.HiddenStrings.Get(19550), ObfuscatorRuntime.HiddenStrings.Get(19556), ObfuscatorRuntime.HiddenStrings.Get(19562), ObfuscatorRuntime.HiddenStrings.Get(19568), "", ObfuscatorRuntime.HiddenStrings.Get(19574), ObfuscatorRuntime.HiddenStrings.Get(50600) },
+            { ObfuscatorRuntime.HiddenStrings.Get(19642), "", ObfuscatorRuntime.HiddenStrings.Get(19660), ObfuscatorRuntime.HiddenStrings.Get(19666), ObfuscatorRuntime.HiddenStrings.Get(19672), ObfuscatorRuntime.HiddenStrings.Get(19678), ObfuscatorRuntime.HiddenStrings.Get(19684), ObfuscatorRuntime.HiddenStrings.Get(19690), ObfuscatorRuntime.HiddenStrings.Get(19696), ObfuscatorRuntime.HiddenStrings.Get(19702), ObfuscatorRuntime.HiddenStrings.Get(17728), ObfuscatorRuntime.HiddenStrings.Get(19708), ObfuscatorRuntime.HiddenStrings.Get(19732), ObfuscatorRuntime.HiddenStrings.Get(19714), ObfuscatorRuntime.HiddenStrings.Get(50616) },
+            { ObfuscatorRuntime.HiddenStrings.Get(19800), ObfuscatorRuntime.HiddenStrings.Get(19816), ObfuscatorRuntime.HiddenStrings.Get(19830), "", "", "", ObfuscatorRuntime.HiddenStrings.Get(19844), "", "", ObfuscatorRuntime.HiddenStrings.Get(19858), ObfuscatorRuntime.HiddenStrings.Get(19888), ObfuscatorRuntime.HiddenStrings.Get(19872), ObfuscatorRuntime.HiddenStrings.Get(19896), ObfuscatorRuntime.HiddenStrings.Get(19902), ObfuscatorRuntime.HiddenStrings.Get(19908) }
         };
     }
     public class ME_Normal {
@@ -159,9 +159,9 @@ namespace RenraDex.Keyboard.GAS68
             get {
                 // A status of 1 picks the first text; every other value falls to the second.
                 if (custom.status[curStep] == 1) {
-                    return MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(20174);
+                    return ObfuscatorRuntime.HiddenStrings.Get(20174);
                 }
-                return MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(20184);
+                return ObfuscatorRuntime.HiddenStrings.Get(20184);
             }
         }
         public string Interval {
@@ -170,7 +170,7 @@ namespace RenraDex.Keyboard.GAS68
             }
             set {
                 interval = value;
-                OnPropertyChanged(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(20198));
+                OnPropertyChanged(ObfuscatorRuntime.HiddenStrings.Get(20198));
             }
         }
     }
@@ -215,7 +215,7 @@ namespace RenraDex.Keyboard.GAS68
             }
             set {
                 isNaviEnabled = value;
-                se1jsVRvFG(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(20416));
+                se1jsVRvFG(ObfuscatorRuntime.HiddenStrings.Get(20416));
             }
         }
         public string Bat_Level {
@@ -224,7 +224,7 @@ namespace RenraDex.Keyboard.GAS68
             }
             set {
                 batLevel = value;
-                se1jsVRvFG(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(20446));
+                se1jsVRvFG(ObfuscatorRuntime.HiddenStrings.Get(20446));
             }
         }
         public uint Group_Num {
@@ -233,7 +233,7 @@ namespace RenraDex.Keyboard.GAS68
             }
             set {
                 groupNum = value;
-                se1jsVRvFG(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(16812));
+                se1jsVRvFG(ObfuscatorRuntime.HiddenStrings.Get(16812));
             }
         }
         public uint Group_Num2 {
@@ -242,7 +242,7 @@ namespace RenraDex.Keyboard.GAS68
             }
             set {
                 groupNum2 = value;
-                se1jsVRvFG(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(16834));
+                se1jsVRvFG(ObfuscatorRuntime.HiddenStrings.Get(16834));
             }
         }
         public uint Group_Num3 {
@@ -251,7 +251,7 @@ namespace RenraDex.Keyboard.GAS68
             }
             set {
                 groupNum3 = value;
-                se1jsVRvFG(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(16858));
+                se1jsVRvFG(ObfuscatorRuntime.HiddenStrings.Get(16858));
             }
         }
         public uint QQ_Num {
@@ -260,11 +260,11 @@ namespace RenraDex.Keyboard.GAS68
             }
             set {
                 qqNum = value;
-                se1jsVRvFG(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(20468));
+                se1jsVRvFG(ObfuscatorRuntime.HiddenStrings.Get(20468));
             }
         }
         public override void LoadedCmd_Execute(object parameter) {
-            PageCmd.Execute(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(16800));
+            PageCmd.Execute(ObfuscatorRuntime.HiddenStrings.Get(16800));
         }
         public override void UnloadedCmd_Execute(object parameter) {
             // Resetting the events makes both loops block on their next WaitOne, pausing battery

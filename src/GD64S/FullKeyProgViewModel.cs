@@ -75,9 +75,9 @@ namespace RenraDex.Keyboard.GD64S
                     // reader, so a full FIFO overwrites unread events.
                     hook.clickKeyboardFIFO.writeAddr %= hook.MAX_PROG_STEP;
                 }
-                else if(CurPage == new Uri(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(26128), UriKind.Relative))
+                else if(CurPage == new Uri(ObfuscatorRuntime.HiddenStrings.Get(26128), UriKind.Relative))
                 {
-                    if (tempStr[0] == MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(19222))
+                    if (tempStr[0] == ObfuscatorRuntime.HiddenStrings.Get(19222))
                     {
                         ProgModeViewModel.Instance.IsTipShow = true;
                     }
@@ -102,7 +102,7 @@ namespace RenraDex.Keyboard.GD64S
         {
             get
             {
-                if (NavigationViewModel.Instance.RomVer.Substring(NavigationViewModel.Instance.RomVer.Length - 1, 1) == MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(19222))
+                if (NavigationViewModel.Instance.RomVer.Substring(NavigationViewModel.Instance.RomVer.Length - 1, 1) == ObfuscatorRuntime.HiddenStrings.Get(19222))
                 {
                     return AltTmpMargin;
                 }
@@ -116,7 +116,7 @@ namespace RenraDex.Keyboard.GD64S
         {
             get
             {
-                if (NavigationViewModel.Instance.RomVer.Substring(NavigationViewModel.Instance.RomVer.Length - 1, 1) == MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(19222))
+                if (NavigationViewModel.Instance.RomVer.Substring(NavigationViewModel.Instance.RomVer.Length - 1, 1) == ObfuscatorRuntime.HiddenStrings.Get(19222))
                 {
                     return FnTmpMargin;
                 }
@@ -133,7 +133,7 @@ namespace RenraDex.Keyboard.GD64S
             set
             {
                 _SelectorLocation = value;
-                NotifyPropertyChanged(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(26166));
+                NotifyPropertyChanged(ObfuscatorRuntime.HiddenStrings.Get(26166));
             }
         }
         private Visibility _SelectorVisible = Visibility.Hidden;
@@ -143,7 +143,7 @@ namespace RenraDex.Keyboard.GD64S
             set
             {
                 _SelectorVisible = value;
-                NotifyPropertyChanged(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(21262));
+                NotifyPropertyChanged(ObfuscatorRuntime.HiddenStrings.Get(21262));
             }
         }
         private void UpdateSelectorVisible()
@@ -188,7 +188,7 @@ namespace RenraDex.Keyboard.GD64S
                     }
                     else
                     {
-                        _LayerKeyText[i] = MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(26202);
+                        _LayerKeyText[i] = ObfuscatorRuntime.HiddenStrings.Get(26202);
                     }
                 }
                 return _LayerKeyText;
@@ -224,7 +224,7 @@ namespace RenraDex.Keyboard.GD64S
             {
                 ReloadAllKey();
             }
-            PageCmd.Execute(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(16800));
+            PageCmd.Execute(ObfuscatorRuntime.HiddenStrings.Get(16800));
         }
         /// <summary>
         /// Clears transient page state: the sub-page, selection, selector and macro flags. It is
@@ -245,7 +245,7 @@ namespace RenraDex.Keyboard.GD64S
                 SelectorVisible = Visibility.Hidden;
             }
             ProgFlagClear();
-            NotifyPropertyChanged(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(26216));
+            NotifyPropertyChanged(ObfuscatorRuntime.HiddenStrings.Get(26216));
         }
         public override bool PageCmd_CanExecute(object parameter)
         {
@@ -262,7 +262,7 @@ namespace RenraDex.Keyboard.GD64S
                     // After a lock or a reset, the page re-executes a follow-up page command, so
                     // the selector is dismissed the same way in both cases.
                     LockKey(Instance.curPhyRow, Instance.curPhyCol);
-                    PageCmd.Execute(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(21394));
+                    PageCmd.Execute(ObfuscatorRuntime.HiddenStrings.Get(21394));
                     break;
                 case FullKeyProgPageCmd.SELECTOR_RETURN:
                     HideSelector();
@@ -273,18 +273,18 @@ namespace RenraDex.Keyboard.GD64S
                     break;
                 case FullKeyProgPageCmd.RESET:
                     ResetKey(Instance.curPhyRow, Instance.curPhyCol);
-                    PageCmd.Execute(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(21394));
+                    PageCmd.Execute(ObfuscatorRuntime.HiddenStrings.Get(21394));
                     break;
                 case FullKeyProgPageCmd.MOD:
-                    CurPage = new Uri(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(26254), UriKind.Relative);
+                    CurPage = new Uri(ObfuscatorRuntime.HiddenStrings.Get(26254), UriKind.Relative);
                     HideSelector();
                     break;
                 case FullKeyProgPageCmd.PROG:
-                    CurPage = new Uri(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(26128), UriKind.Relative);
+                    CurPage = new Uri(ObfuscatorRuntime.HiddenStrings.Get(26128), UriKind.Relative);
                     HideSelector();
                     break;
                 case FullKeyProgPageCmd.MEDIA:
-                    CurPage = new Uri(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(26290), UriKind.Relative);
+                    CurPage = new Uri(ObfuscatorRuntime.HiddenStrings.Get(26290), UriKind.Relative);
                     HideSelector();
                     break;
                 case FullKeyProgPageCmd.SUB_CLOSE_OVER:
@@ -323,7 +323,7 @@ namespace RenraDex.Keyboard.GD64S
                 curKey.IsSelected = false;
             }
             cur_layer_key_index = Convert.ToInt32(parameter);
-            CurPage = new Uri(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(26368), UriKind.Relative);
+            CurPage = new Uri(ObfuscatorRuntime.HiddenStrings.Get(26368), UriKind.Relative);
         }
         /// <summary>
         /// Switches the active key memory. Each memory accepts two names. Only the first two
@@ -337,27 +337,27 @@ namespace RenraDex.Keyboard.GD64S
             HideSelector();
             KeySelectedClear();
             string memName = parameter.ToString();
-            if (memName == MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(26406) ||
-                memName == MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(4800))
+            if (memName == ObfuscatorRuntime.HiddenStrings.Get(26406) ||
+                memName == ObfuscatorRuntime.HiddenStrings.Get(4800))
             {
                 NavigationViewModel.Instance.devCfg.keyMemNum = 0;
                 NavigationViewModel.Instance.fullKeyProg = NavigationViewModel.Instance.fullKeyProgM1;
                 ReloadAllKey();
             }
-            else if (memName == MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(26418) ||
-                memName == MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(19222))
+            else if (memName == ObfuscatorRuntime.HiddenStrings.Get(26418) ||
+                memName == ObfuscatorRuntime.HiddenStrings.Get(19222))
             {
                 NavigationViewModel.Instance.devCfg.keyMemNum = 1;
                 NavigationViewModel.Instance.fullKeyProg = NavigationViewModel.Instance.fullKeyProgM2;
                 ReloadAllKey();
             }
-            else if (memName == MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(26430) ||
-                memName == MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(1086))
+            else if (memName == ObfuscatorRuntime.HiddenStrings.Get(26430) ||
+                memName == ObfuscatorRuntime.HiddenStrings.Get(1086))
             {
                 NavigationViewModel.Instance.devCfg.keyMemNum = 2;
             }
-            else if (memName == MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(26450) ||
-                memName == MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(19228))
+            else if (memName == ObfuscatorRuntime.HiddenStrings.Get(26450) ||
+                memName == ObfuscatorRuntime.HiddenStrings.Get(19228))
             {
                 NavigationViewModel.Instance.devCfg.keyMemNum = 3;
             }
@@ -367,7 +367,7 @@ namespace RenraDex.Keyboard.GD64S
             }
             else
             {
-                NotifyPropertyChanged(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(26460));
+                NotifyPropertyChanged(ObfuscatorRuntime.HiddenStrings.Get(26460));
             }
         }
         void LockKey(byte phyRow, byte phyCol)

@@ -37,7 +37,7 @@ namespace RenraDex.Keyboard.GD64S
             // to 30 and then gets the suffix, so the stored text can be wider than 30.
             if (TextWidth.GetWidth(title) > 30)
             {
-                this.title = TextWidth.Truncate(title, 30) + MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(0x4efa);
+                this.title = TextWidth.Truncate(title, 30) + ObfuscatorRuntime.HiddenStrings.Get(0x4efa);
             }
             else
             {
@@ -46,7 +46,7 @@ namespace RenraDex.Keyboard.GD64S
             // Artist and album use a limit of 12 instead of 30.
             if (TextWidth.GetWidth(artist) > 12)
             {
-                this.artist = TextWidth.Truncate(artist, 12) + MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(0x4efa);
+                this.artist = TextWidth.Truncate(artist, 12) + ObfuscatorRuntime.HiddenStrings.Get(0x4efa);
             }
             else
             {
@@ -54,7 +54,7 @@ namespace RenraDex.Keyboard.GD64S
             }
             if (TextWidth.GetWidth(album) > 12)
             {
-                this.album = TextWidth.Truncate(album, 12) + MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(0x4efa);
+                this.album = TextWidth.Truncate(album, 12) + ObfuscatorRuntime.HiddenStrings.Get(0x4efa);
             }
             else
             {
@@ -74,7 +74,7 @@ namespace RenraDex.Keyboard.GD64S
             this.isPlaying = isPlaying;
             if (TextWidth.GetWidth(title) > 30)
             {
-                this.title = TextWidth.Truncate(title, 30) + MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(0x4efa);
+                this.title = TextWidth.Truncate(title, 30) + ObfuscatorRuntime.HiddenStrings.Get(0x4efa);
             }
             else
             {
@@ -82,7 +82,7 @@ namespace RenraDex.Keyboard.GD64S
             }
             if (TextWidth.GetWidth(artist) > 12)
             {
-                this.artist = TextWidth.Truncate(artist, 12) + MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(0x4efa);
+                this.artist = TextWidth.Truncate(artist, 12) + ObfuscatorRuntime.HiddenStrings.Get(0x4efa);
             }
             else
             {
@@ -90,7 +90,7 @@ namespace RenraDex.Keyboard.GD64S
             }
             if (TextWidth.GetWidth(album) > 12)
             {
-                this.album = TextWidth.Truncate(album, 12) + MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(0x4efa);
+                this.album = TextWidth.Truncate(album, 12) + ObfuscatorRuntime.HiddenStrings.Get(0x4efa);
             }
             else
             {
@@ -107,7 +107,7 @@ namespace RenraDex.Keyboard.GD64S
         {
             if (TextWidth.GetWidth(title) > 30)
             {
-                this.title = TextWidth.Truncate(title, 30) + MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(0x4efa);
+                this.title = TextWidth.Truncate(title, 30) + ObfuscatorRuntime.HiddenStrings.Get(0x4efa);
             }
             else
             {
@@ -115,7 +115,7 @@ namespace RenraDex.Keyboard.GD64S
             }
             if (TextWidth.GetWidth(artist) > 12)
             {
-                this.artist = TextWidth.Truncate(artist, 12) + MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(0x4efa);
+                this.artist = TextWidth.Truncate(artist, 12) + ObfuscatorRuntime.HiddenStrings.Get(0x4efa);
             }
             else
             {
@@ -123,7 +123,7 @@ namespace RenraDex.Keyboard.GD64S
             }
             if (TextWidth.GetWidth(album) > 12)
             {
-                this.album = TextWidth.Truncate(album, 12) + MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(0x4efa);
+                this.album = TextWidth.Truncate(album, 12) + ObfuscatorRuntime.HiddenStrings.Get(0x4efa);
             }
             else
             {
@@ -149,7 +149,7 @@ namespace RenraDex.Keyboard.GD64S
             this.isPlaying = false;
             if (TextWidth.GetWidth(title) > 30)
             {
-                this.title = TextWidth.Truncate(title, 30) + MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(0x4efa);
+                this.title = TextWidth.Truncate(title, 30) + ObfuscatorRuntime.HiddenStrings.Get(0x4efa);
             }
             else
             {
@@ -157,7 +157,7 @@ namespace RenraDex.Keyboard.GD64S
             }
             if (TextWidth.GetWidth(artist) > 12)
             {
-                this.artist = TextWidth.Truncate(artist, 12) + MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(0x4efa);
+                this.artist = TextWidth.Truncate(artist, 12) + ObfuscatorRuntime.HiddenStrings.Get(0x4efa);
             }
             else
             {
@@ -165,7 +165,7 @@ namespace RenraDex.Keyboard.GD64S
             }
             if (TextWidth.GetWidth(album) > 12)
             {
-                this.album = TextWidth.Truncate(album, 12) + MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(0x4efa);
+                this.album = TextWidth.Truncate(album, 12) + ObfuscatorRuntime.HiddenStrings.Get(0x4efa);
             }
             else
             {
@@ -242,7 +242,7 @@ namespace RenraDex.Keyboard.GD64S
                 this.num = value;
                 // Num and IsPlaying are the only properties that notify. Title, Artist, Album,
                 // Duration and FilePath setters are silent.
-                this.OnPropertyChanged(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(0x4b4c));
+                this.OnPropertyChanged(ObfuscatorRuntime.HiddenStrings.Get(0x4b4c));
             }
         }
 
@@ -332,7 +332,7 @@ namespace RenraDex.Keyboard.GD64S
             set
             {
                 this.isPlaying = value;
-                this.OnPropertyChanged(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(0x4976));
+                this.OnPropertyChanged(ObfuscatorRuntime.HiddenStrings.Get(0x4976));
             }
         }
 

@@ -50,7 +50,7 @@ namespace RenraDex.Keyboard.GD64SE
 				{
 					return KeyList.mouseStr[(int)this.ProgKeyH.mouseButton[this.CurStep]];
 				}
-				throw new Exception(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(20134));
+				throw new Exception(ObfuscatorRuntime.HiddenStrings.Get(20134));
 			}
 		}
 
@@ -62,9 +62,9 @@ namespace RenraDex.Keyboard.GD64SE
 				// the first.
 				if (this.ProgKeyH.status[this.CurStep] != 1)
 				{
-					return MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(20184);
+					return ObfuscatorRuntime.HiddenStrings.Get(20184);
 				}
-				return MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(20174);
+				return ObfuscatorRuntime.HiddenStrings.Get(20174);
 			}
 		}
 
@@ -80,7 +80,7 @@ namespace RenraDex.Keyboard.GD64SE
 			set
 			{
 				this.ProgKeyH.interval[this.CurStep] = Convert.ToUInt16(value);
-				this.NotifyPropertyChanged(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(20198));
+				this.NotifyPropertyChanged(ObfuscatorRuntime.HiddenStrings.Get(20198));
 			}
 		}
 

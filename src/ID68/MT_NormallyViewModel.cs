@@ -1,5 +1,5 @@
 using Helpers;
-using MlaiFgCV25W8mjFowGM;
+using ObfuscatorRuntime;
 using System;
 
 namespace RenraDex.Keyboard.ID68
@@ -33,7 +33,7 @@ namespace RenraDex.Keyboard.ID68
             IsEnabled = true;
             // The argument is routed through PageCmd_Execute, so it must parse as a
             // MT_NormallyPageCMD name or the load throws.
-            PageCmd_Execute(CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(16800));
+            PageCmd_Execute(HiddenStrings.Get(16800));
         }
         public override void PageCmd_Execute(object parameter)
         {

@@ -45,7 +45,7 @@ namespace RenraDex.Keyboard.ID68
       set
       {
         this.desContent = value;
-        this.se1jsVRvFG(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(25676));
+        this.se1jsVRvFG(ObfuscatorRuntime.HiddenStrings.Get(25676));
       }
     }
 
@@ -65,7 +65,7 @@ namespace RenraDex.Keyboard.ID68
           // value. For this reason OPEN sets IsHot before it copies in the saved interval.
           this.Interval = 24;
         }
-        this.se1jsVRvFG(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(25700));
+        this.se1jsVRvFG(ObfuscatorRuntime.HiddenStrings.Get(25700));
       }
     }
 
@@ -78,13 +78,13 @@ namespace RenraDex.Keyboard.ID68
       set
       {
         this.interval = value;
-        this.se1jsVRvFG(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(20198));
+        this.se1jsVRvFG(ObfuscatorRuntime.HiddenStrings.Get(20198));
       }
     }
 
     public override void LoadedCmd_Execute(object parameter)
     {
-      this.PageCmd.Execute(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(16800));
+      this.PageCmd.Execute(ObfuscatorRuntime.HiddenStrings.Get(16800));
     }
 
     /// <summary>
@@ -295,27 +295,27 @@ namespace RenraDex.Keyboard.ID68
       // action is non-zero, which is what OPEN relies on when it decodes them. An unknown name
       // leaves every field zero and DesContent unchanged.
       string name = parameter.ToString();
-      if (name == MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(25714))
+      if (name == ObfuscatorRuntime.HiddenStrings.Get(25714))
       {
         this.modKey.mouseButton = 1;
         this.DesContent = RenraDex.Keyboard.ID68.KeyList.mouseStr[(int)this.modKey.mouseButton];
       }
-      else if (name == MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(25740))
+      else if (name == ObfuscatorRuntime.HiddenStrings.Get(25740))
       {
         this.modKey.mouseButton = 2;
         this.DesContent = RenraDex.Keyboard.ID68.KeyList.mouseStr[(int)this.modKey.mouseButton];
       }
-      else if (name == MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(25768))
+      else if (name == ObfuscatorRuntime.HiddenStrings.Get(25768))
       {
         this.modKey.mouseButton = 4;
         this.DesContent = RenraDex.Keyboard.ID68.KeyList.mouseStr[(int)this.modKey.mouseButton];
       }
-      else if (name == MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(25798))
+      else if (name == ObfuscatorRuntime.HiddenStrings.Get(25798))
       {
         this.modKey.mouseWheel = 1;
         this.DesContent = RenraDex.Keyboard.ID68.KeyList.mouseStr[(int)RenraDex.Keyboard.ID68.KeyList.WHEEL_UP_INDEX];
       }
-      else if (name == MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(25818))
+      else if (name == ObfuscatorRuntime.HiddenStrings.Get(25818))
       {
         // 255 is -1 as an sbyte, so the wheel scrolls one notch down. OPEN tests the sign with
         // (sbyte) for this reason, because an unsigned test alone would show every non-zero wheel
@@ -323,26 +323,26 @@ namespace RenraDex.Keyboard.ID68
         this.modKey.mouseWheel = 255;
         this.DesContent = RenraDex.Keyboard.ID68.KeyList.mouseStr[(int)RenraDex.Keyboard.ID68.KeyList.WHEEL_DOWN_INDEX];
       }
-      else if (name == MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(25842))
+      else if (name == ObfuscatorRuntime.HiddenStrings.Get(25842))
       {
         // 65528 is 0xFFF8, which is -8 when the field is read as a signed 16-bit value, so the
         // pointer moves 8 units up. The OPEN case recovers the direction by casting back to short.
         this.modKey.mouseY = 65528;
         this.DesContent = RenraDex.Keyboard.ID68.KeyList.mouseStr[(int)RenraDex.Keyboard.ID68.KeyList.MOUSE_UP_INDEX];
       }
-      else if (name == MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(25850))
+      else if (name == ObfuscatorRuntime.HiddenStrings.Get(25850))
       {
         this.modKey.mouseY = 8;
         this.DesContent = RenraDex.Keyboard.ID68.KeyList.mouseStr[(int)RenraDex.Keyboard.ID68.KeyList.MOUSE_DOWN_INDEX];
       }
-      else if (name == MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(25862))
+      else if (name == ObfuscatorRuntime.HiddenStrings.Get(25862))
       {
         // 0xFFF8 stored in mouseX reads as -8 through (short), meaning 8 units left. The plain 8
         // in the next branch is the matching move right.
         this.modKey.mouseX = 65528;
         this.DesContent = RenraDex.Keyboard.ID68.KeyList.mouseStr[(int)RenraDex.Keyboard.ID68.KeyList.MOUSE_LEFT_INDEX];
       }
-      else if (name == MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(25874))
+      else if (name == ObfuscatorRuntime.HiddenStrings.Get(25874))
       {
         this.modKey.mouseX = 8;
         this.DesContent = RenraDex.Keyboard.ID68.KeyList.mouseStr[(int)RenraDex.Keyboard.ID68.KeyList.MOUSE_RIGHT_INDEX];

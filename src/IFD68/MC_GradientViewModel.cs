@@ -1,6 +1,6 @@
 namespace RenraDex.Keyboard.IFD68
 {
-    using static MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8;
+    using static ObfuscatorRuntime.HiddenStrings;
 
     using System;
     using System.Windows;
@@ -50,7 +50,7 @@ namespace RenraDex.Keyboard.IFD68
 
         public override void LoadedCmd_Execute(object parameter)
         {
-            PageCmd.Execute(qW4ph6tM0oa(16800));
+            PageCmd.Execute(Get(16800));
         }
 
 

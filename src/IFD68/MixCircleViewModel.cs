@@ -1,6 +1,6 @@
 namespace RenraDex.Keyboard.IFD68
 {
-    using static MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8;
+    using static ObfuscatorRuntime.HiddenStrings;
 
     using System;
     using System.Windows;
@@ -28,7 +28,7 @@ namespace RenraDex.Keyboard.IFD68
             set
             {
                 isNaviEnabled = value;
-                RaisePropertyChanged(qW4ph6tM0oa(20416));
+                RaisePropertyChanged(Get(20416));
             }
         }
         bool isNaviEnabled = true;
@@ -56,7 +56,7 @@ namespace RenraDex.Keyboard.IFD68
         #region 初始化
         public override void LoadedCmd_Execute(object parameter)
         {
-            PageCmd.Execute(qW4ph6tM0oa(16800));
+            PageCmd.Execute(Get(16800));
         }
         #endregion
 
@@ -77,47 +77,47 @@ namespace RenraDex.Keyboard.IFD68
                 // disables navigation until SUB_CLOSE.
                 case MixCirclePageCmd.MC_APM_STREAM:
                     NavigationViewModel.Instance.MC_Sync = false;
-                    CurPage = new Uri(qW4ph6tM0oa(26752), UriKind.Relative);
+                    CurPage = new Uri(Get(26752), UriKind.Relative);
                     IsNaviEnabled = false;
                     break;
                 case MixCirclePageCmd.MC_STREAM:
                     NavigationViewModel.Instance.MC_Sync = false;
-                    CurPage = new Uri(qW4ph6tM0oa(26798), UriKind.Relative);
+                    CurPage = new Uri(Get(26798), UriKind.Relative);
                     IsNaviEnabled = false;
                     break;
                 case MixCirclePageCmd.MC_GRADIENT:
                     NavigationViewModel.Instance.MC_Sync = false;
-                    CurPage = new Uri(qW4ph6tM0oa(26838), UriKind.Relative);
+                    CurPage = new Uri(Get(26838), UriKind.Relative);
                     IsNaviEnabled = false;
                     break;
                 case MixCirclePageCmd.MC_STAR:
                     NavigationViewModel.Instance.MC_Sync = false;
-                    CurPage = new Uri(qW4ph6tM0oa(26882), UriKind.Relative);
+                    CurPage = new Uri(Get(26882), UriKind.Relative);
                     IsNaviEnabled = false;
                     break;
                 case MixCirclePageCmd.MC_NORMALLY:
                     NavigationViewModel.Instance.MC_Sync = false;
-                    CurPage = new Uri(qW4ph6tM0oa(26918), UriKind.Relative);
+                    CurPage = new Uri(Get(26918), UriKind.Relative);
                     IsNaviEnabled = false;
                     break;
                 case MixCirclePageCmd.MC_BREATH:
                     NavigationViewModel.Instance.MC_Sync = false;
-                    CurPage = new Uri(qW4ph6tM0oa(26962), UriKind.Relative);
+                    CurPage = new Uri(Get(26962), UriKind.Relative);
                     IsNaviEnabled = false;
                     break;
                 case MixCirclePageCmd.MC_APM_GRADIENT:
                     NavigationViewModel.Instance.MC_Sync = false;
-                    CurPage = new Uri(qW4ph6tM0oa(27002), UriKind.Relative);
+                    CurPage = new Uri(Get(27002), UriKind.Relative);
                     IsNaviEnabled = false;
                     break;
                 case MixCirclePageCmd.MC_BLINK:
                     NavigationViewModel.Instance.MC_Sync = false;
-                    CurPage = new Uri(qW4ph6tM0oa(27052), UriKind.Relative);
+                    CurPage = new Uri(Get(27052), UriKind.Relative);
                     IsNaviEnabled = false;
                     break;
                 case MixCirclePageCmd.MC_APM_REPTILE:
                     NavigationViewModel.Instance.MC_Sync = false;
-                    CurPage = new Uri(qW4ph6tM0oa(27090), UriKind.Relative);
+                    CurPage = new Uri(Get(27090), UriKind.Relative);
                     IsNaviEnabled = false;
                     break;
                 case MixCirclePageCmd.SUB_CLOSE:
@@ -128,41 +128,41 @@ namespace RenraDex.Keyboard.IFD68
                         // The page is matched by its string form, so each Uri here must equal the
                         // one set by the matching effect case.
                         string page = CurPage.ToString();
-                        if (page == qW4ph6tM0oa(26752))
+                        if (page == Get(26752))
                         {
-                            MC_ApmStreamViewModel.Instance.PageCmd.Execute(qW4ph6tM0oa(16882));
+                            MC_ApmStreamViewModel.Instance.PageCmd.Execute(Get(16882));
                         }
-                        else if (page == qW4ph6tM0oa(26798))
+                        else if (page == Get(26798))
                         {
-                            MC_StreamViewModel.Instance.PageCmd.Execute(qW4ph6tM0oa(16882));
+                            MC_StreamViewModel.Instance.PageCmd.Execute(Get(16882));
                         }
-                        else if (page == qW4ph6tM0oa(26838))
+                        else if (page == Get(26838))
                         {
-                            MC_GradientViewModel.Instance.PageCmd.Execute(qW4ph6tM0oa(16882));
+                            MC_GradientViewModel.Instance.PageCmd.Execute(Get(16882));
                         }
-                        else if (page == qW4ph6tM0oa(26882))
+                        else if (page == Get(26882))
                         {
-                            MC_StarViewModel.Instance.PageCmd.Execute(qW4ph6tM0oa(16882));
+                            MC_StarViewModel.Instance.PageCmd.Execute(Get(16882));
                         }
-                        else if (page == qW4ph6tM0oa(26962))
+                        else if (page == Get(26962))
                         {
-                            MC_BreathViewModel.Instance.PageCmd.Execute(qW4ph6tM0oa(16882));
+                            MC_BreathViewModel.Instance.PageCmd.Execute(Get(16882));
                         }
-                        else if (page == qW4ph6tM0oa(27002))
+                        else if (page == Get(27002))
                         {
-                            MC_ApmGradientViewModel.Instance.PageCmd.Execute(qW4ph6tM0oa(16882));
+                            MC_ApmGradientViewModel.Instance.PageCmd.Execute(Get(16882));
                         }
-                        else if (page == qW4ph6tM0oa(26918))
+                        else if (page == Get(26918))
                         {
-                            MC_NormallyViewModel.Instance.PageCmd.Execute(qW4ph6tM0oa(16882));
+                            MC_NormallyViewModel.Instance.PageCmd.Execute(Get(16882));
                         }
-                        else if (page == qW4ph6tM0oa(27052))
+                        else if (page == Get(27052))
                         {
-                            MC_BlinkViewModel.Instance.PageCmd.Execute(qW4ph6tM0oa(16882));
+                            MC_BlinkViewModel.Instance.PageCmd.Execute(Get(16882));
                         }
-                        else if (page == qW4ph6tM0oa(27090))
+                        else if (page == Get(27090))
                         {
-                            MC_ApmReptileViewModel.Instance.PageCmd.Execute(qW4ph6tM0oa(16882));
+                            MC_ApmReptileViewModel.Instance.PageCmd.Execute(Get(16882));
                         }
                         // Navigation comes back even if no page matched, but then no effect page
                         // gets a close command.

@@ -61,7 +61,7 @@ namespace RenraDex.Keyboard.IFDNL68
 				{
 					return KeyList.mouseStr[(int)this.progKey.mouseButton[this.curStep]];
 				}
-				throw new Exception(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(20134));
+				throw new Exception(ObfuscatorRuntime.HiddenStrings.Get(20134));
 			}
 		}
 
@@ -73,9 +73,9 @@ namespace RenraDex.Keyboard.IFDNL68
 				// selects the second.
 				if (this.progKey.status[this.curStep] == 1)
 				{
-					return MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(20174);
+					return ObfuscatorRuntime.HiddenStrings.Get(20174);
 				}
-				return MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(20184);
+				return ObfuscatorRuntime.HiddenStrings.Get(20184);
 			}
 		}
 
@@ -91,7 +91,7 @@ namespace RenraDex.Keyboard.IFDNL68
 				// the array is left unchanged when that happens. The value is stored in a uint,
 				// but through this setter it can never go above 65535.
 				this.progKey.interval[this.curStep] = Convert.ToUInt16(value);
-				this.NotifyPropertyChanged(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(20198));
+				this.NotifyPropertyChanged(ObfuscatorRuntime.HiddenStrings.Get(20198));
 			}
 		}
 	}

@@ -71,7 +71,7 @@ namespace RenraDex.Keyboard.LT64
             set
             {
                 index = value;
-                OnPropertyChanged(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(4256));
+                OnPropertyChanged(ObfuscatorRuntime.HiddenStrings.Get(4256));
             }
         }
 
@@ -94,7 +94,7 @@ namespace RenraDex.Keyboard.LT64
                             {
                                 if (text != "")
                                 {
-                                    text += MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(4230);
+                                    text += ObfuscatorRuntime.HiddenStrings.Get(4230);
                                 }
                                 appi = (byte)i;
                                 appj = (byte)j;
@@ -107,7 +107,7 @@ namespace RenraDex.Keyboard.LT64
                 // Display text is capped at 12 characters and then marked with a suffix.
                 if (text.Length > 12)
                 {
-                    text = text.Substring(0, 12) + MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(25140);
+                    text = text.Substring(0, 12) + ObfuscatorRuntime.HiddenStrings.Get(25140);
                 }
                 return text;
             }
@@ -171,7 +171,7 @@ namespace RenraDex.Keyboard.LT64
                                 {
                                     if (text != "")
                                     {
-                                        text += MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(4230);
+                                        text += ObfuscatorRuntime.HiddenStrings.Get(4230);
                                     }
                                     if (prog.type[i] == 0)
                                     {
@@ -186,11 +186,11 @@ namespace RenraDex.Keyboard.LT64
                         }
                         if (text.Length > 12)
                         {
-                            text = text.Substring(0, 12) + MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(20218);
+                            text = text.Substring(0, 12) + ObfuscatorRuntime.HiddenStrings.Get(20218);
                         }
                         return text;
                     default:
-                        return MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(25152);
+                        return ObfuscatorRuntime.HiddenStrings.Get(25152);
                 }
             }
         }
@@ -209,7 +209,7 @@ namespace RenraDex.Keyboard.LT64
                 {
                     is_actived = 0;
                 }
-                OnPropertyChanged(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(18576));
+                OnPropertyChanged(ObfuscatorRuntime.HiddenStrings.Get(18576));
             }
         }
 

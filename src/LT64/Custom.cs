@@ -125,8 +125,8 @@ namespace RenraDex.Keyboard.LT64
             get
             {
                 if (prog.status[_cur_step] == 1)
-                    return MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(20174);
-                return MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(20184);
+                    return ObfuscatorRuntime.HiddenStrings.Get(20174);
+                return ObfuscatorRuntime.HiddenStrings.Get(20184);
             }
         }
 
@@ -140,7 +140,7 @@ namespace RenraDex.Keyboard.LT64
             {
                 _interval = value;
                 // Raised so a bound grid refreshes after the constructor or an edit sets the text.
-                OnPropertyChanged(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(20198));
+                OnPropertyChanged(ObfuscatorRuntime.HiddenStrings.Get(20198));
             }
         }
     }

@@ -91,7 +91,7 @@ namespace RenraDex.Keyboard.LT64
 
         public override void LoadedCmd_Execute(object parameter)
         {
-            PageCmd.Execute(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(16800));
+            PageCmd.Execute(ObfuscatorRuntime.HiddenStrings.Get(16800));
         }
 
         public override bool PageCmd_CanExecute(object parameter)

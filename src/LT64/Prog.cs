@@ -80,7 +80,7 @@ namespace RenraDex.Keyboard.LT64
                 }
                 else
                 {
-                    throw new System.Exception(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(20134));
+                    throw new System.Exception(ObfuscatorRuntime.HiddenStrings.Get(20134));
                 }
             }
         }
@@ -90,8 +90,8 @@ namespace RenraDex.Keyboard.LT64
             get
             {
                 if (prog.status[_cur_step] == 1)
-                    return MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(20174);
-                return MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(20184);
+                    return ObfuscatorRuntime.HiddenStrings.Get(20174);
+                return ObfuscatorRuntime.HiddenStrings.Get(20184);
             }
         }
 
@@ -106,7 +106,7 @@ namespace RenraDex.Keyboard.LT64
 				// Non-numeric text or a value above 65535 throws here, before the change event
 				// fires.
 				prog.interval[_cur_step] = System.Convert.ToUInt16(value);
-				OnPropertyChanged(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(20198));
+				OnPropertyChanged(ObfuscatorRuntime.HiddenStrings.Get(20198));
 			}
         }
     }

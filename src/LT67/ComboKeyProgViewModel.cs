@@ -1,6 +1,6 @@
 using RenraDex.Helpers;
 using Microsoft.Win32;
-using MlaiFgCV25W8mjFowGM;
+using ObfuscatorRuntime;
 using System;
 using System.ComponentModel;
 using System.Linq;
@@ -63,7 +63,7 @@ namespace RenraDex.Keyboard.LT67
             set
             {
                 this.comboKeyList = value;
-                this.OnPropertyChanged(((CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(25176))));
+                this.OnPropertyChanged(((HiddenStrings.Get(25176))));
             }
         }
 
@@ -76,7 +76,7 @@ namespace RenraDex.Keyboard.LT67
             set
             {
                 this.selectedIndex = value;
-                this.OnPropertyChanged(((CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(25194))));
+                this.OnPropertyChanged(((HiddenStrings.Get(25194))));
             }
         }
 
@@ -91,7 +91,7 @@ namespace RenraDex.Keyboard.LT67
             set
             {
                 this.editorVisible = value;
-                this.OnPropertyChanged(((CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(25236))));
+                this.OnPropertyChanged(((HiddenStrings.Get(25236))));
             }
         }
 
@@ -192,9 +192,9 @@ namespace RenraDex.Keyboard.LT67
                 }
                 // With no recording hook, key presses only toggle the tip on the prog editor, and
                 // only while both this page and the trigger page show their expected subpages.
-                if (this.CurPage == new System.Uri(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(25266), System.UriKind.Relative) && RenraDex.Keyboard.LT67.CBKTrigViewModel.Instance.CurPage == new System.Uri(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(25302), System.UriKind.Relative))
+                if (this.CurPage == new System.Uri(ObfuscatorRuntime.HiddenStrings.Get(25266), System.UriKind.Relative) && RenraDex.Keyboard.LT67.CBKTrigViewModel.Instance.CurPage == new System.Uri(ObfuscatorRuntime.HiddenStrings.Get(25302), System.UriKind.Relative))
                 {
-                    if (array[0] == (CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa((19222))))
+                    if (array[0] == (HiddenStrings.Get((19222))))
                     {
                         RenraDex.Keyboard.LT67.CBKProgViewModel.Instance.IsTipShow = true;
                         return;
@@ -272,7 +272,7 @@ namespace RenraDex.Keyboard.LT67
             this.ShowEditor();
             // The page opens itself on load, so the list and the page thread are ready before the
             // user acts.
-            this.PageCmd.Execute(CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa((16800)));
+            this.PageCmd.Execute(HiddenStrings.Get((16800)));
         }
 
         public override bool PageCmd_CanExecute(object parameter)
@@ -311,7 +311,7 @@ namespace RenraDex.Keyboard.LT67
                         // connected.
                         RenraDex.MainWindowViewModel.Instance.EnabledLevel--;
                         Microsoft.Win32.OpenFileDialog openFileDialog = new Microsoft.Win32.OpenFileDialog();
-                        openFileDialog.Filter = (CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(138044));
+                        openFileDialog.Filter = (HiddenStrings.Get(138044));
                         if (openFileDialog.ShowDialog() == true)
                         {
                             if (!NavigationViewModel.Instance.BinFileToMem(NavigationViewModel.MEM_NUM.CBK_M1, openFileDialog.FileName))
@@ -338,7 +338,7 @@ namespace RenraDex.Keyboard.LT67
                 case ComboKeyProgPageCmd.EXPORT:
                     {
                         Microsoft.Win32.SaveFileDialog saveFileDialog = new Microsoft.Win32.SaveFileDialog();
-                        saveFileDialog.Filter = (CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(138044));
+                        saveFileDialog.Filter = (HiddenStrings.Get(138044));
                         if (saveFileDialog.ShowDialog() != true)
                         {
                             return;
@@ -351,7 +351,7 @@ namespace RenraDex.Keyboard.LT67
                 case ComboKeyProgPageCmd.ADD:
                     {
                         RenraDex.Keyboard.LT67.CBKTrigViewModel.Instance.CurPage = null;
-                        this.CurPage = new System.Uri(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(25266), System.UriKind.Relative);
+                        this.CurPage = new System.Uri(ObfuscatorRuntime.HiddenStrings.Get(25266), System.UriKind.Relative);
                         this.HideEditor();
                         return;
                     }
@@ -396,7 +396,7 @@ namespace RenraDex.Keyboard.LT67
                             // instead of appending.
                             this.new_cbk_index = this.CBKListSelectIndex;
                             RenraDex.Keyboard.LT67.CBKTrigViewModel.Instance.CurPage = null;
-                            this.CurPage = new System.Uri(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(25266), System.UriKind.Relative);
+                            this.CurPage = new System.Uri(ObfuscatorRuntime.HiddenStrings.Get(25266), System.UriKind.Relative);
                             this.HideEditor();
                             return;
                         }
@@ -439,7 +439,7 @@ namespace RenraDex.Keyboard.LT67
         /// </summary>
         private void ComboKey_PropertyChanged(object a, PropertyChangedEventArgs b)
         {
-            if (b.PropertyName == (CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa((18576))))
+            if (b.PropertyName == (HiddenStrings.Get((18576))))
             {
                 this.SendActiveCmd((byte)(a as ComboKey).Index, (a as ComboKey).IsActived);
             }
@@ -597,7 +597,7 @@ namespace RenraDex.Keyboard.LT67
                 this.UpdateCBKList();
                 return;
             }
-            System.Windows.MessageBox.Show((CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa((25376))));
+            System.Windows.MessageBox.Show((HiddenStrings.Get((25376))));
         }
 
         /// <summary>

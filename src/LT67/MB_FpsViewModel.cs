@@ -106,7 +106,7 @@ namespace RenraDex.Keyboard.LT67
         {
             // Runs the page command with a string argument; PageCmd_Execute parses it
             // case-insensitively as a MB_FpsPageCmd name and throws if it matches none.
-            PageCmd.Execute(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(16800));
+            PageCmd.Execute(ObfuscatorRuntime.HiddenStrings.Get(16800));
         }
 
         public override bool PageCmd_CanExecute(object parameter)

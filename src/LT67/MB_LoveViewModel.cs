@@ -99,7 +99,7 @@ namespace RenraDex.Keyboard.LT67
         public override void LoadedCmd_Execute(object parameter)
         {
             // Opens the page on load; the string argument is parsed as a MB_LovePageCmd name.
-            PageCmd.Execute(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(16800));
+            PageCmd.Execute(ObfuscatorRuntime.HiddenStrings.Get(16800));
         }
 
         public override bool PageCmd_CanExecute(object parameter)

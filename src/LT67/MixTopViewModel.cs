@@ -77,9 +77,9 @@ namespace RenraDex.Keyboard.LT67
                 bool fnAltSwap = NavigationViewModel.Instance.FnAltSwap;
                 if (fnAltSwap)
                 {
-                    return MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(145770);
+                    return ObfuscatorRuntime.HiddenStrings.Get(145770);
                 }
-                return MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(19888);
+                return ObfuscatorRuntime.HiddenStrings.Get(19888);
             }
         }
         public string AltText
@@ -89,9 +89,9 @@ namespace RenraDex.Keyboard.LT67
                 bool fnAltSwap = NavigationViewModel.Instance.FnAltSwap;
                 if (fnAltSwap)
                 {
-                    return MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(19888);
+                    return ObfuscatorRuntime.HiddenStrings.Get(19888);
                 }
-                return MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(145770);
+                return ObfuscatorRuntime.HiddenStrings.Get(145770);
             }
         }
         /// <summary>
@@ -145,7 +145,7 @@ namespace RenraDex.Keyboard.LT67
             set
             {
                 this.selectorVisible = value;
-                this.OnPropertyChanged(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(21262));
+                this.OnPropertyChanged(ObfuscatorRuntime.HiddenStrings.Get(21262));
             }
         }
         /// <summary>
@@ -226,7 +226,7 @@ namespace RenraDex.Keyboard.LT67
                             break;
                         }
                 }
-                this.OnPropertyChanged(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(21296));
+                this.OnPropertyChanged(ObfuscatorRuntime.HiddenStrings.Get(21296));
                 this.newTaskID += 1;
             }
         }
@@ -379,7 +379,7 @@ namespace RenraDex.Keyboard.LT67
                                 break;
                             }
                     }
-                    this.OnPropertyChanged(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(20808));
+                    this.OnPropertyChanged(ObfuscatorRuntime.HiddenStrings.Get(20808));
                     this.newTaskID += 1;
                 }
             }
@@ -454,7 +454,7 @@ namespace RenraDex.Keyboard.LT67
                                 break;
                             }
                     }
-                    this.OnPropertyChanged(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(27392));
+                    this.OnPropertyChanged(ObfuscatorRuntime.HiddenStrings.Get(27392));
                     this.newTaskID += 1;
                 }
             }
@@ -475,7 +475,7 @@ namespace RenraDex.Keyboard.LT67
                 if (flag)
                 {
                     this.mtSingleState = value;
-                    this.OnPropertyChanged(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(27410));
+                    this.OnPropertyChanged(ObfuscatorRuntime.HiddenStrings.Get(27410));
                 }
             }
         }
@@ -579,7 +579,7 @@ namespace RenraDex.Keyboard.LT67
             this.curLed.SetBinding(MixTopKeyboardButton.LedColorProperty, new Binding
             {
                 Source = this,
-                Path = new PropertyPath(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(20808), new object[0]),
+                Path = new PropertyPath(ObfuscatorRuntime.HiddenStrings.Get(20808), new object[0]),
                 Mode = BindingMode.OneWay,
                 UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
             });
@@ -587,7 +587,7 @@ namespace RenraDex.Keyboard.LT67
             this.curLed.SetBinding(MixTopKeyboardButton.ModeProperty, new Binding
             {
                 Source = this,
-                Path = new PropertyPath(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(21326), new object[0]),
+                Path = new PropertyPath(ObfuscatorRuntime.HiddenStrings.Get(21326), new object[0]),
                 Mode = BindingMode.OneWay,
                 UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
             });
@@ -595,7 +595,7 @@ namespace RenraDex.Keyboard.LT67
             this.curLed.SetBinding(MixTopKeyboardButton.IsActivedProperty, new Binding
             {
                 Source = this,
-                Path = new PropertyPath(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(21296), new object[0]),
+                Path = new PropertyPath(ObfuscatorRuntime.HiddenStrings.Get(21296), new object[0]),
                 Mode = BindingMode.OneWay,
                 UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
             });
@@ -738,7 +738,7 @@ namespace RenraDex.Keyboard.LT67
             // The stored LED data must be shown on the buttons before the page thread is opened,
             // so the thread starts from the loaded state.
             this.LoadKeysFromMem();
-            this.PageCmd.Execute(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(16800));
+            this.PageCmd.Execute(ObfuscatorRuntime.HiddenStrings.Get(16800));
         }
         /// <summary>
         /// Pushes mixTop.led onto the buttons. A gradient key gets no color here and keeps whatever
@@ -815,7 +815,7 @@ namespace RenraDex.Keyboard.LT67
                     this.curLed.LedColor = new SolidColorBrush(Color.FromRgb(NavigationViewModel.Instance.mixTop.led[(int)this.curCol, (int)this.curRow].normally.r, NavigationViewModel.Instance.mixTop.led[(int)this.curCol, (int)this.curRow].normally.g, NavigationViewModel.Instance.mixTop.led[(int)this.curCol, (int)this.curRow].normally.b));
                     this.curLed.IsActived = true;
                     this.CurLed_SetBinding();
-                    this.CurPage = new Uri(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(21350), UriKind.Relative);
+                    this.CurPage = new Uri(ObfuscatorRuntime.HiddenStrings.Get(21350), UriKind.Relative);
                     this.HideSelector();
                     break;
                 case MixTopPageCmd.BREATH:
@@ -823,7 +823,7 @@ namespace RenraDex.Keyboard.LT67
                     this.curLed.LedColor = new SolidColorBrush(Color.FromRgb(NavigationViewModel.Instance.mixTop.led[(int)this.curCol, (int)this.curRow].breath.r, NavigationViewModel.Instance.mixTop.led[(int)this.curCol, (int)this.curRow].breath.g, NavigationViewModel.Instance.mixTop.led[(int)this.curCol, (int)this.curRow].breath.b));
                     this.curLed.IsActived = true;
                     this.CurLed_SetBinding();
-                    this.CurPage = new Uri(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(21350), UriKind.Relative);
+                    this.CurPage = new Uri(ObfuscatorRuntime.HiddenStrings.Get(21350), UriKind.Relative);
                     this.HideSelector();
                     break;
                 // Gradient has no per-key color, so no binding or sub-page is opened. The panel
@@ -833,13 +833,13 @@ namespace RenraDex.Keyboard.LT67
                     this.curLed.IsActived = true;
                     this.CurLedMode = this.curLed.Mode;
                     this.CurLedActiced = this.curLed.IsActived;
-                    this.PageCmd_Execute(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(21394));
+                    this.PageCmd_Execute(ObfuscatorRuntime.HiddenStrings.Get(21394));
                     break;
                 case MixTopPageCmd.RESET:
                     // Setting the flag clears the active look now. The reset packet itself is
                     // built on the page thread when it reads CurLedReset.
                     this.CurLedReset = true;
-                    this.PageCmd.Execute(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(21394));
+                    this.PageCmd.Execute(ObfuscatorRuntime.HiddenStrings.Get(21394));
                     break;
                 case MixTopPageCmd.SELECTOR_RETURN:
                     {
@@ -860,7 +860,7 @@ namespace RenraDex.Keyboard.LT67
                 case MixTopPageCmd.EXPORT:
                     {
                         SaveFileDialog saveFileDialog = new SaveFileDialog();
-                        saveFileDialog.Filter = MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(160694);
+                        saveFileDialog.Filter = ObfuscatorRuntime.HiddenStrings.Get(160694);
                         bool? flag2 = saveFileDialog.ShowDialog();
                         // ShowDialog returns a nullable bool, so only an explicit true counts as
                         // confirmed. Cancel and null both skip the export.
@@ -880,7 +880,7 @@ namespace RenraDex.Keyboard.LT67
                         int enabledLevel;
                         expr_180.EnabledLevel = (enabledLevel = expr_180.EnabledLevel - 1);
                         OpenFileDialog openFileDialog = new OpenFileDialog();
-                        openFileDialog.Filter = MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(160694);
+                        openFileDialog.Filter = ObfuscatorRuntime.HiddenStrings.Get(160694);
                         bool? flag2 = openFileDialog.ShowDialog();
                         bool flag4 = flag2.GetValueOrDefault() == true & flag2 != null;
                         if (flag4)

@@ -114,13 +114,13 @@ namespace RenraDex.Keyboard.M64F
                     SpecGain4 = SpecGain4;
                     SpecGain5 = SpecGain5;
                     SpecGain6 = SpecGain6;
-                    SM(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(109848));
-                    SM(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(20634));
-                    SM(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(20656));
-                    SM(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(20678));
-                    SM(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(20700));
-                    SM(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(20722));
-                    SM(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(20744));
+                    SM(ObfuscatorRuntime.HiddenStrings.Get(109848));
+                    SM(ObfuscatorRuntime.HiddenStrings.Get(20634));
+                    SM(ObfuscatorRuntime.HiddenStrings.Get(20656));
+                    SM(ObfuscatorRuntime.HiddenStrings.Get(20678));
+                    SM(ObfuscatorRuntime.HiddenStrings.Get(20700));
+                    SM(ObfuscatorRuntime.HiddenStrings.Get(20722));
+                    SM(ObfuscatorRuntime.HiddenStrings.Get(20744));
                     newTaskID++;
                 }
                 if (NavigationViewModel.Instance.conn_index != -1)
@@ -482,7 +482,7 @@ namespace RenraDex.Keyboard.M64F
                     // box. It is not passed on to the command caller.
                     try
                     {
-                        System.Diagnostics.ProcessStartInfo MotherboardDriverUrl = new System.Diagnostics.ProcessStartInfo("control", MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(20510));
+                        System.Diagnostics.ProcessStartInfo MotherboardDriverUrl = new System.Diagnostics.ProcessStartInfo("control", ObfuscatorRuntime.HiddenStrings.Get(20510));
                         System.Diagnostics.Process.Start(MotherboardDriverUrl);
                     }
                     catch (Exception)
@@ -568,13 +568,13 @@ namespace RenraDex.Keyboard.M64F
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].spec_gain[4] = 0;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].spec_gain[5] = 0;
                 newTaskID++;
-                SM(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(20586));
-                SM(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(20634));
-                SM(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(20656));
-                SM(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(20678));
-                SM(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(20700));
-                SM(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(20722));
-                SM(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(20744));
+                SM(ObfuscatorRuntime.HiddenStrings.Get(20586));
+                SM(ObfuscatorRuntime.HiddenStrings.Get(20634));
+                SM(ObfuscatorRuntime.HiddenStrings.Get(20656));
+                SM(ObfuscatorRuntime.HiddenStrings.Get(20678));
+                SM(ObfuscatorRuntime.HiddenStrings.Get(20700));
+                SM(ObfuscatorRuntime.HiddenStrings.Get(20722));
+                SM(ObfuscatorRuntime.HiddenStrings.Get(20744));
             }
         }
 
@@ -587,7 +587,7 @@ namespace RenraDex.Keyboard.M64F
             set
             {
                 testValue = value;
-                SM(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(20766));
+                SM(ObfuscatorRuntime.HiddenStrings.Get(20766));
             }
         }
         #endregion

@@ -40,7 +40,7 @@ namespace RenraDex.Keyboard.M64F
                 this.isNaviEnabled = value;
                 // The property name passed to OnPropertyChanged must match the binding, or the
                 // view will not refresh.
-                this.OnPropertyChanged(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(20416));
+                this.OnPropertyChanged(ObfuscatorRuntime.HiddenStrings.Get(20416));
             }
         }
         public bool ScrollTipVisible
@@ -52,12 +52,12 @@ namespace RenraDex.Keyboard.M64F
             set
             {
                 this.scrollTipVisible = value;
-                this.OnPropertyChanged(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(20834));
+                this.OnPropertyChanged(ObfuscatorRuntime.HiddenStrings.Get(20834));
             }
         }
         public override void LoadedCmd_Execute(object parameter)
         {
-            this.PageCmd.Execute(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(16800));
+            this.PageCmd.Execute(ObfuscatorRuntime.HiddenStrings.Get(16800));
         }
         public override void UnloadedCmd_Execute(object parameter)
         {
@@ -89,95 +89,95 @@ namespace RenraDex.Keyboard.M64F
                 // The page addresses here must stay the same strings that SUB_CLOSE compares
                 // against. If a case and its matching branch differ, that effect's page is never
                 // closed.
-                this.CurPage = new Uri(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(20870), System.UriKind.Relative);
+                this.CurPage = new Uri(ObfuscatorRuntime.HiddenStrings.Get(20870), System.UriKind.Relative);
                 this.IsNaviEnabled = false;
                 break;
             case MixButtomPageCmd.MB_BREATH:
-                this.CurPage = new Uri(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(20902), System.UriKind.Relative);
+                this.CurPage = new Uri(ObfuscatorRuntime.HiddenStrings.Get(20902), System.UriKind.Relative);
                 this.IsNaviEnabled = false;
                 break;
             case MixButtomPageCmd.MB_NORMALLY:
-                this.CurPage = new Uri(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(20942), System.UriKind.Relative);
+                this.CurPage = new Uri(ObfuscatorRuntime.HiddenStrings.Get(20942), System.UriKind.Relative);
                 this.IsNaviEnabled = false;
                 break;
             case MixButtomPageCmd.MB_ROLL:
-                this.CurPage = new Uri(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(20986), System.UriKind.Relative);
+                this.CurPage = new Uri(ObfuscatorRuntime.HiddenStrings.Get(20986), System.UriKind.Relative);
                 this.IsNaviEnabled = false;
                 break;
             case MixButtomPageCmd.MB_RIPPLE:
-                this.CurPage = new Uri(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(21022), System.UriKind.Relative);
+                this.CurPage = new Uri(ObfuscatorRuntime.HiddenStrings.Get(21022), System.UriKind.Relative);
                 this.IsNaviEnabled = false;
                 break;
             case MixButtomPageCmd.MB_GRADIENT:
-                this.CurPage = new Uri(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(21062), System.UriKind.Relative);
+                this.CurPage = new Uri(ObfuscatorRuntime.HiddenStrings.Get(21062), System.UriKind.Relative);
                 this.IsNaviEnabled = false;
                 break;
             case MixButtomPageCmd.MB_STREAM:
-                this.CurPage = new Uri(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(21106), System.UriKind.Relative);
+                this.CurPage = new Uri(ObfuscatorRuntime.HiddenStrings.Get(21106), System.UriKind.Relative);
                 this.IsNaviEnabled = false;
                 break;
             case MixButtomPageCmd.MB_WIND:
-                this.CurPage = new Uri(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(26558), System.UriKind.Relative);
+                this.CurPage = new Uri(ObfuscatorRuntime.HiddenStrings.Get(26558), System.UriKind.Relative);
                 this.IsNaviEnabled = false;
                 break;
             case MixButtomPageCmd.MB_WAVE:
-                this.CurPage = new Uri(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(26594), System.UriKind.Relative);
+                this.CurPage = new Uri(ObfuscatorRuntime.HiddenStrings.Get(26594), System.UriKind.Relative);
                 this.IsNaviEnabled = false;
                 break;
             case MixButtomPageCmd.MB_WV:
-                this.CurPage = new Uri(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(110206), System.UriKind.Relative);
+                this.CurPage = new Uri(ObfuscatorRuntime.HiddenStrings.Get(110206), System.UriKind.Relative);
                 this.IsNaviEnabled = false;
                 break;
             case MixButtomPageCmd.MB_RAIN:
-                this.CurPage = new Uri(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(26630), System.UriKind.Relative);
+                this.CurPage = new Uri(ObfuscatorRuntime.HiddenStrings.Get(26630), System.UriKind.Relative);
                 this.IsNaviEnabled = false;
                 break;
             case MixButtomPageCmd.MB_LADDER:
-                this.CurPage = new Uri(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(26666), System.UriKind.Relative);
+                this.CurPage = new Uri(ObfuscatorRuntime.HiddenStrings.Get(26666), System.UriKind.Relative);
                 this.IsNaviEnabled = false;
                 break;
             case MixButtomPageCmd.MB_STAR:
-                this.CurPage = new Uri(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(21146), System.UriKind.Relative);
+                this.CurPage = new Uri(ObfuscatorRuntime.HiddenStrings.Get(21146), System.UriKind.Relative);
                 this.IsNaviEnabled = false;
                 break;
             case MixButtomPageCmd.MB_ASSOCIATE:
-                this.CurPage = new Uri(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(26706), System.UriKind.Relative);
+                this.CurPage = new Uri(ObfuscatorRuntime.HiddenStrings.Get(26706), System.UriKind.Relative);
                 this.IsNaviEnabled = false;
                 break;
             case MixButtomPageCmd.MB_CROSS:
-                this.CurPage = new Uri(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(109868), System.UriKind.Relative);
+                this.CurPage = new Uri(ObfuscatorRuntime.HiddenStrings.Get(109868), System.UriKind.Relative);
                 this.IsNaviEnabled = false;
                 break;
             case MixButtomPageCmd.MB_MOBA:
-                this.CurPage = new Uri(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(109906), System.UriKind.Relative);
+                this.CurPage = new Uri(ObfuscatorRuntime.HiddenStrings.Get(109906), System.UriKind.Relative);
                 this.IsNaviEnabled = false;
                 break;
             case MixButtomPageCmd.MB_FPS:
-                this.CurPage = new Uri(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(109942), System.UriKind.Relative);
+                this.CurPage = new Uri(ObfuscatorRuntime.HiddenStrings.Get(109942), System.UriKind.Relative);
                 this.IsNaviEnabled = false;
                 break;
             case MixButtomPageCmd.MB_ROTATION:
-                this.CurPage = new Uri(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(109976), System.UriKind.Relative);
+                this.CurPage = new Uri(ObfuscatorRuntime.HiddenStrings.Get(109976), System.UriKind.Relative);
                 this.IsNaviEnabled = false;
                 break;
             case MixButtomPageCmd.MB_BUMP:
-                this.CurPage = new Uri(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(110020), System.UriKind.Relative);
+                this.CurPage = new Uri(ObfuscatorRuntime.HiddenStrings.Get(110020), System.UriKind.Relative);
                 this.IsNaviEnabled = false;
                 break;
             case MixButtomPageCmd.MB_BLINK:
-                this.CurPage = new Uri(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(110056), System.UriKind.Relative);
+                this.CurPage = new Uri(ObfuscatorRuntime.HiddenStrings.Get(110056), System.UriKind.Relative);
                 this.IsNaviEnabled = false;
                 break;
             case MixButtomPageCmd.MB_DONUT:
-                this.CurPage = new Uri(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(110094), System.UriKind.Relative);
+                this.CurPage = new Uri(ObfuscatorRuntime.HiddenStrings.Get(110094), System.UriKind.Relative);
                 this.IsNaviEnabled = false;
                 break;
             case MixButtomPageCmd.MB_LOVE:
-                this.CurPage = new Uri(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(110132), System.UriKind.Relative);
+                this.CurPage = new Uri(ObfuscatorRuntime.HiddenStrings.Get(110132), System.UriKind.Relative);
                 this.IsNaviEnabled = false;
                 break;
             case MixButtomPageCmd.MB_HELIX:
-                this.CurPage = new Uri(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(110168), System.UriKind.Relative);
+                this.CurPage = new Uri(ObfuscatorRuntime.HiddenStrings.Get(110168), System.UriKind.Relative);
                 this.IsNaviEnabled = false;
                 break;
             case MixButtomPageCmd.SUB_CLOSE:
@@ -193,96 +193,96 @@ namespace RenraDex.Keyboard.M64F
                 string page = this.CurPage.ToString();
                 // Every effect view model receives the same CLOSE string, which pauses its page
                 // thread.
-                string closeCmd = MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(16882);
-                if (page == MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(20870))
+                string closeCmd = ObfuscatorRuntime.HiddenStrings.Get(16882);
+                if (page == ObfuscatorRuntime.HiddenStrings.Get(20870))
                 {
                     MB_EqViewModel.Instance.PageCmd.Execute(closeCmd);
                 }
-                else if (page == MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(20902))
+                else if (page == ObfuscatorRuntime.HiddenStrings.Get(20902))
                 {
                     MB_BreathViewModel.Instance.PageCmd.Execute(closeCmd);
                 }
-                else if (page == MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(20942))
+                else if (page == ObfuscatorRuntime.HiddenStrings.Get(20942))
                 {
                     MB_NormallyViewModel.Instance.PageCmd.Execute(closeCmd);
                 }
-                else if (page == MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(20986))
+                else if (page == ObfuscatorRuntime.HiddenStrings.Get(20986))
                 {
                     MB_RollViewModel.Instance.PageCmd.Execute(closeCmd);
                 }
-                else if (page == MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(21022))
+                else if (page == ObfuscatorRuntime.HiddenStrings.Get(21022))
                 {
                     MB_RippleViewModel.Instance.PageCmd.Execute(closeCmd);
                 }
-                else if (page == MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(21062))
+                else if (page == ObfuscatorRuntime.HiddenStrings.Get(21062))
                 {
                     MB_GradientViewModel.Instance.PageCmd.Execute(closeCmd);
                 }
-                else if (page == MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(21106))
+                else if (page == ObfuscatorRuntime.HiddenStrings.Get(21106))
                 {
                     MB_StreamViewModel.Instance.PageCmd.Execute(closeCmd);
                 }
-                else if (page == MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(26558))
+                else if (page == ObfuscatorRuntime.HiddenStrings.Get(26558))
                 {
                     MB_WindViewModel.Instance.PageCmd.Execute(closeCmd);
                 }
-                else if (page == MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(26594))
+                else if (page == ObfuscatorRuntime.HiddenStrings.Get(26594))
                 {
                     MB_WaveViewModel.Instance.PageCmd.Execute(closeCmd);
                 }
-                else if (page == MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(110206))
+                else if (page == ObfuscatorRuntime.HiddenStrings.Get(110206))
                 {
                     MB_WvViewModel.Instance.PageCmd.Execute(closeCmd);
                 }
-                else if (page == MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(26630))
+                else if (page == ObfuscatorRuntime.HiddenStrings.Get(26630))
                 {
                     MB_RainViewModel.Instance.PageCmd.Execute(closeCmd);
                 }
-                else if (page == MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(26666))
+                else if (page == ObfuscatorRuntime.HiddenStrings.Get(26666))
                 {
                     MB_LadderViewModel.Instance.PageCmd.Execute(closeCmd);
                 }
-                else if (page == MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(21146))
+                else if (page == ObfuscatorRuntime.HiddenStrings.Get(21146))
                 {
                     MB_StarViewModel.Instance.PageCmd.Execute(closeCmd);
                 }
-                else if (page == MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(26706))
+                else if (page == ObfuscatorRuntime.HiddenStrings.Get(26706))
                 {
                     MB_AssociateViewModel.Instance.PageCmd.Execute(closeCmd);
                 }
-                else if (page == MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(109868))
+                else if (page == ObfuscatorRuntime.HiddenStrings.Get(109868))
                 {
                     MB_CrossViewModel.Instance.PageCmd.Execute(closeCmd);
                 }
-                else if (page == MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(109906))
+                else if (page == ObfuscatorRuntime.HiddenStrings.Get(109906))
                 {
                     MB_MobaViewModel.Instance.PageCmd.Execute(closeCmd);
                 }
-                else if (page == MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(109942))
+                else if (page == ObfuscatorRuntime.HiddenStrings.Get(109942))
                 {
                     MB_FpsViewModel.Instance.PageCmd.Execute(closeCmd);
                 }
-                else if (page == MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(109976))
+                else if (page == ObfuscatorRuntime.HiddenStrings.Get(109976))
                 {
                     MB_RotationViewModel.Instance.PageCmd.Execute(closeCmd);
                 }
-                else if (page == MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(110020))
+                else if (page == ObfuscatorRuntime.HiddenStrings.Get(110020))
                 {
                     MB_BumpViewModel.Instance.PageCmd.Execute(closeCmd);
                 }
-                else if (page == MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(110056))
+                else if (page == ObfuscatorRuntime.HiddenStrings.Get(110056))
                 {
                     MB_BlinkViewModel.Instance.PageCmd.Execute(closeCmd);
                 }
-                else if (page == MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(110094))
+                else if (page == ObfuscatorRuntime.HiddenStrings.Get(110094))
                 {
                     MB_DonutViewModel.Instance.PageCmd.Execute(closeCmd);
                 }
-                else if (page == MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(110132))
+                else if (page == ObfuscatorRuntime.HiddenStrings.Get(110132))
                 {
                     MB_LoveViewModel.Instance.PageCmd.Execute(closeCmd);
                 }
-                else if (page == MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(110168))
+                else if (page == ObfuscatorRuntime.HiddenStrings.Get(110168))
                 {
                     MB_HelixViewModel.Instance.PageCmd.Execute(closeCmd);
                 }

@@ -106,7 +106,7 @@ namespace RenraDex.Keyboard.M64F
             set
             {
                 _selectorVisible = value;
-                NotifyPropertyChanged(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(21262)/*"SelectorVisible"*/);
+                NotifyPropertyChanged(ObfuscatorRuntime.HiddenStrings.Get(21262)/*"SelectorVisible"*/);
             }
         }
 
@@ -145,7 +145,7 @@ namespace RenraDex.Keyboard.M64F
                             }
                             break;
                     }
-                    NotifyPropertyChanged(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(27392)/*"CurLedA"*/);
+                    NotifyPropertyChanged(ObfuscatorRuntime.HiddenStrings.Get(27392)/*"CurLedA"*/);
                     newTaskID++;
                 }
             }
@@ -167,7 +167,7 @@ namespace RenraDex.Keyboard.M64F
                 if (value != 0 && this.mt_single_state != value)
                 {
                     this.mt_single_state = value;
-                    NotifyPropertyChanged(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(27410)/*"MT_SingleState"*/);
+                    NotifyPropertyChanged(ObfuscatorRuntime.HiddenStrings.Get(27410)/*"MT_SingleState"*/);
                 }
             }
         }
@@ -256,7 +256,7 @@ namespace RenraDex.Keyboard.M64F
                         }
                         break;
                 }
-                NotifyPropertyChanged(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(21296)/*"CurLedActiced"*/);
+                NotifyPropertyChanged(ObfuscatorRuntime.HiddenStrings.Get(21296)/*"CurLedActiced"*/);
                 newTaskID++;
             }
         }
@@ -335,7 +335,7 @@ namespace RenraDex.Keyboard.M64F
                             }
                             break;
                     }
-                    NotifyPropertyChanged(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(20808)/*"CurLedColor"*/);
+                    NotifyPropertyChanged(ObfuscatorRuntime.HiddenStrings.Get(20808)/*"CurLedColor"*/);
                     newTaskID++;
                 }
             }
@@ -485,7 +485,7 @@ namespace RenraDex.Keyboard.M64F
                     mtkb[item.RowNum, item.ColNum] = item;
             }
             LoadData();
-            PageCmd.Execute(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(16800)/*"LOAD_PAGE"*/);
+            PageCmd.Execute(ObfuscatorRuntime.HiddenStrings.Get(16800)/*"LOAD_PAGE"*/);
         }
 
         void LoadData()
@@ -544,7 +544,7 @@ namespace RenraDex.Keyboard.M64F
                         NavigationViewModel.Instance.mixTop.led[curBtnCol, curBtnRow].normally.b));
                     curLed.IsActived = true;
                     SetBind();
-                    CurPage = new Uri(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(21350)/*"/UserControl/Keyboard/M64F/Mix_Normally.xaml"*/, UriKind.Relative);
+                    CurPage = new Uri(ObfuscatorRuntime.HiddenStrings.Get(21350)/*"/UserControl/Keyboard/M64F/Mix_Normally.xaml"*/, UriKind.Relative);
                     // The selector is hidden but curLed is kept, since the detail page is still
                     // editing this key through the bindings.
                     Selector_ClearBinding();
@@ -556,7 +556,7 @@ namespace RenraDex.Keyboard.M64F
                         NavigationViewModel.Instance.mixTop.led[curBtnCol, curBtnRow].breath.b));
                     curLed.IsActived = true;
                     SetBind();
-                    CurPage = new Uri(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(21350)/*"/UserControl/Keyboard/M64F/Mix_Normally.xaml"*/, UriKind.Relative);
+                    CurPage = new Uri(ObfuscatorRuntime.HiddenStrings.Get(21350)/*"/UserControl/Keyboard/M64F/Mix_Normally.xaml"*/, UriKind.Relative);
                     Selector_ClearBinding();
                     break;
                 // Gradient needs no colour page. Mode and active flag are pushed through the
@@ -567,11 +567,11 @@ namespace RenraDex.Keyboard.M64F
                     CurLedMode = curLed.Mode;
                     CurLedActiced = curLed.IsActived;
                     // Called directly, so it runs synchronously before this case returns.
-                    PageCmd_Execute(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(21394)/*"SELECTOR_RETURN"*/);
+                    PageCmd_Execute(ObfuscatorRuntime.HiddenStrings.Get(21394)/*"SELECTOR_RETURN"*/);
                     break;
                 case MixTopPageCmd.RESET:
                     CurLedReset = true;
-                    PageCmd.Execute(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(21394)/*"SELECTOR_RETURN"*/);
+                    PageCmd.Execute(ObfuscatorRuntime.HiddenStrings.Get(21394)/*"SELECTOR_RETURN"*/);
                     break;
                 case MixTopPageCmd.SELECTOR_RETURN:
                     // Unlike CurLed_ClearBinding, this drops curLed without clearing its bindings.
@@ -588,7 +588,7 @@ namespace RenraDex.Keyboard.M64F
                 case MixTopPageCmd.EXPORT:
                     Microsoft.Win32.SaveFileDialog saveFileDialog = new Microsoft.Win32.SaveFileDialog()
                     {
-                        Filter = MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(160694)/*
+                        Filter = ObfuscatorRuntime.HiddenStrings.Get(160694)/*
                             "炫光灯文件(*.lgt,*.zm4) | *.lgt; *.zm4 | 所有文件(*.*) | *.*"*/
                     };
                     bool? fileSved = saveFileDialog.ShowDialog();
@@ -604,7 +604,7 @@ namespace RenraDex.Keyboard.M64F
                         MainWindowViewModel.Instance.EnabledLevel--;
                         Microsoft.Win32.OpenFileDialog openFileDialog = new Microsoft.Win32.OpenFileDialog()
                         {
-                            Filter = MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(160694)/*
+                            Filter = ObfuscatorRuntime.HiddenStrings.Get(160694)/*
                             "炫光灯文件(*.lgt,*.zm4) | *.lgt; *.zm4 | 所有文件(*.*) | *.*"*/
                         };
                         bool? fileOpened = openFileDialog.ShowDialog();

@@ -183,62 +183,62 @@ namespace RenraDex.Keyboard.M75F {
         public void MeidaKeyCmd_Execute(object parameter) {
             string par = parameter.ToString();
             switch ((string)par) {
-                case string s when s == MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(11746): {
+                case string s when s == ObfuscatorRuntime.HiddenStrings.Get(11746): {
                         mediaKey_info.index = 1;
                         mediaKey_info.data = 0x00;
                         break;
                     }
-                case string s when s == MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(24908): {
+                case string s when s == ObfuscatorRuntime.HiddenStrings.Get(24908): {
                         mediaKey_info.index = 1;
                         mediaKey_info.data = 0x01;
                         break;
                     }
-                case string s when s == MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(24928): {
+                case string s when s == ObfuscatorRuntime.HiddenStrings.Get(24928): {
                         mediaKey_info.index = 1;
                         mediaKey_info.data = 0x02;
                         break;
                     }
-                case string s when s == MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(24944): {
+                case string s when s == ObfuscatorRuntime.HiddenStrings.Get(24944): {
                         mediaKey_info.index = 1;
                         mediaKey_info.data = 0x04;
                         break;
                     }
-                case string s when s == MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(24964): {
+                case string s when s == ObfuscatorRuntime.HiddenStrings.Get(24964): {
                         mediaKey_info.index = 1;
                         mediaKey_info.data = 0x08;
                         break;
                     }
-                case string s when s == MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(24984): {
+                case string s when s == ObfuscatorRuntime.HiddenStrings.Get(24984): {
                         mediaKey_info.index = 1;
                         mediaKey_info.data = 0x10;
                         break;
                     }
-                case string s when s == MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(24996): {
+                case string s when s == ObfuscatorRuntime.HiddenStrings.Get(24996): {
                         mediaKey_info.index = 1;
                         mediaKey_info.data = 0x20;
                         break;
                     }
-                case string s when s == MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(25008): {
+                case string s when s == ObfuscatorRuntime.HiddenStrings.Get(25008): {
                         mediaKey_info.index = 1;
                         mediaKey_info.data = 0x40;
                         break;
                     }
-                case string s when s == MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(25038): {
+                case string s when s == ObfuscatorRuntime.HiddenStrings.Get(25038): {
                         mediaKey_info.index = 1;
                         mediaKey_info.data = 0x80;
                         break;
                     }
-                case string s when s == MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(25060): {
+                case string s when s == ObfuscatorRuntime.HiddenStrings.Get(25060): {
                         mediaKey_info.index = 2;
                         mediaKey_info.data = 0x02;
                         break;
                     }
-                case string s when s == MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(25102): {
+                case string s when s == ObfuscatorRuntime.HiddenStrings.Get(25102): {
                         mediaKey_info.index = 2;
                         mediaKey_info.data = 0x08;
                         break;
                     }
-                case string s when s == MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(25082): {
+                case string s when s == ObfuscatorRuntime.HiddenStrings.Get(25082): {
                         mediaKey_info.index = 2;
                         mediaKey_info.data = 0x04;
                         break;

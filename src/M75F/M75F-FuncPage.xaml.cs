@@ -67,7 +67,7 @@ namespace RenraDex.Keyboard.M75F
 
         public override void LoadedCmd_Execute(object parameter)
         {
-            PageCmd.Execute(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(0x4160));
+            PageCmd.Execute(ObfuscatorRuntime.HiddenStrings.Get(0x4160));
         }
         public override bool PageCmd_CanExecute(object parameter)
         {
@@ -227,7 +227,7 @@ namespace RenraDex.Keyboard.M75F
 
         public override void LoadedCmd_Execute(object parameter)
         {
-            PageCmd.Execute(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(0x4160));
+            PageCmd.Execute(ObfuscatorRuntime.HiddenStrings.Get(0x4160));
         }
         public override bool PageCmd_CanExecute(object parameter)
         {
@@ -392,7 +392,7 @@ namespace RenraDex.Keyboard.M75F
 
         public override void LoadedCmd_Execute(object parameter)
         {
-            PageCmd.Execute(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(0x4160));
+            PageCmd.Execute(ObfuscatorRuntime.HiddenStrings.Get(0x4160));
         }
         public override bool PageCmd_CanExecute(object parameter)
         {
@@ -539,7 +539,7 @@ namespace RenraDex.Keyboard.M75F
 
         public override void LoadedCmd_Execute(object parameter)
         {
-            PageCmd.Execute(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(0x4160));
+            PageCmd.Execute(ObfuscatorRuntime.HiddenStrings.Get(0x4160));
         }
         public override bool PageCmd_CanExecute(object parameter)
         {
@@ -683,7 +683,7 @@ namespace RenraDex.Keyboard.M75F
 
         public override void LoadedCmd_Execute(object parameter)
         {
-            PageCmd.Execute(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(0x4160));
+            PageCmd.Execute(ObfuscatorRuntime.HiddenStrings.Get(0x4160));
         }
         public override bool PageCmd_CanExecute(object parameter)
         {

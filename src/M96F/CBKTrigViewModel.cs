@@ -46,7 +46,7 @@ namespace RenraDex.Keyboard.M96F
 			set
 			{
 				this.trigList = value;
-				base.se1jsVRvFG(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(25400));
+				base.se1jsVRvFG(ObfuscatorRuntime.HiddenStrings.Get(25400));
 			}
 		}
 
@@ -59,7 +59,7 @@ namespace RenraDex.Keyboard.M96F
 			set
 			{
 				this.isTipShow = value;
-				base.se1jsVRvFG(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(25420));
+				base.se1jsVRvFG(ObfuscatorRuntime.HiddenStrings.Get(25420));
 			}
 		}
 
@@ -72,7 +72,7 @@ namespace RenraDex.Keyboard.M96F
 			set
 			{
 				this.progFullTipShow = value;
-				base.se1jsVRvFG(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(25442));
+				base.se1jsVRvFG(ObfuscatorRuntime.HiddenStrings.Get(25442));
 			}
 		}
 
@@ -85,7 +85,7 @@ namespace RenraDex.Keyboard.M96F
 			set
 			{
 				this.selectorVisible = value;
-				base.se1jsVRvFG(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(21262));
+				base.se1jsVRvFG(ObfuscatorRuntime.HiddenStrings.Get(21262));
 			}
 		}
 
@@ -125,7 +125,7 @@ namespace RenraDex.Keyboard.M96F
 						ComboKeyProgViewModel.Instance.KeyDownClear();
 						this.ProgFullTipShow = false;
 					}
-					base.se1jsVRvFG(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(25476));
+					base.se1jsVRvFG(ObfuscatorRuntime.HiddenStrings.Get(25476));
 				}
 			}
 		}
@@ -133,7 +133,7 @@ namespace RenraDex.Keyboard.M96F
 		public override void LoadedCmd_Execute(object parameter)
 		{
 			this.IsTipShow = false;
-			this.PageCmd.Execute(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(16800));
+			this.PageCmd.Execute(ObfuscatorRuntime.HiddenStrings.Get(16800));
 		}
 
 		public override void UnloadedCmd_Execute(object parameter)
@@ -208,7 +208,7 @@ namespace RenraDex.Keyboard.M96F
 					ComboKeyProgViewModel.Instance.TrigFlagInit(this.cur_cbk);
 					// A second command is run right away for an existing combo, without capturing
 					// keys.
-					this.PageCmd_Execute(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(25502));
+					this.PageCmd_Execute(ObfuscatorRuntime.HiddenStrings.Get(25502));
 				}
 				base.IsEnabled = true;
 				break;
@@ -234,17 +234,17 @@ namespace RenraDex.Keyboard.M96F
 				break;
 			case CBKTrigPageCmd.MOD:
 				this.cur_cbk.mode = KEY_MODE.MOD;
-				base.CurPage = new Uri(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(25514), UriKind.Relative);
+				base.CurPage = new Uri(ObfuscatorRuntime.HiddenStrings.Get(25514), UriKind.Relative);
 				this.HideSelector();
 				break;
 			case CBKTrigPageCmd.PROG:
 				this.cur_cbk.mode = KEY_MODE.PROG;
-				base.CurPage = new Uri(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(25302), UriKind.Relative);
+				base.CurPage = new Uri(ObfuscatorRuntime.HiddenStrings.Get(25302), UriKind.Relative);
 				this.HideSelector();
 				break;
 			case CBKTrigPageCmd.MEDIA:
 				this.cur_cbk.mode = KEY_MODE.MEDIA;
-				base.CurPage = new Uri(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(25548), UriKind.Relative);
+				base.CurPage = new Uri(ObfuscatorRuntime.HiddenStrings.Get(25548), UriKind.Relative);
 				this.HideSelector();
 				break;
 			default:

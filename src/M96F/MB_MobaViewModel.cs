@@ -103,7 +103,7 @@ namespace RenraDex.Keyboard.M96F
         public override void LoadedCmd_Execute(object parameter)
         {
             // Opening the page runs the same path as an explicit page command.
-            PageCmd.Execute(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(16800));
+            PageCmd.Execute(ObfuscatorRuntime.HiddenStrings.Get(16800));
         }
         public override bool PageCmd_CanExecute(object parameter)
         {

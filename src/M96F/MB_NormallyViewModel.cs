@@ -48,7 +48,7 @@ namespace RenraDex.Keyboard.M96F
                     NavigationViewModel.Instance.mixButtom.normally.b = value.Color.B;
                     newTaskID++;    //通知线程更新数据
                     // Refreshes the bound RGB values after the stored colour changes.
-                    OnPropertyChanged(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(20778));
+                    OnPropertyChanged(ObfuscatorRuntime.HiddenStrings.Get(20778));
                 }
             }
             get
@@ -74,7 +74,7 @@ namespace RenraDex.Keyboard.M96F
         }
         public override void LoadedCmd_Execute(object parameter)
         {
-            PageCmd.Execute(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(16800));
+            PageCmd.Execute(ObfuscatorRuntime.HiddenStrings.Get(16800));
         }
         public override bool PageCmd_CanExecute(object parameter)
         {

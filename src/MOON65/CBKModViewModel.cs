@@ -77,7 +77,7 @@ namespace RenraDex.Keyboard.MOON65
             set
             {
                 _desContent = value;
-                RaisePropertyChanged(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(25676));
+                RaisePropertyChanged(ObfuscatorRuntime.HiddenStrings.Get(25676));
             }
         }
 
@@ -97,7 +97,7 @@ namespace RenraDex.Keyboard.MOON65
                 {
                     Interval = 24;
                 }
-                RaisePropertyChanged(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(25700));
+                RaisePropertyChanged(ObfuscatorRuntime.HiddenStrings.Get(25700));
             }
         }
 
@@ -111,7 +111,7 @@ namespace RenraDex.Keyboard.MOON65
             set
             {
                 _interval = value;
-                RaisePropertyChanged(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(20198));
+                RaisePropertyChanged(ObfuscatorRuntime.HiddenStrings.Get(20198));
             }
         }
 
@@ -120,7 +120,7 @@ namespace RenraDex.Keyboard.MOON65
 
         public override void LoadedCmd_Execute(object parameter)
         {
-            PageCmd.Execute(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(16800));
+            PageCmd.Execute(ObfuscatorRuntime.HiddenStrings.Get(16800));
 
 
 
@@ -230,50 +230,50 @@ namespace RenraDex.Keyboard.MOON65
 
             string name = parameter.ToString();
 
-            if (name == MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(25714))
+            if (name == ObfuscatorRuntime.HiddenStrings.Get(25714))
             {
                 // The button values 1, 2 and 4 are used directly as indexes into MOUSE_CHAR_LIST.
                 cur_mod.ms_button = 1;
                 DesContent = KeyList.MOUSE_CHAR_LIST[cur_mod.ms_button];
             }
-            else if (name == MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(25740))
+            else if (name == ObfuscatorRuntime.HiddenStrings.Get(25740))
             {
                 cur_mod.ms_button = 2;
                 DesContent = KeyList.MOUSE_CHAR_LIST[cur_mod.ms_button];
             }
-            else if (name == MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(25768))
+            else if (name == ObfuscatorRuntime.HiddenStrings.Get(25768))
             {
                 cur_mod.ms_button = 4;
                 DesContent = KeyList.MOUSE_CHAR_LIST[cur_mod.ms_button];
             }
-            else if (name == MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(25798))
+            else if (name == ObfuscatorRuntime.HiddenStrings.Get(25798))
             {
                 cur_mod.ms_wheel = 0x01;
                 DesContent = KeyList.MOUSE_CHAR_LIST[KeyList.WHEEL_UP_INDEX];
             }
-            else if (name == MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(25818))
+            else if (name == ObfuscatorRuntime.HiddenStrings.Get(25818))
             {
                 cur_mod.ms_wheel = 0xff;
                 DesContent = KeyList.MOUSE_CHAR_LIST[KeyList.WHEEL_DOWN_INDEX];
             }
-            else if (name == MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(25842))
+            else if (name == ObfuscatorRuntime.HiddenStrings.Get(25842))
             {
                 // Stored as the unsigned form of -8. The open path casts it back to Int16 to find
                 // the direction.
                 cur_mod.ms_y = 0xfff8;
                 DesContent = KeyList.MOUSE_CHAR_LIST[KeyList.MOUSE_UP_INDEX];
             }
-            else if (name == MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(25850))
+            else if (name == ObfuscatorRuntime.HiddenStrings.Get(25850))
             {
                 cur_mod.ms_y = 0x0008;
                 DesContent = KeyList.MOUSE_CHAR_LIST[KeyList.MOUSE_DOWN_INDEX];
             }
-            else if (name == MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(25862))
+            else if (name == ObfuscatorRuntime.HiddenStrings.Get(25862))
             {
                 cur_mod.ms_x = 0xfff8;
                 DesContent = KeyList.MOUSE_CHAR_LIST[KeyList.MOUSE_LEFT_INDEX];
             }
-            else if (name == MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(25874))
+            else if (name == ObfuscatorRuntime.HiddenStrings.Get(25874))
             {
                 cur_mod.ms_x = 0x0008;
                 DesContent = KeyList.MOUSE_CHAR_LIST[KeyList.MOUSE_RIGHT_INDEX];

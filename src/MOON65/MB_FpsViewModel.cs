@@ -102,7 +102,7 @@ namespace RenraDex.Keyboard.MOON65
         {
             // Runs the page command with the string returned by this call. That string must parse
             // as a mb_fps_page_cmd name, or Enum.Parse throws.
-            PageCmd.Execute(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(16800));
+            PageCmd.Execute(ObfuscatorRuntime.HiddenStrings.Get(16800));
         }
 
         /// <summary>

@@ -99,7 +99,7 @@ namespace RenraDex.Keyboard.MOON65
         {
             // The string returned by this call must be a mb_helix_page_cmd name, or Enum.Parse
             // throws.
-            PageCmd.Execute(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(16800));
+            PageCmd.Execute(ObfuscatorRuntime.HiddenStrings.Get(16800));
         }
 
         /// <summary>

@@ -96,7 +96,7 @@ namespace RenraDex.Keyboard.MOON65
         public override void LoadedCmd_Execute(object parameter)
         {
             // The returned string must parse as a mb_love_page_cmd name, or Enum.Parse throws.
-            PageCmd.Execute(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(16800));
+            PageCmd.Execute(ObfuscatorRuntime.HiddenStrings.Get(16800));
         }
 
         /// <summary>

@@ -1,7 +1,7 @@
 namespace RenraDex.Keyboard.MixSe64
 {
     using RenraDex.Helpers;
-    using MlaiFgCV25W8mjFowGM;
+    using ObfuscatorRuntime;
     using System;
     using System.Threading;
     using System.Windows;
@@ -76,7 +76,7 @@ namespace RenraDex.Keyboard.MixSe64
 
         public override void LoadedCmd_Execute(object parameter)
         {
-            base.PageCmd.Execute(CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(16800));
+            base.PageCmd.Execute(HiddenStrings.Get(16800));
         }
 
         public void ModMouseCmd_Execute(object parameter)
@@ -90,47 +90,47 @@ namespace RenraDex.Keyboard.MixSe64
             this.modkey.mouseY = 0;
             this.modkey.mouseX = 0;
             string val = parameter.ToString();
-            if (val == CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(25714))
+            if (val == HiddenStrings.Get(25714))
             {
                 this.modkey.mouseButton = 1;
                 this.DesContent = KeyList.mouseStr[this.modkey.mouseButton];
             }
-            else if (val == CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(25740))
+            else if (val == HiddenStrings.Get(25740))
             {
                 this.modkey.mouseButton = 2;
                 this.DesContent = KeyList.mouseStr[this.modkey.mouseButton];
             }
-            else if (val == CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(25768))
+            else if (val == HiddenStrings.Get(25768))
             {
                 this.modkey.mouseButton = 4;
                 this.DesContent = KeyList.mouseStr[this.modkey.mouseButton];
             }
-            else if (val == CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(25798))
+            else if (val == HiddenStrings.Get(25798))
             {
                 this.modkey.mouseWheel = 1;
                 this.DesContent = KeyList.mouseStr[KeyList.WHEEL_UP_INDEX];
             }
-            else if (val == CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(25818))
+            else if (val == HiddenStrings.Get(25818))
             {
                 this.modkey.mouseWheel = 0xff;
                 this.DesContent = KeyList.mouseStr[KeyList.WHEEL_DOWN_INDEX];
             }
-            else if (val == CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(25842))
+            else if (val == HiddenStrings.Get(25842))
             {
                 this.modkey.mouseY = 0xfff8;
                 this.DesContent = KeyList.mouseStr[KeyList.MOUSE_UP_INDEX];
             }
-            else if (val == CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(25850))
+            else if (val == HiddenStrings.Get(25850))
             {
                 this.modkey.mouseY = 8;
                 this.DesContent = KeyList.mouseStr[KeyList.MOUSE_DOWN_INDEX];
             }
-            else if (val == CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(25862))
+            else if (val == HiddenStrings.Get(25862))
             {
                 this.modkey.mouseX = 0xfff8;
                 this.DesContent = KeyList.mouseStr[KeyList.MOUSE_LEFT_INDEX];
             }
-            else if (val == CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(25874))
+            else if (val == HiddenStrings.Get(25874))
             {
                 this.modkey.mouseX = 8;
                 this.DesContent = KeyList.mouseStr[KeyList.MOUSE_RIGHT_INDEX];
@@ -496,7 +496,7 @@ namespace RenraDex.Keyboard.MixSe64
             set
             {
                 this._DesContent = value;
-                base.RaisePropertyChanged(CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(25676));
+                base.RaisePropertyChanged(HiddenStrings.Get(25676));
             }
         }
 
@@ -513,7 +513,7 @@ namespace RenraDex.Keyboard.MixSe64
                 {
                     this.Interval = 0x18;
                 }
-                base.RaisePropertyChanged(CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(25700));
+                base.RaisePropertyChanged(HiddenStrings.Get(25700));
             }
         }
 
@@ -524,7 +524,7 @@ namespace RenraDex.Keyboard.MixSe64
             set
             {
                 this._Interval = value;
-                base.RaisePropertyChanged(CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(20198));
+                base.RaisePropertyChanged(HiddenStrings.Get(20198));
             }
         }
 

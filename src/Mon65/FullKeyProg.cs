@@ -245,7 +245,7 @@ namespace RenraDex.Keyboard.Mon65
                     return KeyList.mouseStr[progkey.mouseButton[curstep]];
                 }
                 else
-                    throw new Exception(Messages.StringTable.qW4ph6tM0oa(20134));
+                    throw new Exception(Messages.StringTable.Get(20134));
             }
         }
 
@@ -255,8 +255,8 @@ namespace RenraDex.Keyboard.Mon65
             get
             {
                 // Only status 1 gets the first label; every other value gets the second.
-                if (progkey.status[curstep] == 1) return Messages.StringTable.qW4ph6tM0oa(20174);
-                return Messages.StringTable.qW4ph6tM0oa(20184);
+                if (progkey.status[curstep] == 1) return Messages.StringTable.Get(20174);
+                return Messages.StringTable.Get(20184);
             }
         }
 
@@ -272,7 +272,7 @@ namespace RenraDex.Keyboard.Mon65
                  // stores 0.
                  progkey.interval[curstep] = Convert.ToUInt16(value);
                  // Only Interval raises PropertyChanged; Name and Status never do.
-                 OnPropertyChanged(Messages.StringTable.qW4ph6tM0oa(20198));
+                 OnPropertyChanged(Messages.StringTable.Get(20198));
             }
         }
     }

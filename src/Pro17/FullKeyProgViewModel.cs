@@ -2,7 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using RenraDex.UserControl;
-using static MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8;
+using static ObfuscatorRuntime.HiddenStrings;
 
 namespace RenraDex.Keyboard.Pro17
 {
@@ -101,10 +101,10 @@ namespace RenraDex.Keyboard.Pro17
 				}
 				else
 				{
-					bool flag6 = base.CurPage == new Uri(qW4ph6tM0oa(26128), UriKind.Relative);
+					bool flag6 = base.CurPage == new Uri(Get(26128), UriKind.Relative);
 					if (flag6)
 					{
-						bool flag7 = array[0] == qW4ph6tM0oa(19222);
+						bool flag7 = array[0] == Get(19222);
 						if (flag7)
 						{
 							ProgModeViewModel.Instance.IsTipShow = true;
@@ -138,7 +138,7 @@ namespace RenraDex.Keyboard.Pro17
 				// Substring throw, since the start index becomes -1.
 				string text = NavigationViewModel.Instance.RomVer;
 				int startIndex = text.Length - 1;
-				bool flag = text.Substring(startIndex, 1) == qW4ph6tM0oa(19222);
+				bool flag = text.Substring(startIndex, 1) == Get(19222);
 				Thickness result;
 				if (flag)
 				{
@@ -162,7 +162,7 @@ namespace RenraDex.Keyboard.Pro17
 			{
 				string text = NavigationViewModel.Instance.RomVer;
 				int startIndex = text.Length - 1;
-				bool flag = text.Substring(startIndex, 1) == qW4ph6tM0oa(19222);
+				bool flag = text.Substring(startIndex, 1) == Get(19222);
 				Thickness result;
 				if (flag)
 				{
@@ -185,7 +185,7 @@ namespace RenraDex.Keyboard.Pro17
 			set
 			{
 				this.selectorLocation = value;
-				this.OnPropertyChanged(qW4ph6tM0oa(26166));
+				this.OnPropertyChanged(Get(26166));
 			}
 		}
 
@@ -198,7 +198,7 @@ namespace RenraDex.Keyboard.Pro17
 			set
 			{
 				this.selectorVisible = value;
-				this.OnPropertyChanged(qW4ph6tM0oa(21262));
+				this.OnPropertyChanged(Get(21262));
 			}
 		}
 
@@ -230,7 +230,7 @@ namespace RenraDex.Keyboard.Pro17
 					}
 					else
 					{
-						this.key_data_layer_str[i] = qW4ph6tM0oa(26202);
+						this.key_data_layer_str[i] = Get(26202);
 					}
 				}
 				return this.key_data_layer_str;
@@ -263,7 +263,7 @@ namespace RenraDex.Keyboard.Pro17
 			{
 				this.ReloadAllKey();
 			}
-			base.PageCmd.Execute(qW4ph6tM0oa(16800));
+			base.PageCmd.Execute(Get(16800));
 		}
 
 		/// <summary>
@@ -288,7 +288,7 @@ namespace RenraDex.Keyboard.Pro17
 				this.SelectorVisible = Visibility.Hidden;
 			}
 			this.ProgFlagClear();
-			this.OnPropertyChanged(qW4ph6tM0oa(26216));
+			this.OnPropertyChanged(Get(26216));
 		}
 
 		public override bool PageCmd_CanExecute(object parameter)
@@ -308,7 +308,7 @@ namespace RenraDex.Keyboard.Pro17
 				// LOCK and RESET act on the key last chosen through KeyCmd, then run a further
 				// page command.
 				this.ProgKeyLock(FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol);
-				base.PageCmd.Execute(qW4ph6tM0oa(21394));
+				base.PageCmd.Execute(Get(21394));
 				break;
 			case FullKeyProgPageCmd.SELECTOR_RETURN:
 				this.HideSelector();
@@ -320,18 +320,18 @@ namespace RenraDex.Keyboard.Pro17
 				break;
 			case FullKeyProgPageCmd.RESET:
 				this.ResetKey(FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol);
-				base.PageCmd.Execute(qW4ph6tM0oa(21394));
+				base.PageCmd.Execute(Get(21394));
 				break;
 			case FullKeyProgPageCmd.MOD:
-				base.CurPage = new Uri(qW4ph6tM0oa(26254), UriKind.Relative);
+				base.CurPage = new Uri(Get(26254), UriKind.Relative);
 				this.HideSelector();
 				break;
 			case FullKeyProgPageCmd.PROG:
-				base.CurPage = new Uri(qW4ph6tM0oa(26128), UriKind.Relative);
+				base.CurPage = new Uri(Get(26128), UriKind.Relative);
 				this.HideSelector();
 				break;
 			case FullKeyProgPageCmd.MEDIA:
-				base.CurPage = new Uri(qW4ph6tM0oa(26290), UriKind.Relative);
+				base.CurPage = new Uri(Get(26290), UriKind.Relative);
 				this.HideSelector();
 				break;
 			case FullKeyProgPageCmd.SUB_CLOSE_OVER:
@@ -368,7 +368,7 @@ namespace RenraDex.Keyboard.Pro17
 				this.curKey.IsSelected = false;
 			}
 			this.cur_layer_key_index = Convert.ToInt32(parameter);
-			base.CurPage = new Uri(qW4ph6tM0oa(26368), UriKind.Relative);
+			base.CurPage = new Uri(Get(26368), UriKind.Relative);
 		}
 
 		public Helpers.RelayCommand KeyLayerCmd { get; set; }
@@ -381,25 +381,25 @@ namespace RenraDex.Keyboard.Pro17
 			string @string = parameter.ToString();
 			// Each profile accepts two spellings. keyMemNum is zero-based, so slot 0 goes with
 			// fullKeyProgM1.
-			if (@string == qW4ph6tM0oa(26406) || @string == qW4ph6tM0oa(4800))
+			if (@string == Get(26406) || @string == Get(4800))
 			{
 				NavigationViewModel.Instance.devCfg.keyMemNum = 0;
 				NavigationViewModel.Instance.fullKeyProg = NavigationViewModel.Instance.fullKeyProgM1;
 				this.ReloadAllKey();
 			}
-			else if (@string == qW4ph6tM0oa(26418) || @string == qW4ph6tM0oa(19222))
+			else if (@string == Get(26418) || @string == Get(19222))
 			{
 				NavigationViewModel.Instance.devCfg.keyMemNum = 1;
 				NavigationViewModel.Instance.fullKeyProg = NavigationViewModel.Instance.fullKeyProgM2;
 				this.ReloadAllKey();
 			}
-			else if (@string == qW4ph6tM0oa(90590) || @string == qW4ph6tM0oa(1086))
+			else if (@string == Get(90590) || @string == Get(1086))
 			{
 				NavigationViewModel.Instance.devCfg.keyMemNum = 2;
 				NavigationViewModel.Instance.fullKeyProg = NavigationViewModel.Instance.fullKeyProgM3;
 				this.ReloadAllKey();
 			}
-			else if (@string == qW4ph6tM0oa(90602) || @string == qW4ph6tM0oa(19228))
+			else if (@string == Get(90602) || @string == Get(19228))
 			{
 				NavigationViewModel.Instance.devCfg.keyMemNum = 3;
 				NavigationViewModel.Instance.fullKeyProg = NavigationViewModel.Instance.fullKeyProgM4;
@@ -414,7 +414,7 @@ namespace RenraDex.Keyboard.Pro17
 			}
 			else
 			{
-				base.OnPropertyChanged(qW4ph6tM0oa(26460));
+				base.OnPropertyChanged(Get(26460));
 			}
 		}
 

@@ -91,7 +91,7 @@ namespace RenraDex.Keyboard.Pro64
         public string Status
         {
             // A status byte of 1 maps to one label; every other value maps to the second.
-            get { if (mec.status[curstep] == 1) return MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(20174); else return MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(20184); }
+            get { if (mec.status[curstep] == 1) return ObfuscatorRuntime.HiddenStrings.Get(20174); else return ObfuscatorRuntime.HiddenStrings.Get(20184); }
         }
 
         public string Interval
@@ -100,7 +100,7 @@ namespace RenraDex.Keyboard.Pro64
             set
             {
                 _Interval = value;
-                this.OnPropertyChanged(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(20198));
+                this.OnPropertyChanged(ObfuscatorRuntime.HiddenStrings.Get(20198));
             }
         }
     }

@@ -35,15 +35,15 @@ namespace RenraDex.Keyboard.Pro64
             _Num = num;
             _IsPlaying = false;
             if (DisplayText.GetDisplayLength(title) > 30)
-                this._Title = DisplayText.Truncate(title, 30) + MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(20218);
+                this._Title = DisplayText.Truncate(title, 30) + ObfuscatorRuntime.HiddenStrings.Get(20218);
             else
                 this._Title = title;
             if (DisplayText.GetDisplayLength(artist) > 12)
-                this._Artist = DisplayText.Truncate(artist, 12) + MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(20218);
+                this._Artist = DisplayText.Truncate(artist, 12) + ObfuscatorRuntime.HiddenStrings.Get(20218);
             else
                 this._Artist = artist;
             if (DisplayText.GetDisplayLength(album) > 12)
-                this._Album = DisplayText.Truncate(album, 12) + MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(20218);
+                this._Album = DisplayText.Truncate(album, 12) + ObfuscatorRuntime.HiddenStrings.Get(20218);
             else
                 this._Album = album;
             this._Duration = duration.Substring(0, 8);
@@ -59,15 +59,15 @@ namespace RenraDex.Keyboard.Pro64
             _Num = num;
             _IsPlaying = isPlaying;
             if (DisplayText.GetDisplayLength(title) > 30)
-                this._Title = DisplayText.Truncate(title, 30) + MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(20218);
+                this._Title = DisplayText.Truncate(title, 30) + ObfuscatorRuntime.HiddenStrings.Get(20218);
             else
                 this._Title = title;
             if (DisplayText.GetDisplayLength(artist) > 12)
-                this._Artist = DisplayText.Truncate(artist, 12) + MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(20218);
+                this._Artist = DisplayText.Truncate(artist, 12) + ObfuscatorRuntime.HiddenStrings.Get(20218);
             else
                 this._Artist = artist;
             if (DisplayText.GetDisplayLength(album) > 12)
-                this._Album = DisplayText.Truncate(album, 12) + MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(20218);
+                this._Album = DisplayText.Truncate(album, 12) + ObfuscatorRuntime.HiddenStrings.Get(20218);
             else
                 this._Album = album;
             this._Duration = duration.Substring(0, 8);
@@ -81,15 +81,15 @@ namespace RenraDex.Keyboard.Pro64
         public Song(string title, string artist, string album, string duration, string filePath)
         {
             if (DisplayText.GetDisplayLength(title) > 30)
-                this._Title = DisplayText.Truncate(title, 30) + MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(20218);
+                this._Title = DisplayText.Truncate(title, 30) + ObfuscatorRuntime.HiddenStrings.Get(20218);
             else
                 this._Title = title;
             if (DisplayText.GetDisplayLength(artist) > 12)
-                this._Artist = DisplayText.Truncate(artist, 12) + MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(20218);
+                this._Artist = DisplayText.Truncate(artist, 12) + ObfuscatorRuntime.HiddenStrings.Get(20218);
             else
                 this._Artist = artist;
             if (DisplayText.GetDisplayLength(album) > 12)
-                this._Album = DisplayText.Truncate(album, 12) + MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(20218);
+                this._Album = DisplayText.Truncate(album, 12) + ObfuscatorRuntime.HiddenStrings.Get(20218);
             else
                 this._Album = album;
             if (duration.Length > 8)
@@ -106,15 +106,15 @@ namespace RenraDex.Keyboard.Pro64
         {
             _IsPlaying = false;
             if (DisplayText.GetDisplayLength(title) > 30)
-                this._Title = DisplayText.Truncate(title, 30) + MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(20218);
+                this._Title = DisplayText.Truncate(title, 30) + ObfuscatorRuntime.HiddenStrings.Get(20218);
             else
                 this._Title = title;
             if (DisplayText.GetDisplayLength(artist) > 12)
-                this._Artist = DisplayText.Truncate(artist, 12) + MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(20218);
+                this._Artist = DisplayText.Truncate(artist, 12) + ObfuscatorRuntime.HiddenStrings.Get(20218);
             else
                 this._Artist = artist;
             if (DisplayText.GetDisplayLength(album) > 12)
-                this._Album = DisplayText.Truncate(album, 12) + MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(20218);
+                this._Album = DisplayText.Truncate(album, 12) + ObfuscatorRuntime.HiddenStrings.Get(20218);
             else
                 this._Album = album;
             this._Duration = duration.Substring(0, 8);
@@ -162,7 +162,7 @@ namespace RenraDex.Keyboard.Pro64
             set
             {
                 _Num = value;
-                OnPropertyChanged(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(19276));
+                OnPropertyChanged(ObfuscatorRuntime.HiddenStrings.Get(19276));
             }
         }
         public string Title
@@ -219,7 +219,7 @@ namespace RenraDex.Keyboard.Pro64
             set
             {
                 _IsPlaying = value;
-                OnPropertyChanged(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(18806));
+                OnPropertyChanged(ObfuscatorRuntime.HiddenStrings.Get(18806));
             }
         }
         /// <summary>

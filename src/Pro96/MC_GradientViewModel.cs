@@ -58,7 +58,7 @@ namespace RenraDex.Keyboard.Pro96
         public override void LoadedCmd_Execute(object parameter)
         {
             //发送命令让这个页面进入工作状态
-            PageCmd.Execute(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(16800));
+            PageCmd.Execute(ObfuscatorRuntime.HiddenStrings.Get(16800));
         }
         public override bool PageCmd_CanExecute(object parameter)
         {

@@ -37,7 +37,7 @@ namespace RenraDex.Keyboard.Pro96
         /// Raises a change notification so the navigation controls follow the value; it is false
         /// while a sub page is open.
         /// </summary>
-        public bool IsNaviEnabled { get => _IsNaviEnabled; set { _IsNaviEnabled = value; OnPropertyChanged(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(20416)); } }
+        public bool IsNaviEnabled { get => _IsNaviEnabled; set { _IsNaviEnabled = value; OnPropertyChanged(ObfuscatorRuntime.HiddenStrings.Get(20416)); } }
 
 
         private bool _IsNaviEnabled = true;         //是否允许页面跳转
@@ -46,7 +46,7 @@ namespace RenraDex.Keyboard.Pro96
         public override void LoadedCmd_Execute(object parameter)
         {
             //发送命令让这个页面进入工作状态
-            PageCmd.Execute(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(16800));
+            PageCmd.Execute(ObfuscatorRuntime.HiddenStrings.Get(16800));
         }
         public override bool PageCmd_CanExecute(object parameter)
         {
@@ -75,7 +75,7 @@ namespace RenraDex.Keyboard.Pro96
                         // Each sub page entry clears MC_Sync, sets CurPage and locks navigation;
                         // SUB_CLOSE relies on CurPage matching one of these same strings.
                         NavigationViewModel.Instance.MC_Sync = false;
-                        CurPage = new Uri(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(26752), UriKind.Relative);
+                        CurPage = new Uri(ObfuscatorRuntime.HiddenStrings.Get(26752), UriKind.Relative);
                         IsNaviEnabled = false;
                         break;
                     }
@@ -83,7 +83,7 @@ namespace RenraDex.Keyboard.Pro96
                 case MixCirclePageCmd.MC_STREAM:
                     {
                         NavigationViewModel.Instance.MC_Sync = false;
-                        CurPage = new Uri(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(26798), UriKind.Relative);
+                        CurPage = new Uri(ObfuscatorRuntime.HiddenStrings.Get(26798), UriKind.Relative);
                         IsNaviEnabled = false;
                         break;
                     }
@@ -91,7 +91,7 @@ namespace RenraDex.Keyboard.Pro96
                 case MixCirclePageCmd.MC_GRADIENT:
                     {
                         NavigationViewModel.Instance.MC_Sync = false;
-                        CurPage = new Uri(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(26838), UriKind.Relative);
+                        CurPage = new Uri(ObfuscatorRuntime.HiddenStrings.Get(26838), UriKind.Relative);
                         IsNaviEnabled = false;
                         break;
                     }
@@ -99,7 +99,7 @@ namespace RenraDex.Keyboard.Pro96
                 case MixCirclePageCmd.MC_STAR:
                     {
                         NavigationViewModel.Instance.MC_Sync = false;
-                        CurPage = new Uri(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(26882), UriKind.Relative);
+                        CurPage = new Uri(ObfuscatorRuntime.HiddenStrings.Get(26882), UriKind.Relative);
                         IsNaviEnabled = false;
                         break;
                     }
@@ -107,7 +107,7 @@ namespace RenraDex.Keyboard.Pro96
                 case MixCirclePageCmd.MC_NORMALLY:
                     {
                         NavigationViewModel.Instance.MC_Sync = false;
-                        CurPage = new Uri(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(26918), UriKind.Relative);
+                        CurPage = new Uri(ObfuscatorRuntime.HiddenStrings.Get(26918), UriKind.Relative);
                         IsNaviEnabled = false;
                         break;
                     }
@@ -115,7 +115,7 @@ namespace RenraDex.Keyboard.Pro96
                 case MixCirclePageCmd.MC_BREATH:
                     {
                         NavigationViewModel.Instance.MC_Sync = false;
-                        CurPage = new Uri(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(26962), UriKind.Relative);
+                        CurPage = new Uri(ObfuscatorRuntime.HiddenStrings.Get(26962), UriKind.Relative);
                         IsNaviEnabled = false;
                         break;
                     }
@@ -123,7 +123,7 @@ namespace RenraDex.Keyboard.Pro96
                 case MixCirclePageCmd.MC_APM_GRADIENT:
                     {
                         NavigationViewModel.Instance.MC_Sync = false;
-                        CurPage = new Uri(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(27002), UriKind.Relative);
+                        CurPage = new Uri(ObfuscatorRuntime.HiddenStrings.Get(27002), UriKind.Relative);
                         IsNaviEnabled = false;
                         break;
                     }
@@ -131,7 +131,7 @@ namespace RenraDex.Keyboard.Pro96
                 case MixCirclePageCmd.MC_BLINK:
                     {
                         NavigationViewModel.Instance.MC_Sync = false;
-                        CurPage = new Uri(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(27052), UriKind.Relative);
+                        CurPage = new Uri(ObfuscatorRuntime.HiddenStrings.Get(27052), UriKind.Relative);
                         IsNaviEnabled = false;
                         break;
                     }
@@ -139,7 +139,7 @@ namespace RenraDex.Keyboard.Pro96
                 case MixCirclePageCmd.MC_APM_REPTILE:
                     {
                         NavigationViewModel.Instance.MC_Sync = false;
-                        CurPage = new Uri(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(27090), UriKind.Relative);
+                        CurPage = new Uri(ObfuscatorRuntime.HiddenStrings.Get(27090), UriKind.Relative);
                         IsNaviEnabled = false;
                         break;
                     }
@@ -156,58 +156,58 @@ namespace RenraDex.Keyboard.Pro96
                             string curPage = CurPage.ToString();
 
                             //如果是AMP流水页
-                            if (curPage == MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(26752))
+                            if (curPage == ObfuscatorRuntime.HiddenStrings.Get(26752))
                             {
                                 //执行当前页面关闭命令
-                                MC_ApmStreamViewModel.Instance.PageCmd.Execute(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(16882));
+                                MC_ApmStreamViewModel.Instance.PageCmd.Execute(ObfuscatorRuntime.HiddenStrings.Get(16882));
                             }
                             //如果是流水页
-                            else if (curPage == MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(26798))
+                            else if (curPage == ObfuscatorRuntime.HiddenStrings.Get(26798))
                             {
                                 //执行当前页面关闭命令
-                                MC_StreamViewModel.Instance.PageCmd.Execute(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(16882));
+                                MC_StreamViewModel.Instance.PageCmd.Execute(ObfuscatorRuntime.HiddenStrings.Get(16882));
                             }
                             //如果是流光页
-                            else if (curPage == MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(26838))
+                            else if (curPage == ObfuscatorRuntime.HiddenStrings.Get(26838))
                             {
                                 //执行当前页面关闭命令
-                                MC_GradientViewModel.Instance.PageCmd.Execute(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(16882));
+                                MC_GradientViewModel.Instance.PageCmd.Execute(ObfuscatorRuntime.HiddenStrings.Get(16882));
                             }
                             //如果是星空页
-                            else if (curPage == MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(26882))
+                            else if (curPage == ObfuscatorRuntime.HiddenStrings.Get(26882))
                             {
                                 //执行当前页面关闭命令
-                                MC_StarViewModel.Instance.PageCmd.Execute(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(16882));
+                                MC_StarViewModel.Instance.PageCmd.Execute(ObfuscatorRuntime.HiddenStrings.Get(16882));
                             }
                             //如果是呼吸页
-                            else if (curPage == MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(26962))
+                            else if (curPage == ObfuscatorRuntime.HiddenStrings.Get(26962))
                             {
                                 //执行当前页面关闭命令
-                                MC_BreathViewModel.Instance.PageCmd.Execute(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(16882));
+                                MC_BreathViewModel.Instance.PageCmd.Execute(ObfuscatorRuntime.HiddenStrings.Get(16882));
                             }
                             //如果是AMP流光页
-                            else if (curPage == MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(27002))
+                            else if (curPage == ObfuscatorRuntime.HiddenStrings.Get(27002))
                             {
                                 //执行当前页面关闭命令
-                                MC_ApmGradientViewModel.Instance.PageCmd.Execute(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(16882));
+                                MC_ApmGradientViewModel.Instance.PageCmd.Execute(ObfuscatorRuntime.HiddenStrings.Get(16882));
                             }
                             //如果是常亮页
-                            else if (curPage == MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(26918))
+                            else if (curPage == ObfuscatorRuntime.HiddenStrings.Get(26918))
                             {
                                 //执行当前页面关闭命令
-                                MC_NormallyViewModel.Instance.PageCmd.Execute(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(16882));
+                                MC_NormallyViewModel.Instance.PageCmd.Execute(ObfuscatorRuntime.HiddenStrings.Get(16882));
                             }
                             //如果是闪烁页
-                            else if (curPage == MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(27052))
+                            else if (curPage == ObfuscatorRuntime.HiddenStrings.Get(27052))
                             {
                                 //执行当前页面关闭命令
-                                MC_BlinkViewModel.Instance.PageCmd.Execute(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(16882));
+                                MC_BlinkViewModel.Instance.PageCmd.Execute(ObfuscatorRuntime.HiddenStrings.Get(16882));
                             }
                             //如果是AMP爬行页
-                            else if (curPage == MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(27090))
+                            else if (curPage == ObfuscatorRuntime.HiddenStrings.Get(27090))
                             {
                                 //执行当前页面关闭命令
-                                MC_ApmReptileViewModel.Instance.PageCmd.Execute(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(16882));
+                                MC_ApmReptileViewModel.Instance.PageCmd.Execute(ObfuscatorRuntime.HiddenStrings.Get(16882));
                             }
 
                             // Navigation is unlocked even if no branch matched, so a page URI

@@ -436,7 +436,7 @@ namespace RenraDex
         int StartFreqPos;  //frequency positon
         int EndFreqPos;
         int FrequenceHZ = 44100;
-        public int ActiveStreamHandle { get { return mixer_stream; } protected set{int oldVal = mixer_stream; mixer_stream = value; if (oldVal != mixer_stream) OnPropertyChanged(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(4726)); } }
+        public int ActiveStreamHandle { get { return mixer_stream; } protected set{int oldVal = mixer_stream; mixer_stream = value; if (oldVal != mixer_stream) OnPropertyChanged(ObfuscatorRuntime.HiddenStrings.Get(4726)); } }
         int mixer_stream = 0;
         bool currChanIsMixer = false;
         bool Is_mini_desktop_was_created = false;
@@ -473,7 +473,7 @@ namespace RenraDex
             set 
             { 
                 testValue = value;
-                OnPropertyChanged(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(4270));
+                OnPropertyChanged(ObfuscatorRuntime.HiddenStrings.Get(4270));
             }
         }
         #endregion
@@ -621,13 +621,13 @@ namespace RenraDex
                     // is shown.
                     if (Bass.BASS_ErrorGetCode() != BASSError.BASS_ERROR_ALREADY)
                     {
-                        System.Windows.MessageBox.Show(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(4610));
+                        System.Windows.MessageBox.Show(ObfuscatorRuntime.HiddenStrings.Get(4610));
                     }
                 }
 
                 if (!Bass.BASS_RecordSetDevice(tmpSoundIndex))
                 {
-                    System.Windows.MessageBox.Show(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(4624));
+                    System.Windows.MessageBox.Show(ObfuscatorRuntime.HiddenStrings.Get(4624));
                 }
 
                 // 44100 Hz stereo, matching FrequenceHZ, which the FFT bin mapping relies on.
@@ -671,7 +671,7 @@ namespace RenraDex
 
             if (Bass.BASS_RecordGetDeviceCount() <= 0)
             {
-                MessageBox.Show(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(4644), MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(4718));
+                MessageBox.Show(ObfuscatorRuntime.HiddenStrings.Get(4644), ObfuscatorRuntime.HiddenStrings.Get(4718));
             }
         }
 

@@ -58,7 +58,7 @@ namespace RenraDex
             IntPtr running = FindWindow(null, Title);
             if (running != IntPtr.Zero)
             {
-                CopyDataStruct data = new CopyDataStruct { lpData = Messages.StringTable.qW4ph6tM0oa(3448) };
+                CopyDataStruct data = new CopyDataStruct { lpData = Messages.StringTable.Get(3448) };
                 data.cbData = data.lpData.Length + 1;
                 SendMessage(running, WM_COPYDATA, IntPtr.Zero, ref data);
                 Process.GetCurrentProcess().Kill();
@@ -67,7 +67,7 @@ namespace RenraDex
 
             // Both branches assign IsWin7, so a value left on the shared view model is always
             // overwritten.
-            if (GetFirstMachineNo().Contains(Messages.StringTable.qW4ph6tM0oa(3308)))
+            if (GetFirstMachineNo().Contains(Messages.StringTable.Get(3308)))
             {
                 MainWindowViewModel.IsWin7 = true;
             }
@@ -78,7 +78,7 @@ namespace RenraDex
 
             // In this start mode, the non-Win7 branch hides the window and runs the load command
             // here. The Win7 branch only minimizes, and DevSelectWindow_Loaded hides it later.
-            if (App.startMode == Messages.StringTable.qW4ph6tM0oa(3330))
+            if (App.startMode == Messages.StringTable.Get(3330))
             {
                 if (MainWindowViewModel.IsWin7 == false)
                 {
@@ -98,13 +98,13 @@ namespace RenraDex
         /// </summary>
         private string GetFirstMachineNo()
         {
-            ManagementObjectSearcher searcher = new ManagementObjectSearcher(Messages.StringTable.qW4ph6tM0oa(3348));
+            ManagementObjectSearcher searcher = new ManagementObjectSearcher(Messages.StringTable.Get(3348));
             ManagementObjectCollection managementObjects = searcher.Get();
             string volumeSerialNumber = "";
 
             foreach (var managementObject in managementObjects)
             {
-                volumeSerialNumber = (string)((ManagementObject)managementObject)[Messages.StringTable.qW4ph6tM0oa(3422)];
+                volumeSerialNumber = (string)((ManagementObject)managementObject)[Messages.StringTable.Get(3422)];
                 break;
             }
 
@@ -133,7 +133,7 @@ namespace RenraDex
             // handler and other shutdown code never run.
             if (msg == 18)
             {
-                MessageBox.Show(Messages.StringTable.qW4ph6tM0oa(3440));
+                MessageBox.Show(Messages.StringTable.Get(3440));
                 Process.GetCurrentProcess().Kill();
             }
 
@@ -144,7 +144,7 @@ namespace RenraDex
                 object structure = Marshal.PtrToStructure(lParam, typeof(CopyDataStruct));
                 var myStruct = (CopyDataStruct)structure;
 
-                if (myStruct.lpData == Messages.StringTable.qW4ph6tM0oa(3448))
+                if (myStruct.lpData == Messages.StringTable.Get(3448))
                 {
                     this.Visibility = Visibility.Visible;
                     this.WindowState = WindowState.Minimized;
@@ -160,23 +160,23 @@ namespace RenraDex
 
         private void InitNotifyIcon()
         {
-            var localPath = Messages.StringTable.qW4ph6tM0oa(3472);
+            var localPath = Messages.StringTable.Get(3472);
             System.Windows.Resources.StreamResourceInfo info = System.Windows.Application.GetResourceStream(new Uri(localPath, UriKind.Relative));
             MainWindowViewModel.Instance.notifyIcon.Icon = new System.Drawing.Icon(info.Stream);
 
-            var startupItems = new System.Windows.Forms.MenuItem(Messages.StringTable.qW4ph6tM0oa(3504));
+            var startupItems = new System.Windows.Forms.MenuItem(Messages.StringTable.Get(3504));
             startupItems.Click += new EventHandler(StartupItem_OnClick);
 
-            var setupItems = new System.Windows.Forms.MenuItem(Messages.StringTable.qW4ph6tM0oa(3516));
+            var setupItems = new System.Windows.Forms.MenuItem(Messages.StringTable.Get(3516));
 
-            var exitItems = new System.Windows.Forms.MenuItem(Messages.StringTable.qW4ph6tM0oa(3522));
+            var exitItems = new System.Windows.Forms.MenuItem(Messages.StringTable.Get(3522));
             exitItems.Click += new EventHandler(ExitItem_OnClick);
 
             // startupItems must stay at index 0, because every check-mark read and write below
             // uses MenuItems[0].
             System.Windows.Forms.MenuItem[] menuItems = new System.Windows.Forms.MenuItem[] { startupItems, exitItems };
             MainWindowViewModel.Instance.notifyIcon.ContextMenu = new System.Windows.Forms.ContextMenu(menuItems);
-            MainWindowViewModel.Instance.notifyIcon.BalloonTipTitle = Messages.StringTable.qW4ph6tM0oa(3534);
+            MainWindowViewModel.Instance.notifyIcon.BalloonTipTitle = Messages.StringTable.Get(3534);
             MainWindowViewModel.Instance.notifyIcon.Visible = true;
             MainWindowViewModel.Instance.notifyIcon.MouseClick += new System.Windows.Forms.MouseEventHandler(NotifyIcon_MouseClick);
 
@@ -185,9 +185,9 @@ namespace RenraDex
             {
                 // The mark is set only when the named task exists and its actions contain this
                 // executable's path. A same-named task for another path shows as unchecked.
-                if (ts.GetTask(Messages.StringTable.qW4ph6tM0oa(3552)) != null)
+                if (ts.GetTask(Messages.StringTable.Get(3552)) != null)
                 {
-                    if (ts.GetTask(Messages.StringTable.qW4ph6tM0oa(3552)).Definition.Actions.ToString().Contains(Process.GetCurrentProcess().MainModule.FileName))
+                    if (ts.GetTask(Messages.StringTable.Get(3552)).Definition.Actions.ToString().Contains(Process.GetCurrentProcess().MainModule.FileName))
                     {
                         MainWindowViewModel.Instance.notifyIcon.ContextMenu.MenuItems[0].Checked = true;
                     }
@@ -214,13 +214,13 @@ namespace RenraDex
             {
                 if (!MainWindowViewModel.Instance.notifyIcon.ContextMenu.MenuItems[0].Checked)
                 {
-                    if (ts.GetTask(Messages.StringTable.qW4ph6tM0oa(3552)) != null)
+                    if (ts.GetTask(Messages.StringTable.Get(3552)) != null)
                     {
-                        if (!ts.GetTask(Messages.StringTable.qW4ph6tM0oa(3552)).Definition.Actions.ToString().Contains(Process.GetCurrentProcess().MainModule.FileName))
+                        if (!ts.GetTask(Messages.StringTable.Get(3552)).Definition.Actions.ToString().Contains(Process.GetCurrentProcess().MainModule.FileName))
                         {
                             // Every root-folder task whose name matches this regex is deleted, not
                             // only the one with the exact name.
-                            foreach (Task t in ts.RootFolder.GetTasks(new Regex(Messages.StringTable.qW4ph6tM0oa(3552))))
+                            foreach (Task t in ts.RootFolder.GetTasks(new Regex(Messages.StringTable.Get(3552))))
                             {
                                 ts.RootFolder.DeleteTask(t.Name);
                             }
@@ -229,10 +229,10 @@ namespace RenraDex
 
                     // Registration happens only if no same-named task is left, so a matching entry
                     // that survived the deletion step is kept rather than duplicated.
-                    if (ts.GetTask(Messages.StringTable.qW4ph6tM0oa(3552)) == null)
+                    if (ts.GetTask(Messages.StringTable.Get(3552)) == null)
                     {
                         TaskDefinition td = ts.NewTask();
-                        td.RegistrationInfo.Description = Messages.StringTable.qW4ph6tM0oa(3552);
+                        td.RegistrationInfo.Description = Messages.StringTable.Get(3552);
 
                         LogonTrigger trigger = new LogonTrigger()
                         {
@@ -243,17 +243,17 @@ namespace RenraDex
                         td.Principal.RunLevel = TaskRunLevel.Highest;
                         // The working directory is the process's current directory at click time,
                         // which can differ from the executable's folder.
-                        td.Actions.Add(new ExecAction(Process.GetCurrentProcess().MainModule.FileName, Messages.StringTable.qW4ph6tM0oa(3598), System.Environment.CurrentDirectory));
-                        ts.RootFolder.RegisterTaskDefinition(Messages.StringTable.qW4ph6tM0oa(3552), td);
+                        td.Actions.Add(new ExecAction(Process.GetCurrentProcess().MainModule.FileName, Messages.StringTable.Get(3598), System.Environment.CurrentDirectory));
+                        ts.RootFolder.RegisterTaskDefinition(Messages.StringTable.Get(3552), td);
                     }
                 }
                 else
                 {
-                    if (ts.GetTask(Messages.StringTable.qW4ph6tM0oa(3552)) != null)
+                    if (ts.GetTask(Messages.StringTable.Get(3552)) != null)
                     {
-                        if (ts.GetTask(Messages.StringTable.qW4ph6tM0oa(3552)).Definition.Actions.ToString().Contains(Process.GetCurrentProcess().MainModule.FileName))
+                        if (ts.GetTask(Messages.StringTable.Get(3552)).Definition.Actions.ToString().Contains(Process.GetCurrentProcess().MainModule.FileName))
                         {
-                            foreach (Task t in ts.RootFolder.GetTasks(new Regex(Messages.StringTable.qW4ph6tM0oa(3552))))
+                            foreach (Task t in ts.RootFolder.GetTasks(new Regex(Messages.StringTable.Get(3552))))
                             {
                                 ts.RootFolder.DeleteTask(t.Name);
                             }
@@ -261,9 +261,9 @@ namespace RenraDex
                     }
                 }
 
-                if (ts.GetTask(Messages.StringTable.qW4ph6tM0oa(3552)) != null)
+                if (ts.GetTask(Messages.StringTable.Get(3552)) != null)
                 {
-                    if (ts.GetTask(Messages.StringTable.qW4ph6tM0oa(3552)).Definition.Actions.ToString().Contains(Process.GetCurrentProcess().MainModule.FileName))
+                    if (ts.GetTask(Messages.StringTable.Get(3552)).Definition.Actions.ToString().Contains(Process.GetCurrentProcess().MainModule.FileName))
                     {
                         MainWindowViewModel.Instance.notifyIcon.ContextMenu.MenuItems[0].Checked = true;
                     }
@@ -348,7 +348,7 @@ namespace RenraDex
 
         private void DevSelectWindow_Loaded(object sender, RoutedEventArgs e)
         {
-            if (App.startMode == Messages.StringTable.qW4ph6tM0oa(3330))
+            if (App.startMode == Messages.StringTable.Get(3330))
             {
                 if (MainWindowViewModel.IsWin7 == true)
                 {

@@ -5,7 +5,7 @@ using System.Windows.Interop;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Media.Imaging;
-using MlaiFgCV25W8mjFowGM;
+using ObfuscatorRuntime;
 using Color = System.Windows.Media.Color;
 
 namespace RenraDex
@@ -253,7 +253,7 @@ namespace RenraDex
                 // Columns are fixed at three: index / 3 picks the row and index % 3 the column, so
                 // index 7 lands in row 2, column 1. The same index also selects the entry from
                 // WH72KsG7UQ, which must therefore hold at least index + 1 items.
-                DevData devData = new DevData(this.name, (System.Windows.Media.Brush)System.Windows.Media.Brushes.DarkViolet, (System.Windows.Media.ImageSource)new System.Windows.Media.Imaging.BitmapImage(new System.Uri(CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(12410), System.UriKind.Relative)), this.AahjVo1l46L.tovjVcf4emN / 3, this.AahjVo1l46L.tovjVcf4emN % 3, this.AahjVo1l46L.NZIjVdx4Uk2.OxSjkw9aEbm.WH72KsG7UQ[this.AahjVo1l46L.tovjVcf4emN], true);
+                DevData devData = new DevData(this.name, (System.Windows.Media.Brush)System.Windows.Media.Brushes.DarkViolet, (System.Windows.Media.ImageSource)new System.Windows.Media.Imaging.BitmapImage(new System.Uri(HiddenStrings.Get(12410), System.UriKind.Relative)), this.AahjVo1l46L.tovjVcf4emN / 3, this.AahjVo1l46L.tovjVcf4emN % 3, this.AahjVo1l46L.NZIjVdx4Uk2.OxSjkw9aEbm.WH72KsG7UQ[this.AahjVo1l46L.tovjVcf4emN], true);
 				// DevOpen is attached before the item joins the list, so a property change raised
 				// from the list's own handlers already reaches it.
 				devData.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(this.AahjVo1l46L.NZIjVdx4Uk2.OxSjkw9aEbm.DevOpen);
@@ -280,7 +280,7 @@ namespace RenraDex
 			{
                 // Same layout rule as every adder: with a scope index of 4 the tile goes to row 1,
                 // column 1, and the index also reads WH72KsG7UQ, so that array must reach it.
-                DevData devData = new DevData(this.name, (System.Windows.Media.Brush)System.Windows.Media.Brushes.DarkViolet, (System.Windows.Media.ImageSource)new System.Windows.Media.Imaging.BitmapImage(new System.Uri(CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(12410), System.UriKind.Relative)), this.scope.tovjVcf4emN / 3, this.scope.tovjVcf4emN % 3, this.scope.NZIjVdx4Uk2.OxSjkw9aEbm.WH72KsG7UQ[this.scope.tovjVcf4emN], true);
+                DevData devData = new DevData(this.name, (System.Windows.Media.Brush)System.Windows.Media.Brushes.DarkViolet, (System.Windows.Media.ImageSource)new System.Windows.Media.Imaging.BitmapImage(new System.Uri(HiddenStrings.Get(12410), System.UriKind.Relative)), this.scope.tovjVcf4emN / 3, this.scope.tovjVcf4emN % 3, this.scope.NZIjVdx4Uk2.OxSjkw9aEbm.WH72KsG7UQ[this.scope.tovjVcf4emN], true);
 				devData.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(this.scope.NZIjVdx4Uk2.OxSjkw9aEbm.DevOpen);
 				this.scope.NZIjVdx4Uk2.rfvjk9QIj9A.Add(devData);
 			}
@@ -301,7 +301,7 @@ namespace RenraDex
 
 			internal void AddDevice()
 			{
-                DevData devData = new DevData(this.name, (System.Windows.Media.Brush)System.Windows.Media.Brushes.DarkViolet, (System.Windows.Media.ImageSource)new System.Windows.Media.Imaging.BitmapImage(new System.Uri(CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(12410), System.UriKind.Relative)), this.scope.tovjVcf4emN / 3, this.scope.tovjVcf4emN % 3, this.scope.NZIjVdx4Uk2.OxSjkw9aEbm.WH72KsG7UQ[this.scope.tovjVcf4emN], true);
+                DevData devData = new DevData(this.name, (System.Windows.Media.Brush)System.Windows.Media.Brushes.DarkViolet, (System.Windows.Media.ImageSource)new System.Windows.Media.Imaging.BitmapImage(new System.Uri(HiddenStrings.Get(12410), System.UriKind.Relative)), this.scope.tovjVcf4emN / 3, this.scope.tovjVcf4emN % 3, this.scope.NZIjVdx4Uk2.OxSjkw9aEbm.WH72KsG7UQ[this.scope.tovjVcf4emN], true);
 				devData.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(this.scope.NZIjVdx4Uk2.OxSjkw9aEbm.DevOpen);
 				this.scope.NZIjVdx4Uk2.rfvjk9QIj9A.Add(devData);
 			}
@@ -318,7 +318,7 @@ namespace RenraDex
 
 			internal void AddDevice()
 			{
-                DevData devData = new DevData(this.name, (System.Windows.Media.Brush)System.Windows.Media.Brushes.DarkViolet, (System.Windows.Media.ImageSource)new System.Windows.Media.Imaging.BitmapImage(new System.Uri(CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(12410), System.UriKind.Relative)), this.scope.tovjVcf4emN / 3, this.scope.tovjVcf4emN % 3, this.scope.NZIjVdx4Uk2.OxSjkw9aEbm.WH72KsG7UQ[this.scope.tovjVcf4emN], true);
+                DevData devData = new DevData(this.name, (System.Windows.Media.Brush)System.Windows.Media.Brushes.DarkViolet, (System.Windows.Media.ImageSource)new System.Windows.Media.Imaging.BitmapImage(new System.Uri(HiddenStrings.Get(12410), System.UriKind.Relative)), this.scope.tovjVcf4emN / 3, this.scope.tovjVcf4emN % 3, this.scope.NZIjVdx4Uk2.OxSjkw9aEbm.WH72KsG7UQ[this.scope.tovjVcf4emN], true);
 				devData.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(this.scope.NZIjVdx4Uk2.OxSjkw9aEbm.DevOpen);
 				this.scope.NZIjVdx4Uk2.rfvjk9QIj9A.Add(devData);
 			}
@@ -335,7 +335,7 @@ namespace RenraDex
 
 			internal void AddDevice()
 			{
-                DevData devData = new DevData(this.name, (System.Windows.Media.Brush)System.Windows.Media.Brushes.DarkViolet, (System.Windows.Media.ImageSource)new System.Windows.Media.Imaging.BitmapImage(new System.Uri(CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(12410), System.UriKind.Relative)), this.scope.tovjVcf4emN / 3, this.scope.tovjVcf4emN % 3, this.scope.NZIjVdx4Uk2.OxSjkw9aEbm.WH72KsG7UQ[this.scope.tovjVcf4emN], true);
+                DevData devData = new DevData(this.name, (System.Windows.Media.Brush)System.Windows.Media.Brushes.DarkViolet, (System.Windows.Media.ImageSource)new System.Windows.Media.Imaging.BitmapImage(new System.Uri(HiddenStrings.Get(12410), System.UriKind.Relative)), this.scope.tovjVcf4emN / 3, this.scope.tovjVcf4emN % 3, this.scope.NZIjVdx4Uk2.OxSjkw9aEbm.WH72KsG7UQ[this.scope.tovjVcf4emN], true);
 				devData.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(this.scope.NZIjVdx4Uk2.OxSjkw9aEbm.DevOpen);
 				this.scope.NZIjVdx4Uk2.rfvjk9QIj9A.Add(devData);
 			}
@@ -352,7 +352,7 @@ namespace RenraDex
 
 			internal void AddDevice()
 			{
-                DevData devData = new DevData(this.name, (System.Windows.Media.Brush)System.Windows.Media.Brushes.DarkViolet, (System.Windows.Media.ImageSource)new System.Windows.Media.Imaging.BitmapImage(new System.Uri(CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(12410), System.UriKind.Relative)), this.scope.tovjVcf4emN / 3, this.scope.tovjVcf4emN % 3, this.scope.NZIjVdx4Uk2.OxSjkw9aEbm.WH72KsG7UQ[this.scope.tovjVcf4emN], true);
+                DevData devData = new DevData(this.name, (System.Windows.Media.Brush)System.Windows.Media.Brushes.DarkViolet, (System.Windows.Media.ImageSource)new System.Windows.Media.Imaging.BitmapImage(new System.Uri(HiddenStrings.Get(12410), System.UriKind.Relative)), this.scope.tovjVcf4emN / 3, this.scope.tovjVcf4emN % 3, this.scope.NZIjVdx4Uk2.OxSjkw9aEbm.WH72KsG7UQ[this.scope.tovjVcf4emN], true);
 				devData.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(this.scope.NZIjVdx4Uk2.OxSjkw9aEbm.DevOpen);
 				this.scope.NZIjVdx4Uk2.rfvjk9QIj9A.Add(devData);
 			}
@@ -369,7 +369,7 @@ namespace RenraDex
 
 			internal void AddDevice()
 			{
-                DevData devData = new DevData(this.name, (System.Windows.Media.Brush)System.Windows.Media.Brushes.DarkViolet, (System.Windows.Media.ImageSource)new System.Windows.Media.Imaging.BitmapImage(new System.Uri(CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(12410), System.UriKind.Relative)), this.scope.tovjVcf4emN / 3, this.scope.tovjVcf4emN % 3, this.scope.NZIjVdx4Uk2.OxSjkw9aEbm.WH72KsG7UQ[this.scope.tovjVcf4emN], true);
+                DevData devData = new DevData(this.name, (System.Windows.Media.Brush)System.Windows.Media.Brushes.DarkViolet, (System.Windows.Media.ImageSource)new System.Windows.Media.Imaging.BitmapImage(new System.Uri(HiddenStrings.Get(12410), System.UriKind.Relative)), this.scope.tovjVcf4emN / 3, this.scope.tovjVcf4emN % 3, this.scope.NZIjVdx4Uk2.OxSjkw9aEbm.WH72KsG7UQ[this.scope.tovjVcf4emN], true);
 				devData.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(this.scope.NZIjVdx4Uk2.OxSjkw9aEbm.DevOpen);
 				this.scope.NZIjVdx4Uk2.rfvjk9QIj9A.Add(devData);
 			}
@@ -386,7 +386,7 @@ namespace RenraDex
 
 			internal void AddDevice()
 			{
-                DevData devData = new DevData(this.name, (System.Windows.Media.Brush)System.Windows.Media.Brushes.DarkViolet, (System.Windows.Media.ImageSource)new System.Windows.Media.Imaging.BitmapImage(new System.Uri(CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(12410), System.UriKind.Relative)), this.scope.tovjVcf4emN / 3, this.scope.tovjVcf4emN % 3, this.scope.NZIjVdx4Uk2.OxSjkw9aEbm.WH72KsG7UQ[this.scope.tovjVcf4emN], true);
+                DevData devData = new DevData(this.name, (System.Windows.Media.Brush)System.Windows.Media.Brushes.DarkViolet, (System.Windows.Media.ImageSource)new System.Windows.Media.Imaging.BitmapImage(new System.Uri(HiddenStrings.Get(12410), System.UriKind.Relative)), this.scope.tovjVcf4emN / 3, this.scope.tovjVcf4emN % 3, this.scope.NZIjVdx4Uk2.OxSjkw9aEbm.WH72KsG7UQ[this.scope.tovjVcf4emN], true);
 				devData.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(this.scope.NZIjVdx4Uk2.OxSjkw9aEbm.DevOpen);
 				this.scope.NZIjVdx4Uk2.rfvjk9QIj9A.Add(devData);
 			}
@@ -403,7 +403,7 @@ namespace RenraDex
 
 			internal void AddDevice()
 			{
-                DevData devData = new DevData(this.name, (System.Windows.Media.Brush)System.Windows.Media.Brushes.DarkViolet, (System.Windows.Media.ImageSource)new System.Windows.Media.Imaging.BitmapImage(new System.Uri(CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(12410), System.UriKind.Relative)), this.scope.tovjVcf4emN / 3, this.scope.tovjVcf4emN % 3, this.scope.NZIjVdx4Uk2.OxSjkw9aEbm.WH72KsG7UQ[this.scope.tovjVcf4emN], true);
+                DevData devData = new DevData(this.name, (System.Windows.Media.Brush)System.Windows.Media.Brushes.DarkViolet, (System.Windows.Media.ImageSource)new System.Windows.Media.Imaging.BitmapImage(new System.Uri(HiddenStrings.Get(12410), System.UriKind.Relative)), this.scope.tovjVcf4emN / 3, this.scope.tovjVcf4emN % 3, this.scope.NZIjVdx4Uk2.OxSjkw9aEbm.WH72KsG7UQ[this.scope.tovjVcf4emN], true);
 				devData.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(this.scope.NZIjVdx4Uk2.OxSjkw9aEbm.DevOpen);
 				this.scope.NZIjVdx4Uk2.rfvjk9QIj9A.Add(devData);
 			}
@@ -420,7 +420,7 @@ namespace RenraDex
 
 			internal void AddDevice()
 			{
-                DevData devData = new DevData(this.name, (System.Windows.Media.Brush)System.Windows.Media.Brushes.DarkViolet, (System.Windows.Media.ImageSource)new System.Windows.Media.Imaging.BitmapImage(new System.Uri(CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(12410), System.UriKind.Relative)), this.scope.tovjVcf4emN / 3, this.scope.tovjVcf4emN % 3, this.scope.NZIjVdx4Uk2.OxSjkw9aEbm.WH72KsG7UQ[this.scope.tovjVcf4emN], true);
+                DevData devData = new DevData(this.name, (System.Windows.Media.Brush)System.Windows.Media.Brushes.DarkViolet, (System.Windows.Media.ImageSource)new System.Windows.Media.Imaging.BitmapImage(new System.Uri(HiddenStrings.Get(12410), System.UriKind.Relative)), this.scope.tovjVcf4emN / 3, this.scope.tovjVcf4emN % 3, this.scope.NZIjVdx4Uk2.OxSjkw9aEbm.WH72KsG7UQ[this.scope.tovjVcf4emN], true);
 				devData.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(this.scope.NZIjVdx4Uk2.OxSjkw9aEbm.DevOpen);
 				this.scope.NZIjVdx4Uk2.rfvjk9QIj9A.Add(devData);
 			}
@@ -437,7 +437,7 @@ namespace RenraDex
 
 			internal void AddDevice()
 			{
-                DevData devData = new DevData(this.name, (System.Windows.Media.Brush)System.Windows.Media.Brushes.DarkViolet, (System.Windows.Media.ImageSource)new System.Windows.Media.Imaging.BitmapImage(new System.Uri(CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(12410), System.UriKind.Relative)), this.scope.tovjVcf4emN / 3, this.scope.tovjVcf4emN % 3, this.scope.NZIjVdx4Uk2.OxSjkw9aEbm.WH72KsG7UQ[this.scope.tovjVcf4emN], true);
+                DevData devData = new DevData(this.name, (System.Windows.Media.Brush)System.Windows.Media.Brushes.DarkViolet, (System.Windows.Media.ImageSource)new System.Windows.Media.Imaging.BitmapImage(new System.Uri(HiddenStrings.Get(12410), System.UriKind.Relative)), this.scope.tovjVcf4emN / 3, this.scope.tovjVcf4emN % 3, this.scope.NZIjVdx4Uk2.OxSjkw9aEbm.WH72KsG7UQ[this.scope.tovjVcf4emN], true);
 				devData.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(this.scope.NZIjVdx4Uk2.OxSjkw9aEbm.DevOpen);
 				this.scope.NZIjVdx4Uk2.rfvjk9QIj9A.Add(devData);
 			}
@@ -454,7 +454,7 @@ namespace RenraDex
 
 			internal void AddDevice()
 			{
-                DevData devData = new DevData(this.name, (System.Windows.Media.Brush)System.Windows.Media.Brushes.DarkViolet, (System.Windows.Media.ImageSource)new System.Windows.Media.Imaging.BitmapImage(new System.Uri(CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(12410), System.UriKind.Relative)), this.scope.tovjVcf4emN / 3, this.scope.tovjVcf4emN % 3, this.scope.NZIjVdx4Uk2.OxSjkw9aEbm.WH72KsG7UQ[this.scope.tovjVcf4emN], true);
+                DevData devData = new DevData(this.name, (System.Windows.Media.Brush)System.Windows.Media.Brushes.DarkViolet, (System.Windows.Media.ImageSource)new System.Windows.Media.Imaging.BitmapImage(new System.Uri(HiddenStrings.Get(12410), System.UriKind.Relative)), this.scope.tovjVcf4emN / 3, this.scope.tovjVcf4emN % 3, this.scope.NZIjVdx4Uk2.OxSjkw9aEbm.WH72KsG7UQ[this.scope.tovjVcf4emN], true);
 				devData.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(this.scope.NZIjVdx4Uk2.OxSjkw9aEbm.DevOpen);
 				this.scope.NZIjVdx4Uk2.rfvjk9QIj9A.Add(devData);
 			}
@@ -471,7 +471,7 @@ namespace RenraDex
 
 			internal void AddDevice()
 			{
-                DevData devData = new DevData(this.name, (System.Windows.Media.Brush)System.Windows.Media.Brushes.DarkViolet, (System.Windows.Media.ImageSource)new System.Windows.Media.Imaging.BitmapImage(new System.Uri(CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(12410), System.UriKind.Relative)), this.scope.tovjVcf4emN / 3, this.scope.tovjVcf4emN % 3, this.scope.NZIjVdx4Uk2.OxSjkw9aEbm.WH72KsG7UQ[this.scope.tovjVcf4emN], true);
+                DevData devData = new DevData(this.name, (System.Windows.Media.Brush)System.Windows.Media.Brushes.DarkViolet, (System.Windows.Media.ImageSource)new System.Windows.Media.Imaging.BitmapImage(new System.Uri(HiddenStrings.Get(12410), System.UriKind.Relative)), this.scope.tovjVcf4emN / 3, this.scope.tovjVcf4emN % 3, this.scope.NZIjVdx4Uk2.OxSjkw9aEbm.WH72KsG7UQ[this.scope.tovjVcf4emN], true);
 				devData.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(this.scope.NZIjVdx4Uk2.OxSjkw9aEbm.DevOpen);
 				this.scope.NZIjVdx4Uk2.rfvjk9QIj9A.Add(devData);
 			}

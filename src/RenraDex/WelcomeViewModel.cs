@@ -1,7 +1,7 @@
 using System.Threading;
 using System.Windows;
 using System.Runtime.CompilerServices;
-using MlaiFgCV25W8mjFowGM;
+using ObfuscatorRuntime;
 
 namespace RenraDex
 {
@@ -42,7 +42,7 @@ namespace RenraDex
 					// s. Any unlocked pass resets the count to zero.
 					if (this.busyCount > 33u)
 					{
-						MainWindowViewModel.Restart(CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(245396));
+						MainWindowViewModel.Restart(HiddenStrings.Get(245396));
 					}
 				}
 			}
@@ -108,7 +108,7 @@ namespace RenraDex
 			set
 			{
 				isFnPressed = value;
-				se1jsVRvFG(CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(16698));
+				se1jsVRvFG(HiddenStrings.Get(16698));
 			}
 		}
 
@@ -121,7 +121,7 @@ namespace RenraDex
 			set
 			{
 				isLoading = value;
-				se1jsVRvFG(CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(16724));
+				se1jsVRvFG(HiddenStrings.Get(16724));
 			}
 		}
 
@@ -134,7 +134,7 @@ namespace RenraDex
 			set
 			{
 				isFirstLoad = value;
-				se1jsVRvFG(CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(16746));
+				se1jsVRvFG(HiddenStrings.Get(16746));
 			}
 		}
 
@@ -152,7 +152,7 @@ namespace RenraDex
 		{
 			groupEvent.Reset();
 			watchdogEvent.Reset();
-			MainWindowViewModel.Instance.PageCmd.Execute(CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(16772));
+			MainWindowViewModel.Instance.PageCmd.Execute(HiddenStrings.Get(16772));
 		}
 
 		public override void LoadedCmd_Execute(object parameter)
@@ -170,7 +170,7 @@ namespace RenraDex
 				EnableDetectedInit();
 			}
 			watchdogEvent.Set();
-			PageCmd.Execute(CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(16800));
+			PageCmd.Execute(HiddenStrings.Get(16800));
 		}
 
 		public void EnableDetectedInit()
@@ -204,7 +204,7 @@ namespace RenraDex
 			set
 			{
 				groupNum = value;
-				se1jsVRvFG(CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(16812));
+				se1jsVRvFG(HiddenStrings.Get(16812));
 			}
 		}
 
@@ -217,7 +217,7 @@ namespace RenraDex
 			set
 			{
 				groupNum2 = value;
-				se1jsVRvFG(CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(16834));
+				se1jsVRvFG(HiddenStrings.Get(16834));
 			}
 		}
 
@@ -230,7 +230,7 @@ namespace RenraDex
 			set
 			{
 				groupNum3 = value;
-				se1jsVRvFG(CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(16858));
+				se1jsVRvFG(HiddenStrings.Get(16858));
 			}
 		}
 
@@ -242,7 +242,7 @@ namespace RenraDex
 		public override void PageCmd_Execute(object parameter)
 		{
 			// parameter must not be null; ToString is called on it with no check.
-			if (parameter.ToString() == CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(16882))
+			if (parameter.ToString() == HiddenStrings.Get(16882))
 			{
 				IsEnabled = false;
 			}

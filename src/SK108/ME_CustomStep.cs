@@ -1,5 +1,5 @@
 using System.ComponentModel;
-using Strings = MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8;
+using Strings = ObfuscatorRuntime.HiddenStrings;
 
 namespace RenraDex.Keyboard.SK108
 {
@@ -46,8 +46,8 @@ namespace RenraDex.Keyboard.SK108
             get
             {
                 if (mec.status[this.curstep] == 1)
-                    return Strings.qW4ph6tM0oa(20174);
-                return Strings.qW4ph6tM0oa(20184);
+                    return Strings.Get(20174);
+                return Strings.Get(20184);
             }
         }
 
@@ -60,7 +60,7 @@ namespace RenraDex.Keyboard.SK108
             set
             {
                 interval = value;
-                this.OnPropertyChanged(Strings.qW4ph6tM0oa(20198));
+                this.OnPropertyChanged(Strings.Get(20198));
             }
         }
 

@@ -1,6 +1,6 @@
 using System;
 using System.ComponentModel;
-using Strings = MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8;
+using Strings = ObfuscatorRuntime.HiddenStrings;
 
 namespace RenraDex.Keyboard.SK108
 {
@@ -42,7 +42,7 @@ namespace RenraDex.Keyboard.SK108
                 if (this.pk.type[this.curstep] == 1)
                     return KeyList.mouseStr[this.pk.mouseButton[this.curstep]];
                 // Any step type other than 0 or 1 makes the name lookup throw.
-                throw new Exception(Strings.qW4ph6tM0oa(20134));
+                throw new Exception(Strings.Get(20134));
             }
         }
 
@@ -53,8 +53,8 @@ namespace RenraDex.Keyboard.SK108
                 // Only a status of 1 gives the first label; every other value, zero included,
                 // gives the second.
                 if (this.pk.status[this.curstep] == 1)
-                    return Strings.qW4ph6tM0oa(20174);
-                return Strings.qW4ph6tM0oa(20184);
+                    return Strings.Get(20174);
+                return Strings.Get(20184);
             }
         }
 
@@ -70,7 +70,7 @@ namespace RenraDex.Keyboard.SK108
                 // Parses as a 16-bit value, so text above 65535, negative or non-numeric throws
                 // before the array is touched.
                 this.pk.interval[this.curstep] = (uint)Convert.ToUInt16(value);
-                this.OnPropertyChanged(Strings.qW4ph6tM0oa(20198));
+                this.OnPropertyChanged(Strings.Get(20198));
             }
         }
 

@@ -95,7 +95,7 @@ namespace RenraDex.Keyboard.SK75
         /// </summary>
         public override void LoadedCmd_Execute(object parameter)
         {
-            this.PageCmd.Execute(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(16800));
+            this.PageCmd.Execute(ObfuscatorRuntime.HiddenStrings.Get(16800));
         }
 
         public override bool PageCmd_CanExecute(object parameter)

@@ -58,7 +58,7 @@ namespace RenraDex.Keyboard.U87
 			set
 			{
 				cbkList = value;
-				RaisePropertyChanged(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(25176));
+				RaisePropertyChanged(ObfuscatorRuntime.HiddenStrings.Get(25176));
 			}
 		}
 
@@ -71,7 +71,7 @@ namespace RenraDex.Keyboard.U87
 			set
 			{
 				cbkListSelectIndex = value;
-				RaisePropertyChanged(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(25194));
+				RaisePropertyChanged(ObfuscatorRuntime.HiddenStrings.Get(25194));
 			}
 		}
 
@@ -84,7 +84,7 @@ namespace RenraDex.Keyboard.U87
 			set
 			{
 				editorVisible = value;
-				RaisePropertyChanged(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(25236));
+				RaisePropertyChanged(ObfuscatorRuntime.HiddenStrings.Get(25236));
 			}
 		}
 		/// <summary>
@@ -134,9 +134,9 @@ namespace RenraDex.Keyboard.U87
 					hook.clickKeyboardFIFO.writeAddr++;
 					hook.clickKeyboardFIFO.writeAddr %= hook.MAX_PROG_STEP;
 				}
-				else if (CurPage == new Uri(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(25266), UriKind.Relative) && (CBKTrigViewModel.Instance.CurPage == new Uri(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(25302), UriKind.Relative)))
+				else if (CurPage == new Uri(ObfuscatorRuntime.HiddenStrings.Get(25266), UriKind.Relative) && (CBKTrigViewModel.Instance.CurPage == new Uri(ObfuscatorRuntime.HiddenStrings.Get(25302), UriKind.Relative)))
 				{
-					if (parms[0] == MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(19222))
+					if (parms[0] == ObfuscatorRuntime.HiddenStrings.Get(19222))
 					{
 						CBKProgViewModel.Instance.IsTipShow = true;
 					}
@@ -195,7 +195,7 @@ namespace RenraDex.Keyboard.U87
 				pkb[tui.AppRow, tui.AppCol] = tui;
 			}
 			ShowEditor();
-			PageCmd.Execute(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(16800));
+			PageCmd.Execute(ObfuscatorRuntime.HiddenStrings.Get(16800));
 		}
 		public override bool PageCmd_CanExecute(Object parameter)
 		{
@@ -226,7 +226,7 @@ namespace RenraDex.Keyboard.U87
 				case ComboKeyProgPageCmd.ADD:
 					{
 						CBKTrigViewModel.Instance.CurPage = null;
-						CurPage = new Uri(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(25266), UriKind.Relative);
+						CurPage = new Uri(ObfuscatorRuntime.HiddenStrings.Get(25266), UriKind.Relative);
 						HideEditor();
 					}
 					break;
@@ -272,7 +272,7 @@ namespace RenraDex.Keyboard.U87
 							// instead of adding a new macro.
 							new_cbk_index = (byte)(CBKListSelectIndex);
 							CBKTrigViewModel.Instance.CurPage = null;
-							CurPage = new Uri(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(25266), UriKind.Relative);
+							CurPage = new Uri(ObfuscatorRuntime.HiddenStrings.Get(25266), UriKind.Relative);
 							HideEditor();
 						}
 					}
@@ -284,7 +284,7 @@ namespace RenraDex.Keyboard.U87
 						// zero. A successful import leaves the level to the queued command.
 						MainWindowViewModel.Instance.EnabledLevel--;
 						OpenFileDialog openFileDialog = new OpenFileDialog();
-						openFileDialog.Filter = MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(119144);
+						openFileDialog.Filter = ObfuscatorRuntime.HiddenStrings.Get(119144);
 						bool? dialogResult = openFileDialog.ShowDialog();
 						if (dialogResult == true)
 						{
@@ -324,7 +324,7 @@ namespace RenraDex.Keyboard.U87
 				case ComboKeyProgPageCmd.EXPORT:
 					{
 						SaveFileDialog saveFileDialog = new SaveFileDialog();
-						saveFileDialog.Filter = MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(119144);
+						saveFileDialog.Filter = ObfuscatorRuntime.HiddenStrings.Get(119144);
 						bool? dialogResult = saveFileDialog.ShowDialog();
 						if (dialogResult == true)
 						{
@@ -363,7 +363,7 @@ namespace RenraDex.Keyboard.U87
 		/// </summary>
 		private void ComboKey_PropertyChanged(Object a, PropertyChangedEventArgs b)
 		{
-			if (b.PropertyName == MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(18576))
+			if (b.PropertyName == ObfuscatorRuntime.HiddenStrings.Get(18576))
 			{
 				SendCbkActive((byte)(a as ComboKey).Index, (a as ComboKey).IsActived);
 			}
@@ -510,7 +510,7 @@ namespace RenraDex.Keyboard.U87
 			}
 			else
 			{
-				MessageBox.Show(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(25376));
+				MessageBox.Show(ObfuscatorRuntime.HiddenStrings.Get(25376));
 			}
 		}
 		/// <summary>

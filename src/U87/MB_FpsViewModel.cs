@@ -95,7 +95,7 @@ namespace RenraDex.Keyboard.U87
         {
             // Loading the page runs the page command with a fixed command name, which has to parse
             // as an MB_FpsPageCmd member.
-            PageCmd.Execute(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(16800));
+            PageCmd.Execute(ObfuscatorRuntime.HiddenStrings.Get(16800));
         }
         /// <summary>
         /// 指令检查

@@ -99,7 +99,7 @@ namespace RenraDex.Keyboard.U87
         public override void LoadedCmd_Execute(object parameter)
         {
             // The fixed command name has to parse as an MB_LadderPageCmd member.
-            PageCmd.Execute(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(16800));
+            PageCmd.Execute(ObfuscatorRuntime.HiddenStrings.Get(16800));
         }
         /// <summary>
         /// 指令检查

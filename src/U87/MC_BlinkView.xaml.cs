@@ -1,4 +1,4 @@
-using ColorControl;using RenraDex.UserControl;using static MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8;using System;
+using ColorControl;using RenraDex.UserControl;using static ObfuscatorRuntime.HiddenStrings;using System;
 using System.Diagnostics;using System.IO;using System.Windows;using System.Windows.Controls;
 using System.Windows.Data;using System.Windows.Media;using System.Windows.Media.Imaging;
 using System.Windows.Navigation;using System.Windows.Shapes;
@@ -15,7 +15,7 @@ namespace RenraDex.Keyboard.U87
             // The binding must come after InitializeComponent, because cpBlink is only created
             // there. The source is the shared Instance, so every Blink page edits the same
             // settings.
-            cpBlink.SetBinding(ColorControlPanel.SelectBrushProperty,new Binding(){Source=MC_BlinkViewModel.Instance,Path=new PropertyPath(qW4ph6tM0oa(33170)),
+            cpBlink.SetBinding(ColorControlPanel.SelectBrushProperty,new Binding(){Source=MC_BlinkViewModel.Instance,Path=new PropertyPath(Get(33170)),
             Mode=BindingMode.TwoWay,UpdateSourceTrigger=UpdateSourceTrigger.PropertyChanged}); 
         }
 
@@ -26,7 +26,7 @@ namespace RenraDex.Keyboard.U87
         private void Storyboard_Completed(object a, EventArgs b)
         {
             var _ = MixCircleViewModel.Instance;
-            _.PageCmd.Execute(qW4ph6tM0oa(16896));
+            _.PageCmd.Execute(Get(16896));
         }
     }
 }

@@ -3,7 +3,7 @@ namespace RenraDex.Keyboard.U87 {
 	using System;
 	using System.Windows;
 	using System.Windows.Media;
-	using static MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8;
+	using static ObfuscatorRuntime.HiddenStrings;
 	using static NavigationViewModel;
 
 	/// <summary>
@@ -82,7 +82,7 @@ namespace RenraDex.Keyboard.U87 {
 
 		public override void LoadedCmd_Execute(object parameter) {
 			// Runs the page command as soon as the page loads, so the effect is applied on open.
-			PageCmd.Execute(qW4ph6tM0oa(16800));
+			PageCmd.Execute(Get(16800));
 		}
 
 		public override bool PageCmd_CanExecute(object parameter) {

@@ -3,7 +3,7 @@ namespace RenraDex.Keyboard.U87 {
 	using System;
 	using System.Windows;
 	using System.Windows.Media;
-	using static MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8;
+	using static ObfuscatorRuntime.HiddenStrings;
 	using static NavigationViewModel;
 
 	/// <summary>
@@ -50,7 +50,7 @@ namespace RenraDex.Keyboard.U87 {
 
 					// Only this page raises a notification after a colour change, and only when
 					// the colour differs.
-					se1jsVRvFG(qW4ph6tM0oa(20778));
+					se1jsVRvFG(Get(20778));
 				}
 			}
 		}
@@ -69,7 +69,7 @@ namespace RenraDex.Keyboard.U87 {
 
 		public override void LoadedCmd_Execute(object parameter) {
 			// Runs the page command as soon as the page loads, so the effect is applied on open.
-			PageCmd.Execute(qW4ph6tM0oa(16800));
+			PageCmd.Execute(Get(16800));
 		}
 
 		public override bool PageCmd_CanExecute(object parameter) {

@@ -1,4 +1,4 @@
-using ColorControl;using static MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8;using System;
+using ColorControl;using static ObfuscatorRuntime.HiddenStrings;using System;
 using System.Diagnostics;using System.IO;using System.Windows;using System.Windows.Controls;
 using System.Windows.Data;using System.Windows.Media;using System.Windows.Media.Imaging;
 using System.Windows.Navigation;using System.Windows.Shapes;
@@ -24,7 +24,7 @@ namespace RenraDex.Keyboard.U87
         private void Storyboard_Completed(object a, EventArgs b)
         {
             var _ = MixCircleViewModel.Instance;
-            _.PageCmd.Execute(qW4ph6tM0oa(16896));
+            _.PageCmd.Execute(Get(16896));
         }
     }
 }

@@ -1,6 +1,6 @@
 using ColorControl;
 using RenraDex.UserControl;
-using static MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8;
+using static ObfuscatorRuntime.HiddenStrings;
 using System;
 using System.Diagnostics;using System.IO;using System.Windows;using System.Windows.Controls;
 using System.Windows.Data;using System.Windows.Media;using System.Windows.Media.Imaging;
@@ -21,7 +21,7 @@ namespace RenraDex.Keyboard.U87
             cpTimer.SetBinding(ColorControlPanel.SelectBrushProperty, new Binding()
             {
                 Source = MC_TimerViewModel.Instance,
-                Path = new PropertyPath(qW4ph6tM0oa(117724)),
+                Path = new PropertyPath(Get(117724)),
                 Mode = BindingMode.TwoWay,
                 UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
             });
@@ -34,7 +34,7 @@ namespace RenraDex.Keyboard.U87
         private void Storyboard_Completed(object a, EventArgs b)
         {
             var _ = MixCircleViewModel.Instance;
-            _.PageCmd.Execute(qW4ph6tM0oa(16896));
+            _.PageCmd.Execute(Get(16896));
         }
     }
 }

@@ -86,7 +86,7 @@ namespace RenraDex.Keyboard.U98
         {
             // The decoded string goes through the same path as a command from the view, so it must
             // parse as an MB_FpsPageCmd name.
-            PageCmd.Execute(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(16800));
+            PageCmd.Execute(ObfuscatorRuntime.HiddenStrings.Get(16800));
 	}
 
         public override bool PageCmd_CanExecute(object parameter)

@@ -43,7 +43,7 @@ namespace RenraDex.Keyboard.U98
         {
             // The decoded string must parse as an MB_GradientPageCmd name, because it goes through
             // PageCmd_Execute.
-            PageCmd.Execute(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(16800));
+            PageCmd.Execute(ObfuscatorRuntime.HiddenStrings.Get(16800));
 	}
 
         public override bool PageCmd_CanExecute(object parameter)

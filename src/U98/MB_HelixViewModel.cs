@@ -76,7 +76,7 @@ namespace RenraDex.Keyboard.U98
         public override void LoadedCmd_Execute(object parameter)
         {
             // The decoded string must name an MB_HelixPageCmd member, or the parse below throws.
-            PageCmd.Execute(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(16800));
+            PageCmd.Execute(ObfuscatorRuntime.HiddenStrings.Get(16800));
 	}
 
         public override bool PageCmd_CanExecute(object parameter)

@@ -36,7 +36,7 @@ namespace RenraDex.Keyboard.U98
             IsEnabled = true;
             // LoadedCmd_Execute passes this value on to PageCmd_Execute, which parses it as a
             // MT_NormallyPageCMD name, so it must resolve to a member name or the parse throws.
-            PageCmd_Execute(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(16800));
+            PageCmd_Execute(ObfuscatorRuntime.HiddenStrings.Get(16800));
         }
 
         public override void PageCmd_Execute(object parameter)

@@ -36,7 +36,7 @@ namespace RenraDex.Keyboard.U98
                 int sn = (int)DEV_INFO_CMD_INDEX.DI_SERIAL_NUM, rv = (int)DEV_INFO_CMD_INDEX.DI_ROM_VER;
                 _selectIni = MainWindowViewModel.Instance.mainFolderPath + "\\" + fData[sn + 3] + fData[sn + 2] + fData[sn + 1] + fData[sn] + "\\KeyProgMemory\\";
                 RomVer = "v" + fData[rv] + "." + fData[rv + 1] + "." + fData[rv + 2] + "." + fData[rv + 3];
-                if (!BinFileToEqGain(_selectIni + MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(105836)))
+                if (!BinFileToEqGain(_selectIni + ObfuscatorRuntime.HiddenStrings.Get(105836)))
                 {
                     EqGainSave();
                 }

@@ -10,7 +10,7 @@ using System.Runtime.Serialization.Formatters.Binary;
 using System.Windows;
 using USBLib;
 using RenraDex.LightSync;
-using MlaiFgCV25W8mjFowGM;
+using ObfuscatorRuntime;
 
 namespace RenraDex.Keyboard.U98
 {
@@ -103,25 +103,25 @@ namespace RenraDex.Keyboard.U98
         public bool IsFnPressed
         {
             get => _fnDisplay;
-            set { _fnDisplay = value; OnPropertyChanged(CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(16698)); }
+            set { _fnDisplay = value; OnPropertyChanged(HiddenStrings.Get(16698)); }
         }
 
         public bool IsLoading
         {
             get => _loading;
-            set { _loading = value; OnPropertyChanged(CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(16724)); }
+            set { _loading = value; OnPropertyChanged(HiddenStrings.Get(16724)); }
         }
 
         public bool IsFirstLoad
         {
             get => _firstLoad;
-            set { _firstLoad = value; OnPropertyChanged(CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(16746)); }
+            set { _firstLoad = value; OnPropertyChanged(HiddenStrings.Get(16746)); }
         }
 
         public bool IsHitTestVisible
         {
             get => _canClick;
-            set { _canClick = value; OnPropertyChanged(CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(21428)); }
+            set { _canClick = value; OnPropertyChanged(HiddenStrings.Get(21428)); }
         }
 
         public byte KeyDelay
@@ -132,7 +132,7 @@ namespace RenraDex.Keyboard.U98
                 if (devCfg.keyDelay != value)
                 {
                     devCfg.keyDelay = value;
-                    OnPropertyChanged(CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(27480));
+                    OnPropertyChanged(HiddenStrings.Get(27480));
                     newTaskID++;
                 }
             }
@@ -147,7 +147,7 @@ namespace RenraDex.Keyboard.U98
             set
             {
                 devCfg.devPlexConfig = value;
-                OnPropertyChanged(CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(27500));
+                OnPropertyChanged(HiddenStrings.Get(27500));
             }
         }
 
@@ -194,7 +194,7 @@ namespace RenraDex.Keyboard.U98
                 {
                     fastConnList[conn_index].mb_mode = (byte)value;
                 }
-                OnPropertyChanged(CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(21498));
+                OnPropertyChanged(HiddenStrings.Get(21498));
             }
         }
 
@@ -209,7 +209,7 @@ namespace RenraDex.Keyboard.U98
                 if (Instance.mixCircle.mode != value)
                 {
                     Instance.mixCircle.mode = (byte)value;
-                    OnPropertyChanged(CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(27530));
+                    OnPropertyChanged(HiddenStrings.Get(27530));
                 }
             }
         }
@@ -225,11 +225,11 @@ namespace RenraDex.Keyboard.U98
                 if (Instance.devCfg.circleSync != Convert.ToByte(value))
                 {
                     Instance.devCfg.circleSync = Convert.ToByte(value);
-                    OnPropertyChanged(CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(27548));
+                    OnPropertyChanged(HiddenStrings.Get(27548));
                     newTaskID++;
                     if (Instance.devCfg.circleSync == 1)
                     {
-                        MixCircleViewModel.Instance.PageCmd.Execute(CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(12286));
+                        MixCircleViewModel.Instance.PageCmd.Execute(HiddenStrings.Get(12286));
                     }
                 }
             }
@@ -376,7 +376,7 @@ namespace RenraDex.Keyboard.U98
                 {
                     devCfg.multiPlexConfig &= 0xEF;
                 }
-                OnPropertyChanged(CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(27566));
+                OnPropertyChanged(HiddenStrings.Get(27566));
                 newTaskID++;
             }
         }
@@ -679,11 +679,11 @@ namespace RenraDex.Keyboard.U98
         /// </summary>
         public string RomVer
         {
-            get => CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(110464) + _photoName;
+            get => HiddenStrings.Get(110464) + _photoName;
             set
             {
                 _photoName = value;
-                OnPropertyChanged(CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(21564));
+                OnPropertyChanged(HiddenStrings.Get(21564));
             }
         }
 
@@ -706,7 +706,7 @@ namespace RenraDex.Keyboard.U98
             {
                 if (conn_index > fastConnList.Count - 1)
                 {
-                    MainWindowViewModel.Restart(CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(27614));
+                    MainWindowViewModel.Restart(HiddenStrings.Get(27614));
                 }
                 else if (fastConnList[conn_index].hidDev != null)
                 {
@@ -720,7 +720,7 @@ namespace RenraDex.Keyboard.U98
             }
             conn_index = -1;
 
-            MainWindowViewModel.Instance.PageCmd.Execute(CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(110480));
+            MainWindowViewModel.Instance.PageCmd.Execute(HiddenStrings.Get(110480));
         }
 
         /// <summary>
@@ -770,7 +770,7 @@ namespace RenraDex.Keyboard.U98
             }
             if (conn_index < 0 || conn_index > fastConnList.Count - 1)
             {
-                MainWindowViewModel.Restart(CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(110500));
+                MainWindowViewModel.Restart(HiddenStrings.Get(110500));
             }
 
             if (fastConnList[conn_index].hidDev == null)
@@ -781,7 +781,7 @@ namespace RenraDex.Keyboard.U98
             }
 
             MainWindowViewModel.Instance.curUsbDev = fastConnList[conn_index].hidDev;
-            PageCmd.Execute(CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(16800));
+            PageCmd.Execute(HiddenStrings.Get(16800));
         }
 
         public override bool PageCmd_CanExecute(object parameter)
@@ -798,21 +798,21 @@ namespace RenraDex.Keyboard.U98
                 return NaviPageCMD.NULL;
 
             string name = page.ToString();
-            if (name == CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(27690))
+            if (name == HiddenStrings.Get(27690))
                 return NaviPageCMD.KEY_PROG;
-            if (name == CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(27758))
+            if (name == HiddenStrings.Get(27758))
                 return NaviPageCMD.COMBO_KEY_PROG;
-            if (name == CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(21696))
+            if (name == HiddenStrings.Get(21696))
                 return NaviPageCMD.MIX_BUTTOM;
-            if (name == CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(27830))
+            if (name == HiddenStrings.Get(27830))
                 return NaviPageCMD.MIX_CIRCLE;
-            if (name == CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(21886))
+            if (name == HiddenStrings.Get(21886))
                 return NaviPageCMD.MIX_ENTER;
-            if (name == CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(21838))
+            if (name == HiddenStrings.Get(21838))
                 return NaviPageCMD.MIX_TOP;
-            if (name == CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(27890))
+            if (name == HiddenStrings.Get(27890))
                 return NaviPageCMD.SETTING;
-            if (name == CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(21942))
+            if (name == HiddenStrings.Get(21942))
                 return NaviPageCMD.ABOUT;
             return NaviPageCMD.NULL;
         }
@@ -849,7 +849,7 @@ namespace RenraDex.Keyboard.U98
                         }
                         else
                         {
-                            MainWindowViewModel.Restart(CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(27926));
+                            MainWindowViewModel.Restart(HiddenStrings.Get(27926));
                         }
                         SendInitCmd(INIT_CMD.INIT_START);
                         break;
@@ -860,35 +860,35 @@ namespace RenraDex.Keyboard.U98
 
                     case NaviPageCMD.KEY_PROG:
                         FullKeyProgViewModel.Instance.CurPage = null;
-                        CurPage = new Uri(CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(27690), UriKind.Relative);
+                        CurPage = new Uri(HiddenStrings.Get(27690), UriKind.Relative);
                         break;
 
                     case NaviPageCMD.COMBO_KEY_PROG:
                         FullKeyProgViewModel.Instance.CurPage = null;
-                        CurPage = new Uri(CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(27758), UriKind.Relative);
+                        CurPage = new Uri(HiddenStrings.Get(27758), UriKind.Relative);
                         break;
 
                     case NaviPageCMD.MIX_BUTTOM:
                         fastConnList[conn_index].light_sync_state = 0;
                         MixButtomViewModel.Instance.CurPage = null;
-                        CurPage = new Uri(CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(21696), UriKind.Relative);
+                        CurPage = new Uri(HiddenStrings.Get(21696), UriKind.Relative);
                         break;
 
                     case NaviPageCMD.MIX_ATTACH:
                         break;
 
                     case NaviPageCMD.MIX_TOP:
-                        CurPage = new Uri(CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(21838), UriKind.Relative);
+                        CurPage = new Uri(HiddenStrings.Get(21838), UriKind.Relative);
                         break;
 
                     case NaviPageCMD.MIX_ENTER:
                         MixEnterViewModel.Instance.CurPage = null;
-                        CurPage = new Uri(CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(21886), UriKind.Relative);
+                        CurPage = new Uri(HiddenStrings.Get(21886), UriKind.Relative);
                         break;
 
                     case NaviPageCMD.MIX_CIRCLE:
                         MixCircleViewModel.Instance.CurPage = null;
-                        CurPage = new Uri(CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(27830), UriKind.Relative);
+                        CurPage = new Uri(HiddenStrings.Get(27830), UriKind.Relative);
                         break;
 
                     #endregion
@@ -904,19 +904,19 @@ namespace RenraDex.Keyboard.U98
                         }
 
                         string curPageName = CurPage.ToString();
-                        if (curPageName == CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(21696))
+                        if (curPageName == HiddenStrings.Get(21696))
                         {
                             if (MixButtomViewModel.Instance.CurPage != null)
                             {
-                                MixButtomViewModel.Instance.PageCmd.Execute(CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(12286));
+                                MixButtomViewModel.Instance.PageCmd.Execute(HiddenStrings.Get(12286));
                                 return;
                             }
                         }
-                        else if (curPageName == CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(27830))
+                        else if (curPageName == HiddenStrings.Get(27830))
                         {
                             if (MixCircleViewModel.Instance.CurPage != null)
                             {
-                                MixCircleViewModel.Instance.PageCmd.Execute(CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(12286));
+                                MixCircleViewModel.Instance.PageCmd.Execute(HiddenStrings.Get(12286));
                                 return;
                             }
                         }
@@ -928,7 +928,7 @@ namespace RenraDex.Keyboard.U98
 
                     #region 设置
                     case NaviPageCMD.SETTING:
-                        CurPage = new Uri(CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(27890), UriKind.Relative);
+                        CurPage = new Uri(HiddenStrings.Get(27890), UriKind.Relative);
                         break;
 
                     #endregion
@@ -944,7 +944,7 @@ namespace RenraDex.Keyboard.U98
 
                     #region 关于
                     case NaviPageCMD.ABOUT:
-                        CurPage = new Uri(CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(21942), UriKind.Relative);
+                        CurPage = new Uri(HiddenStrings.Get(21942), UriKind.Relative);
                         break;
 
                     #endregion
@@ -987,7 +987,7 @@ namespace RenraDex.Keyboard.U98
         {
             if (_selectIni == null)
             {
-                MessageBox.Show(CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(28602));
+                MessageBox.Show(HiddenStrings.Get(28602));
                 Environment.Exit(0);
             }
 
@@ -995,19 +995,19 @@ namespace RenraDex.Keyboard.U98
             switch (a)
             {
                 case MEM_NUM.KEY_M1:
-                    fullname = _selectIni + CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(28066);
+                    fullname = _selectIni + HiddenStrings.Get(28066);
                     break;
                 case MEM_NUM.KEY_M2:
-                    fullname = _selectIni + CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(28090);
+                    fullname = _selectIni + HiddenStrings.Get(28090);
                     break;
                 case MEM_NUM.ME_M1:
-                    fullname = _selectIni + CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(28138);
+                    fullname = _selectIni + HiddenStrings.Get(28138);
                     break;
                 case MEM_NUM.CBK_M1:
-                    fullname = _selectIni + CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(28114);
+                    fullname = _selectIni + HiddenStrings.Get(28114);
                     break;
                 default:
-                    MessageBox.Show(CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(28620));
+                    MessageBox.Show(HiddenStrings.Get(28620));
                     Environment.Exit(0);
                     break;
             }
@@ -1080,7 +1080,7 @@ namespace RenraDex.Keyboard.U98
             {
                 if (full_name == null)
                 {
-                    MessageBox.Show(CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(28634));
+                    MessageBox.Show(HiddenStrings.Get(28634));
                     return;
                 }
                 fullname = full_name;
@@ -1089,7 +1089,7 @@ namespace RenraDex.Keyboard.U98
             {
                 if (_selectIni == null)
                 {
-                    MessageBox.Show(CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(28652));
+                    MessageBox.Show(HiddenStrings.Get(28652));
                     Environment.Exit(0);
                 }
 
@@ -1101,29 +1101,29 @@ namespace RenraDex.Keyboard.U98
                 switch (num)
                 {
                     case MEM_NUM.KEY_M1:
-                        fullname = _selectIni + CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(28066);
+                        fullname = _selectIni + HiddenStrings.Get(28066);
                         break;
                     case MEM_NUM.KEY_M2:
-                        fullname = _selectIni + CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(28090);
+                        fullname = _selectIni + HiddenStrings.Get(28090);
                         break;
                     case MEM_NUM.CBK_M1:
-                        fullname = _selectIni + CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(28114);
+                        fullname = _selectIni + HiddenStrings.Get(28114);
                         break;
                     case MEM_NUM.ME_M1:
-                        fullname = _selectIni + CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(28138);
+                        fullname = _selectIni + HiddenStrings.Get(28138);
                         break;
                     case MEM_NUM.MB_ASSOCIATE_M1:
-                        fullname = _selectIni + CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(28024);
+                        fullname = _selectIni + HiddenStrings.Get(28024);
                         break;
                     default:
-                        MessageBox.Show(CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(28620));
+                        MessageBox.Show(HiddenStrings.Get(28620));
                         Environment.Exit(0);
                         break;
                 }
             }
             if (fullname == null)
             {
-                MessageBox.Show(CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(28670));
+                MessageBox.Show(HiddenStrings.Get(28670));
                 return;
             }
 
@@ -1201,7 +1201,7 @@ namespace RenraDex.Keyboard.U98
         {
             if (full_name == null)
             {
-                MessageBox.Show(CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(28688));
+                MessageBox.Show(HiddenStrings.Get(28688));
                 return false;
             }
             IFormatter formatter = new BinaryFormatter();
@@ -1222,13 +1222,13 @@ namespace RenraDex.Keyboard.U98
                     catch
                     {
                         stream.Close();
-                        MessageBox.Show(CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(28706));
+                        MessageBox.Show(HiddenStrings.Get(28706));
                         return false;
                     }
                     if (importKeyprog.uid != 0x20B30001)
                     {
                         stream.Close();
-                        MessageBox.Show(CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(28734));
+                        MessageBox.Show(HiddenStrings.Get(28734));
                         return false;
                     }
                     break;
@@ -1241,13 +1241,13 @@ namespace RenraDex.Keyboard.U98
                     catch
                     {
                         stream.Close();
-                        MessageBox.Show(CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(28706));
+                        MessageBox.Show(HiddenStrings.Get(28706));
                         return false;
                     }
                     if (importCBKProg.uid != 0x20B30005)
                     {
                         stream.Close();
-                        MessageBox.Show(CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(28734));
+                        MessageBox.Show(HiddenStrings.Get(28734));
                         return false;
                     }
                     break;
@@ -1260,13 +1260,13 @@ namespace RenraDex.Keyboard.U98
                     catch
                     {
                         stream.Close();
-                        MessageBox.Show(CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(28762));
+                        MessageBox.Show(HiddenStrings.Get(28762));
                         return false;
                     }
                     if (importMixEnter.uid != 0x20B30002)
                     {
                         stream.Close();
-                        MessageBox.Show(CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(28790));
+                        MessageBox.Show(HiddenStrings.Get(28790));
                         return false;
                     }
                     break;
@@ -1279,13 +1279,13 @@ namespace RenraDex.Keyboard.U98
                     catch
                     {
                         stream.Close();
-                        MessageBox.Show(CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(28818));
+                        MessageBox.Show(HiddenStrings.Get(28818));
                         return false;
                     }
                     if (_mt_map_io.uid != 0x20B30003)
                     {
                         stream.Close();
-                        MessageBox.Show(CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(28846));
+                        MessageBox.Show(HiddenStrings.Get(28846));
                         return false;
                     }
                     break;
@@ -1332,7 +1332,7 @@ namespace RenraDex.Keyboard.U98
         {
             if (fullPath == null)
             {
-                MessageBox.Show(CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(28874));
+                MessageBox.Show(HiddenStrings.Get(28874));
                 return false;
             }
             IFormatter formatter = new BinaryFormatter();
@@ -1384,7 +1384,7 @@ namespace RenraDex.Keyboard.U98
             {
                 if (full_name == null)
                 {
-                    MessageBox.Show(CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(28634));
+                    MessageBox.Show(HiddenStrings.Get(28634));
                     return;
                 }
                 fullname = full_name;
@@ -1393,7 +1393,7 @@ namespace RenraDex.Keyboard.U98
             {
                 if (path == null)
                 {
-                    MessageBox.Show(CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(28652));
+                    MessageBox.Show(HiddenStrings.Get(28652));
                     Environment.Exit(0);
                 }
 
@@ -1403,17 +1403,17 @@ namespace RenraDex.Keyboard.U98
                 }
                 if (num == MEM_NUM.EQ_GAIN)
                 {
-                    fullname = path + CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(105836);
+                    fullname = path + HiddenStrings.Get(105836);
                 }
                 else
                 {
-                    MessageBox.Show(CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(28620));
+                    MessageBox.Show(HiddenStrings.Get(28620));
                     Environment.Exit(0);
                 }
             }
             if (fullname == null)
             {
-                MessageBox.Show(CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(28670));
+                MessageBox.Show(HiddenStrings.Get(28670));
                 return;
             }
 
@@ -1457,7 +1457,7 @@ namespace RenraDex.Keyboard.U98
         {
             if (fullPath == null)
             {
-                MessageBox.Show(CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(105906));
+                MessageBox.Show(HiddenStrings.Get(105906));
                 return false;
             }
 

@@ -184,33 +184,33 @@ namespace USBLib {
         
         public string[,] old_dev_list = new string[,] {
                 {
-                        MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(1172),
-                        MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(1192),
-                        MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(1212)},
+                        ObfuscatorRuntime.HiddenStrings.Get(1172),
+                        ObfuscatorRuntime.HiddenStrings.Get(1192),
+                        ObfuscatorRuntime.HiddenStrings.Get(1212)},
                 {
-                        MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(1172),
-                        MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(1226),
+                        ObfuscatorRuntime.HiddenStrings.Get(1172),
+                        ObfuscatorRuntime.HiddenStrings.Get(1226),
                         ""},
                 {
-                        MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(1172),
-                        MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(1246),
-                        MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(1266)},
+                        ObfuscatorRuntime.HiddenStrings.Get(1172),
+                        ObfuscatorRuntime.HiddenStrings.Get(1246),
+                        ObfuscatorRuntime.HiddenStrings.Get(1266)},
                 {
-                        MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(1172),
-                        MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(1280),
+                        ObfuscatorRuntime.HiddenStrings.Get(1172),
+                        ObfuscatorRuntime.HiddenStrings.Get(1280),
                         ""},
                 {
-                        MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(1300),
-                        MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(1312),
-                        MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(1332)},
+                        ObfuscatorRuntime.HiddenStrings.Get(1300),
+                        ObfuscatorRuntime.HiddenStrings.Get(1312),
+                        ObfuscatorRuntime.HiddenStrings.Get(1332)},
                 {
                         "",
-                        MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(1346),
-                        MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(1332)},
+                        ObfuscatorRuntime.HiddenStrings.Get(1346),
+                        ObfuscatorRuntime.HiddenStrings.Get(1332)},
                 {
-                        MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(1300),
-                        MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(1366),
-                        MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(1332)}};
+                        ObfuscatorRuntime.HiddenStrings.Get(1300),
+                        ObfuscatorRuntime.HiddenStrings.Get(1366),
+                        ObfuscatorRuntime.HiddenStrings.Get(1332)}};
         
         private System.Threading.ManualResetEvent detectEvent = new System.Threading.ManualResetEvent(false);
         
@@ -467,7 +467,7 @@ namespace USBLib {
                                             - this.reportLength));
                                 }
                                 catch (Exception) {
-                                    System.Windows.MessageBox.Show(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(1386));
+                                    System.Windows.MessageBox.Show(ObfuscatorRuntime.HiddenStrings.Get(1386));
                                     Process.GetCurrentProcess().Kill();
                                 }
                             }
@@ -487,7 +487,7 @@ namespace USBLib {
                             fixed (byte* ptr_1 = &(this.rcvBuf[1])) {
                                 // A nonzero check result ends the process.
                                 if ((CheckRcvReport(ptr_1, this.reportLength) != 0)) {
-                                    System.Windows.MessageBox.Show(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(1386));
+                                    System.Windows.MessageBox.Show(ObfuscatorRuntime.HiddenStrings.Get(1386));
                                     Process.GetCurrentProcess().Kill();
                                 }
                             }
@@ -520,7 +520,7 @@ namespace USBLib {
                         if ((this.Disconnected != null)) {
                             this.Disconnected(this, new System.EventArgs());
                         }
-                        this.Disconnect(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(1086));
+                        this.Disconnect(ObfuscatorRuntime.HiddenStrings.Get(1086));
                     }
                 }
             }
@@ -552,7 +552,7 @@ namespace USBLib {
                         if ((this.Disconnected != null)) {
                             this.Disconnected(this, new System.EventArgs());
                         }
-                        this.Disconnect(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(1086));
+                        this.Disconnect(ObfuscatorRuntime.HiddenStrings.Get(1086));
                     }
                 }
             }
@@ -572,7 +572,7 @@ namespace USBLib {
                             }
                         }
                         else {
-                            System.Windows.MessageBox.Show(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(1430));
+                            System.Windows.MessageBox.Show(ObfuscatorRuntime.HiddenStrings.Get(1430));
                             Process.GetCurrentProcess().Kill();
                         }
                         if ((this.ConnMode == Mode.INIT)) {
@@ -613,7 +613,7 @@ namespace USBLib {
                         if ((this.Disconnected != null)) {
                             this.Disconnected(this, new System.EventArgs());
                         }
-                        this.Disconnect(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(1086));
+                        this.Disconnect(ObfuscatorRuntime.HiddenStrings.Get(1086));
                     }
                 }
             }
@@ -694,7 +694,7 @@ namespace USBLib {
                     if ((this.Disconnected != null)) {
                         this.Disconnected(this, new System.EventArgs());
                     }
-                    this.Disconnect(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(1092));
+                    this.Disconnect(ObfuscatorRuntime.HiddenStrings.Get(1092));
                 }
             }
         }
@@ -749,7 +749,7 @@ namespace USBLib {
                                 // Checked on the plain report before encoding. A nonzero result
                                 // ends the process.
                                 if ((CheckSendReport(ptr, (this.reportLength)) != 0)) {
-                                    System.Windows.MessageBox.Show(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(1386));
+                                    System.Windows.MessageBox.Show(ObfuscatorRuntime.HiddenStrings.Get(1386));
                                     Process.GetCurrentProcess().Kill();
                                 }
                             }
@@ -829,7 +829,7 @@ namespace USBLib {
                             // report is written.
                             if (RenraDex.MainWindowViewModel.Instance.hid_pause_level > 0)
                             {
-                                System.Windows.MessageBox.Show(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(1446));
+                                System.Windows.MessageBox.Show(ObfuscatorRuntime.HiddenStrings.Get(1446));
                                 while (true)
                                 {
                                 }
@@ -1114,7 +1114,7 @@ namespace USBLib {
                 if ((this.Disconnected != null)) {
                     this.Disconnected(this, new System.EventArgs());
                 }
-                this.Disconnect(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(1466));
+                this.Disconnect(ObfuscatorRuntime.HiddenStrings.Get(1466));
             }
         }
         
@@ -1130,7 +1130,7 @@ namespace USBLib {
                 // Restart is requested on every tick once the count is -10 or lower, not just
                 // once.
                 if (initTimeout <= -10) {
-                    RenraDex.MainWindowViewModel.Restart(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(1500));
+                    RenraDex.MainWindowViewModel.Restart(ObfuscatorRuntime.HiddenStrings.Get(1500));
                 }
                 Thread.Sleep(1000);
             }

@@ -65,19 +65,19 @@ namespace RenraDex.Base
 					// The resource name is a fixed prefix plus the Base64 of a transform of the
 					// UTF-16 short name, so the lookup depends on the exact short name with no
 					// version text.
-					string resourceName = MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(249142) + Convert.ToBase64String(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.xltphqLEtHX(nameBytes));
+					string resourceName = ObfuscatorRuntime.HiddenStrings.Get(249142) + Convert.ToBase64String(ObfuscatorRuntime.HiddenStrings.TransformResourceName(nameBytes));
 					Stream resource = typeof(AssemblyResolver).Assembly.GetManifestResourceStream(resourceName);
 					if (resource != null)
 					{
 						try
 						{
-							MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.IWjwf3AndrjUqPGYD1x reader = new MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.IWjwf3AndrjUqPGYD1x(resource);
+							ObfuscatorRuntime.HiddenStrings.ResourceReader reader = new ObfuscatorRuntime.HiddenStrings.ResourceReader(resource);
 							// Rewinds the underlying stream before the full payload is read into a
 							// buffer sized to the resource length.
-							reader.fHSkdAnkJf().Position = 0L;
+							reader.BaseStream().Position = 0L;
 							byte[] array = new byte[resource.Length];
-							reader.hKYpQFvB1i0(array, 0, array.Length);
-							reader.crQpQGAvvfH();
+							reader.Read(array, 0, array.Length);
+							reader.Close();
 							bool loadFailed = false;
 							Assembly assembly = null;
 							// Loading from bytes can fail with a file-load or bad-image error; in
@@ -98,7 +98,7 @@ namespace RenraDex.Base
 							if (loadFailed)
 							{
 								string directory = Path.Combine(Path.GetTempPath(), resourceName);
-								string filePath = Path.Combine(directory, assemblyName + MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(249174));
+								string filePath = Path.Combine(directory, assemblyName + ObfuscatorRuntime.HiddenStrings.Get(249174));
 								// The file is rewritten when it is missing or was not written
 								// earlier in this process, so a file left by an earlier run is
 								// replaced once per run.

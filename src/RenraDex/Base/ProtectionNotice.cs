@@ -19,7 +19,7 @@ namespace RenraDex.Base
 				{
 					// If the message box cannot be shown, the notice falls back to the current web
 					// response, when there is one.
-					MessageBox.Show(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(248730));
+					MessageBox.Show(ObfuscatorRuntime.HiddenStrings.Get(248730));
 				}
 				catch
 				{
@@ -27,7 +27,7 @@ namespace RenraDex.Base
 					{
 						if (HttpContext.Current != null && HttpContext.Current.Response != null)
 						{
-							HttpContext.Current.Response.Write(MlaiFgCV25W8mjFowGM.CINYUpC3kqR2iGMoWc8.qW4ph6tM0oa(248896));
+							HttpContext.Current.Response.Write(ObfuscatorRuntime.HiddenStrings.Get(248896));
 						}
 					}
 					catch

@@ -19,7 +19,7 @@ namespace RenraDex.LightSync
 		{
 			// Per-user data folder, built from a string table prefix plus Environment.UserName.
 			// SongData.txt for the settings lives directly under it.
-			this.dataFolder = global::Messages.StringTable.qW4ph6tM0oa(240546) + Environment.UserName + "/AppData/Roaming/RenraDex";
+			this.dataFolder = global::Messages.StringTable.Get(240546) + Environment.UserName + "/AppData/Roaming/RenraDex";
 			// The page's one pump and frame tick start with it, so SyncCmdSend has its ring from the first effect change.
 			this.FrameTick_Init();
 			this.SyncDataSend_Init();
@@ -466,7 +466,7 @@ namespace RenraDex.LightSync
 					// A missing file is seeded with a string table entry before parsing. That
 					// entry must contain all three keys in the "Key:value;\n" form, or the catch
 					// keeps deleting and reseeding it.
-					this.fileHelper.p4tpSym7Yx(global::Messages.StringTable.qW4ph6tM0oa(240932), this.dataFolder + "/SongData.txt");
+					this.fileHelper.p4tpSym7Yx(global::Messages.StringTable.Get(240932), this.dataFolder + "/SongData.txt");
 				}
 				string content = this.fileHelper.WgEpQHWYfv(this.dataFolder + "/SongData.txt");
 				// IndexOf returns -1 for a missing key, which gives a start of length - 1 and a

@@ -18,7 +18,7 @@ namespace RenraDex.MixSe64.IAP
         /// </summary>
         private void OnNavigationStoryboardCompleted(object sender, EventArgs e)
         {
-            MainWindowViewModel.Instance.PageCmd.Execute(Messages.StringTable.qW4ph6tM0oa(16896));
+            MainWindowViewModel.Instance.PageCmd.Execute(Messages.StringTable.Get(16896));
         }
     }
 }
