@@ -215,7 +215,7 @@ namespace RenraDex.Keyboard.GAS68
             }
             set {
                 isNaviEnabled = value;
-                se1jsVRvFG(ObfuscatorRuntime.HiddenStrings.Get(20416));
+                OnPropertyChanged(ObfuscatorRuntime.HiddenStrings.Get(20416));
             }
         }
         public string Bat_Level {
@@ -224,7 +224,7 @@ namespace RenraDex.Keyboard.GAS68
             }
             set {
                 batLevel = value;
-                se1jsVRvFG(ObfuscatorRuntime.HiddenStrings.Get(20446));
+                OnPropertyChanged(ObfuscatorRuntime.HiddenStrings.Get(20446));
             }
         }
         public uint Group_Num {
@@ -233,7 +233,7 @@ namespace RenraDex.Keyboard.GAS68
             }
             set {
                 groupNum = value;
-                se1jsVRvFG(ObfuscatorRuntime.HiddenStrings.Get(16812));
+                OnPropertyChanged(ObfuscatorRuntime.HiddenStrings.Get(16812));
             }
         }
         public uint Group_Num2 {
@@ -242,7 +242,7 @@ namespace RenraDex.Keyboard.GAS68
             }
             set {
                 groupNum2 = value;
-                se1jsVRvFG(ObfuscatorRuntime.HiddenStrings.Get(16834));
+                OnPropertyChanged(ObfuscatorRuntime.HiddenStrings.Get(16834));
             }
         }
         public uint Group_Num3 {
@@ -251,7 +251,7 @@ namespace RenraDex.Keyboard.GAS68
             }
             set {
                 groupNum3 = value;
-                se1jsVRvFG(ObfuscatorRuntime.HiddenStrings.Get(16858));
+                OnPropertyChanged(ObfuscatorRuntime.HiddenStrings.Get(16858));
             }
         }
         public uint QQ_Num {
@@ -260,7 +260,7 @@ namespace RenraDex.Keyboard.GAS68
             }
             set {
                 qqNum = value;
-                se1jsVRvFG(ObfuscatorRuntime.HiddenStrings.Get(20468));
+                OnPropertyChanged(ObfuscatorRuntime.HiddenStrings.Get(20468));
             }
         }
         public override void LoadedCmd_Execute(object parameter) {

@@ -92,7 +92,6 @@ namespace Helpers
 		public void Notify(String info) => OnPropertyChanged(info);
 		public void NotifyChanged(String info) => OnPropertyChanged(info);
 		public void Changed(String info) => OnPropertyChanged(info);
-		public void se1jsVRvFG(String info) => OnPropertyChanged(info);
 		public void SetProperty(String info) => OnPropertyChanged(info);
 		public void SetProperty<T>(Expression<Func<T>> property) => RaisePropertyChanged(property);
 		public void SetProperty<T>(ref T field, T value, Expression<Func<T>> property) { field = value; RaisePropertyChanged(property); }

@@ -45,7 +45,7 @@ namespace RenraDex.Keyboard.ID68
       set
       {
         this.desContent = value;
-        this.se1jsVRvFG(ObfuscatorRuntime.HiddenStrings.Get(25676));
+        this.OnPropertyChanged(ObfuscatorRuntime.HiddenStrings.Get(25676));
       }
     }
 
@@ -65,7 +65,7 @@ namespace RenraDex.Keyboard.ID68
           // value. For this reason OPEN sets IsHot before it copies in the saved interval.
           this.Interval = 24;
         }
-        this.se1jsVRvFG(ObfuscatorRuntime.HiddenStrings.Get(25700));
+        this.OnPropertyChanged(ObfuscatorRuntime.HiddenStrings.Get(25700));
       }
     }
 
@@ -78,7 +78,7 @@ namespace RenraDex.Keyboard.ID68
       set
       {
         this.interval = value;
-        this.se1jsVRvFG(ObfuscatorRuntime.HiddenStrings.Get(20198));
+        this.OnPropertyChanged(ObfuscatorRuntime.HiddenStrings.Get(20198));
       }
     }
 

@@ -46,7 +46,7 @@ namespace RenraDex.Keyboard.M96F
 			set
 			{
 				this.trigList = value;
-				base.se1jsVRvFG(ObfuscatorRuntime.HiddenStrings.Get(25400));
+				base.OnPropertyChanged(ObfuscatorRuntime.HiddenStrings.Get(25400));
 			}
 		}
 
@@ -59,7 +59,7 @@ namespace RenraDex.Keyboard.M96F
 			set
 			{
 				this.isTipShow = value;
-				base.se1jsVRvFG(ObfuscatorRuntime.HiddenStrings.Get(25420));
+				base.OnPropertyChanged(ObfuscatorRuntime.HiddenStrings.Get(25420));
 			}
 		}
 
@@ -72,7 +72,7 @@ namespace RenraDex.Keyboard.M96F
 			set
 			{
 				this.progFullTipShow = value;
-				base.se1jsVRvFG(ObfuscatorRuntime.HiddenStrings.Get(25442));
+				base.OnPropertyChanged(ObfuscatorRuntime.HiddenStrings.Get(25442));
 			}
 		}
 
@@ -85,7 +85,7 @@ namespace RenraDex.Keyboard.M96F
 			set
 			{
 				this.selectorVisible = value;
-				base.se1jsVRvFG(ObfuscatorRuntime.HiddenStrings.Get(21262));
+				base.OnPropertyChanged(ObfuscatorRuntime.HiddenStrings.Get(21262));
 			}
 		}
 
@@ -125,7 +125,7 @@ namespace RenraDex.Keyboard.M96F
 						ComboKeyProgViewModel.Instance.KeyDownClear();
 						this.ProgFullTipShow = false;
 					}
-					base.se1jsVRvFG(ObfuscatorRuntime.HiddenStrings.Get(25476));
+					base.OnPropertyChanged(ObfuscatorRuntime.HiddenStrings.Get(25476));
 				}
 			}
 		}

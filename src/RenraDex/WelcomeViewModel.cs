@@ -108,7 +108,7 @@ namespace RenraDex
 			set
 			{
 				isFnPressed = value;
-				se1jsVRvFG(HiddenStrings.Get(16698));
+				OnPropertyChanged(HiddenStrings.Get(16698));
 			}
 		}
 
@@ -121,7 +121,7 @@ namespace RenraDex
 			set
 			{
 				isLoading = value;
-				se1jsVRvFG(HiddenStrings.Get(16724));
+				OnPropertyChanged(HiddenStrings.Get(16724));
 			}
 		}
 
@@ -134,7 +134,7 @@ namespace RenraDex
 			set
 			{
 				isFirstLoad = value;
-				se1jsVRvFG(HiddenStrings.Get(16746));
+				OnPropertyChanged(HiddenStrings.Get(16746));
 			}
 		}
 
@@ -204,7 +204,7 @@ namespace RenraDex
 			set
 			{
 				groupNum = value;
-				se1jsVRvFG(HiddenStrings.Get(16812));
+				OnPropertyChanged(HiddenStrings.Get(16812));
 			}
 		}
 
@@ -217,7 +217,7 @@ namespace RenraDex
 			set
 			{
 				groupNum2 = value;
-				se1jsVRvFG(HiddenStrings.Get(16834));
+				OnPropertyChanged(HiddenStrings.Get(16834));
 			}
 		}
 
@@ -230,7 +230,7 @@ namespace RenraDex
 			set
 			{
 				groupNum3 = value;
-				se1jsVRvFG(HiddenStrings.Get(16858));
+				OnPropertyChanged(HiddenStrings.Get(16858));
 			}
 		}
 

@@ -62,7 +62,7 @@ namespace RenraDex.Keyboard.SK68
                     NavigationViewModel.Instance.mixCircle.normally.b = value.Color.B;
                     newTaskID++;
                     // This page notifies the binding of colour changes; the breath page does not.
-                    se1jsVRvFG("NormallyColor");
+                    OnPropertyChanged("NormallyColor");
                 }
             }
         }

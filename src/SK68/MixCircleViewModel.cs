@@ -177,7 +177,7 @@ namespace RenraDex.Keyboard.SK68
             {
                 _IsNaviEnabled = value;
                 // Raises the change notification on every set, even when the value is unchanged.
-                se1jsVRvFG("IsNaviEnabled");
+                OnPropertyChanged("IsNaviEnabled");
             }
         }
 

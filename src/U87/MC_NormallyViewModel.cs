@@ -50,7 +50,7 @@ namespace RenraDex.Keyboard.U87 {
 
 					// Only this page raises a notification after a colour change, and only when
 					// the colour differs.
-					se1jsVRvFG(Get(20778));
+					OnPropertyChanged(Get(20778));
 				}
 			}
 		}
