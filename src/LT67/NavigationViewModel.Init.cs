@@ -253,19 +253,19 @@ namespace RenraDex.Keyboard.LT67
             if (kmp1Ready)
             {
                 MemToBinFile(MEM_NUM.KEY_M1, false, null);
-                SendMasterCmd(MASTER_CMD.KEY_M1_CRC, 0x00, hAQSIcjIvjGEt5krhi.YpQPghWlOJZlyF4h0i.gr4jwUn1qa(FactoryPath_LT67 + @"\KeyM1.bin"));
+                SendMasterCmd(MASTER_CMD.KEY_M1_CRC, 0x00, ChecksumTools.Crc32.BinCrcToOCrc(FactoryPath_LT67 + @"\KeyM1.bin"));
                 kmp1Ready = false;
             }
             if (kmp2Ready)
             {
                 MemToBinFile(MEM_NUM.KEY_M2, false, null);
-                SendMasterCmd(MASTER_CMD.KEY_M2_CRC, 0x01, hAQSIcjIvjGEt5krhi.YpQPghWlOJZlyF4h0i.gr4jwUn1qa(FactoryPath_LT67 + @"\KeyM2.bin"));
+                SendMasterCmd(MASTER_CMD.KEY_M2_CRC, 0x01, ChecksumTools.Crc32.BinCrcToOCrc(FactoryPath_LT67 + @"\KeyM2.bin"));
                 kmp2Ready = false;
             }
             if (cbkReady)
             {
                 MemToBinFile(MEM_NUM.CBK_M1, false, null);
-                SendMasterCmd(MASTER_CMD.CBK_CRC, 0x00, hAQSIcjIvjGEt5krhi.YpQPghWlOJZlyF4h0i.gr4jwUn1qa(FactoryPath_LT67 + @"\KeyCbkM1.bin"));
+                SendMasterCmd(MASTER_CMD.CBK_CRC, 0x00, ChecksumTools.Crc32.BinCrcToOCrc(FactoryPath_LT67 + @"\KeyCbkM1.bin"));
                 cbkReady = false;
             }
             fullKeyProg = (devCfg.keyMemNum == 1) ? fullKeyProgM2 : fullKeyProgM1;

@@ -3,7 +3,6 @@ using RenraDex.Keyboard.Class;
 using RenraDex.LightSync;
 #endif
 using Helpers;
-using hAQSIcjIvjGEt5krhi;
 using RenraDex.Keyboard.LT67;
 using System;
 using System.Collections.ObjectModel;
@@ -965,7 +964,7 @@ namespace RenraDex.Keyboard.LT67
             }
             else
             {
-                fileChecksum = YpQPghWlOJZlyF4h0i.gr4jwUn1qa(binPath);
+                fileChecksum = ChecksumTools.Crc32.BinCrcToOCrc(binPath);
             }
             if (fileChecksum != checksum)
             {

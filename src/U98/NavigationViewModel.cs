@@ -1033,7 +1033,7 @@ namespace RenraDex.Keyboard.U98
             }
             else
             {
-                crcValue = hAQSIcjIvjGEt5krhi.YpQPghWlOJZlyF4h0i.gr4jwUn1qa(fullname);
+                crcValue = ChecksumTools.Crc32.BinCrcToOCrc(fullname);
             }
 
             // 校验值不一致
