@@ -1,5 +1,5 @@
 using System.IO;
-using vlD14evdPZkFNw31o0;
+using RenraDex.Helper;
 using Xunit;
 
 namespace RenraDex.Tests
@@ -10,11 +10,11 @@ namespace RenraDex.Tests
 		public void SavedSettingsReadBackWithoutTheOlderLongerText()
 		{
 			string path = Path.GetTempFileName();
-			RWhDZh9h7U4ustVmMo fileHelper = new RWhDZh9h7U4ustVmMo();
-			fileHelper.p4tpSym7Yx("ListMode:True;\nDefaultFolder:C:\\Music\\Long;\nAutoRefresh:False;\n", path);
-			fileHelper.p4tpSym7Yx("ListMode:;\nDefaultFolder:;\nAutoRefresh:True;\n", path);
+			TextFileHelper fileHelper = new TextFileHelper();
+			fileHelper.WriteText("ListMode:True;\nDefaultFolder:C:\\Music\\Long;\nAutoRefresh:False;\n", path);
+			fileHelper.WriteText("ListMode:;\nDefaultFolder:;\nAutoRefresh:True;\n", path);
 
-			Assert.Equal("ListMode:;\nDefaultFolder:;\nAutoRefresh:True;\n", fileHelper.WgEpQHWYfv(path));
+			Assert.Equal("ListMode:;\nDefaultFolder:;\nAutoRefresh:True;\n", fileHelper.ReadText(path));
 			File.Delete(path);
 		}
 	}

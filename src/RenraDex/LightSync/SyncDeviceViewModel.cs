@@ -9,7 +9,7 @@ using System.Timers;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using vlD14evdPZkFNw31o0;
+using RenraDex.Helper;
 
 namespace RenraDex.LightSync
 {
@@ -445,7 +445,7 @@ namespace RenraDex.LightSync
 				{
 					Directory.CreateDirectory(this.dataFolder);
 				}
-				this.fileHelper.p4tpSym7Yx(this.settingsText, this.dataFolder + "/SongData.txt");
+				this.fileHelper.WriteText(this.settingsText, this.dataFolder + "/SongData.txt");
 			}
 		}
 
@@ -466,9 +466,9 @@ namespace RenraDex.LightSync
 					// A missing file is seeded with a string table entry before parsing. That
 					// entry must contain all three keys in the "Key:value;\n" form, or the catch
 					// keeps deleting and reseeding it.
-					this.fileHelper.p4tpSym7Yx(global::Messages.StringTable.Get(240932), this.dataFolder + "/SongData.txt");
+					this.fileHelper.WriteText(global::Messages.StringTable.Get(240932), this.dataFolder + "/SongData.txt");
 				}
-				string content = this.fileHelper.WgEpQHWYfv(this.dataFolder + "/SongData.txt");
+				string content = this.fileHelper.ReadText(this.dataFolder + "/SongData.txt");
 				// IndexOf returns -1 for a missing key, which gives a start of length - 1 and a
 				// misparse. That usually ends in an exception, which sends control to the reset
 				// path in the catch. For example, with "ListMode:;\n" at the start, num = 9, num2
@@ -2255,7 +2255,7 @@ namespace RenraDex.LightSync
 
 		private RelayCommand sourceChanged;
 
-		private RWhDZh9h7U4ustVmMo fileHelper = new RWhDZh9h7U4ustVmMo();
+		private TextFileHelper fileHelper = new TextFileHelper();
 
 		private string settingsText;
 
