@@ -15,11 +15,11 @@ namespace RenraDex
     public partial class MainWindowViewModel : ViewModelBase
     {
         #region Properties
-        public double WinHeight { get => TnU2UsSyPm; set { TnU2UsSyPm = value; NotifyPropertyChanged(); } }
-        public double WinWidth { get => eM322kxbjP; set { eM322kxbjP = value; NotifyPropertyChanged(); } }
+        public double WinHeight { get => winHeight; set { winHeight = value; NotifyPropertyChanged(); } }
+        public double WinWidth { get => winWidth; set { winWidth = value; NotifyPropertyChanged(); } }
 
         public ObservableCollection<DevData> DevDataList { get => _devDataList; set { _devDataList = value; NotifyPropertyChanged(); } }
-        public int DevCnt { get => Yot2hSGYw2; set { Yot2hSGYw2 = value; NotifyPropertyChanged(); } }
+        public int DevCnt { get => devCnt; set { devCnt = value; NotifyPropertyChanged(); } }
         public Uri CurPage { get => _curPage; set { _curPage = value; NotifyPropertyChanged(); } }
 
         public bool MainEnabled { get => _mainEnabled; set { _mainEnabled = value; NotifyPropertyChanged(); } }
@@ -45,14 +45,14 @@ namespace RenraDex
 
         public int EnabledLevel
         {
-            get => t1h2iX3Ols; set
+            get => enabledLevel; set
             {
-                t1h2iX3Ols = value;
+                enabledLevel = value;
 
                 // Only exactly 0 enables the main view. Negative values, like the -1 used while a
                 // page is open, and positive values both disable it. EnabledLevel itself raises no
                 // change notification; only MainEnabled does.
-                if (t1h2iX3Ols == 0)
+                if (enabledLevel == 0)
                 {
                     MainEnabled = true;
                 }
@@ -67,7 +67,7 @@ namespace RenraDex
         /// This setter raises no change notification, so a binding only picks up the value it reads
         /// at the time.
         /// </summary>
-        public Visibility MainWindowVisible { get => yY92xTJwrd; set => yY92xTJwrd = value; }
+        public Visibility MainWindowVisible { get => mainWindowVisibility; set => mainWindowVisibility = value; }
 
         public bool MainHitTestVisible { get => _mainHitTestVisible; set { _mainHitTestVisible = value; NotifyPropertyChanged(); } }
 

@@ -246,22 +246,22 @@ namespace RenraDex
 			YU65_BLE_WIN7
 		}
 
-		private sealed partial class aj
+		private sealed partial class DeviceAdder
 		{
 			internal void AddDevice()
 			{
                 // Columns are fixed at three: index / 3 picks the row and index % 3 the column, so
                 // index 7 lands in row 2, column 1. The same index also selects the entry from
-                // WH72KsG7UQ, which must therefore hold at least index + 1 items.
-                DevData devData = new DevData(this.name, (System.Windows.Media.Brush)System.Windows.Media.Brushes.DarkViolet, (System.Windows.Media.ImageSource)new System.Windows.Media.Imaging.BitmapImage(new System.Uri(HiddenStrings.Get(12410), System.UriKind.Relative)), this.AahjVo1l46L.tovjVcf4emN / 3, this.AahjVo1l46L.tovjVcf4emN % 3, this.AahjVo1l46L.NZIjVdx4Uk2.OxSjkw9aEbm.WH72KsG7UQ[this.AahjVo1l46L.tovjVcf4emN], true);
+                // devicePaths, which must therefore hold at least index + 1 items.
+                DevData devData = new DevData(this.name, (System.Windows.Media.Brush)System.Windows.Media.Brushes.DarkViolet, (System.Windows.Media.ImageSource)new System.Windows.Media.Imaging.BitmapImage(new System.Uri(HiddenStrings.Get(12410), System.UriKind.Relative)), this.tile.index / 3, this.tile.index % 3, this.tile.scan.viewModel.devicePaths[this.tile.index], true);
 				// DevOpen is attached before the item joins the list, so a property change raised
 				// from the list's own handlers already reaches it.
-				devData.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(this.AahjVo1l46L.NZIjVdx4Uk2.OxSjkw9aEbm.DevOpen);
-				this.AahjVo1l46L.NZIjVdx4Uk2.rfvjk9QIj9A.Add(devData);
+				devData.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(this.tile.scan.viewModel.DevOpen);
+				this.tile.scan.devDataList.Add(devData);
 			}
 		}
 
-#if false // the scan adds its tiles through aj; these twelve copies of it served call sites that are lost
+#if false // the scan adds its tiles through DeviceAdder; these twelve copies of it served call sites that are lost
 		/// <summary>
 		/// Captures a device name and the shared scope so AddDevice can be queued and run later.
 		/// The tile, image and grid slot all come from the scope's current index, read at call time
@@ -270,7 +270,7 @@ namespace RenraDex
 		private sealed class DeviceAdder2
 		{
 			public string name;
-			public MainWindowViewModel.aa scope;
+			public MainWindowViewModel.TileScope scope;
 
 			public DeviceAdder2()
 			{
@@ -279,10 +279,10 @@ namespace RenraDex
 			internal void AddDevice()
 			{
                 // Same layout rule as every adder: with a scope index of 4 the tile goes to row 1,
-                // column 1, and the index also reads WH72KsG7UQ, so that array must reach it.
-                DevData devData = new DevData(this.name, (System.Windows.Media.Brush)System.Windows.Media.Brushes.DarkViolet, (System.Windows.Media.ImageSource)new System.Windows.Media.Imaging.BitmapImage(new System.Uri(HiddenStrings.Get(12410), System.UriKind.Relative)), this.scope.tovjVcf4emN / 3, this.scope.tovjVcf4emN % 3, this.scope.NZIjVdx4Uk2.OxSjkw9aEbm.WH72KsG7UQ[this.scope.tovjVcf4emN], true);
-				devData.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(this.scope.NZIjVdx4Uk2.OxSjkw9aEbm.DevOpen);
-				this.scope.NZIjVdx4Uk2.rfvjk9QIj9A.Add(devData);
+                // column 1, and the index also reads devicePaths, so that array must reach it.
+                DevData devData = new DevData(this.name, (System.Windows.Media.Brush)System.Windows.Media.Brushes.DarkViolet, (System.Windows.Media.ImageSource)new System.Windows.Media.Imaging.BitmapImage(new System.Uri(HiddenStrings.Get(12410), System.UriKind.Relative)), this.scope.index / 3, this.scope.index % 3, this.scope.scan.viewModel.devicePaths[this.scope.index], true);
+				devData.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(this.scope.scan.viewModel.DevOpen);
+				this.scope.scan.devDataList.Add(devData);
 			}
 		}
 
@@ -293,7 +293,7 @@ namespace RenraDex
 		private sealed class DeviceAdder3
 		{
 			public string name;
-			public MainWindowViewModel.aa scope;
+			public MainWindowViewModel.TileScope scope;
 
 			public DeviceAdder3()
 			{
@@ -301,16 +301,16 @@ namespace RenraDex
 
 			internal void AddDevice()
 			{
-                DevData devData = new DevData(this.name, (System.Windows.Media.Brush)System.Windows.Media.Brushes.DarkViolet, (System.Windows.Media.ImageSource)new System.Windows.Media.Imaging.BitmapImage(new System.Uri(HiddenStrings.Get(12410), System.UriKind.Relative)), this.scope.tovjVcf4emN / 3, this.scope.tovjVcf4emN % 3, this.scope.NZIjVdx4Uk2.OxSjkw9aEbm.WH72KsG7UQ[this.scope.tovjVcf4emN], true);
-				devData.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(this.scope.NZIjVdx4Uk2.OxSjkw9aEbm.DevOpen);
-				this.scope.NZIjVdx4Uk2.rfvjk9QIj9A.Add(devData);
+                DevData devData = new DevData(this.name, (System.Windows.Media.Brush)System.Windows.Media.Brushes.DarkViolet, (System.Windows.Media.ImageSource)new System.Windows.Media.Imaging.BitmapImage(new System.Uri(HiddenStrings.Get(12410), System.UriKind.Relative)), this.scope.index / 3, this.scope.index % 3, this.scope.scan.viewModel.devicePaths[this.scope.index], true);
+				devData.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(this.scope.scan.viewModel.DevOpen);
+				this.scope.scan.devDataList.Add(devData);
 			}
 		}
 
 		private sealed class DeviceAdder4
 		{
 			public string name;
-			public MainWindowViewModel.aa scope;
+			public MainWindowViewModel.TileScope scope;
 
 			public DeviceAdder4()
 			{
@@ -318,16 +318,16 @@ namespace RenraDex
 
 			internal void AddDevice()
 			{
-                DevData devData = new DevData(this.name, (System.Windows.Media.Brush)System.Windows.Media.Brushes.DarkViolet, (System.Windows.Media.ImageSource)new System.Windows.Media.Imaging.BitmapImage(new System.Uri(HiddenStrings.Get(12410), System.UriKind.Relative)), this.scope.tovjVcf4emN / 3, this.scope.tovjVcf4emN % 3, this.scope.NZIjVdx4Uk2.OxSjkw9aEbm.WH72KsG7UQ[this.scope.tovjVcf4emN], true);
-				devData.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(this.scope.NZIjVdx4Uk2.OxSjkw9aEbm.DevOpen);
-				this.scope.NZIjVdx4Uk2.rfvjk9QIj9A.Add(devData);
+                DevData devData = new DevData(this.name, (System.Windows.Media.Brush)System.Windows.Media.Brushes.DarkViolet, (System.Windows.Media.ImageSource)new System.Windows.Media.Imaging.BitmapImage(new System.Uri(HiddenStrings.Get(12410), System.UriKind.Relative)), this.scope.index / 3, this.scope.index % 3, this.scope.scan.viewModel.devicePaths[this.scope.index], true);
+				devData.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(this.scope.scan.viewModel.DevOpen);
+				this.scope.scan.devDataList.Add(devData);
 			}
 		}
 
 		private sealed class DeviceAdder5
 		{
 			public string name;
-			public MainWindowViewModel.aa scope;
+			public MainWindowViewModel.TileScope scope;
 
 			public DeviceAdder5()
 			{
@@ -335,16 +335,16 @@ namespace RenraDex
 
 			internal void AddDevice()
 			{
-                DevData devData = new DevData(this.name, (System.Windows.Media.Brush)System.Windows.Media.Brushes.DarkViolet, (System.Windows.Media.ImageSource)new System.Windows.Media.Imaging.BitmapImage(new System.Uri(HiddenStrings.Get(12410), System.UriKind.Relative)), this.scope.tovjVcf4emN / 3, this.scope.tovjVcf4emN % 3, this.scope.NZIjVdx4Uk2.OxSjkw9aEbm.WH72KsG7UQ[this.scope.tovjVcf4emN], true);
-				devData.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(this.scope.NZIjVdx4Uk2.OxSjkw9aEbm.DevOpen);
-				this.scope.NZIjVdx4Uk2.rfvjk9QIj9A.Add(devData);
+                DevData devData = new DevData(this.name, (System.Windows.Media.Brush)System.Windows.Media.Brushes.DarkViolet, (System.Windows.Media.ImageSource)new System.Windows.Media.Imaging.BitmapImage(new System.Uri(HiddenStrings.Get(12410), System.UriKind.Relative)), this.scope.index / 3, this.scope.index % 3, this.scope.scan.viewModel.devicePaths[this.scope.index], true);
+				devData.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(this.scope.scan.viewModel.DevOpen);
+				this.scope.scan.devDataList.Add(devData);
 			}
 		}
 
 		private sealed class DeviceAdder6
 		{
 			public string name;
-			public MainWindowViewModel.aa scope;
+			public MainWindowViewModel.TileScope scope;
 
 			public DeviceAdder6()
 			{
@@ -352,16 +352,16 @@ namespace RenraDex
 
 			internal void AddDevice()
 			{
-                DevData devData = new DevData(this.name, (System.Windows.Media.Brush)System.Windows.Media.Brushes.DarkViolet, (System.Windows.Media.ImageSource)new System.Windows.Media.Imaging.BitmapImage(new System.Uri(HiddenStrings.Get(12410), System.UriKind.Relative)), this.scope.tovjVcf4emN / 3, this.scope.tovjVcf4emN % 3, this.scope.NZIjVdx4Uk2.OxSjkw9aEbm.WH72KsG7UQ[this.scope.tovjVcf4emN], true);
-				devData.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(this.scope.NZIjVdx4Uk2.OxSjkw9aEbm.DevOpen);
-				this.scope.NZIjVdx4Uk2.rfvjk9QIj9A.Add(devData);
+                DevData devData = new DevData(this.name, (System.Windows.Media.Brush)System.Windows.Media.Brushes.DarkViolet, (System.Windows.Media.ImageSource)new System.Windows.Media.Imaging.BitmapImage(new System.Uri(HiddenStrings.Get(12410), System.UriKind.Relative)), this.scope.index / 3, this.scope.index % 3, this.scope.scan.viewModel.devicePaths[this.scope.index], true);
+				devData.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(this.scope.scan.viewModel.DevOpen);
+				this.scope.scan.devDataList.Add(devData);
 			}
 		}
 
 		private sealed class DeviceAdder7
 		{
 			public string name;
-			public MainWindowViewModel.aa scope;
+			public MainWindowViewModel.TileScope scope;
 
 			public DeviceAdder7()
 			{
@@ -369,16 +369,16 @@ namespace RenraDex
 
 			internal void AddDevice()
 			{
-                DevData devData = new DevData(this.name, (System.Windows.Media.Brush)System.Windows.Media.Brushes.DarkViolet, (System.Windows.Media.ImageSource)new System.Windows.Media.Imaging.BitmapImage(new System.Uri(HiddenStrings.Get(12410), System.UriKind.Relative)), this.scope.tovjVcf4emN / 3, this.scope.tovjVcf4emN % 3, this.scope.NZIjVdx4Uk2.OxSjkw9aEbm.WH72KsG7UQ[this.scope.tovjVcf4emN], true);
-				devData.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(this.scope.NZIjVdx4Uk2.OxSjkw9aEbm.DevOpen);
-				this.scope.NZIjVdx4Uk2.rfvjk9QIj9A.Add(devData);
+                DevData devData = new DevData(this.name, (System.Windows.Media.Brush)System.Windows.Media.Brushes.DarkViolet, (System.Windows.Media.ImageSource)new System.Windows.Media.Imaging.BitmapImage(new System.Uri(HiddenStrings.Get(12410), System.UriKind.Relative)), this.scope.index / 3, this.scope.index % 3, this.scope.scan.viewModel.devicePaths[this.scope.index], true);
+				devData.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(this.scope.scan.viewModel.DevOpen);
+				this.scope.scan.devDataList.Add(devData);
 			}
 		}
 
 		private sealed class DeviceAdder8
 		{
 			public string name;
-			public MainWindowViewModel.aa scope;
+			public MainWindowViewModel.TileScope scope;
 
 			public DeviceAdder8()
 			{
@@ -386,16 +386,16 @@ namespace RenraDex
 
 			internal void AddDevice()
 			{
-                DevData devData = new DevData(this.name, (System.Windows.Media.Brush)System.Windows.Media.Brushes.DarkViolet, (System.Windows.Media.ImageSource)new System.Windows.Media.Imaging.BitmapImage(new System.Uri(HiddenStrings.Get(12410), System.UriKind.Relative)), this.scope.tovjVcf4emN / 3, this.scope.tovjVcf4emN % 3, this.scope.NZIjVdx4Uk2.OxSjkw9aEbm.WH72KsG7UQ[this.scope.tovjVcf4emN], true);
-				devData.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(this.scope.NZIjVdx4Uk2.OxSjkw9aEbm.DevOpen);
-				this.scope.NZIjVdx4Uk2.rfvjk9QIj9A.Add(devData);
+                DevData devData = new DevData(this.name, (System.Windows.Media.Brush)System.Windows.Media.Brushes.DarkViolet, (System.Windows.Media.ImageSource)new System.Windows.Media.Imaging.BitmapImage(new System.Uri(HiddenStrings.Get(12410), System.UriKind.Relative)), this.scope.index / 3, this.scope.index % 3, this.scope.scan.viewModel.devicePaths[this.scope.index], true);
+				devData.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(this.scope.scan.viewModel.DevOpen);
+				this.scope.scan.devDataList.Add(devData);
 			}
 		}
 
 		private sealed class DeviceAdder9
 		{
 			public string name;
-			public MainWindowViewModel.aa scope;
+			public MainWindowViewModel.TileScope scope;
 
 			public DeviceAdder9()
 			{
@@ -403,16 +403,16 @@ namespace RenraDex
 
 			internal void AddDevice()
 			{
-                DevData devData = new DevData(this.name, (System.Windows.Media.Brush)System.Windows.Media.Brushes.DarkViolet, (System.Windows.Media.ImageSource)new System.Windows.Media.Imaging.BitmapImage(new System.Uri(HiddenStrings.Get(12410), System.UriKind.Relative)), this.scope.tovjVcf4emN / 3, this.scope.tovjVcf4emN % 3, this.scope.NZIjVdx4Uk2.OxSjkw9aEbm.WH72KsG7UQ[this.scope.tovjVcf4emN], true);
-				devData.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(this.scope.NZIjVdx4Uk2.OxSjkw9aEbm.DevOpen);
-				this.scope.NZIjVdx4Uk2.rfvjk9QIj9A.Add(devData);
+                DevData devData = new DevData(this.name, (System.Windows.Media.Brush)System.Windows.Media.Brushes.DarkViolet, (System.Windows.Media.ImageSource)new System.Windows.Media.Imaging.BitmapImage(new System.Uri(HiddenStrings.Get(12410), System.UriKind.Relative)), this.scope.index / 3, this.scope.index % 3, this.scope.scan.viewModel.devicePaths[this.scope.index], true);
+				devData.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(this.scope.scan.viewModel.DevOpen);
+				this.scope.scan.devDataList.Add(devData);
 			}
 		}
 
 		private sealed class DeviceAdder10
 		{
 			public string name;
-			public MainWindowViewModel.aa scope;
+			public MainWindowViewModel.TileScope scope;
 
 			public DeviceAdder10()
 			{
@@ -420,16 +420,16 @@ namespace RenraDex
 
 			internal void AddDevice()
 			{
-                DevData devData = new DevData(this.name, (System.Windows.Media.Brush)System.Windows.Media.Brushes.DarkViolet, (System.Windows.Media.ImageSource)new System.Windows.Media.Imaging.BitmapImage(new System.Uri(HiddenStrings.Get(12410), System.UriKind.Relative)), this.scope.tovjVcf4emN / 3, this.scope.tovjVcf4emN % 3, this.scope.NZIjVdx4Uk2.OxSjkw9aEbm.WH72KsG7UQ[this.scope.tovjVcf4emN], true);
-				devData.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(this.scope.NZIjVdx4Uk2.OxSjkw9aEbm.DevOpen);
-				this.scope.NZIjVdx4Uk2.rfvjk9QIj9A.Add(devData);
+                DevData devData = new DevData(this.name, (System.Windows.Media.Brush)System.Windows.Media.Brushes.DarkViolet, (System.Windows.Media.ImageSource)new System.Windows.Media.Imaging.BitmapImage(new System.Uri(HiddenStrings.Get(12410), System.UriKind.Relative)), this.scope.index / 3, this.scope.index % 3, this.scope.scan.viewModel.devicePaths[this.scope.index], true);
+				devData.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(this.scope.scan.viewModel.DevOpen);
+				this.scope.scan.devDataList.Add(devData);
 			}
 		}
 
 		private sealed class DeviceAdder11
 		{
 			public string name;
-			public MainWindowViewModel.aa scope;
+			public MainWindowViewModel.TileScope scope;
 
 			public DeviceAdder11()
 			{
@@ -437,16 +437,16 @@ namespace RenraDex
 
 			internal void AddDevice()
 			{
-                DevData devData = new DevData(this.name, (System.Windows.Media.Brush)System.Windows.Media.Brushes.DarkViolet, (System.Windows.Media.ImageSource)new System.Windows.Media.Imaging.BitmapImage(new System.Uri(HiddenStrings.Get(12410), System.UriKind.Relative)), this.scope.tovjVcf4emN / 3, this.scope.tovjVcf4emN % 3, this.scope.NZIjVdx4Uk2.OxSjkw9aEbm.WH72KsG7UQ[this.scope.tovjVcf4emN], true);
-				devData.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(this.scope.NZIjVdx4Uk2.OxSjkw9aEbm.DevOpen);
-				this.scope.NZIjVdx4Uk2.rfvjk9QIj9A.Add(devData);
+                DevData devData = new DevData(this.name, (System.Windows.Media.Brush)System.Windows.Media.Brushes.DarkViolet, (System.Windows.Media.ImageSource)new System.Windows.Media.Imaging.BitmapImage(new System.Uri(HiddenStrings.Get(12410), System.UriKind.Relative)), this.scope.index / 3, this.scope.index % 3, this.scope.scan.viewModel.devicePaths[this.scope.index], true);
+				devData.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(this.scope.scan.viewModel.DevOpen);
+				this.scope.scan.devDataList.Add(devData);
 			}
 		}
 
 		private sealed class DeviceAdder12
 		{
 			public string name;
-			public MainWindowViewModel.aa scope;
+			public MainWindowViewModel.TileScope scope;
 
 			public DeviceAdder12()
 			{
@@ -454,16 +454,16 @@ namespace RenraDex
 
 			internal void AddDevice()
 			{
-                DevData devData = new DevData(this.name, (System.Windows.Media.Brush)System.Windows.Media.Brushes.DarkViolet, (System.Windows.Media.ImageSource)new System.Windows.Media.Imaging.BitmapImage(new System.Uri(HiddenStrings.Get(12410), System.UriKind.Relative)), this.scope.tovjVcf4emN / 3, this.scope.tovjVcf4emN % 3, this.scope.NZIjVdx4Uk2.OxSjkw9aEbm.WH72KsG7UQ[this.scope.tovjVcf4emN], true);
-				devData.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(this.scope.NZIjVdx4Uk2.OxSjkw9aEbm.DevOpen);
-				this.scope.NZIjVdx4Uk2.rfvjk9QIj9A.Add(devData);
+                DevData devData = new DevData(this.name, (System.Windows.Media.Brush)System.Windows.Media.Brushes.DarkViolet, (System.Windows.Media.ImageSource)new System.Windows.Media.Imaging.BitmapImage(new System.Uri(HiddenStrings.Get(12410), System.UriKind.Relative)), this.scope.index / 3, this.scope.index % 3, this.scope.scan.viewModel.devicePaths[this.scope.index], true);
+				devData.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(this.scope.scan.viewModel.DevOpen);
+				this.scope.scan.devDataList.Add(devData);
 			}
 		}
 
 		private sealed class DeviceAdder13
 		{
 			public string name;
-			public MainWindowViewModel.aa scope;
+			public MainWindowViewModel.TileScope scope;
 
 			public DeviceAdder13()
 			{
@@ -471,9 +471,9 @@ namespace RenraDex
 
 			internal void AddDevice()
 			{
-                DevData devData = new DevData(this.name, (System.Windows.Media.Brush)System.Windows.Media.Brushes.DarkViolet, (System.Windows.Media.ImageSource)new System.Windows.Media.Imaging.BitmapImage(new System.Uri(HiddenStrings.Get(12410), System.UriKind.Relative)), this.scope.tovjVcf4emN / 3, this.scope.tovjVcf4emN % 3, this.scope.NZIjVdx4Uk2.OxSjkw9aEbm.WH72KsG7UQ[this.scope.tovjVcf4emN], true);
-				devData.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(this.scope.NZIjVdx4Uk2.OxSjkw9aEbm.DevOpen);
-				this.scope.NZIjVdx4Uk2.rfvjk9QIj9A.Add(devData);
+                DevData devData = new DevData(this.name, (System.Windows.Media.Brush)System.Windows.Media.Brushes.DarkViolet, (System.Windows.Media.ImageSource)new System.Windows.Media.Imaging.BitmapImage(new System.Uri(HiddenStrings.Get(12410), System.UriKind.Relative)), this.scope.index / 3, this.scope.index % 3, this.scope.scan.viewModel.devicePaths[this.scope.index], true);
+				devData.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(this.scope.scan.viewModel.DevOpen);
+				this.scope.scan.devDataList.Add(devData);
 			}
 		}
 

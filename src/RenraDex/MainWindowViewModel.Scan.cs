@@ -15,31 +15,31 @@ namespace RenraDex
     public partial class MainWindowViewModel
     {
         /// <summary>The device paths of the latest scan; a tile's index reads its path here.</summary>
-        private string[] WH72KsG7UQ = new string[0];
+        private string[] devicePaths = new string[0];
 
-        private sealed partial class aj
+        private sealed partial class DeviceAdder
         {
             public string name;
-            public aa AahjVo1l46L;
+            public TileScope tile;
         }
 
-        /// <summary>The scan's scope for one tile: its index in WH72KsG7UQ.</summary>
-        private sealed class aa
+        /// <summary>The scan's scope for one tile: its index in devicePaths.</summary>
+        private sealed class TileScope
         {
-            public int tovjVcf4emN;
-            public ScanScope NZIjVdx4Uk2;
+            public int index;
+            public ScanScope scan;
         }
 
         /// <summary>The scan's outer scope: the view model and the list the tiles go in.</summary>
         private sealed class ScanScope
         {
-            public MainWindowViewModel OxSjkw9aEbm;
-            public ObservableCollection<DevData> rfvjk9QIj9A;
+            public MainWindowViewModel viewModel;
+            public ObservableCollection<DevData> devDataList;
         }
 
         private void UpdateDriverThreads()
         {
-            ScanScope scope = new ScanScope { OxSjkw9aEbm = this, rfvjk9QIj9A = DevDataList };
+            ScanScope scope = new ScanScope { viewModel = this, devDataList = DevDataList };
             while (true)
             {
                 string[] paths = hid.GetDevicePaths(hid.hidGuid);
@@ -48,7 +48,7 @@ namespace RenraDex
                 {
                     DropDevice(gone);
                 }
-                WH72KsG7UQ = paths;
+                devicePaths = paths;
                 for (int i = 0; i < paths.Length; i++)
                 {
                     DEV_PID_INDEX index = GetDevPidIndex(paths[i]);
@@ -62,7 +62,7 @@ namespace RenraDex
                         continue;
                     }
                     AddFastConn(index, paths[i]);
-                    aj adder = new aj { name = index.ToString(), AahjVo1l46L = new aa { tovjVcf4emN = i, NZIjVdx4Uk2 = scope } };
+                    DeviceAdder adder = new DeviceAdder { name = index.ToString(), tile = new TileScope { index = i, scan = scope } };
                     Application.Current.Dispatcher.Invoke(new Action(adder.AddDevice));
                 }
                 // Until the first scan is through, the window takes no input (DevScanInit lets it on Windows 7 at once).

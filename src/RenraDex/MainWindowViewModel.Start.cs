@@ -24,13 +24,13 @@ namespace RenraDex
         /// <summary>The HID layer; DevOpen restarts the program while it is not up.</summary>
         private DeviceManagement hid;
 
-        private double TnU2UsSyPm;
-        private double eM322kxbjP;
-        private int Yot2hSGYw2;
-        private int t1h2iX3Ols;
+        private double winHeight;
+        private double winWidth;
+        private int devCnt;
+        private int enabledLevel;
         // Kept as an int, so that the view model holds no WPF-typed field and loads without WPF (tests under Mono).
         private int mainWindowVisible;
-        private Visibility yY92xTJwrd { get => (Visibility)mainWindowVisible; set => mainWindowVisible = (int)value; }
+        private Visibility mainWindowVisibility { get => (Visibility)mainWindowVisible; set => mainWindowVisible = (int)value; }
 
         private static int restarting;
 
