@@ -253,7 +253,7 @@ namespace RenraDex
                 // Columns are fixed at three: index / 3 picks the row and index % 3 the column, so
                 // index 7 lands in row 2, column 1. The same index also selects the entry from
                 // devicePaths, which must therefore hold at least index + 1 items.
-                DevData devData = new DevData(this.name, (System.Windows.Media.Brush)System.Windows.Media.Brushes.DarkViolet, (System.Windows.Media.ImageSource)new System.Windows.Media.Imaging.BitmapImage(new System.Uri(HiddenStrings.Get(12410), System.UriKind.Relative)), this.tile.index / 3, this.tile.index % 3, this.tile.scan.viewModel.devicePaths[this.tile.index], true);
+                DevData devData = new DevData(this.name, System.Windows.Media.Brushes.DarkViolet, new System.Windows.Media.Imaging.BitmapImage(new System.Uri(HiddenStrings.Get(12410), System.UriKind.Relative)), this.tile.index / 3, this.tile.index % 3, this.tile.scan.viewModel.devicePaths[this.tile.index], true);
 				// DevOpen is attached before the item joins the list, so a property change raised
 				// from the list's own handlers already reaches it.
 				devData.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(this.tile.scan.viewModel.DevOpen);
@@ -280,7 +280,7 @@ namespace RenraDex
 			{
                 // Same layout rule as every adder: with a scope index of 4 the tile goes to row 1,
                 // column 1, and the index also reads devicePaths, so that array must reach it.
-                DevData devData = new DevData(this.name, (System.Windows.Media.Brush)System.Windows.Media.Brushes.DarkViolet, (System.Windows.Media.ImageSource)new System.Windows.Media.Imaging.BitmapImage(new System.Uri(HiddenStrings.Get(12410), System.UriKind.Relative)), this.scope.index / 3, this.scope.index % 3, this.scope.scan.viewModel.devicePaths[this.scope.index], true);
+                DevData devData = new DevData(this.name, System.Windows.Media.Brushes.DarkViolet, new System.Windows.Media.Imaging.BitmapImage(new System.Uri(HiddenStrings.Get(12410), System.UriKind.Relative)), this.scope.index / 3, this.scope.index % 3, this.scope.scan.viewModel.devicePaths[this.scope.index], true);
 				devData.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(this.scope.scan.viewModel.DevOpen);
 				this.scope.scan.devDataList.Add(devData);
 			}
@@ -301,7 +301,7 @@ namespace RenraDex
 
 			internal void AddDevice()
 			{
-                DevData devData = new DevData(this.name, (System.Windows.Media.Brush)System.Windows.Media.Brushes.DarkViolet, (System.Windows.Media.ImageSource)new System.Windows.Media.Imaging.BitmapImage(new System.Uri(HiddenStrings.Get(12410), System.UriKind.Relative)), this.scope.index / 3, this.scope.index % 3, this.scope.scan.viewModel.devicePaths[this.scope.index], true);
+                DevData devData = new DevData(this.name, System.Windows.Media.Brushes.DarkViolet, new System.Windows.Media.Imaging.BitmapImage(new System.Uri(HiddenStrings.Get(12410), System.UriKind.Relative)), this.scope.index / 3, this.scope.index % 3, this.scope.scan.viewModel.devicePaths[this.scope.index], true);
 				devData.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(this.scope.scan.viewModel.DevOpen);
 				this.scope.scan.devDataList.Add(devData);
 			}
@@ -318,7 +318,7 @@ namespace RenraDex
 
 			internal void AddDevice()
 			{
-                DevData devData = new DevData(this.name, (System.Windows.Media.Brush)System.Windows.Media.Brushes.DarkViolet, (System.Windows.Media.ImageSource)new System.Windows.Media.Imaging.BitmapImage(new System.Uri(HiddenStrings.Get(12410), System.UriKind.Relative)), this.scope.index / 3, this.scope.index % 3, this.scope.scan.viewModel.devicePaths[this.scope.index], true);
+                DevData devData = new DevData(this.name, System.Windows.Media.Brushes.DarkViolet, new System.Windows.Media.Imaging.BitmapImage(new System.Uri(HiddenStrings.Get(12410), System.UriKind.Relative)), this.scope.index / 3, this.scope.index % 3, this.scope.scan.viewModel.devicePaths[this.scope.index], true);
 				devData.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(this.scope.scan.viewModel.DevOpen);
 				this.scope.scan.devDataList.Add(devData);
 			}
@@ -335,7 +335,7 @@ namespace RenraDex
 
 			internal void AddDevice()
 			{
-                DevData devData = new DevData(this.name, (System.Windows.Media.Brush)System.Windows.Media.Brushes.DarkViolet, (System.Windows.Media.ImageSource)new System.Windows.Media.Imaging.BitmapImage(new System.Uri(HiddenStrings.Get(12410), System.UriKind.Relative)), this.scope.index / 3, this.scope.index % 3, this.scope.scan.viewModel.devicePaths[this.scope.index], true);
+                DevData devData = new DevData(this.name, System.Windows.Media.Brushes.DarkViolet, new System.Windows.Media.Imaging.BitmapImage(new System.Uri(HiddenStrings.Get(12410), System.UriKind.Relative)), this.scope.index / 3, this.scope.index % 3, this.scope.scan.viewModel.devicePaths[this.scope.index], true);
 				devData.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(this.scope.scan.viewModel.DevOpen);
 				this.scope.scan.devDataList.Add(devData);
 			}
@@ -352,7 +352,7 @@ namespace RenraDex
 
 			internal void AddDevice()
 			{
-                DevData devData = new DevData(this.name, (System.Windows.Media.Brush)System.Windows.Media.Brushes.DarkViolet, (System.Windows.Media.ImageSource)new System.Windows.Media.Imaging.BitmapImage(new System.Uri(HiddenStrings.Get(12410), System.UriKind.Relative)), this.scope.index / 3, this.scope.index % 3, this.scope.scan.viewModel.devicePaths[this.scope.index], true);
+                DevData devData = new DevData(this.name, System.Windows.Media.Brushes.DarkViolet, new System.Windows.Media.Imaging.BitmapImage(new System.Uri(HiddenStrings.Get(12410), System.UriKind.Relative)), this.scope.index / 3, this.scope.index % 3, this.scope.scan.viewModel.devicePaths[this.scope.index], true);
 				devData.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(this.scope.scan.viewModel.DevOpen);
 				this.scope.scan.devDataList.Add(devData);
 			}
@@ -369,7 +369,7 @@ namespace RenraDex
 
 			internal void AddDevice()
 			{
-                DevData devData = new DevData(this.name, (System.Windows.Media.Brush)System.Windows.Media.Brushes.DarkViolet, (System.Windows.Media.ImageSource)new System.Windows.Media.Imaging.BitmapImage(new System.Uri(HiddenStrings.Get(12410), System.UriKind.Relative)), this.scope.index / 3, this.scope.index % 3, this.scope.scan.viewModel.devicePaths[this.scope.index], true);
+                DevData devData = new DevData(this.name, System.Windows.Media.Brushes.DarkViolet, new System.Windows.Media.Imaging.BitmapImage(new System.Uri(HiddenStrings.Get(12410), System.UriKind.Relative)), this.scope.index / 3, this.scope.index % 3, this.scope.scan.viewModel.devicePaths[this.scope.index], true);
 				devData.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(this.scope.scan.viewModel.DevOpen);
 				this.scope.scan.devDataList.Add(devData);
 			}
@@ -386,7 +386,7 @@ namespace RenraDex
 
 			internal void AddDevice()
 			{
-                DevData devData = new DevData(this.name, (System.Windows.Media.Brush)System.Windows.Media.Brushes.DarkViolet, (System.Windows.Media.ImageSource)new System.Windows.Media.Imaging.BitmapImage(new System.Uri(HiddenStrings.Get(12410), System.UriKind.Relative)), this.scope.index / 3, this.scope.index % 3, this.scope.scan.viewModel.devicePaths[this.scope.index], true);
+                DevData devData = new DevData(this.name, System.Windows.Media.Brushes.DarkViolet, new System.Windows.Media.Imaging.BitmapImage(new System.Uri(HiddenStrings.Get(12410), System.UriKind.Relative)), this.scope.index / 3, this.scope.index % 3, this.scope.scan.viewModel.devicePaths[this.scope.index], true);
 				devData.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(this.scope.scan.viewModel.DevOpen);
 				this.scope.scan.devDataList.Add(devData);
 			}
@@ -403,7 +403,7 @@ namespace RenraDex
 
 			internal void AddDevice()
 			{
-                DevData devData = new DevData(this.name, (System.Windows.Media.Brush)System.Windows.Media.Brushes.DarkViolet, (System.Windows.Media.ImageSource)new System.Windows.Media.Imaging.BitmapImage(new System.Uri(HiddenStrings.Get(12410), System.UriKind.Relative)), this.scope.index / 3, this.scope.index % 3, this.scope.scan.viewModel.devicePaths[this.scope.index], true);
+                DevData devData = new DevData(this.name, System.Windows.Media.Brushes.DarkViolet, new System.Windows.Media.Imaging.BitmapImage(new System.Uri(HiddenStrings.Get(12410), System.UriKind.Relative)), this.scope.index / 3, this.scope.index % 3, this.scope.scan.viewModel.devicePaths[this.scope.index], true);
 				devData.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(this.scope.scan.viewModel.DevOpen);
 				this.scope.scan.devDataList.Add(devData);
 			}
@@ -420,7 +420,7 @@ namespace RenraDex
 
 			internal void AddDevice()
 			{
-                DevData devData = new DevData(this.name, (System.Windows.Media.Brush)System.Windows.Media.Brushes.DarkViolet, (System.Windows.Media.ImageSource)new System.Windows.Media.Imaging.BitmapImage(new System.Uri(HiddenStrings.Get(12410), System.UriKind.Relative)), this.scope.index / 3, this.scope.index % 3, this.scope.scan.viewModel.devicePaths[this.scope.index], true);
+                DevData devData = new DevData(this.name, System.Windows.Media.Brushes.DarkViolet, new System.Windows.Media.Imaging.BitmapImage(new System.Uri(HiddenStrings.Get(12410), System.UriKind.Relative)), this.scope.index / 3, this.scope.index % 3, this.scope.scan.viewModel.devicePaths[this.scope.index], true);
 				devData.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(this.scope.scan.viewModel.DevOpen);
 				this.scope.scan.devDataList.Add(devData);
 			}
@@ -437,7 +437,7 @@ namespace RenraDex
 
 			internal void AddDevice()
 			{
-                DevData devData = new DevData(this.name, (System.Windows.Media.Brush)System.Windows.Media.Brushes.DarkViolet, (System.Windows.Media.ImageSource)new System.Windows.Media.Imaging.BitmapImage(new System.Uri(HiddenStrings.Get(12410), System.UriKind.Relative)), this.scope.index / 3, this.scope.index % 3, this.scope.scan.viewModel.devicePaths[this.scope.index], true);
+                DevData devData = new DevData(this.name, System.Windows.Media.Brushes.DarkViolet, new System.Windows.Media.Imaging.BitmapImage(new System.Uri(HiddenStrings.Get(12410), System.UriKind.Relative)), this.scope.index / 3, this.scope.index % 3, this.scope.scan.viewModel.devicePaths[this.scope.index], true);
 				devData.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(this.scope.scan.viewModel.DevOpen);
 				this.scope.scan.devDataList.Add(devData);
 			}
@@ -454,7 +454,7 @@ namespace RenraDex
 
 			internal void AddDevice()
 			{
-                DevData devData = new DevData(this.name, (System.Windows.Media.Brush)System.Windows.Media.Brushes.DarkViolet, (System.Windows.Media.ImageSource)new System.Windows.Media.Imaging.BitmapImage(new System.Uri(HiddenStrings.Get(12410), System.UriKind.Relative)), this.scope.index / 3, this.scope.index % 3, this.scope.scan.viewModel.devicePaths[this.scope.index], true);
+                DevData devData = new DevData(this.name, System.Windows.Media.Brushes.DarkViolet, new System.Windows.Media.Imaging.BitmapImage(new System.Uri(HiddenStrings.Get(12410), System.UriKind.Relative)), this.scope.index / 3, this.scope.index % 3, this.scope.scan.viewModel.devicePaths[this.scope.index], true);
 				devData.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(this.scope.scan.viewModel.DevOpen);
 				this.scope.scan.devDataList.Add(devData);
 			}
@@ -471,7 +471,7 @@ namespace RenraDex
 
 			internal void AddDevice()
 			{
-                DevData devData = new DevData(this.name, (System.Windows.Media.Brush)System.Windows.Media.Brushes.DarkViolet, (System.Windows.Media.ImageSource)new System.Windows.Media.Imaging.BitmapImage(new System.Uri(HiddenStrings.Get(12410), System.UriKind.Relative)), this.scope.index / 3, this.scope.index % 3, this.scope.scan.viewModel.devicePaths[this.scope.index], true);
+                DevData devData = new DevData(this.name, System.Windows.Media.Brushes.DarkViolet, new System.Windows.Media.Imaging.BitmapImage(new System.Uri(HiddenStrings.Get(12410), System.UriKind.Relative)), this.scope.index / 3, this.scope.index % 3, this.scope.scan.viewModel.devicePaths[this.scope.index], true);
 				devData.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(this.scope.scan.viewModel.DevOpen);
 				this.scope.scan.devDataList.Add(devData);
 			}
