@@ -33,8 +33,7 @@ namespace RenraDex.LightSync
 		{
 			get
 			{
-				bool flag = SyncDeviceViewModel.instance == null;
-				if (flag)
+				if (SyncDeviceViewModel.instance == null)
 				{
 					SyncDeviceViewModel.instance = new SyncDeviceViewModel();
 				}
@@ -70,8 +69,7 @@ namespace RenraDex.LightSync
 				// newTaskID is bumped only on a real change, so assigning the same mode twice does
 				// not count as a new task. The value lives in NavigationViewModel's light_sync.eq,
 				// and no property-changed event is raised.
-				bool flag = NavigationViewModel.Instance.light_sync.eq.mode != value;
-				if (flag)
+				if (NavigationViewModel.Instance.light_sync.eq.mode != value)
 				{
 					NavigationViewModel.Instance.light_sync.eq.mode = value;
 					this.newTaskID += 1U;
@@ -88,8 +86,7 @@ namespace RenraDex.LightSync
 			set
 			{
 				// Same rule as EqMode: newTaskID only moves when buttomMode actually differs.
-				bool flag = NavigationViewModel.Instance.light_sync.eq.buttomMode != value;
-				if (flag)
+				if (NavigationViewModel.Instance.light_sync.eq.buttomMode != value)
 				{
 					NavigationViewModel.Instance.light_sync.eq.buttomMode = value;
 					this.newTaskID += 1U;
@@ -142,8 +139,7 @@ namespace RenraDex.LightSync
 			}
 			set
 			{
-				bool flag = this.defaultFolder != value;
-				if (flag)
+				if (this.defaultFolder != value)
 				{
 					this.defaultFolder = value;
 					base.OnPropertyChanged("DefaultFolder");
@@ -169,8 +165,7 @@ namespace RenraDex.LightSync
 				{
 					// A real index clears the playing flag in PlayingSongListTemp, while -1 clears
 					// it in SongList. The flag is then set again on SongList below.
-					bool flag2 = value != -1;
-					if (flag2)
+					if (value != -1)
 					{
 						for (int i = 0; i < this.PlayingSongListTemp.Count; i++)
 						{
@@ -194,8 +189,7 @@ namespace RenraDex.LightSync
 					}
 					// An index past the end wraps to 0. For example, with 5 songs, a value of 7
 					// stores 0 and marks song 0 as playing.
-					bool flag3 = value > this.SongList.Count - 1;
-					if (flag3)
+					if (value > this.SongList.Count - 1)
 					{
 						this.playingSongIndex = 0;
 					}
@@ -205,8 +199,7 @@ namespace RenraDex.LightSync
 					}
 					// -1, or any other negative value, is stored but leaves no song marked as
 					// playing.
-					bool flag4 = this.SongList.Count > 0 && this.playingSongIndex > -1;
-					if (flag4)
+					if (this.SongList.Count > 0 && this.playingSongIndex > -1)
 					{
 						this.SongList[this.playingSongIndex].IsPlaying = true;
 					}
@@ -355,8 +348,7 @@ namespace RenraDex.LightSync
 			// The parameter must be a ListView, since any other type turns into null through the
 			// as-cast. PlayingSongIndex is used as an index into its Items, so Items must line up
 			// with SongList.
-			bool flag = (parameter as ListView).Items.Count > 0 && this.PlayingSongIndex != -1;
-			if (flag)
+			if ((parameter as ListView).Items.Count > 0 && this.PlayingSongIndex != -1)
 			{
 				(parameter as ListView).ScrollIntoView((parameter as ListView).Items[this.PlayingSongIndex]);
 			}
@@ -407,8 +399,7 @@ namespace RenraDex.LightSync
 			{
 				for (int i = 0; i < this.SyncList.Count; i++)
 				{
-					bool flag = dev_path == this.SyncList[i].dev_path;
-					if (flag)
+					if (dev_path == this.SyncList[i].dev_path)
 					{
 						// Invoke is synchronous, so the captured loop variable i still holds the
 						// matched index when RemoveAt runs on the UI thread.
@@ -440,8 +431,7 @@ namespace RenraDex.LightSync
 				this.settingsText += ";\n";
 				// The directory is created before the text is handed over with the file path, so
 				// the target folder exists.
-				bool flag = !Directory.Exists(this.dataFolder);
-				if (flag)
+				if (!Directory.Exists(this.dataFolder))
 				{
 					Directory.CreateDirectory(this.dataFolder);
 				}
@@ -455,13 +445,11 @@ namespace RenraDex.LightSync
 			{
 				// The folder is created first so that a missing folder does not count as a parse
 				// failure.
-				bool flag1 = !Directory.Exists(this.dataFolder);
-				if (flag1)
+				if (!Directory.Exists(this.dataFolder))
 				{
 					Directory.CreateDirectory(this.dataFolder);
 				}
-				bool flag2 = !File.Exists(this.dataFolder + "/SongData.txt");
-				if (flag2)
+				if (!File.Exists(this.dataFolder + "/SongData.txt"))
 				{
 					// A missing file is seeded with a string table entry before parsing. That
 					// entry must contain all three keys in the "Key:value;\n" form, or the catch
@@ -478,8 +466,7 @@ namespace RenraDex.LightSync
 				string text = content.Substring(num, num2 - num);
 				// An empty value means ListMode was null when saved, because a null bool? formats
 				// as an empty string.
-				bool flag6 = text == "";
-				if (flag6)
+				if (text == "")
 				{
 					this.ListMode = null;
 				}
@@ -513,8 +500,7 @@ namespace RenraDex.LightSync
 
 		public void FrameTickStop()
 		{
-			bool flag = this.tFrameTick != null;
-			if (flag)
+			if (this.tFrameTick != null)
 			{
 				this.tFrameTick.Stop();
 			}
@@ -531,8 +517,7 @@ namespace RenraDex.LightSync
 		/// </summary>
 		public void FrameTickStart()
 		{
-			bool flag = this.tFrameTick != null;
-			if (flag)
+			if (this.tFrameTick != null)
 			{
 				// Stays 0 for every mode except breath and gradient, so those other modes never
 				// start the frame timer from here.
@@ -581,8 +566,7 @@ namespace RenraDex.LightSync
 			// A frame is accepted only while the ring is empty (read == write), so at most one
 			// offered frame is pending at a time. A frame offered while another is still waiting
 			// is dropped, not queued.
-			bool flag = this.frameBuf.sync_frame_read_addr == this.frameBuf.sync_frame_write_addr;
-			if (flag)
+			if (this.frameBuf.sync_frame_read_addr == this.frameBuf.sync_frame_write_addr)
 			{
 				this.frameBuf.frame_tick[(int)this.frameBuf.sync_frame_write_addr] = frame;
 				this.frameBuf.sync_frame_write_addr += 1U;
@@ -594,8 +578,7 @@ namespace RenraDex.LightSync
 		{
 			// Guarding on null means a second call neither adds a second Elapsed handler nor
 			// restarts the timer.
-			bool flag = this.tFrameTick == null;
-			if (flag)
+			if (this.tFrameTick == null)
 			{
 				this.tFrameTick = new System.Timers.Timer();
 				this.tFrameTick.AutoReset = true;
@@ -607,14 +590,12 @@ namespace RenraDex.LightSync
 					// flag2 starts false, so the first block of INIT scans always runs. The later
 					// single-model blocks run only while no INIT device has been found yet.
 					bool flag2 = false;
-					bool flag3 = !flag2;
-					if (flag3)
+					if (!flag2)
 					{
 #if Pro17
 						for (int i = 0; i < RenraDex.Keyboard.Pro17.NavigationViewModel.Instance.fastConnList.Count; i++)
 						{
-							bool flag4 = RenraDex.Keyboard.Pro17.NavigationViewModel.Instance.fastConnList[i].hidDev != null && RenraDex.Keyboard.Pro17.NavigationViewModel.Instance.fastConnList[i].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT;
-							if (flag4)
+							if (RenraDex.Keyboard.Pro17.NavigationViewModel.Instance.fastConnList[i].hidDev != null && RenraDex.Keyboard.Pro17.NavigationViewModel.Instance.fastConnList[i].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT)
 							{
 								flag2 = true;
 								break;
@@ -624,8 +605,7 @@ namespace RenraDex.LightSync
 #if SK108
 						for (int j = 0; j < RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList.Count; j++)
 						{
-							bool flag5 = RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList[j].hidDev != null && RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList[j].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT;
-							if (flag5)
+							if (RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList[j].hidDev != null && RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList[j].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT)
 							{
 								flag2 = true;
 								break;
@@ -635,8 +615,7 @@ namespace RenraDex.LightSync
 #if SK87
 						for (int k = 0; k < RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList.Count; k++)
 						{
-							bool flag6 = RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList[k].hidDev != null && RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList[k].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT;
-							if (flag6)
+							if (RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList[k].hidDev != null && RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList[k].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT)
 							{
 								flag2 = true;
 								break;
@@ -646,8 +625,7 @@ namespace RenraDex.LightSync
 #if GD64S
 						for (int l = 0; l < RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList.Count; l++)
 						{
-							bool flag7 = RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList[l].hidDev != null && RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList[l].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT;
-							if (flag7)
+							if (RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList[l].hidDev != null && RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList[l].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT)
 							{
 								flag2 = true;
 								break;
@@ -657,8 +635,7 @@ namespace RenraDex.LightSync
 #if Mix96
 						for (int m = 0; m < RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList.Count; m++)
 						{
-							bool flag8 = RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList[m].hidDev != null && RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList[m].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT;
-							if (flag8)
+							if (RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList[m].hidDev != null && RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList[m].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT)
 							{
 								flag2 = true;
 								break;
@@ -668,8 +645,7 @@ namespace RenraDex.LightSync
 #if Mix64
 						for (int n = 0; n < RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList.Count; n++)
 						{
-							bool flag9 = RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList[n].hidDev != null && RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList[n].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT;
-							if (flag9)
+							if (RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList[n].hidDev != null && RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList[n].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT)
 							{
 								flag2 = true;
 								break;
@@ -679,8 +655,7 @@ namespace RenraDex.LightSync
 #if M64F
 						for (int num = 0; num < RenraDex.Keyboard.M64F.NavigationViewModel.Instance.fastConnList.Count; num++)
 						{
-							bool flag10 = RenraDex.Keyboard.M64F.NavigationViewModel.Instance.fastConnList[num].hidDev != null && RenraDex.Keyboard.M64F.NavigationViewModel.Instance.fastConnList[num].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT;
-							if (flag10)
+							if (RenraDex.Keyboard.M64F.NavigationViewModel.Instance.fastConnList[num].hidDev != null && RenraDex.Keyboard.M64F.NavigationViewModel.Instance.fastConnList[num].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT)
 							{
 								flag2 = true;
 								break;
@@ -690,8 +665,7 @@ namespace RenraDex.LightSync
 #if SK75
 						for (int num2 = 0; num2 < RenraDex.Keyboard.SK75.NavigationViewModel.Instance.fastConnList.Count; num2++)
 						{
-							bool flag11 = RenraDex.Keyboard.SK75.NavigationViewModel.Instance.fastConnList[num2].hidDev != null && RenraDex.Keyboard.SK75.NavigationViewModel.Instance.fastConnList[num2].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT;
-							if (flag11)
+							if (RenraDex.Keyboard.SK75.NavigationViewModel.Instance.fastConnList[num2].hidDev != null && RenraDex.Keyboard.SK75.NavigationViewModel.Instance.fastConnList[num2].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT)
 							{
 								flag2 = true;
 								break;
@@ -701,8 +675,7 @@ namespace RenraDex.LightSync
 #if M75F
 						for (int num3 = 0; num3 < RenraDex.Keyboard.M75F.NavigationViewModel.Instance.fastConnList.Count; num3++)
 						{
-							bool flag12 = RenraDex.Keyboard.M75F.NavigationViewModel.Instance.fastConnList[num3].hidDev != null && RenraDex.Keyboard.M75F.NavigationViewModel.Instance.fastConnList[num3].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT;
-							if (flag12)
+							if (RenraDex.Keyboard.M75F.NavigationViewModel.Instance.fastConnList[num3].hidDev != null && RenraDex.Keyboard.M75F.NavigationViewModel.Instance.fastConnList[num3].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT)
 							{
 								flag2 = true;
 								break;
@@ -712,8 +685,7 @@ namespace RenraDex.LightSync
 #if MOON65
 						for (int num3 = 0; num3 < RenraDex.Keyboard.MOON65.NavigationViewModel.Instance.fastConnList.Count; num3++)
 						{
-							bool flag12 = RenraDex.Keyboard.MOON65.NavigationViewModel.Instance.fastConnList[num3].hidDev != null && RenraDex.Keyboard.MOON65.NavigationViewModel.Instance.fastConnList[num3].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT;
-							if (flag12)
+							if (RenraDex.Keyboard.MOON65.NavigationViewModel.Instance.fastConnList[num3].hidDev != null && RenraDex.Keyboard.MOON65.NavigationViewModel.Instance.fastConnList[num3].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT)
 							{
 								flag2 = true;
 								break;
@@ -723,8 +695,7 @@ namespace RenraDex.LightSync
 #if LT64
 						for (int num4 = 0; num4 < RenraDex.Keyboard.LT64.NavigationViewModel.Instance.fastConnList.Count; num4++)
 						{
-							bool flag13 = RenraDex.Keyboard.LT64.NavigationViewModel.Instance.fastConnList[num4].hidDev != null && RenraDex.Keyboard.LT64.NavigationViewModel.Instance.fastConnList[num4].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT;
-							if (flag13)
+							if (RenraDex.Keyboard.LT64.NavigationViewModel.Instance.fastConnList[num4].hidDev != null && RenraDex.Keyboard.LT64.NavigationViewModel.Instance.fastConnList[num4].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT)
 							{
 								flag2 = true;
 								break;
@@ -734,8 +705,7 @@ namespace RenraDex.LightSync
 #if LT67
 						for (int num5 = 0; num5 < RenraDex.Keyboard.LT67.NavigationViewModel.Instance.fastConnList.Count; num5++)
 						{
-							bool flag14 = RenraDex.Keyboard.LT67.NavigationViewModel.Instance.fastConnList[num5].hidDev != null && RenraDex.Keyboard.LT67.NavigationViewModel.Instance.fastConnList[num5].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT;
-							if (flag14)
+							if (RenraDex.Keyboard.LT67.NavigationViewModel.Instance.fastConnList[num5].hidDev != null && RenraDex.Keyboard.LT67.NavigationViewModel.Instance.fastConnList[num5].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT)
 							{
 								flag2 = true;
 								break;
@@ -745,8 +715,7 @@ namespace RenraDex.LightSync
 #if M96F
 						for (int num6 = 0; num6 < RenraDex.Keyboard.M96F.NavigationViewModel.Instance.fastConnList.Count; num6++)
 						{
-							bool flag15 = RenraDex.Keyboard.M96F.NavigationViewModel.Instance.fastConnList[num6].hidDev != null && RenraDex.Keyboard.M96F.NavigationViewModel.Instance.fastConnList[num6].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT;
-							if (flag15)
+							if (RenraDex.Keyboard.M96F.NavigationViewModel.Instance.fastConnList[num6].hidDev != null && RenraDex.Keyboard.M96F.NavigationViewModel.Instance.fastConnList[num6].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT)
 							{
 								flag2 = true;
 								break;
@@ -756,8 +725,7 @@ namespace RenraDex.LightSync
 #if Pro64
 						for (int num7 = 0; num7 < RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList.Count; num7++)
 						{
-							bool flag16 = RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList[num7].hidDev != null && RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList[num7].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT;
-							if (flag16)
+							if (RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList[num7].hidDev != null && RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList[num7].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT)
 							{
 								flag2 = true;
 								break;
@@ -767,8 +735,7 @@ namespace RenraDex.LightSync
 #if IFD68
 						for (int num8 = 0; num8 < RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList.Count; num8++)
 						{
-							bool flag17 = RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList[num8].hidDev != null && RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList[num8].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT;
-							if (flag17)
+							if (RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList[num8].hidDev != null && RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList[num8].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT)
 							{
 								flag2 = true;
 								break;
@@ -778,8 +745,7 @@ namespace RenraDex.LightSync
 #if SK68
 						for (int num9 = 0; num9 < RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList.Count; num9++)
 						{
-							bool flag18 = RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList[num9].hidDev != null && RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList[num9].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT;
-							if (flag18)
+							if (RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList[num9].hidDev != null && RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList[num9].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT)
 							{
 								flag2 = true;
 								break;
@@ -789,8 +755,7 @@ namespace RenraDex.LightSync
 #if Pro96
 						for (int num10 = 0; num10 < RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList.Count; num10++)
 						{
-							bool flag19 = RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList[num10].hidDev != null && RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList[num10].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT;
-							if (flag19)
+							if (RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList[num10].hidDev != null && RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList[num10].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT)
 							{
 								flag2 = true;
 								break;
@@ -800,8 +765,7 @@ namespace RenraDex.LightSync
 #if GD64SE
 						for (int num11 = 0; num11 < RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList.Count; num11++)
 						{
-							bool flag20 = RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList[num11].hidDev != null && RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList[num11].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT;
-							if (flag20)
+							if (RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList[num11].hidDev != null && RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList[num11].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT)
 							{
 								flag2 = true;
 								break;
@@ -811,8 +775,7 @@ namespace RenraDex.LightSync
 #if Pro84
 						for (int num12 = 0; num12 < RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList.Count; num12++)
 						{
-							bool flag21 = RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList[num12].hidDev != null && RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList[num12].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT;
-							if (flag21)
+							if (RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList[num12].hidDev != null && RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList[num12].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT)
 							{
 								flag2 = true;
 								break;
@@ -820,14 +783,12 @@ namespace RenraDex.LightSync
 						}
 #endif
 					}
-					bool flag22 = !flag2;
-					if (flag22)
+					if (!flag2)
 					{
 #if Pro21
 						for (int num13 = 0; num13 < RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList.Count; num13++)
 						{
-							bool flag23 = RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList[num13].hidDev != null && RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList[num13].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT;
-							if (flag23)
+							if (RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList[num13].hidDev != null && RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList[num13].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT)
 							{
 								flag2 = true;
 								break;
@@ -835,14 +796,12 @@ namespace RenraDex.LightSync
 						}
 #endif
 					}
-					bool flag24 = !flag2;
-					if (flag24)
+					if (!flag2)
 					{
 #if SK61
 						for (int num14 = 0; num14 < RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList.Count; num14++)
 						{
-							bool flag25 = RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList[num14].hidDev != null && RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList[num14].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT;
-							if (flag25)
+							if (RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList[num14].hidDev != null && RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList[num14].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT)
 							{
 								flag2 = true;
 								break;
@@ -850,14 +809,12 @@ namespace RenraDex.LightSync
 						}
 #endif
 					}
-					bool flag26 = !flag2;
-					if (flag26)
+					if (!flag2)
 					{
 #if SK98
 						for (int num15 = 0; num15 < RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList.Count; num15++)
 						{
-							bool flag27 = RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList[num15].hidDev != null && RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList[num15].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT;
-							if (flag27)
+							if (RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList[num15].hidDev != null && RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList[num15].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT)
 							{
 								flag2 = true;
 								break;
@@ -865,14 +822,12 @@ namespace RenraDex.LightSync
 						}
 #endif
 					}
-					bool flag28 = !flag2;
-					if (flag28)
+					if (!flag2)
 					{
 #if FENVAVO_PRO
 						for (int num16 = 0; num16 < RenraDex.Keyboard.FENVAVO_PRO.NavigationViewModel.Instance.fastConnList.Count; num16++)
 						{
-							bool flag29 = RenraDex.Keyboard.FENVAVO_PRO.NavigationViewModel.Instance.fastConnList[num16].hidDev != null && RenraDex.Keyboard.FENVAVO_PRO.NavigationViewModel.Instance.fastConnList[num16].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT;
-							if (flag29)
+							if (RenraDex.Keyboard.FENVAVO_PRO.NavigationViewModel.Instance.fastConnList[num16].hidDev != null && RenraDex.Keyboard.FENVAVO_PRO.NavigationViewModel.Instance.fastConnList[num16].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT)
 							{
 								flag2 = true;
 								break;
@@ -880,14 +835,12 @@ namespace RenraDex.LightSync
 						}
 #endif
 					}
-					bool flag30 = !flag2;
-					if (flag30)
+					if (!flag2)
 					{
 #if BraveRel_Max
 						for (int num17 = 0; num17 < RenraDex.Keyboard.BraveRel_Max.NavigationViewModel.Instance.fastConnList.Count; num17++)
 						{
-							bool flag31 = RenraDex.Keyboard.BraveRel_Max.NavigationViewModel.Instance.fastConnList[num17].hidDev != null && RenraDex.Keyboard.BraveRel_Max.NavigationViewModel.Instance.fastConnList[num17].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT;
-							if (flag31)
+							if (RenraDex.Keyboard.BraveRel_Max.NavigationViewModel.Instance.fastConnList[num17].hidDev != null && RenraDex.Keyboard.BraveRel_Max.NavigationViewModel.Instance.fastConnList[num17].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT)
 							{
 								flag2 = true;
 								break;
@@ -895,8 +848,7 @@ namespace RenraDex.LightSync
 						}
 #endif
 					}
-					bool flag32 = !flag2;
-					if (flag32)
+					if (!flag2)
 					{
 						bool flag33 = false;
 						light_sync_mode_t v = (light_sync_mode_t)NavigationViewModel.Instance.light_sync.mode;
@@ -912,8 +864,7 @@ namespace RenraDex.LightSync
 #if Mix96
 							for (int num18 = 0; num18 < RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList.Count; num18++)
 							{
-								bool flag34 = RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList[num18].hidDev != null && RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList[num18].light_sync_state == 1;
-								if (flag34)
+								if (RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList[num18].hidDev != null && RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList[num18].light_sync_state == 1)
 								{
 									this.sync_frame_send(RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList[num18], true, this.frameCounter);
 									flag33 = true;
@@ -923,8 +874,7 @@ namespace RenraDex.LightSync
 #if Mix64
 							for (int num19 = 0; num19 < RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList.Count; num19++)
 							{
-								bool flag35 = RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList[num19].hidDev != null && RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList[num19].light_sync_state == 1;
-								if (flag35)
+								if (RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList[num19].hidDev != null && RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList[num19].light_sync_state == 1)
 								{
 									this.sync_frame_send(RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList[num19], true, this.frameCounter);
 									flag33 = true;
@@ -934,8 +884,7 @@ namespace RenraDex.LightSync
 #if M64F
 							for (int num20 = 0; num20 < RenraDex.Keyboard.M64F.NavigationViewModel.Instance.fastConnList.Count; num20++)
 							{
-								bool flag36 = RenraDex.Keyboard.M64F.NavigationViewModel.Instance.fastConnList[num20].hidDev != null && RenraDex.Keyboard.M64F.NavigationViewModel.Instance.fastConnList[num20].light_sync_state == 1;
-								if (flag36)
+								if (RenraDex.Keyboard.M64F.NavigationViewModel.Instance.fastConnList[num20].hidDev != null && RenraDex.Keyboard.M64F.NavigationViewModel.Instance.fastConnList[num20].light_sync_state == 1)
 								{
 									this.sync_frame_send(RenraDex.Keyboard.M64F.NavigationViewModel.Instance.fastConnList[num20], true, this.frameCounter);
 									flag33 = true;
@@ -945,8 +894,7 @@ namespace RenraDex.LightSync
 #if SK75
 							for (int num21 = 0; num21 < RenraDex.Keyboard.SK75.NavigationViewModel.Instance.fastConnList.Count; num21++)
 							{
-								bool flag37 = RenraDex.Keyboard.SK75.NavigationViewModel.Instance.fastConnList[num21].hidDev != null && RenraDex.Keyboard.SK75.NavigationViewModel.Instance.fastConnList[num21].light_sync_state == 1;
-								if (flag37)
+								if (RenraDex.Keyboard.SK75.NavigationViewModel.Instance.fastConnList[num21].hidDev != null && RenraDex.Keyboard.SK75.NavigationViewModel.Instance.fastConnList[num21].light_sync_state == 1)
 								{
 									this.sync_frame_send(RenraDex.Keyboard.SK75.NavigationViewModel.Instance.fastConnList[num21], true, this.frameCounter);
 									flag33 = true;
@@ -956,8 +904,7 @@ namespace RenraDex.LightSync
 #if M75F
 							for (int num22 = 0; num22 < RenraDex.Keyboard.M75F.NavigationViewModel.Instance.fastConnList.Count; num22++)
 							{
-								bool flag38 = RenraDex.Keyboard.M75F.NavigationViewModel.Instance.fastConnList[num22].hidDev != null && RenraDex.Keyboard.M75F.NavigationViewModel.Instance.fastConnList[num22].light_sync_state == 1;
-								if (flag38)
+								if (RenraDex.Keyboard.M75F.NavigationViewModel.Instance.fastConnList[num22].hidDev != null && RenraDex.Keyboard.M75F.NavigationViewModel.Instance.fastConnList[num22].light_sync_state == 1)
 								{
 									this.sync_frame_send(RenraDex.Keyboard.M75F.NavigationViewModel.Instance.fastConnList[num22], true, this.frameCounter);
 									flag33 = true;
@@ -967,8 +914,7 @@ namespace RenraDex.LightSync
 #if MOON65
 							for (int num22 = 0; num22 < RenraDex.Keyboard.MOON65.NavigationViewModel.Instance.fastConnList.Count; num22++)
 							{
-								bool flag38 = RenraDex.Keyboard.MOON65.NavigationViewModel.Instance.fastConnList[num22].hidDev != null && RenraDex.Keyboard.MOON65.NavigationViewModel.Instance.fastConnList[num22].light_sync_state == 1;
-								if (flag38)
+								if (RenraDex.Keyboard.MOON65.NavigationViewModel.Instance.fastConnList[num22].hidDev != null && RenraDex.Keyboard.MOON65.NavigationViewModel.Instance.fastConnList[num22].light_sync_state == 1)
 								{
 									this.sync_frame_send(RenraDex.Keyboard.MOON65.NavigationViewModel.Instance.fastConnList[num22], true, this.frameCounter);
 									flag33 = true;
@@ -978,8 +924,7 @@ namespace RenraDex.LightSync
 #if LT64
 							for (int num23 = 0; num23 < RenraDex.Keyboard.LT64.NavigationViewModel.Instance.fastConnList.Count; num23++)
 							{
-								bool flag39 = RenraDex.Keyboard.LT64.NavigationViewModel.Instance.fastConnList[num23].hidDev != null && RenraDex.Keyboard.LT64.NavigationViewModel.Instance.fastConnList[num23].light_sync_state == 1;
-								if (flag39)
+								if (RenraDex.Keyboard.LT64.NavigationViewModel.Instance.fastConnList[num23].hidDev != null && RenraDex.Keyboard.LT64.NavigationViewModel.Instance.fastConnList[num23].light_sync_state == 1)
 								{
 									this.sync_frame_send(RenraDex.Keyboard.LT64.NavigationViewModel.Instance.fastConnList[num23], true, this.frameCounter);
 									flag33 = true;
@@ -989,8 +934,7 @@ namespace RenraDex.LightSync
 #if LT67
 							for (int num24 = 0; num24 < RenraDex.Keyboard.LT67.NavigationViewModel.Instance.fastConnList.Count; num24++)
 							{
-								bool flag40 = RenraDex.Keyboard.LT67.NavigationViewModel.Instance.fastConnList[num24].hidDev != null && RenraDex.Keyboard.LT67.NavigationViewModel.Instance.fastConnList[num24].light_sync_state == 1;
-								if (flag40)
+								if (RenraDex.Keyboard.LT67.NavigationViewModel.Instance.fastConnList[num24].hidDev != null && RenraDex.Keyboard.LT67.NavigationViewModel.Instance.fastConnList[num24].light_sync_state == 1)
 								{
 									this.sync_frame_send(RenraDex.Keyboard.LT67.NavigationViewModel.Instance.fastConnList[num24], true, this.frameCounter);
 									flag33 = true;
@@ -1000,8 +944,7 @@ namespace RenraDex.LightSync
 #if M96F
 							for (int num25 = 0; num25 < RenraDex.Keyboard.M96F.NavigationViewModel.Instance.fastConnList.Count; num25++)
 							{
-								bool flag41 = RenraDex.Keyboard.M96F.NavigationViewModel.Instance.fastConnList[num25].hidDev != null && RenraDex.Keyboard.M96F.NavigationViewModel.Instance.fastConnList[num25].light_sync_state == 1;
-								if (flag41)
+								if (RenraDex.Keyboard.M96F.NavigationViewModel.Instance.fastConnList[num25].hidDev != null && RenraDex.Keyboard.M96F.NavigationViewModel.Instance.fastConnList[num25].light_sync_state == 1)
 								{
 									this.sync_frame_send(RenraDex.Keyboard.M96F.NavigationViewModel.Instance.fastConnList[num25], true, this.frameCounter);
 									flag33 = true;
@@ -1011,8 +954,7 @@ namespace RenraDex.LightSync
 #if Pro64
 							for (int num26 = 0; num26 < RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList.Count; num26++)
 							{
-								bool flag42 = RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList[num26].hidDev != null && RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList[num26].light_sync_state == 1;
-								if (flag42)
+								if (RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList[num26].hidDev != null && RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList[num26].light_sync_state == 1)
 								{
 									this.sync_frame_send(RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList[num26], true, this.frameCounter);
 									flag33 = true;
@@ -1022,8 +964,7 @@ namespace RenraDex.LightSync
 #if IFD68
 							for (int num27 = 0; num27 < RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList.Count; num27++)
 							{
-								bool flag43 = RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList[num27].hidDev != null && RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList[num27].light_sync_state == 1;
-								if (flag43)
+								if (RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList[num27].hidDev != null && RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList[num27].light_sync_state == 1)
 								{
 									this.sync_frame_send(RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList[num27], true, this.frameCounter);
 									flag33 = true;
@@ -1033,8 +974,7 @@ namespace RenraDex.LightSync
 #if SK68
 							for (int num28 = 0; num28 < RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList.Count; num28++)
 							{
-								bool flag44 = RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList[num28].hidDev != null && RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList[num28].light_sync_state == 1;
-								if (flag44)
+								if (RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList[num28].hidDev != null && RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList[num28].light_sync_state == 1)
 								{
 									this.sync_frame_send(RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList[num28], true, this.frameCounter);
 									flag33 = true;
@@ -1044,8 +984,7 @@ namespace RenraDex.LightSync
 #if GD64S
 							for (int num29 = 0; num29 < RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList.Count; num29++)
 							{
-								bool flag45 = RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList[num29].hidDev != null && RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList[num29].light_sync_state == 1;
-								if (flag45)
+								if (RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList[num29].hidDev != null && RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList[num29].light_sync_state == 1)
 								{
 									this.sync_frame_send(RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList[num29], true, this.frameCounter);
 									flag33 = true;
@@ -1055,8 +994,7 @@ namespace RenraDex.LightSync
 #if Pro96
 							for (int num30 = 0; num30 < RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList.Count; num30++)
 							{
-								bool flag46 = RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList[num30].hidDev != null && RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList[num30].light_sync_state == 1;
-								if (flag46)
+								if (RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList[num30].hidDev != null && RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList[num30].light_sync_state == 1)
 								{
 									this.sync_frame_send(RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList[num30], true, this.frameCounter);
 									flag33 = true;
@@ -1066,8 +1004,7 @@ namespace RenraDex.LightSync
 #if Pro17
 							for (int num31 = 0; num31 < RenraDex.Keyboard.Pro17.NavigationViewModel.Instance.fastConnList.Count; num31++)
 							{
-								bool flag47 = RenraDex.Keyboard.Pro17.NavigationViewModel.Instance.fastConnList[num31].hidDev != null && RenraDex.Keyboard.Pro17.NavigationViewModel.Instance.fastConnList[num31].light_sync_state == 1;
-								if (flag47)
+								if (RenraDex.Keyboard.Pro17.NavigationViewModel.Instance.fastConnList[num31].hidDev != null && RenraDex.Keyboard.Pro17.NavigationViewModel.Instance.fastConnList[num31].light_sync_state == 1)
 								{
 									this.sync_frame_send(RenraDex.Keyboard.Pro17.NavigationViewModel.Instance.fastConnList[num31], true, this.frameCounter);
 									flag33 = true;
@@ -1077,8 +1014,7 @@ namespace RenraDex.LightSync
 #if SK108
 							for (int num32 = 0; num32 < RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList.Count; num32++)
 							{
-								bool flag48 = RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList[num32].hidDev != null && RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList[num32].light_sync_state == 1;
-								if (flag48)
+								if (RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList[num32].hidDev != null && RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList[num32].light_sync_state == 1)
 								{
 									this.sync_frame_send(RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList[num32], true, this.frameCounter);
 									flag33 = true;
@@ -1088,8 +1024,7 @@ namespace RenraDex.LightSync
 #if SK87
 							for (int num33 = 0; num33 < RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList.Count; num33++)
 							{
-								bool flag49 = RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList[num33].hidDev != null && RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList[num33].light_sync_state == 1;
-								if (flag49)
+								if (RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList[num33].hidDev != null && RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList[num33].light_sync_state == 1)
 								{
 									this.sync_frame_send(RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList[num33], true, this.frameCounter);
 									flag33 = true;
@@ -1099,8 +1034,7 @@ namespace RenraDex.LightSync
 #if GD64SE
 							for (int num34 = 0; num34 < RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList.Count; num34++)
 							{
-								bool flag50 = RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList[num34].hidDev != null && RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList[num34].light_sync_state == 1;
-								if (flag50)
+								if (RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList[num34].hidDev != null && RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList[num34].light_sync_state == 1)
 								{
 									this.sync_frame_send(RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList[num34], true, this.frameCounter);
 									flag33 = true;
@@ -1110,8 +1044,7 @@ namespace RenraDex.LightSync
 #if Pro84
 							for (int num35 = 0; num35 < RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList.Count; num35++)
 							{
-								bool flag51 = RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList[num35].hidDev != null && RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList[num35].light_sync_state == 1;
-								if (flag51)
+								if (RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList[num35].hidDev != null && RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList[num35].light_sync_state == 1)
 								{
 									this.sync_frame_send(RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList[num35], true, this.frameCounter);
 									flag33 = true;
@@ -1121,8 +1054,7 @@ namespace RenraDex.LightSync
 #if Pro21
 							for (int num36 = 0; num36 < RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList.Count; num36++)
 							{
-								bool flag52 = RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList[num36].hidDev != null && RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList[num36].light_sync_state == 1;
-								if (flag52)
+								if (RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList[num36].hidDev != null && RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList[num36].light_sync_state == 1)
 								{
 									this.sync_frame_send(RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList[num36], true, this.frameCounter);
 									flag33 = true;
@@ -1132,8 +1064,7 @@ namespace RenraDex.LightSync
 #if SK61
 							for (int num37 = 0; num37 < RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList.Count; num37++)
 							{
-								bool flag53 = RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList[num37].hidDev != null && RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList[num37].light_sync_state == 1;
-								if (flag53)
+								if (RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList[num37].hidDev != null && RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList[num37].light_sync_state == 1)
 								{
 									this.sync_frame_send(RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList[num37], true, this.frameCounter);
 									flag33 = true;
@@ -1143,8 +1074,7 @@ namespace RenraDex.LightSync
 #if SK98
 							for (int num38 = 0; num38 < RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList.Count; num38++)
 							{
-								bool flag54 = RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList[num38].hidDev != null && RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList[num38].light_sync_state == 1;
-								if (flag54)
+								if (RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList[num38].hidDev != null && RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList[num38].light_sync_state == 1)
 								{
 									this.sync_frame_send(RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList[num38], true, this.frameCounter);
 									flag33 = true;
@@ -1154,8 +1084,7 @@ namespace RenraDex.LightSync
 #if FENVAVO_PRO
 							for (int num39 = 0; num39 < RenraDex.Keyboard.FENVAVO_PRO.NavigationViewModel.Instance.fastConnList.Count; num39++)
 							{
-								bool flag55 = RenraDex.Keyboard.FENVAVO_PRO.NavigationViewModel.Instance.fastConnList[num39].hidDev != null && RenraDex.Keyboard.FENVAVO_PRO.NavigationViewModel.Instance.fastConnList[num39].light_sync_state == 1;
-								if (flag55)
+								if (RenraDex.Keyboard.FENVAVO_PRO.NavigationViewModel.Instance.fastConnList[num39].hidDev != null && RenraDex.Keyboard.FENVAVO_PRO.NavigationViewModel.Instance.fastConnList[num39].light_sync_state == 1)
 								{
 									this.sync_frame_send(RenraDex.Keyboard.FENVAVO_PRO.NavigationViewModel.Instance.fastConnList[num39], true, this.frameCounter);
 									flag33 = true;
@@ -1165,8 +1094,7 @@ namespace RenraDex.LightSync
 #if BraveRel_Max
 							for (int num40 = 0; num40 < RenraDex.Keyboard.BraveRel_Max.NavigationViewModel.Instance.fastConnList.Count; num40++)
 							{
-								bool flag56 = RenraDex.Keyboard.BraveRel_Max.NavigationViewModel.Instance.fastConnList[num40].hidDev != null && RenraDex.Keyboard.BraveRel_Max.NavigationViewModel.Instance.fastConnList[num40].light_sync_state == 1;
-								if (flag56)
+								if (RenraDex.Keyboard.BraveRel_Max.NavigationViewModel.Instance.fastConnList[num40].hidDev != null && RenraDex.Keyboard.BraveRel_Max.NavigationViewModel.Instance.fastConnList[num40].light_sync_state == 1)
 								{
 									this.sync_frame_send(RenraDex.Keyboard.BraveRel_Max.NavigationViewModel.Instance.fastConnList[num40], true, this.frameCounter);
 									flag33 = true;
@@ -1176,8 +1104,7 @@ namespace RenraDex.LightSync
 							// No device is participating, so the timer stops itself. It starts
 							// again only through FrameTickStart, for example through
 							// FrameTick_Reset when a device joins.
-							bool flag57 = !flag33;
-							if (flag57)
+							if (!flag33)
 							{
 								this.tFrameTick.Stop();
 								return;
@@ -1232,8 +1159,7 @@ namespace RenraDex.LightSync
 				// when a later row uses mode 4.
 				fc.hidDev.syncCmdBuf.data[fc.hidDev.syncCmdBuf.writeAddr, 0] = 8;
 				fc.hidDev.syncCmdBuf.data[fc.hidDev.syncCmdBuf.writeAddr, 1] = 170;
-				bool flag2 = is_sync_frame;
-				if (flag2)
+				if (is_sync_frame)
 				{
 					fc.hidDev.syncCmdBuf.data[fc.hidDev.syncCmdBuf.writeAddr, 3] = 1;
 				}
@@ -1304,8 +1230,7 @@ namespace RenraDex.LightSync
 			{
 				fc.hidDev.syncFrameBuf.data[fc.hidDev.syncFrameBuf.writeAddr, 0] = 8;
 				fc.hidDev.syncFrameBuf.data[fc.hidDev.syncFrameBuf.writeAddr, 1] = 170;
-				bool flag = is_sync_frame;
-				if (flag)
+				if (is_sync_frame)
 				{
 					fc.hidDev.syncFrameBuf.data[fc.hidDev.syncFrameBuf.writeAddr, 3] = 1;
 				}
@@ -1370,8 +1295,7 @@ namespace RenraDex.LightSync
 		/// </summary>
 		public void SyncDataSend_Init()
 		{
-			bool flag = this.frameBuf.frame_tick == null;
-			if (flag)
+			if (this.frameBuf.frame_tick == null)
 			{
 				this.frameBuf.frame_tick = new byte[(int)this.FRAME_BUF_LEN];
 			}
@@ -1387,14 +1311,12 @@ namespace RenraDex.LightSync
 #if Pro17
 					for (int i = 0; i < RenraDex.Keyboard.Pro17.NavigationViewModel.Instance.fastConnList.Count; i++)
 					{
-						bool flag3 = RenraDex.Keyboard.Pro17.NavigationViewModel.Instance.fastConnList[i].hidDev != null && RenraDex.Keyboard.Pro17.NavigationViewModel.Instance.fastConnList[i].light_sync_old_state != RenraDex.Keyboard.Pro17.NavigationViewModel.Instance.fastConnList[i].light_sync_state;
-						if (flag3)
+						if (RenraDex.Keyboard.Pro17.NavigationViewModel.Instance.fastConnList[i].hidDev != null && RenraDex.Keyboard.Pro17.NavigationViewModel.Instance.fastConnList[i].light_sync_old_state != RenraDex.Keyboard.Pro17.NavigationViewModel.Instance.fastConnList[i].light_sync_state)
 						{
 							// Leaving sync (state 0) sends one non-sync command at once, carrying
 							// state 0 in byte 5. Joining does not send a command here; it only
 							// queues tick 0 for the broadcast below.
-							bool flag4 = RenraDex.Keyboard.Pro17.NavigationViewModel.Instance.fastConnList[i].light_sync_state == 0;
-							if (flag4)
+							if (RenraDex.Keyboard.Pro17.NavigationViewModel.Instance.fastConnList[i].light_sync_state == 0)
 							{
 								this.sync_cmd_send(RenraDex.Keyboard.Pro17.NavigationViewModel.Instance.fastConnList[i], false, 0);
 							}
@@ -1419,11 +1341,9 @@ namespace RenraDex.LightSync
 #if SK108
 					for (int j = 0; j < RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList.Count; j++)
 					{
-						bool flag5 = RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList[j].hidDev != null && RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList[j].light_sync_old_state != RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList[j].light_sync_state;
-						if (flag5)
+						if (RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList[j].hidDev != null && RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList[j].light_sync_old_state != RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList[j].light_sync_state)
 						{
-							bool flag6 = RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList[j].light_sync_state == 0;
-							if (flag6)
+							if (RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList[j].light_sync_state == 0)
 							{
 								this.sync_cmd_send(RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList[j], false, 0);
 							}
@@ -1441,11 +1361,9 @@ namespace RenraDex.LightSync
 #if SK87
 					for (int k = 0; k < RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList.Count; k++)
 					{
-						bool flag7 = RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList[k].hidDev != null && RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList[k].light_sync_old_state != RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList[k].light_sync_state;
-						if (flag7)
+						if (RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList[k].hidDev != null && RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList[k].light_sync_old_state != RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList[k].light_sync_state)
 						{
-							bool flag8 = RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList[k].light_sync_state == 0;
-							if (flag8)
+							if (RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList[k].light_sync_state == 0)
 							{
 								this.sync_cmd_send(RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList[k], false, 0);
 							}
@@ -1463,11 +1381,9 @@ namespace RenraDex.LightSync
 #if GD64SE
 					for (int l = 0; l < RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList.Count; l++)
 					{
-						bool flag9 = RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList[l].hidDev != null && RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList[l].light_sync_old_state != RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList[l].light_sync_state;
-						if (flag9)
+						if (RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList[l].hidDev != null && RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList[l].light_sync_old_state != RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList[l].light_sync_state)
 						{
-							bool flag10 = RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList[l].light_sync_state == 0;
-							if (flag10)
+							if (RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList[l].light_sync_state == 0)
 							{
 								this.sync_cmd_send(RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList[l], false, 0);
 							}
@@ -1485,11 +1401,9 @@ namespace RenraDex.LightSync
 #if GD64S
 					for (int m = 0; m < RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList.Count; m++)
 					{
-						bool flag11 = RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList[m].hidDev != null && RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList[m].light_sync_old_state != RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList[m].light_sync_state;
-						if (flag11)
+						if (RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList[m].hidDev != null && RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList[m].light_sync_old_state != RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList[m].light_sync_state)
 						{
-							bool flag12 = RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList[m].light_sync_state == 0;
-							if (flag12)
+							if (RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList[m].light_sync_state == 0)
 							{
 								this.sync_cmd_send(RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList[m], false, 0);
 							}
@@ -1507,11 +1421,9 @@ namespace RenraDex.LightSync
 #if Mix96
 					for (int n = 0; n < RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList.Count; n++)
 					{
-						bool flag13 = RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList[n].hidDev != null && RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList[n].light_sync_old_state != RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList[n].light_sync_state;
-						if (flag13)
+						if (RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList[n].hidDev != null && RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList[n].light_sync_old_state != RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList[n].light_sync_state)
 						{
-							bool flag14 = RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList[n].light_sync_state == 0;
-							if (flag14)
+							if (RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList[n].light_sync_state == 0)
 							{
 								this.sync_cmd_send(RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList[n], false, 0);
 							}
@@ -1529,11 +1441,9 @@ namespace RenraDex.LightSync
 #if Mix64
 					for (int num = 0; num < RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList.Count; num++)
 					{
-						bool flag15 = RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList[num].hidDev != null && RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList[num].light_sync_old_state != RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList[num].light_sync_state;
-						if (flag15)
+						if (RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList[num].hidDev != null && RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList[num].light_sync_old_state != RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList[num].light_sync_state)
 						{
-							bool flag16 = RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList[num].light_sync_state == 0;
-							if (flag16)
+							if (RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList[num].light_sync_state == 0)
 							{
 								this.sync_cmd_send(RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList[num], false, 0);
 							}
@@ -1551,11 +1461,9 @@ namespace RenraDex.LightSync
 #if M64F
 					for (int num2 = 0; num2 < RenraDex.Keyboard.M64F.NavigationViewModel.Instance.fastConnList.Count; num2++)
 					{
-						bool flag17 = RenraDex.Keyboard.M64F.NavigationViewModel.Instance.fastConnList[num2].hidDev != null && RenraDex.Keyboard.M64F.NavigationViewModel.Instance.fastConnList[num2].light_sync_old_state != RenraDex.Keyboard.M64F.NavigationViewModel.Instance.fastConnList[num2].light_sync_state;
-						if (flag17)
+						if (RenraDex.Keyboard.M64F.NavigationViewModel.Instance.fastConnList[num2].hidDev != null && RenraDex.Keyboard.M64F.NavigationViewModel.Instance.fastConnList[num2].light_sync_old_state != RenraDex.Keyboard.M64F.NavigationViewModel.Instance.fastConnList[num2].light_sync_state)
 						{
-							bool flag18 = RenraDex.Keyboard.M64F.NavigationViewModel.Instance.fastConnList[num2].light_sync_state == 0;
-							if (flag18)
+							if (RenraDex.Keyboard.M64F.NavigationViewModel.Instance.fastConnList[num2].light_sync_state == 0)
 							{
 								this.sync_cmd_send(RenraDex.Keyboard.M64F.NavigationViewModel.Instance.fastConnList[num2], false, 0);
 							}
@@ -1573,11 +1481,9 @@ namespace RenraDex.LightSync
 #if SK75
 					for (int num3 = 0; num3 < RenraDex.Keyboard.SK75.NavigationViewModel.Instance.fastConnList.Count; num3++)
 					{
-						bool flag19 = RenraDex.Keyboard.SK75.NavigationViewModel.Instance.fastConnList[num3].hidDev != null && RenraDex.Keyboard.SK75.NavigationViewModel.Instance.fastConnList[num3].light_sync_old_state != RenraDex.Keyboard.SK75.NavigationViewModel.Instance.fastConnList[num3].light_sync_state;
-						if (flag19)
+						if (RenraDex.Keyboard.SK75.NavigationViewModel.Instance.fastConnList[num3].hidDev != null && RenraDex.Keyboard.SK75.NavigationViewModel.Instance.fastConnList[num3].light_sync_old_state != RenraDex.Keyboard.SK75.NavigationViewModel.Instance.fastConnList[num3].light_sync_state)
 						{
-							bool flag20 = RenraDex.Keyboard.SK75.NavigationViewModel.Instance.fastConnList[num3].light_sync_state == 0;
-							if (flag20)
+							if (RenraDex.Keyboard.SK75.NavigationViewModel.Instance.fastConnList[num3].light_sync_state == 0)
 							{
 								this.sync_cmd_send(RenraDex.Keyboard.SK75.NavigationViewModel.Instance.fastConnList[num3], false, 0);
 							}
@@ -1595,11 +1501,9 @@ namespace RenraDex.LightSync
 #if M75F
 					for (int num4 = 0; num4 < RenraDex.Keyboard.M75F.NavigationViewModel.Instance.fastConnList.Count; num4++)
 					{
-						bool flag21 = RenraDex.Keyboard.M75F.NavigationViewModel.Instance.fastConnList[num4].hidDev != null && RenraDex.Keyboard.M75F.NavigationViewModel.Instance.fastConnList[num4].light_sync_old_state != RenraDex.Keyboard.M75F.NavigationViewModel.Instance.fastConnList[num4].light_sync_state;
-						if (flag21)
+						if (RenraDex.Keyboard.M75F.NavigationViewModel.Instance.fastConnList[num4].hidDev != null && RenraDex.Keyboard.M75F.NavigationViewModel.Instance.fastConnList[num4].light_sync_old_state != RenraDex.Keyboard.M75F.NavigationViewModel.Instance.fastConnList[num4].light_sync_state)
 						{
-							bool flag22 = RenraDex.Keyboard.M75F.NavigationViewModel.Instance.fastConnList[num4].light_sync_state == 0;
-							if (flag22)
+							if (RenraDex.Keyboard.M75F.NavigationViewModel.Instance.fastConnList[num4].light_sync_state == 0)
 							{
 								this.sync_cmd_send(RenraDex.Keyboard.M75F.NavigationViewModel.Instance.fastConnList[num4], false, 0);
 							}
@@ -1617,11 +1521,9 @@ namespace RenraDex.LightSync
 #if MOON65
 					for (int num4 = 0; num4 < RenraDex.Keyboard.MOON65.NavigationViewModel.Instance.fastConnList.Count; num4++)
 					{
-						bool flag21 = RenraDex.Keyboard.MOON65.NavigationViewModel.Instance.fastConnList[num4].hidDev != null && RenraDex.Keyboard.MOON65.NavigationViewModel.Instance.fastConnList[num4].light_sync_old_state != RenraDex.Keyboard.MOON65.NavigationViewModel.Instance.fastConnList[num4].light_sync_state;
-						if (flag21)
+						if (RenraDex.Keyboard.MOON65.NavigationViewModel.Instance.fastConnList[num4].hidDev != null && RenraDex.Keyboard.MOON65.NavigationViewModel.Instance.fastConnList[num4].light_sync_old_state != RenraDex.Keyboard.MOON65.NavigationViewModel.Instance.fastConnList[num4].light_sync_state)
 						{
-							bool flag22 = RenraDex.Keyboard.MOON65.NavigationViewModel.Instance.fastConnList[num4].light_sync_state == 0;
-							if (flag22)
+							if (RenraDex.Keyboard.MOON65.NavigationViewModel.Instance.fastConnList[num4].light_sync_state == 0)
 							{
 								this.sync_cmd_send(RenraDex.Keyboard.MOON65.NavigationViewModel.Instance.fastConnList[num4], false, 0);
 							}
@@ -1639,11 +1541,9 @@ namespace RenraDex.LightSync
 #if LT64
 					for (int num5 = 0; num5 < RenraDex.Keyboard.LT64.NavigationViewModel.Instance.fastConnList.Count; num5++)
 					{
-						bool flag23 = RenraDex.Keyboard.LT64.NavigationViewModel.Instance.fastConnList[num5].hidDev != null && RenraDex.Keyboard.LT64.NavigationViewModel.Instance.fastConnList[num5].light_sync_old_state != RenraDex.Keyboard.LT64.NavigationViewModel.Instance.fastConnList[num5].light_sync_state;
-						if (flag23)
+						if (RenraDex.Keyboard.LT64.NavigationViewModel.Instance.fastConnList[num5].hidDev != null && RenraDex.Keyboard.LT64.NavigationViewModel.Instance.fastConnList[num5].light_sync_old_state != RenraDex.Keyboard.LT64.NavigationViewModel.Instance.fastConnList[num5].light_sync_state)
 						{
-							bool flag24 = RenraDex.Keyboard.LT64.NavigationViewModel.Instance.fastConnList[num5].light_sync_state == 0;
-							if (flag24)
+							if (RenraDex.Keyboard.LT64.NavigationViewModel.Instance.fastConnList[num5].light_sync_state == 0)
 							{
 								this.sync_cmd_send(RenraDex.Keyboard.LT64.NavigationViewModel.Instance.fastConnList[num5], false, 0);
 							}
@@ -1661,11 +1561,9 @@ namespace RenraDex.LightSync
 #if LT67
 					for (int num6 = 0; num6 < RenraDex.Keyboard.LT67.NavigationViewModel.Instance.fastConnList.Count; num6++)
 					{
-						bool flag25 = RenraDex.Keyboard.LT67.NavigationViewModel.Instance.fastConnList[num6].hidDev != null && RenraDex.Keyboard.LT67.NavigationViewModel.Instance.fastConnList[num6].light_sync_old_state != RenraDex.Keyboard.LT67.NavigationViewModel.Instance.fastConnList[num6].light_sync_state;
-						if (flag25)
+						if (RenraDex.Keyboard.LT67.NavigationViewModel.Instance.fastConnList[num6].hidDev != null && RenraDex.Keyboard.LT67.NavigationViewModel.Instance.fastConnList[num6].light_sync_old_state != RenraDex.Keyboard.LT67.NavigationViewModel.Instance.fastConnList[num6].light_sync_state)
 						{
-							bool flag26 = RenraDex.Keyboard.LT67.NavigationViewModel.Instance.fastConnList[num6].light_sync_state == 0;
-							if (flag26)
+							if (RenraDex.Keyboard.LT67.NavigationViewModel.Instance.fastConnList[num6].light_sync_state == 0)
 							{
 								this.sync_cmd_send(RenraDex.Keyboard.LT67.NavigationViewModel.Instance.fastConnList[num6], false, 0);
 							}
@@ -1683,11 +1581,9 @@ namespace RenraDex.LightSync
 #if M96F
 					for (int num7 = 0; num7 < RenraDex.Keyboard.M96F.NavigationViewModel.Instance.fastConnList.Count; num7++)
 					{
-						bool flag27 = RenraDex.Keyboard.M96F.NavigationViewModel.Instance.fastConnList[num7].hidDev != null && RenraDex.Keyboard.M96F.NavigationViewModel.Instance.fastConnList[num7].light_sync_old_state != RenraDex.Keyboard.M96F.NavigationViewModel.Instance.fastConnList[num7].light_sync_state;
-						if (flag27)
+						if (RenraDex.Keyboard.M96F.NavigationViewModel.Instance.fastConnList[num7].hidDev != null && RenraDex.Keyboard.M96F.NavigationViewModel.Instance.fastConnList[num7].light_sync_old_state != RenraDex.Keyboard.M96F.NavigationViewModel.Instance.fastConnList[num7].light_sync_state)
 						{
-							bool flag28 = RenraDex.Keyboard.M96F.NavigationViewModel.Instance.fastConnList[num7].light_sync_state == 0;
-							if (flag28)
+							if (RenraDex.Keyboard.M96F.NavigationViewModel.Instance.fastConnList[num7].light_sync_state == 0)
 							{
 								this.sync_cmd_send(RenraDex.Keyboard.M96F.NavigationViewModel.Instance.fastConnList[num7], false, 0);
 							}
@@ -1705,11 +1601,9 @@ namespace RenraDex.LightSync
 #if Pro64
 					for (int num8 = 0; num8 < RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList.Count; num8++)
 					{
-						bool flag29 = RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList[num8].hidDev != null && RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList[num8].light_sync_old_state != RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList[num8].light_sync_state;
-						if (flag29)
+						if (RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList[num8].hidDev != null && RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList[num8].light_sync_old_state != RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList[num8].light_sync_state)
 						{
-							bool flag30 = RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList[num8].light_sync_state == 0;
-							if (flag30)
+							if (RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList[num8].light_sync_state == 0)
 							{
 								this.sync_cmd_send(RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList[num8], false, 0);
 							}
@@ -1727,11 +1621,9 @@ namespace RenraDex.LightSync
 #if IFD68
 					for (int num9 = 0; num9 < RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList.Count; num9++)
 					{
-						bool flag31 = RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList[num9].hidDev != null && RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList[num9].light_sync_old_state != RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList[num9].light_sync_state;
-						if (flag31)
+						if (RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList[num9].hidDev != null && RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList[num9].light_sync_old_state != RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList[num9].light_sync_state)
 						{
-							bool flag32 = RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList[num9].light_sync_state == 0;
-							if (flag32)
+							if (RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList[num9].light_sync_state == 0)
 							{
 								this.sync_cmd_send(RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList[num9], false, 0);
 							}
@@ -1749,11 +1641,9 @@ namespace RenraDex.LightSync
 #if SK68
 					for (int num10 = 0; num10 < RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList.Count; num10++)
 					{
-						bool flag33 = RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList[num10].hidDev != null && RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList[num10].light_sync_old_state != RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList[num10].light_sync_state;
-						if (flag33)
+						if (RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList[num10].hidDev != null && RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList[num10].light_sync_old_state != RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList[num10].light_sync_state)
 						{
-							bool flag34 = RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList[num10].light_sync_state == 0;
-							if (flag34)
+							if (RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList[num10].light_sync_state == 0)
 							{
 								this.sync_cmd_send(RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList[num10], false, 0);
 							}
@@ -1771,11 +1661,9 @@ namespace RenraDex.LightSync
 #if Pro96
 					for (int num11 = 0; num11 < RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList.Count; num11++)
 					{
-						bool flag35 = RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList[num11].hidDev != null && RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList[num11].light_sync_old_state != RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList[num11].light_sync_state;
-						if (flag35)
+						if (RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList[num11].hidDev != null && RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList[num11].light_sync_old_state != RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList[num11].light_sync_state)
 						{
-							bool flag36 = RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList[num11].light_sync_state == 0;
-							if (flag36)
+							if (RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList[num11].light_sync_state == 0)
 							{
 								this.sync_cmd_send(RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList[num11], false, 0);
 							}
@@ -1793,11 +1681,9 @@ namespace RenraDex.LightSync
 #if Pro84
 					for (int num12 = 0; num12 < RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList.Count; num12++)
 					{
-						bool flag37 = RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList[num12].hidDev != null && RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList[num12].light_sync_old_state != RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList[num12].light_sync_state;
-						if (flag37)
+						if (RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList[num12].hidDev != null && RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList[num12].light_sync_old_state != RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList[num12].light_sync_state)
 						{
-							bool flag38 = RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList[num12].light_sync_state == 0;
-							if (flag38)
+							if (RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList[num12].light_sync_state == 0)
 							{
 								this.sync_cmd_send(RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList[num12], false, 0);
 							}
@@ -1815,11 +1701,9 @@ namespace RenraDex.LightSync
 #if SK61
 					for (int num13 = 0; num13 < RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList.Count; num13++)
 					{
-						bool flag39 = RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList[num13].hidDev != null && RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList[num13].light_sync_old_state != RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList[num13].light_sync_state;
-						if (flag39)
+						if (RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList[num13].hidDev != null && RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList[num13].light_sync_old_state != RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList[num13].light_sync_state)
 						{
-							bool flag40 = RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList[num13].light_sync_state == 0;
-							if (flag40)
+							if (RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList[num13].light_sync_state == 0)
 							{
 								this.sync_cmd_send(RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList[num13], false, 0);
 							}
@@ -1837,11 +1721,9 @@ namespace RenraDex.LightSync
 #if Pro21
 					for (int num14 = 0; num14 < RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList.Count; num14++)
 					{
-						bool flag41 = RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList[num14].hidDev != null && RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList[num14].light_sync_old_state != RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList[num14].light_sync_state;
-						if (flag41)
+						if (RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList[num14].hidDev != null && RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList[num14].light_sync_old_state != RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList[num14].light_sync_state)
 						{
-							bool flag42 = RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList[num14].light_sync_state == 0;
-							if (flag42)
+							if (RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList[num14].light_sync_state == 0)
 							{
 								this.sync_cmd_send(RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList[num14], false, 0);
 							}
@@ -1859,11 +1741,9 @@ namespace RenraDex.LightSync
 #if SK98
 					for (int num15 = 0; num15 < RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList.Count; num15++)
 					{
-						bool flag43 = RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList[num15].hidDev != null && RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList[num15].light_sync_old_state != RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList[num15].light_sync_state;
-						if (flag43)
+						if (RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList[num15].hidDev != null && RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList[num15].light_sync_old_state != RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList[num15].light_sync_state)
 						{
-							bool flag44 = RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList[num15].light_sync_state == 0;
-							if (flag44)
+							if (RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList[num15].light_sync_state == 0)
 							{
 								this.sync_cmd_send(RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList[num15], false, 0);
 							}
@@ -1881,11 +1761,9 @@ namespace RenraDex.LightSync
 #if FENVAVO_PRO
 					for (int num16 = 0; num16 < RenraDex.Keyboard.FENVAVO_PRO.NavigationViewModel.Instance.fastConnList.Count; num16++)
 					{
-						bool flag45 = RenraDex.Keyboard.FENVAVO_PRO.NavigationViewModel.Instance.fastConnList[num16].hidDev != null && RenraDex.Keyboard.FENVAVO_PRO.NavigationViewModel.Instance.fastConnList[num16].light_sync_old_state != RenraDex.Keyboard.FENVAVO_PRO.NavigationViewModel.Instance.fastConnList[num16].light_sync_state;
-						if (flag45)
+						if (RenraDex.Keyboard.FENVAVO_PRO.NavigationViewModel.Instance.fastConnList[num16].hidDev != null && RenraDex.Keyboard.FENVAVO_PRO.NavigationViewModel.Instance.fastConnList[num16].light_sync_old_state != RenraDex.Keyboard.FENVAVO_PRO.NavigationViewModel.Instance.fastConnList[num16].light_sync_state)
 						{
-							bool flag46 = RenraDex.Keyboard.FENVAVO_PRO.NavigationViewModel.Instance.fastConnList[num16].light_sync_state == 0;
-							if (flag46)
+							if (RenraDex.Keyboard.FENVAVO_PRO.NavigationViewModel.Instance.fastConnList[num16].light_sync_state == 0)
 							{
 								this.sync_cmd_send(RenraDex.Keyboard.FENVAVO_PRO.NavigationViewModel.Instance.fastConnList[num16], false, 0);
 							}
@@ -1903,11 +1781,9 @@ namespace RenraDex.LightSync
 #if BraveRel_Max
 					for (int num17 = 0; num17 < RenraDex.Keyboard.BraveRel_Max.NavigationViewModel.Instance.fastConnList.Count; num17++)
 					{
-						bool flag47 = RenraDex.Keyboard.BraveRel_Max.NavigationViewModel.Instance.fastConnList[num17].hidDev != null && RenraDex.Keyboard.BraveRel_Max.NavigationViewModel.Instance.fastConnList[num17].light_sync_old_state != RenraDex.Keyboard.BraveRel_Max.NavigationViewModel.Instance.fastConnList[num17].light_sync_state;
-						if (flag47)
+						if (RenraDex.Keyboard.BraveRel_Max.NavigationViewModel.Instance.fastConnList[num17].hidDev != null && RenraDex.Keyboard.BraveRel_Max.NavigationViewModel.Instance.fastConnList[num17].light_sync_old_state != RenraDex.Keyboard.BraveRel_Max.NavigationViewModel.Instance.fastConnList[num17].light_sync_state)
 						{
-							bool flag48 = RenraDex.Keyboard.BraveRel_Max.NavigationViewModel.Instance.fastConnList[num17].light_sync_state == 0;
-							if (flag48)
+							if (RenraDex.Keyboard.BraveRel_Max.NavigationViewModel.Instance.fastConnList[num17].light_sync_state == 0)
 							{
 								this.sync_cmd_send(RenraDex.Keyboard.BraveRel_Max.NavigationViewModel.Instance.fastConnList[num17], false, 0);
 							}
@@ -1922,8 +1798,7 @@ namespace RenraDex.LightSync
 						}
 					}
 #endif
-					bool flag49 = this.frameBuf.sync_frame_read_addr != this.frameBuf.sync_frame_write_addr;
-					if (flag49)
+					if (this.frameBuf.sync_frame_read_addr != this.frameBuf.sync_frame_write_addr)
 					{
 						// The old read address is kept in a local because the field is moved on
 						// before the send loops run. Every loop below indexes frame_tick with this
@@ -1940,8 +1815,7 @@ namespace RenraDex.LightSync
 #if Pro17
 						for (int num18 = 0; num18 < RenraDex.Keyboard.Pro17.NavigationViewModel.Instance.fastConnList.Count; num18++)
 						{
-							bool flag50 = RenraDex.Keyboard.Pro17.NavigationViewModel.Instance.fastConnList[num18].hidDev != null;
-							if (flag50)
+							if (RenraDex.Keyboard.Pro17.NavigationViewModel.Instance.fastConnList[num18].hidDev != null)
 							{
 								this.sync_cmd_send(RenraDex.Keyboard.Pro17.NavigationViewModel.Instance.fastConnList[num18], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
 							}
@@ -1950,8 +1824,7 @@ namespace RenraDex.LightSync
 #if SK108
 						for (int num19 = 0; num19 < RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList.Count; num19++)
 						{
-							bool flag51 = RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList[num19].hidDev != null;
-							if (flag51)
+							if (RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList[num19].hidDev != null)
 							{
 								this.sync_cmd_send(RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList[num19], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
 							}
@@ -1960,8 +1833,7 @@ namespace RenraDex.LightSync
 #if SK87
 						for (int num20 = 0; num20 < RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList.Count; num20++)
 						{
-							bool flag52 = RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList[num20].hidDev != null;
-							if (flag52)
+							if (RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList[num20].hidDev != null)
 							{
 								this.sync_cmd_send(RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList[num20], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
 							}
@@ -1970,8 +1842,7 @@ namespace RenraDex.LightSync
 #if Mix96
 						for (int num21 = 0; num21 < RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList.Count; num21++)
 						{
-							bool flag53 = RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList[num21].hidDev != null;
-							if (flag53)
+							if (RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList[num21].hidDev != null)
 							{
 								this.sync_cmd_send(RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList[num21], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
 							}
@@ -1980,8 +1851,7 @@ namespace RenraDex.LightSync
 #if Mix64
 						for (int num22 = 0; num22 < RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList.Count; num22++)
 						{
-							bool flag54 = RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList[num22].hidDev != null;
-							if (flag54)
+							if (RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList[num22].hidDev != null)
 							{
 								this.sync_cmd_send(RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList[num22], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
 							}
@@ -1990,8 +1860,7 @@ namespace RenraDex.LightSync
 #if M64F
 						for (int num23 = 0; num23 < RenraDex.Keyboard.M64F.NavigationViewModel.Instance.fastConnList.Count; num23++)
 						{
-							bool flag55 = RenraDex.Keyboard.M64F.NavigationViewModel.Instance.fastConnList[num23].hidDev != null;
-							if (flag55)
+							if (RenraDex.Keyboard.M64F.NavigationViewModel.Instance.fastConnList[num23].hidDev != null)
 							{
 								this.sync_cmd_send(RenraDex.Keyboard.M64F.NavigationViewModel.Instance.fastConnList[num23], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
 							}
@@ -2000,8 +1869,7 @@ namespace RenraDex.LightSync
 #if SK75
 						for (int num24 = 0; num24 < RenraDex.Keyboard.SK75.NavigationViewModel.Instance.fastConnList.Count; num24++)
 						{
-							bool flag56 = RenraDex.Keyboard.SK75.NavigationViewModel.Instance.fastConnList[num24].hidDev != null;
-							if (flag56)
+							if (RenraDex.Keyboard.SK75.NavigationViewModel.Instance.fastConnList[num24].hidDev != null)
 							{
 								this.sync_cmd_send(RenraDex.Keyboard.SK75.NavigationViewModel.Instance.fastConnList[num24], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
 							}
@@ -2010,8 +1878,7 @@ namespace RenraDex.LightSync
 #if M75F
 						for (int num25 = 0; num25 < RenraDex.Keyboard.M75F.NavigationViewModel.Instance.fastConnList.Count; num25++)
 						{
-							bool flag57 = RenraDex.Keyboard.M75F.NavigationViewModel.Instance.fastConnList[num25].hidDev != null;
-							if (flag57)
+							if (RenraDex.Keyboard.M75F.NavigationViewModel.Instance.fastConnList[num25].hidDev != null)
 							{
 								this.sync_cmd_send(RenraDex.Keyboard.M75F.NavigationViewModel.Instance.fastConnList[num25], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
 							}
@@ -2020,8 +1887,7 @@ namespace RenraDex.LightSync
 #if MOON65
 						for (int num25 = 0; num25 < RenraDex.Keyboard.MOON65.NavigationViewModel.Instance.fastConnList.Count; num25++)
 						{
-							bool flag57 = RenraDex.Keyboard.MOON65.NavigationViewModel.Instance.fastConnList[num25].hidDev != null;
-							if (flag57)
+							if (RenraDex.Keyboard.MOON65.NavigationViewModel.Instance.fastConnList[num25].hidDev != null)
 							{
 								this.sync_cmd_send(RenraDex.Keyboard.MOON65.NavigationViewModel.Instance.fastConnList[num25], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
 							}
@@ -2030,8 +1896,7 @@ namespace RenraDex.LightSync
 #if LT64
 						for (int num26 = 0; num26 < RenraDex.Keyboard.LT64.NavigationViewModel.Instance.fastConnList.Count; num26++)
 						{
-							bool flag58 = RenraDex.Keyboard.LT64.NavigationViewModel.Instance.fastConnList[num26].hidDev != null;
-							if (flag58)
+							if (RenraDex.Keyboard.LT64.NavigationViewModel.Instance.fastConnList[num26].hidDev != null)
 							{
 								this.sync_cmd_send(RenraDex.Keyboard.LT64.NavigationViewModel.Instance.fastConnList[num26], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
 							}
@@ -2040,8 +1905,7 @@ namespace RenraDex.LightSync
 #if LT67
 						for (int num27 = 0; num27 < RenraDex.Keyboard.LT67.NavigationViewModel.Instance.fastConnList.Count; num27++)
 						{
-							bool flag59 = RenraDex.Keyboard.LT67.NavigationViewModel.Instance.fastConnList[num27].hidDev != null;
-							if (flag59)
+							if (RenraDex.Keyboard.LT67.NavigationViewModel.Instance.fastConnList[num27].hidDev != null)
 							{
 								this.sync_cmd_send(RenraDex.Keyboard.LT67.NavigationViewModel.Instance.fastConnList[num27], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
 							}
@@ -2050,8 +1914,7 @@ namespace RenraDex.LightSync
 #if M96F
 						for (int num28 = 0; num28 < RenraDex.Keyboard.M96F.NavigationViewModel.Instance.fastConnList.Count; num28++)
 						{
-							bool flag60 = RenraDex.Keyboard.M96F.NavigationViewModel.Instance.fastConnList[num28].hidDev != null;
-							if (flag60)
+							if (RenraDex.Keyboard.M96F.NavigationViewModel.Instance.fastConnList[num28].hidDev != null)
 							{
 								this.sync_cmd_send(RenraDex.Keyboard.M96F.NavigationViewModel.Instance.fastConnList[num28], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
 							}
@@ -2060,8 +1923,7 @@ namespace RenraDex.LightSync
 #if Pro64
 						for (int num29 = 0; num29 < RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList.Count; num29++)
 						{
-							bool flag61 = RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList[num29].hidDev != null;
-							if (flag61)
+							if (RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList[num29].hidDev != null)
 							{
 								this.sync_cmd_send(RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList[num29], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
 							}
@@ -2070,8 +1932,7 @@ namespace RenraDex.LightSync
 #if IFD68
 						for (int num30 = 0; num30 < RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList.Count; num30++)
 						{
-							bool flag62 = RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList[num30].hidDev != null;
-							if (flag62)
+							if (RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList[num30].hidDev != null)
 							{
 								this.sync_cmd_send(RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList[num30], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
 							}
@@ -2080,8 +1941,7 @@ namespace RenraDex.LightSync
 #if SK68
 						for (int num31 = 0; num31 < RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList.Count; num31++)
 						{
-							bool flag63 = RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList[num31].hidDev != null;
-							if (flag63)
+							if (RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList[num31].hidDev != null)
 							{
 								this.sync_cmd_send(RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList[num31], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
 							}
@@ -2090,8 +1950,7 @@ namespace RenraDex.LightSync
 #if GD64S
 						for (int num32 = 0; num32 < RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList.Count; num32++)
 						{
-							bool flag64 = RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList[num32].hidDev != null;
-							if (flag64)
+							if (RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList[num32].hidDev != null)
 							{
 								this.sync_cmd_send(RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList[num32], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
 							}
@@ -2100,8 +1959,7 @@ namespace RenraDex.LightSync
 #if Pro96
 						for (int num33 = 0; num33 < RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList.Count; num33++)
 						{
-							bool flag65 = RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList[num33].hidDev != null;
-							if (flag65)
+							if (RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList[num33].hidDev != null)
 							{
 								this.sync_cmd_send(RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList[num33], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
 							}
@@ -2110,8 +1968,7 @@ namespace RenraDex.LightSync
 #if GD64SE
 						for (int num34 = 0; num34 < RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList.Count; num34++)
 						{
-							bool flag66 = RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList[num34].hidDev != null;
-							if (flag66)
+							if (RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList[num34].hidDev != null)
 							{
 								this.sync_cmd_send(RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList[num34], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
 							}
@@ -2120,8 +1977,7 @@ namespace RenraDex.LightSync
 #if Pro84
 						for (int num35 = 0; num35 < RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList.Count; num35++)
 						{
-							bool flag67 = RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList[num35].hidDev != null;
-							if (flag67)
+							if (RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList[num35].hidDev != null)
 							{
 								this.sync_cmd_send(RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList[num35], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
 							}
@@ -2130,8 +1986,7 @@ namespace RenraDex.LightSync
 #if Pro21
 						for (int num36 = 0; num36 < RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList.Count; num36++)
 						{
-							bool flag68 = RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList[num36].hidDev != null;
-							if (flag68)
+							if (RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList[num36].hidDev != null)
 							{
 								this.sync_cmd_send(RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList[num36], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
 							}
@@ -2140,8 +1995,7 @@ namespace RenraDex.LightSync
 #if SK61
 						for (int num37 = 0; num37 < RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList.Count; num37++)
 						{
-							bool flag69 = RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList[num37].hidDev != null;
-							if (flag69)
+							if (RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList[num37].hidDev != null)
 							{
 								this.sync_cmd_send(RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList[num37], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
 							}
@@ -2150,8 +2004,7 @@ namespace RenraDex.LightSync
 #if SK98
 						for (int num38 = 0; num38 < RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList.Count; num38++)
 						{
-							bool flag70 = RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList[num38].hidDev != null;
-							if (flag70)
+							if (RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList[num38].hidDev != null)
 							{
 								this.sync_cmd_send(RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList[num38], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
 							}
@@ -2160,8 +2013,7 @@ namespace RenraDex.LightSync
 #if FENVAVO_PRO
 						for (int num39 = 0; num39 < RenraDex.Keyboard.FENVAVO_PRO.NavigationViewModel.Instance.fastConnList.Count; num39++)
 						{
-							bool flag71 = RenraDex.Keyboard.FENVAVO_PRO.NavigationViewModel.Instance.fastConnList[num39].hidDev != null;
-							if (flag71)
+							if (RenraDex.Keyboard.FENVAVO_PRO.NavigationViewModel.Instance.fastConnList[num39].hidDev != null)
 							{
 								this.sync_cmd_send(RenraDex.Keyboard.FENVAVO_PRO.NavigationViewModel.Instance.fastConnList[num39], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
 							}
@@ -2170,8 +2022,7 @@ namespace RenraDex.LightSync
 #if BraveRel_Max
 						for (int num40 = 0; num40 < RenraDex.Keyboard.BraveRel_Max.NavigationViewModel.Instance.fastConnList.Count; num40++)
 						{
-							bool flag72 = RenraDex.Keyboard.BraveRel_Max.NavigationViewModel.Instance.fastConnList[num40].hidDev != null;
-							if (flag72)
+							if (RenraDex.Keyboard.BraveRel_Max.NavigationViewModel.Instance.fastConnList[num40].hidDev != null)
 							{
 								this.sync_cmd_send(RenraDex.Keyboard.BraveRel_Max.NavigationViewModel.Instance.fastConnList[num40], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
 							}
@@ -2181,8 +2032,7 @@ namespace RenraDex.LightSync
 						// behind for a later lap of the ring.
 						this.frameBuf.frame_tick[(int)sync_frame_read_addr] = byte.MaxValue;
 					}
-					bool flag73 = flag2;
-					if (flag73)
+					if (flag2)
 					{
 						// A device joined in this pass, so the frame timer is stopped and
 						// restarted. Breath and gradient frames then start a fresh interval after
