@@ -540,7 +540,7 @@ namespace RenraDex.Keyboard.U98
             curLedColNum = curLed.ColNum;
             curLedRowNum = curLed.RowNum;
             curLedIndicatorNum = curLed.IndicatorIndex;
-            vs();
+            show();
         }
         public override void UnloadedCmd_Execute(object parameter)
         {
@@ -806,7 +806,7 @@ namespace RenraDex.Keyboard.U98
         /// <summary>
         /// Only raises the change when the selector is not already visible.
         /// </summary>
-        private void vs()
+        private void show()
         {
             if (SelectorVisible != Visibility.Visible)
             {
