@@ -108,7 +108,7 @@ namespace RenraDex.Keyboard.M75F {
                     mre.Set();
                     // This is the same mode value that PageThread_Proc writes into byte 2 of each
                     // report.
-                    NavigationViewModel.Instance.MB_Mode = 13;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.ASSOCIATE;
                     // Raising newTaskID makes the current settings count as changed, so the device
                     // is sent the state on entry.
                     newTaskID++;

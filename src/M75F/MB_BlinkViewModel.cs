@@ -102,7 +102,7 @@ namespace RenraDex.Keyboard.M75F {
                     if (tPage == null) PageThreadInit(30);
                     mre.Set();
                     // The same mode value, 18, is written into byte 2 of each report.
-                    NavigationViewModel.Instance.MB_Mode = 18;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.BLINK;
                     newTaskID++;
                     IsEnabled = true;
                     break;

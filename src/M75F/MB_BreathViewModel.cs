@@ -89,7 +89,7 @@ namespace RenraDex.Keyboard.M75F {
                     if (tPage == null) PageThreadInit(30);
                     mre.Set();
                     // The same mode value, 3, is written into byte 2 of each report.
-                    NavigationViewModel.Instance.MB_Mode = 3;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.BREATH;
                     newTaskID++;
                     IsEnabled = true;
                     break;

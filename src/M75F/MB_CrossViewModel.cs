@@ -89,7 +89,7 @@ namespace RenraDex.Keyboard.M75F {
                     if (tPage == null) PageThreadInit(30);
                     mre.Set();
                     // The same mode value, 14, is written into byte 2 of each report.
-                    NavigationViewModel.Instance.MB_Mode = 14;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.CROSS;
                     newTaskID++;
                     IsEnabled = true;
                     break;

@@ -147,7 +147,7 @@ namespace RenraDex.Keyboard.M75F
                     mre.Set();
                     // Mode 19 matches the mode byte this page writes at offset 2 of its command.
                     // Both must change together.
-                    NavigationViewModel.Instance.MB_Mode = 19;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.DONUT;
                     newTaskID++;
                     IsEnabled = true;
                     break;

@@ -345,7 +345,7 @@ namespace RenraDex.Keyboard.M75F
                     mre.Set();
                     // Mode 1 is the selected mode. The command reads mixButtom.mode for byte 2
                     // rather than a constant, unlike the other two pages.
-                    NavigationViewModel.Instance.MB_Mode = 1;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.EQ;
                     newTaskID++;
                     IsEnabled = true;
                     break;

@@ -131,7 +131,7 @@ namespace RenraDex.Keyboard.M75F
                     }
                     mre.Set();
                     // Must match the mode byte 22 written at offset 2 of this page's command.
-                    NavigationViewModel.Instance.MB_Mode = 22;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.FPS;
                     newTaskID++;
                     IsEnabled = true;
                     break;

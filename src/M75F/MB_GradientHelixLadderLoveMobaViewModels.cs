@@ -93,7 +93,7 @@ namespace RenraDex.Keyboard.M75F
                         mre.Set();
                         // The mode is set before newTaskID is raised, so the change that is
                         // flagged already carries the new mode.
-                        NavigationViewModel.Instance.MB_Mode = 0x4;// 4
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.GRADIENT;// 4
                         newTaskID += 1;
                         // IsEnabled is set last, so colour edits are accepted only once the mode
                         // and thread are ready.
@@ -248,7 +248,7 @@ namespace RenraDex.Keyboard.M75F
                         }
                         mre.Set();
                         // 0x17 must match byte 2 that PageThread_Proc writes for this page.
-                        NavigationViewModel.Instance.MB_Mode = 0x17;// 23
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.HELIX;// 23
                         newTaskID += 1;
                         this.IsEnabled = true;
                         break;
@@ -411,7 +411,7 @@ namespace RenraDex.Keyboard.M75F
                         }
                         mre.Set();
                         // 0xb must match byte 2 that PageThread_Proc writes for this page.
-                        NavigationViewModel.Instance.MB_Mode = 0xb;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.LADDER;
                         newTaskID += 1;
                         this.IsEnabled = true;
                         break;
@@ -558,7 +558,7 @@ namespace RenraDex.Keyboard.M75F
                         }
                         mre.Set();
                         // 0x14 must match byte 2 that PageThread_Proc writes for this page.
-                        NavigationViewModel.Instance.MB_Mode = 0x14;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.LOVE;
                         newTaskID += 1;
                         this.IsEnabled = true;
                         break;
@@ -702,7 +702,7 @@ namespace RenraDex.Keyboard.M75F
                         }
                         mre.Set();
                         // 0x15 must match byte 2 that PageThread_Proc writes for this page.
-                        NavigationViewModel.Instance.MB_Mode = 0x15;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.MOBA;
                         newTaskID += 1;
                         this.IsEnabled = true;
                         break;

@@ -107,7 +107,7 @@ namespace RenraDex.Keyboard.M75F
                     mre.Set();
                     // The steady effect uses mode 2. PageThread_Proc copies MB_Mode into byte 2 of
                     // each packet.
-                    NavigationViewModel.Instance.MB_Mode = 2;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.NORMALLY;
                     newTaskID++;
                     IsEnabled = true;
                     break;

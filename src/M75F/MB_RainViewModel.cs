@@ -124,7 +124,7 @@ namespace RenraDex.Keyboard.M75F
                     mre.Set();
                     // Rain uses mode 12. PageThread_Proc writes the literal 0x0C, which equals 12,
                     // into byte 2 instead of reading MB_Mode, so the two must change together.
-                    NavigationViewModel.Instance.MB_Mode = 12;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.RAIN;
                     newTaskID++;
                     IsEnabled = true;
                     break;

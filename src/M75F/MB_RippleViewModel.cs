@@ -122,7 +122,7 @@ namespace RenraDex.Keyboard.M75F
                     mre.Set();
                     // Ripple sets MB_Mode to 8. Byte 2 of the packet is read from mixButtom.mode,
                     // not from MB_Mode, so it carries 8 only if mixButtom.mode holds 8.
-                    NavigationViewModel.Instance.MB_Mode = 8;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.RIPPLE;
                     newTaskID++;
                     IsEnabled = true;
                     break;

@@ -138,7 +138,7 @@ namespace RenraDex.Keyboard.M75F
                     mre.Set();
                     // Scroll sets MB_Mode to 7. Byte 2 of the packet comes from mixButtom.mode
                     // rather than MB_Mode, so the two are independent here.
-                    NavigationViewModel.Instance.MB_Mode = 7;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.ROLL;
                     newTaskID++;
                     IsEnabled = true;
                     break;

@@ -122,7 +122,7 @@ namespace RenraDex.Keyboard.M75F
                     mre.Set();
                     // Rotation uses mode 17. PageThread_Proc writes the literal 0x11, which equals
                     // 17, into byte 2, so the two must change together.
-                    NavigationViewModel.Instance.MB_Mode = 17;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.ROTATION;
                     newTaskID++;
                     IsEnabled = true;
                     break;

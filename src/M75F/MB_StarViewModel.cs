@@ -56,7 +56,7 @@ namespace RenraDex.Keyboard.M75F
                         mre.Set();
                         // Mode 6 selects the star effect. newTaskID is bumped afterwards so the
                         // thread queues a report even when no setting has changed.
-                        NavigationViewModel.Instance.MB_Mode = 6;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.STAR;
                         newTaskID++;
                         IsEnabled = true;
                     }

@@ -57,7 +57,7 @@ namespace RenraDex.Keyboard.M75F
                         mre.Set();
                         // Mode 5 selects the stream effect. newTaskID is bumped so a report is
                         // queued on open.
-                        NavigationViewModel.Instance.MB_Mode = 5;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.STREAM;
                         newTaskID++;
                         IsEnabled = true;
                     }

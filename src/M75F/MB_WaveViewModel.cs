@@ -48,7 +48,7 @@ namespace RenraDex.Keyboard.M75F
                         // fresh report.
                         if (tPage == null) { PageThreadInit(30); }
                         mre.Set();
-                        NavigationViewModel.Instance.MB_Mode = 10;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.WAVE;
                         newTaskID++;
                         IsEnabled = true;
                     }

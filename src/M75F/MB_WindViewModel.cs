@@ -46,7 +46,7 @@ namespace RenraDex.Keyboard.M75F
                         // report is forced.
                         if (tPage == null) { PageThreadInit(30); }
                         mre.Set();
-                        NavigationViewModel.Instance.MB_Mode = 9;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.WIND;
                         newTaskID++;
                         IsEnabled = true;
                     }

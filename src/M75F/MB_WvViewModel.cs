@@ -45,7 +45,7 @@ namespace RenraDex.Keyboard.M75F
                         // The thread is created once. Each OPEN sets mode 16 and forces a report.
                         if (tPage == null) { PageThreadInit(30); }
                         mre.Set();
-                        NavigationViewModel.Instance.MB_Mode = 16;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.WV;
                         newTaskID++;
                         IsEnabled = true;
                     }

@@ -66,7 +66,7 @@ namespace RenraDex.Keyboard.M75F
                     mre.Set();
                     // Records mode 1 as the active circle effect; the same number goes into byte 3
                     // of the report.
-                    NavigationViewModel.Instance.MC_Mode = 0x01;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.APM_GRADIENT;
                     newTaskID++;
                     IsEnabled = true;
                     break;

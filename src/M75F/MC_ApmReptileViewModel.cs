@@ -100,7 +100,7 @@ namespace RenraDex.Keyboard.M75F
                     if (tPage == null) { PageThreadInit(30); }
                     mre.Set();
                     // Must match the mode number written into byte 3 of the report.
-                    NavigationViewModel.Instance.MC_Mode = 0x09;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.APM_REPTILE;
                     newTaskID++;
                     IsEnabled = true;
                     break;

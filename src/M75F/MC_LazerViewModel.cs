@@ -89,7 +89,7 @@ namespace RenraDex.Keyboard.M75F
                         PageThreadInit(30);
                     }
                     mre.Set();
-                    NavigationViewModel.Instance.MC_Mode = 12;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.LAZER;
                     newTaskID++;
                     IsEnabled = true;
                     break;

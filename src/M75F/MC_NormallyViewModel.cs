@@ -74,7 +74,7 @@ namespace RenraDex.Keyboard.M75F
                         PageThreadInit(30);
                     }
                     mre.Set();
-                    NavigationViewModel.Instance.MC_Mode = 7;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.NORMALLY;
                     newTaskID++;
                     IsEnabled = true;
                     break;

@@ -56,7 +56,7 @@ namespace RenraDex.Keyboard.M75F
                         PageThreadInit(30);
                     }
                     mre.Set();
-                    NavigationViewModel.Instance.MC_Mode = 6;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.STAR;
                     newTaskID++;
                     IsEnabled = true;
                     break;

@@ -57,7 +57,7 @@ namespace RenraDex.Keyboard.M75F
                         PageThreadInit(30);
                     }
                     mre.Set();
-                    NavigationViewModel.Instance.MC_Mode = 5;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.STREAM;
                     newTaskID++;
                     IsEnabled = true;
                     break;
