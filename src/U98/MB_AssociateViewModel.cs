@@ -144,7 +144,7 @@ namespace RenraDex.Keyboard.U98
                     }
                     mre.Set();
                     // Mode 13 is the same value this page writes as its third report byte.
-                    NavigationViewModel.Instance.MB_Mode = 13;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.ASSOCIATE;
                     // Bumping newTaskID marks the settings as changed so the worker picks them up.
                     newTaskID++;
                     IsEnabled = true;

@@ -125,7 +125,7 @@ namespace RenraDex.Keyboard.U98
                         }
                         mre.Set();
                         // Mode 18 matches the 0x12 that the worker writes as byte 2.
-                        NavigationViewModel.Instance.MB_Mode = 18;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.BLINK;
                         newTaskID++;
                         IsEnabled = true;
                     }

@@ -115,7 +115,7 @@ namespace RenraDex.Keyboard.U98
                         }
                         mre.Set();
                         // Mode 3 matches the effect byte that the worker writes in byte 2.
-                        NavigationViewModel.Instance.MB_Mode = 3;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.BREATH;
                         newTaskID++;
                         IsEnabled = true;
                     }

@@ -111,7 +111,7 @@ namespace RenraDex.Keyboard.U98
                         }
                         mre.Set();
                         // Mode 15 is the same value that the worker writes as byte 2.
-                        NavigationViewModel.Instance.MB_Mode = 15;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.BUMP;
                         newTaskID++;
                         IsEnabled = true;
                     }

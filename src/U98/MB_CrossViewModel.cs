@@ -110,7 +110,7 @@ namespace RenraDex.Keyboard.U98
                         }
                         mre.Set();
                         // Mode 14 is the same value this page writes as the effect byte.
-                        NavigationViewModel.Instance.MB_Mode = 14;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.CROSS;
                         newTaskID++;
                         IsEnabled = true;
                     }

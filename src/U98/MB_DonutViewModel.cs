@@ -125,7 +125,7 @@ namespace RenraDex.Keyboard.U98
                     mre.Set();
                     // 0x13 selects this ring effect and matches byte 2 of the report built in
                     // PageThread_Proc.
-                    NavigationViewModel.Instance.MB_Mode = 0x13;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.DONUT;
                     newTaskID++;
                     IsEnabled = true;
                     break;

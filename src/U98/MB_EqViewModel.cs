@@ -477,7 +477,7 @@ namespace RenraDex.Keyboard.U98
                     if (tPage == null) PageThreadInit(30);///不启动的话访问SendData就来不及
                     mre.Set();
                     // 0x01 is the mode for this page, and the report always carries it in byte 2.
-                    NavigationViewModel.Instance.MB_Mode = 0x01;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.EQ;
                     newTaskID++;
                     IsEnabled = true;
                     break;

@@ -112,7 +112,7 @@ namespace RenraDex.Keyboard.U98
                         // mre lets the page thread run. CLOSE resets it, which pauses the thread
                         // without ending it.
                         mre.Set();
-                        NavigationViewModel.Instance.MB_Mode = 22;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.FPS;
                         // Bumping here marks the settings as changed, so they are sent again when
                         // the page reopens.
                         newTaskID++;

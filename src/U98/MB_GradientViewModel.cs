@@ -66,7 +66,7 @@ namespace RenraDex.Keyboard.U98
                             this.PageThreadInit(30);
                         }
                         mre.Set();
-                        NavigationViewModel.Instance.MB_Mode = 4;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.GRADIENT;
                         newTaskID++;
                         this.IsEnabled = true;
                     }

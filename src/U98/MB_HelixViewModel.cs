@@ -99,7 +99,7 @@ namespace RenraDex.Keyboard.U98
                         }
                         // mre lets the page thread run. CLOSE resets it to pause the thread.
                         mre.Set();
-                        NavigationViewModel.Instance.MB_Mode = 23;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.HELIX;
                         newTaskID++;
                         this.IsEnabled = true;
                     }

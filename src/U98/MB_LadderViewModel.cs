@@ -108,7 +108,7 @@ namespace RenraDex.Keyboard.U98
                             this.PageThreadInit(30);
                         }
                         mre.Set();
-                        NavigationViewModel.Instance.MB_Mode = 11;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.LADDER;
                         newTaskID++;
                         this.IsEnabled = true;
                     }

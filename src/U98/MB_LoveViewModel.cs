@@ -101,7 +101,7 @@ namespace RenraDex.Keyboard.U98
                         }
                         // mre lets the page thread run. CLOSE resets it to pause the thread.
                         mre.Set();
-                        NavigationViewModel.Instance.MB_Mode = 20;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.LOVE;
                         newTaskID++;
                         this.IsEnabled = true;
                     }

@@ -162,7 +162,7 @@ namespace RenraDex.Keyboard.U98
                     this.mre.Set();
                     // Selects rotation on the shared mode; the packet sent below also carries 17
                     // as its mode byte.
-                    NavigationViewModel.Instance.MB_Mode = 17;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.ROTATION;
                     newTaskID++;
                     // Enabled last, after the worker and mode are in place.
                     IsEnabled = true; // the UI controls can be modified its value now

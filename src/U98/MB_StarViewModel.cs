@@ -159,7 +159,7 @@ namespace RenraDex.Keyboard.U98
                     // the thread.
                     this.mre.Set();
                     // Selects the star mode on the shared setting.
-                    NavigationViewModel.Instance.MB_Mode = 6;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.STAR;
                     newTaskID++;
                     IsEnabled = true; // the UI controls can be modified its value now
                     break;

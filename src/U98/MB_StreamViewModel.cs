@@ -172,7 +172,7 @@ namespace RenraDex.Keyboard.U98
                     // the thread.
                     this.mre.Set();
                     // Selects the stream mode on the shared setting.
-                    NavigationViewModel.Instance.MB_Mode = 5;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.STREAM;
                     newTaskID++;
                     IsEnabled = true; // the UI controls can be modified its value now
                     break;

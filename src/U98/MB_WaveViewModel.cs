@@ -154,7 +154,7 @@ namespace RenraDex.Keyboard.U98
                     this.mre.Set();
                     // The mode set here, 10, must match the constant written in byte 2 of the
                     // packet.
-                    NavigationViewModel.Instance.MB_Mode = 10;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.WAVE;
                     newTaskID++;
                     IsEnabled = true; // the UI controls can be modified its value now
                     break;

@@ -155,7 +155,7 @@ namespace RenraDex.Keyboard.U98
                     // the thread.
                     this.mre.Set();
                     // Selects the wind mode on the shared setting.
-                    NavigationViewModel.Instance.MB_Mode = 9;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.WIND;
                     newTaskID++;
                     IsEnabled = true; // the UI controls can be modified its value now
                     break;

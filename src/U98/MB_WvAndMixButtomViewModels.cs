@@ -124,7 +124,7 @@ namespace RenraDex.Keyboard.U98
                         mre.Set();
                         // The mode is written before newTaskID is bumped, so the counted change
                         // already carries mode 16.
-                        NavigationViewModel.Instance.MB_Mode = 16;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.WV;
                         newTaskID++;
                         IsEnabled = true;
                         break;

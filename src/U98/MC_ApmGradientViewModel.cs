@@ -63,7 +63,7 @@ namespace RenraDex.Keyboard.U98
                         mre.Set();
                         // The mode is set before newTaskID is bumped, so the counted change
                         // carries mode 1.
-                        NavigationViewModel.Instance.MC_Mode = 1;
+                        NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.APM_GRADIENT;
                         newTaskID++;
                         IsEnabled = true;
                         break;

@@ -115,7 +115,7 @@ namespace RenraDex.Keyboard.U98
                     // without ending the thread.
                     mre.Set();
                     // Mode 13 matches the effect byte written at offset 3 of each queued command.
-                    NavigationViewModel.Instance.MC_Mode = 13;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.HORSE;
                     newTaskID++;
                     IsEnabled = true;                   
                     break;

@@ -115,7 +115,7 @@ namespace RenraDex.Keyboard.U98
                     // without ending the thread.
                     mre.Set();
                     // Mode 12 matches the effect byte written at offset 3 of each queued command.
-                    NavigationViewModel.Instance.MC_Mode = 12;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.LAZER;
                     newTaskID++;
                     IsEnabled = true;
                     break;

@@ -103,7 +103,7 @@ namespace RenraDex.Keyboard.U98
                     // without ending the thread.
                     mre.Set();
                     // Mode 7 matches the effect byte written at offset 3 of each queued command.
-                    NavigationViewModel.Instance.MC_Mode = 7;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.NORMALLY;
                     newTaskID++;
                     IsEnabled = true;
                     break;

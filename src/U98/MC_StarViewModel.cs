@@ -72,7 +72,7 @@ namespace RenraDex.Keyboard.U98
                     // without ending the thread.
                     mre.Set();
                     // Mode 6 matches the effect byte written at offset 3 of each queued command.
-                    NavigationViewModel.Instance.MC_Mode = 6;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.STAR;
                     newTaskID++;
                     IsEnabled = true;
                     break;

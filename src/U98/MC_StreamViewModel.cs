@@ -72,7 +72,7 @@ namespace RenraDex.Keyboard.U98
                     // without ending the thread.
                     mre.Set();
                     // Mode 5 matches the effect byte written at offset 3 of each queued command.
-                    NavigationViewModel.Instance.MC_Mode = 5;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.STREAM;
                     newTaskID++;
                     IsEnabled = true;                   
                     break;

@@ -115,7 +115,7 @@ namespace RenraDex.Keyboard.U98
                     // without ending the thread.
                     mre.Set();
                     // Mode 10 matches the effect byte written at offset 3 of each queued command.
-                    NavigationViewModel.Instance.MC_Mode = 10;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.TIMER;
                     newTaskID++;
                     IsEnabled = true;                   
                     break;
