@@ -112,7 +112,7 @@ namespace RenraDex.Keyboard.MOON65
                         PageThreadInit(30);
                     mre.Set();
                     // Mode 13 is the same mode byte this page writes into its HID report.
-                    NavigationViewModel.Instance.MB_Mode = 13;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.ASSOCIATE;
                     // Bumping newTaskID marks the settings as changed after the page opens.
                     ++newTaskID;
                     IsEnabled = true;

@@ -88,7 +88,7 @@ namespace RenraDex.Keyboard.MOON65
                         PageThreadInit(30);
                     mre.Set();
                     // Mode 18 is also the mode byte this page sends in its report.
-                    NavigationViewModel.Instance.MB_Mode = 18;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.BLINK;
                     ++newTaskID;
                     IsEnabled = true;
                     break;

@@ -78,7 +78,7 @@ NavigationViewModel.Instance.mixButtom.breath.g == value.Color.G && NavigationVi
                         PageThreadInit(30);
                     mre.Set();
                     // Mode 3 matches the mode byte of this page's report.
-                    NavigationViewModel.Instance.MB_Mode = 3;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.BREATH;
                     ++newTaskID;
                     IsEnabled = true;
                     break;

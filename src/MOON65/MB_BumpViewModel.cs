@@ -77,7 +77,7 @@ NavigationViewModel.Instance.mixButtom.bump.g == value.Color.G && NavigationView
                         PageThreadInit(30);
                     mre.Set();
                     // Mode 15 matches the mode byte in this page's report.
-                    NavigationViewModel.Instance.MB_Mode = 15;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.BUMP;
                     ++newTaskID;
                     IsEnabled = true;
                     break;

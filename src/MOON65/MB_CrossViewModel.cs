@@ -79,7 +79,7 @@ NavigationViewModel.Instance.mixButtom.cross.b == value.Color.B)
                         PageThreadInit(30);
                     mre.Set();
                     // Mode 14 matches the mode byte this page sends.
-                    NavigationViewModel.Instance.MB_Mode = 14;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.CROSS;
                     ++newTaskID;
                     IsEnabled = true;
                     break;

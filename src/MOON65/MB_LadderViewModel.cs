@@ -149,7 +149,7 @@ namespace RenraDex.Keyboard.MOON65
                         mre.Set();
 
                         // 指定MOON65固件工作模式
-                        NavigationViewModel.Instance.MB_Mode = 11;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.LADDER;
 
                         // 唤起发包任务
                         newTaskID++;

@@ -130,7 +130,7 @@ namespace RenraDex.Keyboard.MOON65
                         mre.Set();
 
                         // 指定MOON65固件工作模式
-                        NavigationViewModel.Instance.MB_Mode = 20;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.LOVE;
 
                         // 唤起发包任务
                         newTaskID++;

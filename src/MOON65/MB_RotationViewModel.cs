@@ -89,7 +89,7 @@ namespace RenraDex.Keyboard.MOON65
                     mre.Set();
                     // Opening the page switches the shared MB_Mode to this effect's number and
                     // forces a resend.
-                    NavigationViewModel.Instance.MB_Mode = 17;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.ROTATION;
                     ++newTaskID;
                     IsEnabled = true;
                     break;

@@ -88,7 +88,7 @@ namespace RenraDex.Keyboard.MOON65
                     if (tPage == null) { PageThreadInit(30); }
                     mre.Set();
                     // Opening the page sets the shared MB_Mode to 6 and forces a resend.
-                    NavigationViewModel.Instance.MB_Mode = 6;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.STAR;
                     ++newTaskID;
                     IsEnabled = true;
                     break;

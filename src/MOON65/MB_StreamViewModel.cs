@@ -85,7 +85,7 @@ namespace RenraDex.Keyboard.MOON65
                     if (tPage == null) { PageThreadInit(30); }
                     mre.Set();
                     // Opening the page sets the shared MB_Mode to 5 and forces a resend.
-                    NavigationViewModel.Instance.MB_Mode = 5;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.STREAM;
                     ++newTaskID;
                     IsEnabled = true;
                     break;

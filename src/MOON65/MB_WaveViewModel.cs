@@ -80,7 +80,7 @@ namespace RenraDex.Keyboard.MOON65
                     mre.Set();
                     // Opening the page sets the shared MB_Mode to 10, the same number this page
                     // writes into byte 2.
-                    NavigationViewModel.Instance.MB_Mode = 10;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.WAVE;
                     ++newTaskID;
                     IsEnabled = true;
                     break;

@@ -79,7 +79,7 @@ namespace RenraDex.Keyboard.MOON65
                     if (tPage == null) { PageThreadInit(30); }
                     mre.Set();
                     // Opening the page sets the shared MB_Mode to 9 and forces a resend.
-                    NavigationViewModel.Instance.MB_Mode = 9;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.WIND;
                     ++newTaskID;
                     IsEnabled = true;
                     break;

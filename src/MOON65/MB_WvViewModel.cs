@@ -126,7 +126,7 @@ namespace RenraDex.Keyboard.MOON65
                     // effect, and newTaskID is bumped, so the next run sends the settings for this
                     // mode.
                     mre.Set();
-                    NavigationViewModel.Instance.MB_Mode = 16;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.WV;
                     newTaskID++;
                     IsEnabled = true;
                     break;

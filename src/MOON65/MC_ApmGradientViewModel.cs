@@ -83,7 +83,7 @@ namespace RenraDex.Keyboard.MOON65
                     mre.Set();
                     // This sets MC_Mode, not MB_Mode, to 0x01. The same 0x01 goes into byte 3 of
                     // every packet below.
-                    NavigationViewModel.Instance.MC_Mode = 0x01;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.APM_GRADIENT;
                     newTaskID++;
                     IsEnabled = true;
                     break;
