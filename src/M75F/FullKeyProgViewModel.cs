@@ -258,21 +258,18 @@ namespace RenraDex.Keyboard.M75F
                     SaveFileDialog saveFileDialog = new SaveFileDialog();
                     saveFileDialog.Filter = "键盘配置文件(*.bin)|*.bin";
                     bool? nullable = saveFileDialog.ShowDialog();
-                    bool flag = true;
                     // Export happens only when the dialog returns true. A false or null result
                     // leaves the memory untouched.
-                    if (!(nullable.GetValueOrDefault() == flag & nullable.HasValue))
+                    if (!(nullable.GetValueOrDefault() == true & nullable.HasValue))
                         break;
                     NavigationViewModel.Instance.MemToBinFile((NavigationViewModel.MEM_NUM)NavigationViewModel.Instance.devCfg.keyMemNum, true, saveFileDialog.FileName);
                     break;
                 case FullKeyProgPageCmd.IMPORT:
                     MainWindowViewModel instance1 = MainWindowViewModel.Instance;
-                    int enabledLevel1 = instance1.EnabledLevel;
                     // EnabledLevel is lowered before the dialog opens. Each path below that does
                     // not complete an import raises it again, but only while it is below 0, so the
                     // counter never climbs above 0 here.
-                    int num1 = enabledLevel1 - 1;
-                    instance1.EnabledLevel = num1;
+                    instance1.EnabledLevel = instance1.EnabledLevel - 1;
                     OpenFileDialog openFileDialog = new OpenFileDialog();
                     openFileDialog.Filter = "键盘配置文件(*.bin)|*.bin";
                     nullable = openFileDialog.ShowDialog();
@@ -283,9 +280,7 @@ namespace RenraDex.Keyboard.M75F
                             if (MainWindowViewModel.Instance.EnabledLevel >= 0)
                                 break;
                             MainWindowViewModel instance2 = MainWindowViewModel.Instance;
-                            int enabledLevel2 = instance2.EnabledLevel;
-                            int num2 = enabledLevel2 + 1;
-                            instance2.EnabledLevel = num2;
+                            instance2.EnabledLevel = instance2.EnabledLevel + 1;
                             break;
                         }
                         // After a successful import, the memory slot is written out with no file
@@ -299,9 +294,7 @@ namespace RenraDex.Keyboard.M75F
                     if (MainWindowViewModel.Instance.EnabledLevel >= 0)
                         break;
                     MainWindowViewModel instance3 = MainWindowViewModel.Instance;
-                    int enabledLevel3 = instance3.EnabledLevel;
-                    int num3 = enabledLevel3 + 1;
-                    instance3.EnabledLevel = num3;
+                    instance3.EnabledLevel = instance3.EnabledLevel + 1;
                     break;
             }
         }
@@ -399,9 +392,7 @@ namespace RenraDex.Keyboard.M75F
             // EnabledLevel is lowered only after the connection check passes. With no device
             // connected, the method returns before touching the counter or the key.
             MainWindowViewModel instance1 = MainWindowViewModel.Instance;
-            int enabledLevel = instance1.EnabledLevel;
-            int num1 = enabledLevel - 1;
-            instance1.EnabledLevel = num1;
+            instance1.EnabledLevel = instance1.EnabledLevel - 1;
             byte appRow = phyRow;
             byte appCol = phyCol;
             // fullKeyProg is indexed by physical position and pkb by application position, so the
@@ -484,9 +475,7 @@ namespace RenraDex.Keyboard.M75F
             if (NavigationViewModel.Instance.conn_index == -1)
                 return;
             MainWindowViewModel instance1 = MainWindowViewModel.Instance;
-            int enabledLevel = instance1.EnabledLevel;
-            int num = enabledLevel - 1;
-            instance1.EnabledLevel = num;
+            instance1.EnabledLevel = instance1.EnabledLevel - 1;
             // Mode 0 with mod mode 0 brings the key back to Normal in ReloadKey, and the lock is
             // cleared before the reload so the button matches.
             NavigationViewModel.Instance.fullKeyProg.key[(int)phyRow, (int)phyCol].mode = (byte)0;
