@@ -25,8 +25,7 @@ namespace RenraDex.Keyboard.SK108
         {
             get
             {
-                bool flag = MC_BreathViewModel.instance == null;
-                if (flag)
+                if (MC_BreathViewModel.instance == null)
                 {
                     MC_BreathViewModel.instance = new MC_BreathViewModel();
                 }

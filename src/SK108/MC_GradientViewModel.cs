@@ -23,8 +23,7 @@ namespace RenraDex.Keyboard.SK108
         {
             get
             {
-                bool flag = MC_GradientViewModel.instance == null;
-                if (flag)
+                if (MC_GradientViewModel.instance == null)
                 {
                     MC_GradientViewModel.instance = new MC_GradientViewModel();
                 }

@@ -23,8 +23,7 @@ namespace RenraDex.Keyboard.SK108
         {
             get
             {
-                bool flag = MC_NormallyViewModel.instance == null;
-                if (flag)
+                if (MC_NormallyViewModel.instance == null)
                 {
                     MC_NormallyViewModel.instance = new MC_NormallyViewModel();
                 }

@@ -23,8 +23,7 @@ namespace RenraDex.Keyboard.SK108
         {
             get
             {
-                bool flag = MC_StarViewModel.instance == null;
-                if (flag)
+                if (MC_StarViewModel.instance == null)
                 {
                     MC_StarViewModel.instance = new MC_StarViewModel();
                 }

@@ -22,8 +22,7 @@ namespace RenraDex.Keyboard.SK108
         {
             get
             {
-                bool flag = MC_StreamViewModel.instance == null;
-                if (flag)
+                if (MC_StreamViewModel.instance == null)
                 {
                     MC_StreamViewModel.instance = new MC_StreamViewModel();
                 }

@@ -20,8 +20,7 @@ namespace RenraDex.Keyboard.SK108
         {
             get
             {
-                bool flag = MixCircleViewModel.instance == null;
-                if (flag)
+                if (MixCircleViewModel.instance == null)
                 {
                     MixCircleViewModel.instance = new MixCircleViewModel();
                 }
@@ -141,74 +140,63 @@ namespace RenraDex.Keyboard.SK108
                         // SUB_CLOSE acts only when a page is loaded and navigation is off. Calling
                         // it twice in a row is harmless, because the first call re-enables
                         // navigation.
-                        bool flag = this.CurPage != default(Uri);
-                        if (flag)
+                        if (this.CurPage != default(Uri))
                         {
-                            bool flag2 = !this.IsNaviEnabled;
-                            if (flag2)
+                            if (!this.IsNaviEnabled)
                             {
                                 // The loaded page is identified by comparing the text of its
                                 // relative URI with each known path. Only the matching page view
                                 // model receives CLOSE, which resets its thread event.
                                 string a = this.CurPage.ToString();
-                                bool flag3 = a == "Mode_LightBand/RenraDex.Keyboard.SK108.Mode_MixCircle.ApmStream/MC_ApmStream.xaml";
-                                if (flag3)
+                                if (a == "Mode_LightBand/RenraDex.Keyboard.SK108.Mode_MixCircle.ApmStream/MC_ApmStream.xaml")
                                 {
                                     MC_ApmStreamViewModel.Instance.PageCmd.Execute("CLOSE");
                                 }
                                 else
                                 {
-                                    bool flag4 = a == "Mode_LightBand/RenraDex.Keyboard.SK108.Stream/MC_Stream.xaml";
-                                    if (flag4)
+                                    if (a == "Mode_LightBand/RenraDex.Keyboard.SK108.Stream/MC_Stream.xaml")
                                     {
                                         MC_StreamViewModel.Instance.PageCmd.Execute("CLOSE");
                                     }
                                     else
                                     {
-                                        bool flag5 = a == "Mode_LightBand/RenraDex.Keyboard.SK108.Gradient/MC_Gradient.xaml";
-                                        if (flag5)
+                                        if (a == "Mode_LightBand/RenraDex.Keyboard.SK108.Gradient/MC_Gradient.xaml")
                                         {
                                             MC_GradientViewModel.Instance.PageCmd.Execute("CLOSE");
                                         }
                                         else
                                         {
-                                            bool flag6 = a == "Mode_LightBand/RenraDex.Keyboard.SK108.Star/MC_Star.xaml";
-                                            if (flag6)
+                                            if (a == "Mode_LightBand/RenraDex.Keyboard.SK108.Star/MC_Star.xaml")
                                             {
                                                 MC_StarViewModel.Instance.PageCmd.Execute("CLOSE");
                                             }
                                             else
                                             {
-                                                bool flag7 = a == "Mode_LightBand/RenraDex.Keyboard.SK108.Breath/MC_Breath.xaml";
-                                                if (flag7)
+                                                if (a == "Mode_LightBand/RenraDex.Keyboard.SK108.Breath/MC_Breath.xaml")
                                                 {
                                                     MC_BreathViewModel.Instance.PageCmd.Execute("CLOSE");
                                                 }
                                                 else
                                                 {
-                                                    bool flag8 = a == "Mode_LightBand/RenraDex.Keyboard.SK108.Normally/MC_Normally.xaml";
-                                                    if (flag8)
+                                                    if (a == "Mode_LightBand/RenraDex.Keyboard.SK108.Normally/MC_Normally.xaml")
                                                     {
                                                         MC_NormallyViewModel.Instance.PageCmd.Execute("CLOSE");
                                                     }
                                                     else
                                                     {
-                                                        bool flag9 = a == "Mode_LightBand/RenraDex.Keyboard.SK108.Mode_MixCircle.ApmGradient/MC_ApmGradient.xaml";
-                                                        if (flag9)
+                                                        if (a == "Mode_LightBand/RenraDex.Keyboard.SK108.Mode_MixCircle.ApmGradient/MC_ApmGradient.xaml")
                                                         {
                                                             MC_ApmGradientViewModel.Instance.PageCmd.Execute("CLOSE");
                                                         }
                                                         else
                                                         {
-                                                            bool flag10 = a == "Mode_LightBand/RenraDex.Keyboard.SK108.Blink/MC_Blink.xaml";
-                                                            if (flag10)
+                                                            if (a == "Mode_LightBand/RenraDex.Keyboard.SK108.Blink/MC_Blink.xaml")
                                                             {
                                                                 MC_BlinkViewModel.Instance.PageCmd.Execute("CLOSE");
                                                             }
                                                             else
                                                             {
-                                                                bool flag11 = a == "Mode_LightBand/RenraDex.Keyboard.SK108.Mode_MixCircle.ApmReptile/MC_ApmReptile.xaml";
-                                                                if (flag11)
+                                                                if (a == "Mode_LightBand/RenraDex.Keyboard.SK108.Mode_MixCircle.ApmReptile/MC_ApmReptile.xaml")
                                                                 {
                                                                     MC_ApmReptileViewModel.Instance.PageCmd.Execute("CLOSE");
                                                                 }
