@@ -145,13 +145,13 @@ namespace RenraDex.Keyboard.Pro84
                     .sendBuf.writeAddr, 8] = IsCustomRGB;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev
                     .sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev
-                    .sendBuf.writeAddr, 9] = (byte)(BreathColor.Color.R);
+                    .sendBuf.writeAddr, 9] = BreathColor.Color.R;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev
                     .sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev
-                    .sendBuf.writeAddr, 10] = (byte)(BreathColor.Color.G);
+                    .sendBuf.writeAddr, 10] = BreathColor.Color.G;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev
                     .sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev
-                    .sendBuf.writeAddr, 11] = (byte)(BreathColor.Color.B);
+                    .sendBuf.writeAddr, 11] = BreathColor.Color.B;
 
 
 

@@ -115,13 +115,13 @@ namespace RenraDex.Keyboard.Pro84
                     .sendBuf.writeAddr, 8] = IsCustomRGB;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev
                     .sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev
-                    .sendBuf.writeAddr, 9] = (byte)(NormallyColor.Color.R);
+                    .sendBuf.writeAddr, 9] = NormallyColor.Color.R;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev
                     .sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev
-                    .sendBuf.writeAddr, 10] = (byte)(NormallyColor.Color.G);
+                    .sendBuf.writeAddr, 10] = NormallyColor.Color.G;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev
                     .sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev
-                    .sendBuf.writeAddr, 11] = (byte)(NormallyColor.Color.B);
+                    .sendBuf.writeAddr, 11] = NormallyColor.Color.B;
 
 
 
