@@ -70,9 +70,9 @@ namespace RenraDex.Keyboard.SK68
             {
                 // A new brush is built on every read, so callers compare by Color rather than by
                 // brush reference.
-                return new SolidColorBrush(Color.FromRgb((byte)NavigationViewModel.Instance.mixCircle.breath.r, 
-                                                         (byte)NavigationViewModel.Instance.mixCircle.breath.g, 
-                                                         (byte)NavigationViewModel.Instance.mixCircle.breath.b));
+                return new SolidColorBrush(Color.FromRgb(NavigationViewModel.Instance.mixCircle.breath.r, 
+                                                         NavigationViewModel.Instance.mixCircle.breath.g, 
+                                                         NavigationViewModel.Instance.mixCircle.breath.b));
             }
             set
             {

@@ -45,9 +45,9 @@ namespace RenraDex.Keyboard.SK68
             {
                 // A new brush is built on every read from the r, g, b stored on
                 // mixCircle.normally.
-                return new SolidColorBrush(Color.FromRgb((byte)NavigationViewModel.Instance.mixCircle.normally.r, 
-                                                         (byte)NavigationViewModel.Instance.mixCircle.normally.g, 
-                                                         (byte)NavigationViewModel.Instance.mixCircle.normally.b));
+                return new SolidColorBrush(Color.FromRgb(NavigationViewModel.Instance.mixCircle.normally.r, 
+                                                         NavigationViewModel.Instance.mixCircle.normally.g, 
+                                                         NavigationViewModel.Instance.mixCircle.normally.b));
             }
             set
             {

@@ -547,7 +547,7 @@ namespace RenraDex.Keyboard.SK68
                         writeAddr, 6] = (byte)b;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[
                     NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.
-                        writeAddr, 7] = (byte)NavigationViewModel.Instance.mixEnter.key[a, b].locked;
+                        writeAddr, 7] = NavigationViewModel.Instance.mixEnter.key[a, b].locked;
 
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.
                     writeAddr++;
