@@ -120,8 +120,7 @@ namespace RenraDex.Keyboard.YU65
 		{
 			get
 			{
-				KEY_MODE kEY_MODE = this.mode;
-				switch (kEY_MODE)
+				switch (this.mode)
 				{
 					case KEY_MODE.MOD:
 						// type 0 names a key, type 1 a mouse action, and any other value shows
