@@ -411,8 +411,7 @@ namespace RenraDex.Keyboard.MixSe64
                 }
                 // Key mode 0 splits further by the remap mode; 1 is a macro, 2 a media key. Other
                 // values leave the button's mode unchanged.
-                byte num = NavigationViewModel.Instance.fullKeyProg.key[phyRow, phyCol].mode;
-                switch (num)
+                switch (NavigationViewModel.Instance.fullKeyProg.key[phyRow, phyCol].mode)
                 {
                     case 0:
                         switch (NavigationViewModel.Instance.fullKeyProg.key[phyRow, phyCol].mod.mode)
