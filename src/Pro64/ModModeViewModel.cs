@@ -338,25 +338,25 @@ namespace RenraDex.Keyboard.Pro64
 
                         // The virtual-key code in the low byte maps to a row and column. 255 in
                         // either means the key has no place on this keyboard and is skipped.
-                        byte a = KeyList.VK_TO_INDEX[hookDataWp & 0xff, 0];
-                        byte b = KeyList.VK_TO_INDEX[hookDataWp & 0xff, 1];
-                        if (a != 255 && b != 255)
+                        byte row = KeyList.VK_TO_INDEX[hookDataWp & 0xff, 0];
+                        byte col = KeyList.VK_TO_INDEX[hookDataWp & 0xff, 1];
+                        if (row != 255 && col != 255)
                         {
                             curMod.type = 0;
 
-                            // EnterDetected may change a and b, so it runs before they are stored
+                            // EnterDetected may change row and col, so it runs before they are stored
                             // or used to index pkb.
-                            KeyList.EnterDetected(hookDataWp, ref a, ref b);
+                            KeyList.EnterDetected(hookDataWp, ref row, ref col);
 
-                            curMod.keyRow = a;
-                            curMod.keyCol = b;
+                            curMod.keyRow = row;
+                            curMod.keyCol = col;
 
-                            DesContent = KeyList.keyStr[a, b].ToString();
+                            DesContent = KeyList.keyStr[row, col].ToString();
 
                             Application.Current.Dispatcher.Invoke(new Action(
                             delegate ()
                             {
-                                FullKeyProgViewModel.Instance.pkb[a, b].IsKeyDown = true;
+                                FullKeyProgViewModel.Instance.pkb[row, col].IsKeyDown = true;
                             }
                             ));
                         }
@@ -366,17 +366,17 @@ namespace RenraDex.Keyboard.Pro64
 
                         // On key-up only the highlight is cleared. The chosen target stays as it
                         // was.
-                        byte a = KeyList.VK_TO_INDEX[hookDataWp & 0xff, 0];
-                        byte b = KeyList.VK_TO_INDEX[hookDataWp & 0xff, 1];
+                        byte row = KeyList.VK_TO_INDEX[hookDataWp & 0xff, 0];
+                        byte col = KeyList.VK_TO_INDEX[hookDataWp & 0xff, 1];
 
-                        if (a != 255 && b != 255)
+                        if (row != 255 && col != 255)
                         {
-                            KeyList.EnterDetected(hookDataWp, ref a, ref b);
+                            KeyList.EnterDetected(hookDataWp, ref row, ref col);
 
                             Application.Current.Dispatcher.Invoke(new Action(
                             delegate ()
                             {
-                                FullKeyProgViewModel.Instance.pkb[a, b].IsKeyDown = false;
+                                FullKeyProgViewModel.Instance.pkb[row, col].IsKeyDown = false;
                             }
                             ));
                         }
