@@ -5,7 +5,7 @@ using System.Windows.Controls;
 namespace RenraDex.Keyboard.Mon65
 {
     /// <summary>
-    /// MedieModeView.xaml 的交互逻辑
+    /// MediaModeView.xaml 的交互逻辑
     /// </summary>
     public partial class MediaModeView : Page
     {
