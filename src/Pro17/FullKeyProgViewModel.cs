@@ -15,8 +15,7 @@ namespace RenraDex.Keyboard.Pro17
 		{
 			get
 			{
-				bool flag = FullKeyProgViewModel.instance == null;
-				if (flag)
+				if (FullKeyProgViewModel.instance == null)
 				{
 					FullKeyProgViewModel.instance = new FullKeyProgViewModel();
 				}
@@ -51,26 +50,22 @@ namespace RenraDex.Keyboard.Pro17
 		/// </summary>
 		public void KeyUpDown_Execute(object parameter)
 		{
-			bool flag = base.CurPage != null;
-			if (flag)
+			if (base.CurPage != null)
 			{
 				Hook hook = null;
-				bool flag2 = ModModeViewModel.Instance.hook != null;
-				if (flag2)
+				if (ModModeViewModel.Instance.hook != null)
 				{
 					hook = ModModeViewModel.Instance.hook;
 				}
 				else
 				{
-					bool flag3 = ProgModeViewModel.Instance.hook != null;
-					if (flag3)
+					if (ProgModeViewModel.Instance.hook != null)
 					{
 						hook = ProgModeViewModel.Instance.hook;
 					}
 					else
 					{
-						bool flag4 = KeyLayerViewModel.Instance.hook != null;
-						if (flag4)
+						if (KeyLayerViewModel.Instance.hook != null)
 						{
 							hook = KeyLayerViewModel.Instance.hook;
 						}
@@ -82,8 +77,7 @@ namespace RenraDex.Keyboard.Pro17
 				{
 					','
 				});
-				bool flag5 = hook != null;
-				if (flag5)
+				if (hook != null)
 				{
 					byte state = Convert.ToByte(array[0]);
 					byte row = Convert.ToByte(array[1]);
@@ -101,11 +95,9 @@ namespace RenraDex.Keyboard.Pro17
 				}
 				else
 				{
-					bool flag6 = base.CurPage == new Uri(Get(26128), UriKind.Relative);
-					if (flag6)
+					if (base.CurPage == new Uri(Get(26128), UriKind.Relative))
 					{
-						bool flag7 = array[0] == Get(19222);
-						if (flag7)
+						if (array[0] == Get(19222))
 						{
 							ProgModeViewModel.Instance.IsTipShow = true;
 						}
@@ -138,9 +130,8 @@ namespace RenraDex.Keyboard.Pro17
 				// Substring throw, since the start index becomes -1.
 				string text = NavigationViewModel.Instance.RomVer;
 				int startIndex = text.Length - 1;
-				bool flag = text.Substring(startIndex, 1) == Get(19222);
 				Thickness result;
-				if (flag)
+				if (text.Substring(startIndex, 1) == Get(19222))
 				{
 					result = this.keyFnMargin;
 				}
@@ -162,9 +153,8 @@ namespace RenraDex.Keyboard.Pro17
 			{
 				string text = NavigationViewModel.Instance.RomVer;
 				int startIndex = text.Length - 1;
-				bool flag = text.Substring(startIndex, 1) == Get(19222);
 				Thickness result;
-				if (flag)
+				if (text.Substring(startIndex, 1) == Get(19222))
 				{
 					result = this.keyCapsMargin;
 				}
@@ -220,8 +210,7 @@ namespace RenraDex.Keyboard.Pro17
 			{
 				for (int i = 0; i < 4; i++)
 				{
-					bool flag = NavigationViewModel.Instance.layer_key[i].is_actived == 1;
-					if (flag)
+					if (NavigationViewModel.Instance.layer_key[i].is_actived == 1)
 					{
 						byte phyRow = NavigationViewModel.Instance.layer_key[i].row;
 						byte phyCol = NavigationViewModel.Instance.layer_key[i].col;
@@ -258,8 +247,7 @@ namespace RenraDex.Keyboard.Pro17
 			}
 			// Key states are painted only when a profile is already loaded. Otherwise the buttons
 			// keep their default look.
-			bool flag = NavigationViewModel.Instance.fullKeyProg != null;
-			if (flag)
+			if (NavigationViewModel.Instance.fullKeyProg != null)
 			{
 				this.ReloadAllKey();
 			}
@@ -272,18 +260,15 @@ namespace RenraDex.Keyboard.Pro17
 		/// </summary>
 		public override void UnloadedCmd_Execute(object parameter)
 		{
-			bool flag = base.CurPage != null;
-			if (flag)
+			if (base.CurPage != null)
 			{
 				base.CurPage = null;
 			}
-			bool flag2 = this.curKey != null;
-			if (flag2)
+			if (this.curKey != null)
 			{
 				this.curKey.IsSelected = false;
 			}
-			bool flag3 = this.SelectorVisible == Visibility.Visible;
-			if (flag3)
+			if (this.SelectorVisible == Visibility.Visible)
 			{
 				this.SelectorVisible = Visibility.Hidden;
 			}
@@ -312,8 +297,7 @@ namespace RenraDex.Keyboard.Pro17
 				break;
 			case FullKeyProgPageCmd.SELECTOR_RETURN:
 				this.HideSelector();
-				bool flag = this.curKey != null;
-				if (flag)
+				if (this.curKey != null)
 				{
 					this.curKey.IsSelected = false;
 				}
@@ -344,8 +328,7 @@ namespace RenraDex.Keyboard.Pro17
 		{
 			// A key opens the selector only when no sub-page is shown, its style is 0, and it has
 			// just become selected.
-			bool flag = base.CurPage == null && (parameter as ProgKeyboardButton).CurStyle == 0 && (parameter as ProgKeyboardButton).IsSelected;
-			if (flag)
+			if (base.CurPage == null && (parameter as ProgKeyboardButton).CurStyle == 0 && (parameter as ProgKeyboardButton).IsSelected)
 			{
 				this.curKey = (parameter as ProgKeyboardButton);
 				this.curPhyRow = this.curKey.PhyRow;
@@ -362,8 +345,7 @@ namespace RenraDex.Keyboard.Pro17
 		public void KeyLayerCmd_Execute(object parameter)
 		{
 			this.HideSelector();
-			bool flag = this.curKey != null;
-			if (flag)
+			if (this.curKey != null)
 			{
 				this.curKey.IsSelected = false;
 			}
@@ -407,8 +389,7 @@ namespace RenraDex.Keyboard.Pro17
 			}
 			// A parameter longer than one character also starts a new task. A single character
 			// only raises a property change.
-			bool flag = parameter.ToString().Length > 1;
-			if (flag)
+			if (parameter.ToString().Length > 1)
 			{
 				NavigationViewModel.Instance.newTaskID++;
 			}
@@ -422,8 +403,7 @@ namespace RenraDex.Keyboard.Pro17
 
 		private void ShowSelector()
 		{
-			bool flag = this.SelectorVisible != Visibility.Visible;
-			if (flag)
+			if (this.SelectorVisible != Visibility.Visible)
 			{
 				this.SelectorVisible = Visibility.Visible;
 			}
@@ -431,8 +411,7 @@ namespace RenraDex.Keyboard.Pro17
 
 		private void HideSelector()
 		{
-			bool flag = this.SelectorVisible == Visibility.Visible;
-			if (flag)
+			if (this.SelectorVisible == Visibility.Visible)
 			{
 				this.SelectorVisible = Visibility.Hidden;
 			}
@@ -440,8 +419,7 @@ namespace RenraDex.Keyboard.Pro17
 
 		private void ProgKeyLock(byte row, byte col)
 		{
-			bool flag = NavigationViewModel.Instance.conn_index != -1;
-			if (flag)
+			if (NavigationViewModel.Instance.conn_index != -1)
 			{
 				MainWindowViewModel instance = MainWindowViewModel.Instance;
 				int enabledLevel = instance.EnabledLevel;
@@ -453,16 +431,14 @@ namespace RenraDex.Keyboard.Pro17
 				// fullKeyProg is indexed by physical row and column, while pkb uses the app
 				// indices b and b2 converted above. Mixing the two would lock the wrong button on
 				// screen.
-				bool flag2 = NavigationViewModel.Instance.fullKeyProg.key[(int)row, (int)col].locked == 1;
-				if (flag2)
+				if (NavigationViewModel.Instance.fullKeyProg.key[(int)row, (int)col].locked == 1)
 				{
 					NavigationViewModel.Instance.fullKeyProg.key[(int)row, (int)col].locked = 0;
 					this.pkb[(int)b, (int)b2].IsLocked = false;
 				}
 				else
 				{
-					bool flag3 = NavigationViewModel.Instance.fullKeyProg.key[(int)row, (int)col].locked == 0;
-					if (flag3)
+					if (NavigationViewModel.Instance.fullKeyProg.key[(int)row, (int)col].locked == 0)
 					{
 						NavigationViewModel.Instance.fullKeyProg.key[(int)row, (int)col].locked = 1;
 						this.pkb[(int)b, (int)b2].IsLocked = true;
@@ -529,8 +505,7 @@ namespace RenraDex.Keyboard.Pro17
 
 		public void ResetKey(byte phyRow, byte phyCol)
 		{
-			bool flag = NavigationViewModel.Instance.conn_index != -1;
-			if (flag)
+			if (NavigationViewModel.Instance.conn_index != -1)
 			{
 				MainWindowViewModel instance = MainWindowViewModel.Instance;
 				int enabledLevel = instance.EnabledLevel;
@@ -572,8 +547,7 @@ namespace RenraDex.Keyboard.Pro17
 			{
 				for (int j = 0; j < 4; j++)
 				{
-					bool flag = NavigationViewModel.Instance.fullKeyProg.key[i, j].mode == 1;
-					if (flag)
+					if (NavigationViewModel.Instance.fullKeyProg.key[i, j].mode == 1)
 					{
 						tmp += (ushort)NavigationViewModel.Instance.fullKeyProg.key[i, j].prog.step;
 					}
@@ -600,8 +574,7 @@ namespace RenraDex.Keyboard.Pro17
 			{
 				for (int j = 0; j < 21; j++)
 				{
-					bool flag = this.pkb[i, j] != null;
-					if (flag)
+					if (this.pkb[i, j] != null)
 					{
 						this.pkb[i, j].IsSelected = false;
 					}
@@ -615,8 +588,7 @@ namespace RenraDex.Keyboard.Pro17
 			{
 				for (int j = 0; j < 21; j++)
 				{
-					bool flag = this.pkb[i, j] != null;
-					if (flag)
+					if (this.pkb[i, j] != null)
 					{
 						this.pkb[i, j].IsKeyDown = false;
 					}
@@ -630,8 +602,7 @@ namespace RenraDex.Keyboard.Pro17
 			{
 				for (int j = 0; j < 21; j++)
 				{
-					bool flag = this.pkb[i, j] != null;
-					if (flag)
+					if (this.pkb[i, j] != null)
 					{
 						this.pkb[i, j].ProgFlagVisible = false;
 					}
@@ -649,8 +620,7 @@ namespace RenraDex.Keyboard.Pro17
 			{
 				int num = (int)progKey.keyCol[i];
 				int num2 = (int)progKey.keyRow[i];
-				bool flag = progKey.type[i] == 0 && this.pkb[num2, num] != null;
-				if (flag)
+				if (progKey.type[i] == 0 && this.pkb[num2, num] != null)
 				{
 					this.pkb[num2, num].ProgFlagVisible = true;
 				}
@@ -663,20 +633,17 @@ namespace RenraDex.Keyboard.Pro17
 			byte appCol = phyCol;
 			KeyList.PhyToAppIndex(ref appRow, ref appCol);
 			// Nothing happens before the page has loaded its buttons or while no profile is set.
-			bool flag = this.pkb == null || this.pkb[(int)appRow, (int)appCol] == null || NavigationViewModel.Instance.fullKeyProg == null;
-			if (!flag)
+			if (!(this.pkb == null || this.pkb[(int)appRow, (int)appCol] == null || NavigationViewModel.Instance.fullKeyProg == null))
 			{
 				// A locked value other than 0 or 1 leaves IsLocked unchanged, and an unknown mode
 				// leaves Mode unchanged.
-				bool flag2 = NavigationViewModel.Instance.fullKeyProg.key[(int)phyRow, (int)phyCol].locked == 1;
-				if (flag2)
+				if (NavigationViewModel.Instance.fullKeyProg.key[(int)phyRow, (int)phyCol].locked == 1)
 				{
 					this.pkb[(int)appRow, (int)appCol].IsLocked = true;
 				}
 				else
 				{
-					bool flag3 = NavigationViewModel.Instance.fullKeyProg.key[(int)phyRow, (int)phyCol].locked == 0;
-					if (flag3)
+					if (NavigationViewModel.Instance.fullKeyProg.key[(int)phyRow, (int)phyCol].locked == 0)
 					{
 						this.pkb[(int)appRow, (int)appCol].IsLocked = false;
 					}
