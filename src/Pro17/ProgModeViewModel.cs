@@ -592,7 +592,7 @@ namespace RenraDex.Keyboard.Pro17
             {
                 MainWindowViewModel mainWindow = MainWindowViewModel.Instance;
                 // The UI enabled level is lowered for the send. Here it is raised again only on
-                // the failure paths (flag set). On success it stays lowered here.
+                // the failure paths (nothingSent set). On success it stays lowered here.
                 int level = mainWindow.EnabledLevel - 1;
                 mainWindow.EnabledLevel = level;
                 ProgKey progKey = null;
@@ -623,7 +623,7 @@ namespace RenraDex.Keyboard.Pro17
                     }
                     progKey = this.savedProg;
                 }
-                bool flag = false;
+                bool nothingSent = false;
                 if (progKey != null && progKey.step > 0)
                 {
                     byte oldMode = NavigationViewModel.Instance.fullKeyProg.key[(int)FullKeyProgViewModel.Instance.curPhyRow, (int)FullKeyProgViewModel.Instance.curPhyCol].mode;
@@ -632,10 +632,10 @@ namespace RenraDex.Keyboard.Pro17
                     NavigationViewModel.Instance.fullKeyProg.key[(int)FullKeyProgViewModel.Instance.curPhyRow, (int)FullKeyProgViewModel.Instance.curPhyCol].prog = progKey;
                     // The total is over all keys, not just this one. Going over 500 puts this
                     // key's previous mode and macro back and sends nothing.
-                    ushort num = FullKeyProgViewModel.Instance.UpdateAllStep();
-                    if (num > 500)
+                    ushort totalSteps = FullKeyProgViewModel.Instance.UpdateAllStep();
+                    if (totalSteps > 500)
                     {
-                        flag = true;
+                        nothingSent = true;
                         NavigationViewModel.Instance.fullKeyProg.key[(int)FullKeyProgViewModel.Instance.curPhyRow, (int)FullKeyProgViewModel.Instance.curPhyCol].mode = oldMode;
                         NavigationViewModel.Instance.fullKeyProg.key[(int)FullKeyProgViewModel.Instance.curPhyRow, (int)FullKeyProgViewModel.Instance.curPhyCol].prog = oldProg;
                         FullKeyProgViewModel.Instance.UpdateAllStep();
@@ -648,8 +648,8 @@ namespace RenraDex.Keyboard.Pro17
                         NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 8;
                         NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 3;
                         // Bytes 18 and 19 carry the device-wide step total, low byte first.
-                        NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 18] = (byte)num;
-                        NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 19] = (byte)(num >> 8);
+                        NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 18] = (byte)totalSteps;
+                        NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 19] = (byte)(totalSteps >> 8);
                         NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = 0;
                         NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 4] = FullKeyProgViewModel.Instance.curPhyCol;
                         NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 3] = FullKeyProgViewModel.Instance.curPhyRow;
@@ -669,68 +669,68 @@ namespace RenraDex.Keyboard.Pro17
                         NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr += 1;
                         // The ring index must wrap at 512, the size of sendBuf.
                         NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr %= 512;
-                        uint num2;
-                        uint num3;
-                        // With a divisor of 1, the remainder is always 0. So num2 equals step and
-                        // num3 is 1, which means one step per report. For example, 3 steps give 3
+                        uint chunkCount;
+                        uint lastChunkSteps;
+                        // With a divisor of 1, the remainder is always 0. So chunkCount equals step and
+                        // lastChunkSteps is 1, which means one step per report. For example, 3 steps give 3
                         // data reports, numbered 0 to 2.
                         if (progKey.step % 1u == 0u)
                         {
-                            num2 = progKey.step / 1u;
-                            num3 = 1u;
+                            chunkCount = progKey.step / 1u;
+                            lastChunkSteps = 1u;
                         }
                         else
                         {
-                            num2 = progKey.step / 1u + 1u;
-                            num3 = progKey.step % 1u;
+                            chunkCount = progKey.step / 1u + 1u;
+                            lastChunkSteps = progKey.step % 1u;
                         }
-                        for (uint num4 = 0u; num4 < num2; num4 += 1u)
+                        for (uint chunk = 0u; chunk < chunkCount; chunk += 1u)
                         {
                             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 8;
                             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 4;
                             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = 0;
                             // Each data report repeats the chunk count, the chunk index, the key
                             // position and the total step count.
-                            NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 3] = (byte)num2;
-                            NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 4] = (byte)(num2 >> 8);
-                            NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 5] = (byte)num4;
-                            NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 6] = (byte)(num4 >> 8);
-                            NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 7] = (byte)num3;
+                            NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 3] = (byte)chunkCount;
+                            NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 4] = (byte)(chunkCount >> 8);
+                            NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 5] = (byte)chunk;
+                            NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 6] = (byte)(chunk >> 8);
+                            NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 7] = (byte)lastChunkSteps;
                             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 8] = FullKeyProgViewModel.Instance.curPhyCol;
                             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 9] = FullKeyProgViewModel.Instance.curPhyRow;
                             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 10] = (byte)progKey.step;
                             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 11] = (byte)(progKey.step >> 8);
-                            uint num5;
-                            if (num4 != num2 - 1u)
+                            uint chunkSteps;
+                            if (chunk != chunkCount - 1u)
                             {
-                                num5 = 1u;
+                                chunkSteps = 1u;
                             }
                             else
                             {
-                                num5 = num3;
+                                chunkSteps = lastChunkSteps;
                             }
-                            for (uint num6 = 0u; num6 < num5; num6 += 1u)
+                            for (uint stepInChunk = 0u; stepInChunk < chunkSteps; stepInChunk += 1u)
                             {
                                 // The step index is chunk plus offset. This is only correct while
                                 // each chunk holds one step.
-                                uint num7 = num4 + num6;
+                                uint stepIndex = chunk + stepInChunk;
                                 // Each step takes 8 bytes starting at byte 12: interval (2 bytes),
                                 // 2 unused, type, then key col/row or mouse button, then status at
                                 // byte 19.
-                                uint num8 = num6 * 8u;
-                                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 12 + (int)num8] = (byte)progKey.interval[(int)num7];
-                                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 13 + (int)num8] = (byte)(progKey.interval[(int)num7] >> 8);
-                                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 16 + (int)num8] = progKey.type[(int)num7];
-                                if (progKey.type[(int)num7] == 0)
+                                uint stepOffset = stepInChunk * 8u;
+                                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 12 + (int)stepOffset] = (byte)progKey.interval[(int)stepIndex];
+                                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 13 + (int)stepOffset] = (byte)(progKey.interval[(int)stepIndex] >> 8);
+                                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 16 + (int)stepOffset] = progKey.type[(int)stepIndex];
+                                if (progKey.type[(int)stepIndex] == 0)
                                 {
-                                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 17 + (int)num8] = progKey.keyCol[(int)num7];
-                                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 18 + (int)num8] = progKey.keyRow[(int)num7];
+                                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 17 + (int)stepOffset] = progKey.keyCol[(int)stepIndex];
+                                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 18 + (int)stepOffset] = progKey.keyRow[(int)stepIndex];
                                 }
-                                else if (progKey.type[(int)num7] == 1)
+                                else if (progKey.type[(int)stepIndex] == 1)
                                 {
-                                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 17 + (int)num8] = progKey.mouseButton[(int)num7];
+                                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 17 + (int)stepOffset] = progKey.mouseButton[(int)stepIndex];
                                 }
-                                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 19 + (int)num8] = progKey.status[(int)num7];
+                                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 19 + (int)stepOffset] = progKey.status[(int)stepIndex];
                             }
                             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr += 1;
                             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr %= 512;
@@ -742,10 +742,10 @@ namespace RenraDex.Keyboard.Pro17
                 }
                 else
                 {
-                    flag = true;
+                    nothingSent = true;
                 }
                 // Gives back the level taken above only when nothing was sent.
-                if (flag && MainWindowViewModel.Instance.EnabledLevel < 0)
+                if (nothingSent && MainWindowViewModel.Instance.EnabledLevel < 0)
                 {
                     MainWindowViewModel mainWindowAgain = MainWindowViewModel.Instance;
                     level = mainWindowAgain.EnabledLevel + 1;
