@@ -264,12 +264,12 @@ namespace RenraDex.Keyboard.Pro17
                 {
                     ','
                 });
-                byte value = System.Convert.ToByte(array[0]);
-                byte value2 = System.Convert.ToByte(array[1]);
+                byte state = System.Convert.ToByte(array[0]);
+                byte button = System.Convert.ToByte(array[1]);
                 this.hook.clickMouseFIFO.data[(int)this.hook.clickMouseFIFO.writeAddr].type = 1;
                 this.hook.clickMouseFIFO.data[(int)this.hook.clickMouseFIFO.writeAddr].delay = this.hook.progTim.GetDelay();
-                this.hook.clickMouseFIFO.data[(int)this.hook.clickMouseFIFO.writeAddr].state = value;
-                this.hook.clickMouseFIFO.data[(int)this.hook.clickMouseFIFO.writeAddr].row = value2;
+                this.hook.clickMouseFIFO.data[(int)this.hook.clickMouseFIFO.writeAddr].state = state;
+                this.hook.clickMouseFIFO.data[(int)this.hook.clickMouseFIFO.writeAddr].row = button;
                 this.hook.clickMouseFIFO.writeAddr += 1;
                 // The write index must wrap at MAX_PROG_STEP, the same size the reader uses.
                 this.hook.clickMouseFIFO.writeAddr %= this.hook.MAX_PROG_STEP;
