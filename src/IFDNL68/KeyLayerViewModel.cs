@@ -301,7 +301,7 @@ namespace RenraDex.Keyboard.IFDNL68
                     {
                         // Only entries of type 0 are handled.
                         if (hook.hookFIFO.data[hook.hookFIFO.readAddr].type == 0)
-                            KeyBoardHook((int)hook.hookFIFO.data[hook.hookFIFO.readAddr].wParam, (int)hook.hookFIFO.data[hook.hookFIFO.readAddr].hwnd);
+                            KeyBoardHook(hook.hookFIFO.data[hook.hookFIFO.readAddr].wParam, hook.hookFIFO.data[hook.hookFIFO.readAddr].hwnd);
                         else
                             while (true) { };//出错死循环，让开发者查询错误
                         hook.hookFIFO.readAddr++;

@@ -87,10 +87,10 @@ namespace RenraDex.Keyboard.IFDNL68
                     newTaskID++;
                 }
                 if (NavigationViewModel.Instance.conn_index != -1 &&
-                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].eq_stream_speed != (ushort)(value)
+                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].eq_stream_speed != value
                     )
                 {
-                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].eq_stream_speed = (ushort)(value);
+                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].eq_stream_speed = value;
                 }
             }
         }
@@ -111,10 +111,10 @@ namespace RenraDex.Keyboard.IFDNL68
                     newTaskID++;
                 }
                 if (NavigationViewModel.Instance.conn_index != -1 &&
-                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].eq_spec_style != (ushort)(value)
+                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].eq_spec_style != value
                     )
                 {
-                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].eq_spec_style = (ushort)(value);
+                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].eq_spec_style = value;
                 }
             }
         }
@@ -135,10 +135,10 @@ namespace RenraDex.Keyboard.IFDNL68
                     newTaskID++;
                 }
                 if (NavigationViewModel.Instance.conn_index != -1 &&
-                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].main_gain != (sbyte)(value)
+                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].main_gain != value
                     )
                 {
-                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].main_gain = (sbyte)(value);
+                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].main_gain = value;
                 }
             }
         }
@@ -160,10 +160,10 @@ namespace RenraDex.Keyboard.IFDNL68
                     newTaskID++;
                 }
                 if (NavigationViewModel.Instance.conn_index != -1 &&
-                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].spec_gain[0] != (sbyte)(value)
+                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].spec_gain[0] != value
                     )
                 {
-                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].spec_gain[0] = (sbyte)(value);
+                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].spec_gain[0] = value;
                 }
             }
         }
@@ -181,10 +181,10 @@ namespace RenraDex.Keyboard.IFDNL68
                     newTaskID++;
                 }
                 if (NavigationViewModel.Instance.conn_index != -1 &&
-                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].spec_gain[1] != (sbyte)(value)
+                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].spec_gain[1] != value
                     )
                 {
-                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].spec_gain[1] = (sbyte)(value);
+                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].spec_gain[1] = value;
                 }
             }
         }
@@ -202,10 +202,10 @@ namespace RenraDex.Keyboard.IFDNL68
                     newTaskID++;
                 }
                 if (NavigationViewModel.Instance.conn_index != -1 &&
-                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].spec_gain[2] != (sbyte)(value)
+                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].spec_gain[2] != value
                     )
                 {
-                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].spec_gain[2] = (sbyte)(value);
+                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].spec_gain[2] = value;
                 }
             }
         }
@@ -223,10 +223,10 @@ namespace RenraDex.Keyboard.IFDNL68
                     newTaskID++;
                 }
                 if (NavigationViewModel.Instance.conn_index != -1 &&
-                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].spec_gain[3] != (sbyte)(value)
+                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].spec_gain[3] != value
                     )
                 {
-                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].spec_gain[3] = (sbyte)(value);
+                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].spec_gain[3] = value;
                 }
             }
         }
@@ -244,10 +244,10 @@ namespace RenraDex.Keyboard.IFDNL68
                     newTaskID++;
                 }
                 if (NavigationViewModel.Instance.conn_index != -1 &&
-                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].spec_gain[4] != (sbyte)(value)
+                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].spec_gain[4] != value
                     )
                 {
-                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].spec_gain[4] = (sbyte)(value);
+                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].spec_gain[4] = value;
                 }
             }
         }
@@ -265,10 +265,10 @@ namespace RenraDex.Keyboard.IFDNL68
                     newTaskID++;
                 }
                 if (NavigationViewModel.Instance.conn_index != -1 &&
-                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].spec_gain[5] != (sbyte)(value)
+                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].spec_gain[5] != value
                     )
                 {
-                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].spec_gain[5] = (sbyte)(value);
+                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].spec_gain[5] = value;
                 }
             }
         }
@@ -341,7 +341,7 @@ namespace RenraDex.Keyboard.IFDNL68
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 0x08;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 0x05;
                 // Byte 2 copies mixButtom.mode rather than a fixed value.
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = (byte)(NavigationViewModel.Instance.mixButtom.mode);
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = NavigationViewModel.Instance.mixButtom.mode;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 7] = (this.EqMode);
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 8] = (this.EqButtomMode);
                 // Both speeds are little-endian ushorts: 12000 (0x2EE0) gives byte 3 = 0xE0 and

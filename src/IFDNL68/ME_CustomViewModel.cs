@@ -380,7 +380,7 @@ namespace RenraDex.Keyboard.IFDNL68
                             // full tip is shown instead.
                             if (tempProg.step < 800)
                             {
-                                tempProg.delay[tempProg.step] = (uint)delay;
+                                tempProg.delay[tempProg.step] = delay;
                                 tempProg.row[tempProg.step] = row;
                                 tempProg.col[tempProg.step] = col;
                                 tempProg.status[tempProg.step] = 1;
@@ -421,7 +421,7 @@ namespace RenraDex.Keyboard.IFDNL68
                         tempProg.upCnt++;
                         if (tempProg.step < 800)
                         {
-                            tempProg.delay[tempProg.step] = (uint)delay;
+                            tempProg.delay[tempProg.step] = delay;
                             tempProg.row[tempProg.step] = row;
                             tempProg.col[tempProg.step] = col;
                             tempProg.status[tempProg.step] = 0;
@@ -451,7 +451,7 @@ namespace RenraDex.Keyboard.IFDNL68
                         tempProg.downCnt++;
                         if (tempProg.step < 800)
                         {
-                            tempProg.delay[tempProg.step] = (uint)delay;
+                            tempProg.delay[tempProg.step] = delay;
                             tempProg.row[tempProg.step] = row;
                             tempProg.col[tempProg.step] = col;
                             tempProg.status[tempProg.step] = 1;
@@ -474,7 +474,7 @@ namespace RenraDex.Keyboard.IFDNL68
                     tempProg.upCnt++;
                     if (tempProg.step < 800)
                     {
-                        tempProg.delay[tempProg.step] = (uint)delay;
+                        tempProg.delay[tempProg.step] = delay;
                         tempProg.row[tempProg.step] = row;
                         tempProg.col[tempProg.step] = col;
                         tempProg.status[tempProg.step] = 0;

@@ -500,7 +500,7 @@ namespace RenraDex.Keyboard.IFDNL68
                 // unload.
                 if (mtkb[item.RowNum, item.ColNum] == null)
                 {
-                    mtkb[item.RowNum, item.ColNum] = (RenraDex.UserControl.MixTopKeyboardButton)item;
+                    mtkb[item.RowNum, item.ColNum] = item;
                 }
                 // Only NORMALLY and BREATH store a color; a light in any other mode keeps whatever
                 // LedColor its button already had.

@@ -544,7 +544,7 @@ namespace RenraDex.Keyboard.IFDNL68
                         // Every entry is consumed, even if it is not a keyboard entry. The index
                         // wraps at MAX_PROG_STEP.
                         hook.hookFIFO.readAddr++;
-                        hook.hookFIFO.readAddr %= (UInt32)hook.MAX_PROG_STEP;
+                        hook.hookFIFO.readAddr %= hook.MAX_PROG_STEP;
                     }
 
                     if (hook.clickKeyboardFIFO.readAddr != hook.clickKeyboardFIFO.writeAddr)
@@ -553,7 +553,7 @@ namespace RenraDex.Keyboard.IFDNL68
                         if (hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.readAddr].type == 0)
                             MouseClickHook(hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.readAddr].state, hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.readAddr].row, hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.readAddr].col);
                         hook.clickKeyboardFIFO.readAddr++;
-                        hook.clickKeyboardFIFO.readAddr %= (UInt32)hook.MAX_PROG_STEP;
+                        hook.clickKeyboardFIFO.readAddr %= hook.MAX_PROG_STEP;
                     }
                 }
 
