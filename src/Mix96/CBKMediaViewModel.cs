@@ -315,7 +315,7 @@ namespace RenraDex.Keyboard.Mix96
                 // written and sent.
                 ComboKeyProgViewModel.Instance.CBK_ProgReset((byte)ComboKeyProgViewModel.Instance.new_cbk_index);
                 ComboKeyProgViewModel.Instance.CBK_ModReset((byte)ComboKeyProgViewModel.Instance.new_cbk_index);
-                SendMediaData(tmp_media_key, (byte)ComboKeyProgViewModel.Instance.new_cbk_index, (CBK_CMD)CBK_CMD.CBK_SET);
+                SendMediaData(tmp_media_key, (byte)ComboKeyProgViewModel.Instance.new_cbk_index, CBK_CMD.CBK_SET);
                 // The list is refreshed last so that it shows the slot as just written.
                 ComboKeyProgViewModel.Instance.UpdateCBKList();
             }

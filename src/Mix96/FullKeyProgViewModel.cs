@@ -622,8 +622,8 @@ namespace RenraDex.Keyboard.Mix96
             KeyList.PhyToAppIndex(ref appRow__, ref appCol__);
             // Reads row and col from the button, so pkb must be loaded and hold this key or it
             // throws.
-            NavigationViewModel.Instance.fullKeyProg.key[phyRow, phyCol].mod.keyCol = (byte)pkb[appRow__, appCol__].AppCol;
-            NavigationViewModel.Instance.fullKeyProg.key[phyRow, phyCol].mod.keyRow = (byte)pkb[appRow__, appCol__].AppRow;
+            NavigationViewModel.Instance.fullKeyProg.key[phyRow, phyCol].mod.keyCol = pkb[appRow__, appCol__].AppCol;
+            NavigationViewModel.Instance.fullKeyProg.key[phyRow, phyCol].mod.keyRow = pkb[appRow__, appCol__].AppRow;
             NavigationViewModel.Instance.fullKeyProg.key[phyRow, phyCol].mod.mouseButton = 0;
             NavigationViewModel.Instance.fullKeyProg.key[phyRow, phyCol].mod.mouseWheel = 0;
             NavigationViewModel.Instance.fullKeyProg.key[phyRow, phyCol].mod.mouseX = 0;

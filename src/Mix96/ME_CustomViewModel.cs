@@ -799,7 +799,7 @@ namespace RenraDex.Keyboard.Mix96
                     extra_loop = extra_cnt;
                 for (int j = 0; j < extra_loop; j++)
                 {
-                    int index = ((int)i * 1 + j);
+                    int index = (i * 1 + j);
                     int addr = j * 8;
 
                     NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 12 + addr] = (byte)prog_key.delay[index];

@@ -486,7 +486,7 @@ namespace RenraDex.Keyboard.Mix96
                 NavigationViewModel.Instance.fastConnList[ NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[ NavigationViewModel.Instance.fastConnList[ NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 12] = (byte)(_mod_key.mouseX >> 8);
                 NavigationViewModel.Instance.fastConnList[ NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[ NavigationViewModel.Instance.fastConnList[ NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 13] = (byte)(_mod_key.mouseY);
                 NavigationViewModel.Instance.fastConnList[ NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[ NavigationViewModel.Instance.fastConnList[ NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 14] = (byte)(_mod_key.mouseY >> 8);
-                NavigationViewModel.Instance.fastConnList[ NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[ NavigationViewModel.Instance.fastConnList[ NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 15] = (byte)(_mod_key.mouseWheel);
+                NavigationViewModel.Instance.fastConnList[ NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[ NavigationViewModel.Instance.fastConnList[ NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 15] = _mod_key.mouseWheel;
             }
 
             // The interval is sent little-endian in bytes 17 and 18 for every type and mode. For

@@ -968,7 +968,7 @@ namespace RenraDex.Keyboard.Mix96
             }
             else
             {
-                bufUid = (uint)Adler32_R.GetAlder32_ValueFromProgFile(full);
+                bufUid = Adler32_R.GetAlder32_ValueFromProgFile(full);
             }
             if (bufUid != v)
             {
