@@ -593,7 +593,7 @@ namespace RenraDex.Keyboard.Mon65
                     {
                         // The sum is cast back to ushort on each step, so a total above 65535
                         // wraps around.
-                        num += (ushort)NavigationViewModel.Instance.fullKeyProg.key[i, j].prog.step;
+                        num += NavigationViewModel.Instance.fullKeyProg.key[i, j].prog.step;
                     }
                 }
             }

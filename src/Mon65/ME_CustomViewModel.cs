@@ -389,7 +389,7 @@ namespace RenraDex.Keyboard.Mon65
                             // The stored rollDelay includes the last step's delay (see the save
                             // path), so it is subtracted here to show only the repeat interval.
                             // Example: stored 235 with a last delay of 35 shows 200.
-                            RollDelay = (uint)(recordViewTemp.rollDelay- System.Convert.ToUInt32(recordViewTemp.delay[recordViewTemp.step-1]));
+                            RollDelay = recordViewTemp.rollDelay- System.Convert.ToUInt32(recordViewTemp.delay[recordViewTemp.step-1]);
                         }
                     }
                     else
@@ -493,8 +493,8 @@ namespace RenraDex.Keyboard.Mon65
                 {
                      switch (wParam)
                      {
-                         case (int)Hook.WM_KEYDOWN:
-                         case (int)Hook.WM_SYSKEYDOWN:
+                         case Hook.WM_KEYDOWN:
+                         case Hook.WM_SYSKEYDOWN:
                              // A press is stored only when neither the keyboard nor the mouse path
                              // already holds this key, so auto-repeat presses from holding a key
                              // are not recorded twice.
@@ -529,8 +529,8 @@ namespace RenraDex.Keyboard.Mon65
                              }
 
                         break;
-                         case (int)Hook.WM_KEYUP:
-                         case (int)Hook.WM_SYSKEYUP:
+                         case Hook.WM_KEYUP:
+                         case Hook.WM_SYSKEYUP:
 
                              // A release is stored only once both the keyboard and the mouse
                              // sources have let go of the key. If the other source still holds it,

@@ -260,8 +260,8 @@ namespace RenraDex.Keyboard.Mon65
 
                 hook.clickMouseFIFO.data[hook.clickMouseFIFO.writeAddr].type = 1;
                 hook.clickMouseFIFO.data[hook.clickMouseFIFO.writeAddr].delay = hook.progTim.GetDelay();
-                hook.clickMouseFIFO.data[hook.clickMouseFIFO.writeAddr].state = (byte)type;
-                hook.clickMouseFIFO.data[hook.clickMouseFIFO.writeAddr].row = (byte)part;
+                hook.clickMouseFIFO.data[hook.clickMouseFIFO.writeAddr].state = type;
+                hook.clickMouseFIFO.data[hook.clickMouseFIFO.writeAddr].row = part;
                 // This posts a click into the same ring the record thread drains. The write index
                 // wraps at MAX_PROG_STEP.
                 hook.clickMouseFIFO.writeAddr++;
@@ -670,8 +670,8 @@ namespace RenraDex.Keyboard.Mon65
                             dev.sendBuf.data[dev.sendBuf.writeAddr, 5] = (byte)(i & 0xff);
                             dev.sendBuf.data[dev.sendBuf.writeAddr, 6] = (byte)((i >> 8) & 0xff);
                             dev.sendBuf.data[dev.sendBuf.writeAddr, 7] = (byte)(dataPackCntRest & 0xff);
-                            dev.sendBuf.data[dev.sendBuf.writeAddr, 8] = (byte)(FullKeyProgViewModel.Instance.curPhyCol);
-                            dev.sendBuf.data[dev.sendBuf.writeAddr, 9] = (byte)(FullKeyProgViewModel.Instance.curPhyRow);
+                            dev.sendBuf.data[dev.sendBuf.writeAddr, 8] = FullKeyProgViewModel.Instance.curPhyCol;
+                            dev.sendBuf.data[dev.sendBuf.writeAddr, 9] = FullKeyProgViewModel.Instance.curPhyRow;
                             dev.sendBuf.data[dev.sendBuf.writeAddr, 10] = (byte)(_progKey.step & 0xff);
                             dev.sendBuf.data[dev.sendBuf.writeAddr, 11] = (byte)((_progKey.step >> 8) & 0xff);
                             int actionCnt;
