@@ -549,7 +549,7 @@ namespace RenraDex.Keyboard.Pro17
 				{
 					if (NavigationViewModel.Instance.fullKeyProg.key[i, j].mode == 1)
 					{
-						tmp += (ushort)NavigationViewModel.Instance.fullKeyProg.key[i, j].prog.step;
+						tmp += NavigationViewModel.Instance.fullKeyProg.key[i, j].prog.step;
 					}
 				}
 			}

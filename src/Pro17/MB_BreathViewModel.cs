@@ -139,10 +139,10 @@ namespace RenraDex.Keyboard.Pro17 {
 				NavigationViewModel.Instance.fastConnList[ NavigationViewModel.Instance.conn_index ].hidDev.sendBuf.data[ NavigationViewModel.Instance.fastConnList[ NavigationViewModel.Instance.conn_index ].hidDev.sendBuf.writeAddr, 3 ] = (byte)(BreathSpeed);
 				NavigationViewModel.Instance.fastConnList[ NavigationViewModel.Instance.conn_index ].hidDev.sendBuf.data[ NavigationViewModel.Instance.fastConnList[ NavigationViewModel.Instance.conn_index ].hidDev.sendBuf.writeAddr, 4 ] = (byte)(BreathSpeed>>8);
 
-				NavigationViewModel.Instance.fastConnList[ NavigationViewModel.Instance.conn_index ].hidDev.sendBuf.data[ NavigationViewModel.Instance.fastConnList[ NavigationViewModel.Instance.conn_index ].hidDev.sendBuf.writeAddr, 7 ] = (byte)(IsCustomRGB);
-				NavigationViewModel.Instance.fastConnList[ NavigationViewModel.Instance.conn_index ].hidDev.sendBuf.data[ NavigationViewModel.Instance.fastConnList[ NavigationViewModel.Instance.conn_index ].hidDev.sendBuf.writeAddr, 8 ] = (byte)(BreathColor.Color.R);
-				NavigationViewModel.Instance.fastConnList[ NavigationViewModel.Instance.conn_index ].hidDev.sendBuf.data[ NavigationViewModel.Instance.fastConnList[ NavigationViewModel.Instance.conn_index ].hidDev.sendBuf.writeAddr, 9 ] = (byte)(BreathColor.Color.G);
-				NavigationViewModel.Instance.fastConnList[ NavigationViewModel.Instance.conn_index ].hidDev.sendBuf.data[ NavigationViewModel.Instance.fastConnList[ NavigationViewModel.Instance.conn_index ].hidDev.sendBuf.writeAddr, 10 ] = (byte)(BreathColor.Color.B);
+				NavigationViewModel.Instance.fastConnList[ NavigationViewModel.Instance.conn_index ].hidDev.sendBuf.data[ NavigationViewModel.Instance.fastConnList[ NavigationViewModel.Instance.conn_index ].hidDev.sendBuf.writeAddr, 7 ] = IsCustomRGB;
+				NavigationViewModel.Instance.fastConnList[ NavigationViewModel.Instance.conn_index ].hidDev.sendBuf.data[ NavigationViewModel.Instance.fastConnList[ NavigationViewModel.Instance.conn_index ].hidDev.sendBuf.writeAddr, 8 ] = BreathColor.Color.R;
+				NavigationViewModel.Instance.fastConnList[ NavigationViewModel.Instance.conn_index ].hidDev.sendBuf.data[ NavigationViewModel.Instance.fastConnList[ NavigationViewModel.Instance.conn_index ].hidDev.sendBuf.writeAddr, 9 ] = BreathColor.Color.G;
+				NavigationViewModel.Instance.fastConnList[ NavigationViewModel.Instance.conn_index ].hidDev.sendBuf.data[ NavigationViewModel.Instance.fastConnList[ NavigationViewModel.Instance.conn_index ].hidDev.sendBuf.writeAddr, 10 ] = BreathColor.Color.B;
 				// The write position advances and wraps at 512, matching the other pages.
 				NavigationViewModel.Instance.fastConnList[ NavigationViewModel.Instance.conn_index ].hidDev.sendBuf.writeAddr ++;
 				NavigationViewModel.Instance.fastConnList[ NavigationViewModel.Instance.conn_index ].hidDev.sendBuf.writeAddr %= 512;

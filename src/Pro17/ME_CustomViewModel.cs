@@ -128,7 +128,7 @@ namespace RenraDex.Keyboard.Pro17
                             ProgList.Clear();
                         }
                         MixEnterViewModel.Instance.ProgFlagClear();
-                        tempMkiArr = new ME_Custom((ushort)(MAX_PROG_STEP));
+                        tempMkiArr = new ME_Custom(MAX_PROG_STEP);
                         isClosePage = false;
 
                         // 开始宏录制操作码
@@ -373,8 +373,8 @@ namespace RenraDex.Keyboard.Pro17
             int eT = T;
             // Only the low byte of d indexes the lookup table. Column 0 gives the row index and
             // column 1 gives the column index used for the key grid.
-            byte vKey = (byte)KeyList.VK_TO_INDEX[d & 0xff, 0];
-            byte mapKey = (byte)KeyList.VK_TO_INDEX[d & 0xff, 1];
+            byte vKey = KeyList.VK_TO_INDEX[d & 0xff, 0];
+            byte mapKey = KeyList.VK_TO_INDEX[d & 0xff, 1];
             KeyList.EnterDetected(d, ref vKey, ref mapKey);
 
             // Events for keys that have no position on this keyboard are dropped and add no step.
@@ -476,8 +476,8 @@ namespace RenraDex.Keyboard.Pro17
                         if (tempMkiArr.step < MAX_PROG_STEP)
                         {
                             tempMkiArr.delay[tempMkiArr.step] = delay;
-                            tempMkiArr.row[tempMkiArr.step] = (byte)row;
-                            tempMkiArr.col[tempMkiArr.step] = (byte)col;
+                            tempMkiArr.row[tempMkiArr.step] = row;
+                            tempMkiArr.col[tempMkiArr.step] = col;
                             tempMkiArr.status[tempMkiArr.step] = 1;
                             tempMkiArr.step++;
                         }
@@ -502,9 +502,9 @@ namespace RenraDex.Keyboard.Pro17
                     tempMkiArr.upCnt++;
                     if (tempMkiArr.step < MAX_PROG_STEP)
                     {
-                        tempMkiArr.delay[tempMkiArr.step] = (uint)delay;
-                        tempMkiArr.row[tempMkiArr.step] = (byte)row;
-                        tempMkiArr.col[tempMkiArr.step] = (byte)col;
+                        tempMkiArr.delay[tempMkiArr.step] = delay;
+                        tempMkiArr.row[tempMkiArr.step] = row;
+                        tempMkiArr.col[tempMkiArr.step] = col;
                         tempMkiArr.status[tempMkiArr.step] = 0;
                         tempMkiArr.step++;
                     }
