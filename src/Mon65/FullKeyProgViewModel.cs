@@ -418,8 +418,7 @@ namespace RenraDex.Keyboard.Mon65
             if (pkb != null) KeySelectedClear();
             // Memory can be chosen by name or by digit. Only memories 0 and 1 have key maps loaded
             // on the host; choosing 2 or 3 sets only the memory number.
-            string text = parameter.ToString();
-            switch (text)
+            switch (parameter.ToString())
             {
                 case "Machine":
                 case "0":

@@ -671,9 +671,7 @@ namespace RenraDex.Keyboard.Mon65
             {
                 return NaviPageCMD.NULL;
             }
-            string text = uri.ToString();
-            string text2 = text;
-            switch (text2)
+            switch (uri.ToString())
             {
                 case "RenraDex/Keyboard/Mon65/MixButtom.xaml":
                     return NaviPageCMD.MIX_BUTTOM;
