@@ -187,8 +187,8 @@ namespace RenraDex.Keyboard.GD64SE
                         NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.HOOK_OP_CMD();
                     // The monitor thread is created once and kept for later pages; later OPENs
                     // only signal it again through manEve.
-                    if (rdThreadKthreadMonitorListP == null)
-                        rdThreadKthreadMonitorListP_Execute();
+                    if (hookThread == null)
+                        StartHookThread();
                     // A new hook is made on each OPEN; SAVE, CLOSE and Unloaded clear it and set
                     // it to null, which the worker thread checks before reading.
                     hook = new Hook(HookMode.KB);
@@ -445,18 +445,18 @@ namespace RenraDex.Keyboard.GD64SE
         #endregion
         #region Thread
 
-        #region rdThreadKthreadMonitorListP
+        #region hookThread
         ManualResetEvent manEve;
-        Thread rdThreadKthreadMonitorListP;
+        Thread hookThread;
         /// <summary>
         /// 构建Keyboard线程
         /// </summary>
-        void rdThreadKthreadMonitorListP_Execute()
+        void StartHookThread()
         {
             manEve = new ManualResetEvent(false);
-            rdThreadKthreadMonitorListP = new Thread(kthreadMonitorListP_Execute);
-            rdThreadKthreadMonitorListP.Priority = ThreadPriority.BelowNormal;
-            rdThreadKthreadMonitorListP.Start();
+            hookThread = new Thread(HookThreadProc);
+            hookThread.Priority = ThreadPriority.BelowNormal;
+            hookThread.Start();
         }
 
         /// <summary>
@@ -464,7 +464,7 @@ namespace RenraDex.Keyboard.GD64SE
         /// MAX_PROG_STEP. IsHookStop makes the handlers skip entries, but the entries are still
         /// consumed.
         /// </summary>
-        void kthreadMonitorListP_Execute()
+        void HookThreadProc()
         {
             while (true)
             {
