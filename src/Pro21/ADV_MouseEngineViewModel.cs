@@ -456,8 +456,7 @@ namespace RenraDex.Keyboard.Pro21 {
 	{
 		get
 		{
-			bool flag = _instance == null;
-			if (flag)
+			if (_instance == null)
 			{
 				_instance = new AboutViewModel();
 			}
@@ -558,8 +557,7 @@ namespace RenraDex.Keyboard.Pro21 {
 		// still finishes.
 		this._groupManualResetEvent.Reset();
 		this._batManualResetEvent.Reset();
-		bool flag = base.CurPage != null;
-		if (flag)
+		if (base.CurPage != null)
 		{
 			base.CurPage = null;
 		}
@@ -571,19 +569,16 @@ namespace RenraDex.Keyboard.Pro21 {
 	public override void PageCmd_Execute(object parameter) {
 		// Enum.Parse ignores case here and throws on a name that is not a member of AboutPageCmd.
 		// Only OPEN does anything.
-		bool flag = ((AboutPageCmd)Enum.Parse(typeof(AboutPageCmd), (string)parameter, true)) != AboutPageCmd.OPEN;
-		if (!flag)
+		if (((AboutPageCmd)Enum.Parse(typeof(AboutPageCmd), (string)parameter, true)) == AboutPageCmd.OPEN)
 		{
 			// The worker threads are created once and kept alive. Later opens only set the events
 			// again to resume them.
-			bool flag2 = this._BatLevelThread == null;
-			if (flag2)
+			if (this._BatLevelThread == null)
 			{
 				this.BatLevelInit();
 			}
 			this._batManualResetEvent.Set();
-			bool flag3 = this._GroupUpdate == null;
-			if (flag3)
+			if (this._GroupUpdate == null)
 			{
 				this.UpdateInit();
 			}
@@ -613,8 +608,7 @@ namespace RenraDex.Keyboard.Pro21 {
 			// conn_index is -1 when no device is connected. In that case nothing is queued and the
 			// loop only sleeps.
 			int connIndex = NavigationViewModel.Instance.conn_index;
-			bool flag = connIndex != -1;
-			if (flag)
+			if (connIndex != -1)
 			{
 				// Writes a two-byte request into the slot at writeAddr of the connected device's
 				// send ring buffer, then advances writeAddr. The ring has 512 slots, so 511 wraps
@@ -632,18 +626,15 @@ namespace RenraDex.Keyboard.Pro21 {
 			this._groupManualResetEvent.WaitOne();
 			// Assigns only when the value differs, so change notifications are not raised again
 			// every 123 ms.
-			bool flag = this.Group_Num != 233721336U;
-			if (flag)
+			if (this.Group_Num != 233721336U)
 			{
 				this.Group_Num = 233721336U;
 			}
-			bool flag2 = this.Group_Num2 != 100378802U;
-			if (flag2)
+			if (this.Group_Num2 != 100378802U)
 			{
 				this.Group_Num2 = 100378802U;
 			}
-			bool flag3 = this.Group_Num3 != 976205790U;
-			if (flag3)
+			if (this.Group_Num3 != 976205790U)
 			{
 				this.Group_Num3 = 976205790U;
 			}
