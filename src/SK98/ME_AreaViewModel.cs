@@ -37,8 +37,7 @@ namespace RenraDex.Keyboard.SK98
             // Enum.Parse ignores case here, so "save" and "SAVE" both match; a parameter that is
             // not a string throws InvalidCastException, and a name outside ME_NormalPageCMD throws
             // ArgumentException.
-            ME_NormalPageCMD enumE = (ME_NormalPageCMD)Enum.Parse(typeof(ME_NormalPageCMD), (string)parameter, true);
-            switch (enumE)
+            switch ((ME_NormalPageCMD)Enum.Parse(typeof(ME_NormalPageCMD), (string)parameter, true))
             {
                 case ME_NormalPageCMD.SAVE:
                     // The save runs before the key is deselected and redrawn, so the reload shows
