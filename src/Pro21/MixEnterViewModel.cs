@@ -166,17 +166,17 @@ namespace RenraDex.Keyboard.Pro21
             }
         }
 
-        private Thickness ttbX = new Thickness(0, 0, 0, 0);
+        private Thickness selectorLocation = new Thickness(0, 0, 0, 0);
 
         public Thickness SelectorLocation
         {
             get
             {
-                return ttbX;
+                return selectorLocation;
             }
             set
             {
-                ttbX = value;
+                selectorLocation = value;
                 RaisePropertyChanged("SelectorLocation");
             }
         }
