@@ -175,9 +175,9 @@ namespace RenraDex.Keyboard.GD64SE
 
                         // 禁用 进入按键驱动功能
                         if ((NavigationViewModel.Instance.conn_index != -1) &&
-                            (NavigationViewModel.Instance.fastConnList[(int)NavigationViewModel.Instance.conn_index].hidDev != null))
+                            (NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev != null))
                         {
-                            var js = NavigationViewModel.Instance.fastConnList[(int)NavigationViewModel.Instance.conn_index].hidDev;
+                            var js = NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev;
                             js.HOOK_OP_CMD();
                         }
 
@@ -199,9 +199,9 @@ namespace RenraDex.Keyboard.GD64SE
                         }
 
                         if ((NavigationViewModel.Instance.conn_index != -1) &&
-                            (NavigationViewModel.Instance.fastConnList[(int)NavigationViewModel.Instance.conn_index].hidDev != null))
+                            (NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev != null))
                         {
-                            var js = NavigationViewModel.Instance.fastConnList[(int)NavigationViewModel.Instance.conn_index].hidDev;
+                            var js = NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev;
                             js.HOOK_ED_CMD();
                         }
 
@@ -279,8 +279,8 @@ namespace RenraDex.Keyboard.GD64SE
             {
                 MixEnterViewModel.Instance.curKey.IsSelected = false;
                 MixEnterViewModel.Instance.ReloadKey(
-                    (byte)MixEnterViewModel.Instance.curKeyColNum,
-                    (byte)MixEnterViewModel.Instance.curKeyRowNum);
+                    MixEnterViewModel.Instance.curKeyColNum,
+                    MixEnterViewModel.Instance.curKeyRowNum);
             }
             if (IsRightOpen == true)
             {
@@ -665,31 +665,31 @@ namespace RenraDex.Keyboard.GD64SE
                     /*-----------------------------------------------------*/
                     /*  发送按键高级设置命令                               */
                     /*-----------------------------------------------------*/
-                    NavigationViewModel.Instance.fastConnList[(int)NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[(int)NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 8;
-                    NavigationViewModel.Instance.fastConnList[(int)NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[(int)NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 9;
-                    NavigationViewModel.Instance.fastConnList[(int)NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[(int)NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = 0x00;
-                    NavigationViewModel.Instance.fastConnList[(int)NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[(int)NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 3] = (byte)(cnt);
-                    NavigationViewModel.Instance.fastConnList[(int)NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[(int)NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 4] = (byte)(cnt >> 8);
-                    NavigationViewModel.Instance.fastConnList[(int)NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[(int)NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 5] = MixEnterViewModel.Instance.curKeyColNum;
-                    NavigationViewModel.Instance.fastConnList[(int)NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[(int)NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 6] = MixEnterViewModel.Instance.curKeyRowNum;
-                    NavigationViewModel.Instance.fastConnList[(int)NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[(int)NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 7] = NavigationViewModel.Instance.mixEnter.key[MixEnterViewModel.Instance.curKeyColNum, MixEnterViewModel.Instance.curKeyRowNum].locked;
-                    NavigationViewModel.Instance.fastConnList[(int)NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[(int)NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 8] = NavigationViewModel.Instance.mixEnter.key[MixEnterViewModel.Instance.curKeyColNum, MixEnterViewModel.Instance.curKeyRowNum].mode;
-                    NavigationViewModel.Instance.fastConnList[(int)NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[(int)NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 9] = NavigationViewModel.Instance.mixEnter.key[MixEnterViewModel.Instance.curKeyColNum, MixEnterViewModel.Instance.curKeyRowNum].isCustomRGB;
-                    NavigationViewModel.Instance.fastConnList[(int)NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[(int)NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 10] = NavigationViewModel.Instance.mixEnter.key[MixEnterViewModel.Instance.curKeyColNum, MixEnterViewModel.Instance.curKeyRowNum].r;
-                    NavigationViewModel.Instance.fastConnList[(int)NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[(int)NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 11] = NavigationViewModel.Instance.mixEnter.key[MixEnterViewModel.Instance.curKeyColNum, MixEnterViewModel.Instance.curKeyRowNum].g;
-                    NavigationViewModel.Instance.fastConnList[(int)NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[(int)NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 12] = NavigationViewModel.Instance.mixEnter.key[MixEnterViewModel.Instance.curKeyColNum, MixEnterViewModel.Instance.curKeyRowNum].b;
+                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 8;
+                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 9;
+                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = 0x00;
+                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 3] = (byte)(cnt);
+                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 4] = (byte)(cnt >> 8);
+                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 5] = MixEnterViewModel.Instance.curKeyColNum;
+                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 6] = MixEnterViewModel.Instance.curKeyRowNum;
+                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 7] = NavigationViewModel.Instance.mixEnter.key[MixEnterViewModel.Instance.curKeyColNum, MixEnterViewModel.Instance.curKeyRowNum].locked;
+                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 8] = NavigationViewModel.Instance.mixEnter.key[MixEnterViewModel.Instance.curKeyColNum, MixEnterViewModel.Instance.curKeyRowNum].mode;
+                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 9] = NavigationViewModel.Instance.mixEnter.key[MixEnterViewModel.Instance.curKeyColNum, MixEnterViewModel.Instance.curKeyRowNum].isCustomRGB;
+                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 10] = NavigationViewModel.Instance.mixEnter.key[MixEnterViewModel.Instance.curKeyColNum, MixEnterViewModel.Instance.curKeyRowNum].r;
+                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 11] = NavigationViewModel.Instance.mixEnter.key[MixEnterViewModel.Instance.curKeyColNum, MixEnterViewModel.Instance.curKeyRowNum].g;
+                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 12] = NavigationViewModel.Instance.mixEnter.key[MixEnterViewModel.Instance.curKeyColNum, MixEnterViewModel.Instance.curKeyRowNum].b;
 
-                    NavigationViewModel.Instance.fastConnList[(int)NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[(int)NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 18] = (byte)(m.step);
-                    NavigationViewModel.Instance.fastConnList[(int)NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[(int)NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 19] = (byte)(m.step >> 8);
-                    NavigationViewModel.Instance.fastConnList[(int)NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[(int)NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 13] = m.isRoll;
-                    NavigationViewModel.Instance.fastConnList[(int)NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[(int)NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 14] = (byte)(m.rollDelay);
-                    NavigationViewModel.Instance.fastConnList[(int)NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[(int)NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 15] = (byte)(m.rollDelay >> 8);
-                    NavigationViewModel.Instance.fastConnList[(int)NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[(int)NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 16] = (byte)(m.rollDelay >> 16);
-                    NavigationViewModel.Instance.fastConnList[(int)NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[(int)NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 17] = (byte)(m.rollDelay >> 24);
+                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 18] = (byte)(m.step);
+                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 19] = (byte)(m.step >> 8);
+                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 13] = m.isRoll;
+                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 14] = (byte)(m.rollDelay);
+                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 15] = (byte)(m.rollDelay >> 8);
+                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 16] = (byte)(m.rollDelay >> 16);
+                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 17] = (byte)(m.rollDelay >> 24);
                     // sendBuf is a 512-slot ring, and each packet takes one slot, so writeAddr
                     // wraps to 0 after 511.
-                    NavigationViewModel.Instance.fastConnList[(int)NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr++;
-                    NavigationViewModel.Instance.fastConnList[(int)NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr %= 512;
+                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr++;
+                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr %= 512;
 
 
                     /*-----------------------------------------------------*/
@@ -714,18 +714,18 @@ namespace RenraDex.Keyboard.GD64SE
                         // Step packet: command 8, 10, with the packet count in bytes 3 and 4, the
                         // packet index in 5 and 6, the per-packet count in 7, the key in 8 and 9,
                         // and the total steps in 10 and 11.
-                        NavigationViewModel.Instance.fastConnList[(int)NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[(int)NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 8;
-                        NavigationViewModel.Instance.fastConnList[(int)NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[(int)NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 10;
-                        NavigationViewModel.Instance.fastConnList[(int)NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[(int)NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = 0x00;
-                        NavigationViewModel.Instance.fastConnList[(int)NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[(int)NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 3] = (byte)(packetCnt);
-                        NavigationViewModel.Instance.fastConnList[(int)NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[(int)NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 4] = (byte)(packetCnt >> 8);
-                        NavigationViewModel.Instance.fastConnList[(int)NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[(int)NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 5] = (byte)(i);
-                        NavigationViewModel.Instance.fastConnList[(int)NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[(int)NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 6] = (byte)(i >> 8);
-                        NavigationViewModel.Instance.fastConnList[(int)NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[(int)NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 7] = (byte)(remainder);
-                        NavigationViewModel.Instance.fastConnList[(int)NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[(int)NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 8] = MixEnterViewModel.Instance.curKeyColNum;
-                        NavigationViewModel.Instance.fastConnList[(int)NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[(int)NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 9] = MixEnterViewModel.Instance.curKeyRowNum;
-                        NavigationViewModel.Instance.fastConnList[(int)NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[(int)NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 10] = (byte)(m.step);
-                        NavigationViewModel.Instance.fastConnList[(int)NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[(int)NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 11] = (byte)(m.step >> 8);
+                        NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 8;
+                        NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 10;
+                        NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = 0x00;
+                        NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 3] = (byte)(packetCnt);
+                        NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 4] = (byte)(packetCnt >> 8);
+                        NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 5] = (byte)(i);
+                        NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 6] = (byte)(i >> 8);
+                        NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 7] = (byte)(remainder);
+                        NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 8] = MixEnterViewModel.Instance.curKeyColNum;
+                        NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 9] = MixEnterViewModel.Instance.curKeyRowNum;
+                        NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 10] = (byte)(m.step);
+                        NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 11] = (byte)(m.step >> 8);
                         int max;
                         if (i != (packetCnt - 1))
                         {
@@ -743,18 +743,18 @@ namespace RenraDex.Keyboard.GD64SE
                             // Each step record is 8 bytes from offset 12: the delay low byte first
                             // in 12 to 15, column in 17, row in 18, and status in 19 (1 press, 0
                             // release). Byte 16 is not written.
-                            NavigationViewModel.Instance.fastConnList[(int)NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[(int)NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 12 + m2] = (byte)(m.delay[x]);
-                            NavigationViewModel.Instance.fastConnList[(int)NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[(int)NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 13 + m2] = (byte)(m.delay[x] >> 8);
-                            NavigationViewModel.Instance.fastConnList[(int)NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[(int)NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 14 + m2] = (byte)(m.delay[x] >> 16);
-                            NavigationViewModel.Instance.fastConnList[(int)NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[(int)NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 15 + m2] = (byte)(m.delay[x] >> 24);
-                            NavigationViewModel.Instance.fastConnList[(int)NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[(int)NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 17 + m2] = m.col[x];
-                            NavigationViewModel.Instance.fastConnList[(int)NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[(int)NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 18 + m2] = m.row[x];
-                            NavigationViewModel.Instance.fastConnList[(int)NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[(int)NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 19 + m2] = m.status[x];
+                            NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 12 + m2] = (byte)(m.delay[x]);
+                            NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 13 + m2] = (byte)(m.delay[x] >> 8);
+                            NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 14 + m2] = (byte)(m.delay[x] >> 16);
+                            NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 15 + m2] = (byte)(m.delay[x] >> 24);
+                            NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 17 + m2] = m.col[x];
+                            NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 18 + m2] = m.row[x];
+                            NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 19 + m2] = m.status[x];
                         }
                         // One ring slot is used per step, so a program longer than 512 steps wraps
                         // around the send ring within a single save.
-                        NavigationViewModel.Instance.fastConnList[(int)NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr++;
-                        NavigationViewModel.Instance.fastConnList[(int)NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr %= 512;
+                        NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr++;
+                        NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr %= 512;
                     }
 
                     MixEnterViewModel.Instance.ReloadKey(MixEnterViewModel.Instance.curKeyColNum, MixEnterViewModel.Instance.curKeyRowNum);
