@@ -116,7 +116,7 @@ namespace RenraDex.Keyboard.SK61
                     {
                         // Copies the slot for the layer key chosen in FullKeyProgViewModel. Edits
                         // stay local until SAVE writes them back.
-                        curKeyLayer = NavigationViewModel.Instance.layer_key[(int)FullKeyProgViewModel.Instance.cur_layer_key_index];
+                        curKeyLayer = NavigationViewModel.Instance.layer_key[FullKeyProgViewModel.Instance.cur_layer_key_index];
 
                         OnPropertyChanged("IsActiced");
                         // The stored row is one below the KeyList row, so 1 is added back. For
