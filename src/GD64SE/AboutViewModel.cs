@@ -144,7 +144,7 @@ namespace RenraDex.Keyboard.GD64SE
                 evReadBatData.Set();
                 if (thread2 == null)
                 {
-                    Thread_KBReadFw2();
+                    ReadFwInit();
                 }
                 evReadFwData.Set();
                 IsEnabled = true;
@@ -159,7 +159,7 @@ namespace RenraDex.Keyboard.GD64SE
             thread.IsBackground = true;
             thread.Start();
         }
-        private void Thread_KBReadFw2()
+        private void ReadFwInit()
         {
             thread2 = new System.Threading.Thread(new System.Threading.ThreadStart(thread_KBReadFw));
             thread2.Priority = System.Threading.ThreadPriority.Lowest;
