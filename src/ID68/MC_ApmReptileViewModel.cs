@@ -62,9 +62,9 @@ namespace RenraDex.Keyboard.ID68
                     || (NavigationViewModel.Instance.mixCircle.apm_reptile.b != value.Color.B)
                 )
                 {
-                    NavigationViewModel.Instance.mixCircle.apm_reptile.r = (byte)(value.Color.R);
-                    NavigationViewModel.Instance.mixCircle.apm_reptile.g = (byte)(value.Color.G);
-                    NavigationViewModel.Instance.mixCircle.apm_reptile.b = (byte)(value.Color.B);
+                    NavigationViewModel.Instance.mixCircle.apm_reptile.r = value.Color.R;
+                    NavigationViewModel.Instance.mixCircle.apm_reptile.g = value.Color.G;
+                    NavigationViewModel.Instance.mixCircle.apm_reptile.b = value.Color.B;
                     newTaskID = ++newTaskID;
                 }
                     
@@ -80,7 +80,7 @@ namespace RenraDex.Keyboard.ID68
             set
             {
 
-                NavigationViewModel.Instance.mixCircle.apm_reptile.isCustomRGB = (byte)(value);
+                NavigationViewModel.Instance.mixCircle.apm_reptile.isCustomRGB = value;
                 newTaskID = ++newTaskID;
             }
         }

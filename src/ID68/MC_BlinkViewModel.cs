@@ -58,9 +58,9 @@ namespace RenraDex.Keyboard.ID68
                     || (NavigationViewModel.Instance.mixCircle.blink.b != value.Color.B)
                 )
                 {
-                    NavigationViewModel.Instance.mixCircle.blink.r = (byte)(value.Color.R);
-                    NavigationViewModel.Instance.mixCircle.blink.g = (byte)(value.Color.G);
-                    NavigationViewModel.Instance.mixCircle.blink.b = (byte)(value.Color.B);
+                    NavigationViewModel.Instance.mixCircle.blink.r = value.Color.R;
+                    NavigationViewModel.Instance.mixCircle.blink.g = value.Color.G;
+                    NavigationViewModel.Instance.mixCircle.blink.b = value.Color.B;
                     newTaskID = ++newTaskID;
                 }
             }
@@ -75,7 +75,7 @@ namespace RenraDex.Keyboard.ID68
             set
             {
 
-                NavigationViewModel.Instance.mixCircle.blink.isCustomRGB = (byte)(value);
+                NavigationViewModel.Instance.mixCircle.blink.isCustomRGB = value;
                 newTaskID = ++newTaskID;
             }
         }

@@ -59,9 +59,9 @@ namespace RenraDex.Keyboard.ID68
                     || (NavigationViewModel.Instance.mixCircle.breath.b != value.Color.B)
                 )
                 {
-                    NavigationViewModel.Instance.mixCircle.breath.r = (byte)(value.Color.R);
-                    NavigationViewModel.Instance.mixCircle.breath.g = (byte)(value.Color.G);
-                    NavigationViewModel.Instance.mixCircle.breath.b = (byte)(value.Color.B);
+                    NavigationViewModel.Instance.mixCircle.breath.r = value.Color.R;
+                    NavigationViewModel.Instance.mixCircle.breath.g = value.Color.G;
+                    NavigationViewModel.Instance.mixCircle.breath.b = value.Color.B;
                     newTaskID = ++newTaskID;
                 }
             }
@@ -76,7 +76,7 @@ namespace RenraDex.Keyboard.ID68
             set
             {
 
-                NavigationViewModel.Instance.mixCircle.breath.isCustomRGB = (byte)(value);
+                NavigationViewModel.Instance.mixCircle.breath.isCustomRGB = value;
                 newTaskID = ++newTaskID;
             }
         }

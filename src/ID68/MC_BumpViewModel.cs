@@ -58,9 +58,9 @@ namespace RenraDex.Keyboard.ID68
                     || (NavigationViewModel.Instance.mixCircle.bump.b != value.Color.B)
                 )
                 {
-                    NavigationViewModel.Instance.mixCircle.bump.r = (byte)(value.Color.R);
-                    NavigationViewModel.Instance.mixCircle.bump.g = (byte)(value.Color.G);
-                    NavigationViewModel.Instance.mixCircle.bump.b = (byte)(value.Color.B);
+                    NavigationViewModel.Instance.mixCircle.bump.r = value.Color.R;
+                    NavigationViewModel.Instance.mixCircle.bump.g = value.Color.G;
+                    NavigationViewModel.Instance.mixCircle.bump.b = value.Color.B;
                     newTaskID = ++newTaskID;
                 }
             }
@@ -74,7 +74,7 @@ namespace RenraDex.Keyboard.ID68
             get => NavigationViewModel.Instance.mixCircle.bump.isCustomRGB;
             set
             {
-                NavigationViewModel.Instance.mixCircle.bump.isCustomRGB = (byte)(value);
+                NavigationViewModel.Instance.mixCircle.bump.isCustomRGB = value;
                 newTaskID = ++newTaskID;
             }
         }

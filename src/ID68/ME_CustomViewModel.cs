@@ -162,7 +162,7 @@ namespace RenraDex.Keyboard.ID68
                         // Each recording starts from an empty ME_Custom sized for MAX_PROG_STEP
                         // entries. Keyboard_Hook and Mouse_Enter write straight into its arrays at
                         // index temp.step.
-                        this.temp = new ME_Custom((ushort)MAX_PROG_STEP);
+                        this.temp = new ME_Custom(MAX_PROG_STEP);
                         _spcmd = false;
                         // HOOK_OP_CMD is sent only when a device is connected and has a HID
                         // handle. Recording still works on the PC side without one.
@@ -424,7 +424,7 @@ namespace RenraDex.Keyboard.ID68
                     // been applied.
                     System.Windows.Application.Current.Dispatcher.Invoke(() =>
                     {
-                        if ((wParam == (int)Hook.WM_KEYDOWN) || (wParam == (int)Hook.WM_SYSKEYDOWN))
+                        if ((wParam == Hook.WM_KEYDOWN) || (wParam == Hook.WM_SYSKEYDOWN))
                         {
                             // A press is recorded only if the key is not already down by keyboard
                             // or by on-screen click. Auto-repeat downs and a second source for the
@@ -458,7 +458,7 @@ namespace RenraDex.Keyboard.ID68
                                 MixEnterViewModel.Instance.meb[curLEDCol, curLEDRow].IsKeyDown = true;
                             }
                         }
-                        else if ((wParam == (int)Hook.WM_KEYUP) || (wParam == (int)Hook.WM_SYSKEYUP))
+                        else if ((wParam == Hook.WM_KEYUP) || (wParam == Hook.WM_SYSKEYUP))
                         {
                             // A release is recorded only once both sources have let go. Releasing
                             // the physical key while the on-screen key is still held adds nothing.
@@ -562,7 +562,7 @@ namespace RenraDex.Keyboard.ID68
             // 14 to 17.
             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0b10010] = (byte)prog_key.step;
             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0b10011] = (byte)(prog_key.step >> 8);
-            NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0b1101] = (byte)prog_key.isRoll;
+            NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0b1101] = prog_key.isRoll;
             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0b1110] = (byte)prog_key.rollDelay;
             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0b1111] = (byte)(prog_key.rollDelay >> 8);
             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0b10000] = (byte)(prog_key.rollDelay >> 16);

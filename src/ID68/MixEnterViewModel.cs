@@ -777,7 +777,7 @@ namespace RenraDex.Keyboard.ID68
                 fastConnList[NavigationViewModel.Instance.conn_index].
                     hidDev.sendBuf.data[NavigationViewModel.Instance.
                     fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr,
-                    4] = (byte)((ushort)allStep >> 8);
+                    4] = (byte)(allStep >> 8);
             NavigationViewModel.Instance.
                 fastConnList[NavigationViewModel.Instance.conn_index].
                     hidDev.sendBuf.data[NavigationViewModel.Instance.

@@ -363,8 +363,8 @@ namespace RenraDex.Keyboard.ID68
           byte downCol;
           // Only the low byte of the virtual-key code indexes the table. A row or column of 255
           // means the key has no position, and the event is ignored.
-          downRow = RenraDex.Keyboard.ID68.KeyList.VK_TO_INDEX[(int)(vkCode & 255), 0];
-          downCol = RenraDex.Keyboard.ID68.KeyList.VK_TO_INDEX[(int)(vkCode & 255), 1];
+          downRow = RenraDex.Keyboard.ID68.KeyList.VK_TO_INDEX[(vkCode & 255), 0];
+          downCol = RenraDex.Keyboard.ID68.KeyList.VK_TO_INDEX[(vkCode & 255), 1];
           bool flag3 = downRow != 255 && downCol != 255;
           if (flag3)
           {
@@ -389,8 +389,8 @@ namespace RenraDex.Keyboard.ID68
           {
             byte upRow;
             byte upCol;
-            upRow = RenraDex.Keyboard.ID68.KeyList.VK_TO_INDEX[(int)(vkCode & 255), 0];
-            upCol = RenraDex.Keyboard.ID68.KeyList.VK_TO_INDEX[(int)(vkCode & 255), 1];
+            upRow = RenraDex.Keyboard.ID68.KeyList.VK_TO_INDEX[(vkCode & 255), 0];
+            upCol = RenraDex.Keyboard.ID68.KeyList.VK_TO_INDEX[(vkCode & 255), 1];
             bool flag5 = upRow != 255 && upCol != 255;
             if (flag5)
             {

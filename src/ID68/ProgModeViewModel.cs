@@ -792,7 +792,7 @@ namespace RenraDex.Keyboard.ID68
                     }
                     else if (prog_key.type[newJ] == (byte)PROG_BEHAVIOUR.BEHAVIOUR_BUTTON)
                     {
-                        NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 17 + newBuff] = (byte)(prog_key.mouseButton[newJ]);
+                        NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 17 + newBuff] = prog_key.mouseButton[newJ];
                     }
 
                     NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 19 + newBuff] = (prog_key.status[newJ]);
