@@ -78,9 +78,9 @@ namespace RenraDex.Keyboard.U87
             {
                 if ((NavigationViewModel.Instance.mixCircle.apm_reptile.r != value.Color.R) || (NavigationViewModel.Instance.mixCircle.apm_reptile.g != value.Color.G) || (NavigationViewModel.Instance.mixCircle.apm_reptile.b != value.Color.B))
                 {
-                    NavigationViewModel.Instance.mixCircle.apm_reptile.r = (byte)value.Color.R;
-                    NavigationViewModel.Instance.mixCircle.apm_reptile.g = (byte)value.Color.G;
-                    NavigationViewModel.Instance.mixCircle.apm_reptile.b = (byte)value.Color.B;
+                    NavigationViewModel.Instance.mixCircle.apm_reptile.r = value.Color.R;
+                    NavigationViewModel.Instance.mixCircle.apm_reptile.g = value.Color.G;
+                    NavigationViewModel.Instance.mixCircle.apm_reptile.b = value.Color.B;
                     newTaskID++;
                 }
             }
@@ -171,7 +171,7 @@ namespace RenraDex.Keyboard.U87
                 // byte 4 = 44 and byte 5 = 1.
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 4] = (byte)this.ApmReptileSpeed;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 5] = (byte)(this.ApmReptileSpeed >> 8);
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 8] = (byte)(IsCustomRGB);
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 8] = IsCustomRGB;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 9] = this.ApmReptileColor.Color.R;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 10] = this.ApmReptileColor.Color.G;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 11] = this.ApmReptileColor.Color.B;

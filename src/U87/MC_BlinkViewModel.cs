@@ -76,9 +76,9 @@ namespace RenraDex.Keyboard.U87
             {
                 if ((NavigationViewModel.Instance.mixCircle.blink.r != value.Color.R) || (NavigationViewModel.Instance.mixCircle.blink.g != value.Color.G) || (NavigationViewModel.Instance.mixCircle.blink.b != value.Color.B))
                 {
-                    NavigationViewModel.Instance.mixCircle.blink.r = (byte)value.Color.R;
-                    NavigationViewModel.Instance.mixCircle.blink.g = (byte)value.Color.G;
-                    NavigationViewModel.Instance.mixCircle.blink.b = (byte)value.Color.B;
+                    NavigationViewModel.Instance.mixCircle.blink.r = value.Color.R;
+                    NavigationViewModel.Instance.mixCircle.blink.g = value.Color.G;
+                    NavigationViewModel.Instance.mixCircle.blink.b = value.Color.B;
                     newTaskID++;
                 }
             }
@@ -166,7 +166,7 @@ namespace RenraDex.Keyboard.U87
                 // byte 4 = 44 and byte 5 = 1.
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 4] = (byte)this.BlinkSpeed;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 5] = (byte)(this.BlinkSpeed >> 8);
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 8] = (byte)(IsCustomRGB);
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 8] = IsCustomRGB;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 9] = this.BlinkColor.Color.R;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 10] = this.BlinkColor.Color.G;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 11] = this.BlinkColor.Color.B;

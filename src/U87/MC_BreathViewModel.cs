@@ -76,9 +76,9 @@ namespace RenraDex.Keyboard.U87
             {
                 if ((NavigationViewModel.Instance.mixCircle.breath.r != value.Color.R) || (NavigationViewModel.Instance.mixCircle.breath.g != value.Color.G) || (NavigationViewModel.Instance.mixCircle.breath.b != value.Color.B))
                 {
-                    NavigationViewModel.Instance.mixCircle.breath.r = (byte)value.Color.R;
-                    NavigationViewModel.Instance.mixCircle.breath.g = (byte)value.Color.G;
-                    NavigationViewModel.Instance.mixCircle.breath.b = (byte)value.Color.B;
+                    NavigationViewModel.Instance.mixCircle.breath.r = value.Color.R;
+                    NavigationViewModel.Instance.mixCircle.breath.g = value.Color.G;
+                    NavigationViewModel.Instance.mixCircle.breath.b = value.Color.B;
                     newTaskID++;
                 }
             }
@@ -167,7 +167,7 @@ namespace RenraDex.Keyboard.U87
                 // byte 4 = 44 and byte 5 = 1.
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 4] = (byte)this.BreathSpeed;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 5] = (byte)(this.BreathSpeed >> 8);
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 8] = (byte)(IsCustomRGB);
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 8] = IsCustomRGB;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 9] = this.BreathColor.Color.R;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 10] = this.BreathColor.Color.G;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 11] = this.BreathColor.Color.B;

@@ -76,9 +76,9 @@ namespace RenraDex.Keyboard.U87
             {
                 if ((NavigationViewModel.Instance.mixCircle.bump.r != value.Color.R) || (NavigationViewModel.Instance.mixCircle.bump.g != value.Color.G) || (NavigationViewModel.Instance.mixCircle.bump.b != value.Color.B))
                 {
-                    NavigationViewModel.Instance.mixCircle.bump.r = (byte)value.Color.R;
-                    NavigationViewModel.Instance.mixCircle.bump.g = (byte)value.Color.G;
-                    NavigationViewModel.Instance.mixCircle.bump.b = (byte)value.Color.B;
+                    NavigationViewModel.Instance.mixCircle.bump.r = value.Color.R;
+                    NavigationViewModel.Instance.mixCircle.bump.g = value.Color.G;
+                    NavigationViewModel.Instance.mixCircle.bump.b = value.Color.B;
                     newTaskID++;
                 }
             }
@@ -166,7 +166,7 @@ namespace RenraDex.Keyboard.U87
                 // byte 4 = 44 and byte 5 = 1.
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 4] = (byte)this.BumpSpeed;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 5] = (byte)(this.BumpSpeed >> 8);
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 8] = (byte)(IsCustomRGB);
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 8] = IsCustomRGB;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 9] = this.BumpColor.Color.R;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 10] = this.BumpColor.Color.G;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 11] = this.BumpColor.Color.B;

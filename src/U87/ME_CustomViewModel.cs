@@ -350,7 +350,7 @@ namespace RenraDex.Keyboard.U87
                     // the step has been written, so FIFO entries are applied in order.
                     Application.Current.Dispatcher.Invoke(() =>
                     {
-                        if (wParam == (int)Hook.WM_KEYDOWN || wParam == (int)Hook.WM_SYSKEYDOWN)
+                        if (wParam == Hook.WM_KEYDOWN || wParam == Hook.WM_SYSKEYDOWN)
                         {
                             // A press is recorded only when neither the keyboard nor the mouse
                             // already holds this key down, so auto-repeat and a second source
@@ -385,7 +385,7 @@ namespace RenraDex.Keyboard.U87
                                 MixEnterViewModel.Instance.meb[SW_keycol, SW_keyrow].IsKeyDown = true;
                             }
                         }
-                        else if (wParam == (int)Hook.WM_KEYUP || wParam == (int)Hook.WM_SYSKEYUP)
+                        else if (wParam == Hook.WM_KEYUP || wParam == Hook.WM_SYSKEYUP)
                         {
                             // A release is recorded only once both sources have let go. If the
                             // other source still holds the key, return leaves the step list and

@@ -546,8 +546,8 @@ namespace RenraDex.Keyboard.U87
             // button, X, Y (each low byte first) and wheel; other types leave them as they were.
             if (_mod_key.type == 0)
             {
-                Keyboard.U87.NavigationViewModel.Instance.fastConnList[Keyboard.U87.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[Keyboard.U87.NavigationViewModel.Instance.fastConnList[Keyboard.U87.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 10] = (byte)_mod_key.keyRow;
-                Keyboard.U87.NavigationViewModel.Instance.fastConnList[Keyboard.U87.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[Keyboard.U87.NavigationViewModel.Instance.fastConnList[Keyboard.U87.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 11] = (byte)_mod_key.keyCol;
+                Keyboard.U87.NavigationViewModel.Instance.fastConnList[Keyboard.U87.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[Keyboard.U87.NavigationViewModel.Instance.fastConnList[Keyboard.U87.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 10] = _mod_key.keyRow;
+                Keyboard.U87.NavigationViewModel.Instance.fastConnList[Keyboard.U87.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[Keyboard.U87.NavigationViewModel.Instance.fastConnList[Keyboard.U87.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 11] = _mod_key.keyCol;
             }
             else if (_mod_key.type == 1)
             {
@@ -556,7 +556,7 @@ namespace RenraDex.Keyboard.U87
                 Keyboard.U87.NavigationViewModel.Instance.fastConnList[Keyboard.U87.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[Keyboard.U87.NavigationViewModel.Instance.fastConnList[Keyboard.U87.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 12] = (byte)(_mod_key.mouseX >> 8);
                 Keyboard.U87.NavigationViewModel.Instance.fastConnList[Keyboard.U87.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[Keyboard.U87.NavigationViewModel.Instance.fastConnList[Keyboard.U87.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 13] = (byte)(_mod_key.mouseY);
                 Keyboard.U87.NavigationViewModel.Instance.fastConnList[Keyboard.U87.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[Keyboard.U87.NavigationViewModel.Instance.fastConnList[Keyboard.U87.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 14] = (byte)(_mod_key.mouseY >> 8);
-                Keyboard.U87.NavigationViewModel.Instance.fastConnList[Keyboard.U87.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[Keyboard.U87.NavigationViewModel.Instance.fastConnList[Keyboard.U87.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 15] = (byte)_mod_key.mouseWheel;
+                Keyboard.U87.NavigationViewModel.Instance.fastConnList[Keyboard.U87.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[Keyboard.U87.NavigationViewModel.Instance.fastConnList[Keyboard.U87.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 15] = _mod_key.mouseWheel;
             }
 
             // The interval is sent low byte first; for example 24 gives 24 and 0.

@@ -63,7 +63,7 @@ namespace RenraDex.Keyboard.U87
         private bool _power_limit;
         public layer_key_t[] layer_key = new layer_key_t[4];
         
-        private byte[] mem_buf = new byte[(int)0x6000];
+        private byte[] mem_buf = new byte[0x6000];
         private MixTopIO yMixTopIO = new MixTopIO();
         
         public EqGainData eqGainData = new EqGainData();

@@ -290,7 +290,7 @@ namespace RenraDex.Keyboard.U87 {
                     IsClosed = false;
                     // The key's macro is cloned so that editing on this screen does not touch the
                     // stored key until it is saved.
-                    currentProg = (ProgKey)((NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].prog)).Clone();
+                    currentProg = ((NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].prog)).Clone();
                     // A null latestProg tells SaveProg that nothing new has been recorded.
                     latestProg = null;
                     if (currentProg.step > 0)
@@ -593,7 +593,7 @@ namespace RenraDex.Keyboard.U87 {
             else
             {
                 total_packet = prog_key.step / 1 + 1;
-                last_cnt = (int)(prog_key.step % 1);
+                last_cnt = (prog_key.step % 1);
             }
             for (int i = 0; i < total_packet; i++)
             {
@@ -668,7 +668,7 @@ namespace RenraDex.Keyboard.U87 {
                     latestProg.rollDelay = RollDelay;
                     // The recorded object itself becomes the key's macro with no copy, so later
                     // edits to latestProg also change the stored key.
-                    prog = (ProgKey)(latestProg);
+                    prog = latestProg;
                 }
                 else if(currentProg!=null && currentProg.step > 0)
                 {
@@ -684,7 +684,7 @@ namespace RenraDex.Keyboard.U87 {
                         }
                         currentProg.rollDelay = RollDelay;
                     }
-                    prog = (ProgKey)(currentProg);
+                    prog = currentProg;
                 }
                 bool over = false;
                 if (prog != null && prog.step > 0)

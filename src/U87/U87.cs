@@ -980,7 +980,7 @@ namespace RenraDex.Keyboard.U87
         /// The marshaller flattens a ByValArray to 102 elements. A [6,17] array must hold exactly
         /// 6*17 keys, 32 bytes each.
         /// </summary>
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = (int)(6 * 17))]
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = (6 * 17))]
         public ME_KeyStruct[,] key;
     }
 
