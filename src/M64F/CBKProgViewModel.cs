@@ -387,7 +387,7 @@ namespace RenraDex.Keyboard.M64F
                     // on-screen buttons. It also sets ProgFullTipShow.
                     Application.Current.Dispatcher.Invoke((Action)delegate
                     {
-                        if ((wParam == (int)Hook.WM_KEYDOWN || wParam == (int)Hook.WM_SYSKEYDOWN))
+                        if ((wParam == Hook.WM_KEYDOWN || wParam == Hook.WM_SYSKEYDOWN))
                         {
                             // A press is recorded only if the key is not already down from either
                             // source. This drops key auto-repeat and a second press of a key that
@@ -419,7 +419,7 @@ namespace RenraDex.Keyboard.M64F
                             else
                                 ComboKeyProgViewModel.Instance.pkb[row, col].IsKeyDown = true;
                         }
-                        else if (wParam == (int)Hook.WM_KEYUP || wParam == (int)Hook.WM_SYSKEYUP)
+                        else if (wParam == Hook.WM_KEYUP || wParam == Hook.WM_SYSKEYUP)
                         {
                             KeyList.EnterDetected(vkCode, ref row, ref col);
 
@@ -578,7 +578,7 @@ namespace RenraDex.Keyboard.M64F
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 3] = ((byte)cnt);
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 4] = ((byte)(cnt >> 8));
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = ((byte)(n + 1));
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 6] = ((byte)index);
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 6] = (index);
                 // Each trigger key takes 4 bytes starting at offset 8, least significant byte
                 // first. For example, the second key of a packet occupies offsets 12..15.
                 for (int i = n * 3; i < (n * 3 + 3); i++)
@@ -607,7 +607,7 @@ namespace RenraDex.Keyboard.M64F
             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 5] = (NavigationViewModel.Instance.cbkProg.key_cnt);
             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = (3);
 
-            NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 6] = ((byte)index);
+            NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 6] = (index);
             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 7] = NavigationViewModel.Instance.cbkProg.key[index].is_actived;
             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 8] = (byte)NavigationViewModel.Instance.cbkProg.key[index].mode;
             //只有宏模式时，发送宏数据
@@ -634,7 +634,7 @@ namespace RenraDex.Keyboard.M64F
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 4] = ((byte)(step_packet >> 8));
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 5] = ((byte)i);
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 6] = ((byte)(i >> 8));
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 7] = ((byte)step_remain);
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 7] = (step_remain);
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 8] = index;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 10] = (byte)prog_key.step;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 11] = (byte)(prog_key.step >> 8);
@@ -840,7 +840,7 @@ namespace RenraDex.Keyboard.M64F
             if (curProgKey.step < 600)
             {
                 //根据时间间隔和帧序号，保存下当前帧信息，用于后续UI编辑和发送 
-                curProgKey.interval[curProgKey.step] = (uint)delay;
+                curProgKey.interval[curProgKey.step] = delay;
                 curProgKey.type[curProgKey.step] = (byte)HookType.CLICK_MOUSE;
                 curProgKey.mouseButton[curProgKey.step] = (byte)pos;
                 curProgKey.status[curProgKey.step] = (byte)state;

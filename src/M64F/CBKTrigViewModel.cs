@@ -490,7 +490,7 @@ namespace RenraDex.Keyboard.M64F
                             // the key code. Hook_HookEvent reads only the key code, message and
                             // mouse flag.
                             Hook_HookEvent(
-                                (uint)hook.hookFIFO.data[hook.hookFIFO.readAddr].delay,
+                                hook.hookFIFO.data[hook.hookFIFO.readAddr].delay,
                                 hook.hookFIFO.data[hook.hookFIFO.readAddr].wParam,
                                 hook.hookFIFO.data[hook.hookFIFO.readAddr].hwnd,
                                 false);
@@ -507,7 +507,7 @@ namespace RenraDex.Keyboard.M64F
                     if (hook.clickKeyboardFIFO.readAddr != hook.clickKeyboardFIFO.writeAddr)
                     {
                         Hook_ClickKeyboardEvent(
-                            (uint)hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.readAddr].delay,
+                            hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.readAddr].delay,
                             hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.readAddr].state,
                             hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.readAddr].row,
                             hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.readAddr].col);

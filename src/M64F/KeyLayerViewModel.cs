@@ -166,7 +166,7 @@ namespace RenraDex.Keyboard.M64F
                     // A press records the key as the layer switch, storing row minus 1; a release
                     // only clears the on-screen highlight.
                     keyInfoFromLayer.row = (Byte)(index1 - 1);
-                    keyInfoFromLayer.col = (Byte)(index2);
+                    keyInfoFromLayer.col = index2;
                     DesContent = KeyList.keyStr[index1, index2].ToString();
                     Application.Current.Dispatcher.Invoke((Action)(() =>
                     {
@@ -208,7 +208,7 @@ namespace RenraDex.Keyboard.M64F
                 if (KeyList.IsPhyKey(row,col) == true)
                 {
                     keyInfoFromLayer.row = (Byte)(row - 1);
-                    keyInfoFromLayer.col = (Byte)(col);
+                    keyInfoFromLayer.col = col;
                     DesContent = KeyList.keyStr[row, col].ToString();
                     Application.Current.Dispatcher.Invoke((Action)(() =>
                     {

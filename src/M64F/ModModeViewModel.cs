@@ -372,7 +372,7 @@ namespace RenraDex.Keyboard.M64F
                     {
                         if (hook.hookFIFO.data[hook.hookFIFO.readAddr].type == (byte)Hook.TYPE.KB_TYPE)
                         {
-                            ModResolve(hook.hookFIFO.data[hook.hookFIFO.readAddr].wParam, (int)hook.hookFIFO.data[hook.hookFIFO.readAddr].hwnd);
+                            ModResolve(hook.hookFIFO.data[hook.hookFIFO.readAddr].wParam, hook.hookFIFO.data[hook.hookFIFO.readAddr].hwnd);
                         }
                         else
                         {
