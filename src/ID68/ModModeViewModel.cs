@@ -6,8 +6,7 @@ namespace RenraDex.Keyboard.ID68
     {
       get
       {
-        bool flag = ModModeViewModel.instance == null;
-        if (flag)
+        if (ModModeViewModel.instance == null)
         {
           ModModeViewModel.instance = new ModModeViewModel();
         }
@@ -58,8 +57,7 @@ namespace RenraDex.Keyboard.ID68
       set
       {
         this.isHot = value;
-        bool flag = this.isHot;
-        if (flag)
+        if (this.isHot)
         {
           // Turning auto-repeat on always resets the interval to 24 and discards any earlier
           // value. For this reason OPEN sets IsHot before it copies in the saved interval.
@@ -94,28 +92,23 @@ namespace RenraDex.Keyboard.ID68
     /// </summary>
     public override void UnloadedCmd_Execute(object parameter)
     {
-      bool flag = this.hook != null;
-      if (flag)
+      if (this.hook != null)
       {
         this.hook.HookClear();
         this.hook = null;
       }
-      bool flag2 = RenraDex.Keyboard.ID68.NavigationViewModel.Instance.conn_index != -1;
-      if (flag2)
+      if (RenraDex.Keyboard.ID68.NavigationViewModel.Instance.conn_index != -1)
       {
-        bool flag3 = RenraDex.Keyboard.ID68.NavigationViewModel.Instance.fastConnList[RenraDex.Keyboard.ID68.NavigationViewModel.Instance.conn_index].hidDev != null;
-        if (flag3)
+        if (RenraDex.Keyboard.ID68.NavigationViewModel.Instance.fastConnList[RenraDex.Keyboard.ID68.NavigationViewModel.Instance.conn_index].hidDev != null)
         {
           RenraDex.Keyboard.ID68.NavigationViewModel.Instance.fastConnList[RenraDex.Keyboard.ID68.NavigationViewModel.Instance.conn_index].hidDev.HOOK_ED_CMD();
         }
       }
-      bool flag4 = RenraDex.Keyboard.ID68.FullKeyProgViewModel.Instance.curKey != null;
-      if (flag4)
+      if (RenraDex.Keyboard.ID68.FullKeyProgViewModel.Instance.curKey != null)
       {
         RenraDex.Keyboard.ID68.FullKeyProgViewModel.Instance.curKey.IsSelected = false;
       }
-      bool isHot = this.IsHot;
-      if (isHot)
+      if (this.IsHot)
       {
         this.IsHot = false;
       }
@@ -133,8 +126,7 @@ namespace RenraDex.Keyboard.ID68
             // A clone is edited here so that the stored key stays untouched until SAVE. SaveMod
             // later assigns this same instance back into fullKeyProg.
             this.modKey = RenraDex.Keyboard.ID68.NavigationViewModel.Instance.fullKeyProg.key[(int)RenraDex.Keyboard.ID68.FullKeyProgViewModel.Instance.curPhyRow, (int)RenraDex.Keyboard.ID68.FullKeyProgViewModel.Instance.curPhyCol].mod.Clone();
-            bool flag = this.modKey.type == 0;
-            if (flag)
+            if (this.modKey.type == 0)
             {
               this.DesContent = RenraDex.Keyboard.ID68.KeyList.keyStr[(int)this.modKey.keyRow, (int)this.modKey.keyCol].ToString();
             }
@@ -143,21 +135,18 @@ namespace RenraDex.Keyboard.ID68
               // The mouse fields are tested in a fixed order: button, then wheel, then X, then Y.
               // The first non-zero one names the target. If all of them are zero, DesContent keeps
               // its earlier value.
-              bool flag2 = this.modKey.mouseButton > 0;
-              if (flag2)
+              if (this.modKey.mouseButton > 0)
               {
                 this.DesContent = RenraDex.Keyboard.ID68.KeyList.mouseStr[(int)this.modKey.mouseButton];
               }
               else
               {
-                bool flag3 = this.modKey.mouseWheel > 0;
-                if (flag3)
+                if (this.modKey.mouseWheel > 0)
                 {
                   // mouseWheel is stored unsigned, so the cast to sbyte is what tells the
                   // directions apart. Values 1..127 count as up and 128..255 as down, for example
                   // 255 becomes -1, which is down.
-                  bool flag4 = (sbyte)this.modKey.mouseWheel > 0;
-                  if (flag4)
+                  if ((sbyte)this.modKey.mouseWheel > 0)
                   {
                     this.DesContent = RenraDex.Keyboard.ID68.KeyList.mouseStr[(int)RenraDex.Keyboard.ID68.KeyList.WHEEL_UP_INDEX];
                   }
@@ -168,13 +157,11 @@ namespace RenraDex.Keyboard.ID68
                 }
                 else
                 {
-                  bool flag5 = this.modKey.mouseX > 0;
-                  if (flag5)
+                  if (this.modKey.mouseX > 0)
                   {
                     // mouseX holds a two's-complement signed move in an unsigned field. Casting to
                     // short makes 8 read as right and 65528 read as -8, which is left.
-                    bool flag6 = (short)this.modKey.mouseX > 0;
-                    if (flag6)
+                    if ((short)this.modKey.mouseX > 0)
                     {
                       this.DesContent = RenraDex.Keyboard.ID68.KeyList.mouseStr[(int)RenraDex.Keyboard.ID68.KeyList.MOUSE_RIGHT_INDEX];
                     }
@@ -185,13 +172,11 @@ namespace RenraDex.Keyboard.ID68
                   }
                   else
                   {
-                    bool flag7 = this.modKey.mouseY > 0;
-                    if (flag7)
+                    if (this.modKey.mouseY > 0)
                     {
                       // The Y axis uses the same encoding as X. A positive value means down and
                       // 0xFFF8 (-8) means up.
-                      bool flag8 = (short)this.modKey.mouseY > 0;
-                      if (flag8)
+                      if ((short)this.modKey.mouseY > 0)
                       {
                         this.DesContent = RenraDex.Keyboard.ID68.KeyList.mouseStr[(int)RenraDex.Keyboard.ID68.KeyList.MOUSE_DOWN_INDEX];
                       }
@@ -206,8 +191,7 @@ namespace RenraDex.Keyboard.ID68
             }
             // Only mode 2 carries an auto-repeat interval. Setting IsHot to true first would force
             // Interval to 24, so the stored interval has to be applied after it.
-            bool flag9 = this.modKey.mode == 2;
-            if (flag9)
+            if (this.modKey.mode == 2)
             {
               this.IsHot = true;
               this.Interval = this.modKey.interval;
@@ -218,15 +202,13 @@ namespace RenraDex.Keyboard.ID68
             }
             // Unlike UnloadedCmd, this case indexes fastConnList without first checking conn_index
             // for -1.
-            bool flag10 = RenraDex.Keyboard.ID68.NavigationViewModel.Instance.fastConnList[RenraDex.Keyboard.ID68.NavigationViewModel.Instance.conn_index].hidDev != null;
-            if (flag10)
+            if (RenraDex.Keyboard.ID68.NavigationViewModel.Instance.fastConnList[RenraDex.Keyboard.ID68.NavigationViewModel.Instance.conn_index].hidDev != null)
             {
               RenraDex.Keyboard.ID68.NavigationViewModel.Instance.fastConnList[RenraDex.Keyboard.ID68.NavigationViewModel.Instance.conn_index].hidDev.HOOK_OP_CMD();
             }
             // Only one hook thread is ever started for this instance. Later OPENs reuse it and
             // only replace the hook object.
-            bool flag11 = this.hookThread == null;
-            if (flag11)
+            if (this.hookThread == null)
             {
               this.StartHookThread();
             }
@@ -239,15 +221,13 @@ namespace RenraDex.Keyboard.ID68
           }
         case RenraDex.Keyboard.ID68.ModModePageCmd.SAVE:
           {
-            bool flag12 = this.hook != null;
-            if (flag12)
+            if (this.hook != null)
             {
               this.hook.HookClear();
               this.hook = null;
             }
             this.SaveMod();
-            bool flag13 = RenraDex.Keyboard.ID68.FullKeyProgViewModel.Instance.curKey != null;
-            if (flag13)
+            if (RenraDex.Keyboard.ID68.FullKeyProgViewModel.Instance.curKey != null)
             {
               RenraDex.Keyboard.ID68.FullKeyProgViewModel.Instance.curKey.IsSelected = false;
             }
@@ -256,14 +236,12 @@ namespace RenraDex.Keyboard.ID68
         case RenraDex.Keyboard.ID68.ModModePageCmd.CLOSE:
           {
             this.IsEnabled = false;
-            bool flag14 = this.hook != null;
-            if (flag14)
+            if (this.hook != null)
             {
               this.hook.HookClear();
               this.hook = null;
             }
-            bool flag15 = RenraDex.Keyboard.ID68.FullKeyProgViewModel.Instance.curKey != null;
-            if (flag15)
+            if (RenraDex.Keyboard.ID68.FullKeyProgViewModel.Instance.curKey != null)
             {
               RenraDex.Keyboard.ID68.FullKeyProgViewModel.Instance.curKey.IsSelected = false;
             }
@@ -351,13 +329,11 @@ namespace RenraDex.Keyboard.ID68
 
     private void OnHookKey(int msg, int vkCode)
     {
-      bool flag = !this.IsHookStop;
-      if (flag)
+      if (!this.IsHookStop)
       {
         // 256/260 and 257/261 are the Windows key-down/up and system key-down/up messages, so keys
         // pressed with Alt are captured too.
-        bool flag2 = msg == 256 || msg == 260;
-        if (flag2)
+        if (msg == 256 || msg == 260)
         {
           byte downRow;
           byte downCol;
@@ -365,8 +341,7 @@ namespace RenraDex.Keyboard.ID68
           // means the key has no position, and the event is ignored.
           downRow = RenraDex.Keyboard.ID68.KeyList.VK_TO_INDEX[(vkCode & 255), 0];
           downCol = RenraDex.Keyboard.ID68.KeyList.VK_TO_INDEX[(vkCode & 255), 1];
-          bool flag3 = downRow != 255 && downCol != 255;
-          if (flag3)
+          if (downRow != 255 && downCol != 255)
           {
             this.modKey.type = 0;
             // The row and column are adjusted in place for Enter before they are used.
@@ -384,15 +359,13 @@ namespace RenraDex.Keyboard.ID68
         }
         else
         {
-          bool flag4 = msg == 257 || msg == 261;
-          if (flag4)
+          if (msg == 257 || msg == 261)
           {
             byte upRow;
             byte upCol;
             upRow = RenraDex.Keyboard.ID68.KeyList.VK_TO_INDEX[(vkCode & 255), 0];
             upCol = RenraDex.Keyboard.ID68.KeyList.VK_TO_INDEX[(vkCode & 255), 1];
-            bool flag5 = upRow != 255 && upCol != 255;
-            if (flag5)
+            if (upRow != 255 && upCol != 255)
             {
               RenraDex.Keyboard.ID68.KeyList.EnterDetected(vkCode, ref upRow, ref upCol);
               System.Windows.Application.Current.Dispatcher.Invoke(delegate ()
@@ -411,13 +384,11 @@ namespace RenraDex.Keyboard.ID68
       byte keyCol;
       keyRow = row;
       keyCol = col;
-      bool flag = !this.IsHookStop;
-      if (flag)
+      if (!this.IsHookStop)
       {
         // A state of 1 is a press and selects the target. Any other state only releases the
         // highlight.
-        bool flag2 = state == 1;
-        if (flag2)
+        if (state == 1)
         {
           this.modKey.type = 0;
           this.modKey.keyRow = keyRow;
@@ -471,16 +442,14 @@ namespace RenraDex.Keyboard.ID68
       RenraDex.Keyboard.ID68.NavigationViewModel.Instance.fastConnList[RenraDex.Keyboard.ID68.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[RenraDex.Keyboard.ID68.NavigationViewModel.Instance.fastConnList[RenraDex.Keyboard.ID68.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 16] = _mod_key.mode;
       // Only key (type 0) and mouse (type 1) targets write bytes 10-15. Any other type leaves
       // those bytes with whatever the slot held before.
-      bool flag = _mod_key.type == 0;
-      if (flag)
+      if (_mod_key.type == 0)
       {
         RenraDex.Keyboard.ID68.NavigationViewModel.Instance.fastConnList[RenraDex.Keyboard.ID68.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[RenraDex.Keyboard.ID68.NavigationViewModel.Instance.fastConnList[RenraDex.Keyboard.ID68.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 10] = _mod_key.keyRow;
         RenraDex.Keyboard.ID68.NavigationViewModel.Instance.fastConnList[RenraDex.Keyboard.ID68.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[RenraDex.Keyboard.ID68.NavigationViewModel.Instance.fastConnList[RenraDex.Keyboard.ID68.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 11] = _mod_key.keyCol;
       }
       else
       {
-        bool flag2 = _mod_key.type == 1;
-        if (flag2)
+        if (_mod_key.type == 1)
         {
           RenraDex.Keyboard.ID68.NavigationViewModel.Instance.fastConnList[RenraDex.Keyboard.ID68.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[RenraDex.Keyboard.ID68.NavigationViewModel.Instance.fastConnList[RenraDex.Keyboard.ID68.NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 10] = _mod_key.mouseButton;
           // mouseX, mouseY and interval are all split low byte first. This keeps signed moves
@@ -507,16 +476,14 @@ namespace RenraDex.Keyboard.ID68
     /// </summary>
     private void SaveMod()
     {
-      bool flag = RenraDex.Keyboard.ID68.NavigationViewModel.Instance.conn_index != -1;
-      if (flag)
+      if (RenraDex.Keyboard.ID68.NavigationViewModel.Instance.conn_index != -1)
       {
         // EnabledLevel is lowered by one for each save.
         int num = RenraDex.MainWindowViewModel.Instance.EnabledLevel - 1;
         RenraDex.MainWindowViewModel.Instance.EnabledLevel = num;
         RenraDex.Keyboard.ID68.FullKeyProgViewModel.Instance.Key_ProgReset(RenraDex.Keyboard.ID68.FullKeyProgViewModel.Instance.curPhyRow, RenraDex.Keyboard.ID68.FullKeyProgViewModel.Instance.curPhyCol);
         RenraDex.Keyboard.ID68.FullKeyProgViewModel.Instance.Key_MediaReset(RenraDex.Keyboard.ID68.FullKeyProgViewModel.Instance.curPhyRow, RenraDex.Keyboard.ID68.FullKeyProgViewModel.Instance.curPhyCol);
-        bool isHot = this.IsHot;
-        if (isHot)
+        if (this.IsHot)
         {
           this.modKey.mode = 2;
           this.modKey.interval = this.Interval;
@@ -526,8 +493,7 @@ namespace RenraDex.Keyboard.ID68
           // If the target is the key's own position, it counts as no remap and mode 0 is used.
           // That position is the physical row plus one on the same column. A type 1 (mouse)
           // target, or any other key, uses mode 1.
-          bool flag2 = this.modKey.keyCol != RenraDex.Keyboard.ID68.FullKeyProgViewModel.Instance.curPhyCol || this.modKey.keyRow != RenraDex.Keyboard.ID68.FullKeyProgViewModel.Instance.curPhyRow + 1 || this.modKey.type == 1;
-          if (flag2)
+          if (this.modKey.keyCol != RenraDex.Keyboard.ID68.FullKeyProgViewModel.Instance.curPhyCol || this.modKey.keyRow != RenraDex.Keyboard.ID68.FullKeyProgViewModel.Instance.curPhyRow + 1 || this.modKey.type == 1)
           {
             this.modKey.mode = 1;
           }
@@ -554,14 +520,11 @@ namespace RenraDex.Keyboard.ID68
         this.hookEvent.WaitOne();
         // The UI thread can set hook to null at any time, so a local copy is taken and checked on every pass.
         Hook curHook = this.hook;
-        bool flag = curHook != null;
-        if (flag)
+        if (curHook != null)
         {
-          bool flag2 = curHook.hookFIFO.readAddr != curHook.hookFIFO.writeAddr;
-          if (flag2)
+          if (curHook.hookFIFO.readAddr != curHook.hookFIFO.writeAddr)
           {
-            bool flag3 = curHook.hookFIFO.data[(int)curHook.hookFIFO.readAddr].type == 0;
-            if (flag3)
+            if (curHook.hookFIFO.data[(int)curHook.hookFIFO.readAddr].type == 0)
             {
               this.OnHookKey(curHook.hookFIFO.data[(int)curHook.hookFIFO.readAddr].wParam, curHook.hookFIFO.data[(int)curHook.hookFIFO.readAddr].hwnd);
             }
@@ -574,11 +537,9 @@ namespace RenraDex.Keyboard.ID68
             curHook.hookFIFO.readAddr += 1;
             curHook.hookFIFO.readAddr %= curHook.MAX_PROG_STEP;
           }
-          bool flag4 = curHook.clickKeyboardFIFO.readAddr != curHook.clickKeyboardFIFO.writeAddr;
-          if (flag4)
+          if (curHook.clickKeyboardFIFO.readAddr != curHook.clickKeyboardFIFO.writeAddr)
           {
-            bool flag5 = curHook.clickKeyboardFIFO.data[(int)curHook.clickKeyboardFIFO.readAddr].type == 0;
-            if (flag5)
+            if (curHook.clickKeyboardFIFO.data[(int)curHook.clickKeyboardFIFO.readAddr].type == 0)
             {
               this.OnClickKeyboard(curHook.clickKeyboardFIFO.data[(int)curHook.clickKeyboardFIFO.readAddr].state, curHook.clickKeyboardFIFO.data[(int)curHook.clickKeyboardFIFO.readAddr].row, curHook.clickKeyboardFIFO.data[(int)curHook.clickKeyboardFIFO.readAddr].col);
             }
