@@ -69,8 +69,7 @@ namespace RenraDex.Keyboard.U87
             {
                 // A new brush is built on every read, so callers never hold a live reference to
                 // the stored bytes. Alpha is always opaque because FromRgb is used.
-                SolidColorBrush brush = new SolidColorBrush(Color.FromRgb(NavigationViewModel.Instance.mixButtom.moba.r, NavigationViewModel.Instance.mixButtom.moba.g, NavigationViewModel.Instance.mixButtom.moba.b));
-                return brush;
+                return new SolidColorBrush(Color.FromRgb(NavigationViewModel.Instance.mixButtom.moba.r, NavigationViewModel.Instance.mixButtom.moba.g, NavigationViewModel.Instance.mixButtom.moba.b));
             }
             set
             {

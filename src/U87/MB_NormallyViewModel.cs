@@ -43,8 +43,7 @@ namespace RenraDex.Keyboard.U87
             get
             {
                 // A new opaque brush is built from the stored bytes on each read.
-                SolidColorBrush brush = new SolidColorBrush(Color.FromRgb(NavigationViewModel.Instance.mixButtom.normally.r, NavigationViewModel.Instance.mixButtom.normally.g, NavigationViewModel.Instance.mixButtom.normally.b));
-                return brush;
+                return new SolidColorBrush(Color.FromRgb(NavigationViewModel.Instance.mixButtom.normally.r, NavigationViewModel.Instance.mixButtom.normally.g, NavigationViewModel.Instance.mixButtom.normally.b));
             }
             set
             {

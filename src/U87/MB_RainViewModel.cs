@@ -66,8 +66,7 @@ namespace RenraDex.Keyboard.U87
             {
                 // A fresh opaque brush is built on every read; the stored bytes are the only
                 // state.
-                SolidColorBrush brush = new SolidColorBrush(Color.FromRgb(NavigationViewModel.Instance.mixButtom.rain.r, NavigationViewModel.Instance.mixButtom.rain.g, NavigationViewModel.Instance.mixButtom.rain.b));
-                return brush;
+                return new SolidColorBrush(Color.FromRgb(NavigationViewModel.Instance.mixButtom.rain.r, NavigationViewModel.Instance.mixButtom.rain.g, NavigationViewModel.Instance.mixButtom.rain.b));
             }
             set
             {

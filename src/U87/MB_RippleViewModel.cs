@@ -64,8 +64,7 @@ namespace RenraDex.Keyboard.U87
             get
             {
                 // A new brush is built per read, and alpha is always opaque.
-                SolidColorBrush brush = new SolidColorBrush(Color.FromRgb(NavigationViewModel.Instance.mixButtom.ripple.r, NavigationViewModel.Instance.mixButtom.ripple.g, NavigationViewModel.Instance.mixButtom.ripple.b));
-                return brush;
+                return new SolidColorBrush(Color.FromRgb(NavigationViewModel.Instance.mixButtom.ripple.r, NavigationViewModel.Instance.mixButtom.ripple.g, NavigationViewModel.Instance.mixButtom.ripple.b));
             }
             set
             {

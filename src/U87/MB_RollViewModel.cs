@@ -100,8 +100,7 @@ namespace RenraDex.Keyboard.U87
             get
             {
                 // A fresh opaque brush is built from the roll bytes on each read.
-                SolidColorBrush brush = new SolidColorBrush(Color.FromRgb(NavigationViewModel.Instance.mixButtom.roll.r, NavigationViewModel.Instance.mixButtom.roll.g, NavigationViewModel.Instance.mixButtom.roll.b));
-                return brush;
+                return new SolidColorBrush(Color.FromRgb(NavigationViewModel.Instance.mixButtom.roll.r, NavigationViewModel.Instance.mixButtom.roll.g, NavigationViewModel.Instance.mixButtom.roll.b));
             }
             set
             {
