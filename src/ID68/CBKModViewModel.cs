@@ -338,7 +338,7 @@ namespace RenraDex.Keyboard.ID68
         {
             if(false==IsHookStop)
             {
-                if(256==nCode||260==nCode)  //  为Down或者SysDown时
+                if(Hook.WM_KEYDOWN==nCode||Hook.WM_SYSKEYDOWN==nCode)  //  为Down或者SysDown时
                 {
                     // Only the low byte of the key code is used to look up the table; a row or
                     // column of 0xff means the key has no place on this keyboard and is ignored.
@@ -361,7 +361,7 @@ namespace RenraDex.Keyboard.ID68
                         });
                     }
                 }
-                else if(257==nCode||261==nCode)  //  为Up或者SysUp时
+                else if(Hook.WM_KEYUP==nCode||Hook.WM_SYSKEYUP==nCode)  //  为Up或者SysUp时
                 {
                     byte ucKeyRow = KeyList.VK_TO_INDEX[(wParam&0xff),0];
                     byte ucKeyCol = KeyList.VK_TO_INDEX[(wParam&0xff),1];

@@ -333,7 +333,7 @@ namespace RenraDex.Keyboard.ID68
       {
         // 256/260 and 257/261 are the Windows key-down/up and system key-down/up messages, so keys
         // pressed with Alt are captured too.
-        if (msg == 256 || msg == 260)
+        if (msg == Hook.WM_KEYDOWN || msg == Hook.WM_SYSKEYDOWN)
         {
           byte downRow;
           byte downCol;
@@ -359,7 +359,7 @@ namespace RenraDex.Keyboard.ID68
         }
         else
         {
-          if (msg == 257 || msg == 261)
+          if (msg == Hook.WM_KEYUP || msg == Hook.WM_SYSKEYUP)
           {
             byte upRow;
             byte upCol;
