@@ -296,8 +296,8 @@ namespace RenraDex.Keyboard.U87
                         {
                             // 0x100 and 0x104 are the Windows key-down and system-key-down
                             // messages. 0x101 and 0x105 are the matching key-up messages.
-                            case 0x100:
-                            case 0x104:
+                            case Hook.WM_KEYDOWN:
+                            case Hook.WM_SYSKEYDOWN:
                                 {
                                     // Remapping and showing the tip happen only on the first
                                     // press. An auto-repeat arrives while IsKeyDown or IsMouseDown
@@ -330,8 +330,8 @@ namespace RenraDex.Keyboard.U87
                                     }
                                 }
                                 break;
-                            case 0x101:
-                            case 0x105:
+                            case Hook.WM_KEYUP:
+                            case Hook.WM_SYSKEYUP:
                                 {
                                     KeyList.EnterDetected(col, ref i, ref j);
                                     if (mouseState)

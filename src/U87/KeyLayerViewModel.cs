@@ -153,7 +153,7 @@ namespace RenraDex.Keyboard.U87
 			{
 				// 256/260 are the Windows key-down and system-key-down messages, 257/261 the
 				// matching key-up ones.
-				if (wParam == 256 || wParam == 260)
+				if (wParam == Hook.WM_KEYDOWN || wParam == Hook.WM_SYSKEYDOWN)
 				{
 					// The low byte of the virtual key code indexes a table giving row and column;
 					// EnterDetected can then change them, and only positions that are real keys
@@ -174,7 +174,7 @@ namespace RenraDex.Keyboard.U87
 						});
 					}
 				}
-				else if (wParam == 257 || wParam == 261)
+				else if (wParam == Hook.WM_KEYUP || wParam == Hook.WM_SYSKEYUP)
 				{
 					byte v = KeyList.VK_TO_INDEX[hwnd & 255, 0];
 					byte p = KeyList.VK_TO_INDEX[hwnd & 255, 1];

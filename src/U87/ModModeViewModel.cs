@@ -370,7 +370,7 @@ namespace RenraDex.Keyboard.U87
 
             // 256 and 260 are the key-down messages, 257 and 261 the key-up ones; any other
             // message is ignored.
-            if ((msg == 256) || (msg == 260))//WM_KEYDOWN / WM_SYSKEYDOWN
+            if ((msg == Hook.WM_KEYDOWN) || (msg == Hook.WM_SYSKEYDOWN))//WM_KEYDOWN / WM_SYSKEYDOWN
             {
                 // Only the low byte of the virtual-key code indexes the table, which keeps the
                 // index within 0 to 255.
@@ -403,7 +403,7 @@ namespace RenraDex.Keyboard.U87
                     FullKeyProgViewModel.Instance.pkb[row, col].IsKeyDown = true;
                 });
             }
-            else if ((msg == 257) || (msg == 261))//WM_KEYUP / WM_SYSKEYUP
+            else if ((msg == Hook.WM_KEYUP) || (msg == Hook.WM_SYSKEYUP))//WM_KEYUP / WM_SYSKEYUP
             {
                 byte row = KeyList.VK_TO_INDEX[vkCode&0xFF, 0];
                 byte col = KeyList.VK_TO_INDEX[vkCode&0xFF, 1];
