@@ -152,7 +152,7 @@ namespace RenraDex.Keyboard.M64F
             }
             // 256/260 are the Windows key-down and system-key-down messages; 257/261 below are the
             // matching key-up messages.
-            if ((wParam == 256) || (wParam == 260))
+            if ((wParam == Hook.WM_KEYDOWN) || (wParam == Hook.WM_SYSKEYDOWN))
             {
                 Byte index1;
                 Byte index2;
@@ -175,7 +175,7 @@ namespace RenraDex.Keyboard.M64F
                 
                 }
             }
-            else if ((wParam == 257) || (wParam == 261))
+            else if ((wParam == Hook.WM_KEYUP) || (wParam == Hook.WM_SYSKEYUP))
             {
                 Byte index1;
                 Byte index2;
