@@ -152,7 +152,7 @@ namespace RenraDex.Keyboard.M64F
             }
             // 256/260 are the Windows key-down and system-key-down messages; 257/261 below are the
             // matching key-up messages.
-            if ((wParam == 256) || (wParam == 260))
+            if ((wParam == Hook.WM_KEYDOWN) || (wParam == Hook.WM_SYSKEYDOWN))
             {
                 Byte index1;
                 Byte index2;
@@ -166,7 +166,7 @@ namespace RenraDex.Keyboard.M64F
                     // A press records the key as the layer switch, storing row minus 1; a release
                     // only clears the on-screen highlight.
                     keyInfoFromLayer.row = (Byte)(index1 - 1);
-                    keyInfoFromLayer.col = (Byte)(index2);
+                    keyInfoFromLayer.col = index2;
                     DesContent = KeyList.keyStr[index1, index2].ToString();
                     Application.Current.Dispatcher.Invoke((Action)(() =>
                     {
@@ -175,7 +175,7 @@ namespace RenraDex.Keyboard.M64F
                 
                 }
             }
-            else if ((wParam == 257) || (wParam == 261))
+            else if ((wParam == Hook.WM_KEYUP) || (wParam == Hook.WM_SYSKEYUP))
             {
                 Byte index1;
                 Byte index2;
@@ -208,7 +208,7 @@ namespace RenraDex.Keyboard.M64F
                 if (KeyList.IsPhyKey(row,col) == true)
                 {
                     keyInfoFromLayer.row = (Byte)(row - 1);
-                    keyInfoFromLayer.col = (Byte)(col);
+                    keyInfoFromLayer.col = col;
                     DesContent = KeyList.keyStr[row, col].ToString();
                     Application.Current.Dispatcher.Invoke((Action)(() =>
                     {
