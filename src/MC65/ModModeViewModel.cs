@@ -273,43 +273,43 @@ namespace RenraDex.Keyboard.MC65
 			string text = parameter.ToString();
 			switch (text)
 			{
-			case "2fKY@EEgmDK":
+			case "LEFTBUTTONDOWN":
 				this.modKey.mouseButton = 1;
 				this.DesContent = KeyList.mouseStr[(int)this.modKey.mouseButton];
 				break;
-			case "22WLGMKlEIp:yu72gm4I1XL44":
+			case "RIGHTBUTTONDOWN":
 				this.modKey.mouseButton = 2;
 				this.DesContent = KeyList.mouseStr[(int)this.modKey.mouseButton];
 				break;
-			case ":pcY4rA7b":
+			case "MIDDLEBUTTONDOWN":
 				this.modKey.mouseButton = 4;
 				this.DesContent = KeyList.mouseStr[(int)this.modKey.mouseButton];
 				break;
-			case "703MOxMUO":
+			case "WHEELUP":
 				this.modKey.mouseWheel = 1;
 				this.DesContent = KeyList.mouseStr[(int)KeyList.WHEEL_UP_INDEX];
 				break;
-			case "7SVTWqWrZmDzwJ63sK":
+			case "WHEELDOWN":
 				// 255 is read back as the signed byte -1, which is how the OPEN branch tells wheel
 				// down (255) from wheel up (1).
 				this.modKey.mouseWheel = 255;
 				this.DesContent = KeyList.mouseStr[(int)KeyList.WHEEL_DOWN_INDEX];
 				break;
-			case "2Tl3pZSWf":
+			case "MOUSEUP":
 				// 65528 is the unsigned form of -8, so the device reads an upward move of 8 units;
 				// the 16-bit value goes out low byte first in SendModData.
 				this.modKey.mouseY = 65528;
 				this.DesContent = KeyList.mouseStr[(int)KeyList.MOUSE_UP_INDEX];
 				break;
-			case "FbrlQwxpLS@G1":
+			case "MOUSEDOWN":
 				this.modKey.mouseY = 8;
 				this.DesContent = KeyList.mouseStr[(int)KeyList.MOUSE_DOWN_INDEX];
 				break;
-			case "R6HMMOE6bqH":
+			case "MOUSELEFT":
 				this.modKey.mouseX = 65528;
 				this.DesContent = KeyList.mouseStr[(int)KeyList.MOUSE_LEFT_INDEX];
 				break;
-			case "hx61FZI5L3NusaqzO1NlC3j":
+			case "MOUSERIGHT":
 				this.modKey.mouseX = 8;
 				this.DesContent = KeyList.mouseStr[(int)KeyList.MOUSE_RIGHT_INDEX];
 				break;
