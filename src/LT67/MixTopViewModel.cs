@@ -106,8 +106,7 @@ namespace RenraDex.Keyboard.LT67
             }
             set
             {
-                bool flag = NavigationViewModel.Instance.devCfg.mtBreathSpeed != value;
-                if (flag)
+                if (NavigationViewModel.Instance.devCfg.mtBreathSpeed != value)
                 {
                     NavigationViewModel.Instance.devCfg.mtBreathSpeed = value;
                     NavigationViewModel.Instance.newTaskID += 1;
@@ -126,8 +125,7 @@ namespace RenraDex.Keyboard.LT67
             }
             set
             {
-                bool flag = NavigationViewModel.Instance.devCfg.mtGradientSpeed != value;
-                if (flag)
+                if (NavigationViewModel.Instance.devCfg.mtGradientSpeed != value)
                 {
                     NavigationViewModel.Instance.devCfg.mtGradientSpeed = value;
                     NavigationViewModel.Instance.newTaskID += 1;
@@ -183,8 +181,7 @@ namespace RenraDex.Keyboard.LT67
                                 {
                                     break;
                                 }
-                                bool flag = this.mtkb[(int)this.curRow, (int)num] != null;
-                                if (flag)
+                                if (this.mtkb[(int)this.curRow, (int)num] != null)
                                 {
                                     this.mtkb[(int)this.curRow, (int)num].IsActived = value;
                                 }
@@ -214,8 +211,7 @@ namespace RenraDex.Keyboard.LT67
                                     {
                                         break;
                                     }
-                                    bool flag2 = this.mtkb[(int)num7, (int)num4] != null;
-                                    if (flag2)
+                                    if (this.mtkb[(int)num7, (int)num4] != null)
                                     {
                                         this.mtkb[(int)num7, (int)num4].IsActived = value;
                                     }
@@ -261,8 +257,7 @@ namespace RenraDex.Keyboard.LT67
                                 {
                                     break;
                                 }
-                                bool flag = this.mtkb[(int)this.curRow, (int)num] != null;
-                                if (flag)
+                                if (this.mtkb[(int)this.curRow, (int)num] != null)
                                 {
                                     this.mtkb[(int)this.curRow, (int)num].Mode = value;
                                 }
@@ -290,8 +285,7 @@ namespace RenraDex.Keyboard.LT67
                                     {
                                         break;
                                     }
-                                    bool flag2 = this.mtkb[(int)num7, (int)num4] != null;
-                                    if (flag2)
+                                    if (this.mtkb[(int)num7, (int)num4] != null)
                                     {
                                         this.mtkb[(int)num7, (int)num4].Mode = value;
                                     }
@@ -317,8 +311,7 @@ namespace RenraDex.Keyboard.LT67
             }
             set
             {
-                bool flag = this.curLedColor != value;
-                if (flag)
+                if (this.curLedColor != value)
                 {
                     this.curLedColor = value;
                     byte expr_22 = this.MT_SingleState;
@@ -338,8 +331,7 @@ namespace RenraDex.Keyboard.LT67
                                     {
                                         break;
                                     }
-                                    bool flag2 = this.mtkb[(int)this.curRow, (int)num] != null;
-                                    if (flag2)
+                                    if (this.mtkb[(int)this.curRow, (int)num] != null)
                                     {
                                         this.mtkb[(int)this.curRow, (int)num].LedColor = value;
                                     }
@@ -367,8 +359,7 @@ namespace RenraDex.Keyboard.LT67
                                         {
                                             break;
                                         }
-                                        bool flag3 = this.mtkb[(int)num7, (int)num4] != null;
-                                        if (flag3)
+                                        if (this.mtkb[(int)num7, (int)num4] != null)
                                         {
                                             this.mtkb[(int)num7, (int)num4].LedColor = value;
                                         }
@@ -397,8 +388,7 @@ namespace RenraDex.Keyboard.LT67
             }
             set
             {
-                bool flag = NavigationViewModel.Instance.mixTop.led[(int)this.curCol, (int)this.curRow].normally.a != value;
-                if (flag)
+                if (NavigationViewModel.Instance.mixTop.led[(int)this.curCol, (int)this.curRow].normally.a != value)
                 {
                     byte expr_2E = this.MT_SingleState;
                     switch (expr_2E)
@@ -471,8 +461,7 @@ namespace RenraDex.Keyboard.LT67
             }
             set
             {
-                bool flag = value != 0 && this.mtSingleState != value;
-                if (flag)
+                if (value != 0 && this.mtSingleState != value)
                 {
                     this.mtSingleState = value;
                     this.OnPropertyChanged(ObfuscatorRuntime.HiddenStrings.Get(27410));
@@ -523,8 +512,7 @@ namespace RenraDex.Keyboard.LT67
                                 {
                                     break;
                                 }
-                                bool flag = this.mtkb[(int)this.curRow, (int)num] != null;
-                                if (flag)
+                                if (this.mtkb[(int)this.curRow, (int)num] != null)
                                 {
                                     this.mtkb[(int)this.curRow, (int)num].IsActived = false;
                                 }
@@ -552,8 +540,7 @@ namespace RenraDex.Keyboard.LT67
                                     {
                                         break;
                                     }
-                                    bool flag2 = this.mtkb[(int)num7, (int)num4] != null;
-                                    if (flag2)
+                                    if (this.mtkb[(int)num7, (int)num4] != null)
                                     {
                                         this.mtkb[(int)num7, (int)num4].IsActived = false;
                                     }
@@ -607,8 +594,7 @@ namespace RenraDex.Keyboard.LT67
         /// </summary>
         public void CurLed_ClearBinding()
         {
-            bool flag = this.curLed != null;
-            if (flag)
+            if (this.curLed != null)
             {
                 BindingOperations.ClearBinding(this.curLed, MixTopKeyboardButton.LedColorProperty);
                 this.curLed.LedColor = this.CurLedColor;
@@ -637,13 +623,11 @@ namespace RenraDex.Keyboard.LT67
         /// </summary>
         public void KeyCmd_Execute(object parameter)
         {
-            bool flag = this.CurPage != null;
-            if (flag)
+            if (this.CurPage != null)
             {
                 this.CurPage = null;
             }
-            bool flag2 = this.curLed != null && BindingOperations.IsDataBound(this.curLed, MixTopKeyboardButton.ModeProperty);
-            if (flag2)
+            if (this.curLed != null && BindingOperations.IsDataBound(this.curLed, MixTopKeyboardButton.ModeProperty))
             {
                 this.CurLed_ClearBinding();
             }
@@ -662,8 +646,7 @@ namespace RenraDex.Keyboard.LT67
             this.CurLed_ClearBinding();
             this.HideSelector();
             this.CurPage = null;
-            bool flag = this.tPage != null;
-            if (flag)
+            if (this.tPage != null)
             {
                 this.mre.Reset();
                 this.oldTaskID = this.newTaskID;
@@ -688,8 +671,7 @@ namespace RenraDex.Keyboard.LT67
                     }
                     // mtkb is [row, col] while led is [col, row]; num is the column and num4 is
                     // the row.
-                    bool flag2 = this.mtkb[(int)num4, (int)num] != null;
-                    if (flag2)
+                    if (this.mtkb[(int)num4, (int)num] != null)
                     {
                         NavigationViewModel.Instance.mixTop.led[(int)num, (int)num4].actived = Convert.ToByte(this.mtkb[(int)num4, (int)num].IsActived);
                         NavigationViewModel.Instance.mixTop.led[(int)num, (int)num4].mode = this.mtkb[(int)num4, (int)num].Mode;
@@ -729,8 +711,7 @@ namespace RenraDex.Keyboard.LT67
             foreach (object value in (parameter as Grid).Children)
             {
                 MixTopKeyboardButton mtKB = (MixTopKeyboardButton)value;
-                bool flag = this.mtkb[(int)mtKB.RowNum, (int)mtKB.ColNum] == null;
-                if (flag)
+                if (this.mtkb[(int)mtKB.RowNum, (int)mtKB.ColNum] == null)
                 {
                     this.mtkb[(int)mtKB.RowNum, (int)mtKB.ColNum] = mtKB;
                 }
@@ -756,8 +737,7 @@ namespace RenraDex.Keyboard.LT67
                 while (k <= upperBound2)
                 {
                     MixTopKeyboardButton mixTopKeyboardButton = mtkb[j, k];
-                    bool flag = mixTopKeyboardButton != null;
-                    if (flag)
+                    if (mixTopKeyboardButton != null)
                     {
                         mixTopKeyboardButton.IsActived = Convert.ToBoolean(NavigationViewModel.Instance.mixTop.led[(int)mixTopKeyboardButton.ColNum, (int)mixTopKeyboardButton.RowNum].actived);
                         mixTopKeyboardButton.Mode = NavigationViewModel.Instance.mixTop.led[(int)mixTopKeyboardButton.ColNum, (int)mixTopKeyboardButton.RowNum].mode;
@@ -798,8 +778,7 @@ namespace RenraDex.Keyboard.LT67
                     {
                         // The page thread is created once, with the argument 30, and later
                         // reopenings only resume it through mre.
-                        bool flag = this.tPage == null;
-                        if (flag)
+                        if (this.tPage == null)
                         {
                             this.PageThreadInit(30);
                         }
@@ -846,8 +825,7 @@ namespace RenraDex.Keyboard.LT67
                         // Returning from the selector only unchecks the key. No binding exists yet
                         // at this point, so nothing needs clearing.
                         this.HideSelector();
-                        bool flag = this.curLed != null;
-                        if (flag)
+                        if (this.curLed != null)
                         {
                             this.curLed.IsChecked = new bool?(false);
                             this.curLed = null;
@@ -864,8 +842,7 @@ namespace RenraDex.Keyboard.LT67
                         bool? flag2 = saveFileDialog.ShowDialog();
                         // ShowDialog returns a nullable bool, so only an explicit true counts as
                         // confirmed. Cancel and null both skip the export.
-                        bool flag3 = flag2.GetValueOrDefault() == true & flag2 != null;
-                        if (flag3)
+                        if (flag2.GetValueOrDefault() == true & flag2 != null)
                         {
                             NavigationViewModel.Instance.MemToBinFile(NavigationViewModel.MEM_NUM.MT_M1, true, saveFileDialog.FileName);
                         }
@@ -882,14 +859,11 @@ namespace RenraDex.Keyboard.LT67
                         OpenFileDialog openFileDialog = new OpenFileDialog();
                         openFileDialog.Filter = ObfuscatorRuntime.HiddenStrings.Get(160694);
                         bool? flag2 = openFileDialog.ShowDialog();
-                        bool flag4 = flag2.GetValueOrDefault() == true & flag2 != null;
-                        if (flag4)
+                        if (flag2.GetValueOrDefault() == true & flag2 != null)
                         {
-                            bool flag5 = !NavigationViewModel.Instance.BinFileToMem(NavigationViewModel.MEM_NUM.MT_M1, openFileDialog.FileName);
-                            if (flag5)
+                            if (!NavigationViewModel.Instance.BinFileToMem(NavigationViewModel.MEM_NUM.MT_M1, openFileDialog.FileName))
                             {
-                                bool flag6 = MainWindowViewModel.Instance.EnabledLevel < 0;
-                                if (flag6)
+                                if (MainWindowViewModel.Instance.EnabledLevel < 0)
                                 {
                                     MainWindowViewModel expr_6F = MainWindowViewModel.Instance;
                                     expr_6F.EnabledLevel = (enabledLevel = expr_6F.EnabledLevel + 1);
@@ -910,8 +884,7 @@ namespace RenraDex.Keyboard.LT67
                         }
                         else
                         {
-                            bool flag7 = MainWindowViewModel.Instance.EnabledLevel < 0;
-                            if (flag7)
+                            if (MainWindowViewModel.Instance.EnabledLevel < 0)
                             {
                                 MainWindowViewModel expr_B2 = MainWindowViewModel.Instance;
                                 expr_B2.EnabledLevel = (enabledLevel = expr_B2.EnabledLevel + 1);
@@ -923,16 +896,14 @@ namespace RenraDex.Keyboard.LT67
         }
         private void ShowSelector()
         {
-            bool flag = this.SelectorVisible != Visibility.Visible;
-            if (flag)
+            if (this.SelectorVisible != Visibility.Visible)
             {
                 this.SelectorVisible = Visibility.Visible;
             }
         }
         private void HideSelector()
         {
-            bool flag = this.SelectorVisible == Visibility.Visible;
-            if (flag)
+            if (this.SelectorVisible == Visibility.Visible)
             {
                 this.SelectorVisible = Visibility.Hidden;
             }
@@ -950,8 +921,7 @@ namespace RenraDex.Keyboard.LT67
             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = (byte)cmd;
             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 3] = col;
             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 4] = row;
-            bool flag = is_reset;
-            if (flag)
+            if (is_reset)
             {
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 5] = byte.MaxValue;
             }
@@ -992,8 +962,7 @@ namespace RenraDex.Keyboard.LT67
         /// </summary>
         public override void PageThread_Proc()
         {
-            bool flag = NavigationViewModel.Instance.conn_index != -1;
-            if (flag)
+            if (NavigationViewModel.Instance.conn_index != -1)
             {
                 bool curLedReset = this.CurLedReset;
                 if (curLedReset)
@@ -1042,8 +1011,7 @@ namespace RenraDex.Keyboard.LT67
         /// </summary>
         private void SaveCurLedColor()
         {
-            bool flag = this.CurLedColor != null;
-            if (flag)
+            if (this.CurLedColor != null)
             {
                 MT_MODE_CMD mT_MODE_CMD = (MT_MODE_CMD)NavigationViewModel.Instance.mixTop.led[(int)this.curCol, (int)this.curRow].mode;
                 MT_MODE_CMD mT_MODE_CMD2 = mT_MODE_CMD;
