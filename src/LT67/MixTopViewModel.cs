@@ -160,8 +160,7 @@ namespace RenraDex.Keyboard.LT67
             set
             {
                 this.curLedActived = value;
-                byte expr_11 = this.MT_SingleState;
-                switch (expr_11)
+                switch (this.MT_SingleState)
                 {
                     case 1:
                         // Single-key scope indexes mtkb without a null check, so a key must be
@@ -240,8 +239,7 @@ namespace RenraDex.Keyboard.LT67
             set
             {
                 this.curLedMode = value;
-                byte expr_11 = this.MT_SingleState;
-                switch (expr_11)
+                switch (this.MT_SingleState)
                 {
                     case 1:
                         this.mtkb[(int)this.curRow, (int)this.curCol].Mode = value;
@@ -314,8 +312,7 @@ namespace RenraDex.Keyboard.LT67
                 if (this.curLedColor != value)
                 {
                     this.curLedColor = value;
-                    byte expr_22 = this.MT_SingleState;
-                    switch (expr_22)
+                    switch (this.MT_SingleState)
                     {
                         case 1:
                             this.mtkb[(int)this.curRow, (int)this.curCol].LedColor = value;
@@ -390,8 +387,7 @@ namespace RenraDex.Keyboard.LT67
             {
                 if (NavigationViewModel.Instance.mixTop.led[(int)this.curCol, (int)this.curRow].normally.a != value)
                 {
-                    byte expr_2E = this.MT_SingleState;
-                    switch (expr_2E)
+                    switch (this.MT_SingleState)
                     {
                         case 1:
                             NavigationViewModel.Instance.mixTop.led[(int)this.curCol, (int)this.curRow].normally.a = value;
@@ -495,8 +491,7 @@ namespace RenraDex.Keyboard.LT67
                 // active look of the buttons in scope. The stored LED data is replaced later on
                 // the page thread.
                 this.curLedReset = value;
-                byte expr_11 = this.MT_SingleState;
-                switch (expr_11)
+                switch (this.MT_SingleState)
                 {
                     case 1:
                         this.mtkb[(int)this.curRow, (int)this.curCol].IsActived = false;
@@ -771,8 +766,7 @@ namespace RenraDex.Keyboard.LT67
         /// </summary>
         public override void PageCmd_Execute(object parameter)
         {
-            MixTopPageCmd mixTopPageCmd = (MixTopPageCmd)Enum.Parse(typeof(MixTopPageCmd), (string)parameter, true);
-            switch (mixTopPageCmd)
+            switch ((MixTopPageCmd)Enum.Parse(typeof(MixTopPageCmd), (string)parameter, true))
             {
                 case MixTopPageCmd.OPEN:
                     {
