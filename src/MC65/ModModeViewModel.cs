@@ -270,8 +270,7 @@ namespace RenraDex.Keyboard.MC65
 			this.modKey.mouseWheel = 0;
 			this.modKey.mouseY = 0;
 			this.modKey.mouseX = 0;
-			string text = parameter.ToString();
-			switch (text)
+			switch (parameter.ToString())
 			{
 			case "LEFTBUTTONDOWN":
 				this.modKey.mouseButton = 1;
