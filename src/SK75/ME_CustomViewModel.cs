@@ -413,8 +413,8 @@ namespace RenraDex.Keyboard.SK75
                             if (_cur_key_custom.step < 800)
                             {
                                 _cur_key_custom.delay[_cur_key_custom.step] = delay;
-                                _cur_key_custom.row[_cur_key_custom.step] = (byte)row;
-                                _cur_key_custom.col[_cur_key_custom.step] = (byte)col;
+                                _cur_key_custom.row[_cur_key_custom.step] = row;
+                                _cur_key_custom.col[_cur_key_custom.step] = col;
                                 _cur_key_custom.status[_cur_key_custom.step] = 1;
                                 _cur_key_custom.step++;
                             }
@@ -457,8 +457,8 @@ namespace RenraDex.Keyboard.SK75
                         if (_cur_key_custom.step < 800)
                         {
                             _cur_key_custom.delay[_cur_key_custom.step] = delay;
-                            _cur_key_custom.row[_cur_key_custom.step] = (byte)row;
-                            _cur_key_custom.col[_cur_key_custom.step] = (byte)col;
+                            _cur_key_custom.row[_cur_key_custom.step] = row;
+                            _cur_key_custom.col[_cur_key_custom.step] = col;
                             _cur_key_custom.status[_cur_key_custom.step] = 0;
                             _cur_key_custom.step++;
                         }
