@@ -367,7 +367,7 @@ namespace RenraDex.Keyboard.LT67
                                 setProg.downCnt++;
                                 if (setProg.step < 800)
                                 {
-                                    setProg.delay[setProg.step] = (uint)delay;
+                                    setProg.delay[setProg.step] = delay;
                                     setProg.row[setProg.step] = row;
                                     setProg.col[setProg.step] = column;
                                     setProg.status[setProg.step] = 1;
@@ -410,7 +410,7 @@ namespace RenraDex.Keyboard.LT67
                             setProg.upCnt++;
                             if (setProg.step < 800)
                             {
-                                setProg.delay[setProg.step] = (uint)delay;
+                                setProg.delay[setProg.step] = delay;
                                 setProg.row[setProg.step] = row;
                                 setProg.col[setProg.step] = column;
                                 setProg.status[setProg.step] = 0;
@@ -437,7 +437,7 @@ namespace RenraDex.Keyboard.LT67
                         setProg.downCnt++;
                         if (setProg.step < 800)
                         {
-                            setProg.delay[setProg.step] = (uint)delay;
+                            setProg.delay[setProg.step] = delay;
                             setProg.row[setProg.step] = row;
                             setProg.col[setProg.step] = col;
                             setProg.status[setProg.step] = 1;
@@ -461,7 +461,7 @@ namespace RenraDex.Keyboard.LT67
                     setProg.upCnt++;
                     if (setProg.step < 800)
                     {
-                        setProg.delay[setProg.step] = (uint)delay;
+                        setProg.delay[setProg.step] = delay;
                         setProg.row[setProg.step] = row;
                         setProg.col[setProg.step] = col;
                         setProg.status[setProg.step] = 0;
