@@ -214,7 +214,7 @@ namespace RenraDex.Keyboard.MC65
                 // Byte 2 is the packet number, 1 or 2, which tells the two trigger-key packets
                 // apart. The setting packet puts the command there instead.
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = (byte)(j + 1);
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 6] = (byte)index;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 6] = index;
                 // Packet j carries trigger keys j*3 to j*3+2, each as four little-endian bytes
                 // starting at offset 8. Packet 1 holds keys 0 to 2 at offsets 8 to 19. Packet 2
                 // holds keys 3 and 4, because k < 5 stops it at five keys in all.

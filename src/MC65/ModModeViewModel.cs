@@ -375,8 +375,8 @@ namespace RenraDex.Keyboard.MC65
 			if (state == 1)//state为1为key down,0为key up
 			{
 				this.modKey.type = 0;
-				this.modKey.keyRow = (byte)row;
-				this.modKey.keyCol = (byte)col;
+				this.modKey.keyRow = row;
+				this.modKey.keyCol = col;
 				this.DesContent = KeyList.keyStr[(int)row, (int)col].ToString();
 				Application.Current.Dispatcher.Invoke(delegate()
 				{

@@ -731,7 +731,7 @@ namespace RenraDex.Keyboard.MC65
                     int cur_step = kk * PER_GROUP_STEP + jj;
                     // Offset of this step within the packet's step area. Step j starts at 12 +
                     // j*8.
-                    int bit_start = (int)jj * PER_STEP_LEN;
+                    int bit_start = jj * PER_STEP_LEN;
 
                     // Interval is sent as a 16-bit little-endian value. A gap over 65535 ms loses
                     // its high bits.
