@@ -321,7 +321,7 @@ namespace RenraDex.Keyboard.SK75
             }
 
             /* pressDown */
-            if (state == (Int32)Hook.WM_KEYDOWN || state == (Int32)Hook.WM_SYSKEYDOWN)
+            if (state == Hook.WM_KEYDOWN || state == Hook.WM_SYSKEYDOWN)
             {
                 byte row1 = KeyList.VK_TO_INDEX[vkCode & 0xFF, 0];
                 byte col1 = KeyList.VK_TO_INDEX[vkCode & 0xFF, 1];
@@ -351,7 +351,7 @@ namespace RenraDex.Keyboard.SK75
 
             }
             /* pressUp*/
-            else if (state == (Int32)Hook.WM_KEYUP || state == (Int32)Hook.WM_SYSKEYUP )
+            else if (state == Hook.WM_KEYUP || state == Hook.WM_SYSKEYUP )
             {
                 byte row = KeyList.VK_TO_INDEX[vkCode & 0xFF, 0];
                 byte col = KeyList.VK_TO_INDEX[vkCode & 0xFF, 1];
