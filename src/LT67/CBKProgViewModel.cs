@@ -346,7 +346,7 @@ namespace RenraDex.Keyboard.LT67
                 // A matrix cell counts as down if either IsKeyDown or IsMouseDown is set. A second
                 // down on a cell that is already down, such as auto-repeat, sets the flag again
                 // but adds no step.
-                if (wParam == (int)Hook.WM_KEYDOWN || wParam == (int)Hook.WM_SYSKEYDOWN)
+                if (wParam == Hook.WM_KEYDOWN || wParam == Hook.WM_SYSKEYDOWN)
                 {
                     // EnterDetected can change row and col through ref, so the held check and the
                     // step use the adjusted cell, not the one from the table.
@@ -371,7 +371,7 @@ namespace RenraDex.Keyboard.LT67
                     else ComboKeyProgViewModel.Instance.pkb[row, col].IsKeyDown = true;
 
                 }
-                else if (wParam == (int)Hook.WM_KEYUP || wParam == (int)Hook.WM_SYSKEYUP)
+                else if (wParam == Hook.WM_KEYUP || wParam == Hook.WM_SYSKEYUP)
                 {
                     // The cell is adjusted again on key-up so the release lands on the same cell
                     // as the matching press.

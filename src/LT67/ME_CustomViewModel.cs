@@ -360,7 +360,7 @@ namespace RenraDex.Keyboard.LT67
                     row = (byte)(row - 1);
                     System.Windows.Application.Current.Dispatcher.Invoke(new Action(() =>
                     {
-                        if (((uint)wParam) == (int)Hook.WM_KEYDOWN || ((uint)wParam) == (int)Hook.WM_SYSKEYDOWN)
+                        if (((uint)wParam) == Hook.WM_KEYDOWN || ((uint)wParam) == Hook.WM_SYSKEYDOWN)
                         {
                             if ((!MixEnterViewModel.Instance.meb[column, row].IsKeyDown) && (!MixEnterViewModel.Instance.meb[column, row].IsMouseDown))
                             {
@@ -388,7 +388,7 @@ namespace RenraDex.Keyboard.LT67
                                 MixEnterViewModel.Instance.meb[column, row].IsKeyDown = true;
                             }
                         }
-                        else if (((uint)wParam) == (int)Hook.WM_KEYUP || ((uint)wParam) == (int)Hook.WM_SYSKEYUP)
+                        else if (((uint)wParam) == Hook.WM_KEYUP || ((uint)wParam) == Hook.WM_SYSKEYUP)
                         {
                             if (isMouse)
                             {
