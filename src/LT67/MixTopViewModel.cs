@@ -174,9 +174,7 @@ namespace RenraDex.Keyboard.LT67
                             uint num = 0u;
                             while (true)
                             {
-                                uint num2 = num;
-                                uint num3 = 15u;
-                                if (num2 >= num3)
+                                if (num >= 15u)
                                 {
                                     break;
                                 }
@@ -195,18 +193,14 @@ namespace RenraDex.Keyboard.LT67
                             uint num4 = 0u;
                             while (true)
                             {
-                                uint num5 = num4;
-                                uint num6 = 15u;
-                                if (num5 >= num6)
+                                if (num4 >= 15u)
                                 {
                                     break;
                                 }
                                 uint num7 = 0u;
                                 while (true)
                                 {
-                                    uint num8 = num7;
-                                    uint num9 = 5u;
-                                    if (num8 >= num9)
+                                    if (num7 >= 5u)
                                     {
                                         break;
                                     }
@@ -249,9 +243,7 @@ namespace RenraDex.Keyboard.LT67
                             uint num = 0u;
                             while (true)
                             {
-                                uint num2 = num;
-                                uint num3 = 15u;
-                                if (num2 >= num3)
+                                if (num >= 15u)
                                 {
                                     break;
                                 }
@@ -268,18 +260,14 @@ namespace RenraDex.Keyboard.LT67
                             uint num4 = 0u;
                             while (true)
                             {
-                                uint num5 = num4;
-                                uint num6 = 15u;
-                                if (num5 >= num6)
+                                if (num4 >= 15u)
                                 {
                                     break;
                                 }
                                 uint num7 = 0u;
                                 while (true)
                                 {
-                                    uint num8 = num7;
-                                    uint num9 = 5u;
-                                    if (num8 >= num9)
+                                    if (num7 >= 5u)
                                     {
                                         break;
                                     }
@@ -322,9 +310,7 @@ namespace RenraDex.Keyboard.LT67
                                 uint num = 0u;
                                 while (true)
                                 {
-                                    uint num2 = num;
-                                    uint num3 = 15u;
-                                    if (num2 >= num3)
+                                    if (num >= 15u)
                                     {
                                         break;
                                     }
@@ -341,18 +327,14 @@ namespace RenraDex.Keyboard.LT67
                                 uint num4 = 0u;
                                 while (true)
                                 {
-                                    uint num5 = num4;
-                                    uint num6 = 15u;
-                                    if (num5 >= num6)
+                                    if (num4 >= 15u)
                                     {
                                         break;
                                     }
                                     uint num7 = 0u;
                                     while (true)
                                     {
-                                        uint num8 = num7;
-                                        uint num9 = 5u;
-                                        if (num8 >= num9)
+                                        if (num7 >= 5u)
                                         {
                                             break;
                                         }
@@ -397,9 +379,7 @@ namespace RenraDex.Keyboard.LT67
                                 uint num = 0u;
                                 while (true)
                                 {
-                                    uint num2 = num;
-                                    uint num3 = 15u;
-                                    if (num2 >= num3)
+                                    if (num >= 15u)
                                     {
                                         break;
                                     }
@@ -415,18 +395,14 @@ namespace RenraDex.Keyboard.LT67
                                 uint num4 = 0u;
                                 while (true)
                                 {
-                                    uint num5 = num4;
-                                    uint num6 = 15u;
-                                    if (num5 >= num6)
+                                    if (num4 >= 15u)
                                     {
                                         break;
                                     }
                                     uint num7 = 0u;
                                     while (true)
                                     {
-                                        uint num8 = num7;
-                                        uint num9 = 5u;
-                                        if (num8 >= num9)
+                                        if (num7 >= 5u)
                                         {
                                             break;
                                         }
@@ -501,9 +477,7 @@ namespace RenraDex.Keyboard.LT67
                             uint num = 0u;
                             while (true)
                             {
-                                uint num2 = num;
-                                uint num3 = 15u;
-                                if (num2 >= num3)
+                                if (num >= 15u)
                                 {
                                     break;
                                 }
@@ -520,18 +494,14 @@ namespace RenraDex.Keyboard.LT67
                             uint num4 = 0u;
                             while (true)
                             {
-                                uint num5 = num4;
-                                uint num6 = 15u;
-                                if (num5 >= num6)
+                                if (num4 >= 15u)
                                 {
                                     break;
                                 }
                                 uint num7 = 0u;
                                 while (true)
                                 {
-                                    uint num8 = num7;
-                                    uint num9 = 5u;
-                                    if (num8 >= num9)
+                                    if (num7 >= 5u)
                                     {
                                         break;
                                     }
@@ -649,18 +619,14 @@ namespace RenraDex.Keyboard.LT67
             uint num = 0u;
             while (true)
             {
-                uint num2 = num;
-                uint num3 = 15u;
-                if (num2 >= num3)
+                if (num >= 15u)
                 {
                     break;
                 }
                 uint num4 = 0u;
                 while (true)
                 {
-                    uint num5 = num4;
-                    uint num6 = 5u;
-                    if (num5 >= num6)
+                    if (num4 >= 5u)
                     {
                         break;
                     }
