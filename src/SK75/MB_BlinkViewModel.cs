@@ -100,7 +100,7 @@ namespace RenraDex.Keyboard.SK75
             }
             set
             {
-                NavigationViewModel.Instance.mixButtom.blink.isCustomRGB = (byte)value;
+                NavigationViewModel.Instance.mixButtom.blink.isCustomRGB = value;
                 newTaskID++;
             }
         }
@@ -112,7 +112,7 @@ namespace RenraDex.Keyboard.SK75
             }
             set
             {
-                NavigationViewModel.Instance.mixButtom.blink.dir = (byte)value;
+                NavigationViewModel.Instance.mixButtom.blink.dir = value;
                 newTaskID++;
             }
         }

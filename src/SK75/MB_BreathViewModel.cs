@@ -96,7 +96,7 @@ namespace RenraDex.Keyboard.SK75
             }
             set
             {
-                NavigationViewModel.Instance.mixButtom.breath.isCustomRGB = (byte)value;
+                NavigationViewModel.Instance.mixButtom.breath.isCustomRGB = value;
                 newTaskID++;
             }
         }

@@ -96,7 +96,7 @@ namespace RenraDex.Keyboard.SK75
             }
             set
             {
-                NavigationViewModel.Instance.mixButtom.bump.isCustomRGB = (byte)value;
+                NavigationViewModel.Instance.mixButtom.bump.isCustomRGB = value;
                 newTaskID++;
             }
         }

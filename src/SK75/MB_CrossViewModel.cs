@@ -96,7 +96,7 @@ namespace RenraDex.Keyboard.SK75
             }
             set
             {
-                NavigationViewModel.Instance.mixButtom.cross.isCustomRGB = (byte)value;
+                NavigationViewModel.Instance.mixButtom.cross.isCustomRGB = value;
                 newTaskID++;
             }
         }
