@@ -486,7 +486,7 @@ namespace RenraDex.Keyboard.LT67
                             // argument.
                             HandlerProgHookMouseDown(hook.hookFIFO.data[hook.hookFIFO.readAddr].delay,
                                                 hook.hookFIFO.data[hook.hookFIFO.readAddr].wParam,
-                                                (int)hook.hookFIFO.data[hook.hookFIFO.readAddr].hwnd, false);
+                                                hook.hookFIFO.data[hook.hookFIFO.readAddr].hwnd, false);
                         }
 
                         hook.hookFIFO.readAddr++;

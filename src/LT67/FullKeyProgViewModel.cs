@@ -548,8 +548,8 @@ namespace RenraDex.Keyboard.LT67
             KeyList.PhyToAppIndex(ref appRow, ref appCol);
             // The default remap points the key at its own application position, so the key types
             // itself again.
-            NavigationViewModel.Instance.fullKeyProg.key[phyRow, phyCol].mod.keyCol = (byte)(pkb[appRow, appCol].AppCol);
-            NavigationViewModel.Instance.fullKeyProg.key[phyRow, phyCol].mod.keyRow = (byte)(pkb[appRow, appCol].AppRow);
+            NavigationViewModel.Instance.fullKeyProg.key[phyRow, phyCol].mod.keyCol = pkb[appRow, appCol].AppCol;
+            NavigationViewModel.Instance.fullKeyProg.key[phyRow, phyCol].mod.keyRow = pkb[appRow, appCol].AppRow;
             NavigationViewModel.Instance.fullKeyProg.key[phyRow, phyCol].mod.mouseButton = 0;
             NavigationViewModel.Instance.fullKeyProg.key[phyRow, phyCol].mod.mouseWheel = 0;
             NavigationViewModel.Instance.fullKeyProg.key[phyRow, phyCol].mod.mouseX = 0;

@@ -491,7 +491,7 @@ namespace RenraDex.Keyboard.LT67
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf
                     .data
                     [NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr,
-                    2] = (byte)NavigationViewModel.Instance.mixButtom.mode;
+                    2] = NavigationViewModel.Instance.mixButtom.mode;
 
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf
                     .data
