@@ -92,7 +92,7 @@ namespace RenraDex.Keyboard.MC65
                 // the device copy is brought in line even when the shared value already matches.
                 if (NavigationViewModel.Instance.mixButtom.eq.stream_speed != value)
                 {
-                    NavigationViewModel.Instance.mixButtom.eq.stream_speed = (ushort)value;
+                    NavigationViewModel.Instance.mixButtom.eq.stream_speed = value;
                     newTaskID++;
                 }
                 if (NavigationViewModel.Instance.conn_index != -1
@@ -100,7 +100,7 @@ namespace RenraDex.Keyboard.MC65
                        NavigationViewModel.Instance.conn_index].eq_stream_speed != value)
                 {
                     NavigationViewModel.Instance.fastConnList[
-                    NavigationViewModel.Instance.conn_index].eq_stream_speed = (ushort)value;
+                    NavigationViewModel.Instance.conn_index].eq_stream_speed = value;
                 }
             }
         }
@@ -121,7 +121,7 @@ namespace RenraDex.Keyboard.MC65
                     // Switching style swaps which gain bank the getters read; self-assigning each
                     // gain copies the new bank's value onto the device entry, and the
                     // notifications refresh bound controls.
-                    NavigationViewModel.Instance.mixButtom.eq.spec_speed = (ushort)value;
+                    NavigationViewModel.Instance.mixButtom.eq.spec_speed = value;
 
                     // 触发 事件
                     MainGain = MainGain;
@@ -146,7 +146,7 @@ namespace RenraDex.Keyboard.MC65
                        NavigationViewModel.Instance.conn_index].eq_spec_style != value)
                 {
                     NavigationViewModel.Instance.fastConnList[
-                    NavigationViewModel.Instance.conn_index].eq_spec_style = (ushort)value;
+                    NavigationViewModel.Instance.conn_index].eq_spec_style = value;
                 }
             }
         }

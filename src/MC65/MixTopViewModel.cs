@@ -746,8 +746,8 @@ namespace RenraDex.Keyboard.MC65
             }
             else
             {
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 5] = (byte)led.actived;
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 6] = (byte)led.mode;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 5] = led.actived;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 6] = led.mode;
                 // The switch reads the mode of the selected LED from mixTop, not led.mode. The two
                 // only agree because every caller passes that same LED.
                 switch ((MT_MODE_CMD)NavigationViewModel.Instance.mixTop.led[MixTopLed_Col, MixTopLed_Row].mode)
@@ -840,14 +840,14 @@ namespace RenraDex.Keyboard.MC65
                 switch ((MT_MODE_CMD)NavigationViewModel.Instance.mixTop.led[MixTopLed_Col, MixTopLed_Row].mode)
                 {
                     case MT_MODE_CMD.NORMALLY:
-                        NavigationViewModel.Instance.mixTop.led[MixTopLed_Col, MixTopLed_Row].normally.r = (byte)CurLedColor.Color.R;
-                        NavigationViewModel.Instance.mixTop.led[MixTopLed_Col, MixTopLed_Row].normally.g = (byte)CurLedColor.Color.G;
-                        NavigationViewModel.Instance.mixTop.led[MixTopLed_Col, MixTopLed_Row].normally.b = (byte)CurLedColor.Color.B;
+                        NavigationViewModel.Instance.mixTop.led[MixTopLed_Col, MixTopLed_Row].normally.r = CurLedColor.Color.R;
+                        NavigationViewModel.Instance.mixTop.led[MixTopLed_Col, MixTopLed_Row].normally.g = CurLedColor.Color.G;
+                        NavigationViewModel.Instance.mixTop.led[MixTopLed_Col, MixTopLed_Row].normally.b = CurLedColor.Color.B;
                         break;
                     case MT_MODE_CMD.BREATH:
-                        NavigationViewModel.Instance.mixTop.led[MixTopLed_Col, MixTopLed_Row].breath.r = (byte)CurLedColor.Color.R;
-                        NavigationViewModel.Instance.mixTop.led[MixTopLed_Col, MixTopLed_Row].breath.g = (byte)CurLedColor.Color.G;
-                        NavigationViewModel.Instance.mixTop.led[MixTopLed_Col, MixTopLed_Row].breath.b = (byte)CurLedColor.Color.B;
+                        NavigationViewModel.Instance.mixTop.led[MixTopLed_Col, MixTopLed_Row].breath.r = CurLedColor.Color.R;
+                        NavigationViewModel.Instance.mixTop.led[MixTopLed_Col, MixTopLed_Row].breath.g = CurLedColor.Color.G;
+                        NavigationViewModel.Instance.mixTop.led[MixTopLed_Col, MixTopLed_Row].breath.b = CurLedColor.Color.B;
                         break;
                 }
             }

@@ -473,7 +473,7 @@ namespace RenraDex.Keyboard.MC65
 				// object is a clone of the working copy.
 				NavigationViewModel.Instance.fullKeyProg.key[(int)FullKeyProgViewModel.Instance.curPhyRow, (int)FullKeyProgViewModel.Instance.curPhyCol].mode = 0;
 				NavigationViewModel.Instance.fullKeyProg.key[(int)FullKeyProgViewModel.Instance.curPhyRow, (int)FullKeyProgViewModel.Instance.curPhyCol].mod = this.modKey.Clone();
-				this.SendModData(this.modKey, (byte)FullKeyProgViewModel.Instance.curPhyRow, (byte)FullKeyProgViewModel.Instance.curPhyCol, PROG_CMD.PROG_SINGE_SET);
+				this.SendModData(this.modKey, FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol, PROG_CMD.PROG_SINGE_SET);
 				FullKeyProgViewModel.Instance.ReloadKey(FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol);
 			}
 		}
@@ -493,7 +493,7 @@ namespace RenraDex.Keyboard.MC65
 					{
 						if (hook.hookFIFO.data[(int)hook.hookFIFO.readAddr].type == 0)
 						{
-							this.SetModStatus((int)hook.hookFIFO.data[(int)hook.hookFIFO.readAddr].wParam, hook.hookFIFO.data[(int)hook.hookFIFO.readAddr].hwnd);
+							this.SetModStatus(hook.hookFIFO.data[(int)hook.hookFIFO.readAddr].wParam, hook.hookFIFO.data[(int)hook.hookFIFO.readAddr].hwnd);
 						}
 						hook.hookFIFO.readAddr += 1;
 						// Both FIFOs wrap at MAX_PROG_STEP, the same bound the writer must use.
