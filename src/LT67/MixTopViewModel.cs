@@ -636,8 +636,7 @@ namespace RenraDex.Keyboard.LT67
                     {
                         NavigationViewModel.Instance.mixTop.led[(int)num, (int)num4].actived = Convert.ToByte(this.mtkb[(int)num4, (int)num].IsActived);
                         NavigationViewModel.Instance.mixTop.led[(int)num, (int)num4].mode = this.mtkb[(int)num4, (int)num].Mode;
-                        MT_MODE_CMD mT_MODE_CMD = (MT_MODE_CMD)NavigationViewModel.Instance.mixTop.led[(int)num, (int)num4].mode;
-                        MT_MODE_CMD mT_MODE_CMD2 = mT_MODE_CMD;
+                        MT_MODE_CMD mT_MODE_CMD2 = (MT_MODE_CMD)NavigationViewModel.Instance.mixTop.led[(int)num, (int)num4].mode;
                         // Only the color of the button's current mode is stored. A gradient key
                         // keeps its stored colors as they were.
                         if (mT_MODE_CMD2 != MT_MODE_CMD.NORMALLY)
@@ -702,8 +701,7 @@ namespace RenraDex.Keyboard.LT67
                     {
                         mixTopKeyboardButton.IsActived = Convert.ToBoolean(NavigationViewModel.Instance.mixTop.led[(int)mixTopKeyboardButton.ColNum, (int)mixTopKeyboardButton.RowNum].actived);
                         mixTopKeyboardButton.Mode = NavigationViewModel.Instance.mixTop.led[(int)mixTopKeyboardButton.ColNum, (int)mixTopKeyboardButton.RowNum].mode;
-                        MT_MODE_CMD mT_MODE_CMD = (MT_MODE_CMD)mixTopKeyboardButton.Mode;
-                        MT_MODE_CMD mT_MODE_CMD2 = mT_MODE_CMD;
+                        MT_MODE_CMD mT_MODE_CMD2 = (MT_MODE_CMD)mixTopKeyboardButton.Mode;
                         if (mT_MODE_CMD2 != MT_MODE_CMD.NORMALLY)
                         {
                             if (mT_MODE_CMD2 == MT_MODE_CMD.BREATH)
@@ -892,8 +890,7 @@ namespace RenraDex.Keyboard.LT67
                 // The color layout follows the mode stored for the picked key in mixTop, not
                 // led.mode. For gradient only bytes 0 to 6 are written, and the rest of the slot
                 // keeps earlier data.
-                MT_MODE_CMD mT_MODE_CMD = (MT_MODE_CMD)NavigationViewModel.Instance.mixTop.led[(int)this.curCol, (int)this.curRow].mode;
-                MT_MODE_CMD mT_MODE_CMD2 = mT_MODE_CMD;
+                MT_MODE_CMD mT_MODE_CMD2 = (MT_MODE_CMD)NavigationViewModel.Instance.mixTop.led[(int)this.curCol, (int)this.curRow].mode;
                 if (mT_MODE_CMD2 != MT_MODE_CMD.NORMALLY)
                 {
                     if (mT_MODE_CMD2 == MT_MODE_CMD.BREATH)
@@ -973,8 +970,7 @@ namespace RenraDex.Keyboard.LT67
         {
             if (this.CurLedColor != null)
             {
-                MT_MODE_CMD mT_MODE_CMD = (MT_MODE_CMD)NavigationViewModel.Instance.mixTop.led[(int)this.curCol, (int)this.curRow].mode;
-                MT_MODE_CMD mT_MODE_CMD2 = mT_MODE_CMD;
+                MT_MODE_CMD mT_MODE_CMD2 = (MT_MODE_CMD)NavigationViewModel.Instance.mixTop.led[(int)this.curCol, (int)this.curRow].mode;
                 if (mT_MODE_CMD2 != MT_MODE_CMD.NORMALLY)
                 {
                     if (mT_MODE_CMD2 == MT_MODE_CMD.BREATH)
