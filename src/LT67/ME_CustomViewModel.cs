@@ -360,14 +360,14 @@ namespace RenraDex.Keyboard.LT67
                     row = (byte)(row - 1);
                     System.Windows.Application.Current.Dispatcher.Invoke(new Action(() =>
                     {
-                        if (((uint)wParam) == (int)Hook.WM_KEYDOWN || ((uint)wParam) == (int)Hook.WM_SYSKEYDOWN)
+                        if (((uint)wParam) == Hook.WM_KEYDOWN || ((uint)wParam) == Hook.WM_SYSKEYDOWN)
                         {
                             if ((!MixEnterViewModel.Instance.meb[column, row].IsKeyDown) && (!MixEnterViewModel.Instance.meb[column, row].IsMouseDown))
                             {
                                 setProg.downCnt++;
                                 if (setProg.step < 800)
                                 {
-                                    setProg.delay[setProg.step] = (uint)delay;
+                                    setProg.delay[setProg.step] = delay;
                                     setProg.row[setProg.step] = row;
                                     setProg.col[setProg.step] = column;
                                     setProg.status[setProg.step] = 1;
@@ -388,7 +388,7 @@ namespace RenraDex.Keyboard.LT67
                                 MixEnterViewModel.Instance.meb[column, row].IsKeyDown = true;
                             }
                         }
-                        else if (((uint)wParam) == (int)Hook.WM_KEYUP || ((uint)wParam) == (int)Hook.WM_SYSKEYUP)
+                        else if (((uint)wParam) == Hook.WM_KEYUP || ((uint)wParam) == Hook.WM_SYSKEYUP)
                         {
                             if (isMouse)
                             {
@@ -410,7 +410,7 @@ namespace RenraDex.Keyboard.LT67
                             setProg.upCnt++;
                             if (setProg.step < 800)
                             {
-                                setProg.delay[setProg.step] = (uint)delay;
+                                setProg.delay[setProg.step] = delay;
                                 setProg.row[setProg.step] = row;
                                 setProg.col[setProg.step] = column;
                                 setProg.status[setProg.step] = 0;
@@ -437,7 +437,7 @@ namespace RenraDex.Keyboard.LT67
                         setProg.downCnt++;
                         if (setProg.step < 800)
                         {
-                            setProg.delay[setProg.step] = (uint)delay;
+                            setProg.delay[setProg.step] = delay;
                             setProg.row[setProg.step] = row;
                             setProg.col[setProg.step] = col;
                             setProg.status[setProg.step] = 1;
@@ -461,7 +461,7 @@ namespace RenraDex.Keyboard.LT67
                     setProg.upCnt++;
                     if (setProg.step < 800)
                     {
-                        setProg.delay[setProg.step] = (uint)delay;
+                        setProg.delay[setProg.step] = delay;
                         setProg.row[setProg.step] = row;
                         setProg.col[setProg.step] = col;
                         setProg.status[setProg.step] = 0;

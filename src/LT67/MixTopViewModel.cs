@@ -106,8 +106,7 @@ namespace RenraDex.Keyboard.LT67
             }
             set
             {
-                bool flag = NavigationViewModel.Instance.devCfg.mtBreathSpeed != value;
-                if (flag)
+                if (NavigationViewModel.Instance.devCfg.mtBreathSpeed != value)
                 {
                     NavigationViewModel.Instance.devCfg.mtBreathSpeed = value;
                     NavigationViewModel.Instance.newTaskID += 1;
@@ -126,8 +125,7 @@ namespace RenraDex.Keyboard.LT67
             }
             set
             {
-                bool flag = NavigationViewModel.Instance.devCfg.mtGradientSpeed != value;
-                if (flag)
+                if (NavigationViewModel.Instance.devCfg.mtGradientSpeed != value)
                 {
                     NavigationViewModel.Instance.devCfg.mtGradientSpeed = value;
                     NavigationViewModel.Instance.newTaskID += 1;
@@ -162,8 +160,7 @@ namespace RenraDex.Keyboard.LT67
             set
             {
                 this.curLedActived = value;
-                byte expr_11 = this.MT_SingleState;
-                switch (expr_11)
+                switch (this.MT_SingleState)
                 {
                     case 1:
                         // Single-key scope indexes mtkb without a null check, so a key must be
@@ -177,14 +174,11 @@ namespace RenraDex.Keyboard.LT67
                             uint num = 0u;
                             while (true)
                             {
-                                uint num2 = num;
-                                uint num3 = 15u;
-                                if (num2 >= num3)
+                                if (num >= 15u)
                                 {
                                     break;
                                 }
-                                bool flag = this.mtkb[(int)this.curRow, (int)num] != null;
-                                if (flag)
+                                if (this.mtkb[(int)this.curRow, (int)num] != null)
                                 {
                                     this.mtkb[(int)this.curRow, (int)num].IsActived = value;
                                 }
@@ -199,23 +193,18 @@ namespace RenraDex.Keyboard.LT67
                             uint num4 = 0u;
                             while (true)
                             {
-                                uint num5 = num4;
-                                uint num6 = 15u;
-                                if (num5 >= num6)
+                                if (num4 >= 15u)
                                 {
                                     break;
                                 }
                                 uint num7 = 0u;
                                 while (true)
                                 {
-                                    uint num8 = num7;
-                                    uint num9 = 5u;
-                                    if (num8 >= num9)
+                                    if (num7 >= 5u)
                                     {
                                         break;
                                     }
-                                    bool flag2 = this.mtkb[(int)num7, (int)num4] != null;
-                                    if (flag2)
+                                    if (this.mtkb[(int)num7, (int)num4] != null)
                                     {
                                         this.mtkb[(int)num7, (int)num4].IsActived = value;
                                     }
@@ -244,8 +233,7 @@ namespace RenraDex.Keyboard.LT67
             set
             {
                 this.curLedMode = value;
-                byte expr_11 = this.MT_SingleState;
-                switch (expr_11)
+                switch (this.MT_SingleState)
                 {
                     case 1:
                         this.mtkb[(int)this.curRow, (int)this.curCol].Mode = value;
@@ -255,14 +243,11 @@ namespace RenraDex.Keyboard.LT67
                             uint num = 0u;
                             while (true)
                             {
-                                uint num2 = num;
-                                uint num3 = 15u;
-                                if (num2 >= num3)
+                                if (num >= 15u)
                                 {
                                     break;
                                 }
-                                bool flag = this.mtkb[(int)this.curRow, (int)num] != null;
-                                if (flag)
+                                if (this.mtkb[(int)this.curRow, (int)num] != null)
                                 {
                                     this.mtkb[(int)this.curRow, (int)num].Mode = value;
                                 }
@@ -275,23 +260,18 @@ namespace RenraDex.Keyboard.LT67
                             uint num4 = 0u;
                             while (true)
                             {
-                                uint num5 = num4;
-                                uint num6 = 15u;
-                                if (num5 >= num6)
+                                if (num4 >= 15u)
                                 {
                                     break;
                                 }
                                 uint num7 = 0u;
                                 while (true)
                                 {
-                                    uint num8 = num7;
-                                    uint num9 = 5u;
-                                    if (num8 >= num9)
+                                    if (num7 >= 5u)
                                     {
                                         break;
                                     }
-                                    bool flag2 = this.mtkb[(int)num7, (int)num4] != null;
-                                    if (flag2)
+                                    if (this.mtkb[(int)num7, (int)num4] != null)
                                     {
                                         this.mtkb[(int)num7, (int)num4].Mode = value;
                                     }
@@ -317,12 +297,10 @@ namespace RenraDex.Keyboard.LT67
             }
             set
             {
-                bool flag = this.curLedColor != value;
-                if (flag)
+                if (this.curLedColor != value)
                 {
                     this.curLedColor = value;
-                    byte expr_22 = this.MT_SingleState;
-                    switch (expr_22)
+                    switch (this.MT_SingleState)
                     {
                         case 1:
                             this.mtkb[(int)this.curRow, (int)this.curCol].LedColor = value;
@@ -332,14 +310,11 @@ namespace RenraDex.Keyboard.LT67
                                 uint num = 0u;
                                 while (true)
                                 {
-                                    uint num2 = num;
-                                    uint num3 = 15u;
-                                    if (num2 >= num3)
+                                    if (num >= 15u)
                                     {
                                         break;
                                     }
-                                    bool flag2 = this.mtkb[(int)this.curRow, (int)num] != null;
-                                    if (flag2)
+                                    if (this.mtkb[(int)this.curRow, (int)num] != null)
                                     {
                                         this.mtkb[(int)this.curRow, (int)num].LedColor = value;
                                     }
@@ -352,23 +327,18 @@ namespace RenraDex.Keyboard.LT67
                                 uint num4 = 0u;
                                 while (true)
                                 {
-                                    uint num5 = num4;
-                                    uint num6 = 15u;
-                                    if (num5 >= num6)
+                                    if (num4 >= 15u)
                                     {
                                         break;
                                     }
                                     uint num7 = 0u;
                                     while (true)
                                     {
-                                        uint num8 = num7;
-                                        uint num9 = 5u;
-                                        if (num8 >= num9)
+                                        if (num7 >= 5u)
                                         {
                                             break;
                                         }
-                                        bool flag3 = this.mtkb[(int)num7, (int)num4] != null;
-                                        if (flag3)
+                                        if (this.mtkb[(int)num7, (int)num4] != null)
                                         {
                                             this.mtkb[(int)num7, (int)num4].LedColor = value;
                                         }
@@ -397,11 +367,9 @@ namespace RenraDex.Keyboard.LT67
             }
             set
             {
-                bool flag = NavigationViewModel.Instance.mixTop.led[(int)this.curCol, (int)this.curRow].normally.a != value;
-                if (flag)
+                if (NavigationViewModel.Instance.mixTop.led[(int)this.curCol, (int)this.curRow].normally.a != value)
                 {
-                    byte expr_2E = this.MT_SingleState;
-                    switch (expr_2E)
+                    switch (this.MT_SingleState)
                     {
                         case 1:
                             NavigationViewModel.Instance.mixTop.led[(int)this.curCol, (int)this.curRow].normally.a = value;
@@ -411,9 +379,7 @@ namespace RenraDex.Keyboard.LT67
                                 uint num = 0u;
                                 while (true)
                                 {
-                                    uint num2 = num;
-                                    uint num3 = 15u;
-                                    if (num2 >= num3)
+                                    if (num >= 15u)
                                     {
                                         break;
                                     }
@@ -429,18 +395,14 @@ namespace RenraDex.Keyboard.LT67
                                 uint num4 = 0u;
                                 while (true)
                                 {
-                                    uint num5 = num4;
-                                    uint num6 = 15u;
-                                    if (num5 >= num6)
+                                    if (num4 >= 15u)
                                     {
                                         break;
                                     }
                                     uint num7 = 0u;
                                     while (true)
                                     {
-                                        uint num8 = num7;
-                                        uint num9 = 5u;
-                                        if (num8 >= num9)
+                                        if (num7 >= 5u)
                                         {
                                             break;
                                         }
@@ -471,8 +433,7 @@ namespace RenraDex.Keyboard.LT67
             }
             set
             {
-                bool flag = value != 0 && this.mtSingleState != value;
-                if (flag)
+                if (value != 0 && this.mtSingleState != value)
                 {
                     this.mtSingleState = value;
                     this.OnPropertyChanged(ObfuscatorRuntime.HiddenStrings.Get(27410));
@@ -506,8 +467,7 @@ namespace RenraDex.Keyboard.LT67
                 // active look of the buttons in scope. The stored LED data is replaced later on
                 // the page thread.
                 this.curLedReset = value;
-                byte expr_11 = this.MT_SingleState;
-                switch (expr_11)
+                switch (this.MT_SingleState)
                 {
                     case 1:
                         this.mtkb[(int)this.curRow, (int)this.curCol].IsActived = false;
@@ -517,14 +477,11 @@ namespace RenraDex.Keyboard.LT67
                             uint num = 0u;
                             while (true)
                             {
-                                uint num2 = num;
-                                uint num3 = 15u;
-                                if (num2 >= num3)
+                                if (num >= 15u)
                                 {
                                     break;
                                 }
-                                bool flag = this.mtkb[(int)this.curRow, (int)num] != null;
-                                if (flag)
+                                if (this.mtkb[(int)this.curRow, (int)num] != null)
                                 {
                                     this.mtkb[(int)this.curRow, (int)num].IsActived = false;
                                 }
@@ -537,23 +494,18 @@ namespace RenraDex.Keyboard.LT67
                             uint num4 = 0u;
                             while (true)
                             {
-                                uint num5 = num4;
-                                uint num6 = 15u;
-                                if (num5 >= num6)
+                                if (num4 >= 15u)
                                 {
                                     break;
                                 }
                                 uint num7 = 0u;
                                 while (true)
                                 {
-                                    uint num8 = num7;
-                                    uint num9 = 5u;
-                                    if (num8 >= num9)
+                                    if (num7 >= 5u)
                                     {
                                         break;
                                     }
-                                    bool flag2 = this.mtkb[(int)num7, (int)num4] != null;
-                                    if (flag2)
+                                    if (this.mtkb[(int)num7, (int)num4] != null)
                                     {
                                         this.mtkb[(int)num7, (int)num4].IsActived = false;
                                     }
@@ -607,8 +559,7 @@ namespace RenraDex.Keyboard.LT67
         /// </summary>
         public void CurLed_ClearBinding()
         {
-            bool flag = this.curLed != null;
-            if (flag)
+            if (this.curLed != null)
             {
                 BindingOperations.ClearBinding(this.curLed, MixTopKeyboardButton.LedColorProperty);
                 this.curLed.LedColor = this.CurLedColor;
@@ -637,13 +588,11 @@ namespace RenraDex.Keyboard.LT67
         /// </summary>
         public void KeyCmd_Execute(object parameter)
         {
-            bool flag = this.CurPage != null;
-            if (flag)
+            if (this.CurPage != null)
             {
                 this.CurPage = null;
             }
-            bool flag2 = this.curLed != null && BindingOperations.IsDataBound(this.curLed, MixTopKeyboardButton.ModeProperty);
-            if (flag2)
+            if (this.curLed != null && BindingOperations.IsDataBound(this.curLed, MixTopKeyboardButton.ModeProperty))
             {
                 this.CurLed_ClearBinding();
             }
@@ -662,8 +611,7 @@ namespace RenraDex.Keyboard.LT67
             this.CurLed_ClearBinding();
             this.HideSelector();
             this.CurPage = null;
-            bool flag = this.tPage != null;
-            if (flag)
+            if (this.tPage != null)
             {
                 this.mre.Reset();
                 this.oldTaskID = this.newTaskID;
@@ -671,30 +619,24 @@ namespace RenraDex.Keyboard.LT67
             uint num = 0u;
             while (true)
             {
-                uint num2 = num;
-                uint num3 = 15u;
-                if (num2 >= num3)
+                if (num >= 15u)
                 {
                     break;
                 }
                 uint num4 = 0u;
                 while (true)
                 {
-                    uint num5 = num4;
-                    uint num6 = 5u;
-                    if (num5 >= num6)
+                    if (num4 >= 5u)
                     {
                         break;
                     }
                     // mtkb is [row, col] while led is [col, row]; num is the column and num4 is
                     // the row.
-                    bool flag2 = this.mtkb[(int)num4, (int)num] != null;
-                    if (flag2)
+                    if (this.mtkb[(int)num4, (int)num] != null)
                     {
                         NavigationViewModel.Instance.mixTop.led[(int)num, (int)num4].actived = Convert.ToByte(this.mtkb[(int)num4, (int)num].IsActived);
                         NavigationViewModel.Instance.mixTop.led[(int)num, (int)num4].mode = this.mtkb[(int)num4, (int)num].Mode;
-                        MT_MODE_CMD mT_MODE_CMD = (MT_MODE_CMD)NavigationViewModel.Instance.mixTop.led[(int)num, (int)num4].mode;
-                        MT_MODE_CMD mT_MODE_CMD2 = mT_MODE_CMD;
+                        MT_MODE_CMD mT_MODE_CMD2 = (MT_MODE_CMD)NavigationViewModel.Instance.mixTop.led[(int)num, (int)num4].mode;
                         // Only the color of the button's current mode is stored. A gradient key
                         // keeps its stored colors as they were.
                         if (mT_MODE_CMD2 != MT_MODE_CMD.NORMALLY)
@@ -729,8 +671,7 @@ namespace RenraDex.Keyboard.LT67
             foreach (object value in (parameter as Grid).Children)
             {
                 MixTopKeyboardButton mtKB = (MixTopKeyboardButton)value;
-                bool flag = this.mtkb[(int)mtKB.RowNum, (int)mtKB.ColNum] == null;
-                if (flag)
+                if (this.mtkb[(int)mtKB.RowNum, (int)mtKB.ColNum] == null)
                 {
                     this.mtkb[(int)mtKB.RowNum, (int)mtKB.ColNum] = mtKB;
                 }
@@ -756,13 +697,11 @@ namespace RenraDex.Keyboard.LT67
                 while (k <= upperBound2)
                 {
                     MixTopKeyboardButton mixTopKeyboardButton = mtkb[j, k];
-                    bool flag = mixTopKeyboardButton != null;
-                    if (flag)
+                    if (mixTopKeyboardButton != null)
                     {
                         mixTopKeyboardButton.IsActived = Convert.ToBoolean(NavigationViewModel.Instance.mixTop.led[(int)mixTopKeyboardButton.ColNum, (int)mixTopKeyboardButton.RowNum].actived);
                         mixTopKeyboardButton.Mode = NavigationViewModel.Instance.mixTop.led[(int)mixTopKeyboardButton.ColNum, (int)mixTopKeyboardButton.RowNum].mode;
-                        MT_MODE_CMD mT_MODE_CMD = (MT_MODE_CMD)mixTopKeyboardButton.Mode;
-                        MT_MODE_CMD mT_MODE_CMD2 = mT_MODE_CMD;
+                        MT_MODE_CMD mT_MODE_CMD2 = (MT_MODE_CMD)mixTopKeyboardButton.Mode;
                         if (mT_MODE_CMD2 != MT_MODE_CMD.NORMALLY)
                         {
                             if (mT_MODE_CMD2 == MT_MODE_CMD.BREATH)
@@ -791,15 +730,13 @@ namespace RenraDex.Keyboard.LT67
         /// </summary>
         public override void PageCmd_Execute(object parameter)
         {
-            MixTopPageCmd mixTopPageCmd = (MixTopPageCmd)Enum.Parse(typeof(MixTopPageCmd), (string)parameter, true);
-            switch (mixTopPageCmd)
+            switch ((MixTopPageCmd)Enum.Parse(typeof(MixTopPageCmd), (string)parameter, true))
             {
                 case MixTopPageCmd.OPEN:
                     {
                         // The page thread is created once, with the argument 30, and later
                         // reopenings only resume it through mre.
-                        bool flag = this.tPage == null;
-                        if (flag)
+                        if (this.tPage == null)
                         {
                             this.PageThreadInit(30);
                         }
@@ -846,8 +783,7 @@ namespace RenraDex.Keyboard.LT67
                         // Returning from the selector only unchecks the key. No binding exists yet
                         // at this point, so nothing needs clearing.
                         this.HideSelector();
-                        bool flag = this.curLed != null;
-                        if (flag)
+                        if (this.curLed != null)
                         {
                             this.curLed.IsChecked = new bool?(false);
                             this.curLed = null;
@@ -864,8 +800,7 @@ namespace RenraDex.Keyboard.LT67
                         bool? flag2 = saveFileDialog.ShowDialog();
                         // ShowDialog returns a nullable bool, so only an explicit true counts as
                         // confirmed. Cancel and null both skip the export.
-                        bool flag3 = flag2.GetValueOrDefault() == true & flag2 != null;
-                        if (flag3)
+                        if (flag2.GetValueOrDefault() == true & flag2 != null)
                         {
                             NavigationViewModel.Instance.MemToBinFile(NavigationViewModel.MEM_NUM.MT_M1, true, saveFileDialog.FileName);
                         }
@@ -882,14 +817,11 @@ namespace RenraDex.Keyboard.LT67
                         OpenFileDialog openFileDialog = new OpenFileDialog();
                         openFileDialog.Filter = ObfuscatorRuntime.HiddenStrings.Get(160694);
                         bool? flag2 = openFileDialog.ShowDialog();
-                        bool flag4 = flag2.GetValueOrDefault() == true & flag2 != null;
-                        if (flag4)
+                        if (flag2.GetValueOrDefault() == true & flag2 != null)
                         {
-                            bool flag5 = !NavigationViewModel.Instance.BinFileToMem(NavigationViewModel.MEM_NUM.MT_M1, openFileDialog.FileName);
-                            if (flag5)
+                            if (!NavigationViewModel.Instance.BinFileToMem(NavigationViewModel.MEM_NUM.MT_M1, openFileDialog.FileName))
                             {
-                                bool flag6 = MainWindowViewModel.Instance.EnabledLevel < 0;
-                                if (flag6)
+                                if (MainWindowViewModel.Instance.EnabledLevel < 0)
                                 {
                                     MainWindowViewModel expr_6F = MainWindowViewModel.Instance;
                                     expr_6F.EnabledLevel = (enabledLevel = expr_6F.EnabledLevel + 1);
@@ -910,8 +842,7 @@ namespace RenraDex.Keyboard.LT67
                         }
                         else
                         {
-                            bool flag7 = MainWindowViewModel.Instance.EnabledLevel < 0;
-                            if (flag7)
+                            if (MainWindowViewModel.Instance.EnabledLevel < 0)
                             {
                                 MainWindowViewModel expr_B2 = MainWindowViewModel.Instance;
                                 expr_B2.EnabledLevel = (enabledLevel = expr_B2.EnabledLevel + 1);
@@ -923,16 +854,14 @@ namespace RenraDex.Keyboard.LT67
         }
         private void ShowSelector()
         {
-            bool flag = this.SelectorVisible != Visibility.Visible;
-            if (flag)
+            if (this.SelectorVisible != Visibility.Visible)
             {
                 this.SelectorVisible = Visibility.Visible;
             }
         }
         private void HideSelector()
         {
-            bool flag = this.SelectorVisible == Visibility.Visible;
-            if (flag)
+            if (this.SelectorVisible == Visibility.Visible)
             {
                 this.SelectorVisible = Visibility.Hidden;
             }
@@ -950,8 +879,7 @@ namespace RenraDex.Keyboard.LT67
             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = (byte)cmd;
             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 3] = col;
             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 4] = row;
-            bool flag = is_reset;
-            if (flag)
+            if (is_reset)
             {
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 5] = byte.MaxValue;
             }
@@ -962,8 +890,7 @@ namespace RenraDex.Keyboard.LT67
                 // The color layout follows the mode stored for the picked key in mixTop, not
                 // led.mode. For gradient only bytes 0 to 6 are written, and the rest of the slot
                 // keeps earlier data.
-                MT_MODE_CMD mT_MODE_CMD = (MT_MODE_CMD)NavigationViewModel.Instance.mixTop.led[(int)this.curCol, (int)this.curRow].mode;
-                MT_MODE_CMD mT_MODE_CMD2 = mT_MODE_CMD;
+                MT_MODE_CMD mT_MODE_CMD2 = (MT_MODE_CMD)NavigationViewModel.Instance.mixTop.led[(int)this.curCol, (int)this.curRow].mode;
                 if (mT_MODE_CMD2 != MT_MODE_CMD.NORMALLY)
                 {
                     if (mT_MODE_CMD2 == MT_MODE_CMD.BREATH)
@@ -992,8 +919,7 @@ namespace RenraDex.Keyboard.LT67
         /// </summary>
         public override void PageThread_Proc()
         {
-            bool flag = NavigationViewModel.Instance.conn_index != -1;
-            if (flag)
+            if (NavigationViewModel.Instance.conn_index != -1)
             {
                 bool curLedReset = this.CurLedReset;
                 if (curLedReset)
@@ -1042,11 +968,9 @@ namespace RenraDex.Keyboard.LT67
         /// </summary>
         private void SaveCurLedColor()
         {
-            bool flag = this.CurLedColor != null;
-            if (flag)
+            if (this.CurLedColor != null)
             {
-                MT_MODE_CMD mT_MODE_CMD = (MT_MODE_CMD)NavigationViewModel.Instance.mixTop.led[(int)this.curCol, (int)this.curRow].mode;
-                MT_MODE_CMD mT_MODE_CMD2 = mT_MODE_CMD;
+                MT_MODE_CMD mT_MODE_CMD2 = (MT_MODE_CMD)NavigationViewModel.Instance.mixTop.led[(int)this.curCol, (int)this.curRow].mode;
                 if (mT_MODE_CMD2 != MT_MODE_CMD.NORMALLY)
                 {
                     if (mT_MODE_CMD2 == MT_MODE_CMD.BREATH)

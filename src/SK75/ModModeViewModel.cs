@@ -321,7 +321,7 @@ namespace RenraDex.Keyboard.SK75
             }
 
             /* pressDown */
-            if (state == (Int32)Hook.WM_KEYDOWN || state == (Int32)Hook.WM_SYSKEYDOWN)
+            if (state == Hook.WM_KEYDOWN || state == Hook.WM_SYSKEYDOWN)
             {
                 byte row1 = KeyList.VK_TO_INDEX[vkCode & 0xFF, 0];
                 byte col1 = KeyList.VK_TO_INDEX[vkCode & 0xFF, 1];
@@ -351,7 +351,7 @@ namespace RenraDex.Keyboard.SK75
 
             }
             /* pressUp*/
-            else if (state == (Int32)Hook.WM_KEYUP || state == (Int32)Hook.WM_SYSKEYUP )
+            else if (state == Hook.WM_KEYUP || state == Hook.WM_SYSKEYUP )
             {
                 byte row = KeyList.VK_TO_INDEX[vkCode & 0xFF, 0];
                 byte col = KeyList.VK_TO_INDEX[vkCode & 0xFF, 1];
@@ -509,9 +509,9 @@ namespace RenraDex.Keyboard.SK75
                             .sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 8] = (byte)(NavigationViewModel.Instance.fullKeyProg.key[phy_row, phy_col].locked << 4);
 
             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev
-                            .sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 9] = (byte)_mod_key.type;
+                            .sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 9] = _mod_key.type;
             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev
-                            .sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 16] = (byte)_mod_key.mode;
+                            .sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 16] = _mod_key.mode;
 
             /* 一般键 */
             if (_mod_key.type == (byte)KEY_TYPE.KEY)
