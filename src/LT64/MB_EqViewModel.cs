@@ -644,12 +644,12 @@ namespace RenraDex.Keyboard.LT64
                 NotifyPropertyChanged("TTTT0005");
             }
         }
-        private void TTTT0005()
+        private void TestGetData()
         {
-            System.Threading.Thread thread = new System.Threading.Thread(new System.Threading.ThreadStart(TTTT0006));
+            System.Threading.Thread thread = new System.Threading.Thread(new System.Threading.ThreadStart(TestGetDataThreadProc));
             thread.Start();
         }
-        private void TTTT0006()
+        private void TestGetDataThreadProc()
         {
             while (true)
             {
