@@ -406,9 +406,7 @@ namespace RenraDex.Keyboard.M96F
                 case MixEnterPageCmd.EXPORT:
                     SaveFileDialog saveFileDialog = new SaveFileDialog();
                     saveFileDialog.Filter = "bin files (*.bin)|*.bin|All files (*.*)|*.*";
-                    bool? flag = saveFileDialog.ShowDialog();
-                    bool flag2 = flag == true;
-                    if (flag2)
+                    if (saveFileDialog.ShowDialog() == true)
                     {
                         NavigationViewModel.Instance.MemToBinFile(NavigationViewModel.MEM_NUM.ME_M1, true, saveFileDialog.FileName);
                     }
@@ -420,9 +418,7 @@ namespace RenraDex.Keyboard.M96F
                     --MainWindowViewModel.Instance.EnabledLevel;
                     OpenFileDialog openFileDialog = new OpenFileDialog();
                     openFileDialog.Filter = "bin files (*.bin)|*.bin|All files (*.*)|*.*";
-                    flag = openFileDialog.ShowDialog();
-                    flag2 = flag == true;
-                    if (flag2)
+                    if (openFileDialog.ShowDialog() == true)
                     {
                         // BinFileToMem returning false means nothing was loaded. The lock is
                         // released, and it never goes above zero this way.
