@@ -802,8 +802,7 @@ namespace RenraDex.Keyboard.LT64
 			{
 				return NaviPageCMD.NULL;
 			}
-			string text = uri.ToString();
-			switch (text)
+			switch (uri.ToString())
 			{
 			case "Keyboard/LT64/KeyProg.xaml":
 				return NaviPageCMD.KEY_PROG;
