@@ -243,8 +243,7 @@ namespace RenraDex.Keyboard.Mix64
 			this._modKey.mouseWheel = 0;
 			this._modKey.mouseY = 0;
 			this._modKey.mouseX = 0;
-			string text = parameter.ToString();
-			switch (text)
+			switch (parameter.ToString())
 			{
 			case "MOUSE_LEFT":
 				this._modKey.mouseButton = 1;
@@ -478,8 +477,7 @@ namespace RenraDex.Keyboard.Mix64
 				return;
 			}
 			MainWindowViewModel instance = MainWindowViewModel.Instance;
-			int enabledLevel = instance.EnabledLevel - 1;
-			instance.EnabledLevel = enabledLevel;
+			instance.EnabledLevel = instance.EnabledLevel - 1;
 			ComboKeyProgViewModel.Instance.CBK_ModReset((byte)ComboKeyProgViewModel.Instance.new_cbk_index);
 			ComboKeyProgViewModel.Instance.CBK_MediaReset((byte)ComboKeyProgViewModel.Instance.new_cbk_index);
 			this.CombinedKeys();
