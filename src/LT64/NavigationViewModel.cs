@@ -784,7 +784,7 @@ namespace RenraDex.Keyboard.LT64
 			if (fastConnList[conn_index].hidDev == null)
 			{
 				bool test_result = false;
-				fastConnList[conn_index].hidDev = new USBLib.UsbDevice(MainWindowViewModel.Instance.mainHandle, MainWindowViewModel.Instance.newDevPath, MainWindowViewModel.Instance.CalvaTecSeries[151, 3], HidRcvProc, Hid_Disconnected, out test_result);
+				fastConnList[conn_index].hidDev = new USBLib.UsbDevice(MainWindowViewModel.Instance.mainHandle, MainWindowViewModel.Instance.newDevPath, MainWindowViewModel.Instance.CalvaTecSeries[(int)MainWindowViewModel.DEV_PID_INDEX.LT64, 3], HidRcvProc, Hid_Disconnected, out test_result);
 				CommonMusic.Instance.Connect(fastConnList[conn_index]);
 			}
 			MainWindowViewModel.Instance.curUsbDev = fastConnList[conn_index].hidDev;
