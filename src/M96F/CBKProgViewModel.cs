@@ -587,7 +587,7 @@ namespace RenraDex.Keyboard.M96F
             // through the dispatcher.
             if (_progKey.step < 600) {
                 _progKey.interval[_progKey.step] = delay;
-                _progKey.type[_progKey.step] = (byte)EventType.MOUSE;
+                _progKey.type[_progKey.step] = EventType.MOUSE;
                 _progKey.mouseButton[_progKey.step] = (byte)button;
                 _progKey.status[_progKey.step] = (byte)state;
                 _progKey.step++;
@@ -734,11 +734,11 @@ namespace RenraDex.Keyboard.M96F
                     NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 16 + start_index] = prog_key.type[index_loop];
                     // Keyboard steps carry column then row, mouse steps carry the button number;
                     // the status byte follows in either case.
-                    if (prog_key.type[index_loop] == (byte)EventType.KEYBOARD) {
+                    if (prog_key.type[index_loop] == EventType.KEYBOARD) {
                         NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 17 + start_index] = prog_key.keyCol[index_loop];
                         NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 18 + start_index] = prog_key.keyRow[index_loop];
                     }
-                    else if (prog_key.type[index_loop] == (byte)EventType.MOUSE) {
+                    else if (prog_key.type[index_loop] == EventType.MOUSE) {
                         NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 17 + start_index] = prog_key.mouseButton[index_loop];
                     }
                     NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 19 + start_index] = prog_key.status[index_loop];

@@ -446,13 +446,13 @@ namespace RenraDex.Keyboard.M96F
 					}
 					// The read index wraps modulo MAX_PROG_STEP; with 100 steps, 99 advances to 0.
 					hook.hookFIFO.readAddr += 1U;
-					hook.hookFIFO.readAddr %= (uint)hook.MAX_PROG_STEP;
+					hook.hookFIFO.readAddr %= hook.MAX_PROG_STEP;
 				}
 				if (hook.clickKeyboardFIFO.readAddr != hook.clickKeyboardFIFO.writeAddr)
 				{
 					this.OnClickKey(hook.clickKeyboardFIFO.data[(int)hook.clickKeyboardFIFO.readAddr].delay, hook.clickKeyboardFIFO.data[(int)hook.clickKeyboardFIFO.readAddr].state, hook.clickKeyboardFIFO.data[(int)hook.clickKeyboardFIFO.readAddr].row, hook.clickKeyboardFIFO.data[(int)hook.clickKeyboardFIFO.readAddr].col);
 					hook.clickKeyboardFIFO.readAddr += 1U;
-					hook.clickKeyboardFIFO.readAddr %= (uint)hook.MAX_PROG_STEP;
+					hook.clickKeyboardFIFO.readAddr %= hook.MAX_PROG_STEP;
 				}
 				// It sleeps for 1 ms only when every queue is empty, so a burst drains without
 				// delay.

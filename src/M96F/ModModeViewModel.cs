@@ -512,7 +512,7 @@ namespace RenraDex.Keyboard.M96F
                     {
                         if (hook.hookFIFO.data[hook.hookFIFO.readAddr].type == 0)
                         {
-                            OnKBMsg((int)hook.hookFIFO.data[hook.hookFIFO.readAddr].wParam, (int)hook.hookFIFO.data[hook.hookFIFO.readAddr].hwnd);
+                            OnKBMsg(hook.hookFIFO.data[hook.hookFIFO.readAddr].wParam, hook.hookFIFO.data[hook.hookFIFO.readAddr].hwnd);
                         }
                         else
                         {

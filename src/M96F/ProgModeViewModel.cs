@@ -314,7 +314,7 @@ namespace RenraDex.Keyboard.M96F
                 ProgKeyboardButton t_item = (ProgKeyboardButton)item;
                 // Every child of the grid must be a ProgKeyboardButton whose AppCol is 0-2, or the
                 // cast or the index throws.
-                labelList[(byte)t_item.AppCol] = t_item;
+                labelList[t_item.AppCol] = t_item;
             }
 
             IsTipShow = false;
@@ -458,7 +458,7 @@ namespace RenraDex.Keyboard.M96F
                                     FullKeyProgViewModel.Instance.Key_ModReset(FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol);
                                     FullKeyProgViewModel.Instance.Key_MediaReset(FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol);
 
-                                    SendProgData(result, (byte)FullKeyProgViewModel.Instance.curPhyRow, (byte)FullKeyProgViewModel.Instance.curPhyCol, PROG_CMD.PROG_SINGE_SET);
+                                    SendProgData(result, FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol, PROG_CMD.PROG_SINGE_SET);
                                     FullKeyProgViewModel.Instance.ReloadKey(FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol);
                                 }
                             }
