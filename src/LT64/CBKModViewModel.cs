@@ -279,7 +279,7 @@ namespace RenraDex.Keyboard.LT64
         {
             if (IsHookStop == false)
             {
-                if ((iMsg == (int)Hook.WM_KEYDOWN) || (iMsg == (int)Hook.WM_SYSKEYDOWN))
+                if ((iMsg == Hook.WM_KEYDOWN) || (iMsg == Hook.WM_SYSKEYDOWN))
                 {
                     // The low byte of the key code indexes the table. A row or column of 0xFF
                     // means the key has no position on this layout, so it is ignored.
@@ -298,7 +298,7 @@ namespace RenraDex.Keyboard.LT64
                     //B点亮
                     Application.Current.Dispatcher.Invoke(delegate { ComboKeyProgViewModel.Instance.pkb[row, col].IsKeyDown = true; });
                 }
-                else if ((iMsg == (int)Hook.WM_KEYUP) || (iMsg == (int)Hook.WM_SYSKEYUP))
+                else if ((iMsg == Hook.WM_KEYUP) || (iMsg == Hook.WM_SYSKEYUP))
                 {
                     byte row = KeyList.VK_TO_INDEX[hwnd & 0xFF, 0];
                     byte col = KeyList.VK_TO_INDEX[hwnd & 0xFF, 1];

@@ -281,10 +281,10 @@ namespace RenraDex.Keyboard.LT64
             // vkCode is masked to its low byte so it can index VK_TO_INDEX. Codes past the table's
             // rows are ignored, and a row or col of 0xff means the key has no place on this
             // keyboard.
-            if (((int)vkCode & 0xff) < KeyList.VK_TO_INDEX.GetLength(0))
+            if ((vkCode & 0xff) < KeyList.VK_TO_INDEX.GetLength(0))
             {
-                row = KeyList.VK_TO_INDEX[(int)vkCode & 0xff, 0];
-                col = KeyList.VK_TO_INDEX[(int)vkCode & 0xff, 1];
+                row = KeyList.VK_TO_INDEX[vkCode & 0xff, 0];
+                col = KeyList.VK_TO_INDEX[vkCode & 0xff, 1];
                 if (KeyList.IsPhyKey(row, col) && row != 0xff && col != 0xff)
                     Application.Current.Dispatcher.Invoke(() => { mark(); });
             }
@@ -296,7 +296,7 @@ namespace RenraDex.Keyboard.LT64
                 // other message leaves the state unchanged.
                 if (wParam == 256 || wParam == 260)
                 {
-                    KeyList.EnterDetected((int)vkCode, ref row, ref col);
+                    KeyList.EnterDetected(vkCode, ref row, ref col);
                     // 如果第一次按键，重复出现警告
                     if (!ComboKeyProgViewModel.Instance.pkb[row, col].IsKeyDown && !ComboKeyProgViewModel.Instance.pkb[row, col].IsMouseDown)
                     {
@@ -322,14 +322,14 @@ namespace RenraDex.Keyboard.LT64
                     if (((cur_cbk.trig_key[row] >> col) & 1) != 1)
                     {
                         // 在触发键列表中显示按下的键
-                        cur_cbk.trig_key[row] |= (uint)(1 << (byte)col);
+                        cur_cbk.trig_key[row] |= (uint)(1 << col);
                         KeyList.PhyToAppIndex(ref row, ref col);
                         TrigList.Add(new TrigText(KeyList.keyStr[row, col]));
                     }
                 }
                 else if (wParam == 257 || wParam == 261)
                 {
-                    KeyList.EnterDetected((int)vkCode, ref row, ref col);
+                    KeyList.EnterDetected(vkCode, ref row, ref col);
                     if (injected)
                     {
                         ComboKeyProgViewModel.Instance.pkb[row, col].IsMouseDown = false;
@@ -362,7 +362,7 @@ namespace RenraDex.Keyboard.LT64
                         if (((cur_cbk.trig_key[row] >> col) & 1) != 1)
                         {
                             // 在触发键列表中显示按下的键
-                            cur_cbk.trig_key[row] |= (uint)(1 << (byte)col);
+                            cur_cbk.trig_key[row] |= (uint)(1 << col);
                             KeyList.PhyToAppIndex(ref row, ref col);
                             TrigList.Add(new TrigText(KeyList.keyStr[row, col]));
                         }

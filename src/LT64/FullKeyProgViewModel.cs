@@ -215,7 +215,7 @@ namespace RenraDex.Keyboard.LT64
                     {
                         // layer_key rows are shifted by one before the KeyList.keyStr lookup. A
                         // slot that is not active shows NoneText.
-                        int row = (int)(NavigationViewModel.Instance.layer_key[i].row + 1);
+                        int row = NavigationViewModel.Instance.layer_key[i].row + 1;
                         int col = (int)NavigationViewModel.Instance.layer_key[i].col;
                         this.layerKeyText[i] = KeyList.keyStr[row, col].ToString();
                     }
@@ -637,11 +637,11 @@ namespace RenraDex.Keyboard.LT64
                 {
                     if (NavigationViewModel.Instance.fullKeyProg.key[i, j].mode == 1)
                     {
-                        num += (ushort)NavigationViewModel.Instance.fullKeyProg.key[i, j].prog.step;
+                        num += NavigationViewModel.Instance.fullKeyProg.key[i, j].prog.step;
                     }
                 }
             }
-            NavigationViewModel.Instance.fullKeyProg.allStep = (ushort)num;
+            NavigationViewModel.Instance.fullKeyProg.allStep = num;
             return num;
         }
 

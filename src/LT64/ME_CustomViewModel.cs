@@ -317,7 +317,7 @@ namespace RenraDex.Keyboard.LT64
                             {
                                 // Undoes the offset added on save, so the user sees and edits only
                                 // the pause after the last step.
-                                RollDelay = (curProg.rollDelay - (uint)(curProg.delay[curProg.step - 1]));
+                                RollDelay = (curProg.rollDelay - curProg.delay[curProg.step - 1]);
                             }
                         }
                         else
@@ -432,7 +432,7 @@ namespace RenraDex.Keyboard.LT64
                             // A press is recorded only when this key is not already held by the
                             // keyboard or the mouse. Auto-repeat while a key is held therefore
                             // adds no steps.
-                            if ((msg == (int)Hook.WM_KEYDOWN) || (msg == (int)Hook.WM_SYSKEYDOWN))
+                            if ((msg == Hook.WM_KEYDOWN) || (msg == Hook.WM_SYSKEYDOWN))
                             {
                                 if ((MixEnterViewModel.Instance.meb[(int)_row, (int)_col].IsKeyDown == false) &&
                                     (MixEnterViewModel.Instance.meb[(int)_row, (int)_col].IsMouseDown == false))
@@ -465,7 +465,7 @@ namespace RenraDex.Keyboard.LT64
                                     MixEnterViewModel.Instance.meb[(int)_row, (int)_col].IsMouseDown = true;
                                 }
                             }
-                            else if ((msg == (int)Hook.WM_KEYUP) || (msg == (int)Hook.WM_SYSKEYUP))
+                            else if ((msg == Hook.WM_KEYUP) || (msg == Hook.WM_SYSKEYUP))
                             {
                                 // A release is recorded only after both the keyboard and the mouse
                                 // have let go of this key, so each press gets exactly one release
@@ -706,7 +706,7 @@ namespace RenraDex.Keyboard.LT64
                     // The device gets the roll delay as an offset from the start of the macro, so
                     // the last cumulative delay is added. Example: last delay 500 and RollDelay
                     // 200 give 700. OPEN subtracts the same value back out for display.
-                    tmpProg.rollDelay = RollDelay + (uint)(tmpProg.delay[tmpProg.step - 1]);
+                    tmpProg.rollDelay = RollDelay + tmpProg.delay[tmpProg.step - 1];
                     chg_prog = tmpProg;
                 }
                 else if ((curProg != null) && (curProg.step > 0))
@@ -728,7 +728,7 @@ namespace RenraDex.Keyboard.LT64
                         {
                             RollDelay = 1;
                         }
-                        curProg.rollDelay = RollDelay + (uint)(curProg.delay[curProg.step - 1]);
+                        curProg.rollDelay = RollDelay + curProg.delay[curProg.step - 1];
                     }
                     chg_prog = curProg;
                 }

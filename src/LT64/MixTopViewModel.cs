@@ -777,7 +777,7 @@ namespace RenraDex.Keyboard.LT64
                 else
                 {
                     NavigationViewModel.Instance.mixTop.led[curLedCol, curLedRow].actived = Convert.ToByte(CurLedActiced);
-                    NavigationViewModel.Instance.mixTop.led[curLedCol, curLedRow].mode = (byte)this.CurLedMode;
+                    NavigationViewModel.Instance.mixTop.led[curLedCol, curLedRow].mode = this.CurLedMode;
                     // CurLedColor is a WPF brush owned by the UI thread, so its colour is read
                     // through the dispatcher, and Invoke waits until the model is filled before
                     // the send below.

@@ -117,7 +117,7 @@ namespace RenraDex.Keyboard.LT64
             {
                 case ModModePageCmd.OPEN:
                     // 复份当前值
-                    _mod_key = (ModKey)NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].mod.Clone();
+                    _mod_key = NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].mod.Clone();
 
                     if (_mod_key.type == 0)   // key
                     {
