@@ -211,7 +211,7 @@ namespace RenraDex.Keyboard.Mix64
                         // reads keyStr at row + 1. Physical row 3 is stored as 2 and shown from
                         // keyStr[3, col].
                         _layer_key.row = (byte)(phy_row - 1);
-                        _layer_key.col = (byte)(phy_col);
+                        _layer_key.col = phy_col;
                         DesContent = (KeyList.keyStr[phy_row, phy_col]).ToString();
                         // The key grid is bound to the UI, so it is updated on the dispatcher
                         // thread. Invoke blocks this worker until the UI thread has run the
@@ -257,7 +257,7 @@ namespace RenraDex.Keyboard.Mix64
                         // Same row offset as for real keys: the stored row is the physical row
                         // minus one.
                         _layer_key.row = (byte)(phy_row - 1);
-                        _layer_key.col = (byte)(phy_col);
+                        _layer_key.col = phy_col;
                         DesContent = (KeyList.keyStr[phy_row, phy_col]).ToString();
                         Application.Current.Dispatcher.Invoke(delegate ()
                         {
