@@ -1,6 +1,6 @@
 // Stand-in for the hidden text LT64 reads under its own names: Globalization.GetString(id) (the heap by id),
 // the resource classes APPResources (FullKeyProgViewModel: page addresses, memory-slot names, file filter) and
-// LT64KeyBoardMC (StreamView.xaml.cs). Each gives a token ("#" + id or own name) and decodes nothing. See
+// LT64KeyBoardMC (MC_ApmStreamView.xaml.cs). Each gives a token ("#" + id or own name) and decodes nothing. See
 // stubs/HiddenStrings.cs.
 namespace RenraDex.Keyboard.LT64
 {
