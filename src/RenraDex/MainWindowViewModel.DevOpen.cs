@@ -48,254 +48,254 @@ namespace RenraDex
           // When moving or adding a branch, check every earlier condition for overlap. Every index
           // used here, up to row 214 and column 2, must exist in CalvaTecSeries, or the lookup
           // throws IndexOutOfRangeException.
-          if (newDevPath.Contains(CalvaTecSeries[0, 1]))
+          if (newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.GK104P, PID_index]))
           {
             // Rows 0 and 1 each map to their own page with no _R variant. Any path that contains
             // row 0's text stops here, before the rest of the table is checked.
             CurPage = new Uri(GD115_Download, UriKind.Relative);
           }
-          else if (newDevPath.Contains(CalvaTecSeries[1, 1]))
+          else if (newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.GK104P_IAP, PID_index]))
           {
             CurPage = new Uri(GD65_Download, UriKind.Relative);
           }
-          else if (newDevPath.Contains(CalvaTecSeries[2, 1]) || newDevPath.Contains(CalvaTecSeries[4, 1]) || newDevPath.Contains(CalvaTecSeries[5, 1]) || newDevPath.Contains(CalvaTecSeries[6, 1]))
+          else if (newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.S64, PID_index]) || newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.S64_BLE, PID_index]) || newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.S64_BLE_WIN7, PID_index]) || newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.S64_BLE_TEST, PID_index]))
           {
             CurPage = new Uri(GD98WL_Download, UriKind.Relative);
           }
-          else if (newDevPath.Contains(CalvaTecSeries[3, 1]))
+          else if (newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.S64_IAP, PID_index]))
           {
             CurPage = new Uri(GD98WL_R_Download, UriKind.Relative);
           }
-          else if (newDevPath.Contains(CalvaTecSeries[55, 1]) || newDevPath.Contains(CalvaTecSeries[57, 1]) || newDevPath.Contains(CalvaTecSeries[58, 1]))
+          else if (newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.IFDNL68, PID_index]) || newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.IFDNL68_BLE, PID_index]) || newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.IFDNL68_BLE_WIN7, PID_index]))
           {
             CurPage = new Uri(TORDETEC_SK68_Download, UriKind.Relative);
           }
-          else if (newDevPath.Contains(CalvaTecSeries[56, 1]))
+          else if (newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.IFDNL68_IAP, PID_index]))
           {
             CurPage = new Uri(TORDETEC_SK68_R_Download, UriKind.Relative);
           }
-          else if (newDevPath.Contains(CalvaTecSeries[49, 1]) || newDevPath.Contains(CalvaTecSeries[51, 1]) || newDevPath.Contains(CalvaTecSeries[52, 1]))
+          else if (newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.IFD68, PID_index]) || newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.IFD68_BLE, PID_index]) || newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.IFD68_BLE_WIN7, PID_index]))
           {
             CurPage = new Uri(SK66_Download, UriKind.Relative);
           }
-          else if (newDevPath.Contains(CalvaTecSeries[50, 1]))
+          else if (newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.IFD68_IAP, PID_index]))
           {
             CurPage = new Uri(SK66_R_Download, UriKind.Relative);
           }
           else if (
-                    newDevPath.Contains(CalvaTecSeries[97, 1]) && newDevPath.Contains(CalvaTecSeries[97, 2]) ||
-                    newDevPath.Contains(CalvaTecSeries[129, 1]) && newDevPath.Contains(CalvaTecSeries[129, 2]) ||
-                    newDevPath.Contains(CalvaTecSeries[99, 1]) && newDevPath.Contains(CalvaTecSeries[99, 2]) ||
-                    newDevPath.Contains(CalvaTecSeries[100, 1]) && newDevPath.Contains(CalvaTecSeries[100, 2])
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.Mix96, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.Mix96, 2]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.Mix96_G24, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.Mix96_G24, 2]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.Mix96_BLE, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.Mix96_BLE, 2]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.Mix96_BLE_WIN7, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.Mix96_BLE_WIN7, 2])
                   )
           {
             CurPage = new Uri(TORDETEC_SK82, UriKind.Relative);
           }
-          else if (newDevPath.Contains(CalvaTecSeries[98, 1]))
+          else if (newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.Mix96_IAP, PID_index]))
           {
             CurPage = new Uri(TORDETEC_SK82_R, UriKind.Relative);
           }
           else if (
-                    newDevPath.Contains(CalvaTecSeries[59, 1]) && newDevPath.Contains(CalvaTecSeries[59, 2]) ||
-                    newDevPath.Contains(CalvaTecSeries[134, 1]) && newDevPath.Contains(CalvaTecSeries[134, 2]) ||
-                    newDevPath.Contains(CalvaTecSeries[61, 1]) && newDevPath.Contains(CalvaTecSeries[61, 2]) ||
-                    newDevPath.Contains(CalvaTecSeries[62, 1]) && newDevPath.Contains(CalvaTecSeries[62, 2])
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.Mix64, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.Mix64, 2]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.Mix64_G24, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.Mix64_G24, 2]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.Mix64_BLE, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.Mix64_BLE, 2]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.Mix64_BLE_WIN7, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.Mix64_BLE_WIN7, 2])
                   )
           {
             CurPage = new Uri(TORDETEC_KG6104, UriKind.Relative);
           }
-          else if (newDevPath.Contains(CalvaTecSeries[60, 1]))
+          else if (newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.Mix64_IAP, PID_index]))
           {
             CurPage = new Uri(TORDETEC_KG6104_R, UriKind.Relative);
           }
-          else if (newDevPath.Contains(CalvaTecSeries[121, 1]))
+          else if (newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.MIX64_562_IAP, PID_index]))
           {
             // EL75T has a single-column test and no _R branch, so any path that contains row 121's
             // text opens this page.
             CurPage = new Uri(TORDETEC_EL75T, UriKind.Relative);
           }
           else if (
-                    newDevPath.Contains(CalvaTecSeries[105, 1]) && newDevPath.Contains(CalvaTecSeries[105, 2]) ||
-                    newDevPath.Contains(CalvaTecSeries[138, 1]) && newDevPath.Contains(CalvaTecSeries[138, 2]) ||
-                    newDevPath.Contains(CalvaTecSeries[107, 1]) && newDevPath.Contains(CalvaTecSeries[107, 2]) ||
-                    newDevPath.Contains(CalvaTecSeries[108, 1]) && newDevPath.Contains(CalvaTecSeries[108, 2])
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.MixSe64, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.MixSe64, 2]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.MixSe64_G24, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.MixSe64_G24, 2]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.MixSe64_BLE, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.MixSe64_BLE, 2]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.MixSe64_BLE_WIN7, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.MixSe64_BLE_WIN7, 2])
                   )
           {
             CurPage = new Uri(WELNORA_JH750, UriKind.Relative);
           }
-          else if (newDevPath.Contains(CalvaTecSeries[106, 1]))
+          else if (newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.MixSe64_IAP, PID_index]))
           {
             CurPage = new Uri(WELNORA_JH750_R, UriKind.Relative);
           }
           else if (
-                    newDevPath.Contains(CalvaTecSeries[122, 1]) && newDevPath.Contains(CalvaTecSeries[122, 2]) ||
-                    newDevPath.Contains(CalvaTecSeries[132, 1]) && newDevPath.Contains(CalvaTecSeries[132, 2]) ||
-                    newDevPath.Contains(CalvaTecSeries[124, 1]) && newDevPath.Contains(CalvaTecSeries[124, 2]) ||
-                    newDevPath.Contains(CalvaTecSeries[125, 1]) && newDevPath.Contains(CalvaTecSeries[125, 2]) ||
-                    newDevPath.Contains(CalvaTecSeries[198, 1]) && newDevPath.Contains(CalvaTecSeries[198, 2]) ||
-                    newDevPath.Contains(CalvaTecSeries[203, 1]) && newDevPath.Contains(CalvaTecSeries[203, 2]) ||
-                    newDevPath.Contains(CalvaTecSeries[200, 1]) && newDevPath.Contains(CalvaTecSeries[200, 2]) ||
-                    newDevPath.Contains(CalvaTecSeries[201, 1]) && newDevPath.Contains(CalvaTecSeries[201, 2])
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.M64F, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.M64F, 2]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.M64F_G24, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.M64F_G24, 2]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.M64F_BLE, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.M64F_BLE, 2]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.M64F_BLE_WIN7, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.M64F_BLE_WIN7, 2]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.BG64M, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.BG64M, 2]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.BG64M_G24, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.BG64M_G24, 2]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.BG64M_BLE, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.BG64M_BLE, 2]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.BG64M_BLE_WIN7, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.BG64M_BLE_WIN7, 2])
                   )
           {
             CurPage = new Uri(WELNORA_F75T4, UriKind.Relative);
           }
-          else if (newDevPath.Contains(CalvaTecSeries[123, 1]))
+          else if (newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.M64F_IAP, PID_index]))
           {
             CurPage = new Uri(WELNORA_F75T4_R, UriKind.Relative);
           }
-          else if (newDevPath.Contains(CalvaTecSeries[199, 1]))
+          else if (newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.BG64M_IAP, PID_index]))
           {
             // The _D page is reached only when neither the paired rows nor row 123 matched. This
             // holds for F3039TOP_D as well.
             CurPage = new Uri(WELNORA_F75T4_D, UriKind.Relative);
           }
           else if (
-                    newDevPath.Contains(CalvaTecSeries[204, 1]) && newDevPath.Contains(CalvaTecSeries[204, 2]) ||
-                    newDevPath.Contains(CalvaTecSeries[210, 1]) && newDevPath.Contains(CalvaTecSeries[210, 2]) ||
-                    newDevPath.Contains(CalvaTecSeries[207, 1]) && newDevPath.Contains(CalvaTecSeries[207, 2]) ||
-                    newDevPath.Contains(CalvaTecSeries[208, 1]) && newDevPath.Contains(CalvaTecSeries[208, 2])
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.MOON65, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.MOON65, 2]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.MOON65_G24, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.MOON65_G24, 2]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.MOON65_BLE, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.MOON65_BLE, 2]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.MOON65_BLE_WIN7, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.MOON65_BLE_WIN7, 2])
                   )
           {
             CurPage = new Uri(WELNORA_F3060, UriKind.Relative);
           }
-          else if (newDevPath.Contains(CalvaTecSeries[206, 1]))
+          else if (newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.MOON65_IAP, PID_index]))
           {
             CurPage = new Uri(WELNORA_F3060_R, UriKind.Relative);
           }
           else if (
-                    newDevPath.Contains(CalvaTecSeries[151, 1]) && newDevPath.Contains(CalvaTecSeries[151, 2]) ||
-                    newDevPath.Contains(CalvaTecSeries[156, 1]) && newDevPath.Contains(CalvaTecSeries[156, 2]) ||
-                    newDevPath.Contains(CalvaTecSeries[153, 1]) && newDevPath.Contains(CalvaTecSeries[153, 2]) ||
-                    newDevPath.Contains(CalvaTecSeries[154, 1]) && newDevPath.Contains(CalvaTecSeries[154, 2])
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.LT64, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.LT64, 2]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.LT64_G24, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.LT64_G24, 2]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.LT64_BLE, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.LT64_BLE, 2]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.LT64_BLE_WIN7, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.LT64_BLE_WIN7, 2])
                   )
           {
             CurPage = new Uri(WELNORA_UK75, UriKind.Relative);
           }
-          else if (newDevPath.Contains(CalvaTecSeries[152, 1]))
+          else if (newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.LT64_IAP, PID_index]))
           {
             CurPage = new Uri(WELNORA_UK75_R, UriKind.Relative);
           }
           else if (
-                    newDevPath.Contains(CalvaTecSeries[192, 1]) && newDevPath.Contains(CalvaTecSeries[192, 2]) ||
-                    newDevPath.Contains(CalvaTecSeries[197, 1]) && newDevPath.Contains(CalvaTecSeries[197, 2]) ||
-                    newDevPath.Contains(CalvaTecSeries[194, 1]) && newDevPath.Contains(CalvaTecSeries[194, 2]) ||
-                    newDevPath.Contains(CalvaTecSeries[195, 1]) && newDevPath.Contains(CalvaTecSeries[195, 2])
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.ID68, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.ID68, 2]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.ID68_G24, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.ID68_G24, 2]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.ID68_BLE, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.ID68_BLE, 2]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.ID68_BLE_WIN7, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.ID68_BLE_WIN7, 2])
                   )
           {
             CurPage = new Uri(WELNORA_HD87, UriKind.Relative);
           }
-          else if (newDevPath.Contains(CalvaTecSeries[193, 1]))
+          else if (newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.ID68_IAP, PID_index]))
           {
             CurPage = new Uri(WELNORA_HD87_R, UriKind.Relative);
           }
           else if (
-                    newDevPath.Contains(CalvaTecSeries[185, 1]) && newDevPath.Contains(CalvaTecSeries[185, 2]) ||
-                    newDevPath.Contains(CalvaTecSeries[188, 1]) && newDevPath.Contains(CalvaTecSeries[188, 2]) ||
-                    newDevPath.Contains(CalvaTecSeries[189, 1]) && newDevPath.Contains(CalvaTecSeries[189, 2])
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.MC65, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.MC65, 2]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.MC65_BLE, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.MC65_BLE, 2]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.MC65_BLE_WIN7, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.MC65_BLE_WIN7, 2])
                   )
           {
             CurPage = new Uri(WELNORA_F75MAX, UriKind.Relative);
           }
-          else if (newDevPath.Contains(CalvaTecSeries[187, 1]))
+          else if (newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.MC65_IAP, PID_index]))
           {
             CurPage = new Uri(WELNORA_F75MAX_R, UriKind.Relative);
           }
           else if (
-                    newDevPath.Contains(CalvaTecSeries[163, 1]) && newDevPath.Contains(CalvaTecSeries[163, 2]) ||
-                    newDevPath.Contains(CalvaTecSeries[165, 1]) && newDevPath.Contains(CalvaTecSeries[165, 2]) ||
-                    newDevPath.Contains(CalvaTecSeries[166, 1]) && newDevPath.Contains(CalvaTecSeries[166, 2])
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.XKL68, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.XKL68, 2]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.XKL68_BLE, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.XKL68_BLE, 2]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.XKL68_BLE_WIN7, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.XKL68_BLE_WIN7, 2])
                   )
           {
             CurPage = new Uri(WELNORA_F3039PRO, UriKind.Relative);
           }
-          else if (newDevPath.Contains(CalvaTecSeries[164, 1]))
+          else if (newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.XKL68_IAP, PID_index]))
           {
             CurPage = new Uri(WELNORA_F3039PRO_R, UriKind.Relative);
           }
           else if (
-                    newDevPath.Contains(CalvaTecSeries[211, 1]) && newDevPath.Contains(CalvaTecSeries[211, 2]) ||
-                    newDevPath.Contains(CalvaTecSeries[213, 1]) && newDevPath.Contains(CalvaTecSeries[213, 2]) ||
-                    newDevPath.Contains(CalvaTecSeries[214, 1]) && newDevPath.Contains(CalvaTecSeries[214, 2])
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.YU65, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.YU65, 2]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.YU65_BLE, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.YU65_BLE, 2]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.YU65_BLE_WIN7, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.YU65_BLE_WIN7, 2])
                   )
           {
             CurPage = new Uri(WELNORA_F3039UK, UriKind.Relative);
           }
-          else if (newDevPath.Contains(CalvaTecSeries[212, 1]))
+          else if (newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.YU65_IAP, PID_index]))
           {
             CurPage = new Uri(WELNORA_F3039UK_R, UriKind.Relative);
           }
           else if (
-                    newDevPath.Contains(CalvaTecSeries[157, 1]) && newDevPath.Contains(CalvaTecSeries[157, 2]) ||
-                    newDevPath.Contains(CalvaTecSeries[162, 1]) && newDevPath.Contains(CalvaTecSeries[162, 2]) ||
-                    newDevPath.Contains(CalvaTecSeries[159, 1]) && newDevPath.Contains(CalvaTecSeries[159, 2]) ||
-                    newDevPath.Contains(CalvaTecSeries[160, 1]) && newDevPath.Contains(CalvaTecSeries[160, 2])
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.LT67, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.LT67, 2]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.LT67_G24, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.LT67_G24, 2]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.LT67_BLE, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.LT67_BLE, 2]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.LT67_BLE_WIN7, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.LT67_BLE_WIN7, 2])
                   )
           {
             CurPage = new Uri(WELNORA_F3061UK, UriKind.Relative);
           }
-          else if (newDevPath.Contains(CalvaTecSeries[158, 1]))
+          else if (newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.LT67_IAP, PID_index]))
           {
             CurPage = new Uri(WELNORA_F3061UK_R, UriKind.Relative);
           }
           else if (
-                    newDevPath.Contains(CalvaTecSeries[139, 1]) && newDevPath.Contains(CalvaTecSeries[139, 2]) ||
-                    newDevPath.Contains(CalvaTecSeries[144, 1]) && newDevPath.Contains(CalvaTecSeries[144, 2]) ||
-                    newDevPath.Contains(CalvaTecSeries[141, 1]) && newDevPath.Contains(CalvaTecSeries[141, 2]) ||
-                    newDevPath.Contains(CalvaTecSeries[142, 1]) && newDevPath.Contains(CalvaTecSeries[142, 2])
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.M96F, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.M96F, 2]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.M96F_G24, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.M96F_G24, 2]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.M96F_BLE, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.M96F_BLE, 2]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.M96F_BLE_WIN7, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.M96F_BLE_WIN7, 2])
                   )
           {
             CurPage = new Uri(WELNORA_F3039TOP, UriKind.Relative);
           }
-          else if (newDevPath.Contains(CalvaTecSeries[140, 1]))
+          else if (newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.M96F_IAP, PID_index]))
           {
             CurPage = new Uri(WELNORA_F3039TOP_R, UriKind.Relative);
           }
-          else if (newDevPath.Contains(CalvaTecSeries[191, 1]))
+          else if (newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.M96FV2_IAP, PID_index]))
           {
             CurPage = new Uri(WELNORA_F3039TOP_D, UriKind.Relative);
           }
           else if (
-                    newDevPath.Contains(CalvaTecSeries[173, 1]) && newDevPath.Contains(CalvaTecSeries[173, 2]) ||
-                    newDevPath.Contains(CalvaTecSeries[178, 1]) && newDevPath.Contains(CalvaTecSeries[178, 2]) ||
-                    newDevPath.Contains(CalvaTecSeries[175, 1]) && newDevPath.Contains(CalvaTecSeries[175, 2]) ||
-                    newDevPath.Contains(CalvaTecSeries[176, 1]) && newDevPath.Contains(CalvaTecSeries[176, 2])
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.U87, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.U87, 2]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.U87_G24, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.U87_G24, 2]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.U87_BLE, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.U87_BLE, 2]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.U87_BLE_WIN7, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.U87_BLE_WIN7, 2])
                   )
           {
             CurPage = new Uri(WELNORA_F3075WOB, UriKind.Relative);
           }
-          else if (newDevPath.Contains(CalvaTecSeries[174, 1]))
+          else if (newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.U87_IAP, PID_index]))
           {
             CurPage = new Uri(WELNORA_F3075WOB_R, UriKind.Relative);
           }
           else if (
-                    newDevPath.Contains(CalvaTecSeries[179, 1]) && newDevPath.Contains(CalvaTecSeries[179, 2]) ||
-                    newDevPath.Contains(CalvaTecSeries[184, 1]) && newDevPath.Contains(CalvaTecSeries[184, 2]) ||
-                    newDevPath.Contains(CalvaTecSeries[181, 1]) && newDevPath.Contains(CalvaTecSeries[181, 2]) ||
-                    newDevPath.Contains(CalvaTecSeries[182, 1]) && newDevPath.Contains(CalvaTecSeries[182, 2])
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.U98, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.U98, 2]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.U98_G24, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.U98_G24, 2]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.U98_BLE, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.U98_BLE, 2]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.U98_BLE_WIN7, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.U98_BLE_WIN7, 2])
                   )
           {
             CurPage = new Uri(WELNORA_S81, UriKind.Relative);
           }
-          else if (newDevPath.Contains(CalvaTecSeries[180, 1]))
+          else if (newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.U98_IAP, PID_index]))
           {
             CurPage = new Uri(WELNORA_S81_R, UriKind.Relative);
           }
           else if (
-                    newDevPath.Contains(CalvaTecSeries[145, 1]) && newDevPath.Contains(CalvaTecSeries[145, 2]) ||
-                    newDevPath.Contains(CalvaTecSeries[150, 1]) && newDevPath.Contains(CalvaTecSeries[150, 2]) ||
-                    newDevPath.Contains(CalvaTecSeries[147, 1]) && newDevPath.Contains(CalvaTecSeries[147, 2]) ||
-                    newDevPath.Contains(CalvaTecSeries[148, 1]) && newDevPath.Contains(CalvaTecSeries[148, 2])
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.M75F, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.M75F, 2]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.M75F_G24, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.M75F_G24, 2]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.M75F_BLE, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.M75F_BLE, 2]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.M75F_BLE_WIN7, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.M75F_BLE_WIN7, 2])
                   )
           {
             CurPage = new Uri(WELNORA_L98, UriKind.Relative);
           }
-          else if (newDevPath.Contains(CalvaTecSeries[146, 1]))
+          else if (newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.M75F_IAP, PID_index]))
           {
             CurPage = new Uri(WELNORA_L98_R, UriKind.Relative);
           }
           else if (
-                    newDevPath.Contains(CalvaTecSeries[167, 1]) && newDevPath.Contains(CalvaTecSeries[167, 2])
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.SK75, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.SK75, 2])
                   )
           {
             // IsUsbMode is set before CurPage so that the F5U page reads the right mode as soon as
@@ -307,9 +307,9 @@ namespace RenraDex
             CurPage = new Uri(WELNORA_F5U, UriKind.Relative);
           }
           else if (
-                    newDevPath.Contains(CalvaTecSeries[172, 1]) && newDevPath.Contains(CalvaTecSeries[172, 2]) ||
-                    newDevPath.Contains(CalvaTecSeries[169, 1]) && newDevPath.Contains(CalvaTecSeries[169, 2]) ||
-                    newDevPath.Contains(CalvaTecSeries[170, 1]) && newDevPath.Contains(CalvaTecSeries[170, 2])
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.SK75_G24, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.SK75_G24, 2]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.SK75_BLE, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.SK75_BLE, 2]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.SK75_BLE_WIN7, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.SK75_BLE_WIN7, 2])
                   )
           {
             // These rows open the same F5U page as row 167, with the flag cleared instead.
@@ -318,262 +318,262 @@ namespace RenraDex
 #endif
             CurPage = new Uri(WELNORA_F5U, UriKind.Relative);
           }
-          else if (newDevPath.Contains(CalvaTecSeries[168, 1]))
+          else if (newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.SK75_IAP, PID_index]))
           {
             CurPage = new Uri(WELNORA_F5U_R, UriKind.Relative);
           }
           else if (
-                    newDevPath.Contains(CalvaTecSeries[101, 1]) && newDevPath.Contains(CalvaTecSeries[101, 2]) ||
-                    newDevPath.Contains(CalvaTecSeries[67, 1]) && newDevPath.Contains(CalvaTecSeries[67, 2]) ||
-                    newDevPath.Contains(CalvaTecSeries[93, 1]) && newDevPath.Contains(CalvaTecSeries[93, 2]) ||
-                    newDevPath.Contains(CalvaTecSeries[94, 1]) && newDevPath.Contains(CalvaTecSeries[94, 2]) ||
-                    newDevPath.Contains(CalvaTecSeries[95, 1]) && newDevPath.Contains(CalvaTecSeries[95, 2]) ||
-                    newDevPath.Contains(CalvaTecSeries[96, 1]) && newDevPath.Contains(CalvaTecSeries[96, 2]) ||
-                    newDevPath.Contains(CalvaTecSeries[68, 1]) && newDevPath.Contains(CalvaTecSeries[68, 2]) ||
-                    newDevPath.Contains(CalvaTecSeries[102, 1]) && newDevPath.Contains(CalvaTecSeries[102, 2])
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.FENVAVO_PRO_Mix96, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.FENVAVO_PRO_Mix96, 2]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.FENVAVO_PRO_Mix64, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.FENVAVO_PRO_Mix64, 2]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.FENVAVO_PRO_SK68, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.FENVAVO_PRO_SK68, 2]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.FENVAVO_PRO_SK87, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.FENVAVO_PRO_SK87, 2]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.FENVAVO_PRO_SK98, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.FENVAVO_PRO_SK98, 2]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.FENVAVO_PRO_96MAX, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.FENVAVO_PRO_96MAX, 2]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.FENVAVO_PRO_ONLY, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.FENVAVO_PRO_ONLY, 2]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.FENVAVO_PRO_ONLY_V2, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.FENVAVO_PRO_ONLY_V2, 2])
                   )
           {
             CurPage = new Uri(ElreRen_RK100, UriKind.Relative);
           }
           else if (
-                    newDevPath.Contains(CalvaTecSeries[128, 1]) && newDevPath.Contains(CalvaTecSeries[128, 2]) ||
-                    newDevPath.Contains(CalvaTecSeries[209, 1]) && newDevPath.Contains(CalvaTecSeries[209, 2]) ||
-                    newDevPath.Contains(CalvaTecSeries[131, 1]) && newDevPath.Contains(CalvaTecSeries[131, 2]) ||
-                    newDevPath.Contains(CalvaTecSeries[202, 1]) && newDevPath.Contains(CalvaTecSeries[202, 2]) ||
-                    newDevPath.Contains(CalvaTecSeries[143, 1]) && newDevPath.Contains(CalvaTecSeries[143, 2]) ||
-                    newDevPath.Contains(CalvaTecSeries[149, 1]) && newDevPath.Contains(CalvaTecSeries[149, 2]) ||
-                    newDevPath.Contains(CalvaTecSeries[171, 1]) && newDevPath.Contains(CalvaTecSeries[171, 2]) ||
-                    newDevPath.Contains(CalvaTecSeries[133, 1]) && newDevPath.Contains(CalvaTecSeries[133, 2]) ||
-                    newDevPath.Contains(CalvaTecSeries[135, 1]) && newDevPath.Contains(CalvaTecSeries[135, 2]) ||
-                    newDevPath.Contains(CalvaTecSeries[137, 1]) && newDevPath.Contains(CalvaTecSeries[137, 2]) ||
-                    newDevPath.Contains(CalvaTecSeries[127, 1]) && newDevPath.Contains(CalvaTecSeries[127, 2]) ||
-                    newDevPath.Contains(CalvaTecSeries[177, 1]) && newDevPath.Contains(CalvaTecSeries[177, 2]) ||
-                    newDevPath.Contains(CalvaTecSeries[183, 1]) && newDevPath.Contains(CalvaTecSeries[183, 2])
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.BraveRel_Max_Mix96, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.BraveRel_Max_Mix96, 2]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.BraveRel_Max_MOON65, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.BraveRel_Max_MOON65, 2]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.BraveRel_Max_M64F, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.BraveRel_Max_M64F, 2]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.BraveRel_Max_BG64M, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.BraveRel_Max_BG64M, 2]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.BraveRel_Max_M96F, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.BraveRel_Max_M96F, 2]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.BraveRel_Max_M75F, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.BraveRel_Max_M75F, 2]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.BraveRel_Max_SK75, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.BraveRel_Max_SK75, 2]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.BraveRel_Max_Mix64, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.BraveRel_Max_Mix64, 2]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.BraveRel_Max_GD96, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.BraveRel_Max_GD96, 2]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.BraveRel_Max_MixSe64, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.BraveRel_Max_MixSe64, 2]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.BraveRel_Max_ONLY, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.BraveRel_Max_ONLY, 2]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.BraveRel_Max_U87, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.BraveRel_Max_U87, 2]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.BraveRel_Max_U98, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.BraveRel_Max_U98, 2])
                   )
           {
             CurPage = new Uri(ElreRen_HE100, UriKind.Relative);
           }
           else if (
-                    newDevPath.Contains(CalvaTecSeries[89, 1]) && newDevPath.Contains(CalvaTecSeries[89, 2]) ||
-                    newDevPath.Contains(CalvaTecSeries[91, 1]) && newDevPath.Contains(CalvaTecSeries[91, 2]) ||
-                    newDevPath.Contains(CalvaTecSeries[92, 1]) && newDevPath.Contains(CalvaTecSeries[92, 2])
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.SK68, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.SK68, 2]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.SK68_BLE, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.SK68_BLE, 2]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.SK68_BLE_WIN7, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.SK68_BLE_WIN7, 2])
                   )
           {
             CurPage = new Uri(ElreRen_S87, UriKind.Relative);
           }
-          else if (newDevPath.Contains(CalvaTecSeries[90, 1]))
+          else if (newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.SK68_IAP, PID_index]))
           {
             CurPage = new Uri(ElreRen_S87_R, UriKind.Relative);
           }
           else if (
-                    newDevPath.Contains(CalvaTecSeries[116, 1]) && newDevPath.Contains(CalvaTecSeries[116, 2]) ||
-                    newDevPath.Contains(CalvaTecSeries[118, 1]) && newDevPath.Contains(CalvaTecSeries[118, 2]) ||
-                    newDevPath.Contains(CalvaTecSeries[119, 1]) && newDevPath.Contains(CalvaTecSeries[119, 2])
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.GAS68, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.GAS68, 2]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.GAS68_BLE, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.GAS68_BLE, 2]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.GAS68_BLE_WIN7, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.GAS68_BLE_WIN7, 2])
                   )
           {
             CurPage = new Uri(ElreRen_Z87, UriKind.Relative);
           }
-          else if (newDevPath.Contains(CalvaTecSeries[117, 1]))
+          else if (newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.GAS68_IAP, PID_index]))
           {
             CurPage = new Uri(ElreRen_Z87_R, UriKind.Relative);
           }
-          else if (newDevPath.Contains(CalvaTecSeries[69, 1]))
+          else if (newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.FENVAVO_PRO_IAP, PID_index]))
           {
             CurPage = new Uri(TORDETEC_EL65, UriKind.Relative);
           }
-          else if (newDevPath.Contains(CalvaTecSeries[113, 1]))
+          else if (newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.BraveRel_IAP, PID_index]))
           {
             CurPage = new Uri(TORDETEC_EL65_R, UriKind.Relative);
           }
-          else if (newDevPath.Contains(CalvaTecSeries[130, 1]))
+          else if (newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.BraveRel_Max_IAP, PID_index]))
           {
             CurPage = new Uri(TORDETEC_JK65, UriKind.Relative);
           }
           else if (
-                    newDevPath.Contains(CalvaTecSeries[7, 1]) ||
-                    newDevPath.Contains(CalvaTecSeries[9, 1]) ||
-                    newDevPath.Contains(CalvaTecSeries[10, 1])
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.Pro64, PID_index]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.Pro64_BLE, PID_index]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.Pro64_BLE_WIN7, PID_index])
                   )
           {
             CurPage = new Uri(TORDETEC_JK66, UriKind.Relative);
           }
-          else if (newDevPath.Contains(CalvaTecSeries[8, 1]))
+          else if (newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.Pro64_IAP, PID_index]))
           {
             CurPage = new Uri(TORDETEC_JK66_R, UriKind.Relative);
           }
           else if (
-                    newDevPath.Contains(CalvaTecSeries[63, 1]) ||
-                    newDevPath.Contains(CalvaTecSeries[65, 1]) ||
-                    newDevPath.Contains(CalvaTecSeries[66, 1])
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.GD64S, PID_index]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.GD64S_BLE, PID_index]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.GD64S_BLE_WIN7, PID_index])
                   )
           {
             CurPage = new Uri(TORDETEC_TH66, UriKind.Relative);
           }
-          else if (newDevPath.Contains(CalvaTecSeries[64, 1]))
+          else if (newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.GD64S_IAP, PID_index]))
           {
             CurPage = new Uri(TORDETEC_TH66_R, UriKind.Relative);
           }
-          else if (newDevPath.Contains(CalvaTecSeries[53, 1]))
+          else if (newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.GD64SE, PID_index]))
           {
             CurPage = new Uri(TORDETEC_TH68, UriKind.Relative);
           }
-          else if (newDevPath.Contains(CalvaTecSeries[54, 1]))
+          else if (newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.GD64SE_IAP, PID_index]))
           {
             CurPage = new Uri(TORDETEC_TH68_R, UriKind.Relative);
           }
           else if (
-                    newDevPath.Contains(CalvaTecSeries[37, 1]) ||
-                    newDevPath.Contains(CalvaTecSeries[39, 1]) ||
-                    newDevPath.Contains(CalvaTecSeries[40, 1])
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.Mon65, PID_index]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.Mon65_BLE, PID_index]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.Mon65_BLE_WIN7, PID_index])
                   )
           {
             CurPage = new Uri(TORDETEC_TH80, UriKind.Relative);
           }
-          else if (newDevPath.Contains(CalvaTecSeries[38, 1]))
+          else if (newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.Mon65_IAP, PID_index]))
           {
             CurPage = new Uri(TORDETEC_TH80_R, UriKind.Relative);
           }
           else if (
-                    newDevPath.Contains(CalvaTecSeries[33, 1]) ||
-                    newDevPath.Contains(CalvaTecSeries[35, 1]) ||
-                    newDevPath.Contains(CalvaTecSeries[36, 1])
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.SK61, PID_index]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.SK61_BLE, PID_index]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.SK61_BLE_WIN7, PID_index])
                   )
           {
             CurPage = new Uri(TORDETEC_TH96, UriKind.Relative);
           }
-          else if (newDevPath.Contains(CalvaTecSeries[34, 1]))
+          else if (newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.SK61_IAP, PID_index]))
           {
             CurPage = new Uri(TORDETEC_TH96_R, UriKind.Relative);
           }
           else if (
-                    newDevPath.Contains(CalvaTecSeries[25, 1]) && newDevPath.Contains(CalvaTecSeries[25, 2]) ||
-                    newDevPath.Contains(CalvaTecSeries[27, 1]) && newDevPath.Contains(CalvaTecSeries[27, 2]) ||
-                    newDevPath.Contains(CalvaTecSeries[28, 1]) && newDevPath.Contains(CalvaTecSeries[28, 2]) ||
-                    newDevPath.Contains(CalvaTecSeries[71, 1]) && newDevPath.Contains(CalvaTecSeries[71, 2]) ||
-                    newDevPath.Contains(CalvaTecSeries[136, 1]) && newDevPath.Contains(CalvaTecSeries[136, 2]) ||
-                    newDevPath.Contains(CalvaTecSeries[73, 1]) && newDevPath.Contains(CalvaTecSeries[73, 2]) ||
-                    newDevPath.Contains(CalvaTecSeries[74, 1]) && newDevPath.Contains(CalvaTecSeries[74, 2])
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.Pro96, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.Pro96, 2]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.Pro96_BLE, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.Pro96_BLE, 2]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.Pro96_BLE_WIN7, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.Pro96_BLE_WIN7, 2]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.Pro96MAX, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.Pro96MAX, 2]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.GD96_G24, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.GD96_G24, 2]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.Pro96MAX_BLE, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.Pro96MAX_BLE, 2]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.Pro96MAX_BLE_WIN7, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.Pro96MAX_BLE_WIN7, 2])
                   )
           {
             CurPage = new Uri(GalviTia_A75, UriKind.Relative);
           }
-          else if (newDevPath.Contains(CalvaTecSeries[26, 1]))
+          else if (newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.Pro96_IAP, PID_index]))
           {
             CurPage = new Uri(GalviTia_A75_R, UriKind.Relative);
           }
-          else if (newDevPath.Contains(CalvaTecSeries[72, 1]))
+          else if (newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.Pro96MAX_IAP, PID_index]))
           {
             CurPage = new Uri(GalviTia_A75_S, UriKind.Relative);
           }
           else if (
-                    newDevPath.Contains(CalvaTecSeries[11, 1]) && newDevPath.Contains(CalvaTecSeries[11, 2]) ||
-                    newDevPath.Contains(CalvaTecSeries[13, 1]) && newDevPath.Contains(CalvaTecSeries[13, 2]) ||
-                    newDevPath.Contains(CalvaTecSeries[14, 1]) && newDevPath.Contains(CalvaTecSeries[14, 2]) ||
-                    newDevPath.Contains(CalvaTecSeries[84, 1]) && newDevPath.Contains(CalvaTecSeries[84, 2]) ||
-                    newDevPath.Contains(CalvaTecSeries[86, 1]) && newDevPath.Contains(CalvaTecSeries[86, 2]) ||
-                    newDevPath.Contains(CalvaTecSeries[87, 1]) && newDevPath.Contains(CalvaTecSeries[87, 2])
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.SK98, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.SK98, 2]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.SK98_BLE, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.SK98_BLE, 2]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.SK98_BLE_WIN7, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.SK98_BLE_WIN7, 2]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.SK98MAX, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.SK98MAX, 2]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.SK98MAX_BLE, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.SK98MAX_BLE, 2]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.SK98MAX_BLE_WIN7, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.SK98MAX_BLE_WIN7, 2])
                   )
           {
             CurPage = new Uri(GalviTia_R65, UriKind.Relative);
           }
-          else if (newDevPath.Contains(CalvaTecSeries[12, 1]))
+          else if (newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.SK98_IAP, PID_index]))
           {
             CurPage = new Uri(GalviTia_R65_R, UriKind.Relative);
           }
-          else if (newDevPath.Contains(CalvaTecSeries[85, 1]))
+          else if (newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.SK98MAX_IAP, PID_index]))
           {
             CurPage = new Uri(GalviTia_R65_S, UriKind.Relative);
           }
           else if (
-                    newDevPath.Contains(CalvaTecSeries[41, 1]) ||
-                    newDevPath.Contains(CalvaTecSeries[43, 1]) ||
-                    newDevPath.Contains(CalvaTecSeries[44, 1]) ||
-                    newDevPath.Contains(CalvaTecSeries[103, 1])
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.Pro84, PID_index]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.Pro84_BLE, PID_index]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.Pro84_BLE_WIN7, PID_index]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.Pro84_2, PID_index])
                   )
           {
             CurPage = new Uri(GalviTia_A75_P, UriKind.Relative);
           }
-          else if (newDevPath.Contains(CalvaTecSeries[42, 1]))
+          else if (newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.Pro84_IAP, PID_index]))
           {
             CurPage = new Uri(GalviTia_A75_P_R, UriKind.Relative);
           }
-          else if (newDevPath.Contains(CalvaTecSeries[104, 1]))
+          else if (newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.Pro84_2_IAP, PID_index]))
           {
             CurPage = new Uri(GalviTia_A75_P_S, UriKind.Relative);
           }
           else if (
-                    newDevPath.Contains(CalvaTecSeries[21, 1]) ||
-                    newDevPath.Contains(CalvaTecSeries[23, 1]) ||
-                    newDevPath.Contains(CalvaTecSeries[24, 1])
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.Pro21, PID_index]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.Pro21_BLE, PID_index]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.Pro21_BLE_WIN7, PID_index])
                   )
           {
             CurPage = new Uri(GalviTia_A75_M, UriKind.Relative);
           }
-          else if (newDevPath.Contains(CalvaTecSeries[22, 1]))
+          else if (newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.Pro21_IAP, PID_index]))
           {
             CurPage = new Uri(GalviTia_A75_M_R, UriKind.Relative);
           }
           else if (
-                    newDevPath.Contains(CalvaTecSeries[29, 1]) ||
-                    newDevPath.Contains(CalvaTecSeries[31, 1]) ||
-                    newDevPath.Contains(CalvaTecSeries[32, 1])
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.Pro17, PID_index]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.Pro17_BLE, PID_index]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.Pro17_BLE_WIN7, PID_index])
                   )
           {
             CurPage = new Uri(GalviTia_A75_Pro, UriKind.Relative);
           }
-          else if (newDevPath.Contains(CalvaTecSeries[30, 1]))
+          else if (newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.Pro17_IAP, PID_index]))
           {
             CurPage = new Uri(GalviTia_A75_Pro_R, UriKind.Relative);
           }
           else if (
-                    newDevPath.Contains(CalvaTecSeries[45, 1]) ||
-                    newDevPath.Contains(CalvaTecSeries[47, 1]) ||
-                    newDevPath.Contains(CalvaTecSeries[48, 1]) ||
-                    newDevPath.Contains(CalvaTecSeries[114, 1])
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.SK108, PID_index]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.SK108_BLE, PID_index]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.SK108_BLE_WIN7, PID_index]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.SK108MAX, PID_index])
                   )
           {
             CurPage = new Uri(GalviTia_A75_Pro_V1, UriKind.Relative);
           }
-          else if (newDevPath.Contains(CalvaTecSeries[46, 1]))
+          else if (newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.SK108_IAP, PID_index]))
           {
             CurPage = new Uri(GalviTia_A75_Pro_R_V1, UriKind.Relative);
           }
-          else if (newDevPath.Contains(CalvaTecSeries[115, 1]))
+          else if (newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.SK108MAX_IAP, PID_index]))
           {
             CurPage = new Uri(GalviTia_A75_Pro_S_V1, UriKind.Relative);
           }
           else if (
-                    newDevPath.Contains(CalvaTecSeries[15, 1]) && newDevPath.Contains(CalvaTecSeries[15, 2]) ||
-                    newDevPath.Contains(CalvaTecSeries[17, 1]) && newDevPath.Contains(CalvaTecSeries[17, 2]) ||
-                    newDevPath.Contains(CalvaTecSeries[18, 1]) && newDevPath.Contains(CalvaTecSeries[18, 2]) ||
-                    newDevPath.Contains(CalvaTecSeries[75, 1]) && newDevPath.Contains(CalvaTecSeries[75, 2]) ||
-                    newDevPath.Contains(CalvaTecSeries[77, 1]) && newDevPath.Contains(CalvaTecSeries[77, 2]) ||
-                    newDevPath.Contains(CalvaTecSeries[78, 1]) && newDevPath.Contains(CalvaTecSeries[78, 2])
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.SK87, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.SK87, 2]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.SK87_BLE, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.SK87_BLE, 2]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.SK87_BLE_WIN7, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.SK87_BLE_WIN7, 2]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.SK87MAX, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.SK87MAX, 2]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.SK87MAX_BLE, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.SK87MAX_BLE, 2]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.SK87MAX_BLE_WIN7, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.SK87MAX_BLE_WIN7, 2])
                   )
           {
             CurPage = new Uri(GalviTia_A75_Pro_Magnetic, UriKind.Relative);
           }
-          else if (newDevPath.Contains(CalvaTecSeries[16, 1]))
+          else if (newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.SK87_IAP, PID_index]))
           {
             CurPage = new Uri(GalviTia_A75_Pro_R_Magnetic, UriKind.Relative);
           }
-          else if (newDevPath.Contains(CalvaTecSeries[76, 1]))
+          else if (newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.SK87MAX_IAP, PID_index]))
           {
             CurPage = new Uri(GalviTia_A75_Pro_S_Magnetic, UriKind.Relative);
           }
-          else if (newDevPath.Contains(CalvaTecSeries[111, 1]))
+          else if (newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.SK87MAX_2_IAP, PID_index]))
           {
             CurPage = new Uri(GalviTia_GTMR, UriKind.Relative);
           }
           else if (
-                    newDevPath.Contains(CalvaTecSeries[70, 1]) && newDevPath.Contains(CalvaTecSeries[70, 2]) ||
-                    newDevPath.Contains(CalvaTecSeries[88, 1]) && newDevPath.Contains(CalvaTecSeries[88, 2])
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.FENVAVO_MINI_ONLY, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.FENVAVO_MINI_ONLY, 2]) ||
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.FENVAVO_MINI_V2, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.FENVAVO_MINI_V2, 2])
                   )
           {
             CurPage = new Uri(GalviTia_R65_Pro, UriKind.Relative);
           }
           else if (
-                    newDevPath.Contains(CalvaTecSeries[112, 1]) && newDevPath.Contains(CalvaTecSeries[112, 2])
+                    newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.BraveRel, PID_index]) && newDevPath.Contains(CalvaTecSeries[(int)DEV_PID_INDEX.BraveRel, 2])
                   )
           {
             CurPage = new Uri(GalviTia_GMR37, UriKind.Relative);
