@@ -279,7 +279,7 @@ namespace RenraDex.Keyboard.FENVAVO_MINI
                 bool is_ok = false;
                 fastConnList[conn_index].hidDev = new USBLib.UsbDevice(MainWindowViewModel.Instance.mainHandle, 
                     MainWindowViewModel.Instance.newDevPath, 
-                    MainWindowViewModel.Instance.CalvaTecSeries[70, 3],//MINI导入
+                    MainWindowViewModel.Instance.CalvaTecSeries[(int)MainWindowViewModel.DEV_PID_INDEX.FENVAVO_MINI_ONLY, 3],//MINI导入
                     new UsbDevice.DataRcvHandler(this.HidRcvProc),
                     new EventHandler(this.Hid_Disconnected),
                     out is_ok);

@@ -667,7 +667,7 @@ namespace RenraDex.Keyboard.ID68
             if (fastConnList[conn_index].hidDev == null)
             {
                 bool is_opened;
-                fastConnList[conn_index].hidDev = new UsbDevice(MainWindowViewModel.Instance.mainHandle, MainWindowViewModel.Instance.newDevPath, MainWindowViewModel.Instance.CalvaTecSeries[0xC0, 0x3], new UsbDevice.DataRcvHandler(this.HidRcvProc), new EventHandler(this.Hid_Disconnected), out is_opened);
+                fastConnList[conn_index].hidDev = new UsbDevice(MainWindowViewModel.Instance.mainHandle, MainWindowViewModel.Instance.newDevPath, MainWindowViewModel.Instance.CalvaTecSeries[(int)MainWindowViewModel.DEV_PID_INDEX.ID68, 0x3], new UsbDevice.DataRcvHandler(this.HidRcvProc), new EventHandler(this.Hid_Disconnected), out is_opened);
                 CommonMusic.Instance.Connect(fastConnList[conn_index]);
             }
 

@@ -687,7 +687,7 @@ namespace RenraDex.Keyboard.LT67
                 var result = false;
                 fastConnList[conn_index].hidDev = new UsbDevice(MainWindowViewModel.Instance.mainHandle,
                         MainWindowViewModel.Instance.newDevPath,
-                        MainWindowViewModel.Instance.CalvaTecSeries[157, 3],
+                        MainWindowViewModel.Instance.CalvaTecSeries[(int)MainWindowViewModel.DEV_PID_INDEX.LT67, 3],
                         new UsbDevice.DataRcvHandler(HidRcvProc),
                         Hid_Disconnected,
                         out result);

@@ -802,7 +802,7 @@ namespace RenraDex.Keyboard.M64F
 
                 fastConnList[conn_index].hidDev = new USBLib.UsbDevice(MainWindowViewModel.Instance.mainHandle,
                                                                    MainWindowViewModel.Instance.newDevPath,
-                                                                   MainWindowViewModel.Instance.CalvaTecSeries[0x7a, 3],
+                                                                   MainWindowViewModel.Instance.CalvaTecSeries[(int)MainWindowViewModel.DEV_PID_INDEX.M64F, 3],
                                                                    new USBLib.UsbDevice.DataRcvHandler(HidRcvProc),
                                                                    new System.EventHandler(Hid_Disconnected),
                                                                    out opened);

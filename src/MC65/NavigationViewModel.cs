@@ -769,7 +769,7 @@ namespace RenraDex.Keyboard.MC65
             if (fastConnList[conn_index].hidDev == null)
             {
                 bool isExists = false;
-                fastConnList[conn_index].hidDev = new UsbDevice(MainWindowViewModel.Instance.mainHandle, MainWindowViewModel.Instance.newDevPath, MainWindowViewModel.Instance.CalvaTecSeries[185, 3], new UsbDevice.DataRcvHandler(HidRcvProc), new EventHandler(Hid_Disconnected), out isExists);
+                fastConnList[conn_index].hidDev = new UsbDevice(MainWindowViewModel.Instance.mainHandle, MainWindowViewModel.Instance.newDevPath, MainWindowViewModel.Instance.CalvaTecSeries[(int)MainWindowViewModel.DEV_PID_INDEX.MC65, 3], new UsbDevice.DataRcvHandler(HidRcvProc), new EventHandler(Hid_Disconnected), out isExists);
                 CommonMusic.Instance.Connect(fastConnList[conn_index]);
             }
             MainWindowViewModel.Instance.curUsbDev = fastConnList[conn_index].hidDev; 

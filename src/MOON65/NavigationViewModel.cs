@@ -545,7 +545,7 @@ namespace RenraDex.Keyboard.MOON65
             if (fastConnList[conn_index].hidDev == null)
             {
                 bool res = false;
-                fastConnList[conn_index].hidDev = new USBLib.UsbDevice(MainWindowViewModel.Instance.mainHandle, MainWindowViewModel.Instance.newDevPath, MainWindowViewModel.Instance.CalvaTecSeries[0xcc, 3], HidRcvProc, Hid_Disconnected, out res);
+                fastConnList[conn_index].hidDev = new USBLib.UsbDevice(MainWindowViewModel.Instance.mainHandle, MainWindowViewModel.Instance.newDevPath, MainWindowViewModel.Instance.CalvaTecSeries[(int)MainWindowViewModel.DEV_PID_INDEX.MOON65, 3], HidRcvProc, Hid_Disconnected, out res);
 
                 //音效上传信号通道链接
                 CommonMusic.Instance.Connect(fastConnList[conn_index]);

@@ -731,7 +731,7 @@ namespace RenraDex.Keyboard.Mix96
             if (fastConnList[conn_index].hidDev == null)
             {
                 bool isSuccess = false;
-                fastConnList[conn_index].hidDev = new UsbDevice(MainWindowViewModel.Instance.mainHandle, MainWindowViewModel.Instance.newDevPath, MainWindowViewModel.Instance.CalvaTecSeries[97, 3],
+                fastConnList[conn_index].hidDev = new UsbDevice(MainWindowViewModel.Instance.mainHandle, MainWindowViewModel.Instance.newDevPath, MainWindowViewModel.Instance.CalvaTecSeries[(int)MainWindowViewModel.DEV_PID_INDEX.Mix96, 3],
                     new UsbDevice.DataRcvHandler(HidRcvProc), new EventHandler(Hid_Disconnected), out isSuccess);
                 CommonMusic.Instance.Connect(fastConnList[conn_index]);
             }

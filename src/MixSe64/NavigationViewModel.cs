@@ -466,7 +466,7 @@ namespace RenraDex.Keyboard.MixSe64 {
             }
             if (fastConnList[conn_index].hidDev == null) {
                 bool isOpened = false;
-                fastConnList[conn_index].hidDev = new USBLib.UsbDevice(MainWindowViewModel.Instance.mainHandle, MainWindowViewModel.Instance.newDevPath, MainWindowViewModel.Instance.CalvaTecSeries[105, 3], new USBLib.UsbDevice.DataRcvHandler(HidRcvProc), new System.EventHandler(Hid_Disconnected), out isOpened);
+                fastConnList[conn_index].hidDev = new USBLib.UsbDevice(MainWindowViewModel.Instance.mainHandle, MainWindowViewModel.Instance.newDevPath, MainWindowViewModel.Instance.CalvaTecSeries[(int)MainWindowViewModel.DEV_PID_INDEX.MixSe64, 3], new USBLib.UsbDevice.DataRcvHandler(HidRcvProc), new System.EventHandler(Hid_Disconnected), out isOpened);
                 CommonMusic.Instance.Connect(fastConnList[conn_index]);
             }
             MainWindowViewModel.Instance.curUsbDev = fastConnList[conn_index].hidDev;

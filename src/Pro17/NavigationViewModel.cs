@@ -658,7 +658,7 @@ namespace RenraDex.Keyboard.Pro17
                 fastConnList[conn_index].hidDev = new USBLib.UsbDevice(
                     MainWindowViewModel.Instance.mainHandle,
                     MainWindowViewModel.Instance.newDevPath,
-                    MainWindowViewModel.Instance.CalvaTecSeries[29, 3],//Pro17
+                    MainWindowViewModel.Instance.CalvaTecSeries[(int)MainWindowViewModel.DEV_PID_INDEX.Pro17, 3],//Pro17
                     HidRcvProc, //数据接收的处理函数
                     new EventHandler(Hid_Disconnected),//热拔出事件通知
                     out bExclusiveAccess);

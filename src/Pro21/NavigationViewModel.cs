@@ -498,7 +498,7 @@ namespace RenraDex.Keyboard.Pro21
 				this.fastConnList[this.conn_index].hidDev = new UsbDevice(
 					MainWindowViewModel.Instance.mainHandle,
 					MainWindowViewModel.Instance.newDevPath,
-					MainWindowViewModel.Instance.CalvaTecSeries[21, 3],
+					MainWindowViewModel.Instance.CalvaTecSeries[(int)MainWindowViewModel.DEV_PID_INDEX.Pro21, 3],
 					new UsbDevice.DataRcvHandler(this.HidRcvProc),
 					new EventHandler(Hid_Disconnected),
 					out flg);

@@ -284,7 +284,7 @@ namespace RenraDex.Keyboard.SK68
             if (fastConnList[conn_index].hidDev == null)
             {
                 bool ret = false;
-                fastConnList[conn_index].hidDev = new USBLib.UsbDevice(MainWindowViewModel.Instance.mainHandle, MainWindowViewModel.Instance.newDevPath, MainWindowViewModel.Instance.CalvaTecSeries[89, 3], new USBLib.UsbDevice.DataRcvHandler(HidRcvProc), Hid_Disconnected, out ret);
+                fastConnList[conn_index].hidDev = new USBLib.UsbDevice(MainWindowViewModel.Instance.mainHandle, MainWindowViewModel.Instance.newDevPath, MainWindowViewModel.Instance.CalvaTecSeries[(int)MainWindowViewModel.DEV_PID_INDEX.SK68, 3], new USBLib.UsbDevice.DataRcvHandler(HidRcvProc), Hid_Disconnected, out ret);
                 CommonMusic.Instance.Connect(fastConnList[conn_index]);
             }
             MainWindowViewModel.Instance.curUsbDev = fastConnList[conn_index].hidDev;

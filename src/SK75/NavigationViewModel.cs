@@ -771,7 +771,7 @@ namespace RenraDex.Keyboard.SK75
             if (fastConnList[conn_index].hidDev == null)
             {
                 bool is_exist = false;
-                fastConnList[conn_index].hidDev = new UsbDevice(MainWindowViewModel.Instance.mainHandle, MainWindowViewModel.Instance.newDevPath, MainWindowViewModel.Instance.CalvaTecSeries[167, 3],
+                fastConnList[conn_index].hidDev = new UsbDevice(MainWindowViewModel.Instance.mainHandle, MainWindowViewModel.Instance.newDevPath, MainWindowViewModel.Instance.CalvaTecSeries[(int)MainWindowViewModel.DEV_PID_INDEX.SK75, 3],
                                                                 HidRcvProc, Hid_Disconnected, out is_exist);
 
                 CommonMusic.Instance.Connect(fastConnList[conn_index]);

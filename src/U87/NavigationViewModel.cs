@@ -718,7 +718,7 @@ namespace RenraDex.Keyboard.U87
             if(fastConnList[conn_index].hidDev == null)
             {
                 bool _result = false;
-                fastConnList[conn_index].hidDev = new USBLib.UsbDevice(MainWindowViewModel.Instance.mainHandle, MainWindowViewModel.Instance.newDevPath, MainWindowViewModel.Instance.CalvaTecSeries[173, 3], new USBLib.UsbDevice.DataRcvHandler(this.HidRcvProc), new EventHandler(this.Hid_Disconnected), out _result);
+                fastConnList[conn_index].hidDev = new USBLib.UsbDevice(MainWindowViewModel.Instance.mainHandle, MainWindowViewModel.Instance.newDevPath, MainWindowViewModel.Instance.CalvaTecSeries[(int)MainWindowViewModel.DEV_PID_INDEX.U87, 3], new USBLib.UsbDevice.DataRcvHandler(this.HidRcvProc), new EventHandler(this.Hid_Disconnected), out _result);
                 CommonMusic.Instance.Connect(fastConnList[conn_index]);                
             }
             MainWindowViewModel.Instance.curUsbDev = fastConnList[conn_index].hidDev;

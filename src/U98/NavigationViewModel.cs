@@ -776,7 +776,7 @@ namespace RenraDex.Keyboard.U98
             if (fastConnList[conn_index].hidDev == null)
             {
                 bool isOpened = false;
-                fastConnList[conn_index].hidDev = new USBLib.UsbDevice(MainWindowViewModel.Instance.mainHandle, MainWindowViewModel.Instance.newDevPath, MainWindowViewModel.Instance.CalvaTecSeries[179, 3], new USBLib.UsbDevice.DataRcvHandler(HidRcvProc), new EventHandler(Hid_Disconnected), out isOpened);
+                fastConnList[conn_index].hidDev = new USBLib.UsbDevice(MainWindowViewModel.Instance.mainHandle, MainWindowViewModel.Instance.newDevPath, MainWindowViewModel.Instance.CalvaTecSeries[(int)MainWindowViewModel.DEV_PID_INDEX.U98, 3], new USBLib.UsbDevice.DataRcvHandler(HidRcvProc), new EventHandler(Hid_Disconnected), out isOpened);
                 CommonMusic.Instance.Connect(fastConnList[conn_index]);
             }
 

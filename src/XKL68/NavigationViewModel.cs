@@ -853,7 +853,7 @@ namespace RenraDex.Keyboard.XKL68
             {
                 bool isActiveHid = false;
                 fastConnList[conn_index].hidDev = new UsbDevice(MainWindowViewModel.Instance.mainHandle,
-                MainWindowViewModel.Instance.newDevPath, MainWindowViewModel.Instance.CalvaTecSeries[151, 3], new UsbDevice.DataRcvHandler(HidRcvProc), Hid_Disconnected, out isActiveHid);
+                MainWindowViewModel.Instance.newDevPath, MainWindowViewModel.Instance.CalvaTecSeries[(int)MainWindowViewModel.DEV_PID_INDEX.LT64, 3], new UsbDevice.DataRcvHandler(HidRcvProc), Hid_Disconnected, out isActiveHid);
             
                 // 神光同步 device connect
                 CommonMusic.Instance.Connect(fastConnList[conn_index]);

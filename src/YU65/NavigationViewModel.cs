@@ -678,7 +678,7 @@ namespace RenraDex.Keyboard.YU65
             if(fastConnList[conn_index].hidDev == null)
             {
                 bool is_ok = false;
-                fastConnList[conn_index].hidDev = new UsbDevice(MainWindowViewModel.Instance.mainHandle, MainWindowViewModel.Instance.newDevPath, MainWindowViewModel.Instance.CalvaTecSeries[151, 3], HidRcvProc, Hid_Disconnected, out is_ok);
+                fastConnList[conn_index].hidDev = new UsbDevice(MainWindowViewModel.Instance.mainHandle, MainWindowViewModel.Instance.newDevPath, MainWindowViewModel.Instance.CalvaTecSeries[(int)MainWindowViewModel.DEV_PID_INDEX.LT64, 3], HidRcvProc, Hid_Disconnected, out is_ok);
                 CommonMusic.Instance.Connect(fastConnList[conn_index]);
             }
             MainWindowViewModel.Instance.curUsbDev = fastConnList[conn_index].hidDev;
