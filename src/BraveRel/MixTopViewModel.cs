@@ -265,7 +265,7 @@ namespace RenraDex.Keyboard.BraveRel
             // parameter must be a MixTopKeyboardButton, or the next line throws. ColNum is cast to
             // a byte and used as the index into mtkb and mix_top.led.
             curLed = parameter as MixTopKeyboardButton;
-            curLedCol = (byte)curLed.ColNum;
+            curLedCol = curLed.ColNum;
             ShowSelector();
         }
 
@@ -438,7 +438,7 @@ namespace RenraDex.Keyboard.BraveRel
                 // marker, byte 6 is the mode, and bytes 7 to 9 are red, green and blue.
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 8;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 8;
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = (byte)curLedCol;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = curLedCol;
                 // The CurLedReset getter clears the flag as it reads it. A reset is therefore
                 // acted on in exactly one pass, and the next pass sends normal state again.
                 if (CurLedReset)
