@@ -344,7 +344,7 @@ namespace RenraDex.Keyboard.GD64S
 
                     // The stored macro is cloned, so edits on this screen do not touch the key
                     // until SAVE replaces it.
-                    progOld = (ME_Custom)NavigationViewModel.Instance.mixEnter.key[MixEnterViewModel.Instance.curKeyColNum, MixEnterViewModel.Instance.curKeyRowNum].custom.Clone();
+                    progOld = NavigationViewModel.Instance.mixEnter.key[MixEnterViewModel.Instance.curKeyColNum, MixEnterViewModel.Instance.curKeyRowNum].custom.Clone();
                     progNew = null;
 
                     if (progOld.step > 0)
@@ -831,9 +831,9 @@ namespace RenraDex.Keyboard.GD64S
                         {
                             // For keyboard entries, wParam carries the message and the hwnd field
                             // carries the key code.
-                            hook_KBDEvent_KB((uint)hook.hookFIFO.data[hook.hookFIFO.readAddr].delay,
-                                (int)hook.hookFIFO.data[hook.hookFIFO.readAddr].wParam,
-                                 (int)hook.hookFIFO.data[hook.hookFIFO.readAddr].hwnd, false);
+                            hook_KBDEvent_KB(hook.hookFIFO.data[hook.hookFIFO.readAddr].delay,
+                                hook.hookFIFO.data[hook.hookFIFO.readAddr].wParam,
+                                 hook.hookFIFO.data[hook.hookFIFO.readAddr].hwnd, false);
                         }
                         else
                         {

@@ -279,7 +279,7 @@ namespace RenraDex.Keyboard.GD64S
                             RecordKeyDown(
                                hook.hookFIFO.data[hook.hookFIFO.readAddr].delay,
                                hook.hookFIFO.data[hook.hookFIFO.readAddr].wParam,
-                               (int)hook.hookFIFO.data[hook.hookFIFO.readAddr].hwnd,
+                               hook.hookFIFO.data[hook.hookFIFO.readAddr].hwnd,
                                false);
                         }
                         else
