@@ -530,8 +530,8 @@ namespace RenraDex.Keyboard.GD64SE
                         if (_MeNew.step < 800)
                         {
                             _MeNew.delay[_MeNew.step] = delay;
-                            _MeNew.row[_MeNew.step] = (byte)row;
-                            _MeNew.col[_MeNew.step] = (byte)col;
+                            _MeNew.row[_MeNew.step] = row;
+                            _MeNew.col[_MeNew.step] = col;
                             _MeNew.status[_MeNew.step] = 1;
                             _MeNew.step++;
                         }
@@ -554,8 +554,8 @@ namespace RenraDex.Keyboard.GD64SE
                     if (_MeNew.step < 800)
                     {
                         _MeNew.delay[_MeNew.step] = delay;
-                        _MeNew.row[_MeNew.step] = (byte)row;
-                        _MeNew.col[_MeNew.step] = (byte)col;
+                        _MeNew.row[_MeNew.step] = row;
+                        _MeNew.col[_MeNew.step] = col;
                         _MeNew.status[_MeNew.step] = 0;
                         _MeNew.step++;
                     }
@@ -797,7 +797,7 @@ namespace RenraDex.Keyboard.GD64SE
                         // type 0 entries are keyboard events, and their hwnd field carries the
                         // virtual-key code.
                         if (hook.hookFIFO.data[hook.hookFIFO.readAddr].type == 0)
-                            HookToKeyboardList(hook.hookFIFO.data[hook.hookFIFO.readAddr].delay, hook.hookFIFO.data[hook.hookFIFO.readAddr].wParam, (int)hook.hookFIFO.data[hook.hookFIFO.readAddr].hwnd, false);
+                            HookToKeyboardList(hook.hookFIFO.data[hook.hookFIFO.readAddr].delay, hook.hookFIFO.data[hook.hookFIFO.readAddr].wParam, hook.hookFIFO.data[hook.hookFIFO.readAddr].hwnd, false);
                         else
                             while (true) ;
                         hook.hookFIFO.readAddr++;

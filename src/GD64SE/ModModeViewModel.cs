@@ -300,7 +300,7 @@ namespace RenraDex.Keyboard.GD64SE
         {
             if (IsHookStop == true)
                 return;
-            if (wParam == (int)Hook.WM_KEYDOWN || wParam == (int)Hook.WM_SYSKEYDOWN)
+            if (wParam == Hook.WM_KEYDOWN || wParam == Hook.WM_SYSKEYDOWN)
             {
                 byte RowNum = KeyList.VK_TO_INDEX[hwnd & 0xFF, 0];
                 byte ColNum = KeyList.VK_TO_INDEX[hwnd & 0xFF, 1];
@@ -322,7 +322,7 @@ namespace RenraDex.Keyboard.GD64SE
                     );
                 }
             }
-            else if (wParam == (int)Hook.WM_KEYUP || wParam == (int)Hook.WM_SYSKEYUP)
+            else if (wParam == Hook.WM_KEYUP || wParam == Hook.WM_SYSKEYUP)
             {
                 byte RowNum = KeyList.VK_TO_INDEX[hwnd & 0xFF, 0];
                 byte ColNum = KeyList.VK_TO_INDEX[hwnd & 0xFF, 1];
