@@ -200,7 +200,7 @@ namespace RenraDex.Keyboard.M64F
             NavigationViewModel.Instance.cbkProg.key[index].media = _media_key.Clone();
 
             // The cast keeps only the low 16 bits of the returned value.
-            crc = (ushort)ComboKeyProgViewModel.Instance.UpdateCntStep();
+            crc = ComboKeyProgViewModel.Instance.UpdateCntStep();
 
             // Five trigger keys, three per report: j=0 carries keys 0 to 2 and j=1 carries keys 3
             // and 4. Byte 2 holds the part number j+1.
