@@ -182,7 +182,7 @@ namespace RenraDex.Keyboard.M75F {
         /// </summary>
         public void MeidaKeyCmd_Execute(object parameter) {
             string par = parameter.ToString();
-            switch ((string)par) {
+            switch (par) {
                 case string s when s == ObfuscatorRuntime.HiddenStrings.Get(11746): {
                         mediaKey_info.index = 1;
                         mediaKey_info.data = 0x00;

@@ -404,7 +404,7 @@ namespace RenraDex.Keyboard.M75F
             // is stored at the index given by its AppCol.
             foreach (ProgKeyboardButton pbt in (parameter as Grid).Children)
             {
-                keyBtArray[(byte)pbt.AppCol] = pbt;
+                keyBtArray[pbt.AppCol] = pbt;
             }
             IsTipShow = false;
             PageCmd.Execute("OPEN");//默认打开宏编辑窗体会进入OPEN处理事务
@@ -541,7 +541,7 @@ namespace RenraDex.Keyboard.M75F
                     byte col = KeyList.VK_TO_INDEX[hwnd & KeyList.BYTEMAX, 1];/*寻找列值*/
                     if (!(row == KeyList.BYTEMAX || col == KeyList.BYTEMAX))
                     {
-                        if (wParam == (int)Hook.WM_KEYDOWN || wParam == (int)Hook.WM_SYSKEYDOWN)
+                        if (wParam == Hook.WM_KEYDOWN || wParam == Hook.WM_SYSKEYDOWN)
                         {
                             // A key already held, by the hook or by an on-screen click, adds no
                             // second down step, so auto-repeat keydowns are dropped. The held flag
@@ -580,7 +580,7 @@ namespace RenraDex.Keyboard.M75F
                                 ComboKeyProgViewModel.Instance.pkb[row, col].IsKeyDown = true;
                             }
                         }
-                        else if (wParam == (int)Hook.WM_KEYUP || wParam == (int)Hook.WM_SYSKEYUP)
+                        else if (wParam == Hook.WM_KEYUP || wParam == Hook.WM_SYSKEYUP)
                         {
                             KeyList.EnterDetected(hwnd, ref row, ref col);
                             if (mouse)
@@ -873,7 +873,7 @@ namespace RenraDex.Keyboard.M75F
                     int d = j * 8;
                     NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 12 + d] = (byte)prog_key.interval[k];
                     NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 13 + d] = (byte)(prog_key.interval[k] >> 8);
-                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 16 + d] = (byte)prog_key.type[k];
+                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 16 + d] = prog_key.type[k];
 
                     // A key step fills both column and row, while a mouse step fills only the
                     // button byte. Any other type leaves bytes +5/+6 as they were.

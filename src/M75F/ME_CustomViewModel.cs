@@ -403,10 +403,10 @@ namespace RenraDex.Keyboard.M75F
             // bound to the view, and this method is called from the worker thread.
             Application.Current.Dispatcher.Invoke(() =>
             {
-                if (wParam == (int)Hook.WM_KEYDOWN || wParam == (int)Hook.WM_SYSKEYDOWN)
+                if (wParam == Hook.WM_KEYDOWN || wParam == Hook.WM_SYSKEYDOWN)
                 {
                     //按键是有效键
-                    if (!MixEnterViewModel.Instance.meb[(byte)col, (byte)row].IsKeyDown && !MixEnterViewModel.Instance.meb[(byte)col, (byte)row].IsMouseDown)
+                    if (!MixEnterViewModel.Instance.meb[col, row].IsKeyDown && !MixEnterViewModel.Instance.meb[col, row].IsMouseDown)
                     {
                         //当前键未被按下
                         moused.downCnt++;
@@ -427,28 +427,28 @@ namespace RenraDex.Keyboard.M75F
                     }
                     if (isMouse)
                     {
-                        MixEnterViewModel.Instance.meb[(byte)col, (byte)row].IsMouseDown = true;
+                        MixEnterViewModel.Instance.meb[col, row].IsMouseDown = true;
                     }
                     else
                     {
-                        MixEnterViewModel.Instance.meb[(byte)col, (byte)row].IsKeyDown = true;
+                        MixEnterViewModel.Instance.meb[col, row].IsKeyDown = true;
                     }
                 }
-                else if (wParam == (int)Hook.WM_KEYUP || wParam == (int)Hook.WM_SYSKEYUP)
+                else if (wParam == Hook.WM_KEYUP || wParam == Hook.WM_SYSKEYUP)
                 {
                     //按键弹起
                     if (isMouse)
                     {
-                        MixEnterViewModel.Instance.meb[(byte)col, (byte)row].IsMouseDown = false;
-                        if (MixEnterViewModel.Instance.meb[(byte)col, (byte)row].IsKeyDown)
+                        MixEnterViewModel.Instance.meb[col, row].IsMouseDown = false;
+                        if (MixEnterViewModel.Instance.meb[col, row].IsKeyDown)
                         {
                             return;
                         }
                     }
                     else
                     {
-                        MixEnterViewModel.Instance.meb[(byte)col, (byte)row].IsKeyDown = false;
-                        if (MixEnterViewModel.Instance.meb[(byte)col, (byte)row].IsMouseDown)
+                        MixEnterViewModel.Instance.meb[col, row].IsKeyDown = false;
+                        if (MixEnterViewModel.Instance.meb[col, row].IsMouseDown)
                         {
                             return;
                         }

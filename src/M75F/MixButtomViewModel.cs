@@ -200,7 +200,7 @@ namespace RenraDex.Keyboard.M75F
                         // Matches on the exact relative URI text set above, so a path changed in
                         // one place must be changed in the other or no CLOSE is sent. An
                         // unmatched page still reopens navigation at the end of this branch.
-                        switch ((string)CurPage.ToString())
+                        switch (CurPage.ToString())
                         {
                             case "Pages/MixButtom/MB_Eq/MixButtom_EQ.xaml":
                                 MB_EqViewModel.Instance.PageCmd.Execute("CLOSE");

@@ -991,7 +991,7 @@ namespace RenraDex.Keyboard.M75F
                     NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = (byte)MASTER_CMD.INDICATOR;
 
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[
-                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = (byte)this.indicatorIndex;
+                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = this.indicatorIndex;
 
                 // The indicator bytes are filled on the UI thread at the same writeAddr slot, and
                 // writeAddr is only advanced after the invoke returns, so both halves land in one

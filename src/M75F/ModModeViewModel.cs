@@ -371,8 +371,8 @@ namespace RenraDex.Keyboard.M75F
                     // position before it is stored and highlighted.
                     KeyList.EnterDetected(kbd_vkCode, ref miniRow, ref miniCol);
 
-                    LLV.keyRow = (byte)miniRow;
-                    LLV.keyCol = (byte)miniCol;
+                    LLV.keyRow = miniRow;
+                    LLV.keyCol = miniCol;
 
                     DesContent = KeyList.keyStr[miniRow,
                             miniCol].ToString();
