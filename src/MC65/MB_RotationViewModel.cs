@@ -159,7 +159,7 @@ namespace RenraDex.Keyboard.MC65
         {
             // A conn_index of -1 means no keyboard is connected, and nothing is queued in that
             // case.
-            if (NavigationViewModel.Instance.conn_index != (int)-1)
+            if (NavigationViewModel.Instance.conn_index != -1)
             {
                 // Each cycle fills one row of the send ring: byte 0 is 0x08 and byte 1 is 0x05,
                 // and byte 2 is the mode.

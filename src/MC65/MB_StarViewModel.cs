@@ -155,7 +155,7 @@ namespace RenraDex.Keyboard.MC65
         public override void PageThread_Proc()
         {
             // No report is queued while conn_index is -1, meaning no keyboard is connected.
-            if (NavigationViewModel.Instance.conn_index != (int)-1)
+            if (NavigationViewModel.Instance.conn_index != -1)
             {
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[
                     NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = (byte)0x08;

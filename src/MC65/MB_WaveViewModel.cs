@@ -145,7 +145,7 @@ namespace RenraDex.Keyboard.MC65
         public override void PageThread_Proc()
         {
             // Nothing is queued when conn_index is -1, meaning no keyboard is connected.
-            if (NavigationViewModel.Instance.conn_index != (int)-1)
+            if (NavigationViewModel.Instance.conn_index != -1)
             {
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[
                     NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = (byte)0x08;
