@@ -294,8 +294,8 @@ namespace RenraDex.Keyboard.MOON65
                 {
                     // Only the low byte of the value is used as the virtual-key index. A row or
                     // column of 0xff marks a key that has no place on this board.
-                    byte row = (byte)KeyList.VK_TO_INDEX[hwnd & 0xff, 0];
-                    byte col = (byte)KeyList.VK_TO_INDEX[hwnd & 0xff, 1];
+                    byte row = KeyList.VK_TO_INDEX[hwnd & 0xff, 0];
+                    byte col = KeyList.VK_TO_INDEX[hwnd & 0xff, 1];
 
                     if (row != 0xff && col != 0xff)
                     {
@@ -321,8 +321,8 @@ namespace RenraDex.Keyboard.MOON65
                 }
                 else if (wParam == 0x101 || wParam == 0x105)
                 {
-                    byte row = (byte)KeyList.VK_TO_INDEX[hwnd & 0xff, 0];
-                    byte col = (byte)KeyList.VK_TO_INDEX[hwnd & 0xff, 1];
+                    byte row = KeyList.VK_TO_INDEX[hwnd & 0xff, 0];
+                    byte col = KeyList.VK_TO_INDEX[hwnd & 0xff, 1];
 
                     if (row != 0xff && col != 0xff)
                     {
@@ -587,7 +587,7 @@ namespace RenraDex.Keyboard.MOON65
         {
             // Work on a copy from clone() so edits made on this page stay out of the stored combo
             // key until Save writes them back in CreateModKeyData.
-            cur_mod = (mod_key)NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].mod.clone();
+            cur_mod = NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].mod.clone();
 
 
             if(cur_mod.type == 0)

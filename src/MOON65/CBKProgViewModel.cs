@@ -882,7 +882,7 @@ namespace RenraDex.Keyboard.MOON65
             {
                 // Stores a copy, so that later changes to current_prog do not alter the saved
                 // slot.
-                NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].prog = (prog_key)current_prog.clone();
+                NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].prog = current_prog.clone();
             }
         }
 

@@ -80,7 +80,7 @@ namespace RenraDex.Keyboard.MOON65
                 // still synced on every set, even if the stored value already matched.
                 if (NavigationViewModel.Instance.mixButtom.eq.back_speed != value)
                 {
-                    NavigationViewModel.Instance.mixButtom.eq.back_speed = (ushort)value;
+                    NavigationViewModel.Instance.mixButtom.eq.back_speed = value;
                     this.newTaskID++;
                 }
                 if ((NavigationViewModel.Instance.conn_index != -1) && (NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].eq_stream_speed != value))

@@ -501,7 +501,7 @@ namespace RenraDex.Keyboard.MOON65
                         // The model array is indexed by column first, so the button's own ColNum
                         // and RowNum are used instead of the loop indices.
                         kb.IsActived = Convert.ToBoolean(NavigationViewModel.Instance.mix_top.led[kb.ColNum, kb.RowNum].actived);
-                        kb.Mode = (byte)NavigationViewModel.Instance.mix_top.led[kb.ColNum, kb.RowNum].mode;
+                        kb.Mode = NavigationViewModel.Instance.mix_top.led[kb.ColNum, kb.RowNum].mode;
                         switch ((MT_MODE_CMD)kb.Mode)
                         {
                             case MT_MODE_CMD.NORMALLY:
@@ -683,7 +683,7 @@ namespace RenraDex.Keyboard.MOON65
             else
             {
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.
-            data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 5] = (byte)led.actived;
+            data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 5] = led.actived;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.
             data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 6] = led.mode;
                 switch ((MT_MODE_CMD)NavigationViewModel.Instance.mix_top.led[colNum, rowNum].mode)

@@ -1060,7 +1060,7 @@ namespace RenraDex.Keyboard.MOON65
                                             case 0xc1:
                                                 workid = 8;
 
-                                                uint km1_crc = (uint)(fData[0x08] + ((uint)fData[0x09] << 8) + ((uint)fData[0x0a] << 16) + ((uint)fData[0x0B] << 24));
+                                                uint km1_crc = (fData[0x08] + ((uint)fData[0x09] << 8) + ((uint)fData[0x0a] << 16) + ((uint)fData[0x0B] << 24));
                                                 kmp1Ready = BinFileValidation(MEM_NUM.KEY_M1, km1_crc);
                                                 if (kmp1Ready)
                                                 {
@@ -1212,7 +1212,7 @@ namespace RenraDex.Keyboard.MOON65
                                             case 0xc2:
                                                 workid = 11;
 
-                                                uint km2_crc = (uint)(fData[0x08] + ((uint)fData[0x09] << 8) + ((uint)fData[0x0a] << 16) + ((uint)fData[0x0B] << 24));
+                                                uint km2_crc = (fData[0x08] + ((uint)fData[0x09] << 8) + ((uint)fData[0x0a] << 16) + ((uint)fData[0x0B] << 24));
                                                 kmp2Ready = BinFileValidation(MEM_NUM.KEY_M2, km2_crc);
                                                 if (kmp2Ready)
                                                 {
@@ -1362,7 +1362,7 @@ namespace RenraDex.Keyboard.MOON65
                                             case 0xc3:
                                                 workid = 14;
 
-                                                uint cbk_crc = (uint)(fData[0x08] + ((uint)fData[0x09] << 8) + ((uint)fData[0x0a] << 16) + ((uint)fData[0x0B] << 24));
+                                                uint cbk_crc = (fData[0x08] + ((uint)fData[0x09] << 8) + ((uint)fData[0x0a] << 16) + ((uint)fData[0x0B] << 24));
                                                 //判断下载在此值是否有效
                                                 cbkp1Ready = BinFileValidation(MEM_NUM.CBK_M1, cbk_crc);
                                                 if (cbkp1Ready)
@@ -1588,7 +1588,7 @@ namespace RenraDex.Keyboard.MOON65
                                                 break;
                                             //me_crc_h
                                             case 0xc5:
-                                                uint me_crc = (uint)(fData[0x08] + ((uint)fData[0x09] << 8) + ((uint)fData[0x0a] << 16) + ((uint)fData[0x0B] << 24));
+                                                uint me_crc = (fData[0x08] + ((uint)fData[0x09] << 8) + ((uint)fData[0x0a] << 16) + ((uint)fData[0x0B] << 24));
                                                 //判断下载在此值是否有效
                                                 meReady = BinFileValidation(MEM_NUM.ME_M1, me_crc);
                                                 if (meReady)
@@ -1676,7 +1676,7 @@ namespace RenraDex.Keyboard.MOON65
                                                 break;
                                             //me_pic_r
                                             case 0xc6:
-                                                uint pic_crc = (uint)(fData[0x08] + ((uint)fData[0x09] << 8) + ((uint)fData[0x0a] << 16) + ((uint)fData[0x0B] << 24));
+                                                uint pic_crc = (fData[0x08] + ((uint)fData[0x09] << 8) + ((uint)fData[0x0a] << 16) + ((uint)fData[0x0B] << 24));
                                                 //判断下载在此值是否有效
                                                 picReady = BinFileValidation(MEM_NUM.PIC, pic_crc);
                                                 if (picReady)
@@ -2010,7 +2010,7 @@ namespace RenraDex.Keyboard.MOON65
                                 case 0x08:
                                     byte mt_x = fData[0x04];
                                     byte mt_y = fData[0x03];
-                                    MixTopViewModel.Instance.SendMTData(mix_top.led[mt_y, mt_x], (byte)(mt_x), (byte)(mt_y), false, MT_CMD.ALL_SET);
+                                    MixTopViewModel.Instance.SendMTData(mix_top.led[mt_y, mt_x], (mt_x), (mt_y), false, MT_CMD.ALL_SET);
                                     break;
                                 case 0xb1:
                                     //battery
