@@ -108,7 +108,7 @@ namespace RenraDex.Keyboard.MixSe64
                 case MediaModePageCmd.OPEN:
                     // A clone is edited, so choosing a key in MeidaKeyCmd_Execute does not touch
                     // the stored program until SAVE runs SendMediaData.
-                    cur_media_key = NavigationViewModel.Instance.cbkProg.key[(int)ComboKeyProgViewModel.Instance.new_cbk_index].media.Clone();
+                    cur_media_key = NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].media.Clone();
 
                     // The stored media code is mapped back to a checkbox position. Index 1 holds
                     // the volume and track codes, and index 2 holds mail, browser and calculator.

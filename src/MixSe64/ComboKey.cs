@@ -93,7 +93,7 @@ namespace RenraDex.Keyboard.MixSe64
                             // only when every bit of its scan value for column j is set. Only the
                             // first 5 rows and 14 columns are checked, so trig_key needs at least
                             // 5 entries.
-                            if ((trig_key[i] & ((UInt32)KeyList.ScanValueList[j])) == ((UInt32)KeyList.ScanValueList[j]))
+                            if ((trig_key[i] & (KeyList.ScanValueList[j])) == (KeyList.ScanValueList[j]))
                             {
                                 if (ret != "") ret += "+";
 

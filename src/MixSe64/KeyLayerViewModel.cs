@@ -106,7 +106,7 @@ namespace RenraDex.Keyboard.MixSe64
                     {
                         // cur_layer_key_index selects which of the four layer keys is being
                         // edited.
-                        _layerkey = NavigationViewModel.Instance.layer_key[(int)FullKeyProgViewModel.Instance.cur_layer_key_index];
+                        _layerkey = NavigationViewModel.Instance.layer_key[FullKeyProgViewModel.Instance.cur_layer_key_index];
 
                         NotifyPropertyChanged("IsActiced");
                         NotifyPropertyChanged("IsKeyUpTrig");
@@ -292,7 +292,7 @@ namespace RenraDex.Keyboard.MixSe64
                     // entry on the same row and column is cleared before this one is stored.
                     for (int i = 0; i < 4; i++)
                     {
-                        if (i != (int)FullKeyProgViewModel.Instance.cur_layer_key_index &&
+                        if (i != FullKeyProgViewModel.Instance.cur_layer_key_index &&
                             NavigationViewModel.Instance.layer_key[i].is_actived == 1 &&
                             NavigationViewModel.Instance.layer_key[i].row == _layerkey.row &&
                             NavigationViewModel.Instance.layer_key[i].col == _layerkey.col)
@@ -305,7 +305,7 @@ namespace RenraDex.Keyboard.MixSe64
                 }
                 // The edited entry is copied back only here, after any conflicting entries have
                 // been cleared.
-                NavigationViewModel.Instance.layer_key[(int)FullKeyProgViewModel.Instance.cur_layer_key_index] = _layerkey;
+                NavigationViewModel.Instance.layer_key[FullKeyProgViewModel.Instance.cur_layer_key_index] = _layerkey;
                 FullKeyProgViewModel.Instance.NotifyPropertyChanged("LAYER_KEY");
                 //设置命令头标志
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 0x08;

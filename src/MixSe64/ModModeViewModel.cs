@@ -231,8 +231,8 @@ namespace RenraDex.Keyboard.MixSe64
                         // The low byte of the virtual-key code indexes VK_TO_INDEX. A value of 255
                         // in either the row or the column means the key has no place on the
                         // on-screen keyboard and is ignored.
-                        row = (byte)KeyList.VK_TO_INDEX[vkCode & 0xff, 0];
-                        col = (byte)KeyList.VK_TO_INDEX[vkCode & 0xff, 1];
+                        row = KeyList.VK_TO_INDEX[vkCode & 0xff, 0];
+                        col = KeyList.VK_TO_INDEX[vkCode & 0xff, 1];
                         if (row != 255 && col != 255)
                         {
                             Mod_key_save.type = 0;
@@ -257,8 +257,8 @@ namespace RenraDex.Keyboard.MixSe64
                     {
                         byte row;
                         byte col;
-                        row = (byte)KeyList.VK_TO_INDEX[vkCode & 0xff, 0];
-                        col = (byte)KeyList.VK_TO_INDEX[vkCode & 0xff, 1];
+                        row = KeyList.VK_TO_INDEX[vkCode & 0xff, 0];
+                        col = KeyList.VK_TO_INDEX[vkCode & 0xff, 1];
 
 
                         if (row != 255 && col != 255)
@@ -357,7 +357,7 @@ namespace RenraDex.Keyboard.MixSe64
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 13] = (byte)(_mod_key.mouseY & 0xff);
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 14] = (byte)(_mod_key.mouseY >> 8 & 0xff);
                 // The wheel is one signed byte: 1 scrolls up and 0xFF (-1) scrolls down.
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 15] = (byte)(_mod_key.mouseWheel);
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 15] = (_mod_key.mouseWheel);
             }
 
 
@@ -439,7 +439,7 @@ namespace RenraDex.Keyboard.MixSe64
             {
                 // This lowers EnabledLevel by one on each save. Nothing in this file raises it
                 // again.
-                res = (int)MainWindowViewModel.Instance.EnabledLevel;
+                res = MainWindowViewModel.Instance.EnabledLevel;
                 res = res - 1;
                 MainWindowViewModel.Instance.EnabledLevel = res;
                 FullKeyProgViewModel.Instance.Key_ProgReset(FullKeyProgViewModel.Instance.curPhyRow,
