@@ -377,7 +377,7 @@ namespace RenraDex.Keyboard.Pro21
 
                             // For type 0 entries, wParam carries the message id and the hwnd field
                             // carries the virtual-key code.
-                            hookCaptureKeyboard((int)hook.hookFIFO.data[hook.hookFIFO.readAddr].wParam, (int)hook.hookFIFO.data[hook.hookFIFO.readAddr].hwnd);
+                            hookCaptureKeyboard(hook.hookFIFO.data[hook.hookFIFO.readAddr].wParam, hook.hookFIFO.data[hook.hookFIFO.readAddr].hwnd);
 
                         }
                         else

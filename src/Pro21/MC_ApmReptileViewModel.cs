@@ -43,9 +43,9 @@ namespace RenraDex.Keyboard.Pro21
             {
                 if (NavigationViewModel.Instance.mixCircle.apm_reptile.r != value.Color.R || NavigationViewModel.Instance.mixCircle.apm_reptile.g != value.Color.G || NavigationViewModel.Instance.mixCircle.apm_reptile.b != value.Color.B)
                 {
-                    NavigationViewModel.Instance.mixCircle.apm_reptile.r = (Byte)value.Color.R;
-                    NavigationViewModel.Instance.mixCircle.apm_reptile.g = (Byte)value.Color.G;
-                    NavigationViewModel.Instance.mixCircle.apm_reptile.b = (Byte)value.Color.B;
+                    NavigationViewModel.Instance.mixCircle.apm_reptile.r = value.Color.R;
+                    NavigationViewModel.Instance.mixCircle.apm_reptile.g = value.Color.G;
+                    NavigationViewModel.Instance.mixCircle.apm_reptile.b = value.Color.B;
                     newTaskID += 1;
                 }
             }

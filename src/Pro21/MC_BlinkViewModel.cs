@@ -43,9 +43,9 @@ namespace RenraDex.Keyboard.Pro21
             {
                 if (NavigationViewModel.Instance.mixCircle.blink.r != value.Color.R || NavigationViewModel.Instance.mixCircle.blink.g != value.Color.G || NavigationViewModel.Instance.mixCircle.blink.b != value.Color.B)
                 {
-                    NavigationViewModel.Instance.mixCircle.blink.r = (Byte)value.Color.R;
-                    NavigationViewModel.Instance.mixCircle.blink.g = (Byte)value.Color.G;
-                    NavigationViewModel.Instance.mixCircle.blink.b = (Byte)value.Color.B;
+                    NavigationViewModel.Instance.mixCircle.blink.r = value.Color.R;
+                    NavigationViewModel.Instance.mixCircle.blink.g = value.Color.G;
+                    NavigationViewModel.Instance.mixCircle.blink.b = value.Color.B;
                     newTaskID += 1;
                 }
             }

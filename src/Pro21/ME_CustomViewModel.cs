@@ -799,8 +799,8 @@ namespace RenraDex.Keyboard.Pro21
                         if (hook.hookFIFO.data[hook.hookFIFO.readAddr].type == 0)
                         {
                             HookHandle(hook.hookFIFO.data[hook.hookFIFO.readAddr].delay,
-                                        (int)hook.hookFIFO.data[hook.hookFIFO.readAddr].wParam,
-                                        (int)hook.hookFIFO.data[hook.hookFIFO.readAddr].hwnd, false);
+                                        hook.hookFIFO.data[hook.hookFIFO.readAddr].wParam,
+                                        hook.hookFIFO.data[hook.hookFIFO.readAddr].hwnd, false);
                         }
                         else
                         {

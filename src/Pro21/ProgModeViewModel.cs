@@ -679,7 +679,7 @@ namespace RenraDex.Keyboard.Pro21
                                 // Only the low 16 bits of each interval are sent, low byte first.
                                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 12 + tmpStepRemain] = (byte)(key.interval[tmpStep]);
                                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 13 + tmpStepRemain] = (byte)(key.interval[tmpStep] >> 8);
-                                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 16 + tmpStepRemain] = (byte)(key.type[tmpStep]);
+                                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 16 + tmpStepRemain] = (key.type[tmpStep]);
                                 // Type 0 is a key step and carries the column and row. Type 1 is a
                                 // mouse step and carries the button code.
                                 if (key.type[tmpStep] == 0)
