@@ -392,7 +392,7 @@ namespace RenraDex.Keyboard.Pro64
                     if (mtkb[rowNum, colNum] != null)
                     {
                         NavigationViewModel.Instance.mixTop.led[colNum, rowNum].actived = Convert.ToByte(mtkb[rowNum, colNum].IsActived);
-                        NavigationViewModel.Instance.mixTop.led[colNum, rowNum].mode = (byte)mtkb[rowNum, colNum].Mode;
+                        NavigationViewModel.Instance.mixTop.led[colNum, rowNum].mode = mtkb[rowNum, colNum].Mode;
                         // Only steady and breathing keep a colour; other modes store just active
                         // and mode.
                         switch ((MT_MODE_CMD)NavigationViewModel.Instance.mixTop.led[colNum, rowNum].mode)
