@@ -453,7 +453,7 @@ namespace RenraDex.Keyboard.Pro84
                     {
                         return;
                     }
-                    if (wParam == (int)Hook.WM_KEYDOWN || wParam == (int)Hook.WM_SYSKEYDOWN)
+                    if (wParam == Hook.WM_KEYDOWN || wParam == Hook.WM_SYSKEYDOWN)
                     {
                         // Only the first press of a key is recorded. Auto-repeat downs while it is
                         // held add no steps. The key flag and the mouse flag of the same key are
@@ -489,7 +489,7 @@ namespace RenraDex.Keyboard.Pro84
                             MixEnterViewModel.Instance.meb[col, row].IsKeyDown = true;
                         }
                     }
-                    else if (wParam == (int)Hook.WM_KEYUP || wParam == (int)Hook.WM_SYSKEYUP)
+                    else if (wParam == Hook.WM_KEYUP || wParam == Hook.WM_SYSKEYUP)
                     {
                         if (isMouse)
                         {

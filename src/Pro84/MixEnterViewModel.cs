@@ -80,7 +80,7 @@ namespace RenraDex.Keyboard.Pro84
             // press is ignored.
             if (NavigationViewModel.Instance.MixEnterEntire == true)
             {
-                if ((string)parameter.ToString() == "1")
+                if (parameter.ToString() == "1")
                 {
                     IsEntireTipShow = true;
                 }
@@ -139,7 +139,7 @@ namespace RenraDex.Keyboard.Pro84
                 // Uri equality compares the relative paths.
                 if (CurPage == (new Uri("ME_CustomPage.xaml", UriKind.Relative)))
                 {
-                    if ((string)keyInfo[0] == "1")
+                    if (keyInfo[0] == "1")
                     {
                         ME_CustomViewModel.Instance.IsTipShow = true;
                     }

@@ -516,7 +516,7 @@ namespace RenraDex.Keyboard.Pro84
             }
             foreach (ProgKeyboardButton mb in (parameter as Grid).Children)
             {
-                _MouseButtons[(byte)mb.AppCol] = mb;
+                _MouseButtons[mb.AppCol] = mb;
             }
             IsTipShow = false;
             PageCmd.Execute("OPEN");
@@ -676,7 +676,7 @@ namespace RenraDex.Keyboard.Pro84
                                 (byte)(prog.step >> 8);
                             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 8] = prog.isRoll;
                             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 10] = (byte)prog.rollDelay;
-                            NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 11] = (byte)((ushort)prog.rollDelay >> 8);
+                            NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 11] = (byte)(prog.rollDelay >> 8);
                         }
                         NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr++;
                         // sendBuf is a ring of 512 packets, so the write index wraps the same way
