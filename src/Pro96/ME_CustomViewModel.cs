@@ -458,8 +458,8 @@ namespace RenraDex.Keyboard.Pro96
                             if (newPRG.step < 800)
                             {
                                 newPRG.delay[newPRG.step] = delay;
-                                newPRG.row[newPRG.step] = (byte)rowNum;
-                                newPRG.col[newPRG.step] = (byte)colNum;
+                                newPRG.row[newPRG.step] = rowNum;
+                                newPRG.col[newPRG.step] = colNum;
                                 newPRG.status[newPRG.step] = (byte)1;
                                 newPRG.step++;
                             }
@@ -501,8 +501,8 @@ namespace RenraDex.Keyboard.Pro96
                         if (newPRG.step < 800)
                         {
                             newPRG.delay[newPRG.step] = delay;
-                            newPRG.row[newPRG.step] = (byte)rowNum;
-                            newPRG.col[newPRG.step] = (byte)colNum;
+                            newPRG.row[newPRG.step] = rowNum;
+                            newPRG.col[newPRG.step] = colNum;
                             newPRG.status[newPRG.step] = (byte)0;
                             newPRG.step++;
                         }
@@ -537,8 +537,8 @@ namespace RenraDex.Keyboard.Pro96
                         if (newPRG.step < 800)
                         {
                             newPRG.delay[newPRG.step] = delay;
-                            newPRG.row[newPRG.step] = (byte)rowNum;
-                            newPRG.col[newPRG.step] = (byte)colNum;
+                            newPRG.row[newPRG.step] = rowNum;
+                            newPRG.col[newPRG.step] = colNum;
                             newPRG.status[newPRG.step] = (byte)1;
                             newPRG.step++;
                         }
@@ -561,8 +561,8 @@ namespace RenraDex.Keyboard.Pro96
                     if (newPRG.step < 800)
                     {
                         newPRG.delay[newPRG.step] = delay;
-                        newPRG.row[newPRG.step] = (byte)rowNum;
-                        newPRG.col[newPRG.step] = (byte)colNum;
+                        newPRG.row[newPRG.step] = rowNum;
+                        newPRG.col[newPRG.step] = colNum;
                         newPRG.status[newPRG.step] = (byte)0;
                         newPRG.step++;
                     }

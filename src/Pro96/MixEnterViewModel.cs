@@ -669,7 +669,7 @@ namespace RenraDex.Keyboard.Pro96
                 #region Instance.KeyCmd_Execute
                 if (NavigationViewModel.Instance.MixEnterEntire)
                 {
-                    NavigationViewModel.Instance.mixEnter.entireMode = Convert.ToByte((MixEnterButton.ME_MODE)mode);
+                    NavigationViewModel.Instance.mixEnter.entireMode = Convert.ToByte(mode);
                     NavigationViewModel.Instance.mixEnter.entireCustomRGB = Convert.ToByte(IsCustomRGB);
                     NavigationViewModel.Instance.mixEnter.entireR = CustomColor.Color.R;
                     NavigationViewModel.Instance.mixEnter.entireG = CustomColor.Color.G;
@@ -677,7 +677,7 @@ namespace RenraDex.Keyboard.Pro96
                 }
                 else
                 {
-                    NavigationViewModel.Instance.mixEnter.key[Instance.curKeyColNum, Instance.curKeyRowNum].mode = Convert.ToByte((MixEnterButton.ME_MODE)mode);
+                    NavigationViewModel.Instance.mixEnter.key[Instance.curKeyColNum, Instance.curKeyRowNum].mode = Convert.ToByte(mode);
                     NavigationViewModel.Instance.mixEnter.key[Instance.curKeyColNum, Instance.curKeyRowNum].isCustomRGB = Convert.ToByte(IsCustomRGB);
                     NavigationViewModel.Instance.mixEnter.key[Instance.curKeyColNum, Instance.curKeyRowNum].r = CustomColor.Color.R;
                     NavigationViewModel.Instance.mixEnter.key[Instance.curKeyColNum, Instance.curKeyRowNum].g = CustomColor.Color.G;
@@ -706,7 +706,7 @@ namespace RenraDex.Keyboard.Pro96
                 }
 
                 // Bytes 8-12 carry the mode, the custom-RGB flag (0 or 1) and R, G, B.
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 8] = Convert.ToByte((MixEnterButton.ME_MODE)mode);
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 8] = Convert.ToByte(mode);
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 9] = IsCustomRGB;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 10] = CustomColor.Color.R;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 11] = CustomColor.Color.G;

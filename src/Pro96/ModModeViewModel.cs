@@ -502,8 +502,8 @@ namespace RenraDex.Keyboard.Pro96
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 11] = (byte)(tempMod.mouseX >> 8);
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 12] = (byte)(tempMod.mouseY);
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 13] = (byte)(tempMod.mouseY >> 8);
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 14] = (byte)(tempMod.mouseWheel);
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 15] = (byte)(tempMod.mode);
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 14] = (tempMod.mouseWheel);
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 15] = (tempMod.mode);
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 16] = (byte)(tempMod.interval);
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 17] = (byte)(tempMod.interval >> 8);
                 // Advancing writeAddr publishes the record, so every byte must be written first.
@@ -539,8 +539,8 @@ namespace RenraDex.Keyboard.Pro96
                         if (hook.hookFIFO.data[hook.hookFIFO.readAddr].type == 0)
                         {
                             HookKeyboardNotice(
-                                (Int32)hook.hookFIFO.data[hook.hookFIFO.readAddr].wParam,
-                                (Int32)hook.hookFIFO.data[hook.hookFIFO.readAddr].hwnd);
+                                hook.hookFIFO.data[hook.hookFIFO.readAddr].wParam,
+                                hook.hookFIFO.data[hook.hookFIFO.readAddr].hwnd);
                         }
                         else
                         {
@@ -556,9 +556,9 @@ namespace RenraDex.Keyboard.Pro96
                         if (hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.readAddr].type == 0)
                         {
                             HookClickKeyboardNotice(
-                                (Byte)hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.readAddr].state,
-                                (Byte)hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.readAddr].row,
-                                (Byte)hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.readAddr].col);
+                                hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.readAddr].state,
+                                hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.readAddr].row,
+                                hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.readAddr].col);
                         }
                         else
                         {

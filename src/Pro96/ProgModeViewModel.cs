@@ -699,8 +699,8 @@ namespace RenraDex.Keyboard.Pro96
                         {
                             // The entry's hwnd field carries the virtual key code.
                             KB_Hook_KeyDownEvent(hook.hookFIFO.data[(int)hook.hookFIFO.readAddr].delay,
-                              (int)hook.hookFIFO.data[(int)hook.hookFIFO.readAddr].wParam,
-                              (int)hook.hookFIFO.data[(int)hook.hookFIFO.readAddr].hwnd,
+                              hook.hookFIFO.data[(int)hook.hookFIFO.readAddr].wParam,
+                              hook.hookFIFO.data[(int)hook.hookFIFO.readAddr].hwnd,
                               false);
                         }
                         else//解决鼠标钩子和键盘钩子冲突问题
