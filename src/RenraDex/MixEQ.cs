@@ -512,7 +512,7 @@ namespace RenraDex
                                                             // covers three neighbouring bands. For example, peak
                                                             // 0.1, base 5, main_gain 10 and gain 10 give 0.1 *
                                                             // (5 + 2 + 1) * 255 = 204.
-                                                            peak18_last[cln] = (int)((peak18_cur[cln] * (eq_peak_coef + conn.main_gain * eq_peak_coef_main + (conn.spec_gain != null ? conn.spec_gain[(int)(cln / 3)] : 0) * eq_peak_coef_spec)) * 255);
+                                                            peak18_last[cln] = (int)((peak18_cur[cln] * (eq_peak_coef + conn.main_gain * eq_peak_coef_main + (conn.spec_gain != null ? conn.spec_gain[(cln / 3)] : 0) * eq_peak_coef_spec)) * 255);
                                                         }
                                                         else 
                                                         {
@@ -533,7 +533,7 @@ namespace RenraDex
                                                         }
                                                         else
                                                         {
-                                                            peak18_last[cln] = (int)0;
+                                                            peak18_last[cln] = 0;
                                                         }
 
                                                         if (peak18_last[cln] > 255) { peak18_last[cln] = 255; }
@@ -619,7 +619,7 @@ namespace RenraDex
                                                             // highest band, instead of a single base. No floor
                                                             // is subtracted afterwards. The gain index cln / 3
                                                             // reaches 4 here.
-                                                            peak14_last[cln] = (int)((peak14_cur[cln] * (eq_spec14_he10[cln] + conn.main_gain * eq_peak_coef_main + (conn.spec_gain != null ? conn.spec_gain[(int)(cln / 3)] : 0) * eq_peak_coef_spec)) * 255);
+                                                            peak14_last[cln] = (int)((peak14_cur[cln] * (eq_spec14_he10[cln] + conn.main_gain * eq_peak_coef_main + (conn.spec_gain != null ? conn.spec_gain[(cln / 3)] : 0) * eq_peak_coef_spec)) * 255);
                                                         }
                                                         else 
                                                         {
@@ -702,7 +702,7 @@ namespace RenraDex
                                                         }
                                                         else
                                                         {
-                                                            peak6_last[cln] = (int)0;
+                                                            peak6_last[cln] = 0;
                                                         }
 
                                                         if (peak6_last[cln] > 255) { peak6_last[cln] = 255; }
