@@ -417,8 +417,8 @@ namespace RenraDex.Keyboard.SK108
                 {
                     switch (hwnd)
                     {
-                        case (int)Hook.WM_KEYDOWN:
-                        case (int)Hook.WM_SYSKEYDOWN:
+                        case Hook.WM_KEYDOWN:
+                        case Hook.WM_SYSKEYDOWN:
                             {
                                 // A press is recorded only if the key is not already held by
                                 // either the real keyboard or an on-screen click. This keeps
@@ -455,8 +455,8 @@ namespace RenraDex.Keyboard.SK108
                             }
                             break;
 
-                        case (int)Hook.WM_KEYUP:
-                        case (int)Hook.WM_SYSKEYUP:
+                        case Hook.WM_KEYUP:
+                        case Hook.WM_SYSKEYUP:
                             {
                                 // A release clears only the flag for its own source. If the other
                                 // source still holds the key, no up step is recorded, so one

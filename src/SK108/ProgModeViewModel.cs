@@ -287,7 +287,7 @@ namespace RenraDex.Keyboard.SK108
             // only these buttons.
             foreach (ProgKeyboardButton btn in grid.Children)
             {
-                progBoardButton[(byte)btn.AppCol] = btn;
+                progBoardButton[btn.AppCol] = btn;
             }
             IsTipShow = false;
             PageCmd.Execute("OPEN");
