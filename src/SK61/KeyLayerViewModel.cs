@@ -315,13 +315,13 @@ namespace RenraDex.Keyboard.SK61
                 {
                     NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data
                         [NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2 + i * 4] =
-                        (byte)(NavigationViewModel.Instance.layer_key[i].is_actived);
+                        (NavigationViewModel.Instance.layer_key[i].is_actived);
                     NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data
                         [NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 3 + i * 4] =
-                        (byte)(NavigationViewModel.Instance.layer_key[i].row);
+                        (NavigationViewModel.Instance.layer_key[i].row);
                     NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data
                         [NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 4 + i * 4] =
-                        (byte)(NavigationViewModel.Instance.layer_key[i].col);
+                        (NavigationViewModel.Instance.layer_key[i].col);
                 }
                 // Advances the send ring by one packet, wrapping at 512 so that 511 becomes 0.
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr++;

@@ -452,8 +452,8 @@ namespace RenraDex.Keyboard.SK61
             curLed = parameter as MixTopKeyboardButton;
             // Row and column are cached as bytes because they go straight into the command buffer
             // and index the device table.
-            curLed_rowNum = (byte)curLed.RowNum;
-            curLed_colNum = (byte)curLed.ColNum;
+            curLed_rowNum = curLed.RowNum;
+            curLed_colNum = curLed.ColNum;
 
             //开启选择器
             SelectorVisible_Show();
