@@ -524,8 +524,8 @@ namespace RenraDex.Keyboard.SK68
             AppRowColFromPhyRowCol(ref tphyRow, ref tphyCol);
             // The mod target is set back to the key's own app row and column, so a reset key maps
             // to itself.
-            NavigationViewModel.Instance.fullKeyProg.key[phyRow, phyCol].mod.keyCol = (byte)pkb[tphyRow, tphyCol].AppCol;
-            NavigationViewModel.Instance.fullKeyProg.key[phyRow, phyCol].mod.keyRow = (byte)pkb[tphyRow, tphyCol].AppRow;
+            NavigationViewModel.Instance.fullKeyProg.key[phyRow, phyCol].mod.keyCol = pkb[tphyRow, tphyCol].AppCol;
+            NavigationViewModel.Instance.fullKeyProg.key[phyRow, phyCol].mod.keyRow = pkb[tphyRow, tphyCol].AppRow;
             NavigationViewModel.Instance.fullKeyProg.key[phyRow, phyCol].mod.mouseButton = 0x00;
             NavigationViewModel.Instance.fullKeyProg.key[phyRow, phyCol].mod.mouseWheel = 0x00;
             NavigationViewModel.Instance.fullKeyProg.key[phyRow, phyCol].mod.mouseX = 0x00;

@@ -412,8 +412,8 @@ namespace RenraDex.Keyboard.SK68
                             if (tempME_Custom.step < 800)
                             {
                                 tempME_Custom.delay[tempME_Custom.step] = delay;
-                                tempME_Custom.row[tempME_Custom.step] = (byte)row;
-                                tempME_Custom.col[tempME_Custom.step] = (byte)col;
+                                tempME_Custom.row[tempME_Custom.step] = row;
+                                tempME_Custom.col[tempME_Custom.step] = col;
                                 tempME_Custom.status[tempME_Custom.step] = 1;
                                 tempME_Custom.step++;
                             }
@@ -463,8 +463,8 @@ namespace RenraDex.Keyboard.SK68
                         if (tempME_Custom.step < 800)
                         {
                             tempME_Custom.delay[tempME_Custom.step] = delay;
-                            tempME_Custom.row[tempME_Custom.step] = (byte)row;
-                            tempME_Custom.col[tempME_Custom.step] = (byte)col;
+                            tempME_Custom.row[tempME_Custom.step] = row;
+                            tempME_Custom.col[tempME_Custom.step] = col;
                             tempME_Custom.status[tempME_Custom.step] = 0;
                             tempME_Custom.step++;
                         }
@@ -684,8 +684,8 @@ namespace RenraDex.Keyboard.SK68
                         NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 7] = (byte)TailByteCnt;
 
 
-                        NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 8] = (byte)(MixEnterViewModel.Instance.curKeyColNum);
-                        NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 9] = (byte)(MixEnterViewModel.Instance.curKeyRowNum);
+                        NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 8] = (MixEnterViewModel.Instance.curKeyColNum);
+                        NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 9] = (MixEnterViewModel.Instance.curKeyRowNum);
 
 
 
@@ -716,9 +716,9 @@ namespace RenraDex.Keyboard.SK68
                             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 14 + offset] = (byte)(a.delay[m] >> 16);
                             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 15 + offset] = (byte)(a.delay[m] >> 24);
 
-                            NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 17 + offset] = (byte)(a.col[m]);
-                            NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 18 + offset] = (byte)(a.row[m]);
-                            NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 19 + offset] = (byte)(a.status[m]);
+                            NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 17 + offset] = (a.col[m]);
+                            NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 18 + offset] = (a.row[m]);
+                            NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 19 + offset] = (a.status[m]);
 
                         }
 

@@ -541,10 +541,10 @@ namespace RenraDex.Keyboard.SK68
                         writeAddr, 2] = 0;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[
                     NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.
-                        writeAddr, 5] = (byte)a;
+                        writeAddr, 5] = a;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[
                     NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.
-                        writeAddr, 6] = (byte)b;
+                        writeAddr, 6] = b;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[
                     NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.
                         writeAddr, 7] = NavigationViewModel.Instance.mixEnter.key[a, b].locked;

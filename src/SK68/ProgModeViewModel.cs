@@ -242,7 +242,7 @@ namespace RenraDex.Keyboard.SK68
                                     // interval[i-1]. Example: stamps 0, 120, 300, 450 become 0,
                                     // 120, 180, 150. The loop stops at i > 1, so steps 0 and 1
                                     // keep their recorded values.
-                                    for (int i = (int)(prog_new.step - 1); i > 1; i--)
+                                    for (int i = (prog_new.step - 1); i > 1; i--)
                                     {
                                         prog_new.interval[i] = prog_new.interval[i] - prog_new.interval[i - 1];
                                     }
