@@ -558,7 +558,7 @@ namespace RenraDex.Keyboard.SK87
                         // Gives 1 for on and 0 for off.
                         NavigationViewModel.Instance.mixTop.led[i, j].actived = Convert.ToByte(mtkb[j, i].IsActived);
 
-                        NavigationViewModel.Instance.mixTop.led[i, j].mode = (byte)mtkb[j, i].Mode;
+                        NavigationViewModel.Instance.mixTop.led[i, j].mode = mtkb[j, i].Mode;
                         switch ((MT_MODE_CMD)NavigationViewModel.Instance.mixTop.led[i, j].mode)
                         {
                             case MT_MODE_CMD.NORMALLY:
