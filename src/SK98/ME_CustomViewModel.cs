@@ -795,13 +795,13 @@ namespace RenraDex.Keyboard.SK98
                                 15 + arrIndex] = (byte)(prog.delay[index] >> 24);
 
                             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr,
-                                17 + arrIndex] = (byte)prog.col[index];
+                                17 + arrIndex] = prog.col[index];
 
                             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr,
-                                18 + arrIndex] = (byte)prog.row[index];
+                                18 + arrIndex] = prog.row[index];
 
                             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr,
-                                19 + arrIndex] = (byte)prog.status[index];
+                                19 + arrIndex] = prog.status[index];
                         }
 
                         NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr++;
