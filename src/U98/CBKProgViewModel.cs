@@ -651,7 +651,7 @@ namespace RenraDex.Keyboard.U98
             for (int i = CBKProg_TMP.step - 1; i > 1; i--)
             {
                 // The UInt32 result wraps if a timestamp is smaller than the one before it.
-                CBKProg_TMP.interval[i] = (UInt32)(CBKProg_TMP.interval[i] - CBKProg_TMP.interval[i - 1]);
+                CBKProg_TMP.interval[i] = (CBKProg_TMP.interval[i] - CBKProg_TMP.interval[i - 1]);
             }
         }
 

@@ -566,9 +566,9 @@ namespace RenraDex.Keyboard.U98
                             // Type 0 is a keyboard event. Any other type goes through the mouse
                             // path of the keyboard overload.
                             if (hook.hookFIFO.data[hook.hookFIFO.readAddr].type == 0)
-                                SetKeyDown(hook.hookFIFO.data[hook.hookFIFO.readAddr].delay, hook.hookFIFO.data[hook.hookFIFO.readAddr].wParam, (int)hook.hookFIFO.data[hook.hookFIFO.readAddr].hwnd, false);
+                                SetKeyDown(hook.hookFIFO.data[hook.hookFIFO.readAddr].delay, hook.hookFIFO.data[hook.hookFIFO.readAddr].wParam, hook.hookFIFO.data[hook.hookFIFO.readAddr].hwnd, false);
                             else
-                                SetKeyDown(hook.hookFIFO.data[hook.hookFIFO.readAddr].delay, hook.hookFIFO.data[hook.hookFIFO.readAddr].wParam, (int)hook.hookFIFO.data[hook.hookFIFO.readAddr].hwnd, true);
+                                SetKeyDown(hook.hookFIFO.data[hook.hookFIFO.readAddr].delay, hook.hookFIFO.data[hook.hookFIFO.readAddr].wParam, hook.hookFIFO.data[hook.hookFIFO.readAddr].hwnd, true);
                             hook.hookFIFO.readAddr++;
                             // The read index wraps at MAX_PROG_STEP, the ring size of the hook
                             // FIFOs.

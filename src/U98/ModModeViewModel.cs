@@ -321,7 +321,7 @@ namespace RenraDex.Keyboard.U98
             // While this flag is set, captured events are still dequeued but are ignored.
             if (!isHookStop)
             {
-                if (msg == (int)Hook.WM_KEYDOWN || msg == (int)Hook.WM_SYSKEYDOWN)
+                if (msg == Hook.WM_KEYDOWN || msg == Hook.WM_SYSKEYDOWN)
                 {
                     // Masking to the low byte keeps the index inside the 256-entry table. A row or
                     // column of 0xff means the virtual key has no matrix position.
@@ -347,7 +347,7 @@ namespace RenraDex.Keyboard.U98
 
                 }
 
-                else if (msg == (int)Hook.WM_KEYUP || msg == (int)Hook.WM_SYSKEYUP)
+                else if (msg == Hook.WM_KEYUP || msg == Hook.WM_SYSKEYUP)
                 {
                     byte row, col;
                     row = KeyList.VK_TO_INDEX[vkCode & 0xff, 0];
