@@ -321,7 +321,7 @@ namespace USBLib
                 int outputReportLength = this.hidDevice.Capabilities.OutputReportByteLength;
                 if (outputReportLength > 0)
                 {
-                    int num = (int)(outputReportLength - 1);
+                    int num = (outputReportLength - 1);
 
                         for (int i = 0; i < num; i++)
                         {
