@@ -455,8 +455,8 @@ namespace RenraDex.Keyboard.XKL68
                 NavigationViewModel.Instance.fastConnList[connIndex].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[connIndex].hidDev.sendBuf.writeAddr, 0] = 8;
                 NavigationViewModel.Instance.fastConnList[connIndex].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[connIndex].hidDev.sendBuf.writeAddr, 1] = 3;
                 NavigationViewModel.Instance.fastConnList[connIndex].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[connIndex].hidDev.sendBuf.writeAddr, 2] = 1;
-                NavigationViewModel.Instance.fastConnList[connIndex].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[connIndex].hidDev.sendBuf.writeAddr, 7] = (byte)phyCol;
-                NavigationViewModel.Instance.fastConnList[connIndex].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[connIndex].hidDev.sendBuf.writeAddr, 6] = (byte)phyRow;
+                NavigationViewModel.Instance.fastConnList[connIndex].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[connIndex].hidDev.sendBuf.writeAddr, 7] = phyCol;
+                NavigationViewModel.Instance.fastConnList[connIndex].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[connIndex].hidDev.sendBuf.writeAddr, 6] = phyRow;
                 // The lock flag is sent in the high nibble, so locked = 1 becomes 0x10.
                 NavigationViewModel.Instance.fastConnList[connIndex].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[connIndex].hidDev.sendBuf.writeAddr, 8] = (byte)(NavigationViewModel.Instance.fullKeyProg.key[phyRow, phyCol].locked << 4);
                 // The send ring holds 512 reports, and the write index wraps after 511.
@@ -535,8 +535,8 @@ namespace RenraDex.Keyboard.XKL68
                 // The reset command uses byte 2 = 2, where lock uses 1. Row and column sit in the
                 // same bytes as for lock.
                 NavigationViewModel.Instance.fastConnList[connIndex].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[connIndex].hidDev.sendBuf.writeAddr, 2] = 2;
-                NavigationViewModel.Instance.fastConnList[connIndex].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[connIndex].hidDev.sendBuf.writeAddr, 7] = (byte)phyCol;
-                NavigationViewModel.Instance.fastConnList[connIndex].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[connIndex].hidDev.sendBuf.writeAddr, 6] = (byte)phyRow;
+                NavigationViewModel.Instance.fastConnList[connIndex].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[connIndex].hidDev.sendBuf.writeAddr, 7] = phyCol;
+                NavigationViewModel.Instance.fastConnList[connIndex].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[connIndex].hidDev.sendBuf.writeAddr, 6] = phyRow;
                 NavigationViewModel.Instance.fastConnList[connIndex].hidDev.sendBuf.writeAddr++;
                 NavigationViewModel.Instance.fastConnList[connIndex].hidDev.sendBuf.writeAddr %= 512;
 
@@ -557,7 +557,7 @@ namespace RenraDex.Keyboard.XKL68
                 {
                     if (NavigationViewModel.Instance.fullKeyProg.key[i, j].mode == 0x01)
                     {
-                        sum += (UInt16) NavigationViewModel.Instance.fullKeyProg.key[i, j].prog.step;
+                        sum += NavigationViewModel.Instance.fullKeyProg.key[i, j].prog.step;
                     }
                 }
             }

@@ -204,7 +204,7 @@ namespace RenraDex.Keyboard.XKL68
                         // Only key-down changes the selection; key-up below only clears the
                         // highlight.
                         temp_layer_key.row = (byte)(row - 1);
-                        temp_layer_key.col = (byte)col;
+                        temp_layer_key.col = col;
                         DesContent = KeyList.keyStr[row,col].ToString();
                         // This runs on the worker thread, so the highlight on the on-screen key is
                         // set through the UI dispatcher.
@@ -243,7 +243,7 @@ namespace RenraDex.Keyboard.XKL68
                     if (KeyList.IsPhyKey(row, col))
                     {
                         temp_layer_key.row = (byte)(row - 1);
-                        temp_layer_key.col = (byte)col;
+                        temp_layer_key.col = col;
                         DesContent = KeyList.keyStr[row, col].ToString();
                         Application.Current.Dispatcher.Invoke(new Action(() =>
                         {
@@ -331,7 +331,7 @@ namespace RenraDex.Keyboard.XKL68
                     {
                         if (hook.hookFIFO.data[hook.hookFIFO.readAddr].type == 0)
                         {
-                            KeyboardToCode(hook.hookFIFO.data[hook.hookFIFO.readAddr].wParam, (int)hook.hookFIFO.data[hook.hookFIFO.readAddr].hwnd);
+                            KeyboardToCode(hook.hookFIFO.data[hook.hookFIFO.readAddr].wParam, hook.hookFIFO.data[hook.hookFIFO.readAddr].hwnd);
                         }
                         else
                         {

@@ -311,10 +311,10 @@ namespace RenraDex.Keyboard.XKL68
                 // 0x0100 and 0x0104 are WM_KEYDOWN and WM_SYSKEYDOWN; 0x0101 and 0x0105 below are
                 // the matching key-up messages. The hwnd argument carries the virtual key code,
                 // masked to its low byte.
-                if (((int)wParam == 0x0100) || ((int)wParam == 0x0104))
+                if ((wParam == 0x0100) || (wParam == 0x0104))
                 {
-                    byte row = KeyList.VK_TO_INDEX[(int)hwnd & 0xff, 0];
-                    byte col = KeyList.VK_TO_INDEX[(int)hwnd & 0xff, 1];
+                    byte row = KeyList.VK_TO_INDEX[hwnd & 0xff, 0];
+                    byte col = KeyList.VK_TO_INDEX[hwnd & 0xff, 1];
                     // 0xFF in either column of VK_TO_INDEX marks a key with no place in the
                     // layout, and that key is ignored.
                     if ((row != 0xFF) && (col != 0xFF))
@@ -323,7 +323,7 @@ namespace RenraDex.Keyboard.XKL68
                         mod_key.type = 0;
                         // EnterDetected may adjust row and col for the given key code before they
                         // are stored, so it must run before the assignments.
-                        KeyList.EnterDetected((int)hwnd, ref row, ref col);
+                        KeyList.EnterDetected(hwnd, ref row, ref col);
                         mod_key.keyRow = row;
                         mod_key.keyCol = col;
 
@@ -337,14 +337,14 @@ namespace RenraDex.Keyboard.XKL68
                     }
                 }
 
-                else if (((int)wParam == 0x0101) || ((int)wParam == 0x0105))
+                else if ((wParam == 0x0101) || (wParam == 0x0105))
                 {
-                    byte row = KeyList.VK_TO_INDEX[(int)hwnd & 0xff, 0];
-                    byte col = KeyList.VK_TO_INDEX[(int)hwnd & 0xff, 1];
+                    byte row = KeyList.VK_TO_INDEX[hwnd & 0xff, 0];
+                    byte col = KeyList.VK_TO_INDEX[hwnd & 0xff, 1];
                     if ((row != 0xFF) && (col != 0xFF))
                     {
 
-                        KeyList.EnterDetected((int)hwnd, ref row, ref col);
+                        KeyList.EnterDetected(hwnd, ref row, ref col);
                         Application.Current.Dispatcher.Invoke(() =>
                         {
                             FullKeyProgViewModel.Instance.pkb[row, col].IsKeyDown = false;

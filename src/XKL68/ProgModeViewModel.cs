@@ -484,7 +484,7 @@ namespace RenraDex.Keyboard.XKL68
 				    // steps are appended in the order they were read from the FIFO.
 				    Application.Current.Dispatcher.Invoke((Action)(() =>
 				    {
-					    if ((Int32)keyCode == (int)Hook.WParam.WM_KEYDOWN || (Int32)keyCode == (int)Hook.WParam.WM_SYSKEYDOWN)
+					    if (keyCode == (int)Hook.WParam.WM_KEYDOWN || keyCode == (int)Hook.WParam.WM_SYSKEYDOWN)
 					    {
 						    // A press is recorded only when the key is held neither by keyboard
 						    // nor by mouse. Repeated key-down events while holding therefore add
@@ -518,7 +518,7 @@ namespace RenraDex.Keyboard.XKL68
 						    else
 							    FullKeyProgViewModel.Instance.pkb[row, col].IsKeyDown = true;
 					    }
-					    else if ((Int32)keyCode == (int)Hook.WParam.WM_KEYUP || (Int32)keyCode == (int)Hook.WParam.WM_SYSKEYUP)
+					    else if (keyCode == (int)Hook.WParam.WM_KEYUP || keyCode == (int)Hook.WParam.WM_SYSKEYUP)
 					    {
 						    KeyList.EnterDetected(hwnd, ref row, ref col);
 
@@ -748,8 +748,8 @@ namespace RenraDex.Keyboard.XKL68
 			    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 5] = (byte)i;
 			    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 6] = (byte)(i >> 8);
 			    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 7] = (byte)data8B_cnt;
-			    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 8] = (byte)phy_col;
-			    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 9] = (byte)phy_row;
+			    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 8] = phy_col;
+			    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 9] = phy_row;
 			    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 10] = (byte)(prog_key.step >> 0);
 			    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 11] = (byte)(prog_key.step >> 8);
 			    int j_max;
