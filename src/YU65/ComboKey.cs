@@ -166,7 +166,7 @@ namespace RenraDex.Keyboard.YU65
 					case KEY_MODE.MEDIA:
 						// media.index is 1-based and media.data is treated as a single bit, so
 						// data 8 gives column 3.
-						return KeyList.mediaStr[(int)(media.index - 1), (int)Math.Log((double)media.data, 2.0)];
+						return KeyList.mediaStr[(media.index - 1), (int)Math.Log((double)media.data, 2.0)];
 					case KEY_MODE.PROG:
 					{
 						string text = "";

@@ -345,7 +345,7 @@ namespace RenraDex.Keyboard.YU65
                         hook.hookFIFO.readAddr++;
                         // Both queues wrap at MAX_PROG_STEP, so the read position follows the same
                         // ring size as the writer.
-                        hook.hookFIFO.readAddr %= (uint)hook.MAX_PROG_STEP;
+                        hook.hookFIFO.readAddr %= hook.MAX_PROG_STEP;
                     }
                     if (hook.clickKeyboardFIFO.readAddr != hook.clickKeyboardFIFO.writeAddr)
                     {
@@ -354,7 +354,7 @@ namespace RenraDex.Keyboard.YU65
                             Key_Click_Detected(hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.readAddr].state, hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.readAddr].row, hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.readAddr].col);
                         }
                         hook.clickKeyboardFIFO.readAddr++;
-                        hook.clickKeyboardFIFO.readAddr %= (uint)hook.MAX_PROG_STEP;
+                        hook.clickKeyboardFIFO.readAddr %= hook.MAX_PROG_STEP;
                     }
                 }
                 Thread.Sleep(1);
