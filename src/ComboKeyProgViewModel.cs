@@ -171,7 +171,7 @@ namespace RenraDex.Keyboard
                             {
                                 // On the trigger page the home key has no effect, so a tip is
                                 // shown instead of recording it.
-                                if ((string)s[0] == "主页")     // 主页对触发界面没有作用
+                                if (s[0] == "主页")     // 主页对触发界面没有作用
                                 {
                                     CBKProgViewModel.Instance.IsTipShow = true;
                                 }
@@ -342,7 +342,7 @@ namespace RenraDex.Keyboard
                                         // and index 1 deleted, slots 2, 3 and 4 are copied into 1,
                                         // 2 and 3, and slot 4 is then reset. Each entry is cloned
                                         // so that two slots never share one object.
-                                        NavigationViewModel.Instance.cbkProg.key[i] = (ComboKey)NavigationViewModel.Instance.cbkProg.key[i + 1].Clone();
+                                        NavigationViewModel.Instance.cbkProg.key[i] = NavigationViewModel.Instance.cbkProg.key[i + 1].Clone();
                                     }
                                 }
 
