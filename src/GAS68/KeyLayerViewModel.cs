@@ -152,7 +152,7 @@ namespace RenraDex.Keyboard.GAS68
             {
                 // 0x100/0x104 are WM_KEYDOWN/WM_SYSKEYDOWN, so Alt combinations count as presses
                 // too; 0x101/0x105 are the matching key ups.
-                if (wParam == 0x100 || wParam == 0x104)//keydown
+                if (wParam == Hook.WM_KEYDOWN || wParam == Hook.WM_SYSKEYDOWN)//keydown
                 {
                     byte row, col;
                     // Only the low byte of the virtual key code indexes the table, e.g. 0x1A5 and
@@ -176,7 +176,7 @@ namespace RenraDex.Keyboard.GAS68
                         }));
                     }
                 }
-                else if (wParam == 0x101 || wParam == 0x105)//keyup
+                else if (wParam == Hook.WM_KEYUP || wParam == Hook.WM_SYSKEYUP)//keyup
                 {
                     byte row, col;
                     row = KeyList.VK_TO_INDEX[vkCode & 0xff, 0];

@@ -478,7 +478,7 @@ namespace RenraDex.Keyboard.GD64S
                 {
                     // 0x100 and 0x104 are the Windows key-down and system-key-down messages. 0x101
                     // and 0x105 are the matching key-up messages.
-                    if ((msg == 0x100) || (msg == 0x104))
+                    if ((msg == Hook.WM_KEYDOWN) || (msg == Hook.WM_SYSKEYDOWN))
                     {
                         // A down event is recorded only when the position is not already held by
                         // either source. This stops auto-repeat, or a second source, from adding
@@ -511,7 +511,7 @@ namespace RenraDex.Keyboard.GD64S
                             MixEnterViewModel.Instance.meb[posY, posX].IsKeyDown = true;
                         }
                     }
-                    else if ((msg == 0x101) || (msg == 0x105))
+                    else if ((msg == Hook.WM_KEYUP) || (msg == Hook.WM_SYSKEYUP))
                     {
                         // A release is recorded only when both the keyboard and the on-board
                         // button have released this position. Until then, the early return keeps

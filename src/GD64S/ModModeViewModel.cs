@@ -282,7 +282,7 @@ namespace RenraDex.Keyboard.GD64S
             {
                 // 256 and 260 are the Win32 WM_KEYDOWN and WM_SYSKEYDOWN messages; 257 and 261 are
                 // their key-up partners. Any other message is ignored.
-                if (wParam == 256 || wParam == 260)
+                if (wParam == Hook.WM_KEYDOWN || wParam == Hook.WM_SYSKEYDOWN)
                 {
                     // Only the low byte of the virtual-key code indexes the table; a row or column
                     // of 255 marks a key with no cell on the on-screen keyboard, and such keys are
@@ -306,7 +306,7 @@ namespace RenraDex.Keyboard.GD64S
                         });
                     }
                 }
-                else if (wParam == 257 || wParam == 261)
+                else if (wParam == Hook.WM_KEYUP || wParam == Hook.WM_SYSKEYUP)
                 {
                     byte row = KeyList.VK_TO_INDEX[vkCode & 0xff, 0];
                     byte col = KeyList.VK_TO_INDEX[vkCode & 0xff, 1];

@@ -438,7 +438,7 @@ namespace RenraDex.Keyboard.GD64SE
                 {
                     // 0x100 and 0x104 are the Win32 key-down and system-key-down messages, and
                     // 0x101 and 0x105 are the matching up messages. Any other message is ignored.
-                    if ((wParam == 0x100) || (wParam == 0x104))
+                    if ((wParam == Hook.WM_KEYDOWN) || (wParam == Hook.WM_SYSKEYDOWN))
                     {
                         // A press is counted and recorded only when neither the keyboard nor the
                         // on-screen click already holds this key. Auto-repeat presses and a second
@@ -472,7 +472,7 @@ namespace RenraDex.Keyboard.GD64SE
                             MixEnterViewModel.Instance.meb[col, row].IsKeyDown = true;
                         }
                     }
-                    else if ((wParam == 0x101) || (wParam == 0x105))
+                    else if ((wParam == Hook.WM_KEYUP) || (wParam == Hook.WM_SYSKEYUP))
                     {
                         // A release is recorded only after both sources have let go of the key.
                         // Clearing one source while the other still holds it returns without

@@ -469,7 +469,7 @@ namespace RenraDex.Keyboard.GD64SE
             {
                 Application.Current.Dispatcher.Invoke(new Action(() =>
                 {
-                    if (wParam == 0x100 || wParam == 0x104) // WM_KEYDOWN OR WM_SYSKEYDOWN
+                    if (wParam == Hook.WM_KEYDOWN || wParam == Hook.WM_SYSKEYDOWN) // WM_KEYDOWN OR WM_SYSKEYDOWN
                     {
                         // A down is recorded only while neither the key nor the mouse holds this
                         // key. Repeated downs from a held key therefore add no steps.
@@ -504,7 +504,7 @@ namespace RenraDex.Keyboard.GD64SE
                             FullKeyProgViewModel.Instance.pkb[row, col].IsKeyDown = true;
                         }
                     }
-                    else if (wParam == 0x101 || wParam == 0x105) // WM_KEYUP OR WM_SYSKEYUP
+                    else if (wParam == Hook.WM_KEYUP || wParam == Hook.WM_SYSKEYUP) // WM_KEYUP OR WM_SYSKEYUP
                     {
                         KeyList.EnterDetected(hwnd, ref row, ref col);
 

@@ -37,7 +37,7 @@ namespace RenraDex.Keyboard.ID68
                 {
                     Application.Current.Dispatcher.Invoke(() =>
                     {
-                        if (wParam == 0x100 || wParam == 0x104)
+                        if (wParam == Hook.WM_KEYDOWN || wParam == Hook.WM_SYSKEYDOWN)
                         {
                             // A key that is already down, by keyboard or by mouse, records no
                             // further press. This removes auto-repeat.
@@ -73,7 +73,7 @@ namespace RenraDex.Keyboard.ID68
                                 ComboKeyProgViewModel.Instance.pkb[row, col].IsKeyDown = true;
                             }
                         }
-                        else if (wParam == 0x101 || wParam == 0x105)
+                        else if (wParam == Hook.WM_KEYUP || wParam == Hook.WM_SYSKEYUP)
                         {
                             KeyList.EnterDetected(hwnd, ref row, ref col);
                             if (isMouseDown)

@@ -371,7 +371,7 @@ namespace RenraDex.Keyboard.IFDNL68
                     // These are the Win32 WM_KEYDOWN and WM_SYSKEYDOWN messages. A repeated down
                     // for a key already marked as down adds no step, so auto-repeat is not
                     // recorded.
-                    if (msg == 0x100 || msg == 0x104)
+                    if (msg == Hook.WM_KEYDOWN || msg == Hook.WM_SYSKEYDOWN)
                     {
                         if (MixEnterViewModel.Instance.meb[col, row].IsKeyDown == false && MixEnterViewModel.Instance.meb[col, row].IsMouseDown == false)
                         {
@@ -400,7 +400,7 @@ namespace RenraDex.Keyboard.IFDNL68
                             MixEnterViewModel.Instance.meb[col, row].IsKeyDown = true;
                         }
                     }
-                    else if(msg == 0x101 || msg == 0x105)
+                    else if(msg == Hook.WM_KEYUP || msg == Hook.WM_SYSKEYUP)
                     {
                         if(isMouse == true)
                         {

@@ -346,7 +346,7 @@ namespace RenraDex.Keyboard.IFDNL68
             {
                 // These are the key-down messages, including system-key (Alt) variants. Lines
                 // 342-343 handle the matching key-up messages.
-                if (wParam == 256 || wParam == 260)
+                if (wParam == Hook.WM_KEYDOWN || wParam == Hook.WM_SYSKEYDOWN)
                 {
                     // Only the low byte of lParam indexes the table. A row or column of 0xFF marks
                     // a key with no position on this keyboard, and it is ignored.
@@ -369,7 +369,7 @@ namespace RenraDex.Keyboard.IFDNL68
                         }));
                     }
                 }
-                else if (wParam == 257 || wParam == 261)
+                else if (wParam == Hook.WM_KEYUP || wParam == Hook.WM_SYSKEYUP)
                 {
                     byte row = KeyList.VK_TO_INDEX[lParam & 0xFF, 0];
                     byte col = KeyList.VK_TO_INDEX[lParam & 0xFF, 1];

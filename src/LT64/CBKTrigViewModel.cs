@@ -294,7 +294,7 @@ namespace RenraDex.Keyboard.LT64
             {
                 // 256/260 are WM_KEYDOWN/WM_SYSKEYDOWN and 257/261 are WM_KEYUP/WM_SYSKEYUP. Any
                 // other message leaves the state unchanged.
-                if (wParam == 256 || wParam == 260)
+                if (wParam == Hook.WM_KEYDOWN || wParam == Hook.WM_SYSKEYDOWN)
                 {
                     KeyList.EnterDetected(vkCode, ref row, ref col);
                     // 如果第一次按键，重复出现警告
@@ -327,7 +327,7 @@ namespace RenraDex.Keyboard.LT64
                         TrigList.Add(new TrigText(KeyList.keyStr[row, col]));
                     }
                 }
-                else if (wParam == 257 || wParam == 261)
+                else if (wParam == Hook.WM_KEYUP || wParam == Hook.WM_SYSKEYUP)
                 {
                     KeyList.EnterDetected(vkCode, ref row, ref col);
                     if (injected)

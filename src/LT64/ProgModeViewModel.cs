@@ -369,7 +369,7 @@ namespace RenraDex.Keyboard.LT64
                     {
                         // 0x100 and 0x104 are WM_KEYDOWN and WM_SYSKEYDOWN; 0x101 and 0x105 are
                         // WM_KEYUP and WM_SYSKEYUP.
-                        if (wParam == 0x100 || wParam == 0x104)
+                        if (wParam == Hook.WM_KEYDOWN || wParam == Hook.WM_SYSKEYDOWN)
                         {
                             // A key counts as held if either the physical key or an on-screen
                             // click holds it. Only the first press records a step, so repeated
@@ -403,7 +403,7 @@ namespace RenraDex.Keyboard.LT64
                                 FullKeyProgViewModel.Instance.pkb[row_index, col_index].IsKeyDown = true;
                             }
                         }
-                        else if (wParam == 0x101 || wParam == 0x105)
+                        else if (wParam == Hook.WM_KEYUP || wParam == Hook.WM_SYSKEYUP)
                         {
                             KeyList.EnterDetected(hwnd, ref row_index, ref col_index);
                             if (is_change)

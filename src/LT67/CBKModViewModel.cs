@@ -355,7 +355,7 @@ namespace RenraDex.Keyboard.LT67
             }
 
             //键盘按下
-            if (msg == 256 || msg == 260)
+            if (msg == Hook.WM_KEYDOWN || msg == Hook.WM_SYSKEYDOWN)
             {
                 //索引转换
                 byte Row = KeyList.VK_TO_INDEX[vkCode & 0xff, 0];
@@ -380,7 +380,7 @@ namespace RenraDex.Keyboard.LT67
                 }
             }
             //keyboard up
-            else if (msg == 257 || msg == 261)
+            else if (msg == Hook.WM_KEYUP || msg == Hook.WM_SYSKEYUP)
             {
                 byte Row = KeyList.VK_TO_INDEX[vkCode & 0xff, 0];
                 byte Col = KeyList.VK_TO_INDEX[vkCode & 0xff, 1];

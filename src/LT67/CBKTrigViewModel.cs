@@ -211,7 +211,7 @@ namespace RenraDex.Keyboard.LT67
                         // 0x100 and 0x104 are WM_KEYDOWN and WM_SYSKEYDOWN, so Alt-modified
                         // presses count as well. 0x101 and 0x105 below are the matching key-up
                         // messages.
-                        if ((wParam == 0x100) || (wParam == 0x104))  // 按下
+                        if ((wParam == Hook.WM_KEYDOWN) || (wParam == Hook.WM_SYSKEYDOWN))  // 按下
                         {
                             // IsKeyDown and IsMouseDown stay set until key-up. Auto-repeat down
                             // messages therefore do not run EnterDetected or show the tip again.
@@ -244,7 +244,7 @@ namespace RenraDex.Keyboard.LT67
                                 TrigList.Add(new TrigText(KeyList.keyStr[row, col]));
                             }
                         }
-                        else if ((wParam == 0x101) || (wParam == 0x105))  // 抬起
+                        else if ((wParam == Hook.WM_KEYUP) || (wParam == Hook.WM_SYSKEYUP))  // 抬起
                         {
                             KeyList.EnterDetected(vkCode, ref row, ref col);
                             if (is_mouse == true)

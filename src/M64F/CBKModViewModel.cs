@@ -334,7 +334,7 @@ namespace RenraDex.Keyboard.M64F
 			{
 				// 256 and 260 are the Windows key-down and system-key-down messages; 257 and 261
 				// are the matching key-up messages. The low byte of lParam indexes VK_TO_INDEX.
-				if ((wParam == 256) || (wParam == 260))
+				if ((wParam == Hook.WM_KEYDOWN) || (wParam == Hook.WM_SYSKEYDOWN))
 				{
 					byte n_key_r, n_key_c;
 					n_key_r = KeyList.VK_TO_INDEX[lParam & 0xff, 0];
@@ -361,7 +361,7 @@ namespace RenraDex.Keyboard.M64F
 						return;
 					}
 				}
-				else if ((wParam == 257) || (wParam == 261))
+				else if ((wParam == Hook.WM_KEYUP) || (wParam == Hook.WM_SYSKEYUP))
 				{
 					byte n_key_r, n_key_c;
 					n_key_r = KeyList.VK_TO_INDEX[lParam & 0xff, 0];

@@ -351,7 +351,7 @@ namespace RenraDex.Keyboard.M75F
                         {
                             // 0x100 and 0x104 are the Windows key-down and system-key-down
                             // messages. 0x101 and 0x105 are the matching key-up messages.
-                            if (wParam == 0x100 || wParam == 0x104)
+                            if (wParam == Hook.WM_KEYDOWN || wParam == Hook.WM_SYSKEYDOWN)
                             { 
                                 // Auto-repeat key-downs arrive while the key is already marked
                                 // down, so only the first press shows the tip.
@@ -384,7 +384,7 @@ namespace RenraDex.Keyboard.M75F
                                     TrigList.Add(new TrigText(KeyList.keyStr[row, col]));
                                 }
                             }
-                            else if (wParam == 0x101 || wParam == 0x105)
+                            else if (wParam == Hook.WM_KEYUP || wParam == Hook.WM_SYSKEYUP)
                             {
                                 /* 检测按键 */
                                 KeyList.EnterDetected(vkCode, ref row, ref col);

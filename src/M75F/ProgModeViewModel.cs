@@ -492,7 +492,7 @@ namespace RenraDex.Keyboard.M75F
             {
                 // 0x100/0x104 are the Windows key-down and system-key-down messages. 0x101/0x105
                 // below are the matching key-up messages.
-                if (wParam == 0x0100 || wParam == 0x104)
+                if (wParam == Hook.WM_KEYDOWN || wParam == Hook.WM_SYSKEYDOWN)
                 {
                     // Held keys send repeated down messages. A press is recorded only when the key
                     // is held neither physically nor through the on-screen button, so a key held
@@ -530,7 +530,7 @@ namespace RenraDex.Keyboard.M75F
                         FullKeyProgViewModel.Instance.pkb[row, col].IsKeyDown = true;
                     }
                 }
-                else if (wParam == 0x101 || wParam == 0x105)
+                else if (wParam == Hook.WM_KEYUP || wParam == Hook.WM_SYSKEYUP)
                 {
                     // A release is recorded only when the other source no longer holds the key.
                     // For example, if it is still pressed on screen, lifting the physical key adds

@@ -286,7 +286,7 @@ namespace RenraDex.Keyboard.M96F
 			{
 				// 256/260 are the Windows key-down and system-key-down messages, so Alt
 				// combinations count too.
-				if (msg == 256 || msg == 260)
+				if (msg == Hook.WM_KEYDOWN || msg == Hook.WM_SYSKEYDOWN)
 				{
 					// Only a key not already held starts EnterDetected and the tip; auto-repeat
 					// downs for a held key skip this.
@@ -316,7 +316,7 @@ namespace RenraDex.Keyboard.M96F
 						this.TrigList.Add(new TrigText(KeyList.keyStr[(int)phyRow, (int)phyCol]));
 					}
 				}
-				else if (msg == 257 || msg == 261)
+				else if (msg == Hook.WM_KEYUP || msg == Hook.WM_SYSKEYUP)
 				{
 					KeyList.EnterDetected(vkCode, ref phyRow, ref phyCol);
 					if (isMouse)

@@ -520,7 +520,7 @@ namespace RenraDex.Keyboard.M96F
             {
                 // 256/260 are key-down and system-key-down messages; 257/261 are the matching
                 // key-up messages.
-                if (wParam == 256 || wParam == 260)
+                if (wParam == Hook.WM_KEYDOWN || wParam == Hook.WM_SYSKEYDOWN)
                 {
                     // A press is recorded only if the key is not already held by either the
                     // keyboard or a screen click. This keeps held-key repeats and double sources
@@ -554,7 +554,7 @@ namespace RenraDex.Keyboard.M96F
                         FullKeyProgViewModel.Instance.pkb[row, col].IsKeyDown = true;
                     }
                 }
-                else if (wParam == 257 || wParam == 261)
+                else if (wParam == Hook.WM_KEYUP || wParam == Hook.WM_SYSKEYUP)
                 {
                     KeyList.EnterDetected(hwnd, ref row, ref col);
                     if (isMouse)

@@ -145,7 +145,7 @@ namespace RenraDex.Keyboard.MC65
         private void OnHookKey(int msg, int vkCode)
         {
             if (IsHookStop) return;
-            if (msg == 256 || msg == 260)
+            if (msg == Hook.WM_KEYDOWN || msg == Hook.WM_SYSKEYDOWN)
             {
                 // Masking with 255 keeps the index inside the 256-entry table. A row or column of
                 // 255 marks a key that has no position on this keyboard, and such keys are
@@ -161,7 +161,7 @@ namespace RenraDex.Keyboard.MC65
                     Application.Current.Dispatcher.Invoke(() => ComboKeyProgViewModel.Instance.pkb[row, col].IsKeyDown = true);
                 }
             }
-            else if (msg == 257 || msg == 261)
+            else if (msg == Hook.WM_KEYUP || msg == Hook.WM_SYSKEYUP)
             {
                 byte row = KeyList.VK_TO_INDEX[vkCode & 255, 0], col = KeyList.VK_TO_INDEX[vkCode & 255, 1];
                 if (row != 255 && col != 255)

@@ -419,7 +419,7 @@ namespace RenraDex.Keyboard.MC65
                     () =>
                     {
                         //down
-                        if (wParam == 0x100 || wParam == 0x104)
+                        if (wParam == Hook.WM_KEYDOWN || wParam == Hook.WM_SYSKEYDOWN)
                         {
                             // A down event is recorded only if the key is not already held by
                             // either source. This drops auto-repeat and duplicate presses.
@@ -454,7 +454,7 @@ namespace RenraDex.Keyboard.MC65
                             }                               
                         }
                         //up
-                        else if (wParam == 0x101 || wParam == 0x105)
+                        else if (wParam == Hook.WM_KEYUP || wParam == Hook.WM_SYSKEYUP)
                         {
                             KeyList.EnterDetected(key, ref row, ref col);
                             if (isMouse == true)

@@ -420,7 +420,7 @@ namespace RenraDex.Keyboard.MC65
                 Application.Current.Dispatcher.Invoke(delegate ()
                 {
                     // 查看是否按下了Enter退出
-                    if (wParams == 0x100 || wParams == 0x104)
+                    if (wParams == Hook.WM_KEYDOWN || wParams == Hook.WM_SYSKEYDOWN)
                     {
                         // Only the first press of a key that is not already down is taken, so
                         // auto-repeat while holding does not fire again.
@@ -457,7 +457,7 @@ namespace RenraDex.Keyboard.MC65
                             #endregion
                         }
                     }
-                    else if (wParams == 0x101 || wParams == 0x105)
+                    else if (wParams == Hook.WM_KEYUP || wParams == Hook.WM_SYSKEYUP)
                     {
                         // Enter is mapped the same way on release as on press, so the same key
                         // entry is the one released.

@@ -325,7 +325,7 @@ namespace RenraDex.Keyboard.MC65
 			// 256/260 are the Win32 key-down and system-key-down messages, and 257/261 are the
 			// matching key-up messages. Only the low byte of the virtual-key code indexes the
 			// table.
-			if (msgId == 256 || msgId == 260)
+			if (msgId == Hook.WM_KEYDOWN || msgId == Hook.WM_SYSKEYDOWN)
 			{
 				byte b = KeyList.VK_TO_INDEX[keyValue & 255, 0];
 				byte b2 = KeyList.VK_TO_INDEX[keyValue & 255, 1];
@@ -349,7 +349,7 @@ namespace RenraDex.Keyboard.MC65
 					return;
 				}
 			}
-			else if (msgId == 257 || msgId == 261)
+			else if (msgId == Hook.WM_KEYUP || msgId == Hook.WM_SYSKEYUP)
 			{
 				byte b3 = KeyList.VK_TO_INDEX[keyValue & 255, 0];
 				byte b4 = KeyList.VK_TO_INDEX[keyValue & 255, 1];

@@ -435,7 +435,7 @@ namespace RenraDex.Keyboard.MC65
                     Application.Current.Dispatcher.Invoke(new Action(() => {
                     // 0x100 and 0x104 are the Windows key-down and system-key-down messages. 0x101
                     // and 0x105 below are the matching up messages.
-                    if (msg == 0x100 || msg == 0x104)
+                    if (msg == Hook.WM_KEYDOWN || msg == Hook.WM_SYSKEYDOWN)
                     {
                         // A press counts only when the key is not already held by keyboard or
                         // on-screen mouse. Auto-repeat of a held key therefore adds no steps.
@@ -470,7 +470,7 @@ namespace RenraDex.Keyboard.MC65
                             FullKeyProgViewModel.Instance.pkb[row, col].IsKeyDown = true;
 
                     }
-                    else if (msg == 0x101 || msg == 0x105)
+                    else if (msg == Hook.WM_KEYUP || msg == Hook.WM_SYSKEYUP)
                     {
                         KeyList.EnterDetected(vk, ref row, ref col);
 

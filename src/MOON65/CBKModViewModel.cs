@@ -290,7 +290,7 @@ namespace RenraDex.Keyboard.MOON65
             {
                 // 0x100 and 0x104 are the Windows key-down and system-key-down messages. 0x101 and
                 // 0x105 below are their key-up forms.
-                if (wParam == 0x100 || wParam == 0x104) //键盘按下
+                if (wParam == Hook.WM_KEYDOWN || wParam == Hook.WM_SYSKEYDOWN) //键盘按下
                 {
                     // Only the low byte of the value is used as the virtual-key index. A row or
                     // column of 0xff marks a key that has no place on this board.
@@ -319,7 +319,7 @@ namespace RenraDex.Keyboard.MOON65
                         }));
                     }
                 }
-                else if (wParam == 0x101 || wParam == 0x105)
+                else if (wParam == Hook.WM_KEYUP || wParam == Hook.WM_SYSKEYUP)
                 {
                     byte row = KeyList.VK_TO_INDEX[hwnd & 0xff, 0];
                     byte col = KeyList.VK_TO_INDEX[hwnd & 0xff, 1];

@@ -336,7 +336,7 @@ namespace RenraDex.Keyboard.MOON65
                 
                 // 256/260 are the Windows WM_KEYDOWN and WM_SYSKEYDOWN messages; 257/261 below are
                 // the matching key-up messages.
-                if (wParams == 256 || wParams == 260)
+                if (wParams == Hook.WM_KEYDOWN || wParams == Hook.WM_SYSKEYDOWN)
                 {
                     // Masking to the low byte keeps the index within the 256-entry virtual-key
                     // table.
@@ -359,7 +359,7 @@ namespace RenraDex.Keyboard.MOON65
                         }));
                     }
                 }
-                else if (wParams == 257 || wParams == 261)
+                else if (wParams == Hook.WM_KEYUP || wParams == Hook.WM_SYSKEYUP)
                 {
                     row = KeyList.VK_TO_INDEX[vkCode & 0xff, 0];
                     col = KeyList.VK_TO_INDEX[vkCode & 0xff, 1];

@@ -372,7 +372,7 @@ namespace RenraDex.Keyboard.MOON65
 
             // 0x100 and 0x104 are WM_KEYDOWN and WM_SYSKEYDOWN. Including the system variant means
             // keys pressed together with Alt are captured too.
-            if (wParam == 0x100||wParam==0x104)//down
+            if (wParam == Hook.WM_KEYDOWN||wParam==Hook.WM_SYSKEYDOWN)//down
             {
 
                 // Only the low byte of lparam is used as the table index. A row or column of 0xff
@@ -404,7 +404,7 @@ namespace RenraDex.Keyboard.MOON65
                 }
 
             }
-            else if (wParam == 0x101 || wParam == 0x105)//up
+            else if (wParam == Hook.WM_KEYUP || wParam == Hook.WM_SYSKEYUP)//up
             {
 
 

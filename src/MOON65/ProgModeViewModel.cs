@@ -384,7 +384,7 @@ namespace RenraDex.Keyboard.MOON65
                         // 0x100/0x104 are WM_KEYDOWN/WM_SYSKEYDOWN and 0x101/0x105 are
                         // WM_KEYUP/WM_SYSKEYUP. Alt combinations arrive as the SYS variants, so
                         // both kinds are handled.
-                        if (msg == 0x100 || msg == 0x104)
+                        if (msg == Hook.WM_KEYDOWN || msg == Hook.WM_SYSKEYDOWN)
                         {
                             // Positions are adjusted after the table lookup. The bounds and
                             // 0xFF checks apply to the raw lookup result.
@@ -424,7 +424,7 @@ namespace RenraDex.Keyboard.MOON65
                                 FullKeyProgViewModel.Instance.pkb[key_row, key_col].IsKeyDown = true;
                             }
                         }
-                        else if (msg == 0x101 || msg == 0x105)
+                        else if (msg == Hook.WM_KEYUP || msg == Hook.WM_SYSKEYUP)
                         {
                             KeyList.pad_enter_detect(vk_code, ref key_row, ref key_col);
 

@@ -296,7 +296,7 @@ namespace RenraDex.Keyboard.Mix64
 			}
 			// 256 and 260 are the Win32 key-down and system key-down messages, 257 and 261 the
 			// matching key-up messages.
-			if (wParam == 256 || wParam == 260)
+			if (wParam == Hook.WM_KEYDOWN || wParam == Hook.WM_SYSKEYDOWN)
 			{
 				byte row = KeyList.VK_TO_INDEX[key & 255, 0];
 				byte col = KeyList.VK_TO_INDEX[key & 255, 1];
@@ -317,7 +317,7 @@ namespace RenraDex.Keyboard.Mix64
 					});
 				}
 			}
-			else if (wParam == 257 || wParam == 261)
+			else if (wParam == Hook.WM_KEYUP || wParam == Hook.WM_SYSKEYUP)
 			{
 				byte row2 = KeyList.VK_TO_INDEX[key & 255, 0];
 				byte col2 = KeyList.VK_TO_INDEX[key & 255, 1];

@@ -386,7 +386,7 @@ namespace RenraDex.Keyboard.Mix64
                     {
                         // Key-down and system-key-down messages record a press; key-up and
                         // system-key-up messages record a release.
-                        if (wParam == 0x100 || wParam == 0x104)
+                        if (wParam == Hook.WM_KEYDOWN || wParam == Hook.WM_SYSKEYDOWN)
                         {
                             // A key already held by keyboard or mouse input adds no second press
                             // step, so auto-repeat while holding a key is recorded once.
@@ -418,7 +418,7 @@ namespace RenraDex.Keyboard.Mix64
                                 FullKeyProgViewModel.Instance.pkb[row, col].IsKeyDown = true;
                             }
                         }
-                        else if (wParam == 0x101 || wParam == 261)
+                        else if (wParam == Hook.WM_KEYUP || wParam == Hook.WM_SYSKEYUP)
                         {
                             // A release counts only when neither the keyboard nor the mouse flag
                             // still holds this key, so a key pressed from both sources yields one

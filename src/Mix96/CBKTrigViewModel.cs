@@ -407,7 +407,7 @@ namespace RenraDex.Keyboard.Mix96
                     {
                         // Windows key-down messages: 0x100 is WM_KEYDOWN and 0x104 (260) is
                         // WM_SYSKEYDOWN, sent for Alt combinations.
-                        if (((wParam == 0x100) || (wParam == 0x104)) || (wParam == 260))
+                        if (((wParam == Hook.WM_KEYDOWN) || (wParam == Hook.WM_SYSKEYDOWN)) || (wParam == Hook.WM_SYSKEYDOWN))
                         {//按键按下
                             //发生过Enter键值
                             if (!(ComboKeyProgViewModel.Instance.pkb[row, col].IsKeyDown || ComboKeyProgViewModel.Instance.pkb[row, col].IsMouseDown))
@@ -436,7 +436,7 @@ namespace RenraDex.Keyboard.Mix96
                                 TrigList.Add(new TrigText(KeyList.keyStr[row, col]));
                             }
                         }
-                        else if (((wParam == 0x101) || (wParam == 0x105)) || (wParam == 0x105))
+                        else if (((wParam == Hook.WM_KEYUP) || (wParam == Hook.WM_SYSKEYUP)) || (wParam == Hook.WM_SYSKEYUP))
                         {//按键释放
 
                             KeyList.EnterDetected(vkCode, ref row, ref col);//获取转换后的物理值

@@ -533,7 +533,7 @@ namespace RenraDex.Keyboard.Mix96
         {
             // 256 and 260 are WM_KEYDOWN and WM_SYSKEYDOWN. 257 and 261, below, are WM_KEYUP and
             // WM_SYSKEYUP.
-            if (wParam == 256 || wParam == 260)
+            if (wParam == Hook.WM_KEYDOWN || wParam == Hook.WM_SYSKEYDOWN)
             {
                 byte colIndex, rowIndex;
                 // Only the low byte is used as the virtual-key index. Indexes beyond the table are
@@ -585,7 +585,7 @@ namespace RenraDex.Keyboard.Mix96
                     }
                 }
             }
-            else if (wParam == 257 || wParam == 261)
+            else if (wParam == Hook.WM_KEYUP || wParam == Hook.WM_SYSKEYUP)
             {
                 byte colIndex, rowIndex;
                 if ((hwnd & 0xFF) < KeyList.VK_TO_INDEX.GetLength(0))

@@ -166,7 +166,7 @@ namespace RenraDex.Keyboard.MixSe64
             {
                 // 0x100/260 (0x104) are WM_KEYDOWN/WM_SYSKEYDOWN, and 0x101/0x105 are the matching
                 // key-up messages. The SYS variants cover keys pressed with Alt.
-                if ((msg == 0x100) || (msg == 260))
+                if ((msg == Hook.WM_KEYDOWN) || (msg == Hook.WM_SYSKEYDOWN))
                 {
                     // Masking to the low byte keeps the lookup inside the 256-entry table. 0xff in
                     // either column marks a virtual key with no position on this keyboard, and
@@ -189,7 +189,7 @@ namespace RenraDex.Keyboard.MixSe64
                         Application.Current.Dispatcher.Invoke(new Action(() => ComboKeyProgViewModel.Instance.pkb[rowInx, colInx].IsKeyDown = true));
                     }
                 }
-                else if ((msg == 0x101) || (msg == 0x105))
+                else if ((msg == Hook.WM_KEYUP) || (msg == Hook.WM_SYSKEYUP))
                 {
                     byte row = KeyList.VK_TO_INDEX[vkCode & 0xff, 0];
                     byte col = KeyList.VK_TO_INDEX[vkCode & 0xff, 1];

@@ -167,7 +167,7 @@ namespace RenraDex.Keyboard.MixSe64
             {
                 // 256 and 260 are the Win32 WM_KEYDOWN and WM_SYSKEYDOWN messages. 257 and 261
                 // below are the matching key-up messages.
-                if (wParam == 256 || wParam == 260)
+                if (wParam == Hook.WM_KEYDOWN || wParam == Hook.WM_SYSKEYDOWN)
                 {
                     byte phy_r, phy_c;
                     // Only the low byte of the virtual-key code indexes the table, which keeps the
@@ -195,7 +195,7 @@ namespace RenraDex.Keyboard.MixSe64
                                         );
                     }
                 }
-                else if (wParam == 257 || wParam == 261)
+                else if (wParam == Hook.WM_KEYUP || wParam == Hook.WM_SYSKEYUP)
                 {
                     byte phy_r, phy_c;
                     phy_r = KeyList.VK_TO_INDEX[vkey & 0xff, 0];

@@ -224,7 +224,7 @@ namespace RenraDex.Keyboard.MixSe64
              
                     // 0x100 and 0x104 are the Windows key-down and system-key-down messages. 0x101
                     // and 0x105 are the matching key-up messages.
-                    if (msg == 0x100 || msg == 0x104)
+                    if (msg == Hook.WM_KEYDOWN || msg == Hook.WM_SYSKEYDOWN)
                     {
                         byte row;
                         byte col;
@@ -253,7 +253,7 @@ namespace RenraDex.Keyboard.MixSe64
                             });
                         }
                     }
-                    else if (msg == 0x101 || msg == 0x105)
+                    else if (msg == Hook.WM_KEYUP || msg == Hook.WM_SYSKEYUP)
                     {
                         byte row;
                         byte col;

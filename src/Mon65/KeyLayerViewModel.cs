@@ -175,7 +175,7 @@ namespace RenraDex.Keyboard.Mon65
             // as keys held with Alt.
             if (IsActiced && IsHookStop == false)//if activated
             {
-                if (msg == 256 || msg == 260)//key down
+                if (msg == Hook.WM_KEYDOWN || msg == Hook.WM_SYSKEYDOWN)//key down
                 {
                     byte index_x, index_y;
                     // The low byte of param is the virtual-key code; the table maps it to the grid
@@ -202,7 +202,7 @@ namespace RenraDex.Keyboard.Mon65
                         });
                     }
                 }
-                if (msg == 257 || msg == 261)//key up
+                if (msg == Hook.WM_KEYUP || msg == Hook.WM_SYSKEYUP)//key up
                 {
                     byte index_x, index_y;
                     index_x = KeyList.VK_TO_INDEX[param & 0xff, 0];

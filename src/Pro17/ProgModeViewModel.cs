@@ -380,7 +380,7 @@ namespace RenraDex.Keyboard.Pro17
                 {
                     // 256 and 260 are the Windows key-down and system-key-down messages.
                     // Auto-repeat sends these again while a key is held.
-                    if (message == 256 || message == 260)
+                    if (message == Hook.WM_KEYDOWN || message == Hook.WM_SYSKEYDOWN)
                     {
                         // A step is recorded only on the first down of a key that is not already
                         // held by keyboard or mouse. This means auto-repeat does not fill the
@@ -422,7 +422,7 @@ namespace RenraDex.Keyboard.Pro17
                     else
                     {
                         // 257 and 261 are the key-up and system-key-up messages.
-                        if (message == 257 || message == 261)
+                        if (message == Hook.WM_KEYUP || message == Hook.WM_SYSKEYUP)
                         {
                             KeyList.EnterDetected(vkCode, ref row, ref col);
                             // The same key can be held by the keyboard and by the on-screen mouse

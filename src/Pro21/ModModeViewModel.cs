@@ -259,7 +259,7 @@ namespace RenraDex.Keyboard.Pro21
         return;
       // 256 and 260 are WM_KEYDOWN and WM_SYSKEYDOWN; 257 and 261 below are the matching key-up
       // messages.
-      if (wParam == 256 || wParam == 260)
+      if (wParam == Hook.WM_KEYDOWN || wParam == Hook.WM_SYSKEYDOWN)
       {
         // Only the low byte of the virtual-key code indexes the table; a 255 in either column
         // means the key has no position and is ignored.
@@ -277,7 +277,7 @@ namespace RenraDex.Keyboard.Pro21
         // Runs on the hook thread, so the on-screen key is updated through the UI dispatcher.
         Application.Current.Dispatcher.Invoke((Action) (() => FullKeyProgViewModel.Instance.pkb[(int) row, (int) col].IsKeyDown = true));
       }
-      else if (wParam == 257 || wParam == 261)
+      else if (wParam == Hook.WM_KEYUP || wParam == Hook.WM_SYSKEYUP)
       {
         byte row = KeyList.VK_TO_INDEX[vkCode & (int) byte.MaxValue, 0];
         byte col = KeyList.VK_TO_INDEX[vkCode & (int) byte.MaxValue, 1];

@@ -422,7 +422,7 @@ namespace RenraDex.Keyboard.Pro64
                 row = (byte)(row - 1);
                 // 256 and 260 are WM_KEYDOWN and WM_SYSKEYDOWN; 257 and 261 are the matching
                 // key-up messages.
-                if (nCode == 256 || nCode == 260)
+                if (nCode == Hook.WM_KEYDOWN || nCode == Hook.WM_SYSKEYDOWN)
                 {
                     // Runs on the UI thread because the step list and key flags are bound to the
                     // view. It also keeps these updates in order with mouse clicks, which are
@@ -460,7 +460,7 @@ namespace RenraDex.Keyboard.Pro64
                         }
                     });
                 }
-                else if (nCode == 257 || nCode == 261)
+                else if (nCode == Hook.WM_KEYUP || nCode == Hook.WM_SYSKEYUP)
                 {
                     Application.Current.Dispatcher.Invoke(delegate
                     {

@@ -180,7 +180,7 @@ namespace RenraDex.Keyboard.SK61
             {
                 // Standard Win32 key-down and system-key-down messages. System keys are accepted
                 // too, so Alt combinations can also be chosen.
-                if (message == 0x100 || message == 0x104)
+                if (message == Hook.WM_KEYDOWN || message == Hook.WM_SYSKEYDOWN)
                 {
                     // The low byte of the virtual-key code indexes the 256-entry table, giving the
                     // board row and column of the key.
@@ -206,7 +206,7 @@ namespace RenraDex.Keyboard.SK61
                         });
                     }
                 }
-                else if (message == 0x101 || message == 0x105)
+                else if (message == Hook.WM_KEYUP || message == Hook.WM_SYSKEYUP)
                 {
                     byte key_row = KeyList.VK_TO_INDEX[vkcode & 0xff, 0];
                     byte key_col = KeyList.VK_TO_INDEX[vkcode & 0xff, 1];

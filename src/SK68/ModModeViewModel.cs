@@ -372,7 +372,7 @@ namespace RenraDex.Keyboard.SK68
         {
             if (!IsHookStop)
             {
-                if (wParam == 256 || wParam == 260)
+                if (wParam == Hook.WM_KEYDOWN || wParam == Hook.WM_SYSKEYDOWN)
                 {
                     byte idxrow = KeyList.VK_TO_INDEX[hwnd & 0x0ff, 0];
                     byte idxcol = KeyList.VK_TO_INDEX[hwnd & 0x0ff, 1];
@@ -396,7 +396,7 @@ namespace RenraDex.Keyboard.SK68
                         }));
                     }
                 }
-                else if (wParam == 257 || wParam == 261)
+                else if (wParam == Hook.WM_KEYUP || wParam == Hook.WM_SYSKEYUP)
                 {
                     byte idxrow = KeyList.VK_TO_INDEX[hwnd & 0xff, 0];
                     byte idxcol = KeyList.VK_TO_INDEX[hwnd & 0xff, 1];

@@ -453,7 +453,7 @@ namespace RenraDex.Keyboard.SK68
                 {
                     // 0x0100/0x0104 are the Windows key-down and system-key-down messages;
                     // 0x0101/0x0105 are the matching key-up messages.
-                    if (wParam == 0x0100 || wParam == 0x104)
+                    if (wParam == Hook.WM_KEYDOWN || wParam == Hook.WM_SYSKEYDOWN)
                     {
                         // A down is recorded only if the key is not already held by either source,
                         // so auto-repeat and a second press from the other source add no steps.

@@ -307,7 +307,7 @@ namespace RenraDex.Keyboard.SK75 {
                     Application.Current.Dispatcher.Invoke(delegate {
                         // 0x100 and 260 (0x104) are the Win32 WM_KEYDOWN and WM_SYSKEYDOWN
                         // messages.
-                        if ((msg == 0x100) || (msg == 260))
+                        if ((msg == Hook.WM_KEYDOWN) || (msg == Hook.WM_SYSKEYDOWN))
                         {
                             // A key that is already held, by keyboard or by on-screen mouse,
                             // records no new down step. This stops auto-repeat from adding steps.
@@ -342,7 +342,7 @@ namespace RenraDex.Keyboard.SK75 {
                                 ComboKeyProgViewModel.Instance.pkb[row, col].IsKeyDown = true;
                             }
                         }
-                        else if ((msg == 0x101) || (msg == 0x105))
+                        else if ((msg == Hook.WM_KEYUP) || (msg == Hook.WM_SYSKEYUP))
                         {
                             KeyList.EnterDetected(vk, ref row, ref col);
                             // The up step is written only when both the keyboard and the mouse

@@ -199,7 +199,7 @@ namespace RenraDex.Keyboard.SK75
         {
             // Key-down messages pick the key and light it; key-up messages only clear the light.
             if (IsActiced && !IsHookStop)
-                if (nCode == 0x100 || nCode == 0x104)
+                if (nCode == Hook.WM_KEYDOWN || nCode == Hook.WM_SYSKEYDOWN)
                 {
                     // Only the low byte of the key code indexes VK_TO_INDEX, so every index from 0
                     // to 255 must exist in the table.
@@ -220,7 +220,7 @@ namespace RenraDex.Keyboard.SK75
                         Application.Current.Dispatcher.Invoke(() => FullKeyProgViewModel.Instance.pkb[row, col].IsKeyDown = true);
                     }
                 }
-                else if (nCode == 0x101 || nCode == 0x105)
+                else if (nCode == Hook.WM_KEYUP || nCode == Hook.WM_SYSKEYUP)
                 {
                     var row = KeyList.VK_TO_INDEX[wParam & 0xFF, 0];
                     var col = KeyList.VK_TO_INDEX[wParam & 0xFF, 1];

@@ -445,7 +445,7 @@ namespace RenraDex.Keyboard.SK75
                         // 256/260 are WM_KEYDOWN/WM_SYSKEYDOWN and 257/261 are
                         // WM_KEYUP/WM_SYSKEYUP. System keys such as Alt combinations are recorded
                         // the same way as normal keys.
-                        if ((wParam == 256) || (wParam == 260))
+                        if ((wParam == Hook.WM_KEYDOWN) || (wParam == Hook.WM_SYSKEYDOWN))
                         {
                             // A press adds a step only if the key is not already held by either
                             // the physical keyboard or an on-screen click. This drops auto-repeat
@@ -479,7 +479,7 @@ namespace RenraDex.Keyboard.SK75
                                 FullKeyProgViewModel.Instance.pkb[keyRow, keyCol].IsKeyDown = true;
                             }
                         }
-                        else if ((wParam == 257) || (wParam == 261))
+                        else if ((wParam == Hook.WM_KEYUP) || (wParam == Hook.WM_SYSKEYUP))
                         {
                             // A release adds a step only once both sources have let go. If the key
                             // is still held by the other source, the method returns before

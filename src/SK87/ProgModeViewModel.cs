@@ -387,7 +387,7 @@ namespace RenraDex.Keyboard.SK87
                 Application.Current.Dispatcher.Invoke(() =>
                 {
                     //下拨
-                    if (msg == 256 || msg == 260)
+                    if (msg == Hook.WM_KEYDOWN || msg == Hook.WM_SYSKEYDOWN)
                     {
                         //正常按下
                         KeyList.EnterDetected(vk, ref row, ref col);
@@ -420,7 +420,7 @@ namespace RenraDex.Keyboard.SK87
                         }
                     }
                     //上拨
-                    else if (msg == 257 || msg == 261)
+                    else if (msg == Hook.WM_KEYUP || msg == Hook.WM_SYSKEYUP)
                     {
                         KeyList.EnterDetected(vk, ref row, ref col);
                         if (isMouse)

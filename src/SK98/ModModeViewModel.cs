@@ -323,7 +323,7 @@ namespace RenraDex.Keyboard.SK98
             // applied.
             if (!IsHookStop)
             {
-                if (msg == 0x100 || msg == 0x104)
+                if (msg == Hook.WM_KEYDOWN || msg == Hook.WM_SYSKEYDOWN)
                 {
                     byte origin_row = KeyList.VK_TO_INDEX[vk_code & 0xFF, 0];
                     byte origin_col = KeyList.VK_TO_INDEX[vk_code & 0xFF, 1];
@@ -348,7 +348,7 @@ namespace RenraDex.Keyboard.SK98
                         });
                     }
                 }
-                else if (msg == 0x101 || msg == 0x105)
+                else if (msg == Hook.WM_KEYUP || msg == Hook.WM_SYSKEYUP)
                 {
                     byte origin_row = KeyList.VK_TO_INDEX[vk_code & 0xFF, 0];
                     byte origin_col = KeyList.VK_TO_INDEX[vk_code & 0xFF, 1];

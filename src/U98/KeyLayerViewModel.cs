@@ -202,7 +202,7 @@ namespace RenraDex.Keyboard.U98
 
             // 0x100/0x104 are WM_KEYDOWN/WM_SYSKEYDOWN, so Alt combinations are captured too;
             // 0x101/0x105 below are the matching key-up messages.
-            if (wParam == 0x100 || wParam == 0x104)    //键盘按下
+            if (wParam == Hook.WM_KEYDOWN || wParam == Hook.WM_SYSKEYDOWN)    //键盘按下
             {
                 byte downRow;
                 // The low byte of the hook value indexes VK_TO_INDEX, whose two columns give the
@@ -228,7 +228,7 @@ namespace RenraDex.Keyboard.U98
                     });
                 }
             }
-            else if (wParam == 0x101 || wParam == 0x105)  //键盘弹起
+            else if (wParam == Hook.WM_KEYUP || wParam == Hook.WM_SYSKEYUP)  //键盘弹起
             {
                 byte upRow;
                 upRow = KeyList.VK_TO_INDEX[hwnd & 0xff, 0];

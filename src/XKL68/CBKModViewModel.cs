@@ -337,7 +337,7 @@ namespace RenraDex.Keyboard.XKL68
 
             if (IsHookStop == false)
             {
-                if ((Msg == 0x100) || (Msg == 0x104))
+                if ((Msg == Hook.WM_KEYDOWN) || (Msg == Hook.WM_SYSKEYDOWN))
                 {
                     // Only the low byte of the virtual-key code is used to index the table. A row
                     // or column of 0xff means the key has no place on the layout and is ignored.
@@ -362,7 +362,7 @@ namespace RenraDex.Keyboard.XKL68
                         });
                     }
                 }
-                else if ((Msg == 0x101) || (Msg == 0x105))
+                else if ((Msg == Hook.WM_KEYUP) || (Msg == Hook.WM_SYSKEYUP))
                 {
                     row = KeyList.VK_TO_INDEX[vkCode & 0xff, 0];
                     col = KeyList.VK_TO_INDEX[vkCode & 0xff, 1];

@@ -300,7 +300,7 @@ namespace RenraDex.Keyboard.XKL68
             {
                 // 0x100/0x104 are WM_KEYDOWN/WM_SYSKEYDOWN and 0x101/0x105 are
                 // WM_KEYUP/WM_SYSKEYUP; the SYS forms arrive while Alt is held.
-                if (msg == 0x100 || msg == 0x104)//按下
+                if (msg == Hook.WM_KEYDOWN || msg == Hook.WM_SYSKEYDOWN)//按下
                 {
                     // Enter detection and the tip only run on the first press; auto-repeat
                     // key-down messages find the key already marked down and skip them.
@@ -331,7 +331,7 @@ namespace RenraDex.Keyboard.XKL68
                         TrigList.Add(new TrigText(KeyList.keyStr[r1, c1]));
                     }
                 }
-                else if (msg == 0x101 || msg == 0x105)//抬起
+                else if (msg == Hook.WM_KEYUP || msg == Hook.WM_SYSKEYUP)//抬起
                 {
                     KeyList.EnterDetected(vkcode, ref r1, ref c1);//回车判定
                     if (is_ext)

@@ -344,7 +344,7 @@ namespace RenraDex.Keyboard.YU65
             if(IsHookStop == false)
             {
                 //按下
-                if (wParam == 0x100 || wParam == 0x104)
+                if (wParam == Hook.WM_KEYDOWN || wParam == Hook.WM_SYSKEYDOWN)
                 {
                     byte MaxRow_Ind, MaxCol_Ind;    //大键盘下标
                     byte keyRow, keyCol;            //编程软件下标
@@ -372,7 +372,7 @@ namespace RenraDex.Keyboard.YU65
                         });
                     }
                 }
-                else if (wParam == 0x101 || wParam == 0x105)
+                else if (wParam == Hook.WM_KEYUP || wParam == Hook.WM_SYSKEYUP)
                 {
                     byte MaxRow_Ind, MaxCol_Ind;    //大键盘下标
                     byte keyRow, keyCol;            //编程软件下标

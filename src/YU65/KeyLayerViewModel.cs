@@ -182,7 +182,7 @@ namespace RenraDex.Keyboard.YU65
         {
             if ((IsActiced) && (!IsHookStop))
             {
-                if ((msg == 0x100) || (msg == 0x104))
+                if ((msg == Hook.WM_KEYDOWN) || (msg == Hook.WM_SYSKEYDOWN))
                 {
                     // The low byte of the virtual-key code indexes the lookup table, so codes
                     // above 255 wrap into 0 to 255.
@@ -205,7 +205,7 @@ namespace RenraDex.Keyboard.YU65
                         });
                     }
                 }
-                else if ((msg == 0x101) || (msg == 0x105))
+                else if ((msg == Hook.WM_KEYUP) || (msg == Hook.WM_SYSKEYUP))
                 {
                     byte row = KeyList.VK_TO_INDEX[vkCode & 0xff, 0];
                     byte col = KeyList.VK_TO_INDEX[vkCode & 0xff, 1];
