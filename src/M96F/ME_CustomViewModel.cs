@@ -381,8 +381,8 @@ namespace RenraDex.Keyboard.M96F
             // synchronously on the dispatcher thread.
             Application.Current.Dispatcher.Invoke(() => {
                 switch (alertIndex) {
-                    case 0x100:
-                    case 0x104: {
+                    case Hook.WM_KEYDOWN:
+                    case Hook.WM_SYSKEYDOWN: {
                             // A down step is recorded only if the key is not already held by
                             // either source. This way auto-repeat, or a key pressed both
                             // physically and on screen, adds one step.
@@ -408,8 +408,8 @@ namespace RenraDex.Keyboard.M96F
                             }
                         }
                         break;
-                    case 0x101:
-                    case 0x105: {
+                    case Hook.WM_KEYUP:
+                    case Hook.WM_SYSKEYUP: {
                             if (isMouse) {
                                 MixEnterViewModel.Instance.meb[tmpCol, tmpRow].IsMouseDown = false;
                                 // The release is recorded only when neither source still holds the

@@ -404,8 +404,8 @@ namespace RenraDex.Keyboard.MixSe64
             {
                 switch (wParam)
                 {
-                    case 0x100: // WM_KEYDOWN
-                    case 0x104: // WM_SYSKEYDOWN
+                    case Hook.WM_KEYDOWN:
+                    case Hook.WM_SYSKEYDOWN:
                         // A down is recorded only when the cell is not already held by either the
                         // keyboard or the mouse path. Auto-repeat downs while a key is held
                         // therefore add no steps, and a cell pressed from both sources counts
@@ -441,8 +441,8 @@ namespace RenraDex.Keyboard.MixSe64
                             ComboKeyProgViewModel.Instance.pkb[i, j].IsMouseDown = true;
                         }
                         break;
-                    case 0x101: // WM_KEYUP
-                    case 0x105: // WM_SYSKEYUP
+                    case Hook.WM_KEYUP:
+                    case Hook.WM_SYSKEYUP:
                         KeyList.EnterDetected(hwnd, ref i, ref j);
                         if (isMouse == false)
                         {

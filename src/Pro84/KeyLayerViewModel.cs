@@ -137,8 +137,8 @@ namespace RenraDex.Keyboard.Pro84
             {
                 // Key-down messages (0x100, 0x104) and key-up messages (0x101, 0x105) are handled
                 // alike; both pairs are treated the same way by the two branches below.
-                case 0x100:
-                case 0x104:
+                case Hook.WM_KEYDOWN:
+                case Hook.WM_SYSKEYDOWN:
                     if (IsActiced && !IsHookStop)
                     {
                         byte row, col;
@@ -168,8 +168,8 @@ namespace RenraDex.Keyboard.Pro84
                         }
                     }
                     break;
-                case 0x101:
-                case 0x105:
+                case Hook.WM_KEYUP:
+                case Hook.WM_SYSKEYUP:
                     if (IsActiced && !IsHookStop)
                     {
                         byte row, col;
