@@ -112,7 +112,7 @@ namespace RenraDex.Keyboard.BraveRel
                         mre.Set();   //线程工作
                         // Switching to mode 3 and moving newTaskID queues a report on open, even
                         // if no setting is edited.
-                        NavigationViewModel.Instance.MB_Mode = 3;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.BREATH;
                         newTaskID++;
                         IsEnabled = true;
                         break;

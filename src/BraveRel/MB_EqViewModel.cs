@@ -273,7 +273,7 @@ namespace RenraDex.Keyboard.BraveRel
                         mre.Set();   //线程工作
                         // Switching to mode 1 and moving newTaskID queues a report on open, even
                         // if no setting is edited.
-                        NavigationViewModel.Instance.MB_Mode = 1;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.EQ;
                         newTaskID++;
                         IsEnabled = true;
                         break;

@@ -288,7 +288,7 @@ namespace RenraDex.Keyboard.BraveRel_Max
 				}
 				mre.Set();
 				// 1 marks the spectrum mode. The other pages set 4, 2 and 8.
-				NavigationViewModel.Instance.MB_Mode = 1;
+				NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.EQ;
 				// Raised even when no value changed, so reopening the page queues a fresh command.
 				this.newTaskID += 1;
 				this.IsEnabled = true;

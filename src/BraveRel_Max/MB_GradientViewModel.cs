@@ -67,7 +67,7 @@ namespace RenraDex.Keyboard.BraveRel_Max
 				}
 				mre.Set();
 				// 4 marks the gradient mode.
-				NavigationViewModel.Instance.MB_Mode = 4;
+				NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.GRADIENT;
 				this.newTaskID += 1;
 				this.IsEnabled = true;
 				break;

@@ -85,7 +85,7 @@ namespace RenraDex.Keyboard.BraveRel_Max
 				}
 				mre.Set();
 				// 2 marks the solid-colour mode.
-				NavigationViewModel.Instance.MB_Mode = 2;
+				NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.NORMALLY;
 				this.newTaskID += 1;
 				this.IsEnabled = true;
 				break;

@@ -56,7 +56,7 @@ namespace RenraDex.Keyboard.BraveRel_Max
 				}
 				mre.Set();
 				// 8 marks the ripple mode.
-				NavigationViewModel.Instance.MB_Mode = 8;
+				NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.RIPPLE;
 				this.newTaskID += 1;
 				this.IsEnabled = true;
 				break;

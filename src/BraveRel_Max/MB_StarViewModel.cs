@@ -72,7 +72,7 @@ namespace RenraDex.Keyboard.BraveRel_Max
                     if (tPage == null)
                         PageThreadInit(30);
                     mre.Set();
-                    NavigationViewModel.Instance.MB_Mode = 6;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.STAR;
                     newTaskID++;
                     IsEnabled = true;
                     break;

@@ -54,7 +54,7 @@ namespace RenraDex.Keyboard.BraveRel_Max
                     if (tPage == null)
                         PageThreadInit(30);
                     mre.Set();
-                    NavigationViewModel.Instance.MB_Mode = 5;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.STREAM;
                     newTaskID++;
                     IsEnabled = true;
                     break;

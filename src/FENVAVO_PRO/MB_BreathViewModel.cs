@@ -116,7 +116,7 @@ namespace RenraDex.Keyboard.FENVAVO_PRO
 
                         // Setting MB_Mode to 3 and bumping the task ID on open makes the device
                         // switch to this effect right away.
-                        NavigationViewModel.Instance.MB_Mode = 3;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.BREATH;
 
                         this.newTaskID++;
 

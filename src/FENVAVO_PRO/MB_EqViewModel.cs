@@ -297,7 +297,7 @@ namespace RenraDex.Keyboard.FENVAVO_PRO
                     mre.Set();
                     // Tells the navigation model which lighting page is active. Each page uses its
                     // own value: 1, 2, 4 or 8.
-                    NavigationViewModel.Instance.MB_Mode = 1;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.EQ;
                     // Bumping newTaskID forces the settings to be sent again on open, even if none
                     // of them changed.
                     newTaskID++;

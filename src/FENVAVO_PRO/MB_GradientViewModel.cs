@@ -63,7 +63,7 @@ namespace RenraDex.Keyboard.FENVAVO_PRO
                         PageThreadInit(30);
                     mre.Set();
                     // Page value 4 marks gradient as the active lighting page.
-                    NavigationViewModel.Instance.MB_Mode = 4;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.GRADIENT;
                     newTaskID++;
                     this.IsEnabled = true;
                     break;

@@ -89,7 +89,7 @@ namespace RenraDex.Keyboard.FENVAVO_PRO
                         PageThreadInit(30);
                     mre.Set();
                     // Page value 2 marks static colour as the active lighting page.
-                    NavigationViewModel.Instance.MB_Mode = 2;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.NORMALLY;
                     newTaskID++;
                     this.IsEnabled = true;
                     break;

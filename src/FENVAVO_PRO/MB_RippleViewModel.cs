@@ -54,7 +54,7 @@ namespace RenraDex.Keyboard.FENVAVO_PRO
                         PageThreadInit(30);
                     mre.Set();
                     // Page value 8 marks ripple as the active lighting page.
-                    NavigationViewModel.Instance.MB_Mode = 8;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.RIPPLE;
                     newTaskID++;
                     this.IsEnabled = true;
                     break;

@@ -123,7 +123,7 @@ namespace RenraDex.Keyboard.GAS68
                     mre.Set();
                     // MB_Mode is set to 3 for breath, and newTaskID is bumped so the current
                     // settings are queued right after opening.
-                    NavigationViewModel.Instance.MB_Mode = 3;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.BREATH;
                     newTaskID++;
                     IsEnabled = true;
                     break;

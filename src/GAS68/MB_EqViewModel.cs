@@ -315,7 +315,7 @@ namespace RenraDex.Keyboard.GAS68
                     mre.Set();
 
                     // MB_Mode is set to 1 for the equalizer.
-                    NavigationViewModel.Instance.MB_Mode = 1;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.EQ;
                     newTaskID++;
                     IsEnabled = true;
                     break;

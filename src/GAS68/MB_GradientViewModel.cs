@@ -73,7 +73,7 @@ namespace RenraDex.Keyboard.GAS68
                     mre.Set();
 
                     // MB_Mode is set to 4 for gradient, and the bump queues the current speed.
-                    NavigationViewModel.Instance.MB_Mode = 4;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.GRADIENT;
                     newTaskID++;
                     IsEnabled = true;
                     break;

@@ -97,7 +97,7 @@ namespace RenraDex.Keyboard.GAS68
                     mre.Set();                  /* 允许该页面的thread开始工作 */
                     // Mode 2 is what this page writes into byte 2 of each report, unlike the other
                     // pages, which send mixButtom.mode.
-                    NavigationViewModel.Instance.MB_Mode = 2;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.NORMALLY;
                     ++newTaskID;
                     IsEnabled = true;
                     break;

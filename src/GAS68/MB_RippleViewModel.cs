@@ -64,7 +64,7 @@ namespace RenraDex.Keyboard.GAS68
                     mre.Set();                  /* 允许该页面的thread开始工作 */
                     // Mode 8 is stored as MB_Mode, but the report byte 2 below comes from
                     // mixButtom.mode.
-                    NavigationViewModel.Instance.MB_Mode = 8;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.RIPPLE;
                     ++newTaskID;
                     IsEnabled = true;
                     break;

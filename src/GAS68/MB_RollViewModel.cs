@@ -61,7 +61,7 @@ namespace RenraDex.Keyboard.GAS68
 
                     mre.Set();                  /* 允许该页面的thread开始工作 */
                     // Mode 7 goes to MB_Mode; the report byte 2 uses mixButtom.mode instead.
-                    NavigationViewModel.Instance.MB_Mode = 7;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.ROLL;
                     ++newTaskID;
                     IsEnabled = true;
                     break;

@@ -80,7 +80,7 @@ namespace RenraDex.Keyboard.GAS68
 
                     mre.Set();                  /* 允许该页面的thread开始工作 */
                     // Mode 6 goes to MB_Mode; the report uses mixButtom.mode.
-                    NavigationViewModel.Instance.MB_Mode = 6;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.STAR;
                     ++newTaskID;
                     IsEnabled = true;
                     break;

@@ -62,7 +62,7 @@ namespace RenraDex.Keyboard.GAS68
                     mre.Set();                  /* 允许该页面的thread开始工作 */
                     // Mode 5 goes to MB_Mode, while byte 2 of the report is taken from
                     // mixButtom.mode.
-                    NavigationViewModel.Instance.MB_Mode = 5;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.STREAM;
                     ++newTaskID;
                     IsEnabled = true;
                     break;

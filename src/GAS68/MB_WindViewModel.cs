@@ -62,7 +62,7 @@ namespace RenraDex.Keyboard.GAS68
 
                     mre.Set();                  /* 允许该页面的thread开始工作 */
                     // Mode 9 goes to MB_Mode; the report's byte 2 comes from mixButtom.mode.
-                    NavigationViewModel.Instance.MB_Mode = 9;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.WIND;
                     ++newTaskID;
                     IsEnabled = true;
                     break;

@@ -78,7 +78,7 @@ namespace RenraDex.Keyboard.GAS68
                     }
 
                     mre.Set();
-                    NavigationViewModel.Instance.MC_Mode = 1;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.APM_GRADIENT;
 
 
                     // The bump forces one send of the current settings even when nothing has been

@@ -127,7 +127,7 @@ namespace RenraDex.Keyboard.GAS68
 
                     mre.Set();
 
-                    NavigationViewModel.Instance.MC_Mode = 9;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.APM_REPTILE;
 
                     // The bump forces one send of the current settings when the page opens.
                     newTaskID++;

@@ -76,7 +76,7 @@ namespace RenraDex.Keyboard.GAS68
                     }
 
                     mre.Set();
-                    NavigationViewModel.Instance.MC_Mode = 2;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.APM_STREAM;
 
 
                     // The bump forces an initial send of the stored speed.

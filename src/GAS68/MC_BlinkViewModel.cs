@@ -124,7 +124,7 @@ namespace RenraDex.Keyboard.GAS68
 
                     mre.Set();
 
-                    NavigationViewModel.Instance.MC_Mode = 8;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.BLINK;
 
                     // The bump forces one send of the stored blink settings on open.
                     newTaskID++;

@@ -120,7 +120,7 @@ namespace RenraDex.Keyboard.GAS68
                     // picked up by a running thread.
                     this.mre.Set();
                     // Mode 3 matches the mode byte this page writes at offset 3 of its report.
-                    NavigationViewModel.Instance.MC_Mode = 3;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.BREATH;
                     newTaskID++;
                     IsEnabled = true;
                     break;

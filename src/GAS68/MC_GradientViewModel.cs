@@ -69,7 +69,7 @@ namespace RenraDex.Keyboard.GAS68
                     this.mre.Set();
                     // Mode 4 is also what this page's report sends, since offset 3 is read from
                     // MC_Mode.
-                    NavigationViewModel.Instance.MC_Mode = 4;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.GRADIENT;
                     newTaskID++;
                     IsEnabled = true;
                     break;

@@ -88,7 +88,7 @@ namespace RenraDex.Keyboard.GAS68
                     }
                     this.mre.Set();
                     // Mode 7 matches the constant written at offset 3 of this page's report.
-                    NavigationViewModel.Instance.MC_Mode = 7;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.NORMALLY;
                     newTaskID++;
                     IsEnabled = true;
                     break;

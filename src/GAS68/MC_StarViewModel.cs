@@ -66,7 +66,7 @@ namespace RenraDex.Keyboard.GAS68
                     }
                     this.mre.Set();
                     // Mode 6 matches the constant in this page's report.
-                    NavigationViewModel.Instance.MC_Mode = 6;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.STAR;
                     newTaskID++;
                     IsEnabled = true;
                     break;

@@ -66,7 +66,7 @@ namespace RenraDex.Keyboard.GAS68
                     }
                     this.mre.Set();
                     // Mode 5 matches the constant in this page's report.
-                    NavigationViewModel.Instance.MC_Mode = 5;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.STREAM;
                     newTaskID++;
                     IsEnabled = true;
                     break;

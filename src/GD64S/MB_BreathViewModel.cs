@@ -103,7 +103,7 @@ namespace RenraDex.Keyboard.GD64S
                         mre.Set();
                         // Mode 3 marks breathing as the active effect on the shared navigation
                         // model.
-                        NavigationViewModel.Instance.MB_Mode = 3;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.BREATH;
                        
                         // Bumping newTaskID after the mode change queues a report carrying the
                         // breathing settings.

@@ -268,7 +268,7 @@ namespace RenraDex.Keyboard.GD64S
                         mre.Set();
                         // Mode 1 marks the equalizer as the active effect on the shared navigation
                         // model.
-                        NavigationViewModel.Instance.MB_Mode = 1;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.EQ;
                         newTaskID++;
                         IsEnabled = true;
                     }

@@ -63,7 +63,7 @@ namespace RenraDex.Keyboard.GD64S
                         mre.Set();
                         // Mode 4 marks the gradient as the active effect on the shared navigation
                         // model.
-                        NavigationViewModel.Instance.MB_Mode = 4;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.GRADIENT;
 
                         newTaskID++;
                         IsEnabled = true;

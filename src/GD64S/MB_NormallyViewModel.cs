@@ -96,7 +96,7 @@ namespace RenraDex.Keyboard.GD64S
                     mre.Set();
                     // The mode is set before newTaskID is bumped, so the queued report already
                     // carries mode 2.
-                    NavigationViewModel.Instance.MB_Mode = 2;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.NORMALLY;
                     newTaskID++;
                     IsEnabled = true;
                     break;

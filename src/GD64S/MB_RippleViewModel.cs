@@ -63,7 +63,7 @@ namespace RenraDex.Keyboard.GD64S
                     }
                     mre.Set();
                     // Mode 8 is set before newTaskID is bumped, so the next report carries it.
-                    NavigationViewModel.Instance.MB_Mode = 8;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.RIPPLE;
                     newTaskID++;
                     IsEnabled = true;
 

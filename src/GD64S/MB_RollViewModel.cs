@@ -63,7 +63,7 @@ namespace RenraDex.Keyboard.GD64S
                     }
                     mre.Set();
                     // Mode 7 is assigned before newTaskID is bumped, so the next report uses it.
-                    NavigationViewModel.Instance.MB_Mode = 7;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.ROLL;
                     newTaskID++;
                     IsEnabled = true;
 

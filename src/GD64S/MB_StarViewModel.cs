@@ -79,7 +79,7 @@ namespace RenraDex.Keyboard.GD64S
                     }
                     mre.Set();
                     // Mode 6 is set before newTaskID is bumped, so the next report carries it.
-                    NavigationViewModel.Instance.MB_Mode = 6;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.STAR;
                     newTaskID++;
                     IsEnabled = true;
 

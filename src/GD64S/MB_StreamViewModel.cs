@@ -63,7 +63,7 @@ namespace RenraDex.Keyboard.GD64S
                     }
                     mre.Set();
                     // Mode 5 is set before newTaskID is bumped, so the next report carries it.
-                    NavigationViewModel.Instance.MB_Mode = 5;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.STREAM;
                     newTaskID++;
                     IsEnabled = true;
 

@@ -63,7 +63,7 @@ namespace RenraDex.Keyboard.GD64S
                     }
                     mre.Set();
                     // Mode 9 is assigned before newTaskID is bumped, so the next report uses it.
-                    NavigationViewModel.Instance.MB_Mode = 9;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.WIND;
                     newTaskID++;
                     IsEnabled = true;
 

@@ -69,7 +69,7 @@ namespace RenraDex.Keyboard.GD64S
                             PageThreadInit(30);
                         }
                         mre.Set();
-                        NavigationViewModel.Instance.MC_Mode = 1;
+                        NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.APM_GRADIENT;
                         newTaskID++;
                         IsEnabled = true;
                         break;

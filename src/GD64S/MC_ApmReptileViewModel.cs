@@ -102,7 +102,7 @@ namespace RenraDex.Keyboard.GD64S
                             PageThreadInit(30);
                         }
                         mre.Set();
-                        NavigationViewModel.Instance.MC_Mode = 9;
+                        NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.APM_REPTILE;
                         newTaskID++;
                         IsEnabled = true;
                         break;

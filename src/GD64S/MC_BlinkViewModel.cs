@@ -105,7 +105,7 @@ namespace RenraDex.Keyboard.GD64S
                             PageThreadInit(30);
                         }
                         mre.Set();
-                        NavigationViewModel.Instance.MC_Mode = 8;
+                        NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.BLINK;
                         newTaskID++;
                         IsEnabled = true;
                         break;

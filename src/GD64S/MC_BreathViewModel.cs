@@ -134,7 +134,7 @@ namespace RenraDex.Keyboard.GD64S
                     mre.Set();
                     // Mode 3 is also the byte written at index 3 of each report below; keep the
                     // two in step.
-                    NavigationViewModel.Instance.MC_Mode = 3;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.BREATH;
                     newTaskID++;
                     IsEnabled = true;
                     break;

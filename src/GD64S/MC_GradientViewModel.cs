@@ -81,7 +81,7 @@ namespace RenraDex.Keyboard.GD64S
                     mre.Set();
                     // Unlike the other pages, the report takes its mode byte from MC_Mode, so a
                     // change of MC_Mode elsewhere changes what this page sends.
-                    NavigationViewModel.Instance.MC_Mode = 4;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.GRADIENT;
                     newTaskID++;
                     IsEnabled = true;
                     break;

@@ -108,7 +108,7 @@ namespace RenraDex.Keyboard.GD64S
                     }
                     mre.Set();
                     // Mode 7 matches the fixed byte written at index 3 of the report.
-                    NavigationViewModel.Instance.MC_Mode = 7;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.NORMALLY;
                     newTaskID++;
                     IsEnabled = true;
                     break;

@@ -79,7 +79,7 @@ namespace RenraDex.Keyboard.GD64S
                     }
                     mre.Set();
                     // Mode 6 must match the byte at index 3 of the report.
-                    NavigationViewModel.Instance.MC_Mode = 6;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.STAR;
                     newTaskID++;
                     IsEnabled = true;
                     break;

@@ -79,7 +79,7 @@ namespace RenraDex.Keyboard.GD64S
                     }
                     mre.Set();
                     // Mode 5 must match the byte at index 3 of the report.
-                    NavigationViewModel.Instance.MC_Mode = 5;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.STREAM;
                     newTaskID++;
                     IsEnabled = true;
                     break;

@@ -111,7 +111,7 @@ namespace RenraDex.Keyboard.GD64SE
                     mre.Set();
                     // MB_Mode 3 selects breathing. The newTaskID bump after it makes sure a report
                     // is queued when the page opens, even with nothing edited.
-                    NavigationViewModel.Instance.MB_Mode = 3;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.BREATH;
                     newTaskID++;
                     IsEnabled = true;
                     break;

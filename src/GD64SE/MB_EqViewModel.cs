@@ -280,7 +280,7 @@ namespace RenraDex.Keyboard.GD64SE
                     mre.Set();
                     // MB_Mode 1 selects the equalizer. Byte 2 of the report is read from
                     // mixButtom.mode, not set here directly.
-                    NavigationViewModel.Instance.MB_Mode = 1;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.EQ;
                     newTaskID++;
                     IsEnabled = true;
                     break;

@@ -58,7 +58,7 @@ namespace RenraDex.Keyboard.GD64SE
                     }
                     mre.Set();
                     // MB_Mode 4 selects the gradient. The newTaskID bump queues a report on open.
-                    NavigationViewModel.Instance.MB_Mode = 4;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.GRADIENT;
                     newTaskID++;
                     IsEnabled = true;
                     break;

@@ -94,7 +94,7 @@ namespace RenraDex.Keyboard.GD64SE
 					}
 					this.mre.Set();
 					// Mode 2 is the steady-colour mode and is written into byte 2 of each packet.
-					NavigationViewModel.Instance.MB_Mode = 2;
+					NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.NORMALLY;
 					newTaskID++;
 					this.IsEnabled = true;
 					break;

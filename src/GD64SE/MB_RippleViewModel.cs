@@ -66,7 +66,7 @@ namespace RenraDex.Keyboard.GD64SE
 					this.mre.Set();
 					// Mode 8 selects ripple. The packet, however, sends mixButtom.mode, not
 					// MB_Mode.
-					NavigationViewModel.Instance.MB_Mode = 8;
+					NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.RIPPLE;
 					newTaskID++;
 					this.IsEnabled = true;
 					break;

@@ -68,7 +68,7 @@ namespace RenraDex.Keyboard.GD64SE
 					}
 					this.mre.Set();
 					// Mode 7 selects roll. The packet sends mixButtom.mode in byte 2.
-					NavigationViewModel.Instance.MB_Mode = 7;
+					NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.ROLL;
 					newTaskID++;
 					this.IsEnabled = true;
 					break;

@@ -87,7 +87,7 @@ namespace RenraDex.Keyboard.GD64SE
 					}
 					this.mre.Set();
 					// Mode 6 selects star. The packet sends mixButtom.mode in byte 2.
-					NavigationViewModel.Instance.MB_Mode = 6;
+					NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.STAR;
 					newTaskID++;
 					this.IsEnabled = true;
 					break;

@@ -65,7 +65,7 @@ namespace RenraDex.Keyboard.GD64SE
 					}
 					this.mre.Set();
 					// Mode 5 selects stream. The packet sends mixButtom.mode in byte 2.
-					NavigationViewModel.Instance.MB_Mode = 5;
+					NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.STREAM;
 					newTaskID++;
 					this.IsEnabled = true;
 					break;

@@ -68,7 +68,7 @@ namespace RenraDex.Keyboard.GD64SE
 					}
 					this.mre.Set();
 					// Mode 9 selects wind. The packet sends mixButtom.mode in byte 2.
-					NavigationViewModel.Instance.MB_Mode = 9;
+					NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.WIND;
 					newTaskID++;
 					this.IsEnabled = true;
 					break;

@@ -87,7 +87,7 @@ namespace RenraDex.Keyboard.GD64SE
                     // mre gates the page thread: Set lets it queue packets, and Reset in CLOSE
                     // pauses it without ending it.
                     mre.Set();
-                    NavigationViewModel.Instance.MC_Mode = 3;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.BREATH;
                     // Bumping newTaskID marks the settings as changed so the page thread picks up
                     // the new mode at once.
                     newTaskID++;
@@ -186,7 +186,7 @@ namespace RenraDex.Keyboard.GD64SE
                     }
                     mre.Set();
                     // Mode 4 is what identifies the gradient effect to the page thread's packet.
-                    NavigationViewModel.Instance.MC_Mode = 4;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.GRADIENT;
                     newTaskID++;
                     IsEnabled = true;
                     break;
@@ -282,7 +282,7 @@ namespace RenraDex.Keyboard.GD64SE
                         PageThreadInit(30);
                     }
                     mre.Set();
-                    NavigationViewModel.Instance.MC_Mode = 7;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.NORMALLY;
                     newTaskID++;
                     IsEnabled = true;
                     break;
@@ -356,7 +356,7 @@ namespace RenraDex.Keyboard.GD64SE
                         PageThreadInit(30);
                     }
                     mre.Set();
-                    NavigationViewModel.Instance.MC_Mode = 6;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.STAR;
                     newTaskID++;
                     IsEnabled = true;
                     break;
@@ -425,7 +425,7 @@ namespace RenraDex.Keyboard.GD64SE
                         PageThreadInit(30);
                     }
                     mre.Set();
-                    NavigationViewModel.Instance.MC_Mode = 5;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.STREAM;
                     newTaskID++;
                     IsEnabled = true;
                     break;

@@ -167,7 +167,7 @@ namespace RenraDex.Keyboard.ID68
                     }
                     mre.Set();
                     // 13 matches the mode byte that PageThread_Proc writes into each report.
-                    NavigationViewModel.Instance.MB_Mode = 13;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.ASSOCIATE;
                     // Bumping the task id marks the current settings as new work for the page
                     // thread.
                     newTaskID++;

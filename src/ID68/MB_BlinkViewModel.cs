@@ -124,7 +124,7 @@ namespace RenraDex.Keyboard.ID68
                         PageThreadInit(30);
                     }
                     // 18 matches the mode byte written at offset 2 of each report.
-                    mre.Set(); NavigationViewModel.Instance.MB_Mode = 18;
+                    mre.Set(); NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.BLINK;
                     newTaskID++;
                     IsEnabled = true;
                     break;

@@ -108,7 +108,7 @@ namespace RenraDex.Keyboard.ID68
                         PageThreadInit(30);
                     }
                     // 3 matches the mode byte written at offset 2 of each report.
-                    mre.Set(); NavigationViewModel.Instance.MB_Mode = 3;
+                    mre.Set(); NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.BREATH;
                     newTaskID++;
                     IsEnabled = true;
                     break;

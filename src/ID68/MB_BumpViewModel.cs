@@ -110,7 +110,7 @@ namespace RenraDex.Keyboard.ID68
                         PageThreadInit(30);
                     }
                     // 15 matches the mode byte written at offset 2 of each report.
-                    mre.Set(); NavigationViewModel.Instance.MB_Mode = 15;
+                    mre.Set(); NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.BUMP;
                     newTaskID++;
                     IsEnabled = true;
                     break;

@@ -108,7 +108,7 @@ namespace RenraDex.Keyboard.ID68
                         PageThreadInit(30);
                     }
                     // 14 matches the mode byte written at offset 2 of each report.
-                    mre.Set(); NavigationViewModel.Instance.MB_Mode = 14;
+                    mre.Set(); NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.CROSS;
                     newTaskID++;
                     IsEnabled = true;
                     break;

@@ -144,7 +144,7 @@ namespace RenraDex.Keyboard.ID68
                     // setter starts accepting values.
                     mre.Set();
                     // Mode 22 matches the mode byte this page writes at packet offset 2.
-                    NavigationViewModel.Instance.MB_Mode = 22;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.FPS;
                     newTaskID++;
                     this.IsEnabled = true;
                     break;

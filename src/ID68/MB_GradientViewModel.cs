@@ -99,7 +99,7 @@ namespace RenraDex.Keyboard.ID68
                     }
                     mre.Set();
                     // This page selects mode 4.
-                    NavigationViewModel.Instance.MB_Mode = 4;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.GRADIENT;
                     newTaskID++;
                     this.IsEnabled = true;
                     break;

@@ -153,7 +153,7 @@ namespace RenraDex.Keyboard.ID68
                     // Resume the thread before enabling so accepted colour edits get sent.
                     mre.Set();
                     // Mode 11 matches the mode byte written at offset 2 below.
-                    NavigationViewModel.Instance.MB_Mode = 11;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.LADDER;
                     newTaskID++;
                     this.IsEnabled = true;
                     break;

@@ -139,7 +139,7 @@ namespace RenraDex.Keyboard.ID68
                     // sent.
                     mre.Set();
                     // Mode 20 matches the mode byte written at offset 2 below.
-                    NavigationViewModel.Instance.MB_Mode = 20;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.LOVE;
                     newTaskID++;
                     this.IsEnabled = true;
                     break;

@@ -96,7 +96,7 @@ namespace RenraDex.Keyboard.ID68
                     // just release it through mre.
                     if (tPage == null) PageThreadInit(30);
                     mre.Set();
-                    NavigationViewModel.Instance.MB_Mode = 21;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.MOBA;
                     newTaskID++;
                     // IsEnabled is set last, so the colour setter starts accepting changes only
                     // after the mode and task id are in place.

@@ -70,7 +70,7 @@ namespace RenraDex.Keyboard.ID68
                     mre.Set();
                     // MB_Mode is set to 2 here. The page thread always writes 2 into byte 2,
                     // so a change to MB_Mode from elsewhere does not change what is sent.
-                    NavigationViewModel.Instance.MB_Mode = 2;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.NORMALLY;
                     newTaskID++;
                     IsEnabled = true;
                     break;

@@ -90,7 +90,7 @@ namespace RenraDex.Keyboard.ID68
                     if (tPage == null) PageThreadInit(30);
                     mre.Set();
                     // MB_Mode 12 matches the constant this page writes into byte 2.
-                    NavigationViewModel.Instance.MB_Mode = 12;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.RAIN;
                     newTaskID++;
                     IsEnabled = true;
                     break;

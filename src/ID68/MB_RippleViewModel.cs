@@ -86,7 +86,7 @@ namespace RenraDex.Keyboard.ID68
                     if (tPage == null) PageThreadInit(30);
                     mre.Set();
                     // OPEN records 8 in MB_Mode, and the page thread always sends 8 in byte 2.
-                    NavigationViewModel.Instance.MB_Mode = 8;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.RIPPLE;
                     newTaskID++;
                     IsEnabled = true;
                     break;

@@ -108,7 +108,7 @@ namespace RenraDex.Keyboard.ID68
                     if (tPage == null) PageThreadInit(30);
                     mre.Set();
                     // OPEN sets MB_Mode to 7, and the page thread always sends 7 in byte 2.
-                    NavigationViewModel.Instance.MB_Mode = 7;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.ROLL;
                     newTaskID++;
                     IsEnabled = true;
                     break;

@@ -118,7 +118,7 @@ namespace RenraDex.Keyboard.ID68
                     this.mre.Set();
 
                     // Selects mode 17, the same value this page writes into byte 2 of its command.
-                    NavigationViewModel.Instance.MB_Mode = 17;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.ROTATION;
                     ++this.newTaskID;
 
                     this.IsEnabled = true;

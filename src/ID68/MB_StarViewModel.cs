@@ -116,7 +116,7 @@ namespace RenraDex.Keyboard.ID68
                     this.mre.Set();
 
                     // Sets mode 6, and the command always carries 6 in byte 2.
-                    NavigationViewModel.Instance.MB_Mode = 6;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.STAR;
                     ++this.newTaskID;
 
                     this.IsEnabled = true;

@@ -121,7 +121,7 @@ namespace RenraDex.Keyboard.ID68
                     this.mre.Set();
 
                     // Mode 5 is selected here, and the command's byte 2 is always 5.
-                    NavigationViewModel.Instance.MB_Mode = 5;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.STREAM;
                     ++this.newTaskID;
 
                     this.IsEnabled = true;

@@ -107,7 +107,7 @@ namespace RenraDex.Keyboard.ID68
                     this.mre.Set();
 
                     // Mode 10 matches the fixed byte 2 this page writes.
-                    NavigationViewModel.Instance.MB_Mode = 10;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.WAVE;
                     ++this.newTaskID;
 
                     this.IsEnabled = true;

@@ -107,7 +107,7 @@ namespace RenraDex.Keyboard.ID68
                     this.mre.Set();
 
                     // Sets mode 9, and byte 2 of the command is always 9.
-                    NavigationViewModel.Instance.MB_Mode = 9;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.WIND;
                     ++this.newTaskID;
 
                     this.IsEnabled = true;

@@ -152,7 +152,7 @@ namespace RenraDex.Keyboard.ID68
                         }
                         mre.Set();
                         // The mode value 16 is the same value the report below writes to byte 2.
-                        NavigationViewModel.Instance.MB_Mode = 16;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.WV;
                         newTaskID++;
                         IsEnabled = true;
                     }

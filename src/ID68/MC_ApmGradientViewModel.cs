@@ -94,7 +94,7 @@ namespace RenraDex.Keyboard.ID68
                         }
                         mre.Set();
                         // The mode value 1 is the same value the report below writes to byte 3.
-                        NavigationViewModel.Instance.MC_Mode = 1;
+                        NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.APM_GRADIENT;
                         newTaskID++;
                         IsEnabled = true;
                     }

@@ -123,7 +123,7 @@ namespace RenraDex.Keyboard.ID68
 
                     // Mode 13 is the galloping effect; it matches byte 3 of the report built in
                     // PageThread_Proc.
-                    NavigationViewModel.Instance.MC_Mode = 13;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.HORSE;
                     newTaskID++;
 
                     IsEnabled = true;

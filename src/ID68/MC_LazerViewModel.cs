@@ -121,7 +121,7 @@ namespace RenraDex.Keyboard.ID68
 
                     // Mode 12 is the laser effect; it matches byte 3 of the report built in
                     // PageThread_Proc.
-                    NavigationViewModel.Instance.MC_Mode = 12;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.LAZER;
                     newTaskID++;
 
                     IsEnabled = true;

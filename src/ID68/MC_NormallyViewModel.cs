@@ -99,7 +99,7 @@ namespace RenraDex.Keyboard.ID68
 
                     // Mode 7 is the steady colour effect; it matches byte 3 of the report built in
                     // PageThread_Proc.
-                    NavigationViewModel.Instance.MC_Mode = 7;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.NORMALLY;
                     newTaskID++;
 
                     IsEnabled = true;

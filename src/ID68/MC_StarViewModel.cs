@@ -77,7 +77,7 @@ namespace RenraDex.Keyboard.ID68
 
                     // Mode 6 is the stars effect; it matches byte 3 of the report built in
                     // PageThread_Proc.
-                    NavigationViewModel.Instance.MC_Mode = 6;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.STAR;
                     newTaskID++;
 
                     IsEnabled = true;

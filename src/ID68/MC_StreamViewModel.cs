@@ -77,7 +77,7 @@ namespace RenraDex.Keyboard.ID68
 
                     // Mode 5 is the streaming effect; it matches byte 3 of the report built in
                     // PageThread_Proc.
-                    NavigationViewModel.Instance.MC_Mode = 5;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.STREAM;
                     newTaskID++;
 
                     IsEnabled = true;

@@ -121,7 +121,7 @@ namespace RenraDex.Keyboard.ID68
 
                     // Mode 10 is the timer effect; it matches byte 3 of the report built in
                     // PageThread_Proc.
-                    NavigationViewModel.Instance.MC_Mode = 10;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.TIMER;
                     newTaskID++;
 
                     IsEnabled = true;

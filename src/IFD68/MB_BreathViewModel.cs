@@ -122,7 +122,7 @@ namespace RenraDex.Keyboard.IFD68
                     mre.Set();
                     // Mode 3 selects breathing. The newTaskID bump after it makes sure the current
                     // settings are sent even if nothing was edited.
-                    NavigationViewModel.Instance.MB_Mode = 3;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.BREATH;
                     newTaskID++;
                     IsEnabled = true;
                     break;

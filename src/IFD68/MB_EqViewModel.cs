@@ -284,7 +284,7 @@ namespace RenraDex.Keyboard.IFD68
                     }
                     mre.Set();
                     // Mode 1 selects the equalizer.
-                    NavigationViewModel.Instance.MB_Mode = 1;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.EQ;
                     newTaskID++;
                     IsEnabled = true;
                     break;

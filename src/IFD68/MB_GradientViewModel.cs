@@ -66,7 +66,7 @@ namespace RenraDex.Keyboard.IFD68
                     mre.Set();
                     // Mode 4 selects gradient, and the newTaskID bump makes the page queue its
                     // settings on open.
-                    NavigationViewModel.Instance.MB_Mode = 4;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.GRADIENT;
                     newTaskID++;
                     IsEnabled = true;
                     break;

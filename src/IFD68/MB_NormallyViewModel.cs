@@ -98,7 +98,7 @@ namespace RenraDex.Keyboard.IFD68
                         }
                         mre.Set();
                         // Static colour switches the keyboard to mode 2.
-                        NavigationViewModel.Instance.MB_Mode = 2;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.NORMALLY;
                         newTaskID++;
                         IsEnabled = true;
                     }

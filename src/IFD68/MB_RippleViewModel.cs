@@ -68,7 +68,7 @@ namespace RenraDex.Keyboard.IFD68
                         }
                         mre.Set();
                         // Ripple switches the keyboard to mode 8.
-                        NavigationViewModel.Instance.MB_Mode = 8;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.RIPPLE;
                         newTaskID++;
                         IsEnabled = true;
                     }

@@ -70,7 +70,7 @@ namespace RenraDex.Keyboard.IFD68
                         }
                         mre.Set();
                         // Roll switches the keyboard to mode 7.
-                        NavigationViewModel.Instance.MB_Mode = 7;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.ROLL;
                         newTaskID++;
                         IsEnabled = true;
                     }

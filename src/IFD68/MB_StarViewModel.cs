@@ -88,7 +88,7 @@ namespace RenraDex.Keyboard.IFD68
                         }
                         mre.Set();
                         // Starlight switches the keyboard to mode 6.
-                        NavigationViewModel.Instance.MB_Mode = 6;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.STAR;
                         newTaskID++;
                         IsEnabled = true;
                     }

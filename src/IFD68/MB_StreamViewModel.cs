@@ -68,7 +68,7 @@ namespace RenraDex.Keyboard.IFD68
                         }
                         mre.Set();
                         // Stream switches the keyboard to mode 5.
-                        NavigationViewModel.Instance.MB_Mode = 5;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.STREAM;
                         newTaskID++;
                         IsEnabled = true;
                     }

@@ -68,7 +68,7 @@ namespace RenraDex.Keyboard.IFD68
                         }
                         mre.Set();
                         // Wind switches the keyboard to mode 9.
-                        NavigationViewModel.Instance.MB_Mode = 9;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.WIND;
                         newTaskID++;
                         IsEnabled = true;
                     }

@@ -116,7 +116,7 @@ namespace RenraDex.Keyboard.IFD68
                     mre.Set();
                     // Records breathing as the current mode before newTaskID is bumped, matching
                     // the mode byte 3 this page writes.
-                    NavigationViewModel.Instance.MC_Mode = 3;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.BREATH;
                     newTaskID++;
                     IsEnabled = true;
                     break;

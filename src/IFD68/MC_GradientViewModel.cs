@@ -72,7 +72,7 @@ namespace RenraDex.Keyboard.IFD68
                     mre.Set();
                     // Gradient is mode 4; the page thread reads this value back when it fills in
                     // the mode byte.
-                    NavigationViewModel.Instance.MC_Mode = 4;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.GRADIENT;
                     newTaskID++;
                     IsEnabled = true;
                     break;

@@ -94,7 +94,7 @@ namespace RenraDex.Keyboard.IFD68
                     }
                     mre.Set();
                     // Steady light is mode 7, the same value written to byte 3 of its packet.
-                    NavigationViewModel.Instance.MC_Mode = 7;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.NORMALLY;
                     newTaskID++;
                     IsEnabled = true;
                     break;

@@ -73,7 +73,7 @@ namespace RenraDex.Keyboard.IFD68
                     }
                     mre.Set();
                     // Star is mode 6, matching the mode byte 6 written to its packet.
-                    NavigationViewModel.Instance.MC_Mode = 6;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.STAR;
                     newTaskID++;
                     IsEnabled = true;
                     break;

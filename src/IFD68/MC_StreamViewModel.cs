@@ -72,7 +72,7 @@ namespace RenraDex.Keyboard.IFD68
                     }
                     mre.Set();
                     // Flowing light is mode 5, matching the mode byte 5 written to its packet.
-                    NavigationViewModel.Instance.MC_Mode = 5;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.STREAM;
                     newTaskID++;
                     IsEnabled = true;
                     break;

@@ -126,7 +126,7 @@ namespace RenraDex.Keyboard.IFDNL68
                         mre.Set();
                         // The mode number selects the breathing effect for the navigation model,
                         // and newTaskID++ forces the current settings to be sent again.
-                        NavigationViewModel.Instance.MB_Mode = 3;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.BREATH;
                         newTaskID++;
                         IsEnabled = true;
                     }

@@ -299,7 +299,7 @@ namespace RenraDex.Keyboard.IFDNL68
                         mre.Set();
                         // The mode number selects the equaliser effect; newTaskID++ makes the
                         // current settings go out again.
-                        NavigationViewModel.Instance.MB_Mode = 1;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.EQ;
                         newTaskID++;
                         IsEnabled = true;
                     }

@@ -78,7 +78,7 @@ namespace RenraDex.Keyboard.IFDNL68
                         mre.Set();
                         // The mode number selects the gradient effect; newTaskID++ makes the
                         // current settings go out again.
-                        NavigationViewModel.Instance.MB_Mode = 4;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.GRADIENT;
                         newTaskID++;
                         IsEnabled = true;
                     }

@@ -108,7 +108,7 @@ namespace RenraDex.Keyboard.IFDNL68
                         mre.Set();
                         // Mode 2 selects the steady-colour effect; this value goes into byte 2 of
                         // every report from this page.
-                        NavigationViewModel.Instance.MB_Mode = 2;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.NORMALLY;
                         newTaskID++;
                         IsEnabled = true;
                     }

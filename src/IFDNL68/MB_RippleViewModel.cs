@@ -68,7 +68,7 @@ namespace RenraDex.Keyboard.IFDNL68
                         mre.Set();
                         // Mode 8 selects ripple; setting it before bumping newTaskID means the
                         // change is seen together with the new mode.
-                        NavigationViewModel.Instance.MB_Mode = 8;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.RIPPLE;
                         newTaskID++;
                         IsEnabled = true;
                     }

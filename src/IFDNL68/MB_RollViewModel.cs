@@ -69,7 +69,7 @@ namespace RenraDex.Keyboard.IFDNL68
                         }
                         mre.Set();
                         // Mode 7 selects the scroll effect.
-                        NavigationViewModel.Instance.MB_Mode = 7;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.ROLL;
                         newTaskID++;
                         IsEnabled = true;
                     }

@@ -83,7 +83,7 @@ namespace RenraDex.Keyboard.IFDNL68
                         }
                         mre.Set();
                         // Mode 6 selects the starlight effect.
-                        NavigationViewModel.Instance.MB_Mode = 6;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.STAR;
                         newTaskID++;
                         IsEnabled = true;
                     }

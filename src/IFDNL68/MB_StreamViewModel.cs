@@ -68,7 +68,7 @@ namespace RenraDex.Keyboard.IFDNL68
                         }
                         mre.Set();
                         // Mode 5 selects the colour flow effect.
-                        NavigationViewModel.Instance.MB_Mode = 5;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.STREAM;
                         newTaskID++;
                         IsEnabled = true;
                     }

@@ -68,7 +68,7 @@ namespace RenraDex.Keyboard.IFDNL68
                         }
                         mre.Set();
                         // Mode 9 selects the wind effect.
-                        NavigationViewModel.Instance.MB_Mode = 9;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.WIND;
                         newTaskID++;
                         IsEnabled = true;
                     }

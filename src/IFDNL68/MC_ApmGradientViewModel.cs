@@ -59,7 +59,7 @@ namespace RenraDex.Keyboard.IFDNL68
                         if (tPage == null)
                             PageThreadInit(30);
                         mre.Set();
-                        NavigationViewModel.Instance.MC_Mode = 1;  //设置GB当前模式为灯效1组合.
+                        NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.APM_GRADIENT;  //设置GB当前模式为灯效1组合.
                         newTaskID++;  //代表任务更新.
                         IsEnabled = true;
                     }

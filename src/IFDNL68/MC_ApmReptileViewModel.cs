@@ -91,7 +91,7 @@ namespace RenraDex.Keyboard.IFDNL68
                         mre.Set();
                         // Must match byte 3 of the packet (9); this code never changes MC_Mode
                         // back on CLOSE.
-                        NavigationViewModel.Instance.MC_Mode = 9;  //设置GB当前模式为灯效9组合.
+                        NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.APM_REPTILE;  //设置GB当前模式为灯效9组合.
                         newTaskID++;  //代表任务更新.
                         IsEnabled = true;
                     }

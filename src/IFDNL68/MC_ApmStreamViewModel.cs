@@ -59,7 +59,7 @@ namespace RenraDex.Keyboard.IFDNL68
                         mre.Set();
                         // MC_Mode and byte 3 of the packet must use the same number, 2, for this
                         // effect.
-                        NavigationViewModel.Instance.MC_Mode = 2;  //设置GB当前模式为灯效2组合.
+                        NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.APM_STREAM;  //设置GB当前模式为灯效2组合.
                         newTaskID++;  //代表任务更新.
                         IsEnabled = true;
                     }

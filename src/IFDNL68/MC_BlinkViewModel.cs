@@ -87,7 +87,7 @@ namespace RenraDex.Keyboard.IFDNL68
                             PageThreadInit(30);
                         mre.Set();
                         // Must equal the effect byte 8 that this page writes at offset 3.
-                        NavigationViewModel.Instance.MC_Mode = 8;  //设置GB当前模式为灯效8组合.
+                        NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.BLINK;  //设置GB当前模式为灯效8组合.
                         newTaskID++;  //代表任务更新.
                         IsEnabled = true;
                     }

@@ -115,7 +115,7 @@ namespace RenraDex.Keyboard.IFDNL68
                         // bumped task ID be picked up on the next pass.
                         mre.Set();
                         // 进入页面立即设置模式
-                        NavigationViewModel.Instance.MC_Mode = 3;
+                        NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.BREATH;
                         newTaskID++;
 
                         IsEnabled = true;

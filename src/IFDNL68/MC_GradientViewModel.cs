@@ -70,7 +70,7 @@ namespace RenraDex.Keyboard.IFDNL68
                         mre.Set();
                         // The mode is set when the page opens so the next queued report carries
                         // it.
-                        NavigationViewModel.Instance.MC_Mode = 4;
+                        NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.GRADIENT;
                         newTaskID++;
 
                         IsEnabled = true;

@@ -93,7 +93,7 @@ namespace RenraDex.Keyboard.IFDNL68
 
                         mre.Set();
                         // Mode 7 matches the literal written to byte 3 of each report.
-                        NavigationViewModel.Instance.MC_Mode = 7;
+                        NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.NORMALLY;
                         newTaskID++;
 
                         IsEnabled = true;

@@ -67,7 +67,7 @@ namespace RenraDex.Keyboard.IFDNL68
 
                         mre.Set();
                         // Mode 6 matches the literal written to byte 3 of each report.
-                        NavigationViewModel.Instance.MC_Mode = 6;
+                        NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.STAR;
                         newTaskID++;
 
                         IsEnabled = true;

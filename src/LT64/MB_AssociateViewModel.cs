@@ -69,7 +69,7 @@ namespace RenraDex.Keyboard.LT64
                         if (tPage == null) PageThreadInit(30);
                         mre.Set();//激活线程
                         //指明当前为关联模式
-                        NavigationViewModel.Instance.MB_Mode = 13;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.ASSOCIATE;
                         // Bumping newTaskID marks the page state as changed, so the thread has
                         // fresh work after reopening.
                         newTaskID++;

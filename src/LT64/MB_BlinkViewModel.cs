@@ -95,7 +95,7 @@ namespace RenraDex.Keyboard.LT64
                         if (tPage == null) PageThreadInit(30);
                         mre.Set();//激活线程
                         // 18 must match byte 2 of the blink packet.
-                        NavigationViewModel.Instance.MB_Mode = 18;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.BLINK;
                         newTaskID++;
                         IsEnabled = true;
                     }

@@ -81,7 +81,7 @@ namespace RenraDex.Keyboard.LT64
                         if (tPage == null) PageThreadInit(30);
                         mre.Set();//激活线程
                         //指明当前为呼吸模式
-                        NavigationViewModel.Instance.MB_Mode = 3;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.BREATH;
                         newTaskID++;
                         IsEnabled = true;
                     }

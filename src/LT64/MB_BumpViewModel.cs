@@ -81,7 +81,7 @@ namespace RenraDex.Keyboard.LT64
                         if (tPage == null) PageThreadInit(30);
                         mre.Set();//激活线程
                         // 15 must match byte 2 of the bump packet.
-                        NavigationViewModel.Instance.MB_Mode = 15;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.BUMP;
                         newTaskID++;
                         IsEnabled = true;
                     }

@@ -81,7 +81,7 @@ namespace RenraDex.Keyboard.LT64
                         if (tPage == null) PageThreadInit(30);
                         mre.Set();//激活线程
                         // 14 must match byte 2 of the cross packet.
-                        NavigationViewModel.Instance.MB_Mode = 14;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.CROSS;
                         newTaskID++;
                         IsEnabled = true;
                     }

@@ -151,7 +151,7 @@ namespace RenraDex.Keyboard.LT64
                         mre.Set();
                         // Engine 19 selects this effect on the device, and it matches the value
                         // written to byte 2 of the frame.
-                        NavigationViewModel.Instance.MB_Mode = 19;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.DONUT;
                         // Forces one frame after opening even when no setting changed, so the
                         // device is switched to this mode.
                         newTaskID++;

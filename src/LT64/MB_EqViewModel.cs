@@ -514,7 +514,7 @@ namespace RenraDex.Keyboard.LT64
                         mre.Set();
                         // Mode 1 is set for page selection, but byte 2 of the frame sends
                         // mixButtom.mode.
-                        NavigationViewModel.Instance.MB_Mode = 1;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.EQ;
                         newTaskID++;
                         IsEnabled = true;
                     } break;

@@ -121,7 +121,7 @@ namespace RenraDex.Keyboard.LT64
                     // pauses the loop without ending the thread.
                     mre.Set();
                     // Mode 21 matches the mode byte that PageThread_Proc writes at offset 2.
-                    NavigationViewModel.Instance.MB_Mode = 21;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.MOBA;
                     ++newTaskID;
                     IsEnabled = true;
                     break;

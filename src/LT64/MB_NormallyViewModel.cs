@@ -94,7 +94,7 @@ namespace RenraDex.Keyboard.LT64
                     mre.Set();
                     // The mode byte of the command is read back from MB_Mode, so whatever value
                     // MB_Mode holds when the loop runs is what gets sent.
-                    NavigationViewModel.Instance.MB_Mode = 2;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.NORMALLY;
                     ++newTaskID;
                     IsEnabled = true;
                     break;

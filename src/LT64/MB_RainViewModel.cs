@@ -109,7 +109,7 @@ namespace RenraDex.Keyboard.LT64
                     }
                     mre.Set();
                     // Mode 12 matches the constant that PageThread_Proc writes at offset 2.
-                    NavigationViewModel.Instance.MB_Mode = 12;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.RAIN;
                     ++newTaskID;
                     IsEnabled = true;
                     break;

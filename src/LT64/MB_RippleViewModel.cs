@@ -109,7 +109,7 @@ namespace RenraDex.Keyboard.LT64
                     mre.Set();
                     // OPEN sets MB_Mode to 8. However, PageThread_Proc takes its mode byte from
                     // mixButtom.mode, not from MB_Mode.
-                    NavigationViewModel.Instance.MB_Mode = 8;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.RIPPLE;
                     ++newTaskID;
                     IsEnabled = true;
                     break;

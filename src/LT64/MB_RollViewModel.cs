@@ -126,7 +126,7 @@ namespace RenraDex.Keyboard.LT64
                     mre.Set();
                     // OPEN sets MB_Mode to 7, while the command's mode byte is read from
                     // mixButtom.mode.
-                    NavigationViewModel.Instance.MB_Mode = 7;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.ROLL;
                     ++newTaskID;
                     IsEnabled = true;
                     break;

@@ -118,7 +118,7 @@ namespace RenraDex.Keyboard.LT64
                     mre.Set();
                     // Mode 17 is the number this page writes to MB_Mode and also sends in byte 2
                     // of its report.
-                    NavigationViewModel.Instance.MB_Mode = 17;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.ROTATION;
                     newTaskID++;
                     IsEnabled = true;
                     break;

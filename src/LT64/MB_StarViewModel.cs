@@ -116,7 +116,7 @@ namespace RenraDex.Keyboard.LT64
                     mre.Set();
                     // This page sets MB_Mode to 6, but its report sends mixButtom.mode in byte 2
                     // rather than a fixed number.
-                    NavigationViewModel.Instance.MB_Mode = 6;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.STAR;
                     newTaskID++;
                     IsEnabled = true;
                     break;

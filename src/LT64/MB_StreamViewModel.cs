@@ -127,7 +127,7 @@ namespace RenraDex.Keyboard.LT64
                     mre.Set();
                     // This page sets MB_Mode to 5, while its report sends mixButtom.mode in byte
                     // 2.
-                    NavigationViewModel.Instance.MB_Mode = 5;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.STREAM;
                     newTaskID++;
                     IsEnabled = true;
                     break;

@@ -114,7 +114,7 @@ namespace RenraDex.Keyboard.LT64
                     mre.Set();
                     // Mode 10 is written to MB_Mode here and also sent as the fixed byte 2 of this
                     // page's report.
-                    NavigationViewModel.Instance.MB_Mode = 10;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.WAVE;
                     newTaskID++;
                     IsEnabled = true;
                     break;

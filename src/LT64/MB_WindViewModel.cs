@@ -114,7 +114,7 @@ namespace RenraDex.Keyboard.LT64
                     mre.Set();
                     // This page sets MB_Mode to 9, while its report sends mixButtom.mode in byte
                     // 2.
-                    NavigationViewModel.Instance.MB_Mode = 9;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.WIND;
                     newTaskID++;
                     IsEnabled = true;
                     break;

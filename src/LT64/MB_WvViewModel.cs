@@ -155,7 +155,7 @@ namespace RenraDex.Keyboard.LT64
                         mre.Set();
 
                         // Selects this effect as the current mode before the change is counted.
-                        NavigationViewModel.Instance.MB_Mode = 16;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.WV;
                         newTaskID++;
 
                         IsEnabled = true;

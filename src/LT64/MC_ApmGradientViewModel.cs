@@ -97,7 +97,7 @@ namespace RenraDex.Keyboard.LT64
                         mre.Set();
 
                         // Selects this effect as the current mode before the change is counted.
-                        NavigationViewModel.Instance.MC_Mode = 1;
+                        NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.APM_GRADIENT;
                         newTaskID++;
 
                         IsEnabled = true;

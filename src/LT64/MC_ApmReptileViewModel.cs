@@ -135,7 +135,7 @@ namespace RenraDex.Keyboard.LT64
                     mre.Set();
                     // Mode 9 selects this effect; it is set before newTaskID is bumped so the
                     // change is seen together with the new mode.
-                    NavigationViewModel.Instance.MC_Mode = 9;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.APM_REPTILE;
                     newTaskID++;
                     IsEnabled = true;
 

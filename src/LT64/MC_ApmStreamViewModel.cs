@@ -82,7 +82,7 @@ namespace RenraDex.Keyboard.LT64
                     }
                     mre.Set();
                     // Mode 2 selects this effect and matches byte 3 of the command built below.
-                    NavigationViewModel.Instance.MC_Mode = 2;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.APM_STREAM;
                     newTaskID++;
                     IsEnabled = true;
 

@@ -122,7 +122,7 @@ namespace RenraDex.Keyboard.LT64
                     }
                     mre.Set();
                     // Mode 8 selects blink and matches byte 3 of the command below.
-                    NavigationViewModel.Instance.MC_Mode = 8;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.BLINK;
                     newTaskID++;
                     IsEnabled = true;
 

@@ -121,7 +121,7 @@ namespace RenraDex.Keyboard.LT64
                     }
                     mre.Set();
                     // Mode 3 selects breathing and matches byte 3 of the command below.
-                    NavigationViewModel.Instance.MC_Mode = 3;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.BREATH;
                     newTaskID++;
                     IsEnabled = true;
 

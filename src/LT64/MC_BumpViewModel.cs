@@ -121,7 +121,7 @@ namespace RenraDex.Keyboard.LT64
                     }
                     mre.Set();
                     // Mode 11 selects bump and matches byte 3 (0x0b) of the command below.
-                    NavigationViewModel.Instance.MC_Mode = 11;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.BUMP;
                     newTaskID++;
                     IsEnabled = true;
 

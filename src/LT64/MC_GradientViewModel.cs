@@ -82,7 +82,7 @@ namespace RenraDex.Keyboard.LT64
                     }
                     mre.Set();
                     // Mode 4 selects gradient.
-                    NavigationViewModel.Instance.MC_Mode = 4;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.GRADIENT;
                     newTaskID++;
                     IsEnabled = true;
 

@@ -112,7 +112,7 @@ namespace RenraDex.Keyboard.LT67
 						PageThreadInit(30);
 					mre.Set();
 					// MB_Mode must match the mode byte this page writes at offset 2 of its packet.
-					NavigationViewModel.Instance.MB_Mode = 13;
+					NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.ASSOCIATE;
 					newTaskID++;
 					IsEnabled = true;
 

@@ -107,7 +107,7 @@ namespace RenraDex.Keyboard.LT67
 						PageThreadInit(30);
 					mre.Set();
 					// Mode 18 matches the mode byte this page writes at offset 2.
-					NavigationViewModel.Instance.MB_Mode = 18;
+					NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.BLINK;
 					newTaskID++;
 					IsEnabled = true;
 					break;

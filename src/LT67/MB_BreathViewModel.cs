@@ -93,7 +93,7 @@ namespace RenraDex.Keyboard.LT67
 						PageThreadInit(30);
 					mre.Set();
 					// Must stay equal to the mode byte 3 written at offset 2 below.
-					NavigationViewModel.Instance.MB_Mode = 3;
+					NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.BREATH;
 					newTaskID++;
 					IsEnabled = true;
 					break;

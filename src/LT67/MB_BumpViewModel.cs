@@ -92,7 +92,7 @@ namespace RenraDex.Keyboard.LT67
 						PageThreadInit(30);
 					mre.Set();
 					// Must match the mode byte 15 written at offset 2 below.
-					NavigationViewModel.Instance.MB_Mode = 15;
+					NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.BUMP;
 					newTaskID++;
 					IsEnabled = true;
 					break;

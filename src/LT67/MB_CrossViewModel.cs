@@ -93,7 +93,7 @@ namespace RenraDex.Keyboard.LT67
 						PageThreadInit(30);
 					mre.Set();
 					// Must match the mode byte 14 written at offset 2 below.
-					NavigationViewModel.Instance.MB_Mode = 14;
+					NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.CROSS;
 					newTaskID++;
 					IsEnabled = true;
 					break;

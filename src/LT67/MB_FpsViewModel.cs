@@ -134,7 +134,7 @@ namespace RenraDex.Keyboard.LT67
                         mre.Set();
                         // Sets MB_Mode to 22 for this page; the report sent on this page carries
                         // main command 0x16, which is 22.
-                        NavigationViewModel.Instance.MB_Mode = 22;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.FPS;
                         newTaskID ++;
                         IsEnabled = true;
                     }

@@ -79,7 +79,7 @@ namespace RenraDex.Keyboard.LT67
                         mre.Set();
                         // Sets MB_Mode to 4. The report's main command is taken from
                         // mixButtom.mode, not a constant, so it follows whatever that field holds.
-                        NavigationViewModel.Instance.MB_Mode = 4;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.GRADIENT;
                         newTaskID ++;
                         IsEnabled = true;
                     }

@@ -122,7 +122,7 @@ namespace RenraDex.Keyboard.LT67
                         mre.Set();
                         // Sets MB_Mode to 23; the report built on this page carries main command
                         // 0x17, which is 23.
-                        NavigationViewModel.Instance.MB_Mode = 23;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.HELIX;
                         newTaskID ++;
                         IsEnabled = true;
                     }

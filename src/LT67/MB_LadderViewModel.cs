@@ -136,7 +136,7 @@ namespace RenraDex.Keyboard.LT67
                         mre.Set();
                         // Sets MB_Mode to 11; the report built on this page carries main command
                         // 0x0b, which is 11.
-                        NavigationViewModel.Instance.MB_Mode = 11;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.LADDER;
                         newTaskID ++;
                         IsEnabled = true;
                     }

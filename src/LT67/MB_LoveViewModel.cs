@@ -121,7 +121,7 @@ namespace RenraDex.Keyboard.LT67
 
                         mre.Set();
                         // Sets MB_Mode to 20; the report's main command 0x14 is also 20.
-                        NavigationViewModel.Instance.MB_Mode = 20;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.LOVE;
                         newTaskID ++;
                         IsEnabled = true;
                     }

@@ -103,7 +103,7 @@ namespace RenraDex.Keyboard.LT67
 
                         // Switches the device to mode 21 and bumps newTaskID so the change counts
                         // as pending. The report writes 0x15 in byte 2, which is also 21.
-                        NavigationViewModel.Instance.MB_Mode = 21; newTaskID++;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.MOBA; newTaskID++;
                         IsEnabled = true;
                     }
                     break;

@@ -81,7 +81,7 @@ namespace RenraDex.Keyboard.LT67
 
                         // Sets MB_Mode to 2. The report copies MB_Mode into byte 2, so if the mode
                         // later changes, the next report carries that new value.
-                        NavigationViewModel.Instance.MB_Mode = 2; newTaskID++;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.NORMALLY; newTaskID++;
                         IsEnabled = true;
                     }
                     break;

@@ -93,7 +93,7 @@ namespace RenraDex.Keyboard.LT67
 
                         // Sets MB_Mode to 12. The report writes the constant 0x0C in byte 2, which
                         // is also 12, so the two must be changed together.
-                        NavigationViewModel.Instance.MB_Mode = 12; newTaskID++;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.RAIN; newTaskID++;
                         IsEnabled = true;
                     }
                     break;

@@ -92,7 +92,7 @@ namespace RenraDex.Keyboard.LT67
 
                         // This sets MB_Mode to 8, but the report takes byte 2 from mixButtom.mode,
                         // not from MB_Mode.
-                        NavigationViewModel.Instance.MB_Mode =8; newTaskID++;
+                        NavigationViewModel.Instance.MB_Mode =(int)MB_MODE_CMD.RIPPLE; newTaskID++;
                         IsEnabled = true;
                     }
                     break;

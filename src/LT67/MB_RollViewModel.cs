@@ -102,7 +102,7 @@ namespace RenraDex.Keyboard.LT67
 
                         // This sets MB_Mode to 7, but the report takes byte 2 from mixButtom.mode,
                         // not from MB_Mode.
-                        NavigationViewModel.Instance.MB_Mode = 7; newTaskID++;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.ROLL; newTaskID++;
                         IsEnabled = true;
                     }
                     break;

@@ -121,7 +121,7 @@ namespace RenraDex.Keyboard.LT67
 
                     // Mode 17 is the same value the command writes in byte 2, so the two must
                     // change together.
-                    NavigationViewModel.Instance.MB_Mode = 17;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.ROTATION;
                     // Bumping after the mode switch marks the whole page for sending right away.
                     newTaskID++;
                     IsEnabled = true;

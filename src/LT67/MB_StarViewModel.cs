@@ -120,7 +120,7 @@ namespace RenraDex.Keyboard.LT67
 
                     // Mode 6 selects star; unlike rotation, the command reads the mode from
                     // mixButtom.mode instead of a constant.
-                    NavigationViewModel.Instance.MB_Mode = 6;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.STAR;
                     newTaskID++;
                     IsEnabled = true;
 

@@ -127,7 +127,7 @@ namespace RenraDex.Keyboard.LT67
                     mre.Set();              //开启页面线程
 
                     // Mode 5 selects stream; the report itself takes byte 2 from mixButtom.mode.
-                    NavigationViewModel.Instance.MB_Mode = 5;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.STREAM;
                     newTaskID++;
                     IsEnabled = true;
 

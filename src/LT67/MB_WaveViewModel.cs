@@ -115,7 +115,7 @@ namespace RenraDex.Keyboard.LT67
 
                     // Mode 10 is also written as a constant in byte 2 of the report, so both must
                     // change together.
-                    NavigationViewModel.Instance.MB_Mode = 10;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.WAVE;
                     newTaskID++;
                     IsEnabled = true;
 

@@ -113,7 +113,7 @@ namespace RenraDex.Keyboard.LT67
                     mre.Set();              //开启页面线程
 
                     // Mode 9 selects wind; the report itself takes byte 2 from mixButtom.mode.
-                    NavigationViewModel.Instance.MB_Mode = 9;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.WIND;
                     newTaskID++;
                     IsEnabled = true;
 

@@ -124,7 +124,7 @@ namespace RenraDex.Keyboard.LT67
 
                         // Selecting mode 16 and bumping newTaskID together make the device switch
                         // to this effect on opening.
-                        NavigationViewModel.Instance.MB_Mode = 16;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.WV;
                         newTaskID++;
 
                         IsEnabled = true;

@@ -128,7 +128,7 @@ namespace RenraDex.Keyboard.LT67
                         mre.Set();
 
                         // Mode 9 must match the value written to byte 3 in PageThread_Proc.
-                        NavigationViewModel.Instance.MC_Mode = 9;
+                        NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.APM_REPTILE;
                         ++newTaskID;
 
                         IsEnabled = true;

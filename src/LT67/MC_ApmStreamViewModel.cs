@@ -77,7 +77,7 @@ namespace RenraDex.Keyboard.LT67
                         mre.Set();
 
                         // Mode 2 must match byte 3 written in PageThread_Proc.
-                        NavigationViewModel.Instance.MC_Mode = 2;
+                        NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.APM_STREAM;
                         ++newTaskID;
 
                         IsEnabled = true;

@@ -122,7 +122,7 @@ namespace RenraDex.Keyboard.LT67
                         mre.Set();
 
                         // Mode 8 must match byte 3 written in PageThread_Proc.
-                        NavigationViewModel.Instance.MC_Mode = 8;
+                        NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.BLINK;
                         ++newTaskID;
 
                         IsEnabled = true;

@@ -121,7 +121,7 @@ namespace RenraDex.Keyboard.LT67
                         mre.Set();
 
                         // Mode 3 must match byte 3 in PageThread_Proc.
-                        NavigationViewModel.Instance.MC_Mode = 3;
+                        NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.BREATH;
                         ++newTaskID;
 
                         IsEnabled = true;

@@ -119,7 +119,7 @@ namespace RenraDex.Keyboard.LT67
                         mre.Set();
 
                         // Mode 11 must match byte 3 written in PageThread_Proc.
-                        NavigationViewModel.Instance.MC_Mode = 11;
+                        NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.BUMP;
                         ++newTaskID;
 
                         IsEnabled = true;

@@ -75,7 +75,7 @@ namespace RenraDex.Keyboard.LT67
 
                         // Mode 4 is kept in shared state. PageThread_Proc reads it back for byte
                         // 3.
-                        NavigationViewModel.Instance.MC_Mode = 4;
+                        NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.GRADIENT;
                         ++newTaskID;
 
                         IsEnabled = true;

@@ -140,7 +140,7 @@ namespace RenraDex.Keyboard.LT67
 
                     // This selects the lazer mode on the shared navigation state. The same effect
                     // code goes into byte 3 of the report.
-                    NavigationViewModel.Instance.MC_Mode = 12;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.LAZER;
                     newTaskID++;
 
                     IsEnabled = true;

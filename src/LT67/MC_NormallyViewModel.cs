@@ -120,7 +120,7 @@ namespace RenraDex.Keyboard.LT67
 
                     // This selects the steady mode. The same effect code goes into byte 3 of the
                     // report.
-                    NavigationViewModel.Instance.MC_Mode = 7;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.NORMALLY;
                     newTaskID++;
 
                     IsEnabled = true;

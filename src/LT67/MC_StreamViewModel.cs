@@ -91,7 +91,7 @@ namespace RenraDex.Keyboard.LT67
 
                     // This selects the stream mode. The same effect code goes into byte 3 of the
                     // report.
-                    NavigationViewModel.Instance.MC_Mode = 5;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.STREAM;
                     newTaskID++;
 
                     IsEnabled = true;

@@ -159,7 +159,7 @@ namespace RenraDex.Keyboard.M64F
 
 
                     // Each effect page writes its own MB_Mode value on open; this page uses 13.
-                    NavigationViewModel.Instance.MB_Mode = 13;   //ATTENTION
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.ASSOCIATE;   //ATTENTION
 
                     // Bumping newTaskID makes readers pick up the page's current properties again.
                     this.newTaskID++;              //触发prop变化序号, 获取属性需要

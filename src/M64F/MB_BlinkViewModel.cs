@@ -149,7 +149,7 @@ namespace RenraDex.Keyboard.M64F
 
 
                     // Blink page mode value, written on every open.
-                    NavigationViewModel.Instance.MB_Mode = 18;   //ATTENTION
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.BLINK;   //ATTENTION
 
                     // Bumped before IsEnabled turns true.
                     this.newTaskID++;              //触发prop变化序号, 获取属性需要

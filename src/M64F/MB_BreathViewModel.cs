@@ -132,7 +132,7 @@ namespace RenraDex.Keyboard.M64F
                     this.mre.Set();                                             //手动命令工作中
 
                     // Breath page mode value, set on each open.
-                    NavigationViewModel.Instance.MB_Mode = 3;   //ATTENTION
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.BREATH;   //ATTENTION
 
                     this.newTaskID++;              //触发prop变化序号, 获取属性需要
 

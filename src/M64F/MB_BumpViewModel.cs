@@ -132,7 +132,7 @@ namespace RenraDex.Keyboard.M64F
 
 
                     // Bump page mode value, written on every open.
-                    NavigationViewModel.Instance.MB_Mode = 15;   //ATTENTION
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.BUMP;   //ATTENTION
 
                     this.newTaskID++;              //触发prop变化序号, 获取属性需要
                     this.IsEnabled = true;         //(监听模式HomeBtn激活; 页面状态OPEN)

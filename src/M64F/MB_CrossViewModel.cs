@@ -138,7 +138,7 @@ namespace RenraDex.Keyboard.M64F
 
 
                     // Cross page mode value, set each time the page opens.
-                    NavigationViewModel.Instance.MB_Mode = 14;   //ATTENTION
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.CROSS;   //ATTENTION
 
                     this.newTaskID++;              //触发prop变化序号, 获取属性需要
                     this.IsEnabled = true;         //(监听模式HomeBtn激活; 页面状态OPEN)

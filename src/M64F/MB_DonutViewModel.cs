@@ -106,7 +106,7 @@ namespace RenraDex.Keyboard.M64F
                     // The thread is released before MB_Mode and IsEnabled are set. The first
                     // report it queues can therefore be built before IsEnabled is true.
                     mre.Set();
-                    NavigationViewModel.Instance.MB_Mode = 19;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.DONUT;
                     newTaskID++;
                     IsEnabled = true;
                     break;

@@ -473,7 +473,7 @@ namespace RenraDex.Keyboard.M64F
                     mre.Set();
                     // Mode 1 is stored in MB_Mode here, while the report itself takes byte 2 from
                     // mixButtom.mode.
-                    NavigationViewModel.Instance.MB_Mode = 1;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.EQ;
                     newTaskID++;
                     IsEnabled = true;
                     break;

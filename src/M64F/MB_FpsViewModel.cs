@@ -127,7 +127,7 @@ namespace RenraDex.Keyboard.M64F
                         // thread without ending it.
                         mre.Set();
                         // Mode 22 matches byte 2 of the command that PageThread_Proc writes.
-                        NavigationViewModel.Instance.MB_Mode = 22;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.FPS;
                         newTaskID++;
                         // Enabled last, so colour writes are accepted only after the mode and
                         // thread are ready.

@@ -78,7 +78,7 @@ namespace RenraDex.Keyboard.M64F
                         mre.Set();
                         // Sets mode 4. Byte 2 of the command is taken from mixButtom.mode, not a
                         // constant.
-                        NavigationViewModel.Instance.MB_Mode = 4;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.GRADIENT;
                         newTaskID++;
                         IsEnabled = true;
                         break;

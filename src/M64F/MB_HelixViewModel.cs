@@ -119,7 +119,7 @@ namespace RenraDex.Keyboard.M64F
                         // Setting mre resumes the thread. CLOSE resets it rather than ending it.
                         mre.Set();
                         // Mode 23 matches byte 2 written in PageThread_Proc.
-                        NavigationViewModel.Instance.MB_Mode = 23;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.HELIX;
                         newTaskID++;
                         // Enabled last, so colour edits count only once the page is fully open.
                         IsEnabled = true;

@@ -134,7 +134,7 @@ namespace RenraDex.Keyboard.M64F
                         // Setting mre resumes the thread. CLOSE pauses it through Reset.
                         mre.Set();
                         // Mode 11 matches byte 2 of the command below.
-                        NavigationViewModel.Instance.MB_Mode = 11;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.LADDER;
                         newTaskID++;
                         // Enabled after the mode is set, so colour edits apply only to an open
                         // page.

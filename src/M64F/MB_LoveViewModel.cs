@@ -119,7 +119,7 @@ namespace RenraDex.Keyboard.M64F
                         // Setting mre resumes the thread. CLOSE pauses it without ending it.
                         mre.Set();
                         // Mode 20 matches byte 2 written in PageThread_Proc.
-                        NavigationViewModel.Instance.MB_Mode = 20;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.LOVE;
                         newTaskID++;
                         // Enabled last, so colour writes are accepted only after the page is open.
                         IsEnabled = true;

@@ -125,7 +125,7 @@ namespace RenraDex.Keyboard.M64F {
                         this.mre.Set();
                         // Selects this page's effect as the keyboard mode; it matches the value
                         // written into byte 2 of each report.
-                        NavigationViewModel.Instance.MB_Mode = 21;//0x15
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.MOBA;//0x15
                         // Bumping newTaskID marks the mode switch as a new change.
                         ++newTaskID;
                         // IsEnabled is set last, so colour writes are accepted only once the mode

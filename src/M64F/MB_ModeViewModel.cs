@@ -120,7 +120,7 @@ namespace RenraDex.Keyboard.M64F
                     mre.Set();
                     // MB_Mode is shared on NavigationViewModel. Whichever effect page opened last
                     // decides its value.
-                    NavigationViewModel.Instance.MB_Mode = 17;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.ROTATION;
                     newTaskID += 1;
                     // IsEnabled is set last, so the colour setter starts accepting changes only
                     // after the mode has been switched.
@@ -268,7 +268,7 @@ namespace RenraDex.Keyboard.M64F
                     }
                     mre.Set();
                     // The meteor page sets MB_Mode to 6.
-                    NavigationViewModel.Instance.MB_Mode = 6;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.STAR;
                     newTaskID += 1;
                     IsEnabled = true;
                     break;
@@ -414,7 +414,7 @@ namespace RenraDex.Keyboard.M64F
                     }
                     mre.Set();
                     // The flowing light page sets MB_Mode to 5.
-                    NavigationViewModel.Instance.MB_Mode = 5;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.STREAM;
                     newTaskID += 1;
                     IsEnabled = true;
                     break;
@@ -542,7 +542,7 @@ namespace RenraDex.Keyboard.M64F
                     }
                     mre.Set();
                     // Keep this value equal to the literal written in byte 2 of PageThread_Proc.
-                    NavigationViewModel.Instance.MB_Mode = 10;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.WAVE;
                     newTaskID += 1;
                     IsEnabled = true;
                     break;
@@ -669,7 +669,7 @@ namespace RenraDex.Keyboard.M64F
                     }
                     mre.Set();
                     // The wind page sets MB_Mode to 9.
-                    NavigationViewModel.Instance.MB_Mode = 9;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.WIND;
                     newTaskID += 1;
                     IsEnabled = true;
                     break;

@@ -104,7 +104,7 @@ namespace RenraDex.Keyboard.M64F {
                         this.mre.Set();
                         // Byte 2 of each report is read back from MB_Mode, so this value is what
                         // the device receives.
-                        NavigationViewModel.Instance.MB_Mode = 2;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.NORMALLY;
                         ++newTaskID;
                         IsEnabled = true;
                         break;

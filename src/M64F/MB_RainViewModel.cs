@@ -122,7 +122,7 @@ namespace RenraDex.Keyboard.M64F {
                         this.mre.Set();
                         // Must equal the constant written into byte 2 of each report by the page
                         // thread.
-                        NavigationViewModel.Instance.MB_Mode = 12;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.RAIN;
                         ++newTaskID;
                         IsEnabled = true;
                         break;

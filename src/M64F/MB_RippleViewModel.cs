@@ -122,7 +122,7 @@ namespace RenraDex.Keyboard.M64F {
                         this.mre.Set();
                         // Selects this page's effect as the keyboard mode; the report's byte 2 is
                         // taken from mixButtom.mode, not from this value.
-                        NavigationViewModel.Instance.MB_Mode = 8;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.RIPPLE;
                         ++newTaskID;
                         IsEnabled = true;
                         break;

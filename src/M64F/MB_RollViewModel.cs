@@ -137,7 +137,7 @@ namespace RenraDex.Keyboard.M64F {
                         this.mre.Set();
                         // Selects this page's effect as the keyboard mode; the report's byte 2 is
                         // taken from mixButtom.mode, not from this value.
-                        NavigationViewModel.Instance.MB_Mode = 7;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.ROLL;
                         ++newTaskID;
                         IsEnabled = true;
                         break;

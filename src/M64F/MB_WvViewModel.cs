@@ -117,7 +117,7 @@ namespace RenraDex.Keyboard.M64F
                 this.mre.Set();
                 // The mode number is set before newTaskID is bumped, so the next packet follows
                 // the new mode.
-                NavigationViewModel.Instance.MB_Mode = 16;
+                NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.WV;
                 this.newTaskID++;
                 this.IsEnabled = true;
                 break;

@@ -66,7 +66,7 @@ namespace RenraDex.Keyboard.M64F
                 this.mre.Set();
                 // Setting MC_Mode to 1 selects this effect before newTaskID is bumped, so the next
                 // packet follows it.
-                NavigationViewModel.Instance.MC_Mode = 1;
+                NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.APM_GRADIENT;
                 this.newTaskID++;
                 this.IsEnabled = true;
                 break;

@@ -164,7 +164,7 @@ namespace RenraDex.Keyboard.M64F
                         // stream of reports without ending the thread.
                         mre.Set();
                         // Matches the value written to byte 3 of each report in PageThread_Proc.
-                        NavigationViewModel.Instance.MC_Mode = 9;
+                        NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.APM_REPTILE;
                         newTaskID++;
 
                         this.IsEnabled = true;

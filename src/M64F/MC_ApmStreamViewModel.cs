@@ -111,7 +111,7 @@ namespace RenraDex.Keyboard.M64F
 
                         mre.Set();
                         // Matches byte 3 written by PageThread_Proc.
-                        NavigationViewModel.Instance.MC_Mode = 2;
+                        NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.APM_STREAM;
                         newTaskID++;
 
                         this.IsEnabled = true;

@@ -156,7 +156,7 @@ namespace RenraDex.Keyboard.M64F
                         // Lets the page thread run until CLOSE resets the event.
                         mre.Set();
                         // Matches the mode byte 3 queued by PageThread_Proc.
-                        NavigationViewModel.Instance.MC_Mode = 8;
+                        NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.BLINK;
                         newTaskID++;
 
                         this.IsEnabled = true;

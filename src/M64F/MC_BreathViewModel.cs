@@ -153,7 +153,7 @@ namespace RenraDex.Keyboard.M64F
                         // Releases the page thread. It runs until CLOSE resets mre.
                         mre.Set();
                         // The same value is written to report byte 3 in PageThread_Proc.
-                        NavigationViewModel.Instance.MC_Mode = 3;
+                        NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.BREATH;
                         newTaskID++;
 
                         this.IsEnabled = true;

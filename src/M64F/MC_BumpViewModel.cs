@@ -154,7 +154,7 @@ namespace RenraDex.Keyboard.M64F
                         // Lets the page thread produce reports until CLOSE.
                         mre.Set();
                         // Matches the value placed in report byte 3.
-                        NavigationViewModel.Instance.MC_Mode = 11;
+                        NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.BUMP;
                         newTaskID++;
 
                         this.IsEnabled = true;

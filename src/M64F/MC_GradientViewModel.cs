@@ -109,7 +109,7 @@ namespace RenraDex.Keyboard.M64F
                         mre.Set();
                         // PageThread_Proc reads MC_Mode back for byte 3, so this assignment
                         // decides the mode byte sent.
-                        NavigationViewModel.Instance.MC_Mode = 4;
+                        NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.GRADIENT;
                         newTaskID++;
 
                         this.IsEnabled = true;

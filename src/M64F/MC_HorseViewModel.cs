@@ -125,7 +125,7 @@ namespace RenraDex.Keyboard.M64F
                     // was just created.
                     mre.Set();
                     // 13 is the same mode number written at offset 3 of each queued command.
-                    NavigationViewModel.Instance.MC_Mode = 13;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.HORSE;
                     newTaskID++;
 
 

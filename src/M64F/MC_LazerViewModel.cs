@@ -125,7 +125,7 @@ namespace RenraDex.Keyboard.M64F
                     }
                     mre.Set();
                     // 12 matches the value written at offset 3 in PageThread_Proc.
-                    NavigationViewModel.Instance.MC_Mode = 12;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.LAZER;
                     newTaskID++;
 
 

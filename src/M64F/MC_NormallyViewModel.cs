@@ -115,7 +115,7 @@ namespace RenraDex.Keyboard.M64F
                     }
                     mre.Set();
                     // 7 is also the value placed at offset 3 of this page's command.
-                    NavigationViewModel.Instance.MC_Mode = 7;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.NORMALLY;
                     newTaskID++;
 
 

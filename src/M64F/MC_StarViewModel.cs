@@ -84,7 +84,7 @@ namespace RenraDex.Keyboard.M64F
                     }
                     mre.Set();
                     // 6 also goes into offset 3 of the queued command.
-                    NavigationViewModel.Instance.MC_Mode = 6;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.STAR;
                     newTaskID++;
 
 

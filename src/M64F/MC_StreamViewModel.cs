@@ -83,7 +83,7 @@ namespace RenraDex.Keyboard.M64F
                     }
                     mre.Set();
                     // 5 also appears at offset 3 of this page's command.
-                    NavigationViewModel.Instance.MC_Mode = 5;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.STREAM;
                     newTaskID++;
 
 

@@ -116,7 +116,7 @@ namespace RenraDex.Keyboard.M64F
                     }
                     mre.Set();
                     // 10 matches the mode byte written at offset 3.
-                    NavigationViewModel.Instance.MC_Mode = 10;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.TIMER;
                     newTaskID++;
 
 

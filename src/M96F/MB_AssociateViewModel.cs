@@ -137,7 +137,7 @@ namespace RenraDex.Keyboard.M96F
 
                         // 13 is the same mode byte that PageThread_Proc writes into slot 2 of each
                         // report, so the two values must be kept equal.
-                        NavigationViewModel.Instance.MB_Mode = 13;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.ASSOCIATE;
                         // Bumping newTaskID marks the settings as changed.
                         newTaskID++;
                         IsEnabled = true;

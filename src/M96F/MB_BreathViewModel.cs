@@ -112,7 +112,7 @@ namespace RenraDex.Keyboard.M96F
 
                         // Mode 3 must stay equal to the byte written to slot 2 of the report in
                         // PageThread_Proc.
-                        NavigationViewModel.Instance.MB_Mode = 3;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.BREATH;
                         newTaskID++;
                         IsEnabled = true;
                     }

@@ -111,7 +111,7 @@ namespace RenraDex.Keyboard.M96F
 
                         // Mode 15 must stay equal to the byte written to slot 2 of the report in
                         // PageThread_Proc.
-                        NavigationViewModel.Instance.MB_Mode = 15;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.BUMP;
                         newTaskID++;
                         IsEnabled = true;
                     }

@@ -111,7 +111,7 @@ namespace RenraDex.Keyboard.M96F
 
                         // Mode 14 must stay equal to the byte written to slot 2 of the report in
                         // PageThread_Proc.
-                        NavigationViewModel.Instance.MB_Mode = 14;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.CROSS;
                         newTaskID++;
                         IsEnabled = true;
                     }

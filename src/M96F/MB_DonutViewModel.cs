@@ -125,7 +125,7 @@ namespace RenraDex.Keyboard.M96F
                         mre.Set();
                         // 19 selects the ring effect as the active mode, matching the effect code
                         // 0x13 written into each report.
-                        NavigationViewModel.Instance.MB_Mode = 19;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.DONUT;
                         newTaskID++;
                         IsEnabled = true;
                     }

@@ -306,7 +306,7 @@ namespace RenraDex.Keyboard.M96F
                         mre.Set();
                         // Mode 1 marks the equalizer as the active effect; the report sends
                         // mixButtom.mode as the effect code rather than a fixed value.
-                        NavigationViewModel.Instance.MB_Mode = 1;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.EQ;
                         newTaskID++;
                         IsEnabled = true;
                     }

@@ -126,7 +126,7 @@ namespace RenraDex.Keyboard.M96F
 
                     // Mode 21 selects this effect; newTaskID is bumped after the mode is set so
                     // the thread picks up the new mode.
-                    NavigationViewModel.Instance.MB_Mode = 21;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.MOBA;
                     newTaskID++;    //通知线程更新数据
                     IsEnabled = true;
                     break;

@@ -95,7 +95,7 @@ namespace RenraDex.Keyboard.M96F
 
                     // Mode 2 selects the static effect, and the thread sends this value back in
                     // byte 2.
-                    NavigationViewModel.Instance.MB_Mode = 2;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.NORMALLY;
                     newTaskID++;    //通知线程更新数据
                     IsEnabled = true;
                     break;

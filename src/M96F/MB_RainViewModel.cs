@@ -117,7 +117,7 @@ namespace RenraDex.Keyboard.M96F
                     mre.Set();
 
                     // Mode 12 selects rain; it equals the 0x0C effect code written in byte 2.
-                    NavigationViewModel.Instance.MB_Mode = 12;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.RAIN;
                     newTaskID++;    //通知线程更新数据
                     IsEnabled = true;
                     break;

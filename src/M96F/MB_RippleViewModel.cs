@@ -115,7 +115,7 @@ namespace RenraDex.Keyboard.M96F
 
                     // Mode 8 selects ripple; the thread itself sends mixButtom.mode, not this
                     // number.
-                    NavigationViewModel.Instance.MB_Mode = 8;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.RIPPLE;
                     newTaskID++;    //通知线程更新数据
                     IsEnabled = true;
                     break;

@@ -130,7 +130,7 @@ namespace RenraDex.Keyboard.M96F
                     mre.Set();
 
                     // Mode 7 selects roll; the thread sends mixButtom.mode in byte 2.
-                    NavigationViewModel.Instance.MB_Mode = 7;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.ROLL;
                     newTaskID++;    //通知线程更新数据
                     IsEnabled = true;
                     break;

@@ -138,7 +138,7 @@ namespace RenraDex.Keyboard.M96F
                     mre.Set();
                     // Rotation is mode 17. This matches the mode byte written at offset 2 of each
                     // report.
-                    NavigationViewModel.Instance.MB_Mode = 17;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.ROTATION;
                     newTaskID++;
                     IsEnabled = true;
                     break;

@@ -141,7 +141,7 @@ namespace RenraDex.Keyboard.M96F
                     // Star is mode 6. Unlike rotation and wave, the report copies its mode byte
                     // from mixButtom.mode, so the report follows whatever MB_Mode has stored
                     // there.
-                    NavigationViewModel.Instance.MB_Mode = 6;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.STAR;
                     newTaskID++;
                     IsEnabled = true;
                     break;

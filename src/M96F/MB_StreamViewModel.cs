@@ -147,7 +147,7 @@ namespace RenraDex.Keyboard.M96F
                     mre.Set();
                     // Stream is mode 5. The report's mode byte is copied from mixButtom.mode, so
                     // it follows whatever this value stores there.
-                    NavigationViewModel.Instance.MB_Mode = 5;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.STREAM;
                     newTaskID++;
                     IsEnabled = true;
                     break;

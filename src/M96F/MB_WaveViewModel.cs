@@ -129,7 +129,7 @@ namespace RenraDex.Keyboard.M96F
                     mre.Set();
                     // Wave is mode 10. This matches the literal written at offset 2 of each
                     // report.
-                    NavigationViewModel.Instance.MB_Mode = 10;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.WAVE;
                     newTaskID++;
                     IsEnabled = true;
                     break;

@@ -131,7 +131,7 @@ namespace RenraDex.Keyboard.M96F
                     mre.Set();
                     // Wind is mode 9. The report's mode byte is copied from mixButtom.mode, so it
                     // follows whatever this value stores there.
-                    NavigationViewModel.Instance.MB_Mode = 9;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.WIND;
                     newTaskID++;
                     IsEnabled = true;
                     break;

@@ -131,7 +131,7 @@ namespace RenraDex.Keyboard.M96F
 
                         // 12 is also the value written at byte 3 of every report in
                         // PageThread_Proc, so the two must change together.
-                        NavigationViewModel.Instance.MC_Mode = 12;
+                        NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.LAZER;
                         newTaskID++;
                         IsEnabled = true;
                     }

@@ -111,7 +111,7 @@ namespace RenraDex.Keyboard.M96F
 
                         // 7 is also the value written at byte 3 of every report in
                         // PageThread_Proc, so the two must change together.
-                        NavigationViewModel.Instance.MC_Mode = 7;
+                        NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.NORMALLY;
                         newTaskID++;
                         IsEnabled = true;
                     }

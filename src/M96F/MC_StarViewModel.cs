@@ -85,7 +85,7 @@ namespace RenraDex.Keyboard.M96F
 
                         // 6 is also the value written at byte 3 of every report in
                         // PageThread_Proc, so the two must change together.
-                        NavigationViewModel.Instance.MC_Mode = 6;
+                        NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.STAR;
                         newTaskID++;
                         IsEnabled = true;
                     }

@@ -83,7 +83,7 @@ namespace RenraDex.Keyboard.M96F
 
                         // 5 is also the value written at byte 3 of every report in
                         // PageThread_Proc, so the two must change together.
-                        NavigationViewModel.Instance.MC_Mode = 5;
+                        NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.STREAM;
                         newTaskID++;
                         IsEnabled = true;
                     }

@@ -107,7 +107,7 @@ namespace RenraDex.Keyboard.MC65
 
                     // Each page writes its own mode number here, so the last page opened decides
                     // the mode.
-                    NavigationViewModel.Instance.MB_Mode = 13;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.ASSOCIATE;
                     // Raising newTaskID marks the settings as changed, so the page thread takes
                     // the current values again.
                     newTaskID++;

@@ -117,7 +117,7 @@ namespace RenraDex.Keyboard.MC65
                         PageThreadInit(30);
                     }
                     mre.Set();
-                    NavigationViewModel.Instance.MB_Mode = 18;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.BLINK;
 
                     newTaskID++;
 

@@ -102,7 +102,7 @@ namespace RenraDex.Keyboard.MC65
                         PageThreadInit(30);
                     }
                     mre.Set();
-                    NavigationViewModel.Instance.MB_Mode = 3;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.BREATH;
 
                     newTaskID++;
 

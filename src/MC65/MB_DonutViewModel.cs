@@ -128,7 +128,7 @@ namespace RenraDex.Keyboard.MC65
                         mre.Set();
                         // Selects the donut mode on the shared navigation model; the report itself
                         // always carries 0x13 in byte 2, which is 19.
-                        NavigationViewModel.Instance.MB_Mode = 19;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.DONUT;
                         newTaskID++;
                         IsEnabled = true;
                         break;

@@ -116,7 +116,7 @@ namespace RenraDex.Keyboard.MC65
                         // resets it to pause the loop without ending it.
                         mre.Set();
                         // 22 is the same mode byte this page writes into the packet.
-                        NavigationViewModel.Instance.MB_Mode = 22;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.FPS;
                         newTaskID++;
                         IsEnabled = true;
                         break;

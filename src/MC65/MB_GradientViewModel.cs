@@ -68,7 +68,7 @@ namespace RenraDex.Keyboard.MC65
                         mre.Set();
                         // Mode 4 is set here, but the packet below takes its mode byte from
                         // mixButtom.mode rather than a fixed 4.
-                        NavigationViewModel.Instance.MB_Mode = 4;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.GRADIENT;
                         newTaskID++;
                         IsEnabled = true;
                         break;

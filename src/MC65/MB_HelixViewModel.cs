@@ -101,7 +101,7 @@ namespace RenraDex.Keyboard.MC65
                         }
                         // Set lets the loop run; CLOSE's Reset blocks it until the next OPEN.
                         mre.Set();
-                        NavigationViewModel.Instance.MB_Mode = 23;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.HELIX;
                         newTaskID++;
                         IsEnabled = true;
                         break;

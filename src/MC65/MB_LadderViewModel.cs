@@ -117,7 +117,7 @@ namespace RenraDex.Keyboard.MC65
                         // Resumes the page loop; CLOSE's Reset pauses it without stopping the
                         // thread.
                         mre.Set();
-                        NavigationViewModel.Instance.MB_Mode = 11;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.LADDER;
                         newTaskID++;
                         IsEnabled = true;
                         break;

@@ -97,7 +97,7 @@ namespace RenraDex.Keyboard.MC65
                         }
                         // Resumes the loop; CLOSE's Reset pauses it until the next OPEN.
                         mre.Set();
-                        NavigationViewModel.Instance.MB_Mode = 20;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.LOVE;
                         newTaskID++;
                         IsEnabled = true;
                         break;

@@ -114,7 +114,7 @@ namespace RenraDex.Keyboard.MC65
                         }
                         mre.Set();
                         // 21 is 0x15, the same mode byte that PageThread_Proc writes at offset 2.
-                        NavigationViewModel.Instance.MB_Mode = 21;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.MOBA;
                         newTaskID++;
                         // IsEnabled is set last, after the mode and task id, so the colour setter
                         // accepts input only once the page is fully open.

@@ -93,7 +93,7 @@ namespace RenraDex.Keyboard.MC65
                         mre.Set();
                         // Offset 2 of each row is taken from MB_Mode, so it is 2 while this page
                         // is open.
-                        NavigationViewModel.Instance.MB_Mode = 2;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.NORMALLY;
                         newTaskID++;
                         IsEnabled = true;
                         break;

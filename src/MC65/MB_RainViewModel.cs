@@ -106,7 +106,7 @@ namespace RenraDex.Keyboard.MC65
                         mre.Set();
                         // 12 is 0x0c, matching the constant written at offset 2 in
                         // PageThread_Proc.
-                        NavigationViewModel.Instance.MB_Mode = 12;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.RAIN;
                         newTaskID++;
                         // IsEnabled is set last, so colour input is accepted only after the mode
                         // is set.

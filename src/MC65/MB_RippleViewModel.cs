@@ -106,7 +106,7 @@ namespace RenraDex.Keyboard.MC65
                         mre.Set();
                         // MB_Mode is set to 8, but offset 2 in PageThread_Proc is taken from
                         // mixButtom.mode, not from MB_Mode.
-                        NavigationViewModel.Instance.MB_Mode = 8;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.RIPPLE;
                         newTaskID++;
                         // Enabled last, so colour input waits until the page is open.
                         IsEnabled = true;

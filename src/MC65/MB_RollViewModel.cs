@@ -117,7 +117,7 @@ namespace RenraDex.Keyboard.MC65
                         mre.Set();
                         // MB_Mode is set to 7, while offset 2 in PageThread_Proc is read from
                         // mixButtom.mode.
-                        NavigationViewModel.Instance.MB_Mode = 7;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.ROLL;
                         newTaskID++;
                         // Enabled last, so colour input is accepted only once the page is open.
                         IsEnabled = true;

@@ -139,7 +139,7 @@ namespace RenraDex.Keyboard.MC65
                     mre.Set();
                     // 17 selects rotation and matches the mode byte written into each report
                     // below.
-                    NavigationViewModel.Instance.MB_Mode = 17;   //旋转
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.ROTATION;   //旋转
                     newTaskID++;
                     IsEnabled = true;
                     break;

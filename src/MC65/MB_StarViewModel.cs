@@ -136,7 +136,7 @@ namespace RenraDex.Keyboard.MC65
                     mre.Set();
                     // MB_Mode is set to 6, but the report below takes its mode byte from
                     // mixButtom.mode rather than from this constant.
-                    NavigationViewModel.Instance.MB_Mode = 6; //星空
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.STAR; //星空
                     newTaskID++;
                     IsEnabled = true;
                     break;

@@ -143,7 +143,7 @@ namespace RenraDex.Keyboard.MC65
                     }
                     mre.Set();
                     // MB_Mode is set to 5, while the report's mode byte comes from mixButtom.mode.
-                    NavigationViewModel.Instance.MB_Mode = 5;    //流光
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.STREAM;    //流光
                     newTaskID++;
                     IsEnabled = true;
                     break;

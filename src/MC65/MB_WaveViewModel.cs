@@ -127,7 +127,7 @@ namespace RenraDex.Keyboard.MC65
                     }
                     mre.Set();
                     // 10 selects wave and matches the constant mode byte written in each report.
-                    NavigationViewModel.Instance.MB_Mode = 10;  //波浪
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.WAVE;  //波浪
                     newTaskID++;
                     IsEnabled = true;
                     break;

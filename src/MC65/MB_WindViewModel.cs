@@ -127,7 +127,7 @@ namespace RenraDex.Keyboard.MC65
                     }
                     mre.Set();
                     // MB_Mode is set to 9, while the report's mode byte comes from mixButtom.mode.
-                    NavigationViewModel.Instance.MB_Mode = 9;   //风
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.WIND;   //风
                     newTaskID++;
                     IsEnabled = true;
                     break;

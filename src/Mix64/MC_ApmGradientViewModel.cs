@@ -80,7 +80,7 @@ namespace RenraDex.Keyboard.Mix64
                         mre.Set();
 
                         // Mode 1 here matches the byte written at offset 3 of each report.
-                        NavigationViewModel.Instance.MC_Mode = 1;
+                        NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.APM_GRADIENT;
                         this.newTaskID = this.newTaskID + 1;
 
                         IsEnabled = true;

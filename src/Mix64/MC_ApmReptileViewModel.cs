@@ -119,7 +119,7 @@ namespace RenraDex.Keyboard.Mix64
                         mre.Set();
 
                         // Mode 9 matches the byte written at offset 3 of each report.
-                        NavigationViewModel.Instance.MC_Mode = 9;
+                        NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.APM_REPTILE;
                         this.newTaskID = this.newTaskID + 1;
 
                         IsEnabled = true;

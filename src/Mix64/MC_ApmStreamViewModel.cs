@@ -77,7 +77,7 @@ namespace RenraDex.Keyboard.Mix64
                         mre.Set();
 
                         // Mode 2 matches the byte written at offset 3 of each report.
-                        NavigationViewModel.Instance.MC_Mode = 2;
+                        NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.APM_STREAM;
                         this.newTaskID = this.newTaskID + 1;
 
                         IsEnabled = true;

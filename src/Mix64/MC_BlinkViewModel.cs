@@ -116,7 +116,7 @@ namespace RenraDex.Keyboard.Mix64
                         mre.Set();
 
                         // Mode 8 matches the byte written at offset 3 of each report.
-                        NavigationViewModel.Instance.MC_Mode = 8;
+                        NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.BLINK;
                         this.newTaskID = this.newTaskID + 1;
 
                         IsEnabled = true;

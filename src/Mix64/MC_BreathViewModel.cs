@@ -115,7 +115,7 @@ namespace RenraDex.Keyboard.Mix64
                         mre.Set();
 
                         // Mode 3 matches the byte written at offset 3 of each report.
-                        NavigationViewModel.Instance.MC_Mode = 3;
+                        NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.BREATH;
                         this.newTaskID = this.newTaskID + 1;
 
                         IsEnabled = true;

@@ -78,7 +78,7 @@ namespace RenraDex.Keyboard.Mix64
 
                         // Offset 3 of each report reads MC_Mode directly, so a mode set elsewhere
                         // after this is what gets sent.
-                        NavigationViewModel.Instance.MC_Mode = 4;
+                        NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.GRADIENT;
                         this.newTaskID = this.newTaskID + 1;
 
                         IsEnabled = true;

@@ -83,7 +83,7 @@ namespace RenraDex.Keyboard.Mix64
                     mre.Set();
                     // 7 is the mode number this page selects; the same value goes into byte 3 of
                     // the report.
-                    NavigationViewModel.Instance.MC_Mode = 7;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.NORMALLY;
                     newTaskID++;
                     IsEnabled = true;
                     break;

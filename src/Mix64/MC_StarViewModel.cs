@@ -48,7 +48,7 @@ namespace RenraDex.Keyboard.Mix64
                     if (tPage == null) PageThreadInit(30);
                     mre.Set();
                     // Mode 6 matches byte 3 of this page's report.
-                    NavigationViewModel.Instance.MC_Mode = 6;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.STAR;
                     newTaskID++;
                     IsEnabled = true;
                     break;

@@ -46,7 +46,7 @@ namespace RenraDex.Keyboard.Mix64
                     if (tPage == null) PageThreadInit(30);
                     mre.Set();
                     // Mode 5 matches byte 3 of this page's report.
-                    NavigationViewModel.Instance.MC_Mode = 5;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.STREAM;
                     newTaskID++;
                     IsEnabled = true;
                     break;

@@ -124,7 +124,7 @@ namespace RenraDex.Keyboard.Mix96
                     }
                     mre.Set();
 
-                    NavigationViewModel.Instance.MB_Mode = 13;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.ASSOCIATE;
 
 
                     // Incremented on each open.

@@ -110,7 +110,7 @@ namespace RenraDex.Keyboard.Mix96
                     mre.Set();
                     // The mode number 3 is written before newTaskID is raised and the page
                     // enabled.
-                    NavigationViewModel.Instance.MB_Mode = 3;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.BREATH;
                     newTaskID++;
                     IsEnabled = true;
                     break;

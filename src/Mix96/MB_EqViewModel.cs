@@ -291,7 +291,7 @@ namespace RenraDex.Keyboard.Mix96
                         PageThreadInit(30);
                     }
                     mre.Set();
-                    NavigationViewModel.Instance.MB_Mode = 1;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.EQ;
                     newTaskID++;
 
                     IsEnabled = true;

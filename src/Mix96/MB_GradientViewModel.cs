@@ -62,7 +62,7 @@ namespace RenraDex.Keyboard.Mix96
                         PageThreadInit(30);
                     }
                     mre.Set();
-                    NavigationViewModel.Instance.MB_Mode = 4;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.GRADIENT;
                     newTaskID++;
 
                     IsEnabled = true;

@@ -78,7 +78,7 @@ namespace RenraDex.Keyboard.Mix96
                     if (tPage == null) PageThreadInit(30);
                     mre.Set();
                     // Mode 11 is the value this page writes as the effect byte of its report.
-                    NavigationViewModel.Instance.MB_Mode = 11;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.LADDER;
                     // Forces one report for the newly selected effect even if no setting changed.
                     newTaskID++;
                     IsEnabled = true;

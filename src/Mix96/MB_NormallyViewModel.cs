@@ -52,7 +52,7 @@ namespace RenraDex.Keyboard.Mix96
                     if (tPage == null) PageThreadInit(30);
                     mre.Set();
                     // Mode 2 is also sent as byte 2 of the report, read back from MB_Mode.
-                    NavigationViewModel.Instance.MB_Mode = 2;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.NORMALLY;
                     // Forces a report on open even without a setting change.
                     newTaskID++;
                     IsEnabled = true;

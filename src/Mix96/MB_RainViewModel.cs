@@ -60,7 +60,7 @@ namespace RenraDex.Keyboard.Mix96
                     if (tPage == null) PageThreadInit(30);
                     mre.Set();
                     // Mode 12; the report writes 12 as a constant rather than reading MB_Mode.
-                    NavigationViewModel.Instance.MB_Mode = 12;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.RAIN;
                     // Forces a report on open.
                     newTaskID++;
                     IsEnabled = true;

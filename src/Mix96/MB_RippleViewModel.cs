@@ -44,7 +44,7 @@ namespace RenraDex.Keyboard.Mix96
                     mre.Set();
                     // Sets MB_Mode to 8, but the report's effect byte is read from mixButtom.mode
                     // instead.
-                    NavigationViewModel.Instance.MB_Mode = 8;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.RIPPLE;
                     // Forces a report on open.
                     newTaskID++;
                     IsEnabled = true;

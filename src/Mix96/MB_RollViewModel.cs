@@ -50,7 +50,7 @@ namespace RenraDex.Keyboard.Mix96
                     if (tPage == null) PageThreadInit(30);
                     mre.Set();
                     // MB_Mode becomes 7, but the report's effect byte comes from mixButtom.mode.
-                    NavigationViewModel.Instance.MB_Mode = 7;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.ROLL;
                     // Forces a report on open.
                     newTaskID++;
                     IsEnabled = true;

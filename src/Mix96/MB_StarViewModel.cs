@@ -53,7 +53,7 @@ namespace RenraDex.Keyboard.Mix96
                     mre.Set();
                     // MB_Mode becomes 6, while the report takes its effect byte from
                     // mixButtom.mode.
-                    NavigationViewModel.Instance.MB_Mode = 6;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.STAR;
                     // Forces a report on open.
                     newTaskID++;
                     IsEnabled = true;

@@ -97,7 +97,7 @@ namespace RenraDex.Keyboard.Mix96
                     }
                     mre.Set();
                     // Mode 5 marks stream as the active mixed-zone effect.
-                    NavigationViewModel.Instance.MB_Mode = 5;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.STREAM;
                     // Bumped after the mode change so the new settings are sent at least once on
                     // open.
                     newTaskID++;

@@ -123,7 +123,7 @@ namespace RenraDex.Keyboard.Mix96
                     mre.Set();
                     // Mode 10 marks wave as the active effect; it matches the 0x0A written to byte
                     // 2 of the packet.
-                    NavigationViewModel.Instance.MB_Mode = 10;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.WAVE;
                     newTaskID++;
                     IsEnabled = true;
                     break;

@@ -91,7 +91,7 @@ namespace RenraDex.Keyboard.Mix96
                     }
                     mre.Set();
                     // Mode 9 marks wind as the active mixed-zone effect.
-                    NavigationViewModel.Instance.MB_Mode = 9;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.WIND;
                     newTaskID++;
                     IsEnabled = true;
                     break;

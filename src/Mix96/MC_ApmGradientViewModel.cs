@@ -72,7 +72,7 @@ namespace RenraDex.Keyboard.Mix96
                     mre.Set();
                     // Sets MC_Mode, not MB_Mode, because this effect belongs to the circle zone; 1
                     // marks ambient gradient as active.
-                    NavigationViewModel.Instance.MC_Mode = 1;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.APM_GRADIENT;
                     // Bumped after the mode change so the settings are sent at least once on open.
                     newTaskID++;
                     IsEnabled = true;

@@ -59,7 +59,7 @@ namespace RenraDex.Keyboard.Mix96
                     mre.Set();
                     // The reports send whatever MC_Mode holds at the time, so this assignment also
                     // decides their offset-3 byte.
-                    NavigationViewModel.Instance.MC_Mode = 4;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.GRADIENT;
                     newTaskID++;
                     IsEnabled = true;
                     break;

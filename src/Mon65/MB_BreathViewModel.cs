@@ -93,7 +93,7 @@ namespace RenraDex.Keyboard.Mon65 {
                     }
                     mre.Set();
                     // The mode is set before newTaskID is bumped.
-                    NavigationViewModel.Instance.MB_Mode = 3; // 呼吸灯模式
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.BREATH; // 呼吸灯模式
                     newTaskID++;
                     IsEnabled = true;
                     break;

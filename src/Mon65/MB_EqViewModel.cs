@@ -224,7 +224,7 @@ namespace RenraDex.Keyboard.Mon65 {
                     mre.Set();
                     // The mode is set before newTaskID is bumped, which also happens in the other
                     // pages.
-                    NavigationViewModel.Instance.MB_Mode = 1; // EQ模式
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.EQ; // EQ模式
                     newTaskID++;
                     IsEnabled = true;
                     break;

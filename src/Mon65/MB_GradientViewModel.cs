@@ -54,7 +54,7 @@ namespace RenraDex.Keyboard.Mon65 {
                         PageThreadInit(30);
                     }
                     mre.Set();
-                    NavigationViewModel.Instance.MB_Mode = 4; // 渐变模式
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.GRADIENT; // 渐变模式
                     newTaskID++;
                     IsEnabled = true;
                     break;

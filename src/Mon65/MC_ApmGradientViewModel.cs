@@ -68,7 +68,7 @@ namespace RenraDex.Keyboard.Mon65
                         PageThreadInit(30);
                     mre.Set();
                     // Mode 2 here matches byte 2 of the report queued below.
-                    NavigationViewModel.Instance.MC_Mode = 2;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.APM_GRADIENT;
                     newTaskID++;
                     IsEnabled = true;
                     break;

@@ -100,7 +100,7 @@ namespace RenraDex.Keyboard.Mon65
                     if (tPage == null)
                         PageThreadInit(30);
                     mre.Set();
-                    NavigationViewModel.Instance.MC_Mode = 10;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.APM_REPTILE;
                     newTaskID++;
                     IsEnabled = true;
                     break;

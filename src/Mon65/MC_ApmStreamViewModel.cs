@@ -66,7 +66,7 @@ namespace RenraDex.Keyboard.Mon65
                     if (tPage == null)
                         PageThreadInit(30);
                     mre.Set();
-                    NavigationViewModel.Instance.MC_Mode =3;
+                    NavigationViewModel.Instance.MC_Mode =(int)MC_MODE_CMD.APM_STREAM;
                     newTaskID++;
                     IsEnabled = true;
                     break;

@@ -99,7 +99,7 @@ namespace RenraDex.Keyboard.Mon65
                     if (tPage == null)
                         PageThreadInit(30);
                     mre.Set();
-                    NavigationViewModel.Instance.MC_Mode = 9;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.BLINK;
                     newTaskID++;
                     IsEnabled = true;
                     break;

@@ -93,7 +93,7 @@ namespace RenraDex.Keyboard.Mon65
                         this.mre.Set();
                         // 8 is this effect's mode number, the same value written as byte 2 of its
                         // report.
-                        NavigationViewModel.Instance.MC_Mode = 8;
+                        NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.NORMALLY;
                         // Bumping newTaskID after the mode change makes the page thread send the
                         // current settings once the page opens.
                         newTaskID++;

@@ -70,7 +70,7 @@ namespace RenraDex.Keyboard.Mon65
                         }
                         this.mre.Set();
                         // 7 is the star mode number, also sent as byte 2 of the report.
-                        NavigationViewModel.Instance.MC_Mode = 7;
+                        NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.STAR;
                         newTaskID++;
                         IsEnabled = true;
                         break;

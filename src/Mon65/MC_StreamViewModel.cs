@@ -59,7 +59,7 @@ namespace RenraDex.Keyboard.Mon65
                         }
                         this.mre.Set();
                         // 6 is the stream mode number, echoed as byte 2 of the report.
-                        NavigationViewModel.Instance.MC_Mode = 6;
+                        NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.STREAM;
                         newTaskID++;
                         IsEnabled = true;
                         break;

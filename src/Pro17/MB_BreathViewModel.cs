@@ -109,7 +109,7 @@ namespace RenraDex.Keyboard.Pro17 {
 						}
 						mre.Set();
 						// MB_Mode 3 marks breathing as the active mode.
-						NavigationViewModel.Instance.MB_Mode = 3;
+						NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.BREATH;
 						newTaskID ++;
 						this.IsEnabled = true;
 						break;

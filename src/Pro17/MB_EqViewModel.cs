@@ -273,7 +273,7 @@ namespace RenraDex.Keyboard.Pro17 {
 						mre.Set();
 						// MB_Mode 1 marks the equalizer as the active mode. Breath uses 3 and
 						// gradient uses 4.
-						NavigationViewModel.Instance.MB_Mode = 1;
+						NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.EQ;
 						newTaskID ++;
 						this.IsEnabled = true;
 						break;

@@ -67,7 +67,7 @@ namespace RenraDex.Keyboard.Pro17 {
 						}
 						mre.Set();
 						// MB_Mode 4 marks gradient as the active mode.
-						NavigationViewModel.Instance.MB_Mode = 4;
+						NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.GRADIENT;
 						newTaskID ++;
 						this.IsEnabled = true;
 						break;

@@ -89,7 +89,7 @@ namespace RenraDex.Keyboard.Pro17
                     mre.Set();
                     // Mode 2 selects the steady-colour effect; it is set before newTaskID is
                     // bumped so the change is seen along with the new mode.
-                    NavigationViewModel.Instance.MB_Mode = 2;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.NORMALLY;
                     newTaskID++;
                     IsEnabled = true;
                     break;

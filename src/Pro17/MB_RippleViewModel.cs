@@ -68,7 +68,7 @@ namespace RenraDex.Keyboard.Pro17
                     }
                     mre.Set();
                     // Mode 8 selects the ripple effect.
-                    NavigationViewModel.Instance.MB_Mode = 8;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.RIPPLE;
                     newTaskID++;
                     IsEnabled = true;
                     break;

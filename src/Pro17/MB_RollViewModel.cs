@@ -66,7 +66,7 @@ namespace RenraDex.Keyboard.Pro17
                     }
                     mre.Set();
                     // Mode 7 selects the roll effect.
-                    NavigationViewModel.Instance.MB_Mode = 7;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.ROLL;
                     newTaskID++;
                     IsEnabled = true;
                     break;

@@ -80,7 +80,7 @@ namespace RenraDex.Keyboard.Pro17
                     }
                     mre.Set();
                     // Mode 6 selects the star effect.
-                    NavigationViewModel.Instance.MB_Mode = 6;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.STAR;
                     newTaskID++;
                     IsEnabled = true;
                     break;

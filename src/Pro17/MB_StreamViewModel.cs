@@ -67,7 +67,7 @@ namespace RenraDex.Keyboard.Pro17
                     }
                     mre.Set();
                     // Mode 5 selects the stream effect.
-                    NavigationViewModel.Instance.MB_Mode = 5;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.STREAM;
                     newTaskID++;
                     IsEnabled = true;
                     break;

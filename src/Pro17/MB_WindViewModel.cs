@@ -66,7 +66,7 @@ namespace RenraDex.Keyboard.Pro17
                     }
                     mre.Set();
                     // Mode 9 selects the wind effect.
-                    NavigationViewModel.Instance.MB_Mode = 9;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.WIND;
                     newTaskID++;
                     IsEnabled = true;
                     break;

@@ -74,7 +74,7 @@ namespace RenraDex.Keyboard.Pro17
 
                     // Mode 1 selects the gradient effect and matches byte 3 of the packet written
                     // below.
-                    NavigationViewModel.Instance.MC_Mode = 1;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.APM_GRADIENT;
 
                     newTaskID++;
                     IsEnabled = true;

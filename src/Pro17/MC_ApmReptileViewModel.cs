@@ -103,7 +103,7 @@ namespace RenraDex.Keyboard.Pro17
                     mre.Set();
 
                     // Mode 9 matches byte 3 of this page's packet.
-                    NavigationViewModel.Instance.MC_Mode = 9;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.APM_REPTILE;
 
                     newTaskID++;
                     IsEnabled = true;

@@ -69,7 +69,7 @@ namespace RenraDex.Keyboard.Pro17
                     mre.Set();
 
                     // Mode 2 matches byte 3 of this page's packet.
-                    NavigationViewModel.Instance.MC_Mode = 2;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.APM_STREAM;
 
                     newTaskID++;
                     IsEnabled = true;

@@ -100,7 +100,7 @@ namespace RenraDex.Keyboard.Pro17
                     mre.Set();
 
                     // Mode 8 matches byte 3 of this page's packet.
-                    NavigationViewModel.Instance.MC_Mode = 8;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.BLINK;
 
                     newTaskID++;
                     IsEnabled = true;

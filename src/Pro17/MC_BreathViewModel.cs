@@ -121,7 +121,7 @@ namespace RenraDex.Keyboard.Pro17
                     // ending it.
                     mre.Set();
                     // Mode 3 is the same value this page writes into byte 3 of its report.
-                    NavigationViewModel.Instance.MC_Mode = 3;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.BREATH;
                     newTaskID++;
                     IsEnabled = true;
                     break;

@@ -73,7 +73,7 @@ namespace RenraDex.Keyboard.Pro17
                     //后台线程恢复
                     mre.Set();
                     // Sets mode 4. The report below copies MC_Mode rather than a fixed constant.
-                    NavigationViewModel.Instance.MC_Mode = 4;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.GRADIENT;
                     newTaskID++;
                     IsEnabled = true;
                     break;

@@ -96,7 +96,7 @@ namespace RenraDex.Keyboard.Pro17
                     //后台线程恢复
                     mre.Set();
                     // Mode 7 matches the fixed byte 3 this page writes.
-                    NavigationViewModel.Instance.MC_Mode = 7;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.NORMALLY;
                     newTaskID++;
                     IsEnabled = true;
                     break;

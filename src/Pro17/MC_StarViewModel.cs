@@ -75,7 +75,7 @@ namespace RenraDex.Keyboard.Pro17
                     //后台线程恢复
                     mre.Set();
                     // Mode 6 matches the fixed byte 3 in this page's report.
-                    NavigationViewModel.Instance.MC_Mode = 6;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.STAR;
                     newTaskID++;
                     IsEnabled = true;
                     break;

@@ -76,7 +76,7 @@ namespace RenraDex.Keyboard.Pro17
                     //后台线程恢复
                     mre.Set();
                     // Mode 5 matches the fixed byte 3 written below.
-                    NavigationViewModel.Instance.MC_Mode = 5;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.STREAM;
                     newTaskID++;
                     IsEnabled = true;
                     break;

@@ -117,7 +117,7 @@ namespace RenraDex.Keyboard.Pro21
                     mre.Set();
                     // MB_Mode is set to 3 before IsEnabled so the mode is current by the time the
                     // page accepts colour edits.
-                    NavigationViewModel.Instance.MB_Mode = 3;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.BREATH;
                     newTaskID++;
                     IsEnabled = true;
                     break;

@@ -270,7 +270,7 @@ namespace RenraDex.Keyboard.Pro21
                     mre.Set();
                     // MB_Mode 1 selects the equaliser; the packet header reads mixButtom.mode, not
                     // this constant.
-                    NavigationViewModel.Instance.MB_Mode = 1;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.EQ;
                     newTaskID++;
                     IsEnabled = true;
                     break;

@@ -65,7 +65,7 @@ namespace RenraDex.Keyboard.Pro21
                         PageThreadInit(30);
                     }
                     mre.Set();
-                    NavigationViewModel.Instance.MB_Mode = 4;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.GRADIENT;
                     newTaskID++;
                     IsEnabled = true;
                     break;

@@ -125,7 +125,7 @@ namespace RenraDex.Keyboard.Pro21
                         // without ending it.
                         mre.Set();
                         // Mode 2 selects this effect. PageThread_Proc sends MB_Mode in byte 2.
-                        NavigationViewModel.Instance.MB_Mode = 2;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.NORMALLY;
                         newTaskID++;
                         IsEnabled = true;
                         break;

@@ -102,7 +102,7 @@ namespace RenraDex.Keyboard.Pro21
                         }
                         mre.Set();
                         // Mode 8 marks ripple as the selected effect in MB_Mode.
-                        NavigationViewModel.Instance.MB_Mode = 8;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.RIPPLE;
                         newTaskID++;
 
                         IsEnabled = true;

@@ -102,7 +102,7 @@ namespace RenraDex.Keyboard.Pro21
                         }
                         mre.Set();
                         // Mode 7 marks roll as the selected effect in MB_Mode.
-                        NavigationViewModel.Instance.MB_Mode = 7;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.ROLL;
                         newTaskID++;
                         IsEnabled = true;
                         break;

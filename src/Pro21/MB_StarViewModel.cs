@@ -123,7 +123,7 @@ namespace RenraDex.Keyboard.Pro21
                         }
                         mre.Set();
                         // Mode 6 marks star as the selected effect in MB_Mode.
-                        NavigationViewModel.Instance.MB_Mode = 6;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.STAR;
                         newTaskID++;
                         IsEnabled = true;
                         break;

@@ -100,7 +100,7 @@ namespace RenraDex.Keyboard.Pro21
                         }
                         mre.Set();
                         // Mode 5 marks stream as the selected effect in MB_Mode.
-                        NavigationViewModel.Instance.MB_Mode = 5;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.STREAM;
                         newTaskID++;
                         IsEnabled = true;
                         break;

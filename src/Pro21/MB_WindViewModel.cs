@@ -102,7 +102,7 @@ namespace RenraDex.Keyboard.Pro21
                         }
                         mre.Set();
                         // Mode 9 marks wind as the selected effect in MB_Mode.
-                        NavigationViewModel.Instance.MB_Mode = 9;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.WIND;
                         newTaskID++;
                         IsEnabled = true;
                         break;

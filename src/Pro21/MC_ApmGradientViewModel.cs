@@ -61,7 +61,7 @@ namespace RenraDex.Keyboard.Pro21
                     mre.Set();
                     // Sets the shared mouse-ring mode to 1, the same value written to byte 3 of
                     // the queued command.
-                    NavigationViewModel.Instance.MC_Mode = 1;//渐变模式
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.APM_GRADIENT;//渐变模式
                     newTaskID += 1;
                     IsEnabled = true;
                     break;

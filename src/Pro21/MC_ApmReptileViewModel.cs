@@ -80,7 +80,7 @@ namespace RenraDex.Keyboard.Pro21
                     }
                     mre.Set();
                     // Mode 9 must match effect byte 3 written by PageThread_Proc.
-                    NavigationViewModel.Instance.MC_Mode = 9;//爬行模式
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.APM_REPTILE;//爬行模式
                     newTaskID += 1;
                     IsEnabled = true;
                     break;

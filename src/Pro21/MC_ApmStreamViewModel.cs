@@ -57,7 +57,7 @@ namespace RenraDex.Keyboard.Pro21
                     }
                     mre.Set();
                     // Mode 2 matches the effect value put into byte 3 of the queued command.
-                    NavigationViewModel.Instance.MC_Mode = 2;//流光模式
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.APM_STREAM;//流光模式
                     newTaskID += 1;
                     IsEnabled = true;
                     break;

@@ -80,7 +80,7 @@ namespace RenraDex.Keyboard.Pro21
                     }
                     mre.Set();
                     // Must stay equal to the effect byte 8 written in PageThread_Proc.
-                    NavigationViewModel.Instance.MC_Mode = 8;//呼吸模式
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.BLINK;//呼吸模式
                     newTaskID += 1;
                     IsEnabled = true;
                     break;

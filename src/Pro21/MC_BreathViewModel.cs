@@ -134,7 +134,7 @@ namespace RenraDex.Keyboard.Pro21
                     mre.Set();
                     // Records 3 as the active ring mode. Byte 3 of the breath packet is also
                     // hard-coded as 3, so the two must change together.
-                    NavigationViewModel.Instance.MC_Mode = 3;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.BREATH;
                     // Forces one send of the current settings even when nothing was edited, so
                     // opening the page applies the effect.
                     newTaskID++;

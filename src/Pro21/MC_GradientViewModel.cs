@@ -75,7 +75,7 @@ namespace RenraDex.Keyboard.Pro21
                     mre.Set();
                     // Sets mode 4. Unlike the other pages, this packet copies MC_Mode into byte 3,
                     // so a change to MC_Mode elsewhere also changes what this page sends.
-                    NavigationViewModel.Instance.MC_Mode = 4;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.GRADIENT;
                     newTaskID++;
                     IsEnabled = true;
                     break;

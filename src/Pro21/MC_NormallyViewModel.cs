@@ -101,7 +101,7 @@ namespace RenraDex.Keyboard.Pro21
                     }
                     mre.Set();
                     // Mode 7 must match the literal 7 written into byte 3 of the packet.
-                    NavigationViewModel.Instance.MC_Mode = 7;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.NORMALLY;
                     // Makes opening the page push the current colour to the device once.
                     newTaskID++;
                     IsEnabled = true;

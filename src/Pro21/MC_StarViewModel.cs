@@ -70,7 +70,7 @@ namespace RenraDex.Keyboard.Pro21
                     }
                     mre.Set();
                     // Mode 6 must match the literal 6 that this page writes into byte 3.
-                    NavigationViewModel.Instance.MC_Mode = 6;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.STAR;
                     newTaskID++;
                     IsEnabled = true;
                     break;

@@ -70,7 +70,7 @@ namespace RenraDex.Keyboard.Pro21
                     }
                     mre.Set();
                     // Mode 5 must match the literal 5 that this page writes into byte 3.
-                    NavigationViewModel.Instance.MC_Mode = 5;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.STREAM;
                     newTaskID++;
                     IsEnabled = true;
                     break;

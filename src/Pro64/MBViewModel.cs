@@ -113,7 +113,7 @@ namespace RenraDex.Keyboard.Pro64
                     mre.Set();
                     // MB_Mode records which page is showing: 1 for the equaliser, 3 for breath and
                     // 4 for the gradient.
-                    NavigationViewModel.Instance.MB_Mode = 3; //设置当前页面为3
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.BREATH; //设置当前页面为3
                     newTaskID++;  //改变任务
                     IsEnabled = true;
                     break;
@@ -392,7 +392,7 @@ namespace RenraDex.Keyboard.Pro64
                         PageThreadInit(30);
                     }
                     mre.Set();
-                    NavigationViewModel.Instance.MB_Mode = 1; //设置当前页面为1
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.EQ; //设置当前页面为1
                     newTaskID++;  //改变任务
                     IsEnabled = true;
                     break;
@@ -579,7 +579,7 @@ namespace RenraDex.Keyboard.Pro64
                         PageThreadInit(30);
                     }
                     mre.Set();
-                    NavigationViewModel.Instance.MB_Mode = 4; //设置当前页面为4
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.GRADIENT; //设置当前页面为4
                     newTaskID++;  //改变任务
                     IsEnabled = true;
                     break;

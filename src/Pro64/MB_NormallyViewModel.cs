@@ -104,7 +104,7 @@ namespace RenraDex.Keyboard.Pro64
                     mre.Set();
                     // This page sets mode 2, which is later written as byte 2 of every command it
                     // queues.
-                    NavigationViewModel.Instance.MB_Mode = 2;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.NORMALLY;
                     // 重新发送事件
                     newTaskID++;
                     IsEnabled = true;

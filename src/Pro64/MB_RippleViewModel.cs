@@ -62,7 +62,7 @@ namespace RenraDex.Keyboard.Pro64
                     mre.Set();
                     // The ripple page sets MB_Mode to 8, but the command below sends
                     // mixButtom.mode instead.
-                    NavigationViewModel.Instance.MB_Mode = 8;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.RIPPLE;
                     // 重新发送事件
                     newTaskID++;
                     IsEnabled = true;

@@ -62,7 +62,7 @@ namespace RenraDex.Keyboard.Pro64
                     mre.Set();
                     // The roll page sets MB_Mode to 7, while byte 2 of the command is taken from
                     // mixButtom.mode.
-                    NavigationViewModel.Instance.MB_Mode = 7;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.ROLL;
                     // 重新发送事件
                     newTaskID++;
                     IsEnabled = true;

@@ -82,7 +82,7 @@ namespace RenraDex.Keyboard.Pro64
                     mre.Set();
                     // The star page sets MB_Mode to 6, while byte 2 of the command is taken from
                     // mixButtom.mode.
-                    NavigationViewModel.Instance.MB_Mode = 6;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.STAR;
                     // 重新发送事件
                     newTaskID++;
                     IsEnabled = true;

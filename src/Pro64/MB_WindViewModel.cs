@@ -62,7 +62,7 @@ namespace RenraDex.Keyboard.Pro64
                     mre.Set();
                     // The wind page sets MB_Mode to 9, while byte 2 of the command is taken from
                     // mixButtom.mode.
-                    NavigationViewModel.Instance.MB_Mode = 9;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.WIND;
                     // 重新发送事件
                     newTaskID++;
                     IsEnabled = true;

@@ -74,7 +74,7 @@ namespace RenraDex.Keyboard.Pro64
                         PageThreadInit(30);
                     mre.Set();
                     // Mode 1 must agree with byte 3 of the report in PageThread_Proc.
-                    NavigationViewModel.Instance.MC_Mode = 1;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.APM_GRADIENT;
                     newTaskID++;
                     IsEnabled = true;
                     break;

@@ -124,7 +124,7 @@ namespace RenraDex.Keyboard.Pro64
                         PageThreadInit(30);
                     mre.Set();
                     // Mode 9 must agree with byte 3 of the report.
-                    NavigationViewModel.Instance.MC_Mode = 9;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.APM_REPTILE;
                     newTaskID++;
                     IsEnabled = true;
                     break;

@@ -74,7 +74,7 @@ namespace RenraDex.Keyboard.Pro64
                         PageThreadInit(30);
                     mre.Set();
                     // Mode 2 must agree with byte 3 of the report.
-                    NavigationViewModel.Instance.MC_Mode = 2;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.APM_STREAM;
                     newTaskID++;
                     IsEnabled = true;
                     break;

@@ -122,7 +122,7 @@ namespace RenraDex.Keyboard.Pro64
                         PageThreadInit(30);
                     mre.Set();
                     // Mode 8 must agree with byte 3 of the report.
-                    NavigationViewModel.Instance.MC_Mode = 8;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.BLINK;
                     newTaskID++;
                     IsEnabled = true;
                     break;

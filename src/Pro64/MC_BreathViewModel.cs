@@ -125,7 +125,7 @@ namespace RenraDex.Keyboard.Pro64
                     base.mre.Set();
                     // Selects breathing as the active ring mode. Byte 3 of the queued command uses
                     // the same number.
-                    NavigationViewModel.Instance.MC_Mode = 3;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.BREATH;
                     // Bumped after the mode is set, so the values that are already stored count as
                     // a change for the newly opened page.
                     newTaskID++;

@@ -77,7 +77,7 @@ namespace RenraDex.Keyboard.Pro64
                     base.mre.Set();
                     // Gradient is mode 4. PageThread_Proc sends MC_Mode itself, so this assignment
                     // is what fills byte 3.
-                    NavigationViewModel.Instance.MC_Mode = 4;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.GRADIENT;
                     newTaskID++;
                     this.IsEnabled = true;
                     break;

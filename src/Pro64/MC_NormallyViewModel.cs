@@ -95,7 +95,7 @@ namespace RenraDex.Keyboard.Pro64
                     }
                     base.mre.Set();
                     // Steady colour is mode 7, matching byte 3 of its command.
-                    NavigationViewModel.Instance.MC_Mode = 7;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.NORMALLY;
                     newTaskID++;
                     this.IsEnabled = true;
                     break;

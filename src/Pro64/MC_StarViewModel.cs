@@ -75,7 +75,7 @@ namespace RenraDex.Keyboard.Pro64
                     }
                     base.mre.Set();
                     // Starlight is mode 6, matching byte 3 of its command.
-                    NavigationViewModel.Instance.MC_Mode = 6;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.STAR;
                     newTaskID++;
                     this.IsEnabled = true;
                     break;

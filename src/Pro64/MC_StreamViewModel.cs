@@ -75,7 +75,7 @@ namespace RenraDex.Keyboard.Pro64
                     }
                     base.mre.Set();
                     // Stream is mode 5, matching byte 3 of its command.
-                    NavigationViewModel.Instance.MC_Mode = 5;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.STREAM;
                     newTaskID++;
                     this.IsEnabled = true;
                     break;

@@ -72,7 +72,7 @@ namespace RenraDex.Keyboard.Pro84
                     if (tPage == null)
                         PageThreadInit(30);
                     mre.Set();
-                    NavigationViewModel.Instance.MB_Mode = 4;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.GRADIENT;
                     newTaskID++;
                     IsEnabled = true;
                     break;

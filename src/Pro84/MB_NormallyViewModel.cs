@@ -98,7 +98,7 @@ namespace RenraDex.Keyboard.Pro84
                     }
                     mre.Set();
                     // Mode 2 marks steady colour; this is the value the report writes into byte 2.
-                    NavigationViewModel.Instance.MB_Mode = 2;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.NORMALLY;
                     newTaskID++;
                     IsEnabled = true;
                     break;

@@ -72,7 +72,7 @@ namespace RenraDex.Keyboard.Pro84
                     }
                     mre.Set();
                     // Mode 8 marks ripple, but the report below sends mixButtom.mode, not MB_Mode.
-                    NavigationViewModel.Instance.MB_Mode = 8;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.RIPPLE;
                     newTaskID++;
                     IsEnabled = true;
                     break;

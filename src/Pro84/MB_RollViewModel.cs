@@ -69,7 +69,7 @@ namespace RenraDex.Keyboard.Pro84
                     }
                     mre.Set();
                     // Mode 7 marks roll, but the report below sends mixButtom.mode, not MB_Mode.
-                    NavigationViewModel.Instance.MB_Mode = 7;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.ROLL;
                     newTaskID++;
                     IsEnabled = true;
                     break;

@@ -85,7 +85,7 @@ namespace RenraDex.Keyboard.Pro84
                     }
                     mre.Set();
                     // Mode 6 marks star, but the report below sends mixButtom.mode, not MB_Mode.
-                    NavigationViewModel.Instance.MB_Mode = 6;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.STAR;
                     newTaskID++;
                     IsEnabled = true;
                     break;

@@ -69,7 +69,7 @@ namespace RenraDex.Keyboard.Pro84
                     }
                     mre.Set();
                     // Mode 5 marks stream, but the report below sends mixButtom.mode, not MB_Mode.
-                    NavigationViewModel.Instance.MB_Mode = 5;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.STREAM;
                     newTaskID++;
                     IsEnabled = true;
                     break;

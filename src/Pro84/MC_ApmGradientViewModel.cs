@@ -72,7 +72,7 @@ namespace RenraDex.Keyboard.Pro84
                             PageThreadInit(30);
                         }
                         mre.Set();
-                        NavigationViewModel.Instance.MC_Mode = 1;
+                        NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.APM_GRADIENT;
                         // Bumping the task ID forces a fresh send for the newly selected mode even
                         // when no setting changed.
                         newTaskID ++;

@@ -100,7 +100,7 @@ namespace RenraDex.Keyboard.Pro84
                         }
                         mre.Set();
                         // Must match the mode byte written at index 3 in PageThread_Proc.
-                        NavigationViewModel.Instance.MC_Mode = 9;
+                        NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.APM_REPTILE;
                         newTaskID ++;
                         IsEnabled = true;
                         break;

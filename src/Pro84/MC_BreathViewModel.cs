@@ -98,7 +98,7 @@ namespace RenraDex.Keyboard.Pro84
                         PageThreadInit(30);
                     mre.Set();
                     // Mode 3 matches the mode byte this page writes at offset 3 of each command.
-                    NavigationViewModel.Instance.MC_Mode = 3;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.BREATH;
                     newTaskID++;
                     this.IsEnabled = true;
 

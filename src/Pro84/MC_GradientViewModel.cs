@@ -53,7 +53,7 @@ namespace RenraDex.Keyboard.Pro84
                     mre.Set();
                     // Mode 4 is written to the shared MC_Mode, which PageThread_Proc then copies
                     // into the command.
-                    NavigationViewModel.Instance.MC_Mode = 4;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.GRADIENT;
                     newTaskID++;
                     this.IsEnabled = true;
 

@@ -76,7 +76,7 @@ namespace RenraDex.Keyboard.Pro84
                         PageThreadInit(30);
                     mre.Set();
                     // Mode 7 matches the constant written at offset 3 in PageThread_Proc.
-                    NavigationViewModel.Instance.MC_Mode = 7;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.NORMALLY;
                     newTaskID++;
                     this.IsEnabled = true;
                     break;

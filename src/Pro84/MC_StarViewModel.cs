@@ -51,7 +51,7 @@ namespace RenraDex.Keyboard.Pro84
                         PageThreadInit(30);
                     mre.Set();
                     // Mode 6 matches the constant written at offset 3 in PageThread_Proc.
-                    NavigationViewModel.Instance.MC_Mode = 6;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.STAR;
                     newTaskID++;
                     this.IsEnabled = true;
 

@@ -50,7 +50,7 @@ namespace RenraDex.Keyboard.Pro84
                         PageThreadInit(30);
                     mre.Set();
                     // Mode 5 matches the constant written at offset 3 in PageThread_Proc.
-                    NavigationViewModel.Instance.MC_Mode = 5;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.STREAM;
 
                     newTaskID++;
                     this.IsEnabled = true;

@@ -103,7 +103,7 @@ namespace RenraDex.Keyboard.Pro96
                         mre.Set();
 
                         // Mode 2 is the value this class writes into byte 2 of its report.
-                        NavigationViewModel.Instance.MB_Mode = 2;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.NORMALLY;
                         newTaskID++;
                         IsEnabled = true;
                         break;
@@ -215,7 +215,7 @@ namespace RenraDex.Keyboard.Pro96
                         mre.Set();
 
                         // Ripple sets MB_Mode to 8, but its report sends mixButtom.mode in byte 2.
-                        NavigationViewModel.Instance.MB_Mode = 8;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.RIPPLE;
                         newTaskID++;
                         IsEnabled = true;
                         break;
@@ -310,7 +310,7 @@ namespace RenraDex.Keyboard.Pro96
                         mre.Set();
 
                         // Roll sets MB_Mode to 7.
-                        NavigationViewModel.Instance.MB_Mode = 7;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.ROLL;
                         newTaskID++;
                         IsEnabled = true;
                         break;
@@ -424,7 +424,7 @@ namespace RenraDex.Keyboard.Pro96
                         mre.Set();
 
                         // Star sets MB_Mode to 6.
-                        NavigationViewModel.Instance.MB_Mode = 6;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.STAR;
                         newTaskID++;
                         IsEnabled = true;
                         break;
@@ -525,7 +525,7 @@ namespace RenraDex.Keyboard.Pro96
                         mre.Set();
 
                         // Stream sets MB_Mode to 5.
-                        NavigationViewModel.Instance.MB_Mode = 5;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.STREAM;
                         newTaskID++;
                         IsEnabled = true;
                         break;
@@ -616,7 +616,7 @@ namespace RenraDex.Keyboard.Pro96
                         mre.Set();
 
                         // Windmill sets MB_Mode to 9.
-                        NavigationViewModel.Instance.MB_Mode = 9;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.WIND;
                         newTaskID++;
                         IsEnabled = true;
                         break;

@@ -68,7 +68,7 @@ namespace RenraDex.Keyboard.Pro96
                             PageThreadInit(30);
                         }
                         mre.Set();
-                        NavigationViewModel.Instance.MC_Mode = 1;
+                        NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.APM_GRADIENT;
                         newTaskID++;
 
                         this.IsEnabled = true;

@@ -99,7 +99,7 @@ namespace RenraDex.Keyboard.Pro96
                             PageThreadInit(30);
                         }
                         mre.Set();
-                        NavigationViewModel.Instance.MC_Mode = 9;
+                        NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.APM_REPTILE;
                         newTaskID++;
 
                         this.IsEnabled = true;

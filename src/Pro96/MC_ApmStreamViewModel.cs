@@ -63,7 +63,7 @@ namespace RenraDex.Keyboard.Pro96
                             PageThreadInit(30);
                         }
                         mre.Set();
-                        NavigationViewModel.Instance.MC_Mode = 2;
+                        NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.APM_STREAM;
                         newTaskID++;
 
                         this.IsEnabled = true;

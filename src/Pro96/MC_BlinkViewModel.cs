@@ -97,7 +97,7 @@ namespace RenraDex.Keyboard.Pro96
                             PageThreadInit(30);
                         }
                         mre.Set();
-                        NavigationViewModel.Instance.MC_Mode = 8;
+                        NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.BLINK;
                         newTaskID++;
 
                         this.IsEnabled = true;

@@ -129,7 +129,7 @@ namespace RenraDex.Keyboard.Pro96
                         //将页面指令线程从等待中唤醒
                         mre.Set();
                         //将键盘的当前 MC 模式设置为全彩呼吸模式
-                        NavigationViewModel.Instance.MC_Mode = 3;
+                        NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.BREATH;
 
                         //触发一次设备全彩呼吸线程
                         newTaskID++;

@@ -106,7 +106,7 @@ namespace RenraDex.Keyboard.Pro96
                         //将页面指令线程从等待中唤醒
                         mre.Set();
                         //将键盘的当前 MC 模式设置为全彩常亮模式
-                        NavigationViewModel.Instance.MC_Mode = 7;
+                        NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.NORMALLY;
 
                         //触发一次设备全彩常亮线程
                         newTaskID++;

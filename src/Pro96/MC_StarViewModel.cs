@@ -85,7 +85,7 @@ namespace RenraDex.Keyboard.Pro96
                         //将页面指令线程从等待中唤醒
                         mre.Set();
                         //将键盘的当前 MC 模式设置为全彩星空
-                        NavigationViewModel.Instance.MC_Mode = 6;
+                        NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.STAR;
                         
                         //触发一次设备全彩星空线程
                         newTaskID++;

@@ -85,7 +85,7 @@ namespace RenraDex.Keyboard.Pro96
                         //将页面指令线程从等待中唤醒
                         mre.Set();
                         //将键盘的当前 MC 模式设置为全彩流水
-                        NavigationViewModel.Instance.MC_Mode = 5;
+                        NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.STREAM;
 
                         //触发一次设备全彩流水线程
                         newTaskID++;

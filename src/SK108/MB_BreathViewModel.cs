@@ -132,7 +132,7 @@ namespace RenraDex.Keyboard.SK108
                         PageThreadInit(30);
                     }
                     mre.Set();
-                    NavigationViewModel.Instance.MB_Mode = 3;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.BREATH;
                     // Bumping newTaskID after MB_Mode is set means the current breath values are
                     // queued for the newly selected mode.
                     newTaskID++;

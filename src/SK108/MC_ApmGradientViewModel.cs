@@ -72,7 +72,7 @@ namespace RenraDex.Keyboard.SK108
                         mre.Set();
 
                         // This MC_Mode value matches mode byte 1 written at index 3 of the report.
-                        NavigationViewModel.Instance.MC_Mode = 1;
+                        NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.APM_GRADIENT;
 
                         newTaskID++;
 

@@ -107,7 +107,7 @@ namespace RenraDex.Keyboard.SK108
                         }
                         mre.Set();
                         // This MC_Mode value matches mode byte 9 in the queued report.
-                        NavigationViewModel.Instance.MC_Mode = 9;
+                        NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.APM_REPTILE;
                         newTaskID++;
                         IsEnabled = true;
                     }

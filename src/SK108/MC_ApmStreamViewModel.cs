@@ -76,7 +76,7 @@ namespace RenraDex.Keyboard.SK108
 
                         // This MC_Mode value matches the mode byte written at index 3 in
                         // PageThread_Proc.
-                        NavigationViewModel.Instance.MC_Mode = 2;
+                        NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.APM_STREAM;
 
                         newTaskID++;
 

@@ -110,7 +110,7 @@ namespace RenraDex.Keyboard.SK108
                         mre.Set();
                         // This MC_Mode value matches the mode byte 8 written at index 3 of each
                         // report.
-                        NavigationViewModel.Instance.MC_Mode = 8;
+                        NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.BLINK;
                         newTaskID++;
                         IsEnabled = true;
                     }

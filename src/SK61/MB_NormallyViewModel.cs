@@ -86,7 +86,7 @@ namespace RenraDex.Keyboard.SK61
                     mre.Set();
                     // OPEN marks this page's effect as the current mode before bumping newTaskID,
                     // so the next packet carries mode 2.
-                    NavigationViewModel.Instance.MB_Mode = 2;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.NORMALLY;
                     newTaskID++;
                     IsEnabled = true;
                     break;

@@ -58,7 +58,7 @@ namespace RenraDex.Keyboard.SK61
                     mre.Set();
                     // Ripple uses mode 8; the packet itself sends mixButtom.mode rather than
                     // MB_Mode.
-                    NavigationViewModel.Instance.MB_Mode = 8;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.RIPPLE;
                     newTaskID++;
                     IsEnabled = true;
                     break;

@@ -58,7 +58,7 @@ namespace RenraDex.Keyboard.SK61
                     mre.Set();
                     // Roll uses mode 7; the packet itself sends mixButtom.mode rather than
                     // MB_Mode.
-                    NavigationViewModel.Instance.MB_Mode = 7;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.ROLL;
                     newTaskID++;
                     IsEnabled = true;
                     break;

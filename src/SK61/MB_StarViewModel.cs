@@ -76,7 +76,7 @@ namespace RenraDex.Keyboard.SK61
                     mre.Set();
                     // Star uses mode 6; the packet itself sends mixButtom.mode rather than
                     // MB_Mode.
-                    NavigationViewModel.Instance.MB_Mode = 6;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.STAR;
                     newTaskID++;
                     IsEnabled = true;
                     break;

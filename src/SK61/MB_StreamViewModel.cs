@@ -58,7 +58,7 @@ namespace RenraDex.Keyboard.SK61
                     mre.Set();
                     // Stream uses mode 5; the packet itself sends mixButtom.mode rather than
                     // MB_Mode.
-                    NavigationViewModel.Instance.MB_Mode = 5;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.STREAM;
                     newTaskID++;
                     IsEnabled = true;
                     break;

@@ -58,7 +58,7 @@ namespace RenraDex.Keyboard.SK61
                     mre.Set();
                     // Wind uses mode 9; the packet itself sends mixButtom.mode rather than
                     // MB_Mode.
-                    NavigationViewModel.Instance.MB_Mode = 9;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.WIND;
                     newTaskID++;
                     IsEnabled = true;
                     break;

@@ -72,7 +72,7 @@ namespace RenraDex.Keyboard.SK61
 
                     // Setting MC_Mode and bumping newTaskID makes the thread send this effect as
                     // soon as the page opens, even with unchanged settings.
-                    NavigationViewModel.Instance.MC_Mode = 1;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.APM_GRADIENT;
                     newTaskID++;
                     IsEnabled = true;
                     break;

@@ -101,7 +101,7 @@ namespace RenraDex.Keyboard.SK61
 
                     // MC_Mode is set to 9, matching the effect code written to byte 3 of the
                     // report below.
-                    NavigationViewModel.Instance.MC_Mode = 9;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.APM_REPTILE;
                     newTaskID++;
                     IsEnabled = true;
                     break;

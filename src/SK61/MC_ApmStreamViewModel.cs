@@ -70,7 +70,7 @@ namespace RenraDex.Keyboard.SK61
                     mre.Set();
 
                     // MC_Mode 2 here matches effect code 2 in byte 3 of the report.
-                    NavigationViewModel.Instance.MC_Mode = 2;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.APM_STREAM;
                     newTaskID++;
                     IsEnabled = true;
                     break;

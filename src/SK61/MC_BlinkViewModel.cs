@@ -96,7 +96,7 @@ namespace RenraDex.Keyboard.SK61
                     mre.Set();
 
                     // MC_Mode 8 matches effect code 8 in byte 3 of the report.
-                    NavigationViewModel.Instance.MC_Mode = 8;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.BLINK;
                     newTaskID++;
                     IsEnabled = true;
                     break;

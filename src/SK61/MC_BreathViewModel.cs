@@ -111,7 +111,7 @@ namespace RenraDex.Keyboard.SK61
                         PageThreadInit(30);
                     mre.Set();
                     // Mode 3 matches the effect byte this page writes at offset 3 of its report.
-                    NavigationViewModel.Instance.MC_Mode = 3;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.BREATH;
                     newTaskID++;
                     IsEnabled = true;
                     break;

@@ -67,7 +67,7 @@ namespace RenraDex.Keyboard.SK61
                         PageThreadInit(30);
                     mre.Set();
                     // Mode 4 is the effect byte this page's report carries.
-                    NavigationViewModel.Instance.MC_Mode = 4;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.GRADIENT;
                     newTaskID++;
                     IsEnabled = true;
                     break;

@@ -89,7 +89,7 @@ namespace RenraDex.Keyboard.SK61
                         PageThreadInit(30);
                     mre.Set();
                     // Mode 7 matches the effect byte written at offset 3 of this page's report.
-                    NavigationViewModel.Instance.MC_Mode = 7;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.NORMALLY;
                     newTaskID++;
                     IsEnabled = true;
                     break;

@@ -66,7 +66,7 @@ namespace RenraDex.Keyboard.SK61
                         PageThreadInit(30);
                     mre.Set();
                     // Mode 6 matches the effect byte this page writes at offset 3.
-                    NavigationViewModel.Instance.MC_Mode = 6;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.STAR;
                     newTaskID++;
                     IsEnabled = true;
                     break;

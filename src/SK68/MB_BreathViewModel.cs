@@ -105,7 +105,7 @@ namespace RenraDex.Keyboard.SK68
                     mre.Set();
                     // The device-side mode selected on this page; the EQ page uses 1 and the
                     // gradient page 4.
-                    NavigationViewModel.Instance.MB_Mode = 3; //工作模式调整为呼吸
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.BREATH; //工作模式调整为呼吸
                     newTaskID++;
                     // 始终停真
                     IsEnabled = true;

@@ -262,7 +262,7 @@ namespace RenraDex.Keyboard.SK68
                     mre.Set();
                     // Mode 1 is the recording mode; the breath page uses 3 and the gradient page
                     // 4.
-                    NavigationViewModel.Instance.MB_Mode = 1;   //工作模式调整为录音
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.EQ;   //工作模式调整为录音
                     newTaskID++;
                     // 始终停真
                     IsEnabled = true;

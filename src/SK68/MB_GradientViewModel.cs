@@ -56,7 +56,7 @@ namespace RenraDex.Keyboard.SK68
                         PageThreadInit(30);
                     mre.Set();
                     // Mode 4 is the gradient mode; the breath page uses 3 and the EQ page 1.
-                    NavigationViewModel.Instance.MB_Mode = 4; //工作模式调整为展开
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.GRADIENT; //工作模式调整为展开
                     newTaskID++;
                     // 始终停真
                     IsEnabled = true;

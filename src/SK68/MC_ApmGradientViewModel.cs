@@ -57,7 +57,7 @@ namespace RenraDex.Keyboard.SK68
                     mre.Set();
                     // Mode 1 identifies the gradient effect. Bumping newTaskID forces a send even
                     // when no value has changed.
-                    NavigationViewModel.Instance.MC_Mode = 1;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.APM_GRADIENT;
                     newTaskID++;
                     IsEnabled = true;
                     break;

@@ -72,7 +72,7 @@ namespace RenraDex.Keyboard.SK68
                     if (tPage == null) { PageThreadInit(30); }
                     mre.Set();
                     // Mode 9 identifies the reptile effect and is sent in byte 3.
-                    NavigationViewModel.Instance.MC_Mode = 9;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.APM_REPTILE;
                     newTaskID++;
                     IsEnabled = true;
                     break;

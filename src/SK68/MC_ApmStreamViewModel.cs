@@ -53,7 +53,7 @@ namespace RenraDex.Keyboard.SK68
                     if (tPage == null) { PageThreadInit(30); }
                     mre.Set();
                     // Mode 2 identifies the stream effect and is sent in byte 3.
-                    NavigationViewModel.Instance.MC_Mode = 2;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.APM_STREAM;
                     newTaskID++;
                     IsEnabled = true;
                     break;

@@ -70,7 +70,7 @@ namespace RenraDex.Keyboard.SK68
                     if (tPage == null) { PageThreadInit(30); }
                     mre.Set();
                     // Mode 8 identifies the blink effect and is sent in byte 3.
-                    NavigationViewModel.Instance.MC_Mode = 8;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.BLINK;
                     newTaskID++;
                     IsEnabled = true;
                     break;

@@ -147,7 +147,7 @@ namespace RenraDex.Keyboard.SK68
                     mre.Set();
                     // Mode 3 is recorded as the current mixed ring mode before the task ID bump,
                     // so the next report reflects this page.
-                    NavigationViewModel.Instance.MC_Mode = 3;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.BREATH;
                     newTaskID++;
                     IsEnabled = true;
                     break;

@@ -95,7 +95,7 @@ namespace RenraDex.Keyboard.SK68
 
                     mre.Set();
                     // Mode 4 selects gradient; the report reads this value back into byte 3.
-                    NavigationViewModel.Instance.MC_Mode = 4;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.GRADIENT;
                     newTaskID++;
                     IsEnabled = true;
                     break;

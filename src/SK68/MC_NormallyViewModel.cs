@@ -122,7 +122,7 @@ namespace RenraDex.Keyboard.SK68
                     mre.Set();
                     // Mode 7 selects steady light and must match the mode byte written into the
                     // report.
-                    NavigationViewModel.Instance.MC_Mode = 7;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.NORMALLY;
                     newTaskID++;
                     IsEnabled = true;
                     break;

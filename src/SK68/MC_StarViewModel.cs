@@ -95,7 +95,7 @@ namespace RenraDex.Keyboard.SK68
 
                     mre.Set();
                     // Mode 6 selects starlight and matches the fixed mode byte in the report.
-                    NavigationViewModel.Instance.MC_Mode = 6;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.STAR;
                     newTaskID++;
                     IsEnabled = true;
                     break;

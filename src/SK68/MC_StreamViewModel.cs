@@ -94,7 +94,7 @@ namespace RenraDex.Keyboard.SK68
 
                     mre.Set();
                     // Mode 5 selects flowing light and matches the fixed mode byte in the report.
-                    NavigationViewModel.Instance.MC_Mode = 5;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.STREAM;
                     newTaskID++;
                     IsEnabled = true;
                     break;

@@ -130,7 +130,7 @@ namespace RenraDex.Keyboard.SK75
                     if (tPage == null) { PageThreadInit(30); }
                     mre.Set();
                     // Mode 18 must match the mode byte sent in PageThread_Proc.
-                    NavigationViewModel.Instance.MB_Mode = 18;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.BLINK;
                     newTaskID++;
                     IsEnabled = true;
                     break;

@@ -115,7 +115,7 @@ namespace RenraDex.Keyboard.SK75
                     mre.Set();
                     // Mode 3 must match the mode byte in PageThread_Proc; IsEnabled is set last,
                     // after the mode and the change marker.
-                    NavigationViewModel.Instance.MB_Mode = 3;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.BREATH;
                     newTaskID++;
                     IsEnabled = true;
                     break;

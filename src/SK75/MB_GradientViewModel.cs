@@ -88,7 +88,7 @@ namespace RenraDex.Keyboard.SK75
                     base.mre.Set();
                     // Tells the navigation model which effect is active. The newTaskID bump then
                     // lets the new mode be picked up.
-                    NavigationViewModel.Instance.MB_Mode = 4;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.GRADIENT;
                     newTaskID++;
                     base.IsEnabled = true;
                     return;

@@ -137,7 +137,7 @@ namespace RenraDex.Keyboard.SK75
                     }
                     base.mre.Set();
                     // The mode set here matches byte 2 of the queued ladder report.
-                    NavigationViewModel.Instance.MB_Mode = 11;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.LADDER;
                     newTaskID++;
                     base.IsEnabled = true;
                     return;

@@ -120,7 +120,7 @@ namespace RenraDex.Keyboard.SK75
                     }
                     base.mre.Set();
                     // The mode set here matches byte 2 of the queued love report.
-                    NavigationViewModel.Instance.MB_Mode = 20;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.LOVE;
                     newTaskID++;
                     base.IsEnabled = true;
                     return;

@@ -104,7 +104,7 @@ namespace RenraDex.Keyboard.SK75
                         this.mre.Set();
                         // Mode 2 is stored globally and read back into byte 2 of each packet
                         // below.
-                        NavigationViewModel.Instance.MB_Mode = 2;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.NORMALLY;
                         // Forces one send on open even when no setting changed since the last
                         // visit.
                         this.newTaskID++;

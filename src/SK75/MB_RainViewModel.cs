@@ -110,7 +110,7 @@ namespace RenraDex.Keyboard.SK75
                         this.mre.Set();
                         // Mode 12 is set globally, while the packet below writes 12 directly
                         // instead of reading MB_Mode.
-                        NavigationViewModel.Instance.MB_Mode = 12;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.RAIN;
                         this.newTaskID++;
                         IsEnabled = true;
                         break;

@@ -111,7 +111,7 @@ namespace RenraDex.Keyboard.SK75
                         this.mre.Set();
                         // Mode 8 is stored globally, but this page's packets take byte 2 from
                         // mixButtom.mode, not from MB_Mode.
-                        NavigationViewModel.Instance.MB_Mode = 8;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.RIPPLE;
                         this.newTaskID++;
                         IsEnabled = true;
                         break;

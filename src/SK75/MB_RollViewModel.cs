@@ -131,7 +131,7 @@ namespace RenraDex.Keyboard.SK75
                         this.mre.Set();
                         // Mode 7 is stored globally, but byte 2 of the packet comes from
                         // mixButtom.mode.
-                        NavigationViewModel.Instance.MB_Mode = 7;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.ROLL;
                         this.newTaskID++;
                         IsEnabled = true;
                         break;

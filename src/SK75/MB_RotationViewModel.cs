@@ -113,7 +113,7 @@ namespace RenraDex.Keyboard.SK75
                         }
                         this.mre.Set();
                         // Mode 17 is stored globally; the packet writes 17 directly.
-                        NavigationViewModel.Instance.MB_Mode = 17;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.ROTATION;
                         this.newTaskID++;
                         IsEnabled = true;
                         break;

@@ -117,7 +117,7 @@ namespace RenraDex.Keyboard.SK75
                         mre.Set();
                         // Switches the board to mode 6 before IsEnabled is set, so the colour
                         // setter accepts input only once the mode has been chosen.
-                        NavigationViewModel.Instance.MB_Mode = 6;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.STAR;
                         newTaskID++;
                         this.IsEnabled = true;
                         break;

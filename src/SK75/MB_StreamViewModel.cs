@@ -116,7 +116,7 @@ namespace RenraDex.Keyboard.SK75
                         mre.Set();
                         // Mode 5 is selected on OPEN; the report itself sends mixButtom.mode in
                         // byte 2, so the two must agree.
-                        NavigationViewModel.Instance.MB_Mode = 5;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.STREAM;
                         newTaskID++;
                         this.IsEnabled = true;
                         break;

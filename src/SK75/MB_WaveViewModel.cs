@@ -103,7 +103,7 @@ namespace RenraDex.Keyboard.SK75
                         mre.Set();
                         // Mode 10 selected on OPEN; the report below hard-codes the same 10 in
                         // byte 2.
-                        NavigationViewModel.Instance.MB_Mode = 10;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.WAVE;
                         newTaskID++;
                         this.IsEnabled = true;
                         break;

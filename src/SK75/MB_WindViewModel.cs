@@ -104,7 +104,7 @@ namespace RenraDex.Keyboard.SK75
                             PageThreadInit(30);
                         mre.Set();
                         // Mode 9 is selected on OPEN; byte 2 of the report reads mixButtom.mode.
-                        NavigationViewModel.Instance.MB_Mode = 9;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.WIND;
                         newTaskID++;
                         this.IsEnabled = true;
                         break;

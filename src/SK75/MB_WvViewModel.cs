@@ -102,7 +102,7 @@ namespace RenraDex.Keyboard.SK75
                             PageThreadInit(30);
                         mre.Set();
                         // Mode 16 selected on OPEN; the report hard-codes 16 in byte 2 to match.
-                        NavigationViewModel.Instance.MB_Mode = 16;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.WV;
                         newTaskID++;
                         this.IsEnabled = true;
                         break;

@@ -75,7 +75,7 @@ namespace RenraDex.Keyboard.SK75
                         mre.Set();
                         // Mode 1 identifies this effect and matches the mode byte written into
                         // each report.
-                        NavigationViewModel.Instance.MC_Mode = 1;
+                        NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.APM_GRADIENT;
                         newTaskID++;
                         IsEnabled = true;
                     }

@@ -113,7 +113,7 @@ namespace RenraDex.Keyboard.SK75
                         mre.Set();
                         // Mode 9 identifies this effect and matches the mode byte written into
                         // each report.
-                        NavigationViewModel.Instance.MC_Mode = 9;
+                        NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.APM_REPTILE;
                         newTaskID++;
                         IsEnabled = true;
                     }

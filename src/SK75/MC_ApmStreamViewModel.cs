@@ -82,7 +82,7 @@ namespace RenraDex.Keyboard.SK75
                     }
                     this.mre.Set();
                     // MC_Mode is 2 here, the same value the report writes at byte 3.
-                    NavigationViewModel.Instance.MC_Mode = 2;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.APM_STREAM;
                     newTaskID++;
                     IsEnabled = true;
                     break;

@@ -121,7 +121,7 @@ namespace RenraDex.Keyboard.SK75
                     }
                     this.mre.Set();
                     // Mode 8 matches byte 3 of this screen's report.
-                    NavigationViewModel.Instance.MC_Mode = 8;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.BLINK;
                     newTaskID++;
                     IsEnabled = true;
                     break;

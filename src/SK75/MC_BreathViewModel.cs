@@ -119,7 +119,7 @@ namespace RenraDex.Keyboard.SK75
                     }
                     this.mre.Set();
                     // Mode 3 equals byte 3 of the report below.
-                    NavigationViewModel.Instance.MC_Mode = 3;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.BREATH;
                     newTaskID++;
                     IsEnabled = true;
                     break;

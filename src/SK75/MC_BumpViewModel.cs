@@ -115,7 +115,7 @@ namespace RenraDex.Keyboard.SK75
                     }
                     this.mre.Set();
                     // Mode 11 matches the 0x0B written at byte 3.
-                    NavigationViewModel.Instance.MC_Mode = 11;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.BUMP;
                     newTaskID++;
                     IsEnabled = true;
                     break;

@@ -76,7 +76,7 @@ namespace RenraDex.Keyboard.SK75
                     this.mre.Set();
                     // This screen sets MC_Mode to 4. Byte 3 of its report reads MC_Mode when each
                     // report is built, not a constant.
-                    NavigationViewModel.Instance.MC_Mode = 4;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.GRADIENT;
                     newTaskID++;
                     IsEnabled = true;
                     break;

@@ -116,7 +116,7 @@ namespace RenraDex.Keyboard.SK75
                     }
                     this.mre.Set();
                     // Mode 13 matches the 0x0D written at byte 3.
-                    NavigationViewModel.Instance.MC_Mode = 13;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.HORSE;
                     newTaskID++;
                     IsEnabled = true;
                     break;

@@ -109,7 +109,7 @@ namespace RenraDex.Keyboard.SK75
                         mre.Set();
                         // 12 is the mode number for this effect. PageThread_Proc writes the same
                         // 12 into byte 3 of each report.
-                        NavigationViewModel.Instance.MC_Mode = 12;
+                        NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.LAZER;
                         newTaskID++;
                         IsEnabled = true;
                         break;

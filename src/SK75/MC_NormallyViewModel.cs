@@ -87,7 +87,7 @@ namespace RenraDex.Keyboard.SK75
                         }
                         mre.Set();
                         // Mode 7 must match the value written into byte 3 by PageThread_Proc.
-                        NavigationViewModel.Instance.MC_Mode = 7;
+                        NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.NORMALLY;
                         newTaskID++;
                         IsEnabled = true;
                         break;

@@ -71,7 +71,7 @@ namespace RenraDex.Keyboard.SK75
                         }
                         mre.Set();
                         // Mode 6 must match byte 3 in PageThread_Proc.
-                        NavigationViewModel.Instance.MC_Mode = 6;
+                        NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.STAR;
                         newTaskID++;
                         IsEnabled = true;
                         break;

@@ -71,7 +71,7 @@ namespace RenraDex.Keyboard.SK75
                         }
                         mre.Set();
                         // Mode 5 must match byte 3 in PageThread_Proc.
-                        NavigationViewModel.Instance.MC_Mode = 5;
+                        NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.STREAM;
                         newTaskID++;
                         IsEnabled = true;
                         break;

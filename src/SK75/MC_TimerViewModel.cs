@@ -102,7 +102,7 @@ namespace RenraDex.Keyboard.SK75
                         }
                         mre.Set();
                         // Mode 10 must match byte 3 written by PageThread_Proc.
-                        NavigationViewModel.Instance.MC_Mode = 10;
+                        NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.TIMER;
                         newTaskID++;
                         IsEnabled = true;
                         break;

@@ -118,7 +118,7 @@ namespace RenraDex.Keyboard.SK87
                     mre.Set();
                     // Mode 3 selects breathing; it matches the constant written to byte 2 of the
                     // report below.
-                    NavigationViewModel.Instance.MB_Mode = 3;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.BREATH;
                     newTaskID++;
                     IsEnabled = true;
                     break;

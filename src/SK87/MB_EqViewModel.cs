@@ -288,7 +288,7 @@ namespace RenraDex.Keyboard.SK87
                     mre.Set();
                     // Mode 1 selects the equalizer; the report itself sends mixButtom.mode rather
                     // than a constant.
-                    NavigationViewModel.Instance.MB_Mode = 1;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.EQ;
                     newTaskID++;
                     IsEnabled = true;
                     break;

@@ -70,7 +70,7 @@ namespace RenraDex.Keyboard.SK87
                     if (tPage == null) PageThreadInit(30);
                     mre.Set();
                     // Mode 4 selects the gradient effect.
-                    NavigationViewModel.Instance.MB_Mode = 4;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.GRADIENT;
                     newTaskID++;
                     IsEnabled = true;
                     break;

@@ -99,7 +99,7 @@ namespace RenraDex.Keyboard.SK87
 
                     // Mode 2 selects steady colour; it is written to byte 2 of every command this
                     // page queues.
-                    NavigationViewModel.Instance.MB_Mode = 2;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.NORMALLY;
                     newTaskID++;
                     IsEnabled = true;
                     break;

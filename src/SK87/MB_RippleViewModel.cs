@@ -68,7 +68,7 @@ namespace RenraDex.Keyboard.SK87
 
                     // Mode 8 selects ripple, but byte 2 of the command is taken from
                     // mixButtom.mode, not from MB_Mode.
-                    NavigationViewModel.Instance.MB_Mode = 8;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.RIPPLE;
                     newTaskID++;
                     IsEnabled = true;
                     break;

@@ -68,7 +68,7 @@ namespace RenraDex.Keyboard.SK87
 
                     // Mode 7 selects roll, but byte 2 of the command is taken from mixButtom.mode,
                     // not from MB_Mode.
-                    NavigationViewModel.Instance.MB_Mode = 7;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.ROLL;
                     newTaskID++;
                     IsEnabled = true;
                     break;

@@ -87,7 +87,7 @@ namespace RenraDex.Keyboard.SK87
 
                     // Mode 6 selects star, but byte 2 of the command is taken from mixButtom.mode,
                     // not from MB_Mode.
-                    NavigationViewModel.Instance.MB_Mode = 6;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.STAR;
                     newTaskID++;
                     IsEnabled = true;
                     break;

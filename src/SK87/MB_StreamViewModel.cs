@@ -68,7 +68,7 @@ namespace RenraDex.Keyboard.SK87
 
                     // Mode 5 selects stream, but byte 2 of the command is taken from
                     // mixButtom.mode, not from MB_Mode.
-                    NavigationViewModel.Instance.MB_Mode = 5;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.STREAM;
                     newTaskID++;
                     IsEnabled = true;
                     break;

@@ -68,7 +68,7 @@ namespace RenraDex.Keyboard.SK87
 
                     // Mode 9 selects wind, but byte 2 of the command is taken from mixButtom.mode,
                     // not from MB_Mode.
-                    NavigationViewModel.Instance.MB_Mode = 9;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.WIND;
                     newTaskID++;
                     IsEnabled = true;
                     break;

@@ -92,7 +92,7 @@ namespace RenraDex.Keyboard.SK87
                     // Resumes the worker that CLOSE paused with mre.Reset.
                     mre.Set();
                     // Mode 1 selects gradient; the other ring pages use other mode numbers.
-                    NavigationViewModel.Instance.MC_Mode = 1;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.APM_GRADIENT;
                     // Bumping the id makes the worker send the current settings once when the page
                     // opens.
                     newTaskID++;

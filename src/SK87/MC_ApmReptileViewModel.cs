@@ -127,7 +127,7 @@ namespace RenraDex.Keyboard.SK87
                     }
                     mre.Set();
                     // Mode 9 selects reptile, matching byte 3 of the report below.
-                    NavigationViewModel.Instance.MC_Mode = 9;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.APM_REPTILE;
                     newTaskID++;
                     IsEnabled = true;
                     break;

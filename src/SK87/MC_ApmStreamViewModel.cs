@@ -84,7 +84,7 @@ namespace RenraDex.Keyboard.SK87
                         PageThreadInit(30);
                     }
                     mre.Set();
-                    NavigationViewModel.Instance.MC_Mode = 2;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.APM_STREAM;
                     // Bumping the id sends the current settings once when the page opens.
                     newTaskID++;
                     IsEnabled = true;

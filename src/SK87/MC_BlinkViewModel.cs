@@ -124,7 +124,7 @@ namespace RenraDex.Keyboard.SK87
                     }
                     mre.Set();
                     // Mode 8 selects blink, matching byte 3 of the report.
-                    NavigationViewModel.Instance.MC_Mode = 8;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.BLINK;
                     newTaskID++;
                     IsEnabled = true;
                     break;

@@ -90,7 +90,7 @@ namespace RenraDex.Keyboard.SK87
                     mre.Set();
                     // Records breathing (3) as the current mixed mode before newTaskID is bumped,
                     // so the next queued report belongs to this page.
-                    NavigationViewModel.Instance.MC_Mode = 3;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.BREATH;
                     newTaskID++;
                     IsEnabled = true;
                     break;

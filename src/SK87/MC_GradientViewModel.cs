@@ -56,7 +56,7 @@ namespace RenraDex.Keyboard.SK87
                     mre.Set();
                     // Gradient is mixed mode 4; the report reads this value back for its mode
                     // byte.
-                    NavigationViewModel.Instance.MC_Mode = 4;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.GRADIENT;
                     newTaskID++;
                     IsEnabled = true;
                     break;

@@ -70,7 +70,7 @@ namespace RenraDex.Keyboard.SK87
                         PageThreadInit(30);
                     mre.Set();
                     // Steady colour is mixed mode 7, the same value the report writes in byte 3.
-                    NavigationViewModel.Instance.MC_Mode = 7;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.NORMALLY;
                     newTaskID++;
                     IsEnabled = true;
                     break;

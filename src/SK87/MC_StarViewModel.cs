@@ -54,7 +54,7 @@ namespace RenraDex.Keyboard.SK87
                         PageThreadInit(30);
                     mre.Set();
                     // Meteor is mixed mode 6, matching the constant written in the report.
-                    NavigationViewModel.Instance.MC_Mode = 6;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.STAR;
                     newTaskID++;
                     IsEnabled = true;
                     break;

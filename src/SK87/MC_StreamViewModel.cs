@@ -54,7 +54,7 @@ namespace RenraDex.Keyboard.SK87
                         PageThreadInit(30);
                     mre.Set();
                     // Flowing light is mixed mode 5, matching the report constant.
-                    NavigationViewModel.Instance.MC_Mode = 5;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.STREAM;
                     newTaskID++;
                     IsEnabled = true;
                     break;

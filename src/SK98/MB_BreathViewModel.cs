@@ -111,7 +111,7 @@ namespace RenraDex.Keyboard.SK98
 
                         // 3 is the breathing mode number, the same value this page writes into
                         // byte 2 of its report.
-                        NavigationViewModel.Instance.MB_Mode = 3;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.BREATH;
                         newTaskID += 1;
                         IsEnabled = true;
                         break;

@@ -266,7 +266,7 @@ namespace RenraDex.Keyboard.SK98
                         mre.Set();
 
                         // 1 is the equaliser mode number for MB_Mode.
-                        NavigationViewModel.Instance.MB_Mode = 1;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.EQ;
                         newTaskID += 1;
                         IsEnabled = true;
                         break;

@@ -68,7 +68,7 @@ namespace RenraDex.Keyboard.SK98
                         mre.Set();
 
                         // 4 is the gradient mode number for MB_Mode.
-                        NavigationViewModel.Instance.MB_Mode = 4;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.GRADIENT;
                         newTaskID += 1;
                         IsEnabled = true;
                         break;

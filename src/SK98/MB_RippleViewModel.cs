@@ -80,7 +80,7 @@ namespace RenraDex.Keyboard.SK98
 
                         this.mre.Set();
                         // Selecting this page sets mode 8.
-                        NavigationViewModel.Instance.MB_Mode = 08;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.RIPPLE;
                         ++newTaskID;
                         this.IsEnabled = true;
                         return;

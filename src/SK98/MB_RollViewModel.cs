@@ -78,7 +78,7 @@ namespace RenraDex.Keyboard.SK98
 
                         this.mre.Set();
                         // Selecting this page sets mode 7.
-                        NavigationViewModel.Instance.MB_Mode = 07;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.ROLL;
                         ++newTaskID;
                         this.IsEnabled = true;
                         return;

@@ -77,7 +77,7 @@ namespace RenraDex.Keyboard.SK98
                         this.mre.Set();
 
                         // Selecting this page sets mode 5.
-                        NavigationViewModel.Instance.MB_Mode = 05;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.STREAM;
                         ++newTaskID;
                         this.IsEnabled = true;
 

@@ -80,7 +80,7 @@ namespace RenraDex.Keyboard.SK98
 
                         this.mre.Set();
                         // Selecting this page sets mode 9.
-                        NavigationViewModel.Instance.MB_Mode = 09;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.WIND;
                         ++newTaskID;
                         this.IsEnabled = true;
                         return;

@@ -97,7 +97,7 @@ namespace RenraDex.Keyboard.SK98
                         PageThreadInit(30);
                     }
                     mre.Set();
-                    NavigationViewModel.Instance.MC_Mode = 9;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.APM_REPTILE;
                     newTaskID++;
 
                     IsEnabled = true;

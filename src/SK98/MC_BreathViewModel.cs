@@ -108,7 +108,7 @@ namespace RenraDex.Keyboard.SK98
                 mre.Set();
                 // Mode 3 marks breathing as the active effect; the same value is written directly
                 // as the mode byte of the command.
-                NavigationViewModel.Instance.MC_Mode = 3;
+                NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.BREATH;
                 // Bumping newTaskID here makes the current settings go out again on every open,
                 // even if nothing changed.
                 newTaskID++;

@@ -61,7 +61,7 @@ namespace RenraDex.Keyboard.SK98
                 mre.Set();
                 // Mode 4 selects gradient; PageThread_Proc reads MC_Mode back, so any other writer
                 // of MC_Mode changes the mode this page sends.
-                NavigationViewModel.Instance.MC_Mode = 4;
+                NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.GRADIENT;
                 // Forces the current speed to go out again on each open.
                 newTaskID++;
                 IsEnabled = true;

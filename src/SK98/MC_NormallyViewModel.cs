@@ -93,7 +93,7 @@ namespace RenraDex.Keyboard.SK98
                 mre.Set();
                 // Mode 7 selects steady colour and matches the fixed mode byte written in
                 // PageThread_Proc.
-                NavigationViewModel.Instance.MC_Mode = 7;
+                NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.NORMALLY;
                 newTaskID++;
                 IsEnabled = true;
                 break;

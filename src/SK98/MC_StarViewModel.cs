@@ -60,7 +60,7 @@ namespace RenraDex.Keyboard.SK98
                 }
                 mre.Set();
                 // Mode 6 selects starlight and matches the fixed mode byte in PageThread_Proc.
-                NavigationViewModel.Instance.MC_Mode = 6;
+                NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.STAR;
                 // Forces a resend of the current settings each time the page opens.
                 newTaskID++;
                 IsEnabled = true;

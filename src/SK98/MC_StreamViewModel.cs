@@ -63,7 +63,7 @@ namespace RenraDex.Keyboard.SK98
                 mre.Set();
                 // Mode 5 selects flowing and matches the fixed mode byte written in
                 // PageThread_Proc.
-                NavigationViewModel.Instance.MC_Mode = 5;
+                NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.STREAM;
                 newTaskID++;
                 IsEnabled = true;
                 break;

@@ -127,7 +127,7 @@ namespace RenraDex.Keyboard.U87
                     if (tPage == null) { PageThreadInit(30); }
                     // mre.Set lets the page thread run. Mode 13 is the same value that
                     // PageThread_Proc writes into byte 2 of its report.
-                    mre.Set(); NavigationViewModel.Instance.MB_Mode = 13; newTaskID++; IsEnabled = true;
+                    mre.Set(); NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.ASSOCIATE; newTaskID++; IsEnabled = true;
                     GetConfigureFromFile();
                     break;
                 case MB_AssociatePageCmd.ADD:

@@ -120,7 +120,7 @@ namespace RenraDex.Keyboard.U87
                     // The page thread is created only once, and later opens reuse it.
                     if (tPage == null) { PageThreadInit(30); }
                     // Mode 18 matches byte 2 of the report queued in PageThread_Proc.
-                    mre.Set(); NavigationViewModel.Instance.MB_Mode = 18;newTaskID++; IsEnabled = true;
+                    mre.Set(); NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.BLINK;newTaskID++; IsEnabled = true;
                     break;
                 case MB_BlinkPageCmd.CLOSE:
                     mre.Reset(); IsEnabled = false;

@@ -103,7 +103,7 @@ namespace RenraDex.Keyboard.U87
                     // The page thread is created only once, and later opens reuse it.
                     if (tPage == null) { PageThreadInit(30); }
                     // Mode 15 matches byte 2 of the queued report.
-                    mre.Set(); NavigationViewModel.Instance.MB_Mode = 15; newTaskID++; IsEnabled = true;
+                    mre.Set(); NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.BUMP; newTaskID++; IsEnabled = true;
                     break;
                 case MB_BumpPageCmd.CLOSE:
                     mre.Reset(); IsEnabled = false;

@@ -103,7 +103,7 @@ namespace RenraDex.Keyboard.U87
                     // The page thread is created only once, and later opens reuse it.
                     if (tPage == null) { PageThreadInit(30); }
                     // Mode 14 matches byte 2 of the queued report.
-                    mre.Set(); NavigationViewModel.Instance.MB_Mode = 14; newTaskID++; IsEnabled = true;
+                    mre.Set(); NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.CROSS; newTaskID++; IsEnabled = true;
                     break;
                 case MB_CrossPageCmd.CLOSE:
                     mre.Reset(); IsEnabled = false;

@@ -136,7 +136,7 @@ namespace RenraDex.Keyboard.U87
                     // report may be queued while IsEnabled is still false.
                     mre.Set();
                     // 19 is the same number the page thread writes into byte 2 of its report.
-                    NavigationViewModel.Instance.MB_Mode = 19;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.DONUT;
                     newTaskID++;
                     IsEnabled = true;
                     break;

@@ -406,7 +406,7 @@ namespace RenraDex.Keyboard.U87 {
                     }
                     mre.Set();
                     // The mode is set to 1 here, and the page thread always sends 1 in byte 2.
-                    NavigationViewModel.Instance.MB_Mode = 1;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.EQ;
                     newTaskID++;
                     IsEnabled = true;
                     break;

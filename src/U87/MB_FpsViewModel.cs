@@ -125,7 +125,7 @@ namespace RenraDex.Keyboard.U87
                     mre.Set();
                     // Mode 22 is the same number that the thread writes into byte 2 of each
                     // packet.
-                    NavigationViewModel.Instance.MB_Mode = 22;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.FPS;
                     newTaskID++;
                     // Enabled is set last, so colour edits are accepted only after the mode switch
                     // has been requested.

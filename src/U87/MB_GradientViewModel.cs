@@ -81,7 +81,7 @@ namespace RenraDex.Keyboard.U87
                     if (tPage == null) PageThreadInit(30);
                     mre.Set();
                     // The gradient mode number is 4.
-                    NavigationViewModel.Instance.MB_Mode = 4;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.GRADIENT;
                     newTaskID++;
                     IsEnabled = true;
                     break;

@@ -115,7 +115,7 @@ namespace RenraDex.Keyboard.U87
                     if (tPage == null) PageThreadInit(30);
                     mre.Set();
                     // Mode 23 matches byte 2 of every helix packet.
-                    NavigationViewModel.Instance.MB_Mode = 23;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.HELIX;
                     newTaskID++;
                     // Enabled is set last, so colour edits count only once the page is open.
                     IsEnabled = true;

@@ -127,7 +127,7 @@ namespace RenraDex.Keyboard.U87
                     if (tPage == null) PageThreadInit(30);
                     mre.Set();
                     // Mode 11 matches byte 2 of the ladder packet.
-                    NavigationViewModel.Instance.MB_Mode = 11;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.LADDER;
                     newTaskID++;
                     // Enabled is set last, so colour edits are accepted only after the mode
                     // switch.

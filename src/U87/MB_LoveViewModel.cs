@@ -113,7 +113,7 @@ namespace RenraDex.Keyboard.U87
                     if (tPage == null) PageThreadInit(30);
                     mre.Set();
                     // Mode 20 matches byte 2 of the love packet.
-                    NavigationViewModel.Instance.MB_Mode = 20;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.LOVE;
                     newTaskID++;
                     // Enabled is set last, so colour edits count only once the page is open.
                     IsEnabled = true;

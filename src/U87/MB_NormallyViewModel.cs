@@ -108,7 +108,7 @@ namespace RenraDex.Keyboard.U87
                         }
                         mre.Set();
 
-                        NavigationViewModel.Instance.MB_Mode = 2;    //模式
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.NORMALLY;    //模式
                         newTaskID++;
                         IsEnabled = true;
                     }

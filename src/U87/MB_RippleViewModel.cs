@@ -129,7 +129,7 @@ namespace RenraDex.Keyboard.U87
                         mre.Set();
 
                         // This sets MB_Mode; the report below always carries 8 in byte 2.
-                        NavigationViewModel.Instance.MB_Mode = 8;    //模式
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.RIPPLE;    //模式
 
                         newTaskID++;
                         IsEnabled = true;

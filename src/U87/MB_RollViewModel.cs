@@ -148,7 +148,7 @@ namespace RenraDex.Keyboard.U87
                         mre.Set();
 
                         // This sets MB_Mode; the report always carries 7 in byte 2.
-                        NavigationViewModel.Instance.MB_Mode = 7;    //模式
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.ROLL;    //模式
 
                         newTaskID++;
                         IsEnabled = true;

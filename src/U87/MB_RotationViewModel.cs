@@ -152,7 +152,7 @@ namespace RenraDex.Keyboard.U87
                         mre.Set();
 
                         // Mode 17 matches the mode byte this page writes at report offset 2.
-                        NavigationViewModel.Instance.MB_Mode = 17;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.ROTATION;
                         newTaskID++;
                         IsEnabled = true;
                         break;

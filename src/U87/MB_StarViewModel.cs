@@ -144,7 +144,7 @@ namespace RenraDex.Keyboard.U87
                         mre.Set();  //恢复页面线程
 
                         // Mode 6 selects this effect; the report always carries 6 as its mode byte.
-                        NavigationViewModel.Instance.MB_Mode = 6;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.STAR;
                         newTaskID++;
                         IsEnabled = true;
                         break;

@@ -158,7 +158,7 @@ namespace RenraDex.Keyboard.U87
                         mre.Set();  //恢复页面线程
 
                         // Mode 5 selects this effect; the report always carries 5 as its mode byte.
-                        NavigationViewModel.Instance.MB_Mode = 5;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.STREAM;
                         newTaskID++;
                         IsEnabled = true;
                         break;

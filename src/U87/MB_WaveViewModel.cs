@@ -142,7 +142,7 @@ namespace RenraDex.Keyboard.U87
                         mre.Set();  //恢复页面线程
 
                         // Mode 10 matches the fixed mode byte this page writes at report offset 2.
-                        NavigationViewModel.Instance.MB_Mode = 10;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.WAVE;
                         newTaskID++;
                         IsEnabled = true;
                         break;

@@ -143,7 +143,7 @@ namespace RenraDex.Keyboard.U87
                         mre.Set();  //恢复页面线程
 
                         // Mode 9 selects this effect; the report always carries 9 as its mode byte.
-                        NavigationViewModel.Instance.MB_Mode = 9;
+                        NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.WIND;
                         newTaskID++;
                         IsEnabled = true;
                         break;

@@ -128,7 +128,7 @@ namespace RenraDex.Keyboard.U87
                     mre.Set();  //线程继续执行
                     // Tells the navigation model which mixed mode is active. The bump then makes
                     // the current settings count as new work after opening.
-                    NavigationViewModel.Instance.MB_Mode = 16;
+                    NavigationViewModel.Instance.MB_Mode = (int)MB_MODE_CMD.WV;
                     newTaskID++;
                     IsEnabled = true;
                     break;

@@ -72,7 +72,7 @@ namespace RenraDex.Keyboard.U87
                     mre.Set();  //线程继续执行
                     // Marks this as the active circle mode; the newTaskID bump then makes the
                     // settings count as new work on open.
-                    NavigationViewModel.Instance.MC_Mode = 1;
+                    NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.APM_GRADIENT;
                     newTaskID++;
                     IsEnabled = true;
                     break;

@@ -135,7 +135,7 @@ namespace RenraDex.Keyboard.U87
                         this.mre.Set();
 
                         // Mode 9 matches the value this page's worker writes to byte 3.
-                        NavigationViewModel.Instance.MC_Mode = 9;
+                        NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.APM_REPTILE;
                         newTaskID++;
                         this.IsEnabled = true;
                         break;

@@ -101,7 +101,7 @@ namespace RenraDex.Keyboard.U87
                         this.mre.Set();
 
                         // Mode 2 matches the value this page's worker writes to byte 3.
-                        NavigationViewModel.Instance.MC_Mode = 2;
+                        NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.APM_STREAM;
                         newTaskID++;
 
                         this.IsEnabled = true;

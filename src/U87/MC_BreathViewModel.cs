@@ -132,7 +132,7 @@ namespace RenraDex.Keyboard.U87
                         this.mre.Set();
 
                         // Mode 3 matches the value this page's worker writes to byte 3.
-                        NavigationViewModel.Instance.MC_Mode = 3;
+                        NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.BREATH;
                         newTaskID++;
 
                         this.IsEnabled = true;

@@ -132,7 +132,7 @@ namespace RenraDex.Keyboard.U87
                         this.mre.Set();
 
                         // Mode 11 matches the value this page's worker writes to byte 3.
-                        NavigationViewModel.Instance.MC_Mode = 11;
+                        NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.BUMP;
                         newTaskID++;
                         this.IsEnabled = true;
                         break;

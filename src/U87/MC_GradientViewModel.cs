@@ -102,7 +102,7 @@ namespace RenraDex.Keyboard.U87
 
                         // Mode 4 is also what the worker sends in byte 3, because the worker reads
                         // MC_Mode instead of using a fixed number.
-                        NavigationViewModel.Instance.MC_Mode = 4;
+                        NavigationViewModel.Instance.MC_Mode = (int)MC_MODE_CMD.GRADIENT;
                         newTaskID++;
 
                         this.IsEnabled = true;
