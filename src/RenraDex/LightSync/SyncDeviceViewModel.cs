@@ -160,8 +160,7 @@ namespace RenraDex.LightSync
 			{
 				// Ignored when SongList is null or the index is unchanged. No property-changed
 				// event is raised for this property.
-				bool flag = this.SongList != null && this.playingSongIndex != value;
-				if (flag)
+				if (this.SongList != null && this.playingSongIndex != value)
 				{
 					// A real index clears the playing flag in PlayingSongListTemp, while -1 clears
 					// it in SongList. The flag is then set again on SongList below.
@@ -169,8 +168,7 @@ namespace RenraDex.LightSync
 					{
 						for (int i = 0; i < this.PlayingSongListTemp.Count; i++)
 						{
-							bool isPlaying = this.PlayingSongListTemp[i].IsPlaying;
-							if (isPlaying)
+							if (this.PlayingSongListTemp[i].IsPlaying)
 							{
 								this.PlayingSongListTemp[i].IsPlaying = false;
 							}
@@ -180,8 +178,7 @@ namespace RenraDex.LightSync
 					{
 						for (int j = 0; j < this.SongList.Count; j++)
 						{
-							bool isPlaying2 = this.SongList[j].IsPlaying;
-							if (isPlaying2)
+							if (this.SongList[j].IsPlaying)
 							{
 								this.SongList[j].IsPlaying = false;
 							}
@@ -365,10 +362,9 @@ namespace RenraDex.LightSync
 			// name. Callers such as the "Save" and "Refresh" calls in this class depend on those
 			// names existing. Only OPEN and CLOSE change anything here.
 			MB_EqPageCmd mb_EqPageCmd = (MB_EqPageCmd)Enum.Parse(typeof(MB_EqPageCmd), (string)parameter, true);
-			MB_EqPageCmd mb_EqPageCmd2 = mb_EqPageCmd;
-			if (mb_EqPageCmd2 != MB_EqPageCmd.OPEN)
+			if (mb_EqPageCmd != MB_EqPageCmd.OPEN)
 			{
-				if (mb_EqPageCmd2 == MB_EqPageCmd.CLOSE)
+				if (mb_EqPageCmd == MB_EqPageCmd.CLOSE)
 				{
 					base.IsEnabled = false;
 				}
@@ -544,8 +540,7 @@ namespace RenraDex.LightSync
 				// System.Timers.Timer rejects an Interval of zero or less. A zero interval (a mode
 				// other than breath or gradient, or speed1 below 1000) therefore leaves the timer
 				// in its current state instead of setting the interval.
-				bool flag2 = num != 0U;
-				if (flag2)
+				if (num != 0U)
 				{
 					this.tFrameTick.Interval = num;
 					this.tFrameTick.Start();
@@ -851,8 +846,7 @@ namespace RenraDex.LightSync
 					if (!flag2)
 					{
 						bool flag33 = false;
-						light_sync_mode_t v = (light_sync_mode_t)NavigationViewModel.Instance.light_sync.mode;
-						light_sync_mode_t light_sync_mode_t = v;
+						light_sync_mode_t light_sync_mode_t = (light_sync_mode_t)NavigationViewModel.Instance.light_sync.mode;
 						if (light_sync_mode_t == light_sync_mode_t.BREATH || light_sync_mode_t == light_sync_mode_t.GRADIENT)
 						{
 							// The counter cycles 1, 2, … 7, 0. The first tick after start sends 1,
@@ -1150,8 +1144,7 @@ namespace RenraDex.LightSync
 				this.reconnectTries += 1U;
 				Thread.Sleep(50);
 			}
-			bool isConnected = fc.hidDev.IsConnected;
-			if (isConnected)
+			if (fc.hidDev.IsConnected)
 			{
 				// Bytes 0 and 1 are a fixed header written on every row. The row is not cleared
 				// first, so any byte the current mode does not set keeps its value from an earlier
@@ -1170,8 +1163,7 @@ namespace RenraDex.LightSync
 				fc.hidDev.syncCmdBuf.data[fc.hidDev.syncCmdBuf.writeAddr, 4] = cur_frame_tick;
 				fc.hidDev.syncCmdBuf.data[fc.hidDev.syncCmdBuf.writeAddr, 5] = fc.light_sync_state;
 				fc.hidDev.syncCmdBuf.data[fc.hidDev.syncCmdBuf.writeAddr, 7] = NavigationViewModel.Instance.light_sync.mode;
-				byte mode = NavigationViewModel.Instance.light_sync.mode;
-				switch (mode)
+				switch (NavigationViewModel.Instance.light_sync.mode)
 				{
 				case 2:
 					fc.hidDev.syncCmdBuf.data[fc.hidDev.syncCmdBuf.writeAddr, 14] = NavigationViewModel.Instance.light_sync.normally.r;
@@ -1225,8 +1217,7 @@ namespace RenraDex.LightSync
 		/// </summary>
 		public void sync_frame_send(FastConn fc, bool is_sync_frame, byte cur_frame_tick)
 		{
-			bool isConnected = fc.hidDev.IsConnected;
-			if (isConnected)
+			if (fc.hidDev.IsConnected)
 			{
 				fc.hidDev.syncFrameBuf.data[fc.hidDev.syncFrameBuf.writeAddr, 0] = 8;
 				fc.hidDev.syncFrameBuf.data[fc.hidDev.syncFrameBuf.writeAddr, 1] = 170;
@@ -1241,8 +1232,7 @@ namespace RenraDex.LightSync
 				fc.hidDev.syncFrameBuf.data[fc.hidDev.syncFrameBuf.writeAddr, 4] = cur_frame_tick;
 				fc.hidDev.syncFrameBuf.data[fc.hidDev.syncFrameBuf.writeAddr, 5] = fc.light_sync_state;
 				fc.hidDev.syncFrameBuf.data[fc.hidDev.syncFrameBuf.writeAddr, 7] = NavigationViewModel.Instance.light_sync.mode;
-				byte mode = NavigationViewModel.Instance.light_sync.mode;
-				switch (mode)
+				switch (NavigationViewModel.Instance.light_sync.mode)
 				{
 				case 2:
 					fc.hidDev.syncFrameBuf.data[fc.hidDev.syncFrameBuf.writeAddr, 14] = NavigationViewModel.Instance.light_sync.normally.r;
