@@ -361,10 +361,10 @@ namespace RenraDex.LightSync
 			// Enum.Parse is case-insensitive and throws for a string that is not an MB_EqPageCmd
 			// name. Callers such as the "Save" and "Refresh" calls in this class depend on those
 			// names existing. Only OPEN and CLOSE change anything here.
-			MB_EqPageCmd mb_EqPageCmd = (MB_EqPageCmd)Enum.Parse(typeof(MB_EqPageCmd), (string)parameter, true);
-			if (mb_EqPageCmd != MB_EqPageCmd.OPEN)
+			MB_EqPageCmd cmd = (MB_EqPageCmd)Enum.Parse(typeof(MB_EqPageCmd), (string)parameter, true);
+			if (cmd != MB_EqPageCmd.OPEN)
 			{
-				if (mb_EqPageCmd == MB_EqPageCmd.CLOSE)
+				if (cmd == MB_EqPageCmd.CLOSE)
 				{
 					base.IsEnabled = false;
 				}
@@ -455,14 +455,14 @@ namespace RenraDex.LightSync
 				string content = this.fileHelper.ReadText(this.dataFolder + "/SongData.txt");
 				// IndexOf returns -1 for a missing key, which gives a start of length - 1 and a
 				// misparse. That usually ends in an exception, which sends control to the reset
-				// path in the catch. For example, with "ListMode:;\n" at the start, num = 9, num2
-				// = 9, text = "" and ListMode becomes null.
-				int num = content.IndexOf("ListMode:") + "ListMode:".Length;
-				int num2 = content.IndexOf(";\n", num);
-				string text = content.Substring(num, num2 - num);
+				// path in the catch. For example, with "ListMode:;\n" at the start, start = 9, end
+				// = 9, listModeText = "" and ListMode becomes null.
+				int start = content.IndexOf("ListMode:") + "ListMode:".Length;
+				int end = content.IndexOf(";\n", start);
+				string listModeText = content.Substring(start, end - start);
 				// An empty value means ListMode was null when saved, because a null bool? formats
 				// as an empty string.
-				if (text == "")
+				if (listModeText == "")
 				{
 					this.ListMode = null;
 				}
@@ -470,19 +470,19 @@ namespace RenraDex.LightSync
 				{
 					// Convert.ToBoolean accepts "True" or "False" in any case and throws
 					// FormatException otherwise, which leads to the reset in the catch.
-					this.ListMode = new bool?(Convert.ToBoolean(text));
+					this.ListMode = new bool?(Convert.ToBoolean(listModeText));
 				}
-				num = content.IndexOf("DefaultFolder:") + "DefaultFolder:".Length;
-				num2 = content.IndexOf(";\n", num);
+				start = content.IndexOf("DefaultFolder:") + "DefaultFolder:".Length;
+				end = content.IndexOf(";\n", start);
 				// The value runs up to the first ";\n", so a folder path that contains ";\n"
 				// cannot round-trip. This assignment also goes through the setter, which calls
 				// PageCmd_Execute("Save") when the value differs.
-				this.DefaultFolder = content.Substring(num, num2 - num);
-				num = content.IndexOf("AutoRefresh:") + "AutoRefresh:".Length;
-				num2 = content.IndexOf(";\n", num);
+				this.DefaultFolder = content.Substring(start, end - start);
+				start = content.IndexOf("AutoRefresh:") + "AutoRefresh:".Length;
+				end = content.IndexOf(";\n", start);
 				// The AutoRefresh setter calls PageCmd_Execute("Save") on every assignment,
 				// including this one during load.
-				this.AutoRefresh = Convert.ToBoolean(content.Substring(num, num2 - num));
+				this.AutoRefresh = Convert.ToBoolean(content.Substring(start, end - start));
 			}
 			catch
 			{
@@ -517,32 +517,32 @@ namespace RenraDex.LightSync
 			{
 				// Stays 0 for every mode except breath and gradient, so those other modes never
 				// start the frame timer from here.
-				uint num = 0U;
-				light_sync_mode_t light_sync_mode_t = (light_sync_mode_t)NavigationViewModel.Instance.light_sync.mode;
-				if (light_sync_mode_t != light_sync_mode_t.GRADIENT)
+				uint intervalMs = 0U;
+				light_sync_mode_t mode = (light_sync_mode_t)NavigationViewModel.Instance.light_sync.mode;
+				if (mode != light_sync_mode_t.GRADIENT)
 				{
-					if (light_sync_mode_t == light_sync_mode_t.BREATH)
+					if (mode == light_sync_mode_t.BREATH)
 					{
 						// speed1/1000 is truncated to ushort before scaling, so the quotient wraps
 						// at 65536. This keeps the product within uint, since 65535 × 1530 =
 						// 100,268,550. For example, breath speed1 = 5000 gives 5 × 528 = 2640 ms.
-						num = (uint)((ushort)(NavigationViewModel.Instance.light_sync.breath.speed1 / 1000U));
-						num *= 528U;
+						intervalMs = (uint)((ushort)(NavigationViewModel.Instance.light_sync.breath.speed1 / 1000U));
+						intervalMs *= 528U;
 					}
 				}
 				else
 				{
 					// Gradient uses a multiplier of 1530 instead of 528. For example, speed1 =
 					// 2000 gives 2 × 1530 = 3060 ms.
-					num = (uint)((ushort)(NavigationViewModel.Instance.light_sync.gradient.speed1 / 1000U));
-					num *= 1530U;
+					intervalMs = (uint)((ushort)(NavigationViewModel.Instance.light_sync.gradient.speed1 / 1000U));
+					intervalMs *= 1530U;
 				}
 				// System.Timers.Timer rejects an Interval of zero or less. A zero interval (a mode
 				// other than breath or gradient, or speed1 below 1000) therefore leaves the timer
 				// in its current state instead of setting the interval.
-				if (num != 0U)
+				if (intervalMs != 0U)
 				{
-					this.tFrameTick.Interval = num;
+					this.tFrameTick.Interval = intervalMs;
 					this.tFrameTick.Start();
 				}
 			}
