@@ -582,272 +582,272 @@ namespace RenraDex.LightSync
 				// timer keeps running.
 				this.tFrameTick.Elapsed += delegate(object a, ElapsedEventArgs b)
 				{
-					// flag2 starts false, so the first block of INIT scans always runs. The later
+					// deviceInInit starts false, so the first block of INIT scans always runs. The later
 					// single-model blocks run only while no INIT device has been found yet.
-					bool flag2 = false;
-					if (!flag2)
+					bool deviceInInit = false;
+					if (!deviceInInit)
 					{
 #if Pro17
 						for (int i = 0; i < RenraDex.Keyboard.Pro17.NavigationViewModel.Instance.fastConnList.Count; i++)
 						{
 							if (RenraDex.Keyboard.Pro17.NavigationViewModel.Instance.fastConnList[i].hidDev != null && RenraDex.Keyboard.Pro17.NavigationViewModel.Instance.fastConnList[i].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT)
 							{
-								flag2 = true;
+								deviceInInit = true;
 								break;
 							}
 						}
 #endif
 #if SK108
-						for (int j = 0; j < RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList.Count; j++)
+						for (int i = 0; i < RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList.Count; i++)
 						{
-							if (RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList[j].hidDev != null && RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList[j].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT)
+							if (RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList[i].hidDev != null && RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList[i].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT)
 							{
-								flag2 = true;
+								deviceInInit = true;
 								break;
 							}
 						}
 #endif
 #if SK87
-						for (int k = 0; k < RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList.Count; k++)
+						for (int i = 0; i < RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList.Count; i++)
 						{
-							if (RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList[k].hidDev != null && RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList[k].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT)
+							if (RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList[i].hidDev != null && RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList[i].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT)
 							{
-								flag2 = true;
+								deviceInInit = true;
 								break;
 							}
 						}
 #endif
 #if GD64S
-						for (int l = 0; l < RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList.Count; l++)
+						for (int i = 0; i < RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList.Count; i++)
 						{
-							if (RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList[l].hidDev != null && RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList[l].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT)
+							if (RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList[i].hidDev != null && RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList[i].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT)
 							{
-								flag2 = true;
+								deviceInInit = true;
 								break;
 							}
 						}
 #endif
 #if Mix96
-						for (int m = 0; m < RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList.Count; m++)
+						for (int i = 0; i < RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList.Count; i++)
 						{
-							if (RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList[m].hidDev != null && RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList[m].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT)
+							if (RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList[i].hidDev != null && RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList[i].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT)
 							{
-								flag2 = true;
+								deviceInInit = true;
 								break;
 							}
 						}
 #endif
 #if Mix64
-						for (int n = 0; n < RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList.Count; n++)
+						for (int i = 0; i < RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList.Count; i++)
 						{
-							if (RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList[n].hidDev != null && RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList[n].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT)
+							if (RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList[i].hidDev != null && RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList[i].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT)
 							{
-								flag2 = true;
+								deviceInInit = true;
 								break;
 							}
 						}
 #endif
 #if M64F
-						for (int num = 0; num < RenraDex.Keyboard.M64F.NavigationViewModel.Instance.fastConnList.Count; num++)
+						for (int i = 0; i < RenraDex.Keyboard.M64F.NavigationViewModel.Instance.fastConnList.Count; i++)
 						{
-							if (RenraDex.Keyboard.M64F.NavigationViewModel.Instance.fastConnList[num].hidDev != null && RenraDex.Keyboard.M64F.NavigationViewModel.Instance.fastConnList[num].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT)
+							if (RenraDex.Keyboard.M64F.NavigationViewModel.Instance.fastConnList[i].hidDev != null && RenraDex.Keyboard.M64F.NavigationViewModel.Instance.fastConnList[i].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT)
 							{
-								flag2 = true;
+								deviceInInit = true;
 								break;
 							}
 						}
 #endif
 #if SK75
-						for (int num2 = 0; num2 < RenraDex.Keyboard.SK75.NavigationViewModel.Instance.fastConnList.Count; num2++)
+						for (int i = 0; i < RenraDex.Keyboard.SK75.NavigationViewModel.Instance.fastConnList.Count; i++)
 						{
-							if (RenraDex.Keyboard.SK75.NavigationViewModel.Instance.fastConnList[num2].hidDev != null && RenraDex.Keyboard.SK75.NavigationViewModel.Instance.fastConnList[num2].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT)
+							if (RenraDex.Keyboard.SK75.NavigationViewModel.Instance.fastConnList[i].hidDev != null && RenraDex.Keyboard.SK75.NavigationViewModel.Instance.fastConnList[i].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT)
 							{
-								flag2 = true;
+								deviceInInit = true;
 								break;
 							}
 						}
 #endif
 #if M75F
-						for (int num3 = 0; num3 < RenraDex.Keyboard.M75F.NavigationViewModel.Instance.fastConnList.Count; num3++)
+						for (int i = 0; i < RenraDex.Keyboard.M75F.NavigationViewModel.Instance.fastConnList.Count; i++)
 						{
-							if (RenraDex.Keyboard.M75F.NavigationViewModel.Instance.fastConnList[num3].hidDev != null && RenraDex.Keyboard.M75F.NavigationViewModel.Instance.fastConnList[num3].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT)
+							if (RenraDex.Keyboard.M75F.NavigationViewModel.Instance.fastConnList[i].hidDev != null && RenraDex.Keyboard.M75F.NavigationViewModel.Instance.fastConnList[i].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT)
 							{
-								flag2 = true;
+								deviceInInit = true;
 								break;
 							}
 						}
 #endif
 #if MOON65
-						for (int num3 = 0; num3 < RenraDex.Keyboard.MOON65.NavigationViewModel.Instance.fastConnList.Count; num3++)
+						for (int i = 0; i < RenraDex.Keyboard.MOON65.NavigationViewModel.Instance.fastConnList.Count; i++)
 						{
-							if (RenraDex.Keyboard.MOON65.NavigationViewModel.Instance.fastConnList[num3].hidDev != null && RenraDex.Keyboard.MOON65.NavigationViewModel.Instance.fastConnList[num3].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT)
+							if (RenraDex.Keyboard.MOON65.NavigationViewModel.Instance.fastConnList[i].hidDev != null && RenraDex.Keyboard.MOON65.NavigationViewModel.Instance.fastConnList[i].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT)
 							{
-								flag2 = true;
+								deviceInInit = true;
 								break;
 							}
 						}
 #endif
 #if LT64
-						for (int num4 = 0; num4 < RenraDex.Keyboard.LT64.NavigationViewModel.Instance.fastConnList.Count; num4++)
+						for (int i = 0; i < RenraDex.Keyboard.LT64.NavigationViewModel.Instance.fastConnList.Count; i++)
 						{
-							if (RenraDex.Keyboard.LT64.NavigationViewModel.Instance.fastConnList[num4].hidDev != null && RenraDex.Keyboard.LT64.NavigationViewModel.Instance.fastConnList[num4].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT)
+							if (RenraDex.Keyboard.LT64.NavigationViewModel.Instance.fastConnList[i].hidDev != null && RenraDex.Keyboard.LT64.NavigationViewModel.Instance.fastConnList[i].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT)
 							{
-								flag2 = true;
+								deviceInInit = true;
 								break;
 							}
 						}
 #endif
 #if LT67
-						for (int num5 = 0; num5 < RenraDex.Keyboard.LT67.NavigationViewModel.Instance.fastConnList.Count; num5++)
+						for (int i = 0; i < RenraDex.Keyboard.LT67.NavigationViewModel.Instance.fastConnList.Count; i++)
 						{
-							if (RenraDex.Keyboard.LT67.NavigationViewModel.Instance.fastConnList[num5].hidDev != null && RenraDex.Keyboard.LT67.NavigationViewModel.Instance.fastConnList[num5].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT)
+							if (RenraDex.Keyboard.LT67.NavigationViewModel.Instance.fastConnList[i].hidDev != null && RenraDex.Keyboard.LT67.NavigationViewModel.Instance.fastConnList[i].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT)
 							{
-								flag2 = true;
+								deviceInInit = true;
 								break;
 							}
 						}
 #endif
 #if M96F
-						for (int num6 = 0; num6 < RenraDex.Keyboard.M96F.NavigationViewModel.Instance.fastConnList.Count; num6++)
+						for (int i = 0; i < RenraDex.Keyboard.M96F.NavigationViewModel.Instance.fastConnList.Count; i++)
 						{
-							if (RenraDex.Keyboard.M96F.NavigationViewModel.Instance.fastConnList[num6].hidDev != null && RenraDex.Keyboard.M96F.NavigationViewModel.Instance.fastConnList[num6].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT)
+							if (RenraDex.Keyboard.M96F.NavigationViewModel.Instance.fastConnList[i].hidDev != null && RenraDex.Keyboard.M96F.NavigationViewModel.Instance.fastConnList[i].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT)
 							{
-								flag2 = true;
+								deviceInInit = true;
 								break;
 							}
 						}
 #endif
 #if Pro64
-						for (int num7 = 0; num7 < RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList.Count; num7++)
+						for (int i = 0; i < RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList.Count; i++)
 						{
-							if (RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList[num7].hidDev != null && RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList[num7].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT)
+							if (RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList[i].hidDev != null && RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList[i].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT)
 							{
-								flag2 = true;
+								deviceInInit = true;
 								break;
 							}
 						}
 #endif
 #if IFD68
-						for (int num8 = 0; num8 < RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList.Count; num8++)
+						for (int i = 0; i < RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList.Count; i++)
 						{
-							if (RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList[num8].hidDev != null && RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList[num8].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT)
+							if (RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList[i].hidDev != null && RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList[i].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT)
 							{
-								flag2 = true;
+								deviceInInit = true;
 								break;
 							}
 						}
 #endif
 #if SK68
-						for (int num9 = 0; num9 < RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList.Count; num9++)
+						for (int i = 0; i < RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList.Count; i++)
 						{
-							if (RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList[num9].hidDev != null && RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList[num9].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT)
+							if (RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList[i].hidDev != null && RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList[i].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT)
 							{
-								flag2 = true;
+								deviceInInit = true;
 								break;
 							}
 						}
 #endif
 #if Pro96
-						for (int num10 = 0; num10 < RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList.Count; num10++)
+						for (int i = 0; i < RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList.Count; i++)
 						{
-							if (RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList[num10].hidDev != null && RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList[num10].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT)
+							if (RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList[i].hidDev != null && RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList[i].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT)
 							{
-								flag2 = true;
+								deviceInInit = true;
 								break;
 							}
 						}
 #endif
 #if GD64SE
-						for (int num11 = 0; num11 < RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList.Count; num11++)
+						for (int i = 0; i < RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList.Count; i++)
 						{
-							if (RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList[num11].hidDev != null && RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList[num11].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT)
+							if (RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList[i].hidDev != null && RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList[i].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT)
 							{
-								flag2 = true;
+								deviceInInit = true;
 								break;
 							}
 						}
 #endif
 #if Pro84
-						for (int num12 = 0; num12 < RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList.Count; num12++)
+						for (int i = 0; i < RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList.Count; i++)
 						{
-							if (RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList[num12].hidDev != null && RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList[num12].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT)
+							if (RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList[i].hidDev != null && RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList[i].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT)
 							{
-								flag2 = true;
+								deviceInInit = true;
 								break;
 							}
 						}
 #endif
 					}
-					if (!flag2)
+					if (!deviceInInit)
 					{
 #if Pro21
-						for (int num13 = 0; num13 < RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList.Count; num13++)
+						for (int i = 0; i < RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList.Count; i++)
 						{
-							if (RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList[num13].hidDev != null && RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList[num13].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT)
+							if (RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList[i].hidDev != null && RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList[i].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT)
 							{
-								flag2 = true;
+								deviceInInit = true;
 								break;
 							}
 						}
 #endif
 					}
-					if (!flag2)
+					if (!deviceInInit)
 					{
 #if SK61
-						for (int num14 = 0; num14 < RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList.Count; num14++)
+						for (int i = 0; i < RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList.Count; i++)
 						{
-							if (RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList[num14].hidDev != null && RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList[num14].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT)
+							if (RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList[i].hidDev != null && RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList[i].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT)
 							{
-								flag2 = true;
+								deviceInInit = true;
 								break;
 							}
 						}
 #endif
 					}
-					if (!flag2)
+					if (!deviceInInit)
 					{
 #if SK98
-						for (int num15 = 0; num15 < RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList.Count; num15++)
+						for (int i = 0; i < RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList.Count; i++)
 						{
-							if (RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList[num15].hidDev != null && RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList[num15].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT)
+							if (RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList[i].hidDev != null && RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList[i].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT)
 							{
-								flag2 = true;
+								deviceInInit = true;
 								break;
 							}
 						}
 #endif
 					}
-					if (!flag2)
+					if (!deviceInInit)
 					{
 #if FENVAVO_PRO
-						for (int num16 = 0; num16 < RenraDex.Keyboard.FENVAVO_PRO.NavigationViewModel.Instance.fastConnList.Count; num16++)
+						for (int i = 0; i < RenraDex.Keyboard.FENVAVO_PRO.NavigationViewModel.Instance.fastConnList.Count; i++)
 						{
-							if (RenraDex.Keyboard.FENVAVO_PRO.NavigationViewModel.Instance.fastConnList[num16].hidDev != null && RenraDex.Keyboard.FENVAVO_PRO.NavigationViewModel.Instance.fastConnList[num16].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT)
+							if (RenraDex.Keyboard.FENVAVO_PRO.NavigationViewModel.Instance.fastConnList[i].hidDev != null && RenraDex.Keyboard.FENVAVO_PRO.NavigationViewModel.Instance.fastConnList[i].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT)
 							{
-								flag2 = true;
+								deviceInInit = true;
 								break;
 							}
 						}
 #endif
 					}
-					if (!flag2)
+					if (!deviceInInit)
 					{
 #if BraveRel_Max
-						for (int num17 = 0; num17 < RenraDex.Keyboard.BraveRel_Max.NavigationViewModel.Instance.fastConnList.Count; num17++)
+						for (int i = 0; i < RenraDex.Keyboard.BraveRel_Max.NavigationViewModel.Instance.fastConnList.Count; i++)
 						{
-							if (RenraDex.Keyboard.BraveRel_Max.NavigationViewModel.Instance.fastConnList[num17].hidDev != null && RenraDex.Keyboard.BraveRel_Max.NavigationViewModel.Instance.fastConnList[num17].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT)
+							if (RenraDex.Keyboard.BraveRel_Max.NavigationViewModel.Instance.fastConnList[i].hidDev != null && RenraDex.Keyboard.BraveRel_Max.NavigationViewModel.Instance.fastConnList[i].hidDev.ConnMode == USBLib.UsbDevice.Mode.INIT)
 							{
-								flag2 = true;
+								deviceInInit = true;
 								break;
 							}
 						}
 #endif
 					}
-					if (!flag2)
+					if (!deviceInInit)
 					{
-						bool flag33 = false;
-						light_sync_mode_t light_sync_mode_t = (light_sync_mode_t)NavigationViewModel.Instance.light_sync.mode;
-						if (light_sync_mode_t == light_sync_mode_t.BREATH || light_sync_mode_t == light_sync_mode_t.GRADIENT)
+						bool anyParticipating = false;
+						light_sync_mode_t mode = (light_sync_mode_t)NavigationViewModel.Instance.light_sync.mode;
+						if (mode == light_sync_mode_t.BREATH || mode == light_sync_mode_t.GRADIENT)
 						{
 							// The counter cycles 1, 2, … 7, 0. The first tick after start sends 1,
 							// and the value after 7 is 0.
@@ -856,249 +856,249 @@ namespace RenraDex.LightSync
 							// Only entries that have a device and light_sync_state == 1 receive
 							// frames. Other non-zero states do not count as participating here.
 #if Mix96
-							for (int num18 = 0; num18 < RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList.Count; num18++)
+							for (int i = 0; i < RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList.Count; i++)
 							{
-								if (RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList[num18].hidDev != null && RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList[num18].light_sync_state == 1)
+								if (RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList[i].hidDev != null && RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList[i].light_sync_state == 1)
 								{
-									this.sync_frame_send(RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList[num18], true, this.frameCounter);
-									flag33 = true;
+									this.sync_frame_send(RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList[i], true, this.frameCounter);
+									anyParticipating = true;
 								}
 							}
 #endif
 #if Mix64
-							for (int num19 = 0; num19 < RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList.Count; num19++)
+							for (int i = 0; i < RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList.Count; i++)
 							{
-								if (RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList[num19].hidDev != null && RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList[num19].light_sync_state == 1)
+								if (RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList[i].hidDev != null && RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList[i].light_sync_state == 1)
 								{
-									this.sync_frame_send(RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList[num19], true, this.frameCounter);
-									flag33 = true;
+									this.sync_frame_send(RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList[i], true, this.frameCounter);
+									anyParticipating = true;
 								}
 							}
 #endif
 #if M64F
-							for (int num20 = 0; num20 < RenraDex.Keyboard.M64F.NavigationViewModel.Instance.fastConnList.Count; num20++)
+							for (int i = 0; i < RenraDex.Keyboard.M64F.NavigationViewModel.Instance.fastConnList.Count; i++)
 							{
-								if (RenraDex.Keyboard.M64F.NavigationViewModel.Instance.fastConnList[num20].hidDev != null && RenraDex.Keyboard.M64F.NavigationViewModel.Instance.fastConnList[num20].light_sync_state == 1)
+								if (RenraDex.Keyboard.M64F.NavigationViewModel.Instance.fastConnList[i].hidDev != null && RenraDex.Keyboard.M64F.NavigationViewModel.Instance.fastConnList[i].light_sync_state == 1)
 								{
-									this.sync_frame_send(RenraDex.Keyboard.M64F.NavigationViewModel.Instance.fastConnList[num20], true, this.frameCounter);
-									flag33 = true;
+									this.sync_frame_send(RenraDex.Keyboard.M64F.NavigationViewModel.Instance.fastConnList[i], true, this.frameCounter);
+									anyParticipating = true;
 								}
 							}
 #endif
 #if SK75
-							for (int num21 = 0; num21 < RenraDex.Keyboard.SK75.NavigationViewModel.Instance.fastConnList.Count; num21++)
+							for (int i = 0; i < RenraDex.Keyboard.SK75.NavigationViewModel.Instance.fastConnList.Count; i++)
 							{
-								if (RenraDex.Keyboard.SK75.NavigationViewModel.Instance.fastConnList[num21].hidDev != null && RenraDex.Keyboard.SK75.NavigationViewModel.Instance.fastConnList[num21].light_sync_state == 1)
+								if (RenraDex.Keyboard.SK75.NavigationViewModel.Instance.fastConnList[i].hidDev != null && RenraDex.Keyboard.SK75.NavigationViewModel.Instance.fastConnList[i].light_sync_state == 1)
 								{
-									this.sync_frame_send(RenraDex.Keyboard.SK75.NavigationViewModel.Instance.fastConnList[num21], true, this.frameCounter);
-									flag33 = true;
+									this.sync_frame_send(RenraDex.Keyboard.SK75.NavigationViewModel.Instance.fastConnList[i], true, this.frameCounter);
+									anyParticipating = true;
 								}
 							}
 #endif
 #if M75F
-							for (int num22 = 0; num22 < RenraDex.Keyboard.M75F.NavigationViewModel.Instance.fastConnList.Count; num22++)
+							for (int i = 0; i < RenraDex.Keyboard.M75F.NavigationViewModel.Instance.fastConnList.Count; i++)
 							{
-								if (RenraDex.Keyboard.M75F.NavigationViewModel.Instance.fastConnList[num22].hidDev != null && RenraDex.Keyboard.M75F.NavigationViewModel.Instance.fastConnList[num22].light_sync_state == 1)
+								if (RenraDex.Keyboard.M75F.NavigationViewModel.Instance.fastConnList[i].hidDev != null && RenraDex.Keyboard.M75F.NavigationViewModel.Instance.fastConnList[i].light_sync_state == 1)
 								{
-									this.sync_frame_send(RenraDex.Keyboard.M75F.NavigationViewModel.Instance.fastConnList[num22], true, this.frameCounter);
-									flag33 = true;
+									this.sync_frame_send(RenraDex.Keyboard.M75F.NavigationViewModel.Instance.fastConnList[i], true, this.frameCounter);
+									anyParticipating = true;
 								}
 							}
 #endif
 #if MOON65
-							for (int num22 = 0; num22 < RenraDex.Keyboard.MOON65.NavigationViewModel.Instance.fastConnList.Count; num22++)
+							for (int i = 0; i < RenraDex.Keyboard.MOON65.NavigationViewModel.Instance.fastConnList.Count; i++)
 							{
-								if (RenraDex.Keyboard.MOON65.NavigationViewModel.Instance.fastConnList[num22].hidDev != null && RenraDex.Keyboard.MOON65.NavigationViewModel.Instance.fastConnList[num22].light_sync_state == 1)
+								if (RenraDex.Keyboard.MOON65.NavigationViewModel.Instance.fastConnList[i].hidDev != null && RenraDex.Keyboard.MOON65.NavigationViewModel.Instance.fastConnList[i].light_sync_state == 1)
 								{
-									this.sync_frame_send(RenraDex.Keyboard.MOON65.NavigationViewModel.Instance.fastConnList[num22], true, this.frameCounter);
-									flag33 = true;
+									this.sync_frame_send(RenraDex.Keyboard.MOON65.NavigationViewModel.Instance.fastConnList[i], true, this.frameCounter);
+									anyParticipating = true;
 								}
 							}
 #endif
 #if LT64
-							for (int num23 = 0; num23 < RenraDex.Keyboard.LT64.NavigationViewModel.Instance.fastConnList.Count; num23++)
+							for (int i = 0; i < RenraDex.Keyboard.LT64.NavigationViewModel.Instance.fastConnList.Count; i++)
 							{
-								if (RenraDex.Keyboard.LT64.NavigationViewModel.Instance.fastConnList[num23].hidDev != null && RenraDex.Keyboard.LT64.NavigationViewModel.Instance.fastConnList[num23].light_sync_state == 1)
+								if (RenraDex.Keyboard.LT64.NavigationViewModel.Instance.fastConnList[i].hidDev != null && RenraDex.Keyboard.LT64.NavigationViewModel.Instance.fastConnList[i].light_sync_state == 1)
 								{
-									this.sync_frame_send(RenraDex.Keyboard.LT64.NavigationViewModel.Instance.fastConnList[num23], true, this.frameCounter);
-									flag33 = true;
+									this.sync_frame_send(RenraDex.Keyboard.LT64.NavigationViewModel.Instance.fastConnList[i], true, this.frameCounter);
+									anyParticipating = true;
 								}
 							}
 #endif
 #if LT67
-							for (int num24 = 0; num24 < RenraDex.Keyboard.LT67.NavigationViewModel.Instance.fastConnList.Count; num24++)
+							for (int i = 0; i < RenraDex.Keyboard.LT67.NavigationViewModel.Instance.fastConnList.Count; i++)
 							{
-								if (RenraDex.Keyboard.LT67.NavigationViewModel.Instance.fastConnList[num24].hidDev != null && RenraDex.Keyboard.LT67.NavigationViewModel.Instance.fastConnList[num24].light_sync_state == 1)
+								if (RenraDex.Keyboard.LT67.NavigationViewModel.Instance.fastConnList[i].hidDev != null && RenraDex.Keyboard.LT67.NavigationViewModel.Instance.fastConnList[i].light_sync_state == 1)
 								{
-									this.sync_frame_send(RenraDex.Keyboard.LT67.NavigationViewModel.Instance.fastConnList[num24], true, this.frameCounter);
-									flag33 = true;
+									this.sync_frame_send(RenraDex.Keyboard.LT67.NavigationViewModel.Instance.fastConnList[i], true, this.frameCounter);
+									anyParticipating = true;
 								}
 							}
 #endif
 #if M96F
-							for (int num25 = 0; num25 < RenraDex.Keyboard.M96F.NavigationViewModel.Instance.fastConnList.Count; num25++)
+							for (int i = 0; i < RenraDex.Keyboard.M96F.NavigationViewModel.Instance.fastConnList.Count; i++)
 							{
-								if (RenraDex.Keyboard.M96F.NavigationViewModel.Instance.fastConnList[num25].hidDev != null && RenraDex.Keyboard.M96F.NavigationViewModel.Instance.fastConnList[num25].light_sync_state == 1)
+								if (RenraDex.Keyboard.M96F.NavigationViewModel.Instance.fastConnList[i].hidDev != null && RenraDex.Keyboard.M96F.NavigationViewModel.Instance.fastConnList[i].light_sync_state == 1)
 								{
-									this.sync_frame_send(RenraDex.Keyboard.M96F.NavigationViewModel.Instance.fastConnList[num25], true, this.frameCounter);
-									flag33 = true;
+									this.sync_frame_send(RenraDex.Keyboard.M96F.NavigationViewModel.Instance.fastConnList[i], true, this.frameCounter);
+									anyParticipating = true;
 								}
 							}
 #endif
 #if Pro64
-							for (int num26 = 0; num26 < RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList.Count; num26++)
+							for (int i = 0; i < RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList.Count; i++)
 							{
-								if (RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList[num26].hidDev != null && RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList[num26].light_sync_state == 1)
+								if (RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList[i].hidDev != null && RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList[i].light_sync_state == 1)
 								{
-									this.sync_frame_send(RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList[num26], true, this.frameCounter);
-									flag33 = true;
+									this.sync_frame_send(RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList[i], true, this.frameCounter);
+									anyParticipating = true;
 								}
 							}
 #endif
 #if IFD68
-							for (int num27 = 0; num27 < RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList.Count; num27++)
+							for (int i = 0; i < RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList.Count; i++)
 							{
-								if (RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList[num27].hidDev != null && RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList[num27].light_sync_state == 1)
+								if (RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList[i].hidDev != null && RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList[i].light_sync_state == 1)
 								{
-									this.sync_frame_send(RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList[num27], true, this.frameCounter);
-									flag33 = true;
+									this.sync_frame_send(RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList[i], true, this.frameCounter);
+									anyParticipating = true;
 								}
 							}
 #endif
 #if SK68
-							for (int num28 = 0; num28 < RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList.Count; num28++)
+							for (int i = 0; i < RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList.Count; i++)
 							{
-								if (RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList[num28].hidDev != null && RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList[num28].light_sync_state == 1)
+								if (RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList[i].hidDev != null && RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList[i].light_sync_state == 1)
 								{
-									this.sync_frame_send(RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList[num28], true, this.frameCounter);
-									flag33 = true;
+									this.sync_frame_send(RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList[i], true, this.frameCounter);
+									anyParticipating = true;
 								}
 							}
 #endif
 #if GD64S
-							for (int num29 = 0; num29 < RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList.Count; num29++)
+							for (int i = 0; i < RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList.Count; i++)
 							{
-								if (RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList[num29].hidDev != null && RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList[num29].light_sync_state == 1)
+								if (RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList[i].hidDev != null && RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList[i].light_sync_state == 1)
 								{
-									this.sync_frame_send(RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList[num29], true, this.frameCounter);
-									flag33 = true;
+									this.sync_frame_send(RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList[i], true, this.frameCounter);
+									anyParticipating = true;
 								}
 							}
 #endif
 #if Pro96
-							for (int num30 = 0; num30 < RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList.Count; num30++)
+							for (int i = 0; i < RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList.Count; i++)
 							{
-								if (RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList[num30].hidDev != null && RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList[num30].light_sync_state == 1)
+								if (RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList[i].hidDev != null && RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList[i].light_sync_state == 1)
 								{
-									this.sync_frame_send(RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList[num30], true, this.frameCounter);
-									flag33 = true;
+									this.sync_frame_send(RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList[i], true, this.frameCounter);
+									anyParticipating = true;
 								}
 							}
 #endif
 #if Pro17
-							for (int num31 = 0; num31 < RenraDex.Keyboard.Pro17.NavigationViewModel.Instance.fastConnList.Count; num31++)
+							for (int i = 0; i < RenraDex.Keyboard.Pro17.NavigationViewModel.Instance.fastConnList.Count; i++)
 							{
-								if (RenraDex.Keyboard.Pro17.NavigationViewModel.Instance.fastConnList[num31].hidDev != null && RenraDex.Keyboard.Pro17.NavigationViewModel.Instance.fastConnList[num31].light_sync_state == 1)
+								if (RenraDex.Keyboard.Pro17.NavigationViewModel.Instance.fastConnList[i].hidDev != null && RenraDex.Keyboard.Pro17.NavigationViewModel.Instance.fastConnList[i].light_sync_state == 1)
 								{
-									this.sync_frame_send(RenraDex.Keyboard.Pro17.NavigationViewModel.Instance.fastConnList[num31], true, this.frameCounter);
-									flag33 = true;
+									this.sync_frame_send(RenraDex.Keyboard.Pro17.NavigationViewModel.Instance.fastConnList[i], true, this.frameCounter);
+									anyParticipating = true;
 								}
 							}
 #endif
 #if SK108
-							for (int num32 = 0; num32 < RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList.Count; num32++)
+							for (int i = 0; i < RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList.Count; i++)
 							{
-								if (RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList[num32].hidDev != null && RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList[num32].light_sync_state == 1)
+								if (RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList[i].hidDev != null && RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList[i].light_sync_state == 1)
 								{
-									this.sync_frame_send(RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList[num32], true, this.frameCounter);
-									flag33 = true;
+									this.sync_frame_send(RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList[i], true, this.frameCounter);
+									anyParticipating = true;
 								}
 							}
 #endif
 #if SK87
-							for (int num33 = 0; num33 < RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList.Count; num33++)
+							for (int i = 0; i < RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList.Count; i++)
 							{
-								if (RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList[num33].hidDev != null && RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList[num33].light_sync_state == 1)
+								if (RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList[i].hidDev != null && RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList[i].light_sync_state == 1)
 								{
-									this.sync_frame_send(RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList[num33], true, this.frameCounter);
-									flag33 = true;
+									this.sync_frame_send(RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList[i], true, this.frameCounter);
+									anyParticipating = true;
 								}
 							}
 #endif
 #if GD64SE
-							for (int num34 = 0; num34 < RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList.Count; num34++)
+							for (int i = 0; i < RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList.Count; i++)
 							{
-								if (RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList[num34].hidDev != null && RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList[num34].light_sync_state == 1)
+								if (RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList[i].hidDev != null && RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList[i].light_sync_state == 1)
 								{
-									this.sync_frame_send(RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList[num34], true, this.frameCounter);
-									flag33 = true;
+									this.sync_frame_send(RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList[i], true, this.frameCounter);
+									anyParticipating = true;
 								}
 							}
 #endif
 #if Pro84
-							for (int num35 = 0; num35 < RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList.Count; num35++)
+							for (int i = 0; i < RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList.Count; i++)
 							{
-								if (RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList[num35].hidDev != null && RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList[num35].light_sync_state == 1)
+								if (RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList[i].hidDev != null && RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList[i].light_sync_state == 1)
 								{
-									this.sync_frame_send(RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList[num35], true, this.frameCounter);
-									flag33 = true;
+									this.sync_frame_send(RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList[i], true, this.frameCounter);
+									anyParticipating = true;
 								}
 							}
 #endif
 #if Pro21
-							for (int num36 = 0; num36 < RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList.Count; num36++)
+							for (int i = 0; i < RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList.Count; i++)
 							{
-								if (RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList[num36].hidDev != null && RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList[num36].light_sync_state == 1)
+								if (RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList[i].hidDev != null && RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList[i].light_sync_state == 1)
 								{
-									this.sync_frame_send(RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList[num36], true, this.frameCounter);
-									flag33 = true;
+									this.sync_frame_send(RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList[i], true, this.frameCounter);
+									anyParticipating = true;
 								}
 							}
 #endif
 #if SK61
-							for (int num37 = 0; num37 < RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList.Count; num37++)
+							for (int i = 0; i < RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList.Count; i++)
 							{
-								if (RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList[num37].hidDev != null && RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList[num37].light_sync_state == 1)
+								if (RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList[i].hidDev != null && RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList[i].light_sync_state == 1)
 								{
-									this.sync_frame_send(RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList[num37], true, this.frameCounter);
-									flag33 = true;
+									this.sync_frame_send(RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList[i], true, this.frameCounter);
+									anyParticipating = true;
 								}
 							}
 #endif
 #if SK98
-							for (int num38 = 0; num38 < RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList.Count; num38++)
+							for (int i = 0; i < RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList.Count; i++)
 							{
-								if (RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList[num38].hidDev != null && RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList[num38].light_sync_state == 1)
+								if (RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList[i].hidDev != null && RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList[i].light_sync_state == 1)
 								{
-									this.sync_frame_send(RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList[num38], true, this.frameCounter);
-									flag33 = true;
+									this.sync_frame_send(RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList[i], true, this.frameCounter);
+									anyParticipating = true;
 								}
 							}
 #endif
 #if FENVAVO_PRO
-							for (int num39 = 0; num39 < RenraDex.Keyboard.FENVAVO_PRO.NavigationViewModel.Instance.fastConnList.Count; num39++)
+							for (int i = 0; i < RenraDex.Keyboard.FENVAVO_PRO.NavigationViewModel.Instance.fastConnList.Count; i++)
 							{
-								if (RenraDex.Keyboard.FENVAVO_PRO.NavigationViewModel.Instance.fastConnList[num39].hidDev != null && RenraDex.Keyboard.FENVAVO_PRO.NavigationViewModel.Instance.fastConnList[num39].light_sync_state == 1)
+								if (RenraDex.Keyboard.FENVAVO_PRO.NavigationViewModel.Instance.fastConnList[i].hidDev != null && RenraDex.Keyboard.FENVAVO_PRO.NavigationViewModel.Instance.fastConnList[i].light_sync_state == 1)
 								{
-									this.sync_frame_send(RenraDex.Keyboard.FENVAVO_PRO.NavigationViewModel.Instance.fastConnList[num39], true, this.frameCounter);
-									flag33 = true;
+									this.sync_frame_send(RenraDex.Keyboard.FENVAVO_PRO.NavigationViewModel.Instance.fastConnList[i], true, this.frameCounter);
+									anyParticipating = true;
 								}
 							}
 #endif
 #if BraveRel_Max
-							for (int num40 = 0; num40 < RenraDex.Keyboard.BraveRel_Max.NavigationViewModel.Instance.fastConnList.Count; num40++)
+							for (int i = 0; i < RenraDex.Keyboard.BraveRel_Max.NavigationViewModel.Instance.fastConnList.Count; i++)
 							{
-								if (RenraDex.Keyboard.BraveRel_Max.NavigationViewModel.Instance.fastConnList[num40].hidDev != null && RenraDex.Keyboard.BraveRel_Max.NavigationViewModel.Instance.fastConnList[num40].light_sync_state == 1)
+								if (RenraDex.Keyboard.BraveRel_Max.NavigationViewModel.Instance.fastConnList[i].hidDev != null && RenraDex.Keyboard.BraveRel_Max.NavigationViewModel.Instance.fastConnList[i].light_sync_state == 1)
 								{
-									this.sync_frame_send(RenraDex.Keyboard.BraveRel_Max.NavigationViewModel.Instance.fastConnList[num40], true, this.frameCounter);
-									flag33 = true;
+									this.sync_frame_send(RenraDex.Keyboard.BraveRel_Max.NavigationViewModel.Instance.fastConnList[i], true, this.frameCounter);
+									anyParticipating = true;
 								}
 							}
 #endif
 							// No device is participating, so the timer stops itself. It starts
 							// again only through FrameTickStart, for example through
 							// FrameTick_Reset when a device joins.
-							if (!flag33)
+							if (!anyParticipating)
 							{
 								this.tFrameTick.Stop();
 								return;
