@@ -1291,13 +1291,13 @@ namespace RenraDex.LightSync
 			}
 			new Thread(delegate()
 			{
-				bool flag2 = false;
+				bool anyJoined = false;
 				// One pass runs every 30 ms. First it detects devices whose light_sync_state
 				// changed, then it sends at most one pending frame tick to every device, then it
 				// resets the timer if anyone joined.
 				for (;;)
 				{
-					flag2 = false;
+					anyJoined = false;
 #if Pro17
 					for (int i = 0; i < RenraDex.Keyboard.Pro17.NavigationViewModel.Instance.fastConnList.Count; i++)
 					{
@@ -1312,7 +1312,7 @@ namespace RenraDex.LightSync
 							}
 							else
 							{
-								flag2 = true;
+								anyJoined = true;
 								// Queuing tick 0 here writes to the ring directly, without the
 								// empty check that SyncCmdSend applies. Several devices joining in
 								// one pass can therefore advance the write pointer more than once,
@@ -1329,462 +1329,462 @@ namespace RenraDex.LightSync
 					}
 #endif
 #if SK108
-					for (int j = 0; j < RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList.Count; j++)
+					for (int i = 0; i < RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList.Count; i++)
 					{
-						if (RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList[j].hidDev != null && RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList[j].light_sync_old_state != RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList[j].light_sync_state)
+						if (RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList[i].hidDev != null && RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList[i].light_sync_old_state != RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList[i].light_sync_state)
 						{
-							if (RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList[j].light_sync_state == 0)
+							if (RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList[i].light_sync_state == 0)
 							{
-								this.sync_cmd_send(RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList[j], false, 0);
+								this.sync_cmd_send(RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList[i], false, 0);
 							}
 							else
 							{
-								flag2 = true;
+								anyJoined = true;
 								this.frameBuf.frame_tick[(int)this.frameBuf.sync_frame_write_addr] = 0;
 								this.frameBuf.sync_frame_write_addr += 1U;
 								this.frameBuf.sync_frame_write_addr %= this.FRAME_BUF_LEN;
 							}
-							RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList[j].light_sync_old_state = RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList[j].light_sync_state;
+							RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList[i].light_sync_old_state = RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList[i].light_sync_state;
 						}
 					}
 #endif
 #if SK87
-					for (int k = 0; k < RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList.Count; k++)
+					for (int i = 0; i < RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList.Count; i++)
 					{
-						if (RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList[k].hidDev != null && RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList[k].light_sync_old_state != RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList[k].light_sync_state)
+						if (RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList[i].hidDev != null && RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList[i].light_sync_old_state != RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList[i].light_sync_state)
 						{
-							if (RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList[k].light_sync_state == 0)
+							if (RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList[i].light_sync_state == 0)
 							{
-								this.sync_cmd_send(RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList[k], false, 0);
+								this.sync_cmd_send(RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList[i], false, 0);
 							}
 							else
 							{
-								flag2 = true;
+								anyJoined = true;
 								this.frameBuf.frame_tick[(int)this.frameBuf.sync_frame_write_addr] = 0;
 								this.frameBuf.sync_frame_write_addr += 1U;
 								this.frameBuf.sync_frame_write_addr %= this.FRAME_BUF_LEN;
 							}
-							RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList[k].light_sync_old_state = RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList[k].light_sync_state;
+							RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList[i].light_sync_old_state = RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList[i].light_sync_state;
 						}
 					}
 #endif
 #if GD64SE
-					for (int l = 0; l < RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList.Count; l++)
+					for (int i = 0; i < RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList.Count; i++)
 					{
-						if (RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList[l].hidDev != null && RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList[l].light_sync_old_state != RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList[l].light_sync_state)
+						if (RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList[i].hidDev != null && RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList[i].light_sync_old_state != RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList[i].light_sync_state)
 						{
-							if (RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList[l].light_sync_state == 0)
+							if (RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList[i].light_sync_state == 0)
 							{
-								this.sync_cmd_send(RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList[l], false, 0);
+								this.sync_cmd_send(RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList[i], false, 0);
 							}
 							else
 							{
-								flag2 = true;
+								anyJoined = true;
 								this.frameBuf.frame_tick[(int)this.frameBuf.sync_frame_write_addr] = 0;
 								this.frameBuf.sync_frame_write_addr += 1U;
 								this.frameBuf.sync_frame_write_addr %= this.FRAME_BUF_LEN;
 							}
-							RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList[l].light_sync_old_state = RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList[l].light_sync_state;
+							RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList[i].light_sync_old_state = RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList[i].light_sync_state;
 						}
 					}
 #endif
 #if GD64S
-					for (int m = 0; m < RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList.Count; m++)
+					for (int i = 0; i < RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList.Count; i++)
 					{
-						if (RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList[m].hidDev != null && RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList[m].light_sync_old_state != RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList[m].light_sync_state)
+						if (RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList[i].hidDev != null && RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList[i].light_sync_old_state != RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList[i].light_sync_state)
 						{
-							if (RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList[m].light_sync_state == 0)
+							if (RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList[i].light_sync_state == 0)
 							{
-								this.sync_cmd_send(RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList[m], false, 0);
+								this.sync_cmd_send(RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList[i], false, 0);
 							}
 							else
 							{
-								flag2 = true;
+								anyJoined = true;
 								this.frameBuf.frame_tick[(int)this.frameBuf.sync_frame_write_addr] = 0;
 								this.frameBuf.sync_frame_write_addr += 1U;
 								this.frameBuf.sync_frame_write_addr %= this.FRAME_BUF_LEN;
 							}
-							RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList[m].light_sync_old_state = RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList[m].light_sync_state;
+							RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList[i].light_sync_old_state = RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList[i].light_sync_state;
 						}
 					}
 #endif
 #if Mix96
-					for (int n = 0; n < RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList.Count; n++)
+					for (int i = 0; i < RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList.Count; i++)
 					{
-						if (RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList[n].hidDev != null && RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList[n].light_sync_old_state != RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList[n].light_sync_state)
+						if (RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList[i].hidDev != null && RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList[i].light_sync_old_state != RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList[i].light_sync_state)
 						{
-							if (RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList[n].light_sync_state == 0)
+							if (RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList[i].light_sync_state == 0)
 							{
-								this.sync_cmd_send(RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList[n], false, 0);
+								this.sync_cmd_send(RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList[i], false, 0);
 							}
 							else
 							{
-								flag2 = true;
+								anyJoined = true;
 								this.frameBuf.frame_tick[(int)this.frameBuf.sync_frame_write_addr] = 0;
 								this.frameBuf.sync_frame_write_addr += 1U;
 								this.frameBuf.sync_frame_write_addr %= this.FRAME_BUF_LEN;
 							}
-							RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList[n].light_sync_old_state = RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList[n].light_sync_state;
+							RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList[i].light_sync_old_state = RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList[i].light_sync_state;
 						}
 					}
 #endif
 #if Mix64
-					for (int num = 0; num < RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList.Count; num++)
+					for (int i = 0; i < RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList.Count; i++)
 					{
-						if (RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList[num].hidDev != null && RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList[num].light_sync_old_state != RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList[num].light_sync_state)
+						if (RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList[i].hidDev != null && RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList[i].light_sync_old_state != RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList[i].light_sync_state)
 						{
-							if (RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList[num].light_sync_state == 0)
+							if (RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList[i].light_sync_state == 0)
 							{
-								this.sync_cmd_send(RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList[num], false, 0);
+								this.sync_cmd_send(RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList[i], false, 0);
 							}
 							else
 							{
-								flag2 = true;
+								anyJoined = true;
 								this.frameBuf.frame_tick[(int)this.frameBuf.sync_frame_write_addr] = 0;
 								this.frameBuf.sync_frame_write_addr += 1U;
 								this.frameBuf.sync_frame_write_addr %= this.FRAME_BUF_LEN;
 							}
-							RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList[num].light_sync_old_state = RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList[num].light_sync_state;
+							RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList[i].light_sync_old_state = RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList[i].light_sync_state;
 						}
 					}
 #endif
 #if M64F
-					for (int num2 = 0; num2 < RenraDex.Keyboard.M64F.NavigationViewModel.Instance.fastConnList.Count; num2++)
+					for (int i = 0; i < RenraDex.Keyboard.M64F.NavigationViewModel.Instance.fastConnList.Count; i++)
 					{
-						if (RenraDex.Keyboard.M64F.NavigationViewModel.Instance.fastConnList[num2].hidDev != null && RenraDex.Keyboard.M64F.NavigationViewModel.Instance.fastConnList[num2].light_sync_old_state != RenraDex.Keyboard.M64F.NavigationViewModel.Instance.fastConnList[num2].light_sync_state)
+						if (RenraDex.Keyboard.M64F.NavigationViewModel.Instance.fastConnList[i].hidDev != null && RenraDex.Keyboard.M64F.NavigationViewModel.Instance.fastConnList[i].light_sync_old_state != RenraDex.Keyboard.M64F.NavigationViewModel.Instance.fastConnList[i].light_sync_state)
 						{
-							if (RenraDex.Keyboard.M64F.NavigationViewModel.Instance.fastConnList[num2].light_sync_state == 0)
+							if (RenraDex.Keyboard.M64F.NavigationViewModel.Instance.fastConnList[i].light_sync_state == 0)
 							{
-								this.sync_cmd_send(RenraDex.Keyboard.M64F.NavigationViewModel.Instance.fastConnList[num2], false, 0);
+								this.sync_cmd_send(RenraDex.Keyboard.M64F.NavigationViewModel.Instance.fastConnList[i], false, 0);
 							}
 							else
 							{
-								flag2 = true;
+								anyJoined = true;
 								this.frameBuf.frame_tick[(int)this.frameBuf.sync_frame_write_addr] = 0;
 								this.frameBuf.sync_frame_write_addr += 1U;
 								this.frameBuf.sync_frame_write_addr %= this.FRAME_BUF_LEN;
 							}
-							RenraDex.Keyboard.M64F.NavigationViewModel.Instance.fastConnList[num2].light_sync_old_state = RenraDex.Keyboard.M64F.NavigationViewModel.Instance.fastConnList[num2].light_sync_state;
+							RenraDex.Keyboard.M64F.NavigationViewModel.Instance.fastConnList[i].light_sync_old_state = RenraDex.Keyboard.M64F.NavigationViewModel.Instance.fastConnList[i].light_sync_state;
 						}
 					}
 #endif
 #if SK75
-					for (int num3 = 0; num3 < RenraDex.Keyboard.SK75.NavigationViewModel.Instance.fastConnList.Count; num3++)
+					for (int i = 0; i < RenraDex.Keyboard.SK75.NavigationViewModel.Instance.fastConnList.Count; i++)
 					{
-						if (RenraDex.Keyboard.SK75.NavigationViewModel.Instance.fastConnList[num3].hidDev != null && RenraDex.Keyboard.SK75.NavigationViewModel.Instance.fastConnList[num3].light_sync_old_state != RenraDex.Keyboard.SK75.NavigationViewModel.Instance.fastConnList[num3].light_sync_state)
+						if (RenraDex.Keyboard.SK75.NavigationViewModel.Instance.fastConnList[i].hidDev != null && RenraDex.Keyboard.SK75.NavigationViewModel.Instance.fastConnList[i].light_sync_old_state != RenraDex.Keyboard.SK75.NavigationViewModel.Instance.fastConnList[i].light_sync_state)
 						{
-							if (RenraDex.Keyboard.SK75.NavigationViewModel.Instance.fastConnList[num3].light_sync_state == 0)
+							if (RenraDex.Keyboard.SK75.NavigationViewModel.Instance.fastConnList[i].light_sync_state == 0)
 							{
-								this.sync_cmd_send(RenraDex.Keyboard.SK75.NavigationViewModel.Instance.fastConnList[num3], false, 0);
+								this.sync_cmd_send(RenraDex.Keyboard.SK75.NavigationViewModel.Instance.fastConnList[i], false, 0);
 							}
 							else
 							{
-								flag2 = true;
+								anyJoined = true;
 								this.frameBuf.frame_tick[(int)this.frameBuf.sync_frame_write_addr] = 0;
 								this.frameBuf.sync_frame_write_addr += 1U;
 								this.frameBuf.sync_frame_write_addr %= this.FRAME_BUF_LEN;
 							}
-							RenraDex.Keyboard.SK75.NavigationViewModel.Instance.fastConnList[num3].light_sync_old_state = RenraDex.Keyboard.SK75.NavigationViewModel.Instance.fastConnList[num3].light_sync_state;
+							RenraDex.Keyboard.SK75.NavigationViewModel.Instance.fastConnList[i].light_sync_old_state = RenraDex.Keyboard.SK75.NavigationViewModel.Instance.fastConnList[i].light_sync_state;
 						}
 					}
 #endif
 #if M75F
-					for (int num4 = 0; num4 < RenraDex.Keyboard.M75F.NavigationViewModel.Instance.fastConnList.Count; num4++)
+					for (int i = 0; i < RenraDex.Keyboard.M75F.NavigationViewModel.Instance.fastConnList.Count; i++)
 					{
-						if (RenraDex.Keyboard.M75F.NavigationViewModel.Instance.fastConnList[num4].hidDev != null && RenraDex.Keyboard.M75F.NavigationViewModel.Instance.fastConnList[num4].light_sync_old_state != RenraDex.Keyboard.M75F.NavigationViewModel.Instance.fastConnList[num4].light_sync_state)
+						if (RenraDex.Keyboard.M75F.NavigationViewModel.Instance.fastConnList[i].hidDev != null && RenraDex.Keyboard.M75F.NavigationViewModel.Instance.fastConnList[i].light_sync_old_state != RenraDex.Keyboard.M75F.NavigationViewModel.Instance.fastConnList[i].light_sync_state)
 						{
-							if (RenraDex.Keyboard.M75F.NavigationViewModel.Instance.fastConnList[num4].light_sync_state == 0)
+							if (RenraDex.Keyboard.M75F.NavigationViewModel.Instance.fastConnList[i].light_sync_state == 0)
 							{
-								this.sync_cmd_send(RenraDex.Keyboard.M75F.NavigationViewModel.Instance.fastConnList[num4], false, 0);
+								this.sync_cmd_send(RenraDex.Keyboard.M75F.NavigationViewModel.Instance.fastConnList[i], false, 0);
 							}
 							else
 							{
-								flag2 = true;
+								anyJoined = true;
 								this.frameBuf.frame_tick[(int)this.frameBuf.sync_frame_write_addr] = 0;
 								this.frameBuf.sync_frame_write_addr += 1U;
 								this.frameBuf.sync_frame_write_addr %= this.FRAME_BUF_LEN;
 							}
-							RenraDex.Keyboard.M75F.NavigationViewModel.Instance.fastConnList[num4].light_sync_old_state = RenraDex.Keyboard.M75F.NavigationViewModel.Instance.fastConnList[num4].light_sync_state;
+							RenraDex.Keyboard.M75F.NavigationViewModel.Instance.fastConnList[i].light_sync_old_state = RenraDex.Keyboard.M75F.NavigationViewModel.Instance.fastConnList[i].light_sync_state;
 						}
 					}
 #endif
 #if MOON65
-					for (int num4 = 0; num4 < RenraDex.Keyboard.MOON65.NavigationViewModel.Instance.fastConnList.Count; num4++)
+					for (int i = 0; i < RenraDex.Keyboard.MOON65.NavigationViewModel.Instance.fastConnList.Count; i++)
 					{
-						if (RenraDex.Keyboard.MOON65.NavigationViewModel.Instance.fastConnList[num4].hidDev != null && RenraDex.Keyboard.MOON65.NavigationViewModel.Instance.fastConnList[num4].light_sync_old_state != RenraDex.Keyboard.MOON65.NavigationViewModel.Instance.fastConnList[num4].light_sync_state)
+						if (RenraDex.Keyboard.MOON65.NavigationViewModel.Instance.fastConnList[i].hidDev != null && RenraDex.Keyboard.MOON65.NavigationViewModel.Instance.fastConnList[i].light_sync_old_state != RenraDex.Keyboard.MOON65.NavigationViewModel.Instance.fastConnList[i].light_sync_state)
 						{
-							if (RenraDex.Keyboard.MOON65.NavigationViewModel.Instance.fastConnList[num4].light_sync_state == 0)
+							if (RenraDex.Keyboard.MOON65.NavigationViewModel.Instance.fastConnList[i].light_sync_state == 0)
 							{
-								this.sync_cmd_send(RenraDex.Keyboard.MOON65.NavigationViewModel.Instance.fastConnList[num4], false, 0);
+								this.sync_cmd_send(RenraDex.Keyboard.MOON65.NavigationViewModel.Instance.fastConnList[i], false, 0);
 							}
 							else
 							{
-								flag2 = true;
+								anyJoined = true;
 								this.frameBuf.frame_tick[(int)this.frameBuf.sync_frame_write_addr] = 0;
 								this.frameBuf.sync_frame_write_addr += 1U;
 								this.frameBuf.sync_frame_write_addr %= this.FRAME_BUF_LEN;
 							}
-							RenraDex.Keyboard.MOON65.NavigationViewModel.Instance.fastConnList[num4].light_sync_old_state = RenraDex.Keyboard.MOON65.NavigationViewModel.Instance.fastConnList[num4].light_sync_state;
+							RenraDex.Keyboard.MOON65.NavigationViewModel.Instance.fastConnList[i].light_sync_old_state = RenraDex.Keyboard.MOON65.NavigationViewModel.Instance.fastConnList[i].light_sync_state;
 						}
 					}
 #endif
 #if LT64
-					for (int num5 = 0; num5 < RenraDex.Keyboard.LT64.NavigationViewModel.Instance.fastConnList.Count; num5++)
+					for (int i = 0; i < RenraDex.Keyboard.LT64.NavigationViewModel.Instance.fastConnList.Count; i++)
 					{
-						if (RenraDex.Keyboard.LT64.NavigationViewModel.Instance.fastConnList[num5].hidDev != null && RenraDex.Keyboard.LT64.NavigationViewModel.Instance.fastConnList[num5].light_sync_old_state != RenraDex.Keyboard.LT64.NavigationViewModel.Instance.fastConnList[num5].light_sync_state)
+						if (RenraDex.Keyboard.LT64.NavigationViewModel.Instance.fastConnList[i].hidDev != null && RenraDex.Keyboard.LT64.NavigationViewModel.Instance.fastConnList[i].light_sync_old_state != RenraDex.Keyboard.LT64.NavigationViewModel.Instance.fastConnList[i].light_sync_state)
 						{
-							if (RenraDex.Keyboard.LT64.NavigationViewModel.Instance.fastConnList[num5].light_sync_state == 0)
+							if (RenraDex.Keyboard.LT64.NavigationViewModel.Instance.fastConnList[i].light_sync_state == 0)
 							{
-								this.sync_cmd_send(RenraDex.Keyboard.LT64.NavigationViewModel.Instance.fastConnList[num5], false, 0);
+								this.sync_cmd_send(RenraDex.Keyboard.LT64.NavigationViewModel.Instance.fastConnList[i], false, 0);
 							}
 							else
 							{
-								flag2 = true;
+								anyJoined = true;
 								this.frameBuf.frame_tick[(int)this.frameBuf.sync_frame_write_addr] = 0;
 								this.frameBuf.sync_frame_write_addr += 1U;
 								this.frameBuf.sync_frame_write_addr %= this.FRAME_BUF_LEN;
 							}
-							RenraDex.Keyboard.LT64.NavigationViewModel.Instance.fastConnList[num5].light_sync_old_state = RenraDex.Keyboard.LT64.NavigationViewModel.Instance.fastConnList[num5].light_sync_state;
+							RenraDex.Keyboard.LT64.NavigationViewModel.Instance.fastConnList[i].light_sync_old_state = RenraDex.Keyboard.LT64.NavigationViewModel.Instance.fastConnList[i].light_sync_state;
 						}
 					}
 #endif
 #if LT67
-					for (int num6 = 0; num6 < RenraDex.Keyboard.LT67.NavigationViewModel.Instance.fastConnList.Count; num6++)
+					for (int i = 0; i < RenraDex.Keyboard.LT67.NavigationViewModel.Instance.fastConnList.Count; i++)
 					{
-						if (RenraDex.Keyboard.LT67.NavigationViewModel.Instance.fastConnList[num6].hidDev != null && RenraDex.Keyboard.LT67.NavigationViewModel.Instance.fastConnList[num6].light_sync_old_state != RenraDex.Keyboard.LT67.NavigationViewModel.Instance.fastConnList[num6].light_sync_state)
+						if (RenraDex.Keyboard.LT67.NavigationViewModel.Instance.fastConnList[i].hidDev != null && RenraDex.Keyboard.LT67.NavigationViewModel.Instance.fastConnList[i].light_sync_old_state != RenraDex.Keyboard.LT67.NavigationViewModel.Instance.fastConnList[i].light_sync_state)
 						{
-							if (RenraDex.Keyboard.LT67.NavigationViewModel.Instance.fastConnList[num6].light_sync_state == 0)
+							if (RenraDex.Keyboard.LT67.NavigationViewModel.Instance.fastConnList[i].light_sync_state == 0)
 							{
-								this.sync_cmd_send(RenraDex.Keyboard.LT67.NavigationViewModel.Instance.fastConnList[num6], false, 0);
+								this.sync_cmd_send(RenraDex.Keyboard.LT67.NavigationViewModel.Instance.fastConnList[i], false, 0);
 							}
 							else
 							{
-								flag2 = true;
+								anyJoined = true;
 								this.frameBuf.frame_tick[(int)this.frameBuf.sync_frame_write_addr] = 0;
 								this.frameBuf.sync_frame_write_addr += 1U;
 								this.frameBuf.sync_frame_write_addr %= this.FRAME_BUF_LEN;
 							}
-							RenraDex.Keyboard.LT67.NavigationViewModel.Instance.fastConnList[num6].light_sync_old_state = RenraDex.Keyboard.LT67.NavigationViewModel.Instance.fastConnList[num6].light_sync_state;
+							RenraDex.Keyboard.LT67.NavigationViewModel.Instance.fastConnList[i].light_sync_old_state = RenraDex.Keyboard.LT67.NavigationViewModel.Instance.fastConnList[i].light_sync_state;
 						}
 					}
 #endif
 #if M96F
-					for (int num7 = 0; num7 < RenraDex.Keyboard.M96F.NavigationViewModel.Instance.fastConnList.Count; num7++)
+					for (int i = 0; i < RenraDex.Keyboard.M96F.NavigationViewModel.Instance.fastConnList.Count; i++)
 					{
-						if (RenraDex.Keyboard.M96F.NavigationViewModel.Instance.fastConnList[num7].hidDev != null && RenraDex.Keyboard.M96F.NavigationViewModel.Instance.fastConnList[num7].light_sync_old_state != RenraDex.Keyboard.M96F.NavigationViewModel.Instance.fastConnList[num7].light_sync_state)
+						if (RenraDex.Keyboard.M96F.NavigationViewModel.Instance.fastConnList[i].hidDev != null && RenraDex.Keyboard.M96F.NavigationViewModel.Instance.fastConnList[i].light_sync_old_state != RenraDex.Keyboard.M96F.NavigationViewModel.Instance.fastConnList[i].light_sync_state)
 						{
-							if (RenraDex.Keyboard.M96F.NavigationViewModel.Instance.fastConnList[num7].light_sync_state == 0)
+							if (RenraDex.Keyboard.M96F.NavigationViewModel.Instance.fastConnList[i].light_sync_state == 0)
 							{
-								this.sync_cmd_send(RenraDex.Keyboard.M96F.NavigationViewModel.Instance.fastConnList[num7], false, 0);
+								this.sync_cmd_send(RenraDex.Keyboard.M96F.NavigationViewModel.Instance.fastConnList[i], false, 0);
 							}
 							else
 							{
-								flag2 = true;
+								anyJoined = true;
 								this.frameBuf.frame_tick[(int)this.frameBuf.sync_frame_write_addr] = 0;
 								this.frameBuf.sync_frame_write_addr += 1U;
 								this.frameBuf.sync_frame_write_addr %= this.FRAME_BUF_LEN;
 							}
-							RenraDex.Keyboard.M96F.NavigationViewModel.Instance.fastConnList[num7].light_sync_old_state = RenraDex.Keyboard.M96F.NavigationViewModel.Instance.fastConnList[num7].light_sync_state;
+							RenraDex.Keyboard.M96F.NavigationViewModel.Instance.fastConnList[i].light_sync_old_state = RenraDex.Keyboard.M96F.NavigationViewModel.Instance.fastConnList[i].light_sync_state;
 						}
 					}
 #endif
 #if Pro64
-					for (int num8 = 0; num8 < RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList.Count; num8++)
+					for (int i = 0; i < RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList.Count; i++)
 					{
-						if (RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList[num8].hidDev != null && RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList[num8].light_sync_old_state != RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList[num8].light_sync_state)
+						if (RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList[i].hidDev != null && RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList[i].light_sync_old_state != RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList[i].light_sync_state)
 						{
-							if (RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList[num8].light_sync_state == 0)
+							if (RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList[i].light_sync_state == 0)
 							{
-								this.sync_cmd_send(RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList[num8], false, 0);
+								this.sync_cmd_send(RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList[i], false, 0);
 							}
 							else
 							{
-								flag2 = true;
+								anyJoined = true;
 								this.frameBuf.frame_tick[(int)this.frameBuf.sync_frame_write_addr] = 0;
 								this.frameBuf.sync_frame_write_addr += 1U;
 								this.frameBuf.sync_frame_write_addr %= this.FRAME_BUF_LEN;
 							}
-							RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList[num8].light_sync_old_state = RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList[num8].light_sync_state;
+							RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList[i].light_sync_old_state = RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList[i].light_sync_state;
 						}
 					}
 #endif
 #if IFD68
-					for (int num9 = 0; num9 < RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList.Count; num9++)
+					for (int i = 0; i < RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList.Count; i++)
 					{
-						if (RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList[num9].hidDev != null && RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList[num9].light_sync_old_state != RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList[num9].light_sync_state)
+						if (RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList[i].hidDev != null && RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList[i].light_sync_old_state != RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList[i].light_sync_state)
 						{
-							if (RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList[num9].light_sync_state == 0)
+							if (RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList[i].light_sync_state == 0)
 							{
-								this.sync_cmd_send(RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList[num9], false, 0);
+								this.sync_cmd_send(RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList[i], false, 0);
 							}
 							else
 							{
-								flag2 = true;
+								anyJoined = true;
 								this.frameBuf.frame_tick[(int)this.frameBuf.sync_frame_write_addr] = 0;
 								this.frameBuf.sync_frame_write_addr += 1U;
 								this.frameBuf.sync_frame_write_addr %= this.FRAME_BUF_LEN;
 							}
-							RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList[num9].light_sync_old_state = RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList[num9].light_sync_state;
+							RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList[i].light_sync_old_state = RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList[i].light_sync_state;
 						}
 					}
 #endif
 #if SK68
-					for (int num10 = 0; num10 < RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList.Count; num10++)
+					for (int i = 0; i < RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList.Count; i++)
 					{
-						if (RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList[num10].hidDev != null && RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList[num10].light_sync_old_state != RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList[num10].light_sync_state)
+						if (RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList[i].hidDev != null && RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList[i].light_sync_old_state != RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList[i].light_sync_state)
 						{
-							if (RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList[num10].light_sync_state == 0)
+							if (RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList[i].light_sync_state == 0)
 							{
-								this.sync_cmd_send(RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList[num10], false, 0);
+								this.sync_cmd_send(RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList[i], false, 0);
 							}
 							else
 							{
-								flag2 = true;
+								anyJoined = true;
 								this.frameBuf.frame_tick[(int)this.frameBuf.sync_frame_write_addr] = 0;
 								this.frameBuf.sync_frame_write_addr += 1U;
 								this.frameBuf.sync_frame_write_addr %= this.FRAME_BUF_LEN;
 							}
-							RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList[num10].light_sync_old_state = RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList[num10].light_sync_state;
+							RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList[i].light_sync_old_state = RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList[i].light_sync_state;
 						}
 					}
 #endif
 #if Pro96
-					for (int num11 = 0; num11 < RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList.Count; num11++)
+					for (int i = 0; i < RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList.Count; i++)
 					{
-						if (RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList[num11].hidDev != null && RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList[num11].light_sync_old_state != RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList[num11].light_sync_state)
+						if (RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList[i].hidDev != null && RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList[i].light_sync_old_state != RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList[i].light_sync_state)
 						{
-							if (RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList[num11].light_sync_state == 0)
+							if (RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList[i].light_sync_state == 0)
 							{
-								this.sync_cmd_send(RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList[num11], false, 0);
+								this.sync_cmd_send(RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList[i], false, 0);
 							}
 							else
 							{
-								flag2 = true;
+								anyJoined = true;
 								this.frameBuf.frame_tick[(int)this.frameBuf.sync_frame_write_addr] = 0;
 								this.frameBuf.sync_frame_write_addr += 1U;
 								this.frameBuf.sync_frame_write_addr %= this.FRAME_BUF_LEN;
 							}
-							RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList[num11].light_sync_old_state = RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList[num11].light_sync_state;
+							RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList[i].light_sync_old_state = RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList[i].light_sync_state;
 						}
 					}
 #endif
 #if Pro84
-					for (int num12 = 0; num12 < RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList.Count; num12++)
+					for (int i = 0; i < RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList.Count; i++)
 					{
-						if (RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList[num12].hidDev != null && RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList[num12].light_sync_old_state != RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList[num12].light_sync_state)
+						if (RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList[i].hidDev != null && RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList[i].light_sync_old_state != RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList[i].light_sync_state)
 						{
-							if (RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList[num12].light_sync_state == 0)
+							if (RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList[i].light_sync_state == 0)
 							{
-								this.sync_cmd_send(RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList[num12], false, 0);
+								this.sync_cmd_send(RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList[i], false, 0);
 							}
 							else
 							{
-								flag2 = true;
+								anyJoined = true;
 								this.frameBuf.frame_tick[(int)this.frameBuf.sync_frame_write_addr] = 0;
 								this.frameBuf.sync_frame_write_addr += 1U;
 								this.frameBuf.sync_frame_write_addr %= this.FRAME_BUF_LEN;
 							}
-							RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList[num12].light_sync_old_state = RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList[num12].light_sync_state;
+							RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList[i].light_sync_old_state = RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList[i].light_sync_state;
 						}
 					}
 #endif
 #if SK61
-					for (int num13 = 0; num13 < RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList.Count; num13++)
+					for (int i = 0; i < RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList.Count; i++)
 					{
-						if (RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList[num13].hidDev != null && RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList[num13].light_sync_old_state != RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList[num13].light_sync_state)
+						if (RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList[i].hidDev != null && RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList[i].light_sync_old_state != RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList[i].light_sync_state)
 						{
-							if (RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList[num13].light_sync_state == 0)
+							if (RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList[i].light_sync_state == 0)
 							{
-								this.sync_cmd_send(RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList[num13], false, 0);
+								this.sync_cmd_send(RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList[i], false, 0);
 							}
 							else
 							{
-								flag2 = true;
+								anyJoined = true;
 								this.frameBuf.frame_tick[(int)this.frameBuf.sync_frame_write_addr] = 0;
 								this.frameBuf.sync_frame_write_addr += 1U;
 								this.frameBuf.sync_frame_write_addr %= this.FRAME_BUF_LEN;
 							}
-							RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList[num13].light_sync_old_state = RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList[num13].light_sync_state;
+							RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList[i].light_sync_old_state = RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList[i].light_sync_state;
 						}
 					}
 #endif
 #if Pro21
-					for (int num14 = 0; num14 < RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList.Count; num14++)
+					for (int i = 0; i < RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList.Count; i++)
 					{
-						if (RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList[num14].hidDev != null && RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList[num14].light_sync_old_state != RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList[num14].light_sync_state)
+						if (RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList[i].hidDev != null && RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList[i].light_sync_old_state != RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList[i].light_sync_state)
 						{
-							if (RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList[num14].light_sync_state == 0)
+							if (RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList[i].light_sync_state == 0)
 							{
-								this.sync_cmd_send(RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList[num14], false, 0);
+								this.sync_cmd_send(RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList[i], false, 0);
 							}
 							else
 							{
-								flag2 = true;
+								anyJoined = true;
 								this.frameBuf.frame_tick[(int)this.frameBuf.sync_frame_write_addr] = 0;
 								this.frameBuf.sync_frame_write_addr += 1U;
 								this.frameBuf.sync_frame_write_addr %= this.FRAME_BUF_LEN;
 							}
-							RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList[num14].light_sync_old_state = RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList[num14].light_sync_state;
+							RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList[i].light_sync_old_state = RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList[i].light_sync_state;
 						}
 					}
 #endif
 #if SK98
-					for (int num15 = 0; num15 < RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList.Count; num15++)
+					for (int i = 0; i < RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList.Count; i++)
 					{
-						if (RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList[num15].hidDev != null && RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList[num15].light_sync_old_state != RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList[num15].light_sync_state)
+						if (RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList[i].hidDev != null && RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList[i].light_sync_old_state != RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList[i].light_sync_state)
 						{
-							if (RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList[num15].light_sync_state == 0)
+							if (RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList[i].light_sync_state == 0)
 							{
-								this.sync_cmd_send(RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList[num15], false, 0);
+								this.sync_cmd_send(RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList[i], false, 0);
 							}
 							else
 							{
-								flag2 = true;
+								anyJoined = true;
 								this.frameBuf.frame_tick[(int)this.frameBuf.sync_frame_write_addr] = 0;
 								this.frameBuf.sync_frame_write_addr += 1U;
 								this.frameBuf.sync_frame_write_addr %= this.FRAME_BUF_LEN;
 							}
-							RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList[num15].light_sync_old_state = RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList[num15].light_sync_state;
+							RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList[i].light_sync_old_state = RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList[i].light_sync_state;
 						}
 					}
 #endif
 #if FENVAVO_PRO
-					for (int num16 = 0; num16 < RenraDex.Keyboard.FENVAVO_PRO.NavigationViewModel.Instance.fastConnList.Count; num16++)
+					for (int i = 0; i < RenraDex.Keyboard.FENVAVO_PRO.NavigationViewModel.Instance.fastConnList.Count; i++)
 					{
-						if (RenraDex.Keyboard.FENVAVO_PRO.NavigationViewModel.Instance.fastConnList[num16].hidDev != null && RenraDex.Keyboard.FENVAVO_PRO.NavigationViewModel.Instance.fastConnList[num16].light_sync_old_state != RenraDex.Keyboard.FENVAVO_PRO.NavigationViewModel.Instance.fastConnList[num16].light_sync_state)
+						if (RenraDex.Keyboard.FENVAVO_PRO.NavigationViewModel.Instance.fastConnList[i].hidDev != null && RenraDex.Keyboard.FENVAVO_PRO.NavigationViewModel.Instance.fastConnList[i].light_sync_old_state != RenraDex.Keyboard.FENVAVO_PRO.NavigationViewModel.Instance.fastConnList[i].light_sync_state)
 						{
-							if (RenraDex.Keyboard.FENVAVO_PRO.NavigationViewModel.Instance.fastConnList[num16].light_sync_state == 0)
+							if (RenraDex.Keyboard.FENVAVO_PRO.NavigationViewModel.Instance.fastConnList[i].light_sync_state == 0)
 							{
-								this.sync_cmd_send(RenraDex.Keyboard.FENVAVO_PRO.NavigationViewModel.Instance.fastConnList[num16], false, 0);
+								this.sync_cmd_send(RenraDex.Keyboard.FENVAVO_PRO.NavigationViewModel.Instance.fastConnList[i], false, 0);
 							}
 							else
 							{
-								flag2 = true;
+								anyJoined = true;
 								this.frameBuf.frame_tick[(int)this.frameBuf.sync_frame_write_addr] = 0;
 								this.frameBuf.sync_frame_write_addr += 1U;
 								this.frameBuf.sync_frame_write_addr %= this.FRAME_BUF_LEN;
 							}
-							RenraDex.Keyboard.FENVAVO_PRO.NavigationViewModel.Instance.fastConnList[num16].light_sync_old_state = RenraDex.Keyboard.FENVAVO_PRO.NavigationViewModel.Instance.fastConnList[num16].light_sync_state;
+							RenraDex.Keyboard.FENVAVO_PRO.NavigationViewModel.Instance.fastConnList[i].light_sync_old_state = RenraDex.Keyboard.FENVAVO_PRO.NavigationViewModel.Instance.fastConnList[i].light_sync_state;
 						}
 					}
 #endif
 #if BraveRel_Max
-					for (int num17 = 0; num17 < RenraDex.Keyboard.BraveRel_Max.NavigationViewModel.Instance.fastConnList.Count; num17++)
+					for (int i = 0; i < RenraDex.Keyboard.BraveRel_Max.NavigationViewModel.Instance.fastConnList.Count; i++)
 					{
-						if (RenraDex.Keyboard.BraveRel_Max.NavigationViewModel.Instance.fastConnList[num17].hidDev != null && RenraDex.Keyboard.BraveRel_Max.NavigationViewModel.Instance.fastConnList[num17].light_sync_old_state != RenraDex.Keyboard.BraveRel_Max.NavigationViewModel.Instance.fastConnList[num17].light_sync_state)
+						if (RenraDex.Keyboard.BraveRel_Max.NavigationViewModel.Instance.fastConnList[i].hidDev != null && RenraDex.Keyboard.BraveRel_Max.NavigationViewModel.Instance.fastConnList[i].light_sync_old_state != RenraDex.Keyboard.BraveRel_Max.NavigationViewModel.Instance.fastConnList[i].light_sync_state)
 						{
-							if (RenraDex.Keyboard.BraveRel_Max.NavigationViewModel.Instance.fastConnList[num17].light_sync_state == 0)
+							if (RenraDex.Keyboard.BraveRel_Max.NavigationViewModel.Instance.fastConnList[i].light_sync_state == 0)
 							{
-								this.sync_cmd_send(RenraDex.Keyboard.BraveRel_Max.NavigationViewModel.Instance.fastConnList[num17], false, 0);
+								this.sync_cmd_send(RenraDex.Keyboard.BraveRel_Max.NavigationViewModel.Instance.fastConnList[i], false, 0);
 							}
 							else
 							{
-								flag2 = true;
+								anyJoined = true;
 								this.frameBuf.frame_tick[(int)this.frameBuf.sync_frame_write_addr] = 0;
 								this.frameBuf.sync_frame_write_addr += 1U;
 								this.frameBuf.sync_frame_write_addr %= this.FRAME_BUF_LEN;
 							}
-							RenraDex.Keyboard.BraveRel_Max.NavigationViewModel.Instance.fastConnList[num17].light_sync_old_state = RenraDex.Keyboard.BraveRel_Max.NavigationViewModel.Instance.fastConnList[num17].light_sync_state;
+							RenraDex.Keyboard.BraveRel_Max.NavigationViewModel.Instance.fastConnList[i].light_sync_old_state = RenraDex.Keyboard.BraveRel_Max.NavigationViewModel.Instance.fastConnList[i].light_sync_state;
 						}
 					}
 #endif
@@ -1803,218 +1803,218 @@ namespace RenraDex.LightSync
 						// light_sync_state is 0. Byte 5 of each row carries that entry's own
 						// state.
 #if Pro17
-						for (int num18 = 0; num18 < RenraDex.Keyboard.Pro17.NavigationViewModel.Instance.fastConnList.Count; num18++)
+						for (int i = 0; i < RenraDex.Keyboard.Pro17.NavigationViewModel.Instance.fastConnList.Count; i++)
 						{
-							if (RenraDex.Keyboard.Pro17.NavigationViewModel.Instance.fastConnList[num18].hidDev != null)
+							if (RenraDex.Keyboard.Pro17.NavigationViewModel.Instance.fastConnList[i].hidDev != null)
 							{
-								this.sync_cmd_send(RenraDex.Keyboard.Pro17.NavigationViewModel.Instance.fastConnList[num18], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
+								this.sync_cmd_send(RenraDex.Keyboard.Pro17.NavigationViewModel.Instance.fastConnList[i], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
 							}
 						}
 #endif
 #if SK108
-						for (int num19 = 0; num19 < RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList.Count; num19++)
+						for (int i = 0; i < RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList.Count; i++)
 						{
-							if (RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList[num19].hidDev != null)
+							if (RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList[i].hidDev != null)
 							{
-								this.sync_cmd_send(RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList[num19], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
+								this.sync_cmd_send(RenraDex.Keyboard.SK108.NavigationViewModel.Instance.fastConnList[i], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
 							}
 						}
 #endif
 #if SK87
-						for (int num20 = 0; num20 < RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList.Count; num20++)
+						for (int i = 0; i < RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList.Count; i++)
 						{
-							if (RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList[num20].hidDev != null)
+							if (RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList[i].hidDev != null)
 							{
-								this.sync_cmd_send(RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList[num20], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
+								this.sync_cmd_send(RenraDex.Keyboard.SK87.NavigationViewModel.Instance.fastConnList[i], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
 							}
 						}
 #endif
 #if Mix96
-						for (int num21 = 0; num21 < RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList.Count; num21++)
+						for (int i = 0; i < RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList.Count; i++)
 						{
-							if (RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList[num21].hidDev != null)
+							if (RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList[i].hidDev != null)
 							{
-								this.sync_cmd_send(RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList[num21], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
+								this.sync_cmd_send(RenraDex.Keyboard.Mix96.NavigationViewModel.Instance.fastConnList[i], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
 							}
 						}
 #endif
 #if Mix64
-						for (int num22 = 0; num22 < RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList.Count; num22++)
+						for (int i = 0; i < RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList.Count; i++)
 						{
-							if (RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList[num22].hidDev != null)
+							if (RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList[i].hidDev != null)
 							{
-								this.sync_cmd_send(RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList[num22], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
+								this.sync_cmd_send(RenraDex.Keyboard.Mix64.NavigationViewModel.Instance.fastConnList[i], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
 							}
 						}
 #endif
 #if M64F
-						for (int num23 = 0; num23 < RenraDex.Keyboard.M64F.NavigationViewModel.Instance.fastConnList.Count; num23++)
+						for (int i = 0; i < RenraDex.Keyboard.M64F.NavigationViewModel.Instance.fastConnList.Count; i++)
 						{
-							if (RenraDex.Keyboard.M64F.NavigationViewModel.Instance.fastConnList[num23].hidDev != null)
+							if (RenraDex.Keyboard.M64F.NavigationViewModel.Instance.fastConnList[i].hidDev != null)
 							{
-								this.sync_cmd_send(RenraDex.Keyboard.M64F.NavigationViewModel.Instance.fastConnList[num23], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
+								this.sync_cmd_send(RenraDex.Keyboard.M64F.NavigationViewModel.Instance.fastConnList[i], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
 							}
 						}
 #endif
 #if SK75
-						for (int num24 = 0; num24 < RenraDex.Keyboard.SK75.NavigationViewModel.Instance.fastConnList.Count; num24++)
+						for (int i = 0; i < RenraDex.Keyboard.SK75.NavigationViewModel.Instance.fastConnList.Count; i++)
 						{
-							if (RenraDex.Keyboard.SK75.NavigationViewModel.Instance.fastConnList[num24].hidDev != null)
+							if (RenraDex.Keyboard.SK75.NavigationViewModel.Instance.fastConnList[i].hidDev != null)
 							{
-								this.sync_cmd_send(RenraDex.Keyboard.SK75.NavigationViewModel.Instance.fastConnList[num24], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
+								this.sync_cmd_send(RenraDex.Keyboard.SK75.NavigationViewModel.Instance.fastConnList[i], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
 							}
 						}
 #endif
 #if M75F
-						for (int num25 = 0; num25 < RenraDex.Keyboard.M75F.NavigationViewModel.Instance.fastConnList.Count; num25++)
+						for (int i = 0; i < RenraDex.Keyboard.M75F.NavigationViewModel.Instance.fastConnList.Count; i++)
 						{
-							if (RenraDex.Keyboard.M75F.NavigationViewModel.Instance.fastConnList[num25].hidDev != null)
+							if (RenraDex.Keyboard.M75F.NavigationViewModel.Instance.fastConnList[i].hidDev != null)
 							{
-								this.sync_cmd_send(RenraDex.Keyboard.M75F.NavigationViewModel.Instance.fastConnList[num25], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
+								this.sync_cmd_send(RenraDex.Keyboard.M75F.NavigationViewModel.Instance.fastConnList[i], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
 							}
 						}
 #endif
 #if MOON65
-						for (int num25 = 0; num25 < RenraDex.Keyboard.MOON65.NavigationViewModel.Instance.fastConnList.Count; num25++)
+						for (int i = 0; i < RenraDex.Keyboard.MOON65.NavigationViewModel.Instance.fastConnList.Count; i++)
 						{
-							if (RenraDex.Keyboard.MOON65.NavigationViewModel.Instance.fastConnList[num25].hidDev != null)
+							if (RenraDex.Keyboard.MOON65.NavigationViewModel.Instance.fastConnList[i].hidDev != null)
 							{
-								this.sync_cmd_send(RenraDex.Keyboard.MOON65.NavigationViewModel.Instance.fastConnList[num25], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
+								this.sync_cmd_send(RenraDex.Keyboard.MOON65.NavigationViewModel.Instance.fastConnList[i], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
 							}
 						}
 #endif
 #if LT64
-						for (int num26 = 0; num26 < RenraDex.Keyboard.LT64.NavigationViewModel.Instance.fastConnList.Count; num26++)
+						for (int i = 0; i < RenraDex.Keyboard.LT64.NavigationViewModel.Instance.fastConnList.Count; i++)
 						{
-							if (RenraDex.Keyboard.LT64.NavigationViewModel.Instance.fastConnList[num26].hidDev != null)
+							if (RenraDex.Keyboard.LT64.NavigationViewModel.Instance.fastConnList[i].hidDev != null)
 							{
-								this.sync_cmd_send(RenraDex.Keyboard.LT64.NavigationViewModel.Instance.fastConnList[num26], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
+								this.sync_cmd_send(RenraDex.Keyboard.LT64.NavigationViewModel.Instance.fastConnList[i], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
 							}
 						}
 #endif
 #if LT67
-						for (int num27 = 0; num27 < RenraDex.Keyboard.LT67.NavigationViewModel.Instance.fastConnList.Count; num27++)
+						for (int i = 0; i < RenraDex.Keyboard.LT67.NavigationViewModel.Instance.fastConnList.Count; i++)
 						{
-							if (RenraDex.Keyboard.LT67.NavigationViewModel.Instance.fastConnList[num27].hidDev != null)
+							if (RenraDex.Keyboard.LT67.NavigationViewModel.Instance.fastConnList[i].hidDev != null)
 							{
-								this.sync_cmd_send(RenraDex.Keyboard.LT67.NavigationViewModel.Instance.fastConnList[num27], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
+								this.sync_cmd_send(RenraDex.Keyboard.LT67.NavigationViewModel.Instance.fastConnList[i], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
 							}
 						}
 #endif
 #if M96F
-						for (int num28 = 0; num28 < RenraDex.Keyboard.M96F.NavigationViewModel.Instance.fastConnList.Count; num28++)
+						for (int i = 0; i < RenraDex.Keyboard.M96F.NavigationViewModel.Instance.fastConnList.Count; i++)
 						{
-							if (RenraDex.Keyboard.M96F.NavigationViewModel.Instance.fastConnList[num28].hidDev != null)
+							if (RenraDex.Keyboard.M96F.NavigationViewModel.Instance.fastConnList[i].hidDev != null)
 							{
-								this.sync_cmd_send(RenraDex.Keyboard.M96F.NavigationViewModel.Instance.fastConnList[num28], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
+								this.sync_cmd_send(RenraDex.Keyboard.M96F.NavigationViewModel.Instance.fastConnList[i], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
 							}
 						}
 #endif
 #if Pro64
-						for (int num29 = 0; num29 < RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList.Count; num29++)
+						for (int i = 0; i < RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList.Count; i++)
 						{
-							if (RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList[num29].hidDev != null)
+							if (RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList[i].hidDev != null)
 							{
-								this.sync_cmd_send(RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList[num29], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
+								this.sync_cmd_send(RenraDex.Keyboard.Pro64.NavigationViewModel.Instance.fastConnList[i], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
 							}
 						}
 #endif
 #if IFD68
-						for (int num30 = 0; num30 < RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList.Count; num30++)
+						for (int i = 0; i < RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList.Count; i++)
 						{
-							if (RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList[num30].hidDev != null)
+							if (RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList[i].hidDev != null)
 							{
-								this.sync_cmd_send(RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList[num30], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
+								this.sync_cmd_send(RenraDex.Keyboard.IFD68.NavigationViewModel.Instance.fastConnList[i], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
 							}
 						}
 #endif
 #if SK68
-						for (int num31 = 0; num31 < RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList.Count; num31++)
+						for (int i = 0; i < RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList.Count; i++)
 						{
-							if (RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList[num31].hidDev != null)
+							if (RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList[i].hidDev != null)
 							{
-								this.sync_cmd_send(RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList[num31], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
+								this.sync_cmd_send(RenraDex.Keyboard.SK68.NavigationViewModel.Instance.fastConnList[i], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
 							}
 						}
 #endif
 #if GD64S
-						for (int num32 = 0; num32 < RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList.Count; num32++)
+						for (int i = 0; i < RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList.Count; i++)
 						{
-							if (RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList[num32].hidDev != null)
+							if (RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList[i].hidDev != null)
 							{
-								this.sync_cmd_send(RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList[num32], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
+								this.sync_cmd_send(RenraDex.Keyboard.GD64S.NavigationViewModel.Instance.fastConnList[i], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
 							}
 						}
 #endif
 #if Pro96
-						for (int num33 = 0; num33 < RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList.Count; num33++)
+						for (int i = 0; i < RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList.Count; i++)
 						{
-							if (RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList[num33].hidDev != null)
+							if (RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList[i].hidDev != null)
 							{
-								this.sync_cmd_send(RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList[num33], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
+								this.sync_cmd_send(RenraDex.Keyboard.Pro96.NavigationViewModel.Instance.fastConnList[i], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
 							}
 						}
 #endif
 #if GD64SE
-						for (int num34 = 0; num34 < RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList.Count; num34++)
+						for (int i = 0; i < RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList.Count; i++)
 						{
-							if (RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList[num34].hidDev != null)
+							if (RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList[i].hidDev != null)
 							{
-								this.sync_cmd_send(RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList[num34], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
+								this.sync_cmd_send(RenraDex.Keyboard.GD64SE.NavigationViewModel.Instance.fastConnList[i], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
 							}
 						}
 #endif
 #if Pro84
-						for (int num35 = 0; num35 < RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList.Count; num35++)
+						for (int i = 0; i < RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList.Count; i++)
 						{
-							if (RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList[num35].hidDev != null)
+							if (RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList[i].hidDev != null)
 							{
-								this.sync_cmd_send(RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList[num35], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
+								this.sync_cmd_send(RenraDex.Keyboard.Pro84.NavigationViewModel.Instance.fastConnList[i], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
 							}
 						}
 #endif
 #if Pro21
-						for (int num36 = 0; num36 < RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList.Count; num36++)
+						for (int i = 0; i < RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList.Count; i++)
 						{
-							if (RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList[num36].hidDev != null)
+							if (RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList[i].hidDev != null)
 							{
-								this.sync_cmd_send(RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList[num36], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
+								this.sync_cmd_send(RenraDex.Keyboard.Pro21.NavigationViewModel.Instance.fastConnList[i], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
 							}
 						}
 #endif
 #if SK61
-						for (int num37 = 0; num37 < RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList.Count; num37++)
+						for (int i = 0; i < RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList.Count; i++)
 						{
-							if (RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList[num37].hidDev != null)
+							if (RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList[i].hidDev != null)
 							{
-								this.sync_cmd_send(RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList[num37], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
+								this.sync_cmd_send(RenraDex.Keyboard.SK61.NavigationViewModel.Instance.fastConnList[i], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
 							}
 						}
 #endif
 #if SK98
-						for (int num38 = 0; num38 < RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList.Count; num38++)
+						for (int i = 0; i < RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList.Count; i++)
 						{
-							if (RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList[num38].hidDev != null)
+							if (RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList[i].hidDev != null)
 							{
-								this.sync_cmd_send(RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList[num38], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
+								this.sync_cmd_send(RenraDex.Keyboard.SK98.NavigationViewModel.Instance.fastConnList[i], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
 							}
 						}
 #endif
 #if FENVAVO_PRO
-						for (int num39 = 0; num39 < RenraDex.Keyboard.FENVAVO_PRO.NavigationViewModel.Instance.fastConnList.Count; num39++)
+						for (int i = 0; i < RenraDex.Keyboard.FENVAVO_PRO.NavigationViewModel.Instance.fastConnList.Count; i++)
 						{
-							if (RenraDex.Keyboard.FENVAVO_PRO.NavigationViewModel.Instance.fastConnList[num39].hidDev != null)
+							if (RenraDex.Keyboard.FENVAVO_PRO.NavigationViewModel.Instance.fastConnList[i].hidDev != null)
 							{
-								this.sync_cmd_send(RenraDex.Keyboard.FENVAVO_PRO.NavigationViewModel.Instance.fastConnList[num39], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
+								this.sync_cmd_send(RenraDex.Keyboard.FENVAVO_PRO.NavigationViewModel.Instance.fastConnList[i], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
 							}
 						}
 #endif
 #if BraveRel_Max
-						for (int num40 = 0; num40 < RenraDex.Keyboard.BraveRel_Max.NavigationViewModel.Instance.fastConnList.Count; num40++)
+						for (int i = 0; i < RenraDex.Keyboard.BraveRel_Max.NavigationViewModel.Instance.fastConnList.Count; i++)
 						{
-							if (RenraDex.Keyboard.BraveRel_Max.NavigationViewModel.Instance.fastConnList[num40].hidDev != null)
+							if (RenraDex.Keyboard.BraveRel_Max.NavigationViewModel.Instance.fastConnList[i].hidDev != null)
 							{
-								this.sync_cmd_send(RenraDex.Keyboard.BraveRel_Max.NavigationViewModel.Instance.fastConnList[num40], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
+								this.sync_cmd_send(RenraDex.Keyboard.BraveRel_Max.NavigationViewModel.Instance.fastConnList[i], true, this.frameBuf.frame_tick[(int)sync_frame_read_addr]);
 							}
 						}
 #endif
@@ -2022,7 +2022,7 @@ namespace RenraDex.LightSync
 						// behind for a later lap of the ring.
 						this.frameBuf.frame_tick[(int)sync_frame_read_addr] = byte.MaxValue;
 					}
-					if (flag2)
+					if (anyJoined)
 					{
 						// A device joined in this pass, so the frame timer is stopped and
 						// restarted. Breath and gradient frames then start a fresh interval after
