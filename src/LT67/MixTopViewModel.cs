@@ -171,18 +171,18 @@ namespace RenraDex.Keyboard.LT67
                         {
                             // Row scope walks all 15 columns of the picked row and skips empty
                             // slots.
-                            uint num = 0u;
+                            uint col = 0u;
                             while (true)
                             {
-                                if (num >= 15u)
+                                if (col >= 15u)
                                 {
                                     break;
                                 }
-                                if (this.mtkb[(int)this.curRow, (int)num] != null)
+                                if (this.mtkb[(int)this.curRow, (int)col] != null)
                                 {
-                                    this.mtkb[(int)this.curRow, (int)num].IsActived = value;
+                                    this.mtkb[(int)this.curRow, (int)col].IsActived = value;
                                 }
-                                num += 1u;
+                                col += 1u;
                             }
                             break;
                         }
@@ -190,27 +190,27 @@ namespace RenraDex.Keyboard.LT67
                         {
                             // All-keys scope: the outer loop runs over 15 columns and the inner
                             // one over 5 rows, giving mtkb[row, col].
-                            uint num4 = 0u;
+                            uint col = 0u;
                             while (true)
                             {
-                                if (num4 >= 15u)
+                                if (col >= 15u)
                                 {
                                     break;
                                 }
-                                uint num7 = 0u;
+                                uint row = 0u;
                                 while (true)
                                 {
-                                    if (num7 >= 5u)
+                                    if (row >= 5u)
                                     {
                                         break;
                                     }
-                                    if (this.mtkb[(int)num7, (int)num4] != null)
+                                    if (this.mtkb[(int)row, (int)col] != null)
                                     {
-                                        this.mtkb[(int)num7, (int)num4].IsActived = value;
+                                        this.mtkb[(int)row, (int)col].IsActived = value;
                                     }
-                                    num7 += 1u;
+                                    row += 1u;
                                 }
-                                num4 += 1u;
+                                col += 1u;
                             }
                             break;
                         }
@@ -240,44 +240,44 @@ namespace RenraDex.Keyboard.LT67
                         break;
                     case 2:
                         {
-                            uint num = 0u;
+                            uint col = 0u;
                             while (true)
                             {
-                                if (num >= 15u)
+                                if (col >= 15u)
                                 {
                                     break;
                                 }
-                                if (this.mtkb[(int)this.curRow, (int)num] != null)
+                                if (this.mtkb[(int)this.curRow, (int)col] != null)
                                 {
-                                    this.mtkb[(int)this.curRow, (int)num].Mode = value;
+                                    this.mtkb[(int)this.curRow, (int)col].Mode = value;
                                 }
-                                num += 1u;
+                                col += 1u;
                             }
                             break;
                         }
                     case 5:
                         {
-                            uint num4 = 0u;
+                            uint col = 0u;
                             while (true)
                             {
-                                if (num4 >= 15u)
+                                if (col >= 15u)
                                 {
                                     break;
                                 }
-                                uint num7 = 0u;
+                                uint row = 0u;
                                 while (true)
                                 {
-                                    if (num7 >= 5u)
+                                    if (row >= 5u)
                                     {
                                         break;
                                     }
-                                    if (this.mtkb[(int)num7, (int)num4] != null)
+                                    if (this.mtkb[(int)row, (int)col] != null)
                                     {
-                                        this.mtkb[(int)num7, (int)num4].Mode = value;
+                                        this.mtkb[(int)row, (int)col].Mode = value;
                                     }
-                                    num7 += 1u;
+                                    row += 1u;
                                 }
-                                num4 += 1u;
+                                col += 1u;
                             }
                             break;
                         }
@@ -307,44 +307,44 @@ namespace RenraDex.Keyboard.LT67
                             break;
                         case 2:
                             {
-                                uint num = 0u;
+                                uint col = 0u;
                                 while (true)
                                 {
-                                    if (num >= 15u)
+                                    if (col >= 15u)
                                     {
                                         break;
                                     }
-                                    if (this.mtkb[(int)this.curRow, (int)num] != null)
+                                    if (this.mtkb[(int)this.curRow, (int)col] != null)
                                     {
-                                        this.mtkb[(int)this.curRow, (int)num].LedColor = value;
+                                        this.mtkb[(int)this.curRow, (int)col].LedColor = value;
                                     }
-                                    num += 1u;
+                                    col += 1u;
                                 }
                                 break;
                             }
                         case 5:
                             {
-                                uint num4 = 0u;
+                                uint col = 0u;
                                 while (true)
                                 {
-                                    if (num4 >= 15u)
+                                    if (col >= 15u)
                                     {
                                         break;
                                     }
-                                    uint num7 = 0u;
+                                    uint row = 0u;
                                     while (true)
                                     {
-                                        if (num7 >= 5u)
+                                        if (row >= 5u)
                                         {
                                             break;
                                         }
-                                        if (this.mtkb[(int)num7, (int)num4] != null)
+                                        if (this.mtkb[(int)row, (int)col] != null)
                                         {
-                                            this.mtkb[(int)num7, (int)num4].LedColor = value;
+                                            this.mtkb[(int)row, (int)col].LedColor = value;
                                         }
-                                        num7 += 1u;
+                                        row += 1u;
                                     }
-                                    num4 += 1u;
+                                    col += 1u;
                                 }
                                 break;
                             }
@@ -376,42 +376,42 @@ namespace RenraDex.Keyboard.LT67
                             break;
                         case 2:
                             {
-                                uint num = 0u;
+                                uint col = 0u;
                                 while (true)
                                 {
-                                    if (num >= 15u)
+                                    if (col >= 15u)
                                     {
                                         break;
                                     }
-                                    // Row scope: num is the column and curRow is fixed, so the
+                                    // Row scope: col is the column and curRow is fixed, so the
                                     // order is led[col, row].
-                                    NavigationViewModel.Instance.mixTop.led[(int)num, (int)this.curRow].normally.a = value;
-                                    num += 1u;
+                                    NavigationViewModel.Instance.mixTop.led[(int)col, (int)this.curRow].normally.a = value;
+                                    col += 1u;
                                 }
                                 break;
                             }
                         case 5:
                             {
-                                uint num4 = 0u;
+                                uint col = 0u;
                                 while (true)
                                 {
-                                    if (num4 >= 15u)
+                                    if (col >= 15u)
                                     {
                                         break;
                                     }
-                                    uint num7 = 0u;
+                                    uint row = 0u;
                                     while (true)
                                     {
-                                        if (num7 >= 5u)
+                                        if (row >= 5u)
                                         {
                                             break;
                                         }
-                                        // All scope: num4 is the column (0 to 14) and num7 is the
+                                        // All scope: col is the column (0 to 14) and row is the
                                         // row (0 to 4).
-                                        NavigationViewModel.Instance.mixTop.led[(int)num4, (int)num7].normally.a = value;
-                                        num7 += 1u;
+                                        NavigationViewModel.Instance.mixTop.led[(int)col, (int)row].normally.a = value;
+                                        row += 1u;
                                     }
-                                    num4 += 1u;
+                                    col += 1u;
                                 }
                                 break;
                             }
@@ -474,44 +474,44 @@ namespace RenraDex.Keyboard.LT67
                         break;
                     case 2:
                         {
-                            uint num = 0u;
+                            uint col = 0u;
                             while (true)
                             {
-                                if (num >= 15u)
+                                if (col >= 15u)
                                 {
                                     break;
                                 }
-                                if (this.mtkb[(int)this.curRow, (int)num] != null)
+                                if (this.mtkb[(int)this.curRow, (int)col] != null)
                                 {
-                                    this.mtkb[(int)this.curRow, (int)num].IsActived = false;
+                                    this.mtkb[(int)this.curRow, (int)col].IsActived = false;
                                 }
-                                num += 1u;
+                                col += 1u;
                             }
                             break;
                         }
                     case 5:
                         {
-                            uint num4 = 0u;
+                            uint col = 0u;
                             while (true)
                             {
-                                if (num4 >= 15u)
+                                if (col >= 15u)
                                 {
                                     break;
                                 }
-                                uint num7 = 0u;
+                                uint row = 0u;
                                 while (true)
                                 {
-                                    if (num7 >= 5u)
+                                    if (row >= 5u)
                                     {
                                         break;
                                     }
-                                    if (this.mtkb[(int)num7, (int)num4] != null)
+                                    if (this.mtkb[(int)row, (int)col] != null)
                                     {
-                                        this.mtkb[(int)num7, (int)num4].IsActived = false;
+                                        this.mtkb[(int)row, (int)col].IsActived = false;
                                     }
-                                    num7 += 1u;
+                                    row += 1u;
                                 }
-                                num4 += 1u;
+                                col += 1u;
                             }
                             break;
                         }
@@ -616,48 +616,48 @@ namespace RenraDex.Keyboard.LT67
                 this.mre.Reset();
                 this.oldTaskID = this.newTaskID;
             }
-            uint num = 0u;
+            uint col = 0u;
             while (true)
             {
-                if (num >= 15u)
+                if (col >= 15u)
                 {
                     break;
                 }
-                uint num4 = 0u;
+                uint row = 0u;
                 while (true)
                 {
-                    if (num4 >= 5u)
+                    if (row >= 5u)
                     {
                         break;
                     }
-                    // mtkb is [row, col] while led is [col, row]; num is the column and num4 is
+                    // mtkb is [row, col] while led is [col, row]; col is the column and row is
                     // the row.
-                    if (this.mtkb[(int)num4, (int)num] != null)
+                    if (this.mtkb[(int)row, (int)col] != null)
                     {
-                        NavigationViewModel.Instance.mixTop.led[(int)num, (int)num4].actived = Convert.ToByte(this.mtkb[(int)num4, (int)num].IsActived);
-                        NavigationViewModel.Instance.mixTop.led[(int)num, (int)num4].mode = this.mtkb[(int)num4, (int)num].Mode;
-                        MT_MODE_CMD mT_MODE_CMD2 = (MT_MODE_CMD)NavigationViewModel.Instance.mixTop.led[(int)num, (int)num4].mode;
+                        NavigationViewModel.Instance.mixTop.led[(int)col, (int)row].actived = Convert.ToByte(this.mtkb[(int)row, (int)col].IsActived);
+                        NavigationViewModel.Instance.mixTop.led[(int)col, (int)row].mode = this.mtkb[(int)row, (int)col].Mode;
+                        MT_MODE_CMD mT_MODE_CMD2 = (MT_MODE_CMD)NavigationViewModel.Instance.mixTop.led[(int)col, (int)row].mode;
                         // Only the color of the button's current mode is stored. A gradient key
                         // keeps its stored colors as they were.
                         if (mT_MODE_CMD2 != MT_MODE_CMD.NORMALLY)
                         {
                             if (mT_MODE_CMD2 == MT_MODE_CMD.BREATH)
                             {
-                                NavigationViewModel.Instance.mixTop.led[(int)num, (int)num4].breath.r = this.mtkb[(int)num4, (int)num].LedColor.Color.R;
-                                NavigationViewModel.Instance.mixTop.led[(int)num, (int)num4].breath.g = this.mtkb[(int)num4, (int)num].LedColor.Color.G;
-                                NavigationViewModel.Instance.mixTop.led[(int)num, (int)num4].breath.b = this.mtkb[(int)num4, (int)num].LedColor.Color.B;
+                                NavigationViewModel.Instance.mixTop.led[(int)col, (int)row].breath.r = this.mtkb[(int)row, (int)col].LedColor.Color.R;
+                                NavigationViewModel.Instance.mixTop.led[(int)col, (int)row].breath.g = this.mtkb[(int)row, (int)col].LedColor.Color.G;
+                                NavigationViewModel.Instance.mixTop.led[(int)col, (int)row].breath.b = this.mtkb[(int)row, (int)col].LedColor.Color.B;
                             }
                         }
                         else
                         {
-                            NavigationViewModel.Instance.mixTop.led[(int)num, (int)num4].normally.r = this.mtkb[(int)num4, (int)num].LedColor.Color.R;
-                            NavigationViewModel.Instance.mixTop.led[(int)num, (int)num4].normally.g = this.mtkb[(int)num4, (int)num].LedColor.Color.G;
-                            NavigationViewModel.Instance.mixTop.led[(int)num, (int)num4].normally.b = this.mtkb[(int)num4, (int)num].LedColor.Color.B;
+                            NavigationViewModel.Instance.mixTop.led[(int)col, (int)row].normally.r = this.mtkb[(int)row, (int)col].LedColor.Color.R;
+                            NavigationViewModel.Instance.mixTop.led[(int)col, (int)row].normally.g = this.mtkb[(int)row, (int)col].LedColor.Color.G;
+                            NavigationViewModel.Instance.mixTop.led[(int)col, (int)row].normally.b = this.mtkb[(int)row, (int)col].LedColor.Color.B;
                         }
                     }
-                    num4 += 1u;
+                    row += 1u;
                 }
-                num += 1u;
+                col += 1u;
             }
         }
         /// <summary>
@@ -811,9 +811,9 @@ namespace RenraDex.Keyboard.LT67
                         // The window's EnabledLevel is lowered while the dialog is open. It is
                         // raised back on cancel or a failed load only if it went below zero. A
                         // successful import leaves it lowered here while a device is connected.
-                        MainWindowViewModel expr_180 = MainWindowViewModel.Instance;
+                        MainWindowViewModel windowToLower = MainWindowViewModel.Instance;
                         int enabledLevel;
-                        expr_180.EnabledLevel = (enabledLevel = expr_180.EnabledLevel - 1);
+                        windowToLower.EnabledLevel = (enabledLevel = windowToLower.EnabledLevel - 1);
                         OpenFileDialog openFileDialog = new OpenFileDialog();
                         openFileDialog.Filter = ObfuscatorRuntime.HiddenStrings.Get(160694);
                         bool? flag2 = openFileDialog.ShowDialog();
@@ -823,8 +823,8 @@ namespace RenraDex.Keyboard.LT67
                             {
                                 if (MainWindowViewModel.Instance.EnabledLevel < 0)
                                 {
-                                    MainWindowViewModel expr_6F = MainWindowViewModel.Instance;
-                                    expr_6F.EnabledLevel = (enabledLevel = expr_6F.EnabledLevel + 1);
+                                    MainWindowViewModel windowToRaise = MainWindowViewModel.Instance;
+                                    windowToRaise.EnabledLevel = (enabledLevel = windowToRaise.EnabledLevel + 1);
                                 }
                                 return;
                             }
@@ -844,8 +844,8 @@ namespace RenraDex.Keyboard.LT67
                         {
                             if (MainWindowViewModel.Instance.EnabledLevel < 0)
                             {
-                                MainWindowViewModel expr_B2 = MainWindowViewModel.Instance;
-                                expr_B2.EnabledLevel = (enabledLevel = expr_B2.EnabledLevel + 1);
+                                MainWindowViewModel windowToRaise = MainWindowViewModel.Instance;
+                                windowToRaise.EnabledLevel = (enabledLevel = windowToRaise.EnabledLevel + 1);
                             }
                         }
                         break;
