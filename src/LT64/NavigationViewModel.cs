@@ -738,29 +738,29 @@ namespace RenraDex.Keyboard.LT64
 
 		public void Hid_Disconnected(object sender, EventArgs e)
 		{
-			int num = -1;
+			int lostIndex = -1;
 			for (int i = 0; i < fastConnList.Count; i++)
 			{
 				if ((sender as USBLib.UsbDevice).DevPath == fastConnList[i].dev_path)
 				{
-					num = i;
+					lostIndex = i;
 					break;
 				}
 			}
-			if (num != -1)
+			if (lostIndex != -1)
 			{
-				SyncDeviceViewModel.Instance.SyncList_Remove(fastConnList[num].dev_path);
-				CommonMusic.Instance.DisConnect(fastConnList[num]);
-				fastConnList.RemoveAt(num);
+				SyncDeviceViewModel.Instance.SyncList_Remove(fastConnList[lostIndex].dev_path);
+				CommonMusic.Instance.DisConnect(fastConnList[lostIndex]);
+				fastConnList.RemoveAt(lostIndex);
 			}
-			if (num == conn_index)
+			if (lostIndex == conn_index)
 			{
 				conn_index = -1;
 				CurPage = null;
 				IsEnabled = false;
 				MainWindowViewModel.Instance.IsPageShow = true;
 			}
-			else if (num < conn_index)
+			else if (lostIndex < conn_index)
 			{
 				conn_index--;
 			}
@@ -976,27 +976,27 @@ namespace RenraDex.Keyboard.LT64
 				Environment.Exit(0);
 				break;
 			}
-			bool flag = true;
+			bool canLoad = true;
 			if (!Directory.Exists(configDir))
 			{
-				flag = false;
+				canLoad = false;
 				Directory.CreateDirectory(configDir);
 			}
-			uint num = 0u;
+			uint crc = 0u;
 			IFormatter formatter = new BinaryFormatter();
 			if (!File.Exists(path))
 			{
-				flag = false;
+				canLoad = false;
 			}
 			else
 			{
-				num = ChecksumTools.Crc32.BinCrcToOCrc(path);
+				crc = ChecksumTools.Crc32.BinCrcToOCrc(path);
 			}
-			if (num != ADR)
+			if (crc != ADR)
 			{
-				flag = false;
+				canLoad = false;
 			}
-			if (flag)
+			if (canLoad)
 			{
 				Stream serializationStream = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.None);
 				switch (memNum)
@@ -1022,7 +1022,7 @@ namespace RenraDex.Keyboard.LT64
 
 		public void MemToBinFile(MEM_NUM num, bool is_export, string full_name)
 		{
-			string text = null;
+			string filePath = null;
 			if (is_export)
 			{
 				if (full_name == null)
@@ -1030,7 +1030,7 @@ namespace RenraDex.Keyboard.LT64
 					MessageBox.Show("输出路径错误.");
 					return;
 				}
-				text = full_name;
+				filePath = full_name;
 			}
 			else
 			{
@@ -1046,22 +1046,22 @@ namespace RenraDex.Keyboard.LT64
 				switch (num)
 				{
 				case MEM_NUM.KEY_M1:
-					text = configDir + "\\k1.bin";
+					filePath = configDir + "\\k1.bin";
 					break;
 				case MEM_NUM.KEY_M2:
-					text = configDir + "\\k2.bin";
+					filePath = configDir + "\\k2.bin";
 					break;
 				case MEM_NUM.CBK_M1:
-					text = configDir + "\\cbk1.bin";
+					filePath = configDir + "\\cbk1.bin";
 					break;
 				case MEM_NUM.ME_M1:
-					text = configDir + "\\me1.bin";
+					filePath = configDir + "\\me1.bin";
 					break;
 				case MEM_NUM.MB_ASSOCIATE_M1:
-					text = configDir + "\\asc1.bin";
+					filePath = configDir + "\\asc1.bin";
 					break;
 				case MEM_NUM.EQ_GAIN:
-					text = configDir + "\\eqg1.bin";
+					filePath = configDir + "\\eqg1.bin";
 					break;
 				default:
 					MessageBox.Show("读档出错.");
@@ -1069,13 +1069,13 @@ namespace RenraDex.Keyboard.LT64
 					break;
 				}
 			}
-			if (text == null)
+			if (filePath == null)
 			{
 				MessageBox.Show("文件路径错误.");
 				return;
 			}
 			IFormatter formatter = new BinaryFormatter();
-			Stream serializationStream = new FileStream(text, FileMode.Create, FileAccess.Write, FileShare.None);
+			Stream serializationStream = new FileStream(filePath, FileMode.Create, FileAccess.Write, FileShare.None);
 			switch (num)
 			{
 			case MEM_NUM.KEY_M1:
@@ -1133,7 +1133,7 @@ namespace RenraDex.Keyboard.LT64
 
 		public void EqGainToBinFile(MEM_NUM num, bool is_export, string path, string full_name)
 		{
-			string text = null;
+			string filePath = null;
 			if (is_export)
 			{
 				if (full_name == null)
@@ -1141,7 +1141,7 @@ namespace RenraDex.Keyboard.LT64
 					MessageBox.Show("输出路径错误.");
 					return;
 				}
-				text = full_name;
+				filePath = full_name;
 			}
 			else
 			{
@@ -1156,7 +1156,7 @@ namespace RenraDex.Keyboard.LT64
 				}
 				if (num == MEM_NUM.EQ_GAIN)
 				{
-					text = path + "\\eqg1.bin";
+					filePath = path + "\\eqg1.bin";
 				}
 				else
 				{
@@ -1164,13 +1164,13 @@ namespace RenraDex.Keyboard.LT64
 					Environment.Exit(0);
 				}
 			}
-			if (text == null)
+			if (filePath == null)
 			{
 				MessageBox.Show("文件路径错误.");
 				return;
 			}
 			IFormatter formatter = new BinaryFormatter();
-			Stream serializationStream = new FileStream(text, FileMode.Create, FileAccess.Write, FileShare.None);
+			Stream serializationStream = new FileStream(filePath, FileMode.Create, FileAccess.Write, FileShare.None);
 			if (num == MEM_NUM.EQ_GAIN)
 			{
 				eqGainData.uid = 546766855u;
@@ -1188,9 +1188,9 @@ namespace RenraDex.Keyboard.LT64
 				if (eqGainData.main_gain == null)
 				{
 					eqGainData.main_gain = new sbyte[2];
-					for (uint num2 = 0u; num2 < 2; num2++)
+					for (uint i = 0u; i < 2; i++)
 					{
-						eqGainData.main_gain[num2] = 12;
+						eqGainData.main_gain[i] = 12;
 					}
 				}
 				formatter.Serialize(serializationStream, eqGainData);
@@ -1373,20 +1373,20 @@ namespace RenraDex.Keyboard.LT64
 			{
 				eqGainData.gain = new sbyte[2, 6];
 				eqGainData.uid = 546766855u;
-				for (uint num = 0u; num < 2; num++)
+				for (uint i = 0u; i < 2; i++)
 				{
-					for (uint num2 = 0u; num2 < 6; num2++)
+					for (uint j = 0u; j < 6; j++)
 					{
-						eqGainData.gain[num, num2] = 0;
+						eqGainData.gain[i, j] = 0;
 					}
 				}
 			}
 			if (eqGainData.main_gain == null)
 			{
 				eqGainData.main_gain = new sbyte[2];
-				for (uint num3 = 0u; num3 < 2; num3++)
+				for (uint i = 0u; i < 2; i++)
 				{
-					eqGainData.main_gain[num3] = 12;
+					eqGainData.main_gain[i] = 12;
 				}
 			}
 			return true;
