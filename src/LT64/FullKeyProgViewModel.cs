@@ -99,15 +99,15 @@ namespace RenraDex.Keyboard.LT64
                 }
                 // The parameter is the text "state,row,col". Each part must parse as a byte, or
                 // Convert.ToByte throws.
-                string[] array = parameter.ToString().Split(new char[]
+                string[] parts = parameter.ToString().Split(new char[]
 				{
 					','
 				});
                 if (hook != null)
                 {
-                    byte state = Convert.ToByte(array[0]);
-                    byte row = Convert.ToByte(array[1]);
-                    byte col = Convert.ToByte(array[2]);
+                    byte state = Convert.ToByte(parts[0]);
+                    byte row = Convert.ToByte(parts[1]);
+                    byte col = Convert.ToByte(parts[2]);
                     // Appends one key event to the click FIFO of whichever hook is active. Type is
                     // 0, the delay comes from the prog timer, and state, row and col come from the
                     // parameter. The write index wraps at MAX_PROG_STEP.
@@ -121,7 +121,7 @@ namespace RenraDex.Keyboard.LT64
                 }
                 else if (this.CurPage == new Uri(APPResources.ProgModePage, UriKind.Relative))
                 {
-                    if (array[0] == APPResources.Mem3)
+                    if (parts[0] == APPResources.Mem3)
                     {
                         ProgModeViewModel.Instance.IsTipShow = true;
                     }
@@ -630,19 +630,19 @@ namespace RenraDex.Keyboard.LT64
         /// </summary>
         public ushort UpdateAllStep()
         {
-            ushort num = 0;
+            ushort allStep = 0;
             for (int i = 0; i < 5; i++)
             {
                 for (int j = 0; j < 14; j++)
                 {
                     if (NavigationViewModel.Instance.fullKeyProg.key[i, j].mode == 1)
                     {
-                        num += NavigationViewModel.Instance.fullKeyProg.key[i, j].prog.step;
+                        allStep += NavigationViewModel.Instance.fullKeyProg.key[i, j].prog.step;
                     }
                 }
             }
-            NavigationViewModel.Instance.fullKeyProg.allStep = num;
-            return num;
+            NavigationViewModel.Instance.fullKeyProg.allStep = allStep;
+            return allStep;
         }
 
         private void ReloadProg()
@@ -706,13 +706,13 @@ namespace RenraDex.Keyboard.LT64
         {
             for (int i = 0; i < progKey.step; i++)
             {
-                int num = (int)progKey.keyCol[i];
-                int num2 = (int)progKey.keyRow[i];
+                int col = (int)progKey.keyCol[i];
+                int row = (int)progKey.keyRow[i];
                 if (progKey.type[i] == 0)
                 {
-                    if (this.pkb[num2, num] != null)
+                    if (this.pkb[row, col] != null)
                     {
-                        this.pkb[num2, num].ProgFlagVisible = true;
+                        this.pkb[row, col].ProgFlagVisible = true;
                     }
                 }
             }
