@@ -106,16 +106,16 @@ namespace RenraDex.Keyboard.MixSe64
                 {
                     // The parameter must be "state,row,col" with each part fitting in a byte; a
                     // fourth field would be ignored.
-                    byte num = Convert.ToByte(strArray[0]);
-                    byte num2 = Convert.ToByte(strArray[1]);
-                    byte num3 = Convert.ToByte(strArray[2]);
+                    byte state = Convert.ToByte(strArray[0]);
+                    byte row = Convert.ToByte(strArray[1]);
+                    byte col = Convert.ToByte(strArray[2]);
                     // Each key press or release becomes one entry in the click ring buffer,
                     // stamped with the delay since the last event.
                     hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.writeAddr].type = 0;
                     hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.writeAddr].delay = hook.progTim.GetDelay();
-                    hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.writeAddr].state = num;
-                    hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.writeAddr].row = num2;
-                    hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.writeAddr].col = num3;
+                    hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.writeAddr].state = state;
+                    hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.writeAddr].row = row;
+                    hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.writeAddr].col = col;
                     hook.clickKeyboardFIFO.writeAddr++;
                     // The write index wraps at MAX_PROG_STEP, so older entries get overwritten
                     // once the ring is full.
@@ -315,7 +315,7 @@ namespace RenraDex.Keyboard.MixSe64
                 case FullKeyProgPageCmd.IMPORT:
                 {
                     MainWindowViewModel viewModel = MainWindowViewModel.Instance;
-                    int num = viewModel.EnabledLevel - 1;
+                    int enabledLevel = viewModel.EnabledLevel - 1;
                     // EnabledLevel is lowered before the file dialog opens; on cancel or a failed
                     // import it is raised again, but only while it is below zero.
                     viewModel.EnabledLevel--;
@@ -329,8 +329,8 @@ namespace RenraDex.Keyboard.MixSe64
                             if (MainWindowViewModel.Instance.EnabledLevel < 0)
                             {
                                 MainWindowViewModel instance = MainWindowViewModel.Instance;
-                                num = instance.EnabledLevel + 1;
-                                instance.EnabledLevel = num;
+                                enabledLevel = instance.EnabledLevel + 1;
+                                instance.EnabledLevel = enabledLevel;
                             }
                         }
                         else
@@ -354,8 +354,8 @@ namespace RenraDex.Keyboard.MixSe64
                         if (MainWindowViewModel.Instance.EnabledLevel < 0)
                         {
                             MainWindowViewModel instance = MainWindowViewModel.Instance;
-                            num = instance.EnabledLevel + 1;
-                            instance.EnabledLevel = num;
+                            enabledLevel = instance.EnabledLevel + 1;
+                            instance.EnabledLevel = enabledLevel;
                         }
                     }
                     return;
@@ -384,10 +384,10 @@ namespace RenraDex.Keyboard.MixSe64
             for (int i = 0; i < progKey.step; i++)
             {
                 int index = progKey.keyCol[i];
-                int num3 = progKey.keyRow[i];
-                if ((progKey.type[i] == 0) && (this.pkb[num3, index] != null))
+                int row = progKey.keyRow[i];
+                if ((progKey.type[i] == 0) && (this.pkb[row, index] != null))
                 {
-                    this.pkb[num3, index].ProgFlagVisible = true;
+                    this.pkb[row, index].ProgFlagVisible = true;
                 }
             }
         }
@@ -448,8 +448,8 @@ namespace RenraDex.Keyboard.MixSe64
             if (NavigationViewModel.Instance.conn_index != -1)
             {
                 MainWindowViewModel viewModel = MainWindowViewModel.Instance;
-                int num = viewModel.EnabledLevel - 1;
-                // EnabledLevel drops by one for each queued device command; the local num holds
+                int enabledLevel = viewModel.EnabledLevel - 1;
+                // EnabledLevel drops by one for each queued device command; the local enabledLevel holds
                 // the expected new level and is not used further.
                 viewModel.EnabledLevel--;
                 NavigationViewModel.Instance.fullKeyProg.key[phyRow, phyCol].mode = 0;
@@ -459,11 +459,11 @@ namespace RenraDex.Keyboard.MixSe64
                 this.Key_MediaReset(phyRow, phyCol);
                 // The total is recomputed after the prog reset, so the count sent already leaves
                 // out this key's old macro steps.
-                ushort num2 = this.UpdateAllStep();
+                ushort allStep = this.UpdateAllStep();
                 // Byte 4 and 5 carry the total macro step count across all keys, low byte first;
                 // 300 steps give 0x2C then 0x01.
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 4] = (byte) num2;
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 5] = (byte) (num2 >> 8);
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 4] = (byte) allStep;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 5] = (byte) (allStep >> 8);
                 // Bytes 0 to 2 form the command header: 8 and 3, then a sub-command; 2 here means
                 // a key reset, 1 a lock change and 5 a key setup update.
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 8;
@@ -485,7 +485,7 @@ namespace RenraDex.Keyboard.MixSe64
 
         public ushort UpdateAllStep()
         {
-            ushort num = 0;
+            ushort allStep = 0;
             // Steps are counted over the 5 by 14 physical grid; only macro keys (mode 1) count.
             // The ushort sum wraps past 65535.
             for (int i = 0; i < 5; i++)
@@ -494,12 +494,12 @@ namespace RenraDex.Keyboard.MixSe64
                 {
                     if (NavigationViewModel.Instance.fullKeyProg.key[i, j].mode == 1)
                     {
-                        num = (ushort) (num + NavigationViewModel.Instance.fullKeyProg.key[i, j].prog.step);
+                        allStep = (ushort) (allStep + NavigationViewModel.Instance.fullKeyProg.key[i, j].prog.step);
                     }
                 }
             }
-            NavigationViewModel.Instance.fullKeyProg.allStep = num;
-            return num;
+            NavigationViewModel.Instance.fullKeyProg.allStep = allStep;
+            return allStep;
         }
 
         public override void UnloadedCmd_Execute(object parameter)
@@ -555,7 +555,7 @@ namespace RenraDex.Keyboard.MixSe64
             if (NavigationViewModel.Instance.conn_index != -1)
             {
                 MainWindowViewModel viewModel = MainWindowViewModel.Instance;
-                int num = viewModel.EnabledLevel - 1;
+                int enabledLevel = viewModel.EnabledLevel - 1;
                 viewModel.EnabledLevel--;
                 byte appRow = phyRow;
                 byte appCol = phyCol;
