@@ -72,16 +72,16 @@ namespace RenraDex.Keyboard.Pro17
 					}
 				}
 				// The split happens before the hook check because the no-hook path also reads
-				// array[0].
-				string[] array = parameter.ToString().Split(new char[]
+				// parts[0].
+				string[] parts = parameter.ToString().Split(new char[]
 				{
 					','
 				});
 				if (hook != null)
 				{
-					byte state = Convert.ToByte(array[0]);
-					byte row = Convert.ToByte(array[1]);
-					byte col = Convert.ToByte(array[2]);
+					byte state = Convert.ToByte(parts[0]);
+					byte row = Convert.ToByte(parts[1]);
+					byte col = Convert.ToByte(parts[2]);
 					// Records the press into the macro FIFO with the delay since the previous
 					// press. The index wraps at MAX_PROG_STEP, so a longer recording overwrites
 					// the oldest entries.
@@ -97,7 +97,7 @@ namespace RenraDex.Keyboard.Pro17
 				{
 					if (base.CurPage == new Uri(Get(26128), UriKind.Relative))
 					{
-						if (array[0] == Get(19222))
+						if (parts[0] == Get(19222))
 						{
 							ProgModeViewModel.Instance.IsTipShow = true;
 						}
@@ -128,10 +128,10 @@ namespace RenraDex.Keyboard.Pro17
 			{
 				// Only the last character of RomVer selects the layout. An empty RomVer makes
 				// Substring throw, since the start index becomes -1.
-				string text = NavigationViewModel.Instance.RomVer;
-				int startIndex = text.Length - 1;
+				string romVer = NavigationViewModel.Instance.RomVer;
+				int startIndex = romVer.Length - 1;
 				Thickness result;
-				if (text.Substring(startIndex, 1) == Get(19222))
+				if (romVer.Substring(startIndex, 1) == Get(19222))
 				{
 					result = this.keyFnMargin;
 				}
@@ -151,10 +151,10 @@ namespace RenraDex.Keyboard.Pro17
 		{
 			get
 			{
-				string text = NavigationViewModel.Instance.RomVer;
-				int startIndex = text.Length - 1;
+				string romVer = NavigationViewModel.Instance.RomVer;
+				int startIndex = romVer.Length - 1;
 				Thickness result;
-				if (text.Substring(startIndex, 1) == Get(19222))
+				if (romVer.Substring(startIndex, 1) == Get(19222))
 				{
 					result = this.keyCapsMargin;
 				}
@@ -618,11 +618,11 @@ namespace RenraDex.Keyboard.Pro17
 		{
 			for (int i = 0; i < (int)progKey.step; i++)
 			{
-				int num = (int)progKey.keyCol[i];
-				int num2 = (int)progKey.keyRow[i];
-				if (progKey.type[i] == 0 && this.pkb[num2, num] != null)
+				int col = (int)progKey.keyCol[i];
+				int row = (int)progKey.keyRow[i];
+				if (progKey.type[i] == 0 && this.pkb[row, col] != null)
 				{
-					this.pkb[num2, num].ProgFlagVisible = true;
+					this.pkb[row, col].ProgFlagVisible = true;
 				}
 			}
 		}
