@@ -248,12 +248,12 @@ namespace RenraDex.Keyboard.Mon65
                 }
                 // The parameter is "state,row,col". The first field is also read when no hook is
                 // active, to show or hide the tip on the macro page.
-                string[] array = parameter.ToString().Split(',');
+                string[] parts = parameter.ToString().Split(',');
                 if (hook != null)
                 {
-                    byte state = Convert.ToByte(array[0]);
-                    byte row = Convert.ToByte(array[1]);
-                    byte col = Convert.ToByte(array[2]);
+                    byte state = Convert.ToByte(parts[0]);
+                    byte row = Convert.ToByte(parts[1]);
+                    byte col = Convert.ToByte(parts[2]);
                     // Key events are recorded into the hook's ring FIFO, stamped with the delay
                     // since the previous event. The write index wraps at MAX_PROG_STEP.
                     hook.clickKeyboardFIFO.data[(int)hook.clickKeyboardFIFO.writeAddr].type = 0;
@@ -266,7 +266,7 @@ namespace RenraDex.Keyboard.Mon65
                 }
                 else if (CurPage == new Uri("Keyboard/Mon65/ProgPage.xaml", UriKind.Relative))
                 {
-                    if (array[0] == "1")
+                    if (parts[0] == "1")
                     {
                         ProgModeViewModel.Instance.IsTipShow = true;
                     }
@@ -563,9 +563,9 @@ namespace RenraDex.Keyboard.Mon65
                 // The total macro step count is recomputed after this key's macro is cleared. It
                 // is sent little-endian in bytes 18 and 19; for example, 300 steps gives 0x2C then
                 // 0x01.
-                ushort num = UpdateAllStep();
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 18] = (byte)num;
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 19] = (byte)(num >> 8);
+                ushort allStep = UpdateAllStep();
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 18] = (byte)allStep;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 19] = (byte)(allStep >> 8);
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] =  8;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] =  3;
                 // Byte 2 is 1 for a reset, where the lock command uses 0.
@@ -581,7 +581,7 @@ namespace RenraDex.Keyboard.Mon65
 
         public ushort UpdateAllStep()
         {
-            ushort num = 0;
+            ushort allStep = 0;
             // Physical keys cover 5 rows by 15 columns. Only keys in mode 1 (macro) add their
             // steps; steps of other keys are ignored even when they are non-zero.
             for (int i = 0; i < 5; i++)
@@ -592,12 +592,12 @@ namespace RenraDex.Keyboard.Mon65
                     {
                         // The sum is cast back to ushort on each step, so a total above 65535
                         // wraps around.
-                        num += NavigationViewModel.Instance.fullKeyProg.key[i, j].prog.step;
+                        allStep += NavigationViewModel.Instance.fullKeyProg.key[i, j].prog.step;
                     }
                 }
             }
-            NavigationViewModel.Instance.fullKeyProg.allStep = num;
-            return num;
+            NavigationViewModel.Instance.fullKeyProg.allStep = allStep;
+            return allStep;
         }
 
         private void Exs_Update()
