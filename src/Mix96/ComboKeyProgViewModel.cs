@@ -125,12 +125,12 @@ namespace RenraDex.Keyboard.Mix96
 				}
 				// The parameter is a comma-separated string; with a hook, fields 0 to 2 are parsed
 				// as state, row and col, and each must fit in a byte or Convert.ToByte throws.
-				string[] array = parameter.ToString().Split(',');
+				string[] parts = parameter.ToString().Split(',');
 				if (hook != null)
 				{
-					byte state = Convert.ToByte(array[0]);
-					byte row = Convert.ToByte(array[1]);
-					byte col = Convert.ToByte(array[2]);
+					byte state = Convert.ToByte(parts[0]);
+					byte row = Convert.ToByte(parts[1]);
+					byte col = Convert.ToByte(parts[2]);
 					// Each record is written field by field at writeAddr, and only then is
 					// writeAddr advanced, so a reader never sees the slot as filled before its
 					// fields are set.
@@ -146,7 +146,7 @@ namespace RenraDex.Keyboard.Mix96
 				}
 				else if (base.CurPage == new Uri("Keyboard/Mix96/ComboKeyProg.xaml", UriKind.Relative) && CBKTrigViewModel.Instance.CurPage == new Uri("Keyboard/Mix96/ComboKeyTrig.xaml", UriKind.Relative))
 				{
-					if (array[0] == "True")
+					if (parts[0] == "True")
 					{
 						CBKProgViewModel.Instance.IsTipShow = true;
 					}
@@ -521,7 +521,7 @@ namespace RenraDex.Keyboard.Mix96
 		/// </summary>
 		public ushort UpdateCntStep()
 		{
-			ushort num = 0;
+			ushort allStep = 0;
 			byte key_cnt = 0;
 			for (int i = 0; i < 32; i++)
 			{
@@ -530,13 +530,13 @@ namespace RenraDex.Keyboard.Mix96
 					key_cnt++;
 					if (NavigationViewModel.Instance.cbkProg.key[i].mode == KEY_MODE.PROG)
 					{
-						num += NavigationViewModel.Instance.cbkProg.key[i].prog.step;
+						allStep += NavigationViewModel.Instance.cbkProg.key[i].prog.step;
 					}
 				}
 			}
 			NavigationViewModel.Instance.cbkProg.key_cnt = key_cnt;
-			NavigationViewModel.Instance.cbkProg.allStep = num;
-			return num;
+			NavigationViewModel.Instance.cbkProg.allStep = allStep;
+			return allStep;
 		}
 
 		public void UpdateCBKList()
@@ -585,13 +585,13 @@ namespace RenraDex.Keyboard.Mix96
 			if (NavigationViewModel.Instance.conn_index != -1)
 			{
 				MainWindowViewModel.Instance.EnabledLevel--;
-				ushort num = UpdateCntStep();
+				ushort allStep = UpdateCntStep();
 				NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 8;
 				NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 13;
 				// The 16-bit step total is split little-endian, low byte in 3 and high byte in 4;
 				// for example, 300 gives 44 and 1.
-				NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 3] = (byte)num;
-				NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 4] = (byte)(num >> 8);
+				NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 3] = (byte)allStep;
+				NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 4] = (byte)(allStep >> 8);
 				NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = 4;
 				NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 5] = NavigationViewModel.Instance.cbkProg.key_cnt;
 				NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 6] = index;
