@@ -153,12 +153,12 @@ namespace RenraDex.Keyboard.YU65
 				}
 				// The parameter is "state,row,col" as byte values. With no hook, only the first
 				// field is read.
-				string[] array = parameter.ToString().Split(',');
+				string[] parts = parameter.ToString().Split(',');
 				if (hook != null)
 				{
-					byte b = Convert.ToByte(array[0]);
-					byte b2 = Convert.ToByte(array[1]);
-					byte b3 = Convert.ToByte(array[2]);
+					byte b = Convert.ToByte(parts[0]);
+					byte b2 = Convert.ToByte(parts[1]);
+					byte b3 = Convert.ToByte(parts[2]);
 					hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.writeAddr].type = 0;
 					hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.writeAddr].delay = hook.progTim.GetDelay();
 					hook.clickKeyboardFIFO.data[hook.clickKeyboardFIFO.writeAddr].state = b;
@@ -171,7 +171,7 @@ namespace RenraDex.Keyboard.YU65
 				else if (CurPage == new Uri("../Keyboard/Views/Program/KeyboardComboKeyProgView.xaml", UriKind.Relative) && CBKTrigViewModel.Instance.CurPage == new Uri("../Keyboard/Views/Program/KeyboardComboKeyProgTrigView.xaml", UriKind.Relative))
 				{
 					// In the trigger view, the tip is shown only while key "16" is pressed.
-					if (array[0] == "16")
+					if (parts[0] == "16")
 					{
 						CBKProgViewModel.Instance.IsTipShow = true;
 					}
@@ -547,7 +547,7 @@ namespace RenraDex.Keyboard.YU65
 		/// </summary>
 		public ushort UpdateCntStep()
 		{
-			ushort num = 0;
+			ushort allStep = 0;
 			byte b = 0;
 			for (int i = 0; i < 32; i++)
 			{
@@ -556,13 +556,13 @@ namespace RenraDex.Keyboard.YU65
 					b = (byte)(b + 1);
 					if (NavigationViewModel.Instance.cbkProg.key[i].mode == KEY_MODE.PROG)
 					{
-						num += NavigationViewModel.Instance.cbkProg.key[i].prog.step;
+						allStep += NavigationViewModel.Instance.cbkProg.key[i].prog.step;
 					}
 				}
 			}
 			NavigationViewModel.Instance.cbkProg.key_cnt = b;
-			NavigationViewModel.Instance.cbkProg.allStep = num;
-			return num;
+			NavigationViewModel.Instance.cbkProg.allStep = allStep;
+			return allStep;
 		}
 
 		public void UpdateCBKList()
@@ -615,11 +615,11 @@ namespace RenraDex.Keyboard.YU65
 				MainWindowViewModel.Instance.EnabledLevel--;
 				// Recounts entries and steps. The 16-bit step total is then sent little-endian in
 				// bytes 3 and 4, so 300 is sent as 0x2C, 0x01.
-				ushort num = UpdateCntStep();
+				ushort allStep = UpdateCntStep();
 				NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 8;
 				NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 13;
-				NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 3] = (byte)num;
-				NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 4] = (byte)(num >> 8);
+				NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 3] = (byte)allStep;
+				NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 4] = (byte)(allStep >> 8);
 				NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = 4;
 				NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 5] = NavigationViewModel.Instance.cbkProg.key_cnt;
 				NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 6] = index;
