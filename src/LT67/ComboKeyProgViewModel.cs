@@ -165,8 +165,8 @@ namespace RenraDex.Keyboard.LT67
                     hook = RenraDex.Keyboard.LT67.CBKProgViewModel.Instance.hook;
                 }
                 // Split runs before the hook check because the tip branch below also reads
-                // array[0].
-                string[] array = parameter.ToString().Split(new char[]
+                // parts[0].
+                string[] parts = parameter.ToString().Split(new char[]
                 {
                     ','
                 });
@@ -174,9 +174,9 @@ namespace RenraDex.Keyboard.LT67
                 {
                     // Convert.ToByte throws if any field is missing or outside 0..255, and then
                     // nothing is written to the FIFO.
-                    byte b = System.Convert.ToByte(array[0]);
-                    byte b2 = System.Convert.ToByte(array[1]);
-                    byte b3 = System.Convert.ToByte(array[2]);
+                    byte b = System.Convert.ToByte(parts[0]);
+                    byte b2 = System.Convert.ToByte(parts[1]);
+                    byte b3 = System.Convert.ToByte(parts[2]);
                     // Every field of the current slot is filled before writeAddr moves on, so the
                     // slot is complete by the time the index points past it.
                     hook.clickKeyboardFIFO.data[(int)hook.clickKeyboardFIFO.writeAddr].type = 0;
@@ -194,7 +194,7 @@ namespace RenraDex.Keyboard.LT67
                 // only while both this page and the trigger page show their expected subpages.
                 if (this.CurPage == new System.Uri(ObfuscatorRuntime.HiddenStrings.Get(25266), System.UriKind.Relative) && RenraDex.Keyboard.LT67.CBKTrigViewModel.Instance.CurPage == new System.Uri(ObfuscatorRuntime.HiddenStrings.Get(25302), System.UriKind.Relative))
                 {
-                    if (array[0] == (HiddenStrings.Get((19222))))
+                    if (parts[0] == (HiddenStrings.Get((19222))))
                     {
                         RenraDex.Keyboard.LT67.CBKProgViewModel.Instance.IsTipShow = true;
                         return;
@@ -607,7 +607,7 @@ namespace RenraDex.Keyboard.LT67
         /// </summary>
         public ushort UpdateCntStep()
         {
-            ushort num = 0;
+            ushort allStep = 0;
             byte b = 0;
             for (int i = 0; i < 32; i++)
             {
@@ -616,13 +616,13 @@ namespace RenraDex.Keyboard.LT67
                     b += 1;
                     if (NavigationViewModel.Instance.cbkProg.key[i].mode == KEY_MODE.PROG)
                     {
-                        num += NavigationViewModel.Instance.cbkProg.key[i].prog.step;
+                        allStep += NavigationViewModel.Instance.cbkProg.key[i].prog.step;
                     }
                 }
             }
             NavigationViewModel.Instance.cbkProg.key_cnt = b;
-            NavigationViewModel.Instance.cbkProg.allStep = num;
-            return num;
+            NavigationViewModel.Instance.cbkProg.allStep = allStep;
+            return allStep;
         }
 
         /// <summary>
@@ -681,14 +681,14 @@ namespace RenraDex.Keyboard.LT67
             if (NavigationViewModel.Instance.conn_index != -1)
             {
                 RenraDex.MainWindowViewModel.Instance.EnabledLevel--;
-                ushort num = this.UpdateCntStep();
+                ushort allStep = this.UpdateCntStep();
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 8;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = 13;
                 // The total step count goes little-endian into bytes 3 and 4. For example, 300 is
                 // sent as 44 then 1. Byte 5 holds the new entry count, and byte 6 the removed
                 // slot.
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 3] = (byte)num;
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 4] = (byte)(num >> 8);
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 3] = (byte)allStep;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 4] = (byte)(allStep >> 8);
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = 4;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 5] = NavigationViewModel.Instance.cbkProg.key_cnt;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 6] = index;
