@@ -322,9 +322,9 @@ namespace RenraDex.Keyboard.LT67
                     ProgList.Clear();
                 }
                 //加载录制序列
-                for (int num = 0; num < prog.step; num++)
+                for (int stepIndex = 0; stepIndex < prog.step; stepIndex++)
                 {
-                    ProgList.Add(new ME_CustomStep(prog, num, false));
+                    ProgList.Add(new ME_CustomStep(prog, stepIndex, false));
                 }
             }
             else
@@ -507,16 +507,16 @@ namespace RenraDex.Keyboard.LT67
             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr = (NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr) & 0x1ff;
 
             int packetNum;
-            int num;
+            int lastPacketSteps;
             if (prog_key.step % 1 == 0)
             {
                 packetNum = prog_key.step / 1;
-                num = 1;
+                lastPacketSteps = 1;
             }
             else//最后一帧
             {
                 packetNum = (prog_key.step / 1) + 1;
-                num = prog_key.step % 1;
+                lastPacketSteps = prog_key.step % 1;
             }
             for (int k = 0; k < packetNum; k++)
             {
@@ -529,7 +529,7 @@ namespace RenraDex.Keyboard.LT67
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 4] = (byte)(packetNum >> 8);
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 5] = (byte)k;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 6] = (byte)(k >> 8);
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 7] = (byte)num;
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 7] = (byte)lastPacketSteps;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 8] = phy_col;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 9] = phy_row;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 10] = (byte)prog_key.step;
@@ -542,7 +542,7 @@ namespace RenraDex.Keyboard.LT67
                 }
                 else//最后一帧
                 {
-                    j = num;
+                    j = lastPacketSteps;
                 }
                 for (int i = 0; i < j; i++)
                 {
