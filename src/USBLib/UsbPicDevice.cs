@@ -98,7 +98,7 @@ namespace USBLib
             bool success = false;
 
             SafeFileHandle safeFileHandle = null;
-            bool flag = false;
+            bool gotAttributes = false;
             if (dev_path != null)
             {
                 this.hidDevice = new HidDevice();
@@ -113,17 +113,17 @@ namespace USBLib
                     success = HidDevice.GetAttributes(safeFileHandle, ref this.hidDevice.Attributes);
                     if (success)
                     {
-                        flag = true;
+                        gotAttributes = true;
                     }
                     else
                     {
-                        flag = false;
+                        gotAttributes = false;
                         safeFileHandle.Close();
                         safeFileHandle.Dispose();
                     }
                 }
             }
-            if (flag)
+            if (gotAttributes)
             {
                 success = DeviceManagement.Instance.RegisterForDeviceNotifications(dev_path, handle, DeviceManagement.Instance.hidGuid, ref this.deviceNotificationHandle);
                 this.hidDevice.Capabilities = this.hidDevice.GetDeviceCapabilities(safeFileHandle);
@@ -200,7 +200,7 @@ namespace USBLib
                      }
                 }
             }
-            return flag && success;
+            return gotAttributes && success;
         }
 
         
@@ -271,13 +271,13 @@ namespace USBLib
             {
                 // Waits at most 25 x 2 ms, about 50 ms, for the read thread, then continues
                 // regardless.
-                uint num = 0u;
+                uint waits = 0u;
                 do
                 {
-                    num += 1u;
+                    waits += 1u;
                     Thread.Sleep(2);
                 }
-                while (this.readThread.ThreadState != System.Threading.ThreadState.Stopped && num < 25u);
+                while (this.readThread.ThreadState != System.Threading.ThreadState.Stopped && waits < 25u);
             }
             if (this.inputStream != null)
             {
@@ -321,9 +321,9 @@ namespace USBLib
                 int outputReportLength = this.hidDevice.Capabilities.OutputReportByteLength;
                 if (outputReportLength > 0)
                 {
-                    int num = (outputReportLength - 1);
+                    int dataLength = (outputReportLength - 1);
 
-                        for (int i = 0; i < num; i++)
+                        for (int i = 0; i < dataLength; i++)
                         {
                             sendReport[i + 1] = data_buf[i];
                         }
