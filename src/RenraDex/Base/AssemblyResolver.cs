@@ -75,8 +75,8 @@ namespace RenraDex.Base
 							// Rewinds the underlying stream before the full payload is read into a
 							// buffer sized to the resource length.
 							reader.BaseStream().Position = 0L;
-							byte[] array = new byte[resource.Length];
-							reader.Read(array, 0, array.Length);
+							byte[] assemblyBytes = new byte[resource.Length];
+							reader.Read(assemblyBytes, 0, assemblyBytes.Length);
 							reader.Close();
 							bool loadFailed = false;
 							Assembly assembly = null;
@@ -85,7 +85,7 @@ namespace RenraDex.Base
 							// disk instead.
 							try
 							{
-								assembly = Assembly.Load(array);
+								assembly = Assembly.Load(assemblyBytes);
 							}
 							catch (FileLoadException)
 							{
@@ -112,7 +112,7 @@ namespace RenraDex.Base
 											Directory.CreateDirectory(Path.GetDirectoryName(filePath));
 										}
 										FileStream fileStream = new FileStream(filePath, FileMode.Create, FileAccess.Write);
-										fileStream.Write(array, 0, array.Length);
+										fileStream.Write(assemblyBytes, 0, assemblyBytes.Length);
 										fileStream.Close();
 									}
 									catch (Exception)
@@ -145,13 +145,13 @@ namespace RenraDex.Base
 
 		private static string GetShortName(string name)
 		{
-			string text = name.Trim();
-			int num = text.IndexOf(',');
-			if (num >= 0)
+			string shortName = name.Trim();
+			int commaIndex = shortName.IndexOf(',');
+			if (commaIndex >= 0)
 			{
-				text = text.Substring(0, num);
+				shortName = shortName.Substring(0, commaIndex);
 			}
-			return text;
+			return shortName;
 		}
 
 		private static Hashtable resolvedAssemblies = new Hashtable();
