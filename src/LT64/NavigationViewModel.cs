@@ -983,7 +983,7 @@ namespace RenraDex.Keyboard.LT64
 				Directory.CreateDirectory(configDir);
 			}
 			uint crc = 0u;
-			IFormatter formatter = new BinaryFormatter();
+			IFormatter formatter = new BinaryFormatter { Binder = new ImportBinder() };
 			if (!File.Exists(path))
 			{
 				canLoad = false;
@@ -1205,7 +1205,7 @@ namespace RenraDex.Keyboard.LT64
 				MessageBox.Show("导入读取文件错误.");
 				return false;
 			}
-			IFormatter formatter = new BinaryFormatter();
+			IFormatter formatter = new BinaryFormatter { Binder = new ImportBinder() };
 			if (!File.Exists(full_name))
 			{
 				return false;
@@ -1321,7 +1321,7 @@ namespace RenraDex.Keyboard.LT64
 				MessageBox.Show("导入读取文件错误.");
 				return false;
 			}
-			IFormatter formatter = new BinaryFormatter();
+			IFormatter formatter = new BinaryFormatter { Binder = new ImportBinder() };
 			if (!File.Exists(fullPath))
 			{
 				return false;
@@ -1361,7 +1361,7 @@ namespace RenraDex.Keyboard.LT64
 				MessageBox.Show("导入读取文件错误.");
 				return false;
 			}
-			IFormatter formatter = new BinaryFormatter();
+			IFormatter formatter = new BinaryFormatter { Binder = new ImportBinder() };
 			if (!File.Exists(fullPath))
 			{
 				return false;
@@ -1490,6 +1490,39 @@ namespace RenraDex.Keyboard.LT64
 		private void ApplyKeyMem()
 		{
 			FullKeyProgViewModel.Instance.MemCmd_Execute(devCfg.keyMemNum.ToString());
+		}
+
+		/// <summary>
+		/// Lets the readers bind only what the export writes: this program's types, primitives, enums, strings,
+		/// arrays of them, and the List/ObservableCollection of the association table.
+		/// </summary>
+		private sealed class ImportBinder : SerializationBinder
+		{
+			public override Type BindToType(string assemblyName, string typeName)
+			{
+				Type t = Type.GetType(typeName + ", " + assemblyName);
+				if (t == null || !IsAllowed(t))
+				{
+					throw new SerializationException(typeName);
+				}
+				return t;
+			}
+
+			private static bool IsAllowed(Type t)
+			{
+				while (t.IsArray)
+				{
+					t = t.GetElementType();
+				}
+				if (t.IsGenericType)
+				{
+					Type def = t.GetGenericTypeDefinition();
+					Type outer = def.DeclaringType ?? def;
+					return (outer == typeof(List<>) || outer == typeof(ObservableCollection<>)) && t.GetGenericArguments().All(IsAllowed);
+				}
+				// ComboKey's and MixButtomAssociate's PropertyChanged event fields are declared with that type, and the reader binds declared field types too.
+				return t.Assembly == typeof(FullKeyProg).Assembly || t.IsPrimitive || t.IsEnum || t == typeof(string) || t == typeof(System.ComponentModel.PropertyChangedEventHandler);
+			}
 		}
 	}
 }
