@@ -822,6 +822,7 @@ namespace RenraDex.Keyboard.Mix64
             }
 
             System.Runtime.Serialization.IFormatter formatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
+            formatter.Binder = new ImportBinder();
             System.IO.Stream outputStream;
 
             if (System.IO.File.Exists(full_name) == true)
@@ -948,6 +949,7 @@ namespace RenraDex.Keyboard.Mix64
             }
 
             System.Runtime.Serialization.IFormatter formatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
+            formatter.Binder = new ImportBinder();
             System.IO.Stream outputStream;
 
             if (System.IO.File.Exists(fullPath) == true)
@@ -977,6 +979,33 @@ namespace RenraDex.Keyboard.Mix64
                 return true;
             }
             return false;
+        }
+
+        private sealed class ImportBinder : System.Runtime.Serialization.SerializationBinder
+        {
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                Type t = Type.GetType(typeName + ", " + assemblyName);
+                if (t == null || !IsAllowed(t))
+                {
+                    throw new System.Runtime.Serialization.SerializationException(typeName);
+                }
+                return t;
+            }
+
+            private static bool IsAllowed(Type t)
+            {
+                if (t.IsArray)
+                    return IsAllowed(t.GetElementType());
+                if (t.IsGenericType)
+                {
+                    // The association list is an ObservableCollection: its items List and its SimpleMonitor come with it.
+                    Type d = t.GetGenericTypeDefinition();
+                    return (d == typeof(List<>) || d == typeof(ObservableCollection<>) || d.DeclaringType == typeof(ObservableCollection<>)) && Array.TrueForAll(t.GetGenericArguments(), IsAllowed);
+                }
+                // ComboKey's and MixButtomAssociate's PropertyChanged event fields are declared with this type, and the reader binds declared field types too.
+                return t.Assembly == typeof(NavigationViewModel).Assembly || t.IsPrimitive || t.IsEnum || t == typeof(string) || t == typeof(System.ComponentModel.PropertyChangedEventHandler);
+            }
         }
 
         public override bool LoadedCmd_CanExecute(object parameter)
