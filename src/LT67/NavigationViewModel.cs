@@ -1208,6 +1208,7 @@ namespace RenraDex.Keyboard.LT67
             }
 
             IFormatter formatter = new BinaryFormatter();
+            formatter.Binder = new ImportBinder();
             if (!File.Exists(binPath))
                 return false;
             Stream stream = new FileStream(binPath, FileMode.Open, FileAccess.Read, FileShare.None);
@@ -1320,6 +1321,7 @@ namespace RenraDex.Keyboard.LT67
                 return false;
             }
             IFormatter formatter = new BinaryFormatter();
+            formatter.Binder = new ImportBinder();
             if (!File.Exists(fullPath))
                 return false;
             Stream stream = new FileStream(fullPath, FileMode.Open, FileAccess.Read, FileShare.None);
@@ -1398,6 +1400,46 @@ namespace RenraDex.Keyboard.LT67
             }
 
             return true;
+        }
+
+        private sealed class ImportBinder : SerializationBinder
+        {
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                Type t = Type.GetType(typeName + ", " + assemblyName);
+                if (t == null || !IsAllowed(t))
+                {
+                    throw new SerializationException(typeName);
+                }
+                return t;
+            }
+
+            private static bool IsAllowed(Type t)
+            {
+                while (t.IsArray)
+                {
+                    t = t.GetElementType();
+                }
+                if (t.IsGenericType)
+                {
+                    Type def = t.GetGenericTypeDefinition();
+                    Type outer = def.DeclaringType ?? def;
+                    if (def.Assembly != typeof(FullKeyProg).Assembly && outer != typeof(List<>) && outer != typeof(ObservableCollection<>))
+                    {
+                        return false;
+                    }
+                    foreach (Type arg in t.GetGenericArguments())
+                    {
+                        if (!IsAllowed(arg))
+                        {
+                            return false;
+                        }
+                    }
+                    return true;
+                }
+                // ComboKey's and MixButtomAssociate's PropertyChanged event fields are declared with that type, and the reader binds declared field types too.
+                return t.Assembly == typeof(FullKeyProg).Assembly || t.IsPrimitive || t.IsEnum || t == typeof(string) || t == typeof(System.ComponentModel.PropertyChangedEventHandler);
+            }
         }
 
         public void EqGainSave()
