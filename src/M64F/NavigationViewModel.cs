@@ -1396,6 +1396,7 @@ namespace RenraDex.Keyboard.M64F
             }
 
             IFormatter formatter = new BinaryFormatter();
+            formatter.Binder = new ImportBinder();
             if (!File.Exists(fullPath))
             {
                 return false;
@@ -1512,7 +1513,7 @@ namespace RenraDex.Keyboard.M64F
                     }
                     return true;
                 }
-                // ComboKey's PropertyChanged event field is declared with that type, and the reader binds declared field types too.
+                // ComboKey's and MixButtomAssociate's PropertyChanged event fields are declared with that type, and the reader binds declared field types too.
                 return t.Assembly == typeof(FullKeyProg).Assembly || t.IsPrimitive || t.IsEnum || t == typeof(string) || t == typeof(System.ComponentModel.PropertyChangedEventHandler);
             }
         }

@@ -213,7 +213,8 @@ namespace RenraDex.Tests
 		public void ExportedTablesLoadThroughTheImportBinder()
 		{
 			var binder = (SerializationBinder)Activator.CreateInstance(typeof(NavigationViewModel).GetNestedType("ImportBinder", BindingFlags.NonPublic));
-			foreach (object table in new object[] { new FullKeyProg(), new ComboKeyProg(), new MixEnter(), new MixTopIO { led = new MT_Led[14, 5] } })
+			var asso = new FastConn.AssociateIO { list = new System.Collections.ObjectModel.ObservableCollection<MixButtomAssociate> { new MixButtomAssociate(0, "a.exe", "a", 1) } };
+			foreach (object table in new object[] { new FullKeyProg(), new ComboKeyProg(), new MixEnter(), new MixTopIO { led = new MT_Led[14, 5] }, asso })
 			{
 				var s = new MemoryStream();
 				new BinaryFormatter().Serialize(s, table);
@@ -221,8 +222,9 @@ namespace RenraDex.Tests
 				Assert.IsType(table.GetType(), new BinaryFormatter { Binder = binder }.Deserialize(s));
 			}
 			// On .NET Framework the reader also binds each field's declared type (Mono skips the class-typed ones).
-			foreach (FieldInfo f in FormatterServices.GetSerializableMembers(typeof(ComboKey)))
-				Assert.Equal(f.FieldType, binder.BindToType(f.FieldType.Assembly.FullName, f.FieldType.FullName));
+			foreach (Type t in new[] { typeof(ComboKey), typeof(MixButtomAssociate) })
+				foreach (FieldInfo f in FormatterServices.GetSerializableMembers(t))
+					Assert.Equal(f.FieldType, binder.BindToType(f.FieldType.Assembly.FullName, f.FieldType.FullName));
 		}
 
 		// Loading the donut page runs OPEN.
