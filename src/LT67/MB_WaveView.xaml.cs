@@ -24,7 +24,7 @@ namespace RenraDex.Keyboard.LT67
             Loaded += (s, e) => MB_WaveViewModel.Instance.LoadedCmd.Execute(null);
             Unloaded += (s, e) => MB_WaveViewModel.Instance.UnloadedCmd.Execute(null);
 
-            // TwoWay with PropertyChanged keeps the picker and MB_WaveViewModel.Instance.Color in
+            // TwoWay with PropertyChanged keeps the picker and MB_WaveViewModel.Instance.WaveColor in
             // step on every change.
             cpWave.SetBinding(
                ColorControlPanel.SelectBrushProperty,

@@ -23,7 +23,7 @@ namespace RenraDex.Keyboard.LT67
             Unloaded += (s, e) => MB_WindViewModel.Instance.UnloadedCmd.Execute(null);
 
           
-            // The picker pushes every change to the shared MB_WindViewModel.Instance.Color at once
+            // The picker pushes every change to the shared MB_WindViewModel.Instance.WindColor at once
             // and follows updates made to it elsewhere.
             cpWind.SetBinding(
                 ColorControlPanel.SelectBrushProperty,
