@@ -812,6 +812,7 @@ namespace RenraDex.Keyboard.M75F
                 return false;
             }
             IFormatter formatter = new BinaryFormatter();
+            formatter.Binder = new ImportBinder();
             if (!File.Exists(fullPath))
             {
                 return false;
@@ -1581,13 +1582,14 @@ namespace RenraDex.Keyboard.M75F
                     return IsAllowedImportType(t.GetElementType());
                 if (t.IsPrimitive || t.IsEnum || t == typeof(string) || t == typeof(decimal) || t == typeof(DateTime))
                     return true;
-                // ComboKey's PropertyChanged event field is declared with this type, and the reader binds declared field types too;
+                // ComboKey's and MixButtomAssociate's PropertyChanged event fields are declared with this type, and the reader binds declared field types too;
                 // a delegate value itself comes as a DelegateSerializationHolder, which is refused.
                 if (typeof(Delegate).IsAssignableFrom(t))
                     return t == typeof(System.ComponentModel.PropertyChangedEventHandler);
                 if (t.Assembly == typeof(NavigationViewModel).Assembly || t.Assembly == typeof(FullKeyProg).Assembly)
                     return true;
-                if (t.IsGenericType && t.Assembly == typeof(object).Assembly)
+                // Generic types of the core library, and the association list's ObservableCollection with its nested monitor.
+                if (t.IsGenericType && (t.Assembly == typeof(object).Assembly || (t.GetGenericTypeDefinition().DeclaringType ?? t.GetGenericTypeDefinition()) == typeof(ObservableCollection<>)))
                     return t.GetGenericArguments().All(IsAllowedImportType);
                 return false;
             }

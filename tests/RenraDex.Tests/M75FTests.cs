@@ -248,6 +248,22 @@ namespace RenraDex.Tests
 				Assert.Equal(f.FieldType, binder.BindToType(f.FieldType.Assembly.FullName, f.FieldType.FullName));
 		}
 
+		// The association export reads back through the same binder; a file of a foreign type is refused.
+		[Fact]
+		public void AssociationReadsBackThroughTheImportBinder()
+		{
+			System.IO.Stream Saved(object o) { var s = new System.IO.MemoryStream(); new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Serialize(s, o); s.Position = 0; return s; }
+			var binder = (SerializationBinder)Activator.CreateInstance(typeof(NavigationViewModel).GetNestedType("ImportBinder", BindingFlags.NonPublic));
+			var reader = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter { Binder = binder };
+			var asso = new FastConn.AssociateIO { list = new System.Collections.ObjectModel.ObservableCollection<MixButtomAssociate> { new MixButtomAssociate(0, "a.exe", "a", 1) } };
+			Assert.IsType<FastConn.AssociateIO>(reader.Deserialize(Saved(asso)));
+			Assert.Throws<SerializationException>(() => reader.Deserialize(Saved(new System.Collections.ArrayList())));
+			// On .NET Framework the reader also binds each field's declared type (Mono skips the class-typed ones).
+			foreach (Type t in new[] { typeof(MixButtomAssociate), typeof(System.Collections.ObjectModel.ObservableCollection<MixButtomAssociate>) })
+				foreach (FieldInfo f in FormatterServices.GetSerializableMembers(t))
+					Assert.Equal(f.FieldType, binder.BindToType(f.FieldType.Assembly.FullName, f.FieldType.FullName));
+		}
+
 		// Loading the setting page runs OPEN.
 		[Fact]
 		public void SettingPageOpensOnLoad()
