@@ -1275,6 +1275,7 @@ namespace RenraDex.Keyboard.SK75
             }
             // 反序列化及读取
             IFormatter formatter = new BinaryFormatter();
+            formatter.Binder = new ImportTypeBinder();
             if (!File.Exists(fullPath))
             {
                 return false;
@@ -1327,13 +1328,14 @@ namespace RenraDex.Keyboard.SK75
                 {
                     Type def = t.GetGenericTypeDefinition();
                     Type outer = def.DeclaringType ?? def;
-                    if (outer != typeof(List<>) && outer != typeof(ObservableCollection<>) && def.Assembly != typeof(FullKeyProg).Assembly)
+                    // The association list is an ObservableCollection, whose Collection base declares its List as an IList.
+                    if (outer != typeof(List<>) && outer != typeof(IList<>) && outer != typeof(ObservableCollection<>) && def.Assembly != typeof(FullKeyProg).Assembly)
                         return false;
                     return t.GetGenericArguments().All(IsAllowed);
                 }
                 if (t.Assembly == typeof(FullKeyProg).Assembly)
                     return true;
-                // ComboKey's PropertyChanged event field is declared with that type, and the reader binds declared field types too.
+                // ComboKey's and MixButtomAssociate's PropertyChanged event fields are declared with that type, and the reader binds declared field types too.
                 return t.IsPrimitive || t.IsEnum || t == typeof(string) || t == typeof(decimal) || t == typeof(DateTime) || t == typeof(System.ComponentModel.PropertyChangedEventHandler);
             }
         }
