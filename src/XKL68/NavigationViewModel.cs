@@ -1362,13 +1362,14 @@ namespace RenraDex.Keyboard.XKL68
                     return IsAllowed(t.GetElementType());
                 if (t.Assembly == typeof(FullKeyProg).Assembly || t.Assembly == typeof(ComboKeyProg).Assembly)
                     return true;
-                // ComboKey's PropertyChanged event field is declared with that type, and the reader binds declared field types too.
+                // ComboKey's and MixButtomAssociate's PropertyChanged event fields are declared with that type, and the reader binds declared field types too.
                 if (t.IsPrimitive || t.IsEnum || t == typeof(string) || t == typeof(decimal) || t == typeof(DateTime) || t == typeof(System.ComponentModel.PropertyChangedEventHandler))
                     return true;
                 if (t.IsGenericType)
                 {
                     Type outer = t.GetGenericTypeDefinition().DeclaringType ?? t.GetGenericTypeDefinition();
-                    if (outer != typeof(List<>) && outer != typeof(System.Collections.ObjectModel.ObservableCollection<>))
+                    // The association list is an ObservableCollection, whose Collection base declares its List as an IList.
+                    if (outer != typeof(List<>) && outer != typeof(IList<>) && outer != typeof(System.Collections.ObjectModel.ObservableCollection<>))
                         return false;
                     foreach (Type arg in t.GetGenericArguments())
                     {
@@ -1396,6 +1397,8 @@ namespace RenraDex.Keyboard.XKL68
             {
                 return false;
             }
+
+            formatter.Binder = new ImportBinder();
 
             // 正常存储区。
             Stream bitStream = new FileStream(fullPath, FileMode.Open, FileAccess.Read, FileShare.None);
