@@ -1197,7 +1197,7 @@ namespace RenraDex.Keyboard.U87
                 MessageBox.Show(StringResource.s042);
                 return false;
             }
-            IFormatter formatter = new BinaryFormatter();
+            IFormatter formatter = new BinaryFormatter { Binder = new ProfileBinder() };
             if (!File.Exists(fullPath))
             {
                 return false;
@@ -1472,7 +1472,8 @@ namespace RenraDex.Keyboard.U87
                 {
                     Type def = type.GetGenericTypeDefinition();
                     Type outer = def.DeclaringType ?? def;
-                    if (def.Assembly != typeof(FullKeyProg).Assembly && outer != typeof(List<>) && outer != typeof(ObservableCollection<>))
+                    // The association list is an ObservableCollection, whose Collection base declares its List as an IList.
+                    if (def.Assembly != typeof(FullKeyProg).Assembly && outer != typeof(List<>) && outer != typeof(IList<>) && outer != typeof(ObservableCollection<>))
                     {
                         return false;
                     }
@@ -1485,7 +1486,7 @@ namespace RenraDex.Keyboard.U87
                     }
                     return true;
                 }
-                // ComboKey's PropertyChanged event field is declared with that type, and the reader binds declared field types too.
+                // ComboKey's and MixButtomAssociate's PropertyChanged event fields are declared with that type, and the reader binds declared field types too.
                 return type.IsPrimitive || type.IsEnum || type == typeof(string) || type.Assembly == typeof(FullKeyProg).Assembly || type == typeof(System.ComponentModel.PropertyChangedEventHandler);
             }
         }
