@@ -1215,6 +1215,7 @@ namespace RenraDex.Keyboard.Mix96
                 return false;
             }
             IFormatter formatter = new BinaryFormatter();
+            formatter.Binder = new ImportBinder();
             if (!File.Exists(fullPath))
             {
                 return false;
@@ -1261,14 +1262,15 @@ namespace RenraDex.Keyboard.Mix96
             {
                 if (t.IsArray) return IsAllowed(t.GetElementType());
                 if (t.IsPrimitive || t.IsEnum || t == typeof(string) || t == typeof(decimal) || t == typeof(DateTime)) return true;
-                // ComboKey's PropertyChanged event field is declared with this type, and the
-                // reader binds declared field types too; a delegate value itself comes as a
-                // DelegateSerializationHolder, which is refused.
+                // ComboKey's and MixButtomAssociate's PropertyChanged event fields are declared with
+                // this type, and the reader binds declared field types too; a delegate value itself
+                // comes as a DelegateSerializationHolder, which is refused.
                 if (typeof(Delegate).IsAssignableFrom(t)) return t == typeof(System.ComponentModel.PropertyChangedEventHandler);
                 if (t.IsGenericType && !t.IsGenericTypeDefinition)
                 {
                     Type d = t.GetGenericTypeDefinition();
-                    if (d != typeof(List<>) && d != typeof(ObservableCollection<>) && d.DeclaringType != typeof(ObservableCollection<>)) return false;
+                    // The association list is an ObservableCollection, whose Collection base declares its List as an IList.
+                    if (d != typeof(List<>) && d != typeof(IList<>) && d != typeof(ObservableCollection<>) && d.DeclaringType != typeof(ObservableCollection<>)) return false;
                     return t.GetGenericArguments().All(IsAllowed);
                 }
                 return t.Assembly == typeof(NavigationViewModel).Assembly || t.Assembly == typeof(FullKeyProg).Assembly;

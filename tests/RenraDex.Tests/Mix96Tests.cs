@@ -224,5 +224,20 @@ namespace RenraDex.Tests
 				foreach (FieldInfo f in FormatterServices.GetSerializableMembers(t))
 					Assert.Equal(f.FieldType, binder.BindToType(f.FieldType.Assembly.FullName, f.FieldType.FullName));
 		}
+
+		// The association export reads back through the same binder; a file of a foreign type is refused.
+		[Fact]
+		public void AssociationReadsBackThroughTheImportBinder()
+		{
+			Stream Saved(object o) { var s = new MemoryStream(); new BinaryFormatter().Serialize(s, o); s.Position = 0; return s; }
+			var binder = (SerializationBinder)Activator.CreateInstance(typeof(NavigationViewModel).GetNestedType("ImportBinder", BindingFlags.NonPublic));
+			var asso = new FastConn.AssociateIO { list = new System.Collections.ObjectModel.ObservableCollection<MixButtomAssociate> { new MixButtomAssociate(0, "a.exe", "a", 1) } };
+			Assert.IsType<FastConn.AssociateIO>(new BinaryFormatter { Binder = binder }.Deserialize(Saved(asso)));
+			Assert.Throws<SerializationException>(() => new BinaryFormatter { Binder = binder }.Deserialize(Saved(new System.Collections.ArrayList())));
+			// On .NET Framework the reader also binds each field's declared type (Mono skips the class-typed ones).
+			foreach (Type t in new[] { typeof(MixButtomAssociate), typeof(System.Collections.ObjectModel.ObservableCollection<MixButtomAssociate>) })
+				foreach (FieldInfo f in FormatterServices.GetSerializableMembers(t))
+					Assert.Equal(f.FieldType, binder.BindToType(f.FieldType.Assembly.FullName, f.FieldType.FullName));
+		}
 	}
 }
