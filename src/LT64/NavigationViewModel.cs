@@ -1518,7 +1518,7 @@ namespace RenraDex.Keyboard.LT64
 				{
 					Type def = t.GetGenericTypeDefinition();
 					Type outer = def.DeclaringType ?? def;
-					return (outer == typeof(List<>) || outer == typeof(ObservableCollection<>)) && t.GetGenericArguments().All(IsAllowed);
+					return (outer == typeof(List<>) || outer == typeof(IList<>) || outer == typeof(ObservableCollection<>)) && t.GetGenericArguments().All(IsAllowed);
 				}
 				// ComboKey's and MixButtomAssociate's PropertyChanged event fields are declared with that type, and the reader binds declared field types too.
 				return t.Assembly == typeof(FullKeyProg).Assembly || t.IsPrimitive || t.IsEnum || t == typeof(string) || t == typeof(System.ComponentModel.PropertyChangedEventHandler);

@@ -1424,7 +1424,7 @@ namespace RenraDex.Keyboard.LT67
                 {
                     Type def = t.GetGenericTypeDefinition();
                     Type outer = def.DeclaringType ?? def;
-                    if (def.Assembly != typeof(FullKeyProg).Assembly && outer != typeof(List<>) && outer != typeof(ObservableCollection<>))
+                    if (def.Assembly != typeof(FullKeyProg).Assembly && outer != typeof(List<>) && outer != typeof(IList<>) && outer != typeof(ObservableCollection<>))
                     {
                         return false;
                     }

@@ -1438,9 +1438,9 @@ namespace RenraDex.Keyboard.MC65
                     return IsAllowed(t.GetElementType());
                 if (t.IsGenericType)
                 {
-                    // The association list is an ObservableCollection: its items List and its SimpleMonitor come with it.
+                    // The association list is an ObservableCollection: its items List (declared as an IList in its Collection base) and its SimpleMonitor come with it.
                     Type d = t.GetGenericTypeDefinition();
-                    return (d == typeof(List<>) || d == typeof(ObservableCollection<>) || d.DeclaringType == typeof(ObservableCollection<>)) && t.GetGenericArguments().All(IsAllowed);
+                    return (d == typeof(List<>) || d == typeof(IList<>) || d == typeof(ObservableCollection<>) || d.DeclaringType == typeof(ObservableCollection<>)) && t.GetGenericArguments().All(IsAllowed);
                 }
                 // ComboKey's and MixButtomAssociate's PropertyChanged event fields are declared with this type, and the reader binds declared field types too.
                 return t.Assembly == typeof(NavigationViewModel).Assembly || t.IsPrimitive || t.IsEnum || t == typeof(string) || t == typeof(System.ComponentModel.PropertyChangedEventHandler);

@@ -999,9 +999,9 @@ namespace RenraDex.Keyboard.Mix64
                     return IsAllowed(t.GetElementType());
                 if (t.IsGenericType)
                 {
-                    // The association list is an ObservableCollection: its items List and its SimpleMonitor come with it.
+                    // The association list is an ObservableCollection: its items List (declared as an IList in its Collection base) and its SimpleMonitor come with it.
                     Type d = t.GetGenericTypeDefinition();
-                    return (d == typeof(List<>) || d == typeof(ObservableCollection<>) || d.DeclaringType == typeof(ObservableCollection<>)) && Array.TrueForAll(t.GetGenericArguments(), IsAllowed);
+                    return (d == typeof(List<>) || d == typeof(IList<>) || d == typeof(ObservableCollection<>) || d.DeclaringType == typeof(ObservableCollection<>)) && Array.TrueForAll(t.GetGenericArguments(), IsAllowed);
                 }
                 // ComboKey's and MixButtomAssociate's PropertyChanged event fields are declared with this type, and the reader binds declared field types too.
                 return t.Assembly == typeof(NavigationViewModel).Assembly || t.IsPrimitive || t.IsEnum || t == typeof(string) || t == typeof(System.ComponentModel.PropertyChangedEventHandler);

@@ -209,7 +209,7 @@ namespace RenraDex.Tests
 				Assert.IsType(table.GetType(), new BinaryFormatter { Binder = binder }.Deserialize(s));
 			}
 			// On .NET Framework the reader also binds each field's declared type (Mono skips the class-typed ones).
-			foreach (Type t in new[] { typeof(ComboKey), typeof(RenraDex.MixButtomAssociate) })
+			foreach (Type t in new[] { typeof(ComboKey), typeof(RenraDex.MixButtomAssociate), typeof(System.Collections.ObjectModel.ObservableCollection<RenraDex.MixButtomAssociate>) })
 				foreach (FieldInfo f in FormatterServices.GetSerializableMembers(t))
 					Assert.Equal(f.FieldType, binder.BindToType(f.FieldType.Assembly.FullName, f.FieldType.FullName));
 			var other = new MemoryStream();

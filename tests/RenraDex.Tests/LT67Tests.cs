@@ -250,7 +250,7 @@ namespace RenraDex.Tests
 				Assert.IsType(table.GetType(), new BinaryFormatter { Binder = binder }.Deserialize(s));
 			}
 			// On .NET Framework the reader also binds each field's declared type (Mono skips the class-typed ones).
-			foreach (Type t in new[] { typeof(ComboKey), typeof(MixButtomAssociate) })
+			foreach (Type t in new[] { typeof(ComboKey), typeof(MixButtomAssociate), typeof(System.Collections.ObjectModel.ObservableCollection<MixButtomAssociate>) })
 				foreach (FieldInfo f in FormatterServices.GetSerializableMembers(t))
 					Assert.Equal(f.FieldType, binder.BindToType(f.FieldType.Assembly.FullName, f.FieldType.FullName));
 

@@ -188,7 +188,7 @@ namespace RenraDex.Tests
 				Assert.IsType(table.GetType(), new BinaryFormatter { Binder = binder }.Deserialize(s));
 			}
 			// On .NET Framework the reader also binds each field's declared type (Mono skips the class-typed ones).
-			foreach (Type t in new[] { typeof(FullKeyProg), typeof(Key), typeof(ComboKeyProg), typeof(ComboKey), typeof(MixEnter), typeof(ME_Key), typeof(MixTopIO), typeof(MT_Led), typeof(FastConn.AssociateIO), typeof(MixButtomAssociate), typeof(pic_list_t), typeof(pic_t) })
+			foreach (Type t in new[] { typeof(FullKeyProg), typeof(Key), typeof(ComboKeyProg), typeof(ComboKey), typeof(MixEnter), typeof(ME_Key), typeof(MixTopIO), typeof(MT_Led), typeof(FastConn.AssociateIO), typeof(MixButtomAssociate), typeof(System.Collections.ObjectModel.ObservableCollection<MixButtomAssociate>), typeof(pic_list_t), typeof(pic_t) })
 				foreach (FieldInfo f in FormatterServices.GetSerializableMembers(t))
 					Assert.Equal(f.FieldType, binder.BindToType(f.FieldType.Assembly.FullName, f.FieldType.FullName));
 

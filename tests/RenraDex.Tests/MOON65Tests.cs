@@ -170,7 +170,7 @@ namespace RenraDex.Tests
                 Assert.IsType(table.GetType(), new BinaryFormatter { Binder = binder }.Deserialize(s));
             }
             // On .NET Framework the reader also binds each field's declared type (Mono skips the class-typed ones).
-            foreach (Type t in new[] { typeof(full_key_prog), typeof(key), typeof(combo_key_prog), typeof(combo_key), typeof(mix_enter), typeof(me_key), typeof(mix_top_io), typeof(mt_led), typeof(FastConn.AssociateIO), typeof(MixButtomAssociate), typeof(pic_list_t), typeof(pic_t) })
+            foreach (Type t in new[] { typeof(full_key_prog), typeof(key), typeof(combo_key_prog), typeof(combo_key), typeof(mix_enter), typeof(me_key), typeof(mix_top_io), typeof(mt_led), typeof(FastConn.AssociateIO), typeof(MixButtomAssociate), typeof(System.Collections.ObjectModel.ObservableCollection<MixButtomAssociate>), typeof(pic_list_t), typeof(pic_t) })
                 foreach (FieldInfo f in FormatterServices.GetSerializableMembers(t))
                     Assert.Equal(f.FieldType, binder.BindToType(f.FieldType.Assembly.FullName, f.FieldType.FullName));
 
