@@ -104,6 +104,23 @@ namespace RenraDex.Keyboard.ID68
         }
 
         /// <summary>
+        /// MT_INIT: MT_Led[15, 5], column by column (the marshaller does not fill a two-dimensional array).
+        /// </summary>
+        public static MixTop ToMixTop(byte[] buf)
+        {
+            MixTop mt = new MixTop { led = new MT_Led[15, 5] };
+            int size = Marshal.SizeOf(typeof(MT_Led));
+            for (int i = 0; i < 15; i++)
+            {
+                for (int j = 0; j < 5; j++)
+                {
+                    mt.led[i, j] = Read<MT_Led>(buf, (i * 5 + j) * size);
+                }
+            }
+            return mt;
+        }
+
+        /// <summary>
         /// A SEQ_INIT reply: for each macro in order, its steps as ProgModeViewModel writes them,
         /// 8 bytes a step: interval (4), type, column (or mouse button), row, state. Returns the
         /// bytes read.

@@ -190,7 +190,7 @@ namespace RenraDex.Keyboard.ID68
                 case INIT_CMD.MT_INIT:
                     if (InitReply.Collect(Page_Buf, data))
                     {
-                        mixTop = InitReply.Read<MixTop>(Page_Buf, 0);
+                        mixTop = InitReply.ToMixTop(Page_Buf);
                         SendInitCmd(INIT_CMD.MC_INIT);
                     }
                     break;

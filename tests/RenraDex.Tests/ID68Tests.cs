@@ -128,6 +128,22 @@ namespace RenraDex.Tests
 		}
 
 		[Fact]
+		public void LedGridReplyFillsMixTopAndAsksForTheCircleLighting()
+		{
+			var (nav, dev) = OpenPage();
+			var grid = new byte[15 * 5 * Marshal.SizeOf(typeof(MT_Led))];
+			int at = (14 * 5 + 4) * Marshal.SizeOf(typeof(MT_Led));   // led[14, 4]
+			grid[at] = 1; grid[at + 1] = 2; grid[at + 3] = 0xAB;
+
+			Send(nav, INIT_CMD.MT_INIT, grid);
+
+			Assert.Equal(1, nav.mixTop.led[14, 4].actived);
+			Assert.Equal(2, nav.mixTop.led[14, 4].mode);
+			Assert.Equal(0xAB, nav.mixTop.led[14, 4].normally.r);
+			Assert.Equal((byte)INIT_CMD.MC_INIT, LastRow(dev.sendBuf.data, dev.sendBuf.writeAddr, 3)[2]);
+		}
+
+		[Fact]
 		public void PagePassSendsTheDeviceConfigRow()
 		{
 			var (nav, dev) = OpenPage();
