@@ -228,7 +228,8 @@ namespace RenraDex.Keyboard.FENVAVO_PRO
 
 	/// <summary>
 	/// Sequential layout keeps the header order crcValue, allStep, key table. The table size 16 *
-	/// 16 = 256 gives one entry per row and column of a 16x16 matrix.
+	/// 16 = 256 gives one entry per row and column of a 16x16 matrix, row by row (the marshaller
+	/// fills only a one-dimensional array).
 	/// </summary>
 	[StructLayout(LayoutKind.Sequential)]
 	public struct FullKeyProgStruct
@@ -236,7 +237,7 @@ namespace RenraDex.Keyboard.FENVAVO_PRO
 		public uint crcValue;
 		public uint allStep;
 		[MarshalAs(UnmanagedType.ByValArray , SizeConst = 16 * 16)]
-		public KeyStruct[,] key;
+		public KeyStruct[] key;
 	}
 
 	#endregion 按键编程
@@ -450,7 +451,7 @@ namespace RenraDex.Keyboard.FENVAVO_PRO
 		byte nullA;
 
 		[MarshalAs(UnmanagedType.ByValArray , SizeConst = 16 * 16)]
-		public ME_KeyStruct[,] key;
+		public ME_KeyStruct[] key;
 	}
 
 	#endregion
