@@ -14,8 +14,8 @@ using RenraDex.Helpers;
 namespace RenraDex.Keyboard.M96F
 {
     /// <summary>
-    /// View model for the stream effect page. Its speed, colour and flag live in mixButtom.stream,
-    /// but its direction lives in mixButtom.ladder.
+    /// View model for the stream effect page. Its speed, colour, flag and direction live in
+    /// mixButtom.stream.
     /// </summary>
     public class MB_StreamViewModel : ViewModelBase
     {
@@ -57,20 +57,16 @@ namespace RenraDex.Keyboard.M96F
                 }
             }
         }
-        /// <summary>
-        /// This reads and writes ladder.dir, which is the same field as the wind page's Dir.
-        /// Changing the direction on either page changes it on both.
-        /// </summary>
         public byte Dir
         {
             get
             {
-                return NavigationViewModel.Instance.mixButtom.ladder.dir;
+                return NavigationViewModel.Instance.mixButtom.stream.dir;
             }
             set
             {
                 // This setter has no equality check, so every assignment raises newTaskID.
-                NavigationViewModel.Instance.mixButtom.ladder.dir = value;
+                NavigationViewModel.Instance.mixButtom.stream.dir = value;
                 newTaskID++;
             }
         }

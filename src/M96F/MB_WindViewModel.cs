@@ -13,8 +13,7 @@ using RenraDex.Helpers;
 namespace RenraDex.Keyboard.M96F
 {
     /// <summary>
-    /// View model for the wind effect page. Speed and colour live in mixButtom.wind, while the
-    /// direction is the shared ladder.dir field.
+    /// View model for the wind effect page. Speed, colour and direction live in mixButtom.wind.
     /// </summary>
     public class MB_WindViewModel : ViewModelBase
     {
@@ -55,19 +54,15 @@ namespace RenraDex.Keyboard.M96F
                 }
             }
         }
-        /// <summary>
-        /// This is the same ladder.dir field the stream page uses, so the two pages always share
-        /// one direction.
-        /// </summary>
         public byte Dir
         {
             get
             {
-                return NavigationViewModel.Instance.mixButtom.ladder.dir;
+                return NavigationViewModel.Instance.mixButtom.wind.dir;
             }
             set
             {
-                NavigationViewModel.Instance.mixButtom.ladder.dir = value;
+                NavigationViewModel.Instance.mixButtom.wind.dir = value;
                 newTaskID++;
             }
         }

@@ -151,6 +151,18 @@ namespace RenraDex.Tests
 			Assert.True(page.IsEnabled);
 		}
 
+		// The stream and wind pages keep their direction in their own record, not in the ladder's.
+		[Fact]
+		public void StreamAndWindDirectionsStayInTheirOwnRecords()
+		{
+			var (nav, _) = OpenPage();
+			nav.mixButtom.ladder.dir = 1;
+			MB_StreamViewModel.Instance.Dir = 2;
+			MB_WindViewModel.Instance.Dir = 3;
+			Assert.Equal(new byte[] { 1, 2, 3 }, new[] { nav.mixButtom.ladder.dir, nav.mixButtom.stream.dir, nav.mixButtom.wind.dir });
+			Assert.Equal(new byte[] { 2, 3 }, new[] { MB_StreamViewModel.Instance.Dir, MB_WindViewModel.Instance.Dir });
+		}
+
 		// Leaving the backlight page while an effect page is open, then coming back, leaves the effect list usable.
 		[Fact]
 		public void BacklightPageLeftWithAnEffectOpenFreesTheEffectListOnReturn()
