@@ -422,17 +422,17 @@ namespace RenraDex.Keyboard.MC65
         }
 
         /// <summary>
-        /// Returns and stores MixEQ._is_device_manual as it stands, without inversion.
+        /// Returns and stores the inverse of MixEQ._is_device_manual.
         /// </summary>
         public bool IsSoundDeviceAuto
         {
             get
             {
-                return MixEQ.Instance._is_device_manual;
+                return !MixEQ.Instance._is_device_manual;
             }
             set
             {
-                MixEQ.Instance._is_device_manual = value;
+                MixEQ.Instance._is_device_manual = !value;
             }
         }
 

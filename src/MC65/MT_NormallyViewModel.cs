@@ -32,7 +32,7 @@ namespace RenraDex.Keyboard.MC65
         public override void LoadedCmd_Execute(object parameter)
         {
             this.IsEnabled = true;
-            PageCmd_Execute(Lan.Instance["MT_COMMON_NOT_READ_KB_DATA"]);
+            PageCmd_Execute(MT_NormallyPageCMD.OPEN.ToString());
         }
 
         public override void PageCmd_Execute(object parameter)
