@@ -399,6 +399,7 @@ namespace RenraDex.Keyboard.MOON65
             //4
             {
                  "Shift",       //Shift
+                 "",              
                  "Z",  //Z
                  "X",	//X
                  "C",	//C
@@ -409,7 +410,6 @@ namespace RenraDex.Keyboard.MOON65
                  ",",	//Comma
                  ".",	//Dot
                  "/",	//QuestionMark
-                 "",              
                  "Shift",
                  "↑",  //UpArrow
                  "",

@@ -43,6 +43,14 @@ namespace RenraDex.Tests
             Assert.Equal("J", KeyList.KEY_CHAR_LIST[3, 7]);
         }
 
+        // A key code's label is the label at the row and column the code table gives: Z, B, comma, slash.
+        [Fact]
+        public void BottomRowKeyCodesGiveTheirOwnLabels()
+        {
+            foreach (var (code, label) in new[] { (90, "Z"), (66, "B"), (188, ","), (191, "/") })
+                Assert.Equal(label, KeyList.KEY_CHAR_LIST[KeyList.VK_TO_INDEX[code, 0], KeyList.VK_TO_INDEX[code, 1]]);
+        }
+
         [Fact]
         public void FunctionRowNavigationKeysAndUnmappedCodesAreNoDeviceKeys()
         {
