@@ -55,15 +55,14 @@ namespace RenraDex.Keyboard.Mix96
         /// </summary>
         public byte Dir
         {
-            // Reads and writes the ladder effect's direction, so this page and any other page
-            // using ladder.dir share one value.
+            // The stream effect's own direction; the ladder and wind pages keep theirs apart.
             get
             {
-                return NavigationViewModel.Instance.mixButtom.ladder.dir;
+                return NavigationViewModel.Instance.mixButtom.stream.dir;
             }
             set
             {
-                NavigationViewModel.Instance.mixButtom.ladder.dir = value;
+                NavigationViewModel.Instance.mixButtom.stream.dir = value;
                 // Every write bumps newTaskID, even when the value is unchanged.
                 newTaskID++;
             }

@@ -49,15 +49,14 @@ namespace RenraDex.Keyboard.Mix96
         /// </summary>
         public byte Dir
         {
-            // This is the same ladder.dir used by the stream page, so changing direction here also
-            // changes it there.
+            // The wind effect's own direction; the ladder and stream pages keep theirs apart.
             get
             {
-                return NavigationViewModel.Instance.mixButtom.ladder.dir;
+                return NavigationViewModel.Instance.mixButtom.wind.dir;
             }
             set
             {
-                NavigationViewModel.Instance.mixButtom.ladder.dir = value;
+                NavigationViewModel.Instance.mixButtom.wind.dir = value;
                 newTaskID++;
             }
         }

@@ -206,6 +206,25 @@ namespace RenraDex.Tests
 			Assert.Equal(0, nav.mixButtom.ladder.dir);
 		}
 
+		// Stream and wind send and set their own stored directions; the ladder's stays as it was.
+		[Fact]
+		public void StreamAndWindPagesSendAndSetTheirOwnDirections()
+		{
+			var (nav, dev) = OpenPage();
+			nav.mixButtom.ladder.dir = 3;
+			nav.mixButtom.stream.dir = 1;
+			nav.mixButtom.wind.dir = 2;
+			var stream = new MB_StreamViewModel();
+			var wind = new MB_WindViewModel();
+			stream.PageThread_Proc();
+			Assert.Equal(1, LastRow(dev.sendBuf.data, dev.sendBuf.writeAddr, 4)[3]);
+			wind.PageThread_Proc();
+			Assert.Equal(2, LastRow(dev.sendBuf.data, dev.sendBuf.writeAddr, 4)[3]);
+			stream.Dir = 0;
+			wind.Dir = 1;
+			Assert.Equal(new byte[] { 3, 0, 1 }, new[] { nav.mixButtom.ladder.dir, nav.mixButtom.stream.dir, nav.mixButtom.wind.dir });
+		}
+
 		// Each table an export writes loads again through the import's type binder.
 		[Fact]
 		public void ExportedTablesLoadThroughTheImportBinder()
