@@ -43,19 +43,18 @@ namespace RenraDex.Keyboard.Mix64
             }
         }
         /// <summary>
-        /// Reads and writes ladder.dir, the same field the wind page uses, so a direction set on
-        /// one page shows on the other. Unlike speed, every set queues a report, even for the same
-        /// value.
+        /// Reads and writes stream.dir, the stream effect's own direction. Unlike speed, every set
+        /// queues a report, even for the same value.
         /// </summary>
         public byte Dir
         {
             get
             {
-                return NavigationViewModel.Instance.mixButtom.ladder.dir;
+                return NavigationViewModel.Instance.mixButtom.stream.dir;
             }
             set
             {
-                NavigationViewModel.Instance.mixButtom.ladder.dir = value;
+                NavigationViewModel.Instance.mixButtom.stream.dir = value;
                 newTaskID++;
             }
         }

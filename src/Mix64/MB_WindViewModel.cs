@@ -42,18 +42,18 @@ namespace RenraDex.Keyboard.Mix64
             }
         }
         /// <summary>
-        /// Shares ladder.dir with the stream page, so both pages read and write one direction.
-        /// Every set queues a report, changed or not.
+        /// Reads and writes wind.dir, the wind effect's own direction. Every set queues a report,
+        /// changed or not.
         /// </summary>
         public byte Dir
         {
             get
             {
-                return NavigationViewModel.Instance.mixButtom.ladder.dir;
+                return NavigationViewModel.Instance.mixButtom.wind.dir;
             }
             set
             {
-                NavigationViewModel.Instance.mixButtom.ladder.dir = value;
+                NavigationViewModel.Instance.mixButtom.wind.dir = value;
                 newTaskID++;
             }
         }

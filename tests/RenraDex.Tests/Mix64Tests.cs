@@ -219,7 +219,7 @@ namespace RenraDex.Tests
 			return LastRow(dev.sendBuf.data, dev.sendBuf.writeAddr, len);
 		}
 
-		// The backlight effects whose rows hold no colour: mode, direction (roll's own; shared by stream and wind), speed.
+		// The backlight effects whose rows hold no colour: mode, direction (each effect's own), speed.
 		[Fact]
 		public void BacklightEffectPagesSendTheirModeDirectionAndSpeedOnLoad()
 		{
@@ -230,6 +230,25 @@ namespace RenraDex.Tests
 			Assert.Equal(new byte[] { 8, 5, (byte)MB_MODE_CMD.STREAM, 0, 8, 7 }, RowOnLoad(new MB_StreamViewModel(), dev, 6, p => p.StreamSpeed = 0x0708));
 			Assert.Equal(new byte[] { 8, 5, (byte)MB_MODE_CMD.WIND, 2, 10, 9 }, RowOnLoad(new MB_WindViewModel(), dev, 6, p => p.WindSpeed = 0x090A, p => p.Dir = 2));
 			Assert.Equal(new byte[] { 8, 5, (byte)MB_MODE_CMD.STAR, 0, 12, 11, 14, 13 }, RowOnLoad(new MB_StarViewModel(), dev, 8, p => p.StarSpeed = 0x0B0C, p => p.StarCnt = 0x0D0E));
+		}
+
+		// Stream and wind send and set their own stored directions; the ladder's stays as it was.
+		[Fact]
+		public void StreamAndWindPagesSendAndSetTheirOwnDirections()
+		{
+			var (nav, dev) = OpenPage();
+			nav.mixButtom.ladder.dir = 3;
+			nav.mixButtom.stream.dir = 1;
+			nav.mixButtom.wind.dir = 2;
+			var stream = new MB_StreamViewModel();
+			var wind = new MB_WindViewModel();
+			stream.PageThread_Proc();
+			Assert.Equal(1, LastRow(dev.sendBuf.data, dev.sendBuf.writeAddr, 4)[3]);
+			wind.PageThread_Proc();
+			Assert.Equal(2, LastRow(dev.sendBuf.data, dev.sendBuf.writeAddr, 4)[3]);
+			stream.Dir = 0;
+			wind.Dir = 1;
+			Assert.Equal(new byte[] { 3, 0, 1 }, new[] { nav.mixButtom.ladder.dir, nav.mixButtom.stream.dir, nav.mixButtom.wind.dir });
 		}
 
 		// The EQ page's row (its OPEN names MessageBox, which doesn't load under Mono: the mode is set as OPEN sets it).
