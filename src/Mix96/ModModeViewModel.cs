@@ -532,10 +532,6 @@ namespace RenraDex.Keyboard.Mix96
                 NavigationViewModel.Instance.fullKeyProg.key[ FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].mod = modKey.Clone();
 
                 SendModData(modKey, FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol, PROG_CMD.PROG_SINGE_SET);
-                // The write index is advanced a second time after SendModData has already advanced
-                // it. Both advances wrap at 512.
-                NavigationViewModel.Instance.fastConnList[ NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr++;
-                NavigationViewModel.Instance.fastConnList[ NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr %= 512;
 
                 FullKeyProgViewModel.Instance.ReloadKey(FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol);
             }
