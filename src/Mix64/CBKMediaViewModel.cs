@@ -106,7 +106,7 @@ namespace RenraDex.Keyboard.Mix64
                                 break;
                             // Data 0x01 maps to slot 3, while 0x02 and 0x04 map to slots 1 and 2.
                             // This matches the button order in MeidaKeyCmd_Execute, where
-                            // MEDIA_KEY_02 is data 1.
+                            // MEDIA_KEY_04 is data 1.
                             case 0x01:
                                 _MediaKey_Checked[3] = true;
                                 break;
@@ -178,15 +178,15 @@ namespace RenraDex.Keyboard.Mix64
                     break;
                 case "MEDIA_KEY_02":
                     mediaKeyTmp.index = 1;
-                    mediaKeyTmp.data = 1;
+                    mediaKeyTmp.data = 2;
                     break;
                 case "MEDIA_KEY_03":
                     mediaKeyTmp.index = 1;
-                    mediaKeyTmp.data = 2;
+                    mediaKeyTmp.data = 4;
                     break;
                 case "MEDIA_KEY_04":
                     mediaKeyTmp.index = 1;
-                    mediaKeyTmp.data = 4;
+                    mediaKeyTmp.data = 1;
                     break;
                 case "MEDIA_KEY_05":
                     mediaKeyTmp.index = 1;
