@@ -21,13 +21,13 @@ namespace RenraDex.Keyboard.MixSe64
             DataContext = FullKeyProgViewModel.Instance;
             Loaded += (s, e) => FullKeyProgViewModel.Instance.LoadedCmd.Execute(gdKeys);
             Unloaded += (s, e) => FullKeyProgViewModel.Instance.UnloadedCmd.Execute(null);
-            // The Windows lock label shows only while NavigationViewModel.Instance.IsSuperPage is
+            // The Windows lock label shows only while NavigationViewModel.Instance.IsWinLock is
             // true. When it is false, the converter collapses the label. The binding is one-way,
             // from the shared view model.
             this.txtWinLock.SetBinding(Label.VisibilityProperty, new Binding
             {
                 Source = NavigationViewModel.Instance,
-                Path = new PropertyPath("IsSuperPage"),
+                Path = new PropertyPath("IsWinLock"),
                 Mode = BindingMode.OneWay,
                 UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged,
                 Converter = new System.Windows.Controls.BooleanToVisibilityConverter(),

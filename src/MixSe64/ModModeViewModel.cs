@@ -466,10 +466,6 @@ namespace RenraDex.Keyboard.MixSe64
                 NavigationViewModel.Instance.fullKeyProg.key[FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol].mod = Mod_key_save;
                 SendModData(Mod_key_save, FullKeyProgViewModel.Instance.curPhyRow,
                                                 FullKeyProgViewModel.Instance.curPhyCol, PROG_CMD.PROG_SINGE_SET);
-                // SendModData has already advanced writeAddr by one slot, so this step moves it
-                // one more. Each save therefore uses two slots and leaves the second one
-                // unwritten.
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr++;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr %= 512;
 
                 FullKeyProgViewModel.Instance.ReloadKey(FullKeyProgViewModel.Instance.curPhyRow,
