@@ -26,13 +26,13 @@ namespace RenraDex.Keyboard.Mon65
                 Mode = System.Windows.Data.BindingMode.TwoWay,
                 UpdateSourceTrigger = System.Windows.Data.UpdateSourceTrigger.PropertyChanged
             });
-            // Each mode button binds one-way to the same CurrentMixMode, and its own converter
+            // Each mode button binds one-way to the same MC_Mode, and its own converter
             // decides whether it shows as active. The buttons only show the mode and never set it,
             // so a new mode needs its own converter and a binding like these.
             btnMC_Eq.SetBinding(RenraDex.UserControl.ImageButton.IsActivedProperty, new System.Windows.Data.Binding()
             {
                 Source = NavigationViewModel.Instance,
-                Path = new System.Windows.PropertyPath("CurrentMixMode"),
+                Path = new System.Windows.PropertyPath("MC_Mode"),
                 Mode = System.Windows.Data.BindingMode.OneWay,
                 UpdateSourceTrigger = System.Windows.Data.UpdateSourceTrigger.PropertyChanged,
                 Converter = new MC65_EqModeConverter()
@@ -40,7 +40,7 @@ namespace RenraDex.Keyboard.Mon65
             btnMC_Breath.SetBinding(RenraDex.UserControl.ImageButton.IsActivedProperty, new System.Windows.Data.Binding()
             {
                 Source = NavigationViewModel.Instance,
-                Path = new System.Windows.PropertyPath("CurrentMixMode"),
+                Path = new System.Windows.PropertyPath("MC_Mode"),
                 Mode = System.Windows.Data.BindingMode.OneWay,
                 UpdateSourceTrigger = System.Windows.Data.UpdateSourceTrigger.PropertyChanged,
                 Converter = new MC65_BreathModeConverter()
@@ -48,7 +48,7 @@ namespace RenraDex.Keyboard.Mon65
             btnMC_Stream.SetBinding(RenraDex.UserControl.ImageButton.IsActivedProperty, new System.Windows.Data.Binding()
             {
                 Source = NavigationViewModel.Instance,
-                Path = new System.Windows.PropertyPath("CurrentMixMode"),
+                Path = new System.Windows.PropertyPath("MC_Mode"),
                 Mode = System.Windows.Data.BindingMode.OneWay,
                 UpdateSourceTrigger = System.Windows.Data.UpdateSourceTrigger.PropertyChanged,
                 Converter = new MC65_StreamModeConverter()
@@ -56,7 +56,7 @@ namespace RenraDex.Keyboard.Mon65
             btnMC_ApmGradient.SetBinding(RenraDex.UserControl.ImageButton.IsActivedProperty, new System.Windows.Data.Binding()
             {
                 Source = NavigationViewModel.Instance,
-                Path = new System.Windows.PropertyPath("CurrentMixMode"),
+                Path = new System.Windows.PropertyPath("MC_Mode"),
                 Mode = System.Windows.Data.BindingMode.OneWay,
                 UpdateSourceTrigger = System.Windows.Data.UpdateSourceTrigger.PropertyChanged,
                 Converter = new MC65_ApmGradientModeConverter()
@@ -64,7 +64,7 @@ namespace RenraDex.Keyboard.Mon65
             btnMC_ApmStream.SetBinding(RenraDex.UserControl.ImageButton.IsActivedProperty, new System.Windows.Data.Binding()
             {
                 Source = NavigationViewModel.Instance,
-                Path = new System.Windows.PropertyPath("CurrentMixMode"),
+                Path = new System.Windows.PropertyPath("MC_Mode"),
                 Mode = System.Windows.Data.BindingMode.OneWay,
                 UpdateSourceTrigger = System.Windows.Data.UpdateSourceTrigger.PropertyChanged,
                 Converter = new MC65_ApmStreamModeConverter()
@@ -72,7 +72,7 @@ namespace RenraDex.Keyboard.Mon65
             btnMC_Gradient.SetBinding(RenraDex.UserControl.ImageButton.IsActivedProperty, new System.Windows.Data.Binding()
             {
                 Source = NavigationViewModel.Instance,
-                Path = new System.Windows.PropertyPath("CurrentMixMode"),
+                Path = new System.Windows.PropertyPath("MC_Mode"),
                 Mode = System.Windows.Data.BindingMode.OneWay,
                 UpdateSourceTrigger = System.Windows.Data.UpdateSourceTrigger.PropertyChanged,
                 Converter = new MC65_GradientModeConverter()
@@ -80,7 +80,7 @@ namespace RenraDex.Keyboard.Mon65
             btnMC_Star.SetBinding(RenraDex.UserControl.ImageButton.IsActivedProperty, new System.Windows.Data.Binding()
             {
                 Source = NavigationViewModel.Instance,
-                Path = new System.Windows.PropertyPath("CurrentMixMode"),
+                Path = new System.Windows.PropertyPath("MC_Mode"),
                 Mode = System.Windows.Data.BindingMode.OneWay,
                 UpdateSourceTrigger = System.Windows.Data.UpdateSourceTrigger.PropertyChanged,
                 Converter = new MC65_StarModeConverter()
@@ -88,7 +88,7 @@ namespace RenraDex.Keyboard.Mon65
             btnMC_Normally.SetBinding(RenraDex.UserControl.ImageButton.IsActivedProperty, new System.Windows.Data.Binding()
             {
                 Source = NavigationViewModel.Instance,
-                Path = new System.Windows.PropertyPath("CurrentMixMode"),
+                Path = new System.Windows.PropertyPath("MC_Mode"),
                 Mode = System.Windows.Data.BindingMode.OneWay,
                 UpdateSourceTrigger = System.Windows.Data.UpdateSourceTrigger.PropertyChanged,
                 Converter = new MC65_NormallyModeConverter()
@@ -96,7 +96,7 @@ namespace RenraDex.Keyboard.Mon65
             btnMC_Blink.SetBinding(RenraDex.UserControl.ImageButton.IsActivedProperty, new System.Windows.Data.Binding()
             {
                 Source = NavigationViewModel.Instance,
-                Path = new System.Windows.PropertyPath("CurrentMixMode"),
+                Path = new System.Windows.PropertyPath("MC_Mode"),
                 Mode = System.Windows.Data.BindingMode.OneWay,
                 UpdateSourceTrigger = System.Windows.Data.UpdateSourceTrigger.PropertyChanged,
                 Converter = new MC65_BlinkModeConverter()
@@ -104,7 +104,7 @@ namespace RenraDex.Keyboard.Mon65
             btnMC_ApmReptile.SetBinding(RenraDex.UserControl.ImageButton.IsActivedProperty, new System.Windows.Data.Binding()
             {
                 Source = NavigationViewModel.Instance,
-                Path = new System.Windows.PropertyPath("CurrentMixMode"),
+                Path = new System.Windows.PropertyPath("MC_Mode"),
                 Mode = System.Windows.Data.BindingMode.OneWay,
                 UpdateSourceTrigger = System.Windows.Data.UpdateSourceTrigger.PropertyChanged,
                 Converter = new MC65_ApmReptileModeConverter()
