@@ -695,8 +695,8 @@ namespace RenraDex.Keyboard.Pro17
         /// </summary>
         private void MeResetButton(byte row, byte col)
         {
-            // Unlike lock and save this has no connection check, so with conn_index -1 the queue
-            // access throws.
+            // As in lock and save, with conn_index -1 nothing changes and nothing is queued.
+            if (NavigationViewModel.Instance.conn_index == -1) return;
             UInt16 allStep;
 
             MainWindowViewModel.Instance.EnabledLevel--;

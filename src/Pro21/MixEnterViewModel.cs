@@ -576,12 +576,13 @@ namespace RenraDex.Keyboard.Pro21
         }
 
         /// <summary>
-        /// Requires conn_index to name an open connection, since it indexes fastConnList directly.
+        /// With no connection (conn_index -1) nothing changes and nothing is queued.
         /// Restores mode 1, no custom RGB and colour FF/00/FF. For a single key it also clears the
         /// lock and replaces the custom program, with rollDelay 200.
         /// </summary>
         private void Reset(byte curKeyColNum, byte curKeyRowNum)
         {
+            if (NavigationViewModel.Instance.conn_index == -1) return;
             MainWindowViewModel.Instance.EnabledLevel--;
             ushort allstep;
 

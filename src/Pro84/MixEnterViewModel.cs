@@ -608,8 +608,8 @@ namespace RenraDex.Keyboard.Pro84
         #region 重置
         private void ResetMixEnter(byte col, byte row)
         {
-            // Unlike lock and save, this runs without checking conn_index, so conn_index must not
-            // be -1 here.
+            // As in lock and save, with conn_index -1 nothing changes and nothing is queued.
+            if (NavigationViewModel.Instance.conn_index == -1) return;
             MainWindowViewModel.Instance.EnabledLevel--;
             if (col == 0xFF && row == 0xFF)    //重置全键盘
             {
