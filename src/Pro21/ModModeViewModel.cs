@@ -238,14 +238,14 @@ namespace RenraDex.Keyboard.Pro21
         this.tmp_key.mouseY = (ushort) 8;
         this.DesContent = KeyList.mouseStr[(int) KeyList.MOUSE_DOWN_INDEX];
       }
-      else if (a == "Mouse_Left")
+      else if (a == "Mouse_Move_Left")
       {
         this.tmp_key.mouseX = (ushort) 65528;
         this.DesContent = KeyList.mouseStr[(int) KeyList.MOUSE_LEFT_INDEX];
       }
       else
       {
-        if (!(a == "Mouse_Right"))
+        if (!(a == "Mouse_Move_Right"))
           return;
         this.tmp_key.mouseX = (ushort) 8;
         this.DesContent = KeyList.mouseStr[(int) KeyList.MOUSE_RIGHT_INDEX];

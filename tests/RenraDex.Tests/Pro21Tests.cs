@@ -250,6 +250,24 @@ namespace RenraDex.Tests
 			Assert.Equal(4, nav.fastConnList[0].mb_mode);
 		}
 
+		// The remap page's mouse commands: the buttons and the sideways moves each set their own field.
+		[Fact]
+		public void MouseButtonsAndSidewaysMovesAreTwoActions()
+		{
+			var page = new ModModeViewModel();
+			var field = typeof(ModModeViewModel).GetField("tmp_key", BindingFlags.NonPublic | BindingFlags.Instance);
+			field.SetValue(page, new ModKey());
+
+			page.ModMouseCmd.Execute("Mouse_Left");
+			var key = (ModKey)field.GetValue(page);
+			Assert.Equal((1, 0), (key.mouseButton, key.mouseX));
+
+			page.ModMouseCmd.Execute("Mouse_Move_Left");
+			Assert.Equal((0, 0xFFF8), (key.mouseButton, key.mouseX));
+			page.ModMouseCmd.Execute("Mouse_Move_Right");
+			Assert.Equal((0, 8), (key.mouseButton, key.mouseX));
+		}
+
 		// Loading the steady-light page runs OPEN.
 		[Fact]
 		public void NormallyPageOpensOnLoad()
