@@ -57,18 +57,17 @@ namespace RenraDex.Keyboard.U87
         }
 
         /// <summary>
-        /// Direction is read from and written to mixButtom.ladder, so it is shared with every page
-        /// that uses ladder.dir, including wind.
+        /// Direction is stored in mixButtom.stream's own dir field.
         /// </summary>
         public byte Dir
         {
             get
             {
-                return NavigationViewModel.Instance.mixButtom.ladder.dir;
+                return NavigationViewModel.Instance.mixButtom.stream.dir;
             }
             set
             {
-                NavigationViewModel.Instance.mixButtom.ladder.dir = value;
+                NavigationViewModel.Instance.mixButtom.stream.dir = value;
                 newTaskID++;
             }
         }
@@ -203,7 +202,7 @@ namespace RenraDex.Keyboard.U87
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[
                                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 8] = IsCustomRGB;
 
-                // Byte 3 carries the direction shared through ladder.dir.
+                // Byte 3 carries the stream's own direction.
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[
                                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 3] = Dir;
 

@@ -56,18 +56,17 @@ namespace RenraDex.Keyboard.U87
         }
 
         /// <summary>
-        /// Direction is kept in mixButtom.ladder, shared with the stream page, so changing it here
-        /// also changes it there.
+        /// Direction is stored in mixButtom.wind's own dir field.
         /// </summary>
         public byte Dir
         {
             get
             {
-                return NavigationViewModel.Instance.mixButtom.ladder.dir;
+                return NavigationViewModel.Instance.mixButtom.wind.dir;
             }
             set
             {
-                NavigationViewModel.Instance.mixButtom.ladder.dir = value;
+                NavigationViewModel.Instance.mixButtom.wind.dir = value;
                 newTaskID++;
             }
         }

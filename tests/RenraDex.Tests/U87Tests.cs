@@ -191,5 +191,18 @@ namespace RenraDex.Tests
 			page.LoadedCmd.Execute(null);
 			Assert.True(page.IsEnabled);
 		}
+
+		// The stream and wind pages show and set (and their reports send) their own direction; the ladder's stays.
+		[Fact]
+		public void StreamAndWindPagesKeepTheirOwnDirection()
+		{
+			var nav = NavigationViewModel.Instance = new NavigationViewModel();
+			nav.mixButtom.ladder.dir = 1; nav.mixButtom.stream.dir = 2; nav.mixButtom.wind.dir = 3;
+			var stream = new MB_StreamViewModel();
+			var wind = new MB_WindViewModel();
+			Assert.Equal(new byte[] { 2, 3 }, new[] { stream.Dir, wind.Dir });
+			stream.Dir = 0; wind.Dir = 0;
+			Assert.Equal(1, nav.mixButtom.ladder.dir);
+		}
 	}
 }
