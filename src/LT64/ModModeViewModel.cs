@@ -491,11 +491,6 @@ namespace RenraDex.Keyboard.LT64
 
                 SendModData(_mod_key, FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol, PROG_CMD.PROG_SINGE_SET);
 
-                // The send index moves forward here as well as inside SendModData, so a save
-                // advances writeAddr by two rows in total.
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr++;
-                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr %= 512;
-
                 // Reloading redraws the pressed state for this key after its setting has changed.
                 FullKeyProgViewModel.Instance.ReloadKey(FullKeyProgViewModel.Instance.curPhyRow, FullKeyProgViewModel.Instance.curPhyCol);    // 刷新键当前按下的状态
             }
