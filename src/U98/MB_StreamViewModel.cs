@@ -78,15 +78,14 @@ namespace RenraDex.Keyboard.U98
         #region UI_Mode
 
         /// <summary>
-        /// Reads and writes ladder.dir, not a stream field, so this value is shared with every page
-        /// that uses that field, including the wind page.
+        /// Reads and writes stream.dir, the stream effect's own direction.
         /// </summary>
         public byte Dir
         {
-            get { return NavigationViewModel.Instance.mixButtom.ladder.dir; }
+            get { return NavigationViewModel.Instance.mixButtom.stream.dir; }
             set
             {
-                NavigationViewModel.Instance.mixButtom.ladder.dir = value;
+                NavigationViewModel.Instance.mixButtom.stream.dir = value;
                 newTaskID++;
             }
         }

@@ -78,15 +78,14 @@ namespace RenraDex.Keyboard.U98
         #region UI_Mode
 
         /// <summary>
-        /// Uses ladder.dir, the same field the stream page uses, so changing direction here also
-        /// changes it there.
+        /// Reads and writes wind.dir, the wind effect's own direction.
         /// </summary>
         public byte Dir
         {
-            get { return NavigationViewModel.Instance.mixButtom.ladder.dir; }
+            get { return NavigationViewModel.Instance.mixButtom.wind.dir; }
             set
             {
-                NavigationViewModel.Instance.mixButtom.ladder.dir = value;
+                NavigationViewModel.Instance.mixButtom.wind.dir = value;
                 newTaskID++;
             }
         }

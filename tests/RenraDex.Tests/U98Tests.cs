@@ -176,5 +176,16 @@ namespace RenraDex.Tests
 					Assert.Equal(f.FieldType, binder.BindToType(f.FieldType.Assembly.FullName, f.FieldType.FullName));
 			Assert.Throws<SerializationException>(() => new BinaryFormatter { Binder = binder }.Deserialize(Saved(new System.Collections.ArrayList())));
 		}
+
+		// The stream and wind pages each keep their own direction; neither touches the ladder's.
+		[Fact]
+		public void StreamAndWindDirectionsAreTheirOwn()
+		{
+			var (nav, _) = OpenPage();
+			new MB_StreamViewModel().Dir = 2;
+			new MB_WindViewModel().Dir = 1;
+			Assert.Equal(new byte[] { 2, 1, 0 }, new[] { nav.mixButtom.stream.dir, nav.mixButtom.wind.dir, nav.mixButtom.ladder.dir });
+			Assert.Equal(2, new MB_StreamViewModel().Dir);
+		}
 	}
 }
