@@ -466,18 +466,18 @@ namespace RenraDex.Keyboard.ID68
         }
 
         /// <summary>
-        /// Writes straight through to MixEQ_Plus. This page holds no state for it and raises no
-        /// change notification.
+        /// Reads and writes the inverse of MixEQ's manual flag. This page holds no state for it and
+        /// raises no change notification.
         /// </summary>
         public bool IsSoundDeviceAuto
         {
             get
             {
-                return MixEQ.Instance._is_device_manual;
+                return !MixEQ.Instance._is_device_manual;
             }
             set
             {
-                MixEQ.Instance._is_device_manual = value;
+                MixEQ.Instance._is_device_manual = !value;
             }
         }
 

@@ -400,13 +400,13 @@ namespace RenraDex.Keyboard.LT67
         }
         
         /// <summary>
-        /// The name and the field it wraps are opposite in meaning. The value is passed through as
-        /// is.
+        /// The name and the field it wraps are opposite in meaning, so the value is inverted both
+        /// ways.
         /// </summary>
         public bool IsSoundDeviceAuto
         {
-            get { return MixEQ.Instance._is_device_manual; }
-            set { MixEQ.Instance._is_device_manual = value; }
+            get { return !MixEQ.Instance._is_device_manual; }
+            set { MixEQ.Instance._is_device_manual = !value; }
         }
 
         public override void LoadedCmd_Execute(object parameter)

@@ -301,18 +301,17 @@ namespace RenraDex.Keyboard.M75F
             }
         }
         /// <summary>
-        /// The name says auto but the getter returns the _is_device_manual field unchanged. The
-        /// value is passed through without inversion.
+        /// The name says auto and the field says manual, so the value is inverted both ways.
         /// </summary>
         public bool IsSoundDeviceAuto
         {
             get
             {
-                return MixEQ.Instance._is_device_manual;
+                return !MixEQ.Instance._is_device_manual;
             }
             set
             {
-                MixEQ.Instance._is_device_manual = value;
+                MixEQ.Instance._is_device_manual = !value;
             }
         }
         #region Cmd

@@ -443,13 +443,12 @@ namespace RenraDex.Keyboard.U98
         {
             get
             {
-                // The name says auto but the field says manual; both are kept as they stand and
-                // read or write the same flag.
-                return MixEQ.Instance._is_device_manual;
+                // The field says manual, so automatic is its inverse.
+                return !MixEQ.Instance._is_device_manual;
             }
             set
             {
-                MixEQ.Instance._is_device_manual = value ;
+                MixEQ.Instance._is_device_manual = !value ;
             }
         }
         #endregion 
