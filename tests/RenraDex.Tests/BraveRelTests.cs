@@ -192,5 +192,15 @@ namespace RenraDex.Tests
 			page.PageThread_Proc();
 			Assert.Equal(new byte[] { 8, 9, 2, 0x50, 0x01 }, LastRow(dev.sendBuf.data, dev.sendBuf.writeAddr, 5));
 		}
+
+		// The shift, control and alt keys and the punctuation from semicolon to backquote sit at their own codes.
+		[Fact]
+		public void KeyTableFindsModifierAndPunctuationKeysAtTheirCodes()
+		{
+			Assert.Equal(new byte[] { 4, 0 }, new[] { KeyList.VK_TO_INDEX[0xA0, 0], KeyList.VK_TO_INDEX[0xA0, 1] });   // left shift
+			Assert.Equal(new byte[] { 5, 9 }, new[] { KeyList.VK_TO_INDEX[0xA5, 0], KeyList.VK_TO_INDEX[0xA5, 1] });   // right alt
+			Assert.Equal(new byte[] { 3, 10 }, new[] { KeyList.VK_TO_INDEX[0xBA, 0], KeyList.VK_TO_INDEX[0xBA, 1] });  // semicolon
+			Assert.Equal(new byte[] { 1, 0 }, new[] { KeyList.VK_TO_INDEX[0xC0, 0], KeyList.VK_TO_INDEX[0xC0, 1] });   // backquote
+		}
 	}
 }
