@@ -40,7 +40,7 @@ namespace RenraDex.Keyboard.SK98
         private void Storyboard_Completed_D(object sender, EventArgs e)
         {
             // Raised when sbExit finishes. The colour panel's TwoWay binding has already written
-            // each pick to MB_NormallyViewModel.SelectBrush as it changed, so moving to the empty
+            // each pick to MB_NormallyViewModel.NormallyColor as it changed, so moving to the empty
             // page keeps the chosen brush.
             MixButtomViewModel.Instance.PageCmd.Execute(MixButtomPageCmd.SUB_CLOSE_OVER.ToString());
         }
