@@ -217,5 +217,13 @@ namespace RenraDex.Tests
 			page.IsNaviEnabled = false;
 			Assert.Equal("IsNaviEnabled", name);
 		}
+
+		// Each bottom-row letter and punctuation key, looked up through the key-code table, shows its own label.
+		[Fact]
+		public void BottomRowKeysShowTheirOwnLabels()
+		{
+			foreach (var (vk, label) in new[] { (0x5A, "Z"), (0x58, "X"), (0x43, "C"), (0x56, "V"), (0x42, "B"), (0x4E, "N"), (0x4D, "M"), (0xBC, ","), (0xBE, "."), (0xBF, "/") })
+				Assert.Equal(label, KeyList.keyStr[KeyList.VK_TO_INDEX[vk, 0], KeyList.VK_TO_INDEX[vk, 1]]);
+		}
 	}
 }
