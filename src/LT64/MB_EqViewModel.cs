@@ -471,17 +471,17 @@ namespace RenraDex.Keyboard.LT64
         }
 
         /// <summary>
-        /// Passes straight through to MixEQ_Plus without raising a change notification.
+        /// Reads and writes the inverse of MixEQ._is_device_manual, without raising a change notification.
         /// </summary>
         public bool IsSoundDeviceAuto
         {
             get
             {
-                return MixEQ.Instance._is_device_manual;
+                return !MixEQ.Instance._is_device_manual;
             }
             set
             {
-                MixEQ.Instance._is_device_manual = value;
+                MixEQ.Instance._is_device_manual = !value;
             }
         }
 

@@ -435,10 +435,10 @@ namespace RenraDex.Keyboard.M64F
 
         public bool IsSoundDeviceAuto
         {
-            get { return MixEQ.Instance._is_device_manual; }
+            get { return !MixEQ.Instance._is_device_manual; }
             set
             {
-                MixEQ.Instance._is_device_manual = value;
+                MixEQ.Instance._is_device_manual = !value;
             }
         }
         #endregion

@@ -263,18 +263,18 @@ namespace RenraDex.Keyboard.M96F
         }
 
         /// <summary>
-        /// The name and the field it wraps read opposite ways; the value is passed through
-        /// unchanged with no inversion.
+        /// The name and the field it wraps read opposite ways, so the value is inverted both
+        /// ways.
         /// </summary>
         public bool IsSoundDeviceAuto 
         {
             get
             {
-                return MixEQ.Instance._is_device_manual;
+                return !MixEQ.Instance._is_device_manual;
             }
             set
             {
-                MixEQ.Instance._is_device_manual = value;
+                MixEQ.Instance._is_device_manual = !value;
             }
         }
 

@@ -265,10 +265,10 @@ namespace RenraDex.Keyboard.Mix96
 
         public bool IsSoundDeviceAuto
         {
-            // The getter and setter pass the value straight through to
-            // MixEQ.Instance._is_device_manual with no inversion.
-            get { return MixEQ.Instance._is_device_manual; }
-            set { MixEQ.Instance._is_device_manual = value; }
+            // The getter and setter invert the value to and from
+            // MixEQ.Instance._is_device_manual.
+            get { return !MixEQ.Instance._is_device_manual; }
+            set { MixEQ.Instance._is_device_manual = !value; }
         }
 
         public override void LoadedCmd_Execute(object parameter)

@@ -245,13 +245,13 @@ namespace RenraDex.Keyboard.SK75
             }
         }
         /// <summary>
-        /// The getter and setter pass the value straight through to
-        /// MixEQ.Instance._is_device_manual without inverting it.
+        /// The getter and setter invert the value to and from
+        /// MixEQ.Instance._is_device_manual.
         /// </summary>
         public bool IsSoundDeviceAuto
         {
-            get {  return MixEQ.Instance._is_device_manual; }
-            set { MixEQ.Instance._is_device_manual = value; }
+            get {  return !MixEQ.Instance._is_device_manual; }
+            set { MixEQ.Instance._is_device_manual = !value; }
         }
         public override void LoadedCmd_Execute(object parameter)
         {

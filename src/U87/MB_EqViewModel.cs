@@ -376,15 +376,15 @@ namespace RenraDex.Keyboard.U87 {
             }
         }
         /// <summary>
-        /// Read and write go straight to MixEQ.Instance._is_device_manual, with no change event and
+        /// Read and write invert MixEQ.Instance._is_device_manual, with no change event and
         /// no newTaskID bump.
         /// </summary>
         public bool IsSoundDeviceAuto {
             get {
-                return MixEQ.Instance._is_device_manual;
+                return !MixEQ.Instance._is_device_manual;
             }
             set {
-                MixEQ.Instance._is_device_manual = value;
+                MixEQ.Instance._is_device_manual = !value;
             }
         }
         public override void LoadedCmd_Execute(object parameter) {

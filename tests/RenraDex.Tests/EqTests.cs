@@ -147,5 +147,23 @@ namespace RenraDex.Tests
             Assert.Equal("{0.0.0.00000000}.{42}", read.manual_device_id);
             Directory.Delete(dir, true);
         }
+
+        // Each model's EQ page shows the inverse of MixEQ's manual flag in its automatic-device box and sets it inverted.
+        [Fact]
+        public void EqPagesAutomaticDeviceIsTheInverseOfManual()
+        {
+            bool was = MixEQ.Instance._is_device_manual;
+            foreach (Type t in new[] { typeof(Keyboard.LT64.MB_EqViewModel), typeof(Keyboard.M64F.MB_EqViewModel), typeof(Keyboard.M96F.MB_EqViewModel),
+                typeof(Keyboard.Mix96.MB_EqViewModel), typeof(Keyboard.SK75.MB_EqViewModel), typeof(Keyboard.U87.MB_EqViewModel) })
+            {
+                object eq = FormatterServices.GetUninitializedObject(t);
+                PropertyInfo auto = t.GetProperty("IsSoundDeviceAuto");
+                MixEQ.Instance._is_device_manual = true;
+                Assert.False((bool)auto.GetValue(eq), t.FullName);
+                auto.SetValue(eq, true);
+                Assert.False(MixEQ.Instance._is_device_manual, t.FullName);
+            }
+            MixEQ.Instance._is_device_manual = was;
+        }
     }
 }
