@@ -88,8 +88,8 @@ namespace RenraDex.Keyboard.U98
                     media_key = NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].media.Clone();
 
                     // The mapping must be the inverse of MeidaKeyCmd_Execute: for example M1
-                    // writes data 1, and data 1 checks slot 1; M3 writes data 4, which checks
-                    // slot 3.
+                    // writes data 1, and data 1 checks slot 3, not slot 1. The check order is 0,
+                    // 2, 4, 1, 8, 16 and so on.
                     if (media_key.index == 1)
                     {
                         // Any data value not listed leaves every flag clear, and the page shows no
@@ -100,13 +100,13 @@ namespace RenraDex.Keyboard.U98
                                 mediaKey_Checked[0] = true;
                                 break;
                             case 2:
-                                mediaKey_Checked[2] = true;
+                                mediaKey_Checked[1] = true;
                                 break;
                             case 4:
-                                mediaKey_Checked[3] = true;
+                                mediaKey_Checked[2] = true;
                                 break;
                             case 1:
-                                mediaKey_Checked[1] = true;
+                                mediaKey_Checked[3] = true;
                                 break;
                             case 8:
                                 mediaKey_Checked[4] = true;
