@@ -88,8 +88,8 @@ namespace RenraDex.Keyboard.U98
                     media_key = NavigationViewModel.Instance.cbkProg.key[ComboKeyProgViewModel.Instance.new_cbk_index].media.Clone();
 
                     // The mapping must be the inverse of MeidaKeyCmd_Execute: for example M1
-                    // writes data 1, and data 1 checks slot 3, not slot 1. The check order is 0,
-                    // 2, 4, 1, 8, 16 and so on.
+                    // writes data 2, and data 2 checks slot 1. The check order is 0, 2, 4, 1, 8,
+                    // 16 and so on.
                     if (media_key.index == 1)
                     {
                         // Any data value not listed leaves every flag clear, and the page shows no
@@ -201,15 +201,15 @@ namespace RenraDex.Keyboard.U98
                     break;
                 case "M1":
                     media_key.index = 1;
-                    media_key.data = 1;
+                    media_key.data = 2;
                     break;
                 case "M2":
                     media_key.index = 1;
-                    media_key.data = 2;
+                    media_key.data = 4;
                     break;
                 case "M3":
                     media_key.index = 1;
-                    media_key.data = 4;
+                    media_key.data = 1;
                     break;
                 case "M4":
                     media_key.index = 1;
