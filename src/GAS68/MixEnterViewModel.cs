@@ -591,8 +591,8 @@ namespace RenraDex.Keyboard.GAS68
         }
         private void ResetKey(byte col, byte row)
         {
-            // Reset does not check conn_index, so it relies on a connection being present when it
-            // is called.
+            // As in lock and save, with conn_index -1 nothing changes and nothing is queued.
+            if (NavigationViewModel.Instance.conn_index == -1) return;
             MainWindowViewModel.Instance.EnabledLevel--;
             if (col == 255 && row == 255)
             {

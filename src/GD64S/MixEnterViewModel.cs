@@ -629,8 +629,8 @@ namespace RenraDex.Keyboard.GD64S
         /// <param name="curRow">所在矩阵行</param>
         private void SetCurKeyInit(byte curCol, byte curRow)
         {
-            // This path does not check conn_index, so with no connection the index of -1 makes the
-            // queue access throw after the local reset is already done.
+            // As in lock and save, with conn_index -1 nothing changes and nothing is queued.
+            if (NavigationViewModel.Instance.conn_index == -1) return;
             MainWindowViewModel.Instance.EnabledLevel--;
             if (curCol == 255 && curRow == 255) //如果是总体
             {

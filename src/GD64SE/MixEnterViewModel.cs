@@ -445,8 +445,8 @@ namespace RenraDex.Keyboard.GD64SE
         }
         void ResetBtn(byte a, byte b)
         {
-            // Sends without checking conn_index, so a disconnected device (-1) makes the list
-            // index throw.
+            // As in lock and save, with conn_index -1 nothing changes and nothing is queued.
+            if (NavigationViewModel.Instance.conn_index == -1) return;
             MainWindowViewModel.Instance.EnabledLevel--;
             ushort allStep;
             if (a == 255 && b == 255)

@@ -617,6 +617,7 @@ namespace RenraDex.Keyboard.ID68
 
         void keyReset(byte col, byte row)
         {
+            if (NavigationViewModel.Instance.conn_index == -1) return;
             // EnabledLevel is lowered before the device traffic. Every path that lowers it must be
             // matched by a raise elsewhere, or the window stays disabled.
             MainWindowViewModel.Instance.EnabledLevel--;

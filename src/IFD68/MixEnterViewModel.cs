@@ -682,8 +682,8 @@ namespace RenraDex.Keyboard.IFD68
         /// </summary>
         private void ME_Reset(byte colNum, byte rowNum)
         {
-            // Unlike lock and save, this path does not check conn_index, so it relies on a device
-            // being connected.
+            // As in lock and save, with conn_index -1 nothing changes and nothing is queued.
+            if (-1 == NavigationViewModel.Instance.conn_index) return;
             MainWindowViewModel.Instance.EnabledLevel--;
             ushort allStep;
 

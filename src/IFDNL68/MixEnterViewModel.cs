@@ -630,6 +630,7 @@ namespace RenraDex.Keyboard.IFDNL68
         #region 复位按键命令
         private void ResetKey(byte col, byte row)
         {
+            if (NavigationViewModel.Instance.conn_index == -1) return;
             MainWindowViewModel.Instance.EnabledLevel--;
 
             // Whole-board reset restores the board mode, colour and custom flag only; per-key data

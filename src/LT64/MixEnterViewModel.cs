@@ -682,7 +682,8 @@ namespace RenraDex.Keyboard.LT64
         // 混合灯复位
         private void MixEnterReset(byte curCol, byte curRow)
         {
-            // Unlike VKLock, this does not check conn_index, so it expects a connected device.
+            // As in VKLock and ME_Save, with conn_index -1 nothing changes and nothing is queued.
+            if (NavigationViewModel.Instance.conn_index == -1) return;
             MainWindowViewModel.Instance.EnabledLevel--;
             if (curCol == 255 && curRow == 255)
             {

@@ -622,6 +622,7 @@ namespace RenraDex.Keyboard.LT67
         /// <param name="row">纵坐标</param>
         private void ResetTheKey(byte col, byte row)
         {
+            if (NavigationViewModel.Instance.conn_index == -1) return;
             MainWindowViewModel.Instance.EnabledLevel--;
             // Resetting the whole board only restores the board-wide mode and colour. Individual
             // key settings are left as they are.

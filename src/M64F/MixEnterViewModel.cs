@@ -716,8 +716,9 @@ namespace RenraDex.Keyboard.M64F
         /// </summary>
         void iResetMEKey(byte curX, byte curY)
         {
-            // EnabledLevel is lowered once for each command queued here. Reset always queues
-            // exactly one record.
+            if (NavigationViewModel.Instance.conn_index == -1) return;
+            // EnabledLevel is lowered once for each command queued here. With a connection, reset
+            // queues exactly one record.
             MainWindowViewModel.Instance.EnabledLevel -= 1;
             ushort allStep;
             if (curX == 255 && curY == 255)

@@ -664,6 +664,7 @@ namespace RenraDex.Keyboard.M75F
         /// <param name="phy_row">行号</param>
         private void ResetedClick(byte phy_col, byte phy_row)
         {
+            if (NavigationViewModel.Instance.conn_index == -1) return;
             MainWindowViewModel.Instance.EnabledLevel--;
             
             //按键的初始化 Mode RGB等等

@@ -610,7 +610,8 @@ namespace RenraDex.Keyboard.M96F
         }
         private void meb_reset(byte phy_col, byte phy_row)
         {
-            // Unlike meb_lock, this path does not check conn_index before indexing fastConnList.
+            // As in meb_lock and ME_Save, with conn_index -1 nothing changes and nothing is queued.
+            if (NavigationViewModel.Instance.conn_index == -1) return;
             --MainWindowViewModel.Instance.EnabledLevel;
             ushort allStep;
             // A column and row of 255 and 255 is the sentinel for the whole-board entry. The

@@ -819,8 +819,8 @@ namespace RenraDex.Keyboard.MC65
         /// <param name="b">行数</param>
         private void ME_KeyReset(byte a, byte b)
         {
-            // Unlike lock and save, this method does not check conn_index, so with no device
-            // connected the send-buffer lookup uses index -1.
+            // As in lock and save, with conn_index -1 nothing changes and nothing is queued.
+            if (NavigationViewModel.Instance.conn_index == -1) return;
             MainWindowViewModel.Instance.EnabledLevel--;
 
             ushort allStep;

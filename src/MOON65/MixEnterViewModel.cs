@@ -588,8 +588,8 @@ namespace RenraDex.Keyboard.MOON65
         /// <param name="row">行</param>
         private void KeyResetCmd(byte col, byte row)
         {
-            // Unlike KeyLockCmd, this method does not check conn_index against -1 before indexing
-            // fastConnList, so it relies on the caller having a live connection.
+            // As in KeyLockCmd and ME_Save, with conn_index -1 nothing changes and nothing is queued.
+            if (NavigationViewModel.Instance.conn_index == -1) return;
             MainWindowViewModel.Instance.EnabledLevel--;      //关闭隐式消息运行
             // The column and row pair 255, 255 means the whole-board button. In that case the
             // entire_* fields are reset and no per-key cell is touched. The defaults are mode 1,

@@ -655,6 +655,7 @@ namespace RenraDex.Keyboard.Mix64
         //重置选定按键
         private void KeyReset(byte _curKeyColNum, byte _curKeyRowNum)
         {
+            if (NavigationViewModel.Instance.conn_index == -1) return;
             MainWindowViewModel.Instance.EnabledLevel--;
 
             // The whole board only resets its mode and colour; a single key also loses its lock

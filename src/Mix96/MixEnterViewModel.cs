@@ -619,6 +619,7 @@ namespace RenraDex.Keyboard.Mix96
         /// </summary>
         private void SetFactoryModel(byte colNum, byte rowNum)
         {
+            if (NavigationViewModel.Instance.conn_index == -1) return;
             MainWindowViewModel.Instance.EnabledLevel--;
             //设置全局设定
             if (colNum == 0xFF && rowNum == 0xFF)

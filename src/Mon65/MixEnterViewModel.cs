@@ -683,8 +683,8 @@ namespace RenraDex.Keyboard.Mon65
 
         private void ResetKey(byte col, byte row)
         {
-            // Unlike LockKey this does not check conn_index, so with no device connected
-            // fastConnList[-1] throws, and EnabledLevel has already been lowered.
+            // As in LockKey and ME_Save, with conn_index -1 nothing changes and nothing is queued.
+            if (NavigationViewModel.Instance.conn_index == -1) return;
             MainWindowViewModel.Instance.EnabledLevel--;
 
             // 重置后，数据同步

@@ -568,6 +568,7 @@ namespace RenraDex.Keyboard.Pro96
         /// </summary>
         void ResetCmd_Execute(byte col, byte row)
         {
+            if (NavigationViewModel.Instance.conn_index == -1) return;
             --MainWindowViewModel.Instance.EnabledLevel;
             if (col == 255 && row == 255)
             {
@@ -593,8 +594,7 @@ namespace RenraDex.Keyboard.Pro96
             // longer contributes its steps.
             UInt16 AllStep = GetAllStep();//更新AllStep在MixEnter_Save会使用到
             // The step total goes little-endian into bytes 3-4, e.g. 300 becomes 44 and 1; byte 2
-            // = 1 marks this packet as a reset. Unlike lock and save, no connection check is made
-            // here, so conn_index -1 would index the list out of range.
+            // = 1 marks this packet as a reset.
             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 3] = (byte)AllStep;
             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 4] = (byte)(AllStep >> 8);
             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = 8;

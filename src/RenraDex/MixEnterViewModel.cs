@@ -605,8 +605,8 @@ namespace RenraDex
                 //重置
                 private void Reset_Action(Byte a, Byte b)
                 {
-                    // Unlike lock and save, reset has no check for conn_index being -1 before it
-                    // indexes fastConnList.
+                    // As in lock and save, with conn_index -1 nothing changes and nothing is queued.
+                    if (NavigationViewModel.Instance.conn_index == -1) return;
                     MainWindowViewModel.Instance.EnabledLevel--;
 
                     if (a == 255 && b == 255)   //整体

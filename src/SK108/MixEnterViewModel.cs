@@ -586,6 +586,7 @@ namespace RenraDex.Keyboard.SK108
         /// </summary>
         void Reset(byte curCol, byte curRow)
         {
+            if (NavigationViewModel.Instance.conn_index == -1) return;
             MainWindowViewModel.Instance.EnabledLevel--;
             if (curCol == 255 && curRow == 255)
             {

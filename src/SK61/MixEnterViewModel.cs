@@ -528,11 +528,11 @@ namespace RenraDex.Keyboard.SK61
             }
         }
         /// <summary>
-        /// Unlike lock and save, this does not check conn_index, so with no connection the buffer
-        /// indexing uses -1.
+        /// As in lock and save, with conn_index -1 nothing changes and nothing is queued.
         /// </summary>
         void ResetKey(byte col, byte row)
         {
+            if (NavigationViewModel.Instance.conn_index == -1) return;
             MainWindowViewModel.Instance.EnabledLevel--;
             if (col == 0xFF && row == 0xFF)
             {

@@ -559,11 +559,11 @@ namespace RenraDex.Keyboard.SK68
         }
 
         /// <summary>
-        /// Unlike lock and save, this method does not check conn_index, so it needs a connected
-        /// device; with conn_index at -1, indexing fastConnList throws.
+        /// As in lock and save, with conn_index -1 nothing changes and nothing is queued.
         /// </summary>
         private void ResetCmd_Execute(byte a, byte b)
         {
+            if (NavigationViewModel.Instance.conn_index == -1) return;
             MainWindowViewModel.Instance.EnabledLevel--;
             if (a == 255 && b == 255)
             {

@@ -593,6 +593,7 @@ namespace RenraDex.Keyboard.SK75
         /// </summary>
         private void Reset(Byte col, Byte row)
         {
+            if (NavigationViewModel.Instance.conn_index == -1) return;
             MainWindowViewModel.Instance.EnabledLevel--;
             if (col == 255 && row == 255)
             {

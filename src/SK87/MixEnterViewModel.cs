@@ -547,8 +547,8 @@ namespace RenraDex.Keyboard.SK87
 
         private void Reset(byte a, byte b)
         {
-            // Unlike Lock_MEB and ME_Save, this method does not check conn_index, so it assumes a
-            // device is connected.
+            // As in Lock_MEB and ME_Save, with conn_index -1 nothing changes and nothing is queued.
+            if (NavigationViewModel.Instance.conn_index == -1) return;
             ushort allStep;
             MainWindowViewModel.Instance.EnabledLevel--;
             if (a == 0xff && b == 0xff)

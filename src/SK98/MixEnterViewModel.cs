@@ -522,6 +522,7 @@ namespace RenraDex.Keyboard.SK98
         }
         private void Reset_SendCmd(byte row, byte col)
         {
+            if (NavigationViewModel.Instance.conn_index == -1) return;
             MainWindowViewModel.Instance.EnabledLevel -= 1;
             if (row == 255 && col == 255)
             {

@@ -611,8 +611,8 @@ namespace RenraDex.Keyboard.U98
         /// </summary>
         private void MixEnterReset_Save()
         {
-            // Unlike lock and save, this path runs without checking conn_index, so it needs a
-            // connected device.
+            // As in lock and save, with conn_index -1 nothing changes and nothing is queued.
+            if (NavigationViewModel.Instance.conn_index == -1) return;
             MainWindowViewModel.Instance.EnabledLevel--;
             if (curKeyColNum == 255 && curKeyRowNum == 255)
             {
