@@ -209,5 +209,13 @@ namespace RenraDex.Tests
 			page.LoadedCmd.Execute(null);
 			Assert.True(page.IsEnabled);
 		}
+
+		// A key code's label is the label at the row and column the code table gives: a digit, a letter of each row, slash.
+		[Fact]
+		public void KeyCodesGiveTheirOwnLabels()
+		{
+			foreach (var (code, label) in new[] { (49, "1"), (81, "Q"), (65, "A"), (90, "Z"), (191, "/") })
+				Assert.Equal(label, KeyList.keyStr[KeyList.VK_TO_INDEX[code, 0], KeyList.VK_TO_INDEX[code, 1]]);
+		}
 	}
 }
