@@ -237,12 +237,12 @@ namespace RenraDex.Keyboard.FENVAVO_PRO
                 {0xff, 0xff},//d8
                 {0xff, 0xff},//d9
                 {0xff, 0xff},//da
-                {0xff, 0xff},//db
-                {0xff, 0xff},//dc
-                {2,  11},//dd
-                {2,  13},//de
-                {2,  12},//df
-                {3,  11}//e0
+                {2,  11},//db
+                {2,  13},//dc
+                {2,  12},//dd
+                {3,  11},//de
+                {0xff, 0xff},//df
+                {0xff, 0xff}//e0
             };
 
         

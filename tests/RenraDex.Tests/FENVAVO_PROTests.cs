@@ -90,5 +90,13 @@ namespace RenraDex.Tests
 			page.LoadedCmd.Execute(null);
 			Assert.True(page.IsEnabled);
 		}
+
+		// The bracket, backslash and quote keys sit at their own codes (0xDB to 0xDE), as in every other model's table.
+		[Fact]
+		public void KeyTableFindsBracketBackslashAndQuoteAtTheirCodes()
+		{
+			foreach (var (code, row, col) in new[] { (0xDB, 2, 11), (0xDC, 2, 13), (0xDD, 2, 12), (0xDE, 3, 11) })
+				Assert.Equal(new byte[] { (byte)row, (byte)col }, new[] { KeyList.VK_TO_INDEX[code, 0], KeyList.VK_TO_INDEX[code, 1] });
+		}
 	}
 }
