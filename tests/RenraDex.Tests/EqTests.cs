@@ -154,7 +154,8 @@ namespace RenraDex.Tests
         {
             bool was = MixEQ.Instance._is_device_manual;
             foreach (Type t in new[] { typeof(Keyboard.LT64.MB_EqViewModel), typeof(Keyboard.M64F.MB_EqViewModel), typeof(Keyboard.M96F.MB_EqViewModel),
-                typeof(Keyboard.Mix96.MB_EqViewModel), typeof(Keyboard.SK75.MB_EqViewModel), typeof(Keyboard.U87.MB_EqViewModel) })
+                typeof(Keyboard.Mix96.MB_EqViewModel), typeof(Keyboard.SK75.MB_EqViewModel), typeof(Keyboard.U87.MB_EqViewModel),
+                typeof(Keyboard.MC65.MB_EqViewModel), typeof(Keyboard.ID68.MB_EqViewModel), typeof(Keyboard.LT67.MB_EqViewModel), typeof(Keyboard.M75F.MB_EqViewModel), typeof(Keyboard.U98.MB_EqViewModel) })
             {
                 object eq = FormatterServices.GetUninitializedObject(t);
                 PropertyInfo auto = t.GetProperty("IsSoundDeviceAuto");

@@ -259,18 +259,5 @@ namespace RenraDex.Tests
 			other.Position = 0;
 			Assert.Throws<SerializationException>(() => new BinaryFormatter { Binder = binder }.Deserialize(other));
 		}
-
-		// The automatic-device box shows the inverse of MixEQ's manual flag and sets it inverted.
-		[Fact]
-		public void EqAutomaticDeviceIsTheInverseOfManual()
-		{
-			var eq = (MB_EqViewModel)FormatterServices.GetUninitializedObject(typeof(MB_EqViewModel));
-			bool was = MixEQ.Instance._is_device_manual;
-			MixEQ.Instance._is_device_manual = true;
-			Assert.False(eq.IsSoundDeviceAuto);
-			eq.IsSoundDeviceAuto = true;
-			Assert.False(MixEQ.Instance._is_device_manual);
-			MixEQ.Instance._is_device_manual = was;
-		}
 	}
 }

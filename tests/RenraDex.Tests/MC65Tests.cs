@@ -164,17 +164,6 @@ namespace RenraDex.Tests
 			Assert.False(MC_StreamViewModel.Instance.IsEnabled);
 		}
 
-		// The EQ page's automatic-device box shows and sets the opposite of MixEQ's manual flag.
-		[Fact]
-		public void EqAutomaticDeviceIsTheOppositeOfManual()
-		{
-			MixEQ.Instance = new MixEQ { _is_device_manual = true };
-			var eq = new MB_EqViewModel();
-			Assert.False(eq.IsSoundDeviceAuto);
-			eq.IsSoundDeviceAuto = true;
-			Assert.False(MixEQ.Instance._is_device_manual);
-		}
-
 		// A cloned combo keeps its combo-mode flag, as ComboKeyProg's shift on removal relies on.
 		[Fact]
 		public void ComboCloneKeepsTheComboModeFlag()

@@ -187,18 +187,5 @@ namespace RenraDex.Tests
 			Assert.Equal(new byte[] { 2, 1, 0 }, new[] { nav.mixButtom.stream.dir, nav.mixButtom.wind.dir, nav.mixButtom.ladder.dir });
 			Assert.Equal(2, new MB_StreamViewModel().Dir);
 		}
-
-		// The automatic-device box shows the inverse of MixEQ's manual flag and sets it inverted.
-		[Fact]
-		public void EqAutomaticDeviceIsTheInverseOfManual()
-		{
-			var eq = (MB_EqViewModel)FormatterServices.GetUninitializedObject(typeof(MB_EqViewModel));
-			bool was = MixEQ.Instance._is_device_manual;
-			MixEQ.Instance._is_device_manual = true;
-			Assert.False(eq.IsSoundDeviceAuto);
-			eq.IsSoundDeviceAuto = true;
-			Assert.False(MixEQ.Instance._is_device_manual);
-			MixEQ.Instance._is_device_manual = was;
-		}
 	}
 }
