@@ -1348,48 +1348,6 @@ namespace RenraDex.Keyboard.ID68
             return true;
         }
 
-        // Reads back only what this program's export writes: its own types, primitives, enums, strings,
-        // arrays of them and the List/ObservableCollection (with IList and the collection's monitor) holding them.
-        private sealed class ImportBinder : SerializationBinder
-        {
-            public override Type BindToType(string assemblyName, string typeName)
-            {
-                Type t = Type.GetType(typeName + ", " + assemblyName);
-                if (t == null || !IsAllowed(t))
-                {
-                    throw new SerializationException(typeName);
-                }
-                return t;
-            }
-
-            private static bool IsAllowed(Type t)
-            {
-                while (t.IsArray)
-                {
-                    t = t.GetElementType();
-                }
-                if (t.IsGenericType)
-                {
-                    Type def = t.GetGenericTypeDefinition();
-                    Type outer = def.DeclaringType ?? def;
-                    if (outer != typeof(List<>) && outer != typeof(IList<>) && outer != typeof(ObservableCollection<>))
-                    {
-                        return false;
-                    }
-                    foreach (Type arg in t.GetGenericArguments())
-                    {
-                        if (!IsAllowed(arg))
-                        {
-                            return false;
-                        }
-                    }
-                    return true;
-                }
-                // ComboKey's and MixButtomAssociate's PropertyChanged event fields are declared with that type, and the reader binds declared field types too.
-                return t.Assembly == typeof(FullKeyProg).Assembly || t.IsPrimitive || t.IsEnum || t == typeof(string) || t == typeof(System.ComponentModel.PropertyChangedEventHandler);
-            }
-        }
-
         private void AssociateList_CollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
         {
         }

@@ -1491,38 +1491,5 @@ namespace RenraDex.Keyboard.LT64
 		{
 			FullKeyProgViewModel.Instance.MemCmd_Execute(devCfg.keyMemNum.ToString());
 		}
-
-		/// <summary>
-		/// Lets the readers bind only what the export writes: this program's types, primitives, enums, strings,
-		/// arrays of them, and the List/ObservableCollection of the association table.
-		/// </summary>
-		private sealed class ImportBinder : SerializationBinder
-		{
-			public override Type BindToType(string assemblyName, string typeName)
-			{
-				Type t = Type.GetType(typeName + ", " + assemblyName);
-				if (t == null || !IsAllowed(t))
-				{
-					throw new SerializationException(typeName);
-				}
-				return t;
-			}
-
-			private static bool IsAllowed(Type t)
-			{
-				while (t.IsArray)
-				{
-					t = t.GetElementType();
-				}
-				if (t.IsGenericType)
-				{
-					Type def = t.GetGenericTypeDefinition();
-					Type outer = def.DeclaringType ?? def;
-					return (outer == typeof(List<>) || outer == typeof(IList<>) || outer == typeof(ObservableCollection<>)) && t.GetGenericArguments().All(IsAllowed);
-				}
-				// ComboKey's and MixButtomAssociate's PropertyChanged event fields are declared with that type, and the reader binds declared field types too.
-				return t.Assembly == typeof(FullKeyProg).Assembly || t.IsPrimitive || t.IsEnum || t == typeof(string) || t == typeof(System.ComponentModel.PropertyChangedEventHandler);
-			}
-		}
 	}
 }

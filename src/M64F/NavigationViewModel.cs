@@ -1478,46 +1478,6 @@ namespace RenraDex.Keyboard.M64F
             return true;
         }
 
-        private sealed class ImportBinder : SerializationBinder
-        {
-            public override Type BindToType(string assemblyName, string typeName)
-            {
-                Type t = Type.GetType(typeName + ", " + assemblyName);
-                if (t == null || !IsAllowed(t))
-                {
-                    throw new SerializationException(typeName);
-                }
-                return t;
-            }
-
-            private static bool IsAllowed(Type t)
-            {
-                while (t.IsArray)
-                {
-                    t = t.GetElementType();
-                }
-                if (t.IsGenericType)
-                {
-                    Type def = t.GetGenericTypeDefinition();
-                    Type outer = def.DeclaringType ?? def;
-                    if (def.Assembly != typeof(FullKeyProg).Assembly && outer != typeof(List<>) && outer != typeof(IList<>) && outer != typeof(ObservableCollection<>))
-                    {
-                        return false;
-                    }
-                    foreach (Type arg in t.GetGenericArguments())
-                    {
-                        if (!IsAllowed(arg))
-                        {
-                            return false;
-                        }
-                    }
-                    return true;
-                }
-                // ComboKey's and MixButtomAssociate's PropertyChanged event fields are declared with that type, and the reader binds declared field types too.
-                return t.Assembly == typeof(FullKeyProg).Assembly || t.IsPrimitive || t.IsEnum || t == typeof(string) || t == typeof(System.ComponentModel.PropertyChangedEventHandler);
-            }
-        }
-
         public void EqGainSave()
         {
             if (mem_path != null)

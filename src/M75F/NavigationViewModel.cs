@@ -1562,40 +1562,6 @@ namespace RenraDex.Keyboard.M75F
         #endregion
 
         /// <summary>
-        /// 导入配置文件时只允许配置相关类型
-        /// </summary>
-        private sealed class ImportBinder : SerializationBinder
-        {
-            public override Type BindToType(string assemblyName, string typeName)
-            {
-                Type t = Type.GetType(typeName + ", " + assemblyName);
-                if (t == null || !IsAllowedImportType(t))
-                {
-                    throw new SerializationException(typeName);
-                }
-                return t;
-            }
-
-            private static bool IsAllowedImportType(Type t)
-            {
-                if (t.IsArray)
-                    return IsAllowedImportType(t.GetElementType());
-                if (t.IsPrimitive || t.IsEnum || t == typeof(string) || t == typeof(decimal) || t == typeof(DateTime))
-                    return true;
-                // ComboKey's and MixButtomAssociate's PropertyChanged event fields are declared with this type, and the reader binds declared field types too;
-                // a delegate value itself comes as a DelegateSerializationHolder, which is refused.
-                if (typeof(Delegate).IsAssignableFrom(t))
-                    return t == typeof(System.ComponentModel.PropertyChangedEventHandler);
-                if (t.Assembly == typeof(NavigationViewModel).Assembly || t.Assembly == typeof(FullKeyProg).Assembly)
-                    return true;
-                // Generic types of the core library, and the association list's ObservableCollection with its nested monitor.
-                if (t.IsGenericType && (t.Assembly == typeof(object).Assembly || (t.GetGenericTypeDefinition().DeclaringType ?? t.GetGenericTypeDefinition()) == typeof(ObservableCollection<>)))
-                    return t.GetGenericArguments().All(IsAllowedImportType);
-                return false;
-            }
-        }
-
-        /// <summary>
         /// 存储区编号
         /// </summary>
         public enum MEM_NUM : int

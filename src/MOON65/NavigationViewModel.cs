@@ -2514,31 +2514,6 @@ namespace RenraDex.Keyboard.MOON65
             }
         }
 
-        private sealed class ImportBinder : SerializationBinder
-        {
-            public override Type BindToType(string assemblyName, string typeName)
-            {
-                Type t = Type.GetType(typeName + ", " + assemblyName);
-                if (t == null || !IsAllowed(t))
-                { throw new SerializationException(typeName); }
-                return t;
-            }
-
-            private static bool IsAllowed(Type t)
-            {
-                if (t.IsArray)
-                { return IsAllowed(t.GetElementType()); }
-                if (t.IsGenericType)
-                {
-                    // The association list is an ObservableCollection: its items List (declared as an IList in its Collection base) and its SimpleMonitor come with it.
-                    Type d = t.GetGenericTypeDefinition();
-                    return (d == typeof(List<>) || d == typeof(IList<>) || d == typeof(ObservableCollection<>) || d.DeclaringType == typeof(ObservableCollection<>)) && Array.TrueForAll(t.GetGenericArguments(), IsAllowed);
-                }
-                // combo_key's and MixButtomAssociate's PropertyChanged event fields are declared with this type, and the reader binds declared field types too.
-                return t.Assembly == typeof(NavigationViewModel).Assembly || t.IsPrimitive || t.IsEnum || t == typeof(string) || t == typeof(System.ComponentModel.PropertyChangedEventHandler);
-            }
-        }
-
         public bool BinFileToEqGain(string fullPath)
         {
             if (fullPath == null)

@@ -1247,35 +1247,6 @@ namespace RenraDex.Keyboard.Mix96
         private void AssociateList_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
         }
-        private sealed class ImportBinder : SerializationBinder
-        {
-            public override Type BindToType(string assemblyName, string typeName)
-            {
-                Type t = Type.GetType(typeName + ", " + assemblyName);
-                if (t == null || !IsAllowed(t))
-                {
-                    throw new SerializationException("Unexpected type in file: " + typeName);
-                }
-                return t;
-            }
-            private static bool IsAllowed(Type t)
-            {
-                if (t.IsArray) return IsAllowed(t.GetElementType());
-                if (t.IsPrimitive || t.IsEnum || t == typeof(string) || t == typeof(decimal) || t == typeof(DateTime)) return true;
-                // ComboKey's and MixButtomAssociate's PropertyChanged event fields are declared with
-                // this type, and the reader binds declared field types too; a delegate value itself
-                // comes as a DelegateSerializationHolder, which is refused.
-                if (typeof(Delegate).IsAssignableFrom(t)) return t == typeof(System.ComponentModel.PropertyChangedEventHandler);
-                if (t.IsGenericType && !t.IsGenericTypeDefinition)
-                {
-                    Type d = t.GetGenericTypeDefinition();
-                    // The association list is an ObservableCollection, whose Collection base declares its List as an IList.
-                    if (d != typeof(List<>) && d != typeof(IList<>) && d != typeof(ObservableCollection<>) && d.DeclaringType != typeof(ObservableCollection<>)) return false;
-                    return t.GetGenericArguments().All(IsAllowed);
-                }
-                return t.Assembly == typeof(NavigationViewModel).Assembly || t.Assembly == typeof(FullKeyProg).Assembly;
-            }
-        }
         #endregion
         #region SystemCmd
 

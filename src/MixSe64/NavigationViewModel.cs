@@ -811,22 +811,6 @@ namespace RenraDex.Keyboard.MixSe64 {
             stream.Close();
             return true;
         }
-        private sealed class ImportBinder : System.Runtime.Serialization.SerializationBinder {
-            public override System.Type BindToType(string assemblyName, string typeName) {
-                System.Type t = System.Type.GetType(typeName + ", " + assemblyName);
-                if (t == null || !IsAllowed(t)) {
-                    throw new System.Runtime.Serialization.SerializationException(typeName);
-                }
-                return t;
-            }
-            private static bool IsAllowed(System.Type t) {
-                if (t.IsArray) {
-                    return IsAllowed(t.GetElementType());
-                }
-                // ComboKey's PropertyChanged event field is declared with this type, and the reader binds declared field types too.
-                return t.Assembly == typeof(NavigationViewModel).Assembly || t.IsPrimitive || t.IsEnum || t == typeof(string) || t == typeof(System.ComponentModel.PropertyChangedEventHandler);
-            }
-        }
         public override void PageThread_Proc() {
             if (conn_index != -1) {
                 Instance.fastConnList[conn_index].hidDev.naviSendBuf.data[Instance.fastConnList[conn_index].hidDev.naviSendBuf.writeAddr, 0] = 8;

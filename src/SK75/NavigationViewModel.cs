@@ -1160,7 +1160,7 @@ namespace RenraDex.Keyboard.SK75
             }
             // 反序列化及读取
             IFormatter formatter = new BinaryFormatter();
-            formatter.Binder = new ImportTypeBinder();
+            formatter.Binder = new ImportBinder();
             if (!File.Exists(full_name))
             {
                 return false;
@@ -1275,7 +1275,7 @@ namespace RenraDex.Keyboard.SK75
             }
             // 反序列化及读取
             IFormatter formatter = new BinaryFormatter();
-            formatter.Binder = new ImportTypeBinder();
+            formatter.Binder = new ImportBinder();
             if (!File.Exists(fullPath))
             {
                 return false;
@@ -1309,36 +1309,6 @@ namespace RenraDex.Keyboard.SK75
         {
         }
 
-        // 导入文件只允许本程序的数据类型
-        private sealed class ImportTypeBinder : SerializationBinder
-        {
-            public override Type BindToType(string assemblyName, string typeName)
-            {
-                Type t = Type.GetType(typeName + ", " + assemblyName);
-                if (t == null || !IsAllowed(t))
-                    throw new SerializationException("Type not allowed: " + typeName);
-                return t;
-            }
-
-            private static bool IsAllowed(Type t)
-            {
-                if (t.IsArray)
-                    return IsAllowed(t.GetElementType());
-                if (t.IsGenericType)
-                {
-                    Type def = t.GetGenericTypeDefinition();
-                    Type outer = def.DeclaringType ?? def;
-                    // The association list is an ObservableCollection, whose Collection base declares its List as an IList.
-                    if (outer != typeof(List<>) && outer != typeof(IList<>) && outer != typeof(ObservableCollection<>) && def.Assembly != typeof(FullKeyProg).Assembly)
-                        return false;
-                    return t.GetGenericArguments().All(IsAllowed);
-                }
-                if (t.Assembly == typeof(FullKeyProg).Assembly)
-                    return true;
-                // ComboKey's and MixButtomAssociate's PropertyChanged event fields are declared with that type, and the reader binds declared field types too.
-                return t.IsPrimitive || t.IsEnum || t == typeof(string) || t == typeof(decimal) || t == typeof(DateTime) || t == typeof(System.ComponentModel.PropertyChangedEventHandler);
-            }
-        }
         #endregion
 
         public override void PageThread_Proc()

@@ -1080,7 +1080,7 @@ namespace RenraDex.Keyboard.U87
                 MessageBox.Show(StringResource.s035);
                 return false;
             }
-            IFormatter formatter = new BinaryFormatter { Binder = new ProfileBinder() };
+            IFormatter formatter = new BinaryFormatter { Binder = new ImportBinder() };
             if (!File.Exists(full_name))
             {
                 return false;
@@ -1197,7 +1197,7 @@ namespace RenraDex.Keyboard.U87
                 MessageBox.Show(StringResource.s042);
                 return false;
             }
-            IFormatter formatter = new BinaryFormatter { Binder = new ProfileBinder() };
+            IFormatter formatter = new BinaryFormatter { Binder = new ImportBinder() };
             if (!File.Exists(fullPath))
             {
                 return false;
@@ -1450,45 +1450,5 @@ namespace RenraDex.Keyboard.U87
             FullKeyProgViewModel.Instance.MemCmd_Execute(devCfg.keyMemNum.ToString());
         }
 
-        private sealed class ProfileBinder : SerializationBinder
-        {
-            public override Type BindToType(string assemblyName, string typeName)
-            {
-                Type type = Type.GetType(typeName + ", " + assemblyName, false);
-                if (type == null || !IsAllowed(type))
-                {
-                    throw new SerializationException(typeName);
-                }
-                return type;
-            }
-
-            private static bool IsAllowed(Type type)
-            {
-                if (type.IsArray)
-                {
-                    return IsAllowed(type.GetElementType());
-                }
-                if (type.IsGenericType)
-                {
-                    Type def = type.GetGenericTypeDefinition();
-                    Type outer = def.DeclaringType ?? def;
-                    // The association list is an ObservableCollection, whose Collection base declares its List as an IList.
-                    if (def.Assembly != typeof(FullKeyProg).Assembly && outer != typeof(List<>) && outer != typeof(IList<>) && outer != typeof(ObservableCollection<>))
-                    {
-                        return false;
-                    }
-                    foreach (Type arg in type.GetGenericArguments())
-                    {
-                        if (!IsAllowed(arg))
-                        {
-                            return false;
-                        }
-                    }
-                    return true;
-                }
-                // ComboKey's and MixButtomAssociate's PropertyChanged event fields are declared with that type, and the reader binds declared field types too.
-                return type.IsPrimitive || type.IsEnum || type == typeof(string) || type.Assembly == typeof(FullKeyProg).Assembly || type == typeof(System.ComponentModel.PropertyChangedEventHandler);
-            }
-        }
     }
 }

@@ -1346,42 +1346,6 @@ namespace RenraDex.Keyboard.XKL68
             return true;
         }
 
-        private sealed class ImportBinder : SerializationBinder
-        {
-            public override Type BindToType(string assemblyName, string typeName)
-            {
-                Type type = Type.GetType(typeName + ", " + assemblyName);
-                if (type == null || !IsAllowed(type))
-                    throw new SerializationException(typeName);
-                return type;
-            }
-
-            private static bool IsAllowed(Type t)
-            {
-                if (t.IsArray)
-                    return IsAllowed(t.GetElementType());
-                if (t.Assembly == typeof(FullKeyProg).Assembly || t.Assembly == typeof(ComboKeyProg).Assembly)
-                    return true;
-                // ComboKey's and MixButtomAssociate's PropertyChanged event fields are declared with that type, and the reader binds declared field types too.
-                if (t.IsPrimitive || t.IsEnum || t == typeof(string) || t == typeof(decimal) || t == typeof(DateTime) || t == typeof(System.ComponentModel.PropertyChangedEventHandler))
-                    return true;
-                if (t.IsGenericType)
-                {
-                    Type outer = t.GetGenericTypeDefinition().DeclaringType ?? t.GetGenericTypeDefinition();
-                    // The association list is an ObservableCollection, whose Collection base declares its List as an IList.
-                    if (outer != typeof(List<>) && outer != typeof(IList<>) && outer != typeof(System.Collections.ObjectModel.ObservableCollection<>))
-                        return false;
-                    foreach (Type arg in t.GetGenericArguments())
-                    {
-                        if (!IsAllowed(arg))
-                            return false;
-                    }
-                    return true;
-                }
-                return false;
-            }
-        }
-
         // 输入图线名，输入所在连接的index
         public bool BinFileToAssociate(string fullPath, int _conn_index)
         {

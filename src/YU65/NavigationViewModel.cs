@@ -935,7 +935,7 @@ namespace RenraDex.Keyboard.YU65
                 return false;
             }
             System.Runtime.Serialization.IFormatter formatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
-            formatter.Binder = new ImportTypeBinder();
+            formatter.Binder = new ImportBinder();
             if (!File.Exists(full_name)) return false;
             Stream stream = new FileStream(full_name, FileMode.Open, FileAccess.Read, FileShare.None);
             if ((num == MEM_NUM.KEY_M1) || (num == MEM_NUM.KEY_M2))
@@ -1011,7 +1011,7 @@ namespace RenraDex.Keyboard.YU65
                 return false;
             }
             System.Runtime.Serialization.IFormatter formatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
-            formatter.Binder = new ImportTypeBinder();
+            formatter.Binder = new ImportBinder();
             if (!File.Exists(fullPath)) return false;
             Stream stream = new FileStream(fullPath, FileMode.Open, FileAccess.Read, FileShare.None);
             if(_conn_index < fastConnList.Count)
@@ -1020,34 +1020,6 @@ namespace RenraDex.Keyboard.YU65
             }
             stream.Close();
             return true;
-        }
-
-        private sealed class ImportTypeBinder : System.Runtime.Serialization.SerializationBinder
-        {
-            public override Type BindToType(string assemblyName, string typeName)
-            {
-                Type type = Type.GetType(typeName + ", " + assemblyName, false);
-                if (type == null || !IsAllowed(type))
-                    throw new System.Runtime.Serialization.SerializationException("不可用的配置文件!");
-                return type;
-            }
-
-            private static bool IsAllowed(Type type)
-            {
-                if (type.IsArray) return IsAllowed(type.GetElementType());
-                if (type.IsPrimitive || type.IsEnum || type == typeof(string) || type == typeof(decimal) || type == typeof(DateTime)) return true;
-                // ComboKey's and MixButtomAssociate's PropertyChanged event fields are declared with
-                // this type, and the reader binds declared field types too; a delegate value itself
-                // comes as a DelegateSerializationHolder, which is refused.
-                if (typeof(Delegate).IsAssignableFrom(type)) return type == typeof(System.ComponentModel.PropertyChangedEventHandler);
-                if (type.IsGenericType && !type.IsGenericTypeDefinition)
-                {
-                    Type d = type.GetGenericTypeDefinition();
-                    if (d != typeof(List<>) && d != typeof(IList<>) && d != typeof(System.Collections.ObjectModel.ObservableCollection<>) && d.DeclaringType != typeof(System.Collections.ObjectModel.ObservableCollection<>)) return false;
-                    return type.GetGenericArguments().All(IsAllowed);
-                }
-                return type.Assembly == typeof(NavigationViewModel).Assembly;
-            }
         }
 
         private void FastConnList_CollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
@@ -1126,7 +1098,7 @@ namespace RenraDex.Keyboard.YU65
                 return false;
             }
             System.Runtime.Serialization.IFormatter formatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
-            formatter.Binder = new ImportTypeBinder();
+            formatter.Binder = new ImportBinder();
             if (!File.Exists(fullPath)) return false;
             Stream stream = new FileStream(fullPath, FileMode.Open, FileAccess.Read, FileShare.None);
             eqGainData = (EqGainData)formatter.Deserialize(stream);

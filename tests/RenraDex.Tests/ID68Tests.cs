@@ -202,30 +202,6 @@ namespace RenraDex.Tests
 			Assert.Null(copy.mod);
 		}
 
-		// Each table the export writes reads back through the import's binder; a file holding another type is refused.
-		[Fact]
-		public void ExportedTablesLoadThroughTheImportBinder()
-		{
-			var binder = (SerializationBinder)Activator.CreateInstance(typeof(NavigationViewModel).GetNestedType("ImportBinder", BindingFlags.NonPublic));
-			var asso = new FastConn.AssociateIO { list = new ObservableCollection<MixButtomAssociate> { new MixButtomAssociate(0, @"C:\a.exe", "a.exe", 1) } };
-			foreach (object table in new object[] { new FullKeyProg(), new ComboKeyProg(), new MixEnter(), new MixTopIO { led = new MT_Led[15, 5] }, asso, new EqGainData { main_gain = new sbyte[2], gain = new sbyte[2, 3] } })
-			{
-				var s = new MemoryStream();
-				new BinaryFormatter().Serialize(s, table);
-				s.Position = 0;
-				Assert.IsType(table.GetType(), new BinaryFormatter { Binder = binder }.Deserialize(s));
-			}
-			// On .NET Framework the reader also binds each field's declared type (Mono skips the class-typed ones).
-			foreach (Type t in new[] { typeof(ComboKey), typeof(MixButtomAssociate), typeof(ObservableCollection<MixButtomAssociate>) })
-				foreach (FieldInfo f in FormatterServices.GetSerializableMembers(t))
-					Assert.Equal(f.FieldType, binder.BindToType(f.FieldType.Assembly.FullName, f.FieldType.FullName));
-
-			var foreign = new MemoryStream();
-			new BinaryFormatter().Serialize(foreign, new System.Collections.ArrayList());
-			foreign.Position = 0;
-			Assert.Throws<SerializationException>(() => new BinaryFormatter { Binder = binder }.Deserialize(foreign));
-		}
-
 		// Each bottom-row letter and punctuation key, looked up through the key-code table, shows its own label.
 		[Fact]
 		public void BottomRowKeysShowTheirOwnLabels()

@@ -194,30 +194,6 @@ namespace RenraDex.Tests
 			Assert.False(nav.IsFnPressed);
 		}
 
-		// Each table the export writes reads back through the import's binder; a file of any other type is refused.
-		[Fact]
-		public void ExportedTablesLoadThroughTheImportBinderAndOtherTypesAreRefused()
-		{
-			var binder = (SerializationBinder)Activator.CreateInstance(typeof(NavigationViewModel).GetNestedType("ImportBinder", BindingFlags.NonPublic));
-			var associations = new FastConn.AssociateIO { list = new ObservableCollection<RenraDex.MixButtomAssociate> { new RenraDex.MixButtomAssociate(0, "C:\\a.exe", "a.exe", 13) } };
-			var eq = new EqGainData { gain = new sbyte[2, 6], main_gain = new sbyte[2] };
-			foreach (object table in new object[] { new FullKeyProg(), new ComboKeyProg(), new MixEnter(), new MixTopIO { led = new MT_Led[14, 5] }, associations, eq })
-			{
-				var s = new MemoryStream();
-				new BinaryFormatter().Serialize(s, table);
-				s.Position = 0;
-				Assert.IsType(table.GetType(), new BinaryFormatter { Binder = binder }.Deserialize(s));
-			}
-			// On .NET Framework the reader also binds each field's declared type (Mono skips the class-typed ones).
-			foreach (Type t in new[] { typeof(ComboKey), typeof(RenraDex.MixButtomAssociate), typeof(System.Collections.ObjectModel.ObservableCollection<RenraDex.MixButtomAssociate>) })
-				foreach (FieldInfo f in FormatterServices.GetSerializableMembers(t))
-					Assert.Equal(f.FieldType, binder.BindToType(f.FieldType.Assembly.FullName, f.FieldType.FullName));
-			var other = new MemoryStream();
-			new BinaryFormatter().Serialize(other, new ArrayList());
-			other.Position = 0;
-			Assert.Throws<SerializationException>(() => new BinaryFormatter { Binder = binder }.Deserialize(other));
-		}
-
 		// Loading the donut page runs OPEN.
 		[Fact]
 		public void DonutPageOpensOnLoad()

@@ -235,29 +235,5 @@ namespace RenraDex.Tests
 			nav.PageThread_Proc();
 			Assert.Equal(3, LastRow(dev.naviSendBuf.data, dev.naviSendBuf.writeAddr, 14)[(int)DEV_INDEX.LIGHT_MODE]);
 		}
-
-		// Each table the export writes reads back through the import's binder; a file of another type is refused.
-		[Fact]
-		public void ImportsReadTheExportedTablesAndRefuseOtherTypes()
-		{
-			var binder = (SerializationBinder)Activator.CreateInstance(typeof(NavigationViewModel).GetNestedType("ImportBinder", BindingFlags.NonPublic));
-			var asso = new FastConn.AssociateIO { list = new ObservableCollection<MixButtomAssociate> { new MixButtomAssociate(0, "a.exe", "a", 1) } };
-			foreach (object table in new object[] { new FullKeyProg(), new ComboKeyProg(), new MixEnter(), new MixTopIO { led = new MT_Led[15, 5] }, asso })
-			{
-				var s = new MemoryStream();
-				new BinaryFormatter().Serialize(s, table);
-				s.Position = 0;
-				Assert.IsType(table.GetType(), new BinaryFormatter { Binder = binder }.Deserialize(s));
-			}
-			// On .NET Framework the reader also binds each field's declared type (Mono skips the class-typed ones).
-			foreach (Type t in new[] { typeof(ComboKey), typeof(MixButtomAssociate), typeof(System.Collections.ObjectModel.ObservableCollection<MixButtomAssociate>) })
-				foreach (FieldInfo f in FormatterServices.GetSerializableMembers(t))
-					Assert.Equal(f.FieldType, binder.BindToType(f.FieldType.Assembly.FullName, f.FieldType.FullName));
-
-			var other = new MemoryStream();
-			new BinaryFormatter().Serialize(other, new System.Collections.ArrayList());
-			other.Position = 0;
-			Assert.Throws<SerializationException>(() => new BinaryFormatter { Binder = binder }.Deserialize(other));
-		}
 	}
 }

@@ -208,11 +208,11 @@ namespace RenraDex.Tests
 			Assert.Equal(1, cbk.Clone().isComboMode);
 		}
 
-		// Each table the export writes reads back through the import's binder.
+		// Each table the export writes reads back through the import's binder, which every model's import shares; a file holding another type is refused.
 		[Fact]
 		public void ExportedTablesLoadThroughTheImportBinder()
 		{
-			var binder = (SerializationBinder)Activator.CreateInstance(typeof(NavigationViewModel).GetNestedType("ImportBinder", BindingFlags.NonPublic));
+			var binder = (SerializationBinder)Activator.CreateInstance(typeof(NavigationViewModel).Assembly.GetType("RenraDex.ImportBinder"));
 			var asso = new FastConn.AssociateIO { list = new System.Collections.ObjectModel.ObservableCollection<MixButtomAssociate> { new MixButtomAssociate(0, "a.exe", "a", 1) } };
 			foreach (object table in new object[] { new FullKeyProg(), new ComboKeyProg(), new MixEnter(), new MixTopIO { led = new MT_Led[14, 5] }, asso })
 			{
@@ -225,6 +225,10 @@ namespace RenraDex.Tests
 			foreach (Type t in new[] { typeof(ComboKey), typeof(MixButtomAssociate), typeof(System.Collections.ObjectModel.ObservableCollection<MixButtomAssociate>) })
 				foreach (FieldInfo f in FormatterServices.GetSerializableMembers(t))
 					Assert.Equal(f.FieldType, binder.BindToType(f.FieldType.Assembly.FullName, f.FieldType.FullName));
+			var foreign = new MemoryStream();
+			new BinaryFormatter().Serialize(foreign, new System.Collections.ArrayList());
+			foreign.Position = 0;
+			Assert.Throws<SerializationException>(() => new BinaryFormatter { Binder = binder }.Deserialize(foreign));
 		}
 
 		// Loading the donut page runs OPEN.

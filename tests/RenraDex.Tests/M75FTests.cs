@@ -223,47 +223,6 @@ namespace RenraDex.Tests
 			Assert.Equal(1, nav.fastConnList[0].light_sync_state);
 		}
 
-		// The import binder reads back what the model's own export writes: key tables, combo keys, lighting.
-		[Fact]
-		public void ExportedTablesReadBackThroughTheImportBinder()
-		{
-			var binderType = typeof(NavigationViewModel).GetNestedType("ImportBinder", BindingFlags.NonPublic);
-			var cbk = new ComboKeyProg { uid = 0x20910005 };
-			cbk.key[0] = new ComboKey(new uint[6], 0, KEY_MODE.PROG, new ModKey(), new ProgKey(2) { step = 2 }, new MediaKey());
-			var keys = new FullKeyProg { uid = 0x20910001 };
-			keys.key[1, 2].prog = new ProgKey(1) { step = 1 };
-			keys.key[1, 3].mod = new ModKey();
-			keys.key[1, 4].media = new MediaKey();
-			foreach (object saved in new object[] { cbk, keys, new MixEnter(), new MixTopIO { led = new MT_Led[15, 6] } })
-			{
-				var stream = new System.IO.MemoryStream();
-				new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Serialize(stream, saved);
-				stream.Position = 0;
-				var reader = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter { Binder = (SerializationBinder)Activator.CreateInstance(binderType) };
-				Assert.IsType(saved.GetType(), reader.Deserialize(stream));
-			}
-			// On .NET Framework the reader also binds each field's declared type (Mono skips the class-typed ones).
-			var binder = (SerializationBinder)Activator.CreateInstance(binderType);
-			foreach (FieldInfo f in FormatterServices.GetSerializableMembers(typeof(ComboKey)))
-				Assert.Equal(f.FieldType, binder.BindToType(f.FieldType.Assembly.FullName, f.FieldType.FullName));
-		}
-
-		// The association export reads back through the same binder; a file of a foreign type is refused.
-		[Fact]
-		public void AssociationReadsBackThroughTheImportBinder()
-		{
-			System.IO.Stream Saved(object o) { var s = new System.IO.MemoryStream(); new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Serialize(s, o); s.Position = 0; return s; }
-			var binder = (SerializationBinder)Activator.CreateInstance(typeof(NavigationViewModel).GetNestedType("ImportBinder", BindingFlags.NonPublic));
-			var reader = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter { Binder = binder };
-			var asso = new FastConn.AssociateIO { list = new System.Collections.ObjectModel.ObservableCollection<MixButtomAssociate> { new MixButtomAssociate(0, "a.exe", "a", 1) } };
-			Assert.IsType<FastConn.AssociateIO>(reader.Deserialize(Saved(asso)));
-			Assert.Throws<SerializationException>(() => reader.Deserialize(Saved(new System.Collections.ArrayList())));
-			// On .NET Framework the reader also binds each field's declared type (Mono skips the class-typed ones).
-			foreach (Type t in new[] { typeof(MixButtomAssociate), typeof(System.Collections.ObjectModel.ObservableCollection<MixButtomAssociate>) })
-				foreach (FieldInfo f in FormatterServices.GetSerializableMembers(t))
-					Assert.Equal(f.FieldType, binder.BindToType(f.FieldType.Assembly.FullName, f.FieldType.FullName));
-		}
-
 		// Loading the setting page runs OPEN.
 		[Fact]
 		public void SettingPageOpensOnLoad()

@@ -162,30 +162,5 @@ namespace RenraDex.Tests
             Assert.True(circle.IsNaviEnabled);
             Assert.False(MC_BreathViewModel.Instance.IsEnabled);
         }
-
-        // Each table an export writes, the association list among them, loads again through the import's type binder;
-        // a file holding another type is refused.
-        [Fact]
-        public void ExportedTablesLoadThroughTheImportBinderAndAForeignTypeIsRefused()
-        {
-            var binder = (SerializationBinder)Activator.CreateInstance(typeof(NavigationViewModel).GetNestedType("ImportBinder", BindingFlags.NonPublic));
-            var associate = new FastConn.AssociateIO { list = new ObservableCollection<MixButtomAssociate> { new MixButtomAssociate(1, "a.exe", "a", 0) } };
-            foreach (object table in new object[] { new full_key_prog(), new combo_key_prog(), new mix_enter(), new mix_top_io { led = new mt_led[15, 5] }, associate, new pic_list_t { picCount = 1, pic = new[] { new pic_t() } } })
-            {
-                var s = new MemoryStream();
-                new BinaryFormatter().Serialize(s, table);
-                s.Position = 0;
-                Assert.IsType(table.GetType(), new BinaryFormatter { Binder = binder }.Deserialize(s));
-            }
-            // On .NET Framework the reader also binds each field's declared type (Mono skips the class-typed ones).
-            foreach (Type t in new[] { typeof(full_key_prog), typeof(key), typeof(combo_key_prog), typeof(combo_key), typeof(mix_enter), typeof(me_key), typeof(mix_top_io), typeof(mt_led), typeof(FastConn.AssociateIO), typeof(MixButtomAssociate), typeof(System.Collections.ObjectModel.ObservableCollection<MixButtomAssociate>), typeof(pic_list_t), typeof(pic_t) })
-                foreach (FieldInfo f in FormatterServices.GetSerializableMembers(t))
-                    Assert.Equal(f.FieldType, binder.BindToType(f.FieldType.Assembly.FullName, f.FieldType.FullName));
-
-            var foreign = new MemoryStream();
-            new BinaryFormatter().Serialize(foreign, new System.Collections.ArrayList());
-            foreign.Position = 0;
-            Assert.Throws<SerializationException>(() => new BinaryFormatter { Binder = binder }.Deserialize(foreign));
-        }
     }
 }

@@ -293,30 +293,5 @@ namespace RenraDex.Tests
 			Assert.Null(copy.prog);
 			Assert.Null(copy.media);
 		}
-
-		// Each table an export writes, the association list among them, loads again through the import's type binder;
-		// a file holding another type is refused.
-		[Fact]
-		public void ExportedTablesLoadThroughTheImportBinderAndAForeignTypeIsRefused()
-		{
-			var binder = (SerializationBinder)Activator.CreateInstance(typeof(NavigationViewModel).GetNestedType("ImportBinder", BindingFlags.NonPublic));
-			var associate = new FastConn.AssociateIO { list = new ObservableCollection<MixButtomAssociate> { new MixButtomAssociate(1, "a.exe", "a", 0) } };
-			foreach (object table in new object[] { new FullKeyProg(), new ComboKeyProg(), new MixEnter(), new MixTopIO { led = new MT_Led[14, 5] }, associate })
-			{
-				var s = new MemoryStream();
-				new BinaryFormatter().Serialize(s, table);
-				s.Position = 0;
-				Assert.IsType(table.GetType(), new BinaryFormatter { Binder = binder }.Deserialize(s));
-			}
-			// On .NET Framework the reader also binds each field's declared type (Mono skips the class-typed ones).
-			foreach (Type t in new[] { typeof(FullKeyProg), typeof(Key), typeof(ComboKeyProg), typeof(ComboKey), typeof(MixEnter), typeof(ME_Key), typeof(MixTopIO), typeof(MT_Led), typeof(FastConn.AssociateIO), typeof(MixButtomAssociate), typeof(System.Collections.ObjectModel.ObservableCollection<MixButtomAssociate>) })
-				foreach (FieldInfo f in FormatterServices.GetSerializableMembers(t))
-					Assert.Equal(f.FieldType, binder.BindToType(f.FieldType.Assembly.FullName, f.FieldType.FullName));
-
-			var foreign = new MemoryStream();
-			new BinaryFormatter().Serialize(foreign, new System.Collections.ArrayList());
-			foreign.Position = 0;
-			Assert.Throws<SerializationException>(() => new BinaryFormatter { Binder = binder }.Deserialize(foreign));
-		}
 	}
 }

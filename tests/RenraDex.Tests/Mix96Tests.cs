@@ -224,39 +224,5 @@ namespace RenraDex.Tests
 			wind.Dir = 1;
 			Assert.Equal(new byte[] { 3, 0, 1 }, new[] { nav.mixButtom.ladder.dir, nav.mixButtom.stream.dir, nav.mixButtom.wind.dir });
 		}
-
-		// Each table an export writes loads again through the import's type binder.
-		[Fact]
-		public void ExportedTablesLoadThroughTheImportBinder()
-		{
-			var binder = (SerializationBinder)Activator.CreateInstance(typeof(NavigationViewModel).GetNestedType("ImportBinder", BindingFlags.NonPublic));
-			foreach (object table in new object[] { new FullKeyProg(), new ComboKeyProg(), new MixEnter(), new MixTopIO { led = new MT_Led[18, 6] } })
-			{
-				var s = new MemoryStream();
-				new BinaryFormatter().Serialize(s, table);
-				s.Position = 0;
-				Assert.IsType(table.GetType(), new BinaryFormatter { Binder = binder }.Deserialize(s));
-			}
-			// On .NET Framework the reader also binds each field's declared type (Mono skips the class-typed ones),
-			// ComboKey's PropertyChanged event field among them.
-			foreach (Type t in new[] { typeof(FullKeyProg), typeof(Key), typeof(ModKey), typeof(ProgKey), typeof(MediaKey), typeof(ComboKeyProg), typeof(ComboKey), typeof(MixEnter), typeof(ME_Key), typeof(ME_Custom), typeof(MixTopIO), typeof(MT_Led), typeof(MT_Light) })
-				foreach (FieldInfo f in FormatterServices.GetSerializableMembers(t))
-					Assert.Equal(f.FieldType, binder.BindToType(f.FieldType.Assembly.FullName, f.FieldType.FullName));
-		}
-
-		// The association export reads back through the same binder; a file of a foreign type is refused.
-		[Fact]
-		public void AssociationReadsBackThroughTheImportBinder()
-		{
-			Stream Saved(object o) { var s = new MemoryStream(); new BinaryFormatter().Serialize(s, o); s.Position = 0; return s; }
-			var binder = (SerializationBinder)Activator.CreateInstance(typeof(NavigationViewModel).GetNestedType("ImportBinder", BindingFlags.NonPublic));
-			var asso = new FastConn.AssociateIO { list = new System.Collections.ObjectModel.ObservableCollection<MixButtomAssociate> { new MixButtomAssociate(0, "a.exe", "a", 1) } };
-			Assert.IsType<FastConn.AssociateIO>(new BinaryFormatter { Binder = binder }.Deserialize(Saved(asso)));
-			Assert.Throws<SerializationException>(() => new BinaryFormatter { Binder = binder }.Deserialize(Saved(new System.Collections.ArrayList())));
-			// On .NET Framework the reader also binds each field's declared type (Mono skips the class-typed ones).
-			foreach (Type t in new[] { typeof(MixButtomAssociate), typeof(System.Collections.ObjectModel.ObservableCollection<MixButtomAssociate>) })
-				foreach (FieldInfo f in FormatterServices.GetSerializableMembers(t))
-					Assert.Equal(f.FieldType, binder.BindToType(f.FieldType.Assembly.FullName, f.FieldType.FullName));
-		}
 	}
 }

@@ -229,28 +229,5 @@ namespace RenraDex.Tests
 			Assert.Equal(1, fc.mb_mode);
 			Assert.Equal(-1, fc.spec_gain[5]);
 		}
-
-		// Each table an export writes loads again through the import's type binder; a file holding another type is refused.
-		[Fact]
-		public void ExportedTablesLoadThroughTheImportBinderAndAForeignTypeIsRefused()
-		{
-			var binder = (SerializationBinder)Activator.CreateInstance(typeof(NavigationViewModel).GetNestedType("ImportBinder", BindingFlags.NonPublic));
-			foreach (object table in new object[] { new FullKeyProg(), new ComboKeyProg(), new MixEnter(), new MixTopIO { led = new MT_Led[14, 5] } })
-			{
-				var s = new MemoryStream();
-				new BinaryFormatter().Serialize(s, table);
-				s.Position = 0;
-				Assert.IsType(table.GetType(), new BinaryFormatter { Binder = binder }.Deserialize(s));
-			}
-			// On .NET Framework the reader also binds each field's declared type (Mono skips the class-typed ones).
-			foreach (Type t in new[] { typeof(FullKeyProg), typeof(Key), typeof(ComboKeyProg), typeof(ComboKey), typeof(MixEnter), typeof(ME_Key), typeof(MixTopIO), typeof(MT_Led) })
-				foreach (FieldInfo f in FormatterServices.GetSerializableMembers(t))
-					Assert.Equal(f.FieldType, binder.BindToType(f.FieldType.Assembly.FullName, f.FieldType.FullName));
-
-			var foreign = new MemoryStream();
-			new BinaryFormatter().Serialize(foreign, new System.Collections.ArrayList());
-			foreign.Position = 0;
-			Assert.Throws<SerializationException>(() => new BinaryFormatter { Binder = binder }.Deserialize(foreign));
-		}
 	}
 }

@@ -145,38 +145,6 @@ namespace RenraDex.Tests
 			Assert.Equal(1, fc.light_sync_state);
 		}
 
-		// Each table the export writes reads back through the import's binder.
-		[Fact]
-		public void ExportedTablesLoadThroughTheImportBinder()
-		{
-			var binder = (SerializationBinder)Activator.CreateInstance(typeof(NavigationViewModel).GetNestedType("ProfileBinder", BindingFlags.NonPublic));
-			foreach (object table in new object[] { new FullKeyProg(), new ComboKeyProg(), new MixEnter(), new MixTopIO { led = new MT_Led[17, 6] } })
-			{
-				var s = new MemoryStream();
-				new BinaryFormatter().Serialize(s, table);
-				s.Position = 0;
-				Assert.IsType(table.GetType(), new BinaryFormatter { Binder = binder }.Deserialize(s));
-			}
-			// On .NET Framework the reader also binds each field's declared type (Mono skips the class-typed ones).
-			foreach (FieldInfo f in FormatterServices.GetSerializableMembers(typeof(ComboKey)))
-				Assert.Equal(f.FieldType, binder.BindToType(f.FieldType.Assembly.FullName, f.FieldType.FullName));
-		}
-
-		// The association export reads back through the same binder; a file of a foreign type is refused.
-		[Fact]
-		public void AssociationReadsBackThroughTheImportBinder()
-		{
-			Stream Saved(object o) { var s = new MemoryStream(); new BinaryFormatter().Serialize(s, o); s.Position = 0; return s; }
-			var binder = (SerializationBinder)Activator.CreateInstance(typeof(NavigationViewModel).GetNestedType("ProfileBinder", BindingFlags.NonPublic));
-			var asso = new FastConn.AssociateIO { list = new System.Collections.ObjectModel.ObservableCollection<MixButtomAssociate> { new MixButtomAssociate(0, "a.exe", "a", 1) } };
-			Assert.IsType<FastConn.AssociateIO>(new BinaryFormatter { Binder = binder }.Deserialize(Saved(asso)));
-			Assert.Throws<SerializationException>(() => new BinaryFormatter { Binder = binder }.Deserialize(Saved(new System.Collections.ArrayList())));
-			// On .NET Framework the reader also binds each field's declared type (Mono skips the class-typed ones).
-			foreach (Type t in new[] { typeof(MixButtomAssociate), typeof(System.Collections.ObjectModel.ObservableCollection<MixButtomAssociate>) })
-				foreach (FieldInfo f in FormatterServices.GetSerializableMembers(t))
-					Assert.Equal(f.FieldType, binder.BindToType(f.FieldType.Assembly.FullName, f.FieldType.FullName));
-		}
-
 		[Fact]
 		public void ACloneKeepsTheComboModeFlag()
 		{

@@ -161,22 +161,6 @@ namespace RenraDex.Tests
 			Assert.False(KeyList.IsPhyKey(KeyList.VK_TO_INDEX[44, 0], KeyList.VK_TO_INDEX[44, 1]));
 		}
 
-		// Each table the export writes, the association list among them, reads back through the import's binder; a foreign type is refused.
-		[Fact]
-		public void ExportedTablesLoadThroughTheImportBinder()
-		{
-			Stream Saved(object o) { var s = new MemoryStream(); new BinaryFormatter().Serialize(s, o); s.Position = 0; return s; }
-			var binder = (SerializationBinder)Activator.CreateInstance(typeof(NavigationViewModel).GetNestedType("ImportBinder", BindingFlags.NonPublic));
-			var asso = new FastConn.AssociateIO { list = new ObservableCollection<MixButtomAssociate> { new MixButtomAssociate(0, "a.exe", "a", 1) } };
-			foreach (object table in new object[] { new FullKeyProg(), new ComboKeyProg(), new MixEnter(), new MixTopIO { led = new MT_Led[18, 6] }, asso })
-				Assert.IsType(table.GetType(), new BinaryFormatter { Binder = binder }.Deserialize(Saved(table)));
-			// On .NET Framework the reader also binds each field's declared type (Mono skips the class-typed ones).
-			foreach (Type t in new[] { typeof(ComboKey), typeof(MixButtomAssociate), typeof(ObservableCollection<MixButtomAssociate>) })
-				foreach (FieldInfo f in FormatterServices.GetSerializableMembers(t))
-					Assert.Equal(f.FieldType, binder.BindToType(f.FieldType.Assembly.FullName, f.FieldType.FullName));
-			Assert.Throws<SerializationException>(() => new BinaryFormatter { Binder = binder }.Deserialize(Saved(new System.Collections.ArrayList())));
-		}
-
 		// The stream and wind pages each keep their own direction; neither touches the ladder's.
 		[Fact]
 		public void StreamAndWindDirectionsAreTheirOwn()

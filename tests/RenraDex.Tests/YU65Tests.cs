@@ -184,24 +184,6 @@ namespace RenraDex.Tests
 		}
 
 		[Fact]
-		public void ExportedTablesLoadThroughTheImportBinder()
-		{
-			var binder = (SerializationBinder)Activator.CreateInstance(typeof(NavigationViewModel).GetNestedType("ImportTypeBinder", BindingFlags.NonPublic));
-			var asso = new FastConn.AssociateIO { list = new ObservableCollection<MixButtomAssociate> { new MixButtomAssociate(0, "a.exe", "a", 1) } };
-			foreach (object table in new object[] { new FullKeyProg(), new ComboKeyProg(), asso, new EqGainData { main_gain = new sbyte[2], gain = new sbyte[2, 6] } })
-			{
-				var s = new MemoryStream();
-				new BinaryFormatter().Serialize(s, table);
-				s.Position = 0;
-				Assert.IsType(table.GetType(), new BinaryFormatter { Binder = binder }.Deserialize(s));
-			}
-			// On .NET Framework the reader also binds each field's declared type (Mono skips the class-typed ones).
-			foreach (Type t in new[] { typeof(ComboKey), typeof(MixButtomAssociate) })
-				foreach (FieldInfo f in FormatterServices.GetSerializableMembers(t))
-					Assert.Equal(f.FieldType, binder.BindToType(f.FieldType.Assembly.FullName, f.FieldType.FullName));
-		}
-
-		[Fact]
 		public void ComboKeyCloneKeepsTheComboModeFlag()
 		{
 			var key = new ComboKey { isComboMode = 1 };
