@@ -682,9 +682,6 @@ namespace RenraDex.Keyboard.SK108
             if (NavigationViewModel.Instance.conn_index != -1)
             {
                 MainWindowViewModel.Instance.EnabledLevel--;
-                // The total is taken before the new mode is stored, so it reflects the config as
-                // it was before this save.
-                UInt16 allStep = Instance.GetAllStep();
                 // MixEnterEntire decides where the values are stored, while the 255,255 test below
                 // decides whether the position bytes are written.
                 if (NavigationViewModel.Instance.MixEnterEntire)
@@ -703,6 +700,9 @@ namespace RenraDex.Keyboard.SK108
                     NavigationViewModel.Instance.mixEnter.key[Instance.curKeyColNum, Instance.curKeyRowNum].g = CustomColor.Color.G;
                     NavigationViewModel.Instance.mixEnter.key[Instance.curKeyColNum, Instance.curKeyRowNum].b = CustomColor.Color.B;
                 }
+                // The total is taken after the new mode is stored, so it reflects the config as
+                // it is after this save.
+                UInt16 allStep = Instance.GetAllStep();
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 0] = HID_BufferSendReportCmdMode.CYG_TRC_SET_KEY;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 1] = (byte)MixEnterSetCmdMode.MIX;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 2] = (byte)MixEnterMixSetCmdMode.KEY;
