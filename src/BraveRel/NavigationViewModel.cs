@@ -464,10 +464,7 @@ namespace RenraDex.Keyboard.BraveRel
                                                     fastConnList[conn_index].spec_count = 6;
                                                     if (fastConnList[conn_index].spec_gain == null || fastConnList[conn_index].spec_gain.Length != fastConnList[conn_index].spec_count)
                                                     {
-                                                        fastConnList[conn_index].spec_gain = new sbyte[fastConnList[conn_index].spec_count];
-                                                        uint i;
-                                                        for (i = 0; i < fastConnList[conn_index].spec_count; i++)
-                                                            fastConnList[conn_index].spec_gain[i] = *((sbyte*)ptr + 11 + i);
+                                                        fastConnList[conn_index].spec_gain = new sbyte[] { mix_buttom.eq.spec_gain1, mix_buttom.eq.spec_gain2, mix_buttom.eq.spec_gain3, mix_buttom.eq.spec_gain4, mix_buttom.eq.spec_gain5, mix_buttom.eq.spec_gain6 };
                                                     }
                                                     RaisePropertyChanged("MB_Mode");
                                                 }

@@ -537,16 +537,12 @@ namespace RenraDex.Keyboard.BraveRel_Max
                                                         fastConnList[conn_index].eq_spec_style = mix_buttom.eq.spec_speed;
                                                         fastConnList[conn_index].main_gain = mix_buttom.eq.main_gain;
                                                         // Band count is fixed at 6 here; spec_gain is only
-                                                        // rebuilt when its length differs, so gains already
-                                                        // held are kept.
+                                                        // rebuilt, from the config's six gains, when its
+                                                        // length differs, so gains already held are kept.
                                                         fastConnList[conn_index].spec_count = 6;
                                                         if (fastConnList[conn_index].spec_gain == null || fastConnList[conn_index].spec_gain.Length != fastConnList[conn_index].spec_count)
                                                         {
-                                                            fastConnList[conn_index].spec_gain = new sbyte[fastConnList[conn_index].spec_count];
-                                                            for (uint k = 0; k < fastConnList[conn_index].spec_count; k++)
-                                                            {
-                                                                fastConnList[conn_index].spec_gain[(int)k] = (sbyte)bufPtr[11 + k];
-                                                            }
+                                                            fastConnList[conn_index].spec_gain = new sbyte[] { mix_buttom.eq.spec_gain1, mix_buttom.eq.spec_gain2, mix_buttom.eq.spec_gain3, mix_buttom.eq.spec_gain4, mix_buttom.eq.spec_gain5, mix_buttom.eq.spec_gain6 };
                                                         }
                                                         onPropertyChanged(nameof(MB_Mode));
                                                     }

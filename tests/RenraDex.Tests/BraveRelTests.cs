@@ -120,12 +120,14 @@ namespace RenraDex.Tests
 			mb[0] = (byte)MB_MODE_CMD.EQ;
 			mb[4] = 0xE0; mb[5] = 0x2E;                     // eq.stream_speed 12000
 			mb[9] = 0xFD;                                   // eq.main_gain -3
+			mb[10] = 2; mb[15] = 0xFF;                      // eq.spec_gain1 2, eq.spec_gain6 -1
 			mb[mb.Length - 2] = 0x34;                       // apm_hit.speed1, in the last packet
 			Send(nav, 0x06, mb);
 			Assert.Equal(0x34, nav.mix_buttom.apm_hit.speed1);
 			Assert.Equal(1, nav.MB_Mode);
 			FastConn fc = nav.fastConnList[0];
 			Assert.Equal((1, 12000, -3, 6), (fc.mb_mode, fc.eq_stream_speed, fc.main_gain, fc.spec_gain.Length));
+			Assert.Equal(new sbyte[] { 2, 0, 0, 0, 0, -1 }, fc.spec_gain);
 			Assert.Equal((byte)INIT_CMD.MT_INIT, NextStage(dev));
 		}
 
