@@ -200,6 +200,15 @@ namespace RenraDex.Tests
 			Assert.Equal(1, ck.Clone().isComboMode);
 		}
 
+		// Home sits with Ins, End, ScrLk and Pause in column 16, where its caption is; it is not the Up arrow's key.
+		[Fact]
+		public void HomeKeyCodeGivesHomesOwnCellNotUps()
+		{
+			Assert.Equal(new byte[] { 1, 16 }, new[] { KeyList.VK_TO_INDEX[0x24, 0], KeyList.VK_TO_INDEX[0x24, 1] });
+			Assert.Equal(new byte[] { 4, 14 }, new[] { KeyList.VK_TO_INDEX[0x26, 0], KeyList.VK_TO_INDEX[0x26, 1] });
+			Assert.NotEqual(KeyList.keyStr[4, 14], KeyList.keyStr[1, 16]);
+		}
+
 		// Change notices name the properties the pages bind.
 		[Fact]
 		public void AboutAndSettingNoticesNameTheirProperties()
