@@ -590,10 +590,11 @@ NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_inde
             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.data[
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr, 17] =
                 (byte)(prog_key.rollDelay >> 24);
+            NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.WaitSendBufRoom();
             //第一个数据包不执行其他指令---编程用
             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr++;
-            // writeAddr wraps at 512, so the send ring holds 512 packet slots. A macro whose
-            // packets would overrun the unread slots is not guarded against here.
+            // writeAddr wraps at 512, so the send ring holds 512 packet slots. Each packet
+            // first waits for a free slot, so a long macro does not overrun the unread ones.
             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr %= 512;
             /* 计算剩余数据包数量 */
             int full_pac_num, remPacStep;
@@ -680,6 +681,7 @@ NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_inde
                         NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr,
                         19 + index] = prog_key.status[step_cnt];
                 }
+                NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.WaitSendBufRoom();
                 //非第一个数据包
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr++;
                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr %= 512;

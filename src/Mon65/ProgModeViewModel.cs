@@ -641,6 +641,7 @@ namespace RenraDex.Keyboard.Mon65
                             dev.sendBuf.data[dev.sendBuf.writeAddr, 10] = (byte)_progKey.rollDelay;
                             dev.sendBuf.data[dev.sendBuf.writeAddr, 11] = (byte)((_progKey.rollDelay >> 8) & 0xff);
                         }
+                        dev.WaitSendBufRoom();
                         dev.sendBuf.writeAddr++;
                         // The send ring holds 512 packets, and the write index wraps there.
                         dev.sendBuf.writeAddr %= 512;
@@ -706,6 +707,7 @@ namespace RenraDex.Keyboard.Mon65
                                 }
                                 dev.sendBuf.data[dev.sendBuf.writeAddr, 19 + off] = _progKey.status[idx];
                             }
+                            dev.WaitSendBufRoom();
                             dev.sendBuf.writeAddr++;
                             dev.sendBuf.writeAddr %= 512;
                         }

@@ -688,6 +688,7 @@ namespace RenraDex.Keyboard.Pro17
                         fastConnList[NavigationViewModel.Instance.conn_index].
                         hidDev.sendBuf.writeAddr, 17] = (byte)(sss.rollDelay >> 24);
 
+                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.WaitSendBufRoom();
                     // The send buffer is a ring of 512 packets. Each packet takes one slot, and
                     // the write position wraps back to 0 after 511.
                     NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].
@@ -817,6 +818,7 @@ namespace RenraDex.Keyboard.Pro17
                                 fastConnList[NavigationViewModel.Instance.conn_index].
                                 hidDev.sendBuf.writeAddr, 19 + temp_2] = sss.status[temp_1];
                         }
+                        NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.WaitSendBufRoom();
                         NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].
                             hidDev.sendBuf.writeAddr++;
                         NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].

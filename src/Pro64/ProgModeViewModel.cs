@@ -737,6 +737,7 @@ namespace RenraDex.Keyboard.Pro64
                                 NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].
                                 hidDev.sendBuf.writeAddr, 11] = (byte)(progResult.rollDelay >> 8);
                         }
+                        NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.WaitSendBufRoom();
                         NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].
                             hidDev.sendBuf.writeAddr++;
                         // The send ring has 512 slots; writeAddr wraps here after each packet.
@@ -860,6 +861,7 @@ namespace RenraDex.Keyboard.Pro64
                                     NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].
                                     hidDev.sendBuf.writeAddr, 19 + dataJ] = progResult.status[lineStep];
                             }
+                            NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.WaitSendBufRoom();
                             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].
                                 hidDev.sendBuf.writeAddr++;
                             NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].

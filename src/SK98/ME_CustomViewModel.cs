@@ -706,6 +706,7 @@ namespace RenraDex.Keyboard.SK98
                    17] = (byte)(prog.rollDelay >> 24);
 
 
+                    NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.WaitSendBufRoom();
                     // The send buffer is a ring of USB_SEND_BUF_LEN slots. Each packet takes one
                     // slot, e.g. slot 511 wraps to 0.
                     NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr++;
@@ -804,6 +805,7 @@ namespace RenraDex.Keyboard.SK98
                                 19 + arrIndex] = prog.status[index];
                         }
 
+                        NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.WaitSendBufRoom();
                         NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr++;
                         NavigationViewModel.Instance.fastConnList[NavigationViewModel.Instance.conn_index].hidDev.sendBuf.writeAddr %= USB_SEND_BUF_LEN;
                     }

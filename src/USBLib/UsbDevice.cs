@@ -940,6 +940,21 @@ namespace USBLib {
         }
         
         /// <summary>
+        /// Waits while sendBuf is full, so that the next row queued does not make writeAddr catch
+        /// up with readAddr and drop the reports not yet sent. It waits only while the send
+        /// thread runs: not when none was started, when it has ended on a disconnect or a failed
+        /// write, or when a positive pause level holds it for good.
+        /// </summary>
+        public void WaitSendBufRoom() {
+            while (((((this.sendBuf.writeAddr + 1) % UsbDevice.HID_BUF_LENGTH) == this.sendBuf.readAddr) 
+                        && ((this.sendThread != null) 
+                        && (this.sendThread.IsAlive 
+                        && (RenraDex.MainWindowViewModel.Instance.hid_pause_level <= 0))))) {
+                Thread.Sleep(1);
+            }
+        }
+        
+        /// <summary>
         /// Drains one report per pass, in priority order: EQ, then navigation, then general. A
         /// steady EQ stream delays the other two rings.
         /// </summary>
