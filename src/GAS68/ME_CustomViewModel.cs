@@ -372,10 +372,10 @@ namespace RenraDex.Keyboard.GAS68 {
         /// <summary>
         /// Recorded delays are timestamps; walking from the end turns them into gaps while each
         /// subtraction still reads an untouched earlier value. Example: 0,100,150,230 becomes
-        /// 0,100,50,80, since the loop stops before index 1.
+        /// 0,100,50,80, since the loop stops before index 0.
         /// </summary>
         private void ProgDelayAdjust() {
-            for (int m = progTmp.step - 1; m > 1; m--) {
+            for (int m = progTmp.step - 1; m > 0; m--) {
                 progTmp.delay[m] -= progTmp.delay[m - 1];
             }
         }

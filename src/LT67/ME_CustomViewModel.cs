@@ -338,7 +338,7 @@ namespace RenraDex.Keyboard.LT67
         /// </summary>
         private void ProgWhereClear()
         {
-            for (int m = setProg.step - 1; m > 1; m--)
+            for (int m = setProg.step - 1; m > 0; m--)
             {//每帧延时等于自己减前一帧
                 setProg.delay[m] = setProg.delay[m] - setProg.delay[m - 1];
             }

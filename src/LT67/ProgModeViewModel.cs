@@ -625,9 +625,9 @@ namespace RenraDex.Keyboard.LT67
         {
             // Turns recorded delays into gaps between neighbouring steps. It walks from the end so
             // each subtraction still sees its predecessor's unchanged value. The loop stops at i
-            // == 2, so entries 0 and 1 keep their values. Example: 5, 40, 90, 150 becomes 5, 40,
+            // == 1, so entry 0 keeps its value. Example: 5, 40, 90, 150 becomes 5, 35,
             // 50, 60.
-            for (int i = curProg.step - 1; i > 1; --i)
+            for (int i = curProg.step - 1; i > 0; --i)
             {
                 curProg.interval[i] -= curProg.interval[i - 1];
             }

@@ -614,14 +614,14 @@ namespace RenraDex.Keyboard.MC65
         }
 
         /// <summary>
-        /// Working from the last step down to index 2, each interval becomes the difference from
+        /// Working from the last step down to index 1, each interval becomes the difference from
         /// the step before it. Going downward means every subtraction still reads the earlier
-        /// absolute value. Example: times 100, 250, 400, 700 become 100, 250, 150, 300. Entries 0
-        /// and 1 are left unchanged.
+        /// absolute value. Example: times 100, 250, 400, 700 become 100, 150, 150, 300. Entry 0
+        /// is left unchanged.
         /// </summary>
         private void __bubbleSortProgTime()
         {
-            for(int i = cur_new_prog.step - 1; i > 1 ; --i)
+            for(int i = cur_new_prog.step - 1; i > 0 ; --i)
             {
                 cur_new_prog.interval[i] -= cur_new_prog.interval[i - 1];
             }

@@ -333,9 +333,9 @@ namespace RenraDex.Keyboard.MC65 {
         /// </summary>
         private void RightShift() {
             //delay从最后一个到第三个
-            for (int a = recordProgTemp.step - 1; a > 1; a--) {
-                // Turns the recorded times into gaps from the previous step, starting at index 2;
-                // delay[0] and delay[1] are left as they are. The loop runs from the end backwards
+            for (int a = recordProgTemp.step - 1; a > 0; a--) {
+                // Turns the recorded times into gaps from the previous step, starting at index 1;
+                // delay[0] is left as it is. The loop runs from the end backwards
                 // so each subtraction still reads the unchanged previous value. Example:
                 // 0,50,120,300 becomes 0,50,70,180.
                 recordProgTemp.delay[a] = recordProgTemp.delay[a] - recordProgTemp.delay[a - 1];

@@ -520,7 +520,7 @@ namespace RenraDex.Keyboard.Mix64
 
         private void ModifyInterval()
         {
-            for (int k = ProgStepTotal.step - 1; k > 1; k--)
+            for (int k = ProgStepTotal.step - 1; k > 0; k--)
             {
                 ProgStepTotal.interval[k] -= ProgStepTotal.interval[k-1];
             }

@@ -572,11 +572,11 @@ namespace RenraDex.Keyboard.Pro17
         /// <summary>
         /// Recorded intervals are absolute times. This turns them into gaps by walking backwards,
         /// so each subtraction still reads the unconverted value before it. Example: absolute
-        /// 0,100,250,400 becomes 0,100,150,150. Index 0 and index 1 are not changed by the loop.
+        /// 0,100,250,400 becomes 0,100,150,150. Index 0 is not changed by the loop.
         /// </summary>
         private void ConvertIntervals()
         {
-            for (int steki = (int)(this.recordProg.step - 1u); steki > 1; steki--)
+            for (int steki = (int)(this.recordProg.step - 1u); steki > 0; steki--)
             {
                 this.recordProg.interval[steki] -= this.recordProg.interval[steki - 1];
             }

@@ -422,11 +422,11 @@ namespace RenraDex.Keyboard.Pro84
         {
             int npp;
             //录制步骤0步的时间为0；1的时间为录制的相对时间；2的时间为录制的相对时间
-            for (npp = _prog.step - 1; npp > 1; npp--)
+            for (npp = _prog.step - 1; npp > 0; npp--)
             {
                 // Converts absolute timestamps into gaps between steps. It runs backwards so each
                 // subtraction still reads the unmodified previous timestamp. Example: delays 0,
-                // 100, 250, 400 become 0, 100, 150, 150. The loop stops above index 1, and
+                // 100, 250, 400 become 0, 100, 150, 150. The loop stops above index 0, and
                 // LoadSoftProg later forces index 0 to 0.
                 _prog.delay[npp] = _prog.delay[npp] - _prog.delay[npp - 1];
             }

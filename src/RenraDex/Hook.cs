@@ -54,7 +54,7 @@ namespace RenraDex
 			}
 		}
 
-		/// <summary>Time in ms since the first recorded event, whose time is 0 (the pages' loops keep steps 0 and 1 as recorded).</summary>
+		/// <summary>Time in ms since the first hooked event, whose time is 0; the pages turn these times into gaps from the step before.</summary>
 		public class ProgTimer
 		{
 			private readonly Stopwatch watch = new Stopwatch();

@@ -647,9 +647,9 @@ namespace RenraDex.Keyboard.SK61
         private void AllProgStepsInterval()
         {
             // Walks backwards so each subtraction still reads the previous absolute value. For
-            // example, timestamps 100, 250 and 400 at indices 0–2 leave index 2 at 150. Indices 0
-            // and 1 keep their recorded values.
-            for (int i = progToRec.step - 1; i > 1; --i)
+            // example, timestamps 100, 250 and 400 at indices 0–2 leave index 2 at 150. Index 0
+            // keeps its recorded value.
+            for (int i = progToRec.step - 1; i > 0; --i)
             {
                 // 接收教学时的间隔值比步骤显示的间隔值,要多一步
                 progToRec.interval[i] = progToRec.interval[i] - progToRec.interval[i - 1];

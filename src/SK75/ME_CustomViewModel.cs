@@ -368,13 +368,13 @@ namespace RenraDex.Keyboard.SK75
         /// <summary>
         /// Turns the recorded absolute times into gaps from the previous step. It walks from the
         /// end backwards so each subtraction still reads the earlier step's untouched absolute
-        /// time. Example: delays [40, 90, 250, 400] become [40, 90, 160, 150]. The loop stops above
-        /// index 1, so delay[1] keeps its recorded value, and UpdateProgList then sets delay[0] to
+        /// time. Example: delays [40, 90, 250, 400] become [40, 50, 160, 150]. The loop stops above
+        /// index 0, so delay[0] keeps its recorded value, and UpdateProgList then sets it to
         /// 0.
         /// </summary>
         private void TrimProgram(ME_Custom p)
         {
-            for (int idx = p.step - 1; idx > 1; idx--)
+            for (int idx = p.step - 1; idx > 0; idx--)
             {
                 p.delay[idx] = p.delay[idx] - p.delay[idx - 1];
             }

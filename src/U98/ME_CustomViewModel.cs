@@ -271,9 +271,9 @@ namespace RenraDex.Keyboard.U98
         private void ProgDelayReCalc() {
             // Recording stores each delay as time since the start. Walking from the end down turns
             // these into gaps from the step before, and each subtraction still reads an unchanged
-            // total. Example: 0,50,120,300 becomes 0,50,70,180. The loop stops before index 1, and
+            // total. Example: 0,50,120,300 becomes 0,50,70,180. The loop stops before index 0, and
             // LoadProgList then sets index 0 to 0.
-            for (int k = RecordProg.step - 1; k > 1; k--) {
+            for (int k = RecordProg.step - 1; k > 0; k--) {
                 RecordProg.delay[k] -= RecordProg.delay[(k - 1)];
             }
         }

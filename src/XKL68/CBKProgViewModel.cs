@@ -703,7 +703,7 @@ namespace RenraDex.Keyboard.XKL68
             // Turns recorded timestamps into per-step intervals by subtracting the previous entry.
             // Walking from the end keeps each entry's predecessor unchanged until it has been
             // used.
-            for (int index = prog_key.step - 1; index > 1; index--)
+            for (int index = prog_key.step - 1; index > 0; index--)
             {
                 prog_key.interval[index] -= prog_key.interval[index - 1];
             }
