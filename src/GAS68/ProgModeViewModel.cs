@@ -446,7 +446,7 @@ namespace RenraDex.Keyboard.GAS68
         }
         private void ClacInterval()
         {
-            for (int i = pkNow.step - 1; i > 1; i--)
+            for (int i = pkNow.step - 1; i > 0; i--)
             {
                 pkNow.interval[i] -= pkNow.interval[i - 1];
             }

@@ -441,15 +441,15 @@ namespace RenraDex.Keyboard.GD64S
 
         /// <summary>
         /// Turns the absolute times in progNew.delay into gaps from the step before. It walks
-        /// backwards from step-1 down to index 2, so each subtraction still reads an unchanged
-        /// absolute value. Indices 0 and 1 are left as they are. Example: 0, 50, 120, 300 becomes
+        /// backwards from step-1 down to index 1, so each subtraction still reads an unchanged
+        /// absolute value. Index 0 is left as it is. Example: 0, 50, 120, 300 becomes
         /// 0, 50, 70, 180.
         /// </summary>
         private void RollSerise()
         {
             uint delayTmp = 0;
 
-            for (int i = (int)progNew.step - 1; i > 1; i--)
+            for (int i = (int)progNew.step - 1; i > 0; i--)
             {
                 delayTmp = progNew.delay[i] - progNew.delay[i - 1];
                 progNew.delay[i] = delayTmp;

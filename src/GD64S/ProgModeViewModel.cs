@@ -367,13 +367,13 @@ namespace RenraDex.Keyboard.GD64S
 
         /// <summary>
         /// Turns stored timestamps into gaps between steps. Going from the last index down means
-        /// each subtraction still sees the unchanged value before it. The loop stops above index 1,
-        /// so steps 0 and 1 keep their stored values. Example: 100, 150, 400, 450 becomes 100, 150,
+        /// each subtraction still sees the unchanged value before it. The loop stops above index 0,
+        /// so step 0 keeps its stored value. Example: 100, 150, 400, 450 becomes 100, 50,
         /// 250, 50.
         /// </summary>
         private void ProgListToProgKeyAction()
         {
-            for (int i = Sc_PK.step - 1; i > 1; i--)
+            for (int i = Sc_PK.step - 1; i > 0; i--)
             {
                 Sc_PK.interval[i] -= Sc_PK.interval[i - 1];
             }

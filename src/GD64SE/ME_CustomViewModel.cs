@@ -410,10 +410,10 @@ namespace RenraDex.Keyboard.GD64SE
         private void MeNewToMeOld()
         {
             // Converts absolute timestamps into gaps between steps, working from the end backwards
-            // so each subtraction still reads the absolute value of the step before it. Indexes 0
-            // and 1 are left as they are, and ProgToUI then forces index 0 to zero. Example:
+            // so each subtraction still reads the absolute value of the step before it. Index 0
+            // is left as it is, and ProgToUI then forces it to zero. Example:
             // 0,100,250,400 becomes 0,100,150,150.
-            for (int i = _MeNew.step - 1; i > 1; i--)
+            for (int i = _MeNew.step - 1; i > 0; i--)
             {
                 _MeNew.delay[i] = _MeNew.delay[i] - _MeNew.delay[i - 1];
             }

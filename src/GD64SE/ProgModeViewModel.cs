@@ -669,14 +669,14 @@ namespace RenraDex.Keyboard.GD64SE
         /// <summary>
         /// Turns the stored time stamps into gaps between steps. It walks backwards so each
         /// subtraction uses the earlier step's value before that value is itself changed. Going
-        /// forwards would subtract an already-reduced number. For example, stamps 10, 40, 100 at
-        /// indexes 1 to 3 become 10, 30, 60. Indexes 0 and 1 keep the values they were recorded
+        /// forwards would subtract an already-reduced number. For example, stamps 0, 10, 40, 100 at
+        /// indexes 0 to 3 become 0, 10, 30, 60. Index 0 keeps the value it was recorded
         /// with.
         /// </summary>
         private void DelayCalc()
         {
             //calc delay to interval
-            for (int i = recordProg.step - 1; i > 1; i--)
+            for (int i = recordProg.step - 1; i > 0; i--)
             {
                 recordProg.interval[i] -= recordProg.interval[i - 1];
             }

@@ -214,13 +214,13 @@ namespace RenraDex.Keyboard.ID68
         }
 
         /// <summary>
-        /// This turns the timestamps from step 2 onward into gaps from the step before. The loop
+        /// This turns the timestamps from step 1 onward into gaps from the step before. The loop
         /// runs backward so each subtraction still sees the raw earlier value. For example, [0, 50,
         /// 120, 300] becomes [0, 50, 70, 180].
         /// </summary>
         private void Delay_AD()//预处理
         {
-            for (int i = p.step - 1; i > 1; i--)
+            for (int i = p.step - 1; i > 0; i--)
             {
                 p.interval[i] = p.interval[i] - p.interval[i - 1];
             }

@@ -398,7 +398,7 @@ namespace RenraDex.Keyboard.ID68
         //转换录制数据的时延，从绝对时延变成与上一条记录的时延差值
         private void TranTemp()
         {
-            for (int i = temp.step - 1; i > 1; i--)
+            for (int i = temp.step - 1; i > 0; i--)
             {
                 temp.delay[i] -= temp.delay[i - 1];
             }

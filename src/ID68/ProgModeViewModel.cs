@@ -684,12 +684,12 @@ namespace RenraDex.Keyboard.ID68
 
         /// <summary>
         /// Recorded delays are running times. Walking from the end keeps each earlier value intact
-        /// until it has been subtracted. For example, 100, 250, 400, 700 become 100, 250, 150, 300.
-        /// Indices 0 and 1 stay as they were stored.
+        /// until it has been subtracted. For example, 100, 250, 400, 700 become 100, 150, 150, 300.
+        /// Index 0 stays as it was stored.
         /// </summary>
         private void UpdateCurDelayTime()
         {
-            for (int i = key_prog_record.step - 1; i > 1; i--)
+            for (int i = key_prog_record.step - 1; i > 0; i--)
             {
                 key_prog_record.interval[i] = key_prog_record.interval[i] - key_prog_record.interval[i - 1];
             }

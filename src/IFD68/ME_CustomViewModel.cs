@@ -455,9 +455,9 @@ namespace RenraDex.Keyboard.IFD68
         {
             // Turns the recorded absolute timestamps into gaps between steps. The loop runs from
             // the end backwards so each subtraction still reads the absolute value of the previous
-            // step. It stops at i > 1, so delay[1] keeps its recorded value and ShowProg then sets
-            // delay[0] to 0. Example: absolute 0, 120, 300, 450 becomes 0, 120, 180, 150.
-            for (int i = tem.step - 1; i > 1; i--)
+            // step. It stops at i > 0, so delay[0] keeps its recorded value until ShowProg sets it
+            // to 0. Example: absolute 0, 120, 300, 450 becomes 0, 120, 180, 150.
+            for (int i = tem.step - 1; i > 0; i--)
             {
                 tem.delay[i] = tem.delay[i] - tem.delay[i - 1];
             }

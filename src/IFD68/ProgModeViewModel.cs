@@ -574,14 +574,14 @@ namespace RenraDex.Keyboard.IFD68
         /// <summary>
         /// This converts the recorded timestamps into gaps between steps, working backwards so that
         /// each subtraction still sees the previous raw value. For example, raw values 0, 50, 120,
-        /// 200 become 0, 50, 70, 80. The loop stops at i &gt; 1, so indexes 0 and 1 keep their raw
-        /// values.
+        /// 200 become 0, 50, 70, 80. The loop stops at i &gt; 0, so index 0 keeps its raw
+        /// value.
         /// </summary>
         private void SortProgStep(ProgKey input)
         {
             // Running the loop forwards would subtract values that have already been converted,
             // which would produce the wrong gaps.
-            for (int i = input.step - 1; i > 1; i--)
+            for (int i = input.step - 1; i > 0; i--)
             {
                 input.interval[i] = input.interval[i] - input.interval[i - 1];
             }

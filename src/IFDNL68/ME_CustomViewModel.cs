@@ -338,12 +338,12 @@ namespace RenraDex.Keyboard.IFDNL68
         /// <summary>
         /// Turns recorded times into gaps between steps. The loop runs from the end so each
         /// subtraction still sees the previous step's unchanged time. For example, 100, 150, 400
-        /// becomes 100, 150, 250. Index 1 is not reduced, and index 0 is reset to 0 later in
+        /// becomes 100, 50, 250. Index 0 is not reduced here; it is reset to 0 later in
         /// AddProgList.
         /// </summary>
         private void SubDelay(ME_Custom tempProg)
         {
-            for (int i = tempProg.step - 1; i > 1; i--)
+            for (int i = tempProg.step - 1; i > 0; i--)
             {
                 tempProg.delay[i] -= tempProg.delay[i - 1];
             }

@@ -567,11 +567,11 @@ namespace RenraDex.Keyboard.IFDNL68
         /// <summary>
         /// Turns running times into gaps. It walks backward so each subtraction still reads the
         /// unchanged earlier value. For example, times 0, 40, 100, 180 become 0, 40, 60, 80.
-        /// Entries 0 and 1 are left as recorded.
+        /// Entry 0 is left as recorded.
         /// </summary>
         private void NormalizeTime()
         {
-            for (int i = progData.step - 1; i > 1; i--)
+            for (int i = progData.step - 1; i > 0; i--)
             {
                 progData.interval[i] = progData.interval[i] - progData.interval[i - 1];
             }

@@ -635,12 +635,12 @@ namespace RenraDex.Keyboard.LT64
         /// Recorded intervals are cumulative timer readings. This turns them into gaps from the
         /// previous step. It walks downward so that each subtraction still reads the unmodified
         /// earlier value. For example, 0, 100, 250, 400 becomes 0, 100, 150, 150. The loop stops at
-        /// i &gt; 1, so entries 0 and 1 keep their raw values.
+        /// i &gt; 0, so entry 0 keeps its raw value.
         /// </summary>
         private void MinusInterval()
         {
-            // Index 1 is never rewritten here, because the loop condition is i > 1.
-            for (int i = (progNew.step - 1); i > 1; i--)
+            // Index 0 is never rewritten here, because the loop condition is i > 0.
+            for (int i = (progNew.step - 1); i > 0; i--)
             {
                 progNew.interval[i] = progNew.interval[i] - progNew.interval[i - 1];
             }

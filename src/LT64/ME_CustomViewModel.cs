@@ -396,12 +396,12 @@ namespace RenraDex.Keyboard.LT64
         /// <summary>
         /// Turns the absolute times recorded by the hooks into gaps between steps. It runs from the
         /// end so that each subtraction still reads the absolute value of the step before it.
-        /// Example: delays 100, 150, 400 become 100, 150, 250. Only indices from 2 upward are
+        /// Example: delays 100, 150, 400 become 100, 50, 250. Only indices from 1 upward are
         /// changed. Index 0 is set to 0 later by m768_exchg_delay_data.
         /// </summary>
         void normalizationDelay(ME_Custom tmp)
         {
-            for (int i = tmp.step - 1; i > 1; i--)
+            for (int i = tmp.step - 1; i > 0; i--)
             {
                 tmp.delay[i] -= tmp.delay[i - 1];
             }

@@ -542,10 +542,10 @@ namespace RenraDex.Keyboard.LT64
         /// </summary>
         private void TransformTime()
         {
-            // Walks from the last entry down to index 2 so each subtraction still sees its
+            // Walks from the last entry down to index 1 so each subtraction still sees its
             // predecessor's absolute time. For intervals 0,100,250,400 the result is
-            // 0,100,150,150; entries 0 and 1 are left as recorded.
-            for (int i = m_TempProgKey.step - 1; i > 1; i--)
+            // 0,100,150,150; entry 0 is left as recorded.
+            for (int i = m_TempProgKey.step - 1; i > 0; i--)
             {
                 m_TempProgKey.interval[i] = m_TempProgKey.interval[i] - m_TempProgKey.interval[i - 1];
             }

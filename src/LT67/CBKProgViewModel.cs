@@ -498,12 +498,12 @@ namespace RenraDex.Keyboard.LT67
         }
 
         /// <summary>
-        /// Turns the captured timestamps into gaps in place. Entries 0 and 1 are left as they are.
+        /// Turns the captured timestamps into gaps in place. Entry 0 is left as it is.
         /// For example, 0,100,250,400 becomes 0,100,150,150.
         /// </summary>
         private void TimeCvt()
         {
-            for (int i = pk.step - 1; i > 1; i--)
+            for (int i = pk.step - 1; i > 0; i--)
                 pk.interval[i] = pk.interval[i] - pk.interval[i - 1]; // [n] = [n] - [n-1]
         }
 

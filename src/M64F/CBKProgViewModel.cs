@@ -538,7 +538,7 @@ namespace RenraDex.Keyboard.M64F
         private void progTimeProcess()
         {
             //process process interval time
-            for (int i = curProgKey.step - 1; i > 1; i--)
+            for (int i = curProgKey.step - 1; i > 0; i--)
             {
                 curProgKey.interval[i] = curProgKey.interval[i] - curProgKey.interval[i - 1];
             }

@@ -373,13 +373,13 @@ namespace RenraDex.Keyboard.M64F
         }
         /// <summary>
         /// Turns absolute recorded times into gaps between steps, working back from the last step
-        /// so that each step still reads its unchanged predecessor. The loop stops at i &gt; 1, so
-        /// delay[1] stays absolute; ShowProgData then zeroes delay[0]. Example: times 100, 250, 400
-        /// become 100, 250, 150.
+        /// so that each step still reads its unchanged predecessor. The loop stops at i &gt; 0, so
+        /// delay[0] stays absolute; ShowProgData then zeroes it. Example: times 100, 250, 400
+        /// become 100, 150, 150.
         /// </summary>
         void ProgDelayConvert(ME_Custom a)
         {
-            for (int i = a.step - 1; i > 1; i--)
+            for (int i = a.step - 1; i > 0; i--)
             {
                 a.delay[i] = a.delay[i] - a.delay[i - 1];
             }

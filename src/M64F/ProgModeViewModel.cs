@@ -502,11 +502,11 @@ namespace RenraDex.Keyboard.M64F
 
         private void calculationDelay()
         {
-            // Turns timer readings into gaps between consecutive steps by walking down to index 2,
-            // so indexes 0 and 1 keep their raw values. For example, readings [0,100,250,400]
+            // Turns timer readings into gaps between consecutive steps by walking down to index 1,
+            // so index 0 keeps its raw value. For example, readings [0,100,250,400]
             // become [0,100,150,150]. The walk runs backwards so each subtraction still sees the
             // raw previous value.
-            for (int i = newProg.step -1; i > 1; i--)
+            for (int i = newProg.step -1; i > 0; i--)
             {
                 newProg.interval[i] = newProg.interval[i] - newProg.interval[i - 1];
             }
