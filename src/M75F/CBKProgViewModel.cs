@@ -750,7 +750,7 @@ namespace RenraDex.Keyboard.M75F
         {
             // The loop walks backwards so that each subtraction still sees the previous step's
             // absolute value. For example, 250 and 400 at indexes 1 and 2 leave 150 at index 2.
-            for (int i = pkProg.step - 1; i > 1; i--)
+            for (int i = pkProg.step - 1; i > 0; i--)
             {
                 pkProg.interval[i] -= pkProg.interval[i - 1];
             }

@@ -372,13 +372,13 @@ namespace RenraDex.Keyboard.M75F
         }
         /// <summary>
         /// Turns the absolute timestamps captured by the hook into gaps between steps. It walks
-        /// from the end so each subtraction still sees the previous step's unchanged value; indices
-        /// 0 and 1 are not touched. For example, 5,120,300,450 becomes 5,120,180,150, and
+        /// from the end so each subtraction still sees the previous step's unchanged value; index
+        /// 0 is not touched. For example, 5,120,300,450 becomes 5,115,180,150, and
         /// ApplyHookToList then sets index 0 to 0.
         /// </summary>
         private void OptimizeDelays()
         {
-            for (int i = moused.step - 1; i > 1; i--)
+            for (int i = moused.step - 1; i > 0; i--)
             {
                 moused.delay[i] -= moused.delay[i - 1];
             }

@@ -693,9 +693,9 @@ namespace RenraDex.Keyboard.M75F
             if (curKeydown.step > 0)
             {
                 // Turns timestamps into gaps between steps. The loop runs from the end so each
-                // subtraction still reads the unchanged previous value. Indices 0 and 1 keep their
-                // recorded values. For example, 0, 100, 250, 400 becomes 0, 100, 150, 150.
-                for (int i = curKeydown.step - 1; i > 1; i--)
+                // subtraction still reads the unchanged previous value. Index 0 keeps its
+                // recorded value. For example, 0, 100, 250, 400 becomes 0, 100, 150, 150.
+                for (int i = curKeydown.step - 1; i > 0; i--)
                 {
                     curKeydown.interval[i] = curKeydown.interval[i] - curKeydown.interval[i - 1];
                 }

@@ -630,8 +630,8 @@ namespace RenraDex.Keyboard.M96F
         private void ComboStateProcess() {
             // Walks backwards so each subtraction still sees the earlier absolute value. For
             // example, times 300 and 450 at indices 2 and 3 become 450-300 = 150 at index 3.
-            // Indices 0 and 1 keep their recorded values.
-            for (int i = _progKey.step - 1; i > 1; i--) {
+            // Index 0 keeps its recorded value.
+            for (int i = _progKey.step - 1; i > 0; i--) {
                 _progKey.interval[i] -= _progKey.interval[i - 1];
             }
 

@@ -335,12 +335,12 @@ namespace RenraDex.Keyboard.M96F
         /// <summary>
         /// Converts the recorded timestamps into gaps between steps. The loop runs from the end
         /// downward, so each subtraction still reads the unmodified timestamp of the step before.
-        /// For example, 0,40,90,150 becomes 0,40,50,60. Index 1 is left as recorded, and
-        /// MapToUIList sets index 0 to 0.
+        /// For example, 0,40,90,150 becomes 0,40,50,60. Index 0 is left as recorded, and
+        /// MapToUIList then sets it to 0.
         /// </summary>
         private void Delete_Last_Step()
         {
-            for (int i = this.tmpMela.step - 1; i > 1; i--) {
+            for (int i = this.tmpMela.step - 1; i > 0; i--) {
                 this.tmpMela.delay[i] = this.tmpMela.delay[i] - this.tmpMela.delay[i - 1];
             }
         }

@@ -705,9 +705,9 @@ namespace RenraDex.Keyboard.M96F
         {
             // Turns the cumulative times taken while recording into per-step gaps. It walks
             // backwards so that each subtraction still reads the unchanged time of the step before
-            // it. Indices 0 and 1 keep their recorded values. Example: [0, 100, 250, 400] becomes
+            // it. Index 0 keeps its recorded value. Example: [0, 100, 250, 400] becomes
             // [0, 100, 150, 150].
-            for (int i = newProg.step - 1; i > 1; i--)
+            for (int i = newProg.step - 1; i > 0; i--)
             {
                 newProg.interval[i] = newProg.interval[i] - newProg.interval[i - 1];
             }

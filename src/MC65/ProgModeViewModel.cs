@@ -626,9 +626,9 @@ namespace RenraDex.Keyboard.MC65
         {
             // Turns recorded timestamps into gaps from the previous step. It walks downward so
             // each subtraction still sees the previous absolute value. Example: 0, 100, 250, 400
-            // becomes 0, 100, 150, 150. The loop ends at i > 1, so indices 0 and 1 are left
+            // becomes 0, 100, 150, 150. The loop ends at i > 0, so index 0 is left
             // unchanged.
-            for (int i = tempProg.step - 1; i > 1; i--)
+            for (int i = tempProg.step - 1; i > 0; i--)
             {
                 tempProg.interval[i] = tempProg.interval[i] - tempProg.interval[i - 1];
             }

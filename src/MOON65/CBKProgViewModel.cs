@@ -727,7 +727,7 @@ namespace RenraDex.Keyboard.MOON65
         private void ProgDataFormat()
         {
             //将录制时间转换为相邻步骤的延时
-            for (int i = current_prog.step - 1; i > 1; i--)
+            for (int i = current_prog.step - 1; i > 0; i--)
             {
                 current_prog.interval[i] -= current_prog.interval[i - 1];
             }

@@ -569,13 +569,13 @@ namespace RenraDex.Keyboard.MOON65
         /// <summary>
         /// Turns recorded timestamps into gaps between steps. It walks backward so each subtraction
         /// still reads the unchanged earlier value. Example: intervals 0,100,250,400 become
-        /// 0,100,150,150. Indices 0 and 1 keep their values because the loop stops at i &gt; 1.
+        /// 0,100,150,150. Index 0 keeps its value because the loop stops at i &gt; 0.
         /// </summary>
         private void ADJUST_CYCLE_DELAY_TIME(prog_key left_m_key_prog_cache_hold)
         {
             if (left_m_key_prog_cache_hold.step > 1)
             {
-                for (int i = (left_m_key_prog_cache_hold.step - 1); i > 1; i--)
+                for (int i = (left_m_key_prog_cache_hold.step - 1); i > 0; i--)
                 {
                     left_m_key_prog_cache_hold.interval[i] = left_m_key_prog_cache_hold.interval[i] - left_m_key_prog_cache_hold.interval[i - 1];
                 }

@@ -392,12 +392,12 @@ namespace RenraDex.Keyboard.Mix64
         /// <summary>
         /// Turns the absolute timestamps recorded by the hook into gaps between steps. It walks
         /// downward so each subtraction still reads the unmodified timestamp of the step before.
-        /// Indices 0 and 1 are not changed. Example: 100,150,400,420 becomes 100,150,250,20, and
+        /// Index 0 is not changed. Example: 100,150,400,420 becomes 100,50,250,20, and
         /// ReloadRecordList then sets delay[0] to 0.
         /// </summary>
         void FixDelay()
         {
-            for (int i = tmp_prog.step - 1; i > 1; i--)
+            for (int i = tmp_prog.step - 1; i > 0; i--)
             {
                 tmp_prog.delay[i] -= tmp_prog.delay[i - 1];
             }

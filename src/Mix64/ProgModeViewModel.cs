@@ -575,9 +575,9 @@ namespace RenraDex.Keyboard.Mix64
         {
             // Recorded intervals are absolute timestamps; walking backwards turns each one into
             // the gap since the step before it, so every subtraction still reads an untouched
-            // earlier value. Example: stamps 0, 100, 250, 400 become 0, 100, 150, 150. Entries 0
-            // and 1 are left as recorded.
-            for (int i = newKey.step - 1; i > 1; i--)
+            // earlier value. Example: stamps 0, 100, 250, 400 become 0, 100, 150, 150. Entry 0
+            // is left as recorded.
+            for (int i = newKey.step - 1; i > 0; i--)
             {
                 newKey.interval[i] -= newKey.interval[i - 1];
             }

@@ -580,9 +580,9 @@ namespace RenraDex.Keyboard.Mix96
         {
             // Turns absolute timestamps into gaps between steps. It walks backwards so each
             // subtraction still reads the absolute value of the step before; going forwards would
-            // subtract an already-converted gap. Entries 0 and 1 are never changed. Example: 100,
-            // 250, 400 becomes 100, 250, 150.
-            for (int i = progInten.step - 1; i > 1; i--)
+            // subtract an already-converted gap. Entry 0 is never changed. Example: 100,
+            // 250, 400 becomes 100, 150, 150.
+            for (int i = progInten.step - 1; i > 0; i--)
             {
                 progInten.interval[i] = progInten.interval[i] - progInten.interval[i - 1];
             }

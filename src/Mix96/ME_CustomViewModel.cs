@@ -516,13 +516,13 @@ namespace RenraDex.Keyboard.Mix96
 
         /// <summary>
         /// Turns recorded times into intervals, in place. The loop runs from the end backwards so
-        /// each step subtracts the previous step's time before that time is changed itself. Index 1
-        /// is left unchanged, because delay[0] is later set to 0 anyway. For example, 0,50,120,300
+        /// each step subtracts the previous step's time before that time is changed itself. Index 0
+        /// is left unchanged, because it is later set to 0 anyway. For example, 0,50,120,300
         /// becomes 0,50,70,180.
         /// </summary>
         private void RecodeDelay(ME_Custom a)
         {
-            for (int i = a.step - 1; i > 1; i--)
+            for (int i = a.step - 1; i > 0; i--)
             {
                 a.delay[i] = a.delay[i] - a.delay[i - 1];
             }

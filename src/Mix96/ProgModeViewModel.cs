@@ -607,7 +607,7 @@ namespace RenraDex.Keyboard.Mix96
             // loop walks backwards so that each entry still subtracts the untouched absolute value
             // before it. For example, with times 0, 50, 120, 200, entry 3 becomes 80 and entry 2
             // becomes 70.
-            for (int i = (_keyProgress.step - 1); i > 1; i--)
+            for (int i = (_keyProgress.step - 1); i > 0; i--)
             {
                 _keyProgress.interval[i] = _keyProgress.interval[i] - _keyProgress.interval[i - 1];
             }

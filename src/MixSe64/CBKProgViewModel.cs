@@ -586,9 +586,9 @@ namespace RenraDex.Keyboard.MixSe64
         {
             // Turns the cumulative times captured during recording into per-step gaps. It walks
             // from the last step down so that each subtraction still reads the unchanged value of
-            // the step before it. Steps 0 and 1 keep their captured values. Example: intervals 0,
+            // the step before it. Step 0 keeps its captured value. Example: intervals 0,
             // 50, 120, 200 become 0, 50, 70, 80.
-            for (int i = (int)prog_key_cur.step - 1; i > 1; i--)
+            for (int i = (int)prog_key_cur.step - 1; i > 0; i--)
             {
                 prog_key_cur.interval[i] -= prog_key_cur.interval[i - 1];
             }

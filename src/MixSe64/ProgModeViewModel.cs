@@ -579,10 +579,10 @@ namespace RenraDex.Keyboard.MixSe64
         void CalcTimeInterval()
         {
             //  计算键时间间隔
-            for (int i = tmpKey.step - 1; i > 1; i--)
+            for (int i = tmpKey.step - 1; i > 0; i--)
             {
-                // Walk backwards so each subtraction still sees the earlier absolute time. Indices
-                // 0 and 1 are left as recorded. Example: times [10, 40, 100, 180] become [10, 40,
+                // Walk backwards so each subtraction still sees the earlier absolute time. Index
+                // 0 is left as recorded. Example: times [10, 40, 100, 180] become [10, 30,
                 // 60, 80].
                 tmpKey.interval[i] -= tmpKey.interval[i - 1];
             }

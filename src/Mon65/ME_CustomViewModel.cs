@@ -466,9 +466,9 @@ namespace RenraDex.Keyboard.Mon65
         private void oldRecordTimeCarry()
         {
             // Works from the last index down so that each subtraction still reads the unchanged
-            // timestamp before it. Indexes 0 and 1 are left as they are, and index 0 is zeroed
+            // timestamp before it. Index 0 is left as it is, and is zeroed
             // afterwards in AddProgToProgList. Example: 0,40,90,150 becomes 0,40,50,60.
-            for (int i = recordTemp.step - 1; i > 1; i--)
+            for (int i = recordTemp.step - 1; i > 0; i--)
             {
                 recordTemp.delay[i] -= recordTemp.delay[i - 1];
             }

@@ -551,12 +551,12 @@ namespace RenraDex.Keyboard.Mon65
         /// <summary>
         /// The stored delays start as absolute times from the recording start, and this turns them
         /// into gaps between steps. It walks backwards so each subtraction still reads an untouched
-        /// absolute value. Example: 100, 250, 400 at indices 1 to 3 become 100, 150, 150. The loop
-        /// stops at i = 2, so indices 0 and 1 keep their recorded values.
+        /// absolute value. Example: 0, 100, 250, 400 become 0, 100, 150, 150. The loop
+        /// stops at i = 1, so index 0 keeps its recorded value.
         /// </summary>
         private void ToStepIntervals(ProgKey prog)
         {
-            for (int i = prog.step - 1; i > 1; i--)
+            for (int i = prog.step - 1; i > 0; i--)
             {
                 prog.interval[i] -= prog.interval[i - 1];
             }
