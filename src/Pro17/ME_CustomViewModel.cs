@@ -362,7 +362,7 @@ namespace RenraDex.Keyboard.Pro17
             // Walks from the end toward the start so each subtraction reads the previous step's
             // recorded time before that step is itself turned into a gap. Recorded delays are
             // times since recording began, so times 0, 120, 300 give a gap of 180 at index 2.
-            for (int i = (tempMkiArr.step - 1); i > 1; i--)
+            for (int i = (tempMkiArr.step - 1); i > 0; i--)
             {
                 tempMkiArr.delay[i] = tempMkiArr.delay[i] - tempMkiArr.delay[i - 1];
             }

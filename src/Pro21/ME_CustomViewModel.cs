@@ -545,7 +545,7 @@ namespace RenraDex.Keyboard.Pro21
         private void timeTran(ref ME_Custom progBackup)
         {
             // Going forward instead would subtract gaps that were already converted.
-            for (int i = progBackup.step - 1; i > 1; i--)
+            for (int i = progBackup.step - 1; i > 0; i--)
             {
                 progBackup.delay[i] = progBackup.delay[i] - progBackup.delay[i - 1];
             }

@@ -541,11 +541,11 @@ namespace RenraDex.Keyboard.Pro21
         /// <summary>
         /// Turns the absolute timestamps into gaps from the preceding step. Walking backwards means
         /// each subtraction still sees the untouched earlier value. For example, times 100, 250,
-        /// 400 become 100, 250, 150, because entries 0 and 1 are left as recorded.
+        /// 400 become 100, 150, 150, because entry 0 is left as recorded.
         /// </summary>
         private void ConvertToInterval()
         {
-            for (int i = progKeyEx.step - 1; i > 1; i--)
+            for (int i = progKeyEx.step - 1; i > 0; i--)
             {
                 progKeyEx.interval[i] = progKeyEx.interval[i] - progKeyEx.interval[i - 1];
             }

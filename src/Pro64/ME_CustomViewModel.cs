@@ -399,7 +399,7 @@ namespace RenraDex.Keyboard.Pro64
         private void ConvertToDelay(ME_Custom a)
         {
             //更新命令中的delay值
-            for (int i = a.step - 1; i > 1; i--)
+            for (int i = a.step - 1; i > 0; i--)
             {
                 a.delay[i] = a.delay[i] - a.delay[i - 1];
             }

@@ -586,12 +586,12 @@ namespace RenraDex.Keyboard.Pro64
 
         /// <summary>
         /// Turns recorded timestamps into gaps between neighbouring steps, walking from the end
-        /// down so each step still subtracts its neighbour's original value. Steps 0 and 1 are left
+        /// down so each step still subtracts its neighbour's original value. Step 0 is left
         /// as recorded. Example: delays 0, 12, 40, 95 become 0, 12, 28, 55.
         /// </summary>
         private void StepCalc()
         {
-            for (int i = (progKeyTemp.step - 1); i > 1; i--)
+            for (int i = (progKeyTemp.step - 1); i > 0; i--)
             {
                 progKeyTemp.interval[i] = progKeyTemp.interval[i] - progKeyTemp.interval[i - 1];
             }

@@ -497,11 +497,12 @@ namespace RenraDex.Keyboard.Pro84
         /// Converts the absolute timestamps captured during recording into per-step delays. It
         /// walks from the last step downward so each subtraction still sees the unmodified
         /// timestamp of the step before it. Example: timestamps [0, 100, 150, 400] give 400-150 =
-        /// 250 at index 3 and 150-100 = 50 at index 2; indices 0 and 1 are left as recorded.
+        /// 250 at index 3, 150-100 = 50 at index 2 and 100-0 = 100 at index 1; index 0 is left as
+        /// recorded.
         /// </summary>
         private void UpdtaeTimeInterval()
         {
-            for (int i = TestKey.step - 1; i > 1; i--)
+            for (int i = TestKey.step - 1; i > 0; i--)
             {
                 TestKey.interval[i] -= TestKey.interval[i - 1];
             }

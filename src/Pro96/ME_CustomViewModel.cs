@@ -412,10 +412,9 @@ namespace RenraDex.Keyboard.Pro96
         {
             // Recorded delays are absolute timestamps; walking from the last step backwards turns
             // each into the gap since the step before, and going backwards keeps every subtraction
-            // reading an earlier value that is still unchanged. The loop stops at i > 1, so step 1
-            // keeps its raw timestamp and step 0 is left alone. With times 0, 120, 300, 450 the
-            // result is 0, 120, 180, 150.
-            for (int i = a.step - 1; i > 1; i--)//将录制的时间点换算为与上一步的间隔
+            // reading an earlier value that is still unchanged. The loop stops at i > 0, so step 0
+            // is left alone. With times 0, 120, 300, 450 the result is 0, 120, 180, 150.
+            for (int i = a.step - 1; i > 0; i--)//将录制的时间点换算为与上一步的间隔
             {
                 a.delay[i] = a.delay[i] - a.delay[i - 1];
             }

@@ -493,7 +493,7 @@ namespace RenraDex.Keyboard.Pro96
         /// </summary>
         void RecordDelayReSet()
         {
-            for (int i = outProg.step - 1; i > 1; i--)
+            for (int i = outProg.step - 1; i > 0; i--)
             {
                 outProg.interval[i] = outProg.interval[i] - outProg.interval[i - 1];
             }

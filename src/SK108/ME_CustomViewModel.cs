@@ -392,9 +392,9 @@ namespace RenraDex.Keyboard.SK108
         {
             // This turns the absolute timestamps from the hook into gaps between steps, walking
             // from the end so each subtraction still reads the untouched earlier value. It stops
-            // at i > 1, so indices 0 and 1 stay as recorded; ShowProgList then forces index 0 to
-            // 0. Example: 1000, 1200, 1500 becomes 1000, 1200, 300.
-            for (int i = progNew.step - 1; i > 1; i--)
+            // at i > 0, so index 0 stays as recorded; ShowProgList then forces index 0 to
+            // 0. Example: 1000, 1200, 1500 becomes 1000, 200, 300.
+            for (int i = progNew.step - 1; i > 0; i--)
             {
                 progNew.delay[i] = progNew.delay[i] - progNew.delay[i - 1];
             }

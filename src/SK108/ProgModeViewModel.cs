@@ -555,7 +555,7 @@ namespace RenraDex.Keyboard.SK108
             // Recorded intervals are running timestamps; this turns them into gaps. It walks
             // backward so each subtraction still sees the unconverted predecessor: 100, 250, 400
             // gives 400 - 250 = 150 at the last slot before 250 changes.
-            for (int i = by.step - 1; i > 1; i--)
+            for (int i = by.step - 1; i > 0; i--)
             {
                 by.interval[i] -= by.interval[i - 1];
             }

@@ -371,12 +371,12 @@ namespace RenraDex.Keyboard.SK61
         }
         /// <summary>
         /// Turns running totals into per-step gaps. Walking from the end keeps each subtraction on
-        /// a value not yet changed. delay[1] is left as is and delay[0] is zeroed later. Example:
+        /// a value not yet changed. delay[0] is left as is and is zeroed later. Example:
         /// 0,50,120,300 becomes 0,50,70,180.
         /// </summary>
         private void DelayCalculate()
         {
-            for (int i = progProg.step - 1; i > 1; i--)
+            for (int i = progProg.step - 1; i > 0; i--)
             {
                 progProg.delay[i] -= progProg.delay[i - 1];
             }

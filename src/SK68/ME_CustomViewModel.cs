@@ -370,10 +370,10 @@ namespace RenraDex.Keyboard.SK68
         {
             // Recorded delays are absolute times, so this turns them into gaps from the previous
             // step. It walks from the end downward so that each subtraction still reads the
-            // absolute value of the step before it. The loop stops at i > 1, so steps 0 and 1 keep
-            // their recorded values; Draw then sets step 0 to 0. Example: absolutes 0, 120, 300,
+            // absolute value of the step before it. The loop stops at i > 0, so step 0 keeps
+            // its recorded value; Draw then sets step 0 to 0. Example: absolutes 0, 120, 300,
             // 450 become 0, 120, 180, 150.
-            for (int i = tempME_Custom.step - 1; i > 1; i--)
+            for (int i = tempME_Custom.step - 1; i > 0; i--)
             {
                 tempME_Custom.delay[i] -= tempME_Custom.delay[i - 1];
             }

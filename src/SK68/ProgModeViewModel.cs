@@ -240,9 +240,9 @@ namespace RenraDex.Keyboard.SK68
                                     // backwards from the last step turns each into the gap since
                                     // the previous step, so step i keeps interval[i] -
                                     // interval[i-1]. Example: stamps 0, 120, 300, 450 become 0,
-                                    // 120, 180, 150. The loop stops at i > 1, so steps 0 and 1
-                                    // keep their recorded values.
-                                    for (int i = (prog_new.step - 1); i > 1; i--)
+                                    // 120, 180, 150. The loop stops at i > 0, so step 0
+                                    // keeps its recorded value.
+                                    for (int i = (prog_new.step - 1); i > 0; i--)
                                     {
                                         prog_new.interval[i] = prog_new.interval[i] - prog_new.interval[i - 1];
                                     }
