@@ -911,11 +911,11 @@ namespace RenraDex.Keyboard.SK75 {
         /// <summary>
         /// Turns the recorded timestamps into gaps from the previous step. The loop runs from the
         /// end, so each subtraction still reads an unchanged earlier value. The loop stops above
-        /// index 1, so entries 0 and 1 keep their recorded values.
+        /// index 0, so entry 0 keeps its recorded value.
         /// </summary>
         private void ProgTurnRelative()
         {
-            for (int i = this.progNew.step - 1; i > 1; i--)
+            for (int i = this.progNew.step - 1; i > 0; i--)
             {
                 this.progNew.interval[i] = this.progNew.interval[i] - this.progNew.interval[i - 1];
             }

@@ -635,9 +635,9 @@ namespace RenraDex.Keyboard.SK75
         {
             // Turns the stored timestamps into gaps between steps by subtracting the previous
             // value. It walks from the end so each subtraction still sees the unadjusted earlier
-            // value: 100, 250, 400 gives 400 - 250 = 150 at index 2. Indices 0 and 1 are left as
+            // value: 100, 250, 400 gives 400 - 250 = 150 at index 2. Index 0 is left as
             // recorded.
-            for (int i = progNew.step - 1; i > 1; i--)
+            for (int i = progNew.step - 1; i > 0; i--)
             {
                 progNew.interval[i] = progNew.interval[i] - progNew.interval[i - 1];
             }

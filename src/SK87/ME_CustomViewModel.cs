@@ -340,7 +340,7 @@ namespace RenraDex.Keyboard.SK87
             // backwards to turn them into gaps between events. Going backwards keeps each previous
             // entry absolute when it is subtracted. For example, absolute times 100, 250, 400 at
             // indices 1, 2 and 3 give 150 at index 3 and 150 at index 2.
-            for (int i = new_cus.step - 1; i > 1; i--)
+            for (int i = new_cus.step - 1; i > 0; i--)
             {
                 new_cus.delay[i] = new_cus.delay[i] - new_cus.delay[i - 1];
             }

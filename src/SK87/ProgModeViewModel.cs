@@ -621,12 +621,12 @@ namespace RenraDex.Keyboard.SK87
 
         /// <summary>
         /// Converts absolute hook timestamps into gaps between steps. It walks backwards so each
-        /// subtraction still reads the previous step's absolute time. Indices 0 and 1 keep their
-        /// recorded values. Example: step 4, interval [100,120,150,230] becomes [100,120,30,80].
+        /// subtraction still reads the previous step's absolute time. Index 0 keeps its
+        /// recorded value. Example: step 4, interval [100,120,150,230] becomes [100,20,30,80].
         /// </summary>
         private void ItemTimeConvert(ProgKey prog)
         {
-            for (int i = prog.step - 1; i > 1; i--)
+            for (int i = prog.step - 1; i > 0; i--)
             {
                 prog.interval[i] = prog.interval[i] - prog.interval[i - 1];
             }

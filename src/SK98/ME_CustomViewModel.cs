@@ -445,12 +445,12 @@ namespace RenraDex.Keyboard.SK98
 
         /// <summary>
         /// Converts absolute timestamps to gaps, walking backwards so each subtraction still sees
-        /// the previous step's original timestamp. Indices 0 and 1 keep their values. E.g.
+        /// the previous step's original timestamp. Index 0 keeps its value. E.g.
         /// 0,50,120,200 becomes 0,50,70,80.
         /// </summary>
         private void LocalToGlobal()
         {
-            for(int i = _recordProg.step - 1; i > 1; i--)
+            for(int i = _recordProg.step - 1; i > 0; i--)
             {
                 _recordProg.delay[i] -= _recordProg.delay[i - 1];
             }

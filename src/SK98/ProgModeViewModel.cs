@@ -537,11 +537,11 @@ namespace RenraDex.Keyboard.SK98
         /// </summary>
         private void ReCalculateDelay()
         {
-            // Runs down to index 2 only, so steps 0 and 1 keep their raw timer values while every
+            // Runs down to index 1 only, so step 0 keeps its raw timer value while every
             // later step becomes the gap since the step before it. Example: raw 0, 40, 100, 160
             // becomes 0, 40, 60, 60. Walking from the end matters, because each subtraction needs
             // the previous entry still unchanged.
-            for (int i = this.progKey.step - 1; i > 1; i--)
+            for (int i = this.progKey.step - 1; i > 0; i--)
             {
                 this.progKey.interval[i] = this.progKey.interval[i] - this.progKey.interval[i - 1];
             }

@@ -614,10 +614,10 @@ namespace RenraDex.Keyboard.U87
         {
             // Turns the cumulative timestamps captured during recording into gaps between steps.
             // It walks from the last step down so that each subtraction still sees the raw,
-            // unmodified timestamp of the step before it. For example, raw values 100, 150, 230 at
-            // steps 1..3 become 100, 50, 80. Steps 0 and 1 keep their raw values because the loop
-            // stops at i > 1.
-            for (int i = progKey.step - 1; i > 1; i--)
+            // unmodified timestamp of the step before it. For example, raw values 0, 100, 150,
+            // 230 at steps 0..3 become 0, 100, 50, 80. Step 0 keeps its raw value because the
+            // loop stops at i > 0.
+            for (int i = progKey.step - 1; i > 0; i--)
             {
                 progKey.interval[i] = progKey.interval[i] - progKey.interval[i - 1];
             }

@@ -325,10 +325,10 @@ namespace RenraDex.Keyboard.U87
         {
             // Recorded delays are absolute times since recording began, so this turns each into
             // the gap from the previous event. Example: absolute 0, 120, 300, 450 become 0, 120,
-            // 180, 150. The loop stops above index 1, so delay[1] keeps its absolute value; it is
+            // 180, 150. The loop stops above index 0, so delay[0] keeps its absolute value; it is
             // walked backwards so each subtraction still reads the untouched absolute value of the
             // earlier step.
-            for (int i = progCustom.step - 1; i > 1; i--)
+            for (int i = progCustom.step - 1; i > 0; i--)
             {
                 progCustom.delay[i] = progCustom.delay[i] - progCustom.delay[i - 1];
             }

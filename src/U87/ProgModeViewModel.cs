@@ -540,9 +540,9 @@ namespace RenraDex.Keyboard.U87 {
         {
             // Turns absolute timestamps into gaps between steps, walking backwards so each
             // subtraction still reads the previous absolute value. Example: stamps 0, 100, 250,
-            // 400 become 0, 100, 150, 150. The loop stops at i > 1, so interval[1] is never
-            // reduced and step 0 keeps its stamp.
-            for (int i = latestProg.step - 1; i > 1; i--)
+            // 400 become 0, 100, 150, 150. The loop stops at i > 0, so step 0 keeps its
+            // stamp.
+            for (int i = latestProg.step - 1; i > 0; i--)
             {
                 latestProg.interval[i] -= latestProg.interval[i - 1];
             }

@@ -643,12 +643,12 @@ namespace RenraDex.Keyboard.U98
 
         /// <summary>
         /// Turns absolute timestamps into gaps, working from the end so each subtraction still
-        /// reads the original earlier value. Entries 0 and 1 keep their recorded values. For
+        /// reads the original earlier value. Entry 0 keeps its recorded value. For
         /// example, 0,120,300,450 becomes 0,120,180,150.
         /// </summary>
         void ReverseInterval()
         {
-            for (int i = CBKProg_TMP.step - 1; i > 1; i--)
+            for (int i = CBKProg_TMP.step - 1; i > 0; i--)
             {
                 // The UInt32 result wraps if a timestamp is smaller than the one before it.
                 CBKProg_TMP.interval[i] = (CBKProg_TMP.interval[i] - CBKProg_TMP.interval[i - 1]);

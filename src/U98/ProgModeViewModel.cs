@@ -669,12 +669,12 @@ namespace RenraDex.Keyboard.U98
         /// <summary>
         /// Turns recorded time stamps into gaps between steps. It walks backwards so each
         /// subtraction still uses the earlier step's raw stamp. For example, stamps 100, 250, 400
-        /// become 100, 250, 150. Indexes 0 and 1 stay as recorded.
+        /// become 100, 150, 150. Index 0 stays as recorded.
         /// </summary>
         void Press2DelayConvert()
         {
              
-            for (int i = Ss2.step - 1; i > 1; i--)
+            for (int i = Ss2.step - 1; i > 0; i--)
             {
                 Ss2.interval[i] = Ss2.interval[i] - Ss2.interval[i - 1];
             }

@@ -675,8 +675,8 @@ namespace RenraDex.Keyboard.XKL68
         {
             // The loop runs backwards so each subtraction uses the previous value before it is
             // changed. For example, with four steps, [0, 100, 250, 400] becomes [0, 100, 150,
-            // 150]. Indexes 0 and 1 are left as they are.
-            for (int i = fullProgListIn.step - 1; i > 1; i--)
+            // 150]. Index 0 is left as it is.
+            for (int i = fullProgListIn.step - 1; i > 0; i--)
             {
                 fullProgListIn.interval[i] = fullProgListIn.interval[i] - fullProgListIn.interval[i - 1];
             }

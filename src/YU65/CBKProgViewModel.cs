@@ -621,8 +621,8 @@ namespace RenraDex.Keyboard.YU65
             // This turns the absolute delays taken from the hook into gaps between steps. It walks
             // backwards so that each subtraction still reads the earlier value before that value
             // is changed. For example, delays 100, 150, 400 leave index 2 as 400 - 150 = 250.
-            // Entries below index 2 are not touched.
-            for (int i = keys.step - 1; i > 1; i--)
+            // Entry 0 is not touched.
+            for (int i = keys.step - 1; i > 0; i--)
             {
                 keys.interval[i] -= keys.interval[i - 1];
             }

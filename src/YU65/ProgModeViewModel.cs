@@ -625,8 +625,7 @@ namespace RenraDex.Keyboard.YU65
         //时间处理
         private void RefreshTime()
         {
-            //优化(不传给设备第0个间隔)
-            for (int i = prog_cur_key.step - 1; i > 1; i--)
+            for (int i = prog_cur_key.step - 1; i > 0; i--)
             {
                 prog_cur_key.interval[i] -= prog_cur_key.interval[i - 1];
             }
