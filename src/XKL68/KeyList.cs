@@ -101,7 +101,7 @@ namespace RenraDex.Keyboard.XKL68
 			VK_TO_INDEX = new byte[,]
 			{
 				{ 255, 255 }, { 255, 255 }, { 255, 255 }, { 255, 255 }, { 255, 255 }, { 255, 255 }, { 255, 255 }, { 255, 255 },
-				{ 1, 13 }, { 2, 0 }, { 255, 255 }, { 255, 255 }, { 255, 255 }, { 3, 12 }, { 255, 255 }, { 255, 255 },
+				{ 1, 13 }, { 2, 0 }, { 255, 255 }, { 255, 255 }, { 255, 255 }, { 3, 13 }, { 255, 255 }, { 255, 255 },
 				{ 255, 255 }, { 255, 255 }, { 255, 255 }, { 5, 16 }, { 3, 0 }, { 255, 255 }, { 255, 255 }, { 255, 255 },
 				{ 255, 255 }, { 255, 255 }, { 255, 255 }, { 1, 0 }, { 255, 255 }, { 255, 255 }, { 255, 255 }, { 255, 255 },
 				{ 5, 6 }, { 1, 15 }, { 2, 15 }, { 2, 16 }, { 1, 16 }, { 5, 13 }, { 4, 14 }, { 5, 15 },
@@ -167,8 +167,8 @@ namespace RenraDex.Keyboard.XKL68
 			array[1, 11] = EncodedStrings.Get(3516);
 			array[1, 12] = EncodedStrings.Get(19258);
 			array[1, 13] = EncodedStrings.Get(19264);
-			array[1, 14] = "";
-			array[1, 15] = "";
+			array[1, 14] = EncodedStrings.Get(35368);
+			array[1, 15] = EncodedStrings.Get(19190);
 			array[1, 16] = EncodedStrings.Get(19630);
 			array[1, 17] = EncodedStrings.Get(19276);
 			array[1, 18] = EncodedStrings.Get(19286);
@@ -209,8 +209,8 @@ namespace RenraDex.Keyboard.XKL68
 			array[3, 11] = EncodedStrings.Get(19568);
 			array[3, 12] = "";
 			array[3, 13] = EncodedStrings.Get(19574);
-			array[3, 14] = EncodedStrings.Get(35368);
-			array[3, 15] = EncodedStrings.Get(19190);
+			array[3, 14] = "";
+			array[3, 15] = "";
 			array[3, 16] = "";
 			array[3, 17] = EncodedStrings.Get(19588);
 			array[3, 18] = EncodedStrings.Get(19602);

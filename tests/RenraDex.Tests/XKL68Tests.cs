@@ -209,6 +209,17 @@ namespace RenraDex.Tests
 			Assert.NotEqual(KeyList.keyStr[4, 14], KeyList.keyStr[1, 16]);
 		}
 
+		// Enter sits after the empty (3, 12), PrtSc and PgUp above Del and PgDn, as in MC65; each code shows its own caption.
+		[Fact]
+		public void EnterPrintScreenAndPageUpCodesGiveTheirOwnLabels()
+		{
+			foreach (var (vk, row, col, caption) in new[] { (0x0D, 3, 13, 19574), (0x2C, 1, 14, 35368), (0x21, 1, 15, 19190) })
+			{
+				Assert.Equal(new[] { (byte)row, (byte)col }, new[] { KeyList.VK_TO_INDEX[vk, 0], KeyList.VK_TO_INDEX[vk, 1] });
+				Assert.Equal(EncodedStrings.Get(caption), KeyList.keyStr[row, col]);
+			}
+		}
+
 		// Change notices name the properties the pages bind.
 		[Fact]
 		public void AboutAndSettingNoticesNameTheirProperties()
