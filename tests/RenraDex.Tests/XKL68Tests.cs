@@ -200,20 +200,11 @@ namespace RenraDex.Tests
 			Assert.Equal(1, ck.Clone().isComboMode);
 		}
 
-		// Home sits with Ins, End, ScrLk and Pause in column 16, where its caption is; it is not the Up arrow's key.
+		// Enter sits after the empty (3, 12), PrtSc and PgUp above Del and PgDn, as in MC65, Home in column 16 and not on Up; each code shows its own caption.
 		[Fact]
-		public void HomeKeyCodeGivesHomesOwnCellNotUps()
+		public void EnterPrintScreenPageUpAndHomeCodesGiveTheirOwnLabels()
 		{
-			Assert.Equal(new byte[] { 1, 16 }, new[] { KeyList.VK_TO_INDEX[0x24, 0], KeyList.VK_TO_INDEX[0x24, 1] });
-			Assert.Equal(new byte[] { 4, 14 }, new[] { KeyList.VK_TO_INDEX[0x26, 0], KeyList.VK_TO_INDEX[0x26, 1] });
-			Assert.NotEqual(KeyList.keyStr[4, 14], KeyList.keyStr[1, 16]);
-		}
-
-		// Enter sits after the empty (3, 12), PrtSc and PgUp above Del and PgDn, as in MC65; each code shows its own caption.
-		[Fact]
-		public void EnterPrintScreenAndPageUpCodesGiveTheirOwnLabels()
-		{
-			foreach (var (vk, row, col, caption) in new[] { (0x0D, 3, 13, 19574), (0x2C, 1, 14, 35368), (0x21, 1, 15, 19190) })
+			foreach (var (vk, row, col, caption) in new[] { (0x0D, 3, 13, 19574), (0x2C, 1, 14, 35368), (0x21, 1, 15, 19190), (0x24, 1, 16, 19630) })
 			{
 				Assert.Equal(new[] { (byte)row, (byte)col }, new[] { KeyList.VK_TO_INDEX[vk, 0], KeyList.VK_TO_INDEX[vk, 1] });
 				Assert.Equal(EncodedStrings.Get(caption), KeyList.keyStr[row, col]);
